@@ -13,7 +13,9 @@ namespace a
   public partial class CodeCompletionProvider
   {
     // Documents, units and types.
-    internal Dictionary<string, TypeReference> GlobalTypes = new Dictionary<string, TypeReference>();
+    // The types read from the documents, by full name in any letter case (the callers look names
+    // up upper-cased or as written); the name lookups read them as TypeCache.
+    internal Dictionary<string, TypeReference> GlobalTypes = new Dictionary<string, TypeReference>(StringComparer.OrdinalIgnoreCase);
     private List<TypeReference> 㿯;                        // types collected from documents, waiting for their outer type
     private List<TypeReference> 㿲 = new List<TypeReference>();   // source types kept across an assembly rebuild
     private List<TypeReference> 㿱 = new List<TypeReference>();
@@ -55,10 +57,10 @@ namespace a
     private List<string> keywords;
     private List<string> directives;
 
-    /// <summary>The types found by name (the symbol cache).</summary>
+    /// <summary>The source types by full name (GlobalTypes), where the name lookup (FindTypeByName) looks first.</summary>
     internal Dictionary<string, TypeReference> TypeCache
     {
-      get { return symbolCache; }
+      get { return GlobalTypes; }
     }
 
     /// <summary>

@@ -16,13 +16,14 @@ namespace b {
     private SyntaxNode terminator;
 
     protected override void DoParse() {
-      this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
-      Add(this.DeclarationName);
+      // The section keyword ("implementation") is the current token: it is the section's name.
+      this.DeclarationName = new TokenNode(Parser, Parser.Current);
+      Consume(this.DeclarationName);
       Parser.SetCurrentNode(this);
       this.Name = this[0];
 
       // The access hint is optional and only checked once, right after the section name.
-      if (Parser.NextToken() == TokenKind.AccessHint) {
+      if (Parser.PeekKind() == TokenKind.AccessHint) {
         this.AccessHint = new NameListNode(Parser);
         AddChild(this.AccessHint);
       }
@@ -33,7 +34,8 @@ namespace b {
         // Comment tokens are gathered before each member so they stay attached to the section
         // rather than being dropped.
         tokenBuffer.AddRange(TakeCommentTokens());
-        switch (Parser.NextToken()) {
+        // Each member's parser reads its own keyword, so the keyword is only looked at here.
+        switch (Parser.PeekKind()) {
           case TokenKind.Const:
             Add(new Clause(Parser));
             break;
@@ -48,9 +50,10 @@ namespace b {
           case TokenKind.Class:
             // A leading "class" keyword is kept as a prefix node and handed to the method
             // declaration so it can mark itself class-level.
+            Parser.NextToken();
             SyntaxNode prefix = new TokenNode(Parser, Parser.LastToken);
             Parser.SetCurrentNode(prefix);
-            TokenKind next = Parser.NextToken();
+            TokenKind next = Parser.PeekKind();
             if (next == TokenKind.Procedure || next == TokenKind.Function || next == TokenKind.Method
               || next == TokenKind.Constructor || next == TokenKind.Destructor || next == TokenKind.Operator) {
               Add(new MethodDeclaration(Parser, prefix));
@@ -74,12 +77,14 @@ namespace b {
             // close the section.
             BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekNext();
             if (following != null && following.Kind == TokenKind.Dot) {
+              Parser.NextToken();
               closingKeyword = new TokenNode(Parser, Parser.LastToken);
               Add(closingKeyword);
               // The section is registered again after the closing keyword so later back-references
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
               Parser.SetCurrentNode(this);
+              Parser.NextToken();
               terminator = new TokenNode(Parser, Parser.LastToken);
               AddChild(terminator);
               Parser.SetCurrentNode(terminator);
@@ -88,6 +93,8 @@ namespace b {
               ReportUnexpected(true);
             break;
           case TokenKind.Default:
+            // A class block reads on from its consumed opening token.
+            Parser.NextToken();
             Add(new ClassBlockNode(Parser));
             break;
           default:

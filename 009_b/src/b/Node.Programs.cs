@@ -1255,7 +1255,9 @@ namespace b
                 else
                 {
                   token = Parser.CurrentKind();
+                  // "result" is a name as "self" is (ParseFactor routes it here).
                   isName = token == Tokens.TokenKind.Identifier || token == Tokens.TokenKind.Self
+                    || token == Tokens.TokenKind.Result
                     || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
                 }
                 if( isName )

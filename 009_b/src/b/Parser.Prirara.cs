@@ -65,7 +65,7 @@ namespace b
 		{
 			bool done; Parameter parameter; AttributeSectionCollection attributes;
 			ParenthesisNode openingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
-			Add(openingParen);
+			Consume(openingParen);
 			// This makes the list the current node, so tokens consumed afterwards, including by
 			// nested nodes, are attributed to it.
 			Reader.SetCurrentNode(this);
@@ -585,7 +585,7 @@ namespace b
 		protected override void DoParse()
 		{
 			BracketNode openingBracket = new BracketNode(Reader, Reader.CurrentToken);
-			Add(openingBracket);
+			Consume(openingBracket);
 			Reader.SetCurrentNode(this);
 			while (true)
 			{
@@ -626,7 +626,7 @@ namespace b
 			}
 			if (target != 0)
 			{
-				Add(new KeywordNode(Reader, Reader.CurrentToken));
+				Consume(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
 				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
@@ -636,7 +636,7 @@ namespace b
 				// This prefix is OR-ed onto the target as a flag, so it can combine with any of
 				// the target values set above.
 				target |= AttributeTarget.Flag;
-				Add(new KeywordNode(Reader, Reader.CurrentToken));
+				Consume(new KeywordNode(Reader, Reader.CurrentToken));
 				Reader.SetCurrentNode(this);
 				if (Reader.PeekKind() == Tokens.TokenKind.Colon) Consume(new ColonNode(Reader, Reader.CurrentToken));
 				else { ReportExpected(Tokens.TokenKind.Colon, MessageSeverity.Value1); return; }
@@ -671,7 +671,7 @@ namespace b
 		protected override void DoParse()
 		{
 			bool done; int position; QualifiedName argumentName; ParseNode value;
-			ParenthesisNode openingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Add(openingParen); Reader.SetCurrentNode(this); done = false;
+			ParenthesisNode openingParen = new ParenthesisNode(Reader, Reader.CurrentToken); Consume(openingParen); Reader.SetCurrentNode(this); done = false;
 			while (true)
 			{
 				if (done) { break; }
@@ -688,7 +688,7 @@ namespace b
 						// expression is parsed again from its start.
 						position = Reader.Position; argumentName = default;
 						if (Reader.CurrentToken.IsCompletionToken || Reader.PeekKind() == Tokens.TokenKind.Identifier) argumentName = new QualifiedName(Reader, 0);
-						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Add(new OperatorNode(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
+						if (argumentName != null && Reader.PeekKind() == Tokens.TokenKind.Assign) { Add(argumentName); Consume(new OperatorNode(Reader, Reader.CurrentToken)); Reader.SetCurrentNode(this); value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(argumentName, value)); }
 						else { Reader.Position = position; value = ParseNode.ParseExpression(Reader); Add(value); argumentList.Add(new Argument(value)); }
 						if (Reader.PeekKind() == Tokens.TokenKind.Comma) Consume(new CommaNode(Reader, Reader.CurrentToken));
 						else
