@@ -14,6 +14,9 @@ global using BoundMember = a.InstantiatedMember;
 global using TypeArgumentList = b.GenericArgumentsNode;
 // A class declaration as Compiler2's class completion reads it (its first children are its name).
 global using MemberSectionNode = b.Scope;
+// The compiler-only ExportAttribute type (its constructors take a CallingConvention), which the
+// code model registers beside the loaded types.
+global using EnumTypeSymbol = Ӕ.ExportAttributeType;
 
 namespace a
 {

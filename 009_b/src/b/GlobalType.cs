@@ -169,15 +169,15 @@ namespace b
       {
         ڄ.IConstant cns = mc[i];
         if (cns.NameHash == h && cns.NormalizedName == aName)
-          return cns;
+          return new GlobalConstant(cns);
       }
       return null;
     }
 
     public override ڄ.ConstantSymbol[] GetConsts(ڄ.TypeFindMethodsMask aKind)
     {
-      // Uses "as", so the result is null if the array's runtime type is not ConstantSymbol[].
-      return mc.ToArray() as ڄ.ConstantSymbol[];
+      // Each constant is handed out as the compiler's symbol standing for it (GlobalConstant).
+      return mc.ConvertAll(c => (ڄ.ConstantSymbol)new GlobalConstant(c)).ToArray();
     }
 
     public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
@@ -201,7 +201,7 @@ namespace b
       {
         IPropertyElement v = mb[i];
         if (v.Index == h && v.NormalizedName == aName)
-          return v;
+          return new GlobalVariable(v);
       }
       return null;
     }

@@ -206,3 +206,12 @@ namespace ڄ
         }
     }
 }
+
+namespace ڄ
+{
+    public partial class OverloadResolver
+    {
+        /// <summary>The type the compiler's own attribute types derive from (FAttributeTypeDef, System.Attribute): the code model registers ExportAttribute on it too.</summary>
+        public TypeReference GlobalScope { get { return FAttributeTypeDef; } }
+    }
+}

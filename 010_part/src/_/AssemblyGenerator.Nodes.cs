@@ -662,9 +662,9 @@ namespace Ӕ
     /// [Export], [Export('Name')] or [Export('Name', CallingConvention.Cdecl)]. AssemblyGenerator
     /// registers it with the validator and consumes it (it is never written as an attribute).
     /// </summary>
-    internal class ExportAttributeType : CompilerAttributeType
+    public class ExportAttributeType : CompilerAttributeType
     {
-        public ExportAttributeType(object sourceElement, ValidatorBase validator, TypeReference baseType, TypeReference callingConventionType)
+        public ExportAttributeType(object sourceElement, OverloadResolver validator, TypeReference baseType, TypeReference callingConventionType)
             : base(sourceElement, validator)
         {
             this.SetNames("ExportAttribute", "EXPORTATTRIBUTE");
@@ -707,7 +707,7 @@ namespace Ӕ
     /// An attribute type the compiler itself defines and consumes (the back end's
     /// ProcessCompilerAttribute handles it instead of writing it).
     /// </summary>
-    internal abstract class CompilerAttributeType : ClassSymbol
+    public abstract class CompilerAttributeType : ClassSymbol
     {
         protected CompilerAttributeType(object sourceElement, OverloadResolver resolver)
             : base(sourceElement, resolver)
