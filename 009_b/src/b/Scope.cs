@@ -60,9 +60,12 @@ namespace b
             DoParse();
         }
 
+        // A class, record or interface declaration is the kind (Value2) whose methods the unit
+        // matches to implementations and accessors (CompilationUnit.FindImplementation,
+        // IsAccessorOwner), as a class block's (Value0) are.
         protected override DeclarationKind GetDeclarationType()
         {
-            return DeclarationKind.Type;
+            return DeclarationKind.Value2;
         }
 
         protected override void DoParse()
