@@ -47,15 +47,19 @@ namespace ڄ
     {
         extension(SourceLocation location)
         {
-            /// <summary>The file position a location stands for (a position itself, or a node's).</summary>
+            /// <summary>The file position a location stands for (a position itself, or a node's, type's, member's or ancestor list's).</summary>
             public SourcePosition Position
             {
                 get
                 {
                     SourcePosition position = location as SourcePosition;
                     if (position != null) return position;
-                    ExpressionNode node = location as ExpressionNode;
-                    return node == null ? null : node.Position;
+                    if (location is ExpressionNode) return ((ExpressionNode)location).Position;
+                    if (location is TypeReference) return ((TypeReference)location).Position;
+                    if (location is MemberDefinition) return ((MemberDefinition)location).Position;
+                    if (location is CodeModel.ElementBase2) return ((CodeModel.ElementBase2)location).Position;
+                    if (location is Prirara.Compiler.ScopeBlock) return ((Prirara.Compiler.ScopeBlock)location).Span;
+                    return null;
                 }
             }
 
@@ -315,15 +319,8 @@ public static class DisplayContextParsers
         /// <summary>Code of the member may use unsafe constructs (IsUnsafe).</summary>
         public bool AllowsUnsafe { get { return context.IsUnsafe; } }
 
-        /// <summary>What kind of member it is (a ڄ.SymbolOwner's Accessibility; None for no symbol).</summary>
-        public ڄ.MemberKind Accessibility
-        {
-            get
-            {
-                ڄ.SymbolOwner owner = context as ڄ.SymbolOwner;
-                return owner == null ? ڄ.MemberKind.None : owner.Accessibility;
-            }
-        }
+        /// <summary>What kind of member it is (Kind).</summary>
+        public ڄ.MemberKind Accessibility { get { return context.Kind; } }
     }
 }
 

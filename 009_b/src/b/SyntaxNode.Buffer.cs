@@ -1,0 +1,215 @@
+namespace b
+{
+    // The names the buffer editor (012's BufferUtil) reads the parse tree by, for what the nodes
+    // hold under other names.
+    public abstract partial class SyntaxNode
+    {
+        /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
+        public NamedSymbol EnclosingContainer()
+        {
+            return FindName();
+        }
+    }
+
+    /// <summary>What a type declaration declares, as the buffer editor asks before it inserts members (a class block's kind: Value112, Value144, Value166).</summary>
+    public enum ContainerKind
+    {
+        Other,
+        Class,
+        Record,
+        Interface,
+    }
+}
+
+/// <summary>The buffer editor's names for a type declaration's name (012's BufferUtil reads them without importing b).</summary>
+public static class BufferNodeNames
+{
+    extension(b.NamedSymbol declaration)
+    {
+        /// <summary>The declared name without its qualifier (the name node's last identifier).</summary>
+        public string Name
+        {
+            get { return declaration.NameNode == null ? "" : declaration.NameNode.LastIdentifier; }
+        }
+
+        /// <summary>The declared name without its qualifier (Name), as a rename compares it.</summary>
+        public string BaseName
+        {
+            get { return declaration.Name; }
+        }
+
+        /// <summary>Declared with a qualified name ("TOuter.TInner = class").</summary>
+        public bool IsQualified
+        {
+            get { return declaration.NameNode != null && declaration.NameNode.Qualifier != null; }
+        }
+
+        /// <summary>The declared name's node (NameNode), whose Qualifier is the part before the name.</summary>
+        public b.QualifiedName Qualifier
+        {
+            get { return declaration.NameNode; }
+        }
+
+        /// <summary>What the declaration declares, by its node kind (a class, a record, an interface, or another type).</summary>
+        public b.ContainerKind Kind
+        {
+            get
+            {
+                switch (declaration.NodeType)
+                {
+                    case b.MessageCode.Value112: return b.ContainerKind.Class;
+                    case b.MessageCode.Value144: return b.ContainerKind.Record;
+                    case b.MessageCode.Value166: return b.ContainerKind.Interface;
+                    default: return b.ContainerKind.Other;
+                }
+            }
+        }
+    }
+
+    extension(b.QualifiedName name)
+    {
+        /// <summary>The first identifier of a qualified name ("TOuter" of "TOuter.TInner"); null for a name of one identifier.</summary>
+        public b.SyntaxNode Qualifier
+        {
+            get
+            {
+                b.SyntaxNode first = null;
+                int count = 0;
+                for (int i = 0; i < name.ChildCount; i++)
+                {
+                    if (name[i] is b.Identifier)
+                    {
+                        if (count == 0)
+                            first = name[i];
+                        count++;
+                    }
+                }
+                return count > 1 ? first : null;
+            }
+        }
+    }
+
+    extension(b.SectionNode section)
+    {
+        /// <summary>The section's type sections (UsesClauses), as the rename walks the interface's classes.</summary>
+        public System.Collections.Generic.List<b.TypeSection> TypeSections
+        {
+            get { return section.UsesClauses; }
+        }
+    }
+
+    extension(b.TypeNameNode name)
+    {
+        /// <summary>The name as written, with its qualifier and without generic arguments (GetString(false)).</summary>
+        public string FullName
+        {
+            get { return name.GetString(false); }
+        }
+
+        /// <summary>Where the name's last identifier ends (before any generic arguments); the node's end for a name without one.</summary>
+        public b.SourcePosition GetNameEndPoint(bool inclusive)
+        {
+            for (int i = name.ChildCount - 1; i >= 0; i--)
+            {
+                if (name[i] is b.Identifier)
+                    return name[i].GetEndPoint(inclusive);
+            }
+            return name.GetEndPoint(inclusive);
+        }
+    }
+
+    extension(b.CompilationUnit unit)
+    {
+        /// <summary>Adds the method implementations of the class called name (lower case) to result (FindAllInstances).</summary>
+        public void FindMethods(string name, System.Collections.ArrayList result)
+        {
+            unit.FindAllInstances(name, result);
+        }
+
+        /// <summary>The node that starts on the line or spans it (FindNodeLeft); null when there is none.</summary>
+        public b.SyntaxNode FindByLine(int line)
+        {
+            return unit.FindNodeLeft(line);
+        }
+    }
+
+    extension(b.MethodHeaderNode header)
+    {
+        /// <summary>A class (static) method (IsClassMember).</summary>
+        public bool IsClassMethod
+        {
+            get { return header.IsClassMember; }
+        }
+
+        /// <summary>The header as a format with {0} where the name goes (GetHeaderFormat), as a generated implementation's header is written.</summary>
+        public string GetTemplate()
+        {
+            return header.GetHeaderFormat();
+        }
+    }
+
+    extension(b.ItemsCollection messages)
+    {
+        /// <summary>The most severe message's severity (GetHighestSeverity).</summary>
+        public b.MessageSeverity HighestSeverity()
+        {
+            return messages.GetHighestSeverity();
+        }
+    }
+
+    extension(Configuration.ParseOptions step)
+    {
+        /// <summary>What the member code inserts (Verbosity: event, field, method or property).</summary>
+        public Configuration.Verbosity Kind
+        {
+            get { return step.Verbosity; }
+        }
+    }
+
+    extension(b.BinaryExpression binary)
+    {
+        /// <summary>Whether the left operand was parsed (Left is set).</summary>
+        public bool HasLeft
+        {
+            get { return binary.Left != null; }
+        }
+
+        /// <summary>Whether the right operand was parsed (Right is set).</summary>
+        public bool HasRight
+        {
+            get { return binary.Right != null; }
+        }
+    }
+
+    extension(b.DeclarationList body)
+    {
+        /// <summary>The body's "begin" keyword node (its first child); null when the body does not start with one.</summary>
+        public b.SyntaxNode BeginBlock
+        {
+            get { return body.ChildCount > 0 && body[0] is b.KeywordNode ? body[0] : null; }
+        }
+
+        /// <summary>The body's closing "end" keyword node (its last keyword child); null when it has none.</summary>
+        public b.SyntaxNode EndNode
+        {
+            get
+            {
+                for (int i = body.ChildCount - 1; i > 0; i--)
+                {
+                    if (body[i] is b.KeywordNode)
+                        return body[i];
+                }
+                return null;
+            }
+        }
+    }
+
+    extension(b.LocalDeclaration variable)
+    {
+        /// <summary>The declaration's initial value (Expression); null when none is written.</summary>
+        public b.ParseNode Body
+        {
+            get { return variable.Expression; }
+        }
+    }
+}
