@@ -36,6 +36,7 @@ namespace ڄ
         public override bool HasProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed) { return genericType != null && genericType.HasProperty(relation, name, ref isIndexed); }
         public override bool HasStaticMethod(TypeFindMethodsMask relation, string name) { return genericType != null && genericType.HasStaticMethod(relation, name); }
         public override bool HasStaticProperty(TypeFindMethodsMask relation, string name, ref bool isIndexed) { return genericType != null && genericType.HasStaticProperty(relation, name, ref isIndexed); }
+        public override bool HasVar(TypeFindMethodsMask relation, string name) { return genericType != null && genericType.HasVar(relation, name); }
         public override bool HasStaticVar(TypeFindMethodsMask relation, string name) { return genericType != null && genericType.HasStaticVar(relation, name); }
     }
 }

@@ -22,6 +22,13 @@ namespace ᅂ
         {
             if (expression == null)
                 return true;
+            // A name chain as the parsers leave it (a name, inherited X or new T, each followed by
+            // member names, generic and argument lists) is bound link by link (MemberResolver3).
+            if (expression is Prirara.Compiler.TypedExpression)
+            {
+                expression = MemberResolver3.ResolveExpression(project, scope, (Prirara.Compiler.TypedExpression)expression);
+                return expression != null;
+            }
             switch (expression.ValueKind)
             {
                 case ValueKind.Anonymous:

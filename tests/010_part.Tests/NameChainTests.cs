@@ -1,0 +1,60 @@
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// A name chain as the parser leaves it, bound when its value is resolved (ValueResolver →
+/// MemberResolver3): a parameter's name, and System.Math.Abs(n) — a namespace, a type of a
+/// referenced assembly, its static method, and the argument list whose own names are bound too,
+/// the overload picked by the argument's type.
+/// </summary>
+public class NameChainTests
+{
+    private static Prirara.Compiler.StringExpression Name(string text)
+    {
+        Prirara.Compiler.StringExpression name = new Prirara.Compiler.StringExpression();
+        name.Text = text;
+        name.Format = text.ToUpperInvariant();
+        return name;
+    }
+
+    [Fact]
+    public void NamesBindToAParameterAndAStaticMethodOfAnImportedType()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        Session unit = new Session(project);
+        unit.NamespaceName = "";
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        box.ParentType = importer.ResolveType("SYSTEM.OBJECT");
+        project.RegisterType(box);
+        MethodDefinition run = box.AddMethod();
+        run.SetNames("Run", "RUN");
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
+        ᅂ.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
+        ScopeContext scope = ScopeContext.Resolve(project, box, run);
+
+        ExpressionNode n = Name("n");
+        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref n));
+        Assert.Equal(0, Assert.IsType<ArgumentLoad>(n).Index);
+
+        // System.Math.Abs(n)
+        Prirara.Compiler.StringExpression system = Name("System"), math = Name("Math"), abs = Name("Abs");
+        Prirara.Compiler.LambdaExpression arguments = new Prirara.Compiler.LambdaExpression();
+        arguments.Parameters = new ArgumentList();
+        arguments.Parameters.Add(Name("n"), null, ParameterMode.Positional);
+        system.Next = math;
+        math.Next = abs;
+        abs.Next = arguments;
+        ExpressionNode call = system;
+        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref call));
+        CallNode bound = Assert.IsType<CallNode>(call);
+        Assert.Equal("System.Math", bound.Method.DeclaringType.FullName);
+        Assert.Same(int32, bound.Method.GetParameter(0).Type);
+        Assert.IsType<ArgumentLoad>(bound.Arguments[0].Value);
+        Assert.False(project.HasErrors);
+    }
+}
