@@ -57,4 +57,55 @@ public class NameChainTests
         Assert.IsType<ArgumentLoad>(bound.Arguments[0].Value);
         Assert.False(project.HasErrors);
     }
+
+    // s.Length reads the property through its get accessor, FCount is the own class's field read
+    // through self, and new System.Text.StringBuilder() calls the constructor.
+    [Fact]
+    public void APropertyAFieldAndAConstructionBind()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        Session unit = new Session(project);
+        unit.NamespaceName = "";
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        box.ParentType = importer.ResolveType("SYSTEM.OBJECT");
+        project.RegisterType(box);
+        FieldSymbol count = box.CreateField();
+        count.SetNames("FCount", "FCOUNT");
+        count.Type = importer.ResolveType("SYSTEM.INT32");
+        MethodDefinition run = box.AddMethod();
+        run.SetNames("Run", "RUN");
+        ᅂ.CompilerProject.AddParameter(run, "s", "S", importer.ResolveType("SYSTEM.STRING"), ParameterMode.Positional);
+        ScopeContext scope = ScopeContext.Resolve(project, box, run);
+
+        Prirara.Compiler.StringExpression s = Name("s");
+        s.Next = Name("Length");
+        ExpressionNode length = s;
+        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref length));
+        Assert.Equal("get_Length", Assert.IsType<CallNode>(length).Method.Name);
+        Assert.Same(count.Type, project.GetArgumentType(run, length));
+
+        ExpressionNode field = Name("FCount");
+        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref field));
+        Assert.Same(count, Assert.IsType<ParamRefNode>(field).Field);
+
+        DelegateReference creation = new DelegateReference();
+        Prirara.Compiler.StringExpression system = Name("System"), text = Name("Text"), builder = Name("StringBuilder");
+        Prirara.Compiler.LambdaExpression none = new Prirara.Compiler.LambdaExpression();
+        none.Parameters = new ArgumentList();
+        creation.Next = system;
+        system.Next = text;
+        text.Next = builder;
+        builder.Next = none;
+        ExpressionNode created = creation;
+        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref created));
+        CallNode constructor = Assert.IsType<CallNode>(created);
+        Assert.True(constructor.Method.IsConstructor);
+        Assert.Equal("System.Text.StringBuilder", project.GetArgumentType(run, created).FullName);
+        Assert.False(project.HasErrors);
+    }
 }

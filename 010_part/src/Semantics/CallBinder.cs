@@ -90,6 +90,12 @@ namespace ᅂ
                 string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName ?? "";
                 if (call.Kind == CallKind.Constructor)
                     owner.GetConstructors(relation, candidates);
+                else if (call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter)
+                {
+                    // A property read (written) calls its read (write) accessor.
+                    owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
+                    owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
+                }
                 else
                 {
                     owner.GetMethods(relation, call.MethodName, candidates);
