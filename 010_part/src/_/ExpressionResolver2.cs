@@ -786,7 +786,9 @@ namespace ᅂ {
           break;
 
         default:
-          break;
+          // Any other value (a name chain, a call, a parenthesized value) is resolved as a value
+          // is (ValueResolver), which sends the operator trees back here.
+          return ValueResolver.ResolveWithExpectedType(project, scope, expectedType, ref expression);
       }
       return true;
     }
