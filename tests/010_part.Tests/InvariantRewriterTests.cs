@@ -59,4 +59,49 @@ public class InvariantRewriterTests
         Assert.Same(box.PrivateInvariants[0].Message, assert.Arguments[1].Value);
         Assert.False(((CodeModel.ConstantInitializer)Assert.IsType<AssignNode>(frame.Second).Source).Value.AsBoolean);
     }
+
+    // method Run(n: Integer); require n > 0; — the precondition is asserted ahead of the body.
+    [Fact]
+    public void APreconditionIsAssertedBeforeTheBody()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32"), boolean = importer.ResolveType("SYSTEM.BOOLEAN");
+        // The slots InitializeSystemTypes fills: Boolean and String (the assert method's parameters).
+        project.CharType = boolean;
+        project.CommonNumericType = importer.ResolveType("SYSTEM.STRING");
+        Session unit = new Session(project);
+        unit.NamespaceName = "";
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        project.RegisterType(box);
+        MethodDefinition run = box.AddMethod();
+        run.SetNames("Run", "RUN");
+        run.Visibility = AccessLevel.Public;
+        ᅂ.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
+        BlockNode2 body = new BlockNode2(null);
+        ReferenceTemp exit = new ReferenceTemp(body);
+        body.Add(exit);
+        run.Body = body;
+        BinaryNode positive = new BinaryNode();
+        positive.Left = new ArgumentLoad(0);
+        positive.Operator = OperatorKind.Greater;
+        positive.Right = new CodeModel.ConstantInitializer(int32, 0);
+        positive.Type = boolean;
+        run.Contract = new MethodContracts();
+        run.Contract.Requires = new ContractList();
+        run.Contract.Requires.Add(positive, new CodeModel.ConstantInitializer(importer.ResolveType("SYSTEM.STRING"), "n > 0"), new SourcePosition());
+
+        Assert.True(ᅂ.InvariantRewriter.RewriteMethodInvariants(project, ScopeContext.Resolve(project, box, run), box, run));
+        Assert.Equal(2, body.Count);
+        CallNode assert = Assert.IsType<CallNode>(Assert.IsType<AssignNode>(body[0]).Source);
+        Assert.Equal("System.Diagnostics.Debug", assert.Method.DeclaringType.FullName);
+        Assert.Same(positive, assert.Arguments[0].Value);
+        Assert.Same(exit, body[1]);
+        Assert.False(project.HasErrors);
+    }
 }
