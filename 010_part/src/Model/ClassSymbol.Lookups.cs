@@ -66,8 +66,9 @@ namespace ڄ
         }
 
         /// <summary>
-        /// The static methods among those GetMethods finds for the same relation; one the list holds
-        /// already is not added again (CallBinder gathers GetMethods and GetStaticMethods into one list).
+        /// The static methods among those GetMethods finds for the same relation; one the list
+        /// already holds (the binders ask GetMethods and then GetStaticMethods into one list) is not
+        /// added again, or every static call would be ambiguous with itself.
         /// </summary>
         public override void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
