@@ -507,7 +507,10 @@ public class Session : SourceLocation, IBuildInfo
     public SourcePosition Position { get { return engine.GetCursor(); } }
     public SourcePosition ด { get { return Position; } }
     public SourcePosition UsesLocation { get; } = new SourcePosition();
-    public bool IsInterfaceSection { get; set; }
+    // isBuilt is set when the compilation unit's interface is parsed (TryParseCompilationUnit) and
+    // cleared by ValidateProject before the types resolve: while it is set, type names stay forward
+    // references (TypeResolver, ParserType) and public types are allowed.
+    public bool IsInterfaceSection { get { return isBuilt; } set { isBuilt = value; } }
     public bool SuppressErrors { get; set; }
     public bool AllowImplicitTypes { get; set; }
     public bool IsOutlineParse { get; set; }
