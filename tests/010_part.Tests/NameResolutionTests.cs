@@ -132,5 +132,25 @@ public class NameResolutionTests
         Assert.Equal(Metadata.OpCode.MethodNotImplemented, ((ErrorMessage)project.Messages[0]).ErrorCode);
         Assert.True(project.HasFatalError);
     }
+
+    [Fact]
+    public void AUnitsInterfaceDeclaresItsTypesUnderTheirQualifiedNames()
+    {
+        // What InitializeSystemTypes does after the system types: the interface of each added
+        // source is parsed.
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        Assert.True(project.AddSource("hello.pas",
+            "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method ConsoleApp.Main;\nbegin\nend;\nend."));
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(project.SourceFiles[0].RootScope));
+
+        Assert.Empty(project.Messages);
+        ClassSymbol app = Assert.IsType<ClassSymbol>(project.FindTypeByName("HELLO.CONSOLEAPP"));
+        Assert.Equal("Hello.ConsoleApp", app.FullName);
+        MethodDefinition main = app.GetMethod(0);
+        Assert.Equal("Main", main.Name);
+        Assert.True(main.IsStatic);
+    }
 }
 

@@ -263,7 +263,12 @@ namespace ڄ
             uniqueName = key;
         }
 
-        public virtual string UniqueName { get { return uniqueName; } }
+        /// <summary>
+        /// The key the resolver registers the type under: the one SetNames gave, else the upper-case
+        /// name a declaration gave it (Class.cs's SetName, as the parsers name a declared type);
+        /// null for an unnamed type (an array, an instance), which gets a key of its own.
+        /// </summary>
+        public virtual string UniqueName { get { return uniqueName ?? Name; } }
 
         /// <summary>
         /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full

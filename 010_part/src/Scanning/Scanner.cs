@@ -37,6 +37,12 @@ namespace Scanning
     private static readonly Dictionary<string, TokenKind> reservedWords = new Dictionary<string, TokenKind>
     {
       { "AND", TokenKind.And },
+      // the visibility sections and modifiers (the type and member parsers read them as Token)
+      { "ASSEMBLY", TokenKind.Assembly },
+      { "PRIVATE", TokenKind.Private },
+      { "PROTECTED", TokenKind.Protected },
+      { "PUBLIC", TokenKind.Public },
+      { "PUBLISHED", TokenKind.Published },
       { "ARRAY", TokenKind.Array },
       { "AS", TokenKind.As },
       { "BEGIN", TokenKind.Begin },
@@ -97,7 +103,6 @@ namespace Scanning
     {
       { "ABSTRACT", TokenKind.Abstract },
       { "ASPECT", TokenKind.Aspect },
-      { "ASSEMBLY", TokenKind.Assembly },
       { "ASYNC", TokenKind.Async },
       { "AWAIT", TokenKind.Await },
       { "BREAK", TokenKind.Break },
@@ -142,10 +147,6 @@ namespace Scanning
       { "PARTIAL", TokenKind.Partial },
       { "PINNED", TokenKind.Pinned },
       { "PLATFORM", TokenKind.Platform },
-      { "PRIVATE", TokenKind.Private },
-      { "PROTECTED", TokenKind.Protected },
-      { "PUBLIC", TokenKind.Public },
-      { "PUBLISHED", TokenKind.Published },
       { "QUERYABLE", TokenKind.Queryable },
       { "REFERENCE", TokenKind.Reference },
       { "REQUIRE", TokenKind.Require },
