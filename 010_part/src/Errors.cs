@@ -323,7 +323,7 @@ public class Session : SourceLocation, IBuildInfo
         engine.Opening += new Engine.OpenHandler(host.TryResolveReference);
         engine.Binding += new Engine.BindHandler(host.GetSetting);
         engine.DebugInfo = project.EmitDebugSymbols;
-        engine.Defines = project.UserDefines;
+        engine.Defines = project.Conditionals;
         engine.EventRaised += OnEngineEvent;
         candidates = new System.Collections.Generic.List<TypeReference>();
 

@@ -6,6 +6,15 @@ namespace ᅂ {
             return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
         }
     
+        /// <summary>
+        /// A new unit's own list of conditional symbols for its engine (Session); InitializeScope
+        /// clears it and fills it from Defines when the source is added. (UserDefines holds the
+        /// default namespaces, AddDefines' list, which each unit adds to its uses.)
+        /// </summary>
+        internal System.Collections.Generic.List<string> Conditionals {
+            get { return new System.Collections.Generic.List<string>(); }
+        }
+
         /// <summary>LambdaRewriter's name for CreateMethod.</summary>
         internal static ڄ.MethodDefinition ݞ(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool isStatic, ڄ.AccessLevel visibility) {
             return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
