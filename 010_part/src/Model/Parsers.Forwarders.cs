@@ -162,8 +162,8 @@ namespace ڄ
     {
         private System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> ancestors;
 
-        /// <summary>Visible from other units: declared in a unit's interface section (InInterfaceSection).</summary>
-        public bool IsLocal { get { return InInterfaceSection; } }
+        /// <summary>Visible from other units: declared in a unit's interface section (InInterfaceSection), or imported from an assembly (IsExternal).</summary>
+        public bool IsLocal { get { return InInterfaceSection || IsExternal; } }
 
         /// <summary>The ancestor lists written for the class, each with its place and the types it names (ParserType's delegate gets System.MulticastDelegate).</summary>
         public System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> Ancestors
