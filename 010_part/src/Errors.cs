@@ -507,9 +507,7 @@ public class Session : SourceLocation, IBuildInfo
     public SourcePosition Position { get { return engine.GetCursor(); } }
     public SourcePosition ด { get { return Position; } }
     public SourcePosition UsesLocation { get; } = new SourcePosition();
-    // isBuilt is set when the compilation unit's interface is parsed (TryParseCompilationUnit) and
-    // cleared by ValidateProject before the types resolve: while it is set, type names stay forward
-    // references (TypeResolver, ParserType) and public types are allowed.
+    // The interface (declaration) part of the file is being read (isBuilt: set when its parse starts, cleared before the implementations are).
     public bool IsInterfaceSection { get { return isBuilt; } set { isBuilt = value; } }
     public bool SuppressErrors { get; set; }
     public bool AllowImplicitTypes { get; set; }

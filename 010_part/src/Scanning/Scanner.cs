@@ -37,12 +37,6 @@ namespace Scanning
     private static readonly Dictionary<string, TokenKind> reservedWords = new Dictionary<string, TokenKind>
     {
       { "AND", TokenKind.And },
-      // the visibility sections and modifiers (the type and member parsers read them as Token)
-      { "ASSEMBLY", TokenKind.Assembly },
-      { "PRIVATE", TokenKind.Private },
-      { "PROTECTED", TokenKind.Protected },
-      { "PUBLIC", TokenKind.Public },
-      { "PUBLISHED", TokenKind.Published },
       { "ARRAY", TokenKind.Array },
       { "AS", TokenKind.As },
       { "BEGIN", TokenKind.Begin },
@@ -96,13 +90,20 @@ namespace Scanning
       { "VAR", TokenKind.Var },
       { "WHILE", TokenKind.While },
       { "WITH", TokenKind.With },
-      { "XOR", TokenKind.Xor }
+      { "XOR", TokenKind.Xor },
+      // The visibility words: the parsers test them as the token itself (a type's "public"
+      // modifier, a class body's sections, the member-boundary skip).
+      { "PRIVATE", TokenKind.Private },
+      { "PROTECTED", TokenKind.Protected },
+      { "PUBLIC", TokenKind.Public },
+      { "PUBLISHED", TokenKind.Published }
     };
 
     private static readonly Dictionary<string, TokenKind> softKeywords = new Dictionary<string, TokenKind>
     {
       { "ABSTRACT", TokenKind.Abstract },
       { "ASPECT", TokenKind.Aspect },
+      { "ASSEMBLY", TokenKind.Assembly },
       { "ASYNC", TokenKind.Async },
       { "AWAIT", TokenKind.Await },
       { "BREAK", TokenKind.Break },
