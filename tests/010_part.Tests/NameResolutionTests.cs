@@ -140,10 +140,16 @@ public class NameResolutionTests
         // source is parsed.
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
+        ((ᅂ.AssemblyImporter)project.Resolver).LoadAssembly(typeof(object).Assembly.Location, false, null);
+        project.AddDefines("System.Collections");   // the project's default uses (DefaultUses)
         Assert.True(project.AddSource("hello.pas",
             "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Main;\nbegin\nend;\nend."));
         Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(project.SourceFiles[0].RootScope));
+        // Each unit uses the default namespaces (not the conditional defines, which its engine
+        // keeps apart), and every one of them is known.
+        Assert.Contains("System.Collections", project.SourceFiles[0].Namespaces);
+        Assert.True(project.ExpandSourceNamespaces());
 
         Assert.Empty(project.Messages);
         ClassSymbol app = Assert.IsType<ClassSymbol>(project.FindTypeByName("HELLO.CONSOLEAPP"));
