@@ -60,9 +60,12 @@ namespace b
             DoParse();
         }
 
+        // A class, record or interface declaration is the kind (Value2) whose methods the unit
+        // matches to implementations and accessors (CompilationUnit.FindImplementation,
+        // IsAccessorOwner), as a class block's (Value0) are.
         protected override DeclarationKind GetDeclarationType()
         {
-            return DeclarationKind.Type;
+            return DeclarationKind.Value2;
         }
 
         protected override void DoParse()
@@ -141,6 +144,12 @@ namespace b
         public TypeBodyNode ᆒ
         {
             get { return body; }
+        }
+
+        /// <summary>The declared name as written (FullName).</summary>
+        public string Name
+        {
+            get { return FullName; }
         }
 
         /// <summary>The name a method of the type is qualified with in its implementation: the name with its generic parameters.</summary>

@@ -1189,8 +1189,9 @@ namespace App.Codegen
     /// <summary>
     /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
-    /// has no target: its value, if any, is dropped), if, while and repeat, exit, raise, break and
-    /// continue. The other statements (case, for, for-in, with, try, goto and labels, yield) are
+    /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
+    /// with, using and locking, try with its except and finally parts, exit, raise, break,
+    /// continue, goto and labels. The others (yield, an except handler's where filter) are
     /// reported as an internal error (S + their kind).
     /// </summary>
     internal static class ㅐ
@@ -1249,6 +1250,23 @@ namespace App.Codegen
                         context.Builder.SetCodeGen(endLabel);
                         return true;
                     }
+                case CodeModel.NodeKind2.Case:
+                    return EmitCase(context, (ExprNodeF)statement);
+                case CodeModel.NodeKind2.For:
+                    return EmitFor(context, (ConditionalNode)statement);
+                case CodeModel.NodeKind2.PairNode:
+                    return EmitTry(context, (PairNode)statement);
+                case CodeModel.NodeKind2.With:
+                    return EmitWith(context, (StatementBlock)statement);
+                case CodeModel.NodeKind2.ForIn:
+                    return EmitForEach(context, (NegatedConditional)statement);
+                case CodeModel.NodeKind2.LeafContext:
+                    context.Builder.SetCodeGen(context.GetLabel(statement));
+                    return true;
+                case CodeModel.NodeKind2.ScopedContext:
+                    context.HasBranches = true;
+                    context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, context.GetLabel(((ScopedContext)statement).Scope));
+                    return true;
                 case CodeModel.NodeKind2.While:
                     {
                         var loop = (WrappedOperand)statement;
@@ -1285,8 +1303,13 @@ namespace App.Codegen
                         if (context.ExitLabel != null)
                         {
                             context.HasBranches = true;
-                            context.Builder.EmitBranch(ScopeKind.Always, context.ExitLabel);
+                            context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, context.ExitLabel);
                             return true;
+                        }
+                        if (context.TryDepth > 0)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            return false;
                         }
                         if (context.ResultNode != null)
                         {
@@ -1321,7 +1344,7 @@ namespace App.Codegen
                             return false;
                         }
                         context.HasBranches = true;
-                        context.Builder.EmitBranch(ScopeKind.Always, target);
+                        context.Builder.EmitBranch(context.TryDepth > context.LoopTryDepth ? ScopeKind.Leave : ScopeKind.Always, target);
                         return true;
                     }
                 default:
@@ -1346,12 +1369,461 @@ namespace App.Codegen
         {
             var outerBreak = context.BreakLabel;
             var outerContinue = context.ContinueLabel;
+            var outerDepth = context.LoopTryDepth;
             context.BreakLabel = breakLabel;
             context.ContinueLabel = continueLabel;
+            context.LoopTryDepth = context.TryDepth;
             var result = EmitStatement(context, body);
             context.BreakLabel = outerBreak;
             context.ContinueLabel = outerContinue;
+            context.LoopTryDepth = outerDepth;
             return result;
+        }
+
+        /// <summary>
+        /// for Right := Condition to (downto, IsSimple) Left [step Result] do Statement: the end
+        /// value is read once into a temporary; the counter is tested before each round and
+        /// stepped (by 1 when no step is given) after it.
+        /// </summary>
+        private static Boolean EmitFor(EmitContext context, ConditionalNode loop)
+        {
+            if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
+                return false;
+            var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
+            var last = new ConstantHandle(context.Scope.AllocateTemp(counterType));
+            if (!CodeGenerator.EmitImplicitConversion(context, loop.Left, last))
+                return false;
+            var top = context.Builder.GetCodeGen();
+            var next = context.Builder.GetCodeGen();
+            var end = context.Builder.GetCodeGen();
+            context.Builder.SetCodeGen(top);
+            var test = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, last, loop.IsSimple ? OperatorKind.GreaterOrEqual : OperatorKind.LessOrEqual, false);
+            if (test == null || !EmitCondition(context, test, end) || !EmitLoopBody(context, loop.Statement, end, next))
+                return false;
+            context.Builder.SetCodeGen(next);
+            var step = loop.Result ?? new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1);
+            var stepped = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, step, loop.IsSimple ? OperatorKind.Subtract : OperatorKind.Add, false);
+            if (stepped == null || !CodeGenerator.EmitImplicitConversion(context, stepped, loop.Right))
+                return false;
+            context.Builder.EmitBranch(ScopeKind.Always, top);
+            context.Builder.SetCodeGen(end);
+            context.Scope.ReleaseTemp(last.LocalIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// case Selector of labels: Body ... else ElseStatement end: the selector is read once into
+        /// a temporary and tested against each branch's labels (a value, or a range Low..High) in turn.
+        /// </summary>
+        private static Boolean EmitCase(EmitContext context, ExprNodeF node)
+        {
+            var selector = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.GetArgumentType(context.Scope, node.Selector)));
+            if (!CodeGenerator.EmitImplicitConversion(context, node.Selector, selector))
+                return false;
+            var end = context.Builder.GetCodeGen();
+            context.HasBranches = true;
+            for (var i = 0; i < node.Count; i++)
+            {
+                var branch = node[i];
+                var body = context.Builder.GetCodeGen();
+                var next = context.Builder.GetCodeGen();
+                for (var j = 0; j < branch.Count; j++)
+                {
+                    var clause = branch[j];
+                    var test = clause.High == null
+                        ? CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.Equal, false)
+                        : CodeGenerator.NodeFactory.CreateBinary(context,
+                            CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.GreaterOrEqual, false),
+                            CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.High, OperatorKind.LessOrEqual, false),
+                            OperatorKind.And, true);
+                    if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                        return false;
+                    context.Builder.EmitBranch(ScopeKind.IfTrue, body);
+                    context.AdjustStack(-1);
+                }
+                context.Builder.EmitBranch(ScopeKind.Always, next);
+                context.Builder.SetCodeGen(body);
+                if (!EmitStatement(context, branch.Body))
+                    return false;
+                context.Builder.EmitBranch(ScopeKind.Always, end);
+                context.Builder.SetCodeGen(next);
+            }
+            if (!EmitStatement(context, node.ElseStatement))
+                return false;
+            context.Builder.SetCodeGen(end);
+            context.Scope.ReleaseTemp(selector.LocalIndex);
+            return true;
+        }
+
+        /// <summary>
+        /// try Statements except handlers [finally First] end, or try Statements finally Second
+        /// [except handlers] end: the part written second encloses the first.
+        /// </summary>
+        private static Boolean EmitTry(EmitContext context, PairNode node)
+        {
+            if (node.Second != null)
+                return EmitProtected(context, node.Symbol == null ? null : (Func<bool>)(() => EmitFinally(context, node.Statements, node.Second)),
+                    node.Symbol, node.Symbol == null ? node.Statements : null, node.Second);
+            if (node.First != null)
+                return EmitFinally(context, () => EmitProtected(context, null, node.Symbol, node.Statements, null), node.First);
+            return EmitProtected(context, null, node.Symbol, node.Statements, null);
+        }
+
+        private static Boolean EmitFinally(EmitContext context, CodeModel.ElementBase2 body, CodeModel.ElementBase2 final)
+        {
+            return EmitFinally(context, () => EmitStatement(context, body), () => EmitStatement(context, final));
+        }
+
+        private static Boolean EmitFinally(EmitContext context, Func<bool> body, CodeModel.ElementBase2 final)
+        {
+            return EmitFinally(context, body, () => EmitStatement(context, final));
+        }
+
+        /// <summary>body inside a try block whose finally part final emits.</summary>
+        private static Boolean EmitFinally(EmitContext context, Func<bool> body, Func<bool> final)
+        {
+            var end = context.Builder.GetCodeGen();
+            context.Builder.BeginTry();
+            context.TryDepth++;
+            var result = body();
+            if (result)
+                context.Builder.EmitBranch(ScopeKind.Leave, end);
+            context.TryDepth--;
+            var block = context.Builder.EndTry();
+            if (!result)
+                return false;
+            context.Builder.BeginFinally(block);
+            context.TryDepth++;
+            result = final();
+            context.TryDepth--;
+            context.Builder.EndFinally(block);
+            context.Builder.SetCodeGen(end);
+            return result;
+        }
+
+        /// <summary>
+        /// The protected part (inner, or the statement body) with the except part's handlers, each
+        /// a catch of its exception type (any object when it names none) whose exception is stored
+        /// in its variable or dropped. With only a finally part (Second) the statement is EmitFinally's.
+        /// </summary>
+        private static Boolean EmitProtected(EmitContext context, Func<bool> inner, Symbol2 handlers, CodeModel.ElementBase2 body, CodeModel.ElementBase2 final)
+        {
+            if (handlers == null)
+                return inner != null ? inner() : EmitFinally(context, body, final);
+            var end = context.Builder.GetCodeGen();
+            context.HasBranches = true;
+            context.Builder.BeginTry();
+            context.TryDepth++;
+            var result = inner != null ? inner() : EmitStatement(context, body);
+            if (result)
+                context.Builder.EmitBranch(ScopeKind.Leave, end);
+            context.TryDepth--;
+            var block = context.Builder.EndTry();
+            for (var i = 0; result && i < handlers.Count; i++)
+            {
+                var handler = handlers[i];
+                if (handler.Value != null)
+                {
+                    context.Resolver.ReportError(handler, Metadata.OpCode.GenInternalError, "S" + (int)handler.Kind);
+                    return false;
+                }
+                var type = context.Module.GetTypeRef(handler.ExceptionType ?? context.Resolver.FindType("SYSTEM.OBJECT"));
+                context.Builder.BeginCatch(block, type);
+                context.AdjustStack(1);
+                if (handler.Variable == null)
+                {
+                    context.Builder.Emit(StackOp.Pop);
+                    context.AdjustStack(-1);
+                }
+                else
+                {
+                    if (handler.Variable.Target.Value == null)
+                        handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
+                    if (!CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value))
+                        return false;
+                }
+                context.TryDepth++;
+                result = EmitStatement(context, handler.Statement);
+                if (result)
+                    context.Builder.EmitBranch(ScopeKind.Leave, end);
+                context.TryDepth--;
+                context.Builder.EndCatch(block, type);
+            }
+            context.Builder.SetCodeGen(end);
+            return result;
+        }
+
+        /// <summary>
+        /// with (using, locking) items do Statement: each item's value is read once into a temporary
+        /// the item's uses then read (an item held by reference, ᐒ, keeps a typed reference to its
+        /// value); using disposes each item that is not nil after the statement, locking holds the
+        /// item's monitor during it; both in a finally part.
+        /// </summary>
+        private static Boolean EmitWith(EmitContext context, StatementBlock node)
+        {
+            var values = new ExpressionNode[node.Count];
+            var temps = new int[node.Count];
+            var result = true;
+            for (var i = 0; result && i < node.Count; i++)
+            {
+                var item = node[i];
+                values[i] = item.Value;
+                temps[i] = -1;
+                if (item.Value == null)
+                    continue;
+                if (item.MethodKind == MethodKind.ᐒ)
+                {
+                    temps[i] = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE"));
+                    result = CodeGenerator.EmitNode(context, item.Value, EmitMode.get_or_address);
+                    item.Value = new ConstantHandle(temps[i]);
+                    result = result && CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_indirect);
+                }
+                else
+                {
+                    temps[i] = context.Scope.AllocateTemp(item.Type);
+                    var local = new ConstantHandle(temps[i]);
+                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, local);
+                    item.Value = local;
+                }
+            }
+            if (result)
+            {
+                switch (node.Mode)
+                {
+                    case StatementBlock.AccessMode.Using:
+                        result = EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitDisposals(context, node));
+                        break;
+                    case StatementBlock.AccessMode.Locking:
+                        result = EmitMonitorCall(context, node[0], "ENTER")
+                            && EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitMonitorCall(context, node[0], "EXIT"));
+                        break;
+                    default:
+                        result = EmitStatement(context, node.Statement);
+                        break;
+                }
+            }
+            for (var i = 0; i < node.Count; i++)
+            {
+                node[i].Value = values[i];
+                context.Scope.ReleaseTemp(temps[i]);
+            }
+            return result;
+        }
+
+        /// <summary>IDisposable.Dispose on each item of a using statement that is not nil, the last item first.</summary>
+        private static Boolean EmitDisposals(EmitContext context, StatementBlock node)
+        {
+            var methods = new MethodList();
+            var disposable = context.Resolver.FindType("SYSTEM.IDISPOSABLE");
+            if (disposable != null)
+                disposable.GetMethods(TypeFindMethodsMask.None, "DISPOSE", methods);
+            if (methods.Count == 0)
+            {
+                context.Resolver.ReportError(node, OpCode.GenInternalError, "S" + (int)node.Kind);
+                return false;
+            }
+            var dispose = context.Module.GetMethodRef(methods.GetItem(0));
+            for (var i = node.Count - 1; i >= 0; i--)
+            {
+                var item = new ExpressionWrapper(node[i]);
+                if (node[i].Type != null && node[i].Type.IsValueType)
+                {
+                    if (!CodeGenerator.EmitNode(context, item, EmitMode.get_or_address))
+                        return false;
+                    context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(node[i].Type), dispose);
+                    context.AdjustStack(-1);
+                    continue;
+                }
+                var skip = context.Builder.GetCodeGen();
+                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
+                    return false;
+                context.HasBranches = true;
+                context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
+                context.AdjustStack(-1);
+                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
+                    return false;
+                context.Builder.EmitCall(RefKind.CallVirtual, dispose);
+                context.AdjustStack(-1);
+                context.Builder.SetCodeGen(skip);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// for each Right in Guard [index Alternative] do Statement: the source's enumerator
+        /// (GetEnumerator, MoveNext, Current) is kept in a temporary, disposed in a finally part when
+        /// it is disposable; each item is stored in the loop variable (matching, IsNegated: only the
+        /// items of the variable's type, the others skipped); the index counts from 0.
+        /// </summary>
+        private static Boolean EmitForEach(EmitContext context, NegatedConditional loop)
+        {
+            var sourceType = context.Resolver.GetArgumentType(context.Scope, loop.Guard);
+            var getEnumerator = FindInstanceMethod(sourceType, "GETENUMERATOR");
+            var enumeratorType = getEnumerator == null || getEnumerator.Result == null ? null : context.Resolver.InstantiateType(sourceType, getEnumerator.Result.Type);
+            var moveNext = FindInstanceMethod(enumeratorType, "MOVENEXT");
+            var current = FindInstanceMethod(enumeratorType, "GET_CURRENT");
+            var item = loop.Body;
+            if (moveNext == null || current == null || item == null)
+            {
+                context.Resolver.ReportError(loop, OpCode.GenInternalError, "S" + (int)loop.Kind);
+                return false;
+            }
+            var currentType = context.Resolver.InstantiateType(enumeratorType, current.Result.Type);
+            var enumerator = context.Scope.AllocateTemp(enumeratorType);
+            var source = -1;
+            if (sourceType.IsValueType)
+            {
+                source = context.Scope.AllocateTemp(sourceType);
+                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)))
+                    return false;
+                context.Builder.EmitLoadLocal(source, true);
+                context.AdjustStack(1);
+            }
+            else if (!CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
+                return false;
+            EmitInstanceCall(context, sourceType, getEnumerator, false);
+            context.Builder.EmitLdcI4(enumerator);
+            context.AdjustStack(-1);
+            var itemValue = item.Value;
+            if (item.Value == null)
+                item.Value = new ConstantHandle(context.Scope.AllocateTemp(item.Type));
+            var index = loop.Alternative == null ? null : loop.Tail;
+            var indexValue = index == null ? null : index.Value;
+            if (index != null && index.Value == null)
+                index.Value = new ConstantHandle(context.Scope.AllocateTemp(index.Type));
+            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
+                return false;
+
+            Func<bool> rounds = () =>
+            {
+                var top = context.Builder.GetCodeGen();
+                var next = context.Builder.GetCodeGen();
+                var end = context.Builder.GetCodeGen();
+                context.HasBranches = true;
+                context.Builder.SetCodeGen(top);
+                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                context.AdjustStack(1);
+                EmitInstanceCall(context, enumeratorType, moveNext, true);
+                context.Builder.EmitBranch(ScopeKind.IfFalse, end);
+                context.AdjustStack(-1);
+                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                context.AdjustStack(1);
+                EmitInstanceCall(context, enumeratorType, current, true);
+                if (loop.IsNegated)
+                {
+                    // a matching loop skips the items that are not of the variable's type
+                    var candidate = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.OBJECT"));
+                    if (currentType.IsValueType)
+                        context.Builder.EmitLoadType(context.Module.GetTypeRef(currentType));
+                    context.Builder.EmitLdcI4(candidate);
+                    context.Builder.EmitLoadLocal(candidate, false);
+                    context.Builder.EmitIsInst(context.Module.GetTypeRef(item.Type));
+                    context.Builder.EmitBranch(ScopeKind.IfFalse, next);
+                    context.Builder.EmitLoadLocal(candidate, false);
+                    if (item.Type.IsValueType)
+                        context.Builder.EmitUnbox(context.Module.GetTypeRef(item.Type), true);
+                    else
+                        context.Builder.EmitCastClass(context.Module.GetTypeRef(item.Type));
+                    context.Scope.ReleaseTemp(candidate);
+                }
+                else if (!CodeGenerator.EmitTypeConversion(context, currentType, item.Type, false))
+                    return false;
+                if (!CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_value)
+                    || !EmitLoopBody(context, loop.Statement, end, next))
+                    return false;
+                context.Builder.SetCodeGen(next);
+                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
+                    return false;
+                context.Builder.EmitBranch(ScopeKind.Always, top);
+                context.Builder.SetCodeGen(end);
+                return true;
+            };
+            var disposable = context.Resolver.FindType("SYSTEM.IDISPOSABLE");
+            var dispose = FindInstanceMethod(disposable, "DISPOSE");
+            bool result;
+            if (dispose != null && disposable.IsCompatibleWith(enumeratorType, null))
+                result = EmitFinally(context, rounds, () =>
+                {
+                    context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                    if (enumeratorType.IsValueType)
+                        context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(enumeratorType), context.Module.GetMethodRef(dispose));
+                    else
+                    {
+                        var skip = context.Builder.GetCodeGen();
+                        context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
+                        context.Builder.EmitLoadLocal(enumerator, false);
+                        context.Builder.EmitCall(RefKind.CallVirtual, context.Module.GetMethodRef(dispose));
+                        context.Builder.SetCodeGen(skip);
+                    }
+                    context.AdjustStack(1);
+                    context.AdjustStack(-1);
+                    return true;
+                });
+            else
+                result = rounds();
+            item.Value = itemValue;
+            if (index != null)
+                index.Value = indexValue;
+            context.Scope.ReleaseTemp(enumerator);
+            context.Scope.ReleaseTemp(source);
+            return result;
+        }
+
+        /// <summary>The instance method called name without parameters of type, its bases or its interfaces.</summary>
+        private static MethodSymbol FindInstanceMethod(TypeReference type, string name)
+        {
+            if (type == null)
+                return null;
+            var methods = new MethodList();
+            type.GetMethods(TypeFindMethodsMask.None, name, methods);
+            for (var i = 0; i < methods.Count; i++)
+                if (!methods.GetItem(i).IsStatic && methods.GetItem(i).ParameterCount == 0)
+                    return methods.GetItem(i);
+            var interfaces = type.Interfaces;
+            for (var i = 0; interfaces != null && i < interfaces.Length; i++)
+            {
+                var found = FindInstanceMethod(interfaces[i], name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A call of method without arguments on the receiver on the stack (its address for a value
+        /// type), the result pushed in its place.
+        /// </summary>
+        private static void EmitInstanceCall(EmitContext context, TypeReference owner, MethodSymbol method, bool virtualCall)
+        {
+            // the method as a member of the instance of its (generic) declaring type the owner is or implements
+            var instance = context.Resolver.ᑷ(owner, method) as GenericInstance;
+            if (instance != null && !OverloadResolver.IsSameType(instance.GenInstType, method.DeclaringType, false))
+                instance = null;
+            var reference = context.Module.GetMethodRef(instance, method);
+            if (owner.IsValueType)
+                context.Builder.EmitCall(RefKind.Call, reference);
+            else
+                context.Builder.EmitCall(method.IsVirtual || method.DeclaringType.IsInterface ? RefKind.CallVirtual : RefKind.Call, reference);
+            if (method.Result == null || method.Result.Type == null)
+                context.AdjustStack(-1);
+        }
+
+        /// <summary>System.Threading.Monitor.Enter or Exit (name) on a locking statement's item.</summary>
+        private static Boolean EmitMonitorCall(EmitContext context, CodeModel.ArgumentItem item, string name)
+        {
+            var methods = new MethodList();
+            var monitor = context.Resolver.FindType("SYSTEM.THREADING.MONITOR");
+            if (monitor != null)
+                monitor.GetMethods(TypeFindMethodsMask.None, name, methods);
+            MethodSymbol method = null;
+            for (var i = 0; i < methods.Count && method == null; i++)
+                if (methods.GetItem(i).ParameterCount == 1)
+                    method = methods.GetItem(i);
+            if (method == null || !CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.get_value))
+                return false;
+            context.Builder.EmitCall(RefKind.Call, context.Module.GetMethodRef(method));
+            context.AdjustStack(-1);
+            return true;
         }
     }
 }
