@@ -443,7 +443,7 @@ namespace a
           SourceClass sourceClass = type as SourceClass;
           if (sourceClass != null)
             sourceClass.ResetMembers();
-          GlobalTypes.Add(type.FullName, type);
+          GlobalTypes.Add(type.UniqueName, type);
         }
         㿲.Clear();
         㿱.Clear();

@@ -13,7 +13,9 @@ namespace a
   public partial class CodeCompletionProvider
   {
     // Documents, units and types.
-    internal Dictionary<string, TypeReference> GlobalTypes = new Dictionary<string, TypeReference>();
+    // The type registry by upper-case full name (the resolver's typesByName): the loaded
+    // assemblies' types and the documents' source types, which completion lists.
+    internal Dictionary<string, TypeReference> GlobalTypes { get { return typesByName; } }
     private List<TypeReference> 㿯;                        // types collected from documents, waiting for their outer type
     private List<TypeReference> 㿲 = new List<TypeReference>();   // source types kept across an assembly rebuild
     private List<TypeReference> 㿱 = new List<TypeReference>();

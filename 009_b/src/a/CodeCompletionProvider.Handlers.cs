@@ -294,9 +294,10 @@ namespace a
       return CompleteNothing(context, items);
     }
 
+    /// <summary>Node kind Value173, a type reference (b.IReturnReference) (CompleteTypeReference).</summary>
     internal bool CompleteValue173(SymbolContext context, IDEListItemCollection items)
     {
-      return CompleteNothing(context, items);
+      return CompleteTypeReference(context, items);
     }
 
     internal bool CompleteValue174(SymbolContext context, IDEListItemCollection items)

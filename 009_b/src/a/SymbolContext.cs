@@ -115,7 +115,7 @@ namespace a
 
         public SyntaxNode CurrentNode
         {
-            get { return fCurrentNode; }
+            get { return fCurrentNode ?? OriginalNode; }
             set { fCurrentNode = value; }
         }
 

@@ -16,6 +16,8 @@ namespace b {
     private SyntaxNode terminator;
 
     protected override void DoParse() {
+      // The section is made at its opening keyword ("implementation"), which it reads first.
+      Parser.NextToken();
       this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
       Add(this.DeclarationName);
       Parser.SetCurrentNode(this);

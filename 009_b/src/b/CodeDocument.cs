@@ -224,8 +224,8 @@ namespace b
                     lock (host.GlobalTypes)
                     {
                         TypeReference known;
-                        if (!host.GlobalTypes.TryGetValue(type.FullName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
-                            host.GlobalTypes[type.FullName] = type;
+                        if (!host.GlobalTypes.TryGetValue(type.UniqueName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
+                            host.GlobalTypes[type.UniqueName] = type;
                     }
                 }
                 if (pending != null)

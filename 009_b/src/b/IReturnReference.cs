@@ -95,7 +95,9 @@ namespace b
 
         public override MessageCode NodeType
         {
-            get { return MessageCode.TypeExpression; }
+            // Value173: the kind the provider looks for on a type reference (its type lookups, the
+            // completion after a property's type).
+            get { return MessageCode.Value173; }
         }
     }
 }
