@@ -17,14 +17,25 @@ namespace Tests009
       "  Counter = public class\n" +
       "  public\n" +
       "    fNext: Demo.;\n" +
+      "    method Add(aValue: Integer): Integer;\n" +
       "  end;\n" +
       "\n" +
       "implementation\n" +
       "\n" +
+      "method Counter.Add(aValue: Integer): Integer;\n" +
+      "begin\n" +
+      "  a\n" +
+      "end;\n" +
+      "\n" +
       "end.\n";
 
+    private static string[] Names(BranoMex.Prirara.CodeModel.IDEListItemCollection aList)
+    {
+      return aList.ToArray().Select(i => i.Name).ToArray();
+    }
+
     [Fact]
-    public void QualifiedTypeNameListsTheNamespacesTypes()
+    public void CompletionListsTheTypesAndMembersInScope()
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
       string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
@@ -36,11 +47,14 @@ namespace Tests009
         lDocument.Update();
         lDocument.Close();
 
-        // The caret right after "Demo." on the field's type (line 7, column 16, zero-based); the list
-        // names a type by its key (TypeReference.Name, upper-case).
-        var lList = lProvider.GetCompletions(lDocument, new SourcePosition(7, 16));
+        // Positions are zero-based. Right after "Demo." on the field's type, the namespace's
+        // types are listed (by their key, TypeReference.Name, upper-case).
+        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(7, 16))));
 
-        Assert.Equal(new[] { "COUNTER" }, lList.ToArray().Select(i => i.Name).ToArray());
+        // In the method's body, the members of its class come first, then the types in scope.
+        string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(15, 3)));
+        Assert.Equal("Add", lInBody[0]);
+        Assert.Contains("COUNTER", lInBody);
       }
       finally
       {

@@ -82,12 +82,22 @@ namespace a
     }
 
     /// <summary>
-    /// Completes an expression at the current link (Compiler2's name for CompleteAt): a handler that
-    /// moved Context.Link inward continues the completion there.
+    /// Completes an expression where the link is (Compiler2's handlers end here when nothing more
+    /// particular applies): the members of the type the code is in (instance members only from an
+    /// instance member), then the types and namespaces in scope (AddDefaultCompletions).
     /// </summary>
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
-      return CompleteAt(context, items);
+      items.NonExclusive = true;
+      if (context.Scope != null)
+      {
+        ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
+        if (member == null || !member.IsStatic)
+          AddMembers(context, context.Scope, context.Scope, false, items);
+        AddMembers(context, context.Scope, context.Scope, true, items);
+      }
+      AddDefaultCompletions(context, items);
+      return true;
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace a {
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.
   /// </summary>
-  public partial class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember {
+  public partial class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember, ڄ.IEntity {
     private int hash;
     private string upperName;
     private SourceTypeBase declaringType;

@@ -9,7 +9,7 @@ namespace a
     /// Code-completion symbol for an event declared in source; its accessor and invoke members are
     /// built lazily and dropped once the owning type is outdated.
     /// </summary>
-    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol, SourceMember
+    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol, SourceMember, ڄ.IEntity
     {
         private string fKey;
         private int fIndex;
@@ -143,6 +143,12 @@ namespace a
         {
             get { return fTag; }
             set { fTag = value; }
+        }
+
+        /// <summary>The access the event is declared with (Accessibility), as a completion entry reads it.</summary>
+        AccessLevel ڄ.IEntity.Visibility
+        {
+            get { return Accessibility; }
         }
 
         public ObsoleteAttribute ObsoleteInfo

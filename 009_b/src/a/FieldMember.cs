@@ -6,7 +6,7 @@ namespace a {
   /// A single name in a field declaration; a node with several names yields one FieldMember per
   /// name, selected by nameIndex.
   /// </summary>
-  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable, SourceMember {
+  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable, SourceMember, ڄ.IEntity {
     private int hash;
     private string upperName;
     private CodeCompletionProvider provider;

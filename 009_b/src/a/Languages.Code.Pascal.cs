@@ -809,7 +809,10 @@ namespace a
     /// <summary>Constructor: creates a new instance of <see cref="CodeCompletionProvider"/>.</summary>
     public CodeCompletionProvider(System.String language, [System.Runtime.InteropServices.DefaultParameterValue(null)] AssemblyLoader loader)
     {
-      symbolCache = new Dictionary<string, TypeReference>();
+      // The types found by name are the resolver's registry (typesByName), compared without regard
+      // to case as the language's names are.
+      symbolCache = new Dictionary<string, TypeReference>(StringComparer.OrdinalIgnoreCase);
+      typesByName = symbolCache;
       initialized = false;
       knownTypes = new List<TypeReference>();
       allowUnqualified = true;

@@ -15,6 +15,9 @@ namespace a
         private List<ڄ.MemberDefinition> fOverloads;
         private List<b.MethodSignature> fSignatures;
         private ChainLink fHoverTarget;
+        private SyntaxNode fCursorNode;
+        private SyntaxNode fNodeAtOffset;
+        private SyntaxNode fCurrentToken;
         private ChainLink fCaret;
 
         /// <summary>The link being looked at (the same as Current).</summary>
@@ -77,17 +80,29 @@ namespace a
         /// <summary>The node the request was made on, before any skipping.</summary>
         public SyntaxNode OriginalNode { get; set; }
 
-        /// <summary>The node at the cursor.</summary>
-        public SyntaxNode CursorNode { get; set; }
+        /// <summary>The node at the cursor (the node the request was made on, unless set).</summary>
+        public SyntaxNode CursorNode
+        {
+            get { return fCursorNode ?? OriginalNode; }
+            set { fCursorNode = value; }
+        }
 
         /// <summary>The node an expression's evaluation started from.</summary>
         public SyntaxNode StartNode { get; set; }
 
-        /// <summary>The node at the cursor offset itself.</summary>
-        public SyntaxNode NodeAtOffset { get; set; }
+        /// <summary>The node at the cursor offset itself (the node the request was made on, unless set).</summary>
+        public SyntaxNode NodeAtOffset
+        {
+            get { return fNodeAtOffset ?? OriginalNode; }
+            set { fNodeAtOffset = value; }
+        }
 
-        /// <summary>The token node at the cursor.</summary>
-        public SyntaxNode CurrentToken { get; set; }
+        /// <summary>The token node at the cursor (the node the request was made on, unless set).</summary>
+        public SyntaxNode CurrentToken
+        {
+            get { return fCurrentToken ?? OriginalNode; }
+            set { fCurrentToken = value; }
+        }
 
         /// <summary>The link a hover asks about (the cursor's, Head, unless set): only a lookup starting at its node records what it finds.</summary>
         public ChainLink HoverTarget

@@ -24,7 +24,7 @@ namespace b {
       this.Name = this[0];
 
       // The access hint is optional and only checked once, right after the section name.
-      if (Parser.NextToken() == TokenKind.AccessHint) {
+      if (Parser.PeekKind() == TokenKind.AccessHint) {
         this.AccessHint = new NameListNode(Parser);
         AddChild(this.AccessHint);
       }
@@ -35,7 +35,8 @@ namespace b {
         // Comment tokens are gathered before each member so they stay attached to the section
         // rather than being dropped.
         tokenBuffer.AddRange(TakeCommentTokens());
-        switch (Parser.NextToken()) {
+        // The members are read at their keyword, which each member node reads itself.
+        switch (Parser.PeekKind()) {
           case TokenKind.Const:
             Add(new Clause(Parser));
             break;
@@ -50,9 +51,10 @@ namespace b {
           case TokenKind.Class:
             // A leading "class" keyword is kept as a prefix node and handed to the method
             // declaration so it can mark itself class-level.
+            Parser.NextToken();
             SyntaxNode prefix = new TokenNode(Parser, Parser.LastToken);
             Parser.SetCurrentNode(prefix);
-            TokenKind next = Parser.NextToken();
+            TokenKind next = Parser.PeekKind();
             if (next == TokenKind.Procedure || next == TokenKind.Function || next == TokenKind.Method
               || next == TokenKind.Constructor || next == TokenKind.Destructor || next == TokenKind.Operator) {
               Add(new MethodDeclaration(Parser, prefix));
@@ -76,12 +78,14 @@ namespace b {
             // close the section.
             BranoMex.Prirara.TokenWrapper.TokenItem following = Parser.PeekNext();
             if (following != null && following.Kind == TokenKind.Dot) {
+              Parser.NextToken();
               closingKeyword = new TokenNode(Parser, Parser.LastToken);
               Add(closingKeyword);
               // The section is registered again after the closing keyword so later back-references
               // resolve to this node rather than the keyword.
               ClosingNode = closingKeyword;
               Parser.SetCurrentNode(this);
+              Parser.NextToken();
               terminator = new TokenNode(Parser, Parser.LastToken);
               AddChild(terminator);
               Parser.SetCurrentNode(terminator);
@@ -90,6 +94,7 @@ namespace b {
               ReportUnexpected(true);
             break;
           case TokenKind.Default:
+            Parser.NextToken();
             Add(new ClassBlockNode(Parser));
             break;
           default:

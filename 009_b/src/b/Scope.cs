@@ -216,6 +216,8 @@ namespace b
         protected override void DoParse()
         {
             SyntaxNode prefix = null;
+            // The visibility section the members are in (none before the first section keyword).
+            ScopeKind section = ScopeKind.Value0;
             while (!Reader.AtEnd)
             {
                 TokenList tokens = TakeCommentTokens();
@@ -232,6 +234,7 @@ namespace b
                     case TokenKind.Published:
                     case TokenKind.Strict:
                         AttachTokens(tokens);
+                        section = SectionOf(Reader.PeekKind(), section);
                         Consume(new VisibilityNode(Reader, Reader.Current));
                         continue;
                     case TokenKind.Class:
@@ -276,9 +279,38 @@ namespace b
                         prefix = null;
                         continue;
                 }
+                if (section != ScopeKind.Value0)
+                {
+                    DisplayNodeBase declaration = member as DisplayNodeBase;
+                    if (declaration != null)
+                        declaration.Visibility = section;
+                    FieldListNode fields = member as FieldListNode;
+                    if (fields != null)
+                        foreach (FieldNode field in fields.Fields)
+                            field.Visibility = section;
+                }
                 AddChild(member);
                 members.Add(member);
                 prefix = null;
+            }
+        }
+
+        /// <summary>The section a visibility keyword opens ("strict" keeps the one the next keyword names).</summary>
+        private static ScopeKind SectionOf(TokenKind keyword, ScopeKind current)
+        {
+            switch (keyword)
+            {
+                case TokenKind.Public:
+                case TokenKind.Published:
+                    return ScopeKind.Public;
+                case TokenKind.Private:
+                    return ScopeKind.Private;
+                case TokenKind.Protected:
+                    return ScopeKind.Protected;
+                case TokenKind.Assembly:
+                    return ScopeKind.Assembly;
+                default:
+                    return current;
             }
         }
 

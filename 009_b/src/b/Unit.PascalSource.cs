@@ -950,7 +950,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement
+    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement, ڄ.IEntity
     {
         private string _upperName;
         private int _nameHash;
@@ -1103,6 +1103,9 @@ namespace a
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
         public bool IsStatic { get { return DisplayNode.IsClassMember; } }
+
+        /// <summary>The access the property is declared with (Accessibility), as a completion entry reads it.</summary>
+        ڄ.AccessLevel ڄ.IEntity.Visibility { get { return Accessibility; } }
 
         public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
