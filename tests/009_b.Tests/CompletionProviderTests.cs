@@ -16,7 +16,8 @@ namespace Tests009
       "type\n" +
       "  Counter = public class\n" +
       "  public\n" +
-      "    fNext: Demo.;\n" +
+      "    fNext: Counter;\n" +
+      "    fLast: Demo.;\n" +
       "    method Add(aValue: Integer): Integer;\n" +
       "  end;\n" +
       "\n" +
@@ -24,7 +25,7 @@ namespace Tests009
       "\n" +
       "method Counter.Add(aValue: Integer): Integer;\n" +
       "begin\n" +
-      "  a\n" +
+      "  fNext.\n" +
       "end;\n" +
       "\n" +
       "end.\n";
@@ -35,7 +36,7 @@ namespace Tests009
     }
 
     [Fact]
-    public void CompletionListsTheTypesAndMembersInScope()
+    public void CompletionListsTypesAndMembers()
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
       string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
@@ -47,14 +48,12 @@ namespace Tests009
         lDocument.Update();
         lDocument.Close();
 
-        // Positions are zero-based. Right after "Demo." on the field's type, the namespace's
-        // types are listed (by their key, TypeReference.Name, upper-case).
-        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(7, 16))));
+        // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
+        // are listed (by their key, TypeReference.Name, upper-case).
+        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
 
-        // In the method's body, the members of its class come first, then the types in scope.
-        string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(15, 3)));
-        Assert.Equal("Add", lInBody[0]);
-        Assert.Contains("COUNTER", lInBody);
+        // After "fNext." in the method's body, the members of fNext's type (Counter) are listed.
+        Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       }
       finally
       {

@@ -23,8 +23,8 @@ namespace a
 
             if (previousResult == null)
             {
-                if (node.NodeType != MessageCode.Identifier) return new ErrorValue(node);
-                identifierText = (node as Identifier).Token.Text;
+                if (node.NodeType != MessageCode.Identifier && node.NodeType != MessageCode.Name) return new ErrorValue(node);
+                identifierText = node.Token.Text;
                 identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
 
                 MethodList members = null;
@@ -98,7 +98,7 @@ namespace a
                     return new TypedValue(members.ItemAt(0).Result.Type);
                 }
 
-                var tokenKind = (node as Identifier).Token.Kind;
+                var tokenKind = node.Token.Kind;
                 if (tokenKind == TokenKind.Result && context.Member != null)
                 {
                     // An explicit ResultType takes precedence over the declared result type of the
@@ -322,9 +322,9 @@ namespace a
             // The type is walked up to the root by the ancestor search, so the starting type is
             // kept for the extension method lookup.
             var originalType = type;
-            if (node.NodeType == MessageCode.Identifier)
+            if (node.NodeType == MessageCode.Identifier || node.NodeType == MessageCode.Name)
             {
-                identifierText = (node as Identifier).Token.Text;
+                identifierText = node.Token.Text;
                 identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
                 // Interfaces, and types of this kind, are searched through the search lists rather
                 // than through the ParentType chain.

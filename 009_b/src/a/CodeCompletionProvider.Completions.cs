@@ -88,6 +88,12 @@ namespace a
     /// </summary>
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
+      // After "x." (or on the name typed after it) the members of x's type are the answer.
+      b.SyntaxNode dot = context.CurrentNode;
+      if (dot != null && !(dot is b.MemberAccessNode))
+        dot = dot.PrevSibling(true) as b.MemberAccessNode;
+      if (dot != null && dot.Parent is b.ParseNode)
+        return CompleteMemberAccess(context, (b.ParseNode)dot.Parent, dot, items);
       items.NonExclusive = true;
       if (context.Scope != null)
       {
@@ -151,6 +157,33 @@ namespace a
 {
   public partial class CodeCompletionProvider
   {
+    /// <summary>
+    /// The members of what the designator's parts before the dot evaluate to: the static ones of
+    /// a type named there, else the instance ones of the value's type. False when that part does
+    /// not evaluate.
+    /// </summary>
+    internal bool CompleteMemberAccess(SymbolContext context, b.ParseNode designator, b.SyntaxNode dot, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      ResolveContext(context);
+      ڄ.ExpressionNode value = null;
+      b.SyntaxNode segment = designator.GetFirstChild();
+      while (segment != null && segment != dot)
+      {
+        b.SyntaxNode before = segment;
+        value = ProcessSyntaxNode(context, designator, value, ref segment);
+        if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment == before)
+          break;
+      }
+      if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment != dot)
+        return false;
+      ڄ.ClassReference named = value as ڄ.ClassReference;
+      ڄ.TypeReference type = named != null ? named.ReferencedType : GetArgumentType((ڄ.DisplayContext)null, value);
+      if (type == null)
+        return false;
+      AddMembers(context, type, type, named != null, items);
+      return true;
+    }
+
     /// <summary>Collects the locals, parameters and constants declared before the limit (CollectLocalItems).</summary>
     internal void CollectLocalSymbols(SymbolContext context, ChainLink limit)
     {

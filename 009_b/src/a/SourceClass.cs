@@ -20,7 +20,7 @@ namespace a
   /// ParsedProperty, EventSymbol, EnumValueMember), built on first use and dropped by
   /// ResetMembers. Types nested in it are attached by the provider (AddNestedType).
   /// </summary>
-  public class SourceClass : SourceTypeBase
+  public partial class SourceClass : SourceTypeBase
   {
     private readonly CodeCompletionProvider provider;
     private readonly CompilationUnit unit;

@@ -1,0 +1,62 @@
+namespace a
+{
+  using b;
+  using ڄ;
+
+  // The fields of a source type as the compiler's lookups (HasVar/GetVar) find them: the type's
+  // FieldMember elements, handed out as field symbols standing for them.
+  public partial class SourceClass
+  {
+    private FieldMember FindField(string upperName, bool isStatic)
+    {
+      foreach (object member in Members)
+      {
+        FieldMember field = member as FieldMember;
+        if (field != null && field.IsStatic == isStatic && field.UpperName == upperName)
+          return field;
+      }
+      return null;
+    }
+
+    public override bool HasVar(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      return FindField(aName, false) != null;
+    }
+
+    public override FieldSymbol GetVar(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      FieldMember field = FindField(aName, false);
+      return field != null ? new SourceField(field) : null;
+    }
+
+    public override bool HasStaticVar(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      return FindField(aName, true) != null;
+    }
+
+    public override FieldSymbol GetStaticVar(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      FieldMember field = FindField(aName, true);
+      return field != null ? new SourceField(field) : null;
+    }
+  }
+
+  /// <summary>
+  /// A field of a source type as the compiler's lookups hand it out: a FieldSymbol standing for
+  /// the code model's element (Element), with its name, declaring type, type and static flag.
+  /// </summary>
+  public sealed class SourceField : FieldSymbol
+  {
+    public SourceField(FieldMember element)
+    {
+      Element = element;
+      Name = element.RawName;
+      DeclaringType = element.DeclaringType;
+      IsStatic = element.IsStatic;
+      FieldType = element.ResolvedType;
+    }
+
+    /// <summary>The code model's field the symbol stands for.</summary>
+    public FieldMember Element { get; private set; }
+  }
+}
