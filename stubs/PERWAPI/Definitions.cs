@@ -65,7 +65,9 @@ namespace BranoMex.Prirara.PERWAPI
         {
             GenericParameter parameter = new GenericParameter(name, this.Definition);
             this.Definition.GenericParameters.Add(parameter);
-            return new GenericParam(parameter);
+            GenericParam result = new GenericParam(parameter);
+            result.OwnerItem = this;
+            return result;
         }
 
         public void SetClassSize(int size)
@@ -89,7 +91,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class PropertyDefBuilder
+    public partial class PropertyDefBuilder
     {
         internal readonly PropertyDefinition Definition;
 
@@ -99,7 +101,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class EventDefBuilder
+    public partial class EventDefBuilder
     {
         internal readonly EventDefinition Definition;
 

@@ -57,10 +57,10 @@ namespace a
     private List<string> keywords;
     private List<string> directives;
 
-    /// <summary>The types found by name (the symbol cache).</summary>
+    /// <summary>The source types by full name (GlobalTypes), where the name lookup (FindTypeByName) looks first.</summary>
     internal Dictionary<string, TypeReference> TypeCache
     {
-      get { return symbolCache; }
+      get { return GlobalTypes; }
     }
 
     /// <summary>

@@ -16,10 +16,9 @@ namespace b {
     private SyntaxNode terminator;
 
     protected override void DoParse() {
-      // The section is made at its opening keyword ("implementation"), which it reads first.
-      Parser.NextToken();
-      this.DeclarationName = new TokenNode(Parser, Parser.LastToken);
-      Add(this.DeclarationName);
+      // The section keyword ("implementation") is the current token: it is the section's name.
+      this.DeclarationName = new TokenNode(Parser, Parser.Current);
+      Consume(this.DeclarationName);
       Parser.SetCurrentNode(this);
       this.Name = this[0];
 
@@ -35,7 +34,7 @@ namespace b {
         // Comment tokens are gathered before each member so they stay attached to the section
         // rather than being dropped.
         tokenBuffer.AddRange(TakeCommentTokens());
-        // The members are read at their keyword, which each member node reads itself.
+        // Each member's parser reads its own keyword, so the keyword is only looked at here.
         switch (Parser.PeekKind()) {
           case TokenKind.Const:
             Add(new Clause(Parser));
@@ -94,6 +93,7 @@ namespace b {
               ReportUnexpected(true);
             break;
           case TokenKind.Default:
+            // A class block reads on from its consumed opening token.
             Parser.NextToken();
             Add(new ClassBlockNode(Parser));
             break;

@@ -47,15 +47,19 @@ namespace ڄ
     {
         extension(SourceLocation location)
         {
-            /// <summary>The file position a location stands for (a position itself, or a node's).</summary>
+            /// <summary>The file position a location stands for (a position itself, or a node's, type's, member's or ancestor list's).</summary>
             public SourcePosition Position
             {
                 get
                 {
                     SourcePosition position = location as SourcePosition;
                     if (position != null) return position;
-                    ExpressionNode node = location as ExpressionNode;
-                    return node == null ? null : node.Position;
+                    if (location is ExpressionNode) return ((ExpressionNode)location).Position;
+                    if (location is TypeReference) return ((TypeReference)location).Position;
+                    if (location is MemberDefinition) return ((MemberDefinition)location).Position;
+                    if (location is CodeModel.ElementBase2) return ((CodeModel.ElementBase2)location).Position;
+                    if (location is Prirara.Compiler.ScopeBlock) return ((Prirara.Compiler.ScopeBlock)location).Span;
+                    return null;
                 }
             }
 
@@ -127,5 +131,219 @@ namespace ڄ
     public sealed class DelegateReference : Prirara.Compiler.TypedExpression
     {
         public override ValueKind ValueKind { get { return ValueKind.New; } }
+    }
+}
+
+namespace ڄ
+{
+    public partial class MethodDefinition
+    {
+        /// <summary>
+        /// The object the body of a declared method goes onto when it is not the declaration
+        /// itself: an iterator's MoveNext in its closure class (IteratorBody), or the metaclass
+        /// method a class method's stub calls (LinkedMethod); null for any other method.
+        /// </summary>
+        public MethodDefinition Implementation { get { return IteratorBody ?? LinkedMethod; } }
+
+        /// <summary>What marks the method external already: the method itself once IsExternal is set, else null (a second "external" is a duplicate).</summary>
+        public object ExternalInfo { get { return IsExternal ? this : null; } }
+
+        private IteratorInfo iterator;
+
+        /// <summary>What the parser keeps of an iterator method (one with a ClosureClass): its yields; null when the method is no iterator.</summary>
+        public IteratorInfo Iterator
+        {
+            get
+            {
+                if (ClosureClass == null) return null;
+                if (iterator == null) iterator = new IteratorInfo(this);
+                return iterator;
+            }
+        }
+    }
+
+    public partial class ClassSymbol
+    {
+        private System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> ancestors;
+
+        /// <summary>Visible from other units: declared in a unit's interface section (InInterfaceSection).</summary>
+        public bool IsLocal { get { return InInterfaceSection; } }
+
+        /// <summary>The ancestor lists written for the class, each with its place and the types it names (ParserType's delegate gets System.MulticastDelegate).</summary>
+        public System.Collections.Generic.List<Prirara.Compiler.ScopeBlock> Ancestors
+        {
+            get
+            {
+                if (ancestors == null) ancestors = new System.Collections.Generic.List<Prirara.Compiler.ScopeBlock>();
+                return ancestors;
+            }
+        }
+
+    }
+
+    /// <summary>An iterator method as its body's yield statements are parsed: the method (Owner) and its yields in source order.</summary>
+    public sealed class IteratorInfo
+    {
+        private readonly System.Collections.Generic.List<global::YieldStatement> yieldStatements = new System.Collections.Generic.List<global::YieldStatement>();
+
+        public IteratorInfo(MethodDefinition owner)
+        {
+            Owner = owner;
+        }
+
+        /// <summary>The iterator method; its Signature's ElementType is what each yield gives.</summary>
+        public MethodDefinition Owner { get; private set; }
+
+        public System.Collections.Generic.List<global::YieldStatement> YieldStatements { get { return yieldStatements; } }
+    }
+
+    public partial class FieldSymbol
+    {
+        /// <summary>The field's name is special (SpecialName; an enum's value__ is).</summary>
+        public bool IsSpecialName { get; set; }
+
+        /// <summary>SpecialName as ParserType marks it.</summary>
+        public bool Sealed { get { return IsSpecialName; } set { IsSpecialName = value; } }
+
+        /// <summary>The runtime treats the name as special too (RTSpecialName; an enum's value__), as ParserType marks it.</summary>
+        public bool Virtual { get { return IsRuntimeSpecialName; } set { IsRuntimeSpecialName = value; } }
+        public bool IsRuntimeSpecialName { get; set; }
+    }
+
+    public partial class CallNode
+    {
+        /// <summary>A constructor called on self itself, not an inherited one (IsInherited).</summary>
+        public bool IsImplicitSelf { get { return !IsInherited; } }
+    }
+
+    public partial class ExpressionNode
+    {
+        /// <summary>A constant value (a literal or a folded constant).</summary>
+        public bool IsConstantExpression { get { return ValueKind == ValueKind.Constant; } }
+    }
+
+    public partial class ConditionalExpression
+    {
+        /// <summary>The boolean and/or this conditional was rewritten from (OriginalExpression); an expression tree shows that instead.</summary>
+        public ExpressionNode FoldedValue { get { return OriginalExpression; } }
+    }
+
+    public partial class AssignmentTarget
+    {
+        /// <summary>The type a nil-safe access gives (DeclaredType): the member's type made nullable when it is a value type.</summary>
+        public TypeReference NullableResultType { get { return DeclaredType; } set { DeclaredType = value; } }
+    }
+
+    public partial class FieldAccessExpression
+    {
+        /// <summary>The type of the value read, as the parser gives it for a constant's backing field (the field's type).</summary>
+        public TypeReference DeclaredType { get; set; }
+    }
+
+    public partial class ResolutionContext
+    {
+        /// <summary>The type self has where no method is current: the current type's own (SelfType).</summary>
+        public TypeReference DefaultSelfType { get { return CurrentType == null ? null : CurrentType.SelfType; } }
+    }
+}
+
+namespace CodeModel
+{
+    public partial class ArgumentItem
+    {
+        /// <summary>
+        /// The item stands for its value in place rather than for a copy of it (MethodKind is
+        /// not Copy): a with over a record works on the record itself.
+        /// </summary>
+        public bool IsByReference
+        {
+            get { return MethodKind != ڄ.MethodKind.Copy; }
+            set { MethodKind = value ? ڄ.MethodKind.Synchronous : ڄ.MethodKind.Copy; }
+        }
+
+        /// <summary>Names are looked up on the value itself (IsByReference).</summary>
+        public bool IsIndirect { get { return IsByReference; } }
+    }
+}
+
+/// <summary>The element type of a sequence result (an iterator's: the result's first type argument; null for none).</summary>
+public sealed partial class ItemList
+{
+    public ڄ.TypeReference ElementType
+    {
+        get
+        {
+            ڄ.GenericInstance result = ResultType as ڄ.GenericInstance;
+            return result == null || result.TypeArguments.Count == 0 ? null : result.TypeArguments[0];
+        }
+    }
+}
+
+/// <summary>
+/// What the parsers read on the member being compiled (ScopeContext.CurrentMember/Member),
+/// answered by the kinds of member that are one.
+/// </summary>
+public static class DisplayContextParsers
+{
+    extension(ڄ.DisplayContext context)
+    {
+        /// <summary>The member's parameter list: a method's or property's Parameters, a type-parameter list's Declaration, a container's Scope.</summary>
+        public global::ItemList Parameters
+        {
+            get
+            {
+                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                if (method != null) return method.Parameters;
+                Prirara.Compiler.PropertyDefinition property = context as Prirara.Compiler.PropertyDefinition;
+                if (property != null) return property.Parameters;
+                Prirara.Compiler.StatementList list = context as Prirara.Compiler.StatementList;
+                if (list != null) return list.Declaration;
+                global::ClassContainer container = context as global::ClassContainer;
+                return container == null ? null : container.Scope;
+            }
+        }
+
+        /// <summary>The member's signature (its parameter list with the result type).</summary>
+        public global::ItemList Signature { get { return context.Parameters; } }
+
+        /// <summary>A method declared unsafe; no other member is.</summary>
+        public bool IsUnsafe
+        {
+            get
+            {
+                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                return method != null && method.IsUnsafe;
+            }
+        }
+
+        /// <summary>Code of the member may use unsafe constructs (IsUnsafe).</summary>
+        public bool AllowsUnsafe { get { return context.IsUnsafe; } }
+
+        /// <summary>What kind of member it is (Kind).</summary>
+        public ڄ.MemberKind Accessibility { get { return context.Kind; } }
+    }
+}
+
+namespace ڄ
+{
+    // The element types DeclarationParser.SubstituteTypeParameters rewrites in place (its
+    // SetType, PointerType and WrappedType): the element a pointer, a set or a nullable wraps.
+    public abstract partial class ArrayTypeBase
+    {
+        public TypeReference TargetType { get { return ElementType; } set { elementType = value; } }
+    }
+
+    public partial class NullableType
+    {
+        public TypeReference InnerType { get { return UnderlyingType; } set { UnderlyingType = value; } }
+    }
+}
+
+namespace BranoMex.Prirara.Compiler
+{
+    public partial class OrdinalTypeElement
+    {
+        /// <summary>The set's element type (DeclaredType).</summary>
+        public ڄ.TypeReference TargetType { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 }

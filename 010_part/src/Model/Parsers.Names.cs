@@ -8,8 +8,8 @@ namespace ڄ
         /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
 
-        /// <summary>Declared public (IsPublic).</summary>
-        public bool DeclaredPublic { get { return IsPublic; } set { IsPublic = value; } }
+        /// <summary>Declared with the public modifier (type X = public class ...); a public type must be declared in the interface section.</summary>
+        public bool DeclaredPublic { get; set; }
 
         /// <summary>Declared sealed (IsSealed).</summary>
         public bool SealedFlag { get { return IsSealed; } set { IsSealed = value; } }
@@ -112,7 +112,7 @@ namespace ڄ
     {
         /// <summary>The generic type instantiated (GenericType).</summary>
         public TypeReference GenericDefinition { get { return GenericType; } }
-        public TypeReference TargetType { get { return GenericType; } }
+        public TypeReference TargetType { get { return GenericType; } set { genericType = value; } }
 
         /// <summary>The type arguments (TypeArguments; a nullable type's one is the wrapped type).</summary>
         public System.Collections.Generic.List<TypeReference> GenericParameters { get { return TypeArguments; } }
@@ -290,9 +290,6 @@ namespace BranoMex.Prirara.Compiler
     {
         /// <summary>A new() constraint (SetEmptyPublicCtors).</summary>
         public void SetHasDefaultConstructor(bool value) { SetEmptyPublicCtors(value); }
-
-        /// <summary>Ends the parameter's declaration: its constraints are computed (ComputeConstraints).</summary>
-        public void Complete() { ComputeConstraints(); }
     }
 
     public partial class OrdinalTypeElement

@@ -51,6 +51,12 @@ namespace ڄ
         /// the nil takes its target's type), so no type reports this kind.
         /// </summary>
         Nil = Delegate + 1,
+        // ExpressionParser2's: a value type of plain kind (a with item over it is not copied)
+        Simple = Regular,
+        // DeclarationParser's (SubstituteTypeParameters): a set, nullable and sequence type of their
+        // own kind; no type of the model has these (a set is an OrdinalTypeElement, a nullable or
+        // sequence a GenericInstance)
+        Set = Nil + 1, Nullable, Sequence,
     }
 
     /// <summary>The class of an operator method a lookup asks for.</summary>
@@ -130,6 +136,8 @@ namespace ڄ
         Unrelated = None, Self = SameType, Instance = None,
         // LambdaRewriter's name: every nested class and constructor, whatever its visibility.
         ᔀ = All,
+        // MetaClassBuilder's name for a lookup of the type's own nested types (code of the type itself).
+        DeclaredOnly = SameType,
         // CompilerHost's: the non-public members a descendant in the same assembly also sees (an inherited call's lookup in a class parent)
         NonPublic = SameAssembly,
     }
@@ -155,6 +163,9 @@ namespace ڄ
         Implements,
         // ParserType's name for a method owner
         Routine = Method,
+        // TypeResolver's name for the kind of a method's type-parameter list being parsed
+        // (ClassContainer, whose Kind is None)
+        Class = None,
         // the code model's name for a field (a member that is a variable: its signature shows no name of its own)
         _variable = Field,
     }
@@ -232,13 +243,12 @@ namespace ڄ
     /// </summary>
     public abstract partial class TypeReference : SymbolOwner
     {
-        private string uniqueName;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private Dictionary<int, TypeReference> multiDimArrays;
-        private int typeCode = -1;
+        private int typeCode = int.MinValue;
 
         /// <summary>The declaration this type was made from (a parse node or a metadata row).</summary>
         public object SourceElement { get { return RoslynSymbol; } }
@@ -249,10 +259,10 @@ namespace ڄ
         public void SetNames(string displayName, string key)
         {
             SetName(displayName, key);
-            uniqueName = key;
         }
 
-        public virtual string UniqueName { get { return uniqueName; } }
+        /// <summary>The key the resolver registers the type under: its upper-case Name, however it was named (SetName or SetNames).</summary>
+        public virtual string UniqueName { get { return Name; } }
 
         /// <summary>
         /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full
@@ -262,7 +272,7 @@ namespace ڄ
         {
             get
             {
-                if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
+                if (typeCode == int.MinValue) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
             // ParserType gives a declared enum its code (203) when it parses it
