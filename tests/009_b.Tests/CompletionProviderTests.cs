@@ -25,6 +25,7 @@ namespace Tests009
       "\n" +
       "method Counter.Add(aValue: Integer): Integer;\n" +
       "begin\n" +
+      "  a;\n" +
       "  fNext.\n" +
       "end;\n" +
       "\n" +
@@ -52,8 +53,14 @@ namespace Tests009
         // are listed (by their key, TypeReference.Name, upper-case).
         Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
 
-        // After "fNext." in the method's body, the members of fNext's type (Counter) are listed.
-        Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+        // On a name in the method's body: its parameter, its class's members and the types.
+        string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 3)));
+        Assert.Contains("aValue", lInBody);
+        Assert.Contains("fNext", lInBody);
+        Assert.Contains("COUNTER", lInBody);
+
+        // After "fNext." the members of fNext's type (Counter) are listed.
+        Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       }
       finally
       {

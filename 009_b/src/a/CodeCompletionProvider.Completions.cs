@@ -95,6 +95,14 @@ namespace a
       if (dot != null && dot.Parent is b.ParseNode)
         return CompleteMemberAccess(context, (b.ParseNode)dot.Parent, dot, items);
       items.NonExclusive = true;
+      // The locals before the cursor (parameters, variables, constants) come first.
+      ResolveContext(context);
+      foreach (object local in context.Items)
+      {
+        string name = LocalName(local);
+        if (!string.IsNullOrEmpty(name))
+          items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
+      }
       if (context.Scope != null)
       {
         ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
@@ -157,6 +165,17 @@ namespace a
 {
   public partial class CodeCompletionProvider
   {
+    /// <summary>The name a local of the request is written with (a parameter's, a variable's or a constant's); null for another element.</summary>
+    private static string LocalName(object local)
+    {
+      b.ISymbolReference reference = local as b.ISymbolReference;
+      if (reference != null) return reference.RawName;
+      ڄ.IConstant constant = local as ڄ.IConstant;
+      if (constant != null) return constant.RawName;
+      ڄ.ParameterSymbol parameter = local as ڄ.ParameterSymbol;
+      return parameter != null ? parameter.Name : null;
+    }
+
     /// <summary>
     /// The members of what the designator's parts before the dot evaluate to: the static ones of
     /// a type named there, else the instance ones of the value's type. False when that part does
