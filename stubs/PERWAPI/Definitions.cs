@@ -113,6 +113,13 @@ namespace BranoMex.Prirara.PERWAPI
 
     public partial class FieldDefBuilder
     {
+        /// <summary>A literal field's value.</summary>
+        public void SetConstant(object value)
+        {
+            this.Definition.Constant = value;
+            this.Definition.HasDefault = true;
+        }
+
         public FieldDefFlags GetFieldFlags()
         {
             return (FieldDefFlags) this.Definition.Attributes;

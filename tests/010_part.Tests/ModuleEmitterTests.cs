@@ -50,6 +50,14 @@ public class ModuleEmitterTests
         eight.Parameters.ResultType = int32;
         eight.ContainingType = getEight;
 
+        //   const Limit = 100;
+        var limit = new ConstantSymbol();
+        limit.SetName("Limit", "LIMIT");
+        limit.FieldType = int32;
+        limit.Visibility = MemberVisibility.Public;
+        limit.Value = new CodeModel.ConstantInitializer(int32, 100).Value;
+        type.AddField(limit);
+
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
         emitter.Initialize();
@@ -76,6 +84,7 @@ public class ModuleEmitterTests
         Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
         Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
         Assert.Equal(8, written.GetProperty("Eight").GetValue(null));
+        Assert.Equal(100, written.GetField("Limit").GetRawConstantValue());
     }
 
     private static MethodDefinition AddFunction(ClassSymbol type, string name, TypeReference int32)

@@ -328,6 +328,11 @@ namespace Ӕ
             this.SetFlag(InitOnly, value);
         }
 
+        public void SetConstant(object value)
+        {
+            this.Field.SetConstant(value);
+        }
+
         private void SetFlag(int flag, bool value)
         {
             int flags = (int)this.Field.GetFieldFlags();

@@ -157,6 +157,8 @@ public interface IGenericParamBuilder {
 }
 
 public interface IEnumMemberBuilder {
+  /// <summary>The member's value, of the enum's underlying type.</summary>
+  void SetConstant(object value);
 }
 
 public interface IPropertyBuilder {

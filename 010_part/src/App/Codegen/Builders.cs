@@ -111,6 +111,8 @@ public interface IFieldBuilder : IMemberReference {
   void SetFieldType(ITypeScope type);
   bool IsLiteral();
   void SetInitOnly(bool value);
+  /// <summary>A literal field's value (a constant of the field's type).</summary>
+  void SetConstant(object value);
 }
 
 /// <summary>

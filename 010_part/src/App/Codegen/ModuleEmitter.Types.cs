@@ -93,13 +93,33 @@ namespace App.Codegen
                 value.SetFieldType(this.GetTypeRef(type.EnumBaseType));
                 value.SetVisibility(MemberVisibility.Public);
                 value.SetSpecialName(true);
+                foreach (EntryView element in type.Elements)
+                {
+                    object literal = LiteralOf(element.Value, type.EnumBaseType);
+                    if (literal != null)
+                        builder.DefineEnumMember(element.Name).SetConstant(literal);
+                }
             }
             for (int i = 0; i < type.FieldCount; i++)
             {
                 FieldSymbol field = type.GetField(i);
-                // A constant is used by its value; an enum's elements are its constants.
-                if (field is ConstantSymbol || field.FieldType == null)
+                if (field.FieldType == null || (field is ConstantSymbol && type.IsEnum))
                     continue;
+                if (field is ConstantSymbol)
+                {
+                    // A constant of a primitive type (or a nil reference) is a literal field; any
+                    // other constant is used by its value only.
+                    object literal = LiteralOf(((ConstantSymbol)field).Value, field.FieldType);
+                    if (literal == null && (field.FieldType.IsValueType || field.FieldType.TypeCode == 13))
+                        continue;
+                    IFieldBuilder constant = builder.AddField(field.Name, true);
+                    constant.SetFieldType(this.GetTypeRef(field.FieldType));
+                    constant.SetVisibility(field.Visibility);
+                    constant.SetLiteral(true);
+                    constant.SetConstant(literal);
+                    field.Payload = constant;
+                    continue;
+                }
                 IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
                 fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
                 fieldBuilder.SetVisibility(field.Visibility);
@@ -129,6 +149,31 @@ namespace App.Codegen
             }
             if (!hasConstructor && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed))
                 this.DefineDefaultConstructor(builder, type);
+        }
+
+        /// <summary>A constant's value as the literal of a field of type (by the type's kind code); null for none, or for a kind a literal can't have.</summary>
+        private static object LiteralOf(ConstantValue value, TypeReference type)
+        {
+            object data = value == null ? null : value.Value;
+            if (type == null || !(data is System.IConvertible))
+                return null;
+            switch (type.TypeCode)
+            {
+                case 1: return System.Convert.ToBoolean(data);
+                case 2: return System.Convert.ToChar(data);
+                case 3: return System.Convert.ToSByte(data);
+                case 4: return System.Convert.ToByte(data);
+                case 5: return System.Convert.ToInt16(data);
+                case 6: return System.Convert.ToUInt16(data);
+                case 7: return System.Convert.ToInt32(data);
+                case 8: return System.Convert.ToUInt32(data);
+                case 9: case 15: return System.Convert.ToInt64(data);
+                case 10: case 16: return System.Convert.ToUInt64(data);
+                case 11: return System.Convert.ToSingle(data);
+                case 12: return System.Convert.ToDouble(data);
+                case 13: return data as string;
+                default: return null;
+            }
         }
 
         /// <summary>An accessor's handle: the method defined here for it (a property's or event's read/add, write/remove, raise method).</summary>
