@@ -134,6 +134,13 @@ namespace App.Codegen
                 if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
                     hasConstructor = true;
             }
+            // An implements clause (an interface method implemented by a method of another name) is a method override entry.
+            foreach (Prirara.Compiler.ConstantExpression entry in type.ImplementsEntries)
+            {
+                MethodDefinition body = entry.Owner as MethodDefinition;
+                if (body != null && body.Payload != null && entry.Container != null)
+                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.Container));
+            }
             for (int i = 0; i < type.PropertyCount; i++)
             {
                 Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
@@ -233,6 +240,7 @@ namespace App.Codegen
             else
             {
                 builder.SetMethodFlags(type.IsInterface ? MethodFlags.Abstract : method.Flags);
+                builder.MarkFinal(method.IsFinal);
                 builder.MarkSpecialName(method.IsSpecialName);
             }
             if (method.IsRuntimeManaged)
