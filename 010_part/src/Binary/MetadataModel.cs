@@ -223,6 +223,8 @@ namespace Binary
 
     public class TableRow
     {
+        /// <summary>The row's number in its table (its RID, from 1).</summary>
+        public uint Index;
     }
 
     public class RowCollection : IEnumerable

@@ -677,18 +677,19 @@ namespace Binary
                 this.Items.Accept(aVisitor.GetRowVisitor());
         }
     }
-    // Row kinds. Rows carry no columns yet: a table holds as many as its row count says.
+    // Row kinds. A table holds as many as its row count says; the columns are the ones the table
+    // sorters (Compiler/Metadata/Comparers.cs) order rows by (a Parent is the owner's token, keyed by RowKeys).
     public class AssemblyDefRow : TableRow { }
     public class AssemblyOsRow : TableRow { }
-    public class AssemblyRefRow : TableRow { }
-    public class AssemblyRow : TableRow { }
-    public class BlobRow : TableRow { }
+    public class AssemblyRefRow : TableRow { public ushort Major; }
+    public class AssemblyRow : TableRow { public Mono.Cecil.MetadataToken Parent; }
+    public class BlobRow : TableRow { public uint Length; public Mono.Cecil.MetadataToken Data; }
     public class ConstantBlobRow : TableRow { }
-    public class ConstantRow : TableRow { }
-    public class CustomAttrRow : TableRow { }
+    public class ConstantRow : TableRow { public Mono.Cecil.MetadataToken Parent; }
+    public class CustomAttrRow : TableRow { public Mono.Cecil.MetadataToken Value; }
     public class DeclSecurityRow : TableRow { }
     public class EventMapRow : TableRow { }
-    public class EventRow : TableRow { }
+    public class EventRow : TableRow { public uint Parent; }
     public class ExportRow : TableRow { }
     public class ExportedTypeRow : TableRow { }
     public class FieldRow : TableRow { }
@@ -702,21 +703,21 @@ namespace Binary
     public class InterfaceRow : TableRow { }
     public class LocalRow : TableRow { }
     public class ManifestRow : TableRow { }
-    public class MemberRefRow : TableRow { }
+    public class MemberRefRow : TableRow { public uint Name; }
     public class MethodDebugRow : TableRow { }
-    public class MethodImplRow : TableRow { }
+    public class MethodImplRow : TableRow { public Mono.Cecil.MetadataToken Parent; }
     public class MethodRow : TableRow { }
     public class MethodSpecRow : TableRow { }
     public class ModuleRefRow : TableRow { }
     public class ModuleRow : TableRow { }
-    public class NestedRow : TableRow { }
+    public class NestedRow : TableRow { public TableRow Inner; }
     public class ParamRow : TableRow { }
     public class PropertyMapRow : TableRow { }
-    public class PropertyRow : TableRow { }
+    public class PropertyRow : TableRow { public Mono.Cecil.MetadataToken Parent; }
     public class ResourceRow : TableRow { }
     public class SignatureRow : TableRow { }
-    public class StandAloneSigRow : TableRow { }
-    public class StringRow : TableRow { }
+    public class StandAloneSigRow : TableRow { public uint Sig; }
+    public class StringRow : TableRow { public uint Offset; }
     public class TypeRow : TableRow { }
     public class TypeSpecRow : TableRow { }
     public class UserStringRow : TableRow { }

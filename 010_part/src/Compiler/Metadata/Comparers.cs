@@ -3,6 +3,10 @@ namespace Compiler.Metadata
   using System;
   using System.Collections;
   using Binary;
+  using RawArrayInfo = Mono.Cecil.TypeDefinition;
+  using MetadataType = Mono.Cecil.TypeReference;
+  using GenericParamRef = Mono.Cecil.GenericParameter;
+  using MetadataException = App.Semantics.MetadataException;
 
   /// <summary>
   /// These comparers order metadata table rows before they are written. Each exposes a shared
