@@ -243,7 +243,8 @@ namespace App.Codegen
                 builder.MarkFinal(method.IsFinal);
                 builder.MarkSpecialName(method.IsSpecialName);
             }
-            if (method.IsRuntimeManaged)
+            // A delegate's methods (its constructor, Invoke, BeginInvoke, EndInvoke) are the runtime's.
+            if (method.IsRuntimeManaged || type.IsDelegate)
                 builder.SetImplementation(ImplementationKind.Runtime);
             for (int i = 0; i < method.GenericParameterCount; i++)
                 builder.AddGenericParameter(method.GetGenericParameter(i).Name);
@@ -266,7 +267,8 @@ namespace App.Codegen
         private bool EmitBody(MethodDefinition method)
         {
             IMethodBuilder builder = method.Payload as IMethodBuilder;
-            if (builder == null || method.Body == null || method.IsRuntimeManaged || method.IsExternal || method.Flags == MethodFlags.Abstract)
+            if (builder == null || method.Body == null || method.IsRuntimeManaged || method.IsExternal || method.Flags == MethodFlags.Abstract
+                || (method.DeclaringType != null && method.DeclaringType.IsDelegate))
                 return true;
             EmitContext context = new EmitContext();
             context.Builder = builder;
