@@ -220,3 +220,24 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 }
+
+namespace ዡ
+{
+    public partial class GenericParam
+    {
+        /// <summary>A type the argument must derive from or implement.</summary>
+        public void AddConstraint(TypeSignature type)
+        {
+            if (type != null)
+                this.Parameter.Constraints.Add(new Mono.Cecil.GenericParameterConstraint(type.Resolve(this.Parameter.Module)));
+        }
+
+        /// <summary>The class, value-type and new() constraints.</summary>
+        public void SetKindConstraints(bool referenceType, bool valueType, bool defaultConstructor)
+        {
+            this.Parameter.HasReferenceTypeConstraint = referenceType;
+            this.Parameter.HasNotNullableValueTypeConstraint = valueType;
+            this.Parameter.HasDefaultConstructorConstraint = defaultConstructor || valueType;
+        }
+    }
+}

@@ -416,6 +416,16 @@ namespace Ӕ
 
         public GenericParam Parameter { get; private set; }
         public TypeDefinitionHandle Owner { get; private set; }
+
+        public void AddConstraint(ITypeScope type)
+        {
+            this.Parameter.AddConstraint(AssemblyGenerator.ResolveType(type, false));
+        }
+
+        public void SetKindConstraints(bool referenceType, bool valueType, bool defaultConstructor)
+        {
+            this.Parameter.SetKindConstraints(referenceType, valueType, defaultConstructor);
+        }
     }
 
     /// <summary>A method of another assembly (or of a generic instance), as calls name it.</summary>

@@ -154,6 +154,10 @@ public interface ILocalBuilder {
 }
 
 public interface IGenericParamBuilder {
+  /// <summary>A type the argument must derive from or implement.</summary>
+  void AddConstraint(ITypeScope type);
+  /// <summary>The class, record (value type) and new() constraints.</summary>
+  void SetKindConstraints(bool referenceType, bool valueType, bool defaultConstructor);
 }
 
 public interface IEnumMemberBuilder {

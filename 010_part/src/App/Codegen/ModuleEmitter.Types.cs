@@ -78,9 +78,12 @@ namespace App.Codegen
         private void DefineMembers(ClassSymbol type)
         {
             ITypeBuilder builder = (ITypeBuilder)type.Payload;
+            for (int i = 0; i < type.GenericParameterCount; i++)
+                this.DefineConstraints(builder.GetGenericParameter(i), type.GetGenericParameter(i));
             builder.SetInterface(type.IsInterface);
             builder.SetAbstract(type.IsAbstract || type.IsInterface);
-            builder.SetSealed(type.IsSealed);
+            // A value type (a record or an enum) is sealed in any case.
+            builder.SetSealed(type.IsSealed || type.IsValueType || type.IsEnum);
             if (type.IsValueType && !type.IsEnum)
                 builder.SetCategory(TypeCategory.Record);
             else if (!type.IsInterface && type.ParentType != null)
@@ -248,6 +251,8 @@ namespace App.Codegen
                 builder.SetImplementation(ImplementationKind.Runtime);
             for (int i = 0; i < method.GenericParameterCount; i++)
                 builder.AddGenericParameter(method.GetGenericParameter(i).Name);
+            for (int i = 0; i < method.GenericParameterCount; i++)
+                this.DefineConstraints(builder.GetGenericParameter(i), method.GetGenericParameter(i));
             ItemList parameters = method.Parameters;
             builder.AddParams(parameters.Count);
             for (int i = 0; i < parameters.Count; i++)
@@ -258,6 +263,17 @@ namespace App.Codegen
                 builder.GetParamAt(i).Define(parameters[i].Name, parameterType == null ? null : this.GetTypeRef(parameterType));
             }
             builder.SetReturnType(parameters.ResultType == null ? null : this.GetTypeRef(parameters.ResultType));
+        }
+
+        /// <summary>A generic parameter's constraints: its types and its class / record / new() kinds.</summary>
+        private void DefineConstraints(IGenericParamBuilder builder, GenericParameterSymbol parameter)
+        {
+            for (int i = 0; i < parameter.ConstraintCount; i++)
+            {
+                if (parameter.GetConstraint(i) != null)
+                    builder.AddConstraint(this.GetTypeRef(parameter.GetConstraint(i)));
+            }
+            builder.SetKindConstraints(parameter.HasIsReferenceConstraint, parameter.HasIsValueTypeConstraint, parameter.EmptyPublicCtors);
         }
 
         /// <summary>
