@@ -384,7 +384,7 @@ namespace Ӕ
         public void Define(string name, ITypeScope type)
         {
             this.Local.Name = name;
-            this.Local.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+            this.Local.Type = AssemblyGenerator.ResolveType(type, true);
         }
     }
 
@@ -401,7 +401,7 @@ namespace Ӕ
         public void Define(string name, ITypeScope type)
         {
             this.Parameter.Name = name;
-            this.Parameter.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+            this.Parameter.Type = AssemblyGenerator.ResolveType(type, true);
         }
     }
 
