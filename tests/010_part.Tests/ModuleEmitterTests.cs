@@ -58,6 +58,70 @@ public class ModuleEmitterTests
         limit.Value = new CodeModel.ConstantInitializer(int32, 100).Value;
         type.AddField(limit);
 
+        System.Type written = Write(project, new List<TypeReference> { type }).GetType("Sample.Numbers");
+        Assert.True(written.IsPublic);
+        Assert.NotNull(System.Activator.CreateInstance(written));
+        Assert.True(written.IsDefined(typeof(System.ObsoleteAttribute), false));
+        Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
+        Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
+        Assert.Equal(8, written.GetProperty("Eight").GetValue(null));
+        Assert.Equal(100, written.GetField("Limit").GetRawConstantValue());
+    }
+
+    [Fact]
+    public void ARecordAndADelegateAreWrittenSoTheRuntimeLoadsThem()
+    {
+        var project = new ᅂ.CompilerProject();
+        var importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
+
+        // type Point = record X: Integer; end;
+        var point = new ClassSymbol(null, project);
+        point.SetNames("Sample.Point", "SAMPLE.POINT");
+        point.IsPublic = true;
+        point.IsValueType = true;
+        FieldSymbol x = point.CreateField();
+        x.SetName("X", "X");
+        x.FieldType = int32;
+        x.Visibility = MemberVisibility.Public;
+
+        // type IntFunction = delegate(n: Integer): Integer;   (as TypeSynthesizer makes one: bodies empty)
+        var function = new ClassSymbol(null, project);
+        function.SetNames("Sample.IntFunction", "SAMPLE.INTFUNCTION");
+        function.IsPublic = true;
+        function.IsDelegate = true;
+        function.IsSealed = true;
+        function.ParentType = importer.ResolveType("SYSTEM.MULTICASTDELEGATE");
+        MethodDefinition constructor = function.CreateMethod();
+        constructor.SetName(".ctor", ".CTOR");
+        constructor.Kind = MethodKind2.Constructor;
+        constructor.Visibility = AccessLevel.Public;
+        constructor.Parameters.AddItem("object", "OBJECT", importer.ResolveType("SYSTEM.OBJECT"), ParameterMode.Positional);
+        constructor.Parameters.AddItem("method", "METHOD", importer.ResolveType("SYSTEM.INTPTR"), ParameterMode.Positional);
+        constructor.Body = new BlockNode2(null);
+        MethodDefinition invoke = function.CreateMethod();
+        invoke.SetName("Invoke", "INVOKE");
+        invoke.Flags = MethodFlags.Virtual;
+        invoke.Visibility = AccessLevel.Public;
+        invoke.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
+        invoke.Parameters.ResultType = int32;
+        invoke.Body = new BlockNode2(null);
+
+        Assembly written = Write(project, new List<TypeReference> { point, function });
+        System.Type pointType = written.GetType("Sample.Point");
+        Assert.True(pointType.IsValueType && pointType.IsSealed);
+        Assert.Equal(0, pointType.GetField("X").GetValue(System.Activator.CreateInstance(pointType)));
+        System.Type functionType = written.GetType("Sample.IntFunction");
+        System.Func<int, int> negate = n => -n;
+        System.Delegate wrapped = System.Delegate.CreateDelegate(functionType, negate.Target, negate.Method);
+        Assert.Equal(-5, wrapped.DynamicInvoke(5));
+    }
+
+    /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
+    private static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types)
+    {
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
         emitter.Initialize();
@@ -69,22 +133,14 @@ public class ModuleEmitterTests
         emitter.SetCompilationParameter("DebugPDB", false);
         emitter.OutputName = Path.Combine(Path.GetTempPath(), "ModuleEmitterTests.dll");
         Assert.True(emitter.Generator.Begin(emitter));
-        Assert.True(emitter.EmitTypes(new List<TypeReference> { type }));
+        Assert.True(emitter.EmitTypes(types));
         // Generate's own strong-name check stands between here and the file; the image is written directly.
         var file = (PEFile)emitter.Generator.GetModule();
         var image = new MemoryStream();
         file.SetOutputStream(image);
         file.WritePEFile(false);
         emitter.Dispose();
-
-        System.Type written = Assembly.Load(image.ToArray()).GetType("Sample.Numbers");
-        Assert.True(written.IsPublic);
-        Assert.NotNull(System.Activator.CreateInstance(written));
-        Assert.True(written.IsDefined(typeof(System.ObsoleteAttribute), false));
-        Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
-        Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
-        Assert.Equal(8, written.GetProperty("Eight").GetValue(null));
-        Assert.Equal(100, written.GetField("Limit").GetRawConstantValue());
+        return Assembly.Load(image.ToArray());
     }
 
     private static MethodDefinition AddFunction(ClassSymbol type, string name, TypeReference int32)
