@@ -328,6 +328,11 @@ namespace Ӕ
             this.SetFlag(InitOnly, value);
         }
 
+        public void SetConstant(object value)
+        {
+            this.Field.SetConstant(value);
+        }
+
         private void SetFlag(int flag, bool value)
         {
             int flags = (int)this.Field.GetFieldFlags();
@@ -379,7 +384,7 @@ namespace Ӕ
         public void Define(string name, ITypeScope type)
         {
             this.Local.Name = name;
-            this.Local.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+            this.Local.Type = AssemblyGenerator.ResolveType(type, true);
         }
     }
 
@@ -396,7 +401,7 @@ namespace Ӕ
         public void Define(string name, ITypeScope type)
         {
             this.Parameter.Name = name;
-            this.Parameter.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+            this.Parameter.Type = AssemblyGenerator.ResolveType(type, true);
         }
     }
 
@@ -411,6 +416,16 @@ namespace Ӕ
 
         public GenericParam Parameter { get; private set; }
         public TypeDefinitionHandle Owner { get; private set; }
+
+        public void AddConstraint(ITypeScope type)
+        {
+            this.Parameter.AddConstraint(AssemblyGenerator.ResolveType(type, false));
+        }
+
+        public void SetKindConstraints(bool referenceType, bool valueType, bool defaultConstructor)
+        {
+            this.Parameter.SetKindConstraints(referenceType, valueType, defaultConstructor);
+        }
     }
 
     /// <summary>A method of another assembly (or of a generic instance), as calls name it.</summary>

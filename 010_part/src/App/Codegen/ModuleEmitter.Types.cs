@@ -78,9 +78,12 @@ namespace App.Codegen
         private void DefineMembers(ClassSymbol type)
         {
             ITypeBuilder builder = (ITypeBuilder)type.Payload;
+            for (int i = 0; i < type.GenericParameterCount; i++)
+                this.DefineConstraints(builder.GetGenericParameter(i), type.GetGenericParameter(i));
             builder.SetInterface(type.IsInterface);
             builder.SetAbstract(type.IsAbstract || type.IsInterface);
-            builder.SetSealed(type.IsSealed);
+            // A value type (a record or an enum) is sealed in any case.
+            builder.SetSealed(type.IsSealed || type.IsValueType || type.IsEnum);
             if (type.IsValueType && !type.IsEnum)
                 builder.SetCategory(TypeCategory.Record);
             else if (!type.IsInterface && type.ParentType != null)
@@ -93,13 +96,33 @@ namespace App.Codegen
                 value.SetFieldType(this.GetTypeRef(type.EnumBaseType));
                 value.SetVisibility(MemberVisibility.Public);
                 value.SetSpecialName(true);
+                foreach (EntryView element in type.Elements)
+                {
+                    object literal = LiteralOf(element.Value, type.EnumBaseType);
+                    if (literal != null)
+                        builder.DefineEnumMember(element.Name).SetConstant(literal);
+                }
             }
             for (int i = 0; i < type.FieldCount; i++)
             {
                 FieldSymbol field = type.GetField(i);
-                // A constant is used by its value; an enum's elements are its constants.
-                if (field is ConstantSymbol || field.FieldType == null)
+                if (field.FieldType == null || (field is ConstantSymbol && type.IsEnum))
                     continue;
+                if (field is ConstantSymbol)
+                {
+                    // A constant of a primitive type (or a nil reference) is a literal field; any
+                    // other constant is used by its value only.
+                    object literal = LiteralOf(((ConstantSymbol)field).Value, field.FieldType);
+                    if (literal == null && (field.FieldType.IsValueType || field.FieldType.TypeCode == 13))
+                        continue;
+                    IFieldBuilder constant = builder.AddField(field.Name, true);
+                    constant.SetFieldType(this.GetTypeRef(field.FieldType));
+                    constant.SetVisibility(field.Visibility);
+                    constant.SetLiteral(true);
+                    constant.SetConstant(literal);
+                    field.Payload = constant;
+                    continue;
+                }
                 IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
                 fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
                 fieldBuilder.SetVisibility(field.Visibility);
@@ -113,6 +136,13 @@ namespace App.Codegen
                 this.DefineMethod(builder, type, method);
                 if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
                     hasConstructor = true;
+            }
+            // An implements clause (an interface method implemented by a method of another name) is a method override entry.
+            foreach (Prirara.Compiler.ConstantExpression entry in type.ImplementsEntries)
+            {
+                MethodDefinition body = entry.Owner as MethodDefinition;
+                if (body != null && body.Payload != null && entry.Container != null)
+                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.Container));
             }
             for (int i = 0; i < type.PropertyCount; i++)
             {
@@ -129,6 +159,31 @@ namespace App.Codegen
             }
             if (!hasConstructor && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed))
                 this.DefineDefaultConstructor(builder, type);
+        }
+
+        /// <summary>A constant's value as the literal of a field of type (by the type's kind code); null for none, or for a kind a literal can't have.</summary>
+        private static object LiteralOf(ConstantValue value, TypeReference type)
+        {
+            object data = value == null ? null : value.Value;
+            if (type == null || !(data is System.IConvertible))
+                return null;
+            switch (type.TypeCode)
+            {
+                case 1: return System.Convert.ToBoolean(data);
+                case 2: return System.Convert.ToChar(data);
+                case 3: return System.Convert.ToSByte(data);
+                case 4: return System.Convert.ToByte(data);
+                case 5: return System.Convert.ToInt16(data);
+                case 6: return System.Convert.ToUInt16(data);
+                case 7: return System.Convert.ToInt32(data);
+                case 8: return System.Convert.ToUInt32(data);
+                case 9: case 15: return System.Convert.ToInt64(data);
+                case 10: case 16: return System.Convert.ToUInt64(data);
+                case 11: return System.Convert.ToSingle(data);
+                case 12: return System.Convert.ToDouble(data);
+                case 13: return data as string;
+                default: return null;
+            }
         }
 
         /// <summary>An accessor's handle: the method defined here for it (a property's or event's read/add, write/remove, raise method).</summary>
@@ -188,12 +243,16 @@ namespace App.Codegen
             else
             {
                 builder.SetMethodFlags(type.IsInterface ? MethodFlags.Abstract : method.Flags);
+                builder.MarkFinal(method.IsFinal);
                 builder.MarkSpecialName(method.IsSpecialName);
             }
-            if (method.IsRuntimeManaged)
+            // A delegate's methods (its constructor, Invoke, BeginInvoke, EndInvoke) are the runtime's.
+            if (method.IsRuntimeManaged || type.IsDelegate)
                 builder.SetImplementation(ImplementationKind.Runtime);
             for (int i = 0; i < method.GenericParameterCount; i++)
                 builder.AddGenericParameter(method.GetGenericParameter(i).Name);
+            for (int i = 0; i < method.GenericParameterCount; i++)
+                this.DefineConstraints(builder.GetGenericParameter(i), method.GetGenericParameter(i));
             ItemList parameters = method.Parameters;
             builder.AddParams(parameters.Count);
             for (int i = 0; i < parameters.Count; i++)
@@ -206,6 +265,17 @@ namespace App.Codegen
             builder.SetReturnType(parameters.ResultType == null ? null : this.GetTypeRef(parameters.ResultType));
         }
 
+        /// <summary>A generic parameter's constraints: its types and its class / record / new() kinds.</summary>
+        private void DefineConstraints(IGenericParamBuilder builder, GenericParameterSymbol parameter)
+        {
+            for (int i = 0; i < parameter.ConstraintCount; i++)
+            {
+                if (parameter.GetConstraint(i) != null)
+                    builder.AddConstraint(this.GetTypeRef(parameter.GetConstraint(i)));
+            }
+            builder.SetKindConstraints(parameter.HasIsReferenceConstraint, parameter.HasIsValueTypeConstraint, parameter.EmptyPublicCtors);
+        }
+
         /// <summary>
         /// A method's body: its statements, then a return of Result (a local of its own for a
         /// function), then its locals (the temporaries the statements took among them) and max stack.
@@ -213,7 +283,8 @@ namespace App.Codegen
         private bool EmitBody(MethodDefinition method)
         {
             IMethodBuilder builder = method.Payload as IMethodBuilder;
-            if (builder == null || method.Body == null || method.IsRuntimeManaged || method.IsExternal || method.Flags == MethodFlags.Abstract)
+            if (builder == null || method.Body == null || method.IsRuntimeManaged || method.IsExternal || method.Flags == MethodFlags.Abstract
+                || (method.DeclaringType != null && method.DeclaringType.IsDelegate))
                 return true;
             EmitContext context = new EmitContext();
             context.Builder = builder;
