@@ -21,23 +21,6 @@ namespace ڄ
             }
         }
 
-        private ParameterSymbol signatureResult;
-
-        /// <summary>The result: the one set, else the signature's (Parameters.ResultType; its Type is null for a procedure), as the code generator reads a source method's.</summary>
-        public override ParameterSymbol Result
-        {
-            get
-            {
-                ParameterSymbol stored = base.Result;
-                if (stored != null)
-                    return stored;
-                if (signatureResult == null || signatureResult.Type != Parameters.ResultType)
-                    signatureResult = new ParameterSymbol(null, Parameters.ResultType);
-                return signatureResult;
-            }
-            set { base.Result = value; }
-        }
-
         /// <summary>Seen from outside the assembly: declared public, protected or assembly-or-protected in an
         /// exported type (the members GenericBinder.IsVisibleEnough checks); the types its signature names are
         /// then exported too.</summary>
