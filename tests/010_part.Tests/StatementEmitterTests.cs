@@ -141,6 +141,18 @@ public class StatementEmitterTests
         Assert.Equal(6, Emit(body, 1).Invoke(null, new object[] { 0 }));
     }
 
+    [Fact]
+    public void AnIntegerCastToObjectAndBackIsBoxedAndUnboxed()
+    {
+        // exit Integer(Object(n))
+        TypeReference objectType = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.OBJECT");
+        var boxed = new UnaryNode(new ArgumentLoad(0), objectType, OperatorKind.ExplicitCast);
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, new UnaryNode(boxed, int32, OperatorKind.ExplicitCast)));
+
+        Assert.Equal(42, Emit(body, 0).Invoke(null, new object[] { 42 }));
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);

@@ -49,8 +49,11 @@ internal static class StackBuilderNames {
   public static void EmitCastResult(this IStackBuilder builder, ITypeScope type) { builder.EmitCastClass(type); }
   public static void EmitIsInstance(this IStackBuilder builder, ITypeScope type) { builder.EmitIsInst(type); }
   public static void EmitInitObject(this IStackBuilder builder, ITypeScope type) { builder.EmitInitObj(type); }
-  /// <summary>typeof(T): ldtoken and Type.GetTypeFromHandle.</summary>
-  public static void EmitTypeToken(this IStackBuilder builder, ITypeScope type) { builder.EmitTypeOf(type); }
+  /// <summary>
+  /// The value of type at the address on the stack (ldind/ldobj): EmitTypeLoad's, after the unbox
+  /// of a boxed value to its address.
+  /// </summary>
+  public static void EmitTypeToken(this IStackBuilder builder, ITypeScope type) { builder.EmitLoadIndirect(type); }
 
   // A typed reference (ExpressionPumper): its address read out, the value loaded or stored through
   // it, and an address made into one.
