@@ -153,6 +153,59 @@ public class StatementEmitterTests
         Assert.Equal(42, Emit(body, 0).Invoke(null, new object[] { 42 }));
     }
 
+    [Fact]
+    public void InstanceCallsTakeAValueTypeReceiversAddressAndAReferenceReceiversValue()
+    {
+        // exit n.ToString().Length
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
+        var length = new CallNode { Method = Find(text, "GET_LENGTH", 0), Kind = CallKind.Normal, Self = toString, ResolvedType = int32, OwnerType = text };
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, length));
+
+        Assert.Equal(3, Emit(body, 0).Invoke(null, new object[] { 123 }));
+        Assert.Equal(2, Emit(body, 0).Invoke(null, new object[] { -5 }));
+    }
+
+    [Fact]
+    public void AnExceptionRaisedInATryBlockIsCaughtByItsHandler()
+    {
+        // r := 1; try raise new Exception('x') except on E: Exception do r := r + 6 end; exit r
+        var importer = (ᅂ.AssemblyImporter)project.Resolver;
+        TypeReference exception = importer.ResolveType("SYSTEM.EXCEPTION");
+        TypeReference text = importer.ResolveType("SYSTEM.STRING");
+        var constructors = new MethodList();
+        exception.GetConstructors(TypeFindMethodsMask.None, constructors);
+        MethodSymbol withMessage = null;
+        for (int i = 0; i < constructors.Count; i++)
+            if (constructors.GetItem(i).ParameterCount == 1 && constructors.GetItem(i).GetParameter(0).Type == text) withMessage = constructors.GetItem(i);
+        var creation = new CallNode { Method = withMessage, Kind = CallKind.Constructor, ResolvedType = exception, OwnerType = exception };
+        creation.Arguments.Add(new Constant(text, "x"), text, ParameterMode.Positional);
+
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 1)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ExprNodeD(tryNode) { Exception = creation };
+        tryNode.Symbol = new Symbol2(tryNode);
+        ExceptItem handler = tryNode.Symbol.Add();
+        handler.ExceptionType = exception;
+        handler.Variable = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = exception });
+        handler.Statement = new AssignNode(handler, Local(0), Add(Local(0), 6));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(7, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
+    private static MethodSymbol Find(TypeReference type, string name, int parameters)
+    {
+        var methods = new MethodList();
+        type.GetMethods(TypeFindMethodsMask.None, name, methods);
+        for (int i = 0; i < methods.Count; i++)
+            if (methods.GetItem(i).ParameterCount == parameters) return methods.GetItem(i);
+        return null;
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);
