@@ -21,6 +21,7 @@ namespace CodeModel.Tests
       "    fCount: Integer;\n" +
       "  public\n" +
       "    method Bar(x: Integer): String;\n" +
+      "    property Count: Integer read fCount;\n" +
       "  end;\n" +
       "\n" +
       "implementation\n" +
@@ -59,7 +60,8 @@ namespace CodeModel.Tests
 
       ڄ.MemberEntry[] members = null;
       type.GetMembers(ref members);
-      Assert.Equal(new[] { "fCount", "Bar" }, members.Select(m => m.Name).ToArray());
+      Assert.Equal(new[] { "fCount", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+      Assert.Equal(System.Reflection.MemberTypes.Property, members[2].MemberType);
 
       ڄ.MethodSymbol bar = (ڄ.MethodSymbol)members[1].Target;
       Assert.Equal(1, bar.ParameterCount);

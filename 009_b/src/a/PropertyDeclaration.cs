@@ -12,5 +12,14 @@ namespace a
 
     /// <summary>The property's name as written.</summary>
     b.QualifiedName Code { get; }
+
+    /// <summary>The property's name as written (Code).</summary>
+    b.QualifiedName Identifier { get; }
+
+    /// <summary>The property's type as written.</summary>
+    b.IReturnReference TypeNode { get; }
+
+    /// <summary>The attribute sections written before the property.</summary>
+    b.AttributeSectionCollection Attributes { get; }
   }
 }

@@ -249,8 +249,8 @@ namespace a
           for (int i = 0; i < field.NameCount; i++)
             list.Add(new FieldMember(field, i, this, provider));
         }
-        else if (child is b.PropertyDeclaration)
-          list.Add(new ParsedProperty((b.PropertyDeclaration)child, Document, this, provider));
+        else if (child is PropertyDeclaration)
+          list.Add(new ParsedProperty((PropertyDeclaration)child, Document, this, provider));
         else if (child is EventDeclaration)
           list.Add(new EventSymbol((EventDeclaration)child, this, provider));
         else if (child is EnumValueNode)

@@ -960,7 +960,7 @@ namespace a
         private a.ResultParameter _result;
         private CodeCompletionProvider _provider;
         private TypeReference _owner;
-        private b.PropertyDeclaration _node;
+        private a.PropertyDeclaration _node;
         private b.CodeDocument _document;
         private object _tag;
 
@@ -1054,7 +1054,7 @@ namespace a
             _parameters = list.ToArray();
         }
 
-        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
+        public ParsedProperty(a.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _node = aNode;
             _document = aDocument;
@@ -1132,7 +1132,7 @@ namespace a
 
         public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
-        public b.PropertyDeclaration Source { get { return _node; } }
+        public a.PropertyDeclaration Source { get { return _node; } }
 
         public b.SyntaxNode Node { get { return _node.Identifier; } }
 

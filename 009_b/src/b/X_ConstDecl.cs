@@ -463,6 +463,9 @@ namespace b
 		/// <summary>The property's name as written (what its accessors are named after).</summary>
 		public QualifiedName Code { get { return m_name; } }
 
+		/// <summary>The property's name as written (Code).</summary>
+		public QualifiedName Identifier { get { return m_name; } }
+
 		/// <summary>The parameter count (ParameterCount).</summary>
 		public int 䈟 { get { return m_parameters.Count; } }
 
