@@ -84,7 +84,13 @@ namespace a
         public SyntaxNode StartNode { get; set; }
 
         /// <summary>The node at the cursor offset itself.</summary>
-        public SyntaxNode NodeAtOffset { get; set; }
+        public SyntaxNode NodeAtOffset
+        {
+            get { return fNodeAtOffset ?? (Head != null ? Head.Node : null); }
+            set { fNodeAtOffset = value; }
+        }
+        // The node at the cursor when set apart from the chain; else the chain's first link's node.
+        private SyntaxNode fNodeAtOffset;
 
         /// <summary>The token node at the cursor.</summary>
         public SyntaxNode CurrentToken { get; set; }
