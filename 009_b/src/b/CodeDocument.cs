@@ -195,9 +195,9 @@ namespace b
         /// <summary>
         /// Makes the source types of a freshly parsed unit (a.SourceClass, one per declared type;
         /// a type written in parts in this document gets its parts joined) and lists them as the
-        /// document's Items. Each is registered with the host by its full name, unless another
-        /// document already holds that name, and added to pending, where the host links the
-        /// nested ones to their outer type.
+        /// document's Items. A top-level one is registered with the host by its full name, unless
+        /// another document already holds that name; every one is added to pending, where the host
+        /// links the nested ones to their outer type.
         /// </summary>
         public void CollectTypes(CompilationUnit unit, List<TypeReference> pending)
         {
@@ -219,7 +219,9 @@ namespace b
                     continue;
                 }
                 items.Add(type);
-                if (host != null)
+                // A type declared in another type's body is no global type: the host attaches it
+                // to its outer type from the pending list.
+                if (host != null && declaration.GetEnclosingSymbol() == null)
                 {
                     lock (host.GlobalTypes)
                     {
