@@ -243,13 +243,12 @@ namespace ڄ
     /// </summary>
     public abstract partial class TypeReference : SymbolOwner
     {
-        private string uniqueName;
         private readonly List<TypeReference> interfaces = new List<TypeReference>();
         private readonly List<GenericParameterSymbol> genericParameters = new List<GenericParameterSymbol>();
         private readonly List<GenericInstance> instantiations = new List<GenericInstance>();
         private readonly List<MemberDefinition> members = new List<MemberDefinition>();
         private Dictionary<int, TypeReference> multiDimArrays;
-        private int typeCode = -1;
+        private int typeCode = int.MinValue;
 
         /// <summary>The declaration this type was made from (a parse node or a metadata row).</summary>
         public object SourceElement { get { return RoslynSymbol; } }
@@ -260,10 +259,10 @@ namespace ڄ
         public void SetNames(string displayName, string key)
         {
             SetName(displayName, key);
-            uniqueName = key;
         }
 
-        public virtual string UniqueName { get { return uniqueName; } }
+        /// <summary>The key the resolver registers the type under: its upper-case Name, however it was named (SetName or SetNames).</summary>
+        public virtual string UniqueName { get { return Name; } }
 
         /// <summary>
         /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full
@@ -273,7 +272,7 @@ namespace ڄ
         {
             get
             {
-                if (typeCode < 0) typeCode = Helpers.GetTypeCode(FullName);
+                if (typeCode == int.MinValue) typeCode = Helpers.GetTypeCode(FullName);
                 return typeCode;
             }
             // ParserType gives a declared enum its code (203) when it parses it
