@@ -60,10 +60,10 @@ namespace a
       return FinishClassOfMemberDecl(context, items);
     }
 
-    /// <summary>Node kind Value129, an expression: a "var" keyword there aborts, otherwise the list is left open to the enclosing statement's items (CompleteExpression; FinishMemberDecl, which ends in FinishExpr = CompleteAt on the same link, would recurse).</summary>
+    /// <summary>Node kind Value129, an expression: the binary operators after a complete operand, else the expression's own items (FinishMemberDecl, which ends in FinishExpr).</summary>
     internal bool CompleteValue129(SymbolContext context, IDEListItemCollection items)
     {
-      return CompleteExpression(context, items);
+      return FinishMemberDecl(context, items);
     }
 
     /// <summary>Node kind Value109, an attribute section and an attribute (also 110; the handler reads the AttributeNode) (CompleteAttribute).</summary>
