@@ -35,6 +35,12 @@ namespace a
       RebuildAssemblies();
     }
 
+    /// <summary>Whether the project's code model is complete: every document has been parsed once (AllDocumentsLoaded).</summary>
+    public bool Initialized
+    {
+      get { return AllDocumentsLoaded(); }
+    }
+
     /// <summary>The folder of the framework's assemblies (CurrentPath).</summary>
     public string FrameworkFolder
     {

@@ -338,6 +338,44 @@ namespace b
         }
 
         /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit RootNode
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The source file's path (FilePath); a renamed file's new path is set here.</summary>
+        public string Filename
+        {
+            get { return filePath; }
+            set { filePath = value; }
+        }
+
+        /// <summary>The source text (Text): setting it schedules a parse of it.</summary>
+        public string Source
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        /// <summary>Reads the file's text again and parses it after the delay (ReadSource).</summary>
+        public void ReloadSource(int delay)
+        {
+            ReadSource(delay);
+        }
+
+        /// <summary>Reads the file's text again and parses it at once (a file no editor holds open may have changed on disk).</summary>
+        public void Refresh()
+        {
+            ReadSource(0);
+        }
+
+        /// <summary>The code model that resolves the document's names (Host).</summary>
+        public a.CodeCompletionProvider Resolver
+        {
+            get { return host; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
         public CompilationUnit ݚ
         {
             get { return unit; }

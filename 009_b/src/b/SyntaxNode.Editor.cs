@@ -12,6 +12,12 @@ namespace b
             get { return Root; }
         }
 
+        /// <summary>The node's token: where it stands in the source (Token).</summary>
+        public BranoMex.Prirara.TokenWrapper.TokenItem Info
+        {
+            get { return Token; }
+        }
+
         /// <summary>The node's parent (Parent).</summary>
         public SyntaxNode ᅭ
         {
