@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using Xunit;
+using ڄ;
+using ᅂ;
+
+/// <summary>A unit read by the parsers: its interface section (types and their members), then the bodies of its implementation section.</summary>
+public class ParserTests
+{
+    [Fact]
+    public void AUnitsDeclarationsAndImplementationsParseOntoItsClasses()
+    {
+        var project = new CompilerProject();
+        project.Resolver = new AssemblyImporter(project);
+        var messages = new List<string>();
+        project.MessageReceived += message => messages.Add(message.MessageToString());
+        const string source =
+            "namespace Demo;\n" +
+            "interface\n" +
+            "type\n" +
+            "  Shape = public class\n" +
+            "  private\n" +
+            "    fName: String;\n" +
+            "  public\n" +
+            "    constructor;\n" +
+            "    method Draw; virtual;\n" +
+            "    property Name: String read fName write fName;\n" +
+            "  end;\n" +
+            "  Handler = public delegate(sender: Object);\n" +
+            "implementation\n" +
+            "constructor Shape;\n" +
+            "begin\n" +
+            "end;\n" +
+            "method Shape.Draw;\n" +
+            "begin\n" +
+            "end;\n" +
+            "end.\n";
+
+        Assert.True(project.AddSource("demo.pas", source));
+        Session unit = project.FindSourceFile("demo.pas");
+        Assert.True(ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        // As the project's validation does before it reads the implementations.
+        unit.IsInterfaceSection = false;
+        Assert.True(ParseHelpers.TryParseMemberList(unit.RootScope));
+
+        Assert.Empty(messages);
+        var shape = (ClassSymbol)project.FindTypeByName("DEMO.SHAPE");
+        var draw = new MethodList();
+        shape.GetMethods(TypeFindMethodsMask.All, "DRAW", draw);
+        Assert.Equal(1, draw.Count);
+        Assert.NotNull(((MethodDefinition)draw.GetItem(0)).Body);
+        Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
+    }
+}
