@@ -255,14 +255,21 @@ namespace ڄ
         public OverloadResolver Resolver { get { return ModuleContext; } }
         MemberKind SymbolOwner.Accessibility { get { return MemberKind.Type; } }
 
+        private string uniqueName;
+
         /// <summary>Display name and the upper-case key the resolver registers the type under.</summary>
         public void SetNames(string displayName, string key)
         {
             SetName(displayName, key);
+            uniqueName = key;
         }
 
-        /// <summary>The key the resolver registers the type under: its upper-case Name, however it was named (SetName or SetNames).</summary>
-        public virtual string UniqueName { get { return Name; } }
+        /// <summary>
+        /// The key the resolver registers the type under: the one SetNames gave, else the upper-case
+        /// name a declaration gave it (Class.cs's SetName, as the parsers name a declared type);
+        /// null for an unnamed type (an array, an instance), which gets a key of its own.
+        /// </summary>
+        public virtual string UniqueName { get { return uniqueName ?? Name; } }
 
         /// <summary>
         /// The type's code for the built-in scalar types (see Helpers.GetTypeCode), found from its full
