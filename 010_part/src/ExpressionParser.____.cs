@@ -136,7 +136,7 @@ internal static class ResolutionRules {
         // extend current as a postfix step.
         if (current == null) {
             if (scope.CurrentMember != null || scope.Kind == ContextKind.FieldInitializer) {
-                if (scope.Session.Lexer.Token == TokenKind.Self) {
+                if (scope.Session.Lexer.SoftToken == TokenKind.Self) {
                     result = ParseThisReference(scope, ref current);
                     if (result != ResolveResult.NotFound) {
                         return result;
@@ -167,7 +167,7 @@ internal static class ResolutionRules {
                         return result;
                     }
                 }
-                if (scope.Session.Lexer.Token == TokenKind.Result) {
+                if (scope.Session.Lexer.SoftToken == TokenKind.Result) {
                     result = ParseThisCapture(scope, ref current);
                     if (result != ResolveResult.NotFound) {
                         return result;
@@ -311,7 +311,7 @@ internal static class ResolutionRules {
                     }
                 }
             } else {
-                if (scope.Session.Lexer.Token == TokenKind.New) {
+                if (scope.Session.Lexer.SoftToken == TokenKind.New) {
                     result = ParseCurrentTypeReference(scope, ref current);
                     if (result != ResolveResult.NotFound) {
                         return result;

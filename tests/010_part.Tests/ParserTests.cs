@@ -23,6 +23,7 @@ public class ParserTests
             "  public\n" +
             "    constructor;\n" +
             "    method Draw; virtual;\n" +
+            "    method Paint;\n" +
             "    property Name: String read fName write fName;\n" +
             "  end;\n" +
             "  Handler = public delegate(sender: Object);\n" +
@@ -31,6 +32,11 @@ public class ParserTests
             "begin\n" +
             "end;\n" +
             "method Shape.Draw;\n" +
+            "begin\n" +
+            "  self.Paint;\n" +
+            "  Paint;\n" +
+            "end;\n" +
+            "method Shape.Paint;\n" +
             "begin\n" +
             "end;\n" +
             "end.\n";
@@ -47,7 +53,9 @@ public class ParserTests
         var draw = new MethodList();
         shape.GetMethods(TypeFindMethodsMask.All, "DRAW", draw);
         Assert.Equal(1, draw.Count);
-        Assert.NotNull(((MethodDefinition)draw.GetItem(0)).Body);
+        // Both calls (on self and on the implied self) are statements of Draw's body.
+        var body = (BlockNode2)((MethodDefinition)draw.GetItem(0)).Body;
+        Assert.Equal(2, body.Count);
         Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
     }
 }

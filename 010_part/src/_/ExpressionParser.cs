@@ -470,7 +470,8 @@ namespace ᅂ
       }
       ExpressionNode Result;
       ڄ.UnaryNode newOp;
-      switch (scope.ݩ.ӱ.ڌ)
+      // new is a soft keyword (an identifier to the scanner with New as its keyword).
+      switch (scope.ݩ.ӱ.jnt == TokenKind.New ? TokenKind.New : scope.ݩ.ӱ.ڌ)
       {
         case TokenKind.Identifier:
         case TokenKind.Typeof:

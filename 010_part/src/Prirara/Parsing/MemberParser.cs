@@ -328,7 +328,11 @@ namespace ᅂ
                 }
                 else
                 {
-                    ParseHelpers.CheckDuplicateMember(name, upperName, context, span, false);
+                    if (owner.FindMember(upperName, null, CodeModel.LookupFlags.DeclaredOnly, false) != null)
+                    {
+                        context.Host.ReportError(span, OpCode.DuplicateIdentifier, name);
+                        context.Host.HasFatalError = true;
+                    }
                     constant.DeclaringType = owner;
                     owner.AddMember(constant);
                 }
