@@ -169,6 +169,7 @@ namespace b
         public void SetUnit(CompilationUnit unit)
         {
             this.unit = unit;
+            hasChanged = true;
             usings.Clear();
             interfaceUses = new StringCollection();
             implementationUses = new StringCollection();
@@ -186,14 +187,17 @@ namespace b
                 usings.Add(name);
             foreach (string name in implementationUses)
                 usings.Add(name);
+            EventHandler<CompilationUnitEventArgs> parsed = Parsed;
+            if (parsed != null)
+                parsed(this, new CompilationUnitEventArgs(unit));
         }
 
         /// <summary>
         /// Makes the source types of a freshly parsed unit (a.SourceClass, one per declared type;
         /// a type written in parts in this document gets its parts joined) and lists them as the
-        /// document's Items. Each is registered with the host by its full name, unless another
-        /// document already holds that name, and added to pending, where the host links the
-        /// nested ones to their outer type.
+        /// document's Items. A top-level one is registered with the host by its full name, unless
+        /// another document already holds that name; every one is added to pending, where the host
+        /// links the nested ones to their outer type.
         /// </summary>
         public void CollectTypes(CompilationUnit unit, List<TypeReference> pending)
         {
@@ -215,13 +219,15 @@ namespace b
                     continue;
                 }
                 items.Add(type);
-                if (host != null)
+                // A type declared in another type's body is no global type: the host attaches it
+                // to its outer type from the pending list.
+                if (host != null && declaration.GetEnclosingSymbol() == null)
                 {
                     lock (host.GlobalTypes)
                     {
                         TypeReference known;
-                        if (!host.GlobalTypes.TryGetValue(type.FullName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
-                            host.GlobalTypes[type.FullName] = type;
+                        if (!host.GlobalTypes.TryGetValue(type.UniqueName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
+                            host.GlobalTypes[type.UniqueName] = type;
                     }
                 }
                 if (pending != null)
@@ -283,6 +289,156 @@ namespace b
             {
                 if (state == ConstantKind.Updating)
                     state = ConstantKind.Value0;
+            }
+            EventHandler<CompilationUnitEventArgs> finished = CompilationFinished;
+            if (finished != null)
+                finished(this, new CompilationUnitEventArgs(parsed));
+        }
+
+        // The editor's names (012) for the document's state.
+
+        private bool hasChanged;
+
+        /// <summary>Raised when a new parse of the text is set (SetUnit), with the parsed unit.</summary>
+        public event EventHandler<CompilationUnitEventArgs> Parsed;
+
+        /// <summary>Raised when a parse has been taken into the code model (the host registered its types), with the unit.</summary>
+        public event EventHandler<CompilationUnitEventArgs> CompilationFinished;
+
+        /// <summary>The notice that the document's code model was built (CompilationFinished).</summary>
+        public event EventHandler<CompilationUnitEventArgs> Notify
+        {
+            add { CompilationFinished += value; }
+            remove { CompilationFinished -= value; }
+        }
+
+        /// <summary>The types the document declares (Items).</summary>
+        public List<TypeReference> Types
+        {
+            get { return items; }
+        }
+
+        /// <summary>The same as Parsed.</summary>
+        public event EventHandler<CompilationUnitEventArgs> ᇄ
+        {
+            add { Parsed += value; }
+            remove { Parsed -= value; }
+        }
+
+        /// <summary>The code model that owns the document (Host).</summary>
+        public a.CodeCompletionProvider __na40d2c8827daada3a854d3f2
+        {
+            get { return host; }
+        }
+
+        /// <summary>The last parse of the text (Unit): the document's compile result.</summary>
+        public CompilationUnit Root
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit RootNode
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The source file's path (FilePath); a renamed file's new path is set here.</summary>
+        public string Filename
+        {
+            get { return filePath; }
+            set { filePath = value; }
+        }
+
+        /// <summary>The source text (Text): setting it schedules a parse of it.</summary>
+        public string Source
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        /// <summary>Reads the file's text again and parses it after the delay (ReadSource).</summary>
+        public void ReloadSource(int delay)
+        {
+            ReadSource(delay);
+        }
+
+        /// <summary>Reads the file's text again and parses it at once (a file no editor holds open may have changed on disk).</summary>
+        public void Refresh()
+        {
+            ReadSource(0);
+        }
+
+        /// <summary>The code model that resolves the document's names (Host).</summary>
+        public a.CodeCompletionProvider Resolver
+        {
+            get { return host; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit ݚ
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit LatestCompileResult
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit ParsedUnit
+        {
+            get { return unit; }
+        }
+
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool HasCompileResult
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool Compiled
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Whether the text has been parsed once (IsLoaded).</summary>
+        public bool IsInitialized
+        {
+            get { return unit != null; }
+        }
+
+        /// <summary>Whether a parse is running now.</summary>
+        public bool IsUpdating
+        {
+            get { return state == ConstantKind.Updating; }
+        }
+
+        /// <summary>Whether a parse came in since the reader last cleared the flag (the editor refreshes its lists then).</summary>
+        public bool HasChanged
+        {
+            get { return hasChanged; }
+            set { hasChanged = value; }
+        }
+
+        /// <summary>
+        /// The source text. Setting it (an editor's buffer) replaces what was read from the file
+        /// and schedules a parse of it at once.
+        /// </summary>
+        public string Text
+        {
+            get { lock (this) return source ?? ""; }
+            set
+            {
+                lock (this)
+                {
+                    source = value;
+                    state = ConstantKind.Dirty;
+                }
+                UpdateQueue.Enqueue(this, DateTime.Now);
             }
         }
     }

@@ -60,9 +60,12 @@ namespace b
             DoParse();
         }
 
+        // A class, record or interface declaration is the kind (Value2) whose methods the unit
+        // matches to implementations and accessors (CompilationUnit.FindImplementation,
+        // IsAccessorOwner), as a class block's (Value0) are.
         protected override DeclarationKind GetDeclarationType()
         {
-            return DeclarationKind.Type;
+            return DeclarationKind.Value2;
         }
 
         protected override void DoParse()
@@ -143,6 +146,12 @@ namespace b
             get { return body; }
         }
 
+        /// <summary>The declared name as written (FullName).</summary>
+        public string Name
+        {
+            get { return FullName; }
+        }
+
         /// <summary>The name a method of the type is qualified with in its implementation: the name with its generic parameters.</summary>
         public string ᆌ
         {
@@ -210,6 +219,8 @@ namespace b
         protected override void DoParse()
         {
             SyntaxNode prefix = null;
+            // The visibility section the members are in (none before the first section keyword).
+            ScopeKind section = ScopeKind.Value0;
             while (!Reader.AtEnd)
             {
                 TokenList tokens = TakeCommentTokens();
@@ -226,6 +237,7 @@ namespace b
                     case TokenKind.Published:
                     case TokenKind.Strict:
                         AttachTokens(tokens);
+                        section = SectionOf(Reader.PeekKind(), section);
                         Consume(new VisibilityNode(Reader, Reader.Current));
                         continue;
                     case TokenKind.Class:
@@ -270,9 +282,38 @@ namespace b
                         prefix = null;
                         continue;
                 }
+                if (section != ScopeKind.Value0)
+                {
+                    DisplayNodeBase declaration = member as DisplayNodeBase;
+                    if (declaration != null)
+                        declaration.Visibility = section;
+                    FieldListNode fields = member as FieldListNode;
+                    if (fields != null)
+                        foreach (FieldNode field in fields.Fields)
+                            field.Visibility = section;
+                }
                 AddChild(member);
                 members.Add(member);
                 prefix = null;
+            }
+        }
+
+        /// <summary>The section a visibility keyword opens ("strict" keeps the one the next keyword names).</summary>
+        private static ScopeKind SectionOf(TokenKind keyword, ScopeKind current)
+        {
+            switch (keyword)
+            {
+                case TokenKind.Public:
+                case TokenKind.Published:
+                    return ScopeKind.Public;
+                case TokenKind.Private:
+                    return ScopeKind.Private;
+                case TokenKind.Protected:
+                    return ScopeKind.Protected;
+                case TokenKind.Assembly:
+                    return ScopeKind.Assembly;
+                default:
+                    return current;
             }
         }
 

@@ -111,6 +111,8 @@ public interface IFieldBuilder : IMemberReference {
   void SetFieldType(ITypeScope type);
   bool IsLiteral();
   void SetInitOnly(bool value);
+  /// <summary>A literal field's value (a constant of the field's type).</summary>
+  void SetConstant(object value);
 }
 
 /// <summary>
@@ -146,6 +148,8 @@ public interface IMethodBuilder : IReference, IStackBuilder {
   IGenericParamBuilder GetGenericParameter(int index);
   void EmitTypeToken(Core.IBuildInfo info);
   void EmitBranchTarget(IResourceWriter writer);
+  /// <summary>Makes the method the executable's entry point.</summary>
+  void DeclareEntryPoint();
 }
 
 /// <summary>

@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using App.Codegen;
+using BranoMex.Prirara.PERWAPI;
+using Xunit;
+using ڄ;
+
+/// <summary>A project's source type handed to the back end by the module emitter's walk, written and run.</summary>
+public class ModuleEmitterTests
+{
+    [Fact]
+    public void ASourceClassWithTwoFunctionsIsWrittenAndRuns()
+    {
+        var project = new ᅂ.CompilerProject();
+        var importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
+
+        // type Numbers = public class
+        //   class method Twice(n: Integer): Integer; begin Result := n + n end;
+        //   class method Quad(n: Integer): Integer; begin Result := Math.Abs(Twice(Twice(n))) end;
+        var type = new ClassSymbol(null, project);
+        type.SetNames("Sample.Numbers", "SAMPLE.NUMBERS");
+        type.ParentType = importer.ResolveType("SYSTEM.OBJECT");
+        type.IsPublic = true;
+        // [Obsolete] on the class
+        var obsoleteConstructors = new MethodList();
+        importer.ResolveType("SYSTEM.OBSOLETEATTRIBUTE").GetConstructors(TypeFindMethodsMask.All, obsoleteConstructors);
+        for (int i = 0; i < obsoleteConstructors.Count; i++)
+            if (obsoleteConstructors.GetItem(i).ParameterCount == 0) type.CustomAttributes.Add().Constructor = obsoleteConstructors.GetItem(i);
+        MethodDefinition twice = AddFunction(type, "Twice", int32);
+        ((BlockNode2)twice.Body).Add(new AssignNode(twice.Body, new DefaultValueNode(), new BinaryNode(new ArgumentLoad(0), new ArgumentLoad(0), int32, OperatorKind.Add)));
+        MethodDefinition quad = AddFunction(type, "Quad", int32);
+        var abs = new MethodList();
+        importer.ResolveType("SYSTEM.MATH").GetStaticMethods(TypeFindMethodsMask.All, "ABS", abs);
+        MethodSymbol absInt32 = null;
+        for (int i = 0; i < abs.Count; i++)
+            if (abs.GetItem(i).GetParameter(0).Type == int32) absInt32 = abs.GetItem(i);
+        ((BlockNode2)quad.Body).Add(new AssignNode(quad.Body, new DefaultValueNode(), Call(absInt32, Call(twice, Call(twice, new ArgumentLoad(0))))));
+
+        //   class property Eight: Integer read Quad(2);   (its read method get_Eight)
+        MethodDefinition getEight = AddFunction(type, "get_Eight", int32);
+        getEight.Parameters.Clear();
+        ((BlockNode2)getEight.Body).Add(new AssignNode(getEight.Body, new DefaultValueNode(), Call(quad, new CodeModel.ConstantInitializer(int32, 2))));
+        Prirara.Compiler.PropertyDefinition eight = type.CreateProperty();
+        eight.SetName("Eight", "EIGHT");
+        eight.IsStatic = true;
+        eight.Parameters.ResultType = int32;
+        eight.ContainingType = getEight;
+
+        //   const Limit = 100;
+        var limit = new ConstantSymbol();
+        limit.SetName("Limit", "LIMIT");
+        limit.FieldType = int32;
+        limit.Visibility = MemberVisibility.Public;
+        limit.Value = new CodeModel.ConstantInitializer(int32, 100).Value;
+        type.AddField(limit);
+
+        System.Type written = Write(project, new List<TypeReference> { type }).GetType("Sample.Numbers");
+        Assert.True(written.IsPublic);
+        Assert.NotNull(System.Activator.CreateInstance(written));
+        Assert.True(written.IsDefined(typeof(System.ObsoleteAttribute), false));
+        Assert.Equal(14, written.GetMethod("Twice").Invoke(null, new object[] { 7 }));
+        Assert.Equal(12, written.GetMethod("Quad").Invoke(null, new object[] { -3 }));
+        Assert.Equal(8, written.GetProperty("Eight").GetValue(null));
+        Assert.Equal(100, written.GetField("Limit").GetRawConstantValue());
+    }
+
+    [Fact]
+    public void ARecordAndADelegateAreWrittenSoTheRuntimeLoadsThem()
+    {
+        var project = new ᅂ.CompilerProject();
+        var importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
+
+        // type Point = record X: Integer; end;
+        var point = new ClassSymbol(null, project);
+        point.SetNames("Sample.Point", "SAMPLE.POINT");
+        point.IsPublic = true;
+        point.IsValueType = true;
+        FieldSymbol x = point.CreateField();
+        x.SetName("X", "X");
+        x.FieldType = int32;
+        x.Visibility = MemberVisibility.Public;
+
+        // type IntFunction = delegate(n: Integer): Integer;   (as TypeSynthesizer makes one: bodies empty)
+        var function = new ClassSymbol(null, project);
+        function.SetNames("Sample.IntFunction", "SAMPLE.INTFUNCTION");
+        function.IsPublic = true;
+        function.IsDelegate = true;
+        function.IsSealed = true;
+        function.ParentType = importer.ResolveType("SYSTEM.MULTICASTDELEGATE");
+        MethodDefinition constructor = function.CreateMethod();
+        constructor.SetName(".ctor", ".CTOR");
+        constructor.Kind = MethodKind2.Constructor;
+        constructor.Visibility = AccessLevel.Public;
+        constructor.Parameters.AddItem("object", "OBJECT", importer.ResolveType("SYSTEM.OBJECT"), ParameterMode.Positional);
+        constructor.Parameters.AddItem("method", "METHOD", importer.ResolveType("SYSTEM.INTPTR"), ParameterMode.Positional);
+        constructor.Body = new BlockNode2(null);
+        MethodDefinition invoke = function.CreateMethod();
+        invoke.SetName("Invoke", "INVOKE");
+        invoke.Flags = MethodFlags.Virtual;
+        invoke.Visibility = AccessLevel.Public;
+        invoke.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
+        invoke.Parameters.ResultType = int32;
+        invoke.Body = new BlockNode2(null);
+
+        Assembly written = Write(project, new List<TypeReference> { point, function });
+        System.Type pointType = written.GetType("Sample.Point");
+        Assert.True(pointType.IsValueType && pointType.IsSealed);
+        Assert.Equal(0, pointType.GetField("X").GetValue(System.Activator.CreateInstance(pointType)));
+        System.Type functionType = written.GetType("Sample.IntFunction");
+        System.Func<int, int> negate = n => -n;
+        System.Delegate wrapped = System.Delegate.CreateDelegate(functionType, negate.Target, negate.Method);
+        Assert.Equal(-5, wrapped.DynamicInvoke(5));
+    }
+
+    /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
+    private static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types)
+    {
+        var emitter = new ModuleEmitter(project, null);
+        emitter.SelectGenerator("DotNet");
+        emitter.Initialize();
+        emitter.IsLibrary = true;
+        var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
+        mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
+        emitter.SetCompilationParameter("References", new[] { mscorlib });
+        emitter.SetCompilationParameter("DebugMDB", false);
+        emitter.SetCompilationParameter("DebugPDB", false);
+        emitter.OutputName = Path.Combine(Path.GetTempPath(), "ModuleEmitterTests.dll");
+        Assert.True(emitter.Generator.Begin(emitter));
+        Assert.True(emitter.EmitTypes(types));
+        // Generate's own strong-name check stands between here and the file; the image is written directly.
+        var file = (PEFile)emitter.Generator.GetModule();
+        var image = new MemoryStream();
+        file.SetOutputStream(image);
+        file.WritePEFile(false);
+        emitter.Dispose();
+        return Assembly.Load(image.ToArray());
+    }
+
+    private static MethodDefinition AddFunction(ClassSymbol type, string name, TypeReference int32)
+    {
+        MethodDefinition method = type.CreateMethod();
+        method.SetName(name, name.ToUpperInvariant());
+        method.IsStatic = true;
+        method.Visibility = AccessLevel.Public;
+        method.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
+        method.Parameters.ResultType = int32;
+        method.Body = new BlockNode2(null);
+        return method;
+    }
+
+    private static CallNode Call(MethodSymbol method, ExpressionNode argument)
+    {
+        var call = new CallNode();
+        call.Method = method;
+        call.CallKind = CallKind.Direct;
+        call.Type = method.Result.Type;
+        call.Arguments.Add().Value = argument;
+        return call;
+    }
+}
