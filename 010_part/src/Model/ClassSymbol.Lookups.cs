@@ -65,13 +65,17 @@ namespace ڄ
             if (ParentType != null) ParentType.GetMethods(relation, name, list);
         }
 
-        /// <summary>The static methods among those GetMethods finds for the same relation.</summary>
+        /// <summary>
+        /// The static methods among those GetMethods finds for the same relation; one the list
+        /// already holds (the binders ask GetMethods and then GetStaticMethods into one list) is not
+        /// added again, or every static call would be ambiguous with itself.
+        /// </summary>
         public override void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList list)
         {
             MethodList all = new MethodList();
             GetMethods(relation, name, all);
             for (int i = 0; i < all.Count; i++)
-                if (all.GetItem(i).IsStatic) list.Add(all.GetItem(i));
+                if (all.GetItem(i).IsStatic && !list.ContainsSignature(all.GetItem(i))) list.Add(all.GetItem(i));
         }
 
         public override void GetConstructors(TypeFindMethodsMask mask, MethodList list)

@@ -2830,7 +2830,7 @@ namespace ᅂ {
                     return false;
             }
             if (value.ValueKind == ڄ.ValueKind.Constant) return true;
-            if (value.ValueKind == ڄ.ValueKind.Call) return (((ڄ.CallNode)value).Self == null) || IsPureValue(scope, ((ڄ.CallNode)value).Self);
+            if (value.ValueKind == ڄ.ValueKind.Call) return (((ڄ.CallNode)value).Expression == null) || IsPureValue(scope, ((ڄ.CallNode)value).Expression);
             if (value.ValueKind == ڄ.ValueKind.OutArgument) return IsPureValue(scope, ((ڄ.ByRefArgument)value).Inner);
             return false;
         }
