@@ -27,6 +27,12 @@ public class ParserTests
             "    property Name: String read fName write fName;\n" +
             "  end;\n" +
             "  Handler = public delegate(sender: Object);\n" +
+            "  Box<T> = public class\n" +
+            "    where T is class;\n" +
+            "  public\n" +
+            "    Value: T;\n" +
+            "    property First: T read Value;\n" +
+            "  end;\n" +
             "implementation\n" +
             "constructor Shape;\n" +
             "begin\n" +
@@ -57,5 +63,9 @@ public class ParserTests
         var body = (BlockNode2)((MethodDefinition)draw.GetItem(0)).Body;
         Assert.Equal(2, body.Count);
         Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
+        // A generic type gets the parameters its name declares, with their constraints.
+        TypeReference box = project.FindTypeByName("DEMO.BOX`1");
+        Assert.Equal(1, box.GenericParameterCount);
+        Assert.True(box.GetGenericParameter(0).IsReference);
     }
 }

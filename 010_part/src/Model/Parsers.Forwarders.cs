@@ -297,9 +297,12 @@ public static class DisplayContextParsers
                 Prirara.Compiler.PropertyDefinition property = context as Prirara.Compiler.PropertyDefinition;
                 if (property != null) return property.Parameters;
                 Prirara.Compiler.StatementList list = context as Prirara.Compiler.StatementList;
-                if (list != null) return list.Declaration;
+                if (list != null && list.Declaration != null) return list.Declaration;
                 global::ClassContainer container = context as global::ClassContainer;
-                return container == null ? null : container.Scope;
+                global::ItemList parameters = container == null ? null : container.Scope;
+                // A member with no parameter list of its own (a type's parameter list, a container)
+                // has none to look a name up in.
+                return parameters ?? new global::ItemList(null);
             }
         }
 

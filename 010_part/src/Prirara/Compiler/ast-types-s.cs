@@ -55,11 +55,11 @@ namespace Prirara.Compiler
 		public string Name { get { return ""; } }
 		public string QualifiedName { get { return ""; } }
 		/// <summary>
-		/// Count and Capacity hide the List members with "new". Code typed as StatementList sees 0,
-		/// while code holding it as List&lt;StatementItem&gt; sees the real count.
+		/// Count and Capacity are the list's: ParserType numbers a generic type's name by Count
+		/// ("Box`1") and checks its parameter names for duplicates over it.
 		/// </summary>
-		public new int Count { get { return 0; } }
-		public new int Capacity { get { return 0; } }
+		public new int Count { get { return base.Count; } }
+		public new int Capacity { get { return base.Capacity; } }
 		public IAttributeData ResolveAttribute(int index)
 		{
 			return null;

@@ -83,7 +83,7 @@ namespace ᅂ
                         result = false;
                     }
                     context.Unit.Tokenizer.Next();
-                    initializer = ExpressionParser.ParseFullExpression(context);
+                    initializer = ExpressionParser.ParseFullExpression(ValueContext(context));
                     if (initializer == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
@@ -302,7 +302,7 @@ namespace ᅂ
                     return false;
                 }
                 context.Unit.Tokenizer.Next();
-                ExpressionNode value = ExpressionParser.ParseFullExpression(context);
+                ExpressionNode value = ExpressionParser.ParseFullExpression(ValueContext(context));
                 if (value == null)
                 {
                     ParseHelpers.SkipToMemberBoundary(context);
@@ -569,7 +569,7 @@ namespace ᅂ
                     accessor = new EmptyNode();
                 else
                 {
-                    ExpressionNode value = ExpressionParser.ParseFullExpression(context);
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(ValueContext(context));
                     if (value == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
@@ -632,6 +632,20 @@ namespace ᅂ
         /// </summary>
         internal static ClassSymbol ParseType(ScopeContext context, Core.RoutineKind kind, bool isStatic, ClassSymbol type)
         {
+            // A generic type's parameters as its name declared them (ParseTypeName's list, the
+            // context's member while the declaration is read); a completed forward or partial type
+            // has them already.
+            List<Prirara.Compiler.StatementItem> typeParameters = context.CurrentMember as Prirara.Compiler.StatementList;
+            if (typeParameters != null && type.GenericParameterCount == 0)
+            {
+                for (int i = 0; i < typeParameters.Count; i++)
+                {
+                    BranoMex.Prirara.Compiler.GenericParam parameter = type.AddGenericParameter();
+                    parameter.SetParameterNo(i);
+                    parameter.SetNames(typeParameters[i].Label, typeParameters[i].QualifiedName);
+                    parameter.SetVariance(typeParameters[i].Value);
+                }
+            }
             if (context.Unit.Tokenizer.Token == TokenKind.OpenParen)
             {
                 context.Unit.Tokenizer.Next();
@@ -651,6 +665,17 @@ namespace ᅂ
                     context.Unit.Tokenizer.Next();
                 }
                 if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.CloseParen, OpCode.CloseRoundExpected))
+                    return null;
+                context.Unit.Tokenizer.Next();
+            }
+            // The constraints of a generic type's parameters ("where T is class, U has constructor;"),
+            // as a delegate's are read (ParseDelegateType).
+            if (context.Unit.Tokenizer.SoftToken == TokenKind.Where)
+            {
+                type.GenericConstraints = new GenericParameterList();
+                if (!ParseTypeParameters(context, type, type.GenericConstraints))
+                    return null;
+                if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     return null;
                 context.Unit.Tokenizer.Next();
             }
@@ -748,6 +773,16 @@ namespace ᅂ
                 if (!parsed && !SkipMember(context))
                     return null;
             }
+        }
+
+        // A value written in a type's body (a field's initializer, a constant, a property's
+        // accessor) is read with no member current: the expression parsers take a current member
+        // for a method, and while a generic type is declared the member is its parameter list.
+        private static ScopeContext ValueContext(ScopeContext context)
+        {
+            if (context.CurrentMember == null || context.CurrentMember is MethodDefinition)
+                return context;
+            return context.Derive(context.CurrentType);
         }
 
         // After an error inside a type's body: skips to the member's end and past its ";", so the
