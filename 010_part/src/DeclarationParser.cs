@@ -1545,10 +1545,12 @@ internal static class DeclarationParser
         {
             kind -= 3;
         }
-        if (context.Unit.Tokenizer.Token == TokenKind.OpenParen)
+        // A property's index parameters are written in brackets (property Items[i: Integer]: T).
+        TokenKind closing = isProperty && context.Unit.Tokenizer.Token == TokenKind.OpenBracket ? TokenKind.CloseBracket : TokenKind.CloseParen;
+        if (context.Unit.Tokenizer.Token == TokenKind.OpenParen || closing == TokenKind.CloseBracket)
         {
             context.Unit.Tokenizer.Next();
-            if (context.Unit.Tokenizer.Token != TokenKind.CloseParen)
+            if (context.Unit.Tokenizer.Token != closing)
             {
                 // Each iteration parses one group: attributes, one optional modifier (params, var,
                 // const or out), names, an optional type and an optional default.
@@ -1556,7 +1558,7 @@ internal static class DeclarationParser
                 {
                     if (!ParseHelpers.TryParseAttributesIfPresent(context, false))
                     {
-                        if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                        if (ParseHelpers.SkipUntilToken(context, closing))
                         {
                             break;
                         }
@@ -1588,7 +1590,7 @@ internal static class DeclarationParser
                     if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                     {
                         hasErrors = true;
-                        if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                        if (ParseHelpers.SkipUntilToken(context, closing))
                         {
                             break;
                         }
@@ -1605,7 +1607,7 @@ internal static class DeclarationParser
                         if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                         {
                             hasErrors = true;
-                            if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                            if (ParseHelpers.SkipUntilToken(context, closing))
                             {
                                 break;
                             }
@@ -1632,7 +1634,7 @@ internal static class DeclarationParser
                         if (type == null)
                         {
                             hasErrors = true;
-                            if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                            if (ParseHelpers.SkipUntilToken(context, closing))
                             {
                                 break;
                             }
@@ -1648,7 +1650,7 @@ internal static class DeclarationParser
                         {
                             context.Host.ReportError(context.Unit, OpCode.InitializerWithMultipleNames, "");
                             hasErrors = true;
-                            if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                            if (ParseHelpers.SkipUntilToken(context, closing))
                             {
                                 break;
                             }
@@ -1696,20 +1698,20 @@ internal static class DeclarationParser
                         {
                             context.Host.ReportError(context.Unit, OpCode.AttributesWithMultipleNames, "");
                             hasErrors = true;
-                            if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                            if (ParseHelpers.SkipUntilToken(context, closing))
                             {
                                 break;
                             }
                             return false;
                         }
                     }
-                    if (context.Unit.Tokenizer.Token == TokenKind.CloseParen)
+                    if (context.Unit.Tokenizer.Token == closing)
                     {
                         break;
                     }
                     if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemicolonOrParenExpected))
                     {
-                        if (ParseHelpers.SkipUntilToken(context, TokenKind.CloseParen))
+                        if (ParseHelpers.SkipUntilToken(context, closing))
                         {
                             break;
                         }
