@@ -168,18 +168,16 @@ namespace b
       for (int i = mc.Count - 1; i >= 0; i--)
       {
         ڄ.IConstant cns = mc[i];
-        // A constant is handed out as the compiler's constant it is (as GetConsts hands the list
-        // out); one that is no ConstantSymbol gives null.
         if (cns.NameHash == h && cns.NormalizedName == aName)
-          return cns as ڄ.ConstantSymbol;
+          return new GlobalConstant(cns);
       }
       return null;
     }
 
     public override ڄ.ConstantSymbol[] GetConsts(ڄ.TypeFindMethodsMask aKind)
     {
-      // Uses "as", so the result is null if the array's runtime type is not ConstantSymbol[].
-      return mc.ToArray() as ڄ.ConstantSymbol[];
+      // Each constant is handed out as the compiler's symbol standing for it (GlobalConstant).
+      return mc.ConvertAll(c => (ڄ.ConstantSymbol)new GlobalConstant(c)).ToArray();
     }
 
     public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
@@ -202,9 +200,8 @@ namespace b
       for (int i = mb.Count - 1; i >= 0; i--)
       {
         IPropertyElement v = mb[i];
-        // Likewise a variable is handed out as the compiler's field it is; null otherwise.
         if (v.Index == h && v.NormalizedName == aName)
-          return v as ڄ.FieldSymbol;
+          return new GlobalVariable(v);
       }
       return null;
     }
