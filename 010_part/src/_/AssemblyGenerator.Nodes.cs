@@ -186,7 +186,7 @@ namespace Ӕ
 
         public void SetBaseType(ITypeScope type)
         {
-            this.Definition.SetSuperType(AssemblyGenerator.ResolveType(type, true) as MetaDataItem);
+            this.Definition.SetSuperType(AssemblyGenerator.ResolveType(type, false) as MetaDataItem);
         }
 
         public void SetSerializable(bool value)
@@ -343,6 +343,11 @@ namespace Ӕ
         }
 
         public PropertyDefBuilder Property { get; private set; }
+
+        public void Define(ITypeScope type, IReference getter, IReference setter)
+        {
+            this.Property.SetAccessors(AssemblyGenerator.ResolveType(type, true), getter == null ? null : ((MethodDefinitionNode)getter).Method, setter == null ? null : ((MethodDefinitionNode)setter).Method);
+        }
     }
 
     internal class EventNode : IEventBuilder
@@ -353,6 +358,12 @@ namespace Ӕ
         }
 
         public EventDefBuilder Event { get; private set; }
+
+        public void Define(ITypeScope type, IReference adder, IReference remover, IReference raiser)
+        {
+            this.Event.SetAccessors(AssemblyGenerator.ResolveType(type, true), adder == null ? null : ((MethodDefinitionNode)adder).Method,
+                remover == null ? null : ((MethodDefinitionNode)remover).Method, raiser == null ? null : ((MethodDefinitionNode)raiser).Method);
+        }
     }
 
     /// <summary>A local variable slot of a method body; its type is set before the locals are committed.</summary>
@@ -364,6 +375,12 @@ namespace Ӕ
         }
 
         public ParameterTypeBuilder Local { get; private set; }
+
+        public void Define(string name, ITypeScope type)
+        {
+            this.Local.Name = name;
+            this.Local.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+        }
     }
 
     /// <summary>A parameter of a method defined here; it is created unnamed and untyped.</summary>
@@ -375,6 +392,12 @@ namespace Ӕ
         }
 
         public Param Parameter { get; private set; }
+
+        public void Define(string name, ITypeScope type)
+        {
+            this.Parameter.Name = name;
+            this.Parameter.Type = type == null ? null : AssemblyGenerator.ResolveType(type, true);
+        }
     }
 
     /// <summary>A generic parameter of a method (owner null) or of a type defined here.</summary>
