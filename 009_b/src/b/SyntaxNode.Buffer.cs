@@ -4,6 +4,12 @@ namespace b
     // hold under other names.
     public abstract partial class SyntaxNode
     {
+        /// <summary>The node's text as written, for generated code (GetString(false), as ᇭ gives it).</summary>
+        public string ToSource()
+        {
+            return GetString(false);
+        }
+
         /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
         public NamedSymbol EnclosingContainer()
         {
@@ -100,6 +106,12 @@ public static class BufferNodeNames
 
     extension(b.TypeNameNode name)
     {
+        /// <summary>The name's last part with its generic arguments (LeafName): a method implementation's own name.</summary>
+        public string Name
+        {
+            get { return name.LeafName; }
+        }
+
         /// <summary>The name as written, with its qualifier and without generic arguments (GetString(false)).</summary>
         public string FullName
         {
@@ -210,6 +222,15 @@ public static class BufferNodeNames
         public b.ParseNode Body
         {
             get { return variable.Expression; }
+        }
+    }
+
+    extension(a.SourceClass type)
+    {
+        /// <summary>The declaration node of the type's part at the index (Declarations[index]).</summary>
+        public b.NamedSymbol GetNode(int index)
+        {
+            return type.Declarations[index];
         }
     }
 }

@@ -35,3 +35,8 @@ global using ConstSectionNode = b.Clause;
 // provider itself, a.CodeCompletionProvider.
 global using ResolveContext = a.SymbolContext;
 global using TypeFormatter = a.CodeCompletionProvider;
+// What a resolved member's definition node comes from: a member built from source (SourceMember:
+// its Node) is a.ISourceElement, a type declared in source, in one or more parts (SourceDeclarations:
+// Declarations, GetNode) a.SourceClass.
+global using SourceMember = a.ISourceElement;
+global using SourceDeclarations = a.SourceClass;
