@@ -40,3 +40,6 @@ global using TypeFormatter = a.CodeCompletionProvider;
 // Declarations, GetNode) a.SourceClass.
 global using SourceMember = a.ISourceElement;
 global using SourceDeclarations = a.SourceClass;
+// A type declared in source, whose declaration node go-to-definition navigates to (SourceTypeInfo:
+// Node), is a.SourceTypeBase.
+global using SourceTypeInfo = a.SourceTypeBase;
