@@ -233,4 +233,13 @@ public static class BufferNodeNames
             return type.Declarations[index];
         }
     }
+
+    extension(b.CodeDocument document)
+    {
+        /// <summary>The project's model that resolves the document's names (Host).</summary>
+        public a.CodeCompletionProvider Resolver
+        {
+            get { return document.Host; }
+        }
+    }
 }
