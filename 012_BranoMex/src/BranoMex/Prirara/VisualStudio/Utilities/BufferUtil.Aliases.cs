@@ -43,3 +43,11 @@ global using SourceDeclarations = a.SourceClass;
 // A type declared in source, whose declaration node go-to-definition navigates to (SourceTypeInfo:
 // Node), is a.SourceTypeBase.
 global using SourceTypeInfo = a.SourceTypeBase;
+// A call's argument (Argument: IsVar, IsOut, Value) is b.Argument, and the expression it holds
+// (ExpressionNode, what the resolver types) b.ParseNode.
+global using Argument = b.Argument;
+global using ExpressionNode = b.ParseNode;
+// A list of members the resolver collects (MemberList: GetItem, Count, Clear) is ڄ.MethodList, and
+// a type's field lookup mask (VarFlags: All) ڄ.TypeFindMethodsMask.
+global using MemberList = ڄ.MethodList;
+global using VarFlags = ڄ.TypeFindMethodsMask;
