@@ -330,6 +330,11 @@ namespace b {
     Clause = ConstSection,
     VariableDeclaration = LocalDeclaration,
     GenericArguments = 㽽,
+    // BufferUtil's: a type reference (b.TypeNameNode, the node its help keyword climbs to), and an
+    // operator's declaration in a class — the class body makes a b.MethodNode for it, so no node
+    // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
+    TypeReference = Value157,
+    OperatorDeclaration = 390,
   }
 
   /// <summary>
