@@ -30,5 +30,17 @@ public static class BufferStepNames
 		{
 			return provider.GetContext(document, node, ignoreInvalid, skipToParent);
 		}
+
+		/// <summary>What the name at a node of the document stands for: a member, a type or a parameter (the provider's GetSymbolAt).</summary>
+		public ڄ.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
+		{
+			return provider.GetSymbolAt(document, node);
+		}
+
+		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>
+		public string TypeToString(a.SymbolContext context, ڄ.TypeReference type)
+		{
+			return provider.FormatContextTypeName(context, type);
+		}
 	}
 }
