@@ -51,3 +51,7 @@ global using ExpressionNode = b.ParseNode;
 // a type's field lookup mask (VarFlags: All) ڄ.TypeFindMethodsMask.
 global using MemberList = ڄ.MethodList;
 global using VarFlags = ڄ.TypeFindMethodsMask;
+// A uses clause (UsesClauseNode) is b.NameListNode, and a type's generic parameter list
+// (GenericParameterList, NamedSymbol.GenericParameters) b.ParameterList.
+global using UsesClauseNode = b.NameListNode;
+global using GenericParameterList = b.ParameterList;

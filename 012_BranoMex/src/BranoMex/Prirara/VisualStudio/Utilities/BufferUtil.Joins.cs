@@ -43,4 +43,19 @@ public static class BufferStepNames
 			return provider.FormatContextTypeName(context, type);
 		}
 	}
+
+	extension(a.CodeCompletionProvider)
+	{
+		/// <summary>The documentation summary of a method (GetDocSummary: a source member's own text, else the XML documentation's).</summary>
+		public static string GetDocumentation(ڄ.MethodSymbol method)
+		{
+			return a.CodeCompletionProvider.GetDocSummary(method);
+		}
+
+		/// <summary>The documentation summary of a type (GetDocSummary).</summary>
+		public static string GetDocumentation(ڄ.TypeReference type)
+		{
+			return a.CodeCompletionProvider.GetDocSummary(type);
+		}
+	}
 }
