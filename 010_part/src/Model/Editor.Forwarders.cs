@@ -22,7 +22,7 @@ namespace ڄ
     }
 }
 
-/// <summary>The buffer editor's name for a member's result (it reads it without importing ڄ).</summary>
+/// <summary>The buffer editor's names for a member's result and a symbol's key (it reads them without importing ڄ).</summary>
 public static class EditorMemberNames
 {
     extension(ڄ.IParameterizedMember member)
@@ -31,6 +31,15 @@ public static class EditorMemberNames
         public ڄ.ParameterSymbol ReturnValue
         {
             get { return member.Result; }
+        }
+    }
+
+    extension(ڄ.Symbol symbol)
+    {
+        /// <summary>The name as the lookups key it (upper case: an accessor's is "GET_" or "SET_" and the property's name).</summary>
+        public string RawName
+        {
+            get { return ڄ.Helpers.ToUpperFast(symbol.Name); }
         }
     }
 }

@@ -71,6 +71,9 @@ namespace SyntaxTree
 		public ParseContext First { get { return Count > 0 ? this[0] : null; } }
 		public ParseContext Last { get { return Count > 0 ? this[Count - 1] : null; } }
 
+		/// <summary>The line's last part (Last), as the indentation scan steps back to the line above.</summary>
+		public ParseContext LastToken { get { return Last; } }
+
 		public ParseContext GetToken(int index)
 		{
 			return this[index];
@@ -126,6 +129,12 @@ namespace SyntaxTree
 	/// </summary>
 	public class LineList : Collection<LineState>
 	{
+		/// <summary>The parts of the line at the index (this[line]).</summary>
+		public LineState GetLine(int line)
+		{
+			return this[line];
+		}
+
 		/// <summary>The index-th part on line, or null when the line or the part is not there.</summary>
 		public ParseContext GetToken(int line, int index)
 		{
