@@ -48,7 +48,7 @@ public partial class BufferUtil : CodeEditorBase
 		for (int i = 0; i < text.Length; i++)
 		{
 			if (text[i] == '\t')
-				NextTabStop(ref position.Column);
+				NextTabStop(ref position.y);
 			else
 				position.Column = position.Column + 1;
 		}
