@@ -242,4 +242,13 @@ public static class BufferNodeNames
             get { return document.Host; }
         }
     }
+
+    extension(b.KeywordRegistry)
+    {
+        /// <summary>The language's reserved words (Keywords, case-insensitive), as a generated header escapes a type name that is one.</summary>
+        public static b.KeywordTable Reserved
+        {
+            get { return b.KeywordRegistry.Keywords; }
+        }
+    }
 }

@@ -55,3 +55,5 @@ global using VarFlags = ڄ.TypeFindMethodsMask;
 // (GenericParameterList, NamedSymbol.GenericParameters) b.ParameterList.
 global using UsesClauseNode = b.NameListNode;
 global using GenericParameterList = b.ParameterList;
+// The language's keyword tables (Keywords: Reserved) are b.KeywordRegistry's.
+global using Keywords = b.KeywordRegistry;
