@@ -195,9 +195,9 @@ namespace b
         /// <summary>
         /// Makes the source types of a freshly parsed unit (a.SourceClass, one per declared type;
         /// a type written in parts in this document gets its parts joined) and lists them as the
-        /// document's Items. Each is registered with the host by its full name, unless another
-        /// document already holds that name, and added to pending, where the host links the
-        /// nested ones to their outer type.
+        /// document's Items. A top-level one is registered with the host by its full name, unless
+        /// another document already holds that name; every one is added to pending, where the host
+        /// links the nested ones to their outer type.
         /// </summary>
         public void CollectTypes(CompilationUnit unit, List<TypeReference> pending)
         {
@@ -219,13 +219,15 @@ namespace b
                     continue;
                 }
                 items.Add(type);
-                if (host != null)
+                // A type declared in another type's body is no global type: the host attaches it
+                // to its outer type from the pending list.
+                if (host != null && declaration.GetEnclosingSymbol() == null)
                 {
                     lock (host.GlobalTypes)
                     {
                         TypeReference known;
-                        if (!host.GlobalTypes.TryGetValue(type.FullName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
-                            host.GlobalTypes[type.FullName] = type;
+                        if (!host.GlobalTypes.TryGetValue(type.UniqueName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
+                            host.GlobalTypes[type.UniqueName] = type;
                     }
                 }
                 if (pending != null)
@@ -333,6 +335,44 @@ namespace b
         public CompilationUnit Root
         {
             get { return unit; }
+        }
+
+        /// <summary>The last parse of the text (Unit).</summary>
+        public CompilationUnit RootNode
+        {
+            get { return unit; }
+        }
+
+        /// <summary>The source file's path (FilePath); a renamed file's new path is set here.</summary>
+        public string Filename
+        {
+            get { return filePath; }
+            set { filePath = value; }
+        }
+
+        /// <summary>The source text (Text): setting it schedules a parse of it.</summary>
+        public string Source
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        /// <summary>Reads the file's text again and parses it after the delay (ReadSource).</summary>
+        public void ReloadSource(int delay)
+        {
+            ReadSource(delay);
+        }
+
+        /// <summary>Reads the file's text again and parses it at once (a file no editor holds open may have changed on disk).</summary>
+        public void Refresh()
+        {
+            ReadSource(0);
+        }
+
+        /// <summary>The code model that resolves the document's names (Host).</summary>
+        public a.CodeCompletionProvider Resolver
+        {
+            get { return host; }
         }
 
         /// <summary>The last parse of the text (Unit).</summary>
