@@ -445,6 +445,11 @@ namespace b {
       public int Line;
       public int Column;
 
+      /// <summary>The column within the line (Column), as the editor's caret calls it.</summary>
+      public int LinePos {
+        get { return Column; }
+      }
+
       public SourcePosition(int line, int column) : this() {
           Line = line;
           Column = column;

@@ -23,3 +23,15 @@ namespace ڄ
         public virtual AttributeCollection Attributes { get { return null; } }
     }
 }
+
+namespace BranoMex.Prirara.TokenWrapper
+{
+    public partial class TokenItem
+    {
+        /// <summary>The column the token starts at (StartColumn): where the editor's keyword states put their insertion.</summary>
+        public int Position
+        {
+            get { return StartColumn; }
+        }
+    }
+}
