@@ -127,5 +127,11 @@ namespace DesignTime
     {
       get { return GetDesignerUpdater(); }
     }
+
+    /// <summary>The builder of the designer's second file (DesignerUpdater), as the design-time generator writes to it.</summary>
+    public IUnitBuilder AlternateSourceUpdater
+    {
+      get { return GetDesignerUpdater(); }
+    }
   }
 }
