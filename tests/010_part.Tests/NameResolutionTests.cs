@@ -158,34 +158,4 @@ public class NameResolutionTests
         Assert.Equal("Main", main.Name);
         Assert.True(main.IsStatic);
     }
-
-    [Fact]
-    public void AMethodBodysCallBindsToTheFrameworkOverload()
-    {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
-        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // InitializeSystemTypes (behind the key check) sets the system types; the body below
-        // needs these three: a string literal's, a condition's and the root class.
-        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
-        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
-        project.AddSource("hello.pas", "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method ConsoleApp.Main;\nbegin\n  System.Console.WriteLine('Hello');\nend;\nend.");
-        Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
-        // ValidateProject's steps after the interface: the unit leaves its interface, the types
-        // resolve, the implementation's bodies are parsed.
-        unit.IsInterfaceSection = false;
-        Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
-
-        Assert.Empty(project.Messages);
-        MethodDefinition main = ((ClassSymbol)project.FindTypeByName("HELLO.CONSOLEAPP")).GetMethod(0);
-        CallNode call = Assert.IsType<CallNode>(((AssignNode)((BlockNode2)main.Body)[0]).Value);
-        Assert.Equal("System.Console", call.Method.DeclaringType.FullName);
-        Assert.Equal("WriteLine", call.Method.Name);
-        Assert.Equal("System.String", call.Method.GetParameter(0).Type.FullName);
-    }
 }
-

@@ -106,6 +106,16 @@ namespace ᅂ
                 call.Method = candidates.GetItem(0);
             }
             MethodSymbol method = call.Method;
+            // A static method named through its type (System.Console.WriteLine) is called with no
+            // receiver: the type stays the call's owner, and a plain call becomes a static one.
+            if (method.IsStatic && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
+            {
+                if (call.OwnerType == null)
+                    call.OwnerType = ((LocalVariableExpression)call.Self).Type;
+                call.Self = null;
+                if (call.Kind == CallKind.Normal)
+                    call.Kind = CallKind.Static;
+            }
             int parameterCount = method.ParameterCount;
             bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
             if (call.Arguments.Count > parameterCount && !hasParams)

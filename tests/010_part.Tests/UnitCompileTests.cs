@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using App.Codegen;
+using BranoMex.Prirara.PERWAPI;
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// A source unit compiled behind the key checks (InitializeSystemTypes' and Generate's stay in
+/// force): parsed, resolved, bound, handed to the back end, written and run.
+/// </summary>
+public class UnitCompileTests
+{
+    [Fact]
+    public void AHelloUnitIsCompiledAndItsMainPrintsHello()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // InitializeSystemTypes sets the system types behind its check; this unit needs three:
+        // a string literal's, a condition's and the root class.
+        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
+        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
+        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        Assert.True(project.AddSource("hello.pas",
+            "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method ConsoleApp.Main;\nbegin\n  System.Console.WriteLine('Hello');\nend;\nend."));
+
+        // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
+        // of the interface) the types, the implementation's bodies and the member signatures.
+        Session unit = project.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        unit.IsInterfaceSection = false;
+        Assert.True(project.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(project.ResolveMemberSignatures());
+        Assert.Empty(project.Messages);
+        ClassSymbol app = (ClassSymbol)project.FindTypeByName("HELLO.CONSOLEAPP");
+        CallNode call = Assert.IsType<CallNode>(((AssignNode)((BlockNode2)app.GetMethod(0).Body)[0]).Value);
+        Assert.Equal("System.String", call.Method.GetParameter(0).Type.FullName);
+
+        var emitter = new ModuleEmitter(project, null);
+        emitter.SelectGenerator("DotNet");
+        emitter.Initialize();
+        emitter.IsLibrary = true;
+        var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
+        mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
+        emitter.SetCompilationParameter("References", new[] { mscorlib });
+        emitter.SetCompilationParameter("DebugMDB", false);
+        emitter.SetCompilationParameter("DebugPDB", false);
+        emitter.OutputName = Path.Combine(Path.GetTempPath(), "UnitCompileTests.dll");
+        Assert.True(emitter.Generator.Begin(emitter));
+        Assert.True(emitter.EmitTypes(new List<TypeReference> { app }));
+        var file = (PEFile)emitter.Generator.GetModule();
+        var image = new MemoryStream();
+        file.SetOutputStream(image);
+        file.WritePEFile(false);
+        emitter.Dispose();
+
+        MethodInfo main = Assembly.Load(image.ToArray()).GetType("Hello.ConsoleApp").GetMethod("Main");
+        var output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try { main.Invoke(null, null); }
+        finally { System.Console.SetOut(console); }
+        Assert.Equal("Hello" + System.Environment.NewLine, output.ToString());
+    }
+}
