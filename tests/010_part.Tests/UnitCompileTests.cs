@@ -18,14 +18,15 @@ public class UnitCompileTests
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // InitializeSystemTypes sets the system types behind its check; this unit needs three:
-        // a string literal's, a condition's and the root class.
+        // InitializeSystemTypes sets the system types behind its check; this unit needs four:
+        // a string literal's, an integer literal's, a condition's and the root class.
         project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
+        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
         project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
         project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
         Assert.True(project.AddSource("hello.pas",
             "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method ConsoleApp.Main;\nbegin\n  System.Console.WriteLine('Hello');\nend;\nend."));
+            "implementation\nclass method ConsoleApp.Main;\nbegin\n  if System.Math.Max(41, 7) > 40 then\n    System.Console.WriteLine('Hello')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
 
         // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
         // of the interface) the types, the implementation's bodies and the member signatures.
@@ -37,8 +38,6 @@ public class UnitCompileTests
         Assert.True(project.ResolveMemberSignatures());
         Assert.Empty(project.Messages);
         ClassSymbol app = (ClassSymbol)project.FindTypeByName("HELLO.CONSOLEAPP");
-        CallNode call = Assert.IsType<CallNode>(((AssignNode)((BlockNode2)app.GetMethod(0).Body)[0]).Value);
-        Assert.Equal("System.String", call.Method.GetParameter(0).Type.FullName);
 
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");

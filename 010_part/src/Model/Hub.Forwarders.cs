@@ -63,6 +63,12 @@ namespace ڄ
 
     public sealed partial class Helpers
     {
+        /// <summary>&lt;, &lt;=, &gt; or &gt;=: the comparisons ExpressionParser chains into a range (a &lt; b &lt; c).</summary>
+        public static bool IsRelationalOperator(OperatorKind op)
+        {
+            return op == OperatorKind.Less || op == OperatorKind.LessOrEqual || op == OperatorKind.Greater || op == OperatorKind.GreaterOrEqual;
+        }
+
         /// <summary>A documentation reference's name as the lookups key it: upper-case, as written.</summary>
         public static string UnqualifiedNameWithSpecialization(string name)
         {

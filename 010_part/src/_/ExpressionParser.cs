@@ -224,46 +224,46 @@ namespace ᅂ
           switch (opType)
           {
             case TokenKind.GreaterOrEqual:
-              connectType = (ڄ.OperatorKind)11;
+              connectType = ڄ.OperatorKind.GreaterOrEqual;
               break;
             case TokenKind.LessOrEqual:
-              connectType = (ڄ.OperatorKind)12;
+              connectType = ڄ.OperatorKind.LessOrEqual;
               break;
             case TokenKind.GreaterThan:
-              connectType = (ڄ.OperatorKind)13;
+              connectType = ڄ.OperatorKind.Greater;
               break;
             case TokenKind.LessThan:
-              connectType = (ڄ.OperatorKind)14;
+              connectType = ڄ.OperatorKind.Less;
               break;
             case TokenKind.Equal:
-              connectType = (ڄ.OperatorKind)15;
+              connectType = ڄ.OperatorKind.Equal;
               break;
             case TokenKind.NotEqual:
-              connectType = (ڄ.OperatorKind)16;
+              connectType = ڄ.OperatorKind.NotEqual;
               break;
             case TokenKind.In:
-              connectType = (ڄ.OperatorKind)19;
+              connectType = ڄ.OperatorKind.In;
               break;
             case TokenKind.Is:
               if (optionalOpType)
               {
-                connectType = (ڄ.OperatorKind)20;
+                connectType = ڄ.OperatorKind.IsNot;
               }
               else
               {
-                connectType = (ڄ.OperatorKind)17;
+                connectType = ڄ.OperatorKind.Is;
               }
 
               break;
             default:
-              connectType = (ڄ.OperatorKind)0;
+              connectType = ڄ.OperatorKind.Add;
               break;
           }
 
           // A comparison chained after another comparison, such as a < b < c, is first offered to
           // BuildRangeExpression with the earlier operands; a null result falls back to an
           // ordinary nested binary node.
-          if ((connectType >= (ڄ.OperatorKind)11) && (connectType <= (ڄ.OperatorKind)14) && (Result is ڄ.BinaryNode) && ((ڄ.BinaryNode)Result).jje >= (ڄ.OperatorKind)11 && ((ڄ.BinaryNode)Result).jje <= (ڄ.OperatorKind)14)
+          if (ڄ.Helpers.IsRelationalOperator(connectType) && (Result is ڄ.BinaryNode) && ڄ.Helpers.IsRelationalOperator(((ڄ.BinaryNode)Result).jje))
           {
             var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((ڄ.BinaryNode)Result).jjf, ((ڄ.BinaryNode)Result).jjg, on2, ((ڄ.BinaryNode)Result).jje, connectType, scope.ݩ);
             if (grouped != null)
@@ -283,7 +283,7 @@ namespace ᅂ
 
           // For the negated form of operator 53 the new binary node is wrapped in a negation unary
           // node.
-          if (connectType == (ڄ.OperatorKind)19)
+          if (connectType == ڄ.OperatorKind.In)
           {
             if (optionalOpType)
             {
@@ -330,19 +330,19 @@ namespace ᅂ
         switch (opType)
         {
           case TokenKind.Plus:
-            connectType = (ڄ.OperatorKind)0;
+            connectType = ڄ.OperatorKind.Add;
             break;
           case TokenKind.Minus:
-            connectType = (ڄ.OperatorKind)1;
+            connectType = ڄ.OperatorKind.Subtract;
             break;
           case TokenKind.Or:
-            connectType = (ڄ.OperatorKind)9;
+            connectType = ڄ.OperatorKind.Or;
             break;
           case TokenKind.Xor:
-            connectType = (ڄ.OperatorKind)10;
+            connectType = ڄ.OperatorKind.Xor;
             break;
           default:
-            connectType = (ڄ.OperatorKind)0;
+            connectType = ڄ.OperatorKind.Add;
             break;
         }
 
@@ -350,7 +350,7 @@ namespace ᅂ
         // constants, the right text is joined onto the left constant and no node is built. For
         // example, a constant "ab" followed by a constant "c" becomes one constant "abc". A left
         // character constant is retyped to the common type so that it can hold the joined text.
-        if ((connectType == (ڄ.OperatorKind)0) && (Result.ValueKind == ڄ.ValueKind.Constant) && (on.ValueKind == ڄ.ValueKind.Constant))
+        if ((connectType == ڄ.OperatorKind.Add) && (Result.ValueKind == ڄ.ValueKind.Constant) && (on.ValueKind == ڄ.ValueKind.Constant))
         {
           if (((CodeModel.ConstantInitializer)Result).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)Result).Value.ڎ == 2)
           {
@@ -417,31 +417,31 @@ namespace ᅂ
         switch (opType)
         {
           case TokenKind.Asterisk:
-            connectType = (ڄ.OperatorKind)4;
+            connectType = ڄ.OperatorKind.Multiply;
             break;
           case TokenKind.Slash:
-            connectType = (ڄ.OperatorKind)2;
+            connectType = ڄ.OperatorKind.Divide;
             break;
           case TokenKind.And:
-            connectType = (ڄ.OperatorKind)8;
+            connectType = ڄ.OperatorKind.And;
             break;
           case TokenKind.Div:
-            connectType = (ڄ.OperatorKind)3;
+            connectType = ڄ.OperatorKind.IntDivide;
             break;
           case TokenKind.Mod:
-            connectType = (ڄ.OperatorKind)5;
+            connectType = ڄ.OperatorKind.Modulo;
             break;
           case TokenKind.Shl:
-            connectType = (ڄ.OperatorKind)6;
+            connectType = ڄ.OperatorKind.ShiftLeft;
             break;
           case TokenKind.Shr:
-            connectType = (ڄ.OperatorKind)7;
+            connectType = ڄ.OperatorKind.ShiftRight;
             break;
           case TokenKind.As:
-            connectType = (ڄ.OperatorKind)18;
+            connectType = ڄ.OperatorKind.As;
             break;
           default:
-            connectType = (ڄ.OperatorKind)0;
+            connectType = ڄ.OperatorKind.Add;
             break;
         }
 
