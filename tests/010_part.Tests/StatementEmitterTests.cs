@@ -22,6 +22,10 @@ public class StatementEmitterTests
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         int32 = importer.ResolveType("SYSTEM.INT32");
         boolean = importer.ResolveType("SYSTEM.BOOLEAN");
+        // what InitializeSystemTypes gives the project (array indexes are made Int32; the back end's
+        // helper classes derive from Object)
+        project.Int32ValueType = int32;
+        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
     }
 
     [Fact]
@@ -197,6 +201,29 @@ public class StatementEmitterTests
         Assert.Equal(7, Emit(body, 1).Invoke(null, new object[] { 0 }));
     }
 
+    [Fact]
+    public void AnArrayIsCreatedWrittenAndRead()
+    {
+        // a := new Integer[n]; a[n - 1] := 5; exit a[n - 1] + n
+        TypeReference array = int32.GetAsSimpleArray();
+        var creation = new ArrayAccessNode { Type = array };
+        creation.Dimensions.Add(new ArgumentLoad(0), int32, ParameterMode.Positional);
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), creation));
+        body.Add(new AssignNode(body, Element(), new Constant(int32, 5)));
+        body.Add(new ReferenceTemp(body, new BinaryNode(Element(), new ArgumentLoad(0), int32, OperatorKind.Add)));
+
+        Assert.Equal(8, Emit(body, new[] { array }).Invoke(null, new object[] { 3 }));
+    }
+
+    /// <summary>l0[n - 1]</summary>
+    private ArgumentsNode Element()
+    {
+        var element = new ArgumentsNode { ArrayOperand = Local(0) };
+        element.Add(new BinaryNode(new ArgumentLoad(0), new Constant(int32, 1), int32, OperatorKind.Subtract));
+        return element;
+    }
+
     private static MethodSymbol Find(TypeReference type, string name, int parameters)
     {
         var methods = new MethodList();
@@ -219,11 +246,20 @@ public class StatementEmitterTests
     /// <summary>static function F(n: Integer): Integer with the given Integer locals, the last one Result, around body.</summary>
     private MethodInfo Emit(BlockNode2 body, int locals)
     {
+        var types = new TypeReference[locals];
+        for (int i = 0; i < locals; i++)
+            types[i] = int32;
+        return Emit(body, types);
+    }
+
+    /// <summary>static function F(n: Integer): Integer with locals of the given types, then Result, around body.</summary>
+    private MethodInfo Emit(BlockNode2 body, TypeReference[] locals)
+    {
         var method = new MethodDefinition();
         method.IsStatic = true;
         method.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
-        for (int i = 0; i < locals; i++)
-            method.Locals.AddItem("l" + i, "L" + i, int32, ParameterMode.Positional);
+        for (int i = 0; i < locals.Length; i++)
+            method.Locals.AddItem("l" + i, "L" + i, locals[i], ParameterMode.Positional);
         int result = method.Locals.Count;
         method.Locals.AddItem("Result", "RESULT", int32, ParameterMode.Positional);
 
