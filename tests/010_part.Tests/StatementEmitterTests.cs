@@ -224,6 +224,21 @@ public class StatementEmitterTests
         return element;
     }
 
+    [Fact]
+    public void AnExitInsideATryBlockLeavesItThroughItsFinallyPart()
+    {
+        // r := 1; try exit 3 finally r := r + 10 end; exit r   (returns 3: the finally part runs after the exit's value is set)
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 1)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ReferenceTemp(tryNode, new Constant(int32, 3));
+        tryNode.Second = new AssignNode(tryNode, Local(0), Add(Local(0), 10));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(3, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
     private static MethodSymbol Find(TypeReference type, string name, int parameters)
     {
         var methods = new MethodList();
@@ -277,7 +292,12 @@ public class StatementEmitterTests
         var builder = new MethodDefinitionNode((AssemblyGenerator)module.Generator, written);
         var context = new EmitContext { Builder = builder, Resolver = project, Module = module, Scope = method, ResultNode = new ConstantHandle(result) };
         builder.BeginCode(context);
+        // as ModuleEmitter.EmitBody: exit jumps to the end, where Result is returned
+        context.ExitLabel = builder.GetCodeGen();
         Assert.True(ㅐ.EmitStatement(context, body));
+        builder.SetCodeGen(context.ExitLabel);
+        context.ExitLabel = null;
+        Assert.True(ㅐ.EmitStatement(context, new ReferenceTemp(body, null)));
         builder.SetMaxStack(context.MaxStack);
         // the locals, with the temporaries the emitter declared
         var declared = new ParameterTypeBuilder[method.Locals.Count];

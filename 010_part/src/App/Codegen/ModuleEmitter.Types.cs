@@ -158,7 +158,13 @@ namespace App.Codegen
             if (method.Parameters.ResultType != null)
                 context.ResultNode = new ConstantHandle(method.AllocateTemp(method.Parameters.ResultType));
             builder.BeginCode(context);
-            if (!ㅐ.EmitStatement(context, method.Body) || !ㅐ.EmitStatement(context, new ReferenceTemp(method.Body, null)))
+            // exit jumps to the body's end (a leave out of a try block), where Result is returned
+            context.ExitLabel = builder.GetCodeGen();
+            if (!ㅐ.EmitStatement(context, method.Body))
+                return false;
+            builder.SetCodeGen(context.ExitLabel);
+            context.ExitLabel = null;
+            if (!ㅐ.EmitStatement(context, new ReferenceTemp(method.Body, null)))
                 return false;
             builder.AddLocals(method.Locals.Count);
             for (int i = 0; i < method.Locals.Count; i++)
