@@ -91,7 +91,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class PropertyDefBuilder
+    public partial class PropertyDefBuilder
     {
         internal readonly PropertyDefinition Definition;
 
@@ -101,7 +101,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public class EventDefBuilder
+    public partial class EventDefBuilder
     {
         internal readonly EventDefinition Definition;
 
@@ -113,6 +113,13 @@ namespace BranoMex.Prirara.PERWAPI
 
     public partial class FieldDefBuilder
     {
+        /// <summary>A literal field's value.</summary>
+        public void SetConstant(object value)
+        {
+            this.Definition.Constant = value;
+            this.Definition.HasDefault = true;
+        }
+
         public FieldDefFlags GetFieldFlags()
         {
             return (FieldDefFlags) this.Definition.Attributes;

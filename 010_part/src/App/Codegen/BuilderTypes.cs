@@ -154,15 +154,25 @@ public interface ILocalBuilder {
 }
 
 public interface IGenericParamBuilder {
+  /// <summary>A type the argument must derive from or implement.</summary>
+  void AddConstraint(ITypeScope type);
+  /// <summary>The class, record (value type) and new() constraints.</summary>
+  void SetKindConstraints(bool referenceType, bool valueType, bool defaultConstructor);
 }
 
 public interface IEnumMemberBuilder {
+  /// <summary>The member's value, of the enum's underlying type.</summary>
+  void SetConstant(object value);
 }
 
 public interface IPropertyBuilder {
+  /// <summary>The property's type and its read and write methods (either may be null).</summary>
+  void Define(ITypeScope type, IReference getter, IReference setter);
 }
 
 public interface IEventBuilder {
+  /// <summary>The event's delegate type and its add, remove and raise methods (raise may be null).</summary>
+  void Define(ITypeScope type, IReference adder, IReference remover, IReference raiser);
 }
 
 /// <summary>A custom attribute: its constructor and its encoded arguments.</summary>

@@ -1,0 +1,37 @@
+// The buffer editor's names for the code model's (009) parse-tree declarations: the type
+// declaration a node lies in (ContainerNode: what SyntaxNode.EnclosingContainer, the code model's
+// FindName, answers; a class block, an enum, an alias or a delegate) is b.NamedSymbol; a class,
+// record or interface declaration with a member body, into which members are inserted
+// (MarkerItem), is b.Scope.
+global using ContainerNode = b.NamedSymbol;
+global using MarkerItem = b.Scope;
+global using ContainerKind = b.ContainerKind;
+// A member with a declaring type and a type of its own (MetaTypedMember: field, method, property,
+// event; DeclaringType, MemberType) is ڄ.MemberDefinition; a property (MetaProperty: ReadMethod,
+// WriteMethod) ڄ.IProperty.
+global using MetaTypedMember = ڄ.MemberDefinition;
+global using MetaProperty = ڄ.IProperty;
+// Parse-tree nodes by the code model's class names: a node that is no code (TriviaNode: a comment,
+// a directive block, skipped or list text; IsCodeNode false) is b.TokenGroupNode, a comment
+// (CommentNode) b.CommentNode, an identifier (IdentifierNode) b.Identifier, a one-token node
+// (TokenNode) b.TokenNode, a type section (TypeSection) b.TypeSection.
+global using TriviaNode = b.TokenGroupNode;
+global using CommentNode = b.CommentNode;
+global using IdentifierNode = b.Identifier;
+global using TokenNode = b.TokenNode;
+global using TypeSection = b.TypeSection;
+// An operator's declaration in a class (OperatorDeclarationNode: Header) is b.MethodNode, which a
+// class body makes for "operator" as for the other routine keywords (b.Scope).
+global using OperatorDeclarationNode = b.MethodNode;
+// More nodes by the code model's class names: a class body (TypeBodyNode) b.TypeBodyNode, a keyword
+// (KeywordNode) b.KeywordNode, an expression or statement node (ParseNode) b.ParseNode, a const
+// section (ConstSectionNode) b.Clause.
+global using TypeBodyNode = b.TypeBodyNode;
+global using KeywordNode = b.KeywordNode;
+global using ParseNode = b.ParseNode;
+global using ConstSectionNode = b.Clause;
+// The resolver's context at a node (ResolveContext: what CreateContext gives) is a.SymbolContext;
+// the resolver as it instantiates a member's type for its owner (TypeFormatter.Instantiate) is the
+// provider itself, a.CodeCompletionProvider.
+global using ResolveContext = a.SymbolContext;
+global using TypeFormatter = a.CodeCompletionProvider;
