@@ -175,17 +175,8 @@ public class StatementEmitterTests
     public void AnExceptionRaisedInATryBlockIsCaughtByItsHandler()
     {
         // r := 1; try raise new Exception('x') except on E: Exception do r := r + 6 end; exit r
-        var importer = (ᅂ.AssemblyImporter)project.Resolver;
-        TypeReference exception = importer.ResolveType("SYSTEM.EXCEPTION");
-        TypeReference text = importer.ResolveType("SYSTEM.STRING");
-        var constructors = new MethodList();
-        exception.GetConstructors(TypeFindMethodsMask.None, constructors);
-        MethodSymbol withMessage = null;
-        for (int i = 0; i < constructors.Count; i++)
-            if (constructors.GetItem(i).ParameterCount == 1 && constructors.GetItem(i).GetParameter(0).Type == text) withMessage = constructors.GetItem(i);
-        var creation = new CallNode { Method = withMessage, Kind = CallKind.Constructor, ResolvedType = exception, OwnerType = exception };
-        creation.Arguments.Add(new Constant(text, "x"), text, ParameterMode.Positional);
-
+        CallNode creation = NewException();
+        TypeReference exception = creation.ResolvedType;
         var body = new BlockNode2(null);
         body.Add(new AssignNode(body, Local(0), new Constant(int32, 1)));
         var tryNode = new PairNode(body);
@@ -237,6 +228,44 @@ public class StatementEmitterTests
         body.Add(new ReferenceTemp(body, Local(0)));
 
         Assert.Equal(3, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
+    [Fact]
+    public void AHandlersWhereConditionDecidesWhetherItTakesTheException()
+    {
+        // r := 0; try raise new Exception('x') except on E: Exception where n > 0 do r := 1 end; exit r
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ExprNodeD(tryNode) { Exception = NewException() };
+        tryNode.Symbol = new Symbol2(tryNode);
+        ExceptItem handler = tryNode.Symbol.Add();
+        handler.ExceptionType = NewException().ResolvedType;
+        handler.Variable = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = handler.ExceptionType });
+        handler.Value = new BinaryNode(new ArgumentLoad(0), new Constant(int32, 0), boolean, OperatorKind.Greater);
+        handler.Statement = new AssignNode(handler, Local(0), new Constant(int32, 1));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        MethodInfo f = Emit(body, 1);
+        Assert.Equal(1, f.Invoke(null, new object[] { 1 }));
+        Assert.IsType<System.Exception>(Assert.Throws<TargetInvocationException>(() => f.Invoke(null, new object[] { 0 })).InnerException);
+    }
+
+    /// <summary>new Exception('x')</summary>
+    private CallNode NewException()
+    {
+        var importer = (ᅂ.AssemblyImporter)project.Resolver;
+        TypeReference exception = importer.ResolveType("SYSTEM.EXCEPTION");
+        TypeReference text = importer.ResolveType("SYSTEM.STRING");
+        var constructors = new MethodList();
+        exception.GetConstructors(TypeFindMethodsMask.None, constructors);
+        MethodSymbol withMessage = null;
+        for (int i = 0; i < constructors.Count; i++)
+            if (constructors.GetItem(i).ParameterCount == 1 && constructors.GetItem(i).GetParameter(0).Type == text) withMessage = constructors.GetItem(i);
+        var creation = new CallNode { Method = withMessage, Kind = CallKind.Constructor, ResolvedType = exception, OwnerType = exception };
+        creation.Arguments.Add(new Constant(text, "x"), text, ParameterMode.Positional);
+        return creation;
     }
 
     private static MethodSymbol Find(TypeReference type, string name, int parameters)

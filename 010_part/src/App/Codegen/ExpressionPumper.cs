@@ -1190,9 +1190,9 @@ namespace App.Codegen
     /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
-    /// with, using and locking, try with its except and finally parts, exit, raise, break,
-    /// continue, goto and labels. The others (yield, an except handler's where filter) are
-    /// reported as an internal error (S + their kind).
+    /// with, using and locking, try with its except (and where filters) and finally parts, exit,
+    /// raise, break, continue, goto and labels. yield is reported as an internal error (S + its
+    /// kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1522,24 +1522,40 @@ namespace App.Codegen
             for (var i = 0; result && i < handlers.Count; i++)
             {
                 var handler = handlers[i];
+                var type = context.Module.GetTypeRef(handler.ExceptionType ?? context.Resolver.FindType("SYSTEM.OBJECT"));
+                object filter = null;
                 if (handler.Value != null)
                 {
-                    context.Resolver.ReportError(handler, Metadata.OpCode.GenInternalError, "S" + (int)handler.Kind);
-                    return false;
-                }
-                var type = context.Module.GetTypeRef(handler.ExceptionType ?? context.Resolver.FindType("SYSTEM.OBJECT"));
-                context.Builder.BeginCatch(block, type);
-                context.AdjustStack(1);
-                if (handler.Variable == null)
-                {
+                    // on E: T where condition: a filter takes the exception when it is a T (stored
+                    // in the variable) and the condition holds; the handler then drops it
+                    context.Builder.BeginFilter(block);
+                    context.AdjustStack(1);
+                    var typed = context.Builder.GetCodeGen();
+                    var decided = context.Builder.GetCodeGen();
+                    context.Builder.EmitIsInst(type);
+                    context.Builder.Emit(StackOp.Dup);
+                    context.AdjustStack(1);
+                    context.Builder.EmitBranch(ScopeKind.IfTrue, typed);
+                    context.Builder.Emit(StackOp.Pop);
+                    context.Builder.EmitInt32(0);
+                    context.Builder.EmitBranch(ScopeKind.Always, decided);
+                    context.Builder.SetCodeGen(typed);
+                    context.AdjustStack(-1);
+                    if (!StoreException(context, handler) || !CodeGenerator.EmitNode(context, handler.Value, EmitMode.get_value))
+                        return false;
+                    context.Builder.SetCodeGen(decided);
+                    filter = context.Builder.EndFilter(block);
+                    context.AdjustStack(-1);
+                    context.Builder.BeginFilterHandler(block);
+                    context.AdjustStack(1);
                     context.Builder.Emit(StackOp.Pop);
                     context.AdjustStack(-1);
                 }
                 else
                 {
-                    if (handler.Variable.Target.Value == null)
-                        handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
-                    if (!CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value))
+                    context.Builder.BeginCatch(block, type);
+                    context.AdjustStack(1);
+                    if (!StoreException(context, handler))
                         return false;
                 }
                 context.TryDepth++;
@@ -1547,10 +1563,27 @@ namespace App.Codegen
                 if (result)
                     context.Builder.EmitBranch(ScopeKind.Leave, end);
                 context.TryDepth--;
-                context.Builder.EndCatch(block, type);
+                if (filter != null)
+                    context.Builder.EndFilterHandler(block, filter);
+                else
+                    context.Builder.EndCatch(block, type);
             }
             context.Builder.SetCodeGen(end);
             return result;
+        }
+
+        /// <summary>The caught exception on the stack stored in the handler's variable, or dropped when it has none.</summary>
+        private static Boolean StoreException(EmitContext context, ExceptItem handler)
+        {
+            if (handler.Variable == null)
+            {
+                context.Builder.Emit(StackOp.Pop);
+                context.AdjustStack(-1);
+                return true;
+            }
+            if (handler.Variable.Target.Value == null)
+                handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
+            return CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value);
         }
 
         /// <summary>
