@@ -29,11 +29,6 @@ namespace a
       return LoadAssembly(fileName, external);
     }
 
-    /// <summary>Loads the referenced assemblies again, mscorlib from the framework folder (RebuildAssemblies).</summary>
-    public void InitAssemblies()
-    {
-      RebuildAssemblies();
-    }
 
     /// <summary>The folder of the framework's assemblies (CurrentPath).</summary>
     public string FrameworkFolder

@@ -1,0 +1,73 @@
+namespace a
+{
+  using System.Reflection;
+
+  // The provider's assembly references under the names Visual Studio's project model (012's
+  // ProjectInfo) reads them: each forwards to the provider's own member.
+  public partial class CodeCompletionProvider
+  {
+    /// <summary>The referenced assemblies by path (the provider's reference table).</summary>
+    public BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary References
+    {
+      get { return ㇶ; }
+    }
+
+    /// <summary>Whether the assembly at path is referenced (IsAssemblyLoaded).</summary>
+    public bool HasReference(string path)
+    {
+      return IsAssemblyLoaded(path);
+    }
+
+    /// <summary>The key of the reference to the same assembly as the file at path (FindAssemblyKey); null for none.</summary>
+    public string FindReference(string path)
+    {
+      return FindAssemblyKey(path);
+    }
+
+    /// <summary>Drops the reference to the assembly at path (UnloadAssembly).</summary>
+    public void AssemblyHasBeenDeleted(string path)
+    {
+      UnloadAssembly(path);
+    }
+
+    /// <summary>A reference's full path, its variables expanded (ExpandPathVariables), as the table keys it.</summary>
+    public string AssemblyFullPath(string path)
+    {
+      return ExpandPathVariables(path);
+    }
+
+    /// <summary>The name of the referenced assembly at path (GetAssemblyName); null when it is not referenced.</summary>
+    public AssemblyName AssemblyNameOf(string path)
+    {
+      return GetAssemblyName(path);
+    }
+
+    /// <summary>Whether a reference's XML documentation beside it is loaded with it.</summary>
+    public bool CheckXmlDocOnLoad
+    {
+      get { return 㿷; }
+      set { 㿷 = value; }
+    }
+
+    /// <summary>
+    /// While the project loads, references are collected without rebuilding the type table after
+    /// each one; clearing it rebuilds once when a reference came in meanwhile.
+    /// </summary>
+    public bool Loading
+    {
+      get { return 㿮; }
+      set
+      {
+        㿮 = value;
+        if (!value && 㿫)
+          RebuildAssemblies();
+      }
+    }
+
+    /// <summary>Makes the next lookups read assemblies' documentation afresh (ClearDocCache), as after a framework change.</summary>
+    public static void InitAssemblies()
+    {
+      ClearDocCache();
+    }
+  }
+}
