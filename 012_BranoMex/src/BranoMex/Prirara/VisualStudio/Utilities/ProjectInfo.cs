@@ -23,6 +23,17 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
   using Metadata;
   using BuildNotifier;
   using App.Interop;
+  // The code model's names this file reads a type's members under (010's model, 009's source elements).
+  using TypeEntry = ڄ.TypeReference;
+  using ElementList = ڄ.MethodList;
+  using MemberVisibility = ڄ.TypeFindMethodsMask;
+  using MethodEntry = ڄ.MethodSymbol;
+  using PropertyEntry = ڄ.IProperty;
+  using VariableEntry = ڄ.FieldSymbol;
+  using ConstantEntry = ڄ.ConstantSymbol;
+  using EventAccessorKind = ڄ.EventProcKind;
+  using MetadataMember = a.ISourceElement;
+  using MetadataType = a.SourceTypeBase;
   
 #pragma warning disable 1591, 1573
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
