@@ -2,8 +2,8 @@ namespace a
 {
   using System.Reflection;
 
-  // The provider's assembly references under the names Visual Studio's project model (012's
-  // ProjectInfo) reads them: each forwards to the provider's own member.
+  // The provider's files and assembly references under the names Visual Studio's project model
+  // (012's ProjectInfo) reads them: each forwards to the provider's own member.
   public partial class CodeCompletionProvider
   {
     /// <summary>The referenced assemblies by path (the provider's reference table).</summary>
@@ -62,6 +62,32 @@ namespace a
         if (!value && 㿫)
           RebuildAssemblies();
       }
+    }
+
+    /// <summary>The conditional defines, ';'-separated (SetConditionalDefines): every file is parsed again.</summary>
+    public void SetConditionals(string defines)
+    {
+      SetConditionalDefines(defines);
+    }
+
+    /// <summary>Reads every file's source again (ReloadAllUnits), once the project has loaded.</summary>
+    public void LoadFileModels()
+    {
+      ReloadAllUnits();
+    }
+
+    /// <summary>Something outside the files changed (a build, the references): every file is parsed again soon.</summary>
+    public void OccurrencesChanged()
+    {
+      foreach (b.CodeDocument document in ChildScopes.Values)
+        document.ScheduleLoad(1000);
+    }
+
+    /// <summary>Drops every file of the project with the types it declared (RemoveDocument).</summary>
+    public void ClearFileList()
+    {
+      foreach (b.CodeDocument document in new System.Collections.Generic.List<b.CodeDocument>(ChildScopes.Values))
+        RemoveDocument(document);
     }
 
     /// <summary>Makes the next lookups read assemblies' documentation afresh (ClearDocCache), as after a framework change.</summary>
