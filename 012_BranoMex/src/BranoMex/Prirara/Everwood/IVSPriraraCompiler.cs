@@ -18,9 +18,9 @@ namespace BranoMex.Prirara.Everwood
 		void SetReferences(string includeFile, StringCollection references);
 
 		/// <summary>
-		/// Answers for a project platform name (ProjectInfo.DisableDebugLaunch).
+		/// Answers for the project's target platform (the code model's Platform; ProjectInfo.DisableDebugLaunch).
 		/// </summary>
-		bool IsSupported(string platform);
+		bool IsSupported(a.TargetPlatform platform);
 	}
 
 	[ComVisible(true)]
