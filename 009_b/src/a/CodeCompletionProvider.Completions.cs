@@ -82,12 +82,36 @@ namespace a
     }
 
     /// <summary>
-    /// Completes an expression at the current link (Compiler2's name for CompleteAt): a handler that
-    /// moved Context.Link inward continues the completion there.
+    /// Completes an expression where the link is (Compiler2's handlers end here when nothing more
+    /// particular applies): the members of the type the code is in (instance members only from an
+    /// instance member), then the types and namespaces in scope (AddDefaultCompletions).
     /// </summary>
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
-      return CompleteAt(context, items);
+      // After "x." (or on the name typed after it) the members of x's type are the answer.
+      b.SyntaxNode dot = context.CurrentNode;
+      if (dot != null && !(dot is b.MemberAccessNode))
+        dot = dot.PrevSibling(true) as b.MemberAccessNode;
+      if (dot != null && dot.Parent is b.ParseNode)
+        return CompleteMemberAccess(context, (b.ParseNode)dot.Parent, dot, items);
+      items.NonExclusive = true;
+      // The locals before the cursor (parameters, variables, constants) come first.
+      ResolveContext(context);
+      foreach (object local in context.Items)
+      {
+        string name = LocalName(local);
+        if (!string.IsNullOrEmpty(name))
+          items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
+      }
+      if (context.Scope != null)
+      {
+        ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
+        if (member == null || !member.IsStatic)
+          AddMembers(context, context.Scope, context.Scope, false, items);
+        AddMembers(context, context.Scope, context.Scope, true, items);
+      }
+      AddDefaultCompletions(context, items);
+      return true;
     }
 
     /// <summary>
@@ -141,6 +165,44 @@ namespace a
 {
   public partial class CodeCompletionProvider
   {
+    /// <summary>The name a local of the request is written with (a parameter's, a variable's or a constant's); null for another element.</summary>
+    private static string LocalName(object local)
+    {
+      b.ISymbolReference reference = local as b.ISymbolReference;
+      if (reference != null) return reference.RawName;
+      ڄ.IConstant constant = local as ڄ.IConstant;
+      if (constant != null) return constant.RawName;
+      ڄ.ParameterSymbol parameter = local as ڄ.ParameterSymbol;
+      return parameter != null ? parameter.Name : null;
+    }
+
+    /// <summary>
+    /// The members of what the designator's parts before the dot evaluate to: the static ones of
+    /// a type named there, else the instance ones of the value's type. False when that part does
+    /// not evaluate.
+    /// </summary>
+    internal bool CompleteMemberAccess(SymbolContext context, b.ParseNode designator, b.SyntaxNode dot, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    {
+      ResolveContext(context);
+      ڄ.ExpressionNode value = null;
+      b.SyntaxNode segment = designator.GetFirstChild();
+      while (segment != null && segment != dot)
+      {
+        b.SyntaxNode before = segment;
+        value = ProcessSyntaxNode(context, designator, value, ref segment);
+        if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment == before)
+          break;
+      }
+      if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment != dot)
+        return false;
+      ڄ.ClassReference named = value as ڄ.ClassReference;
+      ڄ.TypeReference type = named != null ? named.ReferencedType : GetArgumentType((ڄ.DisplayContext)null, value);
+      if (type == null)
+        return false;
+      AddMembers(context, type, type, named != null, items);
+      return true;
+    }
+
     /// <summary>Collects the locals, parameters and constants declared before the limit (CollectLocalItems).</summary>
     internal void CollectLocalSymbols(SymbolContext context, ChainLink limit)
     {

@@ -60,7 +60,7 @@ namespace a
       return FinishClassOfMemberDecl(context, items);
     }
 
-    /// <summary>Node kind Value129, an expression (the handler offers the binary operators after a Value129 operand) (FinishMemberDecl).</summary>
+    /// <summary>Node kind Value129, an expression: the binary operators after a complete operand, else the expression's own items (FinishMemberDecl, which ends in FinishExpr).</summary>
     internal bool CompleteValue129(SymbolContext context, IDEListItemCollection items)
     {
       return FinishMemberDecl(context, items);
@@ -294,9 +294,10 @@ namespace a
       return CompleteNothing(context, items);
     }
 
+    /// <summary>Node kind Value173, a type reference (b.IReturnReference) (CompleteTypeReference).</summary>
     internal bool CompleteValue173(SymbolContext context, IDEListItemCollection items)
     {
-      return CompleteNothing(context, items);
+      return CompleteTypeReference(context, items);
     }
 
     internal bool CompleteValue174(SymbolContext context, IDEListItemCollection items)

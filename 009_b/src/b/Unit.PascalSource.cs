@@ -950,7 +950,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement
+    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement, ڄ.IEntity
     {
         private string _upperName;
         private int _nameHash;
@@ -960,7 +960,7 @@ namespace a
         private a.ResultParameter _result;
         private CodeCompletionProvider _provider;
         private TypeReference _owner;
-        private b.PropertyDeclaration _node;
+        private a.PropertyDeclaration _node;
         private b.CodeDocument _document;
         private object _tag;
 
@@ -1054,7 +1054,7 @@ namespace a
             _parameters = list.ToArray();
         }
 
-        public ParsedProperty(b.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
+        public ParsedProperty(a.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _node = aNode;
             _document = aDocument;
@@ -1104,6 +1104,9 @@ namespace a
 
         public bool IsStatic { get { return DisplayNode.IsClassMember; } }
 
+        /// <summary>The access the property is declared with (Accessibility), as a completion entry reads it.</summary>
+        ڄ.AccessLevel ڄ.IEntity.Visibility { get { return Accessibility; } }
+
         public ڄ.TypeReference DeclaringType { get { return _owner; } }
 
         public ڄ.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
@@ -1132,7 +1135,7 @@ namespace a
 
         public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
-        public b.PropertyDeclaration Source { get { return _node; } }
+        public a.PropertyDeclaration Source { get { return _node; } }
 
         public b.SyntaxNode Node { get { return _node.Identifier; } }
 

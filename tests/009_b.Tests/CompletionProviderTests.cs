@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using b;
+using Xunit;
+
+namespace Tests009
+{
+  public class CompletionProviderTests
+  {
+    private const string Source =
+      "namespace Demo;\n" +
+      "\n" +
+      "interface\n" +
+      "\n" +
+      "type\n" +
+      "  Counter = public class\n" +
+      "  public\n" +
+      "    fNext: Counter;\n" +
+      "    fLast: Demo.;\n" +
+      "    method Add(aValue: Integer): Integer;\n" +
+      "  end;\n" +
+      "\n" +
+      "implementation\n" +
+      "\n" +
+      "method Counter.Add(aValue: Integer): Integer;\n" +
+      "begin\n" +
+      "  a;\n" +
+      "  fNext.\n" +
+      "end;\n" +
+      "\n" +
+      "end.\n";
+
+    private static string[] Names(BranoMex.Prirara.CodeModel.IDEListItemCollection aList)
+    {
+      return aList.ToArray().Select(i => i.Name).ToArray();
+    }
+
+    [Fact]
+    public void CompletionListsTypesAndMembers()
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
+      File.WriteAllText(lPath, Source);
+      try
+      {
+        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
+        lDocument.ReadSource(0);
+        lDocument.Update();
+        lDocument.Close();
+
+        // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
+        // are listed (by their key, TypeReference.Name, upper-case).
+        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
+
+        // On a name in the method's body: its parameter, its class's members and the types.
+        string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 3)));
+        Assert.Contains("aValue", lInBody);
+        Assert.Contains("fNext", lInBody);
+        Assert.Contains("COUNTER", lInBody);
+
+        // After "fNext." the members of fNext's type (Counter) are listed.
+        Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+      }
+      finally
+      {
+        File.Delete(lPath);
+      }
+    }
+  }
+}
