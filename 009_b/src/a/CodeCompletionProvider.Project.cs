@@ -29,11 +29,6 @@ namespace a
       return LoadAssembly(fileName, external);
     }
 
-    /// <summary>Loads the referenced assemblies again, mscorlib from the framework folder (RebuildAssemblies).</summary>
-    public void InitAssemblies()
-    {
-      RebuildAssemblies();
-    }
 
     /// <summary>Whether the project's code model is complete: every document has been parsed once (AllDocumentsLoaded).</summary>
     public bool Initialized
