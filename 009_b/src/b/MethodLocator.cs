@@ -31,4 +31,16 @@ namespace b
             }
         }
     }
+
+    public static class UnitBuilderNames
+    {
+        extension(IUnitBuilder builder)
+        {
+            /// <summary>Takes a node out of the unit's text (Remove), as the form designer deletes a method's header and body.</summary>
+            public void RemoveNode(SyntaxNode node)
+            {
+                builder.Remove(node);
+            }
+        }
+    }
 }
