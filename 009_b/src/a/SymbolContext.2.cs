@@ -19,6 +19,7 @@ namespace a
         private SyntaxNode fNodeAtOffset;
         private SyntaxNode fCurrentToken;
         private ChainLink fCaret;
+        private ChainLink fNameLink;
 
         /// <summary>The link being looked at (the same as Current).</summary>
         public ChainLink Link
@@ -118,8 +119,12 @@ namespace a
             set { fCaret = value; }
         }
 
-        /// <summary>The link of the name being completed.</summary>
-        public ChainLink NameLink { get; set; }
+        /// <summary>The link of the name being completed (the cursor's, Head, unless set).</summary>
+        public ChainLink NameLink
+        {
+            get { return fNameLink ?? Head; }
+            set { fNameLink = value; }
+        }
 
         /// <summary>What a lookup found for the hovered name (a member, field, property or local) and the type it was found in.</summary>
         public object FoundSymbol { get; set; }

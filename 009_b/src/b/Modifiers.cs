@@ -270,9 +270,12 @@ namespace b {
     private ParseNode fRight;
     private BinaryOperator fOperatorKind;
 
-    public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base(aStart) {
+    public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base() {
+      // The left operand and the operator are taken before the node reads on from the operator.
+      Initialize(aStart, false);
       fLeft = aLeft;
       fOperatorKind = aOperator;
+      DoParse();
     }
 
     protected override void DoParse() {
@@ -608,8 +611,10 @@ namespace b {
     /// The already-parsed operand is passed in, and DoParse then adds only the postfix operator
     /// token after it.
     /// </summary>
-    public PostfixExpression(TokenList aStart, ParseNode aInner) : base(aStart) {
+    public PostfixExpression(TokenList aStart, ParseNode aInner) : base() {
+      Initialize(aStart, false);
       fInner = aInner;
+      DoParse();
     }
 
     protected override void DoParse() {

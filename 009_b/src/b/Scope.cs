@@ -23,7 +23,7 @@ namespace b
     /// a class is Value112, a record Value144, an interface Value166 (the kinds the completion's
     /// dispatch sends to the class body handler).
     /// </summary>
-    public sealed class Scope : NamedSymbol, NodeLocator, 㾝
+    public class Scope : NamedSymbol, 㾝
     {
         private readonly List<IReturnReference> ancestors = new List<IReturnReference>();
         private TokenKind keyword;
@@ -180,11 +180,6 @@ namespace b
             get { return body != null ? body.Members : null; }
         }
 
-        /// <summary>The generic parameters written after the name (GenericParameters).</summary>
-        public ParameterList TypeParameters
-        {
-            get { return GenericParameters; }
-        }
 
         public override MessageCode NodeType
         {
@@ -196,6 +191,21 @@ namespace b
                     return MessageCode.Value166;
                 return MessageCode.Value112;
             }
+        }
+    }
+
+    /// <summary>A generic class, record or interface declaration: its type parameters are where a "where" can follow.</summary>
+    public sealed class GenericScope : Scope, NodeLocator
+    {
+        public GenericScope(TokenList scanner, AttributeSectionCollection declAttributes, QualifiedName name, ParameterList genericParameters, SyntaxNode assignment, VisibilityNode visibility, ModifierNode modifiers)
+            : base(scanner, declAttributes, name, genericParameters, assignment, visibility, modifiers)
+        {
+        }
+
+        /// <summary>The generic parameters written after the name (GenericParameters).</summary>
+        public ParameterList TypeParameters
+        {
+            get { return GenericParameters; }
         }
     }
 

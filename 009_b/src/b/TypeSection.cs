@@ -71,7 +71,9 @@ namespace b
                 case TokenKind.Class:
                 case TokenKind.Record:
                 case TokenKind.Interface:
-                    return new Scope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers);
+                    return genericParameters != null
+                        ? new GenericScope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers)
+                        : new Scope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers);
                 case TokenKind.Identifier:
                     return new TypeAliasDeclaration(Reader, name, assignment, modifiers);
                 default:
