@@ -268,6 +268,23 @@ public class StatementEmitterTests
         return creation;
     }
 
+    [Fact]
+    public void StringsAreComparedByTheirText()
+    {
+        // if n.ToString() = '12' then exit 1 else exit 2   (two equal strings, not the same object)
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
+        var body = new BlockNode2(null);
+        var ifNode = new ExprNodeC(body) { Condition = new BinaryNode(toString, new Constant(text, "12"), boolean, OperatorKind.Equal) };
+        ifNode.ThenStatement = new ReferenceTemp(ifNode, new Constant(int32, 1));
+        ifNode.ElseStatement = new ReferenceTemp(ifNode, new Constant(int32, 2));
+        body.Add(ifNode);
+
+        MethodInfo f = Emit(body, 0);
+        Assert.Equal(1, f.Invoke(null, new object[] { 12 }));
+        Assert.Equal(2, f.Invoke(null, new object[] { 13 }));
+    }
+
     private static MethodSymbol Find(TypeReference type, string name, int parameters)
     {
         var methods = new MethodList();

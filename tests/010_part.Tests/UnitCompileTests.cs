@@ -26,7 +26,7 @@ public class UnitCompileTests
         project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
         Assert.True(project.AddSource("hello.pas",
             "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method ConsoleApp.Main;\nbegin\n  if System.Math.Max(41, 7) > 40 then\n    System.Console.WriteLine('Hello')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
+            "implementation\nclass method ConsoleApp.Main;\nbegin\n  if System.Math.Max(41, 7) > 40 then\n    System.Console.WriteLine('Hel' + System.String.Empty + 'lo')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
 
         // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
         // of the interface) the types, the implementation's bodies and the member signatures.

@@ -49,6 +49,34 @@ namespace Metadata
         /// <summary>An enum's code is 203, as a declared enum's (ParserType gives it); the others' come from their name.</summary>
         public override int TypeCode { get { return IsEnum ? 203 : base.TypeCode; } set { base.TypeCode = value; } }
 
+        /// <summary>
+        /// String's + is its static Concat over strings (two to four of them, or an array of them):
+        /// the validator binds a + b with it and folds a + b + c into one call
+        /// (ValidatorBase.BindBinaryOperator); every type's other operators are its op_ methods.
+        /// </summary>
+        public override void GetBinOperators(OperatorKind op, MethodList methods)
+        {
+            if (op == OperatorKind.Add && TypeCode == Helpers.StringKind)
+            {
+                MethodList concat = new MethodList();
+                GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", concat);
+                for (int i = 0; i < concat.Count; i++)
+                {
+                    MethodSymbol method = concat.GetItem(i);
+                    bool strings = method.ParameterCount >= 1;
+                    for (int p = 0; p < method.ParameterCount && strings; p++)
+                    {
+                        TypeReference type = method.GetParameter(p).Type;
+                        strings = type != null && (type.TypeCode == Helpers.StringKind
+                            || (method.ParameterCount == 1 && type.IsArray && type.SubType != null && type.SubType.TypeCode == Helpers.StringKind));
+                    }
+                    if (strings && (method.ParameterCount >= 2 || method.GetParameter(0).Type.IsArray) && !methods.ContainsSignature(method))
+                        methods.Add(method);
+                }
+            }
+            base.GetBinOperators(op, methods);
+        }
+
         public override bool IsDelegate
         {
             get { return definition != null && definition.BaseType != null && IsNamed(definition.BaseType, "System.MulticastDelegate"); }

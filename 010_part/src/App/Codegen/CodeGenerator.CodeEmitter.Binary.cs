@@ -253,11 +253,11 @@ namespace App.Codegen
                 }
             }
 
-            // When both operands have kind code 13 and the operator lies in the relational range,
-            // the comparison becomes a call to a one-argument COMPARETO whose int result is tested
-            // against a constant. For example, >= becomes "result > -1" and <= becomes "result <
+            // When both operands have kind code 13 and the operator is a comparison (relational, =
+            // or <>), the comparison becomes a call to a one-argument COMPARETO whose int result is
+            // tested against a constant. For example, >= becomes "result > -1" and <= becomes "result <
             // 1"; equality and inequality test against 0.
-            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 13) && (lefttemp.TypeCode == 13) && (node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.NotEqual))
+            if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 13) && (lefttemp.TypeCode == 13) && (TypeCodes.IsRelationalOperator(node.Operator) || (node.Operator == OperatorKind.Equal) || (node.Operator == OperatorKind.NotEqual)))
             {
                 var methods = new MethodList();
                 ((lefttemp.TypeCode == 13) ? lefttemp : righttemp).GetMethods(TypeCodes.BuildRelationFlags(false, false), "COMPARETO", methods);
@@ -361,7 +361,7 @@ namespace App.Codegen
                     rstr = true;
             }
 
-            if ((node.Operator >= OperatorKind.GreaterOrEqual) && (node.Operator <= OperatorKind.Less) && (lefttemp != null) && (righttemp != null))
+            if (TypeCodes.IsRelationalOperator(node.Operator) && (lefttemp != null) && (righttemp != null))
                 lstr = TypeCodes.IsIntegerKindCode(lefttemp.TypeCode) && TypeCodes.IsIntegerKindCode(righttemp.TypeCode);
 
             switch (node.Operator)
