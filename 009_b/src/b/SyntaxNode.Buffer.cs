@@ -30,6 +30,15 @@ namespace b
 /// <summary>The buffer editor's names for a type declaration's name (012's BufferUtil reads them without importing b).</summary>
 public static class BufferNodeNames
 {
+    /// <summary>The source declaration node (a.ISourceElement.Node) of what an operand's first child names in the unit's document.</summary>
+    internal static b.DisplayNodeBase DeclarationOf(b.CompilationUnit unit, b.SyntaxNode operand, a.CodeCompletionProvider provider)
+    {
+        if (operand == null || operand.ChildCount == 0 || unit.UnitOptions == null)
+            return null;
+        a.ISourceElement source = provider.GetSymbolAt(unit.UnitOptions, operand.GetChild(0)) as a.ISourceElement;
+        return source == null ? null : source.Node as b.DisplayNodeBase;
+    }
+
     extension(b.NamedSymbol declaration)
     {
         /// <summary>The declared name without its qualifier (the name node's last identifier).</summary>
@@ -142,6 +151,18 @@ public static class BufferNodeNames
         public b.SyntaxNode FindByLine(int line)
         {
             return unit.FindNodeLeft(line);
+        }
+
+        /// <summary>The declaration in source of the name a binary expression's left operand is (its first child resolved by the provider); null when it is no source declaration.</summary>
+        public b.DisplayNodeBase FindLeftDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        {
+            return BufferNodeNames.DeclarationOf(unit, binary.Left, provider);
+        }
+
+        /// <summary>The declaration in source of the name a binary expression's right operand is; null when it is no source declaration.</summary>
+        public b.DisplayNodeBase FindRightDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        {
+            return BufferNodeNames.DeclarationOf(unit, binary.Right, provider);
         }
     }
 
