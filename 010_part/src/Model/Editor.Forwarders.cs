@@ -22,7 +22,7 @@ namespace ڄ
     }
 }
 
-/// <summary>The buffer editor's names for a member's result and a symbol's key (it reads them without importing ڄ).</summary>
+/// <summary>The buffer editor's names for a member's result, a symbol's key and a node's declaring type (it reads them without importing ڄ).</summary>
 public static class EditorMemberNames
 {
     extension(ڄ.IParameterizedMember member)
@@ -40,6 +40,19 @@ public static class EditorMemberNames
         public string RawName
         {
             get { return ڄ.Helpers.ToUpperFast(symbol.Name); }
+        }
+    }
+
+    extension(ڄ.ICodeNode node)
+    {
+        /// <summary>The type that declares the node when it is a member (a parameter's owning method); null otherwise.</summary>
+        public ڄ.TypeReference DeclaringType
+        {
+            get
+            {
+                ڄ.MemberDefinition member = node as ڄ.MemberDefinition;
+                return member == null ? null : member.DeclaringType;
+            }
         }
     }
 }
