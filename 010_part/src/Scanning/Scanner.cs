@@ -37,6 +37,12 @@ namespace Scanning
     private static readonly Dictionary<string, TokenKind> reservedWords = new Dictionary<string, TokenKind>
     {
       { "AND", TokenKind.And },
+      // the visibility sections and modifiers (the type and member parsers read them as Token);
+      // "assembly" stays soft (System.Reflection.Assembly is a name; the parsers read it as SoftToken)
+      { "PRIVATE", TokenKind.Private },
+      { "PROTECTED", TokenKind.Protected },
+      { "PUBLIC", TokenKind.Public },
+      { "PUBLISHED", TokenKind.Published },
       { "ARRAY", TokenKind.Array },
       { "AS", TokenKind.As },
       { "BEGIN", TokenKind.Begin },
@@ -90,13 +96,7 @@ namespace Scanning
       { "VAR", TokenKind.Var },
       { "WHILE", TokenKind.While },
       { "WITH", TokenKind.With },
-      { "XOR", TokenKind.Xor },
-      // The visibility words: the parsers test them as the token itself (a type's "public"
-      // modifier, a class body's sections, the member-boundary skip).
-      { "PRIVATE", TokenKind.Private },
-      { "PROTECTED", TokenKind.Protected },
-      { "PUBLIC", TokenKind.Public },
-      { "PUBLISHED", TokenKind.Published }
+      { "XOR", TokenKind.Xor }
     };
 
     private static readonly Dictionary<string, TokenKind> softKeywords = new Dictionary<string, TokenKind>
