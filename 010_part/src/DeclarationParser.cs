@@ -555,6 +555,7 @@ internal static class DeclarationParser
             {
                 if (candidate.MethodKind == MethodKind2.Constructor && names[0] == "" || candidate.UpperName == names[1])
                 {
+                    ResolveDeclaredSignature(context, candidate);
                     if (candidate.IsStatic == isStatic && candidate.MethodKind == methodKind && candidate.Parameters.Matches(parameters, true) && ParametersMatch(candidate, typeParameters))
                     {
                         if (context.Host.ShowWarnings)
@@ -1945,6 +1946,33 @@ internal static class DeclarationParser
     /// <param name="method">The method that owns the generic parameters.</param>
     /// <param name="type">The type-reference to translate.</param>
     /// <returns>The translated type-reference</returns>
+    /// <summary>
+    /// A declaration read in the interface section keeps its parameter and result types as forward
+    /// references until the members are built; an implementation's signature is read with its
+    /// types resolved, so the declaration's are resolved (in the declaration's own scope) before
+    /// the two are compared. A name that does not resolve stays as it is, for the member builder
+    /// to report.
+    /// </summary>
+    private static void ResolveDeclaredSignature(ScopeContext context, MethodDefinition declaration)
+    {
+        declaration.Parameters.ReturnType = ResolveDeclaredType(context, declaration.Parameters.ReturnType);
+        for (int i = 0; i < declaration.Parameters.Count; i++)
+        {
+            declaration.Parameters[i].Type = ResolveDeclaredType(context, declaration.Parameters[i].Type);
+        }
+    }
+
+    private static TypeReference ResolveDeclaredType(ScopeContext context, TypeReference type)
+    {
+        BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+        if (reference == null)
+        {
+            return type;
+        }
+        TypeReference resolved = context.Host.ResolveTypeReference(context, reference);
+        return resolved == null ? type : OverloadResolver.UnwrapLink(resolved);
+    }
+
     internal static TypeReference SubstituteTypeParameters(MethodDefinition method, TypeReference type)
     {
         // Rewrites the type tree in place and replaces generic-parameter leaves with the method's

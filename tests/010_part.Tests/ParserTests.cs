@@ -11,6 +11,7 @@ public class ParserTests
     {
         var project = new CompilerProject();
         project.Resolver = new AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         var messages = new List<string>();
         project.MessageReceived += message => messages.Add(message.MessageToString());
         const string source =
@@ -24,6 +25,7 @@ public class ParserTests
             "    constructor;\n" +
             "    method Draw; virtual;\n" +
             "    method Paint;\n" +
+            "    method Scale(factor: System.Double): System.Double;\n" +
             "    property Name: String read fName write fName;\n" +
             "  end;\n" +
             "  Handler = public delegate(sender: Object);\n" +
@@ -43,6 +45,11 @@ public class ParserTests
             "  Paint;\n" +
             "end;\n" +
             "method Shape.Paint;\n" +
+            "begin\n" +
+            "end;\n" +
+            // The declaration's types were forward references when it was read; the
+            // implementation's are resolved, and the two still match.
+            "method Shape.Scale(factor: System.Double): System.Double;\n" +
             "begin\n" +
             "end;\n" +
             "end.\n";
