@@ -10,6 +10,8 @@ public class ParserTests
     public void AUnitsDeclarationsAndImplementationsParseOntoItsClasses()
     {
         var project = new CompilerProject();
+        // As the build sets it: the unit's member list is indexed for the lookups.
+        project.TraceEnabled = true;
         project.Resolver = new AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         var messages = new List<string>();
@@ -43,6 +45,13 @@ public class ParserTests
             "begin\n" +
             "  self.Paint;\n" +
             "  Paint;\n" +
+            "  try\n" +
+            "    Paint;\n" +
+            "  except\n" +
+            "    on E: System.Exception do\n" +
+            "      Paint;\n" +
+            "  end;\n" +
+            "  exit;\n" +
             "end;\n" +
             "method Shape.Paint;\n" +
             "begin\n" +
@@ -66,9 +75,10 @@ public class ParserTests
         var draw = new MethodList();
         shape.GetMethods(TypeFindMethodsMask.All, "DRAW", draw);
         Assert.Equal(1, draw.Count);
-        // Both calls (on self and on the implied self) are statements of Draw's body.
+        // The calls (on self and on the implied self), the try with its handler and the exit
+        // are the statements of Draw's body.
         var body = (BlockNode2)((MethodDefinition)draw.GetItem(0)).Body;
-        Assert.Equal(2, body.Count);
+        Assert.Equal(4, body.Count);
         Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
         // A generic type gets the parameters its name declares, with their constraints.
         TypeReference box = project.FindTypeByName("DEMO.BOX`1");

@@ -161,8 +161,11 @@ namespace ڄ
         Attribute,
         AttributeList,
         Implements,
-        // ParserType's name for a method owner
-        Routine = Method,
+        // ParserType's kind of the scope a routine's local types are declared in (only procedural,
+        // record, class, interface and delegate types may be); a kind of its own, not Method: a
+        // method body's local variables are read in the method's scope and name any type. No
+        // context reports it yet.
+        Routine,
         // TypeResolver's name for the kind of a method's type-parameter list being parsed
         // (ClassContainer, whose Kind is None)
         Class = None,

@@ -614,6 +614,25 @@ namespace ᅂ
         /// null on an unrecoverable error, and the caller then decides how to skip ahead. A
         /// non-null Member is assumed to be a MethodDefinition.
         /// </summary>
+        // The token a statement starts with; the statement words the scanner gives as soft
+        // keywords (an identifier with the keyword in SoftToken) count as their keyword here.
+        private static TokenKind StatementToken(ScopeContext context)
+        {
+            switch (context.Source.Tokenizer.SoftToken)
+            {
+                case TokenKind.Ensure:
+                case TokenKind.Loop:
+                case TokenKind.Exit:
+                case TokenKind.Yield:
+                case TokenKind.Using:
+                case TokenKind.Locking:
+                case TokenKind.Break:
+                case TokenKind.Continue:
+                    return context.Source.Tokenizer.SoftToken;
+            }
+            return context.Source.Tokenizer.Token;
+        }
+
         internal static ElementBase2 ParseExpressionList(ElementBase2 parent, ScopeContext context)
         {
             BlockNode2 block;
@@ -642,7 +661,7 @@ namespace ᅂ
             {
                 separatorOptional = false;
                 ElementBase2 statement = null;
-                switch (context.Source.Tokenizer.Token)
+                switch (StatementToken(context))
                 {
                     case TokenKind.EndOfFile:
                     case TokenKind.Function:
@@ -1584,10 +1603,10 @@ namespace ᅂ
             // The Symbol2 range spans just the except keyword.
             context.Source.Tokenizer.SetEnd(node.Position);
             CatchClauseNode clause;
-            if (context.Source.Tokenizer.Token == TokenKind.On)
+            if (context.Source.Tokenizer.SoftToken == TokenKind.On)
             {
                 SourcePosition span = new SourcePosition();
-                while (context.Source.Tokenizer.Token == TokenKind.On)
+                while (context.Source.Tokenizer.SoftToken == TokenKind.On)
                 {
                     context.Source.Tokenizer.SetStart(span);
                     context.Source.Tokenizer.Next();

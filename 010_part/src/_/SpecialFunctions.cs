@@ -33,7 +33,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.NotHandled;
         }
-        name = context.Source.Lexer.TokenText;
+        name = context.Source.Lexer.TokenUpper;
       }
       // Each branch compares the cheap hash first and then confirms with an exact, case-sensitive
       // match against the upper-case names. The hash alone is never trusted, because two names
