@@ -274,6 +274,24 @@ namespace ᅂ
                 else if (resolved != null)
                     field.Type = resolved;
             }
+            // The members the declarations imply (MemberBuilder): a property's and an event's
+            // accessor methods and storage, a constant's value.
+            for (int i = 0; i < type.PropertyCount; i++)
+            {
+                if (!MemberBuilder.ResolvePropertyAccessors(project, typeScope, type, type.GetProperty(i)))
+                    result = false;
+            }
+            for (int i = 0; i < type.EventCount; i++)
+            {
+                if (!MemberBuilder.BuildEventAccessors(project, typeScope, type, type.GetEvent(i)))
+                    result = false;
+            }
+            for (int i = 0; i < type.FieldCount; i++)
+            {
+                EntryView constant = type.GetField(i) as EntryView;
+                if (constant != null && constant.Attributes != null && !MemberBuilder.ResolveVariableType(project, typeScope, type, constant, null))
+                    result = false;
+            }
             for (int i = 0; i < type.NestedTypes.Count; i++)
             {
                 ClassSymbol nested = type.NestedTypes[i] as ClassSymbol;
