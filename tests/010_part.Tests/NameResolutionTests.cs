@@ -159,4 +159,3 @@ public class NameResolutionTests
         Assert.True(main.IsStatic);
     }
 }
-

@@ -90,6 +90,12 @@ namespace ᅂ
                 string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName ?? "";
                 if (call.Kind == CallKind.Constructor)
                     owner.GetConstructors(relation, candidates);
+                else if (call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter)
+                {
+                    // A property read (written) calls its read (write) accessor.
+                    owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
+                    owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
+                }
                 else
                 {
                     owner.GetMethods(relation, call.MethodName, candidates);
@@ -106,6 +112,16 @@ namespace ᅂ
                 call.Method = candidates.GetItem(0);
             }
             MethodSymbol method = call.Method;
+            // A static method named through its type (System.Console.WriteLine) is called with no
+            // receiver: the type stays the call's owner, and a plain call becomes a static one.
+            if (method.IsStatic && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
+            {
+                if (call.OwnerType == null)
+                    call.OwnerType = ((LocalVariableExpression)call.Self).Type;
+                call.Self = null;
+                if (call.Kind == CallKind.Normal)
+                    call.Kind = CallKind.Static;
+            }
             int parameterCount = method.ParameterCount;
             bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
             if (call.Arguments.Count > parameterCount && !hasParams)
