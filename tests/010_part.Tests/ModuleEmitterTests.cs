@@ -119,6 +119,35 @@ public class ModuleEmitterTests
         Assert.Equal(-5, wrapped.DynamicInvoke(5));
     }
 
+    [Fact]
+    public void AParsedClassPropertyOverAFieldGetsWorkingAccessors()
+    {
+        // Parsed and resolved as UnitCompileTests does (behind the key checks): the property's
+        // read and write methods are built by MemberBuilder when the type's bodies are validated.
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
+        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
+        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
+        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        Assert.True(project.AddSource("box.pas",
+            "namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    class var fValue: System.Int32;\n" +
+            "  public\n    class property Value: System.Int32 read fValue write fValue;\n  end;\nimplementation\nend."));
+        Session unit = project.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        unit.IsInterfaceSection = false;
+        Assert.True(project.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(project.ResolveMemberSignatures());
+        Assert.Empty(project.Messages);
+
+        System.Type box = Write(project, new List<TypeReference> { project.FindTypeByName("DEMO.BOX") }).GetType("Demo.Box");
+        PropertyInfo value = box.GetProperty("Value");
+        value.SetValue(null, 5);
+        Assert.Equal(5, value.GetValue(null));
+    }
+
     /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
     private static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types)
     {
