@@ -783,6 +783,10 @@ namespace ᅂ {
           }
           break;
         case ڄ.ValueKind.Conditional:
+          // A conditional the parser made (iif) has no type yet: its parts are resolved and it
+          // takes the type its branches share; one made here (and/or) is typed already.
+          if (((ڄ.ConditionalExpression)expression).Type == null)
+            return ExpressionBinder.ResolveConditional(project, scope, 0, ref expression);
           break;
 
         default:

@@ -33,7 +33,7 @@ namespace ᅂ
         {
           return ڄ.ResolveResult.NotHandled;
         }
-        name = context.Source.Lexer.TokenText;
+        name = context.Source.Lexer.TokenUpper;
       }
       // Each branch compares the cheap hash first and then confirms with an exact, case-sensitive
       // match against the upper-case names. The hash alone is never trusted, because two names
@@ -866,6 +866,13 @@ namespace ᅂ
       }
       ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
       context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Position);
+      // The condition is resolved before its type is read, as the true value is below.
+      ڄ.ExpressionNode condition = arguments[0].Value;
+      if (!ValueResolver.ResolveValueRef(context.Host, context, ref condition))
+      {
+        context.Host.HasFatalError = true;
+      }
+      arguments[0].Value = condition;
       ڄ.TypeReference type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
       if (type != null && type.IsNullable)
       {
