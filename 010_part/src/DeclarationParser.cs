@@ -999,7 +999,7 @@ internal static class DeclarationParser
         // which parses the body and ends the loop.
         while (parsing)
         {
-            switch (context.Unit.Tokenizer.Token)
+            switch (context.Unit.Tokenizer.KeywordToken)
             {
                 case TokenKind.Begin:
                     if (declaration != null)
@@ -1778,7 +1778,7 @@ internal static class DeclarationParser
         }
         while (true)
         {
-            switch (context.Unit.Tokenizer.Token)
+            switch (context.Unit.Tokenizer.KeywordToken)
             {
                 case TokenKind.Begin:
                 case TokenKind.End:

@@ -104,4 +104,36 @@ public class InvariantRewriterTests
         Assert.Same(exit, body[1]);
         Assert.False(project.HasErrors);
     }
+
+    // Parsed from source: a require section (soft keyword) is read into the method's contract, and
+    // ValidateProject's contracts pass (RewriteContracts) asserts it ahead of the body.
+    [Fact]
+    public void ARequireSectionFromSourceIsAssertedAheadOfTheBody()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        project.Resolver.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
+        // InitializeSystemTypes' slots (behind the key check): String, Boolean, Object, Int32.
+        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
+        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
+        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
+        project.AddSource("hello.pas", "namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+            "implementation\nclass method Box.Run;\nrequire\n  System.Environment.ProcessorCount > 0;\nbegin\n  System.Console.WriteLine('run');\nend;\nend.");
+        Session unit = project.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        unit.IsInterfaceSection = false;
+        Assert.True(project.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(project.RewriteContracts());
+
+        Assert.Empty(project.Messages);
+        MethodDefinition run = ((ClassSymbol)project.FindTypeByName("HELLO.BOX")).GetMethod(0);
+        Assert.Single(run.Contract.Requires);
+        BlockNode2 body = Assert.IsType<BlockNode2>(run.Body);
+        CallNode assert = Assert.IsType<CallNode>(((AssignNode)body[0]).Source);
+        Assert.Equal("System.Diagnostics.Debug", assert.Method.DeclaringType.FullName);
+        Assert.Equal("WriteLine", Assert.IsType<CallNode>(((AssignNode)body[1]).Value).Method.Name);
+    }
 }

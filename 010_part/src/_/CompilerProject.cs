@@ -2435,6 +2435,8 @@ namespace ᅂ {
             }
             if (!ResolveMemberSignatures())
                 HasFatalError = true;
+            if (!RewriteContracts())
+                HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.NamespaceDocumentation> entry in ResultCache) {
                 for (ڄ.NamespaceDocumentation comment = entry.Value; comment != null; comment = comment.Next) {
                     Session session = SourceFilesByName[comment.Location.File];
