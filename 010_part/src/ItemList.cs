@@ -194,7 +194,7 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
     {
         // Lists match only with equal counts and equal owner types. Two empty lists with the same
         // owner match.
-        if (other == null || other.Count != Count || !OverloadResolver.Compare(other.OwnerType, OwnerType, true))
+        if (other == null || other.Count != Count || !OverloadResolver.Compare(Bound(other.OwnerType), Bound(OwnerType), true))
         {
             return false;
         }
@@ -203,13 +203,28 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
         {
             // The mode difference only counts when compareModes is true. The type at each position
             // must always be equal.
-            if (other[index].Mode != this[index].Mode && compareModes != false || !OverloadResolver.Compare(other[index].Type, this[index].Type, true))
+            if (other[index].Mode != this[index].Mode && compareModes != false || !OverloadResolver.Compare(Bound(other[index].Type), Bound(this[index].Type), true))
             {
                 return false;
             }
         }
 
         return true;
+    }
+
+    /// <summary>
+    /// A type as the list compares it: a declaration read in a unit's interface still holds its
+    /// types as forward references (ResolveMemberSignatures binds them later), while the
+    /// implementation matched against it holds them resolved; a forward reference is looked up in
+    /// the scope it was written in.
+    /// </summary>
+    private static TypeReference Bound(TypeReference type)
+    {
+        BranoMex.Prirara.Compiler.ForwardTypeSymbol forward = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+        ScopeContext scope = forward == null ? null : forward.Compiler as ScopeContext;
+        if (scope == null || scope.Session.isBuilt)
+            return type;
+        return scope.Host.ResolveTypeReference(scope, forward) ?? type;
     }
 
 

@@ -25,8 +25,9 @@ public class UnitCompileTests
         project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
         project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
         Assert.True(project.AddSource("hello.pas",
-            "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method ConsoleApp.Main;\nbegin\n  if System.Math.Max(41, 7) > 40 then\n    System.Console.WriteLine('Hello')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
+            "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method ConsoleApp.Twice(n: System.Int32): System.Int32;\nbegin\n  result := n + n;\nend;\n" +
+            "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hello')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
 
         // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
         // of the interface) the types, the implementation's bodies and the member signatures.
@@ -57,7 +58,9 @@ public class UnitCompileTests
         file.WritePEFile(false);
         emitter.Dispose();
 
-        MethodInfo main = Assembly.Load(image.ToArray()).GetType("Hello.ConsoleApp").GetMethod("Main");
+        System.Type written = Assembly.Load(image.ToArray()).GetType("Hello.ConsoleApp");
+        Assert.Equal(42, written.GetMethod("Twice").Invoke(null, new object[] { 21 }));
+        MethodInfo main = written.GetMethod("Main");
         var output = new StringWriter();
         TextWriter console = System.Console.Out;
         System.Console.SetOut(output);
