@@ -57,7 +57,7 @@ namespace b {
       Tokens.TokenKind kind;
       if (this.Scanner.PeekKind() == Tokens.TokenKind.OpenParen) {
         openParen = new ParenthesisNode(this.Scanner, this.Scanner.CurrentToken);
-        this.AddChild(openParen);
+        this.Consume(openParen);
         this.Scanner.SkipWhitespace((SyntaxNode)this);
         first = true;
         // Values are separated by commas; no comma is required before the first one. A missing
