@@ -22,6 +22,10 @@ public class StatementEmitterTests
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         int32 = importer.ResolveType("SYSTEM.INT32");
         boolean = importer.ResolveType("SYSTEM.BOOLEAN");
+        // what InitializeSystemTypes gives the project (array indexes are made Int32; the back end's
+        // helper classes derive from Object)
+        project.Int32ValueType = int32;
+        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
     }
 
     [Fact]
@@ -141,6 +145,138 @@ public class StatementEmitterTests
         Assert.Equal(6, Emit(body, 1).Invoke(null, new object[] { 0 }));
     }
 
+    [Fact]
+    public void AnIntegerCastToObjectAndBackIsBoxedAndUnboxed()
+    {
+        // exit Integer(Object(n))
+        TypeReference objectType = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.OBJECT");
+        var boxed = new UnaryNode(new ArgumentLoad(0), objectType, OperatorKind.ExplicitCast);
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, new UnaryNode(boxed, int32, OperatorKind.ExplicitCast)));
+
+        Assert.Equal(42, Emit(body, 0).Invoke(null, new object[] { 42 }));
+    }
+
+    [Fact]
+    public void InstanceCallsTakeAValueTypeReceiversAddressAndAReferenceReceiversValue()
+    {
+        // exit n.ToString().Length
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
+        var length = new CallNode { Method = Find(text, "GET_LENGTH", 0), Kind = CallKind.Normal, Self = toString, ResolvedType = int32, OwnerType = text };
+        var body = new BlockNode2(null);
+        body.Add(new ReferenceTemp(body, length));
+
+        Assert.Equal(3, Emit(body, 0).Invoke(null, new object[] { 123 }));
+        Assert.Equal(2, Emit(body, 0).Invoke(null, new object[] { -5 }));
+    }
+
+    [Fact]
+    public void AnExceptionRaisedInATryBlockIsCaughtByItsHandler()
+    {
+        // r := 1; try raise new Exception('x') except on E: Exception do r := r + 6 end; exit r
+        CallNode creation = NewException();
+        TypeReference exception = creation.ResolvedType;
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 1)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ExprNodeD(tryNode) { Exception = creation };
+        tryNode.Symbol = new Symbol2(tryNode);
+        ExceptItem handler = tryNode.Symbol.Add();
+        handler.ExceptionType = exception;
+        handler.Variable = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = exception });
+        handler.Statement = new AssignNode(handler, Local(0), Add(Local(0), 6));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(7, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
+    [Fact]
+    public void AnArrayIsCreatedWrittenAndRead()
+    {
+        // a := new Integer[n]; a[n - 1] := 5; exit a[n - 1] + n
+        TypeReference array = int32.GetAsSimpleArray();
+        var creation = new ArrayAccessNode { Type = array };
+        creation.Dimensions.Add(new ArgumentLoad(0), int32, ParameterMode.Positional);
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), creation));
+        body.Add(new AssignNode(body, Element(), new Constant(int32, 5)));
+        body.Add(new ReferenceTemp(body, new BinaryNode(Element(), new ArgumentLoad(0), int32, OperatorKind.Add)));
+
+        Assert.Equal(8, Emit(body, new[] { array }).Invoke(null, new object[] { 3 }));
+    }
+
+    /// <summary>l0[n - 1]</summary>
+    private ArgumentsNode Element()
+    {
+        var element = new ArgumentsNode { ArrayOperand = Local(0) };
+        element.Add(new BinaryNode(new ArgumentLoad(0), new Constant(int32, 1), int32, OperatorKind.Subtract));
+        return element;
+    }
+
+    [Fact]
+    public void AnExitInsideATryBlockLeavesItThroughItsFinallyPart()
+    {
+        // r := 1; try exit 3 finally r := r + 10 end; exit r   (returns 3: the finally part runs after the exit's value is set)
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 1)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ReferenceTemp(tryNode, new Constant(int32, 3));
+        tryNode.Second = new AssignNode(tryNode, Local(0), Add(Local(0), 10));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        Assert.Equal(3, Emit(body, 1).Invoke(null, new object[] { 0 }));
+    }
+
+    [Fact]
+    public void AHandlersWhereConditionDecidesWhetherItTakesTheException()
+    {
+        // r := 0; try raise new Exception('x') except on E: Exception where n > 0 do r := 1 end; exit r
+        var body = new BlockNode2(null);
+        body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
+        var tryNode = new PairNode(body);
+        tryNode.Statements = new ExprNodeD(tryNode) { Exception = NewException() };
+        tryNode.Symbol = new Symbol2(tryNode);
+        ExceptItem handler = tryNode.Symbol.Add();
+        handler.ExceptionType = NewException().ResolvedType;
+        handler.Variable = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = handler.ExceptionType });
+        handler.Value = new BinaryNode(new ArgumentLoad(0), new Constant(int32, 0), boolean, OperatorKind.Greater);
+        handler.Statement = new AssignNode(handler, Local(0), new Constant(int32, 1));
+        body.Add(tryNode);
+        body.Add(new ReferenceTemp(body, Local(0)));
+
+        MethodInfo f = Emit(body, 1);
+        Assert.Equal(1, f.Invoke(null, new object[] { 1 }));
+        Assert.IsType<System.Exception>(Assert.Throws<TargetInvocationException>(() => f.Invoke(null, new object[] { 0 })).InnerException);
+    }
+
+    /// <summary>new Exception('x')</summary>
+    private CallNode NewException()
+    {
+        var importer = (ᅂ.AssemblyImporter)project.Resolver;
+        TypeReference exception = importer.ResolveType("SYSTEM.EXCEPTION");
+        TypeReference text = importer.ResolveType("SYSTEM.STRING");
+        var constructors = new MethodList();
+        exception.GetConstructors(TypeFindMethodsMask.None, constructors);
+        MethodSymbol withMessage = null;
+        for (int i = 0; i < constructors.Count; i++)
+            if (constructors.GetItem(i).ParameterCount == 1 && constructors.GetItem(i).GetParameter(0).Type == text) withMessage = constructors.GetItem(i);
+        var creation = new CallNode { Method = withMessage, Kind = CallKind.Constructor, ResolvedType = exception, OwnerType = exception };
+        creation.Arguments.Add(new Constant(text, "x"), text, ParameterMode.Positional);
+        return creation;
+    }
+
+    private static MethodSymbol Find(TypeReference type, string name, int parameters)
+    {
+        var methods = new MethodList();
+        type.GetMethods(TypeFindMethodsMask.None, name, methods);
+        for (int i = 0; i < methods.Count; i++)
+            if (methods.GetItem(i).ParameterCount == parameters) return methods.GetItem(i);
+        return null;
+    }
+
     private static ConstantHandle Local(int index)
     {
         return new ConstantHandle(index);
@@ -154,11 +290,20 @@ public class StatementEmitterTests
     /// <summary>static function F(n: Integer): Integer with the given Integer locals, the last one Result, around body.</summary>
     private MethodInfo Emit(BlockNode2 body, int locals)
     {
+        var types = new TypeReference[locals];
+        for (int i = 0; i < locals; i++)
+            types[i] = int32;
+        return Emit(body, types);
+    }
+
+    /// <summary>static function F(n: Integer): Integer with locals of the given types, then Result, around body.</summary>
+    private MethodInfo Emit(BlockNode2 body, TypeReference[] locals)
+    {
         var method = new MethodDefinition();
         method.IsStatic = true;
         method.Parameters.AddItem("n", "N", int32, ParameterMode.Positional);
-        for (int i = 0; i < locals; i++)
-            method.Locals.AddItem("l" + i, "L" + i, int32, ParameterMode.Positional);
+        for (int i = 0; i < locals.Length; i++)
+            method.Locals.AddItem("l" + i, "L" + i, locals[i], ParameterMode.Positional);
         int result = method.Locals.Count;
         method.Locals.AddItem("Result", "RESULT", int32, ParameterMode.Positional);
 
@@ -176,7 +321,12 @@ public class StatementEmitterTests
         var builder = new MethodDefinitionNode((AssemblyGenerator)module.Generator, written);
         var context = new EmitContext { Builder = builder, Resolver = project, Module = module, Scope = method, ResultNode = new ConstantHandle(result) };
         builder.BeginCode(context);
+        // as ModuleEmitter.EmitBody: exit jumps to the end, where Result is returned
+        context.ExitLabel = builder.GetCodeGen();
         Assert.True(ㅐ.EmitStatement(context, body));
+        builder.SetCodeGen(context.ExitLabel);
+        context.ExitLabel = null;
+        Assert.True(ㅐ.EmitStatement(context, new ReferenceTemp(body, null)));
         builder.SetMaxStack(context.MaxStack);
         // the locals, with the temporaries the emitter declared
         var declared = new ParameterTypeBuilder[method.Locals.Count];

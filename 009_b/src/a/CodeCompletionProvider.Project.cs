@@ -29,10 +29,11 @@ namespace a
       return LoadAssembly(fileName, external);
     }
 
-    /// <summary>Loads the referenced assemblies again, mscorlib from the framework folder (RebuildAssemblies).</summary>
-    public void InitAssemblies()
+
+    /// <summary>Whether the project's code model is complete: every document has been parsed once (AllDocumentsLoaded).</summary>
+    public bool Initialized
     {
-      RebuildAssemblies();
+      get { return AllDocumentsLoaded(); }
     }
 
     /// <summary>The folder of the framework's assemblies (CurrentPath).</summary>

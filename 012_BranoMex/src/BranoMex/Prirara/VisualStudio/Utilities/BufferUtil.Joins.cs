@@ -30,5 +30,32 @@ public static class BufferStepNames
 		{
 			return provider.GetContext(document, node, ignoreInvalid, skipToParent);
 		}
+
+		/// <summary>What the name at a node of the document stands for: a member, a type or a parameter (the provider's GetSymbolAt).</summary>
+		public ڄ.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
+		{
+			return provider.GetSymbolAt(document, node);
+		}
+
+		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>
+		public string TypeToString(a.SymbolContext context, ڄ.TypeReference type)
+		{
+			return provider.FormatContextTypeName(context, type);
+		}
+	}
+
+	extension(a.CodeCompletionProvider)
+	{
+		/// <summary>The documentation summary of a method (GetDocSummary: a source member's own text, else the XML documentation's).</summary>
+		public static string GetDocumentation(ڄ.MethodSymbol method)
+		{
+			return a.CodeCompletionProvider.GetDocSummary(method);
+		}
+
+		/// <summary>The documentation summary of a type (GetDocSummary).</summary>
+		public static string GetDocumentation(ڄ.TypeReference type)
+		{
+			return a.CodeCompletionProvider.GetDocSummary(type);
+		}
 	}
 }
