@@ -32,7 +32,7 @@ namespace a
         // is left out.
         if (context.Member != null && context.Member.IsIterator())
           items.Add(new CompletionItem2(Operator.Keyword, "yield", ""), false);
-        if (IsInLoop(context.Current.Node))
+        if (IsInLoop(context.Current != null ? context.Current.Node : context.ContextNode))
         {
           items.Add(new CompletionItem2(Operator.Keyword, "break", ""), false);
           items.Add(new CompletionItem2(Operator.Keyword, "continue", ""), false);
@@ -56,7 +56,9 @@ namespace a
         return true;
       }
 
-      TokenKind kind = (context.Current.Node as Statement).Kind;
+      // A handler that stepped back to the node before the statement calls in with that node: the
+      // statement is then the link after it.
+      TokenKind kind = ((context.Current.Node as Statement) ?? (context.Current.Next.Node as Statement)).Kind;
       switch (kind)
       {
         case TokenKind.While:

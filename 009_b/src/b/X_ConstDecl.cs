@@ -844,11 +844,17 @@ namespace b
 					finished = true;
 					break;
 				default:
+					int start = Context.Position;
 					member = new Statement(Context);
 					if (m_firstMember == null)
 						m_firstMember = member;
 					m_lastMember = member;
 					AddChild(member);
+					// A statement that starts with a token it does not know reads nothing (it only
+					// marks itself as an error); that token is passed over here, or the loop would
+					// make the same statement again for ever.
+					if (Context.Position == start)
+						SkipToken(true);
 					// Statements do not advance past their separator themselves. The separator is
 					// skipped here so the loop moves forward.
 					SkipSeparator();
