@@ -871,6 +871,12 @@ namespace b
 
           default:
 
+            // A soft keyword the cases above do not take is a name starting an expression.
+            if( Parser.Token.IsSoftKeyword )
+            {
+              ParseExpressionStatement();
+              return;
+            }
             // An unknown first token only marks this node as an error. Nothing is consumed, so the
             // caller must still move past the token.
             hasError = true;
@@ -1258,7 +1264,8 @@ namespace b
                   // "result" is a name as "self" is (ParseFactor routes it here).
                   isName = token == Tokens.TokenKind.Identifier || token == Tokens.TokenKind.Self
                     || token == Tokens.TokenKind.Result
-                    || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
+                    || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier
+                    || Parser.Token.IsSoftKeyword;
                 }
                 if( isName )
                 {

@@ -23,6 +23,15 @@ namespace BranoMex.Prirara.TokenWrapper
       get { return IsKeyword; }
     }
 
+    /// <summary>
+    /// Whether the token is a word that is a keyword only where the grammar expects one (the
+    /// scanner's soft keywords, Abstract to String: add, read, index, ...): elsewhere it is a name.
+    /// </summary>
+    public bool IsSoftKeyword
+    {
+      get { return Kind >= TokenKind.Abstract && Kind <= TokenKind.String; }
+    }
+
     /// <summary>Whether the token is a name (an identifier, escaped or not).</summary>
     public bool IsIdentifier
     {
