@@ -285,6 +285,22 @@ public class StatementEmitterTests
         Assert.Equal(2, f.Invoke(null, new object[] { 13 }));
     }
 
+    [Fact]
+    public void ABlocksInlineVariableIsStoredInALocal()
+    {
+        // begin var x: Integer := n * 2; exit x + 1 end   (the parser's form: the item's Value is the initializer)
+        var body = new BlockNode2(null);
+        var initializer = new BinaryNode(new ArgumentLoad(0), new Constant(int32, 2), int32, OperatorKind.Multiply);
+        LocalDeclaration x = body.Locals.Add();
+        x.Name = "x";
+        x.DeclaredType = int32;
+        x.Declaration = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = int32, Value = initializer });
+        body.Add(new AssignNode(body, x.Declaration, initializer));
+        body.Add(new ReferenceTemp(body, Add(x.Declaration, 1)));
+
+        Assert.Equal(15, Emit(body, 0).Invoke(null, new object[] { 7 }));
+    }
+
     private static MethodSymbol Find(TypeReference type, string name, int parameters)
     {
         var methods = new MethodList();

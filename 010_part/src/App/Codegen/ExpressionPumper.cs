@@ -1211,11 +1211,33 @@ namespace App.Codegen
                     return true;
                 case CodeModel.NodeKind2.Block:
                     {
+                        // The locals the block declares (var x := v) get a local of the method each
+                        // for the block's statements: a use of one reads its item's Value, which
+                        // held the initializer (the block's assignment of it stays).
                         var block = (BlockNode2)statement;
-                        for (var i = 0; i < block.Count; i++)
-                            if (!EmitStatement(context, block[i]))
-                                return false;
-                        return true;
+                        var locals = block.Locals;
+                        var initializers = new ExpressionNode[locals.Count];
+                        for (var i = 0; i < locals.Count; i++)
+                        {
+                            var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
+                            if (item == null)
+                                continue;
+                            initializers[i] = item.Value;
+                            item.Value = new ConstantHandle(context.Scope.AllocateTemp(locals[i].DeclaredType ?? item.Type));
+                        }
+                        var result = true;
+                        for (var i = 0; result && i < block.Count; i++)
+                            result = EmitStatement(context, block[i]);
+                        for (var i = 0; i < locals.Count; i++)
+                        {
+                            var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
+                            if (item != null)
+                            {
+                                context.Scope.ReleaseTemp(((ConstantHandle)item.Value).LocalIndex);
+                                item.Value = initializers[i];
+                            }
+                        }
+                        return result;
                     }
                 case CodeModel.NodeKind2.Assignment:
                     {
