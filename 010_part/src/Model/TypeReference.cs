@@ -199,6 +199,12 @@ namespace ڄ
         Unspecified = None,
         // LambdaRewriter's names: its display class is private, the class's fields and closure methods public.
         ፄ = Private, ፉ = Public,
+
+        /// <summary>
+        /// Visible within its unit (012's code model reports it as project access, as assembly);
+        /// the compiler's members carry no unit level, so none reports it.
+        /// </summary>
+        Unit = All + 1,
     }
 
     /// <summary>
