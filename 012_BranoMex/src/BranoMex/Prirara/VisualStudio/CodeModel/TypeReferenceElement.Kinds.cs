@@ -23,11 +23,21 @@ namespace BranoMex.Prirara.CodeModel
         ElementType_object = 18,
     }
 
-    /// <summary>What TypeReferenceElement reads of a type (ITypeDeclaration is ڄ.TypeReference).</summary>
+    /// <summary>What TypeReferenceElement and ClassElement read of a type (ITypeDeclaration is ڄ.TypeReference).</summary>
     public static class TypeDeclarationKinds
     {
         extension(ڄ.TypeReference type)
         {
+            /// <summary>The class is declared abstract (ClassSymbol.IsAbstract); a type of another kind is not.</summary>
+            public bool WAbstract
+            {
+                get
+                {
+                    ڄ.ClassSymbol symbol = type as ڄ.ClassSymbol;
+                    return symbol != null && symbol.IsAbstract;
+                }
+            }
+
             /// <summary>The type's built-in kind (its TypeCode).</summary>
             public ElementType ElementType { get { return (ElementType)type.TypeCode; } }
 
