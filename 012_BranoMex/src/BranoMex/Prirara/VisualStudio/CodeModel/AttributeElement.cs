@@ -7,6 +7,8 @@ using BranoMex.Prirara.CodeModel;
 using BranoMex.Prirara.VisualStudio.FileCodeModel;
 using Metadata;
 using SyntaxTree;
+// an argument given as a constant (its Value is the constant value)
+using ConstantValue = CodeModel.ConstantInitializer;
 
 namespace BranoMex.Prirara.VisualStudio.CodeModel {
 	/// <summary>

@@ -1,0 +1,11 @@
+namespace BranoMex.Prirara.VisualStudio.CodeModel
+{
+    /// <summary>An attribute argument's source text, as AttributeElement prints it (the compiler's Printer.Format).</summary>
+    internal static class CodeDOMPrinter
+    {
+        public static string PrintExpression(ڄ.ResolutionContext context, ڄ.ExpressionNode expression)
+        {
+            return global::Compiler.Printing.Printer.Format(context, expression);
+        }
+    }
+}
