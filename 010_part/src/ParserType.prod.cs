@@ -410,8 +410,8 @@ internal static class TypeParser
             context.Host.HasFatalError = true;
         }
         // Inside a routine only procedural, record, class, interface and delegate types may be
-        // declared.
-        if (context.CurrentMember != null && context.CurrentMember.Accessibility == MemberKind.Routine)
+        // declared (a named declaration; an inline reference such as a local's type passes).
+        if (name != "" && context.CurrentMember != null && context.CurrentMember.Accessibility == MemberKind.Routine)
         {
             switch (context.Unit.Tokenizer.Token)
             {

@@ -158,4 +158,24 @@ public class NameResolutionTests
         Assert.Equal("Main", main.Name);
         Assert.True(main.IsStatic);
     }
+
+    [Fact]
+    public void AMethodBodyDeclaresATypedLocal()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // the system types the body's literal and the root class need (InitializeSystemTypes' work)
+        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
+        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        project.AddSource("locals.pas", "namespace Hello;\ninterface\ntype\n  App = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method App.Main;\nbegin\n  var x: System.Int32 := 42;\nend;\nend.");
+        Session unit = project.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        unit.IsInterfaceSection = false;
+        Assert.True(project.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.Empty(project.Messages);
+    }
 }
+
