@@ -27,7 +27,7 @@ public class UnitCompileTests
         Assert.True(project.AddSource("hello.pas",
             "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Twice(n: System.Int32): System.Int32;\nbegin\n  result := n + n;\nend;\n" +
-            "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hello')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
+            "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hello ' + Twice(21).ToString)\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
 
         // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
         // of the interface) the types, the implementation's bodies and the member signatures.
@@ -66,6 +66,6 @@ public class UnitCompileTests
         System.Console.SetOut(output);
         try { main.Invoke(null, null); }
         finally { System.Console.SetOut(console); }
-        Assert.Equal("Hello" + System.Environment.NewLine, output.ToString());
+        Assert.Equal("Hello 42" + System.Environment.NewLine, output.ToString());
     }
 }

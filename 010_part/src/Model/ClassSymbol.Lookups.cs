@@ -200,6 +200,10 @@ namespace ڄ
         /// </summary>
         public override void GetBinOperators(OperatorKind op, MethodList methods)
         {
+            // The string type's '+' is its static Concat (the binder folds a + b + c into one
+            // Concat call of up to four operands, an array beyond).
+            if (op == OperatorKind.Add && Resolver != null && this == Resolver.CommonNumericType)
+                GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             foreach (MemberDefinition member in DeclaredMembers)
             {
                 MethodSymbol method = member as MethodSymbol;
