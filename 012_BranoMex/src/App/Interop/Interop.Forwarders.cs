@@ -1,0 +1,31 @@
+// The names the Interop task providers read on 009's code model, forwarding to the members that
+// hold them: a node's unit, the unit's document and the project the document belongs to.
+namespace App.Interop
+{
+    public static class InteropCodeModelNames
+    {
+        extension(global::b.SyntaxNode node)
+        {
+            /// <summary>The compilation unit the node belongs to (Root).</summary>
+            public global::b.CompilationUnit UnitInfo { get { return node.Root; } }
+        }
+
+        extension(global::b.CompilationUnit unit)
+        {
+            /// <summary>The document the unit was parsed from (UnitOptions).</summary>
+            public global::b.CodeDocument CompilationInfo { get { return unit.UnitOptions; } }
+        }
+
+        extension(global::b.CodeDocument document)
+        {
+            /// <summary>The provider (the project's code model) the document belongs to (Host).</summary>
+            public global::a.CodeCompletionProvider Project { get { return document.Host; } }
+        }
+
+        extension(global::a.CodeCompletionProvider provider)
+        {
+            /// <summary>The project file's path (ProjectFileName).</summary>
+            public string Filename { get { return provider.ProjectFileName; } }
+        }
+    }
+}
