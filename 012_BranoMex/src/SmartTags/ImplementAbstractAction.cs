@@ -2,13 +2,13 @@ using System;
 using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using SyntaxTree;
-using TOM = BranoMex.Prirara.Compiler.Tom;
+using TypeNode = b.Scope; // the hovered class declaration; its ancestors are TypeRefNode (b.IReturnReference), each loaded as a MetaType
 
 namespace SmartTags
 {
   public partial class ImplementAbstractAction : SmartTagCommand
   {
-    private TOM.Expectation mAbstractType;
+    private MetaType mAbstractType;
     /// <summary>
     /// Runs on hover. Only the first ancestor that is not an interface and has implementable parent
     /// members gets a tag. Interface ancestors are left to ImplementInterfaceAction.
@@ -29,7 +29,7 @@ namespace SmartTags
           {
             // A ByRefParamException while loading skips only this ancestor. Other exceptions
             // propagate.
-            TOM.Expectation ei = loader.LoadExpectation((TypeRefNode)((TypeNode)e.Marker).Ancestors.Items.get_Entry(i));
+            MetaType ei = loader.LoadExpectation((TypeRefNode)((TypeNode)e.Marker).Ancestors.Items.get_Entry(i));
             if (ei != null && !ei.IsInterface && ei.HasImplementableParentMembers)
             {
               staloc_start = ((TypeNode)e.Marker).Ancestors.Items.get_Entry(i).GetStartPoint();
@@ -50,7 +50,7 @@ namespace SmartTags
                 AbstractType = ei,
                 Buffer = ((TextMarkerClient)sender).Buffer
               };
-              hl.Initialize(chl);
+              hl.AddCommand(chl);
               ((TextMarkerClient)sender).Markers.Add(hl);
               // Stops after the first match, so one hover adds at most one tag from this handler.
               break;
@@ -101,7 +101,7 @@ namespace SmartTags
         mParent = value;
       }
     }
-    public TOM.Expectation AbstractType
+    public MetaType AbstractType
     {
       get
       {

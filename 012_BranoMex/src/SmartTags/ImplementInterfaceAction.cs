@@ -2,13 +2,13 @@ using System;
 using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using SyntaxTree;
-using TOM = BranoMex.Prirara.Compiler.Tom;
+using TypeNode = b.Scope; // the hovered class declaration; its ancestors are TypeRefNode (b.IReturnReference), each loaded as a MetaType
 
 namespace SmartTags
 {
   public partial class ImplementInterfaceAction : SmartTagCommand
   {
-    private TOM.Expectation mImplementedType;
+    private MetaType mImplementedType;
     /// <summary>
     /// Runs on hover. Every ancestor of the hovered type that loads as an interface gets its own
     /// smart tag. There is no break, so a type listing three interfaces gets three tags.
@@ -29,7 +29,7 @@ namespace SmartTags
           {
             // When loading an ancestor throws ByRefParamException, that ancestor is skipped and
             // the loop goes on. Any other exception propagates out of the hover handler.
-            TOM.Expectation ei = loader.LoadExpectation((TypeRefNode)((TypeNode)e.Marker).Ancestors.Items.get_Entry(i));
+            MetaType ei = loader.LoadExpectation((TypeRefNode)((TypeNode)e.Marker).Ancestors.Items.get_Entry(i));
             if (ei != null && ei.IsInterface)
             {
               staloc_start = ((TypeNode)e.Marker).Ancestors.Items.get_Entry(i).GetStartPoint();
@@ -51,7 +51,7 @@ namespace SmartTags
                 ImplementedType = ei,
                 Buffer = ((TextMarkerClient)sender).Buffer
               };
-              hl.Initialize(chl);
+              hl.AddCommand(chl);
               ((TextMarkerClient)sender).Markers.Add(hl);
             }
           }
@@ -102,7 +102,7 @@ namespace SmartTags
         mParent = value;
       }
     }
-    public TOM.Expectation ImplementedType
+    public MetaType ImplementedType
     {
       get
       {
