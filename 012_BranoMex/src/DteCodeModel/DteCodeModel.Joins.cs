@@ -1,0 +1,18 @@
+// The DTE code elements' names for what the model holds (CodeEventElement, CodeVariableElement).
+namespace DteCodeModel
+{
+    public static class DteCodeModelJoins
+    {
+        extension(ڄ.IEvent @event)
+        {
+            /// <summary>The event's remove accessor (SetMethod, as the hub's Remover reads it).</summary>
+            public ڄ.MethodSymbol RemoveMethod { get { return @event.SetMethod; } }
+        }
+
+        extension(ڄ.FieldSymbol symbol)
+        {
+            /// <summary>Whether the field is a constant (a ConstantSymbol).</summary>
+            public bool Constant { get { return symbol is ڄ.ConstantSymbol; } }
+        }
+    }
+}
