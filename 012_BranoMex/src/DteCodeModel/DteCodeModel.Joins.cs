@@ -1,4 +1,4 @@
-// The DTE code elements' names for what the model holds (CodeEventElement, CodeVariableElement).
+// The DTE code elements' names for what the model holds (CodeEventElement, CodeVariableElement, PropertyCodeElement).
 namespace DteCodeModel
 {
     public static class DteCodeModelJoins
@@ -7,6 +7,15 @@ namespace DteCodeModel
         {
             /// <summary>The event's remove accessor (SetMethod, as the hub's Remover reads it).</summary>
             public ڄ.MethodSymbol RemoveMethod { get { return @event.SetMethod; } }
+        }
+
+        extension(ڄ.IProperty property)
+        {
+            /// <summary>The property's read accessor (ReadMethod).</summary>
+            public ڄ.MethodSymbol Getter { get { return property.ReadMethod; } }
+
+            /// <summary>The property's write accessor (ImplementedAccessor, the hub's WriteMethod).</summary>
+            public ڄ.MethodSymbol Setter { get { return property.ImplementedAccessor; } }
         }
 
         extension(ڄ.FieldSymbol symbol)
