@@ -122,8 +122,35 @@ public class ModuleEmitterTests
     [Fact]
     public void AParsedClassPropertyOverAFieldGetsWorkingAccessors()
     {
-        // Parsed and resolved as UnitCompileTests does (behind the key checks): the property's
-        // read and write methods are built by MemberBuilder when the type's bodies are validated.
+        // The property's read and write methods are built by MemberBuilder when the type's bodies are validated.
+        ᅂ.CompilerProject project = Compile(
+            "namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    class var fValue: System.Int32;\n" +
+            "  public\n    class property Value: System.Int32 read fValue write fValue;\n  end;\nimplementation\nend.");
+        Assert.Empty(project.Messages);
+
+        System.Type box = Write(project, new List<TypeReference> { project.FindTypeByName("DEMO.BOX") }).GetType("Demo.Box");
+        PropertyInfo value = box.GetProperty("Value");
+        value.SetValue(null, 5);
+        Assert.Equal(5, value.GetValue(null));
+    }
+
+    [Fact]
+    public void AParsedFunctionsLocalStartsWithItsInitialValue()
+    {
+        ᅂ.CompilerProject project = Compile(
+            "namespace Demo;\ninterface\ntype\n  Calc = public class\n  public\n    class method Run: System.Int32;\n  end;\n" +
+            "implementation\nclass method Calc.Run: System.Int32;\nvar x: System.Int32 := 20;\nbegin\n  result := x + 1;\nend;\nend.");
+        // var x: Integer := 20 — the initial value is assigned first in the body (MemberBuilder).
+        System.Type calc = Write(project, new List<TypeReference> { project.FindTypeByName("DEMO.CALC") }).GetType("Demo.Calc");
+        Assert.Equal(21, calc.GetMethod("Run").Invoke(null, null));
+    }
+
+    /// <summary>
+    /// One unit parsed and resolved as UnitCompileTests does (behind the key checks, which stay in
+    /// force: the few system types it needs are set by hand).
+    /// </summary>
+    private static ᅂ.CompilerProject Compile(string source)
+    {
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
@@ -131,21 +158,14 @@ public class ModuleEmitterTests
         project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
         project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
         project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
-        Assert.True(project.AddSource("box.pas",
-            "namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    class var fValue: System.Int32;\n" +
-            "  public\n    class property Value: System.Int32 read fValue write fValue;\n  end;\nimplementation\nend."));
+        Assert.True(project.AddSource("demo.pas", source));
         Session unit = project.SourceFiles[0];
         Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
         Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
         Assert.True(project.ResolveMemberSignatures());
-        Assert.Empty(project.Messages);
-
-        System.Type box = Write(project, new List<TypeReference> { project.FindTypeByName("DEMO.BOX") }).GetType("Demo.Box");
-        PropertyInfo value = box.GetProperty("Value");
-        value.SetValue(null, 5);
-        Assert.Equal(5, value.GetValue(null));
+        return project;
     }
 
     /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>

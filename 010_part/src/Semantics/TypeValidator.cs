@@ -286,6 +286,14 @@ namespace ᅂ
                 if (!MemberBuilder.BuildEventAccessors(project, typeScope, type, type.GetEvent(i)))
                     result = false;
             }
+            // A parsed body's prologue (MemberBuilder.CaptureOuterVariables): its locals' initial
+            // values, and a new value for an out parameter or result of a static array type.
+            for (int i = 0; i < type.MethodCount; i++)
+            {
+                MethodDefinition method = type.GetMethod(i);
+                if (method.Body != null && !MemberBuilder.CaptureOuterVariables(project, type, method))
+                    result = false;
+            }
             for (int i = 0; i < type.FieldCount; i++)
             {
                 EntryView constant = type.GetField(i) as EntryView;
