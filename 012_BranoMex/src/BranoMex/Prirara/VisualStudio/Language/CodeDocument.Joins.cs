@@ -11,6 +11,21 @@ namespace BranoMex.Prirara.VisualStudio.Language
 
             /// <summary>The document's file (FilePath).</summary>
             public string Path { get { return document.FilePath; } }
+
+            /// <summary>Whether the document's project model is on (its Host's Enabled): a disabled one is not highlighted.</summary>
+            public bool IsEnabled { get { return document.Host != null && document.Host.Enabled; } }
+
+            /// <summary>Parses the document again after delay milliseconds (ScheduleLoad).</summary>
+            public void RequestParse(int delay)
+            {
+                document.ScheduleLoad(delay);
+            }
+        }
+
+        extension(b.SyntaxNode node)
+        {
+            /// <summary>The parse's messages gathered at the node (Notifications; at the root, the whole file's).</summary>
+            public b.ItemsCollection Messages { get { return node.Notifications; } }
         }
     }
 }
