@@ -11,7 +11,7 @@ namespace b
     /// declares and the namespaces it uses. The completion provider (Host) owns it; UpdateQueue
     /// reparses it on its background thread once DueDate has passed.
     /// </summary>
-    public class CodeDocument
+    public partial class CodeDocument
     {
         private readonly a.CodeCompletionProvider host;
         private string filePath;
@@ -170,6 +170,7 @@ namespace b
         {
             this.unit = unit;
             hasChanged = true;
+            needsDropdownRefresh = true;
             usings.Clear();
             interfaceUses = new StringCollection();
             implementationUses = new StringCollection();

@@ -1,5 +1,7 @@
 // What 012's language service and file code model read on 009's parsed document (b.CodeDocument)
-// under their own names; each forwards to the document's member.
+// under their own names; each forwards to the document's member. A navigation-bar entry the code
+// window manager names TypeModel is the document's SyntaxTree.NavigationEntry.
+global using TypeModel = SyntaxTree.NavigationEntry;
 namespace BranoMex.Prirara.VisualStudio.Language
 {
     internal static class CodeDocumentJoins
