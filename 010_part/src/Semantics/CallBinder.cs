@@ -79,7 +79,9 @@ namespace ᅂ
                 return false;
             if (call.Method == null)
             {
-                TypeReference owner = call.OwnerType ?? project.GetArgumentType(scope.ContextReference, call.Self);
+                // A call made on a type name (a constructor's "new T", a static call) is owned by
+                // that type; a call on a value by the value's type.
+                TypeReference owner = call.OwnerType ?? (call.Self is LocalVariableExpression ? ((LocalVariableExpression)call.Self).Type : project.GetArgumentType(scope.ContextReference, call.Self));
                 if (owner == null)
                 {
                     project.ReportError(call, OpCode.CallExpected, call.MethodName ?? "");

@@ -242,6 +242,12 @@ namespace ᅂ
         /// </summary>
         internal static bool ValidateTypeBodies(CompilerProject project, List<Prirara.Compiler.ResolvedReference> references, ScopeContext scope, ClassSymbol type)
         {
+            // A set type of the interface section gets its members here, as the parser builds one
+            // of the implementation section where it is declared (ParseOrdinalType); building it
+            // once the type table is no longer being walked lets it import the types it needs.
+            BranoMex.Prirara.Compiler.OrdinalTypeElement set = type as BranoMex.Prirara.Compiler.OrdinalTypeElement;
+            if (set != null && type.Session != null && !BranoMex.Prirara.Compiler.SetTypeEmitter.BuildSetType(project, set))
+                return false;
             bool result = ValidateTypeDefinition(project, type);
             ScopeContext typeScope = ScopeContext.Resolve(type.Session == null ? scope.Session : type.Session as Session, scope, type, null);
             for (int i = 0; i < type.MethodCount; i++)

@@ -1,0 +1,43 @@
+using ڄ;
+using Xunit;
+
+/// <summary>
+/// A set type declared in a unit's interface, built behind the key checks (InitializeSystemTypes'
+/// stays in force): parsed, resolved and given its members when the member signatures are bound.
+/// </summary>
+public class SetTypeBuildTests
+{
+    [Fact]
+    public void ASetTypeOfTheInterfaceGetsItsWordsAndOperators()
+    {
+        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // The system types InitializeSystemTypes sets behind its check that the set builder uses
+        // (its slots hold: a string, an Int32, a Boolean, the root class, the words' UInt64 and
+        // UInt32, the value type a set derives from, System.Array).
+        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
+        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
+        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
+        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        project.SingleType = project.Resolver.ResolveType("SYSTEM.UINT64");
+        project.UInt32Type = project.Resolver.ResolveType("SYSTEM.UINT32");
+        project.StringType = project.Resolver.ResolveType("SYSTEM.VALUETYPE");
+        project.AnonymousObjectType = project.Resolver.ResolveType("SYSTEM.ARRAY");
+        Assert.True(project.AddSource("flags.pas",
+            "namespace Sets;\ninterface\ntype\n  Flags = public set of 0..31;\nimplementation\nend."));
+
+        Session unit = project.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        unit.IsInterfaceSection = false;
+        Assert.True(project.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(project.ResolveMemberSignatures());
+        Assert.Empty(project.Messages);
+
+        ClassSymbol flags = (ClassSymbol)project.FindTypeByName("SETS.FLAGS");
+        Assert.Equal("System.ValueType", flags.ParentType.FullName);
+        Assert.NotNull(flags.GetMethod("OP_EQUALITY"));
+        Assert.NotNull(flags.GetMethod("OP_IN"));
+    }
+}
