@@ -285,8 +285,12 @@ namespace ڄ
 
     public partial class TypeLinkDefinition
     {
-        /// <summary>A metaclass link declared in an interface section: it still points at the target type, the metaclass is built later (ParserType).</summary>
-        public bool IsDeferred { get; set; }
+        /// <summary>
+        /// A metaclass link declared in an interface section: it still points at the target type,
+        /// and the metaclass is built when the link is resolved (the sealed-link flag, which
+        /// LinkIsClassRef reports to CompilerProject.ResolveTypeReference).
+        /// </summary>
+        public bool IsDeferred { get { return IsSealedLink; } set { IsSealedLink = value; } }
     }
 
     public partial class ModifiedType
