@@ -298,7 +298,9 @@ namespace a
           text = keyValuePair.Key;
           string qualifier = null;
           type = keyValuePair.Value;
-          if (type.IsExternal)
+          // The registry also holds the types made on the way without a name of their own (array
+          // and pointer types under a generated key); they are no entries of the list.
+          if (type.IsExternal || type.Name == null)
             continue;
           if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
             continue;

@@ -14,7 +14,7 @@ namespace b
 
         protected override void DoParse()
         {
-            Add(new KeywordNode(parser, parser.CurrentToken));
+            Consume(new KeywordNode(parser, parser.CurrentToken));
             parser.SkipTrivia(this);
             names = new StringCollection();
             while (true)

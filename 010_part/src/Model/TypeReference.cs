@@ -230,6 +230,19 @@ namespace ڄ
         public MemberEntry(MemberDefinition member)
         {
             Member = member;
+            // What the code model's member lists read of an entry: the member's name, kind,
+            // access and static flag, and the member itself.
+            Target = member;
+            Name = member != null ? member.Name : null;
+            IsStatic = member != null && member.IsStatic;
+            Access = member != null ? ((IEntity)member).Visibility : AccessLevel.None;
+            MethodSymbol method = member as MethodSymbol;
+            MemberType = method != null ? (method.IsConstructor ? System.Reflection.MemberTypes.Constructor : System.Reflection.MemberTypes.Method)
+                : member is FieldSymbol ? System.Reflection.MemberTypes.Field
+                : member is IProperty ? System.Reflection.MemberTypes.Property
+                : member is IEvent ? System.Reflection.MemberTypes.Event
+                : (System.Reflection.MemberTypes)0;
+            Kind = KindOf(MemberType);
         }
 
         public MemberDefinition Member;

@@ -412,6 +412,10 @@ namespace ᅂ
             symbol.IsAbstract = method.IsAbstract;
             symbol.IsSpecialName = method.IsSpecialName;
             symbol.IsFinal = method.IsFinal;
+            // The access the method is declared with, as a field's (below) is read.
+            symbol.Visibility = method.IsPublic ? AccessLevel.Public : method.IsFamily ? AccessLevel.Protected
+                : method.IsFamilyOrAssembly ? AccessLevel.AssemblyOrProtected : method.IsFamilyAndAssembly ? AccessLevel.AssemblyAndProtected
+                : method.IsAssembly ? AccessLevel.Assembly : AccessLevel.Private;
             symbol.Flags = method.IsAbstract ? MethodFlags.Abstract : !method.IsVirtual ? MethodFlags.None : method.IsNewSlot ? MethodFlags.Virtual : MethodFlags.Override;
             if (method.IsConstructor) symbol.MethodKind = method.IsStatic ? MethodKind2.ClassConstructor : MethodKind2.Constructor;
             else if (method.Name == "Finalize" && method.IsVirtual && !method.HasParameters) symbol.MethodKind = MethodKind2.Finalizer;
