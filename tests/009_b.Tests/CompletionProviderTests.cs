@@ -67,5 +67,59 @@ namespace Tests009
         File.Delete(lPath);
       }
     }
+
+    private const string StringSource =
+      "namespace Demo;\n" +
+      "\n" +
+      "interface\n" +
+      "\n" +
+      "uses\n" +
+      "  System;\n" +
+      "\n" +
+      "type\n" +
+      "  Counter = public class\n" +
+      "  public\n" +
+      "    fName: String;\n" +
+      "    method Add(aValue: Integer): Integer;\n" +
+      "  end;\n" +
+      "\n" +
+      "implementation\n" +
+      "\n" +
+      "method Counter.Add(aValue: Integer): Integer;\n" +
+      "begin\n" +
+      "  fName.\n" +
+      "end;\n" +
+      "\n" +
+      "end.\n";
+
+    [Fact]
+    public void CompletionListsMembersOfAnImportedType()
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      // Loads the framework's types (mscorlib), so String is found through "uses System".
+      lProvider.RebuildAssemblies();
+      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
+      File.WriteAllText(lPath, StringSource);
+      try
+      {
+        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
+        lDocument.ReadSource(0);
+        lDocument.Update();
+        lDocument.Close();
+
+        // After "fName." String's public instance members are listed, without its constructors
+        // and accessor methods.
+        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(18, 8)));
+        Assert.Contains("Substring", lNames);
+        Assert.Contains("Length", lNames);
+        Assert.DoesNotContain(".ctor", lNames);
+        Assert.DoesNotContain("get_Length", lNames);
+        Assert.DoesNotContain("Format", lNames);
+      }
+      finally
+      {
+        File.Delete(lPath);
+      }
+    }
   }
 }

@@ -142,8 +142,9 @@ public partial class CodeCompletionProvider : OverloadResolver
             for (int i = 0; i < count; i++)
             {
                 MemberEntry member = members[i];
-                // Skips empty entries and constructors.
-                if (member.Kind == MemberEntryKind.None || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
+                // Skips empty entries, constructors and special-name methods (accessors, operators).
+                if (member.Kind == MemberEntryKind.None || member.Kind == MemberEntryKind.Constructor || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
+                if (member.Entity is MethodSymbol && ((MethodSymbol)member.Entity).IsHidden) continue;
                 if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {
