@@ -50,14 +50,14 @@ namespace Tests009
         lDocument.Close();
 
         // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
-        // are listed (by their key, TypeReference.Name, upper-case).
-        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
+        // are listed by their names as declared.
+        Assert.Equal(new[] { "Counter" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
 
         // On a name in the method's body: its parameter, its class's members and the types.
         string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 3)));
         Assert.Contains("aValue", lInBody);
         Assert.Contains("fNext", lInBody);
-        Assert.Contains("COUNTER", lInBody);
+        Assert.Contains("Counter", lInBody);
 
         // After "fNext." the members of fNext's type (Counter) are listed.
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());

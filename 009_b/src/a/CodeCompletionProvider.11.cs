@@ -132,7 +132,7 @@ namespace a
         // Type parameters of the enclosing scope come first, followed by the generic parameters of
         // the method header when the outer node is one.
         for (int i = 0; i < context.Scope.TypeParameterCount; i++)
-          items.Add(new CompletionItem2(Operator.TypeParameter, ((TypeReference)context.Scope.GetTypeParameter(i)).Name,
+          items.Add(new CompletionItem2(Operator.TypeParameter, ShownName((TypeReference)context.Scope.GetTypeParameter(i)),
             Describe(context.Scope.GetTypeParameter(i))), false);
 
         MethodHeaderNode header = context.Current.Outer.Node as MethodHeaderNode;

@@ -323,7 +323,7 @@ namespace a
             continue;
           if (!SymbolContext.䋛(builder.aContext.Scope, builder.aContext.ݩ, type))
             continue;
-          text = type.Name;
+          text = ShownName(type);
           if (builder.aReferenceSoFar.Length == 0)
           {
             int dot = text.LastIndexOf('.');
@@ -347,7 +347,7 @@ namespace a
             {
               if (i != 0)
                 text += ",";
-              text += ((TypeReference) type.GetGenericParameter(i)).Name;
+              text += ShownName((TypeReference) type.GetGenericParameter(i));
             }
             text += ">";
           }
@@ -379,7 +379,7 @@ namespace a
           }
           builder.aResult.Add(item, false);
           item.Symbol = type;
-          item.InsertText = type.Name;
+          item.InsertText = ShownName(type);
         }
       }
       if (attributeMode == default(䎠))
@@ -431,7 +431,7 @@ namespace a
           for (int i = 0; i < builder.aContext.Scope.GenericParameterCount; ++i)
           {
             type = builder.aContext.Scope.GetGenericParameter(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, ShownName(type), this, type), false);
           }
         }
         if (builder.aContext.Member != null && builder.aContext.Member.GenericParameterCount > 0)
@@ -439,7 +439,7 @@ namespace a
           for (int i = 0; i < builder.aContext.Member.GenericParameterCount; ++i)
           {
             type = builder.aContext.Member.GetGenericParameter(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, type.Name, this, type), false);
+            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, ShownName(type), this, type), false);
           }
         }
         else
@@ -475,7 +475,7 @@ namespace a
             {
               if (ڄ.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
-                text = nested.Name;
+                text = ShownName(nested);
                 if (text.IndexOf('`') >= 0)
                 {
                   text = text.Substring(0, text.IndexOf('`')) + "<";
@@ -486,7 +486,7 @@ namespace a
                   {
                     if (i != 0)
                       text += ",";
-                    text += ((TypeReference) nested.GetGenericParameter(current.GenericParameterCount + i)).Name;
+                    text += ShownName((TypeReference) nested.GetGenericParameter(current.GenericParameterCount + i));
                   }
                   text += ">";
                 }

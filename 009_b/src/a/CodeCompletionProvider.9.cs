@@ -121,6 +121,15 @@ public partial class CodeCompletionProvider : OverloadResolver
     /// Adds accessible members of the type and of each parent type to the list, keeping only static
     /// or only instance members. In static mode it also adds accessible nested types.
     /// </summary>
+    /// <summary>
+    /// The name a list shows for a type: the name as declared (the model's Name is the upper-case
+    /// lookup key), else the key.
+    /// </summary>
+    internal static string ShownName(TypeReference type)
+    {
+        return type.NameWithCase ?? type.Name;
+    }
+
     internal void AddMembers(SymbolContext context, TypeReference type, TypeReference ownerType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted = true)
     {
         MemberEntry[] members = null;
@@ -190,7 +199,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                                 visibilityOffset = 0;
                                 break;
                         }
-                        string name = nestedType.Name;
+                        string name = ShownName(nestedType);
                         // A backtick name is shown with only its own type parameters, after those
                         // of the outer type. For example, with 1 outer and 3 nested parameters,
                         // parameters 1 and 2 are listed as "Name<P1,P2>".
@@ -203,7 +212,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                             for (int k = 0; k <= lastArgument; k++)
                             {
                                 if (k != 0) name += ",";
-                                name += ((TypeReference)nestedType.GetGenericParameter(outerCount + k)).Name;
+                                name += ShownName((TypeReference)nestedType.GetGenericParameter(outerCount + k));
                             }
                             name += ">";
                         }
