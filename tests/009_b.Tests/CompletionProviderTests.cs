@@ -81,6 +81,8 @@ namespace Tests009
       "  public\n" +
       "    fName: String;\n" +
       "    method Add(aValue: Integer): Integer;\n" +
+      "    class method Make: Counter;\n" +
+      "    method Other;\n" +
       "  end;\n" +
       "\n" +
       "implementation\n" +
@@ -88,6 +90,17 @@ namespace Tests009
       "method Counter.Add(aValue: Integer): Integer;\n" +
       "begin\n" +
       "  fName.\n" +
+      "end;\n" +
+      "\n" +
+      "class method Counter.Make: Counter;\n" +
+      "begin\n" +
+      "  var s: String;\n" +
+      "  s.\n" +
+      "end;\n" +
+      "\n" +
+      "method Counter.Other;\n" +
+      "begin\n" +
+      "  Counter.\n" +
       "end;\n" +
       "\n" +
       "end.\n";
@@ -109,12 +122,18 @@ namespace Tests009
 
         // After "fName." String's public instance members are listed, without its constructors
         // and accessor methods.
-        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(18, 8)));
+        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(20, 8)));
         Assert.Contains("Substring", lNames);
         Assert.Contains("Length", lNames);
         Assert.DoesNotContain(".ctor", lNames);
         Assert.DoesNotContain("get_Length", lNames);
         Assert.DoesNotContain("Format", lNames);
+
+        // A local of a var statement: its type's members.
+        Assert.Contains("Substring", Names(lProvider.GetCompletions(lDocument, new SourcePosition(26, 4))));
+
+        // After the class's name only its class (static) members: "class method Make".
+        Assert.Equal(new[] { "Make" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(31, 10))));
       }
       finally
       {

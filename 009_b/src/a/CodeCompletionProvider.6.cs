@@ -53,6 +53,16 @@ namespace a
                         return result;
                     }
 
+                    // A local declared by a "var" statement of the body.
+                    var declared = context.Locals[i] as IdentifierSymbol;
+                    if (declared != null && ڄ.Helpers.ToUpperFast(declared.ShortName) == identifierKey)
+                    {
+                        if (declared.ValueType == null) result = new ErrorValue(Resources.VariableHasNoType(declared.RawName));
+                        else result = new TypedValue(declared.ValueType);
+                        node = node.NextSibling(true);
+                        return result;
+                    }
+
                     var member = context.Locals[i] as Member;
                     if (member != null && member.UpperName == identifierKey)
                     {

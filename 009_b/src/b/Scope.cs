@@ -302,6 +302,17 @@ namespace b
                         foreach (FieldNode field in fields.Fields)
                             field.Visibility = section;
                 }
+                // A "class" before a method marks it (and its header, which FindImplementation
+                // compares with the implementation's) as a class member.
+                if (prefix != null)
+                {
+                    DisplayNodeBase declaration = member as DisplayNodeBase;
+                    if (declaration != null)
+                        declaration.IsClassMember = true;
+                    MethodNode method = member as MethodNode;
+                    if (method != null && method.Header != null)
+                        method.Header.IsClassMember = true;
+                }
                 AddChild(member);
                 members.Add(member);
                 prefix = null;
