@@ -1255,9 +1255,14 @@ namespace b
                 else
                 {
                   token = Parser.CurrentKind();
-                  // "result" is a name as "self" is (ParseFactor routes it here).
+                  // "result" is a name as "self" is, and so are the type words ParseFactor routes here
+                  // when no type construct follows them (string, object, sequence, ...).
                   isName = token == Tokens.TokenKind.Identifier || token == Tokens.TokenKind.Self
                     || token == Tokens.TokenKind.Result
+                    || token == Tokens.TokenKind.String || token == Tokens.TokenKind.Object
+                    || token == Tokens.TokenKind.Sequence || token == Tokens.TokenKind.Parallel
+                    || token == Tokens.TokenKind.Future || token == Tokens.TokenKind.Array
+                    || token == Tokens.TokenKind.Queryable
                     || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
                 }
                 if( isName )

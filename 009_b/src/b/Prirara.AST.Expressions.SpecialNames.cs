@@ -133,8 +133,12 @@ namespace b
       if (ahParser.Token.IsKeyword)
       {
         var lKind = ahParser.Token.Kind;
+        // The keywords the switch below gives a node of their own ("new", typeof, sizeof, not,
+        // old, if and case expressions) are no designators either: a designator does not read them.
         lIsDesignator = !(lKind == Tokens.Create || lKind == Tokens.Sequence || lKind == Tokens.Parallel
-          || lKind == Tokens.Array || lKind == Tokens.Queryable);
+          || lKind == Tokens.Array || lKind == Tokens.Queryable
+          || lKind == Tokens.New || lKind == Tokens.TypeOf || lKind == Tokens.SizeOf || lKind == Tokens.Not
+          || lKind == Tokens.Old || lKind == Tokens.If || lKind == Tokens.Case);
       }
       else
         lIsDesignator = false;
