@@ -270,9 +270,13 @@ namespace b {
     private ParseNode fRight;
     private BinaryOperator fOperatorKind;
 
-    public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base(aStart) {
+    // The left operand and the operator are taken before the parse, which reads them (a base
+    // constructor that parses would run DoParse before they are set).
+    public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base() {
+      Initialize(aStart);
       fLeft = aLeft;
       fOperatorKind = aOperator;
+      DoParse();
     }
 
     protected override void DoParse() {
@@ -608,8 +612,10 @@ namespace b {
     /// The already-parsed operand is passed in, and DoParse then adds only the postfix operator
     /// token after it.
     /// </summary>
-    public PostfixExpression(TokenList aStart, ParseNode aInner) : base(aStart) {
+    public PostfixExpression(TokenList aStart, ParseNode aInner) : base() {
+      Initialize(aStart);
       fInner = aInner;
+      DoParse();
     }
 
     protected override void DoParse() {
