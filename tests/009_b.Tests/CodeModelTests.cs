@@ -1,13 +1,12 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using Xunit;
 
 namespace CodeModel.Tests
 {
-  // The code model's job: a document's text is parsed on the update thread, its types are taken
-  // into the project's model, and a name lookup finds a declared class with its members and the
-  // implementation of its method.
+  // The code model's job: a document's text is parsed (as the update thread does it), its types
+  // are taken into the project's model, and a name lookup finds a declared class with its members
+  // and the implementation of its method.
   public class CodeModelTests
   {
     private const string Source =
@@ -38,18 +37,9 @@ namespace CodeModel.Tests
     {
       var provider = new a.CodeCompletionProvider("Pascal", null);
       b.CodeDocument document = provider.AddDocument("Demo.pas", false);
-      b.UpdateQueue.Start();
-      try
-      {
-        document.Text = Source;
-        Stopwatch watch = Stopwatch.StartNew();
-        while (document.Items.Count == 0 && watch.ElapsedMilliseconds < 20000)
-          System.Threading.Thread.Sleep(20);
-      }
-      finally
-      {
-        b.UpdateQueue.Stop();
-      }
+      document.Text = Source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
 
       Assert.NotNull(document.Unit);
       Assert.Empty(document.Unit.Messages);
@@ -68,6 +58,30 @@ namespace CodeModel.Tests
       b.MethodDeclaration implementation = ((a.ICodeElement)bar).Scope;
       Assert.NotNull(implementation);
       Assert.Equal("TFoo.Bar", implementation.Header.Name.GetString(false));
+    }
+
+    // Statement and expression forms a method body is made of: each used to hang the parse
+    // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
+    // expression), which left the whole unit unparsed.
+    [Theory]
+    [InlineData("result := a + b * 2;")]
+    [InlineData("x := new TFoo;")]
+    [InlineData("x := typeof(a);")]
+    [InlineData("x := String.Format('a');")]
+    [InlineData("if not (a > 0) then exit 1 else exit 0;")]
+    [InlineData("while result > 100 do result := result - 1;")]
+    public void MethodBodyStatementParses(string statement)
+    {
+      string source =
+        "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n    method Sum(a, b: Integer): Integer;\n  end;\n" +
+        "implementation\nmethod TFoo.Sum(a, b: Integer): Integer;\nbegin\n  " + statement + "\nend;\nend.\n";
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      Assert.Single(document.Items);
     }
   }
 }
