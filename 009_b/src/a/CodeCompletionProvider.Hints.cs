@@ -49,7 +49,7 @@ namespace a
     internal TypeReference ResolveType(Member member, TypeReference scope, CodeDocument document, IReturnReference node)
     {
       if (node == null) return null;
-      if (node.ElementType == null) return FindType(member, scope, document, node.Name, null);
+      if (node.ElementType == null) return FindType(member, scope, document, node.Name, node.GenericArguments);
       TypeReference element = ResolveType(member, scope, document, node.ElementType);
       if (element == null || node.Token == null) return null;
       if (node.Token.Kind == Tokens.TokenKind.Array) return new ArrayType(this, element);

@@ -50,6 +50,20 @@ namespace b
             }
             name = new QualifiedName(Reader, QualifiedNameMode.Default);
             Add(name);
+            // A generic type's arguments follow its name ("List<String>").
+            if (Reader.PeekKind() == Tokens.TokenKind.LessThan)
+            {
+                genericArguments = new GenericArgumentsNode(Reader);
+                Add(genericArguments);
+            }
+        }
+
+        private GenericArgumentsNode genericArguments;
+
+        /// <summary>The type arguments written after a generic type's name; null when there are none.</summary>
+        public GenericArgumentsNode GenericArguments
+        {
+            get { return genericArguments; }
         }
 
         /// <summary>
