@@ -270,10 +270,9 @@ namespace b {
     private ParseNode fRight;
     private BinaryOperator fOperatorKind;
 
-    // The left operand and the operator are taken before the parse, which reads them (a base
-    // constructor that parses would run DoParse before they are set).
     public BinaryExpression(TokenList aStart, ParseNode aLeft, BinaryOperator aOperator) : base() {
-      Initialize(aStart);
+      // The left operand and the operator are taken before the node reads on from the operator.
+      Initialize(aStart, false);
       fLeft = aLeft;
       fOperatorKind = aOperator;
       DoParse();
@@ -613,7 +612,7 @@ namespace b {
     /// token after it.
     /// </summary>
     public PostfixExpression(TokenList aStart, ParseNode aInner) : base() {
-      Initialize(aStart);
+      Initialize(aStart, false);
       fInner = aInner;
       DoParse();
     }

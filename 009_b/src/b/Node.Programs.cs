@@ -871,6 +871,12 @@ namespace b
 
           default:
 
+            // A soft keyword the cases above do not take is a name starting an expression.
+            if( Parser.Token.IsSoftKeyword )
+            {
+              ParseExpressionStatement();
+              return;
+            }
             // An unknown first token only marks this node as an error. Nothing is consumed, so the
             // caller must still move past the token.
             hasError = true;
@@ -1263,7 +1269,8 @@ namespace b
                     || token == Tokens.TokenKind.Sequence || token == Tokens.TokenKind.Parallel
                     || token == Tokens.TokenKind.Future || token == Tokens.TokenKind.Array
                     || token == Tokens.TokenKind.Queryable
-                    || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier;
+                    || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier
+                    || Parser.Token.IsSoftKeyword;
                 }
                 if( isName )
                 {

@@ -4,6 +4,12 @@ namespace b
     // hold under other names.
     public abstract partial class SyntaxNode
     {
+        /// <summary>The node's text as written, for generated code (GetString(false), as ᇭ gives it).</summary>
+        public string ToSource()
+        {
+            return GetString(false);
+        }
+
         /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
         public NamedSymbol EnclosingContainer()
         {
@@ -24,6 +30,15 @@ namespace b
 /// <summary>The buffer editor's names for a type declaration's name (012's BufferUtil reads them without importing b).</summary>
 public static class BufferNodeNames
 {
+    /// <summary>The source declaration node (a.ISourceElement.Node) of what an operand's first child names in the unit's document.</summary>
+    internal static b.DisplayNodeBase DeclarationOf(b.CompilationUnit unit, b.SyntaxNode operand, a.CodeCompletionProvider provider)
+    {
+        if (operand == null || operand.ChildCount == 0 || unit.UnitOptions == null)
+            return null;
+        a.ISourceElement source = provider.GetSymbolAt(unit.UnitOptions, operand.GetChild(0)) as a.ISourceElement;
+        return source == null ? null : source.Node as b.DisplayNodeBase;
+    }
+
     extension(b.NamedSymbol declaration)
     {
         /// <summary>The declared name without its qualifier (the name node's last identifier).</summary>
@@ -100,6 +115,12 @@ public static class BufferNodeNames
 
     extension(b.TypeNameNode name)
     {
+        /// <summary>The name's last part with its generic arguments (LeafName): a method implementation's own name.</summary>
+        public string Name
+        {
+            get { return name.LeafName; }
+        }
+
         /// <summary>The name as written, with its qualifier and without generic arguments (GetString(false)).</summary>
         public string FullName
         {
@@ -130,6 +151,18 @@ public static class BufferNodeNames
         public b.SyntaxNode FindByLine(int line)
         {
             return unit.FindNodeLeft(line);
+        }
+
+        /// <summary>The declaration in source of the name a binary expression's left operand is (its first child resolved by the provider); null when it is no source declaration.</summary>
+        public b.DisplayNodeBase FindLeftDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        {
+            return BufferNodeNames.DeclarationOf(unit, binary.Left, provider);
+        }
+
+        /// <summary>The declaration in source of the name a binary expression's right operand is; null when it is no source declaration.</summary>
+        public b.DisplayNodeBase FindRightDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        {
+            return BufferNodeNames.DeclarationOf(unit, binary.Right, provider);
         }
     }
 
@@ -210,6 +243,33 @@ public static class BufferNodeNames
         public b.ParseNode Body
         {
             get { return variable.Expression; }
+        }
+    }
+
+    extension(a.SourceClass type)
+    {
+        /// <summary>The declaration node of the type's part at the index (Declarations[index]).</summary>
+        public b.NamedSymbol GetNode(int index)
+        {
+            return type.Declarations[index];
+        }
+    }
+
+    extension(b.CodeDocument document)
+    {
+        /// <summary>The project's model that resolves the document's names (Host).</summary>
+        public a.CodeCompletionProvider Resolver
+        {
+            get { return document.Host; }
+        }
+    }
+
+    extension(b.KeywordRegistry)
+    {
+        /// <summary>The language's reserved words (Keywords, case-insensitive), as a generated header escapes a type name that is one.</summary>
+        public static b.KeywordTable Reserved
+        {
+            get { return b.KeywordRegistry.Keywords; }
         }
     }
 }

@@ -783,10 +783,16 @@ namespace ᅂ {
           }
           break;
         case ڄ.ValueKind.Conditional:
+          // A conditional the parser made (iif) has no type yet: its parts are resolved and it
+          // takes the type its branches share; one made here (and/or) is typed already.
+          if (((ڄ.ConditionalExpression)expression).Type == null)
+            return ExpressionBinder.ResolveConditional(project, scope, 0, ref expression);
           break;
 
         default:
-          break;
+          // Any other value (a name chain, a call, a parenthesized value) is resolved as a value
+          // is (ValueResolver), which sends the operator trees back here.
+          return ValueResolver.ResolveWithExpectedType(project, scope, expectedType, ref expression);
       }
       return true;
     }

@@ -35,3 +35,25 @@ global using ConstSectionNode = b.Clause;
 // provider itself, a.CodeCompletionProvider.
 global using ResolveContext = a.SymbolContext;
 global using TypeFormatter = a.CodeCompletionProvider;
+// What a resolved member's definition node comes from: a member built from source (SourceMember:
+// its Node) is a.ISourceElement, a type declared in source, in one or more parts (SourceDeclarations:
+// Declarations, GetNode) a.SourceClass.
+global using SourceMember = a.ISourceElement;
+global using SourceDeclarations = a.SourceClass;
+// A type declared in source, whose declaration node go-to-definition navigates to (SourceTypeInfo:
+// Node), is a.SourceTypeBase.
+global using SourceTypeInfo = a.SourceTypeBase;
+// A call's argument (Argument: IsVar, IsOut, Value) is b.Argument, and the expression it holds
+// (ExpressionNode, what the resolver types) b.ParseNode.
+global using Argument = b.Argument;
+global using ExpressionNode = b.ParseNode;
+// A list of members the resolver collects (MemberList: GetItem, Count, Clear) is ڄ.MethodList, and
+// a type's field lookup mask (VarFlags: All) ڄ.TypeFindMethodsMask.
+global using MemberList = ڄ.MethodList;
+global using VarFlags = ڄ.TypeFindMethodsMask;
+// A uses clause (UsesClauseNode) is b.NameListNode, and a type's generic parameter list
+// (GenericParameterList, NamedSymbol.GenericParameters) b.ParameterList.
+global using UsesClauseNode = b.NameListNode;
+global using GenericParameterList = b.ParameterList;
+// The language's keyword tables (Keywords: Reserved) are b.KeywordRegistry's.
+global using Keywords = b.KeywordRegistry;

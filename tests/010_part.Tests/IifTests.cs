@@ -1,0 +1,98 @@
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// The iif intrinsic (IntrinsicResolver.ResolveIntrinsicCall → ExpressionBinder.ResolveConditional):
+/// a conditional value whose type the branches share, a missing false branch being the default
+/// value, and a condition that is not boolean reported.
+/// </summary>
+public class IifTests
+{
+    private readonly ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+    private readonly ᅂ.AssemblyImporter importer;
+    private readonly ScopeContext scope;
+
+    public IifTests()
+    {
+        importer = new ᅂ.AssemblyImporter(project);
+        project.Resolver = importer;
+        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // The slot InitializeSystemTypes gives System.Boolean (a condition's type).
+        project.CharType = Type("SYSTEM.BOOLEAN");
+        Session unit = new Session(project);
+        unit.NamespaceKey = "";
+        ClassSymbol box = new ClassSymbol(unit, project);
+        box.SetNames("Box", "BOX");
+        project.RegisterType(box);
+        MethodDefinition run = box.AddMethod();
+        run.SetNames("Run", "RUN");
+        scope = ScopeContext.Resolve(project, box, run);
+    }
+
+    private TypeReference Type(string name) { return importer.ResolveType(name); }
+
+    private ExpressionNode Iif(out ResolveResult result, params ExpressionNode[] arguments)
+    {
+        Prirara.Compiler.LambdaExpression parameters = new Prirara.Compiler.LambdaExpression();
+        parameters.Parameters = new ArgumentList();
+        foreach (ExpressionNode argument in arguments)
+            parameters.Parameters.Add(argument, null, ParameterMode.Positional);
+        ExpressionNode expression = null;
+        result = ᅂ.IntrinsicResolver.ResolveIntrinsicCall(project, scope, ref expression, "IIF", null, parameters);
+        return expression;
+    }
+
+    [Fact]
+    public void IifTakesTheTypeItsBranchesShare()
+    {
+        ResolveResult result;
+        CodeModel.ConstantInitializer yes = new CodeModel.ConstantInitializer(Type("SYSTEM.BOOLEAN"), true);
+        ConditionalExpression both = Assert.IsType<ConditionalExpression>(Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 2)));
+        Assert.Equal(ResolveResult.Resolved, result);
+        Assert.Equal("System.Int32", both.Type.FullName);
+
+        ConditionalExpression mixed = (ConditionalExpression)Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.DOUBLE"), (object)2.5));
+        Assert.Equal("System.Double", mixed.Type.FullName);
+
+        ConditionalExpression half = (ConditionalExpression)Iif(out result, yes, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1));
+        Assert.Equal(ResolveResult.Resolved, result);
+        Assert.IsType<NullableExpr>(half.WhenFalse);
+        Assert.False(project.HasErrors);
+
+        Iif(out result, new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 1), new CodeModel.ConstantInitializer(Type("SYSTEM.INT32"), 2));
+        Assert.Equal(ResolveResult.Failed, result);
+        ErrorMessage reported = Assert.IsType<ErrorMessage>(Assert.Single(project.Messages));
+        Assert.Equal(Metadata.OpCode.TypeMismatchAssign, reported.ErrorCode);
+        Assert.Equal("System.Int32|Boolean", reported.Text);
+    }
+
+    // Parsed from source: System.Console.WriteLine(iif(...)) — the intrinsic is known whatever the
+    // case it is written in, its condition is resolved before its type is read, and the conditional
+    // is typed by its branches (String), so WriteLine(String) is chosen.
+    [Fact]
+    public void AnIifInABodyIsTypedAndPicksTheOverload()
+    {
+        ᅂ.CompilerProject parsed = new ᅂ.CompilerProject();
+        parsed.Resolver = new ᅂ.AssemblyImporter(parsed);
+        parsed.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        // InitializeSystemTypes' slots (behind the key check): String, Boolean, Object, Int32.
+        parsed.CommonNumericType = parsed.Resolver.ResolveType("SYSTEM.STRING");
+        parsed.CharType = parsed.Resolver.ResolveType("SYSTEM.BOOLEAN");
+        parsed.UnknownType = parsed.Resolver.ResolveType("SYSTEM.OBJECT");
+        parsed.Int32ValueType = parsed.Resolver.ResolveType("SYSTEM.INT32");
+        parsed.AddSource("hello.pas", "namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+            "implementation\nclass method Box.Run;\nbegin\n  System.Console.WriteLine(iif(System.Environment.ProcessorCount > 1, 'many', 'one'));\nend;\nend.");
+        Session source = parsed.SourceFiles[0];
+        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(source.RootScope));
+        source.IsInterfaceSection = false;
+        Assert.True(parsed.ResolveTypes());
+        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(source.RootScope));
+
+        Assert.Empty(parsed.Messages);
+        MethodDefinition run = ((ClassSymbol)parsed.FindTypeByName("HELLO.BOX")).GetMethod(0);
+        CallNode call = Assert.IsType<CallNode>(((AssignNode)((BlockNode2)run.Body)[0]).Value);
+        Assert.Equal("System.String", call.Method.GetParameter(0).Type.FullName);
+        ConditionalExpression choice = Assert.IsType<ConditionalExpression>(call.Arguments[0].Value);
+        Assert.Equal("System.String", choice.Type.FullName);
+    }
+}
