@@ -129,6 +129,12 @@ namespace b
             get { return Notifications; }
         }
 
+        /// <summary>The namespace or unit the file declares (Namespace).</summary>
+        public NamespaceDeclaration __ncf70edda3df147cd268f63d4
+        {
+            get { return Namespace; }
+        }
+
         /// <summary>The source file's path (FileName).</summary>
         public string Path
         {
