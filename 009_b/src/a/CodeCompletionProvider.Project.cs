@@ -14,6 +14,18 @@ namespace a
       get { return ChildScopes; }
     }
 
+    /// <summary>The project's documents by path (ChildScopes), as the open documents look theirs up.</summary>
+    public ScopeDictionary Items
+    {
+      get { return ChildScopes; }
+    }
+
+    /// <summary>Adds a source file as a document (AddDocument), reading and parsing it when load is set.</summary>
+    public CodeDocument CreateItem(string fileName, bool load)
+    {
+      return AddDocument(fileName, load);
+    }
+
     /// <summary>Adds a source file as a document (AddDocument), reading and parsing it when updateCode is set.</summary>
     public CodeDocument AddFile(string fileName, bool updateCode)
     {
