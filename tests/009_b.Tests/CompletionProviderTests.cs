@@ -50,17 +50,90 @@ namespace Tests009
         lDocument.Close();
 
         // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
-        // are listed (by their key, TypeReference.Name, upper-case).
-        Assert.Equal(new[] { "COUNTER" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
+        // are listed by their names as declared.
+        Assert.Equal(new[] { "Counter" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
 
         // On a name in the method's body: its parameter, its class's members and the types.
         string[] lInBody = Names(lProvider.GetCompletions(lDocument, new SourcePosition(16, 3)));
         Assert.Contains("aValue", lInBody);
         Assert.Contains("fNext", lInBody);
-        Assert.Contains("COUNTER", lInBody);
+        Assert.Contains("Counter", lInBody);
 
         // After "fNext." the members of fNext's type (Counter) are listed.
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+      }
+      finally
+      {
+        File.Delete(lPath);
+      }
+    }
+
+    private const string StringSource =
+      "namespace Demo;\n" +
+      "\n" +
+      "interface\n" +
+      "\n" +
+      "uses\n" +
+      "  System;\n" +
+      "\n" +
+      "type\n" +
+      "  Counter = public class\n" +
+      "  public\n" +
+      "    fName: String;\n" +
+      "    method Add(aValue: Integer): Integer;\n" +
+      "    class method Make: Counter;\n" +
+      "    method Other;\n" +
+      "  end;\n" +
+      "\n" +
+      "implementation\n" +
+      "\n" +
+      "method Counter.Add(aValue: Integer): Integer;\n" +
+      "begin\n" +
+      "  fName.\n" +
+      "end;\n" +
+      "\n" +
+      "class method Counter.Make: Counter;\n" +
+      "begin\n" +
+      "  var s: String;\n" +
+      "  s.\n" +
+      "end;\n" +
+      "\n" +
+      "method Counter.Other;\n" +
+      "begin\n" +
+      "  Counter.\n" +
+      "end;\n" +
+      "\n" +
+      "end.\n";
+
+    [Fact]
+    public void CompletionListsMembersOfAnImportedType()
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      // Loads the framework's types (mscorlib), so String is found through "uses System".
+      lProvider.RebuildAssemblies();
+      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
+      File.WriteAllText(lPath, StringSource);
+      try
+      {
+        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
+        lDocument.ReadSource(0);
+        lDocument.Update();
+        lDocument.Close();
+
+        // After "fName." String's public instance members are listed, without its constructors
+        // and accessor methods.
+        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(20, 8)));
+        Assert.Contains("Substring", lNames);
+        Assert.Contains("Length", lNames);
+        Assert.DoesNotContain(".ctor", lNames);
+        Assert.DoesNotContain("get_Length", lNames);
+        Assert.DoesNotContain("Format", lNames);
+
+        // A local of a var statement: its type's members.
+        Assert.Contains("Substring", Names(lProvider.GetCompletions(lDocument, new SourcePosition(26, 4))));
+
+        // After the class's name only its class (static) members: "class method Make".
+        Assert.Equal(new[] { "Make" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(31, 10))));
       }
       finally
       {
