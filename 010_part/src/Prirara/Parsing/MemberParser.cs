@@ -597,8 +597,12 @@ namespace ᅂ
                 switch (context.Unit.Tokenizer.SoftToken)
                 {
                     case TokenKind.Virtual:
-                        property.IsVirtual = true;
                         property.Attributes = MethodFlags.Virtual;
+                        break;
+                    // The class's default (indexed) property: MemberBuilder takes the property
+                    // flagged IsVirtual as the type's DefaultPropertyName.
+                    case TokenKind.Default:
+                        property.IsVirtual = true;
                         break;
                     case TokenKind.Override:
                         property.IsOverride = true;
