@@ -1000,7 +1000,7 @@ internal static class DeclarationParser
         // which parses the body and ends the loop.
         while (parsing)
         {
-            switch (context.Unit.Tokenizer.Token)
+            switch (context.Unit.Tokenizer.SoftToken == TokenKind.Require ? TokenKind.Require : context.Unit.Tokenizer.Token)
             {
                 case TokenKind.Begin:
                     if (declaration != null)
@@ -1953,6 +1953,31 @@ internal static class DeclarationParser
     /// the two are compared. A name that does not resolve stays as it is, for the member builder
     /// to report.
     /// </summary>
+    /// <summary>
+    /// The same for every source type's methods and fields, before the implementations are read:
+    /// their bodies bind calls and assignments against the declared types.
+    /// </summary>
+    internal static void ResolveDeclaredTypes(ScopeContext context)
+    {
+        List<TypeReference> types = new List<TypeReference>(context.Host.typesByName.Values);
+        foreach (TypeReference type in types)
+        {
+            ClassSymbol declared = type as ClassSymbol;
+            if (declared == null || declared.Session == null)
+            {
+                continue;
+            }
+            for (int i = 0; i < declared.MethodCount; i++)
+            {
+                ResolveDeclaredSignature(context, declared.GetMethod(i));
+            }
+            for (int i = 0; i < declared.FieldCount; i++)
+            {
+                declared.GetField(i).FieldType = ResolveDeclaredType(context, declared.GetField(i).FieldType);
+            }
+        }
+    }
+
     private static void ResolveDeclaredSignature(ScopeContext context, MethodDefinition declaration)
     {
         declaration.Parameters.ReturnType = ResolveDeclaredType(context, declaration.Parameters.ReturnType);

@@ -27,7 +27,7 @@ public class ParserTests
             "    constructor;\n" +
             "    method Draw; virtual;\n" +
             "    method Paint;\n" +
-            "    method Scale(factor: System.Double): System.Double;\n" +
+            "    method Scale(factor: System.Object): System.Double;\n" +
             "    property Name: String read fName write fName;\n" +
             "  end;\n" +
             "  Handler = public delegate(sender: Object);\n" +
@@ -42,7 +42,12 @@ public class ParserTests
             "begin\n" +
             "end;\n" +
             "method Shape.Draw;\n" +
+            "var\n" +
+            "  f: System.Object;\n" +
             "begin\n" +
+            // A call binds to a method whose parameter types were forward references when its
+            // declaration was read.
+            "  Scale(f);\n" +
             "  self.Paint;\n" +
             "  Paint;\n" +
             "  try\n" +
@@ -58,7 +63,7 @@ public class ParserTests
             "end;\n" +
             // The declaration's types were forward references when it was read; the
             // implementation's are resolved, and the two still match.
-            "method Shape.Scale(factor: System.Double): System.Double;\n" +
+            "method Shape.Scale(factor: System.Object): System.Double;\n" +
             "begin\n" +
             "end;\n" +
             "end.\n";
@@ -75,10 +80,10 @@ public class ParserTests
         var draw = new MethodList();
         shape.GetMethods(TypeFindMethodsMask.All, "DRAW", draw);
         Assert.Equal(1, draw.Count);
-        // The calls (on self and on the implied self), the try with its handler and the exit
-        // are the statements of Draw's body.
+        // The calls (to Scale, on self and on the implied self), the try with its handler and the
+        // exit are the statements of Draw's body.
         var body = (BlockNode2)((MethodDefinition)draw.GetItem(0)).Body;
-        Assert.Equal(4, body.Count);
+        Assert.Equal(5, body.Count);
         Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
         // A generic type gets the parameters its name declares, with their constraints.
         TypeReference box = project.FindTypeByName("DEMO.BOX`1");

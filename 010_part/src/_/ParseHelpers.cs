@@ -208,6 +208,7 @@ namespace ᅂ {
         if (context.Host.TraceEnabled) {
           BuildPendingTypeList(context);
         }
+        DeclarationParser.ResolveDeclaredTypes(context);
 
         bool done = false;
         int position;
