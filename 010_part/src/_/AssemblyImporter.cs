@@ -25,9 +25,12 @@ namespace ᅂ
         private readonly List<LoadedAssembly> assemblies = new List<LoadedAssembly>();
 
         // Declared types by upper-case dotted full name ("SYSTEM.ENVIRONMENT.SPECIALFOLDER"), and
-        // by the same name without generic arity ("SYSTEM.ACTION" for Action, Action`1, ...).
-        private readonly Dictionary<string, Declared> declared = new Dictionary<string, Declared>();
-        private readonly Dictionary<string, List<Declared>> byBaseName = new Dictionary<string, List<Declared>>();
+        // by the same name without generic arity ("SYSTEM.ACTION" for Action, Action`1, ...). The
+        // keys compare without case: a unit's uses clause keeps its namespaces as written, and the
+        // type resolver joins such a namespace with a type's upper-case key ("System.Text." +
+        // "STRINGBUILDER").
+        private readonly Dictionary<string, Declared> declared = new Dictionary<string, Declared>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, List<Declared>> byBaseName = new Dictionary<string, List<Declared>>(StringComparer.OrdinalIgnoreCase);
 
         // The namespaces that declare types and every namespace above them ("MICROSOFT" for
         // Microsoft.Win32), by upper-case name, with their spelling.
