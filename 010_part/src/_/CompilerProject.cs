@@ -1052,6 +1052,9 @@ namespace ᅂ {
                     continue;
                 MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
             }
+            // The member checks below compare signatures (overrides, implementations): the types
+            // the interface sections left as forward references are resolved first.
+            DeclarationParser.ResolveDeclaredTypes(scope);
             ڄ.MethodList members = new ڄ.MethodList();
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
