@@ -268,6 +268,39 @@ public class StatementEmitterTests
         return creation;
     }
 
+    [Fact]
+    public void StringsAreComparedByTheirText()
+    {
+        // if n.ToString() = '12' then exit 1 else exit 2   (two equal strings, not the same object)
+        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
+        var body = new BlockNode2(null);
+        var ifNode = new ExprNodeC(body) { Condition = new BinaryNode(toString, new Constant(text, "12"), boolean, OperatorKind.Equal) };
+        ifNode.ThenStatement = new ReferenceTemp(ifNode, new Constant(int32, 1));
+        ifNode.ElseStatement = new ReferenceTemp(ifNode, new Constant(int32, 2));
+        body.Add(ifNode);
+
+        MethodInfo f = Emit(body, 0);
+        Assert.Equal(1, f.Invoke(null, new object[] { 12 }));
+        Assert.Equal(2, f.Invoke(null, new object[] { 13 }));
+    }
+
+    [Fact]
+    public void ABlocksInlineVariableIsStoredInALocal()
+    {
+        // begin var x: Integer := n * 2; exit x + 1 end   (the parser's form: the item's Value is the initializer)
+        var body = new BlockNode2(null);
+        var initializer = new BinaryNode(new ArgumentLoad(0), new Constant(int32, 2), int32, OperatorKind.Multiply);
+        LocalDeclaration x = body.Locals.Add();
+        x.Name = "x";
+        x.DeclaredType = int32;
+        x.Declaration = new ExpressionWrapper(new CodeModel.ArgumentItem { Type = int32, Value = initializer });
+        body.Add(new AssignNode(body, x.Declaration, initializer));
+        body.Add(new ReferenceTemp(body, Add(x.Declaration, 1)));
+
+        Assert.Equal(15, Emit(body, 0).Invoke(null, new object[] { 7 }));
+    }
+
     private static MethodSymbol Find(TypeReference type, string name, int parameters)
     {
         var methods = new MethodList();
