@@ -95,5 +95,33 @@ namespace a
     {
       ClearDocCache();
     }
+
+    private string defaultUses = "";
+
+    /// <summary>
+    /// The project's default uses: namespaces, separated by ';' or ',', that every document uses
+    /// before its own uses list (a document's own uses win). Setting it reparses the documents.
+    /// </summary>
+    public string DefaultUses
+    {
+      get { return defaultUses; }
+      set
+      {
+        defaultUses = value ?? "";
+        OccurrencesChanged();
+      }
+    }
+
+    /// <summary>The default uses (DefaultUses) one namespace an entry, empty ones dropped.</summary>
+    public string[] DefaultUsesList
+    {
+      get { return defaultUses.Split(new char[] { ';', ',' }, System.StringSplitOptions.RemoveEmptyEntries); }
+    }
+
+    /// <summary>The project option that allows the legacy 'Create' constructor call syntax.</summary>
+    public bool AllowLegacyCreate { get; set; }
+
+    /// <summary>The project option that allows the legacy 'with' statement.</summary>
+    public bool AllowLegacyWith { get; set; }
   }
 }

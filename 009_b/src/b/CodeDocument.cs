@@ -184,6 +184,8 @@ namespace b
                 interfaceUses = main.InterfaceSection.NameList.Names;
             if (main.ImplementationSection != null && main.ImplementationSection.NameList != null)
                 implementationUses = main.ImplementationSection.NameList.Names;
+            if (host != null)
+                usings.AddRange(host.DefaultUsesList);
             foreach (string name in interfaceUses)
                 usings.Add(name);
             foreach (string name in implementationUses)

@@ -1,0 +1,57 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace CodeModel.Tests
+{
+  // What the Visual Studio package keeps on a document (named services, the external mark, the
+  // link to its provider) and the project's default uses a parsed document picks up.
+  public class DocumentServicesTests
+  {
+    [Fact]
+    public void ServicesAreRegisteredReadAndCleared()
+    {
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      object generator = new object();
+      document.SetService("cfinfo", generator);
+      Assert.Same(generator, document.GetProperty("cfinfo"));
+      Assert.Null(document.GetProperty("other"));
+      document.SetService("cfinfo", null);
+      Assert.Null(document.GetProperty("cfinfo"));
+      document.SetService("cfinfo", generator);
+      document.ClearAttributes();
+      Assert.Null(document.GetProperty("cfinfo"));
+
+      Assert.False(document.IsExternal);
+      document.IsExternal = true;
+      Assert.True(document.IsExternal);
+
+      Assert.Same(provider, document.mParent);
+      document.mParent = null;
+      Assert.Null(document.mParent);
+    }
+
+    [Fact]
+    public void AParsedDocumentUsesTheDefaultUses()
+    {
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      provider.DefaultUses = "System.Text; System.IO";
+      Assert.Equal(new[] { "System.Text", " System.IO" }, provider.DefaultUsesList);
+      provider.DefaultUses = "System.Text;System.IO";
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      b.UpdateQueue.Start();
+      try
+      {
+        document.Text = "namespace Demo;\ninterface\nimplementation\nend.\n";
+        Stopwatch watch = Stopwatch.StartNew();
+        while (document.Unit == null && watch.ElapsedMilliseconds < 20000)
+          System.Threading.Thread.Sleep(20);
+      }
+      finally
+      {
+        b.UpdateQueue.Stop();
+      }
+      Assert.Equal(new[] { "System.Text", "System.IO" }, document.Usings);
+    }
+  }
+}
