@@ -95,6 +95,13 @@ namespace App.Interop {
 
 		bool CanCollapse(IVsTextLines lines);
 
+		// The span of the member at a position of the buffer the filter highlights (CanHighlight),
+		// and the same for a position of the buffer it collapses (CanCollapse), mapped into the
+		// highlighted one first; false for none.
+		bool TryGetMemberSpan(SyntaxTree.TextPosition position, ref TextSpan span);
+
+		bool TryMapMemberSpan(SyntaxTree.TextPosition position, ref TextSpan span);
+
 	}
 
 	internal enum ResultKind {
