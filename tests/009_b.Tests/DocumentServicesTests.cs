@@ -32,7 +32,7 @@ namespace CodeModel.Tests
     }
 
     [Fact]
-    public void AParsedDocumentUsesTheDefaultUses()
+    public void DefaultUsesComeBeforeTheDocumentsOwn()
     {
       var provider = new a.CodeCompletionProvider("Pascal", null);
       provider.DefaultUses = "System.Text; System.IO";
@@ -42,7 +42,7 @@ namespace CodeModel.Tests
       b.UpdateQueue.Start();
       try
       {
-        document.Text = "namespace Demo;\ninterface\nimplementation\nend.\n";
+        document.Text = "namespace Demo;\ninterface\nuses System.Xml, System.Linq;\nimplementation\nend.\n";
         Stopwatch watch = Stopwatch.StartNew();
         while (document.Unit == null && watch.ElapsedMilliseconds < 20000)
           System.Threading.Thread.Sleep(20);
@@ -51,7 +51,7 @@ namespace CodeModel.Tests
       {
         b.UpdateQueue.Stop();
       }
-      Assert.Equal(new[] { "System.Text", "System.IO" }, document.Usings);
+      Assert.Equal(new[] { "System.Text", "System.IO", "System.Xml", "System.Linq" }, document.Usings);
     }
   }
 }

@@ -17,7 +17,7 @@ namespace b
         protected override void DoParse()
         {
             headerNode = new KeywordNode(parser, parser.CurrentToken);
-            Add(headerNode);
+            AddNode(headerNode);
             parser.SkipTrivia(this);
             lastVisibleNode = this[0];
             if (parser.Peek() == Tokens.TokenKind.Uses)

@@ -14,7 +14,7 @@ namespace b
 
         protected override void DoParse()
         {
-            Add(new KeywordNode(parser, parser.CurrentToken));
+            AddNode(new KeywordNode(parser, parser.CurrentToken));
             parser.SkipTrivia(this);
             names = new StringCollection();
             while (true)
