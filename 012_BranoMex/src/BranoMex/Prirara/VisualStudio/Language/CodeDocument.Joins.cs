@@ -8,8 +8,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
     {
         extension(b.CodeDocument document)
         {
-            /// <summary>The project model the document belongs to (Host).</summary>
-            public a.CodeCompletionProvider Project { get { return document.Host; } }
+            // Project (= Host) is App.Interop's (Interop.Forwarders.cs).
 
             /// <summary>The document's file (FilePath).</summary>
             public string Path { get { return document.FilePath; } }
