@@ -32,5 +32,19 @@ namespace b
             get { return Data; }
             set { Data = value; }
         }
+
+        /// <summary>Where a snippet or batch item inserts, or what it stands for (Data): the type or section node the editor begins its insert at.</summary>
+        public object Target
+        {
+            get { return Data; }
+            set { Data = value; }
+        }
+
+        /// <summary>The item's name (Name).</summary>
+        public string mName
+        {
+            get { return Name; }
+            set { Name = value; }
+        }
     }
 }

@@ -197,6 +197,18 @@ public static class BufferNodeNames
         {
             get { return step.Verbosity; }
         }
+
+        /// <summary>The member's declaration text a batch inserts (Declaration): a method's signature, a field's declaration.</summary>
+        public string Name
+        {
+            get { return step.Declaration; }
+        }
+
+        /// <summary>The method's implementation a batch inserts with it (Implementation).</summary>
+        public string Body
+        {
+            get { return step.Implementation; }
+        }
     }
 
     extension(b.BinaryExpression binary)

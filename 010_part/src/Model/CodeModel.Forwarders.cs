@@ -33,5 +33,11 @@ namespace BranoMex.Prirara.TokenWrapper
         {
             get { return StartColumn; }
         }
+
+        /// <summary>The editor's colour item for the token (its Type, Keyword .. Operator = items 1 .. 7 the language service registers in that order); 0, plain text, for the other types.</summary>
+        public int ColorAttribute
+        {
+            get { return Type >= TokenType.Keyword && Type <= TokenType.Operator ? (int)Type : 0; }
+        }
     }
 }
