@@ -29,15 +29,14 @@ public class CaseLabelState : BufferCommand
 		if (rHash == null)
 			return null;
 
-		ParseNode lVarDef = rHash.FindAncestor(NodeKind.VariableDeclaration) as ParseNode;
+		VariableDeclarationNode lVarDef = rHash.FindAncestor(NodeKind.VariableDeclaration) as VariableDeclarationNode;
 
 		if ((lVarDef == null) || (lVarDef.TypeReference == null))
 			return null;
 
 		rCodeModel = aBuffer.Resolver.GetCodeModel(aBuffer.Document, (SyntaxNode)lVarDef.TypeReference, false, false);
 
-		// The simple type name is set from the original id before resolving.
-		rCodeModel.simpleTypeName = rCodeModel.originalId;
+		// (009's context resolves the type node itself: no simple type name is set before resolving.)
 
 		return aBuffer.Resolver.Resolve(rCodeModel, lVarDef.TypeReference, null);
 	}

@@ -3,3 +3,7 @@
 // of type declarations the smart tags walk (ᄉ: a type section).
 global using ᄅ = System.EventHandler<b.CompilationUnitEventArgs>;
 global using ᄉ = b.TypeSection;
+// The case-label state's names: the type it resolves the selector's declared type to (GlobalId)
+// and the resolver's context it resolves in (IGridCodeModel).
+global using GlobalId = ڄ.TypeReference;
+global using IGridCodeModel = a.SymbolContext;

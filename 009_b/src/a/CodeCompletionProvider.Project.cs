@@ -8,6 +8,32 @@ namespace a
   // references and framework folder, under the names the project code reads.
   public partial class CodeCompletionProvider
   {
+    /// <summary>The resolver's context at a node of the document (GetContext), under the name the editor's keyword states use.</summary>
+    public SymbolContext GetCodeModel(CodeDocument document, SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+    {
+      return GetContext(document, node, ignoreInvalid, skipToParent);
+    }
+
+    /// <summary>The type a type node names in the context: resolved in the context's member and type (ResolveTypeReference); hint is not read.</summary>
+    public TypeReference Resolve(SymbolContext context, IReturnReference node, object hint)
+    {
+      if (context == null || node == null) return null;
+      return ResolveTypeReference(context.Member as MethodSymbol, context.Scope, context.Document, node);
+    }
+
+    /// <summary>Adds a type's members, as seen from the context's type, to items (AddMembers); staticOnly lists only the static ones (an enum's values).</summary>
+    public void GetMembersOf(SymbolContext context, TypeReference type, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted)
+    {
+      if (context == null || type == null) return;
+      AddMembers(context, type, context.Scope, staticOnly, items, sorted);
+    }
+
+    /// <summary>A type's name as it is written at the context (FormatContextTypeName: shortened by the uses in force there).</summary>
+    public string FindOriginalText(SymbolContext context, TypeReference type)
+    {
+      return FormatContextTypeName(context, type);
+    }
+
     /// <summary>The project's documents by path (ChildScopes).</summary>
     public ScopeDictionary Files
     {

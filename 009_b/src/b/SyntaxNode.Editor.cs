@@ -30,6 +30,12 @@ namespace b
             return FindFirstNodeOfType(kind);
         }
 
+        /// <summary>The nearest ancestor of the kind (FindParent), as the editor's keyword states look it up.</summary>
+        public SyntaxNode FindAncestor(MessageCode kind)
+        {
+            return FindFirstNodeOfType(kind);
+        }
+
         /// <summary>The nearest ancestor of the kind, or the node itself when includeSelf is set and it is of that kind.</summary>
         public SyntaxNode FindParent(MessageCode kind, bool includeSelf)
         {
