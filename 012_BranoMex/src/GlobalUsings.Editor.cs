@@ -7,3 +7,7 @@ global using ᄉ = b.TypeSection;
 // and the resolver's context it resolves in (IGridCodeModel).
 global using GlobalId = ڄ.TypeReference;
 global using IGridCodeModel = a.SymbolContext;
+// What the document holder navigates to: a member the completion list handed out (MemberReference:
+// its DeclaringType and Name) and the type it is declared in, read by its full name (TypeElement).
+global using MemberReference = ڄ.MethodSymbol;
+global using TypeElement = ڄ.TypeReference;

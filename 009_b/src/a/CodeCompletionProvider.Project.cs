@@ -8,6 +8,30 @@ namespace a
   // references and framework folder, under the names the project code reads.
   public partial class CodeCompletionProvider
   {
+    /// <summary>
+    /// The key a member is navigated to by among its overloads: its parameter types' full names,
+    /// comma-separated, in parentheses ("(System.String,Int32)"); GetSignature gives the same key, so
+    /// the project the member is declared in finds the overload GetSymbolName named.
+    /// </summary>
+    public string GetSymbolName(MethodSymbol method)
+    {
+      if (method == null) return "";
+      var key = new System.Text.StringBuilder("(");
+      for (int i = 0; i < method.ParameterCount; i++)
+      {
+        if (i > 0) key.Append(',');
+        TypeReference type = method.GetParameter(i).Type;
+        key.Append(type == null ? "?" : type.FullName);
+      }
+      return key.Append(')').ToString();
+    }
+
+    /// <summary>A method's overload key (GetSymbolName).</summary>
+    public string GetSignature(MethodSymbol method)
+    {
+      return GetSymbolName(method);
+    }
+
     /// <summary>The resolver's context at a node of the document (GetContext), under the name the editor's keyword states use.</summary>
     public SymbolContext GetCodeModel(CodeDocument document, SyntaxNode node, bool ignoreInvalid, bool skipToParent)
     {

@@ -22,6 +22,15 @@ namespace ڄ
         /// <summary>The attributes written on the parameter, as the code model holds them.</summary>
         public virtual AttributeCollection Attributes { get { return null; } }
     }
+
+    public partial class TypeReference
+    {
+        /// <summary>The referenced assembly the type comes from (Module), as the editor navigates into it; null for a type of the source being edited.</summary>
+        public string AssemblyName
+        {
+            get { return string.IsNullOrEmpty(Module) ? null : Module; }
+        }
+    }
 }
 
 namespace BranoMex.Prirara.TokenWrapper
