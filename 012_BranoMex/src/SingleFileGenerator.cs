@@ -331,17 +331,17 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                 return;
             foreach (object node in cmodel.TopNode)
             {
-                if (node is SyntaxTree.NamespaceDeclaration)
+                if (node is global::b.NamespaceDeclaration)
                 {
-                    SyntaxTree.NamespaceDeclaration nsp = (SyntaxTree.NamespaceDeclaration)node;
+                    global::b.NamespaceDeclaration nsp = (global::b.NamespaceDeclaration)node;
                     foreach (object cn in nsp)
                     {
-                        if (cn is SyntaxTree.TypeAttribute)
+                        if (cn is global::b.AttributeNode)
                         {
-                            if ((((SyntaxTree.TypeAttribute)cn).Arguments != null) && (((SyntaxTree.TypeAttribute)cn).Arguments.Items.Count == 1))
+                            if ((((global::b.AttributeNode)cn).Arguments != null) && (((global::b.AttributeNode)cn).Arguments.Items.Count == 1))
                             {
-                                string type = ((SyntaxTree.TypeAttribute)cn).Name.GetString(false);
-                                string data = ((global::b.SyntaxNode)((SyntaxTree.TypeAttribute)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
+                                string type = ((global::b.AttributeNode)cn).Name.GetString(false);
+                                string data = ((global::b.SyntaxNode)((global::b.AttributeNode)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
                                 if (type.ToLower()== "assemblyversion")
                                     prj.Properties.Item("AssemblyVersion").Value = data;
                             }
@@ -369,7 +369,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         try
         {
-            SyntaxTree.MarkerItem decl = (SyntaxTree.MarkerItem)result.FindDescendant(global::b.MessageCode.TypeDeclaration);
+            global::b.Scope decl = (global::b.Scope)result.FindDescendant(global::b.MessageCode.TypeDeclaration);
 
             var subType = FileSubType.Code;
 

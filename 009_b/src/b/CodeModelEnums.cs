@@ -335,6 +335,8 @@ namespace b {
     // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
     TypeReference = Value157,
     OperatorDeclaration = 390,
+    // BufferCommand's (012): a statement (b.Statement's kind).
+    _Statement = Value169,
   }
 
   /// <summary>

@@ -92,13 +92,13 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
     EnvDTE.TextPoint result = null;
     // Only source-declared events have a syntax node; for any other event both points stay null.
     // The end point passes true to GetEndPoint.
-    if (eventMember is Metadata.EventDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.EventDeclaration)eventMember).Node).GetEndPoint(true));
+    if (eventMember is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)eventMember).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (eventMember is Metadata.EventDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.EventDeclaration)eventMember).Node).GetStartPoint());
+    if (eventMember is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)eventMember).Node).GetStartPoint());
     return result;
   }
 

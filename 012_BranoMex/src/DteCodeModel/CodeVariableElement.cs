@@ -49,13 +49,13 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Fields not declared in source have no node, leaving the text points null.
-    if (self is Metadata.FieldDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.FieldDeclaration)self).Node).GetEndPoint(true));
+    if (self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)self).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (self is Metadata.FieldDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.FieldDeclaration)self).Node).GetStartPoint());
+    if (self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)self).Node).GetStartPoint());
     return result;
   }
 

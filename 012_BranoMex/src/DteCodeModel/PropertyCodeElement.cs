@@ -75,13 +75,13 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public int NativeId => ((ڄ.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetEndPoint(true));
+    if (this.self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)this.self).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is Metadata.PropertyDeclaration) result = ToTextPoint(((global::b.SyntaxNode)((Metadata.PropertyDeclaration)this.self).Node).GetStartPoint());
+    if (this.self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)this.self).Node).GetStartPoint());
     return result;
   }
 
