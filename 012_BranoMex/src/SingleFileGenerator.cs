@@ -376,7 +376,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             if (decl != null)
             {
                 string type = decl.Name;
-                CodeCompletion.CompletionClassInfo typeInfo = CompilationEnvironment.Project.FindCompletionClass(CodeCompletion.CompilerHelper.ExplodeQualifiedName(type));
+                ڄ.TypeReference typeInfo = CompilationEnvironment.Project.FindType(null, null, CompilationEnvironment, type);
                 if (typeInfo != null)
                 {
                     string category = typeInfo.DesignableCategory;
@@ -719,7 +719,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             return new App.Levels.CodeDomProviderWrapper(new BranoMex.Prirara.CodeDom.PriraraCodeProvider());
         else
         {
-            CodeDomGeneration.CodeDomProvider cpp = new CodeDomGeneration.CodeDomProvider(CompilationEnvironment, (SyntaxTree.ISourceProvider)CreateSiteProvider());
+            global::DesignTime.DesignTimeCodeProvider cpp = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (global::b.IBuildSource)CreateSiteProvider());
             return new App.Levels.CodeDomProviderWrapper(cpp);
         }
     }
