@@ -4,6 +4,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using SyntaxTree;
 using TOM = BranoMex.Prirara.Compiler.Tom;
+using TypeNode = b.Scope; // the hovered class declaration, as in ImplementInterfaceAction
 
 
 namespace SmartTags
@@ -91,7 +92,7 @@ namespace SmartTags
                   Constraints = proposedConstraints,
                   Buffer = ((TextMarkerClient)sender).Buffer
                 };
-                hl.Initialize(chl);
+                hl.AddCommand(chl);
                 ((TextMarkerClient)sender).Markers.Add(hl);
               }
             }
