@@ -140,5 +140,61 @@ namespace Tests009
         File.Delete(lPath);
       }
     }
+
+    private const string ChainSource =
+      "namespace Demo;\n" +
+      "\n" +
+      "interface\n" +
+      "\n" +
+      "uses\n" +
+      "  System;\n" +
+      "\n" +
+      "type\n" +
+      "  Shape = public class\n" +
+      "  public\n" +
+      "    fName: String;\n" +
+      "    property Name: String read fName;\n" +
+      "    method Area: Double; virtual;\n" +
+      "  end;\n" +
+      "  Circle = public class(Shape)\n" +
+      "  public\n" +
+      "    Radius: Integer;\n" +
+      "    method Area: Double; override;\n" +
+      "  end;\n" +
+      "\n" +
+      "implementation\n" +
+      "\n" +
+      "method Circle.Area: Double;\n" +
+      "begin\n" +
+      "  %s\n" +
+      "end;\n" +
+      "\n" +
+      "end.\n";
+
+    [Theory]
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32).
+    [InlineData("Name.", "Substring")]
+    [InlineData("fName.Substring(1).", "Substring")]
+    [InlineData("Name.Length.", "CompareTo")]
+    [InlineData("Radius.", "CompareTo")]
+    public void CompletionFollowsMemberChains(string aLine, string aExpected)
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      lProvider.RebuildAssemblies();
+      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
+      File.WriteAllText(lPath, ChainSource.Replace("%s", aLine));
+      try
+      {
+        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
+        lDocument.ReadSource(0);
+        lDocument.Update();
+        lDocument.Close();
+        Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(24, 2 + aLine.Length))));
+      }
+      finally
+      {
+        File.Delete(lPath);
+      }
+    }
   }
 }

@@ -608,6 +608,15 @@ namespace a
 						if (result != null)
 							return result;
 					}
+
+				// The language's own type names (Integer, Word, Real, ...) are aliases in its
+				// system namespace, which every unit uses without naming it.
+				String systemName = ڄ.Helpers.__n98487298a64a135521f82915 + "." + name;
+				if (this.TypeCache.TryGetValue(systemName, out result))
+					return result;
+				result = this.Settings.LookupType(systemName);
+				if (result != null)
+					return result;
 			}
 			else if (document != null)
 			{

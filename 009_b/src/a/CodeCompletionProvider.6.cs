@@ -135,13 +135,16 @@ namespace a
                 // Walks the current class and then each ancestor in turn. The static flag is
                 // passed so the search knows whether the access comes from a static member.
                 type = context.Scope;
+                SyntaxNode nameNode0 = node;
                 while (type != null)
                 {
                     switch (LookupWithInterfaces(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
                     {
-                        case LookupOutcome.Failed: return new ErrorValue(node);
+                        case LookupOutcome.Failed: return previousResult is ErrorValue ? previousResult : new ErrorValue(nameNode0);
                         case LookupOutcome.Found: return previousResult;
                     }
+                    // A lookup that found nothing leaves the name where it was.
+                    node = nameNode0;
                     type = type.ParentType;
                 }
 

@@ -17,6 +17,8 @@ namespace a
 		internal LookupOutcome DetectType(SymbolContext context, ref ڄ.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
+			// An alias (Integer for Int32) is looked into as its target.
+			target = UnwrapLink(target);
 			// Unwrap wrapper types before lookup so members are searched on the element or first
 			// generic argument rather than on the wrapper. A generic parameter with no
 			// instantiation arguments becomes null and yields NotFound.

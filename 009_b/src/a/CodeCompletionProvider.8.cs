@@ -324,7 +324,7 @@ namespace a
         /// <summary>
         /// Resolves a node's type. An anonymous method is resolved against the expected delegate in
         /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
-        /// only meta-type results are kept; any other result becomes null.
+        /// a meta-type result becomes null.
         /// </summary>
         internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
@@ -340,7 +340,10 @@ namespace a
             }
             else if ((context.䊷 == null) || (context.䊷.NodeType != b.MessageCode.ntParameters))
             {
-                if ((result != null) && (result.ValueKind != ڄ.ValueKind.tyMetaType))
+                // A meta-type result (what the anonymous-method resolution above also takes for
+                // no result) is none outside a parameter list; values and types are kept, so a
+                // call's arguments resolve.
+                if ((result != null) && (result.ValueKind == ڄ.ValueKind.tyMetaType))
                 {
                     result = null;
                 }

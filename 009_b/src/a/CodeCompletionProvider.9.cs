@@ -133,6 +133,8 @@ public partial class CodeCompletionProvider : OverloadResolver
     internal void AddMembers(SymbolContext context, TypeReference type, TypeReference ownerType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted = true)
     {
         MemberEntry[] members = null;
+        // An alias (Integer for Int32) lists its target's members.
+        type = UnwrapLink(type);
         // An array wrapper lists the members of its element type, taken from the first type
         // argument.
         if (type is NullableType) type = ((GenericInstance)(type as NullableType)).TypeArguments[0];

@@ -188,6 +188,12 @@ namespace a
       b.SyntaxNode segment = designator.GetFirstChild();
       while (segment != null && segment != dot)
       {
+        // The "." between two names of the chain is stepped over.
+        if (value != null && segment.NodeType == b.MessageCode.MemberAccess)
+        {
+          segment = segment.NextSibling(true);
+          continue;
+        }
         b.SyntaxNode before = segment;
         value = ProcessSyntaxNode(context, designator, value, ref segment);
         if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment == before)

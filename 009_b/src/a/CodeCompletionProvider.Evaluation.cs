@@ -101,11 +101,57 @@ namespace a
       SyntaxNode segment = expression.GetFirstChild();
       while (segment != null)
       {
+        // A literal starts a chain with a value of its type; the "." between two names is
+        // stepped over (the next name is applied to the value so far).
+        if (result == null && segment is b.LiteralNode)
+        {
+          result = LiteralValue((b.LiteralNode)segment);
+          if (result == null) break;
+          segment = segment.NextSibling(true);
+          continue;
+        }
+        if (result != null && segment.NodeType == MessageCode.MemberAccess)
+        {
+          segment = segment.NextSibling(true);
+          continue;
+        }
         SyntaxNode before = segment;
         result = ProcessSyntaxNode(context, expression, result, ref segment);
         if (result == null || result.ValueKind == ValueKind.Error || segment == before) break;
       }
       return result;
+    }
+
+    /// <summary>A literal's value: one of the type its token writes (integer, real, character, string, boolean); null for nil or an unknown type.</summary>
+    internal ExpressionNode LiteralValue(b.LiteralNode literal)
+    {
+      if (literal.Token == null) return null;
+      string typeName;
+      switch (literal.Token.Kind)
+      {
+        case Tokens.TokenKind.IntegerLiteral:
+        case Tokens.TokenKind.HexLiteral:
+          typeName = "SYSTEM.INT32";
+          break;
+        case Tokens.TokenKind.FloatLiteral:
+          typeName = "SYSTEM.DOUBLE";
+          break;
+        case Tokens.TokenKind.CharLiteral:
+        case Tokens.TokenKind.CharCode:
+          typeName = "SYSTEM.CHAR";
+          break;
+        case Tokens.TokenKind.StringLiteral:
+          typeName = "SYSTEM.STRING";
+          break;
+        case Tokens.TokenKind.True:
+        case Tokens.TokenKind.False:
+          typeName = "SYSTEM.BOOLEAN";
+          break;
+        default:
+          return null;
+      }
+      TypeReference type = FindType(typeName);
+      return type != null ? new TypedValue(type) : null;
     }
 
     /// <summary>

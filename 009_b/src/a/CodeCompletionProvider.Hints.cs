@@ -38,6 +38,18 @@ namespace a
     /// </summary>
     private void RegEquivalences(string displayName, string upperName, TypeReference target)
     {
+      if (target == null)
+        return;
+      if (string.IsNullOrEmpty(target.UniqueName))
+      {
+        // A target without a name of its own (Pointer's unmanaged pointer type) is linked to
+        // directly, as RegisterTypeAlias links a named one.
+        TypeLinkDefinition link = new TypeLinkDefinition(target.SourceElement, this);
+        link.SetNames(displayName, upperName);
+        link.LinkTypeNo = target;
+        RegisterType(link);
+        return;
+      }
       RegisterTypeAlias(upperName, displayName, target.UniqueName);
     }
   

@@ -356,7 +356,7 @@ namespace a {
           RegisterType(base.FDoubleTypeDef);
           base.FIntPtrTypeDef = Settings.ទ("SYSTEM.INTPTR");
           RegisterType(base.FIntPtrTypeDef);
-          base.FUIntPtrTypeDef = Settings.ទ("");
+          base.FUIntPtrTypeDef = Settings.ទ("SYSTEM.UINTPTR");
           RegisterType(base.FUIntPtrTypeDef);
           base.FObjectTypeDef = Settings.ទ("SYSTEM.OBJECT");
           RegisterType(base.FObjectTypeDef);
