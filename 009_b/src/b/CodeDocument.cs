@@ -11,7 +11,7 @@ namespace b
     /// declares and the namespaces it uses. The completion provider (Host) owns it; UpdateQueue
     /// reparses it on its background thread once DueDate has passed.
     /// </summary>
-    public class CodeDocument
+    public partial class CodeDocument
     {
         private readonly a.CodeCompletionProvider host;
         private string filePath;
@@ -170,6 +170,7 @@ namespace b
         {
             this.unit = unit;
             hasChanged = true;
+            needsDropdownRefresh = true;
             usings.Clear();
             interfaceUses = new StringCollection();
             implementationUses = new StringCollection();
@@ -183,6 +184,8 @@ namespace b
                 interfaceUses = main.InterfaceSection.NameList.Names;
             if (main.ImplementationSection != null && main.ImplementationSection.NameList != null)
                 implementationUses = main.ImplementationSection.NameList.Names;
+            if (host != null)
+                usings.AddRange(host.DefaultUsesList);
             foreach (string name in interfaceUses)
                 usings.Add(name);
             foreach (string name in implementationUses)

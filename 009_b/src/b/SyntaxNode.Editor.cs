@@ -30,6 +30,12 @@ namespace b
             return FindFirstNodeOfType(kind);
         }
 
+        /// <summary>The nearest ancestor of the kind (FindParent), as the editor's keyword states look it up.</summary>
+        public SyntaxNode FindAncestor(MessageCode kind)
+        {
+            return FindFirstNodeOfType(kind);
+        }
+
         /// <summary>The nearest ancestor of the kind, or the node itself when includeSelf is set and it is of that kind.</summary>
         public SyntaxNode FindParent(MessageCode kind, bool includeSelf)
         {
@@ -127,6 +133,12 @@ namespace b
         public ItemsCollection Messages
         {
             get { return Notifications; }
+        }
+
+        /// <summary>The namespace or unit the file declares (Namespace).</summary>
+        public NamespaceDeclaration __ncf70edda3df147cd268f63d4
+        {
+            get { return Namespace; }
         }
 
         /// <summary>The source file's path (FileName).</summary>

@@ -22,6 +22,15 @@ namespace ڄ
         /// <summary>The attributes written on the parameter, as the code model holds them.</summary>
         public virtual AttributeCollection Attributes { get { return null; } }
     }
+
+    public partial class TypeReference
+    {
+        /// <summary>The referenced assembly the type comes from (Module), as the editor navigates into it; null for a type of the source being edited.</summary>
+        public string AssemblyName
+        {
+            get { return string.IsNullOrEmpty(Module) ? null : Module; }
+        }
+    }
 }
 
 namespace BranoMex.Prirara.TokenWrapper
@@ -32,6 +41,12 @@ namespace BranoMex.Prirara.TokenWrapper
         public int Position
         {
             get { return StartColumn; }
+        }
+
+        /// <summary>The editor's colour item for the token (its Type, Keyword .. Operator = items 1 .. 7 the language service registers in that order); 0, plain text, for the other types.</summary>
+        public int ColorAttribute
+        {
+            get { return Type >= TokenType.Keyword && Type <= TokenType.Operator ? (int)Type : 0; }
         }
     }
 }
