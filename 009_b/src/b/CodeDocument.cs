@@ -416,6 +416,8 @@ namespace b
         public bool IsUpdating
         {
             get { return state == ConstantKind.Updating; }
+            // The buffer's batch edit (BufferUtil.BeginUpdate/EndUpdate) holds the state at Updating, which UpdateQueue skips.
+            set { lock (this) state = value ? ConstantKind.Updating : ConstantKind.Value0; }
         }
 
         /// <summary>Whether a parse came in since the reader last cleared the flag (the editor refreshes its lists then).</summary>

@@ -10,6 +10,21 @@ namespace b
             return GetString(false);
         }
 
+        /// <summary>The number of tokens the node spans: its own token for a leaf, else its children's; 0 for a node parsed from nothing (a missing statement).</summary>
+        public int TokenCount
+        {
+            get
+            {
+                if (ChildCount == 0)
+                    return Token != null ? 1 : 0;
+                int count = 0;
+                for (int i = 0; i < ChildCount; i++)
+                    if (this[i] != null)
+                        count += this[i].TokenCount;
+                return count;
+            }
+        }
+
         /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
         public NamedSymbol EnclosingContainer()
         {

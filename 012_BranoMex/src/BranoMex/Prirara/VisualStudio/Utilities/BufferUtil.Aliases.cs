@@ -57,3 +57,5 @@ global using UsesClauseNode = b.NameListNode;
 global using GenericParameterList = b.ParameterList;
 // The language's keyword tables (Keywords: Reserved) are b.KeywordRegistry's.
 global using Keywords = b.KeywordRegistry;
+// A const section's declaration (ConstantNode, a child of ConstSectionNode = b.Clause) is b.ConstDeclaration.
+global using ConstantNode = b.ConstDeclaration;

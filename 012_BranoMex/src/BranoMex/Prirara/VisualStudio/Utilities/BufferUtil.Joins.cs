@@ -23,6 +23,33 @@ public static class BufferStepNames
 		}
 	}
 
+	extension(ڄ.IProperty property)
+	{
+		/// <summary>The property's write accessor (ImplementedAccessor).</summary>
+		public ڄ.MethodSymbol WriteMethod
+		{
+			get { return property.ImplementedAccessor; }
+		}
+	}
+
+	extension(b.DeclarationSectionNode section)
+	{
+		/// <summary>The section's closing "end" (ClosingKeyword), before which a member goes that the section holds none of.</summary>
+		public b.SyntaxNode EndMarker
+		{
+			get { return section.ClosingKeyword; }
+		}
+	}
+
+	extension(b.TokenNode node)
+	{
+		/// <summary>A directive node's kind (its DirectiveToken's Kind: region, ifdef, ...); None for any other token.</summary>
+		public b.ElementKind Kind
+		{
+			get { return node.Token is b.DirectiveToken directive ? directive.Kind : b.ElementKind.None; }
+		}
+	}
+
 	extension(a.CodeCompletionProvider provider)
 	{
 		/// <summary>The resolver's context at a node of the document (the provider's GetContext).</summary>
@@ -35,6 +62,23 @@ public static class BufferStepNames
 		public ڄ.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
 		{
 			return provider.GetSymbolAt(document, node);
+		}
+
+		/// <summary>The F1 help keyword of the name at a node: a type's full name, a member's as its declaring type's full name and its own; else the node's text.</summary>
+		public string GetHelpKeyword(b.CodeDocument document, b.SyntaxNode node)
+		{
+			ڄ.Symbol symbol = provider.GetSymbolAt(document, node);
+			if (symbol is ڄ.TypeReference type)
+				return type.FullName;
+			if (symbol is ڄ.MemberDefinition member && member.DeclaringType != null)
+				return member.DeclaringType.FullName + "." + member.Name;
+			return node.Token.Text;
+		}
+
+		/// <summary>The type an expression evaluates to at the context (ResolveExpressionType), given the type it is expected to have, if any.</summary>
+		public ڄ.TypeReference ResolveType(a.SymbolContext context, b.ParseNode expression, ڄ.TypeReference expectedType)
+		{
+			return provider.ResolveExpressionType(context, expression, expectedType);
 		}
 
 		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>

@@ -177,4 +177,28 @@ public partial class BufferUtil
 	{
 		GetIdentifierAt(position, out name, out offset);
 	}
+	/// <summary>
+	/// The routine at a position (the debugger's name of a location): its name as its header
+	/// writes it, the position's line offset from the routine's first line and the routine's range;
+	/// an empty name and offset 0 outside any routine.
+	/// </summary>
+	public void GetIdentifierAt(TextPosition position, out string name, out int offset, ref TextRange range)
+	{
+		name = "";
+		offset = 0;
+		SyntaxNode node = Tree.Find(position, false);
+		ClassMemberNode method = node == null ? null : (node.EnclosingMember() ?? node as ClassMemberNode);
+		if (method == null || method.Header == null || method.Header.Name == null)
+			return;
+		TextPosition start = method.GetStartPoint();
+		name = method.Header.Name.ToSource().Trim();
+		offset = position.Line - start.Line;
+		range = new TextRange(start, method.GetEndPoint(true));
+	}
+
+	/// <summary>An indexed property's parameters, as a method's (AppendParameters of its IParameterizedMember).</summary>
+	private void AppendParameters(MetaProperty owner, MetaType type, System.Text.StringBuilder text)
+	{
+		AppendParameters((MetaParameterized)owner, type, text);
+	}
 }

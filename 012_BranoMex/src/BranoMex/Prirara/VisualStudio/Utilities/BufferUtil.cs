@@ -10,6 +10,8 @@ using System.Text.RegularExpressions;
 using BranoMex.Prirara;
 using BranoMex.Prirara.CodeModel;
 using SyntaxTree;
+// A directive node's kind (TokenNode.Kind: region, ifdef, ...) is b.ElementKind.
+using TokenKind = b.ElementKind;
 using Metadata;
 using Editing;
 // A declaration with modifiers and a written type (a method's or an operator's declaration in a
@@ -1273,7 +1275,7 @@ public partial class BufferUtil : CodeEditorBase
 					{
 					}
 				}
-				else if (node.Token.Kind == TokenWrapper.TokenType.Keyword)
+				else if (node.Token.Type == TokenWrapper.TokenType.Keyword)
 					keyword = "prirara.keyword." + keyword;
 				else if (node is TokenNode)
 					keyword = "prirara.directive." + ((TokenNode)node).Kind.ToString().ToLower();
@@ -1645,7 +1647,7 @@ public partial class BufferUtil : CodeEditorBase
 					bool closesBlock;
 					// If a closing keyword follows on the caret's line, the new line should be
 					// indented one step less.
-					if (next != null && next.Token.Line == scan.Line && next.Token.Kind == TokenWrapper.TokenType.Keyword)
+					if (next != null && next.Token.Line == scan.Line && next.Token.Type == TokenWrapper.TokenType.Keyword)
 					{
 						keyword = next.Token.Kind;
 						closesBlock = keyword == TokenId.End || keyword == TokenId.Until || keyword == TokenId.Try || keyword == TokenId.Record || keyword == TokenId.Require || keyword == TokenId.Except;
@@ -1689,7 +1691,7 @@ public partial class BufferUtil : CodeEditorBase
 						action = Severity.Warning;
 					break;
 				}
-				TokenWrapper.TokenType kind = token.Token.Kind;
+				TokenWrapper.TokenType kind = token.Token.Type;
 				if (!(kind == TokenWrapper.TokenType.Whitespace || kind == TokenWrapper.TokenType.Comment || token.Token.Kind == TokenId.NewLine))
 					break;
 				scan.Line = token.Token.Line;
