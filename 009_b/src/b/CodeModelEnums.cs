@@ -325,6 +325,8 @@ namespace b {
     MethodHeader = Value156,
     UsesClause = Value176,
     AttributeBlock = Value109,
+    // BufferUtil's name for an attribute section before a declaration (b.AttributeSection).
+    Annotation = Value109,
     Directive = Value122,
     Binary = BinaryExpression,
     Clause = ConstSection,

@@ -461,7 +461,7 @@ public partial class BufferUtil : CodeEditorBase
 					}
 				}
 				text.Append(": ");
-				((SyntaxNode)((DeclarationNode)declaration).DataType).CodeGen(0, text);
+				((SyntaxNode)declaration.Type).CodeGen(0, text);
 				text.Append(';');
 				ReplaceNode(declaration, text.ToString());
 			}
