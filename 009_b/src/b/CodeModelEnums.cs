@@ -295,6 +295,15 @@ namespace b {
     // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
+    // The outlining's (012 HiddenRegionBuilder): the unit's namespace (b.NamespaceDeclaration), its
+    // interface and implementation sections (b.DeclarationSection, b.DeclarationSectionNode), a
+    // method's require and ensure blocks, and the code an inactive directive skips (b.SkippedNode).
+    Namespace = Value159,
+    InterfaceSection = Value145,
+    ImplementationSection = Value116,
+    Require = RequireSection,
+    Ensure = EnsureSection,
+    UndefinedBlock = Skipped,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).

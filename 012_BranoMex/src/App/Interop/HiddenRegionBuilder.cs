@@ -64,14 +64,14 @@ namespace App.Interop
                         // Nested namespaces are skipped so that only the outermost namespace gets
                         // a region.
                         if (lCurrent.NodeType == global::b.MessageCode.Namespace)
-                            if (((SyntaxTree.NamespaceNode)lCurrent).HasParent)
+                            if (((global::b.NamespaceDeclaration)lCurrent).HasParent)
                                 continue;
 
                         if (lCurrent.LastHiddenNode != null || lCurrent.NextVisibleNode != null)
                         {
                             lUnCollapsedRegion = new RegionEntry();
                             if (lCurrent is global::b.TokenNode)
-                                if (((global::b.TokenNode)lCurrent).Kind == Tokens.TokenKind.Region)
+                                if (((global::b.TokenNode)lCurrent).Kind == global::b.ElementKind.Region)
                                     lUnCollapsedRegion.StartsCollapsed = true;
 
                             //the collapsed region start at the end of the last visible node
@@ -134,7 +134,7 @@ namespace App.Interop
 
 
                             bool lCollapseByDefault = false;
-                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == Tokens.TokenKind.Region && CollapseSettings.Regions)
+                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == global::b.ElementKind.Region && CollapseSettings.Regions)
                                 || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
                                 || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
                                 || (lCurrent is ContainerNode && CollapseSettings.Declarations)
@@ -146,8 +146,8 @@ namespace App.Interop
                                 bool lIsConditional = false;
                                 if (lCurrent.NodeType == global::b.MessageCode.Token)
                                 {
-                                    Tokens.TokenKind lKind = ((global::b.TokenNode)lCurrent).Kind;
-                                    lIsConditional = (lKind == Tokens.TokenKind.IfDef) || (lKind == Tokens.TokenKind.IfNDef) || (lKind == Tokens.TokenKind.If);
+                                    global::b.ElementKind lKind = ((global::b.TokenNode)lCurrent).Kind;
+                                    lIsConditional = (lKind == global::b.ElementKind.IfDef) || (lKind == global::b.ElementKind.IfNDef) || (lKind == global::b.ElementKind.If);
                                 }
 
                                 if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::b.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
