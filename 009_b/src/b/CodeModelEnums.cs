@@ -335,6 +335,14 @@ namespace b {
     // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
     TypeReference = Value157,
     OperatorDeclaration = 390,
+    // The outlining's (012 HiddenRegionBuilder) names: a unit's namespace (b.NamespaceDeclaration),
+    // its interface and implementation sections (b.DeclarationSection, b.DeclarationSectionNode)
+    // and a method's require/ensure blocks.
+    Namespace = Value159,
+    InterfaceSection = Value145,
+    ImplementationSection = Value138,
+    Require = RequireSection,
+    Ensure = EnsureSection,
   }
 
   /// <summary>
