@@ -300,7 +300,7 @@ namespace b {
     // method's require and ensure blocks, and the code an inactive directive skips (b.SkippedNode).
     Namespace = Value159,
     InterfaceSection = Value145,
-    ImplementationSection = Value116,
+    ImplementationSection = Value138,
     Require = RequireSection,
     Ensure = EnsureSection,
     UndefinedBlock = Skipped,
