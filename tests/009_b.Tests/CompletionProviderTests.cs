@@ -155,6 +155,7 @@ namespace Tests009
       "    fName: String;\n" +
       "    property Name: String read fName;\n" +
       "    method Area: Double; virtual;\n" +
+      "    method Get(i: Integer): String;\n" +
       "  end;\n" +
       "  Circle = public class(Shape)\n" +
       "  public\n" +
@@ -177,6 +178,7 @@ namespace Tests009
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
     [InlineData("Radius.", "CompareTo")]
+    [InlineData("Get(1).", "Substring")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
@@ -189,7 +191,7 @@ namespace Tests009
         lDocument.ReadSource(0);
         lDocument.Update();
         lDocument.Close();
-        Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(24, 2 + aLine.Length))));
+        Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(25, 2 + aLine.Length))));
       }
       finally
       {

@@ -611,12 +611,14 @@ namespace a
 
 				// The language's own type names (Integer, Word, Real, ...) are aliases in its
 				// system namespace, which every unit uses without naming it.
+				// The alias stands for its target (Integer is Int32), so a parameter of alias type
+				// matches an argument of the target type.
 				String systemName = ڄ.Helpers.__n98487298a64a135521f82915 + "." + name;
 				if (this.TypeCache.TryGetValue(systemName, out result))
-					return result;
+					return UnwrapLink(result);
 				result = this.Settings.LookupType(systemName);
 				if (result != null)
-					return result;
+					return UnwrapLink(result);
 			}
 			else if (document != null)
 			{
