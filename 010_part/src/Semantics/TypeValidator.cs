@@ -27,7 +27,12 @@ namespace ᅂ
         {
             if (type.NestedInName == null)
                 return ResolveResult.Resolved;
-            TypeReference target = OverloadResolver.UnwrapLink(project.FindTypeByName(type.NestedInName[1]));
+            TypeReference target = project.FindTypeByName(type.NestedInName[1]);
+            // An outer type named without its namespace is the unit's own ("Inner nested in Outer").
+            Session unit = type.Session as Session;
+            if (target == null && unit != null && !string.IsNullOrEmpty(unit.NamespaceKey))
+                target = project.FindTypeByName(unit.NamespaceKey + "." + type.NestedInName[1]);
+            target = OverloadResolver.UnwrapLink(target);
             if (target == null)
             {
                 if (!final)
