@@ -190,6 +190,24 @@ public static class BufferNodeNames
         }
     }
 
+    extension(ڄ.MethodSymbol method)
+    {
+        /// <summary>A declared override (Flags Override, as MethodDefinition.IsOverride reads it); the code model's own members answer by their IsOverride.</summary>
+        public bool IsOverride
+        {
+            get { return method.Flags == ڄ.MethodFlags.Override; }
+        }
+    }
+
+    extension(ڄ.ParameterSymbol parameter)
+    {
+        /// <summary>A 'params' parameter (IsParams).</summary>
+        public bool IsParamArray
+        {
+            get { return parameter.IsParams; }
+        }
+    }
+
     extension(b.TokenNode node)
     {
         /// <summary>The kind of the node's token (Token.Kind): the outlining tells a region or a conditional directive by it; Invalid without a token.</summary>

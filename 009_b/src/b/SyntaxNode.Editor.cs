@@ -30,6 +30,14 @@ namespace b
             return FindFirstNodeOfType(kind);
         }
 
+        /// <summary>The declaration that contains the node (the node itself when it is one): the nearest named symbol up the parents, the type the editor inserts into; null at unit level.</summary>
+        public NamedSymbol GetContainer()
+        {
+            for (SyntaxNode node = this; node != null; node = node.Parent)
+                if (node is NamedSymbol container) return container;
+            return null;
+        }
+
         /// <summary>The nearest ancestor of the kind (FindParent), as the editor's keyword states look it up.</summary>
         public SyntaxNode FindAncestor(MessageCode kind)
         {
