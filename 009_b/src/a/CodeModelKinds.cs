@@ -40,5 +40,9 @@ namespace a
     Properties,
     Inherited,
     Virtual,
+    // The buffer editor's (012 BufferUtil, MemberFilter) names: the methods to implement are the
+    // non-private members, the property accessors the private GET_/SET_ ones.
+    Methods = NonPrivate,
+    Accessors = Properties,
   }
 }

@@ -59,3 +59,5 @@ global using GenericParameterList = b.ParameterList;
 global using Keywords = b.KeywordRegistry;
 // A const section's declaration (ConstantNode, a child of ConstSectionNode = b.Clause) is b.ConstDeclaration.
 global using ConstantNode = b.ConstDeclaration;
+// What CollectAbstractMembers gathers (MemberFilter: Methods, Accessors) is a.LookupFlags.
+global using MemberFilter = a.LookupFlags;

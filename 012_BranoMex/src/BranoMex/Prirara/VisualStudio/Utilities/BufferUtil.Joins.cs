@@ -81,6 +81,12 @@ public static class BufferStepNames
 			return provider.ResolveExpressionType(context, expression, expectedType);
 		}
 
+		/// <summary>The members a type still has to implement (GetAllMembers with its interfaces): the abstract ones no descendant overrides and its interfaces' unimplemented ones, filtered as GetAllMembers filters.</summary>
+		public void CollectAbstractMembers(ڄ.TypeReference type, ڄ.MethodList members, a.LookupFlags filter, bool includeInterfaces, bool inheritedOnly)
+		{
+			provider.GetAllMembers(type, members, filter, includeInterfaces, inheritedOnly);
+		}
+
 		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>
 		public string TypeToString(a.SymbolContext context, ڄ.TypeReference type)
 		{
