@@ -304,6 +304,8 @@ namespace b {
     Require = RequireSection,
     Ensure = EnsureSection,
     UndefinedBlock = Skipped,
+    // The view filter's (012 IVsTextViewHandler): a method implementation, where Extract Method is offered.
+    Method = MethodDeclaration,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
@@ -674,6 +676,8 @@ namespace b {
     // Names the callers use; their numbers are not known, so they follow the last one.
     Dirty = 4,
     Updating = 5,
+    // The editor's (012 ParseState.Parsed): no parse pending or running, as a parse leaves it.
+    Parsed = Value0,
   }
 
   public enum ResolveMode {
