@@ -300,7 +300,7 @@ namespace b {
     // method's require and ensure blocks, and the code an inactive directive skips (b.SkippedNode).
     Namespace = Value159,
     InterfaceSection = Value145,
-    ImplementationSection = Value116,
+    ImplementationSection = Value138,
     Require = RequireSection,
     Ensure = EnsureSection,
     UndefinedBlock = Skipped,
@@ -336,6 +336,8 @@ namespace b {
     MethodHeader = Value156,
     UsesClause = Value176,
     AttributeBlock = Value109,
+    // BufferUtil's name for an attribute section before a declaration (b.AttributeSection).
+    Annotation = Value109,
     Directive = Value122,
     Binary = BinaryExpression,
     Clause = ConstSection,
@@ -346,6 +348,8 @@ namespace b {
     // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
     TypeReference = Value157,
     OperatorDeclaration = 390,
+    // BufferCommand's (012): a statement (b.Statement's kind).
+    _Statement = Value169,
   }
 
   /// <summary>

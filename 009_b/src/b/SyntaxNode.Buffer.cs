@@ -10,6 +10,21 @@ namespace b
             return GetString(false);
         }
 
+        /// <summary>The number of tokens the node spans: its own token for a leaf, else its children's; 0 for a node parsed from nothing (a missing statement).</summary>
+        public int TokenCount
+        {
+            get
+            {
+                if (ChildCount == 0)
+                    return Token != null ? 1 : 0;
+                int count = 0;
+                for (int i = 0; i < ChildCount; i++)
+                    if (this[i] != null)
+                        count += this[i].TokenCount;
+                return count;
+            }
+        }
+
         /// <summary>The type declaration the node lies in (FindName): the nearest class or type declaration, else the class the outermost method's name qualifies; null when there is none.</summary>
         public NamedSymbol EnclosingContainer()
         {
@@ -190,12 +205,33 @@ public static class BufferNodeNames
         }
     }
 
+    extension(b.TokenNode node)
+    {
+        /// <summary>The kind of the node's token (Token.Kind): the outlining tells a region or a conditional directive by it; Invalid without a token.</summary>
+        public Tokens.TokenKind Kind
+        {
+            get { return node.Token == null ? Tokens.TokenKind.Invalid : node.Token.Kind; }
+        }
+    }
+
     extension(Configuration.ParseOptions step)
     {
         /// <summary>What the member code inserts (Verbosity: event, field, method or property).</summary>
         public Configuration.Verbosity Kind
         {
             get { return step.Verbosity; }
+        }
+
+        /// <summary>The member's declaration text a batch inserts (Declaration): a method's signature, a field's declaration.</summary>
+        public string Name
+        {
+            get { return step.Declaration; }
+        }
+
+        /// <summary>The method's implementation a batch inserts with it (Implementation).</summary>
+        public string Body
+        {
+            get { return step.Implementation; }
         }
     }
 
