@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using EnvDTE;
-using BranoMex.Prirara.VisualStudio.Language;
 
 namespace App.Interop
 {

@@ -1,6 +1,5 @@
 // The names the Interop task providers read on 009's code model, forwarding to the members that
-// hold them: a node's unit and the unit's document (the document's Project is the language
-// service's, Language/CodeDocument.Joins.cs).
+// hold them: a node's unit, the unit's document and the project the document belongs to.
 namespace App.Interop
 {
     public static class InteropCodeModelNames
@@ -15,6 +14,12 @@ namespace App.Interop
         {
             /// <summary>The document the unit was parsed from (UnitOptions).</summary>
             public global::b.CodeDocument CompilationInfo { get { return unit.UnitOptions; } }
+        }
+
+        extension(global::b.CodeDocument document)
+        {
+            /// <summary>The provider (the project's code model) the document belongs to (Host).</summary>
+            public global::a.CodeCompletionProvider Project { get { return document.Host; } }
         }
 
         extension(global::a.CodeCompletionProvider provider)
