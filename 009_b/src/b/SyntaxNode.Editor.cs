@@ -38,6 +38,12 @@ namespace b
             return null;
         }
 
+        /// <summary>A descendant of the kind (FindDescendantOfKind: direct children first, then deeper); null when there is none.</summary>
+        public SyntaxNode FindDescendant(MessageCode kind)
+        {
+            return FindDescendantOfKind(kind);
+        }
+
         /// <summary>The nearest ancestor of the kind (FindParent), as the editor's keyword states look it up.</summary>
         public SyntaxNode FindAncestor(MessageCode kind)
         {
@@ -131,6 +137,12 @@ namespace b
 
     public sealed partial class CompilationUnit
     {
+        /// <summary>The node whose children are the unit's top-level declarations (the unit itself: its child is the namespace or unit it declares).</summary>
+        public SyntaxNode TopNode
+        {
+            get { return this; }
+        }
+
         /// <summary>The namespace or unit the file declares (Namespace).</summary>
         public NamespaceDeclaration Unit
         {
