@@ -208,15 +208,6 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.TokenNode node)
-    {
-        /// <summary>The kind of the node's token (Token.Kind): the outlining tells a region or a conditional directive by it; Invalid without a token.</summary>
-        public Tokens.TokenKind Kind
-        {
-            get { return node.Token == null ? Tokens.TokenKind.Invalid : node.Token.Kind; }
-        }
-    }
-
     extension(Configuration.ParseOptions step)
     {
         /// <summary>What the member code inserts (Verbosity: event, field, method or property).</summary>
