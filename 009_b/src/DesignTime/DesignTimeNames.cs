@@ -5,3 +5,5 @@
 // AlternateSourceUpdater is the provider's DesignerUpdater).
 global using DesignTimeCodeGenerator = FormDesigner.FirstPassViewSetUpdater;
 global using FileCodeGenerator = DesignTime.DesignTimeCodeProvider;
+// The form designer names the conditional-directive kinds KeywordToken (KeywordToken.Ifdef).
+global using KeywordToken = b.ElementKind;

@@ -391,6 +391,7 @@ namespace b {
     Delphi = 1,
     Define = 2,
     IfDef = 3,
+    Ifdef = IfDef,
     Value3 = IfDef,
     IfNDef = 4,
     Value4 = IfNDef,

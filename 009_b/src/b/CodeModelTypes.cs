@@ -58,6 +58,18 @@ namespace b {
     int MapLine(int line);
     void AddComment(string text);
     void AddImport(string namespaceName, string alias);
+    /// <summary>The form designer's write-back (FormDesigner.FirstPassViewSetUpdater): adds text as it stands, with no terminator of its own.</summary>
+    void AddUnterminated(string text);
+    /// <summary>Adds a method: its implementation text and its declaration (signature) in the class at the access level; returns the place of the added node (Line..EndLine).</summary>
+    SourcePosition AddDeclarationInt(string implementation, bool implementationAtStart, string declaration, bool declarationAtEnd, ScopeKind level, bool bySection);
+    /// <summary>Adds a field declaration to the class at the access level.</summary>
+    void AddProperty(string declaration, bool atEnd, ScopeKind level, bool bySection);
+    /// <summary>Takes the name out of the field node (the whole node when it is its only name).</summary>
+    void RemoveField(FieldNode field, string name);
+    /// <summary>Writes the conditional directive of the given kind around the node's statements.</summary>
+    void WriteIfdefStatements(SyntaxNode node, ElementKind kind);
+    /// <summary>Writes the statement inside the brackets of the conditional block last written.</summary>
+    void WriteUnterminatedStatementAroundBrackets(string statement, bool atStart, bool bySection);
   }
 
   public interface IReadOnlyState {

@@ -444,6 +444,8 @@ namespace b {
 
       public int Line;
       public int Column;
+      /// <summary>The last line of the node at this place, where a builder reports a node it added (IUnitBuilder.AddDeclarationInt).</summary>
+      public int EndLine;
 
       /// <summary>The column within the line (Column), as the editor's caret calls it.</summary>
       public int LinePos {
