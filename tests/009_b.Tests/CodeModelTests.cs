@@ -84,5 +84,36 @@ namespace CodeModel.Tests
       Assert.Empty(document.Unit.Messages);
       Assert.Single(document.Items);
     }
+
+    // The case-label state's chain (012 CaseLabelState) on a class: the resolver's context in a
+    // document, a type's static members listed (as an enum's values are), and the type's name as
+    // written there.
+    [Fact]
+    public void StaticMembersAreListedInTheResolverContext()
+    {
+      string source =
+        "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n" +
+        "    class method Make: TFoo;\n    method Bar: Integer;\n  end;\n" +
+        "implementation\nend.\n";
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+
+      ڄ.TypeReference foo = provider.FindType(null, null, document, "TFOO");
+      Assert.True(foo != null, "TFoo not found");
+      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      Assert.True(context != null, "no context");
+
+      var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
+      provider.GetMembersOf(context, foo, true, items, false);
+      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      Assert.Contains("Make", names);
+      Assert.DoesNotContain("Bar", names);
+      // The unit's own namespace is no used namespace, so the name stays qualified (and reads in
+      // the model's upper case: the language ignores case).
+      Assert.Equal("Demo.TFoo", provider.FindOriginalText(context, foo), ignoreCase: true);
+    }
   }
 }
