@@ -115,5 +115,26 @@ namespace CodeModel.Tests
       // the model's upper case: the language ignores case).
       Assert.Equal("Demo.TFoo", provider.FindOriginalText(context, foo), ignoreCase: true);
     }
+
+    // An enum's values, as the case-label state writes one label per value.
+    [Fact]
+    public void EnumValuesAreListedForCaseLabels()
+    {
+      string source = "namespace Demo;\ninterface\ntype\n  TColor = public enum (Red, Green, Blue);\nimplementation\nend.\n";
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+
+      ڄ.TypeReference color = provider.FindType(null, null, document, "TCOLOR");
+      Assert.True(color != null, "TColor not found");
+      Assert.True(color.IsEnum, "not an enum");
+      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
+      provider.GetMembersOf(context, color, true, items, false);
+      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      Assert.True(names.Contains("Red") && names.Contains("Blue"), "values: " + string.Join(",", names));
+    }
   }
 }
