@@ -184,6 +184,8 @@ namespace b
                 interfaceUses = main.InterfaceSection.NameList.Names;
             if (main.ImplementationSection != null && main.ImplementationSection.NameList != null)
                 implementationUses = main.ImplementationSection.NameList.Names;
+            if (host != null)
+                usings.AddRange(host.DefaultUsesList);
             foreach (string name in interfaceUses)
                 usings.Add(name);
             foreach (string name in implementationUses)
@@ -416,6 +418,8 @@ namespace b
         public bool IsUpdating
         {
             get { return state == ConstantKind.Updating; }
+            // The buffer's batch edit (BufferUtil.BeginUpdate/EndUpdate) holds the state at Updating, which UpdateQueue skips.
+            set { lock (this) state = value ? ConstantKind.Updating : ConstantKind.Value0; }
         }
 
         /// <summary>Whether a parse came in since the reader last cleared the flag (the editor refreshes its lists then).</summary>

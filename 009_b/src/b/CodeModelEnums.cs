@@ -295,6 +295,17 @@ namespace b {
     // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
+    // The outlining's (012 HiddenRegionBuilder): the unit's namespace (b.NamespaceDeclaration), its
+    // interface and implementation sections (b.DeclarationSection, b.DeclarationSectionNode), a
+    // method's require and ensure blocks, and the code an inactive directive skips (b.SkippedNode).
+    Namespace = Value159,
+    InterfaceSection = Value145,
+    ImplementationSection = Value138,
+    Require = RequireSection,
+    Ensure = EnsureSection,
+    UndefinedBlock = Skipped,
+    // The view filter's (012 IVsTextViewHandler): a method implementation, where Extract Method is offered.
+    Method = MethodDeclaration,
     // The "forward;" after a method header (b.ForwardNode).
     Forward = 361,
     // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
@@ -325,6 +336,8 @@ namespace b {
     MethodHeader = Value156,
     UsesClause = Value176,
     AttributeBlock = Value109,
+    // BufferUtil's name for an attribute section before a declaration (b.AttributeSection).
+    Annotation = Value109,
     Directive = Value122,
     Binary = BinaryExpression,
     Clause = ConstSection,
@@ -335,14 +348,8 @@ namespace b {
     // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
     TypeReference = Value157,
     OperatorDeclaration = 390,
-    // The outlining's (012 HiddenRegionBuilder) names: a unit's namespace (b.NamespaceDeclaration),
-    // its interface and implementation sections (b.DeclarationSection, b.DeclarationSectionNode)
-    // and a method's require/ensure blocks.
-    Namespace = Value159,
-    InterfaceSection = Value145,
-    ImplementationSection = Value138,
-    Require = RequireSection,
-    Ensure = EnsureSection,
+    // BufferCommand's (012): a statement (b.Statement's kind).
+    _Statement = Value169,
   }
 
   /// <summary>
@@ -673,6 +680,8 @@ namespace b {
     // Names the callers use; their numbers are not known, so they follow the last one.
     Dirty = 4,
     Updating = 5,
+    // The editor's (012 ParseState.Parsed): no parse pending or running, as a parse leaves it.
+    Parsed = Value0,
   }
 
   public enum ResolveMode {

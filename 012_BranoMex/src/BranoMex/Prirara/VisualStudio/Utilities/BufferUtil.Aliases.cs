@@ -57,3 +57,7 @@ global using UsesClauseNode = b.NameListNode;
 global using GenericParameterList = b.ParameterList;
 // The language's keyword tables (Keywords: Reserved) are b.KeywordRegistry's.
 global using Keywords = b.KeywordRegistry;
+// A const section's declaration (ConstantNode, a child of ConstSectionNode = b.Clause) is b.ConstDeclaration.
+global using ConstantNode = b.ConstDeclaration;
+// What CollectAbstractMembers gathers (MemberFilter: Methods, Accessors) is a.LookupFlags.
+global using MemberFilter = a.LookupFlags;
