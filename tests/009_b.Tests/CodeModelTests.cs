@@ -43,6 +43,8 @@ namespace CodeModel.Tests
 
       Assert.NotNull(document.Unit);
       Assert.Empty(document.Unit.Messages);
+      // Where a new type is inserted: the interface's type section, whose last child is TFoo.
+      Assert.True(document.Unit.TypeSection != null, "no type section");
 
       ڄ.TypeReference type = provider.FindType(null, null, document, "TFOO");
       Assert.NotNull(type);

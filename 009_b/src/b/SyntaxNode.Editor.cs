@@ -137,6 +137,20 @@ namespace b
 
     public sealed partial class CompilationUnit
     {
+        /// <summary>The interface section's last type section, after whose last child a new type is inserted; null when the interface declares no types.</summary>
+        public TypeSection TypeSection
+        {
+            get
+            {
+                NamespaceDeclaration unit = Unit;
+                if (unit == null || unit.InterfaceSection == null) return null;
+                TypeSection last = null;
+                foreach (object child in unit.InterfaceSection)
+                    if (child is TypeSection section) last = section;
+                return last;
+            }
+        }
+
         /// <summary>The node whose children are the unit's top-level declarations (the unit itself: its child is the namespace or unit it declares).</summary>
         public SyntaxNode TopNode
         {
