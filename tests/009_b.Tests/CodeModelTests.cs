@@ -43,6 +43,8 @@ namespace CodeModel.Tests
 
       Assert.NotNull(document.Unit);
       Assert.Empty(document.Unit.Messages);
+      // Where a new type is inserted: the interface's type section, whose last child is TFoo.
+      Assert.True(document.Unit.TypeSection != null, "no type section");
 
       ڄ.TypeReference type = provider.FindType(null, null, document, "TFOO");
       Assert.NotNull(type);
@@ -83,6 +85,58 @@ namespace CodeModel.Tests
       Assert.True(parse.Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
       Assert.Single(document.Items);
+    }
+
+    // The case-label state's chain (012 CaseLabelState) on a class: the resolver's context in a
+    // document, a type's static members listed (as an enum's values are), and the type's name as
+    // written there.
+    [Fact]
+    public void StaticMembersAreListedInTheResolverContext()
+    {
+      string source =
+        "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n" +
+        "    class method Make: TFoo;\n    method Bar: Integer;\n  end;\n" +
+        "implementation\nend.\n";
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+
+      ڄ.TypeReference foo = provider.FindType(null, null, document, "TFOO");
+      Assert.True(foo != null, "TFoo not found");
+      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      Assert.True(context != null, "no context");
+
+      var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
+      provider.GetMembersOf(context, foo, true, items, false);
+      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      Assert.Contains("Make", names);
+      Assert.DoesNotContain("Bar", names);
+      // The unit's own namespace is no used namespace, so the name stays qualified (and reads in
+      // the model's upper case: the language ignores case).
+      Assert.Equal("Demo.TFoo", provider.FindOriginalText(context, foo), ignoreCase: true);
+    }
+
+    // An enum's values, as the case-label state writes one label per value.
+    [Fact]
+    public void EnumValuesAreListedForCaseLabels()
+    {
+      string source = "namespace Demo;\ninterface\ntype\n  TColor = public enum (Red, Green, Blue);\nimplementation\nend.\n";
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+
+      ڄ.TypeReference color = provider.FindType(null, null, document, "TCOLOR");
+      Assert.True(color != null, "TColor not found");
+      Assert.True(color.IsEnum, "not an enum");
+      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
+      provider.GetMembersOf(context, color, true, items, false);
+      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      Assert.True(names.Contains("Red") && names.Contains("Blue"), "values: " + string.Join(",", names));
     }
   }
 }
