@@ -6,6 +6,7 @@ using DTECM = EnvDTE.vsCMElement;
 using BranoMex.Prirara.CodeModel;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Metadata;
+using TreeNode = a.ParameterElement; // a parameter declared in source; one from metadata has no range
 
 namespace BranoMex.Prirara.VisualStudio.CodeModel {
 	/// <summary>
