@@ -1,0 +1,34 @@
+// The model's names as ContainedLanguage (an event handler's argument type) reads them, the same
+// mapping 010 uses: ᄖ MethodList, ᄔ TypeFindMethodsMask, ᅓ EventProcKind, ᄢ IParameterizedMember,
+// ᄠ ParameterSymbol, ڇ Helpers.
+global using ᄖ = ڄ.MethodList;
+global using ᄔ = ڄ.TypeFindMethodsMask;
+global using ᅓ = ڄ.EventProcKind;
+global using ᄢ = ڄ.IParameterizedMember;
+global using ᄠ = ڄ.ParameterSymbol;
+global using ڇ = ڄ.Helpers;
+
+namespace ۍ
+{
+    /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast).</summary>
+    public static class ContainedLanguageJoins
+    {
+        extension(ڄ.IParameterizedMember member)
+        {
+            /// <summary>The parameter at index (GetParameter).</summary>
+            public ڄ.ParameterSymbol ᇡ(int index) { return member.GetParameter(index); }
+        }
+
+        extension(ڄ.Helpers)
+        {
+            /// <summary>The name upper-cased as lookups key it (ToUpperFast).</summary>
+            public static string ڣ(string value) { return ڄ.Helpers.ToUpperFast(value); }
+        }
+
+        extension(ڄ.ParameterSymbol parameter)
+        {
+            /// <summary>The declared type (Type).</summary>
+            public ڄ.TypeReference ৼ { get { return parameter.Type; } }
+        }
+    }
+}
