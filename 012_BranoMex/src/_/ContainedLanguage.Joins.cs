@@ -10,7 +10,7 @@ global using ڇ = ڄ.Helpers;
 
 namespace ۍ
 {
-    /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast).</summary>
+    /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast, ለ IsLoaded, ቒ the Text setter).</summary>
     public static class ContainedLanguageJoins
     {
         extension(ڄ.IParameterizedMember member)
@@ -23,6 +23,15 @@ namespace ۍ
         {
             /// <summary>The name upper-cased as lookups key it (ToUpperFast).</summary>
             public static string ڣ(string value) { return ڄ.Helpers.ToUpperFast(value); }
+        }
+
+        extension(b.CodeDocument document)
+        {
+            /// <summary>Whether the document has been parsed once (IsLoaded).</summary>
+            public bool ለ { get { return document.IsLoaded; } }
+
+            /// <summary>Replaces the document's text and schedules its parse (Text).</summary>
+            public void ቒ(string text) { document.Text = text; }
         }
 
         extension(ڄ.ParameterSymbol parameter)

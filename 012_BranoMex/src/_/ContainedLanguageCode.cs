@@ -8,6 +8,7 @@ namespace ۍ {
     using ڄ;
     using Microsoft.VisualStudio.Shell.Interop;
     using System.Windows.Forms;
+    using LanguageService;
     
     public partial class ContainedLanguage : App.Interop.ITextLinesFilter, IVsContainedLanguage, IVsContainedLanguageCodeSupport, IVsContainedLanguageHostEvents, IVsContainedCode {
         private CodeBlockEnumerator codeBlocks;
