@@ -61,3 +61,5 @@ global using Keywords = b.KeywordRegistry;
 global using ConstantNode = b.ConstDeclaration;
 // What CollectAbstractMembers gathers (MemberFilter: Methods, Accessors) is a.LookupFlags.
 global using MemberFilter = a.LookupFlags;
+// A generic routine's "where" clause after its header (WhereClauseNode) is b.ConstraintClause.
+global using WhereClauseNode = b.ConstraintClause;
