@@ -8,7 +8,9 @@ using SyntaxTree;
 /// implementation, else GoToImplementation); selectBlock selects the block at the caret
 /// (GetBlockRange), selectScope the routine around it; getTextAtRowCol is the quick info at a
 /// position; getPriorIdentifierPosition is the identifier that ends at a position, its first
-/// column and its range.
+/// column and its range. FindDeclaration is FindImplementation's other way: from a routine's
+/// implementation to its declaration in the type (the unit's FindDeclaration), the target set on
+/// the declaration's name.
 /// </summary>
 public partial class BufferUtil
 {
@@ -50,5 +52,20 @@ public partial class BufferUtil
 		name = GetWordBefore(position);
 		column = position.Column - name.Length;
 		range = new TextRange(position.Line, column, position.Line, position.Column);
+	}
+
+	public static SyntaxNode FindDeclaration(SyntaxNode implementation, MonoPathProvider resolver, NavigationTarget target)
+	{
+		ClassMemberNode member = implementation as ClassMemberNode;
+		if (member == null || member.File == null)
+			return null;
+		NamedCodeNode declaration = member.File.FindDeclaration(member, resolver);
+		if (declaration == null)
+			return null;
+		SyntaxNode name = declaration.Header == null ? null : (SyntaxNode)declaration.Header.Name;
+		SyntaxNode result = name ?? declaration;
+		target.Column = result.Token.Column;
+		target.Line = result.Token.Line;
+		return result;
 	}
 }
