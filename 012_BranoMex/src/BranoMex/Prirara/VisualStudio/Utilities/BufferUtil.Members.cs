@@ -13,3 +13,40 @@ public class MissingMethodItem : b.MemberInfo
 	{
 	}
 }
+
+/// <summary>
+/// An abstract property of a base type that "implement abstract members" redeclares, gathered
+/// from its accessors (Getter, Setter): its code is the completion's member item's for the
+/// property the accessors belong to (the declaring type's GetPropertyForMethod).
+/// </summary>
+public class MissingPropertyItem : b.MemberCodeProvider
+{
+	public ElementKey Getter;
+	public ElementKey Setter;
+
+	/// <summary>Whether the accessor belongs to the same property as the one this item holds.</summary>
+	public bool Accepts(ElementKey accessor)
+	{
+		ElementKey held = Getter ?? Setter;
+		if (held == null || accessor == null)
+			return held == null;
+		MetaType type = held.DeclaringType;
+		return type != null && type == accessor.DeclaringType && type.GetPropertyForMethod(held) == type.GetPropertyForMethod(accessor);
+	}
+
+	/// <summary>The item's description: the property's name.</summary>
+	protected override string IntGetDescription()
+	{
+		return Name;
+	}
+
+	public override Configuration.ParseOptions[] GetMemberCode(string name)
+	{
+		ElementKey accessor = Getter ?? Setter;
+		MetaType type = accessor == null ? null : accessor.DeclaringType;
+		ڄ.MemberDefinition property = type == null ? null : type.GetPropertyForMethod(accessor) as ڄ.MemberDefinition;
+		if (!(property is ڄ.IPropertyElement))
+			return null;
+		return new b.MemberInfo(type, new ڄ.MemberEntry(property), type, null).GetMemberCode(name);
+	}
+}
