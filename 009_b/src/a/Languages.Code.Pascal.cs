@@ -804,7 +804,7 @@ namespace a
       }
     }
 
-    protected internal void Reset()
+    public void Reset()
     {
     }
 

@@ -8,7 +8,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
   /// (what an Enter-key rule tests for blank or code lines), read with the scanner so that comment
   /// marks inside strings stay.
   /// </summary>
-  public static class CodeHelper
+  public static partial class CodeHelper
   {
     public static string StripComment(string line)
     {

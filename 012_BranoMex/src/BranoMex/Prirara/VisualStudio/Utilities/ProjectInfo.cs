@@ -914,7 +914,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         SyntaxNode lMethod = lNode.FindParent(NodeKind.MethodImplementation);
         if (lMethod != null)
         {
-          SyntaxNode lDeclaration = BufferUtil.FindDeclaration((NamedCodeNode)lMethod, Project, lContext);
+          SyntaxNode lDeclaration = BufferUtil.FindDeclaration((ClassMemberNode)lMethod, Project, lContext);
           if (lDeclaration != null)
             lNode = lDeclaration;
         }
