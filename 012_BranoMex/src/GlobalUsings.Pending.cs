@@ -24,7 +24,6 @@ global using CodeModelItem = CodeObject;
 // code model hold) is 009's b.CodeDocument; the project's model that owns the documents and
 // resolves their names (the "MonoPathProvider", created with the project file's name and no
 // loader) is 009's a.CodeCompletionProvider:
-global using ItemKind = b.CodeDocument;
 global using MonoPathProvider = a.CodeCompletionProvider;
 // A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a

@@ -92,3 +92,5 @@ global using Parameter = ڄ.ParameterSymbol;
 // ProjectInfo's and the code models' names for the editor's name helpers:
 global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
 global using Names = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
+// A source file of the code model that a project item (Item.Kind) holds is 009's b.CodeDocument:
+global using ItemKind = b.CodeDocument;

@@ -717,7 +717,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         global::b.CompilationUnit tree=((FileCodeModelImpl) Model).DocData.Tree;
         // Source positions come from the first declaration of the type. This only works on a file
         // model with a TypeDefinition symbol, and other cases throw on the cast.
-        return tree.FindNode(((Metadata.TypeDefinition) Symbol).get_Declarations(0).Location);
+        return ((global::a.SourceClass) Symbol).Declarations[0];
     }
 
     protected override TextPoint GetEndPoint()
