@@ -292,7 +292,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			sb.Append("\r\n\tprivate\r\n\tpublic\r\n\tend;\r\n\r\n");
 			var section = ( (DocumentCodeModel)Model ).DocData.ParsedUnit.TypeSection;
 			// With no type section, a null target is passed to Insert.
-			var tgtNode = section != null ? section.LastChild : null;
+			var tgtNode = section != null ? section.LastChild() : null;
 			var buffer = new BufferUtil( new DocumentHolder( ( (DocumentCodeModel)Model ).TextLines ) );
 			buffer.BeginEdit( null );
 			try {

@@ -1,5 +1,8 @@
 namespace BranoMex.Prirara.VisualStudio.CodeModel
 {
+    /// <summary>How a parameter is passed, as ParameterElement maps it to a DTE parameter kind.</summary>
+    public enum ParameterFlags { None, Const, Var, Out }
+
     /// <summary>What ParameterElement reads of a parameter declared in source (TreeNode = a.ParameterElement).</summary>
     public static class ParameterElementJoins
     {
@@ -7,6 +10,27 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
         {
             /// <summary>The declaration node the parameter was read from (Node): its source range.</summary>
             public b.SyntaxNode Range { get { return parameter.Node; } }
+        }
+
+        extension(ڄ.ParameterSymbol parameter)
+        {
+            /// <summary>
+            /// How the parameter is passed. A source parameter answers from its declaration's
+            /// modifier (const, Kind's var/out); one from metadata from Modifier and IsReadOnly.
+            /// </summary>
+            public ParameterFlags PassFlags
+            {
+                get
+                {
+                    var source = parameter as a.ParameterElement;
+                    var declaration = source == null ? null : source.Node as b.Parameter;
+                    if (declaration != null && declaration.Modifier != null && declaration.Modifier.Token.Kind == Tokens.TokenKind.Const) return ParameterFlags.Const;
+                    var mode = source != null ? source.Kind : parameter.Modifier;
+                    if (mode == ڄ.ParameterMode.Var) return ParameterFlags.Var;
+                    if (mode == ڄ.ParameterMode.Out) return ParameterFlags.Out;
+                    return parameter.IsReadOnly ? ParameterFlags.Const : ParameterFlags.None;
+                }
+            }
         }
     }
 }

@@ -24,7 +24,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		/// wins over a param array, so an optional params parameter reports Optional.
 		/// </summary>
 		private DTE80.vsCMParameterKind GetParameterKind() {
-			switch (parameter.Flags) {
+			switch (parameter.PassFlags) {
 				case ParameterFlags.Const: return DTE80.vsCMParameterKind.vsCMParameterKindIn;
 				case ParameterFlags.Var: return DTE80.vsCMParameterKind.vsCMParameterKindRef;
 				case ParameterFlags.Out: return DTE80.vsCMParameterKind.vsCMParameterKindOut;
