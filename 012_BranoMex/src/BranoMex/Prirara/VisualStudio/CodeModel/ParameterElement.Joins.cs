@@ -32,5 +32,11 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
                 }
             }
         }
+
+        extension(ڄ.ICodeNode owner)
+        {
+            /// <summary>The type declaring the member a parameter belongs to (a code-model member's DeclaringType); null for any other owner.</summary>
+            public ڄ.TypeReference Parent { get { var member = owner as ڄ.IMemberElement; return member == null ? null : member.DeclaringType; } }
+        }
     }
 }
