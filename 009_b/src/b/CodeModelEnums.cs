@@ -350,6 +350,10 @@ namespace b {
     OperatorDeclaration = 390,
     // BufferCommand's (012): a statement (b.Statement's kind).
     _Statement = Value169,
+    // The completion window's (012 CompletionSet): an attribute section, and an operator's header
+    // (MethodHeaderNode reads operator headers too).
+    AttributeGroup = Value109,
+    OperatorHeader = Value156,
   }
 
   /// <summary>
@@ -670,6 +674,17 @@ namespace b {
     㻒 = 249,
     㻓 = 250,
     㻔 = 251,
+    // The completion window's (012 CompletionSet) names: the type kinds IDEManager gives type items
+    // (Value0 class, Value48 interface, Value108 record); the rest follow the last one.
+    Class = Value0,
+    Interface = Value48,
+    Record = Value108,
+    Delegate = 252,
+    Event = 253,
+    AttributeTarget = 254,
+    Expansion = 255,
+    CompilerError = 256,
+    Replacement = 257,
   }
 
   public enum ConstantKind {

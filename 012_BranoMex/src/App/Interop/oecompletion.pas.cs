@@ -94,7 +94,7 @@ namespace App.Interop
             {
                 for (int i = 0; i < Tokenizer.Operators.Length; i++)
                 {
-                    Tokenizer.ჳ lOperator = Tokenizer.Operators[i];
+                    Tokenizer.OperatorInfo lOperator = Tokenizer.Operators[i];
                     list.Add(new ჱ(ჲ.Template, lOperator.__n0f13580e8ceb19f112cc8606, lOperator.__n68a0cf002dd06f67ca512c1f), false);
                 }
             }
@@ -138,7 +138,7 @@ namespace App.Interop
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
-                Ⴤ.TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
+                TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
                 bool lInCommentOrString;
                 if (lToken != null)
                 {

@@ -1,0 +1,91 @@
+// The names the completion window (CompletionSet) reads on 009's code model and 010's tokenizer,
+// forwarding to the members that hold them: the provider's list at a position and its option to
+// offer types of namespaces not in uses, an item's description, full name and committed text, the
+// token under the caret, and the operator table's entries.
+global using ჯ = Parsing.InvalidContextException;
+global using ჰ = Parsing.CompletionUnavailableException;
+
+namespace App.Interop
+{
+    public static class CompletionSetCodeModelNames
+    {
+        extension(global::a.CodeCompletionProvider provider)
+        {
+            /// <summary>The completion list at the position (GetCompletions).</summary>
+            public global::BranoMex.Prirara.CodeModel.IDEListItemCollection ᆯ(global::b.CodeDocument document, global::b.SourcePosition position)
+            {
+                return provider.GetCompletions(document, position);
+            }
+
+            /// <summary>Types of namespaces not in uses are offered, qualified (AllowUnqualified).</summary>
+            public bool ष
+            {
+                get { return provider.AllowUnqualified; }
+                set { provider.AllowUnqualified = value; }
+            }
+        }
+
+        extension(global::b.CompletionItem item)
+        {
+            /// <summary>The item's description (Description).</summary>
+            public string __n68a0cf002dd06f67ca512c1f { get { return item.Description; } }
+
+            /// <summary>The dotted name of a type item shown as "Name (Qualifier)" (FullName).</summary>
+            public string ᆶ { get { return item.FullName; } }
+
+            /// <summary>The text committed for the item: the text it inserts when chosen (InsertText), else its Name.</summary>
+            public string ᆳ()
+            {
+                return item.InsertText ?? item.Name;
+            }
+        }
+
+        extension(global::b.SyntaxNode node)
+        {
+            /// <summary>The nearest enclosing node of the type (FindFirstNodeOfType).</summary>
+            public global::b.SyntaxNode ᅲ(System.Type type)
+            {
+                return node.FindFirstNodeOfType(type);
+            }
+
+            /// <summary>The nearest enclosing node of the kind, the node itself included when includeSelf (FindFirstNodeOfType).</summary>
+            public global::b.SyntaxNode ᅲ(global::b.MessageCode kind, bool includeSelf)
+            {
+                return node.FindFirstNodeOfType(kind, includeSelf);
+            }
+        }
+
+        extension(global::b.NamedSymbol symbol)
+        {
+            /// <summary>The declared type name (TypeName), as an operator's signature names its operand type.</summary>
+            public string ᆌ { get { return symbol.TypeName; } }
+        }
+
+        extension(global::b.SourcePosition position)
+        {
+            /// <summary>The column (Column), as the editor's TextPosition names it.</summary>
+            public int ݓ { get { return position.Column; } }
+        }
+
+        extension(global::Editing.LineTokenizer tokenizer)
+        {
+            /// <summary>The token at the line and column (PositionToToken).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.TokenItem ڞ(int line, int column)
+            {
+                return tokenizer.PositionToToken(line, column);
+            }
+        }
+
+        extension(global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorInfo info)
+        {
+            /// <summary>The operator's name (Name).</summary>
+            public string __n0f13580e8ceb19f112cc8606 { get { return info.Name; } }
+
+            /// <summary>The operator's description (Description).</summary>
+            public string __n68a0cf002dd06f67ca512c1f { get { return info.Description; } }
+
+            /// <summary>The operator's kind (Kind: unary, binary, conversion, comparison).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorKind ৼ { get { return info.Kind; } }
+        }
+    }
+}
