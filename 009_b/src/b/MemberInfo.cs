@@ -13,7 +13,7 @@ namespace b
     /// visibility, builds the tooltip text on demand, and generates declaration and implementation
     /// stubs for inserting the member.
     /// </summary>
-    public class MemberInfo : MemberCodeProvider
+    public partial class MemberInfo : MemberCodeProvider
     {
         private ڄ.MemberEntry entity;
         private CodeCompletionProvider provider;

@@ -285,7 +285,15 @@ namespace Tokens
     // CastParser: a word the scanner reads as an identifier, whose keyword kind is the engine's KeywordToken
     SoftKeyword = Identifier,
     // MemberResolver2: the address-of operator @ (a method reference follows)
-    AddressOf = At
+    AddressOf = At,
+    // the editor's completion window (012 CompletionSet): the comment forms and the parts of a
+    // string, which it tests as the ranges LineComment..DocComment and StringStart..StringEnd
+    BlockComment = Comment,
+    BraceComment = Comment,
+    StringStart = StringLiteral,
+    StringText = StringLiteral,
+    StringEnd = StringLiteral,
+    Literal = StringLiteral
   }
 
   /// <summary>

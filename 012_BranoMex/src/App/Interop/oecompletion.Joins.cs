@@ -4,6 +4,8 @@
 // token under the caret, and the operator table's entries.
 global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
+// An item that gives member code to insert (b.MemberInfo, the one b.MemberCodeProvider).
+global using ჵ = b.MemberInfo;
 
 namespace App.Interop
 {
@@ -15,6 +17,18 @@ namespace App.Interop
             public global::BranoMex.Prirara.CodeModel.IDEListItemCollection ᆯ(global::b.CodeDocument document, global::b.SourcePosition position)
             {
                 return provider.GetCompletions(document, position);
+            }
+
+            /// <summary>Records the chosen item as the scope's most recent (RecordSelection).</summary>
+            public void ᆱ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, global::b.CompletionItem item)
+            {
+                provider.RecordSelection(items, item);
+            }
+
+            /// <summary>The scope's most recent chosen name that starts with prefix, or null (GetRecentSelection).</summary>
+            public string ᆾ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, string prefix)
+            {
+                return provider.GetRecentSelection(items, prefix);
             }
 
             /// <summary>Types of namespaces not in uses are offered, qualified (AllowUnqualified).</summary>
@@ -40,6 +54,15 @@ namespace App.Interop
             }
         }
 
+        extension(global::Configuration.ParseOptions step)
+        {
+            /// <summary>The text inserted at the cursor (Declaration).</summary>
+            public string ᆎ { get { return step.Declaration; } }
+
+            /// <summary>The text a snippet inserts after it (Implementation).</summary>
+            public string ᆐ { get { return step.Implementation; } }
+        }
+
         extension(global::b.SyntaxNode node)
         {
             /// <summary>The nearest enclosing node of the type (FindFirstNodeOfType).</summary>
@@ -53,6 +76,27 @@ namespace App.Interop
             {
                 return node.FindFirstNodeOfType(kind, includeSelf);
             }
+        }
+
+        extension(global::b.SyntaxNode node)
+        {
+            /// <summary>The node's token (Token).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.TokenItem ޚ { get { return node.Token; } }
+        }
+
+        extension(global::b.ParseNode node)
+        {
+            /// <summary>The kind of the node's token (Token.Kind).</summary>
+            public global::Tokens.TokenKind ᅮ { get { return node.Token.Kind; } }
+        }
+
+        extension(global::BranoMex.Prirara.TokenWrapper.TokenItem token)
+        {
+            /// <summary>The token's kind (Kind).</summary>
+            public global::Tokens.TokenKind ᅨ { get { return token.Kind; } }
+
+            /// <summary>The token's text (Text).</summary>
+            public string ޚ { get { return token.Text; } }
         }
 
         extension(global::b.NamedSymbol symbol)

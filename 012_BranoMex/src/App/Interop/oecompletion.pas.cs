@@ -142,13 +142,13 @@ namespace App.Interop
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
-                    ځ.ڂ lKind = lToken.ᅨ;
+                    Tokens.TokenKind lKind = lToken.ᅨ;
                     // No list appears inside comments, strings or character literals. The token
                     // kinds are tested as ranges, so this relies on the enum order between
                     // LineComment and DocComment, and between StringStart and StringEnd.
-                    lInCommentOrString = (lKind >= ځ.ڂ.LineComment && lKind <= ځ.ڂ.DocComment) ||
-                        (lKind >= ځ.ڂ.StringStart && lKind <= ځ.ڂ.StringEnd) ||
-                        lKind == ځ.ڂ.CharLiteral;
+                    lInCommentOrString = (lKind >= Tokens.TokenKind.LineComment && lKind <= Tokens.TokenKind.DocComment) ||
+                        (lKind >= Tokens.TokenKind.StringStart && lKind <= Tokens.TokenKind.StringEnd) ||
+                        lKind == Tokens.TokenKind.CharLiteral;
                 }
                 else
                     lInCommentOrString = false;
@@ -457,14 +457,14 @@ namespace App.Interop
                 SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
                 if (this.EndsWithKeyword(lineTo, "operator"))
                 {
-                    ځ.ڂ foundType = lo.ޚ.ᅨ;
+                    Tokens.TokenKind foundType = lo.ޚ.ᅨ;
                     // After "operator" inside a comment, a string or a quoted literal, nothing is
                     // offered.
-                    if (foundType == ځ.ڂ.LineComment ||
-                        foundType == ځ.ڂ.BlockComment ||
-                        foundType == ځ.ڂ.BraceComment ||
-                        foundType == ځ.ڂ.StringText ||
-                        (lo.ޚ.ᅨ == ځ.ڂ.Literal && lo.ޚ.ޚ.StartsWith("'")))
+                    if (foundType == Tokens.TokenKind.LineComment ||
+                        foundType == Tokens.TokenKind.BlockComment ||
+                        foundType == Tokens.TokenKind.BraceComment ||
+                        foundType == Tokens.TokenKind.StringText ||
+                        (lo.ޚ.ᅨ == Tokens.TokenKind.Literal && lo.ޚ.ޚ.StartsWith("'")))
                         return;
                     getListForOperators(lPoint);
                     return;
@@ -490,7 +490,7 @@ namespace App.Interop
                 {
                     // A ':' that the parser already holds as its own Colon node does not open a
                     // list. The same check is made in DispatchTrigger.
-                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == ځ.ڂ.Colon) 
+                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == Tokens.TokenKind.Colon) 
                         return;
                     autoTriggered = true;
                     getList(ref epFlags);
@@ -592,7 +592,7 @@ namespace App.Interop
             {
                 TextPosition lOldAll = BufferUtil2.Cursor.ࢫ;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
-                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == ځ.ڂ.Colon)
+                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
                     return;
                 getList(ref triggerFlags);
             }
