@@ -31,6 +31,24 @@ namespace App.Interop
                 return provider.GetRecentSelection(items, prefix);
             }
 
+            /// <summary>The completion context at the position (GetSymbolContext; 009's BuildContext is internal).</summary>
+            public global::a.SymbolContext ᅴ(global::b.CodeDocument document, global::b.SourcePosition position, bool includeMembers, bool resolveTypes)
+            {
+                return provider.GetSymbolContext(document, position, includeMembers, resolveTypes);
+            }
+
+            /// <summary>The type a name stands for where member, scope and document are (FindType; 009's ᆊ of these is internal).</summary>
+            public global::ڄ.TypeReference ᆊ(global::ڄ.MethodSymbol member, global::ڄ.TypeReference scope, global::b.CodeDocument document, string name)
+            {
+                return provider.FindType(member, scope, document, name);
+            }
+
+            /// <summary>A type's name as it is written at the context, shortened by the uses in force there (FindOriginalText).</summary>
+            public string __n3b0b16952f489e41933588ce(global::a.SymbolContext context, global::ڄ.TypeReference type)
+            {
+                return provider.FindOriginalText(context, type);
+            }
+
             /// <summary>Types of namespaces not in uses are offered, qualified (AllowUnqualified).</summary>
             public bool ष
             {
@@ -78,6 +96,24 @@ namespace App.Interop
             }
         }
 
+        extension(global::a.SymbolContext context)
+        {
+            /// <summary>The member the cursor is in (Member).</summary>
+            public object __n789a75461601d9b1eedb35eb { get { return context.Member; } }
+
+            /// <summary>The type the cursor is in (Scope).</summary>
+            public global::ڄ.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
+        }
+
+        extension(global::b.CodeDocument document)
+        {
+            /// <summary>The interface section's uses (InterfaceUses).</summary>
+            public System.Collections.Specialized.StringCollection ᆻ { get { return document.InterfaceUses; } }
+
+            /// <summary>The implementation section's uses (ImplementationUses).</summary>
+            public System.Collections.Specialized.StringCollection ᆼ { get { return document.ImplementationUses; } }
+        }
+
         extension(global::b.SyntaxNode node)
         {
             /// <summary>The node's token (Token).</summary>
@@ -97,6 +133,21 @@ namespace App.Interop
 
             /// <summary>The token's text (Text).</summary>
             public string ޚ { get { return token.Text; } }
+        }
+
+        extension(global::ڄ.TypeReference type)
+        {
+            /// <summary>The type's full name, its namespace included (FullName).</summary>
+            public string ᆷ { get { return type.FullName; } }
+
+            /// <summary>The number of the type's generic parameters (GenericParameterCount).</summary>
+            public int ᆸ { get { return type.GenericParameterCount; } }
+
+            /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
+            public global::ڄ.GenericParameterSymbol ᆹ(int index)
+            {
+                return type.GetGenericParameter(index);
+            }
         }
 
         extension(global::b.NamedSymbol symbol)

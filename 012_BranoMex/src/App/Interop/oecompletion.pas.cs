@@ -757,7 +757,7 @@ namespace App.Interop
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.ࢫ;
-                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.ڇ.ڣ(listItem.ᆶ));
+                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
@@ -772,11 +772,11 @@ namespace App.Interop
                                         List<ڄ.TypeReference> allParams = new List<ڄ.TypeReference>();
                                         for (int r = 0; r < item.ᆸ; r++)
                                             allParams.Add((ڄ.TypeReference)item.ᆹ(r));
-                                        item1 = ((ڄ.ჸ)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
+                                        item1 = ((ڄ.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
                                     }
                                 
-                                    Metadata.__nb4cdecca51c8680c56681033 il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
+                                    a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
+                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -799,11 +799,11 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.ݩ.ᆻ.Add(ڄ.ڇ.ڣ(fullNameSpace));
-                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                            il.ݩ.ᆻ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
