@@ -6,6 +6,8 @@ global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
 // An item that gives member code to insert (b.MemberInfo, the one b.MemberCodeProvider).
 global using ჵ = b.MemberInfo;
+// The language's reserved words (b.KeywordRegistry's table, keyed ignoring case).
+global using __ndebb1e62b3fd8ec7e474b674 = b.KeywordRegistry;
 
 namespace App.Interop
 {
@@ -55,6 +57,12 @@ namespace App.Interop
                 get { return provider.AllowUnqualified; }
                 set { provider.AllowUnqualified = value; }
             }
+        }
+
+        extension(global::b.KeywordRegistry)
+        {
+            /// <summary>The reserved words (Keywords).</summary>
+            public static global::b.KeywordTable ᆽ { get { return global::b.KeywordRegistry.Keywords; } }
         }
 
         extension(global::b.CompletionItem item)
