@@ -1,0 +1,194 @@
+// The names the completion window (CompletionSet) reads on 009's code model and 010's tokenizer,
+// forwarding to the members that hold them: the provider's list at a position and its option to
+// offer types of namespaces not in uses, an item's description, full name and committed text, the
+// token under the caret, and the operator table's entries.
+global using ჯ = Parsing.InvalidContextException;
+global using ჰ = Parsing.CompletionUnavailableException;
+// An item that gives member code to insert (b.MemberInfo, the one b.MemberCodeProvider).
+global using ჵ = b.MemberInfo;
+// The language's reserved words (b.KeywordRegistry's table, keyed ignoring case).
+global using __ndebb1e62b3fd8ec7e474b674 = b.KeywordRegistry;
+
+namespace App.Interop
+{
+    public static class CompletionSetCodeModelNames
+    {
+        extension(global::a.CodeCompletionProvider provider)
+        {
+            /// <summary>The completion list at the position (GetCompletions).</summary>
+            public global::BranoMex.Prirara.CodeModel.IDEListItemCollection ᆯ(global::b.CodeDocument document, global::b.SourcePosition position)
+            {
+                return provider.GetCompletions(document, position);
+            }
+
+            /// <summary>Records the chosen item as the scope's most recent (RecordSelection).</summary>
+            public void ᆱ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, global::b.CompletionItem item)
+            {
+                provider.RecordSelection(items, item);
+            }
+
+            /// <summary>The scope's most recent chosen name that starts with prefix, or null (GetRecentSelection).</summary>
+            public string ᆾ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, string prefix)
+            {
+                return provider.GetRecentSelection(items, prefix);
+            }
+
+            /// <summary>The completion context at the position (GetSymbolContext; 009's BuildContext is internal).</summary>
+            public global::a.SymbolContext ᅴ(global::b.CodeDocument document, global::b.SourcePosition position, bool includeMembers, bool resolveTypes)
+            {
+                return provider.GetSymbolContext(document, position, includeMembers, resolveTypes);
+            }
+
+            /// <summary>The type a name stands for where member, scope and document are (FindType; 009's ᆊ of these is internal).</summary>
+            public global::ڄ.TypeReference ᆊ(global::ڄ.MethodSymbol member, global::ڄ.TypeReference scope, global::b.CodeDocument document, string name)
+            {
+                return provider.FindType(member, scope, document, name);
+            }
+
+            /// <summary>A type's name as it is written at the context, shortened by the uses in force there (FindOriginalText).</summary>
+            public string __n3b0b16952f489e41933588ce(global::a.SymbolContext context, global::ڄ.TypeReference type)
+            {
+                return provider.FindOriginalText(context, type);
+            }
+
+            /// <summary>Types of namespaces not in uses are offered, qualified (AllowUnqualified).</summary>
+            public bool ष
+            {
+                get { return provider.AllowUnqualified; }
+                set { provider.AllowUnqualified = value; }
+            }
+        }
+
+        extension(global::b.KeywordRegistry)
+        {
+            /// <summary>The reserved words (Keywords).</summary>
+            public static global::b.KeywordTable ᆽ { get { return global::b.KeywordRegistry.Keywords; } }
+        }
+
+        extension(global::b.CompletionItem item)
+        {
+            /// <summary>The item's description (Description).</summary>
+            public string __n68a0cf002dd06f67ca512c1f { get { return item.Description; } }
+
+            /// <summary>The dotted name of a type item shown as "Name (Qualifier)" (FullName).</summary>
+            public string ᆶ { get { return item.FullName; } }
+
+            /// <summary>The text committed for the item: the text it inserts when chosen (InsertText), else its Name.</summary>
+            public string ᆳ()
+            {
+                return item.InsertText ?? item.Name;
+            }
+        }
+
+        extension(global::Configuration.ParseOptions step)
+        {
+            /// <summary>The text inserted at the cursor (Declaration).</summary>
+            public string ᆎ { get { return step.Declaration; } }
+
+            /// <summary>The text a snippet inserts after it (Implementation).</summary>
+            public string ᆐ { get { return step.Implementation; } }
+        }
+
+        extension(global::b.SyntaxNode node)
+        {
+            /// <summary>The nearest enclosing node of the type (FindFirstNodeOfType).</summary>
+            public global::b.SyntaxNode ᅲ(System.Type type)
+            {
+                return node.FindFirstNodeOfType(type);
+            }
+
+            /// <summary>The nearest enclosing node of the kind, the node itself included when includeSelf (FindFirstNodeOfType).</summary>
+            public global::b.SyntaxNode ᅲ(global::b.MessageCode kind, bool includeSelf)
+            {
+                return node.FindFirstNodeOfType(kind, includeSelf);
+            }
+        }
+
+        extension(global::a.SymbolContext context)
+        {
+            /// <summary>The member the cursor is in (Member).</summary>
+            public object __n789a75461601d9b1eedb35eb { get { return context.Member; } }
+
+            /// <summary>The type the cursor is in (Scope).</summary>
+            public global::ڄ.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
+        }
+
+        extension(global::b.CodeDocument document)
+        {
+            /// <summary>The interface section's uses (InterfaceUses).</summary>
+            public System.Collections.Specialized.StringCollection ᆻ { get { return document.InterfaceUses; } }
+
+            /// <summary>The implementation section's uses (ImplementationUses).</summary>
+            public System.Collections.Specialized.StringCollection ᆼ { get { return document.ImplementationUses; } }
+        }
+
+        extension(global::b.SyntaxNode node)
+        {
+            /// <summary>The node's token (Token).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.TokenItem ޚ { get { return node.Token; } }
+        }
+
+        extension(global::b.ParseNode node)
+        {
+            /// <summary>The kind of the node's token (Token.Kind).</summary>
+            public global::Tokens.TokenKind ᅮ { get { return node.Token.Kind; } }
+        }
+
+        extension(global::BranoMex.Prirara.TokenWrapper.TokenItem token)
+        {
+            /// <summary>The token's kind (Kind).</summary>
+            public global::Tokens.TokenKind ᅨ { get { return token.Kind; } }
+
+            /// <summary>The token's text (Text).</summary>
+            public string ޚ { get { return token.Text; } }
+        }
+
+        extension(global::ڄ.TypeReference type)
+        {
+            /// <summary>The type's full name, its namespace included (FullName).</summary>
+            public string ᆷ { get { return type.FullName; } }
+
+            /// <summary>The number of the type's generic parameters (GenericParameterCount).</summary>
+            public int ᆸ { get { return type.GenericParameterCount; } }
+
+            /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
+            public global::ڄ.GenericParameterSymbol ᆹ(int index)
+            {
+                return type.GetGenericParameter(index);
+            }
+        }
+
+        extension(global::b.NamedSymbol symbol)
+        {
+            /// <summary>The declared type name (TypeName), as an operator's signature names its operand type.</summary>
+            public string ᆌ { get { return symbol.TypeName; } }
+        }
+
+        extension(global::b.SourcePosition position)
+        {
+            /// <summary>The column (Column), as the editor's TextPosition names it.</summary>
+            public int ݓ { get { return position.Column; } }
+        }
+
+        extension(global::Editing.LineTokenizer tokenizer)
+        {
+            /// <summary>The token at the line and column (PositionToToken).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.TokenItem ڞ(int line, int column)
+            {
+                return tokenizer.PositionToToken(line, column);
+            }
+        }
+
+        extension(global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorInfo info)
+        {
+            /// <summary>The operator's name (Name).</summary>
+            public string __n0f13580e8ceb19f112cc8606 { get { return info.Name; } }
+
+            /// <summary>The operator's description (Description).</summary>
+            public string __n68a0cf002dd06f67ca512c1f { get { return info.Description; } }
+
+            /// <summary>The operator's kind (Kind: unary, binary, conversion, comparison).</summary>
+            public global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorKind ৼ { get { return info.Kind; } }
+        }
+    }
+}
