@@ -122,7 +122,7 @@ namespace ۍ {
             documentName = (documentName + ".$$background$$.pas");
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
-            afs.ᇄ += new SyntaxTree.ᄅ(OnDocumentChanged);
+            afs.ᇄ += new ᄅ(OnDocumentChanged);
             afs.ቑ = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
@@ -143,7 +143,7 @@ namespace ۍ {
         /// registered, so a closed language no longer receives events.
         /// </summary>
         public void Disconnect() {
-            afs.ᇄ -= new SyntaxTree.ᄅ(OnDocumentChanged);
+            afs.ᇄ -= new ᄅ(OnDocumentChanged);
             LanguageService.RemoveBreakpointHandler(this);
         }
 

@@ -1,0 +1,33 @@
+// Written here from its callers (DocumentHolder.Attach, SelectTypeArgument, BufferUtil's
+// GetDefinitionNode): a symbol that stands for another one it wraps. The wrapped symbol is read as
+// Target and as Wrapped; a wrapped type takes no generic argument list.
+// DocumentHolder and BufferUtil name it without importing ComSupport.
+global using ComSupport;
+
+namespace ComSupport
+{
+    public class ComWrapper : ڄ.Symbol
+    {
+        private readonly object target;
+
+        public ComWrapper(object target)
+        {
+            this.target = target;
+        }
+
+        /// <summary>The wrapped symbol.</summary>
+        public object Target { get { return target; } }
+
+        /// <summary>The same as Target.</summary>
+        public object Wrapped { get { return target; } }
+
+        public string Name
+        {
+            get
+            {
+                ڄ.Symbol symbol = target as ڄ.Symbol;
+                return symbol != null ? symbol.Name : null;
+            }
+        }
+    }
+}
