@@ -285,7 +285,7 @@ namespace ۍ {
                 if (dot > -1)
                     shortClassName = shortClassName.Substring(dot + 1);
                 BufferUtil buffer = GetBufferForItem(insertionItemId);
-                SyntaxTree.MarkerItem classItem = ((SyntaxTree.MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
+                MarkerItem classItem = ((MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
                 string parameters = owner.Session.Services.ݜ(eventType);
                 string declaration = String.Format("method {0}{1};", handlerName, parameters);
                 string implementation = String.Format("method {0}.{1}{2};\r\nbegin\r\n  \r\nend;", shortClassName, handlerName, parameters);

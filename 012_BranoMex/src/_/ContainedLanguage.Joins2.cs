@@ -1,0 +1,90 @@
+namespace ۍ
+{
+    using System;
+    using System.Text;
+
+    /// <summary>
+    /// The names ContainedLanguage's event-handler support (IVsContainedLanguageCodeSupport) reads
+    /// on the provider (ݑ FindEventHandler, ݙ GetEventDelegateType, ݜ a delegate's parameter list as
+    /// a handler declares it) and on the parsed unit (ݛ the type declared under a name).
+    /// </summary>
+    public static class ContainedLanguageJoins2
+    {
+        extension(a.CodeCompletionProvider provider)
+        {
+            /// <summary>Where the handler methodName of className for the event is (FindEventHandler), as an editor position.</summary>
+            public bool ݑ(string className, string typeName, string eventName, string methodName, out global::SyntaxTree.TextPosition position)
+            {
+                b.SourcePosition found;
+                bool result = provider.FindEventHandler(className, typeName, eventName, methodName, out found);
+                position = found;
+                return result;
+            }
+
+            /// <summary>The event's delegate type (GetEventDelegateType).</summary>
+            public ڄ.TypeReference ݙ(string typeName, string eventName)
+            {
+                return provider.GetEventDelegateType(typeName, eventName);
+            }
+
+            /// <summary>
+            /// The delegate's Invoke parameters as a handler method declares them, e.g.
+            /// "(sender: System.Object; e: System.EventArgs)"; empty for no delegate or no parameters.
+            /// </summary>
+            public string ݜ(ڄ.TypeReference delegateType)
+            {
+                if (delegateType == null)
+                    return "";
+                ڄ.MethodList invokes = new ڄ.MethodList();
+                delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", invokes);
+                if (invokes.Count == 0)
+                    return "";
+                ڄ.IParameterizedMember invoke = (ڄ.IParameterizedMember)invokes.GetItem(0);
+                if (invoke.ParameterCount == 0)
+                    return "";
+                StringBuilder text = new StringBuilder("(");
+                for (int i = 0; i < invoke.ParameterCount; i++)
+                {
+                    ڄ.ParameterSymbol parameter = invoke.GetParameter(i);
+                    if (i > 0)
+                        text.Append("; ");
+                    if (parameter.IsParams)
+                        text.Append("params ");
+                    else if (parameter.Modifier == ڄ.ParameterMode.Var)
+                        text.Append("var ");
+                    else if (parameter.Modifier == ڄ.ParameterMode.Out)
+                        text.Append("out ");
+                    text.Append(parameter.Name);
+                    text.Append(": ");
+                    text.Append(BranoMex.Prirara.VisualStudio.Utilities.NameUtil.DisplayName(parameter.Type));
+                }
+                return text.Append(")").ToString();
+            }
+        }
+
+        extension(b.CompilationUnit unit)
+        {
+            /// <summary>The first type declared under name (case-insensitive, as the language reads names); null when none is.</summary>
+            public b.Scope ݛ(string name)
+            {
+                return FindScope(unit, name);
+            }
+        }
+
+        private static b.Scope FindScope(b.SyntaxNode node, string name)
+        {
+            foreach (b.SyntaxNode child in node.Children)
+            {
+                if (child == null)
+                    continue;
+                b.Scope type = child as b.Scope;
+                if (type != null && string.Equals(type.Name, name, StringComparison.OrdinalIgnoreCase))
+                    return type;
+                b.Scope nested = FindScope(child, name);
+                if (nested != null)
+                    return nested;
+            }
+            return null;
+        }
+    }
+}
