@@ -5,7 +5,7 @@ namespace ۍ
 
     /// <summary>
     /// The names ContainedLanguage's event-handler support (IVsContainedLanguageCodeSupport) reads
-    /// on the provider (ݑ FindEventHandler, ݙ GetEventDelegateType, ݜ a delegate's parameter list as
+    /// on the provider (ݑ FindEventHandler, ݙ GetEventDelegateType, ݘ the compatible handlers, ݜ a delegate's parameter list as
     /// a handler declares it) and on the parsed unit (ݛ the type declared under a name).
     /// </summary>
     public static class ContainedLanguageJoins2
@@ -25,6 +25,32 @@ namespace ۍ
             public ڄ.TypeReference ݙ(string typeName, string eventName)
             {
                 return provider.GetEventDelegateType(typeName, eventName);
+            }
+
+            /// <summary>
+            /// The names of className's methods that can handle the event: each method name the
+            /// type holds (once) that FindEventHandler accepts as a handler of the event's delegate.
+            /// </summary>
+            public string[] ݘ(string className, string typeName, string eventName)
+            {
+                System.Collections.Generic.List<string> handlers = new System.Collections.Generic.List<string>();
+                ڄ.TypeReference classType = provider.FindType(ڄ.StringHelper.Clean(className));
+                if (classType == null)
+                    return handlers.ToArray();
+                ڄ.MemberEntry[] entries = null;
+                classType.GetMembers(ref entries);
+                if (entries == null)
+                    return handlers.ToArray();
+                foreach (ڄ.MemberEntry entry in entries)
+                {
+                    ڄ.MethodSymbol method = entry.Symbol as ڄ.MethodSymbol;
+                    if (method == null || method.IsConstructor || handlers.Contains(method.Name))
+                        continue;
+                    b.SourcePosition position;
+                    if (provider.FindEventHandler(className, typeName, eventName, method.Name, out position))
+                        handlers.Add(method.Name);
+                }
+                return handlers.ToArray();
             }
 
             /// <summary>
