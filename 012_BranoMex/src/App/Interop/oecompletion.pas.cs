@@ -94,7 +94,7 @@ namespace App.Interop
             {
                 for (int i = 0; i < Tokenizer.Operators.Length; i++)
                 {
-                    Tokenizer.ჳ lOperator = Tokenizer.Operators[i];
+                    Tokenizer.OperatorInfo lOperator = Tokenizer.Operators[i];
                     list.Add(new ჱ(ჲ.Template, lOperator.__n0f13580e8ceb19f112cc8606, lOperator.__n68a0cf002dd06f67ca512c1f), false);
                 }
             }
@@ -138,17 +138,17 @@ namespace App.Interop
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
-                Ⴤ.TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
+                TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
-                    ځ.ڂ lKind = lToken.ᅨ;
+                    Tokens.TokenKind lKind = lToken.ᅨ;
                     // No list appears inside comments, strings or character literals. The token
                     // kinds are tested as ranges, so this relies on the enum order between
                     // LineComment and DocComment, and between StringStart and StringEnd.
-                    lInCommentOrString = (lKind >= ځ.ڂ.LineComment && lKind <= ځ.ڂ.DocComment) ||
-                        (lKind >= ځ.ڂ.StringStart && lKind <= ځ.ڂ.StringEnd) ||
-                        lKind == ځ.ڂ.CharLiteral;
+                    lInCommentOrString = (lKind >= Tokens.TokenKind.LineComment && lKind <= Tokens.TokenKind.DocComment) ||
+                        (lKind >= Tokens.TokenKind.StringStart && lKind <= Tokens.TokenKind.StringEnd) ||
+                        lKind == Tokens.TokenKind.CharLiteral;
                 }
                 else
                     lInCommentOrString = false;
@@ -457,14 +457,14 @@ namespace App.Interop
                 SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
                 if (this.EndsWithKeyword(lineTo, "operator"))
                 {
-                    ځ.ڂ foundType = lo.ޚ.ᅨ;
+                    Tokens.TokenKind foundType = lo.ޚ.ᅨ;
                     // After "operator" inside a comment, a string or a quoted literal, nothing is
                     // offered.
-                    if (foundType == ځ.ڂ.LineComment ||
-                        foundType == ځ.ڂ.BlockComment ||
-                        foundType == ځ.ڂ.BraceComment ||
-                        foundType == ځ.ڂ.StringText ||
-                        (lo.ޚ.ᅨ == ځ.ڂ.Literal && lo.ޚ.ޚ.StartsWith("'")))
+                    if (foundType == Tokens.TokenKind.LineComment ||
+                        foundType == Tokens.TokenKind.BlockComment ||
+                        foundType == Tokens.TokenKind.BraceComment ||
+                        foundType == Tokens.TokenKind.StringText ||
+                        (lo.ޚ.ᅨ == Tokens.TokenKind.Literal && lo.ޚ.ޚ.StartsWith("'")))
                         return;
                     getListForOperators(lPoint);
                     return;
@@ -490,7 +490,7 @@ namespace App.Interop
                 {
                     // A ':' that the parser already holds as its own Colon node does not open a
                     // list. The same check is made in DispatchTrigger.
-                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == ځ.ڂ.Colon) 
+                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == Tokens.TokenKind.Colon) 
                         return;
                     autoTriggered = true;
                     getList(ref epFlags);
@@ -592,7 +592,7 @@ namespace App.Interop
             {
                 TextPosition lOldAll = BufferUtil2.Cursor.ࢫ;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
-                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == ځ.ڂ.Colon)
+                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
                     return;
                 getList(ref triggerFlags);
             }
@@ -757,7 +757,7 @@ namespace App.Interop
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.ࢫ;
-                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.ڇ.ڣ(listItem.ᆶ));
+                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
@@ -772,11 +772,11 @@ namespace App.Interop
                                         List<ڄ.TypeReference> allParams = new List<ڄ.TypeReference>();
                                         for (int r = 0; r < item.ᆸ; r++)
                                             allParams.Add((ڄ.TypeReference)item.ᆹ(r));
-                                        item1 = ((ڄ.ჸ)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
+                                        item1 = ((ڄ.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
                                     }
                                 
-                                    Metadata.__nb4cdecca51c8680c56681033 il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.ڇ.ڣ(overloadContext));
+                                    a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
+                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -799,11 +799,11 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.ݩ.ᆻ.Add(ڄ.ڇ.ڣ(fullNameSpace));
-                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                            il.ݩ.ᆻ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.ݩ.ᆼ.Add(ڄ.ڇ.ڣ(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
