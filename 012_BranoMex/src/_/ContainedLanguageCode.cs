@@ -122,7 +122,7 @@ namespace ۍ {
             documentName = (documentName + ".$$background$$.pas");
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
-            afs.ᇄ += new SyntaxTree.ᄅ(OnDocumentChanged);
+            afs.ᇄ += new ᄅ(OnDocumentChanged);
             afs.ቑ = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
@@ -143,7 +143,7 @@ namespace ۍ {
         /// registered, so a closed language no longer receives events.
         /// </summary>
         public void Disconnect() {
-            afs.ᇄ -= new SyntaxTree.ᄅ(OnDocumentChanged);
+            afs.ᇄ -= new ᄅ(OnDocumentChanged);
             LanguageService.RemoveBreakpointHandler(this);
         }
 
@@ -285,7 +285,7 @@ namespace ۍ {
                 if (dot > -1)
                     shortClassName = shortClassName.Substring(dot + 1);
                 BufferUtil buffer = GetBufferForItem(insertionItemId);
-                SyntaxTree.MarkerItem classItem = ((SyntaxTree.MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
+                MarkerItem classItem = ((MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
                 string parameters = owner.Session.Services.ݜ(eventType);
                 string declaration = String.Format("method {0}{1};", handlerName, parameters);
                 string implementation = String.Format("method {0}.{1}{2};\r\nbegin\r\n  \r\nend;", shortClassName, handlerName, parameters);
