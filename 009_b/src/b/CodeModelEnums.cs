@@ -134,6 +134,8 @@ namespace b {
     Value207 = 207,
     Value208 = 208,
     DeclarationList = Value151,
+    // A b.ParseNode itself (its NodeType): the editor's completion window (012) checks for one holding a ':'.
+    Parse = Value129,
     QualifiedName = Value137,
     // Node kinds the callers name; their numbers among the ValueN members are not known, so they follow the last one.
     // The query expression and its clauses are Value192-Value203: the query evaluator (a/CodeCompletionProvider.5.cs)

@@ -40,6 +40,9 @@ namespace b
             set { Data = value; }
         }
 
+        /// <summary>The completion list opens again after the item is committed (an item followed by further input).</summary>
+        public bool ᆲ { get; set; }
+
         /// <summary>The item's name (Name).</summary>
         public string mName
         {

@@ -6,6 +6,10 @@ global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
 // An item that gives member code to insert (b.MemberInfo, the one b.MemberCodeProvider).
 global using ჵ = b.MemberInfo;
+// The node kind whose non-expression parents end listIdentifier's walk up (b.ParseNode, as the
+// completion provider's DetermineExpectedType walks through them), and the code model's readiness.
+global using __nf3234d8d26b06771855663a2 = b.ParseNode;
+global using ჴ = b.ჴ;
 // The language's reserved words (b.KeywordRegistry's table, keyed ignoring case).
 global using __ndebb1e62b3fd8ec7e474b674 = b.KeywordRegistry;
 

@@ -1,0 +1,50 @@
+namespace ۍ
+{
+  using System;
+  using BuildNotifier;
+  using BranoMex.Prirara.VisualStudio.Utilities;
+
+  /// <summary>
+  /// Adds a namespace to a uses clause once the completion window has committed a type of that
+  /// namespace (CompletionSet): to the interface section's clause when interfaceUses is set, else
+  /// to the implementation section's. An existing clause gets ", Name" before its ';'; a section
+  /// without one gets a new "uses Name;" after its keyword. It runs when the editor is idle, like
+  /// the window's other commands.
+  /// </summary>
+  public class ߞ : SelectionFormBase
+  {
+    private readonly b.CompilationUnit unit;
+    private readonly string namespaceName;
+    private readonly bool interfaceUses;
+
+    public ߞ(BufferUtil buffer, b.CompilationUnit unit, EditContext context, string namespaceName, bool interfaceUses)
+    {
+      Buffer = buffer;
+      Context = context;
+      this.unit = unit;
+      this.namespaceName = namespaceName;
+      this.interfaceUses = interfaceUses;
+    }
+
+    protected override void Execute()
+    {
+      b.NamespaceDeclaration declaration = unit.__ncf70edda3df147cd268f63d4;
+      if (declaration == null)
+        return;
+      b.SectionNode section = interfaceUses ? (b.SectionNode)declaration.ᆂ : declaration.Implementation;
+      if (section == null)
+        return;
+      Buffer.Host.Load();
+      try {
+        b.NameListNode uses = section.Uses;
+        if (uses != null && uses.Terminator != null)
+          Buffer.Host.Insert(", " + namespaceName, uses.Terminator.GetStartPoint());
+        else if (section.HeaderNode != null)
+          Buffer.Host.Insert("\r\n\r\nuses " + namespaceName + ";", section.HeaderNode.GetEndPoint(false));
+        Buffer.Host.Save();
+      } catch (Exception) {
+        Buffer.Host.Validate();
+      }
+    }
+  }
+}
