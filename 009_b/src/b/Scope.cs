@@ -23,7 +23,7 @@ namespace b
     /// a class is Value112, a record Value144, an interface Value166 (the kinds the completion's
     /// dispatch sends to the class body handler).
     /// </summary>
-    public class Scope : NamedSymbol, 㾝
+    public partial class Scope : NamedSymbol, 㾝
     {
         private readonly List<IReturnReference> ancestors = new List<IReturnReference>();
         private TokenKind keyword;
