@@ -350,6 +350,8 @@ namespace b {
     OperatorDeclaration = 390,
     // BufferCommand's (012): a statement (b.Statement's kind).
     _Statement = Value169,
+    // BufferUtil's: a statement led by a keyword (if, for, while, case, with, repeat, raise; b.Statement, its Keyword).
+    KeywordStatement = Value169,
     // The completion window's (012 CompletionSet): an attribute section, and an operator's header
     // (MethodHeaderNode reads operator headers too).
     AttributeGroup = Value109,

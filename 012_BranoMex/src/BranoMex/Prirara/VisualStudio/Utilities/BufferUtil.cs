@@ -2319,7 +2319,7 @@ public partial class BufferUtil : CodeEditorBase
 		GuardedStatementNode guarded;
 		switch (kind) {
 			case NodeKind.KeywordStatement:
-				ParseNode statement = (ParseNode)block;
+				b.Statement statement = (b.Statement)block;
 				if (statement.Keyword != TokenId.None)
 				{
 					TokenId keyword = statement.Keyword;
