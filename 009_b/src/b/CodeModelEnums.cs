@@ -352,6 +352,8 @@ namespace b {
     _Statement = Value169,
     // BufferUtil's: a statement led by a keyword (if, for, while, case, with, repeat, raise; b.Statement, its Keyword).
     KeywordStatement = Value169,
+    // BufferUtil's: a try statement (b.KeywordTry), whose except or finally section guards its statements.
+    GuardedStatement = KeywordTry,
     // The completion window's (012 CompletionSet): an attribute section, and an operator's header
     // (MethodHeaderNode reads operator headers too).
     AttributeGroup = Value109,
