@@ -1,0 +1,31 @@
+namespace BranoMex.Prirara.VisualStudio.Utilities
+{
+  /// <summary>The solution's miscellaneous-files state (SettingsHolder.mMiscSolution).</summary>
+  public static class MiscFilesSolution
+  {
+    /// <summary>Marks the solution as having no miscellaneous-files project model of its own.</summary>
+    public static void Reset()
+    {
+      SyntaxTree.SettingsHolder.mMiscSolution = false;
+    }
+  }
+
+  /// <summary>ProjectInfo's name for the node kind of a class member: a method declaration (ClassMemberNode).</summary>
+  internal static class ProjectInfoNodeKinds
+  {
+    extension(global::b.MessageCode)
+    {
+      public static global::b.MessageCode ClassMember { get { return global::b.MessageCode.MethodDeclaration; } }
+    }
+  }
+}
+
+namespace BranoMex.Prirara.CodeModel
+{
+  /// <summary>Settings of the code model that a project sets when it opens.</summary>
+  public static class CodeModelConstants
+  {
+    /// <summary>Whether names are matched tightly (set by ProjectInfo when it opens a project).</summary>
+    public static bool UseTightNameMatch { get; set; }
+  }
+}
