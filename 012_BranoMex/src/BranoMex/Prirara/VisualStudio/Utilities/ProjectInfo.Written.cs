@@ -17,6 +17,18 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
     {
       public static global::b.MessageCode ClassMember { get { return global::b.MessageCode.MethodDeclaration; } }
     }
+
+    // A class member's declaration (ClassMemberNode.Declaration) is its method header, whose
+    // name node is the header's name.
+    extension(global::b.MethodDeclaration member)
+    {
+      public global::b.MethodHeaderNode Declaration { get { return member.Header; } }
+    }
+
+    extension(global::b.MethodHeaderNode header)
+    {
+      public global::b.TypeNameNode NameNode { get { return header.Name; } }
+    }
   }
 }
 
