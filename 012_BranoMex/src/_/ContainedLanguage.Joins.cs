@@ -10,7 +10,7 @@ global using ڇ = ڄ.Helpers;
 
 namespace ۍ
 {
-    /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast, ለ IsLoaded, ቒ the Text setter).</summary>
+    /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast, ለ IsLoaded, ቑ HasChanged, ቒ the Text setter).</summary>
     public static class ContainedLanguageJoins
     {
         extension(ڄ.IParameterizedMember member)
@@ -29,6 +29,9 @@ namespace ۍ
         {
             /// <summary>Whether the document has been parsed once (IsLoaded).</summary>
             public bool ለ { get { return document.IsLoaded; } }
+
+            /// <summary>Whether a parse came in since the reader last cleared it (HasChanged); the page clears it as it takes the tree over.</summary>
+            public bool ቑ { get { return document.HasChanged; } set { document.HasChanged = value; } }
 
             /// <summary>Replaces the document's text and schedules its parse (Text).</summary>
             public void ቒ(string text) { document.Text = text; }

@@ -1,0 +1,92 @@
+namespace ۍ {
+    using AccessLevel = global::SyntaxTree.AccessLevel;
+    using TextPosition = global::SyntaxTree.TextPosition;
+
+    /// <summary>
+    /// The four positions BlockPositions takes from a class body for one visibility section (ᅝ
+    /// start: after the section's keyword; ᅞ inner: after the section's last member; the end: where
+    /// the section's text stops; the outer: before the section's keyword, where a section beside it
+    /// goes). A section the body lacks is pending: every position is then the end of the body's
+    /// last child, and the saved position (the line whose indent inserted code follows) is there too.
+    /// </summary>
+    public static class BlockPositionsSections
+    {
+        extension(b.TypeBodyNode body)
+        {
+            public TextPosition ᅝ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            {
+                b.SyntaxNode keyword, last, tail;
+                body.FindSection(level, out keyword, out last, out tail);
+                pending = keyword == null;
+                saved = pending ? tail.GetEndPoint(true) : keyword.GetStartPoint();
+                return pending ? saved : keyword.GetEndPoint(true);
+            }
+
+            public TextPosition ᅞ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            {
+                b.SyntaxNode keyword, last, tail;
+                body.FindSection(level, out keyword, out last, out tail);
+                pending = keyword == null;
+                saved = pending ? tail.GetEndPoint(true) : keyword.GetStartPoint();
+                return pending ? saved : last.GetEndPoint(true);
+            }
+
+            public TextPosition __n8aed537463a417c14d71ee87(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            {
+                return body.ᅞ(level, terminated, out pending, out saved);
+            }
+
+            public TextPosition __n5e17718972c846712d682b82(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            {
+                b.SyntaxNode keyword, last, tail;
+                body.FindSection(level, out keyword, out last, out tail);
+                pending = keyword == null;
+                saved = pending ? tail.GetEndPoint(true) : keyword.GetStartPoint();
+                return pending ? saved : keyword.GetStartPoint();
+            }
+
+            /// <summary>
+            /// The last section keyword of the level (null when the body has none), the last node in
+            /// that section (the keyword itself when it is empty) and the body's last child (the body
+            /// when it has none).
+            /// </summary>
+            private void FindSection(AccessLevel level, out b.SyntaxNode keyword, out b.SyntaxNode last, out b.SyntaxNode tail)
+            {
+                b.ScopeKind scope = ScopeOf(level);
+                keyword = null;
+                last = null;
+                tail = body;
+                bool inSection = false;
+                foreach (b.SyntaxNode child in body)
+                {
+                    tail = child;
+                    b.VisibilityNode visibility = child as b.VisibilityNode;
+                    if (visibility != null && visibility.Scope != b.ScopeKind.None)
+                    {
+                        inSection = visibility.Scope == scope;
+                        if (inSection)
+                        {
+                            keyword = visibility;
+                            last = visibility;
+                        }
+                    }
+                    else if (inSection)
+                        last = child;
+                }
+            }
+        }
+
+        /// <summary>The keyword's scope for a level; the combined assembly levels have no keyword of their own.</summary>
+        private static b.ScopeKind ScopeOf(AccessLevel level)
+        {
+            switch (level)
+            {
+                case AccessLevel.Private: return b.ScopeKind.Private;
+                case AccessLevel.Protected: return b.ScopeKind.Protected;
+                case AccessLevel.Assembly: return b.ScopeKind.Assembly;
+                case AccessLevel.Public: return b.ScopeKind.Public;
+                default: return b.ScopeKind.None;
+            }
+        }
+    }
+}
