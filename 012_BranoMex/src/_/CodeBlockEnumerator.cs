@@ -33,14 +33,14 @@ namespace ۍ {
 
             if ((node != null)) {
                 foreach (global::b.SyntaxNode child in node) {
-                    if (((child is global::b.TokenNode) && ((((global::b.TokenNode)(child)).ᆔ == SyntaxTree.TokenKind.Directive)))) {
-                        global::b.TokenNode token = ((global::b.TokenNode)(child));
+                    if (((child is global::b.DirectiveBlock) && ((((global::b.DirectiveBlock)(child)).ᆔ == Tokens.TokenKind.Directive)))) {
+                        global::b.DirectiveBlock token = ((global::b.DirectiveBlock)(child));
                         string[] parts = ((global::b.SyntaxNode)(token)).ቍ.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
                         ((global::b.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
-                        global::b.SyntaxNode blockEnd = ((SyntaxTree.ᅜ)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
+                        global::b.SyntaxNode blockEnd = ((global::b.DirectiveToken)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
                         blockEnd.ᇆ(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.
