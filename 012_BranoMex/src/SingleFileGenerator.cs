@@ -708,7 +708,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
         if (this.CompilationEnvironment == null)
             provider = new BranoMex.Prirara.CodeDom.PriraraCodeProvider();
         else
-            provider = new DesignerDocData(CompilationEnvironment, (info as SingleFileGenerator).Hierarchy, CreateSiteProvider(), (info as SingleFileGenerator).CreateSiteProvider());
+            provider = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (info as SingleFileGenerator).Hierarchy, (global::b.IBuildSource)CreateSiteProvider(), (global::b.IBuildSource)(info as SingleFileGenerator).CreateSiteProvider());
 
         return new App.Levels.CodeDomProviderWrapper(provider);
     }
