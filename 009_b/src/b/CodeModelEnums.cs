@@ -360,6 +360,10 @@ namespace b {
     // (MethodHeaderNode reads operator headers too).
     AttributeGroup = Value109,
     OperatorHeader = Value156,
+    // BufferUtil's: a declaration's name (b.TypeNameNode, a method header's name) and the target of
+    // an assignment (b.Designator, the node the ":=" follows).
+    DeclarationName = Value157,
+    Assignment = Value180,
   }
 
   /// <summary>

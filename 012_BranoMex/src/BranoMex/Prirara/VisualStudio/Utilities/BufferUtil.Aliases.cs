@@ -63,3 +63,6 @@ global using ConstantNode = b.ConstDeclaration;
 global using MemberFilter = a.LookupFlags;
 // A generic routine's "where" clause after its header (WhereClauseNode) is b.ConstraintClause.
 global using WhereClauseNode = b.ConstraintClause;
+// The node a "with" statement's header text is measured from (HeaderNode: FirstChild) is the
+// statement's first child, its leading b.KeywordNode.
+global using HeaderNode = b.KeywordNode;
