@@ -105,6 +105,8 @@ namespace b {
     Value178 = 178,
     Value179 = 179,
     Value180 = 180,
+    // A designator ("a.b(1)[2]", b.Designator): the node a dotted local name is read into.
+    _LocalName = Value180,
     Value181 = 181,
     Value182 = 182,
     Value183 = 183,

@@ -243,7 +243,7 @@ namespace Metadata
     }
 
     /// <summary>An event of an imported type: its add, remove and raise methods.</summary>
-    public class MetadataEvent : IMemberRef, IEvent
+    public partial class MetadataEvent : IMemberRef, IEvent
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.EventDefinition definition;
