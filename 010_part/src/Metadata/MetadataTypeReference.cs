@@ -147,7 +147,7 @@ namespace Metadata
     /// A parameter or result of an imported method: its type is converted from the signature on
     /// first use, so reading a type's methods does not load every type their signatures name.
     /// </summary>
-    public class MetadataParameter : ParameterSymbol
+    public partial class MetadataParameter : ParameterSymbol
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.TypeReference signatureType;
