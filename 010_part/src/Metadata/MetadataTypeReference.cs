@@ -10,7 +10,7 @@ namespace Metadata
     /// generic parameters) and members are filled in by the importer right after it is made;
     /// the custom attributes are read on first use.
     /// </summary>
-    public class MetadataTypeReference : ClassSymbol
+    public partial class MetadataTypeReference : ClassSymbol
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.TypeDefinition definition;
