@@ -10,7 +10,7 @@ namespace Metadata
     /// generic parameters) and members are filled in by the importer right after it is made;
     /// the custom attributes are read on first use.
     /// </summary>
-    public class MetadataTypeReference : ClassSymbol
+    public partial class MetadataTypeReference : ClassSymbol
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.TypeDefinition definition;
@@ -147,7 +147,7 @@ namespace Metadata
     /// A parameter or result of an imported method: its type is converted from the signature on
     /// first use, so reading a type's methods does not load every type their signatures name.
     /// </summary>
-    public class MetadataParameter : ParameterSymbol
+    public partial class MetadataParameter : ParameterSymbol
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.TypeReference signatureType;
@@ -243,7 +243,7 @@ namespace Metadata
     }
 
     /// <summary>An event of an imported type: its add, remove and raise methods.</summary>
-    public class MetadataEvent : IMemberRef, IEvent
+    public partial class MetadataEvent : IMemberRef, IEvent
     {
         private readonly ᅂ.AssemblyImporter importer;
         private readonly Cecil.EventDefinition definition;
