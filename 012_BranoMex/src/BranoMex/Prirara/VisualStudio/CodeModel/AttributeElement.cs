@@ -65,18 +65,18 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			DTE.TextPoint res = null;
 			// Attributes read from metadata have no syntax node, so they return no position.
 			if( theAttribute is AttributeNode )
-				res = ToTextPoint( ( (SyntaxNode)( (AttributeNode)theAttribute ).Node ).GetEndPoint( true ) );
+				res = ToTextPoint( ( (SyntaxNode)AttributeElementJoins.SourceNode( this, theAttribute ) ).GetEndPoint( true ) );
 			return res;
 		}
 		protected override DTE.TextPoint GetStartPoint() {
 			DTE.TextPoint res = null;
 			if( theAttribute is AttributeNode )
-				res = ToTextPoint( ( (SyntaxNode)( (AttributeNode)theAttribute ).Node ).GetStartPoint() );
+				res = ToTextPoint( ( (SyntaxNode)AttributeElementJoins.SourceNode( this, theAttribute ) ).GetStartPoint() );
 			return res;
 		}
 		protected override string GetName() {
 			if( theAttribute is AttributeNode )
-				return ( (AttributeNode)theAttribute ).Node.Value.GetString( false );
+				return AttributeElementJoins.SourceNode( this, theAttribute ).Name.GetString( false );
 			else
 				return TypeUtil.GetFullName( theAttribute.GetAttributeType() );
 		}
