@@ -64,18 +64,18 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		protected override DTE.TextPoint GetEndPoint() {
 			DTE.TextPoint res = null;
 			// Attributes read from metadata have no syntax node, so they return no position.
-			if( theAttribute is AttributeNode )
+			if( AttributeElementJoins.SourceNode( this, theAttribute ) != null )
 				res = ToTextPoint( ( (SyntaxNode)AttributeElementJoins.SourceNode( this, theAttribute ) ).GetEndPoint( true ) );
 			return res;
 		}
 		protected override DTE.TextPoint GetStartPoint() {
 			DTE.TextPoint res = null;
-			if( theAttribute is AttributeNode )
+			if( AttributeElementJoins.SourceNode( this, theAttribute ) != null )
 				res = ToTextPoint( ( (SyntaxNode)AttributeElementJoins.SourceNode( this, theAttribute ) ).GetStartPoint() );
 			return res;
 		}
 		protected override string GetName() {
-			if( theAttribute is AttributeNode )
+			if( AttributeElementJoins.SourceNode( this, theAttribute ) != null )
 				return AttributeElementJoins.SourceNode( this, theAttribute ).Name.GetString( false );
 			else
 				return TypeUtil.GetFullName( theAttribute.GetAttributeType() );
