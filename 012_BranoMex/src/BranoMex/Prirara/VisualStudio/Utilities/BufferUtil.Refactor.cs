@@ -1,13 +1,17 @@
 namespace BranoMex.Prirara.VisualStudio.Utilities;
 
 using System;
+using System.Collections.Generic;
 using SyntaxTree;
 
 /// <summary>
 /// The view filter's "format document" command: each line is indented again by its block depth
 /// (two columns a level), a line opening a block (begin, try, case, repeat, record, class) adding
 /// one level for the lines after it and a line closing one (end, until) taking it away before
-/// itself; the edits go through the buffer's ReplaceText.
+/// itself; the edits go through the buffer's ReplaceText. "Clean up uses" drops the uses
+/// entries (interface and implementation sections) whose namespace no name of the unit resolves
+/// into (the provider's FindType of the namespace and a name of the unit). "Extract method" moves the statements the selection
+/// covers into a new method of the class at the caret, called where they stood.
 /// </summary>
 public partial class BufferUtil
 {
@@ -36,6 +40,84 @@ public partial class BufferUtil
 			if (indented != text)
 				model.ReplaceText(indented, new TextRange(line, 0, line, text.Length));
 			depth = Math.Max(0, depth + opened + leading);
+		}
+	}
+
+	public void cleanUpUses()
+	{
+		if (Tree == null || Tree.Unit == null)
+			return;
+		HashSet<string> names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		CollectIdentifiers(Tree.Unit, names);
+		BeginUpdate(null);
+		try
+		{
+			// The implementation's clause comes later in the text, so it is written first.
+			foreach (object section in new object[] { Tree.Unit.ImplementationSection, Tree.Unit.InterfaceSection })
+			{
+				UsesClauseNode uses = section == null ? null : ((MarkerListHolder)section).Uses as UsesClauseNode;
+				if (uses == null || uses.Namespaces == null)
+					continue;
+				List<string> kept = new List<string>();
+				foreach (string name in uses.Namespaces)
+					if (ResolvesInto(name, names))
+						kept.Add(name);
+				if (kept.Count == 0)
+					RemoveNode(uses);
+				else if (kept.Count < uses.Namespaces.Count)
+					ReplaceNode(uses, "uses " + string.Join(", ", kept) + ";");
+			}
+		}
+		finally
+		{
+			EndUpdate(true);
+		}
+	}
+
+	private void CollectIdentifiers(SyntaxNode node, HashSet<string> names)
+	{
+		if (node is UsesClauseNode)
+			return;
+		if (node.NodeType == NodeKind.Name && !string.IsNullOrEmpty(node.Text))
+			names.Add(node.Text.Trim());
+		foreach (SyntaxNode child in node.Children)
+			CollectIdentifiers(child, names);
+	}
+
+	private bool ResolvesInto(string space, HashSet<string> names)
+	{
+		foreach (string name in names)
+			if (Resolver.FindType(NameUtil.Normalize(space + "." + name)) != null)
+				return true;
+		return false;
+	}
+
+	public void extractMethod()
+	{
+		if (Tree == null)
+			return;
+		TextRange selection = view.Selection;
+		if (selection.StartLine == selection.EndLine && selection.StartColumn == selection.EndColumn)
+			return;
+		SyntaxNode node = Tree.Find(new TextPosition(selection.StartLine, selection.StartColumn), false);
+		ClassMemberNode member = node == null ? null : (node.EnclosingMember() ?? node as ClassMemberNode);
+		ContainerNode container = member == null ? null : member.EnclosingContainer();
+		if (container == null)
+			return;
+		TextRange lines = new TextRange(selection.StartLine, 0, selection.EndLine, model.GetIndex(selection.EndLine));
+		string body = model.GetNameOf(lines);
+		string indent = body.Substring(0, body.Length - body.TrimStart(' ', '\t').Length);
+		string name = "ExtractedMethod";
+		BeginUpdate(container);
+		try
+		{
+			// The method goes in first; the selected lines are then found through lineMap.
+			InsertMethod("method " + name + ";", true, "method " + container.Name + "." + name + ";\r\nbegin\r\n" + body + "\r\nend;", false, AccessLevel.Private, false);
+			model.ReplaceText(indent + name + ";", new TextRange(MapLine(lines.StartLine), 0, MapLine(lines.EndLine), lines.EndColumn));
+		}
+		finally
+		{
+			EndUpdate(true);
 		}
 	}
 }
