@@ -169,7 +169,7 @@ public class ModuleEmitterTests
     }
 
     /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
-    private static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types)
+    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests")
     {
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
@@ -180,7 +180,7 @@ public class ModuleEmitterTests
         emitter.SetCompilationParameter("References", new[] { mscorlib });
         emitter.SetCompilationParameter("DebugMDB", false);
         emitter.SetCompilationParameter("DebugPDB", false);
-        emitter.OutputName = Path.Combine(Path.GetTempPath(), "ModuleEmitterTests.dll");
+        emitter.OutputName = Path.Combine(Path.GetTempPath(), name + ".dll");
         Assert.True(emitter.Generator.Begin(emitter));
         Assert.True(emitter.EmitTypes(types));
         // Generate's own strong-name check stands between here and the file; the image is written directly.

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using App.Codegen;
-using BranoMex.Prirara.PERWAPI;
 using Xunit;
 using ڄ;
 
@@ -40,25 +38,7 @@ public class UnitCompileTests
         Assert.Empty(project.Messages);
         ClassSymbol app = (ClassSymbol)project.FindTypeByName("HELLO.CONSOLEAPP");
 
-        var emitter = new ModuleEmitter(project, null);
-        emitter.SelectGenerator("DotNet");
-        emitter.Initialize();
-        emitter.IsLibrary = true;
-        var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
-        mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
-        emitter.SetCompilationParameter("References", new[] { mscorlib });
-        emitter.SetCompilationParameter("DebugMDB", false);
-        emitter.SetCompilationParameter("DebugPDB", false);
-        emitter.OutputName = Path.Combine(Path.GetTempPath(), "UnitCompileTests.dll");
-        Assert.True(emitter.Generator.Begin(emitter));
-        Assert.True(emitter.EmitTypes(new List<TypeReference> { app }));
-        var file = (PEFile)emitter.Generator.GetModule();
-        var image = new MemoryStream();
-        file.SetOutputStream(image);
-        file.WritePEFile(false);
-        emitter.Dispose();
-
-        System.Type written = Assembly.Load(image.ToArray()).GetType("Hello.ConsoleApp");
+        System.Type written = ModuleEmitterTests.Write(project, new List<TypeReference> { app }, "UnitCompileTests").GetType("Hello.ConsoleApp");
         Assert.Equal(42, written.GetMethod("Twice").Invoke(null, new object[] { 21 }));
         MethodInfo main = written.GetMethod("Main");
         var output = new StringWriter();
