@@ -149,7 +149,7 @@ public class ModuleEmitterTests
     /// One unit parsed and resolved as UnitCompileTests does (behind the key checks, which stay in
     /// force: the few system types it needs are set by hand).
     /// </summary>
-    private static ᅂ.CompilerProject Compile(string source)
+    internal static ᅂ.CompilerProject Compile(string source)
     {
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);

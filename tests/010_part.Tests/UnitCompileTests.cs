@@ -13,28 +13,13 @@ public class UnitCompileTests
     [Fact]
     public void AHelloUnitIsCompiledAndItsMainPrintsHello()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
-        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // InitializeSystemTypes sets the system types behind its check; this unit needs four:
-        // a string literal's, an integer literal's, a condition's and the root class.
-        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
-        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
-        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
-        Assert.True(project.AddSource("hello.pas",
-            "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
+        // InitializeSystemTypes sets the system types behind its check; ModuleEmitterTests.Compile sets the
+        // four this unit needs (a string literal's, an integer literal's, a condition's and the root class)
+        // and runs what ValidateProject runs on each unit: its interface, then (out of the interface) the
+        // types, the implementation's bodies and the member signatures.
+        ᅂ.CompilerProject project = ModuleEmitterTests.Compile("namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Twice(n: System.Int32): System.Int32;\nbegin\n  result := n + n;\nend;\n" +
-            "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hel' + System.String.Empty + 'lo')\n  else\n    System.Console.WriteLine('small');\nend;\nend."));
-
-        // What InitializeSystemTypes and ValidateProject run on each unit: its interface, then (out
-        // of the interface) the types, the implementation's bodies and the member signatures.
-        Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
-        unit.IsInterfaceSection = false;
-        Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
-        Assert.True(project.ResolveMemberSignatures());
+            "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hel' + System.String.Empty + 'lo')\n  else\n    System.Console.WriteLine('small');\nend;\nend.");
         Assert.Empty(project.Messages);
         ClassSymbol app = (ClassSymbol)project.FindTypeByName("HELLO.CONSOLEAPP");
 
