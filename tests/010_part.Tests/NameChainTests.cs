@@ -9,7 +9,8 @@ using ڄ;
 /// </summary>
 public class NameChainTests
 {
-    private static Prirara.Compiler.StringExpression Name(string text)
+    /// <summary>A name as the parser leaves it in a chain: its text and upper-case form.</summary>
+    internal static Prirara.Compiler.StringExpression Name(string text)
     {
         Prirara.Compiler.StringExpression name = new Prirara.Compiler.StringExpression();
         name.Text = text;

@@ -8,13 +8,7 @@ using ڄ;
 /// </summary>
 public class OperatorResolutionTests
 {
-    private static Prirara.Compiler.StringExpression Name(string text)
-    {
-        Prirara.Compiler.StringExpression name = new Prirara.Compiler.StringExpression();
-        name.Text = text;
-        name.Format = text.ToUpperInvariant();
-        return name;
-    }
+    private static Prirara.Compiler.StringExpression Name(string text) => NameChainTests.Name(text);
 
     private static BinaryNode Binary(ExpressionNode left, OperatorKind op, ExpressionNode right)
     {
