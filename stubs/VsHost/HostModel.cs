@@ -9,10 +9,11 @@ using System.IO;
 using EnvDTE;
 using EnvDTE80;
 using VSLangProj;
+using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VsHost
 {
-    public class HostDte
+    public partial class HostDte
     {
         public readonly HostSolution Solution;
         public readonly DTE2 Proxy;
@@ -21,7 +22,14 @@ namespace VsHost
         {
             Solution = new HostSolution(this);
             Proxy = StandIn.Of<DTE2>(this, typeof(DTE), typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider));
+            Services[typeof(DTE).GUID] = Services[typeof(_DTE).GUID] = Services[typeof(SDTE).GUID] = Proxy;
+            Services[typeof(SVsActivityLog).GUID] = StandIn.Of<IVsActivityLog>(this);
+            Shell = new HostShell(this);
+            Services[typeof(SVsUIShell).GUID] = StandIn.Of<IVsUIShell>(Shell);
         }
+
+        /// <summary>The shell's window and dialog services (SVsUIShell).</summary>
+        public readonly HostShell Shell;
 
         public EnvDTE.Solution get_Solution() { return Solution.Proxy; }
         public DTE get_DTE() { return (DTE)Proxy; }
@@ -33,15 +41,31 @@ namespace VsHost
             return Solution.Projects.Count == 0 ? new object[0] : new object[] { Solution.Projects[Solution.Projects.Count - 1].Proxy };
         }
 
-        /// <summary>The stand-in offers no shell services: every query answers E_NOINTERFACE.</summary>
+        /// <summary>
+        /// The shell services the host offers, by service id (the DTE itself and the activity log
+        /// from the start; a run adds the ones its package or wizard asks for).
+        /// </summary>
+        public readonly Dictionary<Guid, object> Services = new Dictionary<Guid, object>();
+
+        /// <summary>The entries written to the activity log.</summary>
+        public readonly List<string> ActivityLog = new List<string>();
+
+        public int LogEntry(uint actType, string pszSource, string pszDescription)
+        {
+            ActivityLog.Add(pszSource + ": " + pszDescription);
+            return 0;
+        }
+
+        /// <summary>A service of Services as a COM pointer, as the shell hands it on; else E_NOINTERFACE.</summary>
         public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
         {
-            ppvObject = IntPtr.Zero;
-            return unchecked((int)0x80004002);
+            object service;
+            ppvObject = Services.TryGetValue(guidService, out service) ? System.Runtime.InteropServices.Marshal.GetIUnknownForObject(service) : IntPtr.Zero;
+            return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
         }
     }
 
-    public class HostSolution
+    public partial class HostSolution
     {
         readonly HostDte dte;
         public readonly EnvDTE.Solution Proxy;
@@ -96,7 +120,7 @@ namespace VsHost
         public void AddProject(string uniqueName) { required.Add(uniqueName); }
     }
 
-    public class HostProject
+    public partial class HostProject
     {
         readonly HostDte dte;
         public readonly string Name;

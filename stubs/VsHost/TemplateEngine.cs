@@ -133,17 +133,18 @@ namespace VsHost
             return chars.Length > 0 && char.IsDigit(chars[0]) ? "_" + new string(chars) : new string(chars);
         }
 
-        /// <summary>The user: a timer that answers the first form that opens.</summary>
+        /// <summary>The user: a timer that answers the first form that opens, and acknowledges (OK) the message boxes after it.</summary>
         static Timer User(Func<Form, DialogResult> answerDialog)
         {
             Timer user = new Timer();
             user.Interval = 100;
+            bool answered = false;
             user.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    user.Stop();
-                    form.DialogResult = answerDialog(form);
+                    form.DialogResult = answered ? DialogResult.OK : answerDialog(form);
+                    answered = true;
                     return;
                 }
             };
