@@ -6,6 +6,9 @@ namespace VsHost
     {
         readonly HostDte dte;
 
+        /// <summary>The tool windows' frames the shell holds, by the window's persistence guid.</summary>
+        public readonly System.Collections.Generic.Dictionary<System.Guid, object> Frames = new System.Collections.Generic.Dictionary<System.Guid, object>();
+
         public HostShell(HostDte dte)
         {
             this.dte = dte;

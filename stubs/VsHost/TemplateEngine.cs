@@ -27,7 +27,7 @@ namespace VsHost
         /// </summary>
         public static string RunProjectWizard(IWizard wizard, HostDte host, string vstemplate, Dictionary<string, string> replacements, Func<Form, DialogResult> answerDialog)
         {
-            Timer user = User(answerDialog);
+            HostUser user = User(answerDialog);
             try
             {
                 wizard.RunStarted(host.Proxy, replacements, WizardRunKind.AsMultiProject, new object[] { vstemplate });
@@ -44,7 +44,6 @@ namespace VsHost
             }
             finally
             {
-                user.Stop();
                 user.Dispose();
             }
         }
@@ -58,7 +57,7 @@ namespace VsHost
         public static void RunItemWizard(IWizard wizard, HostProject project, string vstemplate, string fileName, Dictionary<string, string> replacements, Func<Form, DialogResult> answerDialog)
         {
             NameItem(project, fileName, replacements);
-            Timer user = User(answerDialog);
+            HostUser user = User(answerDialog);
             try
             {
                 wizard.RunStarted(project.get_DTE(), replacements, WizardRunKind.AsNewItem, new object[] { vstemplate });
@@ -67,7 +66,6 @@ namespace VsHost
             }
             finally
             {
-                user.Stop();
                 user.Dispose();
             }
         }
@@ -133,23 +131,16 @@ namespace VsHost
             return chars.Length > 0 && char.IsDigit(chars[0]) ? "_" + new string(chars) : new string(chars);
         }
 
-        /// <summary>The user: a timer that answers the first form that opens, and acknowledges (OK) the message boxes after it.</summary>
-        static Timer User(Func<Form, DialogResult> answerDialog)
+        /// <summary>The user: answers the first form that opens, and acknowledges (OK) the message boxes after it.</summary>
+        static HostUser User(Func<Form, DialogResult> answerDialog)
         {
-            Timer user = new Timer();
-            user.Interval = 100;
             bool answered = false;
-            user.Tick += delegate
+            return new HostUser(form =>
             {
-                foreach (Form form in Application.OpenForms)
-                {
-                    form.DialogResult = answered ? DialogResult.OK : answerDialog(form);
-                    answered = true;
-                    return;
-                }
-            };
-            user.Start();
-            return user;
+                DialogResult result = answered ? DialogResult.OK : answerDialog(form);
+                answered = true;
+                return result;
+            });
         }
     }
 }
