@@ -1,0 +1,51 @@
+// Part of the Visual Studio host stand-in (stubs/VsHost): what the host does with a package. It
+// offers the toolbox and the task context, sites the package as Visual Studio does when
+// it loads it, has it fill the toolbox as on its first load, and runs its menu commands as the
+// shell does (through the package's command target). See StandIn.
+using System;
+using System.Drawing.Design;
+using Microsoft.VisualStudio.OLE.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.Threading;
+
+namespace VsHost
+{
+    public partial class HostDte
+    {
+        /// <summary>The toolbox (IToolboxService).</summary>
+        public readonly HostToolbox Toolbox = new HostToolbox();
+
+        /// <summary>
+        /// Loads the package: SetSite (which initializes it), then, as on the package's first load,
+        /// ResetDefaults for its toolbox items. Returns SetSite's result.
+        /// </summary>
+        public int LoadPackage(IVsPackage package)
+        {
+            Services[typeof(IToolboxService).GUID] = StandIn.Of<IToolboxService>(Toolbox);
+            // The host is the shell, whose task context this is (packages use ThreadHelper's).
+#pragma warning disable VSSDK005
+            if (taskContext == null)
+                taskContext = new JoinableTaskContext();
+#pragma warning restore VSSDK005
+            Services[typeof(SVsTaskSchedulerService).GUID] = StandIn.Of<IVsTaskSchedulerService>(this, typeof(IVsTaskSchedulerService2));
+            int hr = package.SetSite((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)Proxy);
+            if (hr == 0)
+                hr = package.ResetDefaults((uint)__VSPKGRESETFLAGS.PKGRF_TOOLBOXITEMS);
+            return hr;
+        }
+
+        JoinableTaskContext taskContext;
+
+        /// <summary>
+        /// The shell's task context (SVsTaskSchedulerService), which tells the shell framework its
+        /// main thread: the thread that loaded the package.
+        /// </summary>
+        public object GetAsyncTaskContext() { return taskContext; }
+
+        /// <summary>Runs a menu command of the package as the shell does when the user picks it.</summary>
+        public int RunCommand(IVsPackage package, Guid group, uint id)
+        {
+            return ((IOleCommandTarget)package).Exec(ref group, id, 0, IntPtr.Zero, IntPtr.Zero);
+        }
+    }
+}
