@@ -42,6 +42,17 @@ namespace VsHost
         /// </summary>
         public object GetAsyncTaskContext() { return taskContext; }
 
+        /// <summary>
+        /// A menu command's state as the shell asks for it before it shows the menu (OLECMDF flags:
+        /// supported, enabled, ...); 0 for a command the package does not know.
+        /// </summary>
+        public uint QueryCommand(IVsPackage package, Guid group, uint id)
+        {
+            OLECMD[] command = { new OLECMD { cmdID = id } };
+            ((IOleCommandTarget)package).QueryStatus(ref group, 1, command, IntPtr.Zero);
+            return command[0].cmdf;
+        }
+
         /// <summary>Runs a menu command of the package as the shell does when the user picks it.</summary>
         public int RunCommand(IVsPackage package, Guid group, uint id)
         {

@@ -5,6 +5,8 @@
 //   mono VsHost.exe [output folder] [None|Xml|SqlServer|Oracle] [Local|Winform|Console|IisRemoting|WinService]
 // With "item", it does Add New Item with an item template into a project of output folder:
 //   mono VsHost.exe item <output folder> <EcoModelItem.vstemplate|EcoSpaceItem.vstemplate|...> <file name>
+// With "package", it loads the framework's package and runs its commands (see PackageRun):
+//   mono VsHost.exe package
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +20,8 @@ namespace VsHost
         [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length == 1 && args[0] == "package")
+                return PackageRun.Run();
             if (args.Length == 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3]);
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");

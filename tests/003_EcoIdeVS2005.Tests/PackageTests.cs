@@ -1,10 +1,8 @@
 using System;
-using System.ComponentModel;
-using System.ComponentModel.Design;
-using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using Eco.Handles.Design;
+using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
 using VsHost;
 using Xunit;
@@ -32,9 +30,9 @@ namespace Eco.Ide.VS2005.Tests
                 Assert.IsType<FeatureServiceImpl>(PackageHost.ServicesAtLoad[typeof(IFeatureService)]);
                 Assert.IsType<MessageServiceImpl>(PackageHost.ServicesAtLoad[typeof(IMessageService)]);
 
-                OleMenuCommandService commands = (OleMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
-                Assert.NotNull(commands.FindCommand(new CommandID(EcoToolsMenu, (int)AboutCommand)));
-                Assert.NotNull(commands.FindCommand(new CommandID(EcoToolsMenu, (int)ContextAgentCommand)));
+                const uint SupportedAndEnabled = (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED);
+                Assert.Equal(SupportedAndEnabled, host.QueryCommand(package, EcoToolsMenu, AboutCommand));
+                Assert.Equal(SupportedAndEnabled, host.QueryCommand(package, EcoToolsMenu, ContextAgentCommand));
 
                 Assert.Contains("Eco.Handles.ElementHandle", TypeNames(host, "ECO 5.0"));
                 Assert.Contains("Eco.Web.UI.WebControls.EcoDataSource", TypeNames(host, "ECO 5.0"));
