@@ -26,6 +26,7 @@ namespace VsHost
             Services[typeof(SVsActivityLog).GUID] = StandIn.Of<IVsActivityLog>(this);
             Shell = new HostShell(this);
             Services[typeof(SVsUIShell).GUID] = StandIn.Of<IVsUIShell>(Shell);
+            OfferMessages();
         }
 
         /// <summary>The shell's window and dialog services (SVsUIShell).</summary>
@@ -97,7 +98,7 @@ namespace VsHost
         }
 
         public void Close(bool saveFirst) { Closed = true; Projects.Clear(); }
-        public string get_FileName() { return ""; }
+        public string get_FileName() { return FileName; }
         public SolutionBuild get_SolutionBuild() { return StandIn.Of<SolutionBuild>(this); }
         public BuildDependencies get_BuildDependencies() { return StandIn.Of<BuildDependencies>(this); }
         public object get_StartupProjects() { return StartupProjects; }
@@ -184,7 +185,7 @@ namespace VsHost
         }
     }
 
-    public class HostReference
+    public partial class HostReference
     {
         readonly HostProject project;
         readonly string name;
@@ -354,7 +355,7 @@ namespace VsHost
     }
 
     /// <summary>An open file's text (Document and its TextDocument); saved when its window closes with vsSaveChangesYes.</summary>
-    public class HostDocument
+    public partial class HostDocument
     {
         public readonly System.Text.StringBuilder Text;
         public readonly Document Proxy;

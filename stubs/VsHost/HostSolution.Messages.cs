@@ -1,0 +1,58 @@
+// Part of the Visual Studio host stand-in (stubs/VsHost): what the package's project upgrader reads
+// and changes in an open solution: the solution's file name and projects, the public key token of
+// a project's references, and text replaced in an open document. See HostModel.cs and StandIn.
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using EnvDTE;
+
+namespace VsHost
+{
+    public partial class HostSolution
+    {
+        /// <summary>The solution's .sln file; empty while the solution is not saved.</summary>
+        public string FileName = "";
+
+        public Projects get_Projects() { return StandIn.Of<Projects>(this); }
+
+        /// <summary>Solution.Projects: the projects, in the order they were added.</summary>
+        public IEnumerator GetEnumerator()
+        {
+            List<Project> all = new List<Project>();
+            foreach (HostProject project in Projects)
+                all.Add(project.Proxy);
+            return all.GetEnumerator();
+        }
+    }
+
+    public partial class HostProject
+    {
+        /// <summary>The public key token of a referenced assembly, by reference name; none is "".</summary>
+        public readonly Dictionary<string, string> PublicKeyTokens = new Dictionary<string, string>();
+    }
+
+    public partial class HostReference
+    {
+        public string get_PublicKeyToken()
+        {
+            string token;
+            return project.PublicKeyTokens.TryGetValue(name, out token) ? token : "";
+        }
+    }
+
+    public partial class HostDocument
+    {
+        const int vsFindOptionsMatchCase = (int)vsFindOptions.vsFindOptionsMatchCase;
+
+        /// <summary>Replaces every occurrence of the plain text (ignoring case unless the options
+        /// say MatchCase); true when something was replaced.</summary>
+        public bool ReplaceText(string findText, string replaceText, int vsFindOptionsValue)
+        {
+            Regex find = new Regex(Regex.Escape(findText), (vsFindOptionsValue & vsFindOptionsMatchCase) != 0 ? RegexOptions.None : RegexOptions.IgnoreCase);
+            string before = Text.ToString();
+            Text.Length = 0;
+            Text.Append(find.Replace(before, replaceText.Replace("$", "$$")));
+            return find.IsMatch(before);
+        }
+    }
+}
