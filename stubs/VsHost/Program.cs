@@ -4,10 +4,13 @@
 // the example plays the user and accepts it with the storage and persistence given.
 //   mono VsHost.exe [output folder] [None|Xml|SqlServer|Oracle] [Local|Winform|Console|IisRemoting|WinService]
 // With "item", it does Add New Item with an item template into a project of output folder:
-//   mono VsHost.exe item <output folder> <EcoModelItem.vstemplate|EcoSpaceItem.vstemplate|...> <file name>
+//   mono VsHost.exe item <output folder> <EcoModelItem.vstemplate|EcoWinFormItem.vstemplate|...> <file name> [referenced assembly...]
+// The item wizards that need the object space look its type up in the assemblies the project
+// references; with several, the example picks the first.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Eco.VsWizards;
 
@@ -18,8 +21,8 @@ namespace VsHost
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length == 4 && args[0] == "item")
-                return AddItem(args[1], args[2], args[3]);
+            if (args.Length >= 4 && args[0] == "item")
+                return AddItem(args[1], args[2], args[3], args.Skip(4));
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
             Storage storage = args.Length > 1 ? (Storage)Enum.Parse(typeof(Storage), args[1], true) : Storage.Xml;
             Persistence persistence = args.Length > 2 ? (Persistence)Enum.Parse(typeof(Persistence), args[2], true) : Persistence.Local;
@@ -30,7 +33,7 @@ namespace VsHost
             replacements["$safeprojectname$"] = "Shop";
             replacements["LanguageExtension"] = "cs";
 
-            string note = TemplateEngine.RunProjectWizard(new EcoSolutionWizard(), host,
+            TemplateEngine.RunProjectWizard(new EcoSolutionWizard(), host,
                 Path.Combine(TemplateEngine.TemplateDir, "EcoSolution.vstemplate"), replacements,
                 delegate(Form form)
                 {
@@ -39,8 +42,6 @@ namespace VsHost
                     wizardForm.Persistence = persistence;
                     return DialogResult.OK;
                 });
-            if (note != null)
-                Console.WriteLine(note);
 
             foreach (HostProject project in host.Solution.Projects)
             {
@@ -49,31 +50,27 @@ namespace VsHost
                     Console.WriteLine("    " + file);
                 Console.WriteLine("    references: " + string.Join(", ", project.References.ToArray()));
             }
+            Console.WriteLine("Solution Explorer: {0} items collapsed", host.SolutionExplorer.Collapsed.Count);
             return 0;
         }
 
         /// <summary>
-        /// Add New Item with one of the item templates into a project "Shop" in outDir, accepting
-        /// any dialog, then lists the project's files.
+        /// Add New Item with one of the item templates into a project "Shop" in outDir that
+        /// references the given assemblies, accepting any dialog, then lists the project's files.
         /// </summary>
-        static int AddItem(string outDir, string template, string fileName)
+        static int AddItem(string outDir, string template, string fileName, IEnumerable<string> references)
         {
             HostDte host = new HostDte();
             Directory.CreateDirectory(outDir);
             HostProject project = new HostProject(host, "Shop", Path.Combine(outDir, "Shop.csproj"));
             host.Solution.Projects.Add(project);
+            project.References.AddRange(references.Select(Path.GetFullPath));
             string vstemplate = Path.Combine(TemplateEngine.TemplateDir, template);
-            try
-            {
-                TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(vstemplate), project, vstemplate, fileName,
-                    new Dictionary<string, string>(), form => DialogResult.OK);
-            }
-            catch (FileNotFoundException e) when (e.FileName != null && e.FileName.StartsWith("PresentationFramework"))
-            {
-                // The object-space type lookup asks the shell's DynamicTypeService, which needs WPF.
-                Console.WriteLine("The object-space types are looked up through the shell, which is not available outside Visual Studio (" + e.FileName + ").");
-                return 1;
-            }
+            Dictionary<string, string> replacements = new Dictionary<string, string>();
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(vstemplate), project, vstemplate, fileName,
+                replacements, form => DialogResult.OK);
+            if (replacements.ContainsKey("$FullEcoSpaceTypeName$"))
+                Console.WriteLine("object space: " + replacements["$FullEcoSpaceTypeName$"]);
             foreach (string file in project.Files())
                 Console.WriteLine(file);
             return 0;

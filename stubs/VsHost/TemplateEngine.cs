@@ -22,29 +22,17 @@ namespace VsHost
 
         /// <summary>
         /// Runs a multi-project template's wizard. answerDialog gets the first form that opens and
-        /// returns the result to close it with. Returns the note when the run ended at the step the
-        /// stand-in cannot offer (the shell's Solution Explorer, which needs WPF), else null.
+        /// returns the result to close it with.
         /// </summary>
-        public static string RunProjectWizard(IWizard wizard, HostDte host, string vstemplate, Dictionary<string, string> replacements, Func<Form, DialogResult> answerDialog)
+        public static void RunProjectWizard(IWizard wizard, HostDte host, string vstemplate, Dictionary<string, string> replacements, Func<Form, DialogResult> answerDialog)
         {
-            HostUser user = User(answerDialog);
-            try
+            host.OfferSolutionServices();
+            using (User(answerDialog))
             {
                 wizard.RunStarted(host.Proxy, replacements, WizardRunKind.AsMultiProject, new object[] { vstemplate });
                 // The engine adds the template's own items only where the wizard lets it.
                 wizard.ShouldAddProjectItem(vstemplate);
                 wizard.RunFinished();
-                return null;
-            }
-            catch (FileNotFoundException e) when (e.FileName != null && e.FileName.StartsWith("PresentationFramework"))
-            {
-                // The shell's ServiceProvider, which the solution wizard uses last to collapse
-                // Solution Explorer, needs WPF; Mono has none. Every project is made by then.
-                return "Solution Explorer is not available outside Visual Studio (" + e.FileName + ").";
-            }
-            finally
-            {
-                user.Dispose();
             }
         }
 
@@ -57,6 +45,7 @@ namespace VsHost
         public static void RunItemWizard(IWizard wizard, HostProject project, string vstemplate, string fileName, Dictionary<string, string> replacements, Func<Form, DialogResult> answerDialog)
         {
             NameItem(project, fileName, replacements);
+            ((HostDte)StandIn.ModelOf(project.get_DTE())).OfferSolutionServices();
             HostUser user = User(answerDialog);
             try
             {

@@ -1,9 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Eco.UmlCodeAttributes;
+using Microsoft.CSharp;
+using Microsoft.VisualStudio.TemplateWizard;
 using VsHost;
 using Xunit;
 
@@ -11,8 +15,8 @@ namespace Eco.VsWizards.Tests
 {
     /// <summary>
     /// The item wizards, run by the host's template engine into a project of the stand-in. The
-    /// WinForm, web form and MVC controller wizards and PMPWizard.RunStarted look the object-space
-    /// types up through the shell's DynamicTypeService, which needs WPF and cannot run on Mono.
+    /// WinForm, web form, MVC controller and PMP wizards look the object-space types up through the
+    /// shell's DynamicTypeService in the assemblies the project references.
     /// </summary>
     [Collection("Display")]
     public class ItemWizardTests : IDisposable
@@ -41,6 +45,71 @@ namespace Eco.VsWizards.Tests
         string Text(string file)
         {
             return File.ReadAllText(Path.Combine(outDir, file));
+        }
+
+        /// <summary>
+        /// The project references an assembly built from source: public [EcoSpace] classes named
+        /// spaces, and beside them a non-public one and a public class without the attribute.
+        /// </summary>
+        void ReferenceObjectSpaces(params string[] spaces)
+        {
+            string source = "namespace Shop.Spaces { [Eco.UmlCodeAttributes.EcoSpace] class HiddenSpace {} public class Customer {}";
+            foreach (string space in spaces)
+                source += " [Eco.UmlCodeAttributes.EcoSpace] public class " + space + " {}";
+            // Each build has a name of its own, since an assembly name is loaded once per process.
+            CompilerParameters parameters = new CompilerParameters(new[] { typeof(EcoSpaceAttribute).Assembly.Location },
+                Path.Combine(outDir, "Spaces" + Guid.NewGuid().ToString("N") + ".dll"));
+            CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source + " }");
+            Assert.Empty(built.Errors);
+            project.References.Add(built.PathToAssembly);
+        }
+
+        [Theory]
+        [InlineData("EcoWinFormItem.vstemplate", "MainForm.cs", "MainForm.cs MainForm.Designer.cs")]
+        [InlineData("EcoWebFormItem.vstemplate", "Orders.aspx", "Orders.aspx Orders.aspx.cs Orders.aspx.designer.cs")]
+        [InlineData("EcoMvcControllerItem.vstemplate", "EcoController.cs", "EcoController.cs")]
+        public void ItemWizards_AddTheirItemForTheOneObjectSpaceOfTheReferences(string template, string fileName, string files)
+        {
+            ReferenceObjectSpaces("OrdersSpace");
+            Dictionary<string, string> replacements = new Dictionary<string, string>();
+            int dialogs = 0;
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template(template)), project, Template(template), fileName,
+                replacements, form => { dialogs++; return DialogResult.OK; });
+
+            Assert.Equal(files.Split(' '), project.Files());
+            // One object space: taken without asking the user.
+            Assert.Equal(0, dialogs);
+            Assert.Equal("Shop.Spaces.OrdersSpace", replacements["$FullEcoSpaceTypeName$"]);
+            Assert.DoesNotContain("$", string.Concat(project.Files().Select(Text)));
+        }
+
+        [Fact]
+        public void TypePicker_ListsThePublicObjectSpacesAndTheFormUsesThePickedOne()
+        {
+            ReferenceObjectSpaces("OrdersSpace", "StockSpace");
+            List<string> listed = null;
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template("EcoWinFormItem.vstemplate")), project, Template("EcoWinFormItem.vstemplate"), "MainForm.cs",
+                new Dictionary<string, string>(), form =>
+                {
+                    ComboBox types = form.Controls.OfType<ComboBox>().Single();
+                    listed = types.Items.Cast<string>().ToList();
+                    types.SelectedIndex = 1;
+                    return DialogResult.OK;
+                });
+
+            Assert.Equal(new[] { "Shop.Spaces.OrdersSpace", "Shop.Spaces.StockSpace" }, listed);
+            Assert.Contains("private readonly Shop.Spaces.StockSpace ecoSpace = new Shop.Spaces.StockSpace();", Text("MainForm.cs"));
+        }
+
+        [Fact]
+        public void TypePicker_Cancelled_AddsNoItem()
+        {
+            ReferenceObjectSpaces("OrdersSpace", "StockSpace");
+            Assert.Throws<WizardCancelledException>(() =>
+                TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template("EcoMvcControllerItem.vstemplate")), project, Template("EcoMvcControllerItem.vstemplate"), "EcoController.cs",
+                    new Dictionary<string, string>(), form => DialogResult.Cancel));
+            Assert.Empty(project.Files());
+            Assert.False(File.Exists(Path.Combine(outDir, "EcoController.cs")));
         }
 
         [Fact]
@@ -82,18 +151,16 @@ namespace Eco.VsWizards.Tests
         }
 
         [Fact]
-        public void PersistenceMapperProvider_IsExpandedForXmlWithTheChosenObjectSpace()
+        public void PersistenceMapperProvider_IsExpandedForXmlWithTheProjectsObjectSpace()
         {
-            // The engine's item step after RunStarted, with the object space the user picked there.
-            Dictionary<string, string> replacements = new Dictionary<string, string>();
-            TemplateEngine.NameItem(project, "OrdersPMP.cs", replacements);
-            replacements["$FullEcoSpaceTypeName$"] = "Shop.OrdersSpace";
-            TemplateEngine.AddItems(TemplateEngine.CreateWizard(Template("PersistenceMapperProviderItem.vstemplate")), project, Template("PersistenceMapperProviderItem.vstemplate"), replacements);
+            ReferenceObjectSpaces("OrdersSpace");
+            TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(Template("PersistenceMapperProviderItem.vstemplate")), project, Template("PersistenceMapperProviderItem.vstemplate"), "OrdersPMP.cs",
+                new Dictionary<string, string>(), form => DialogResult.OK);
 
             string designer = Text("OrdersPMP.Designer.cs");
             Assert.Contains("new Eco.Persistence.PersistenceMapperXml()", designer);
             Assert.Contains("FileName = \"OrdersPMP.xml\"", designer);
-            Assert.Contains("this.EcoSpaceTypeName = \"Shop.OrdersSpace\";", designer);
+            Assert.Contains("this.EcoSpaceTypeName = \"Shop.Spaces.OrdersSpace\";", designer);
             Assert.DoesNotContain("SqlServer", designer);
             Assert.DoesNotContain("[%", designer);
         }
