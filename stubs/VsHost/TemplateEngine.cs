@@ -68,7 +68,7 @@ namespace VsHost
                 .CreateInstance(extension.Element(ns + "FullClassName").Value.Trim(), false);
         }
 
-        /// <summary>The values the engine gives an item run: the names made from fileName and the project's namespace.</summary>
+        /// <summary>The values the engine gives an item run: the names made from fileName, the project's namespace and fresh ids.</summary>
         public static void NameItem(HostProject project, string fileName, Dictionary<string, string> replacements)
         {
             string name = Path.GetFileNameWithoutExtension(fileName);
@@ -79,6 +79,9 @@ namespace VsHost
             replacements["$safeitemrootname$"] = Safe(name);
             if (!replacements.ContainsKey("$rootnamespace$"))
                 replacements["$rootnamespace$"] = Safe(project.Name);
+            // The engine's fresh ids for the template's own use.
+            for (int i = 1; i <= 10; i++)
+                replacements["$guid" + i + "$"] = Guid.NewGuid().ToString();
         }
 
         /// <summary>

@@ -129,6 +129,7 @@ namespace Eco.VsWizards.Tests
             Assert.Equal((string)package.Attribute("Id"), (string)diagram.Attribute("Package"));
             Assert.True(Guid.TryParse((string)package.Attribute("Id"), out _));
             Assert.Equal((string)package.Attribute("Id"), (string)XElement.Parse(Text("Orders.ecomdl")).Element("Package").Attribute("Id"));
+            Assert.DoesNotContain("$", Text("Orders.ecomdl") + Text("Package1.ecopkg") + Text(children[1]));
         }
 
         [Fact]
