@@ -67,7 +67,7 @@ namespace Eco.VsWizards.Tests
         [Theory]
         [InlineData("EcoWinFormItem.vstemplate", "MainForm.cs", "MainForm.cs MainForm.Designer.cs")]
         [InlineData("EcoWebFormItem.vstemplate", "Orders.aspx", "Orders.aspx Orders.aspx.cs Orders.aspx.designer.cs")]
-        [InlineData("EcoMvcControllerItem.vstemplate", "EcoController.cs", "EcoController.cs")]
+        [InlineData("EcoMvcControllerItem.vstemplate", "OrdersController.cs", "OrdersController.cs")]
         public void ItemWizards_AddTheirItemForTheOneObjectSpaceOfTheReferences(string template, string fileName, string files)
         {
             ReferenceObjectSpaces("OrdersSpace");
@@ -81,6 +81,8 @@ namespace Eco.VsWizards.Tests
             Assert.Equal(0, dialogs);
             Assert.Equal("Shop.Spaces.OrdersSpace", replacements["$FullEcoSpaceTypeName$"]);
             Assert.DoesNotContain("$", string.Concat(project.Files().Select(Text)));
+            // The class is named by the item.
+            Assert.Contains("class " + Path.GetFileNameWithoutExtension(fileName) + " : ", string.Concat(project.Files().Select(Text)));
         }
 
         [Fact]

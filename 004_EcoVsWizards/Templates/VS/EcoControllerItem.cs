@@ -1,0 +1,9 @@
+using System.Web.Mvc;
+
+namespace $rootnamespace$.Controllers
+{
+  public class $safeitemname$ : Controller
+  {
+    protected $FullEcoSpaceTypeName$ EcoSpace = new $FullEcoSpaceTypeName$();
+  }
+}
