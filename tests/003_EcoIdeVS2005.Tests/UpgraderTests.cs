@@ -16,13 +16,22 @@ namespace Eco.Ide.VS2005.Tests
     {
         const string EcoToken = "46A833BE9E90DE8C";
         readonly string dir = Path.Combine(Path.GetTempPath(), "EcoUpgradeTest" + Guid.NewGuid().ToString("N"));
-        readonly HostDte host = LoadedHost.Get();
-        readonly HostProject project;
+        string solutionFile;
+        HostProject project;
 
-        public UpgraderTests()
+        public void Dispose()
+        {
+            using (Microsoft.Win32.RegistryKey key = EcoRegistry.GetEcoUserKey())
+                key.DeleteValue(solutionFile, false);
+            PackageHost.Run((host, package) => { host.Solution.Close(false); return 0; });
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>Makes the host's solution one ECO 4 project with a mapper provider and a Web.config.</summary>
+        void MakeEco4Solution(HostDte host)
         {
             host.Solution.Close(false);
-            host.Solution.FileName = Path.Combine(dir, "Shop.sln");
+            host.Solution.FileName = solutionFile = Path.Combine(dir, "Shop.sln");
             Directory.CreateDirectory(dir);
             string template = Path.Combine(dir, "Template.csproj");
             File.WriteAllText(template, "<Project />");
@@ -34,14 +43,6 @@ namespace Eco.Ide.VS2005.Tests
             project.PublicKeyTokens["Eco.Handles"] = EcoToken;
             AddFile("ShopPMP.cs", "(PersistenceMapper as PersistenceMapperDb).CreateDataBaseSchema(typeSystem, config);");
             AddFile("Web.config", "<add assembly=\"Eco.Handles, Version=4.0.0.0, Culture=neutral, PublicKeyToken=46a833be9e90de8c\"/>");
-        }
-
-        public void Dispose()
-        {
-            using (Microsoft.Win32.RegistryKey key = EcoRegistry.GetEcoUserKey())
-                key.DeleteValue(host.Solution.FileName, false);
-            host.Solution.Close(false);
-            Directory.Delete(dir, true);
         }
 
         void AddFile(string name, string text)
@@ -59,12 +60,17 @@ namespace Eco.Ide.VS2005.Tests
         [Fact]
         public void Yes_ReplacesTheReferencesRetargetsAndEditsTheMapperAndWebConfig()
         {
-            using (HostUser user = new HostUser(form => DialogResult.Yes))
+            int dialogs = PackageHost.Run((host, package) =>
             {
-                host.Events.RaiseOpened();
-                Assert.Equal(2, user.Seen.Count);
-            }
+                MakeEco4Solution(host);
+                using (HostUser user = new HostUser(form => DialogResult.Yes))
+                {
+                    host.Events.RaiseOpened();
+                    return user.Seen.Count;
+                }
+            });
 
+            Assert.Equal(2, dialogs);
             Assert.Equal(new[] { "System", "Eco.Handles.dll", "Eco.LinqExtender.dll" }, project.References);
             Assert.Equal(0x00030005, project.Properties.Values["TargetFramework"]);
             Assert.Equal("(PersistenceMapper as PersistenceMapperDb).CreateDatabaseSchema(typeSystem, config);", OpenText("ShopPMP.cs"));
@@ -74,16 +80,22 @@ namespace Eco.Ide.VS2005.Tests
         [Fact]
         public void NoAndDontAskAgain_IsRememberedForTheSolution()
         {
-            using (HostUser user = new HostUser(form => DialogResult.No))
+            Tuple<int, object, int> seen = PackageHost.Run((host, package) =>
             {
-                host.Events.RaiseOpened();
-                Assert.Equal(2, user.Seen.Count);
-                using (Microsoft.Win32.RegistryKey key = EcoRegistry.GetEcoUserKey())
-                    Assert.Equal("ignoreupgrade", key.GetValue(host.Solution.FileName));
+                MakeEco4Solution(host);
+                using (HostUser user = new HostUser(form => DialogResult.No))
+                {
+                    host.Events.RaiseOpened();
+                    int first = user.Seen.Count;
+                    object ignore;
+                    using (Microsoft.Win32.RegistryKey key = EcoRegistry.GetEcoUserKey())
+                        ignore = key.GetValue(solutionFile);
+                    host.Events.RaiseOpened();
+                    return Tuple.Create(first, ignore, user.Seen.Count);
+                }
+            });
 
-                host.Events.RaiseOpened();
-                Assert.Equal(2, user.Seen.Count);
-            }
+            Assert.Equal(Tuple.Create(2, (object)"ignoreupgrade", 2), seen);
             Assert.Equal(new[] { "System", "Eco.Core", "Eco.Persistence.Xml", "Eco.Handles" }, project.References);
         }
     }
