@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Eco.Handles.Design;
+using Eco.Ide;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
 using VsHost;
@@ -61,6 +64,57 @@ namespace Eco.Ide.VS2005.Tests
                 Assert.Equal("ContextAgent", frame.Caption);
                 Control window = (Control)((ToolWindowPane)frame.Pane).Window;
                 Assert.Same(ContextController.Instance.GetRootControl(), window.Controls[0]);
+                return 0;
+            });
+        }
+
+        [Fact]
+        public void IdeService_FollowsTheOpenedSolutionAndItsBuildsAndAnswersForTheActiveProject()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "EcoPackageTest" + Guid.NewGuid().ToString("N"));
+            PackageHost.Run((host, package) =>
+            {
+                IIdeService ide = (IIdeService)PackageHost.ServicesAtLoad[typeof(IIdeService)];
+                host.Solution.Close(false);
+                Directory.CreateDirectory(dir);
+                string template = Path.Combine(dir, "Template.csproj");
+                File.WriteAllText(template, "<Project />");
+                host.Solution.Proxy.AddFromTemplate(template, Path.Combine(dir, "Model"), "Model", false);
+                EnvDTE.Project app = host.Solution.Proxy.AddFromTemplate(template, Path.Combine(dir, "App"), "App", false);
+                string form = Path.Combine(dir, "Form1.cs");
+                File.WriteAllText(form, "");
+                app.ProjectItems.AddFromFileCopy(form);
+
+                int opened = 0;
+                List<string> built = new List<string>();
+                List<bool> results = new List<bool>();
+                EventHandler onOpened = (s, e) => opened++;
+                PreCompileEventHandler onPreCompile = (s, e) => built.Add(e.ProjectName ?? "(solution)");
+                PostCompileEventHandler onPostCompile = (s, e) => results.Add(e.Success);
+                ide.ProjectOpened += onOpened;
+                ide.PreCompile += onPreCompile;
+                ide.PostCompile += onPostCompile;
+                try
+                {
+                    host.Events.RaiseOpened();
+                    host.Events.RaiseBuild("Debug", "Any CPU", Tuple.Create(@"Model\Model.csproj", true), Tuple.Create(@"App\App.csproj", false));
+                }
+                finally
+                {
+                    ide.ProjectOpened -= onOpened;
+                    ide.PreCompile -= onPreCompile;
+                    ide.PostCompile -= onPostCompile;
+                }
+                host.Events.RaiseOpened();
+
+                Assert.Equal(1, opened);
+                Assert.Equal(new[] { "(solution)", @"Model\Model.csproj", @"App\App.csproj" }, built);
+                Assert.Equal(new[] { true, false, true }, results);
+                IIdeProject active = ide.GetActiveProject();
+                Assert.Equal(app.FullName, active.FileName);
+                Assert.True(active.ContainsFile(Path.Combine(Path.Combine(dir, "App"), "Form1.cs")));
+                host.Solution.Close(false);
+                Directory.Delete(dir, true);
                 return 0;
             });
         }
