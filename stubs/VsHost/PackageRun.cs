@@ -1,10 +1,14 @@
 // Example for the Visual Studio host stand-in (stubs/VsHost): does Visual Studio's part for the
 // framework's package (003_EcoIdeVS2005) as when it loads it: sites it, has it fill the toolbox,
-// runs its About and ContextAgent commands from the Tools menu, and prints what happened. The
-// package's dialogs need a display (xvfb-run -a); the example plays the user and closes each one.
-//   mono VsHost.exe package
+// runs its About and ContextAgent commands from the Tools menu, opens a solution of two projects
+// (in output folder) and builds it, so the framework's IDE service answers for them, and prints what
+// happened. The package's dialogs need a display (xvfb-run -a); the example plays the user and
+// closes each one.
+//   mono VsHost.exe package [output folder]
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using Eco.Ide;
@@ -18,7 +22,7 @@ namespace VsHost
         static readonly Guid EcoToolsMenu = new Guid("7ecf6efb-6c2e-4186-81af-463180d7b716");
         static readonly Dictionary<uint, string> Commands = new Dictionary<uint, string> { { 256, "About" }, { 260, "ContextAgent" } };
 
-        public static int Run()
+        public static int Run(string outDir)
         {
             HostDte host = new HostDte();
             EcoVsPackage package = new EcoVsPackage();
@@ -36,8 +40,8 @@ namespace VsHost
                 foreach (KeyValuePair<string, List<ToolboxItem>> category in host.Toolbox.Categories)
                 {
                     Console.WriteLine("toolbox \"{0}\":", category.Key);
-                    foreach (ToolboxItem item in category.Value)
-                        Console.WriteLine("    " + item.TypeName);
+                    foreach (IGrouping<string, ToolboxItem> item in category.Value.GroupBy(i => i.TypeName))
+                        Console.WriteLine("    {0}{1}", item.Key, item.Count() > 1 ? " (added " + item.Count() + " times)" : "");
                 }
                 foreach (KeyValuePair<uint, string> command in Commands)
                     Console.WriteLine("ran {0}: {1}", command.Value, host.RunCommand(package, EcoToolsMenu, command.Key) == 0 ? "ok" : "failed");
@@ -47,12 +51,45 @@ namespace VsHost
                     if (window != null)
                         Console.WriteLine("window \"{0}\" {1}: {2}", window.Caption, frame.Key, window.Shown ? "shown" : "not shown");
                 }
+                OpenSolution(host, outDir);
                 foreach (string dialog in user.Seen)
                     Console.WriteLine("user answered: " + dialog.Replace("\r", "").Replace("\n", " | "));
             }
             foreach (string entry in host.ActivityLog)
                 Console.WriteLine("activity log: " + entry);
             return 0;
+        }
+
+        /// <summary>
+        /// Opens a solution of two projects, Model and App, with a file each, and builds it; prints
+        /// what the framework's IDE service hears and answers.
+        /// </summary>
+        static void OpenSolution(HostDte host, string outDir)
+        {
+            IIdeService ide = (IIdeService)EcoIdeIntegration.GetService(typeof(IIdeService));
+            ide.ProjectOpened += (sender, e) => Console.WriteLine("IDE service: solution opened");
+            ide.PreCompile += (sender, e) => Console.WriteLine("IDE service: compiling " + (e.ProjectName ?? "the solution"));
+            ide.PostCompile += (sender, e) => Console.WriteLine("IDE service: compiled, " + (e.Success ? "succeeded" : "failed"));
+
+            Directory.CreateDirectory(outDir);
+            string template = Path.Combine(outDir, "Template.csproj");
+            File.WriteAllText(template, "<Project />");
+            List<string> files = new List<string>();
+            foreach (string name in new[] { "Model", "App" })
+            {
+                EnvDTE.Project project = host.Solution.Proxy.AddFromTemplate(template, Path.Combine(outDir, name), name, false);
+                string file = Path.Combine(outDir, name == "Model" ? "Order.cs" : "Form1.cs");
+                File.WriteAllText(file, "");
+                project.ProjectItems.AddFromFileCopy(file);
+                files.Add(Path.Combine(Path.Combine(outDir, name), Path.GetFileName(file)));
+            }
+            host.Events.RaiseOpened();
+            host.Events.RaiseBuild("Debug", "Any CPU", Tuple.Create(@"Model\Model.csproj", true), Tuple.Create(@"App\App.csproj", true));
+
+            IIdeProject active = ide.GetActiveProject();
+            Console.WriteLine("IDE service: active project " + active.FileName);
+            foreach (string file in files)
+                Console.WriteLine("    contains {0}: {1}", file, active.ContainsFile(file) ? "yes" : "no");
         }
     }
 }

@@ -7,8 +7,9 @@
 //   mono VsHost.exe item <output folder> <EcoModelItem.vstemplate|EcoWinFormItem.vstemplate|...> <file name> [referenced assembly...]
 // The item wizards that need the object space look its type up in the assemblies the project
 // references; with several, the example picks the first.
-// With "package", it loads the framework's package and runs its commands (see PackageRun):
-//   mono VsHost.exe package
+// With "package", it loads the framework's package, runs its commands and opens a solution in
+// output folder (see PackageRun):
+//   mono VsHost.exe package [output folder]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,8 +24,8 @@ namespace VsHost
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length == 1 && args[0] == "package")
-                return PackageRun.Run();
+            if (args.Length >= 1 && args[0] == "package")
+                return PackageRun.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "EcoPackageExample"));
             if (args.Length >= 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3], args.Skip(4));
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
