@@ -19,9 +19,14 @@ namespace Eco.Ide.VS2005.Tests
         const uint AboutCommand = 256, ContextAgentCommand = 260;
         static readonly Guid ContextAgentWindow = new Guid("29feb71b-c8f3-493b-b20b-2160ce46ffd9");
 
-        static string[] TypeNames(HostDte host, string category)
+        static readonly string[] EcoComponents = { "Eco.Handles.ElementHandle", "Eco.Handles.CurrencyManagerHandle", "Eco.Web.UI.WebControls.EcoDataSource", "Eco.Tree.EcoTreeDefinitionHandle" };
+        static readonly string[] PersistenceComponents = { "Eco.Persistence.PersistenceMapperProvider", "Eco.Persistence.SqlServer.PersistenceMapperSqlServer", "Eco.Persistence.Oracle.PersistenceMapperOracle", "Eco.Persistence.MySql.PersistenceMapperMySql" };
+
+        static void AssertToolboxHoldsEachComponentOnceInItsCategory(HostDte host)
         {
-            return host.Toolbox.Categories[category].Select(i => i.TypeName).Distinct().OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "ECO 5.0", "ECO 5.0 Persistence" }, host.Toolbox.Categories.Keys);
+            Assert.Equal(EcoComponents, host.Toolbox.Categories["ECO 5.0"].Select(i => i.TypeName));
+            Assert.Equal(PersistenceComponents, host.Toolbox.Categories["ECO 5.0 Persistence"].Select(i => i.TypeName));
         }
 
         [Fact]
@@ -37,10 +42,7 @@ namespace Eco.Ide.VS2005.Tests
                 Assert.Equal(SupportedAndEnabled, host.QueryCommand(package, EcoToolsMenu, AboutCommand));
                 Assert.Equal(SupportedAndEnabled, host.QueryCommand(package, EcoToolsMenu, ContextAgentCommand));
 
-                Assert.Contains("Eco.Handles.ElementHandle", TypeNames(host, "ECO 5.0"));
-                Assert.Contains("Eco.Web.UI.WebControls.EcoDataSource", TypeNames(host, "ECO 5.0"));
-                Assert.Contains("Eco.Persistence.SqlServer.PersistenceMapperSqlServer", TypeNames(host, "ECO 5.0 Persistence"));
-                Assert.Contains("Eco.Persistence.PersistenceMapperProvider", TypeNames(host, "ECO 5.0 Persistence"));
+                AssertToolboxHoldsEachComponentOnceInItsCategory(host);
                 return 0;
             });
         }
@@ -50,12 +52,18 @@ namespace Eco.Ide.VS2005.Tests
         {
             PackageHost.Run((host, package) =>
             {
-                using (HostUser user = new HostUser(form => DialogResult.OK))
+                // The user resets the toolbox from the About box, then closes it.
+                using (HostUser user = new HostUser(form =>
+                {
+                    form.Controls.OfType<Button>().Single(b => b.Text == "Reset toolbox").PerformClick();
+                    return DialogResult.OK;
+                }))
                 {
                     Assert.Equal(0, host.RunCommand(package, EcoToolsMenu, AboutCommand));
                     Assert.Single(user.Seen);
                     Assert.StartsWith("About ECO", user.Seen[0]);
                 }
+                AssertToolboxHoldsEachComponentOnceInItsCategory(host);
 
                 Assert.Equal(0, host.RunCommand(package, EcoToolsMenu, ContextAgentCommand));
 
