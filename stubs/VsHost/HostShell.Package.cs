@@ -24,6 +24,7 @@ namespace VsHost
     {
         public readonly object Pane;
         public string Caption;
+        public System.Drawing.Bitmap Bitmap;
         public bool Shown;
         public readonly Dictionary<int, object> Properties = new Dictionary<int, object>();
 
@@ -38,6 +39,9 @@ namespace VsHost
             Properties[propid] = var;
             if (propid == (int)__VSFPROPID.VSFPROPID_Caption)
                 Caption = (string)var;
+            // The window's image strip is a bitmap of the package's resources, by number.
+            if (propid == (int)__VSFPROPID.VSFPROPID_BitmapResource)
+                Bitmap = (System.Drawing.Bitmap)new System.Resources.ResourceManager("VSPackage", Pane.GetType().Assembly).GetObject(var.ToString());
             return 0;
         }
 

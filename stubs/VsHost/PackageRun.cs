@@ -49,7 +49,8 @@ namespace VsHost
                 {
                     HostFrame window = StandIn.ModelOf(frame.Value) as HostFrame;
                     if (window != null)
-                        Console.WriteLine("window \"{0}\" {1}: {2}", window.Caption, frame.Key, window.Shown ? "shown" : "not shown");
+                        Console.WriteLine("window \"{0}\" {1}: {2}{3}", window.Caption, frame.Key, window.Shown ? "shown" : "not shown",
+                            window.Bitmap == null ? "" : string.Format(", image strip {0}x{1}", window.Bitmap.Width, window.Bitmap.Height));
                 }
                 OpenSolution(host, outDir);
                 foreach (string dialog in user.Seen)

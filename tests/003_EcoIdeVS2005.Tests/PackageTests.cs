@@ -70,6 +70,7 @@ namespace Eco.Ide.VS2005.Tests
                 HostFrame frame = (HostFrame)StandIn.ModelOf(host.Shell.Frames[ContextAgentWindow]);
                 Assert.True(frame.Shown);
                 Assert.Equal("ContextAgent", frame.Caption);
+                Assert.True(frame.Bitmap.Width > 0);
                 Control window = (Control)((ToolWindowPane)frame.Pane).Window;
                 Assert.Same(ContextController.Instance.GetRootControl(), window.Controls[0]);
                 return 0;
