@@ -35,16 +35,17 @@ namespace Eco.Ide.VS2005.Tests
             Start();
             T result = default(T);
             ExceptionDispatchInfo error = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            // Not disposed: after a time-out the host's thread may still set it.
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            work.Add(delegate
             {
-                work.Add(delegate
-                {
-                    try { result = action(host, package); }
-                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-                    finally { done.Set(); }
-                });
-                done.Wait();
-            }
+                try { result = action(host, package); }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                finally { done.Set(); }
+            });
+            // A dialog that nobody answers would hold the host's thread for good.
+            if (!done.Wait(TimeSpan.FromMinutes(2)))
+                throw new TimeoutException("The host's thread did not finish the work (a dialog left open?).");
             if (error != null)
                 error.Throw();
             return result;
