@@ -53,6 +53,27 @@ namespace VsHost
             return command[0].cmdf;
         }
 
+        /// <summary>
+        /// What the shell's About box lists for an installed product (IVsInstalledProduct): its
+        /// name, id and details, with its splash bitmap and logo icon from the package's resources.
+        /// </summary>
+        public string AboutBoxEntry(IVsPackage package)
+        {
+            IVsInstalledProduct product = (IVsInstalledProduct)package;
+            string name, id, details;
+            uint splash, logo;
+            product.OfficialName(out name);
+            product.ProductID(out id);
+            product.ProductDetails(out details);
+            product.IdBmpSplash(out splash);
+            product.IdIcoLogoForAboutbox(out logo);
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager("VSPackage", package.GetType().Assembly);
+            System.Drawing.Bitmap splashBitmap = (System.Drawing.Bitmap)resources.GetObject(splash.ToString());
+            System.Drawing.Icon logoIcon = (System.Drawing.Icon)resources.GetObject(logo.ToString());
+            return string.Format("{0} {1}: {2} (splash {3}x{4}, icon {5}x{6})", name, id, details,
+                splashBitmap.Width, splashBitmap.Height, logoIcon.Width, logoIcon.Height);
+        }
+
         /// <summary>Runs a menu command of the package as the shell does when the user picks it.</summary>
         public int RunCommand(IVsPackage package, Guid group, uint id)
         {

@@ -1,6 +1,6 @@
 // Example for the Visual Studio host stand-in (stubs/VsHost): does Visual Studio's part for the
 // framework's package (003_EcoIdeVS2005) as when it loads it: sites it, has it fill the toolbox,
-// runs its About and ContextAgent commands from the Tools menu, opens a solution of two projects
+// lists it as an installed product (Help > About), runs its About and ContextAgent commands from the Tools menu, opens a solution of two projects
 // (in output folder) and builds it, so the framework's IDE service answers for them, and prints what
 // happened. The package's dialogs need a display (xvfb-run -a); the example plays the user and
 // closes each one.
@@ -30,6 +30,7 @@ namespace VsHost
             {
                 int hr = host.LoadPackage(package);
                 Console.WriteLine("package loaded: {0}", hr == 0 ? "ok" : "failed 0x" + hr.ToString("x8"));
+                Console.WriteLine("installed product: " + host.AboutBoxEntry(package));
                 foreach (Type service in new[] { typeof(IIdeService), typeof(IFeatureService), typeof(IMessageService) })
                 {
                     object registered = EcoIdeIntegration.GetService(service);
