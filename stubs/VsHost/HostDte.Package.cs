@@ -1,7 +1,8 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost): what the host does with a package. It
-// offers the toolbox and the task context, sites the package as Visual Studio does when
-// it loads it, has it fill the toolbox as on its first load, and runs its menu commands as the
-// shell does (through the package's command target). See StandIn.
+// offers the toolbox and the task context, sites the package as Visual Studio does when it loads
+// it, has it fill the toolbox as on its first load, asks for and runs its menu commands as the
+// shell does (through the package's command target), and lists it as the About box does. See
+// StandIn.
 using System;
 using System.Drawing.Design;
 using Microsoft.VisualStudio.OLE.Interop;
