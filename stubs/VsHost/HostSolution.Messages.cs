@@ -1,6 +1,7 @@
-// Part of the Visual Studio host stand-in (stubs/VsHost): what the package's project upgrader reads
-// and changes in an open solution: the solution's file name and projects, the public key token of
-// a project's references, and text replaced in an open document. See HostModel.cs and StandIn.
+// Part of the Visual Studio host stand-in (stubs/VsHost): what the package's project upgrader and
+// IDE services read and change in an open solution: the solution's file name and projects, the
+// public key token and file of a project's references, and text replaced in an open document.
+// See HostModel.cs and StandIn.
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -29,6 +30,10 @@ namespace VsHost
     {
         /// <summary>The public key token of a referenced assembly, by reference name; none is "".</summary>
         public readonly Dictionary<string, string> PublicKeyTokens = new Dictionary<string, string>();
+
+        /// <summary>The file a reference resolves to, by reference name (for a project reference, the
+        /// other project's output, built or not); an unresolved one is "".</summary>
+        public readonly Dictionary<string, string> ReferencePaths = new Dictionary<string, string>();
     }
 
     public partial class HostReference
@@ -37,6 +42,14 @@ namespace VsHost
         {
             string token;
             return project.PublicKeyTokens.TryGetValue(name, out token) ? token : "";
+        }
+
+        public VSLangProj.prjReferenceType get_Type() { return VSLangProj.prjReferenceType.prjReferenceTypeAssembly; }
+
+        public string get_Path()
+        {
+            string path;
+            return project.ReferencePaths.TryGetValue(name, out path) ? path : "";
         }
     }
 

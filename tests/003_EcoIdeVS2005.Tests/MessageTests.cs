@@ -14,6 +14,7 @@ namespace Eco.Ide.VS2005.Tests
             {
                 IMessageService messages = (IMessageService)PackageHost.ServicesAtLoad[typeof(IMessageService)];
 
+                messages.ClearEcoTab();
                 messages.AddErrorMessage("Model has 2 errors");
                 messages.AddMessage("Generated 3 classes");
 

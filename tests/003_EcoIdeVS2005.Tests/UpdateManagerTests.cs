@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Eco.Ide.VS2005.Tests
 {
+    // In the collection of the package's tests: it registers its own message service, which they use.
+    [Collection("Display")]
     public class UpdateManagerTests : IMessageService
     {
         readonly List<string> messages = new List<string>();
