@@ -11,7 +11,8 @@ namespace Eco.Ide.VS2005.Tests
 {
     /// <summary>
     /// The package's IDE service answers a designer for the file it designs (its site hands out the
-    /// file's project item, as Visual Studio's designer host does) in a solution of two projects.
+    /// file's project item, as Visual Studio's designer host does) in a solution of two projects:
+    /// the file, its project, the project's referenced assemblies and their types.
     /// </summary>
     [Collection("Display")]
     public class SolutionServicesTests : IDisposable
@@ -25,11 +26,12 @@ namespace Eco.Ide.VS2005.Tests
         }
 
         [Fact]
-        public void ADesignedFile_IsFoundInItsProject_WhoseUnbuiltProjectReferenceIsReported()
+        public void ADesignersSite_GivesItsFileAndProject_WithItsAssembliesAndTypes_AndAnUnbuiltReferenceIsReported()
         {
             PackageHost.Run((host, package) =>
             {
                 host.Solution.Close(false);
+                host.OfferSolutionServices();
                 Directory.CreateDirectory(dir);
                 string template = Path.Combine(dir, "Template.csproj");
                 File.WriteAllText(template, "<Project />");
@@ -58,9 +60,15 @@ namespace Eco.Ide.VS2005.Tests
 
                 ICollection assemblies = project.GetReferredAssemblies();
                 Assert.Equal(typeof(System.Drawing.Point).Assembly.FullName, Assert.IsType<AssemblyName>(Assert.Single(assemblies)).FullName);
+                Assert.Equal(new[] { typeof(System.Drawing.Point) }, project.GetFilteredTypes(new PointFilter()));
                 Assert.EndsWith("Error: Assembly not found, has the project been compiled? " + Path.Combine(dir, "Model/bin/Debug/Model.dll") + "\r\n", host.OutputWindow.ActivePane.Text.ToString());
                 return 0;
             });
+        }
+
+        class PointFilter : ITypeFilter
+        {
+            public bool Accept(Type type) { return type.Name == "Point"; }
         }
     }
 }
