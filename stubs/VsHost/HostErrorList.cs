@@ -2,7 +2,6 @@
 // also the task list IVsTaskList its providers register with). On RefreshTasks it reads the
 // provider's tasks again, as the real list does, and keeps them as "Category: text" lines.
 // Only the members the package calls exist; see StandIn.
-using System;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
