@@ -1,8 +1,9 @@
 // Example for the Visual Studio host stand-in (stubs/VsHost): does Visual Studio's part for the
 // framework's package (003_EcoIdeVS2005) as when it loads it: sites it, has it fill the toolbox,
-// lists it as an installed product (Help > About), runs its About and ContextAgent commands from the Tools menu, opens a solution of two projects
-// (in output folder) and builds it, so the framework's IDE service answers for them, and prints what
-// happened. The package's dialogs need a display (xvfb-run -a); the example plays the user and
+// lists it as an installed product (Help > About), runs its About and ContextAgent commands from the
+// Tools menu, opens a solution of two projects (in output folder) and builds it, so the framework's
+// IDE service answers for them (a reference not built yet goes to the ECO output pane), and prints
+// what happened. The package's dialogs need a display (xvfb-run -a); the example plays the user and
 // closes each one.
 //   mono VsHost.exe package [output folder]
 using System;
@@ -85,6 +86,13 @@ namespace VsHost
                 project.ProjectItems.AddFromFileCopy(file);
                 files.Add(Path.Combine(Path.Combine(outDir, name), Path.GetFileName(file)));
             }
+            // App refers to System.Drawing and to Model, whose assembly is not built yet.
+            HostProject app = host.Solution.Find("App");
+            app.ReferencePaths["System.Drawing"] = typeof(System.Drawing.Point).Assembly.Location;
+            app.ReferencePaths["Model"] = Path.Combine(Path.Combine(outDir, "Model"), "bin/Debug/Model.dll");
+            VSLangProj.VSProject references = (VSLangProj.VSProject)app.Proxy.Object;
+            references.References.Add("System.Drawing");
+            references.References.AddProject(host.Solution.Find("Model").Proxy);
             host.Events.RaiseOpened();
             host.Events.RaiseBuild("Debug", "Any CPU", Tuple.Create(@"Model\Model.csproj", true), Tuple.Create(@"App\App.csproj", true));
 
@@ -92,6 +100,12 @@ namespace VsHost
             Console.WriteLine("IDE service: active project " + active.FileName);
             foreach (string file in files)
                 Console.WriteLine("    contains {0}: {1}", file, active.ContainsFile(file) ? "yes" : "no");
+            foreach (System.Reflection.AssemblyName assembly in active.GetReferredAssemblies())
+                Console.WriteLine("    refers to " + assembly.FullName);
+            foreach (HostOutputPane pane in host.OutputWindow.Panes)
+                Console.WriteLine("output pane \"{0}\": {1}", pane.Name, pane.Text.ToString().Trim());
+            foreach (string task in host.ErrorList.Tasks)
+                Console.WriteLine("error list: " + task);
         }
     }
 }
