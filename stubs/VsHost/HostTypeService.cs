@@ -1,6 +1,7 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost): the shell's type service for designers
-// (DynamicTypeService): a project's types are those of the assemblies the project references (by
-// file or by assembly name). Only the type discovery is offered; the other members throw.
+// (DynamicTypeService): a project's types are those of the assemblies the project references (the
+// file a reference resolves to, else the assembly of the reference's name). Only the
+// type discovery is offered; the other members throw.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,14 +52,16 @@ namespace VsHost
         /// <summary>
         /// The types of the referenced assemblies that derive from baseType (all for null);
         /// excludeGlobalTypes leaves out the assemblies of the global assembly cache. A reference
-        /// that is neither a file nor a loadable assembly (a project not built) adds none.
+        /// whose file is missing (a project not built) or that no assembly answers adds none.
         /// </summary>
         public ICollection GetTypes(Type baseType, bool excludeGlobalTypes)
         {
             List<Type> types = new List<Type>();
             foreach (string reference in project.References)
             {
-                Assembly assembly = Load(reference);
+                string path;
+                Assembly assembly = !project.ReferencePaths.TryGetValue(reference, out path) ? Load(reference)
+                    : File.Exists(path) ? Assembly.LoadFrom(path) : null;
                 if (assembly == null || (excludeGlobalTypes && assembly.GlobalAssemblyCache))
                     continue;
                 foreach (Type type in assembly.GetTypes())
@@ -70,8 +73,6 @@ namespace VsHost
 
         static Assembly Load(string reference)
         {
-            if (File.Exists(reference))
-                return Assembly.LoadFrom(reference);
             try
             {
                 return Assembly.Load(reference);

@@ -69,7 +69,11 @@ namespace VsHost
             Directory.CreateDirectory(outDir);
             HostProject project = new HostProject(host, "Shop", Path.Combine(outDir, "Shop.csproj"));
             host.Solution.Projects.Add(project);
-            project.References.AddRange(references.Select(Path.GetFullPath));
+            foreach (string reference in references)
+            {
+                project.References.Add(Path.GetFileNameWithoutExtension(reference));
+                project.ReferencePaths[Path.GetFileNameWithoutExtension(reference)] = Path.GetFullPath(reference);
+            }
             string vstemplate = Path.Combine(TemplateEngine.TemplateDir, template);
             Dictionary<string, string> replacements = new Dictionary<string, string>();
             TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(vstemplate), project, vstemplate, fileName,

@@ -61,7 +61,9 @@ namespace Eco.VsWizards.Tests
                 Path.Combine(outDir, "Spaces" + Guid.NewGuid().ToString("N") + ".dll"));
             CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source + " }");
             Assert.Empty(built.Errors);
-            project.References.Add(built.PathToAssembly);
+            string name = Path.GetFileNameWithoutExtension(built.PathToAssembly);
+            project.References.Add(name);
+            project.ReferencePaths[name] = built.PathToAssembly;
         }
 
         [Theory]
