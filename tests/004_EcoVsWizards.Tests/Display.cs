@@ -5,7 +5,7 @@ using Xunit;
 namespace Eco.VsWizards.Tests
 {
     /// <summary>
-    /// The wizards' dialogs need a display. Without DISPLAY (as in CI) an Xvfb server is started
+    /// The wizards' and the package's dialogs need a display (003's tests compile this file too). Without DISPLAY (as in CI) an Xvfb server is started
     /// for the tests of this collection and stopped after them.
     /// </summary>
     public sealed class Display : IDisposable
