@@ -72,21 +72,8 @@ public class IifTests
     [Fact]
     public void AnIifInABodyIsTypedAndPicksTheOverload()
     {
-        ᅂ.CompilerProject parsed = new ᅂ.CompilerProject();
-        parsed.Resolver = new ᅂ.AssemblyImporter(parsed);
-        parsed.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // InitializeSystemTypes' slots (behind the key check): String, Boolean, Object, Int32.
-        parsed.CommonNumericType = parsed.Resolver.ResolveType("SYSTEM.STRING");
-        parsed.CharType = parsed.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        parsed.UnknownType = parsed.Resolver.ResolveType("SYSTEM.OBJECT");
-        parsed.Int32ValueType = parsed.Resolver.ResolveType("SYSTEM.INT32");
-        parsed.AddSource("hello.pas", "namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+        ᅂ.CompilerProject parsed = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
             "implementation\nclass method Box.Run;\nbegin\n  System.Console.WriteLine(iif(System.Environment.ProcessorCount > 1, 'many', 'one'));\nend;\nend.");
-        Session source = parsed.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(source.RootScope));
-        source.IsInterfaceSection = false;
-        Assert.True(parsed.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(source.RootScope));
 
         Assert.Empty(parsed.Messages);
         MethodDefinition run = ((ClassSymbol)parsed.FindTypeByName("HELLO.BOX")).GetMethod(0);

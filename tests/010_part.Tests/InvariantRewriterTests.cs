@@ -110,22 +110,8 @@ public class InvariantRewriterTests
     [Fact]
     public void ARequireSectionFromSourceIsAssertedAheadOfTheBody()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
-        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        project.Resolver.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
-        // InitializeSystemTypes' slots (behind the key check): String, Boolean, Object, Int32.
-        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
-        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
-        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
-        project.AddSource("hello.pas", "namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
-            "implementation\nclass method Box.Run;\nrequire\n  System.Environment.ProcessorCount > 0;\nbegin\n  System.Console.WriteLine('run');\nend;\nend.");
-        Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
-        unit.IsInterfaceSection = false;
-        Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        ᅂ.CompilerProject project = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+            "implementation\nclass method Box.Run;\nrequire\n  System.Environment.ProcessorCount > 0;\nbegin\n  System.Console.WriteLine('run');\nend;\nend.", typeof(System.Diagnostics.Debug).Assembly);
         Assert.True(project.RewriteContracts());
 
         Assert.Empty(project.Messages);

@@ -151,9 +151,22 @@ public class ModuleEmitterTests
     /// </summary>
     internal static ᅂ.CompilerProject Compile(string source)
     {
+        ᅂ.CompilerProject project = Parse(source);
+        Assert.True(project.ResolveMemberSignatures());
+        return project;
+    }
+
+    /// <summary>
+    /// One unit over mscorlib and the given assemblies, parsed with its types resolved and its member
+    /// list read (the member signatures not yet bound); the system types are set as in Compile.
+    /// </summary>
+    internal static ᅂ.CompilerProject Parse(string source, params Assembly[] references)
+    {
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        foreach (Assembly reference in references)
+            project.Resolver.LoadAssembly(reference.Location, false, null);
         project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
         project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
         project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
@@ -164,7 +177,6 @@ public class ModuleEmitterTests
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
         Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
-        Assert.True(project.ResolveMemberSignatures());
         return project;
     }
 

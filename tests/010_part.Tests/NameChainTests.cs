@@ -18,11 +18,11 @@ public class NameChainTests
         return name;
     }
 
-    [Fact]
-    public void NamesBindToAParameterAndAStaticMethodOfAnImportedType()
+    /// <summary>A project over mscorlib with a class Box (derived from System.Object) registered in it.</summary>
+    private static ClassSymbol Box(out ᅂ.CompilerProject project, out ᅂ.AssemblyImporter importer)
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        project = new ᅂ.CompilerProject();
+        importer = new ᅂ.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         Session unit = new Session(project);
@@ -32,6 +32,15 @@ public class NameChainTests
         box.SetNames("Box", "BOX");
         box.ParentType = importer.ResolveType("SYSTEM.OBJECT");
         project.RegisterType(box);
+        return box;
+    }
+
+    [Fact]
+    public void NamesBindToAParameterAndAStaticMethodOfAnImportedType()
+    {
+        ᅂ.CompilerProject project;
+        ᅂ.AssemblyImporter importer;
+        ClassSymbol box = Box(out project, out importer);
         MethodDefinition run = box.AddMethod();
         run.SetNames("Run", "RUN");
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
@@ -64,17 +73,9 @@ public class NameChainTests
     [Fact]
     public void APropertyAFieldAndAConstructionBind()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
-        project.Resolver = importer;
-        importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        Session unit = new Session(project);
-        unit.NamespaceName = "";
-        unit.NamespaceKey = "";
-        ClassSymbol box = new ClassSymbol(unit, project);
-        box.SetNames("Box", "BOX");
-        box.ParentType = importer.ResolveType("SYSTEM.OBJECT");
-        project.RegisterType(box);
+        ᅂ.CompilerProject project;
+        ᅂ.AssemblyImporter importer;
+        ClassSymbol box = Box(out project, out importer);
         FieldSymbol count = box.CreateField();
         count.SetNames("FCount", "FCOUNT");
         count.Type = importer.ResolveType("SYSTEM.INT32");
