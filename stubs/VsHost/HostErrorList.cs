@@ -3,6 +3,7 @@
 // provider's tasks again, as the real list does, and keeps them as "Category: text" lines.
 // Only the members the package calls exist; see StandIn.
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
@@ -10,9 +11,8 @@ namespace VsHost
 {
     public class HostErrorList
     {
-        readonly List<uint> cookies = new List<uint>();
-        readonly Dictionary<uint, IVsTaskProvider> providers = new Dictionary<uint, IVsTaskProvider>();
-        readonly Dictionary<uint, List<string>> tasks = new Dictionary<uint, List<string>>();
+        /// <summary>The registered providers and the tasks last read from each; a provider's cookie is its place plus one.</summary>
+        readonly List<KeyValuePair<IVsTaskProvider, List<string>>> providers = new List<KeyValuePair<IVsTaskProvider, List<string>>>();
 
         /// <summary>Whether the list has been brought to the front.</summary>
         public bool InFront;
@@ -20,30 +20,23 @@ namespace VsHost
         /// <summary>The tasks of all providers, in the order the providers registered.</summary>
         public List<string> Tasks
         {
-            get
-            {
-                List<string> all = new List<string>();
-                foreach (uint cookie in cookies)
-                    all.AddRange(tasks[cookie]);
-                return all;
-            }
+            get { return providers.SelectMany(p => p.Value).ToList(); }
         }
 
         public int RegisterTaskProvider(IVsTaskProvider pProvider, out uint pdwProviderCookie)
         {
-            pdwProviderCookie = (uint)cookies.Count + 1;
-            cookies.Add(pdwProviderCookie);
-            providers[pdwProviderCookie] = pProvider;
-            tasks[pdwProviderCookie] = new List<string>();
+            providers.Add(new KeyValuePair<IVsTaskProvider, List<string>>(pProvider, new List<string>()));
+            pdwProviderCookie = (uint)providers.Count;
             return 0;
         }
 
         public int RefreshTasks(uint dwProviderCookie)
         {
-            List<string> list = tasks[dwProviderCookie];
+            KeyValuePair<IVsTaskProvider, List<string>> provider = providers[(int)dwProviderCookie - 1];
+            List<string> list = provider.Value;
             list.Clear();
             IVsEnumTaskItems items;
-            providers[dwProviderCookie].EnumTaskItems(out items);
+            provider.Key.EnumTaskItems(out items);
             IVsTaskItem[] item = new IVsTaskItem[1];
             uint[] fetched = new uint[1];
             while (items.Next(1, item, fetched) == 0 && fetched[0] == 1)

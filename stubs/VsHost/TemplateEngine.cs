@@ -46,16 +46,11 @@ namespace VsHost
         {
             NameItem(project, fileName, replacements);
             ((HostDte)StandIn.ModelOf(project.get_DTE())).OfferSolutionServices();
-            HostUser user = User(answerDialog);
-            try
+            using (User(answerDialog))
             {
                 wizard.RunStarted(project.get_DTE(), replacements, WizardRunKind.AsNewItem, new object[] { vstemplate });
                 AddItems(wizard, project, vstemplate, replacements);
                 wizard.RunFinished();
-            }
-            finally
-            {
-                user.Dispose();
             }
         }
 
