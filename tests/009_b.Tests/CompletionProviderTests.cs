@@ -36,19 +36,31 @@ namespace Tests009
       return aList.ToArray().Select(i => i.Name).ToArray();
     }
 
+    /// <summary>The source as a document of the provider (read from a file, its model updated), handed to check.</summary>
+    private static void WithDocument(a.CodeCompletionProvider aProvider, string aSource, Action<CodeDocument> aCheck)
+    {
+      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
+      File.WriteAllText(lPath, aSource);
+      try
+      {
+        CodeDocument lDocument = aProvider.AddDocument(lPath, false);
+        lDocument.ReadSource(0);
+        lDocument.Update();
+        lDocument.Close();
+        aCheck(lDocument);
+      }
+      finally
+      {
+        File.Delete(lPath);
+      }
+    }
+
     [Fact]
     public void CompletionListsTypesAndMembers()
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
-      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
-      File.WriteAllText(lPath, Source);
-      try
+      WithDocument(lProvider, Source, lDocument =>
       {
-        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
-        lDocument.ReadSource(0);
-        lDocument.Update();
-        lDocument.Close();
-
         // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
         // are listed by their names as declared.
         Assert.Equal(new[] { "Counter" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(8, 16))));
@@ -61,11 +73,7 @@ namespace Tests009
 
         // After "fNext." the members of fNext's type (Counter) are listed.
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
-      }
-      finally
-      {
-        File.Delete(lPath);
-      }
+      });
     }
 
     private const string StringSource =
@@ -111,15 +119,8 @@ namespace Tests009
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
       // Loads the framework's types (mscorlib), so String is found through "uses System".
       lProvider.RebuildAssemblies();
-      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
-      File.WriteAllText(lPath, StringSource);
-      try
+      WithDocument(lProvider, StringSource, lDocument =>
       {
-        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
-        lDocument.ReadSource(0);
-        lDocument.Update();
-        lDocument.Close();
-
         // After "fName." String's public instance members are listed, without its constructors
         // and accessor methods.
         string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(20, 8)));
@@ -134,11 +135,7 @@ namespace Tests009
 
         // After the class's name only its class (static) members: "class method Make".
         Assert.Equal(new[] { "Make" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(31, 10))));
-      }
-      finally
-      {
-        File.Delete(lPath);
-      }
+      });
     }
 
     private const string ChainSource =
@@ -183,20 +180,10 @@ namespace Tests009
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
       lProvider.RebuildAssemblies();
-      string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
-      File.WriteAllText(lPath, ChainSource.Replace("%s", aLine));
-      try
+      WithDocument(lProvider, ChainSource.Replace("%s", aLine), lDocument =>
       {
-        CodeDocument lDocument = lProvider.AddDocument(lPath, false);
-        lDocument.ReadSource(0);
-        lDocument.Update();
-        lDocument.Close();
         Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(25, 2 + aLine.Length))));
-      }
-      finally
-      {
-        File.Delete(lPath);
-      }
+      });
     }
   }
 }
