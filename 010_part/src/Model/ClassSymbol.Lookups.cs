@@ -87,6 +87,13 @@ namespace ڄ
             }
         }
 
+        public override bool HasConstructor(TypeFindMethodsMask relation)
+        {
+            MethodList list = new MethodList();
+            GetConstructors(relation, list);
+            return list.Count != 0;
+        }
+
         public override bool HasMethod(TypeFindMethodsMask relation, string name)
         {
             MethodList list = new MethodList();

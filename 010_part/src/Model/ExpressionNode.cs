@@ -82,18 +82,20 @@ namespace ڄ
         ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
     }
 
+    // _/ExpressionParser.cs and _/_.cs set some kinds by number: Normal 0, Constructor 2, PropertyGetter 6
     public enum CallKind
     {
         Normal,
         Virtual,
-        Static,
         Constructor,
+        Static,
         DelegateConstruction,
         Direct,
+        PropertyGetter,
         Lifted,
         // a property or event accessor call, an extension method call (the files' other names
         // for these are aliases)
-        PropertyGetter, PropertySetter, EventAdd, EventRemove, Extension,
+        PropertySetter, EventAdd, EventRemove, Extension,
         // the code generator's name for a constructor call that creates the object
         NewObject = Constructor, Create = Constructor,
         // the aspect host's names (CompilerHost): an object creation, a plain call

@@ -343,15 +343,19 @@ namespace ڄ
         }
     }
 
-    /// <summary>How an expression is being resolved.</summary>
+    /// <summary>
+    /// How an expression is being resolved. Bit 1 (_/ExpressionParser.cs tests it by number) makes a
+    /// colon end the expression instead of starting member access: case labels set it, and it is
+    /// cleared inside parentheses; Statement, CaseLabel and NoColonAccess are its callers' names.
+    /// </summary>
     [System.Flags]
     public enum ModifierFlags
     {
         None = 0,
         Statement = 1,
-        CaseLabel = 2,
+        CaseLabel = Statement,
         InContract = 4,
-        NoColonAccess = 8,
+        NoColonAccess = Statement,
         InMetaClassLookup = 16,
         SkipImplicitConversions = 32,
         LiftedNullable = 64,

@@ -115,8 +115,9 @@ namespace ᅂ
             }
             MethodSymbol method = call.Method;
             // A static method named through its type (System.Console.WriteLine) is called with no
-            // receiver: the type stays the call's owner, and a plain call becomes a static one.
-            if (method.IsStatic && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
+            // receiver: the type stays the call's owner, and a plain call becomes a static one. So
+            // is a constructor named through its type (new T).
+            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
             {
                 if (call.OwnerType == null)
                     call.OwnerType = ((LocalVariableExpression)call.Self).Type;

@@ -1603,7 +1603,8 @@ namespace App.Codegen
                 context.AdjustStack(-1);
                 return true;
             }
-            if (handler.Variable.Target.Value == null)
+            // The parser makes the variable its own value (ParseCatchClauses): its local comes here.
+            if (handler.Variable.Target.Value == null || handler.Variable.Target.Value == handler.Variable)
                 handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
             return CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value);
         }

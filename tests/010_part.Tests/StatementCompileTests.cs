@@ -1,0 +1,31 @@
+using Xunit;
+
+/// <summary>Issue 27, item 6: case, repeat … until and on E: T do, compiled from source and run.</summary>
+public class StatementCompileTests
+{
+    private const string Head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n";
+
+    [Fact]
+    public void CaseLabelsAreValuesRangesAndListsNotMemberAccess()
+    {
+        Assert.Equal("zero few few few some some many ", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for i := 0 to 6 do\n    case i of\n" +
+            "      0: System.Console.Write('zero ');\n      1..3: System.Console.Write('few ');\n      4, 5: System.Console.Write('some ');\n" +
+            "    else\n      System.Console.Write('many ');\n    end;\nend;\nend."));
+    }
+
+    [Fact]
+    public void RepeatRunsItsBodyUntilTheCondition()
+    {
+        Assert.Equal("3", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar x: System.Int32;\nbegin\n  x := 0;\n  repeat\n    x := x + 1;\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
+    }
+
+    [Fact]
+    public void AnExceptHandlerStoresTheExceptionInItsVariable()
+    {
+        Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  try\n    raise new System.InvalidOperationException('boom');\n  except\n" +
+            "    on E: System.ArgumentException do System.Console.Write('wrong');\n    on E: System.Exception do System.Console.Write('caught ' + E.Message);\n  end;\nend;\nend."));
+    }
+}
