@@ -32,8 +32,6 @@ namespace ڄ
         ExceptBody,
         FieldInitializer,
         ClassFieldInitializer,
-        Property,
-        ClassProperty,
         EventHandler,
         StaticEventHandler,
         AttributeArguments,
@@ -49,5 +47,9 @@ namespace ڄ
         ExtensionLookup,
         ExtensionCall,
         AttributeArgument = AttributeArguments,
+        // a property's read or write clause (MemberBuilder) names a field or a method to take as
+        // its accessor, as a method reference does
+        Property = MethodReference,
+        ClassProperty = StaticMethodReference,
     }
 }

@@ -94,7 +94,13 @@ namespace ᅂ
                     owner.GetConstructors(relation, candidates);
                 else if (call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter)
                 {
-                    // A property read (written) calls its read (write) accessor.
+                    // A property read (written) calls its read (write) accessor. A body can be bound
+                    // before its types' members are, so a source property's accessors are built here
+                    // when it is first called (MemberBuilder builds each once).
+                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                        for (int i = 0; i < type.PropertyCount; i++)
+                            if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
+                                MemberBuilder.ResolvePropertyAccessors(project, scope, type, type.GetProperty(i));
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                 }

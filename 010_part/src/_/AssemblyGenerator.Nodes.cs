@@ -70,6 +70,7 @@ namespace Ӕ
         private const int Interface = 0x20;
         private readonly AssemblyGenerator generator;
         private readonly List<GenericParamNode> genericParameters = new List<GenericParamNode>();
+        private bool isRecord;
 
         public TypeDefinitionHandle(AssemblyGenerator generator, ClassDefBuilder definition, TypeReference symbol)
         {
@@ -163,6 +164,7 @@ namespace Ӕ
         {
             if (category == TypeCategory.Record)
             {
+                this.isRecord = true;
                 this.Definition.MakeValueClass();
             }
         }
@@ -242,9 +244,10 @@ namespace Ӕ
             return this.Symbol == null ? 0 : this.Symbol.TypeCode;
         }
 
+        /// <summary>A type made by name (CreateType) has no model type: it is a value type once made a record.</summary>
         public bool IsValueType()
         {
-            return this.Symbol != null ? this.Symbol.IsValueType : false;
+            return this.Symbol != null ? this.Symbol.IsValueType : this.isRecord;
         }
 
         public ITypeScope GetUnderlyingType()

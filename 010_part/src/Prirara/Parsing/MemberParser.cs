@@ -569,7 +569,10 @@ namespace ᅂ
                     accessor = new EmptyNode();
                 else
                 {
-                    ExpressionNode value = ExpressionParser.ParseFullExpression(ValueContext(context));
+                    // read as MemberBuilder.BuildPropertyAccessor resolves it: a field or a method of the type
+                    ScopeContext accessorContext = ValueContext(context).Derive();
+                    accessorContext.Context = isStatic ? ContextKind.ClassProperty : ContextKind.Property;
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(accessorContext);
                     if (value == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
