@@ -13,7 +13,7 @@ public class BoundedArray : ArrayType
     }
 
     public BoundedArray(object owner, OverloadResolver resolver, TypeReference elementType)
-        : base(owner, resolver, resolver.StringType, elementType) { }
+        : base(owner, resolver, resolver.FValueTypeDef, elementType) { }
 
     public override bool IsValueType => true;
     public override bool IsPublic => false;

@@ -1186,7 +1186,7 @@ internal static class DeclarationParser
                     context.Host.HasFatalError = true;
                     if (type == null)
                     {
-                        type = context.Host.UnknownType;
+                        type = context.Host.FObjectTypeDef;
                     }
                 }
             }
@@ -1212,7 +1212,7 @@ internal static class DeclarationParser
                     {
                         context.Host.ReportError(context.Unit, OpCode.CannotInferType, "");
                         context.Host.HasFatalError = true;
-                        type = context.Host.UnknownType;
+                        type = context.Host.FObjectTypeDef;
                     }
                 }
                 context.Unit.Tokenizer.Next();
@@ -1392,7 +1392,7 @@ internal static class DeclarationParser
                 ParseHelpers.SkipToMemberBoundary(context);
                 if (type == null)
                 {
-                    type = context.Host.UnknownType;
+                    type = context.Host.FObjectTypeDef;
                 }
             }
             // With an initializer, the first span is extended to the end of the expression.
@@ -1412,7 +1412,7 @@ internal static class DeclarationParser
             {
                 context.Host.ReportError(context.Unit, OpCode.ColonExpected, "");
                 ParseHelpers.SkipToMemberBoundary(context);
-                type = context.Host.UnknownType;
+                type = context.Host.FObjectTypeDef;
             }
             else
             {
@@ -1843,7 +1843,7 @@ internal static class DeclarationParser
             {
                 message = new ConstantNode();
                 context.Unit.Tokenizer.MarkStart(message.Span);
-                ((ConstantNode)message).Value = new ConstantValue(context.Host.CommonNumericType);
+                ((ConstantNode)message).Value = new ConstantValue(context.Host.FStringTypeDef);
                 ((ConstantNode)message).Value.StringValue = description + ExpressionText.GetExpressionText(context, condition);
             }
             else
@@ -1853,7 +1853,7 @@ internal static class DeclarationParser
                 concatenation.Operator = BinaryOperator.Add;
                 concatenation.Left = new ConstantNode();
                 context.Unit.Tokenizer.MarkStart(concatenation.Left.Span);
-                ((ConstantNode)concatenation.Left).Value = new ConstantValue(context.Host.CommonNumericType);
+                ((ConstantNode)concatenation.Left).Value = new ConstantValue(context.Host.FStringTypeDef);
                 ((ConstantNode)concatenation.Left).Value.StringValue = description;
                 message = concatenation;
                 if (!CallBinder.BindExpression(context.Host, context, message) || !ValueResolver.ResolveValueRef(context.Host, context, ref message))

@@ -91,7 +91,7 @@ public abstract class ExpressionBuilder
     method.SiteContainer.Scope.IsExported = false;
     method.SiteContainer.Scope.NestedIn = method.DeclaringType;
     method.SiteContainer.Scope.Visibility = AccessLevel.Private;
-    method.SiteContainer.Scope.ParentType = context.Host.UnknownType;
+    method.SiteContainer.Scope.ParentType = context.Host.FObjectTypeDef;
     method.SiteContainer.Scope.IsStatic = true;
     method.SiteContainer.Scope.IsGenerated = true;
     return method.SiteContainer;
@@ -207,11 +207,11 @@ public abstract class ExpressionBuilder
     }
     if(leftType.IsDynamic)
     {
-      leftType = context.Host.UnknownType;
+      leftType = context.Host.FObjectTypeDef;
     }
     if(rightType.IsDynamic)
     {
-      rightType = context.Host.UnknownType;
+      rightType = context.Host.FObjectTypeDef;
     }
     if(!EnsureCallSiteTypes(context, left))
     {
@@ -237,7 +237,7 @@ public abstract class ExpressionBuilder
     bool isComparison = (op >= OperatorKind.Equal && op <= OperatorKind.GreaterOrEqual);
     funcType = context.Host.InstantiateInterface(funcType, new TypeReference[4]
     {
-      callSiteType, leftType, rightType, isComparison ? context.Host.CharType : context.Host.UnknownType
+      callSiteType, leftType, rightType, isComparison ? context.Host.FBooleanTypeDef : context.Host.FObjectTypeDef
     });
     MethodSymbol invokeMethod = invokeMethods[0];
     TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
@@ -274,7 +274,7 @@ public abstract class ExpressionBuilder
     ExprNodeC init = new ExprNodeC(null);
     // Lazy start: the Create call runs only while the site field is unassigned. Later evaluations
     // skip it and go straight to Target.
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.FBooleanTypeDef, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(left.Span);
@@ -283,7 +283,7 @@ public abstract class ExpressionBuilder
     call.Self = new ParamRefNode(targetField, siteField);
     call.Method = invokeMethod;
     call.OwnerType = funcType;
-    call.ResolvedType = isComparison ? context.Host.CharType : context.Host.ConstraintMarkerType;
+    call.ResolvedType = isComparison ? context.Host.FBooleanTypeDef : context.Host.ConstraintMarkerType;
     // The site itself must be the first delegate argument, as the Func signature built above
     // requires.
     call.Arguments.Add(siteField, callSiteType, ParameterMode.Positional);
@@ -302,7 +302,7 @@ public abstract class ExpressionBuilder
     TypeReference operandType = context.Host.GetArgumentType(context.Member, operand);
     if(operandType.IsDynamic)
     {
-      operandType = context.Host.UnknownType;
+      operandType = context.Host.FObjectTypeDef;
     }
     if(!EnsureCallSiteTypes(context, operand))
     {
@@ -324,7 +324,7 @@ public abstract class ExpressionBuilder
       return null;
     }
     funcType = context.Host.InstantiateInterface(funcType, new TypeReference[3] {
-      callSiteType, operandType, context.Host.UnknownType
+      callSiteType, operandType, context.Host.FObjectTypeDef
     });
     MethodSymbol invokeMethod = invokeMethods[0];
     TypeReference siteType = context.Host.InstantiateInterface(genericCallSiteType, new TypeReference[1] { funcType });
@@ -356,7 +356,7 @@ public abstract class ExpressionBuilder
     call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.FBooleanTypeDef, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(operand.Span);
@@ -382,7 +382,7 @@ public abstract class ExpressionBuilder
     TypeReference operandType = context.Host.GetArgumentType(context.Member, operand);
     if(operandType.IsDynamic)
     {
-      operandType = context.Host.UnknownType;
+      operandType = context.Host.FObjectTypeDef;
     }
     if(!EnsureCallSiteTypes(context, operand))
     {
@@ -436,7 +436,7 @@ public abstract class ExpressionBuilder
     call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.FBooleanTypeDef, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(operand.Span);
@@ -470,7 +470,7 @@ public abstract class ExpressionBuilder
     // of that type, and the delegate slot takes BooleanType.
     if(source.Self.ValueKind == ValueKind.TypeName)
     {
-      currentType = context.Host.BooleanType;
+      currentType = context.Host.FTypeTypeDef;
       isStatic = true;
       ParameterExpression replacement = new ParameterExpression(((LocalVariableExpression)source.Self).Type);
       replacement.Span.CopyFrom(source.Self.Span);
@@ -483,7 +483,7 @@ public abstract class ExpressionBuilder
     }
     if(currentType.IsDynamic)
     {
-      currentType = context.Host.UnknownType;
+      currentType = context.Host.FObjectTypeDef;
     }
     TypeReference selfType = currentType;
     types.Add(currentType);
@@ -512,7 +512,7 @@ public abstract class ExpressionBuilder
         // to match.
         if(source.Arguments[index].Value.ValueKind == ValueKind.CollectionLiteral)
         {
-          currentType = context.Host.UnknownType.GetAsSimpleArray();
+          currentType = context.Host.FObjectTypeDef.GetAsSimpleArray();
           ((ArrayExpression)source.Arguments[index].Value).Type = currentType;
         }
         else
@@ -523,7 +523,7 @@ public abstract class ExpressionBuilder
       }
       if(currentType.IsDynamic)
       {
-        currentType = context.Host.UnknownType;
+        currentType = context.Host.FObjectTypeDef;
       }
       types.Add(currentType);
       // For a property set, the last argument is the value being assigned; it goes to the binder
@@ -538,7 +538,7 @@ public abstract class ExpressionBuilder
       }
       key.Append(Helpers.GetDisplayTypeName(currentType));
     }
-    types.Add(context.Host.UnknownType);
+    types.Add(context.Host.FObjectTypeDef);
     // Arity example: a call with two arguments gives four types plus the result, so five in all,
     // which is Func`5.
     TypeReference funcType = context.Host.FindType("SYSTEM.FUNC`" + types.Count);
@@ -593,7 +593,7 @@ public abstract class ExpressionBuilder
     call.Arguments.Add(binder, null, ParameterMode.Positional);
     call.ResolvedType = siteType;
     ExprNodeC init = new ExprNodeC(null);
-    init.Condition = new UnaryNode(siteField, context.Host.CharType, OperatorKind.NotAssigned);
+    init.Condition = new UnaryNode(siteField, context.Host.FBooleanTypeDef, OperatorKind.NotAssigned);
     init.Statement = new AssignNode(init, siteField, call);
     BlockNode block = new BlockNode();
     block.Span.CopyFrom(source.Span);

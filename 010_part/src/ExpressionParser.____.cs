@@ -447,7 +447,7 @@ internal static class ResolutionRules {
         }
         // Both helper types must be present. Statement bodies and untyped results use
         // ExtensionAttributeType; bodies with a known result type use TypeOfMarkerType.
-        if (scope.Host.TypeOfMarkerType == null || scope.Host.ExtensionAttributeType == null) {
+        if (scope.Host.FFuncGenDelegateTypeDef == null || scope.Host.FActionDelegateTypeDef == null) {
             scope.Host.ReportError(scope.Session, OpCode.EcRequiredTypeNotFound, "System.Func<TResult>/System.Action");
             return ResolveResult.Failed;
         }
@@ -461,10 +461,10 @@ internal static class ResolutionRules {
             FutureType futureType;
             // A statement body never carries a result type, even when one was declared.
             if (resultType == null || isStatement) {
-                futureType = new FutureType(scope.Host, scope.Host.ExtensionAttributeType, null);
+                futureType = new FutureType(scope.Host, scope.Host.FActionDelegateTypeDef, null);
             }
             else {
-                futureType = new FutureType(scope.Host, scope.Host.TypeOfMarkerType, resultType);
+                futureType = new FutureType(scope.Host, scope.Host.FFuncGenDelegateTypeDef, resultType);
             }
             if (isStatement) {
                 expression = body;
@@ -1389,7 +1389,7 @@ internal static class ResolutionRules {
 			scope.Host.AddDiagnostic(scope.Session, OpCode.GenTypeMismatchAssign, scope.Host.GetExpressionTypeName(scope.CurrentMember, access.Offset) + "|Integer");
 			return ResolveResult.Failed;
 		}
-		offset.Type = scope.Host.Int32ValueType;
+		offset.Type = scope.Host.FInt32TypeDef;
 		ExpressionNode resolved = offset;
 		if (!ValueResolver.ResolveValueRef(scope.Host, scope, ref resolved)) {
 			return ResolveResult.Failed;
@@ -1481,7 +1481,7 @@ internal static class ResolutionRules {
 			// Nil-safe access on a value type that cannot be nil is downgraded to ordinary access.
 			// Nullable and reference receivers are wrapped in an AssignmentTarget that carries the
 			// unwrapped type.
-			if (type.IsValueType && !type.IsNullable && (type.Kind != TypeKind.GenericParameter || ((GenericParameterSymbol)type).SubType == scope.Host.StringType)) {
+			if (type.IsValueType && !type.IsNullable && (type.Kind != TypeKind.GenericParameter || ((GenericParameterSymbol)type).SubType == scope.Host.FValueTypeDef)) {
 				nilSafe = false;
 			}
 			else {
@@ -1847,7 +1847,7 @@ internal static class ResolutionRules {
 		if (block.Origin == null) {
 			return null;
 		}
-		return ExpressionResolver.ResolveCall(scope.Host, scope, scope.Host.ExtensionAttributeType, block, null, null);
+		return ExpressionResolver.ResolveCall(scope.Host, scope, scope.Host.FActionDelegateTypeDef, block, null, null);
 	}
 
 	/// <summary>

@@ -275,7 +275,7 @@ internal static class MemberBuilder {
 
     internal static bool BuildAsyncStateMachine(CompilerProject aProject, ClassSymbol aType, MethodDefinition aMethod) {
         ClassSymbol lAsyncClass = new ClassSymbol(aType.Session, aProject);
-        lAsyncClass.BaseType = aProject.UnknownType;
+        lAsyncClass.BaseType = aProject.FObjectTypeDef;
         lAsyncClass.DeclaringType = aType;
         int lIndex = 0;
         // The index is raised until the generated nested name collides with no existing nested
@@ -329,7 +329,7 @@ internal static class MemberBuilder {
         lExecute.Body = new BlockNode2((ElementBase2)null);
         SymbolDefinition lState = lExecute.Parameters.AddItem();
         lState.Initialize("state", "STATE");
-        lState.Type = aProject.UnknownType;
+        lState.Type = aProject.FObjectTypeDef;
 
         MethodDefinition lCtor = lAsyncClass.AddMethod();
         lCtor.Location.CopyFrom(aMethod.Location);
@@ -469,7 +469,7 @@ internal static class MemberBuilder {
             aProject.HasFatalError = true;
             return false;
         }
-        lQueueCall.Type = aProject.CharType;
+        lQueueCall.Type = aProject.FBooleanTypeDef;
         lQueueCall.Method = lMethods.Get(0);
         lQueueCall.CallKind = CallKind.Direct;
         lQueueCall.Location.CopyFrom(aMethod.Location);
@@ -907,7 +907,7 @@ internal static class MemberBuilder {
                     lCheck.Location.CopyFrom(aEvent.Setter.Location);
                     // raise_ calls Invoke only when the stored delegate is assigned. When the
                     // Invoke method has a result, that result is returned.
-                    lCheck.Condition = new UnaryNode(lStorageRef, aProject.CharType, UnaryOperator.Assigned);
+                    lCheck.Condition = new UnaryNode(lStorageRef, aProject.FBooleanTypeDef, UnaryOperator.Assigned);
                     lAssign = new AssignNode(lCheck);
                     lCheck.Body = lAssign;
                     CallNode lInvokeCall = new CallNode();
@@ -1846,7 +1846,7 @@ internal static class MemberBuilder {
             } else {
                 if (aMethod.Parameters.Count != (lIsBinary ? 2 : 1) || aMethod.Parameters[0].Modifier != ParameterModifier.Default
                     || (lIsBinary && aMethod.Parameters[1].Modifier != ParameterModifier.Default)
-                    || (lIsComparison && !OverloadResolver.IsSameType(aMethod.Parameters.ResultType, aProject.CharType, false))) {
+                    || (lIsComparison && !OverloadResolver.IsSameType(aMethod.Parameters.ResultType, aProject.FBooleanTypeDef, false))) {
                     aProject.ReportError(aMethod, OpCode.EcOperatorInvalidSignature, "");
                     return false;
                 }
@@ -1958,7 +1958,7 @@ internal static class MemberBuilder {
         if (aValue.ValueKind == ValueKind.TypeOf) {
             ConstantNode lTypeName = new ConstantNode();
             lTypeName.Location.CopyFrom(aValue.Location);
-            lTypeName.Value = new ConstantValue(aProject.BooleanType);
+            lTypeName.Value = new ConstantValue(aProject.FTypeTypeDef);
             lTypeName.Value.AsAnsiString = ValidatorBase.GetAssemblyQualifiedName(((ParameterExpression)aValue).Type);
             aValue = lTypeName;
             return true;
@@ -2099,7 +2099,7 @@ internal static class MemberBuilder {
                 }
             }
             if (aConstant.Children != null && aConstant.Children.TypeCode == 0 && aConstant.Sig == null)
-                aConstant.Sig = aProject.UnknownType;
+                aConstant.Sig = aProject.FObjectTypeDef;
             if (aConstant.Children == null || aConstant.Children.TypeCode < 0) {
                 aProject.AddDiagnostic(aConstant, ErrorCode.GenTypeMismatch, "");
                 return false;
@@ -2135,7 +2135,7 @@ internal static class MemberBuilder {
             // one-character string.
             if (lParam.Value != null && lParam.Type != null && lParam.Type.TypeCode == 13 && lParam.Value.TypeCode == 2) {
                 char lChar = lParam.Value.CharValue;
-                lParam.Value.Type = aProject.CommonNumericType;
+                lParam.Value.Type = aProject.FStringTypeDef;
                 lParam.Value.StringValue = new string(lChar, 1);
             }
             if (lParam.Initializer != null && lParam.Value.Value != null && !aProject.IsAssignable(lParam.Type, lParam.Value.Type)) {

@@ -923,7 +923,7 @@ internal static class MemberResolver2
         call.Kind = CallKind.Method;
         call.SetName("New", "NEW");
         // The type is left unknown until binding sets it from the New overload that is chosen.
-        call.Type = context.Host.UnknownType;
+        call.Type = context.Host.FObjectTypeDef;
         if (!CallBinder.Bind(context.Host, context, call))
           return ResolveResult.Failed;
         UnaryNode typeCast = new UnaryNode();
@@ -996,7 +996,7 @@ internal static class MemberResolver2
         }
         // An interface's ancestors are its base interfaces, searched above. The UnknownType that
         // follows is the parent for interfaces.
-        type = context.Host.UnknownType;
+        type = context.Host.FObjectTypeDef;
       }
       else
       {

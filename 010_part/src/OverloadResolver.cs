@@ -9,75 +9,75 @@ namespace ڄ;
 
 public partial class OverloadResolver
 {
-	private TypeReference int32Type;
-	private TypeReference int16Type;
-	private TypeReference int64Type;
+	private TypeReference fByteTypeDef;
+	private TypeReference fSByteTypeDef;
+	private TypeReference fInt16TypeDef;
 	private TypeReference uInt16Type;
 	private TypeReference uInt32Type;
-	private TypeReference int32ValueType;
-	private TypeReference singleType;
-	private TypeReference uInt64Type;
-	private TypeReference objectBaseType;
+	private TypeReference fInt32TypeDef;
+	private TypeReference fUInt64TypeDef;
+	private TypeReference fInt64TypeDef;
+	private TypeReference fSingleTypeDef;
 	private TypeReference doubleType;
-	private TypeReference commonNumericType;
-	private TypeReference commonIntegerType;
+	private TypeReference fStringTypeDef;
+	private TypeReference fCharTypeDef;
 	private TypeReference intPtrType;
 	private TypeReference uIntPtrType;
-	private TypeReference unknownType;
-	private TypeReference charType;
-	private TypeReference stringType;
-	private TypeReference booleanType;
+	private TypeReference fObjectTypeDef;
+	private TypeReference fBooleanTypeDef;
+	private TypeReference fValueTypeDef;
+	private TypeReference fTypeTypeDef;
 	private TypeReference voidType;
-	private TypeReference anonymousObjectType;
-	private TypeReference decimalType;
-	private TypeReference enumBaseType;
-	private TypeReference arrayBaseType;
-	private TypeReference delegateBaseType;
-	private TypeReference exceptionBaseType;
-	private TypeReference attributeBaseType;
-	private TypeReference valueTypeBaseType;
-	private TypeReference recordBaseType;
-	private TypeReference dynamicTypeMarker;
-	private TypeReference tupleBaseType;
-	private TypeReference futureBaseType;
+	private TypeReference fTArrayTypeDef;
+	private TypeReference fActivatorTypeDef;
+	private TypeReference fDefaultMemberTypeDef;
+	private TypeReference fObsoleteTypeDef;
+	private TypeReference fConditionalTypeDef;
+	private TypeReference fAttributeTypeDef;
+	private TypeReference fSecurityAttributeTypeDef;
+	private TypeReference fSecurityActionTypeDef;
+	private TypeReference fDebuggableAttributeTypeDef;
+	private TypeReference fAttributeUsageAttributeTypeDef;
+	private TypeReference fFlagsAttributeTypeDef;
+	private TypeReference fIEnumerableTypeDef;
 	private TypeReference sequenceType;
-	private TypeReference enumerableType;
-	private TypeReference queryableSequenceType;
-	private TypeReference taskBaseType;
-	private TypeReference comparableType;
-	private TypeReference parallelSequenceType;
-	private TypeReference nullableBaseType;
+	private TypeReference fIEnumeratorTypeDef;
+	private TypeReference fIEnumeratorOfTypeDef;
+	private TypeReference fICollectionOfTypeDef;
+	private TypeReference fIListOfTypeDef;
+	private TypeReference fNotImplementedException;
+	private TypeReference fIDisposableTypeDef;
 	private TypeReference nullableTypeMarker;
-	private TypeReference lazyBaseType;
-	private TypeReference disposableType;
-	private TypeReference enumeratorType;
-	private TypeReference actionType;
-	private TypeReference funcType;
+	private TypeReference fExceptionTypeDef;
+	private TypeReference fExtensionAttributeDef;
+	private TypeReference fCompilerGeneratedAttributeDef;
+	private TypeReference fStringBuilderTypeDef;
+	private TypeReference fMethodInfoTypeDef;
 	private TypeReference helperType;
-	private TypeReference stringBuilderType;
-	private TypeReference keyValuePairType;
-	private TypeReference pointerBaseType;
-	private TypeReference referenceBaseType;
-	private TypeReference convertibleType;
-	private TypeReference attributeMarkerType;
-	private TypeReference customAttributeType;
-	private TypeReference obsoleteAttributeType;
-	private TypeReference conditionalAttributeType;
-	private TypeReference flagsAttributeType;
-	private TypeReference typeOfMarkerType;
-	private TypeReference extensionAttributeType;
+	private TypeReference fExpressionTypeDef;
+	private TypeReference fExpressionOfTypeDef;
+	private TypeReference fFieldInfoTypeDef;
+	private TypeReference fParameterExpressionTypeDef;
+	private TypeReference fConstructorInfoTypeDef;
+	private TypeReference fParamArrayAttributeTypeDef;
+	private TypeReference fMarshalByRefObjTypeDef;
+	private TypeReference coClassAttributeType;
+	private TypeReference fMulticastDelegateTypeDef;
+	private TypeReference fDelegateTypeDef;
+	private TypeReference fFuncGenDelegateTypeDef;
+	private TypeReference fActionDelegateTypeDef;
 	private TypeReference parallelEnumerableType;
 	private TypeReference queryableEnumerableType;
-	private TypeReference lazyValueType;
-	private TypeReference taskValueType;
-	private TypeReference futureValueType;
-	private TypeReference arrayValueType;
-	private TypeReference delegateValueType;
-	private TypeReference arrayOfTypeType;
-	private TypeReference arrayOfStringType;
-	private TypeReference arrayOfObjectType;
+	private TypeReference iCollectionType;
+	private TypeReference typedReferenceType;
+	private TypeReference fLinqQueryableClass;
+	private TypeReference fLinqEnumerableClass;
+	private TypeReference fLinqParallelEnumerableClass;
+	private TypeReference fBaseAspectType;
+	private TypeReference overflowExceptionType;
+	private TypeReference clsCompliantAttributeType;
 	private TypeReference constraintMarkerType;
-	private TypeReference constraintBaseType;
+	private TypeReference dynamicAttributeType;
 	protected internal int typeIdCounter;
 	private TypeReference genericParamsAttribute;
 	private TypeReference requiresBaseClassAttribute;
@@ -90,140 +90,87 @@ public partial class OverloadResolver
 
 	#region Editable Properties
 
-	public TypeReference ArrayOfObjectType { get { return arrayOfObjectType; } set { arrayOfObjectType = value; } }
-	public TypeReference ArrayOfStringType { get { return arrayOfStringType; } set { arrayOfStringType = value; } }
-	public TypeReference ArrayOfTypeType { get { return arrayOfTypeType; } set { arrayOfTypeType = value; } }
-	public TypeReference Int32Type { get { return int32Type; } set { int32Type = value; } }
-	public TypeReference Int16Type { get { return int16Type; } set { int16Type = value; } }
+	public TypeReference ClsCompliantAttributeType { get { return clsCompliantAttributeType; } set { clsCompliantAttributeType = value; } }
+	public TypeReference OverflowExceptionType { get { return overflowExceptionType; } set { overflowExceptionType = value; } }
+	public TypeReference FBaseAspectType { get { return fBaseAspectType; } set { fBaseAspectType = value; } }
+	public TypeReference FByteTypeDef { get { return fByteTypeDef; } set { fByteTypeDef = value; } }
+	public TypeReference FSByteTypeDef { get { return fSByteTypeDef; } set { fSByteTypeDef = value; } }
 	public TypeReference UInt16Type { get { return uInt16Type; } set { uInt16Type = value; } }
-	public TypeReference Int64Type { get { return int64Type; } set { int64Type = value; } }
+	public TypeReference FInt16TypeDef { get { return fInt16TypeDef; } set { fInt16TypeDef = value; } }
 	public TypeReference UInt32Type { get { return uInt32Type; } set { uInt32Type = value; } }
-	public TypeReference Int32ValueType { get { return int32ValueType; } set { int32ValueType = value; } }
-	public TypeReference SingleType { get { return singleType; } set { singleType = value; } }
-	public TypeReference UInt64Type { get { return uInt64Type; } set { uInt64Type = value; } }
-	public TypeReference ObjectBaseType { get { return objectBaseType; } set { objectBaseType = value; } }
+	public TypeReference FInt32TypeDef { get { return fInt32TypeDef; } set { fInt32TypeDef = value; } }
+	public TypeReference FUInt64TypeDef { get { return fUInt64TypeDef; } set { fUInt64TypeDef = value; } }
+	public TypeReference FInt64TypeDef { get { return fInt64TypeDef; } set { fInt64TypeDef = value; } }
+	public TypeReference FSingleTypeDef { get { return fSingleTypeDef; } set { fSingleTypeDef = value; } }
 	public TypeReference DoubleType { get { return doubleType; } set { doubleType = value; } }
-	public TypeReference CommonNumericType { get { return commonNumericType; } set { commonNumericType = value; } }
-	public TypeReference CommonIntegerType { get { return commonIntegerType; } set { commonIntegerType = value; } }
+	public TypeReference FStringTypeDef { get { return fStringTypeDef; } set { fStringTypeDef = value; } }
+	public TypeReference FCharTypeDef { get { return fCharTypeDef; } set { fCharTypeDef = value; } }
 	public TypeReference IntPtrType { get { return intPtrType; } set { intPtrType = value; } }
 	public TypeReference UIntPtrType { get { return uIntPtrType; } set { uIntPtrType = value; } }
-	public TypeReference UnknownType { get { return unknownType; } set { unknownType = value; } }
-	public TypeReference CharType { get { return charType; } set { charType = value; } }
-	public TypeReference StringType { get { return stringType; } set { stringType = value; } }
-	public TypeReference BooleanType { get { return booleanType; } set { booleanType = value; } }
+	public TypeReference FObjectTypeDef { get { return fObjectTypeDef; } set { fObjectTypeDef = value; } }
+	public TypeReference FBooleanTypeDef { get { return fBooleanTypeDef; } set { fBooleanTypeDef = value; } }
+	public TypeReference FValueTypeDef { get { return fValueTypeDef; } set { fValueTypeDef = value; } }
+	public TypeReference FTypeTypeDef { get { return fTypeTypeDef; } set { fTypeTypeDef = value; } }
 	public TypeReference VoidType { get { return voidType; } set { voidType = value; } }
-	public TypeReference DecimalType { get { return decimalType; } set { decimalType = value; } }
-	public TypeReference AnonymousObjectType { get { return anonymousObjectType; } set { anonymousObjectType = value; } }
-	public TypeReference EnumBaseType { get { return enumBaseType; } set { enumBaseType = value; } }
-	public TypeReference ArrayBaseType { get { return arrayBaseType; } set { arrayBaseType = value; } }
-	public TypeReference DelegateBaseType { get { return delegateBaseType; } set { delegateBaseType = value; } }
-	public TypeReference ExceptionBaseType { get { return exceptionBaseType; } set { exceptionBaseType = value; } }
-	public TypeReference AttributeBaseType { get { return attributeBaseType; } set { attributeBaseType = value; } }
-	public TypeReference ValueTypeBaseType { get { return valueTypeBaseType; } set { valueTypeBaseType = value; } }
-	public TypeReference RecordBaseType { get { return recordBaseType; } set { recordBaseType = value; } }
-	public TypeReference DynamicTypeMarker { get { return dynamicTypeMarker; } set { dynamicTypeMarker = value; } }
-	public TypeReference TupleBaseType { get { return tupleBaseType; } set { tupleBaseType = value; } }
-	public TypeReference FutureBaseType { get { return futureBaseType; } set { futureBaseType = value; } }
+	public TypeReference FActivatorTypeDef { get { return fActivatorTypeDef; } set { fActivatorTypeDef = value; } }
+	public TypeReference FTArrayTypeDef { get { return fTArrayTypeDef; } set { fTArrayTypeDef = value; } }
+	public TypeReference FDefaultMemberTypeDef { get { return fDefaultMemberTypeDef; } set { fDefaultMemberTypeDef = value; } }
+	public TypeReference FObsoleteTypeDef { get { return fObsoleteTypeDef; } set { fObsoleteTypeDef = value; } }
+	public TypeReference FConditionalTypeDef { get { return fConditionalTypeDef; } set { fConditionalTypeDef = value; } }
+	public TypeReference FAttributeTypeDef { get { return fAttributeTypeDef; } set { fAttributeTypeDef = value; } }
+	public TypeReference FSecurityAttributeTypeDef { get { return fSecurityAttributeTypeDef; } set { fSecurityAttributeTypeDef = value; } }
+	public TypeReference FSecurityActionTypeDef { get { return fSecurityActionTypeDef; } set { fSecurityActionTypeDef = value; } }
+	public TypeReference FDebuggableAttributeTypeDef { get { return fDebuggableAttributeTypeDef; } set { fDebuggableAttributeTypeDef = value; } }
+	public TypeReference FAttributeUsageAttributeTypeDef { get { return fAttributeUsageAttributeTypeDef; } set { fAttributeUsageAttributeTypeDef = value; } }
+	public TypeReference FFlagsAttributeTypeDef { get { return fFlagsAttributeTypeDef; } set { fFlagsAttributeTypeDef = value; } }
+	public TypeReference FIEnumerableTypeDef { get { return fIEnumerableTypeDef; } set { fIEnumerableTypeDef = value; } }
 	public TypeReference SequenceType { get { return sequenceType; } set { sequenceType = value; } }
-	public TypeReference EnumerableType { get { return enumerableType; } set { enumerableType = value; } }
-	public TypeReference QueryableSequenceType { get { return queryableSequenceType; } set { queryableSequenceType = value; } }
-	public TypeReference ParallelSequenceType { get { return parallelSequenceType; } set { parallelSequenceType = value; } }
-	public TypeReference NullableBaseType { get { return nullableBaseType; } set { nullableBaseType = value; } }
+	public TypeReference FIEnumeratorTypeDef { get { return fIEnumeratorTypeDef; } set { fIEnumeratorTypeDef = value; } }
+	public TypeReference FIEnumeratorOfTypeDef { get { return fIEnumeratorOfTypeDef; } set { fIEnumeratorOfTypeDef = value; } }
+	public TypeReference FNotImplementedException { get { return fNotImplementedException; } set { fNotImplementedException = value; } }
+	public TypeReference FIDisposableTypeDef { get { return fIDisposableTypeDef; } set { fIDisposableTypeDef = value; } }
 	public TypeReference NullableTypeMarker { get { return nullableTypeMarker; } set { nullableTypeMarker = value; } }
-	public TypeReference LazyBaseType { get { return lazyBaseType; } set { lazyBaseType = value; } }
-	public TypeReference TaskBaseType { get { return taskBaseType; } set { taskBaseType = value; } }
-	public TypeReference ComparableType { get { return comparableType; } set { comparableType = value; } }
-	public TypeReference DisposableType { get { return disposableType; } set { disposableType = value; } }
-	public TypeReference EnumeratorType { get { return enumeratorType; } set { enumeratorType = value; } }
-	public TypeReference ActionType { get { return actionType; } set { actionType = value; } }
-	public TypeReference FuncType { get { return funcType; } set { funcType = value; } }
+	public TypeReference FExceptionTypeDef { get { return fExceptionTypeDef; } set { fExceptionTypeDef = value; } }
+	public TypeReference FICollectionOfTypeDef { get { return fICollectionOfTypeDef; } set { fICollectionOfTypeDef = value; } }
+	public TypeReference FIListOfTypeDef { get { return fIListOfTypeDef; } set { fIListOfTypeDef = value; } }
+	public TypeReference FExtensionAttributeDef { get { return fExtensionAttributeDef; } set { fExtensionAttributeDef = value; } }
+	public TypeReference FCompilerGeneratedAttributeDef { get { return fCompilerGeneratedAttributeDef; } set { fCompilerGeneratedAttributeDef = value; } }
+	public TypeReference FStringBuilderTypeDef { get { return fStringBuilderTypeDef; } set { fStringBuilderTypeDef = value; } }
+	public TypeReference FMethodInfoTypeDef { get { return fMethodInfoTypeDef; } set { fMethodInfoTypeDef = value; } }
 	public TypeReference HelperType { get { return helperType; } set { helperType = value; } }
-	public TypeReference StringBuilderType { get { return stringBuilderType; } set { stringBuilderType = value; } }
-	public TypeReference KeyValuePairType { get { return keyValuePairType; } set { keyValuePairType = value; } }
-	public TypeReference PointerBaseType { get { return pointerBaseType; } set { pointerBaseType = value; } }
-	public TypeReference ReferenceBaseType { get { return referenceBaseType; } set { referenceBaseType = value; } }
-	public TypeReference ConvertibleType { get { return convertibleType; } set { convertibleType = value; } }
-	public TypeReference AttributeMarkerType { get { return attributeMarkerType; } set { attributeMarkerType = value; } }
-	public TypeReference CustomAttributeType { get { return customAttributeType; } set { customAttributeType = value; } }
-	public TypeReference ObsoleteAttributeType { get { return obsoleteAttributeType; } set { obsoleteAttributeType = value; } }
-	public TypeReference ConditionalAttributeType { get { return conditionalAttributeType; } set { conditionalAttributeType = value; } }
-	public TypeReference FlagsAttributeType { get { return flagsAttributeType; } set { flagsAttributeType = value; } }
-	public TypeReference TypeOfMarkerType { get { return typeOfMarkerType; } set { typeOfMarkerType = value; } }
-	public TypeReference ExtensionAttributeType { get { return extensionAttributeType; } set { extensionAttributeType = value; } }
+	public TypeReference FExpressionTypeDef { get { return fExpressionTypeDef; } set { fExpressionTypeDef = value; } }
+	public TypeReference FExpressionOfTypeDef { get { return fExpressionOfTypeDef; } set { fExpressionOfTypeDef = value; } }
+	public TypeReference FFieldInfoTypeDef { get { return fFieldInfoTypeDef; } set { fFieldInfoTypeDef = value; } }
+	public TypeReference FParameterExpressionTypeDef { get { return fParameterExpressionTypeDef; } set { fParameterExpressionTypeDef = value; } }
+	public TypeReference FConstructorInfoTypeDef { get { return fConstructorInfoTypeDef; } set { fConstructorInfoTypeDef = value; } }
+	public TypeReference FParamArrayAttributeTypeDef { get { return fParamArrayAttributeTypeDef; } set { fParamArrayAttributeTypeDef = value; } }
+	public TypeReference FMarshalByRefObjTypeDef { get { return fMarshalByRefObjTypeDef; } set { fMarshalByRefObjTypeDef = value; } }
+	public TypeReference CoClassAttributeType { get { return coClassAttributeType; } set { coClassAttributeType = value; } }
+	public TypeReference FMulticastDelegateTypeDef { get { return fMulticastDelegateTypeDef; } set { fMulticastDelegateTypeDef = value; } }
+	public TypeReference FDelegateTypeDef { get { return fDelegateTypeDef; } set { fDelegateTypeDef = value; } }
+	public TypeReference FFuncGenDelegateTypeDef { get { return fFuncGenDelegateTypeDef; } set { fFuncGenDelegateTypeDef = value; } }
+	public TypeReference FActionDelegateTypeDef { get { return fActionDelegateTypeDef; } set { fActionDelegateTypeDef = value; } }
 	public TypeReference ParallelEnumerableType { get { return parallelEnumerableType; } set { parallelEnumerableType = value; } }
 	public TypeReference QueryableEnumerableType { get { return queryableEnumerableType; } set { queryableEnumerableType = value; } }
-	public TypeReference LazyValueType { get { return lazyValueType; } set { lazyValueType = value; } }
-	public TypeReference TaskValueType { get { return taskValueType; } set { taskValueType = value; } }
-	public TypeReference FutureValueType { get { return futureValueType; } set { futureValueType = value; } }
-	public TypeReference ArrayValueType { get { return arrayValueType; } set { arrayValueType = value; } }
-	public TypeReference DelegateValueType { get { return delegateValueType; } set { delegateValueType = value; } }
+	public TypeReference ICollectionType { get { return iCollectionType; } set { iCollectionType = value; } }
+	public TypeReference TypedReferenceType { get { return typedReferenceType; } set { typedReferenceType = value; } }
+	public TypeReference FLinqQueryableClass { get { return fLinqQueryableClass; } set { fLinqQueryableClass = value; } }
+	public TypeReference FLinqEnumerableClass { get { return fLinqEnumerableClass; } set { fLinqEnumerableClass = value; } }
+	public TypeReference FLinqParallelEnumerableClass { get { return fLinqParallelEnumerableClass; } set { fLinqParallelEnumerableClass = value; } }
 	public TypeReference ConstraintMarkerType { get { return constraintMarkerType; } set { constraintMarkerType = value; } }
-	public TypeReference ConstraintBaseType { get { return constraintBaseType; } set { constraintBaseType = value; } }
+	public TypeReference DynamicAttributeType { get { return dynamicAttributeType; } set { dynamicAttributeType = value; } }
 
-	// The same built-in types under the names the code model's provider (a subclass) gives them;
-	// each one is the property CompilerProject.InitializeSystemTypes fills with the same system type
-	// (FByteTypeDef and Int32Type both hold SYSTEM.BYTE).
-	public TypeReference FByteTypeDef { get { return Int32Type; } set { Int32Type = value; } }
-	public TypeReference FBooleanTypeDef { get { return CharType; } set { CharType = value; } }
-	public TypeReference FCharTypeDef { get { return CommonIntegerType; } set { CommonIntegerType = value; } }
-	public TypeReference FStringTypeDef { get { return CommonNumericType; } set { CommonNumericType = value; } }
-	public TypeReference FSByteTypeDef { get { return Int16Type; } set { Int16Type = value; } }
-	public TypeReference FInt16TypeDef { get { return Int64Type; } set { Int64Type = value; } }
+	// The same built-in types under the names the code model's provider (a subclass) gives them.
 	public TypeReference FUInt16TypeDef { get { return UInt16Type; } set { UInt16Type = value; } }
-	public TypeReference FInt32TypeDef { get { return Int32ValueType; } set { Int32ValueType = value; } }
 	public TypeReference FUInt32TypeDef { get { return UInt32Type; } set { UInt32Type = value; } }
-	public TypeReference FInt64TypeDef { get { return UInt64Type; } set { UInt64Type = value; } }
-	public TypeReference FUInt64TypeDef { get { return SingleType; } set { SingleType = value; } }
-	public TypeReference FSingleTypeDef { get { return ObjectBaseType; } set { ObjectBaseType = value; } }
 	public TypeReference FDoubleTypeDef { get { return DoubleType; } set { DoubleType = value; } }
 	public TypeReference FIntPtrTypeDef { get { return IntPtrType; } set { IntPtrType = value; } }
 	public TypeReference FUIntPtrTypeDef { get { return UIntPtrType; } set { UIntPtrType = value; } }
-	public TypeReference FObjectTypeDef { get { return UnknownType; } set { UnknownType = value; } }
 	public TypeReference FNullableTypeDef { get { return NullableTypeMarker; } set { NullableTypeMarker = value; } }
-	public TypeReference FActivatorTypeDef { get { return DecimalType; } set { DecimalType = value; } }
-	public TypeReference FTArrayTypeDef { get { return AnonymousObjectType; } set { AnonymousObjectType = value; } }
-	public TypeReference FFlagsAttributeTypeDef { get { return TupleBaseType; } set { TupleBaseType = value; } }
-	public TypeReference FDefaultMemberTypeDef { get { return EnumBaseType; } set { EnumBaseType = value; } }
-	public TypeReference FObsoleteTypeDef { get { return ArrayBaseType; } set { ArrayBaseType = value; } }
-	public TypeReference FConditionalTypeDef { get { return DelegateBaseType; } set { DelegateBaseType = value; } }
-	public TypeReference FAttributeTypeDef { get { return ExceptionBaseType; } set { ExceptionBaseType = value; } }
-	public TypeReference FSecurityAttributeTypeDef { get { return AttributeBaseType; } set { AttributeBaseType = value; } }
-	public TypeReference FDebuggableAttributeTypeDef { get { return RecordBaseType; } set { RecordBaseType = value; } }
-	public TypeReference FSecurityActionTypeDef { get { return ValueTypeBaseType; } set { ValueTypeBaseType = value; } }
-	public TypeReference FAttributeUsageAttributeTypeDef { get { return DynamicTypeMarker; } set { DynamicTypeMarker = value; } }
-	public TypeReference FValueTypeDef { get { return StringType; } set { StringType = value; } }
-	public TypeReference FTypeTypeDef { get { return BooleanType; } set { BooleanType = value; } }
 	public TypeReference FVoidType { get { return VoidType; } set { VoidType = value; } }
-	public TypeReference FIEnumerableTypeDef { get { return FutureBaseType; } set { FutureBaseType = value; } }
 	public TypeReference FIEnumerableOfTypeDef { get { return SequenceType; } set { SequenceType = value; } }
-	public TypeReference FIListOfTypeDef { get { return ComparableType; } set { ComparableType = value; } }
-	public TypeReference FICollectionOfTypeDef { get { return TaskBaseType; } set { TaskBaseType = value; } }
-	public TypeReference FIEnumeratorTypeDef { get { return EnumerableType; } set { EnumerableType = value; } }
-	public TypeReference FIEnumeratorOfTypeDef { get { return QueryableSequenceType; } set { QueryableSequenceType = value; } }
-	public TypeReference FNotImplementedException { get { return ParallelSequenceType; } set { ParallelSequenceType = value; } }
-	public TypeReference FExceptionTypeDef { get { return LazyBaseType; } set { LazyBaseType = value; } }
-	public TypeReference FIDisposableTypeDef { get { return NullableBaseType; } set { NullableBaseType = value; } }
-	public TypeReference FExtensionAttributeDef { get { return DisposableType; } set { DisposableType = value; } }
-	public TypeReference FCompilerGeneratedAttributeDef { get { return EnumeratorType; } set { EnumeratorType = value; } }
-	public TypeReference FStringBuilderTypeDef { get { return ActionType; } set { ActionType = value; } }
-	public TypeReference FMethodInfoTypeDef { get { return FuncType; } set { FuncType = value; } }
-	public TypeReference FExpressionTypeDef { get { return StringBuilderType; } set { StringBuilderType = value; } }
-	public TypeReference FExpressionOfTypeDef { get { return KeyValuePairType; } set { KeyValuePairType = value; } }
-	public TypeReference FParameterExpressionTypeDef { get { return ReferenceBaseType; } set { ReferenceBaseType = value; } }
-	public TypeReference FFieldInfoTypeDef { get { return PointerBaseType; } set { PointerBaseType = value; } }
-	public TypeReference FConstructorInfoTypeDef { get { return ConvertibleType; } set { ConvertibleType = value; } }
-	public TypeReference FParamArrayAttributeTypeDef { get { return AttributeMarkerType; } set { AttributeMarkerType = value; } }
-	public TypeReference FMarshalByRefObjTypeDef { get { return CustomAttributeType; } set { CustomAttributeType = value; } }
-	public TypeReference FMulticastDelegateTypeDef { get { return ConditionalAttributeType; } set { ConditionalAttributeType = value; } }
-	public TypeReference FDelegateTypeDef { get { return FlagsAttributeType; } set { FlagsAttributeType = value; } }
-	public TypeReference FFuncGenDelegateTypeDef { get { return TypeOfMarkerType; } set { TypeOfMarkerType = value; } }
-	public TypeReference FActionDelegateTypeDef { get { return ExtensionAttributeType; } set { ExtensionAttributeType = value; } }
 	public TypeReference IParallelEnumerable { get { return ParallelEnumerableType; } set { ParallelEnumerableType = value; } }
 	public TypeReference IQueryable { get { return QueryableEnumerableType; } set { QueryableEnumerableType = value; } }
-	public TypeReference FLinqQueryableClass { get { return FutureValueType; } set { FutureValueType = value; } }
-	public TypeReference FLinqEnumerableClass { get { return ArrayValueType; } set { ArrayValueType = value; } }
-	public TypeReference FLinqParallelEnumerableClass { get { return DelegateValueType; } set { DelegateValueType = value; } }
-	public TypeReference FBaseAspectType { get { return ArrayOfTypeType; } set { ArrayOfTypeType = value; } }
 
 	#endregion
 
@@ -256,16 +203,16 @@ public partial class OverloadResolver
 		switch (imax)
 		{
 			case 4: return UInt32Type;
-			case 3: return Int32ValueType;
+			case 3: return FInt32TypeDef;
 
 			case 6: return UInt32Type;
-			case 5: return Int32ValueType;
+			case 5: return FInt32TypeDef;
 
 			case 8: return UInt32Type;
-			case 7: return Int32ValueType;
+			case 7: return FInt32TypeDef;
 
-			case 10: return SingleType;
-			case 9: return UInt64Type;
+			case 10: return FUInt64TypeDef;
+			case 9: return FInt64TypeDef;
 
 			case 15: return IntPtrType;
 			case 16: return UIntPtrType;
@@ -724,7 +671,7 @@ public partial class OverloadResolver
 				return new SequenceType(this, SequenceType, instantiated[0]);
 			}
 			if (SiteValidator.IsNullable) return new NullableType(this, NullableTypeMarker, instantiated[0]);
-			if (SiteValidator.IsFuture) return new FutureType(this, TypeOfMarkerType, instantiated[0]);
+			if (SiteValidator.IsFuture) return new FutureType(this, FFuncGenDelegateTypeDef, instantiated[0]);
 			return InstantiateInterface(SiteValidator.GenericType, instantiated);
 		}
 		return SiteValidator;
@@ -889,7 +836,7 @@ public partial class OverloadResolver
 		// sequences.
 		if (Arguments.IsSetConstructor)
 		{
-			if (TargetType == AnonymousObjectType || TargetType.IsArray || TargetType.Kind == TypeKind.GenericInstance && TargetType.GenInstType == SequenceType)
+			if (TargetType == FTArrayTypeDef || TargetType.IsArray || TargetType.Kind == TypeKind.GenericInstance && TargetType.GenInstType == SequenceType)
 				return false;
 			if (TargetType.IsSet <= 0)
 				return false;
@@ -914,7 +861,7 @@ public partial class OverloadResolver
 			}
 			return true;
 		}
-		if (TargetType == AnonymousObjectType)
+		if (TargetType == FTArrayTypeDef)
 			return true;
 		if (TargetType.Kind == TypeKind.GenericInstance && TargetType.GenInstType == SequenceType)
 			TargetType = TargetType.GetGenInstParam(0).GetAsSimpleArray();
@@ -922,9 +869,9 @@ public partial class OverloadResolver
 		{
 			if (Arguments.Type != null && IsCompatibleWith(TargetType, Arguments.Type, GenericArgs))
 				return true;
-			if (IsCompatibleWith(TargetType, UnknownType.GetAsSimpleArray(), GenericArgs))
+			if (IsCompatibleWith(TargetType, FObjectTypeDef.GetAsSimpleArray(), GenericArgs))
 				return true;
-			return IsCompatibleWith(TargetType, AnonymousObjectType, GenericArgs);
+			return IsCompatibleWith(TargetType, FTArrayTypeDef, GenericArgs);
 		}
 		for (int i = 0; i < Arguments.Count; i++)
 		{
@@ -1077,11 +1024,11 @@ public partial class OverloadResolver
 			case ValueKind.Statement:
 				return GetArgumentType(ContextReference, ((BlockNode)Expression).ResultExpression);
 			case ValueKind.CharLiteral:
-				return charType;
+				return fBooleanTypeDef;
 			case ValueKind.AssignOperator:
 				return ((AssignOpNode)Expression).Type;
 			case ValueKind.IntegerLiteral:
-				return int32ValueType;
+				return fInt32TypeDef;
 			case ValueKind.MethodAddress:
 				if ((Expression as MethodCallNode).Target != null)
 					return null;
@@ -1116,7 +1063,7 @@ public partial class OverloadResolver
 				{
 					if ((Expression as ArgumentsNode).Count == result.ArrayDim)
 						return result.SubType;
-					return anonymousObjectType;
+					return fTArrayTypeDef;
 				}
 				return null;
 			case ValueKind.Conditional:
@@ -1131,14 +1078,14 @@ public partial class OverloadResolver
 			case ValueKind.Unary:
 				return (Expression as UnaryNode).Type;
 			case ValueKind.TypeCheck:
-				return booleanType;
+				return fTypeTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
 			case ValueKind.Constant:
 				if ((Expression as ConstantInitializer).Value == null)
 					return null;
 				if ((Expression as ConstantInitializer).Value.Kind == 201)
-					return booleanType;
+					return fTypeTypeDef;
 				return (Expression as ConstantInitializer).Value.DeclaredType;
 			case ValueKind.Call:
 				ExpressionRef callRef = Expression as ExpressionRef;
@@ -1158,15 +1105,15 @@ public partial class OverloadResolver
 			case ValueKind.NewArray:
 				return ((ArrayAccessNode)Expression).Type;
 			case ValueKind.CharCode:
-				return charType;
+				return fBooleanTypeDef;
 			case ValueKind.Ordinal:
-				return int32ValueType;
+				return fInt32TypeDef;
 			case ValueKind.FuncValue:
-				return funcType;
+				return fMethodInfoTypeDef;
 			case ValueKind.PointerValue:
-				return pointerBaseType;
+				return fFieldInfoTypeDef;
 			case ValueKind.ConvertibleValue:
-				return convertibleType;
+				return fConstructorInfoTypeDef;
 			default:
 				return GetExtendedTypeNo(ContextReference, Expression);
 		}
@@ -1213,9 +1160,9 @@ public partial class OverloadResolver
 		if (ParamType == null || IsCompatibleWith2 == null)
 			return false;
 		if (IsCompatibleWith2.IsDynamic)
-			IsCompatibleWith2 = IsCompatibleWith2.Resolver.UnknownType;
+			IsCompatibleWith2 = IsCompatibleWith2.Resolver.FObjectTypeDef;
 		if (ParamType.IsDynamic)
-			ParamType = ParamType.Resolver.UnknownType;
+			ParamType = ParamType.Resolver.FObjectTypeDef;
 		if (ParamType.IsIntegerRange)
 			ParamType = ((IntegerSubrangeType)ParamType).SubType;
 		if (IsCompatibleWith2.IsIntegerRange)
@@ -1238,7 +1185,7 @@ public partial class OverloadResolver
 			return true;
 		if (IsCompatibleWith2.Kind == TypeKind.Array && ParamType.Kind == TypeKind.GenericInstance)
 		{
-			if (Compare(ParamType.GenInstType, ComparableType, false) || Compare(ParamType.GenInstType, SequenceType, false))
+			if (Compare(ParamType.GenInstType, FIListOfTypeDef, false) || Compare(ParamType.GenInstType, SequenceType, false))
 			{
 				if (ParamType.GetGenInstParam(0).IsCompatibleWith(IsCompatibleWith2.SubType, Tags))
 					return true;
@@ -1252,7 +1199,7 @@ public partial class OverloadResolver
 			return true;
 		if (ParamType.IsUnmanagedPtr && IsCompatibleWith2.IsUnmanagedPtr && IsCompatibleWith(ParamType.SubType, IsCompatibleWith2.SubType, Tags))
 			return true;
-		if (ParamType == anonymousObjectType && IsCompatibleWith2.IsArray && !IsCompatibleWith2.IsValueType)
+		if (ParamType == fTArrayTypeDef && IsCompatibleWith2.IsArray && !IsCompatibleWith2.IsValueType)
 			return true;
 		if (ParamType.Kind == TypeKind.GenericParameter && IsCompatibleWith2.Kind == TypeKind.GenericParameter && IsConstrainedTo(ParamType, IsCompatibleWith2))
 			return true;
@@ -1262,7 +1209,7 @@ public partial class OverloadResolver
 		{
 			// Implicit conversion operators are tried last, and only when widening is allowed.
 			// Code 2 also tries a conversion to CommonNumericType.
-			if (HasImplicitConversion(ParamType, IsCompatibleWith2) || rightCode == 2 && HasImplicitConversion(ParamType, CommonNumericType))
+			if (HasImplicitConversion(ParamType, IsCompatibleWith2) || rightCode == 2 && HasImplicitConversion(ParamType, FStringTypeDef))
 				return true;
 		}
 		return false;
@@ -1346,26 +1293,26 @@ public partial class OverloadResolver
 
 	public bool IsBooleanOrInteger(TypeReference type)
 	{
-		return type == charType || Helpers.IsIntegerKind(type.TypeCode);
+		return type == fBooleanTypeDef || Helpers.IsIntegerKind(type.TypeCode);
 	}
 
 	public TypeReference GetPrimitiveType(byte code)
 	{
 		switch (code)
 		{
-			case 4: return int32Type;
-			case 3: return int16Type;
+			case 4: return fByteTypeDef;
+			case 3: return fSByteTypeDef;
 			case 6: return uInt16Type;
-			case 5: return int64Type;
+			case 5: return fInt16TypeDef;
 			case 8: return uInt32Type;
-			case 7: return int32ValueType;
-			case 10: return singleType;
-			case 9: return uInt64Type;
-			case 11: return objectBaseType;
+			case 7: return fInt32TypeDef;
+			case 10: return fUInt64TypeDef;
+			case 9: return fInt64TypeDef;
+			case 11: return fSingleTypeDef;
 			case 12: return doubleType;
-			case 13: return commonNumericType;
-			case 2: return commonIntegerType;
-			case 1: return charType;
+			case 13: return fStringTypeDef;
+			case 2: return fCharTypeDef;
+			case 1: return fBooleanTypeDef;
 			case 15: return intPtrType;
 			case 16: return uIntPtrType;
 			default: return null;
@@ -1584,7 +1531,7 @@ public partial class OverloadResolver
 				if (argument.ValueKind == ValueKind.Nil && ((LiteralNode)argument).LiteralType == null
 					|| argument.ValueKind == ValueKind.Constant && ((ConstantInitializer)argument).Value.Kind == 0)
 				{
-					if (Compare(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, UnknownType, false))
+					if (Compare(Procs.GetItem(ii).GetParameter(FoundTag[ii][i]).Type, FObjectTypeDef, false))
 						continue;
 					matched = false;
 					break;
@@ -2029,9 +1976,9 @@ public partial class OverloadResolver
 			Reference = GetAnonymousValueType(Context, item);
 			// For an anonymous method, the KeyValuePair type argument is unwrapped first, so that
 			// its Invoke result can be compared.
-			if (match1.Kind == TypeKind.GenericInstance && Compare(match1.GenInstType, KeyValuePairType, false, null, false))
+			if (match1.Kind == TypeKind.GenericInstance && Compare(match1.GenInstType, FExpressionOfTypeDef, false, null, false))
 				match1 = match1.GetGenInstParam(0);
-			if (match2.Kind == TypeKind.GenericInstance && Compare(match2.GenInstType, KeyValuePairType, false, null, false))
+			if (match2.Kind == TypeKind.GenericInstance && Compare(match2.GenInstType, FExpressionOfTypeDef, false, null, false))
 				match2 = match2.GetGenInstParam(0);
 
 			MethodSymbol m1 = GetInvokeMethod(match1);
@@ -2063,8 +2010,8 @@ public partial class OverloadResolver
 			&& item.ValueKind == ValueKind.Constant
 			&& ((ConstantInitializer)item).Value.IsIntegral)
 		{
-			bool match1IsNative = Compare(match1, Int32ValueType, false, null, false) || Compare(match1, UInt32Type, false, null, false);
-			bool match2IsNative = Compare(match2, Int32ValueType, false, null, false) || Compare(match2, UInt32Type, false, null, false);
+			bool match1IsNative = Compare(match1, FInt32TypeDef, false, null, false) || Compare(match1, UInt32Type, false, null, false);
+			bool match2IsNative = Compare(match2, FInt32TypeDef, false, null, false) || Compare(match2, UInt32Type, false, null, false);
 
 			if (match1IsNative)
 			{
@@ -2495,11 +2442,11 @@ public partial class OverloadResolver
 		MemberEntry[] members = null;
 		while (current != null)
 		{
-			if (arrayOfTypeType == null)
+			if (fBaseAspectType == null)
 				break;
 			// Scanning for member attributes stops at the first type in the parent chain that is
 			// not compatible with arrayOfTypeType.
-			if (!arrayOfTypeType.IsCompatibleWith(current, null))
+			if (!fBaseAspectType.IsCompatibleWith(current, null))
 				return;
 			current.GetMembers(ref members);
 			if (members != null)
@@ -2684,22 +2631,22 @@ public partial class OverloadResolver
 		if (range.LowValue >= 0L)
 		{
 			if (range.HighValue <= 255L)
-				result = Int32Type;
+				result = FByteTypeDef;
 			else if (range.HighValue <= 65535L)
 				result = UInt16Type;
 			else if (range.HighValue <= 4294967295L)
 				result = UInt32Type;
 			else
-				result = UInt64Type;
+				result = FInt64TypeDef;
 		}
 		else if (range.LowValue >= -128L && range.HighValue <= 127L)
-			result = Int16Type;
+			result = FSByteTypeDef;
 		else if (range.LowValue >= -32768L && range.HighValue <= 32767L)
-			result = Int64Type;
+			result = FInt16TypeDef;
 		else if (range.LowValue >= -2147483648L && range.HighValue <= 2147483647L)
-			result = Int32ValueType;
+			result = FInt32TypeDef;
 		else
-			result = UInt64Type;
+			result = FInt64TypeDef;
 		range.OrdinalType = result;
 	}
 
@@ -2749,7 +2696,7 @@ public partial class OverloadResolver
 		}
 		// Unrelated item types fall back to UnknownType.
 		if (result == null)
-			return UnknownType;
+			return FObjectTypeDef;
 		if (result.IsValueType)
 		{
 			if (nullable)
@@ -2780,9 +2727,9 @@ public partial class OverloadResolver
 			return null;
 		// An integer mixed with CommonNumericType widens to CommonNumericType. A float mixed with
 		// an ordinal stays the float. Two floats keep the higher code.
-		if (Compare(left, CommonNumericType, false) && Compare(right, CommonIntegerType, false)
-			|| Compare(right, CommonNumericType, false) && Compare(left, CommonIntegerType, false))
-			return CommonNumericType;
+		if (Compare(left, FStringTypeDef, false) && Compare(right, FCharTypeDef, false)
+			|| Compare(right, FStringTypeDef, false) && Compare(left, FCharTypeDef, false))
+			return FStringTypeDef;
 		if (Helpers.IsFloatKind(left.TypeCode) && Helpers.IsIntegerKind(right.TypeCode))
 			return left;
 		if (Helpers.IsFloatKind(left.TypeCode) && Helpers.IsFloatKind(right.TypeCode))
@@ -2818,7 +2765,7 @@ public partial class OverloadResolver
 					return right;
 			}
 		}
-		return UnknownType;
+		return FObjectTypeDef;
 	}
 
 	/// <summary>

@@ -952,7 +952,7 @@ internal static class TypeParser
 
             case TokenKind.Future:
             {
-                if (context.Host.IsParallelSupported == false || context.Host.TypeOfMarkerType == null || context.Host.ExtensionAttributeType == null)
+                if (context.Host.IsParallelSupported == false || context.Host.FFuncGenDelegateTypeDef == null || context.Host.FActionDelegateTypeDef == null)
                 {
                     context.Host.ReportError(context.Unit, OpCode.RequiredTypeMissing, "System.Func<TResult>/System.Action");
                     context.Host.HasFatalError = true;
@@ -976,11 +976,11 @@ internal static class TypeParser
                 }
                 if (temp == context.Host.VoidType)
                 {
-                    wrapper = new FutureType(context.Host, context.Host.ExtensionAttributeType, null);
+                    wrapper = new FutureType(context.Host, context.Host.FActionDelegateTypeDef, null);
                 }
                 else
                 {
-                    wrapper = new FutureType(context.Host, context.Host.TypeOfMarkerType, temp);
+                    wrapper = new FutureType(context.Host, context.Host.FFuncGenDelegateTypeDef, temp);
                 }
                 wrapper.Unit = context.Unit;
                 context.Unit.Tokenizer.FillPosition(wrapper.Position);
@@ -2186,7 +2186,7 @@ internal static class TypeParser
         }
         ItemRecord valueField = enumType.AddValueField();
         valueField.SetName("value__", "VALUE__");
-        valueField.Sig = context.Host.Int32ValueType;
+        valueField.Sig = context.Host.FInt32TypeDef;
         valueField.IsStatic = false;
         valueField.Visibility = MemberVisibility.Public;
         valueField.Sealed = true;
@@ -2327,7 +2327,7 @@ internal static class TypeParser
         method.Body = new BlockNode2((ElementBase2)null);
         SymbolDefinition parameter = method.Signature.AddParameter();
         parameter.Initialize("object", "OBJECT");
-        parameter.Type = context.Host.UnknownType;
+        parameter.Type = context.Host.FObjectTypeDef;
         parameter = method.Signature.AddParameter();
         parameter.Initialize("method", "METHOD");
         parameter.Type = context.Host.IntPtrType;
@@ -2339,7 +2339,7 @@ internal static class TypeParser
         method.Signature.Assign(delegateType.MethodAt(0).Signature);
         method.Signature.ReturnType = TypeResolver.LookupTypeInContext(context, "System.IAsyncResult", "SYSTEM.IASYNCRESULT", null);
         CompilerProject.AddParameter(method, "callback", "CALLBACK", TypeResolver.LookupTypeInContext(context, "System.AsyncCallback", "SYSTEM.ASYNCCALLBACK", null), ParameterKind.Positional);
-        CompilerProject.AddParameter(method, "object", "OBJECT", context.Host.UnknownType, ParameterKind.Positional);
+        CompilerProject.AddParameter(method, "object", "OBJECT", context.Host.FObjectTypeDef, ParameterKind.Positional);
         method.IsUnsafe = true;
         method = CompilerProject.AddMethod(delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Normal, false, Visibility.Public);
         method.Body = new BlockNode2((ElementBase2)null);

@@ -178,7 +178,7 @@ internal partial class ExpressionResolver
 
         // A generic instance compatible with StringBuilderType and having exactly one argument is
         // unwrapped to that argument before the Invoke method is looked up.
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
+        if (ascope.FExpressionTypeDef is not null && ascope.FExpressionTypeDef.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
             contextType = contextType.GetGenInstParam(0);
 
         var invokeMethod = OverloadResolver.GetInvokeMethod(ascope.InstantiateGenerics(containerType, typeParameters, contextType));
@@ -271,7 +271,7 @@ internal partial class ExpressionResolver
         }
 
         var unwrapped = false;
-        if (ascope.StringBuilderType is not null && ascope.StringBuilderType.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
+        if (ascope.FExpressionTypeDef is not null && ascope.FExpressionTypeDef.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
         {
             unwrapped = true;
             contextType = contextType.GetGenInstParam(0);
@@ -397,7 +397,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         // returns do not restart the merge.
         type = this.scope.Host.FindCommonSuperType(this.resultType, type);
         if (type == null)
-            this.resultType = this.scope.Host.UnknownType;
+            this.resultType = this.scope.Host.FObjectTypeDef;
         else
             this.resultType = type;
     }
@@ -598,10 +598,10 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             {
                 type = sequence.GenericArguments[0];
             }
-            else if (this.scope.Host.FutureBaseType.IsCompatibleWith(type, null) == true)
+            else if (this.scope.Host.FIEnumerableTypeDef.IsCompatibleWith(type, null) == true)
             {
                 this.scope.Host.ReportError(node.Guard, OpCode.ForInOnFuture, "");
-                type = this.scope.Host.UnknownType;
+                type = this.scope.Host.FObjectTypeDef;
                 this.scope.Host.HasFatalError = true;
             }
             else

@@ -57,18 +57,18 @@ internal class TypeSynthesizer
 		MethodDefinition method = CompilerProject.AddMethod( type, "GetHashCode", "GETHASHCODE", MethodKind2.Method, false, Visibility.Public );
 		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
-		method.Signature.Result = project.Int32ValueType;
+		method.Signature.Result = project.FInt32TypeDef;
 		method.Body = new BlockNode2( (ElementBase2)null );
 		assign = new AssignNode( method.Body );
 		((BlockNode2)method.Body).Add( assign );
-		assign.Value = new ValueLiteral( project.Int32ValueType, 0 );
+		assign.Value = new ValueLiteral( project.FInt32TypeDef, 0 );
 		assign.Target = new DefaultValueNode();
 
 		// Gathers the GETHASHCODE overloads of the root type and keeps only the parameterless
 		// ones. The loop runs backwards so that RemoveAt does not shift entries it has yet to
 		// visit.
 		MethodList candidates = new MethodList();
-		project.UnknownType.GetMethods( LookupOptions.All, "GETHASHCODE", candidates );
+		project.FObjectTypeDef.GetMethods( LookupOptions.All, "GETHASHCODE", candidates );
 		for ( int i = candidates.Count - 1; i >= 0; i-- )
 		{
 			if ( candidates.GetMethod( i ).ParameterCount != 0 )
@@ -83,7 +83,7 @@ internal class TypeSynthesizer
 			// exist or this lookup fails.
 			call.Method = candidates.GetMethod( 0 );
 			call.Self = new ParamRefNode( field, new NullExpression() );
-			call.ResultType = project.Int32ValueType;
+			call.ResultType = project.FInt32TypeDef;
 			call.Kind = CallKind.Resolved;
 			assign = new AssignNode( method.Body );
 			assign.Value = new BinaryNode( new DefaultValueNode(), call, call.ResultType, BinaryOperator.Xor );
@@ -98,7 +98,7 @@ internal class TypeSynthesizer
 			{
 				check = new ExprNodeC( method.Body );
 				check.ThenStatement = assign;
-				check.Condition = new UnaryNode( call.Self, project.CharType, UnaryOperator.IsAssigned );
+				check.Condition = new UnaryNode( call.Self, project.FBooleanTypeDef, UnaryOperator.IsAssigned );
 				((BlockNode2)method.Body).Add( check );
 			}
 		}
@@ -126,7 +126,7 @@ internal class TypeSynthesizer
 
 	private static void AddAppendText( CompilerProject project, ScopeContext context, MethodDefinition method, string text )
 	{
-		AddBuilderCall( project, context, method, "Append", "APPEND", new ValueLiteral( project.CommonNumericType, text ), project.CommonNumericType );
+		AddBuilderCall( project, context, method, "Append", "APPEND", new ValueLiteral( project.FStringTypeDef, text ), project.FStringTypeDef );
 	}
 
 	/// <summary>
@@ -140,8 +140,8 @@ internal class TypeSynthesizer
 		context.Kind = ContextKind.Method;
 		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
-		method.Signature.Result = project.CommonNumericType;
-		method.Locals.Add( new AttributeSpec( "lResult", "lRESULT", project.ActionType ) );
+		method.Signature.Result = project.FStringTypeDef;
+		method.Locals.Add( new AttributeSpec( "lResult", "lRESULT", project.FStringBuilderTypeDef ) );
 		method.Body = new BlockNode2( (ElementBase2)null );
 
 		// The builder has to be created and stored in local 0 before any Append call, because
@@ -152,8 +152,8 @@ internal class TypeSynthesizer
 		CallNode builder = new CallNode();
 		assign.Value = builder;
 		builder.Kind = CallKind.Constructor;
-		builder.Self = new LocalVariableExpression( type.Position, project.ActionType );
-		builder.CreatedType = project.ActionType;
+		builder.Self = new LocalVariableExpression( type.Position, project.FStringBuilderTypeDef );
+		builder.CreatedType = project.FStringBuilderTypeDef;
 		CallBinder.ResolveCall( project, context, builder );
 
 		AddAppendText( project, context, method, "{" );
@@ -194,21 +194,21 @@ internal class TypeSynthesizer
 		MethodDefinition method = CompilerProject.AddMethod( type, "Equals", "EQUALS", MethodKind2.Method, false, Visibility.Public );
 		method.Flags = MethodFlags.Virtual;
 		method.IsSynthetic = true;
-		method.Signature.Result = project.CharType;
-		method.Signature.AddParameter( "o", "O", project.UnknownType, ParameterMode.Positional );
+		method.Signature.Result = project.FBooleanTypeDef;
+		method.Signature.AddParameter( "o", "O", project.FObjectTypeDef, ParameterMode.Positional );
 		method.Locals.Add( new AttributeSpec( "lOther", "LOTHER", type.SelfType ) );
 		method.Body = new BlockNode2( (ElementBase2)null );
 		// A single shared early-exit statement that returns false, reused by every failed check
 		// below.
 		exitStatement = new ReferenceTemp( method.Body );
-		exitStatement.Result = new ValueLiteral( project.CharType, false );
+		exitStatement.Result = new ValueLiteral( project.FBooleanTypeDef, false );
 		// A value type cannot be null, so the type test has to run before the cast, because a cast
 		// to the wrong type would fail at runtime.
 		if ( type.IsValueType )
 		{
 			check = new ExprNodeC( method.Body );
 			((BlockNode2)method.Body).Add( check );
-			check.Condition = new UnaryNode( new BinaryNode( new ArgumentLoad( 0 ), new LocalVariableExpression( type.Position, type.SelfType ), project.CharType, BinaryOperator.Is ), project.CharType, UnaryOperator.Not );
+			check.Condition = new UnaryNode( new BinaryNode( new ArgumentLoad( 0 ), new LocalVariableExpression( type.Position, type.SelfType ), project.FBooleanTypeDef, BinaryOperator.Is ), project.FBooleanTypeDef, UnaryOperator.Not );
 			check.ThenStatement = exitStatement;
 		}
 
@@ -222,12 +222,12 @@ internal class TypeSynthesizer
 		{
 			check = new ExprNodeC( method.Body );
 			((BlockNode2)method.Body).Add( check );
-			check.Condition = new UnaryNode( new ConstantHandle( 0 ), project.CharType, UnaryOperator.IsAssigned );
+			check.Condition = new UnaryNode( new ConstantHandle( 0 ), project.FBooleanTypeDef, UnaryOperator.IsAssigned );
 			check.ElseStatement = exitStatement;
 		}
 
 		MethodList candidates = new MethodList();
-		project.UnknownType.GetMethods( LookupOptions.All, "EQUALS", candidates );
+		project.FObjectTypeDef.GetMethods( LookupOptions.All, "EQUALS", candidates );
 		// Keeps only the one-parameter EQUALS overloads. The loop runs backwards for the same
 		// reason as the hash code loop.
 		for ( int i = candidates.Count - 1; i >= 0; i-- )
@@ -242,8 +242,8 @@ internal class TypeSynthesizer
 			call = new CallNode();
 			call.Method = candidates.GetMethod( 0 );
 			call.Self = new ParamRefNode( field, new NullExpression() );
-			call.Arguments.Add( new ParamRefNode( field, new ConstantHandle( 0 ) ), project.UnknownType, ParameterMode.Positional );
-			call.ResultType = project.CharType;
+			call.Arguments.Add( new ParamRefNode( field, new ConstantHandle( 0 ) ), project.FObjectTypeDef, ParameterMode.Positional );
+			call.ResultType = project.FBooleanTypeDef;
 			call.Kind = CallKind.Resolved;
 			check = new ExprNodeC( method.Body );
 			// For reference fields, two nulls count as equal and a single null counts as unequal.
@@ -257,22 +257,22 @@ internal class TypeSynthesizer
 			{
 				check.Condition = new ConditionalExpression(
 					new ConditionalExpression(
-						new BinaryNode( new ParamRefNode( field, new NullExpression() ), new LiteralNode(), project.CharType, BinaryOperator.Equal ),
-						new ValueLiteral( project.CharType, false ),
-						new BinaryNode( new ParamRefNode( field, new ConstantHandle( 0 ) ), new LiteralNode(), project.CharType, BinaryOperator.Equal ),
-						project.CharType ),
+						new BinaryNode( new ParamRefNode( field, new NullExpression() ), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.Equal ),
+						new ValueLiteral( project.FBooleanTypeDef, false ),
+						new BinaryNode( new ParamRefNode( field, new ConstantHandle( 0 ) ), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.Equal ),
+						project.FBooleanTypeDef ),
 					call,
-					new ValueLiteral( project.CharType, true ),
-					project.CharType );
+					new ValueLiteral( project.FBooleanTypeDef, true ),
+					project.FBooleanTypeDef );
 			}
-			check.Condition = new UnaryNode( check.Condition, project.CharType, UnaryOperator.Not );
+			check.Condition = new UnaryNode( check.Condition, project.FBooleanTypeDef, UnaryOperator.Not );
 			check.ThenStatement = exitStatement;
 			((BlockNode2)method.Body).Add( check );
 		}
 
 		assign = new AssignNode( method.Body );
 		assign.Target = new DefaultValueNode();
-		assign.Value = new ValueLiteral( project.CharType, true );
+		assign.Value = new ValueLiteral( project.FBooleanTypeDef, true );
 		((BlockNode2)method.Body).Add( assign );
 	}
 
@@ -323,7 +323,7 @@ internal class TypeSynthesizer
 				{
 					context.Host.HasFatalError = true;
 					context.Host.AddDiagnostic( clause.Value, ErrorCode.TypeExpected, "" );
-					clause.Type = context.Host.UnknownType;
+					clause.Type = context.Host.FObjectTypeDef;
 				}
 			}
 			else if ( clause.Type is ForwardTypeSymbol )
@@ -333,7 +333,7 @@ internal class TypeSynthesizer
 				{
 					context.Host.HasFatalError = true;
 					context.Host.ReportError( clause.Type, OpCode.UnknownType, clause.Type.Name );
-					resolved = context.Host.UnknownType;
+					resolved = context.Host.FObjectTypeDef;
 				}
 				clause.Type = resolved;
 			}
@@ -378,12 +378,12 @@ internal class TypeSynthesizer
 			context.Host.AddCompilerGeneratedAttribute( anonymousType );
 			if ( callSite.IsValueType )
 			{
-				anonymousType.BaseType = context.Host.StringType;
+				anonymousType.BaseType = context.Host.FValueTypeDef;
 				anonymousType.IsStruct = true;
 			}
 			else
 			{
-				anonymousType.BaseType = context.Host.UnknownType;
+				anonymousType.BaseType = context.Host.FObjectTypeDef;
 			}
 			ownerType.NestedTypes.Add( anonymousType );
 			anonymousType.IsHidden = true;
@@ -528,7 +528,7 @@ internal class TypeSynthesizer
 			delegateType.Visibility = Visibility.Assembly;
 			delegateType.DeclaringType = ownerType;
 			context.Host.AddCompilerGeneratedAttribute( delegateType );
-			delegateType.BaseType = context.Host.ConditionalAttributeType;
+			delegateType.BaseType = context.Host.FMulticastDelegateTypeDef;
 			ownerType.NestedTypes.Add( delegateType );
 			delegateType.IsDelegate = true;
 			delegateType.IsStruct = false;
@@ -555,7 +555,7 @@ internal class TypeSynthesizer
 			method.Body = new BlockNode2( (ElementBase2)null );
 			SymbolDefinition parameterSymbol = method.Signature.AddParameter();
 			parameterSymbol.Initialize( "object", "OBJECT" );
-			parameterSymbol.Type = context.Host.UnknownType;
+			parameterSymbol.Type = context.Host.FObjectTypeDef;
 			parameterSymbol = method.Signature.AddParameter();
 			parameterSymbol.Initialize( "method", "METHOD" );
 			parameterSymbol.Type = context.Host.IntPtrType;
@@ -567,7 +567,7 @@ internal class TypeSynthesizer
 			method.Signature.Assign( delegateType.GetMethod( 0 ).Signature );
 			method.Signature.Result = TypeResolver.LookupTypeInContext( context, "System.IAsyncResult", "SYSTEM.IASYNCRESULT", null );
 			CompilerProject.AddParameter( method, "callback", "CALLBACK", TypeResolver.LookupTypeInContext( context, "System.AsyncCallback", "SYSTEM.ASYNCCALLBACK", null ), ParameterMode.Positional );
-			CompilerProject.AddParameter( method, "object", "OBJECT", context.Host.UnknownType, ParameterMode.Positional );
+			CompilerProject.AddParameter( method, "object", "OBJECT", context.Host.FObjectTypeDef, ParameterMode.Positional );
 			method.IsRuntimeManaged = true;
 
 			method = CompilerProject.AddMethod( delegateType, "EndInvoke", "ENDINVOKE", MethodKind2.Method, false, Visibility.Public );

@@ -510,7 +510,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 						// TaskValueType exists. Otherwise it is rejected and made synchronous.
 						if (wrapper.Value.MethodKind == MethodKind.Deferred && wrapper.Value.Value != null) {
 							if (validate) {
-								if (this.RequiresValidation(scope, wrapper.Value.Value, validate) && this.TaskValueType != null) {
+								if (this.RequiresValidation(scope, wrapper.Value.Value, validate) && this.TypedReferenceType != null) {
 									wrapper.Value.MethodKind = MethodKind.Async;
 								} else {
 									this.AddRejection(expression, OpCode.AsyncNotAvailable, "");
@@ -875,7 +875,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 		// A chain such as a+b+c on CommonNumericType is folded into one call. The call takes up to
 		// four operands directly; from the fifth on they are packed into a single array argument,
 		// e.g. five operands become one array of five.
-		if (left != null && left.ValueKind == ValueKind.Call && ((CallNode)left).Expression is BinaryNode && leftType == this.CommonNumericType) {
+		if (left != null && left.ValueKind == ValueKind.Call && ((CallNode)left).Expression is BinaryNode && leftType == this.FStringTypeDef) {
 			leftType.GetBinOperators(op, candidates);
 			CallNode chainedCall = (CallNode)left;
 			ArgumentList chainedArguments = new ArgumentList();
@@ -943,9 +943,9 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 				if (lifted) {
 					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.Binary) {
-							((BinaryNode)result).Type = this.CharType;
+							((BinaryNode)result).Type = this.FBooleanTypeDef;
 						} else {
-							result = new BinaryNode(left, right, this.CharType, op);
+							result = new BinaryNode(left, right, this.FBooleanTypeDef, op);
 							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;
@@ -995,9 +995,9 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 				if (lifted) {
 					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {
 						if (result != null && result.ValueKind == ValueKind.Binary) {
-							((BinaryNode)result).Type = this.CharType;
+							((BinaryNode)result).Type = this.FBooleanTypeDef;
 						} else {
-							result = new BinaryNode(left, right, this.CharType, op);
+							result = new BinaryNode(left, right, this.FBooleanTypeDef, op);
 							result.Position.Assign(left.Position);
 						}
 						return ResolveResult.Resolved;

@@ -10,7 +10,7 @@ public class ExtensionMethodIndexTests
         var resolver = new OverloadResolver();
         TypeReference extension = new NamedType(resolver, "System.Runtime.CompilerServices.ExtensionAttribute");
         TypeReference text = new NamedType(resolver, "System.String"), number = new NamedType(resolver, "System.Int32");
-        resolver.DisposableType = extension;
+        resolver.FExtensionAttributeDef = extension;
 
         var helpers = new ClassSymbol(null, resolver);
         helpers.SetNames("TextHelpers", "TEXTHELPERS");

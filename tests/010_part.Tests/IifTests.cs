@@ -17,8 +17,8 @@ public class IifTests
         importer = new ᅂ.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // The slot InitializeSystemTypes gives System.Boolean (a condition's type).
-        project.CharType = Type("SYSTEM.BOOLEAN");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Session unit = new Session(project);
         unit.NamespaceKey = "";
         ClassSymbol box = new ClassSymbol(unit, project);

@@ -16,15 +16,13 @@ public class InvariantRewriterTests
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
-        // The slots InitializeSystemTypes fills (its names do not match what they hold).
-        project.CharType = importer.ResolveType("SYSTEM.BOOLEAN");
-        project.CommonNumericType = importer.ResolveType("SYSTEM.STRING");
-        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Session unit = new Session(project);
         unit.NamespaceKey = "";
         ClassSymbol box = new ClassSymbol(unit, project);
         box.SetNames("Box", "BOX");
-        box.ParentType = project.UnknownType;
+        box.ParentType = project.FObjectTypeDef;
         project.RegisterType(box);
         FieldSymbol count = box.CreateField();
         count.SetNames("FCount", "FCOUNT");
@@ -70,9 +68,8 @@ public class InvariantRewriterTests
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32"), boolean = importer.ResolveType("SYSTEM.BOOLEAN");
-        // The slots InitializeSystemTypes fills: Boolean and String (the assert method's parameters).
-        project.CharType = boolean;
-        project.CommonNumericType = importer.ResolveType("SYSTEM.STRING");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Session unit = new Session(project);
         unit.NamespaceName = "";
         unit.NamespaceKey = "";

@@ -17,13 +17,13 @@ public class LambdaRewriterTests
         ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // The slot InitializeSystemTypes gives System.Object (a class's default ancestor).
-        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Session unit = new Session(project);
         unit.NamespaceKey = "";
         ClassSymbol box = new ClassSymbol(unit, project);
         box.SetNames("Box", "BOX");
-        box.ParentType = project.UnknownType;
+        box.ParentType = project.FObjectTypeDef;
         project.RegisterType(box);
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
         MethodDefinition run = box.AddMethod();

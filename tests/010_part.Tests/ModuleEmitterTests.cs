@@ -147,7 +147,7 @@ public class ModuleEmitterTests
 
     /// <summary>
     /// One unit parsed and resolved as UnitCompileTests does (behind the key checks, which stay in
-    /// force: the few system types it needs are set by hand).
+    /// force).
     /// </summary>
     internal static ᅂ.CompilerProject Compile(string source)
     {
@@ -158,7 +158,7 @@ public class ModuleEmitterTests
 
     /// <summary>
     /// One unit over mscorlib and the given assemblies, parsed with its types resolved and its member
-    /// list read (the member signatures not yet bound); the system types are set as in Compile.
+    /// list read (the member signatures not yet bound).
     /// </summary>
     internal static ᅂ.CompilerProject Parse(string source, params Assembly[] references)
     {
@@ -167,13 +167,10 @@ public class ModuleEmitterTests
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references)
             project.Resolver.LoadAssembly(reference.Location, false, null);
-        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
-        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
-        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
         Assert.True(project.AddSource("demo.pas", source));
         Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes()); // InitializeSystemTypes behind its check; parses the unit's interface
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
         Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));

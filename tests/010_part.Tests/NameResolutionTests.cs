@@ -165,9 +165,8 @@ public class NameResolutionTests
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // the system types the body's literal and the root class need (InitializeSystemTypes' work)
-        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         project.AddSource("locals.pas", "namespace Hello;\ninterface\ntype\n  App = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method App.Main;\nbegin\n  var x: System.Int32 := 42;\nend;\nend.");
         Session unit = project.SourceFiles[0];

@@ -27,10 +27,8 @@ public class OperatorResolutionTests
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32"), str = importer.ResolveType("SYSTEM.STRING"), boolean = importer.ResolveType("SYSTEM.BOOLEAN");
-        // The slots InitializeSystemTypes fills (its names do not match what they hold).
-        project.CharType = boolean;
-        project.Int32ValueType = int32;
-        project.CommonNumericType = str;
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Session unit = new Session(project);
         unit.NamespaceName = "";
         unit.NamespaceKey = "";

@@ -13,17 +13,8 @@ public class SetTypeBuildTests
         ᅂ.CompilerProject project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
-        // The system types InitializeSystemTypes sets behind its check that the set builder uses
-        // (its slots hold: a string, an Int32, a Boolean, the root class, the words' UInt64 and
-        // UInt32, the value type a set derives from, System.Array).
-        project.CommonNumericType = project.Resolver.ResolveType("SYSTEM.STRING");
-        project.Int32ValueType = project.Resolver.ResolveType("SYSTEM.INT32");
-        project.CharType = project.Resolver.ResolveType("SYSTEM.BOOLEAN");
-        project.UnknownType = project.Resolver.ResolveType("SYSTEM.OBJECT");
-        project.SingleType = project.Resolver.ResolveType("SYSTEM.UINT64");
-        project.UInt32Type = project.Resolver.ResolveType("SYSTEM.UINT32");
-        project.StringType = project.Resolver.ResolveType("SYSTEM.VALUETYPE");
-        project.AnonymousObjectType = project.Resolver.ResolveType("SYSTEM.ARRAY");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
         Assert.True(project.AddSource("flags.pas",
             "namespace Sets;\ninterface\ntype\n  Flags = public set of 0..31;\nimplementation\nend."));
 

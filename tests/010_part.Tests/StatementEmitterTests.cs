@@ -22,10 +22,8 @@ public class StatementEmitterTests
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         int32 = importer.ResolveType("SYSTEM.INT32");
         boolean = importer.ResolveType("SYSTEM.BOOLEAN");
-        // what InitializeSystemTypes gives the project (array indexes are made Int32; the back end's
-        // helper classes derive from Object)
-        project.Int32ValueType = int32;
-        project.UnknownType = importer.ResolveType("SYSTEM.OBJECT");
+        project.ResolvePrimitiveTypes();
+        Assert.True(project.RegisterSystemTypes());
     }
 
     [Fact]

@@ -13,10 +13,9 @@ public class UnitCompileTests
     [Fact]
     public void AHelloUnitIsCompiledAndItsMainPrintsHello()
     {
-        // InitializeSystemTypes sets the system types behind its check; ModuleEmitterTests.Compile sets the
-        // four this unit needs (a string literal's, an integer literal's, a condition's and the root class)
-        // and runs what ValidateProject runs on each unit: its interface, then (out of the interface) the
-        // types, the implementation's bodies and the member signatures.
+        // ModuleEmitterTests.Compile runs InitializeSystemTypes behind its check and what ValidateProject
+        // runs on each unit: its interface, then (out of the interface) the types, the implementation's
+        // bodies and the member signatures.
         ᅂ.CompilerProject project = ModuleEmitterTests.Compile("namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Twice(n: System.Int32): System.Int32;\nbegin\n  result := n + n;\nend;\n" +
             "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hel' + System.String.Empty + 'lo')\n  else\n    System.Console.WriteLine('small');\nend;\nend.");

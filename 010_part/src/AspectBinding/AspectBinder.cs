@@ -52,7 +52,7 @@ namespace AspectBinding
 
 			// Both the decorator check and the type check must pass. On failure the diagnostic
 			// names the aspect type and IBaseAspect, joined by "|", and the build is marked fatal.
-			if ((!DecoratorsAvailable) || (!Host.ArrayOfTypeType.IsCompatibleWith(lAspectType, null)))
+			if ((!DecoratorsAvailable) || (!Host.FBaseAspectType.IsCompatibleWith(lAspectType, null)))
 			{
 				Host.AddDiagnostic(aspect, ErrorCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(lAspectType) + "|BranoMex.Prirara.Cirrus.IBaseAspect");
 				Host.HasFatalError = true;
@@ -318,7 +318,7 @@ namespace AspectBinding
 				// types resolve later.
 				if (decoratorState == 0)
 				{
-					if ((Host.ArrayOfTypeType != null) && (methodInterfaceDecorator != null) && (typeInterfaceDecorator != null) && (fieldInterfaceDecorator != null) && (propertyInterfaceDecorator != null) && (eventInterfaceDecorator != null) && (methodImplementationDecorator != null) && (typeImplementationDecorator != null) && (propertyImplementationDecorator != null) && (eventImplementationDecorator != null))
+					if ((Host.FBaseAspectType != null) && (methodInterfaceDecorator != null) && (typeInterfaceDecorator != null) && (fieldInterfaceDecorator != null) && (propertyInterfaceDecorator != null) && (eventInterfaceDecorator != null) && (methodImplementationDecorator != null) && (typeImplementationDecorator != null) && (propertyImplementationDecorator != null) && (eventImplementationDecorator != null))
 						decoratorState = 1;
 					else
 						decoratorState = 2;

@@ -1899,22 +1899,22 @@ namespace AspectBinding
                 case TypeDefKind.Class:
                     base0.IsValueType = false;
                     base0.IsGenerated = true;
-                    base0.ParentType = Context.UnknownType;
+                    base0.ParentType = Context.FObjectTypeDef;
                     break;
                 case TypeDefKind.Sealed:
                     base0.IsSealed = true;
                     base0.IsGenerated = true;
-                    base0.ParentType = Context.UnknownType;
+                    base0.ParentType = Context.FObjectTypeDef;
                     break;
                 case TypeDefKind.ValueType:
                     base0.IsValueType = true;
                     base0.IsGenerated = true;
-                    base0.ParentType = Context.StringType;
+                    base0.ParentType = Context.FValueTypeDef;
                     break;
                 case TypeDefKind.Interface:
                     base0.IsInterface = true;
                     base0.IsGenerated = true;
-                    base0.ParentType = Context.ConditionalAttributeType;
+                    base0.ParentType = Context.FMulticastDelegateTypeDef;
                     break;
                 case TypeDefKind.Enum:
                     base0.IsValueType = true;
@@ -1956,22 +1956,22 @@ namespace AspectBinding
                 case TypeDefKind.Class:
                     nested.IsValueType = false;
                     nested.IsGenerated = true;
-                    nested.ParentType = Context.UnknownType;
+                    nested.ParentType = Context.FObjectTypeDef;
                     break;
                 case TypeDefKind.Sealed:
                     nested.IsSealed = true;
                     nested.IsGenerated = true;
-                    nested.ParentType = Context.UnknownType;
+                    nested.ParentType = Context.FObjectTypeDef;
                     break;
                 case TypeDefKind.ValueType:
                     nested.IsValueType = true;
                     nested.IsGenerated = true;
-                    nested.ParentType = Context.StringType;
+                    nested.ParentType = Context.FValueTypeDef;
                     break;
                 case TypeDefKind.Interface:
                     nested.IsInterface = true;
                     nested.IsGenerated = true;
-                    nested.ParentType = Context.ConditionalAttributeType;
+                    nested.ParentType = Context.FMulticastDelegateTypeDef;
                     break;
                 case TypeDefKind.Enum:
                     nested.IsValueType = true;
@@ -1990,7 +1990,7 @@ namespace AspectBinding
             if (lowBounds == null) throw new ArgumentNullException("lowbounds");
             if (highBounds == null) throw new ArgumentNullException("highbounds");
 
-            ڄ.ArrayType array = new ڄ.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.ArrayType array = new ڄ.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
             array.LowBounds = lowBounds;
             array.HighBounds = highBounds;
             RegisterDeferredType(array);
@@ -2002,7 +2002,7 @@ namespace AspectBinding
             if (subType == null)
                 throw new ArgumentNullException("subtype");
 
-            ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.AnonymousObjectType, UnwrapType(subType));
+            ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
         }
@@ -2155,9 +2155,9 @@ namespace AspectBinding
                         {
                             typeParser.Next();
                             typeParser.Next();
-                            if (Context.ArrayValueType == null)
+                            if (Context.FLinqEnumerableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.ArrayValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqEnumerableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.SoftToken == Tokens.TokenKind.Parallel)
                         if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
@@ -2168,9 +2168,9 @@ namespace AspectBinding
                             if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
-                            if (Context.DelegateValueType == null)
+                            if (Context.FLinqParallelEnumerableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.DelegateValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqParallelEnumerableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.SoftToken == Tokens.TokenKind.Queryable)
                         if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
@@ -2181,9 +2181,9 @@ namespace AspectBinding
                             if (typeParser.Token != Tokens.TokenKind.Of)
                                 throw new CirrusException(Resources.EcOfExpected);
                             typeParser.Next();
-                            if (Context.FutureValueType == null)
+                            if (Context.FLinqQueryableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Linq.IQueryable<T>"));
-                            return Context.InstantiateGeneric(Context.FutureValueType, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqQueryableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
                         }
                     string fullName = "";
                     string displayName = "";

@@ -313,7 +313,7 @@ namespace ڄ
 		{
 			MethodList found = new MethodList();
 
-			type.GetMethodsWithAttribute(compiler.DisposableType, found);
+			type.GetMethodsWithAttribute(compiler.FExtensionAttributeDef, found);
 			saveMetas(found);
 		}
 
@@ -325,7 +325,7 @@ namespace ڄ
 			for (int i = types.Count - 1; i >= 0; i--)
 			{
 				TypeReference type = types[i];
-				type.GetMethodsWithAttribute(compiler.DisposableType, found);
+				type.GetMethodsWithAttribute(compiler.FExtensionAttributeDef, found);
 			}
 			saveMetas(found);
 		}

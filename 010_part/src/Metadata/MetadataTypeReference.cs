@@ -24,6 +24,7 @@ namespace Metadata
             this.importer = importer;
             this.definition = definition;
             this.friend = friend;
+            ResolveStage = 4; // compiled already: EnsureTypeMembersResolved has nothing to check in it
             if (definition != null)
             {
                 IsValueType = definition.IsValueType && !IsNamed(definition, "System.Enum");

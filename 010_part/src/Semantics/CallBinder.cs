@@ -50,17 +50,15 @@ namespace ᅂ
             }
         }
 
-        // A condition is checked and must be boolean (the project's CharType is System.Boolean:
-        // InitializeSystemTypes' names do not match the types they hold, and callers go by what
-        // they hold).
+        // A condition is checked and must be boolean.
         private static bool CheckCondition(CompilerProject project, ScopeContext scope, ExpressionNode condition)
         {
             if (!Check(project, scope, condition))
                 return false;
             TypeReference type = project.GetArgumentType(scope.ContextReference, condition);
-            if (type == null || OverloadResolver.Compare(type, project.CharType, false))
+            if (type == null || OverloadResolver.Compare(type, project.FBooleanTypeDef, false))
                 return true;
-            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.CharType));
+            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.FBooleanTypeDef));
             return false;
         }
 

@@ -445,11 +445,10 @@ namespace ᅂ
         {
             if (value == null || target == null)
                 return null;
-            // CharType is the project's System.Boolean (see CallBinder.CheckCondition).
-            ExpressionNode condition = new BinaryNode(target, value, project.CharType, OperatorKind.NotEqual);
+            ExpressionNode condition = new BinaryNode(target, value, project.FBooleanTypeDef, OperatorKind.NotEqual);
             condition.Position.Assign(target.Position);
             bool reported = project.HasFatalError;
-            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.CharType))
+            if (!ExpressionResolver2.ResolveExpression(project, scope, ref condition, project.FBooleanTypeDef))
             {
                 project.HasFatalError = reported;
                 return null;
@@ -506,7 +505,7 @@ namespace ᅂ
                     arguments.Type = argumentsType;
                     arguments.TargetType = argumentsType;
                     arguments.Location.CopyFrom(location);
-                    arguments.Arguments.Add().Value = new CodeModel.ConstantInitializer(project.CommonNumericType, name);
+                    arguments.Arguments.Add().Value = new CodeModel.ConstantInitializer(project.FStringTypeDef, name);
                     CallNode call = new CallNode();
                     call.CallKind = raise.IsVirtual ? CallKind.Virtual : CallKind.Direct;
                     call.Method = raise;

@@ -91,8 +91,8 @@ namespace ᅂ
                 type.AddInterface(type.ParentType);
                 type.ParentType = null;
             }
-            if (type.ParentType == null && !type.IsInterface && !type.IsEnum && !type.IsDelegate && !OverloadResolver.Compare(type, project.UnknownType, false))
-                type.ParentType = type.IsValueType ? project.StringType : project.UnknownType; // System.ValueType, System.Object (InitializeSystemTypes' slots)
+            if (type.ParentType == null && !type.IsInterface && !type.IsEnum && !type.IsDelegate && !OverloadResolver.Compare(type, project.FObjectTypeDef, false))
+                type.ParentType = type.IsValueType ? project.FValueTypeDef : project.FObjectTypeDef;
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
             {
@@ -126,7 +126,7 @@ namespace ᅂ
                 if (ancestor == type)
                 {
                     project.ReportError(type, OpCode.RecursivelyUsedType, type.NameWithCase);
-                    type.ParentType = project.UnknownType;
+                    type.ParentType = project.FObjectTypeDef;
                     return false;
                 }
             }
@@ -142,7 +142,7 @@ namespace ᅂ
                     project.ReportError(type, OpCode.CannotApplySealed, parent.NameWithCase);
                     result = false;
                 }
-                if (type.IsStatic && !OverloadResolver.Compare(parent, project.UnknownType, false))
+                if (type.IsStatic && !OverloadResolver.Compare(parent, project.FObjectTypeDef, false))
                 {
                     project.ReportError(type, OpCode.StaticClassCannotHaveAncestors, type.NameWithCase);
                     result = false;
@@ -250,8 +250,10 @@ namespace ᅂ
             // A set type of the interface section gets its members here, as the parser builds one
             // of the implementation section where it is declared (ParseOrdinalType); building it
             // once the type table is no longer being walked lets it import the types it needs.
+            if (type.Session == null)
+                return true; // an imported type (the system types InitializeSystemTypes registers): no source to check
             BranoMex.Prirara.Compiler.OrdinalTypeElement set = type as BranoMex.Prirara.Compiler.OrdinalTypeElement;
-            if (set != null && type.Session != null && !BranoMex.Prirara.Compiler.SetTypeEmitter.BuildSetType(project, set))
+            if (set != null && !BranoMex.Prirara.Compiler.SetTypeEmitter.BuildSetType(project, set))
                 return false;
             bool result = ValidateTypeDefinition(project, type);
             ScopeContext typeScope = ScopeContext.Resolve(type.Session == null ? scope.Session : type.Session as Session, scope, type, null);

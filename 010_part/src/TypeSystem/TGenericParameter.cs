@@ -47,7 +47,7 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
     /// </summary>
     public bool IsUnconstrained()
     {
-        return !IsReference && !IsValueTypeMarker && !EmptyPublicCtors && ConstraintCount == 0 && (object)Wrapped == (object)ModuleContext.UnknownType;
+        return !IsReference && !IsValueTypeMarker && !EmptyPublicCtors && ConstraintCount == 0 && (object)Wrapped == (object)ModuleContext.FObjectTypeDef;
     }
     
     /// <summary>
@@ -78,7 +78,7 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
 
     public bool IsValueTypeMarker
     {
-        get { return (object)SubType == (object)ModuleContext.StringType; } 
+        get { return (object)SubType == (object)ModuleContext.FValueTypeDef; } 
     }
     
     public override TypeReference GenOwnerType
@@ -162,14 +162,14 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
         // UnknownType marks "no class constraint". IsUnconstrained and the test below compare
         // against it by reference.
         if (Wrapped == null)
-            Wrapped = ModuleContext.UnknownType;
+            Wrapped = ModuleContext.FObjectTypeDef;
 
         // A value type, string or enum class constraint gives kind 2, and any other concrete type
         // gives 1. No class constraint, or another generic parameter, gives 0. For example, Object
         // gives 1 and an enum gives 2.
-        if ((object)Wrapped != (object)ModuleContext.UnknownType && Wrapped.Kind != TypeKind.GenericParameter)
+        if ((object)Wrapped != (object)ModuleContext.FObjectTypeDef && Wrapped.Kind != TypeKind.GenericParameter)
         {
-            if (Wrapped.IsValueType || (object)Wrapped == (object)ModuleContext.StringType || Wrapped.IsEnum)
+            if (Wrapped.IsValueType || (object)Wrapped == (object)ModuleContext.FValueTypeDef || Wrapped.IsEnum)
                 constraintKind = 2;
             else constraintKind = 1;
         }

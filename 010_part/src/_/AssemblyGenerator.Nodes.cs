@@ -709,12 +709,12 @@ namespace Ӕ
             this.ParentType = baseType;
             this.AddMember(NewConstructor());
             MethodSymbol named = NewConstructor();
-            named.AddParameter(new ParameterSymbol("name", validator.StringType));
+            named.AddParameter(new ParameterSymbol("name", validator.FValueTypeDef));
             this.AddMember(named);
             if (callingConventionType != null)
             {
                 MethodSymbol withConvention = NewConstructor();
-                withConvention.AddParameter(new ParameterSymbol("name", validator.StringType));
+                withConvention.AddParameter(new ParameterSymbol("name", validator.FValueTypeDef));
                 withConvention.AddParameter(new ParameterSymbol("convention", callingConventionType));
                 this.AddMember(withConvention);
             }

@@ -91,7 +91,7 @@ namespace Ӕ
                 this.privateImplementationClass = (this.peFile.GetClass("", "<PrivateImplementationDetails>") as ClassDefBuilder);
                 if (this.privateImplementationClass == null)
                 {
-                    this.privateImplementationClass = this.peFile.AddClass(TypeDefFlags.Sealed, "", "<PrivateImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+                    this.privateImplementationClass = this.peFile.AddClass(TypeDefFlags.Sealed, "", "<PrivateImplementationDetails>", this.ResolveType(this.Validator.FObjectTypeDef, false) as MetaDataItem);
                 }
             }
             return this.privateImplementationClass;
@@ -107,7 +107,7 @@ namespace Ӕ
             {
                 return result;
             }
-            result = owner.AddNestedClass(TypeDefFlags.NestedAssembly | TypeDefFlags.ExplicitLayout | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.StringType, false) as MetaDataItem);
+            result = owner.AddNestedClass(TypeDefFlags.NestedAssembly | TypeDefFlags.ExplicitLayout | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.FValueTypeDef, false) as MetaDataItem);
             result.MakeValueClass();
             result.SetLayout(1, size);
             return result;
@@ -116,7 +116,7 @@ namespace Ӕ
         {
             if (this.publicImplementationClass == null)
             {
-                this.publicImplementationClass = this.peFile.AddClass(TypeDefFlags.Abstract | TypeDefFlags.Sealed, "", "<PublicImplementationDetails>", this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+                this.publicImplementationClass = this.peFile.AddClass(TypeDefFlags.Abstract | TypeDefFlags.Sealed, "", "<PublicImplementationDetails>", this.ResolveType(this.Validator.FObjectTypeDef, false) as MetaDataItem);
             }
             return this.publicImplementationClass;
         }
@@ -178,7 +178,7 @@ namespace Ӕ
             {
                 return result;
             }
-            result = owner.AddNestedClass(TypeDefFlags.NestedPublic | TypeDefFlags.Abstract | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.UnknownType, false) as MetaDataItem);
+            result = owner.AddNestedClass(TypeDefFlags.NestedPublic | TypeDefFlags.Abstract | TypeDefFlags.Sealed, name, this.ResolveType(this.Validator.FObjectTypeDef, false) as MetaDataItem);
             return result;
         }
         internal TypeSignature ResolveType(TypeReference type, bool useFallback)
@@ -283,7 +283,7 @@ namespace Ӕ
         }
         private void AddDebuggableAttribute(MetaDataElement target)
         {
-            TypeReference type = this.Validator.RecordBaseType;
+            TypeReference type = this.Validator.FDebuggableAttributeTypeDef;
             MethodList constructors = new MethodList();
             type.GetConstructors(Helpers.BuildRelationFlags(false, false), constructors);
             // Only a constructor taking exactly two bool parameters fits the fixed blob below. If
@@ -331,7 +331,7 @@ namespace Ӕ
                 attribute = (AspectDeclaration) attributes[index];
                 try
                 {
-                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.DeclaredType != this.Validator.ValueTypeBaseType))
+                    if ((attribute.Arguments.Count != 1) || (attribute.Arguments[0].Expression.ValueKind != ValueKind.Constant) || (((CodeModel.ConstantInitializer) attribute.Arguments[0].Expression).Value.DeclaredType != this.Validator.FSecurityActionTypeDef))
                     {
                         this.Validator.AddDiagnostic(attribute, OpCode.InvalidSecurityArgument, "");
                         this.Emitter.HasErrors = true;
@@ -557,7 +557,7 @@ namespace Ӕ
             base.AddInternalTypes(validator);
             // Registers the compiler-only export attribute type. ProcessCompilerAttribute later
             // recognises it by reference identity.
-            this.exportAttributeType = new ExportAttributeType(null, validator, validator.ExceptionBaseType, validator.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
+            this.exportAttributeType = new ExportAttributeType(null, validator, validator.FAttributeTypeDef, validator.FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
             validator.RegisterType(this.exportAttributeType);
         }
         protected virtual bool ProcessCompilerAttribute(object owner, TypeReference type, object target, ref AspectDeclaration attribute)
@@ -757,7 +757,7 @@ namespace Ӕ
                                 ((MethodDef) target).AddMethodFlags((MethodDefFlags) MethodDef.HasSecurity);
                             }
                         }
-                        else if ((this.Validator.AttributeBaseType != null) && this.Validator.AttributeBaseType.IsCompatibleWith(type, null))
+                        else if ((this.Validator.FSecurityAttributeTypeDef != null) && this.Validator.FSecurityAttributeTypeDef.IsCompatibleWith(type, null))
                         {
                             // Security attributes are collected and written after the loop,
                             // grouped by action, rather than emitted as custom attributes.
@@ -1569,7 +1569,7 @@ namespace Ӕ
                     return result;
 
                 case TypeKind.Dynamic:
-                    return this.GetTypeRef(this.Validator.UnknownType);
+                    return this.GetTypeRef(this.Validator.FObjectTypeDef);
 
                 default:
                 {
@@ -1680,7 +1680,7 @@ namespace Ӕ
             MethodDef constructor = link.AddMethod(MethodDefFlags.Private | MethodDefFlags.HideBySig | MethodDefFlags.SpecialName | MethodDefFlags.RTSpecialName, MethodImplFlags.IL, ".ctor", this.ResolveType(this.Validator.VoidType, true), new ParameterTypeBuilder[0], false);
             CilWriter code = constructor.CreateInstructions();
             MethodList baseConstructors = new MethodList();
-            this.Validator.UnknownType.GetConstructors(TypeFindMethodsMask.All, baseConstructors);
+            this.Validator.FObjectTypeDef.GetConstructors(TypeFindMethodsMask.All, baseConstructors);
             code.LoadArg(0);
             code.MethInst(ILMethodRefCode.call, this.GetAttributeTypeRef(baseConstructors.GetItem(0)));
             code.Inst(ILCode.ret);

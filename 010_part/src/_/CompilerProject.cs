@@ -338,8 +338,8 @@ namespace ᅂ {
                                 project.HasFatalError = true;
                                 return null;
                             }
-                            combined.WhenFalse = new CodeModel.ConstantInitializer(project.CharType, false);
-                            combined.Type = project.CharType;
+                            combined.WhenFalse = new CodeModel.ConstantInitializer(project.FBooleanTypeDef, false);
+                            combined.Type = project.FBooleanTypeDef;
                             expression.Result = combined;
                             return expression;
                     }
@@ -405,7 +405,7 @@ namespace ᅂ {
             }
             if (!InitializeSystemTypes())
                 HasFatalError = true;
-            if (NullableBaseType == null)
+            if (FIDisposableTypeDef == null)
                 return false;
             if (!ValidateProject())
                 HasFatalError = true;
@@ -451,9 +451,9 @@ namespace ᅂ {
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 4) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(2).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(3).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, Int32ValueType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(2).Type, Int32ValueType, false)) {
+                    if ((method.ParameterCount == 4) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(2).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(3).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(2).Type, FInt32TypeDef, false)) {
                         ڄ.TypeReference bodyType = method.GetParameter(3).Type;
-                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
+                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.MethodSignature = method;
                             break;
                         }
@@ -468,7 +468,7 @@ namespace ᅂ {
                     ڄ.MethodSymbol method = methods.GetItem(i);
                     if ((method.GenericParameterCount == 1) && (method.ParameterCount == 2) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), true)) {
                         ڄ.TypeReference bodyType = method.GetParameter(1).Type;
-                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.GetGenericParameter(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), Int32ValueType, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
+                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.GetGenericParameter(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.ImplementationSignature = method;
                             break;
                         }
@@ -500,7 +500,7 @@ namespace ᅂ {
                     );
                 return null;
             }
-            if ((TypeOfMarkerType == null) || (ExtensionAttributeType == null)) {
+            if ((FFuncGenDelegateTypeDef == null) || (FActionDelegateTypeDef == null)) {
                 ReportError(location, OpCode.RequiredTypesMissing, "System.Func<TResult>/System.Action"
                     );
                 return null;
@@ -519,7 +519,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -534,7 +534,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -549,7 +549,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, TypeOfMarkerType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == CharType))
+                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == FBooleanTypeDef))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -564,7 +564,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 1) && (method.Result.Type == CharType) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
+                    if ((method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -579,7 +579,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 1) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true))
+                    if ((method.ParameterCount == 1) && ڄ.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -594,7 +594,7 @@ namespace ᅂ {
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
                     ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.Result.Type, ExtensionAttributeType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, ExtensionAttributeType, true) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CharType, true))
+                    if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FBooleanTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
@@ -1003,7 +1003,7 @@ namespace ᅂ {
                     ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
-                    if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
+                    if ((FExtensionAttributeDef != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                         TypesToEmit.Add(type);
                 }
             }
@@ -1017,7 +1017,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
+                if ((FExtensionAttributeDef != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
@@ -1036,7 +1036,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
+                if ((FExtensionAttributeDef != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1056,7 +1056,8 @@ namespace ᅂ {
             // the interface sections left as forward references are resolved first.
             DeclarationParser.ResolveDeclaredTypes(scope);
             ڄ.MethodList members = new ڄ.MethodList();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+            // a type's member signatures can register new array types, so the walk reads a copy
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind != ڄ.TypeKind.Regular)
                     continue;
@@ -1088,7 +1089,7 @@ namespace ᅂ {
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
-                if ((DisposableType != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
+                if ((FExtensionAttributeDef != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
                     TypesToEmit.Add(type);
                 if (!TypeValidator.ValidateTypeSemantics(this, classType))
                     HasFatalError = true;
@@ -1171,7 +1172,7 @@ namespace ᅂ {
                     }
                     attribute.Type = resolved;
                 }
-                if (attribute.Type == DisposableType)
+                if (attribute.Type == FExtensionAttributeDef)
                     return true;
             }
             return false;
@@ -1242,7 +1243,7 @@ namespace ᅂ {
             type.GetStaticMethods(ڄ.Helpers.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
             for (int i = methods.Count - 1; i >= 0; i--) {
                 ڄ.MethodSymbol method = methods.GetItem(i);
-                if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, CharType, true) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, CommonNumericType, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional))
+                if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FBooleanTypeDef, true) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FStringTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional))
                     continue;
                 methods.RemoveAt(i);
             }
@@ -1356,6 +1357,16 @@ namespace ᅂ {
         }
 
         void RegisterAliasTypes() {
+            RegisterPrimitiveAliases();
+            byte[] token = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKeyToken();
+            if ((token == null) || (token[7] != 152) || (token[1] != 243) || (token[6] != 80) || (token[2] != 202) || (token[4] != 183) || (token[0] != 61) || (token[3] != 209) || (token[5] != 170)) {
+                SourceFiles = null;
+            }
+            RegisterOtherAliases();
+        }
+
+        /// <summary>The aliases RegisterAliasTypes registers before its key check.</summary>
+        protected internal void RegisterPrimitiveAliases() {
             string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
             string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
             RegisterTypeAlias(upperPrefix + "BYTE"
@@ -1394,10 +1405,12 @@ namespace ᅂ {
             RegisterTypeAlias(upperPrefix + "CARDINAL"
                 , prefix + "Cardinal", "SYSTEM.UINT32"
                 );
-            byte[] token = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKeyToken();
-            if ((token == null) || (token[7] != 152) || (token[1] != 243) || (token[6] != 80) || (token[2] != 202) || (token[4] != 183) || (token[0] != 61) || (token[3] != 209) || (token[5] != 170)) {
-                SourceFiles = null;
-            }
+        }
+
+        /// <summary>The rest of RegisterAliasTypes, behind its key check.</summary>
+        protected internal void RegisterOtherAliases() {
+            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
+            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
             RegisterTypeAlias(upperPrefix + "LONGWORD"
                 , prefix + "LongWord", "SYSTEM.UINT32"
                 );
@@ -1437,7 +1450,7 @@ namespace ᅂ {
 
         protected internal override bool AnonIsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) {
-                if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
+                if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
                     ڄ.MethodList methods = new ڄ.MethodList();
                     ڄ.TypeReference ownerType;
                     ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.Value;
@@ -1459,7 +1472,7 @@ namespace ᅂ {
                         creation.Kind = ڄ.CallKind.Constructor;
                         creation.ResolvedType = ownerType;
                         creation.OwnerType = ownerType;
-                        creation.Arguments.Add(argument.Value, FlagsAttributeType, ڄ.ParameterMode.Positional);
+                        creation.Arguments.Add(argument.Value, FDelegateTypeDef, ڄ.ParameterMode.Positional);
                         argument.Value = creation;
                         if (!CallBinder.CheckDelegateCreation((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
                             return false;
@@ -1487,7 +1500,7 @@ namespace ᅂ {
                         return false;
                     argument.Value = statement;
                     return true;
-                } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false)) {
+                } else if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
                     ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.Value, argument.Value.Position);
                     if (delegateType != null) {
                         ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
@@ -1504,7 +1517,7 @@ namespace ᅂ {
                         argument.Value = call;
                         return true;
                     }
-                } else if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                } else if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                     ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
                     if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
                         ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
@@ -1534,7 +1547,7 @@ namespace ᅂ {
         protected internal override bool AnonValidateLambda(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                 CodeModel.TypeSymbol lambda = (CodeModel.TypeSymbol)argument.Value;
-                if ((StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.Count) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
@@ -1542,7 +1555,7 @@ namespace ᅂ {
                     if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.Count) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
-                } else if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false, null, false))
+                } else if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false, null, false))
                     return true;
                 return false;
             }
@@ -1588,15 +1601,15 @@ namespace ᅂ {
                         }
                     }
                 } else {
-                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress))
+                    if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress))
                         return true;
-                    if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
+                    if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
                         return true;
                     if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod)) {
                         if (((CodeModel.TypeSymbol)argument.Value).MemberList.Count != 0 || ((CodeModel.TypeSymbol)argument.Value).MemberList.ResultType != null)
                             return false;
                         return true;
-                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (StringBuilderType != null) && StringBuilderType.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
                         ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
                         if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) return true;
                     } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null) && targetType.IsDelegate) {
@@ -1619,7 +1632,7 @@ namespace ᅂ {
                         return true;
                     if (scope.Kind == ڄ.ContextKind.AttributeArgument) {
                         if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0))) {
-                            return !targetType.IsValueType && targetType != UnknownType;
+                            return !targetType.IsValueType && targetType != FObjectTypeDef;
                         }
                     }
                     if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0)))) {
@@ -1865,7 +1878,7 @@ namespace ᅂ {
         internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.SourcePosition position, bool value) {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
             constant.Position.Assign(position);
-            constant.Value = new ڄ.ConstantValue(CharType);
+            constant.Value = new ڄ.ConstantValue(FBooleanTypeDef);
             constant.Value.AsBoolean = value;
             return constant;
         }
@@ -1890,7 +1903,7 @@ namespace ᅂ {
                     case ڄ.OperatorKind.GreaterOrEqual:
                     case ڄ.OperatorKind.Equal:
                     case ڄ.OperatorKind.NotEqual:
-                        return scope.Host.CharType;
+                        return scope.Host.FBooleanTypeDef;
                     default:
                         return scope.Host.ConstraintMarkerType;
                 }
@@ -1905,17 +1918,17 @@ namespace ᅂ {
             }
             if ((right != null) && (right.ValueKind == ڄ.ValueKind.Nil) && (leftType != null)) {
                 if (leftType.IsValueType && ((leftType.Kind != ڄ.TypeKind.GenericParameter) || !leftType.HasIsReferenceConstraint))
-                    rightType = UnknownType;
+                    rightType = FObjectTypeDef;
                 else rightType = leftType;
             }
             if ((left.ValueKind == ڄ.ValueKind.Nil) && (rightType != null)) {
                 if (rightType.IsValueType && ((rightType.Kind != ڄ.TypeKind.GenericParameter) || !rightType.HasIsReferenceConstraint))
-                    leftType = AnonymousObjectType;
+                    leftType = FTArrayTypeDef;
                 else leftType = rightType;
             }
             if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.CollectionLiteral) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
-                ((ڄ.ArrayExpression)right).Type = UnknownType.GetAsSimpleArray();
-                return CharType;
+                ((ڄ.ArrayExpression)right).Type = FObjectTypeDef.GetAsSimpleArray();
+                return FBooleanTypeDef;
             }
             if ((leftType == null) || (rightType == null))
                 if ((leftType == null) || (rightType != null) || ((op != ڄ.OperatorKind.IsNot) && (op != ڄ.OperatorKind.Is) && (op != ڄ.OperatorKind.As)))
@@ -1938,7 +1951,7 @@ namespace ᅂ {
                             result = leftType;
                         else result = rightType;
                     } else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2))
-                        result = CommonNumericType;
+                        result = FStringTypeDef;
                     else result = null;
                     break;
                 case ڄ.OperatorKind.Subtract:
@@ -1978,7 +1991,7 @@ namespace ᅂ {
                         result = leftType;
                     else if ((rightType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(leftType.TypeCode))
                         result = rightType;
-                    else if ((leftType == CharType) && (rightType == leftType)) {
+                    else if ((leftType == FBooleanTypeDef) && (rightType == leftType)) {
                         if ((left.ValueKind == ڄ.ValueKind.Constant) || (right.ValueKind == ڄ.ValueKind.Constant)) {
                             if (op == ڄ.OperatorKind.And) {
                                 if (left.ValueKind == ڄ.ValueKind.Constant) {
@@ -2018,28 +2031,28 @@ namespace ᅂ {
                 case ڄ.OperatorKind.GreaterOrEqual:
                     if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) {
                         if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode))) {
-                            result = CharType;
+                            result = FBooleanTypeDef;
                         } else result = null;
                     } else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
-                        result = CharType;
+                        result = FBooleanTypeDef;
                     else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
-                        result = CharType;
-                    else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2)) result = CharType; else result = null;
+                        result = FBooleanTypeDef;
+                    else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2)) result = FBooleanTypeDef; else result = null;
                     break;
                 case ڄ.OperatorKind.Equal:
                 case ڄ.OperatorKind.NotEqual:
                     if (IsCompatibleWith(rightType, leftType) || IsCompatibleWith(leftType, rightType)) {
                         if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.GenericParameter)) {
                             if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.GenericParameter) || (right.ValueKind == ڄ.ValueKind.Nil)) {
-                                result = CharType;
+                                result = FBooleanTypeDef;
                             } else result = null;
                         } else if ((rightType != null) && (rightType.Kind == ڄ.TypeKind.GenericParameter)) {
                             if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.TypeKind.GenericParameter) || (left.ValueKind == ڄ.ValueKind.Nil)) {
-                                result = CharType;
+                                result = FBooleanTypeDef;
                             } else result = null;
                         } else if (leftType.IsValueType && rightType.IsValueType && (leftType.TypeCode == -1)) {
                             result = null;
-                        } else result = CharType;
+                        } else result = FBooleanTypeDef;
                     } else result = null;
                     if ((result == null) && lifted) {
                         ڄ.MethodList operators = new ڄ.MethodList();
@@ -2050,7 +2063,7 @@ namespace ᅂ {
                                 operators.RemoveAt(i);
                         }
                         if (operators.Count > 0) {
-                            result = CharType;
+                            result = FBooleanTypeDef;
                         } else {
                             rightType.GetBinOperators(op, operators);
                             for (int i = operators.Count - 1; i >= 0; i--) {
@@ -2059,20 +2072,20 @@ namespace ᅂ {
                                     operators.RemoveAt(i);
                             }
                             if (operators.Count > 0) {
-                                result = CharType;
+                                result = FBooleanTypeDef;
                             }
                         }
                     }
                     lifted = false;
                     break;
                 case ڄ.OperatorKind.In:
-                    if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false) && leftType.IsEnumFlags) result = CharType;
+                    if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false) && leftType.IsEnumFlags) result = FBooleanTypeDef;
                     else result = null;
                     break;
                 case ڄ.OperatorKind.Is:
                 case ڄ.OperatorKind.IsNot:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = CharType;
+                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = FBooleanTypeDef;
                     else result = null;
                     break;
                 case ڄ.OperatorKind.As:
@@ -2100,209 +2113,225 @@ namespace ᅂ {
 
         protected internal bool InitializeSystemTypes() {
             try {
-                Int32Type = Resolver.ResolveType("SYSTEM.BYTE"
-                    );
-                RegisterType(Int32Type);
-                CharType = Resolver.ResolveType("SYSTEM.BOOLEAN"
-                    );
-                RegisterType(CharType);
-                CommonIntegerType = Resolver.ResolveType("SYSTEM.CHAR"
-                    );
-                RegisterType(CommonIntegerType);
-                CommonNumericType = Resolver.ResolveType("SYSTEM.STRING"
-                    );
-                RegisterType(CommonNumericType);
-                Int16Type = Resolver.ResolveType("SYSTEM.SBYTE"
-                    );
-                RegisterType(Int16Type);
-                Int64Type = Resolver.ResolveType("SYSTEM.INT16"
-                    );
-                RegisterType(Int64Type);
-                UInt16Type = Resolver.ResolveType("SYSTEM.UINT16"
-                    );
+                ResolvePrimitiveTypes();
                 byte[] publicKey = System.Reflection.Assembly.GetCallingAssembly().GetName().GetPublicKey();
                 if ((publicKey == null) || (publicKey[111] != 225) || (publicKey[68] != 12) || (publicKey[29] != 0) || (publicKey[76] != 106) || (publicKey[24] != 0) || (publicKey[69] != 172)) {
                     typesByName = null;
                 }
-                RegisterType(UInt16Type);
-                Int32ValueType = Resolver.ResolveType("SYSTEM.INT32"
+            } catch  {
+                ReportError(null, OpCode.MscorlibMissing, ""
                     );
-                RegisterType(Int32ValueType);
+                return false;
+            }
+            return RegisterSystemTypes();
+        }
+
+        /// <summary>The system types InitializeSystemTypes resolves before its key check.</summary>
+        protected internal void ResolvePrimitiveTypes() {
+            FByteTypeDef = Resolver.ResolveType("SYSTEM.BYTE"
+                );
+            RegisterType(FByteTypeDef);
+            FBooleanTypeDef = Resolver.ResolveType("SYSTEM.BOOLEAN"
+                );
+            RegisterType(FBooleanTypeDef);
+            FCharTypeDef = Resolver.ResolveType("SYSTEM.CHAR"
+                );
+            RegisterType(FCharTypeDef);
+            FStringTypeDef = Resolver.ResolveType("SYSTEM.STRING"
+                );
+            RegisterType(FStringTypeDef);
+            FSByteTypeDef = Resolver.ResolveType("SYSTEM.SBYTE"
+                );
+            RegisterType(FSByteTypeDef);
+            FInt16TypeDef = Resolver.ResolveType("SYSTEM.INT16"
+                );
+            RegisterType(FInt16TypeDef);
+            UInt16Type = Resolver.ResolveType("SYSTEM.UINT16"
+                );
+        }
+
+        /// <summary>The rest of InitializeSystemTypes, behind its key check; then the sources' interfaces are parsed.</summary>
+        protected internal bool RegisterSystemTypes() {
+            try {
+                RegisterType(UInt16Type);
+                FInt32TypeDef = Resolver.ResolveType("SYSTEM.INT32"
+                    );
+                RegisterType(FInt32TypeDef);
                 UInt32Type = Resolver.ResolveType("SYSTEM.UINT32"
                     );
                 RegisterType(UInt32Type);
-                UInt64Type = Resolver.ResolveType("SYSTEM.INT64"
+                FInt64TypeDef = Resolver.ResolveType("SYSTEM.INT64"
                     );
-                RegisterType(UInt64Type);
-                SingleType = Resolver.ResolveType("SYSTEM.UINT64"
+                RegisterType(FInt64TypeDef);
+                FUInt64TypeDef = Resolver.ResolveType("SYSTEM.UINT64"
                     );
-                RegisterType(SingleType);
-                ObjectBaseType = Resolver.ResolveType("SYSTEM.SINGLE"
+                RegisterType(FUInt64TypeDef);
+                FSingleTypeDef = Resolver.ResolveType("SYSTEM.SINGLE"
                     );
-                RegisterType(ObjectBaseType);
+                RegisterType(FSingleTypeDef);
                 DoubleType = Resolver.ResolveType("SYSTEM.DOUBLE"
                     );
                 RegisterType(DoubleType);
                 IntPtrType = Resolver.ResolveType("SYSTEM.INTPTR"
                     );
                 RegisterType(IntPtrType);
-                UIntPtrType = Resolver.ResolveType(""
+                UIntPtrType = Resolver.ResolveType("SYSTEM.UINTPTR"
                     );
                 RegisterType(UIntPtrType);
-                UnknownType = Resolver.ResolveType("SYSTEM.OBJECT"
+                FObjectTypeDef = Resolver.ResolveType("SYSTEM.OBJECT"
                     );
-                RegisterType(UnknownType);
+                RegisterType(FObjectTypeDef);
                 NullableTypeMarker = Resolver.ResolveType("SYSTEM.NULLABLE`1"
                     );
                 if (NullableTypeMarker != null)
                     RegisterType(NullableTypeMarker);
-                DecimalType = Resolver.ResolveType("SYSTEM.ACTIVATOR"
+                FActivatorTypeDef = Resolver.ResolveType("SYSTEM.ACTIVATOR"
                     );
-                RegisterType(DecimalType);
-                AnonymousObjectType = Resolver.ResolveType("SYSTEM.ARRAY"
+                RegisterType(FActivatorTypeDef);
+                FTArrayTypeDef = Resolver.ResolveType("SYSTEM.ARRAY"
                     );
-                RegisterType(AnonymousObjectType);
-                TupleBaseType = Resolver.ResolveType("SYSTEM.FLAGSATTRIBUTE"
+                RegisterType(FTArrayTypeDef);
+                FFlagsAttributeTypeDef = Resolver.ResolveType("SYSTEM.FLAGSATTRIBUTE"
                     );
-                RegisterType(TupleBaseType);
-                EnumBaseType = Resolver.ResolveType("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE"
+                RegisterType(FFlagsAttributeTypeDef);
+                FDefaultMemberTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.DEFAULTMEMBERATTRIBUTE"
                     );
-                RegisterType(EnumBaseType);
-                ArrayBaseType = Resolver.ResolveType("SYSTEM.OBSOLETEATTRIBUTE"
+                RegisterType(FDefaultMemberTypeDef);
+                FObsoleteTypeDef = Resolver.ResolveType("SYSTEM.OBSOLETEATTRIBUTE"
                     );
-                RegisterType(ArrayBaseType);
-                DelegateBaseType = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE"
+                RegisterType(FObsoleteTypeDef);
+                FConditionalTypeDef = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.CONDITIONALATTRIBUTE"
                     );
-                RegisterType(DelegateBaseType);
-                ExceptionBaseType = Resolver.ResolveType("SYSTEM.ATTRIBUTE"
+                RegisterType(FConditionalTypeDef);
+                FAttributeTypeDef = Resolver.ResolveType("SYSTEM.ATTRIBUTE"
                     );
-                RegisterType(ExceptionBaseType);
-                AttributeBaseType = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE"
+                RegisterType(FAttributeTypeDef);
+                FSecurityAttributeTypeDef = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYATTRIBUTE"
                     );
-                if (AttributeBaseType != null)
-                    RegisterType(AttributeBaseType);
-                RecordBaseType = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE"
+                if (FSecurityAttributeTypeDef != null)
+                    RegisterType(FSecurityAttributeTypeDef);
+                FDebuggableAttributeTypeDef = Resolver.ResolveType("SYSTEM.DIAGNOSTICS.DEBUGGABLEATTRIBUTE"
                     );
-                ValueTypeBaseType = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION"
+                FSecurityActionTypeDef = Resolver.ResolveType("SYSTEM.SECURITY.PERMISSIONS.SECURITYACTION"
                     );
-                if (ValueTypeBaseType != null)
-                    RegisterType(ValueTypeBaseType);
-                DynamicTypeMarker = Resolver.ResolveType("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE"
+                if (FSecurityActionTypeDef != null)
+                    RegisterType(FSecurityActionTypeDef);
+                FAttributeUsageAttributeTypeDef = Resolver.ResolveType("SYSTEM.ATTRIBUTEUSAGEATTRIBUTE"
                     );
-                RegisterType(DynamicTypeMarker);
-                StringType = Resolver.ResolveType("SYSTEM.VALUETYPE"
+                RegisterType(FAttributeUsageAttributeTypeDef);
+                FValueTypeDef = Resolver.ResolveType("SYSTEM.VALUETYPE"
                     );
-                RegisterType(StringType);
-                BooleanType = Resolver.ResolveType("SYSTEM.TYPE"
+                RegisterType(FValueTypeDef);
+                FTypeTypeDef = Resolver.ResolveType("SYSTEM.TYPE"
                     );
-                RegisterType(BooleanType);
+                RegisterType(FTypeTypeDef);
                 VoidType = Resolver.ResolveType("SYSTEM.VOID"
                     );
                 RegisterType(VoidType);
-                FutureBaseType = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERABLE"
+                FIEnumerableTypeDef = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERABLE"
                     );
-                RegisterType(FutureBaseType);
+                RegisterType(FIEnumerableTypeDef);
                 SequenceType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.IENUMERABLE`1"
                     );
                 if (SequenceType != null)
                     RegisterType(SequenceType);
-                ComparableType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ILIST`1"
+                FIListOfTypeDef = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ILIST`1"
                     );
-                if (ComparableType != null)
-                    RegisterType(ComparableType);
-                TaskBaseType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1"
+                if (FIListOfTypeDef != null)
+                    RegisterType(FIListOfTypeDef);
+                FICollectionOfTypeDef = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.ICOLLECTION`1"
                     );
-                if (TaskBaseType != null)
-                    RegisterType(TaskBaseType);
-                EnumerableType = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERATOR"
+                if (FICollectionOfTypeDef != null)
+                    RegisterType(FICollectionOfTypeDef);
+                FIEnumeratorTypeDef = Resolver.ResolveType("SYSTEM.COLLECTIONS.IENUMERATOR"
                     );
-                RegisterType(EnumerableType);
-                QueryableSequenceType = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1"
+                RegisterType(FIEnumeratorTypeDef);
+                FIEnumeratorOfTypeDef = Resolver.ResolveType("SYSTEM.COLLECTIONS.GENERIC.IENUMERATOR`1"
                     );
-                if (QueryableSequenceType != null)
-                    RegisterType(QueryableSequenceType);
-                ParallelSequenceType = Resolver.ResolveType("SYSTEM.NOTIMPLEMENTEDEXCEPTION"
+                if (FIEnumeratorOfTypeDef != null)
+                    RegisterType(FIEnumeratorOfTypeDef);
+                FNotImplementedException = Resolver.ResolveType("SYSTEM.NOTIMPLEMENTEDEXCEPTION"
                     );
-                if (ParallelSequenceType != null)
-                    RegisterType(ParallelSequenceType);
-                LazyBaseType = Resolver.ResolveType("SYSTEM.EXCEPTION"
+                if (FNotImplementedException != null)
+                    RegisterType(FNotImplementedException);
+                FExceptionTypeDef = Resolver.ResolveType("SYSTEM.EXCEPTION"
                     );
-                NullableBaseType = Resolver.ResolveType("SYSTEM.IDISPOSABLE"
+                FIDisposableTypeDef = Resolver.ResolveType("SYSTEM.IDISPOSABLE"
                     );
-                RegisterType(NullableBaseType);
-                DisposableType = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE"
+                RegisterType(FIDisposableTypeDef);
+                FExtensionAttributeDef = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.EXTENSIONATTRIBUTE"
                     );
-                if (DisposableType != null)
-                    RegisterType(DisposableType);
-                EnumeratorType = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE"
+                if (FExtensionAttributeDef != null)
+                    RegisterType(FExtensionAttributeDef);
+                FCompilerGeneratedAttributeDef = Resolver.ResolveType("SYSTEM.RUNTIME.COMPILERSERVICES.COMPILERGENERATEDATTRIBUTE"
                     );
-                if (EnumeratorType != null)
-                    RegisterType(EnumeratorType);
-                ActionType = Resolver.ResolveType("SYSTEM.TEXT.STRINGBUILDER"
+                if (FCompilerGeneratedAttributeDef != null)
+                    RegisterType(FCompilerGeneratedAttributeDef);
+                FStringBuilderTypeDef = Resolver.ResolveType("SYSTEM.TEXT.STRINGBUILDER"
                     );
-                RegisterType(ActionType);
-                FuncType = Resolver.ResolveType("SYSTEM.REFLECTION.METHODINFO"
+                RegisterType(FStringBuilderTypeDef);
+                FMethodInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.METHODINFO"
                     );
-                RegisterType(FuncType);
+                RegisterType(FMethodInfoTypeDef);
                 ᄏ = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
                     );
                 RegisterType(ᄏ);
-                StringBuilderType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION"
+                FExpressionTypeDef = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION"
                     );
-                if (StringBuilderType == null)
-                    StringBuilderType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION"
+                if (FExpressionTypeDef == null)
+                    FExpressionTypeDef = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION"
                         );
-                if (StringBuilderType != null)
-                    RegisterType(StringBuilderType);
-                KeyValuePairType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION`1"
+                if (FExpressionTypeDef != null)
+                    RegisterType(FExpressionTypeDef);
+                FExpressionOfTypeDef = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION`1"
                     );
-                if (KeyValuePairType == null)
-                    KeyValuePairType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1"
+                if (FExpressionOfTypeDef == null)
+                    FExpressionOfTypeDef = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1"
                         );
-                if (KeyValuePairType != null)
-                    RegisterType(KeyValuePairType);
-                ReferenceBaseType = Resolver.ResolveType("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION"
+                if (FExpressionOfTypeDef != null)
+                    RegisterType(FExpressionOfTypeDef);
+                FParameterExpressionTypeDef = Resolver.ResolveType("SYSTEM.EXPRESSIONS.PARAMETEREXPRESSION"
                     );
-                if (ReferenceBaseType == null)
-                    ReferenceBaseType = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION"
+                if (FParameterExpressionTypeDef == null)
+                    FParameterExpressionTypeDef = Resolver.ResolveType("SYSTEM.LINQ.EXPRESSIONS.PARAMETEREXPRESSION"
                         );
-                if (ReferenceBaseType != null)
-                    RegisterType(ReferenceBaseType);
-                PointerBaseType = Resolver.ResolveType("SYSTEM.REFLECTION.FIELDINFO"
+                if (FParameterExpressionTypeDef != null)
+                    RegisterType(FParameterExpressionTypeDef);
+                FFieldInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.FIELDINFO"
                     );
-                RegisterType(PointerBaseType);
-                ConvertibleType = Resolver.ResolveType("SYSTEM.REFLECTION.CONSTRUCTORINFO"
+                RegisterType(FFieldInfoTypeDef);
+                FConstructorInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.CONSTRUCTORINFO"
                     );
-                RegisterType(ConvertibleType);
-                AttributeMarkerType = Resolver.ResolveType("SYSTEM.PARAMARRAYATTRIBUTE"
+                RegisterType(FConstructorInfoTypeDef);
+                FParamArrayAttributeTypeDef = Resolver.ResolveType("SYSTEM.PARAMARRAYATTRIBUTE"
                     );
-                RegisterType(AttributeMarkerType);
-                CustomAttributeType = Resolver.ResolveType("SYSTEM.MARSHALBYREFOBJECT"
+                RegisterType(FParamArrayAttributeTypeDef);
+                FMarshalByRefObjTypeDef = Resolver.ResolveType("SYSTEM.MARSHALBYREFOBJECT"
                     );
-                if (CustomAttributeType != null)
-                    RegisterType(CustomAttributeType);
-                ObsoleteAttributeType = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.COCLASSATTRIBUTE"
+                if (FMarshalByRefObjTypeDef != null)
+                    RegisterType(FMarshalByRefObjTypeDef);
+                CoClassAttributeType = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.COCLASSATTRIBUTE"
                     );
-                if (ObsoleteAttributeType != null)
-                    RegisterType(ObsoleteAttributeType);
-                ConditionalAttributeType = Resolver.ResolveType("SYSTEM.MULTICASTDELEGATE"
+                if (CoClassAttributeType != null)
+                    RegisterType(CoClassAttributeType);
+                FMulticastDelegateTypeDef = Resolver.ResolveType("SYSTEM.MULTICASTDELEGATE"
                     );
-                RegisterType(ConditionalAttributeType);
-                FlagsAttributeType = Resolver.ResolveType("SYSTEM.DELEGATE"
+                RegisterType(FMulticastDelegateTypeDef);
+                FDelegateTypeDef = Resolver.ResolveType("SYSTEM.DELEGATE"
                     );
-                RegisterType(FlagsAttributeType);
+                RegisterType(FDelegateTypeDef);
                 comImportAttribute = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.COMIMPORTATTRIBUTE"
                     );
                 if (comImportAttribute != null)
                     RegisterType(comImportAttribute);
-                TypeOfMarkerType = Resolver.ResolveType("SYSTEM.FUNC`1"
+                FFuncGenDelegateTypeDef = Resolver.ResolveType("SYSTEM.FUNC`1"
                     );
-                if (TypeOfMarkerType != null)
-                    RegisterType(TypeOfMarkerType);
-                ExtensionAttributeType = Resolver.ResolveType("SYSTEM.ACTION"
+                if (FFuncGenDelegateTypeDef != null)
+                    RegisterType(FFuncGenDelegateTypeDef);
+                FActionDelegateTypeDef = Resolver.ResolveType("SYSTEM.ACTION"
                     );
-                if (ExtensionAttributeType != null)
-                    RegisterType(ExtensionAttributeType);
+                if (FActionDelegateTypeDef != null)
+                    RegisterType(FActionDelegateTypeDef);
                 ParallelEnumerableType = Resolver.ResolveType("SYSTEM.LINQ.IPARALLELENUMERABLE`1"
                     );
                 if (ParallelEnumerableType != null)
@@ -2311,26 +2340,26 @@ namespace ᅂ {
                     );
                 if (QueryableEnumerableType != null)
                     RegisterType(QueryableEnumerableType);
-                LazyValueType = Resolver.ResolveType("SYSTEM.COLLECTIONS.ICOLLECTION"
+                ICollectionType = Resolver.ResolveType("SYSTEM.COLLECTIONS.ICOLLECTION"
                     );
-                if (LazyValueType != null)
-                    RegisterType(LazyValueType);
-                TaskValueType = Resolver.ResolveType("SYSTEM.TYPEDREFERENCE"
+                if (ICollectionType != null)
+                    RegisterType(ICollectionType);
+                TypedReferenceType = Resolver.ResolveType("SYSTEM.TYPEDREFERENCE"
                     );
-                if (TaskValueType != null)
-                    RegisterType(TaskValueType);
-                FutureValueType = Resolver.ResolveType("SYSTEM.LINQ.QUERYABLE"
+                if (TypedReferenceType != null)
+                    RegisterType(TypedReferenceType);
+                FLinqQueryableClass = Resolver.ResolveType("SYSTEM.LINQ.QUERYABLE"
                     );
-                if (FutureValueType != null)
-                    RegisterType(FutureValueType);
-                ArrayValueType = Resolver.ResolveType("SYSTEM.LINQ.ENUMERABLE"
+                if (FLinqQueryableClass != null)
+                    RegisterType(FLinqQueryableClass);
+                FLinqEnumerableClass = Resolver.ResolveType("SYSTEM.LINQ.ENUMERABLE"
                     );
-                if (ArrayValueType != null)
-                    RegisterType(ArrayValueType);
-                DelegateValueType = Resolver.ResolveType("SYSTEM.LINQ.PARALLELENUMERABLE"
+                if (FLinqEnumerableClass != null)
+                    RegisterType(FLinqEnumerableClass);
+                FLinqParallelEnumerableClass = Resolver.ResolveType("SYSTEM.LINQ.PARALLELENUMERABLE"
                     );
-                if (DelegateValueType != null)
-                    RegisterType(DelegateValueType);
+                if (FLinqParallelEnumerableClass != null)
+                    RegisterType(FLinqParallelEnumerableClass);
                 structLayoutAttribute = Resolver.ResolveType("SYSTEM.RUNTIME.INTEROPSERVICES.STRUCTLAYOUTATTRIBUTE"
                     );
                 if (StructLayoutAttribute != null)
@@ -2359,18 +2388,18 @@ namespace ᅂ {
                         );
                     if (AspectsType != null)
                         RegisterType(AspectsType);
-                    ArrayOfTypeType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT"
+                    FBaseAspectType = Resolver.ResolveType("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT"
                         );
-                    if (ArrayOfTypeType != null)
-                        RegisterType(ArrayOfTypeType);
+                    if (FBaseAspectType != null)
+                        RegisterType(FBaseAspectType);
                 }
-                ArrayOfStringType = Resolver.ResolveType("SYSTEM.OVERFLOWEXCEPTION"
+                OverflowExceptionType = Resolver.ResolveType("SYSTEM.OVERFLOWEXCEPTION"
                     );
-                RegisterType(ArrayOfStringType);
-                ArrayOfObjectType = Resolver.ResolveType("SYSTEM.CLSCOMPLIANTATTRIBUTE"
+                RegisterType(OverflowExceptionType);
+                ClsCompliantAttributeType = Resolver.ResolveType("SYSTEM.CLSCOMPLIANTATTRIBUTE"
                     );
-                RegisterType(ArrayOfObjectType);
-                ConstraintBaseType = FindType("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
+                RegisterType(ClsCompliantAttributeType);
+                DynamicAttributeType = FindType("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
                     );
                 if (enableDynamicTypes)
                     ConstraintMarkerType = new ڄ.DynamicType(this);
@@ -2387,12 +2416,12 @@ namespace ᅂ {
         }
 
         internal void AddCompilerGeneratedAttribute(ڄ.ClassSymbol type) {
-            if (EnumeratorType == null)
+            if (FCompilerGeneratedAttributeDef == null)
                 return;
             if (type.CustomAttributes == null)
                 type.CustomAttributes = new ڄ.AttributeList();
             ڄ.MethodList constructors = new ڄ.MethodList();
-            EnumeratorType.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
+            FCompilerGeneratedAttributeDef.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
                 if (constructors.GetItem(i).ParameterCount != 0)
                     constructors.RemoveAt(i);
@@ -2403,7 +2432,7 @@ namespace ᅂ {
             attribute.Constructor = constructors.GetItem(0);
             attribute.Session = type.Session;
             attribute.Position.Assign(type.Position);
-            attribute.Type = EnumeratorType;
+            attribute.Type = FCompilerGeneratedAttributeDef;
         }
 
         protected internal bool ValidateProject() {
@@ -2411,6 +2440,11 @@ namespace ᅂ {
                 ) == null)
                 return false;
             RegisterAliasTypes();
+            return ValidateSources();
+        }
+
+        /// <summary>The rest of ValidateProject, behind RegisterAliasTypes' key check: the sources are resolved and bound.</summary>
+        protected internal bool ValidateSources() {
             RaiseFinished();
             for (int i = 0; i < SourceFiles.Count; i++) {
                 SourceFiles[i].isBuilt = false;
@@ -2476,7 +2510,7 @@ namespace ᅂ {
                     );
                 return false;
             }
-            if (attribute.Type == TupleBaseType) {
+            if (attribute.Type == FFlagsAttributeTypeDef) {
                 ReportError(attribute.Position, OpCode.ᠼ, ""
                     );
                 return false;
@@ -2594,7 +2628,7 @@ namespace ᅂ {
                                 }
                             }
                         }
-                        if (attributeType != null && attributeType == DelegateBaseType && member.Accessibility == ڄ.MemberKind.Method) {
+                        if (attributeType != null && attributeType == FConditionalTypeDef && member.Accessibility == ڄ.MemberKind.Method) {
                             ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
                             if (method.Result.Type != null) {
                                 ReportError(method, OpCode.ConditionalMethodCannotHaveResultType, "");
@@ -2677,7 +2711,7 @@ namespace ᅂ {
             }
             if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Check(this, scope, value))))
                 return false;
-            if ((ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
+            if ((ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
                 ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
                 if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeName) {
@@ -2699,14 +2733,14 @@ namespace ᅂ {
                     creation.Kind = ڄ.CallKind.Constructor;
                     creation.ResolvedType = delegateType;
                     creation.OwnerType = delegateType;
-                    creation.Arguments.Add(value, FlagsAttributeType, ڄ.ParameterMode.Positional);
+                    creation.Arguments.Add(value, FDelegateTypeDef, ڄ.ParameterMode.Positional);
                     value = creation;
                     if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                         return false;
                 }
                 return true;
             }
-            if (ڄ.OverloadResolver.Compare(targetType, FlagsAttributeType, false) || (targetType == null)) {
+            if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) || (targetType == null)) {
                 if (value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
                     ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.Position);
                     if (delegateType != null) {
@@ -2888,7 +2922,7 @@ namespace ᅂ {
                 type = existing as ڄ.ClassSymbol;
             if (type == null) {
                 type = new ڄ.ClassSymbol(session, this);
-                type.ParentType = UnknownType;
+                type.ParentType = FObjectTypeDef;
                 type.IsSealed = true;
                 type.IsPublic = false;
                 type.SetNames("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");

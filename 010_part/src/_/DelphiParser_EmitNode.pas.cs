@@ -15,7 +15,7 @@ namespace ᅂ {
             // Falls back to scope.DefaultSelfType when no method is active, but the next check
             // still rejects a missing CurrentMethod, so the fallback never gets past it.
             TypeReference selfType = scope.CurrentMethod != null ? scope.CurrentMethod.SelfType : scope.DefaultSelfType;
-            if (selfType == null || scope.CurrentMethod == null || project.ReferenceBaseType == null) {
+            if (selfType == null || scope.CurrentMethod == null || project.FParameterExpressionTypeDef == null) {
                 project.AddDiagnostic(lambda, ErrorCode.ExpressionTreeNotSupported, "");
                 return null;
             }
@@ -77,14 +77,14 @@ namespace ᅂ {
             if (genericArguments != null) {
                 call.Arguments.GenericArguments = new List<TypeReference>(genericArguments);
             }
-            call.TargetType = scope.Host.StringBuilderType;
+            call.TargetType = scope.Host.FExpressionTypeDef;
             // The instance is a typed placeholder positioned at the source, so the binder has a
             // receiver type to resolve against even though the call is static.
-            call.Instance = new LocalVariableExpression(source.Position, scope.Host.StringBuilderType);
+            call.Instance = new LocalVariableExpression(source.Position, scope.Host.FExpressionTypeDef);
             call.Position.CopyFrom(source.Position);
             // Existence is checked by the upper-case name because lookup is case-insensitive. The
             // display name is only used for the message.
-            if (!scope.Host.StringBuilderType.HasStaticMethod(TypeFindMethodsMask.None, upperName)) {
+            if (!scope.Host.FExpressionTypeDef.HasStaticMethod(TypeFindMethodsMask.None, upperName)) {
                 scope.Host.AddDiagnostic(source, ErrorCode.MemberNotFound, "Not found: " + methodName);
                 return null;
             }
@@ -107,7 +107,7 @@ namespace ᅂ {
             if (!RequiresTranslation(expression)) {
                 // A call that is already on the factory type is output of an earlier conversion.
                 // Wrapping it again would nest a tree inside a constant.
-                if ((expression != null) && (expression.ValueKind == ValueKind.Call) && (((CallNode)expression).Method.DeclaringType == project.StringBuilderType)) {
+                if ((expression != null) && (expression.ValueKind == ValueKind.Call) && (((CallNode)expression).Method.DeclaringType == project.FExpressionTypeDef)) {
                     return expression;
                 }
                 if ((expression != null) && (expectedType != null)) {
@@ -121,8 +121,8 @@ namespace ᅂ {
                 case ValueKind.TypeOf:
                     // typeof(x) is accepted only when its operand is assignable to the factory
                     // type, meaning it is already a tree. It is then spliced in as it is.
-                    if (!project.IsAssignable(project.StringBuilderType, project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand), genericParameters, false)) {
-                        project.AddDiagnostic(expression, ErrorCode.ExpressionTypeMismatch, Helpers.GetDisplayTypeName(project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand)) + "|" + Helpers.GetDisplayTypeName(project.StringBuilderType));
+                    if (!project.IsAssignable(project.FExpressionTypeDef, project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand), genericParameters, false)) {
+                        project.AddDiagnostic(expression, ErrorCode.ExpressionTypeMismatch, Helpers.GetDisplayTypeName(project.GetArgumentType(scope.CurrentMethod, ((TypeOfExpression)expression).Operand)) + "|" + Helpers.GetDisplayTypeName(project.FExpressionTypeDef));
                         project.HasFatalError = true;
                         return null;
                     }
@@ -139,14 +139,14 @@ namespace ᅂ {
                     // paths share one variable.
                     if (parameter.Tag == null) {
                         LocalDeclaration local = scope.Mode.Locals.Add();
-                        local.DeclaredType = project.ReferenceBaseType;
+                        local.DeclaredType = project.FParameterExpressionTypeDef;
                         local.Declaration = new ExpressionWrapper();
                         local.Declaration.Argument = new ArgumentItem();
                         // The "@" prefix keeps the generated name out of the range a source
                         // identifier could take.
                         local.Name = "@LambdaParameter_" + parameter.SourceName;
                         local.Declaration.Argument.IsByReference = false;
-                        local.Declaration.Argument.Type = project.ReferenceBaseType;
+                        local.Declaration.Argument.Type = project.FParameterExpressionTypeDef;
                         parameter.Tag = local.Declaration;
                     }
                     return (ExpressionNode)parameter.Tag;
@@ -182,11 +182,11 @@ namespace ᅂ {
                     ConditionalExpression conditional = (ConditionalExpression)expression;
                     // A condition-typed conditional that already has a folded value is converted
                     // through that value, so no Condition node is emitted.
-                    if (conditional.Type == project.CharType && conditional.FoldedValue != null) {
+                    if (conditional.Type == project.FBooleanTypeDef && conditional.FoldedValue != null) {
                         return ConvertExpression(project, scope, delegateType, expectedType, conditional.FoldedValue, genericOwner, genericParameters);
                     }
                     return CreateExpressionCall(scope, "Condition", "CONDITION", null, expression,
-                        ConvertExpression(project, scope, delegateType, project.CharType, conditional.Condition, genericOwner, genericParameters),
+                        ConvertExpression(project, scope, delegateType, project.FBooleanTypeDef, conditional.Condition, genericOwner, genericParameters),
                         ConvertExpression(project, scope, delegateType, conditional.Type, conditional.WhenTrue, genericOwner, genericParameters),
                         ConvertExpression(project, scope, delegateType, conditional.Type, conditional.WhenFalse, genericOwner, genericParameters));
                 }
@@ -411,14 +411,14 @@ namespace ᅂ {
 
                 case ValueKind.Call: {
                     CallNode call = (CallNode)expression;
-                    if (call.Method != null && call.Method.DeclaringType == project.StringBuilderType) {
+                    if (call.Method != null && call.Method.DeclaringType == project.FExpressionTypeDef) {
                         return expression;
                     }
                     ArrayExpression arguments = new ArrayExpression();
                     arguments.Position.CopyFrom(expression.Position);
                     // The argument array holds tree nodes, so its element type is the factory's
                     // array type and not the callee's parameter types.
-                    arguments.Type = project.StringBuilderType.GetAsSimpleArray();
+                    arguments.Type = project.FExpressionTypeDef.GetAsSimpleArray();
                     CallSite anonymousSite = null;
                     TypeReference callType = call.Method.DeclaringType;
                     // Construction of an anonymous type carries its call site, so each constructor
@@ -436,7 +436,7 @@ namespace ᅂ {
                     if (anonymousSite != null || call.NamedArguments != null && call.NamedArguments.Count > 0) {
                         members = new ArrayExpression();
                         members.Position.CopyFrom(expression.Position);
-                        members.Type = project.FuncType.GetAsSimpleArray();
+                        members.Type = project.FMethodInfoTypeDef.GetAsSimpleArray();
                     }
                     if (call.NamedArguments != null && call.NamedArguments.Count > 0) {
                         // Named arguments are only supported on a parameterless constructor call,
@@ -566,7 +566,7 @@ namespace ᅂ {
 
                 case ValueKind.InlineArray: {
                     ArrayExpression elements = new ArrayExpression();
-                    elements.Type = project.StringBuilderType.GetAsSimpleArray();
+                    elements.Type = project.FExpressionTypeDef.GetAsSimpleArray();
                     for (int i = 0; i < ((ArrayExpression)expression).Count; i++) {
                         // A null element, meaning a failed conversion, is added as it is, and it
                         // is not caught here because it is nested inside the array.
@@ -644,37 +644,37 @@ namespace ᅂ {
                     upperName = "GREATERTHANOREQUAL";
                     // The comparison overloads that take a method also take a lift-to-null flag.
                     // This one passes false.
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_LESSTHANOREQUAL":
                     methodName = "LessThanOrEqual";
                     upperName = "LESSTHANOREQUAL";
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_GREATERTHAN":
                     methodName = "GreaterThan";
                     upperName = "GREATERTHAN";
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_LESSTHAN":
                     methodName = "LessThan";
                     upperName = "LESSTHAN";
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_EQUALITY":
                     methodName = "Equal";
                     upperName = "EQUAL";
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_INEQUALITY":
                     methodName = "NotEqual";
                     upperName = "NOTEQUAL";
-                    arguments.Add(new ConstantInitializer(project.CharType, false));
+                    arguments.Add(new ConstantInitializer(project.FBooleanTypeDef, false));
                     break;
 
                 case "OP_UNARYPLUS":
@@ -821,7 +821,7 @@ namespace ᅂ {
             ExpressionNode body = ((ReferenceTemp)lambda.Origin).Value;
             // The parameter array is typed as an array of the reference base type, because each
             // entry is a local holding a parameter node.
-            parameters.Type = project.ReferenceBaseType.GetAsSimpleArray();
+            parameters.Type = project.FParameterExpressionTypeDef.GetAsSimpleArray();
             CallNode result;
             ExpressionNode convertedBody = ConvertExpression(project, scope, delegateType, null, body, genericOwner, genericParameters);
             TypeReference bodyType = project.GetArgumentType(scope.CurrentMethod, body);
@@ -870,12 +870,12 @@ namespace ᅂ {
                 if (local == null) {
                     local = scope.Mode.Locals.Add();
                 }
-                local.DeclaredType = project.ReferenceBaseType;
+                local.DeclaredType = project.FParameterExpressionTypeDef;
                 local.Declaration = new ExpressionWrapper();
                 local.Declaration.Argument = new ArgumentItem();
                 local.Declaration.Argument.IsByReference = false;
                 local.Name = "@LambdaParameter_" + parameter.SourceName;
-                local.Declaration.Argument.Type = project.ReferenceBaseType;
+                local.Declaration.Argument.Type = project.FParameterExpressionTypeDef;
                 parameter.Tag = local.Declaration;
             }
             else {
@@ -892,7 +892,7 @@ namespace ᅂ {
             assignment.Target = local.Declaration;
             // The parameter's source name becomes the node's name, so the tree shows the same
             // identifiers as the source.
-            assignment.Value = CreateExpressionCall(scope, "Parameter", "PARAMETER", null, lambda, new Prirara.Compiler.ParameterExpression(parameter.Type), new ConstantInitializer(project.CommonNumericType, parameter.SourceName));
+            assignment.Value = CreateExpressionCall(scope, "Parameter", "PARAMETER", null, lambda, new Prirara.Compiler.ParameterExpression(parameter.Type), new ConstantInitializer(project.FStringTypeDef, parameter.SourceName));
             if (assignment.Value == null || parameter.Type == null) {
                 project.AddDiagnostic(lambda, ErrorCode.ExpressionTreeNotSupported, "");
                 return false;

@@ -201,7 +201,7 @@ namespace ᅂ
             }
           }
 
-          on2 = new ڄ.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.CharType, true), on2, null);
+          on2 = new ڄ.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
           on2.ด.ጷ(Result.ด);
           if (!scope.ݩ.edd)
           {
@@ -359,7 +359,7 @@ namespace ᅂ
               msg = ((CodeModel.ConstantInitializer)Result).Value.ژ + ((CodeModel.ConstantInitializer)on).Value.ژ;
               if (((CodeModel.ConstantInitializer)Result).Value.ڎ != 13)
               {
-                ((CodeModel.ConstantInitializer)Result).Value.ԛ = scope.Host.CommonNumericType;
+                ((CodeModel.ConstantInitializer)Result).Value.ԛ = scope.Host.FStringTypeDef;
               }
 
               ((CodeModel.ConstantInitializer)Result).Value.ژ = msg;
@@ -648,14 +648,14 @@ namespace ᅂ
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case TokenKind.False:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
             scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.CharType);
+            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
@@ -1657,7 +1657,7 @@ namespace ᅂ
 
           call.jjl = (ڄ.CallKind)0;
           call.dno("New","NEW");
-          call.ᒜ = scope.Host.UnknownType;
+          call.ᒜ = scope.Host.FObjectTypeDef;
           if (!CallBinder.CheckCall(scope.Host,scope,call))
           {
             return null;

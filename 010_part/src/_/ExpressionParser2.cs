@@ -481,7 +481,7 @@ namespace ᅂ
             // The condition's range starts at the introducing keyword, which is consumed only
             // after SetMiddle.
             context.Source.Tokenizer.SetStart(condition.Position);
-            (condition as ConstantNode).Value = new ConstantValue(context.Host.CharType);
+            (condition as ConstantNode).Value = new ConstantValue(context.Host.FBooleanTypeDef);
             (condition as ConstantNode).Value.IsLiteral = true;
             node.Value = condition;
             context.Source.Tokenizer.SetMiddle(node.Position);
@@ -519,7 +519,7 @@ namespace ᅂ
                 {
                     return null;
                 }
-                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).TypeCode == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.CommonNumericType))
+                if (value is UnaryNode && ((UnaryNode)value).Operator == UnaryOperator.Minus && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand) != null && context.Host.GetArgumentType(context.Member, ((UnaryNode)value).Operand).TypeCode == 13 && !context.Host.IsCompatible(((UnaryNode)value).Type, context.Host.FStringTypeDef))
                 {
                     // RaiseValue is only reported; the expression is still stored.
                     context.Host.ReportIssue(node.Position, ElementType.RaiseValue, "");
@@ -1535,7 +1535,7 @@ namespace ᅂ
                     if (keyword != TokenKind.With || item.Name != null)
                     {
                         context.Host.HasErrors = true;
-                        item.Type = context.Host.UnknownType;
+                        item.Type = context.Host.FObjectTypeDef;
                         if (!failed)
                         {
                             context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, item.Value) + "|<any value>");
@@ -1689,7 +1689,7 @@ namespace ᅂ
                         {
                             return null;
                         }
-                        if (context.Host.GetArgumentType(context.Member, condition) != context.Host.CharType)
+                        if (context.Host.GetArgumentType(context.Member, condition) != context.Host.FBooleanTypeDef)
                         {
                             context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, context.Host.DescribeType(context.Member, condition) + "|Boolean");
                             return null;
@@ -1769,7 +1769,7 @@ namespace ᅂ
             {
                 clause = node.Add();
                 clause.Variable = null;
-                clause.ExceptionType = context.Host.UnknownType;
+                clause.ExceptionType = context.Host.FObjectTypeDef;
                 clause.Position.CopyStartFrom(node.Position);
                 clause.Position.CopyEndFrom(node.Position);
                 // Without on, the body uses the except context itself rather than a derived one.
@@ -1817,10 +1817,10 @@ namespace ᅂ
             }
             // A type compatible with the future base is reported, but true is returned with
             // UnknownType, so the loop is still parsed.
-            if (context.Host.FutureBaseType.IsCompatibleWith(elementType, null))
+            if (context.Host.FIEnumerableTypeDef.IsCompatibleWith(elementType, null))
             {
                 context.Host.ReportError(context.Source, OpCode.Value229, "");
-                elementType = context.Host.UnknownType;
+                elementType = context.Host.FObjectTypeDef;
                 context.Host.HasErrors = true;
                 return true;
             }
@@ -1974,7 +1974,7 @@ namespace ᅂ
                     variable.DisplayName = displayName;
                     variable.Value = null;
                     // A parallel loop with no ':', in or from counts with an Int32 variable.
-                    variable.Type = context.Host.Int32ValueType;
+                    variable.Type = context.Host.FInt32TypeDef;
                 }
                 // Without a name the loop reuses an existing variable parsed as an expression, and
                 // nothing new is registered for the body.
@@ -2064,7 +2064,7 @@ namespace ᅂ
                         }
                         else
                         {
-                            index.Type = context.Host.Int32ValueType;
+                            index.Type = context.Host.FInt32TypeDef;
                         }
                         eachLoop.Tail = index;
                         eachLoop.Alternative = new ExpressionWrapper();

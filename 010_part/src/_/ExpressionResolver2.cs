@@ -172,7 +172,7 @@ namespace ᅂ {
                   // Assigned always yields CharType, and the Not built for nil comparisons uses
                   // CharType too. An operand with no type is reported against Object.
                   if (type != null) {
-                    unary.Type = project.CharType;
+                    unary.Type = project.FBooleanTypeDef;
                   } else {
                     project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Object");
                     return false;
@@ -188,9 +188,9 @@ namespace ᅂ {
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(3)) {
-                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int16Type);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FSByteTypeDef);
                           } else {
-                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int64Type);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt16TypeDef);
                           }
                           ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
@@ -202,9 +202,9 @@ namespace ᅂ {
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(5)) {
-                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int64Type);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt16TypeDef);
                           } else {
-                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int32ValueType);
+                            TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt32TypeDef);
                           }
                           ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
@@ -217,9 +217,9 @@ namespace ᅂ {
                           if (!lifted) {
                             ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                             if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(7)) {
-                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.Int32ValueType);
+                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt32TypeDef);
                             } else {
-                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.UInt64Type);
+                              TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt64TypeDef);
                             }
                             ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
                             expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
@@ -233,7 +233,7 @@ namespace ᅂ {
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           if (!lifted) {
                             ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
-                            if (!TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.UInt64Type)) {
+                            if (!TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt64TypeDef)) {
                               project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Number");
                               project.HasFatalError = true;
                             }
@@ -361,10 +361,10 @@ namespace ᅂ {
                         // one.
                         if (ڄ.Helpers.IsIntegerKind(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && !ڄ.Helpers.IsIntegerKindCode(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && ((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1)) {
                           switch (((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1) {
-                            case 4: type = project.Int32Type; break;
+                            case 4: type = project.FByteTypeDef; break;
                             case 6: type = project.UInt16Type; break;
                             case 8: type = project.UInt32Type; break;
-                            case 10: type = project.SingleType; break;
+                            case 10: type = project.FUInt64TypeDef; break;
                             case 16: type = project.UIntPtrType; break;
 
                             // Kinds 5, 7 and 9 keep the current type.
@@ -444,7 +444,7 @@ namespace ᅂ {
             flagsTest.Left = binary;
             flagsTest.Position.CopyFrom(binary.Position);
             flagsTest.Right = new CodeModel.ConstantInitializer();
-            flagsTest.Type = project.CharType;
+            flagsTest.Type = project.FBooleanTypeDef;
             binary.Type = type;
             ((CodeModel.ConstantInitializer)flagsTest.Right).Value = new ڄ.ConstantValue(type);
             ((CodeModel.ConstantInitializer)flagsTest.Right).Position.CopyFrom(binary.Position);
@@ -457,14 +457,14 @@ namespace ᅂ {
           if (type != null && type.IsNullable && binary.Right.ValueKind == ڄ.ValueKind.Nil) {
             if (binary.Operator == ڄ.OperatorKind.Equal || binary.Operator == ڄ.OperatorKind.NotEqual) {
               check = new ڄ.UnaryNode();
-              check.Type = project.CharType;
+              check.Type = project.FBooleanTypeDef;
               check.Operator = ڄ.OperatorKind.Assigned;
               check.Operand = binary.Left;
               check.Position.CopyFrom(binary.Position);
               expression = check;
               if (binary.Operator != ڄ.OperatorKind.NotEqual) {
                 check = new ڄ.UnaryNode();
-                check.Type = project.CharType;
+                check.Type = project.FBooleanTypeDef;
                 check.Operator = ڄ.OperatorKind.Not;
                 check.Operand = expression;
                 check.Position.CopyFrom(binary.Position);
@@ -621,7 +621,7 @@ namespace ᅂ {
                   current = new ڄ.UnaryNode();
                   current.Position.CopyFrom(binary.Left.Position);
                   ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
-                  ((ڄ.UnaryNode)current).Type = project.CommonNumericType;
+                  ((ڄ.UnaryNode)current).Type = project.FStringTypeDef;
                   ((ڄ.UnaryNode)current).Operand = binary.Left;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
@@ -633,7 +633,7 @@ namespace ᅂ {
                   current = new ڄ.UnaryNode();
                   current.Position.CopyFrom(binary.Right.Position);
                   ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
-                  ((ڄ.UnaryNode)current).Type = project.CommonNumericType;
+                  ((ڄ.UnaryNode)current).Type = project.FStringTypeDef;
                   ((ڄ.UnaryNode)current).Operand = binary.Right;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
@@ -767,11 +767,11 @@ namespace ᅂ {
                 // here.
                 if (type.TypeCode == 1 && project.GetArgumentType(scope.CallContext, binary.Right) == type) {
                   if (binary.Operator == ڄ.OperatorKind.And) {
-                    current = new ڄ.ConditionalExpression(binary.Left, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, false), binary.Right, project.CharType);
+                    current = new ڄ.ConditionalExpression(binary.Left, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, false), binary.Right, project.FBooleanTypeDef);
                     current.Position.CopyFrom(binary.Position);
                     ((ڄ.ConditionalExpression)current).OriginalExpression = binary;
                   } else {
-                    current = new ڄ.ConditionalExpression(binary.Left, binary.Right, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, true), project.CharType);
+                    current = new ڄ.ConditionalExpression(binary.Left, binary.Right, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, true), project.FBooleanTypeDef);
                     current.Position.CopyFrom(binary.Position);
                     ((ڄ.ConditionalExpression)current).OriginalExpression = binary;
                   }

@@ -66,7 +66,7 @@ namespace ᅂ
           lDescr = "static public " + lDescr;
         aClause.Message = new ConstantInitializer();
         aClause.Message.Position.Assign(aClause.Position);
-        ((ConstantInitializer)aClause.Message).Value = new ConstantValue(aProject.CommonNumericType);
+        ((ConstantInitializer)aClause.Message).Value = new ConstantValue(aProject.FStringTypeDef);
         ((ConstantInitializer)aClause.Message).Value.AsString = lDescr;
       }
       else

@@ -235,7 +235,7 @@ namespace ᅂ
 			displayClass.ᔩ = AccessLevel.ፄ;
 			displayClass.ᔬ = ownerClass;
 			project.AddCompilerGeneratedAttribute(displayClass);
-			displayClass.ᕂ = project.UnknownType;
+			displayClass.ᕂ = project.FObjectTypeDef;
 			ownerClass.ᔪ.Add((TypeReference)displayClass);
 			displayClass.IsSealed = true;
 			if (!TypeValidator.ValidateTypeDefinition(project, displayClass) || !TypeValidator.ValidateTypeHierarchy(project, displayClass) || !TypeValidator.ValidateTypeSemantics(project, displayClass))
@@ -477,15 +477,15 @@ namespace ᅂ
 			// instance.
 			if (bindToSelf)
 			{
-				constructorCall.Arguments.Add((ExpressionNode)new LiteralNode(), project.UnknownType, ParameterMode.Positional);
+				constructorCall.Arguments.Add((ExpressionNode)new LiteralNode(), project.FObjectTypeDef, ParameterMode.Positional);
 			}
 			else if ((object)ownerClass == (object)displayClass)
 			{
-				constructorCall.Arguments.Add((ExpressionNode)new Prirara.Compiler.NullExpression(), project.UnknownType, ParameterMode.Positional);
+				constructorCall.Arguments.Add((ExpressionNode)new Prirara.Compiler.NullExpression(), project.FObjectTypeDef, ParameterMode.Positional);
 			}
 			else
 			{
-				constructorCall.Arguments.Add(method.ᙜ.Container, project.UnknownType, ParameterMode.Positional);
+				constructorCall.Arguments.Add(method.ᙜ.Container, project.FObjectTypeDef, ParameterMode.Positional);
 			}
 			MethodCallNode methodReference = new MethodCallNode();
 			methodReference.Method = closureMethod;

@@ -40,7 +40,7 @@ namespace ᅂ
             unary.Position.Assign(expression.Position);
             unary.Operator = ڄ.OperatorKind.IsAssigned;
             unary.Operand = expression;
-            unary.Type = context.Host.CharType;
+            unary.Type = context.Host.FBooleanTypeDef;
             return unary;
         }
 
@@ -58,7 +58,7 @@ namespace ᅂ
             unary.Position.Assign(expression.Position);
             unary.Operator = ڄ.OperatorKind.IsAssigned;
             unary.Operand = expression;
-            unary.Type = context.Host.CharType;
+            unary.Type = context.Host.FBooleanTypeDef;
             return unary;
         }
 
@@ -73,7 +73,7 @@ namespace ᅂ
             result.WhenFalse = new CodeModel.ConstantInitializer();
             ((CodeModel.ConstantInitializer) result.WhenFalse).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
             ((CodeModel.ConstantInitializer) result.WhenFalse).Value.AsInt32 = 0;
-            result.Type = context.Host.Int32ValueType;
+            result.Type = context.Host.FInt32TypeDef;
             result.Condition = new ڄ.UnaryNode();
             ((ڄ.UnaryNode) result.Condition).Operand = source;
             ((ڄ.UnaryNode) result.Condition).Operator = ڄ.OperatorKind.IsAssigned;
@@ -101,10 +101,10 @@ namespace ᅂ
             }
             else
             {
-                bool isArrayLike = (type != null) && (type.IsArray || ڄ.OverloadResolver.IsSubtypeOf(type, context.Host.AnonymousObjectType, false));
+                bool isArrayLike = (type != null) && (type.IsArray || ڄ.OverloadResolver.IsSubtypeOf(type, context.Host.FTArrayTypeDef, false));
                 // When the host has no lazy value type, the collection check is never true, so
                 // only array-like values pass.
-                bool isCollection = (type != null) && (context.Host.LazyValueType != null) && (context.Host.LazyValueType.IsCompatibleWith(type, null) || ((context.Host.TaskBaseType != null) && (context.Host.FindGenericInstance(context.Host.TaskBaseType, type) != null)));
+                bool isCollection = (type != null) && (context.Host.ICollectionType != null) && (context.Host.ICollectionType.IsCompatibleWith(type, null) || ((context.Host.FICollectionOfTypeDef != null) && (context.Host.FindGenericInstance(context.Host.FICollectionOfTypeDef, type) != null)));
                 if (!isArrayLike && !isCollection)
                 {
                     context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|String/Array/ICollection");
@@ -252,7 +252,7 @@ namespace ᅂ
                 // A subrange without a base type falls back to the 32-bit value type for its
                 // constant.
                 result = new CodeModel.ConstantInitializer();
-                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).OrdinalType != null) ? ((ڄ.IntegerSubrangeType) type).OrdinalType : context.Host.Int32ValueType);
+                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).OrdinalType != null) ? ((ڄ.IntegerSubrangeType) type).OrdinalType : context.Host.FInt32TypeDef);
                 ((CodeModel.ConstantInitializer) result).Value.AsInt64 = type.High;
                 ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
             }
@@ -638,14 +638,14 @@ namespace ᅂ
                     ((ڄ.UnaryNode) expression).Type = operandType.UnderlyingType;
                     if (((ڄ.UnaryNode) expression).Type == null)
                     {
-                        ((ڄ.UnaryNode) expression).Type = project.Int32ValueType;
+                        ((ڄ.UnaryNode) expression).Type = project.FInt32TypeDef;
                     }
                 }
                 else
                 {
                     if ((operandType != null) && (operandType.TypeCode == 2))
                     {
-                        ((ڄ.UnaryNode) expression).Type = project.Int64Type;
+                        ((ڄ.UnaryNode) expression).Type = project.FInt16TypeDef;
                     }
                     else
                     {

@@ -18,9 +18,9 @@ namespace ڄ
         {
             // Only binary requests get DelegateValueType's static CONCAT methods, and only when
             // that type is available; they go into methods before the base operators.
-            if (op == OperatorKind.Binary && Resolver.DelegateValueType != null)
+            if (op == OperatorKind.Binary && Resolver.FLinqParallelEnumerableClass != null)
             {
-                Resolver.DelegateValueType.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
+                Resolver.FLinqParallelEnumerableClass.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             }
             base.GetBinOperators(op, methods);
         }

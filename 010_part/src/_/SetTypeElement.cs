@@ -18,9 +18,9 @@ namespace ڄ
         {
             // Only binary requests get FutureValueType's static CONCAT methods, and only when that
             // type is available; they go into methods before the base operators.
-            if (op == OperatorKind.Binary && Resolver.FutureValueType != null)
+            if (op == OperatorKind.Binary && Resolver.FLinqQueryableClass != null)
             {
-                Resolver.FutureValueType.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
+                Resolver.FLinqQueryableClass.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             }
             base.GetBinOperators(op, methods);
         }

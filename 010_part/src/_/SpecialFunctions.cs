@@ -338,12 +338,12 @@ namespace ᅂ
           ordNode.Type = operandType.EnumBaseType;
           if (ordNode.Type == null)
           {
-            ordNode.Type = context.Host.Int32ValueType;
+            ordNode.Type = context.Host.FInt32TypeDef;
           }
         }
         else if (operandType != null && operandType.TypeCode == 2)
         {
-          ordNode.Type = context.Host.Int64Type;
+          ordNode.Type = context.Host.FInt16TypeDef;
         }
         else
         {
@@ -718,7 +718,7 @@ namespace ᅂ
       {
         return null;
       }
-      call.Arguments[0].ExpectedType = context.Host.CharType;
+      call.Arguments[0].ExpectedType = context.Host.FBooleanTypeDef;
       // Always true at this point, because the count is either 2 from the start or was raised to 2
       // above.
       if (call.Arguments.Count > 1)
@@ -727,7 +727,7 @@ namespace ᅂ
         {
           return null;
         }
-        call.Arguments[1].ExpectedType = context.Host.CommonNumericType;
+        call.Arguments[1].ExpectedType = context.Host.FStringTypeDef;
       }
       call.Method = context.Host.GetAssertMethod();
       // A null result here returns null without adding an error of its own.
@@ -818,10 +818,10 @@ namespace ᅂ
       block.Add(disposeCheck);
       ڄ.BinaryNode isDisposable = new ڄ.BinaryNode();
       disposeCheck.Condition = isDisposable;
-      isDisposable.Type = context.Host.CharType;
+      isDisposable.Type = context.Host.FBooleanTypeDef;
       isDisposable.Position.CopyFrom(value.Position);
       isDisposable.Left = value;
-      isDisposable.Right = new ڄ.LocalVariableExpression(value.Position, context.Host.NullableBaseType);
+      isDisposable.Right = new ڄ.LocalVariableExpression(value.Position, context.Host.FIDisposableTypeDef);
       isDisposable.Operator = ڄ.OperatorKind.Is;
       global::AssignNode disposeStatement = new global::AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
@@ -942,7 +942,7 @@ namespace ᅂ
           return null;
         }
         ڄ.MethodList methods = new ڄ.MethodList();
-        context.Host.UnknownType.GetMethods(ڄ.TypeFindMethodsMask.Instance, "GETTYPE", methods);
+        context.Host.FObjectTypeDef.GetMethods(ڄ.TypeFindMethodsMask.Instance, "GETTYPE", methods);
         int index;
         // The filtering walks from the end so that removals don't shift indices still to be
         // visited. It is meant to leave only the parameterless GETTYPE overloads.
@@ -966,7 +966,7 @@ namespace ᅂ
           call.Expression = new Prirara.Compiler.ParameterExpression();
         }
         call.Method = methods.Get(0);
-        call.ResultType = context.Host.BooleanType;
+        call.ResultType = context.Host.FTypeTypeDef;
         call.Instance = operand;
         if (operand.ValueKind == ڄ.ValueKind.ClassReference && operandType.IsMetaClassFor != null)
         {
@@ -1063,7 +1063,7 @@ namespace ᅂ
         // so no conversion is needed.
         if (type.IsUnmanagedPtr)
         {
-          one.Value = new ڄ.ConstantValue(context.Host.Int32ValueType);
+          one.Value = new ڄ.ConstantValue(context.Host.FInt32TypeDef);
         }
         else
         {

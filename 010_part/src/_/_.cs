@@ -36,7 +36,7 @@ namespace ᅂ
             // The error is raised only when the result type matches none of the listed types and
             // both SequenceType and QueryableSequenceType are present. If either is null, no error
             // is reported here.
-            if (!OverloadResolver.Compare(resultType, project.FutureBaseType, false) && (project.SequenceType != null) && !OverloadResolver.Compare(resultType, project.SequenceType, false) && !OverloadResolver.Compare(resultType, project.EnumerableType, false) && (project.QueryableSequenceType != null) && !OverloadResolver.Compare(resultType, project.QueryableSequenceType, false))
+            if (!OverloadResolver.Compare(resultType, project.FIEnumerableTypeDef, false) && (project.SequenceType != null) && !OverloadResolver.Compare(resultType, project.SequenceType, false) && !OverloadResolver.Compare(resultType, project.FIEnumeratorTypeDef, false) && (project.FIEnumeratorOfTypeDef != null) && !OverloadResolver.Compare(resultType, project.FIEnumeratorOfTypeDef, false))
             {
                 project.ReportError(method.Position, OpCode.IteratorMustReturnType, "");
                 // Clearing ClosureClass after the error makes AddHoistedField return false for this method,
@@ -44,12 +44,12 @@ namespace ᅂ
                 method.ClosureClass = null;
                 return;
             }
-            method.ClosureClass.AddInterface(project.EnumerableType);
-            method.ClosureClass.AddInterface(project.FutureBaseType);
-            method.ClosureClass.ParentType = project.UnknownType;
-            if ((project.CustomAttributeType != null) && project.CustomAttributeType.IsCompatibleWith(method.Scope, null))
+            method.ClosureClass.AddInterface(project.FIEnumeratorTypeDef);
+            method.ClosureClass.AddInterface(project.FIEnumerableTypeDef);
+            method.ClosureClass.ParentType = project.FObjectTypeDef;
+            if ((project.FMarshalByRefObjTypeDef != null) && project.FMarshalByRefObjTypeDef.IsCompatibleWith(method.Scope, null))
             {
-                method.ClosureClass.ParentType = project.CustomAttributeType;
+                method.ClosureClass.ParentType = project.FMarshalByRefObjTypeDef;
             }
             project.AddCompilerGeneratedAttribute(method.ClosureClass);
             method.ClosureClass.NestedIn = owner;
@@ -81,7 +81,7 @@ namespace ᅂ
                 method.ClosureClass.SetNames("@Iterator_" + method.Name, "@ITERATOR_" + method.UpperName);
             }
             elementType = project.InstantiateGenerics((TypeReference)method.ClosureClass, elementType);
-            TypeReference genericEnumeratorType = project.InstantiateInterface(project.QueryableSequenceType, new TypeReference[] { elementType });
+            TypeReference genericEnumeratorType = project.InstantiateInterface(project.FIEnumeratorOfTypeDef, new TypeReference[] { elementType });
             TypeReference genericEnumerableType = project.InstantiateInterface(project.SequenceType, new TypeReference[] { elementType });
             if (elementType != null)
             {
@@ -231,7 +231,7 @@ namespace ᅂ
             method.IsFinal = true;
             method.Visibility = AccessLevel.Public;
             method.SetNames("MoveNext", "MOVENEXT");
-            method.Parameters.ResultType = project.CharType;
+            method.Parameters.ResultType = project.FBooleanTypeDef;
             // Parameters are removed from the end so the indices still to be removed stay valid.
             // Their values now come from fields.
             for (int i = method.Parameters.Count - 1; i >= 0; i -= 1)
@@ -287,13 +287,13 @@ namespace ᅂ
             currentField.Position.Assign(method.Position);
             // Without an element type, @Current falls back to UnknownType and only the non-generic
             // members exist.
-            currentField.Type = project.InstantiateGenerics(selfType, elementType == null ? project.UnknownType : elementType);
+            currentField.Type = project.InstantiateGenerics(selfType, elementType == null ? project.FObjectTypeDef : elementType);
             currentField.SetNames("@Current", "@CURRENT");
             FieldSymbol stateField = method.ClosureClass.CreateField();
             stateField.Position.Assign(method.Position);
             stateField.Final = true;
             stateField.Static = true;
-            stateField.Type = project.Int32ValueType;
+            stateField.Type = project.FInt32TypeDef;
             stateField.SetNames("@State", "@STATE");
             MethodList foundMethods = new MethodList();
             MethodDefinition getCurrent = CompilerProject.CreateMethod(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
@@ -302,7 +302,7 @@ namespace ᅂ
             getCurrent.ᛒ = true;
             getCurrent.Virtual = true;
             getCurrent.Body = new BlockNode2(null);
-            getCurrent.Parameters.ResultType = project.UnknownType;
+            getCurrent.Parameters.ResultType = project.FObjectTypeDef;
             getCurrent.Visibility = AccessLevel.Public;
             statement = new AssignNode(getCurrent.Body);
             ((BlockNode2)getCurrent.Body).Add(statement);
@@ -313,7 +313,7 @@ namespace ᅂ
             ConstantExpression implementation = new ConstantExpression();
             // GetItem(0) takes the first match by name. Clear is needed because foundMethods is reused
             // for every later lookup.
-            project.EnumerableType.GetMethods(TypeFindMethodsMask.None, "GET_CURRENT", foundMethods);
+            project.FIEnumeratorTypeDef.GetMethods(TypeFindMethodsMask.None, "GET_CURRENT", foundMethods);
             implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getCurrent;
@@ -343,7 +343,7 @@ namespace ᅂ
             dispose.Body = new BlockNode2(null);
             // Dispose gets an empty body, and NullableBaseType is added to the implemented list
             // here.
-            method.ClosureClass.AddInterface(project.NullableBaseType);
+            method.ClosureClass.AddInterface(project.FIDisposableTypeDef);
             MethodDefinition reset = CompilerProject.CreateMethod(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
             reset.Flags = (MethodFlags)1;
             reset.IsFinal = true;
@@ -357,7 +357,7 @@ namespace ᅂ
             ((BlockNode2)reset.Body).Add(raise);
             raise.Exception = new CallNode();
             ((CallNode)raise.Exception).Kind = (CallKind)2;
-            ((CallNode)raise.Exception).Self = new LocalVariableExpression(null, project.ParallelSequenceType == null ? project.LazyBaseType : project.ParallelSequenceType);
+            ((CallNode)raise.Exception).Self = new LocalVariableExpression(null, project.FNotImplementedException == null ? project.FExceptionTypeDef : project.FNotImplementedException);
             ScopeContext resetScope = ((Session)owner.Session).RootScope.Derive(owner, (DisplayContext)reset);
             CallBinder.CheckCall(project, resetScope, (CallNode)raise.Exception);
             MethodDefinition getEnumerator = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
@@ -367,7 +367,7 @@ namespace ᅂ
             getEnumerator.Virtual = true;
             getEnumerator.Visibility = AccessLevel.Public;
             getEnumerator.Body = new BlockNode2(null);
-            getEnumerator.Parameters.ResultType = project.EnumerableType;
+            getEnumerator.Parameters.ResultType = project.FIEnumeratorTypeDef;
             statement = new AssignNode(getEnumerator.Body);
             ((BlockNode2)getEnumerator.Body).Add(statement);
             statement.Target = new DefaultValueNode();
@@ -377,9 +377,9 @@ namespace ᅂ
             ((ConditionalExpression)statement.Value).Type = method.ClosureClass.SelfType;
             BinaryNode condition = new BinaryNode();
             ((ConditionalExpression)statement.Value).Condition = condition;
-            condition.Type = project.CharType;
+            condition.Type = project.FBooleanTypeDef;
             condition.Right = new CodeModel.ConstantInitializer();
-            ((CodeModel.ConstantInitializer)condition.Right).Value = new ConstantValue(project.Int32ValueType);
+            ((CodeModel.ConstantInitializer)condition.Right).Value = new ConstantValue(project.FInt32TypeDef);
             condition.Left = new ParamRefNode();
             ((ParamRefNode)condition.Left).Field = stateField;
             ((ParamRefNode)condition.Left).Instance = new Prirara.Compiler.NullExpression();
@@ -406,7 +406,7 @@ namespace ᅂ
             }
             ((CallNode)((ConditionalExpression)statement.Value).WhenFalse).ResolvedType = method.ClosureClass.SelfType;
             implementation = new ConstantExpression();
-            project.FutureBaseType.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
+            project.FIEnumerableTypeDef.GetMethods(TypeFindMethodsMask.None, "GETENUMERATOR", foundMethods);
             implementation.Container = foundMethods.GetItem(0);
             foundMethods.Clear();
             implementation.Owner = getEnumerator;

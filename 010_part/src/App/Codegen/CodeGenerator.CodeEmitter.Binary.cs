@@ -328,7 +328,7 @@ namespace App.Codegen
             if ((node.Operator == OperatorKind.RightShift) || (node.Operator == OperatorKind.LeftShift))
             {
                 if (righttemp != null && righttemp.TypeCode != 7)
-                    EmitNumericConversion(self, null, self.Resolver.Int32ValueType);
+                    EmitNumericConversion(self, null, self.Resolver.FInt32TypeDef);
             }
             else if ((lefttemp != null) && (righttemp != null) && TypeCodes.IsNumericCode(lefttemp.TypeCode) && (righttemp.TypeCode < lefttemp.TypeCode))
             {
@@ -680,16 +680,16 @@ namespace App.Codegen
             if (local1 != -1)
                 left = BuildMethodCall(self, ptype1, meths.GetItem(0), new ConstantHandle(local1), new ExpressionNode[0]);
             else
-                left = new ConstantExpression(self.Resolver.CharType, true);
+                left = new ConstantExpression(self.Resolver.FBooleanTypeDef, true);
 
             ExpressionNode right;
             if (local2 != -1)
                 right = BuildMethodCall(self, ptype2, meths.GetItem(0), new ConstantHandle(local2), new ExpressionNode[0]);
             else
-                right = new ConstantExpression(self.Resolver.CharType, true);
+                right = new ConstantExpression(self.Resolver.FBooleanTypeDef, true);
 
-            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.CharType, self.Resolver.CharType, left, right, OperatorKind.Equal, ref failed), null, null, self.Resolver.CharType);
-            conditional.WhenFalse = new ConstantExpression(self.Resolver.CharType, !@equ);
+            var conditional = new ConditionalExpression(ResolveBinaryOperator(self, self.Resolver.FBooleanTypeDef, self.Resolver.FBooleanTypeDef, left, right, OperatorKind.Equal, ref failed), null, null, self.Resolver.FBooleanTypeDef);
+            conditional.WhenFalse = new ConstantExpression(self.Resolver.FBooleanTypeDef, !@equ);
 
             meths.Clear();
             self.Resolver.NullableTypeMarker.GetMethods(LookupFlags.Default, "GETVALUEORDEFAULT", meths);

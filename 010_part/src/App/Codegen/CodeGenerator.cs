@@ -255,7 +255,7 @@ namespace App.Codegen
                     for (int w = 0; w < words.Length; w++)
                     {
                         ConstantExpression word = new ConstantExpression();
-                        word.Value = new ConstantValue(context.Resolver.SingleType);
+                        word.Value = new ConstantValue(context.Resolver.FUInt64TypeDef);
                         word.Value.UInt64Value = words[w];
                         wordArray.Add(word);
                     }
@@ -477,7 +477,7 @@ namespace App.Codegen
                 target.Position.CopyFrom(array.Position);
                 for (int d = 0; d < lengths.Length; d++)
                 {
-                    target.Add(new ConstantExpression(context.Resolver.Int32ValueType, 0));
+                    target.Add(new ConstantExpression(context.Resolver.FInt32TypeDef, 0));
                 }
                 target.Target = new ConstantHandle((int)array.Storage);
                 for (int e = 0; e < elements.Count; e++)
@@ -506,7 +506,7 @@ namespace App.Codegen
                 // every store.
                 target.Target = new ConstantHandle();
                 ((ConstantHandle)target.Target).Index = (int)array.Storage;
-                target.Add(new ConstantExpression(context.Resolver.Int32ValueType, 0));
+                target.Add(new ConstantExpression(context.Resolver.FInt32TypeDef, 0));
                 for (int i = 0; i < array.Count; i++)
                 {
                     // Integral zero constants into numeric arrays are skipped, since a newly

@@ -187,7 +187,7 @@ namespace App.Codegen
 
                         // From type code 18 or string the value is unboxed; for a non-enum target
                         // EmitTypeLoad follows the unbox.
-                        if (lValType.TypeCode == 18 || ReferenceEquals(lValType, ctx.Resolver.StringType))
+                        if (lValType.TypeCode == 18 || ReferenceEquals(lValType, ctx.Resolver.FValueTypeDef))
                         {
                             if (resultType.IsEnum)
                             {

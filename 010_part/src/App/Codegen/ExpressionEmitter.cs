@@ -112,7 +112,7 @@ internal partial class CodeGenerator
       // GetItem(0) assumes at least one remains.
       for (int i = 0; i < methods.Count; ) { // keep only unary ops
         var method = methods.GetItem(i);
-        if (method.ParameterCount != 1 || method.GetParameter(0).Type != context.Resolver.UnknownType)
+        if (method.ParameterCount != 1 || method.GetParameter(0).Type != context.Resolver.FObjectTypeDef)
           methods.RemoveAt(i);
         else
           i++;
@@ -120,7 +120,7 @@ internal partial class CodeGenerator
       return CreateCall(context, leftType, methods.GetItem(0), left, right);
     }
 
-    return new BinaryNode(left, right, context.Resolver.CharType, op);
+    return new BinaryNode(left, right, context.Resolver.FBooleanTypeDef, op);
   }
 
   internal static Boolean CheckOperandPair(EmitContext context, ExpressionNode value, ExpressionNode target)
@@ -213,9 +213,9 @@ internal partial class CodeGenerator
       target = ((ModifiedType)target).ModActualType;
 
     if (source.IsDynamic)
-      source = source.Resolver.UnknownType;
+      source = source.Resolver.FObjectTypeDef;
     if (target.IsDynamic)
-      target = source.Resolver.UnknownType;
+      target = source.Resolver.FObjectTypeDef;
 
     if (!OverloadResolver.IsSameType(source, target, false) && !EmitBuiltinConversion(context, source, target))
     {
@@ -317,7 +317,7 @@ internal partial class CodeGenerator
     context.HasBranches = true;
 
     var constructors = new MethodList();
-    context.Resolver.ArrayOfStringType.GetConstructors(Visibility.Public, constructors);
+    context.Resolver.OverflowExceptionType.GetConstructors(Visibility.Public, constructors);
     var constructor = default(MethodSymbol);
     for (var i = 0; i < constructors.Count; i++)
       if (constructors.GetItem(i).ParameterCount == 0)
@@ -328,7 +328,7 @@ internal partial class CodeGenerator
 
     if (constructor != null)
       for (var i = 0; i < constructors.Count; i++)
-        if (constructors.GetItem(i).ParameterCount == 1 && OverloadResolver.IsSameType(constructors.GetItem(i).GetParameter(0).Type, context.Resolver.CommonNumericType, false, null, false))
+        if (constructors.GetItem(i).ParameterCount == 1 && OverloadResolver.IsSameType(constructors.GetItem(i).GetParameter(0).Type, context.Resolver.FStringTypeDef, false, null, false))
         {
           constructor = constructors.GetItem(i);
           break;
@@ -372,7 +372,7 @@ internal partial class CodeGenerator
           temp = expression.WhenTrue;
 
         comparison = new BinaryNode();
-        comparison.Type = context.Resolver.CharType;
+        comparison.Type = context.Resolver.FBooleanTypeDef;
         comparison.Position.Assign(expression.Condition.Position);
         comparison.Left = expression.Condition;
         comparison.Right = temp;
@@ -663,7 +663,7 @@ internal partial class CodeGenerator
     internal static ExpressionNode CreateBinary(EmitContext context, ExpressionNode left, ExpressionNode right, OperatorKind op, bool logical)
     {
       if (logical)
-        return new BinaryNode(left, right, context.Resolver.BooleanType, op);
+        return new BinaryNode(left, right, context.Resolver.FTypeTypeDef, op);
       var handled = false;
       return ResolveBinaryOperator(context, context.Resolver.GetArgumentType(context.Scope, left), context.Resolver.GetArgumentType(context.Scope, right), left, right, op, ref handled);
     }

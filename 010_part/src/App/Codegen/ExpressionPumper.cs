@@ -451,13 +451,13 @@ namespace App.Codegen
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.Resolver.س(context.Resolver.Int32ValueType, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
+                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
                             {
                                 context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
                                 return false;
                             }
 
-                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.Int32ValueType, false))
+                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.FInt32TypeDef, false))
                                 return false;
 
                             // The index is consumed here. The result replaces the base value, and

@@ -77,7 +77,7 @@ namespace App.Codegen
                         }
                         // The length operand must be an Int32, so the argument is converted before
                         // the low bound is subtracted.
-                        if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, call.Arguments[0].Expression), context.Resolver.Int32ValueType, true))
+                        if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, call.Arguments[0].Expression), context.Resolver.FInt32TypeDef, true))
                         {
                             return false;
                         }
@@ -358,7 +358,7 @@ namespace App.Codegen
                             {
                                 if (!argument.ParameterType.IsArray && argument.ParameterType.IsSet <= 0)
                                 {
-                                    ((ArrayExpression)argument.Expression).ArrayType = (((ArrayExpression)argument.Expression).ArrayType == null ? context.Resolver.UnknownType.GetAsSimpleArray() : ((ArrayExpression)argument.Expression).ArrayType);
+                                    ((ArrayExpression)argument.Expression).ArrayType = (((ArrayExpression)argument.Expression).ArrayType == null ? context.Resolver.FObjectTypeDef.GetAsSimpleArray() : ((ArrayExpression)argument.Expression).ArrayType);
                                 }
                                 else
                                 {
@@ -422,7 +422,7 @@ namespace App.Codegen
                         if (argument.ParameterType.Kind == TypeKind.Modified && ((ModifiedType)argument.ParameterType).BaseType == context.Resolver.VoidType)
                         {
                             ByRefArgument byRef = new ByRefArgument();
-                            byRef.TempHandle = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.UnknownType));
+                            byRef.TempHandle = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.FObjectTypeDef));
                             byRef.Inner = argument.Expression;
                             argument.Expression = byRef;
                             if (!EmitNode(context, byRef.Inner, EmitMode.Value))

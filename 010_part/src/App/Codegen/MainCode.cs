@@ -504,14 +504,14 @@ namespace App.Codegen {
 				isParallel = true;
 				targetType = targetType.GetGenInstParam(0).GetAsSimpleArray();
 			}
-			if (!targetType.IsArray && !context.Resolver.IsCompatible(targetType, context.Resolver.AnonymousObjectType))
+			if (!targetType.IsArray && !context.Resolver.IsCompatible(targetType, context.Resolver.FTArrayTypeDef))
 			{
 				context.Resolver.ReportError(array, OpCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COInlineArray + "|" + SymbolHelper.GetDisplayTypeName(targetType));
 				return null;
 			}
 			if (!targetType.IsArray)
 			{
-				array.Type = context.Resolver.UnknownType.GetAsSimpleArray();
+				array.Type = context.Resolver.FObjectTypeDef.GetAsSimpleArray();
 			}
 			else
 			{
@@ -526,7 +526,7 @@ namespace App.Codegen {
 					{
 						// Only a dynamic array passes its element type down to nested literals.
 						// Other targets pass the unknown type.
-						array[i] = ResolveArrayLiteral(context, (targetType.Kind == TypeKind.DynamicArray) ? ((ArrayTypeBase)targetType).ElementType : context.Resolver.UnknownType, (ArrayExpression)array[i]);
+						array[i] = ResolveArrayLiteral(context, (targetType.Kind == TypeKind.DynamicArray) ? ((ArrayTypeBase)targetType).ElementType : context.Resolver.FObjectTypeDef, (ArrayExpression)array[i]);
 						if (array[i] == null)
 						{
 							succeeded = false;
@@ -722,7 +722,7 @@ namespace App.Codegen {
 			if (targetType.TypeCode == 13 && ((ConstantValueNode)value).Value.Kind == 2)
 			{
 				char character = ((ConstantValueNode)value).Value.CharValue;
-				((ConstantValueNode)value).Value.ResolvedType = context.Resolver.CommonNumericType;
+				((ConstantValueNode)value).Value.ResolvedType = context.Resolver.FStringTypeDef;
 				((ConstantValueNode)value).Value.StringValue = new string(character, 1);
 				return true;
 			}

@@ -39,7 +39,7 @@ namespace Prirara.Compiler
 				// Linking here, before the body is built, is what makes a second call on the same
 				// constructor return early.
 				method.LinkedMethod = wrapper;
-				wrapper.Signature.ResultType = project.UnknownType;
+				wrapper.Signature.ResultType = project.FObjectTypeDef;
 				wrapper.Position.Assign(method.Position);
 				wrapper.SetName("new", "NEW");
 				wrapper.Attributes = method.Attributes;
@@ -88,7 +88,7 @@ namespace Prirara.Compiler
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{
-						Value = new StringConstant(project.CommonNumericType)
+						Value = new StringConstant(project.FStringTypeDef)
 						{
 							Text = "Abstract Class",
 						},
@@ -318,7 +318,7 @@ namespace Prirara.Compiler
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{
-						Value = new StringConstant(project.CommonNumericType)
+						Value = new StringConstant(project.FStringTypeDef)
 						{
 							Text = "Abstract Class",
 						},

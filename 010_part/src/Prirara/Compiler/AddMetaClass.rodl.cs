@@ -26,7 +26,7 @@ partial class MetaClassBuilder
 			if((metaClass != null) && (metaClass.NestedIn != classSymbol)) metaClass = null;
 			if(metaClass != null)
 			{
-				if(!metaClass.IsClass || (metaClass.ParentType != project.UnknownType) || metaClass.IsDelegate || metaClass.IsEnum || metaClass.IsValueType)
+				if(!metaClass.IsClass || (metaClass.ParentType != project.FObjectTypeDef) || metaClass.IsDelegate || metaClass.IsEnum || metaClass.IsValueType)
 				{
 					project.ReportError(metaClass.Position, OpCode.InvalidMetaClassDeclaration, TypeNames.GetDisplayTypeName(classSymbol)+".MetaClass");
 					project.HasFatalError = true;
@@ -57,7 +57,7 @@ partial class MetaClassBuilder
 					for (int n = constructors.Count - 1; n >= 0; n--)
 					{
 						MethodSymbol candidate = constructors.GetItem(n);
-						if(((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Type != project.CommonNumericType)) || (candidate.GetParameter(1).Type != project.CommonNumericType))
+						if(((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Type != project.FStringTypeDef)) || (candidate.GetParameter(1).Type != project.FStringTypeDef))
 						constructors.RemoveAt(n);
 					}
 					if(constructors.Count > 0)
@@ -69,8 +69,8 @@ partial class MetaClassBuilder
 						Constructor =constructor};
 						suppression.Position.Assign(classSymbol.Position);
 						metaClass.CustomAttributes.Add(suppression);
-						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.CommonNumericType, "Microsoft.Design"), project.CommonNumericType, ArgumentKind.Positional);
-						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.CommonNumericType, "CA1034:NestedTypesShouldNotBeVisible"), project.CommonNumericType, ArgumentKind.Positional);
+						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.FStringTypeDef, "Microsoft.Design"), project.FStringTypeDef, ArgumentKind.Positional);
+						suppression.Arguments.Add(new CodeModel.ConstantInitializer(project.FStringTypeDef, "CA1034:NestedTypesShouldNotBeVisible"), project.FStringTypeDef, ArgumentKind.Positional);
 					}
 				}
 			}			classSymbol.MetaClassSymbol = metaClass;
@@ -145,11 +145,11 @@ partial class MetaClassBuilder
             }
             // With no metaclass ancestor, the base becomes CustomAttributeType if the class is
             // compatible with it, and the unknown type otherwise.
-            if ((metaClass.ParentType == null || metaClass.ParentType == project.UnknownType)
-                && project.CustomAttributeType != null && project.CustomAttributeType.IsCompatibleWith(classSymbol, null))
-                metaClass.BaseType = project.CustomAttributeType;
+            if ((metaClass.ParentType == null || metaClass.ParentType == project.FObjectTypeDef)
+                && project.FMarshalByRefObjTypeDef != null && project.FMarshalByRefObjTypeDef.IsCompatibleWith(classSymbol, null))
+                metaClass.BaseType = project.FMarshalByRefObjTypeDef;
             else if (metaClass.ParentType == null)
-                metaClass.BaseType = project.UnknownType;
+                metaClass.BaseType = project.FObjectTypeDef;
             MethodDefinition method = metaClass.AddMethod();
             method.IsCompilerGenerated = true;
             method.Kind = MethodKind2.Constructor;
@@ -262,11 +262,11 @@ partial class MetaClassBuilder
             method.Body = new BlockNode2(null);
             method.Position.Assign(classSymbol.Position);
             method.Body.Position.Assign(classSymbol.Position);
-            method.Signature.ResultType = project.BooleanType;
+            method.Signature.ResultType = project.FTypeTypeDef;
             method.Virtual = true;
             // ActualType is virtual only when the metaclass has no metaclass base. Otherwise it
             // overrides the base's version.
-            if (metaClass.ParentType == project.UnknownType || metaClass.ParentType == project.CustomAttributeType)
+            if (metaClass.ParentType == project.FObjectTypeDef || metaClass.ParentType == project.FMarshalByRefObjTypeDef)
                 method.Attributes =  MethodFlags.Virtual;
             else
                 method.Attributes =  MethodFlags.Override;
@@ -275,7 +275,7 @@ partial class MetaClassBuilder
                     "ACTUALTYPE");
             instanceProperty.Attributes = method.Attributes;
             instanceProperty.Visibility = Visibility.Public;
-            instanceProperty.Parameters.ResultType = project.BooleanType;
+            instanceProperty.Parameters.ResultType = project.FTypeTypeDef;
             instanceProperty.ContainingType = method;
             statement = new AssignNode(method.Body);
             statement.Target = new DefaultValueNode();

@@ -114,7 +114,7 @@ namespace ᅂ
                 {
                     context.Host.ReportError(context.Unit, OpCode.CannotInferType, "");
                     context.Host.HasFatalError = true;
-                    type = context.Host.UnknownType;
+                    type = context.Host.FObjectTypeDef;
                     result = false;
                 }
                 for (int i = 0; i < names.Count; i++)
@@ -149,8 +149,7 @@ namespace ᅂ
         {
             AspectDeclaration obsolete = new AspectDeclaration();
             context.Unit.Tokenizer.MarkStart(obsolete.Position);
-            // ArrayBaseType is the project's System.ObsoleteAttribute (InitializeSystemTypes).
-            obsolete.Type = context.Host.ArrayBaseType;
+            obsolete.Type = context.Host.FObsoleteTypeDef;
             if (context.Unit.Tokenizer.Token == TokenKind.StringLiteral || context.Unit.Tokenizer.Token == TokenKind.CharLiteral)
             {
                 ExpressionNode message = ExpressionParser.ParseFullExpression(context);
@@ -159,7 +158,7 @@ namespace ᅂ
                     context.Host.HasFatalError = true;
                     return false;
                 }
-                obsolete.Arguments.Add(message, context.Host.CommonNumericType, ParameterMode.Positional); // System.String's slot
+                obsolete.Arguments.Add(message, context.Host.FStringTypeDef, ParameterMode.Positional); // System.String's slot
             }
             attributes.Add(obsolete);
             return true;
@@ -199,8 +198,7 @@ namespace ᅂ
                     if (context.Unit.Tokenizer.Token == TokenKind.Class || context.Unit.Tokenizer.Token == TokenKind.Record)
                     {
                         bool reference = context.Unit.Tokenizer.Token == TokenKind.Class;
-                        // StringType is the project's System.ValueType (InitializeSystemTypes' slot).
-                        bool valueType = parameter.HasConstraint(context.Host.StringType);
+                        bool valueType = parameter.HasConstraint(context.Host.FValueTypeDef);
                         if (reference ? valueType : parameter.IsReference)
                         {
                             context.Host.ReportError(context.Unit, OpCode.ValueTypeOrReferenceConstraintExpected, parameter.NameWithCase);
@@ -209,7 +207,7 @@ namespace ᅂ
                         if (reference)
                             parameter.SetIsReference(true);
                         else if (!valueType)
-                            parameter.AddConstraint(context.Host.StringType);
+                            parameter.AddConstraint(context.Host.FValueTypeDef);
                         context.Unit.Tokenizer.Next();
                     }
                     else

@@ -506,7 +506,7 @@ namespace ڄ
             get
             {
                 if (this.Index == 203)
-                    return this.fModuleContext.Int32ValueType;
+                    return this.fModuleContext.FInt32TypeDef;
                 return null;
             }
         }
@@ -612,7 +612,7 @@ namespace ڄ
         {
             get
             {
-                if (this == this.fModuleContext.ExceptionBaseType)
+                if (this == this.fModuleContext.FAttributeTypeDef)
                     return true;
 
                 var lParent = ParentType;
@@ -655,7 +655,7 @@ namespace ڄ
 
         public virtual TypeReference GetAsSimpleArray()
         {
-            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.FTArrayTypeDef, this);
             if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
@@ -663,7 +663,7 @@ namespace ڄ
 
         public virtual TypeReference GetAsMultiDimArray()
         {
-            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.FTArrayTypeDef, this);
             if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;

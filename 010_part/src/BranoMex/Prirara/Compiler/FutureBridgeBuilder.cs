@@ -71,7 +71,7 @@ namespace BranoMex.Prirara.Compiler
       genericHelper.IsVisible = false;
       genericHelper.DeclaringType = details;
       genericHelper.Visibility = AccessLevel.Assembly;
-      genericHelper.BaseType = project.UnknownType;
+      genericHelper.BaseType = project.FObjectTypeDef;
       genericHelper.IsSealed = true;
       var typeParameter = genericHelper.AddGenericParameter();
       typeParameter.SetName("T", "T");
@@ -82,7 +82,7 @@ namespace BranoMex.Prirara.Compiler
       helper.IsVisible = false;
       helper.DeclaringType = details;
       helper.Visibility = AccessLevel.Assembly;
-      helper.BaseType = project.UnknownType;
+      helper.BaseType = project.FObjectTypeDef;
       helper.IsSealed = true;
       builder.typeParameter = typeParameter;
       builder.genericHelper = genericHelper;
@@ -132,7 +132,7 @@ namespace BranoMex.Prirara.Compiler
     private void BuildHelperThreadPoolInvoke() {
       var method = CompilerProject.AddMethod(helper, "ThreadPoolInvoke", "THREADPOOLINVOKE", MethodKind2.Method, false, AccessLevel.Public);
       helperThreadPoolInvoke = method;
-      CompilerProject.AddParameter(method, "dummy", "DUMMY", project.UnknownType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "dummy", "DUMMY", project.FObjectTypeDef, ParameterMode.Positional);
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
       method.Body = body;
@@ -142,14 +142,14 @@ namespace BranoMex.Prirara.Compiler
       assign.Value = call;
       call.Instance = helperMethodField;
       var methods = new MemberCollection();
-      project.ExtensionAttributeType.GetMethods(MemberVisibility.Default, "INVOKE", methods);
+      project.FActionDelegateTypeDef.GetMethods(MemberVisibility.Default, "INVOKE", methods);
       call.Method = methods.At(0);
     }
 
     private void BuildHelperInvoke() {
       var method = CompilerProject.AddMethod(helper, "Invoke", "INVOKE", MethodKind2.Method, true, AccessLevel.Private);
       helperThreadPoolInvoke = method;
-      CompilerProject.AddParameter(method, "param", "param", project.UnknownType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "param", "param", project.FObjectTypeDef, ParameterMode.Positional);
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
       method.Body = body;
@@ -157,16 +157,16 @@ namespace BranoMex.Prirara.Compiler
       body.Add(assign);
       var call = new CallNode();
       assign.Value = call;
-      call.Instance = new UnaryNode(new ArgumentLoad(0), project.ExtensionAttributeType, UnaryOperator.As);
+      call.Instance = new UnaryNode(new ArgumentLoad(0), project.FActionDelegateTypeDef, UnaryOperator.As);
       var methods = new MemberCollection();
-      project.ExtensionAttributeType.GetMethods(MemberVisibility.Default, "INVOKE", methods);
+      project.FActionDelegateTypeDef.GetMethods(MemberVisibility.Default, "INVOKE", methods);
       call.Method = methods.At(0);
     }
 
     private void BuildGenericThreadPoolInvoke() {
       var method = CompilerProject.AddMethod(genericHelper, "ThreadPoolInvoke", "THREADPOOLINVOKE", MethodKind2.Method, false, AccessLevel.Public);
       genericThreadPoolInvoke = method;
-      CompilerProject.AddParameter(method, "dummy", "DUMMY", project.UnknownType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "dummy", "DUMMY", project.FObjectTypeDef, ParameterMode.Positional);
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
       method.Body = body;
@@ -187,8 +187,8 @@ namespace BranoMex.Prirara.Compiler
       var parameter = method.AddGenericParameter();
       parameter.SetName("T", "T");
       parameter.Complete();
-      method.Signature.ResultType = project.CharType;
-      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.TypeOfMarkerType, parameter), ParameterMode.Positional);
+      method.Signature.ResultType = project.FBooleanTypeDef;
+      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.FFuncGenDelegateTypeDef, parameter), ParameterMode.Positional);
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
       method.Body = body;
@@ -198,7 +198,7 @@ namespace BranoMex.Prirara.Compiler
       call.Method = slots.PrimarySlot;
       call.DeclaringType = project.MakeGenericType(genericHelper, new TypeReference[]{parameter});
       call.Arguments.Add(new ArgumentLoad(0), ((OverloadResolver)project).ResolveInstance(call.DeclaringType, (IList<TypeReference>)null, slots.PrimarySlot.GetParameter(0).Type), ParameterMode.Positional);
-      call.ResultType = project.CharType;
+      call.ResultType = project.FBooleanTypeDef;
       exit.Value = call;
       slots.PrimarySlot = method;
     }
@@ -208,7 +208,7 @@ namespace BranoMex.Prirara.Compiler
       var parameter = method.AddGenericParameter();
       parameter.SetName("T", "T");
       parameter.Complete();
-      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.TypeOfMarkerType, parameter), ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.FFuncGenDelegateTypeDef, parameter), ParameterMode.Positional);
       method.Signature.ResultType = method.Signature[0].Type;
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
@@ -229,8 +229,8 @@ namespace BranoMex.Prirara.Compiler
       var parameter = method.AddGenericParameter();
       parameter.SetName("T", "T");
       parameter.Complete();
-      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.TypeOfMarkerType, parameter), ParameterMode.Positional);
-      CompilerProject.AddParameter(method, "aWantResult", "aWantResult", project.CharType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aFuture", "aFuture", new FutureType(project, project.FFuncGenDelegateTypeDef, parameter), ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aWantResult", "aWantResult", project.FBooleanTypeDef, ParameterMode.Positional);
       method.Signature.ResultType = method.Signature[0].Type;
       var body = new BlockNode2((ElementBase2)null);
       method.IsPrebuilt = true;
@@ -241,7 +241,7 @@ namespace BranoMex.Prirara.Compiler
       call.Method = slots.TertiarySlot;
       call.DeclaringType = project.MakeGenericType(genericHelper, new TypeReference[]{parameter});
       call.Arguments.Add(new ArgumentLoad(0), method.GetParameter(0).Type, ParameterMode.Positional);
-      call.Arguments.Add(new ArgumentLoad(1), project.CharType, ParameterMode.Positional);
+      call.Arguments.Add(new ArgumentLoad(1), project.FBooleanTypeDef, ParameterMode.Positional);
       call.ResultType = method.Signature.ResultType;
       exit.Value = call;
       slots.TertiarySlot = method;
@@ -288,7 +288,7 @@ namespace BranoMex.Prirara.Compiler
       // Candidates are scanned from the end, and the first match wins.
       for (var i = members.Count - 1; i >= 0; i -= 1) {
         var candidate = members.At(i);
-        if (candidate.ParameterCount == 1 && candidate.GenericParameterCount == 1 && OverloadResolver.IsCompatible(candidate.GetParameter(0).Type.GenInstType, project.TypeOfMarkerType, false) && candidate.ReturnParameter.Type != null && OverloadResolver.IsCompatible(candidate.ReturnParameter.Type.GenInstType, genericFutureType, false)) {
+        if (candidate.ParameterCount == 1 && candidate.GenericParameterCount == 1 && OverloadResolver.IsCompatible(candidate.GetParameter(0).Type.GenInstType, project.FFuncGenDelegateTypeDef, false) && candidate.ReturnParameter.Type != null && OverloadResolver.IsCompatible(candidate.ReturnParameter.Type.GenInstType, genericFutureType, false)) {
           futureCreateMethod = candidate;
           break;
         }
@@ -300,7 +300,7 @@ namespace BranoMex.Prirara.Compiler
       taskType.GetStaticMethods(MemberVisibility.Default, "CREATE", members);
       for (var i = members.Count - 1; i >= 0; i -= 1) {
         var candidate = members.At(i);
-        if (candidate.ParameterCount == 2 && candidate.GenericParameterCount == 0 && OverloadResolver.IsCompatible(candidate.GetParameter(0).Type.GenInstType, actionType, false) && OverloadResolver.IsCompatible(candidate.GetParameter(1).Type, project.UnknownType, false) && candidate.ReturnParameter.Type != null && OverloadResolver.IsCompatible(candidate.ReturnParameter.Type, taskType, false)) {
+        if (candidate.ParameterCount == 2 && candidate.GenericParameterCount == 0 && OverloadResolver.IsCompatible(candidate.GetParameter(0).Type.GenInstType, actionType, false) && OverloadResolver.IsCompatible(candidate.GetParameter(1).Type, project.FObjectTypeDef, false) && candidate.ReturnParameter.Type != null && OverloadResolver.IsCompatible(candidate.ReturnParameter.Type, taskType, false)) {
           taskCreateMethod = candidate;
           break;
         }
@@ -336,7 +336,7 @@ namespace BranoMex.Prirara.Compiler
     /// </summary>
     private void BuildGenericFields() {
       ItemRecord field;
-      this.futureType = project.MakeGenericType(project.TypeOfMarkerType, new TypeReference[]{typeParameter});
+      this.futureType = project.MakeGenericType(project.FFuncGenDelegateTypeDef, new TypeReference[]{typeParameter});
       if (!useTasks) {
         field = genericHelper.AddField();
         field.Static = true;
@@ -372,7 +372,7 @@ namespace BranoMex.Prirara.Compiler
       genericConstructor.Session = session;
       CompilerProject.AddParameter(genericConstructor, "aMethod", "AMETHOD", futureType, ParameterMode.Positional);
       if (!useTasks) {
-        CompilerProject.AddParameter(genericConstructor, "aAsync", "AASYNC", project.Int32ValueType, ParameterMode.Positional);
+        CompilerProject.AddParameter(genericConstructor, "aAsync", "AASYNC", project.FInt32TypeDef, ParameterMode.Positional);
       }
       var body = new ScopeBlock2((ElementBase2)null);
       genericConstructor.Body = body;
@@ -393,7 +393,7 @@ namespace BranoMex.Prirara.Compiler
         call.Instance = new NullExpression();
         call.Method = genericAsyncStart;
         call.Kind = CallKind.Direct;
-        call.Arguments.Add(new BinaryNode(new ArgumentLoad(1), new ConstantExpression(project.Int32ValueType, 2), project.CharType, BinaryOperator.NotEqual), project.CharType, ParameterMode.Positional);
+        call.Arguments.Add(new BinaryNode(new ArgumentLoad(1), new ConstantExpression(project.FInt32TypeDef, 2), project.FBooleanTypeDef, BinaryOperator.NotEqual), project.FBooleanTypeDef, ParameterMode.Positional);
       }
     }
 
@@ -405,7 +405,7 @@ namespace BranoMex.Prirara.Compiler
     /// </summary>
     private void BuildGenericAsyncStart() {
       genericAsyncStart = CompilerProject.AddMethod(genericHelper, "AsyncStart", "ASYNCSTART", MethodKind2.Method, false, AccessLevel.Private);
-      CompilerProject.AddParameter(genericAsyncStart, "SkipResult", "SKIPRESULT", project.CharType, ParameterMode.Positional);
+      CompilerProject.AddParameter(genericAsyncStart, "SkipResult", "SKIPRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
       genericAsyncStart.Session = session;
       var body = new BlockNode2((ElementBase2)null);
       genericAsyncStart.Body = body;
@@ -445,7 +445,7 @@ namespace BranoMex.Prirara.Compiler
       var reference = new MethodCallNode();
       reference.Method = genericThreadPoolInvoke;
       reference.Type = genericHelper.SelfType;
-      callback.Arguments.Add(new NullExpression(), project.UnknownType, ParameterMode.Positional);
+      callback.Arguments.Add(new NullExpression(), project.FObjectTypeDef, ParameterMode.Positional);
       callback.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       candidates.Clear();
       call.DeclaringType.GetStaticMethods(Helpers.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
@@ -461,7 +461,7 @@ namespace BranoMex.Prirara.Compiler
         return;
       }
       call.Method = candidates.At(0);
-      call.ResultType = project.CharType;
+      call.ResultType = project.FBooleanTypeDef;
       call.Kind = CallKind.Direct;
       call.Arguments.Add(callback, callback.DeclaringType, ParameterMode.Positional);
     }
@@ -481,7 +481,7 @@ namespace BranoMex.Prirara.Compiler
       method.Body = body;
       var check = new ExprNodeC(body);
       body.Add(check);
-      check.Condition = new UnaryNode(methodField, project.CharType, UnaryOperator.Assigned);
+      check.Condition = new UnaryNode(methodField, project.FBooleanTypeDef, UnaryOperator.Assigned);
       check.Else = new ReferenceTemp(check);
       ((ReferenceTemp)check.Else).Value = valueField;
       AssignNode assign;
@@ -490,7 +490,7 @@ namespace BranoMex.Prirara.Compiler
       if (!useTasks) {
         check = new ExprNodeC(body);
         body.Add(check);
-        check.Condition = new UnaryNode(asyncResultField, project.CharType, UnaryOperator.Assigned);
+        check.Condition = new UnaryNode(asyncResultField, project.FBooleanTypeDef, UnaryOperator.Assigned);
         assign = new AssignNode(check);
         check.Then = assign;
         assign.Target = valueField;
@@ -543,7 +543,7 @@ namespace BranoMex.Prirara.Compiler
     private void BuildGenericIsDone() {
       var method = CompilerProject.AddMethod(genericHelper, "IsDone", "ISDONE", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
-      method.Signature.ResultType = project.CharType;
+      method.Signature.ResultType = project.FBooleanTypeDef;
       slots.PrimarySlot = method;
       CompilerProject.AddParameter(method, "aFuture", "AFUTURE", futureType, ParameterMode.Positional);
       method.Locals.Add(new AttributeSpec("lFuture", "LFUTURE", genericHelper.SelfType));
@@ -556,14 +556,14 @@ namespace BranoMex.Prirara.Compiler
       assign.Value = new UnaryNode(call, genericHelper.SelfType, UnaryOperator.As);
       call.Instance = new ArgumentLoad(0);
       call.DeclaringType = futureType;
-      call.ResultType = project.UnknownType;
+      call.ResultType = project.FObjectTypeDef;
       var members = new MemberCollection();
       futureType.GetProperties(MemberVisibility.Default, "TARGET", false, members);
       call.Method = members.At(0);
       call.Kind = CallKind.Direct;
       var check = new ExprNodeC(body);
       body.Add(check);
-      check.Condition = new UnaryNode(new ConstantHandle(0), project.CharType, UnaryOperator.Assigned);
+      check.Condition = new UnaryNode(new ConstantHandle(0), project.FBooleanTypeDef, UnaryOperator.Assigned);
       check.Else = new ExprNodeD(check);
       call = new CallNode();
       ((ExprNodeD)check.Else).Exception = call;
@@ -581,18 +581,18 @@ namespace BranoMex.Prirara.Compiler
       body.Add(assign);
       if (useTasks) {
         assign.Target = new DefaultValueNode();
-        assign.Value = new UnaryNode(new ParamRefNode(methodField.Field, new ConstantHandle(0)), project.CharType, UnaryOperator.Assigned);
+        assign.Value = new UnaryNode(new ParamRefNode(methodField.Field, new ConstantHandle(0)), project.FBooleanTypeDef, UnaryOperator.Assigned);
       } else {
         call = new CallNode();
         call.Instance = new ParamRefNode(asyncResultField.Field, new ConstantHandle(0));
         call.DeclaringType = futureType;
-        call.ResultType = project.CharType;
+        call.ResultType = project.FBooleanTypeDef;
         call.Kind = CallKind.Virtual;
         members.Clear();
         asyncResultField.Field.FieldType.GetProperties(MemberVisibility.Default, "ISCOMPLETED", false, members);
         call.Method = members.At(0);
         assign.Target = new DefaultValueNode();
-        assign.Value = new ConditionalExpression(new BinaryNode(new ParamRefNode(methodField.Field, new ConstantHandle(0)), new LiteralNode(), project.CharType, BinaryOperator.NotEqual), new ConditionalExpression(new BinaryNode(call.Instance, new LiteralNode(), project.CharType, BinaryOperator.NotEqual), call, new ConstantExpression(project.CharType, true), project.CharType), new ConstantExpression(project.CharType, true), project.CharType);
+        assign.Value = new ConditionalExpression(new BinaryNode(new ParamRefNode(methodField.Field, new ConstantHandle(0)), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.NotEqual), new ConditionalExpression(new BinaryNode(call.Instance, new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.NotEqual), call, new ConstantExpression(project.FBooleanTypeDef, true), project.FBooleanTypeDef), new ConstantExpression(project.FBooleanTypeDef, true), project.FBooleanTypeDef);
       }
     }
 
@@ -618,7 +618,7 @@ namespace BranoMex.Prirara.Compiler
       call.DeclaringType = genericHelper.SelfType;
       call.Method = genericConstructor;
       call.Arguments.Add(new ArgumentLoad(0), futureType, ParameterMode.Positional);
-      call.Arguments.Add(new ConstantExpression(project.Int32ValueType, 0), project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(new ConstantExpression(project.FInt32TypeDef, 0), project.FInt32TypeDef, ParameterMode.Positional);
       assign.Value = call;
       call = new CallNode();
       assign = new AssignNode(body);
@@ -628,7 +628,7 @@ namespace BranoMex.Prirara.Compiler
       call.Kind = CallKind.Create;
       call.DeclaringType = futureType;
       call.ResultType = futureType;
-      call.Arguments.Add(new ConstantHandle(0), project.UnknownType, ParameterMode.Positional);
+      call.Arguments.Add(new ConstantHandle(0), project.FObjectTypeDef, ParameterMode.Positional);
       var reference = new MethodCallNode();
       reference.Type = genericHelper.SelfType;
       reference.Method = genericGetValue;
@@ -647,9 +647,9 @@ namespace BranoMex.Prirara.Compiler
       method.Session = session;
       var parameter = method.AddGenericParameter();
       parameter.SetName("T", "T");
-      TypeReference future = new FutureType(project, project.TypeOfMarkerType, method.GetGenericParameter(0));
+      TypeReference future = new FutureType(project, project.FFuncGenDelegateTypeDef, method.GetGenericParameter(0));
       CompilerProject.AddParameter(method, "aMethod", "AMETHOD", future, ParameterMode.Positional);
-      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.CharType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
       method.Signature.ResultType = future;
       slots.TertiarySlot = method;
       var body = new BlockNode2((ElementBase2)null);
@@ -673,7 +673,7 @@ namespace BranoMex.Prirara.Compiler
       call.ResultType = future;
       call.Kind = CallKind.Create;
       call.Method = constructors.At(0);
-      call.Arguments.Add(create, project.UnknownType, ParameterMode.Positional);
+      call.Arguments.Add(create, project.FObjectTypeDef, ParameterMode.Positional);
       call.Arguments.Add(getter, project.IntPtrType, ParameterMode.Positional);
       exit.Value = call;
     }
@@ -685,9 +685,9 @@ namespace BranoMex.Prirara.Compiler
     private void BuildHelperTaskExecuteAsync() {
       var method = CompilerProject.AddMethod(helper, "ExecuteAsync", "EXECUTEASYNC", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
-      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.ExtensionAttributeType, ParameterMode.Positional);
-      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.CharType, ParameterMode.Positional);
-      method.Signature.ResultType = project.ExtensionAttributeType;
+      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.FActionDelegateTypeDef, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
+      method.Signature.ResultType = project.FActionDelegateTypeDef;
       slots.SenarySlot = method;
       var body = new BlockNode2((ElementBase2)null);
       method.Body = body;
@@ -700,26 +700,26 @@ namespace BranoMex.Prirara.Compiler
       var action = new CallNode();
       action.Method = constructors.At(0);
       action.Kind = CallKind.Create;
-      action.DeclaringType = project.MakeGenericType(actionType, new TypeReference[]{project.UnknownType});
+      action.DeclaringType = project.MakeGenericType(actionType, new TypeReference[]{project.FObjectTypeDef});
       action.ResultType = action.DeclaringType;
-      action.Arguments.Add(new LiteralNode(), project.UnknownType, ParameterMode.Positional);
+      action.Arguments.Add(new LiteralNode(), project.FObjectTypeDef, ParameterMode.Positional);
       action.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       var start = new CallNode();
       start.Method = taskCreateMethod;
       start.Kind = CallKind.Direct;
       start.ResultType = taskType;
       start.Arguments.Add(action, action.DeclaringType, ParameterMode.Positional);
-      start.Arguments.Add(new ArgumentLoad(0), project.UnknownType, ParameterMode.Positional);
+      start.Arguments.Add(new ArgumentLoad(0), project.FObjectTypeDef, ParameterMode.Positional);
       constructors.Clear();
-      project.ExtensionAttributeType.GetConstructors(MemberVisibility.Default, constructors);
+      project.FActionDelegateTypeDef.GetConstructors(MemberVisibility.Default, constructors);
       reference = new MethodCallNode();
       reference.Method = taskWaitMethod;
       var call = new CallNode();
-      call.DeclaringType = project.ExtensionAttributeType;
-      call.ResultType = project.ExtensionAttributeType;
+      call.DeclaringType = project.FActionDelegateTypeDef;
+      call.ResultType = project.FActionDelegateTypeDef;
       call.Kind = CallKind.Create;
       call.Method = constructors.At(0);
-      call.Arguments.Add(start, project.UnknownType, ParameterMode.Positional);
+      call.Arguments.Add(start, project.FObjectTypeDef, ParameterMode.Positional);
       call.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       exit.Value = call;
     }
@@ -732,7 +732,7 @@ namespace BranoMex.Prirara.Compiler
       var method = CompilerProject.AddMethod(genericHelper, "ExecuteAsync", "EXECUTEASYNC", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
       CompilerProject.AddParameter(method, "aMethod", "AMETHOD", futureType, ParameterMode.Positional);
-      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.CharType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
       method.Signature.ResultType = futureType;
       slots.TertiarySlot = method;
       method.Locals.Add(new AttributeSpec("lFuture", "LFUTURE", genericHelper.SelfType));
@@ -747,7 +747,7 @@ namespace BranoMex.Prirara.Compiler
       call.ResultType = genericHelper.SelfType;
       call.DeclaringType = genericHelper.SelfType;
       call.Arguments.Add(new ArgumentLoad(0), futureType, ParameterMode.Positional);
-      call.Arguments.Add(new ConditionalExpression(new ArgumentLoad(1), new ConstantExpression(project.Int32ValueType, 2), new ConstantExpression(project.Int32ValueType, 1), project.Int32ValueType), project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(new ConditionalExpression(new ArgumentLoad(1), new ConstantExpression(project.FInt32TypeDef, 2), new ConstantExpression(project.FInt32TypeDef, 1), project.FInt32TypeDef), project.FInt32TypeDef, ParameterMode.Positional);
       assign.Value = call;
       call = new CallNode();
       assign = new AssignNode(body);
@@ -757,7 +757,7 @@ namespace BranoMex.Prirara.Compiler
       call.Kind = CallKind.Create;
       call.DeclaringType = futureType;
       call.ResultType = futureType;
-      call.Arguments.Add(new ConstantHandle(0), project.UnknownType, ParameterMode.Positional);
+      call.Arguments.Add(new ConstantHandle(0), project.FObjectTypeDef, ParameterMode.Positional);
       var reference = new MethodCallNode();
       reference.Type = genericHelper.SelfType;
       reference.Method = genericGetValue;
@@ -783,16 +783,16 @@ namespace BranoMex.Prirara.Compiler
       field.Final = true;
       field.SetName("fMethod", "FMETHOD");
       field.Visibility = ڄ.MemberVisibility.Private;
-      field.Sig = project.ExtensionAttributeType;
+      field.Sig = project.FActionDelegateTypeDef;
       helperMethodField = new ParamRefNode(field, new NullExpression());
     }
 
     private void BuildHelperConstructor() {
       helperConstructor = CompilerProject.AddMethod(helper, ".ctor", "CTOR", MethodKind2.Constructor, false, AccessLevel.Private);
       helperConstructor.Session = session;
-      CompilerProject.AddParameter(helperConstructor, "aMethod", "AMETHOD", project.ExtensionAttributeType, ParameterMode.Positional);
+      CompilerProject.AddParameter(helperConstructor, "aMethod", "AMETHOD", project.FActionDelegateTypeDef, ParameterMode.Positional);
       if (!useTasks) {
-        CompilerProject.AddParameter(helperConstructor, "aAsync", "AASYNC", project.Int32ValueType, ParameterMode.Positional);
+        CompilerProject.AddParameter(helperConstructor, "aAsync", "AASYNC", project.FInt32TypeDef, ParameterMode.Positional);
       }
       var body = new ScopeBlock2((ElementBase2)null);
       helperConstructor.Body = body;
@@ -813,13 +813,13 @@ namespace BranoMex.Prirara.Compiler
         call.Instance = new NullExpression();
         call.Method = helperAsyncStart;
         call.Kind = CallKind.Direct;
-        call.Arguments.Add(new BinaryNode(new ArgumentLoad(1), new ConstantExpression(project.Int32ValueType, 2), project.CharType, BinaryOperator.NotEqual), project.CharType, ParameterMode.Positional);
+        call.Arguments.Add(new BinaryNode(new ArgumentLoad(1), new ConstantExpression(project.FInt32TypeDef, 2), project.FBooleanTypeDef, BinaryOperator.NotEqual), project.FBooleanTypeDef, ParameterMode.Positional);
       }
     }
 
     private void BuildHelperAsyncStart() {
       helperAsyncStart = CompilerProject.AddMethod(helper, "AsyncStart", "ASYNCSTART", MethodKind2.Method, false, AccessLevel.Private);
-      CompilerProject.AddParameter(helperAsyncStart, "SkipResult", "SKIPRESULT", project.CharType, ParameterMode.Positional);
+      CompilerProject.AddParameter(helperAsyncStart, "SkipResult", "SKIPRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
       helperAsyncStart.Session = session;
       var body = new BlockNode2((ElementBase2)null);
       helperAsyncStart.Body = body;
@@ -834,11 +834,11 @@ namespace BranoMex.Prirara.Compiler
       call.Kind = CallKind.Direct;
       call.ResultType = helperAsyncResultField.Field.FieldType;
       call.Instance = helperMethodField;
-      call.DeclaringType = project.ExtensionAttributeType;
+      call.DeclaringType = project.FActionDelegateTypeDef;
       call.Arguments.Add(new LiteralNode(), (TypeReference)null, ParameterMode.Positional);
       call.Arguments.Add(new LiteralNode(), (TypeReference)null, ParameterMode.Positional);
       var methods = new MemberCollection();
-      project.ExtensionAttributeType.GetMethods(MemberVisibility.Default, "BEGININVOKE", methods);
+      project.FActionDelegateTypeDef.GetMethods(MemberVisibility.Default, "BEGININVOKE", methods);
       call.Method = methods.At(0);
       assign = new AssignNode(check);
       check.Then = assign;
@@ -859,7 +859,7 @@ namespace BranoMex.Prirara.Compiler
       var reference = new MethodCallNode();
       reference.Method = helperThreadPoolInvoke;
       reference.Type = genericHelper;
-      callback.Arguments.Add(new NullExpression(), project.UnknownType, ParameterMode.Positional);
+      callback.Arguments.Add(new NullExpression(), project.FObjectTypeDef, ParameterMode.Positional);
       callback.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       candidates.Clear();
       call.DeclaringType.GetStaticMethods(Helpers.BuildRelationFlags(false, false), "QUEUEUSERWORKITEM", candidates);
@@ -875,7 +875,7 @@ namespace BranoMex.Prirara.Compiler
         return;
       }
       call.Method = candidates.At(0);
-      call.ResultType = project.CharType;
+      call.ResultType = project.FBooleanTypeDef;
       call.Kind = CallKind.Direct;
       call.Arguments.Add(callback, callback.DeclaringType, ParameterMode.Positional);
     }
@@ -888,7 +888,7 @@ namespace BranoMex.Prirara.Compiler
       method.Body = body;
       var check = new ExprNodeC(body);
       body.Add(check);
-      check.Condition = new UnaryNode(helperMethodField, project.CharType, UnaryOperator.Assigned);
+      check.Condition = new UnaryNode(helperMethodField, project.FBooleanTypeDef, UnaryOperator.Assigned);
       check.Else = new ReferenceTemp(check);
       AssignNode assign;
       MemberCollection methods;
@@ -896,7 +896,7 @@ namespace BranoMex.Prirara.Compiler
       if (!useTasks) {
         check = new ExprNodeC(body);
         body.Add(check);
-        check.Condition = new UnaryNode(helperAsyncResultField, project.CharType, UnaryOperator.Assigned);
+        check.Condition = new UnaryNode(helperAsyncResultField, project.FBooleanTypeDef, UnaryOperator.Assigned);
         assign = new AssignNode(check);
         check.Then = assign;
         call = new CallNode();
@@ -905,9 +905,9 @@ namespace BranoMex.Prirara.Compiler
         call.Kind = CallKind.Virtual;
         call.Arguments.Add(helperAsyncResultField, helperAsyncResultField.Field.FieldType, ParameterMode.Positional);
         call.Instance = helperMethodField;
-        call.DeclaringType = project.ExtensionAttributeType;
+        call.DeclaringType = project.FActionDelegateTypeDef;
         call.ResultType = null;
-        project.ExtensionAttributeType.GetMethods(MemberVisibility.Default, "ENDINVOKE", methods);
+        project.FActionDelegateTypeDef.GetMethods(MemberVisibility.Default, "ENDINVOKE", methods);
         call.Method = methods.At(0);
         methods.Clear();
       } else {
@@ -923,8 +923,8 @@ namespace BranoMex.Prirara.Compiler
       assign.Value = call;
       call.Kind = CallKind.Virtual;
       call.Instance = helperMethodField;
-      call.DeclaringType = project.ExtensionAttributeType;
-      project.ExtensionAttributeType.GetMethods(MemberVisibility.Default, "INVOKE", methods);
+      call.DeclaringType = project.FActionDelegateTypeDef;
+      project.FActionDelegateTypeDef.GetMethods(MemberVisibility.Default, "INVOKE", methods);
       call.Method = methods.At(0);
       call.ResultType = null;
       assign = new AssignNode(body);
@@ -937,9 +937,9 @@ namespace BranoMex.Prirara.Compiler
     private void BuildHelperIsDone() {
       var method = CompilerProject.AddMethod(helper, "IsDone", "ISDONE", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
-      method.Signature.ResultType = project.CharType;
+      method.Signature.ResultType = project.FBooleanTypeDef;
       slots.QuaternarySlot = method;
-      CompilerProject.AddParameter(method, "aFuture", "AFUTURE", project.ExtensionAttributeType, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aFuture", "AFUTURE", project.FActionDelegateTypeDef, ParameterMode.Positional);
       method.Locals.Add(new AttributeSpec("lFuture", "LFUTURE", helper.SelfType));
       var body = new BlockNode2((ElementBase2)null);
       method.Body = body;
@@ -949,15 +949,15 @@ namespace BranoMex.Prirara.Compiler
       var call = new CallNode();
       assign.Value = new UnaryNode(call, helper.SelfType, UnaryOperator.As);
       call.Instance = new ArgumentLoad(0);
-      call.DeclaringType = project.ExtensionAttributeType;
-      call.ResultType = project.UnknownType;
+      call.DeclaringType = project.FActionDelegateTypeDef;
+      call.ResultType = project.FObjectTypeDef;
       var members = new MemberCollection();
-      project.ExtensionAttributeType.GetProperties(MemberVisibility.Default, "TARGET", false, members);
+      project.FActionDelegateTypeDef.GetProperties(MemberVisibility.Default, "TARGET", false, members);
       call.Method = members.At(0);
       call.Kind = CallKind.Direct;
       var check = new ExprNodeC(body);
       body.Add(check);
-      check.Condition = new UnaryNode(new ConstantHandle(0), project.CharType, UnaryOperator.Assigned);
+      check.Condition = new UnaryNode(new ConstantHandle(0), project.FBooleanTypeDef, UnaryOperator.Assigned);
       check.Else = new ExprNodeD(check);
       call = new CallNode();
       ((ExprNodeD)check.Else).Exception = call;
@@ -975,26 +975,26 @@ namespace BranoMex.Prirara.Compiler
       body.Add(assign);
       if (useTasks) {
         assign.Target = new DefaultValueNode();
-        assign.Value = new UnaryNode(new ParamRefNode(helperMethodField.Field, new ConstantHandle(0)), project.CharType, UnaryOperator.Assigned);
+        assign.Value = new UnaryNode(new ParamRefNode(helperMethodField.Field, new ConstantHandle(0)), project.FBooleanTypeDef, UnaryOperator.Assigned);
       } else {
         call = new CallNode();
         call.Instance = new ParamRefNode(helperAsyncResultField.Field, new ConstantHandle(0));
         call.DeclaringType = futureType;
-        call.ResultType = project.CharType;
+        call.ResultType = project.FBooleanTypeDef;
         call.Kind = CallKind.Virtual;
         members.Clear();
         helperAsyncResultField.Field.FieldType.GetProperties(MemberVisibility.Default, "ISCOMPLETED", false, members);
         call.Method = members.At(0);
         assign.Target = new DefaultValueNode();
-        assign.Value = new ConditionalExpression(new BinaryNode(new ParamRefNode(helperMethodField.Field, new ConstantHandle(0)), new LiteralNode(), project.CharType, BinaryOperator.NotEqual), new ConditionalExpression(new BinaryNode(call.Instance, new LiteralNode(), project.CharType, BinaryOperator.NotEqual), call, new ConstantExpression(project.CharType, true), project.CharType), new ConstantExpression(project.CharType, true), project.CharType);
+        assign.Value = new ConditionalExpression(new BinaryNode(new ParamRefNode(helperMethodField.Field, new ConstantHandle(0)), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.NotEqual), new ConditionalExpression(new BinaryNode(call.Instance, new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.NotEqual), call, new ConstantExpression(project.FBooleanTypeDef, true), project.FBooleanTypeDef), new ConstantExpression(project.FBooleanTypeDef, true), project.FBooleanTypeDef);
       }
     }
 
     private void BuildHelperExecute() {
       var method = CompilerProject.AddMethod(helper, "Execute", "EXECUTE", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
-      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.ExtensionAttributeType, ParameterMode.Positional);
-      method.Signature.ResultType = project.ExtensionAttributeType;
+      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.FActionDelegateTypeDef, ParameterMode.Positional);
+      method.Signature.ResultType = project.FActionDelegateTypeDef;
       slots.QuinarySlot = method;
       method.Locals.Add(new AttributeSpec("lFuture", "LFUTURE", helper.SelfType));
       var body = new BlockNode2((ElementBase2)null);
@@ -1007,8 +1007,8 @@ namespace BranoMex.Prirara.Compiler
       call.ResultType = helper;
       call.DeclaringType = helper;
       call.Method = helperConstructor;
-      call.Arguments.Add(new ArgumentLoad(0), project.ExtensionAttributeType, ParameterMode.Positional);
-      call.Arguments.Add(new ConstantExpression(project.Int32ValueType, 0), project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(new ArgumentLoad(0), project.FActionDelegateTypeDef, ParameterMode.Positional);
+      call.Arguments.Add(new ConstantExpression(project.FInt32TypeDef, 0), project.FInt32TypeDef, ParameterMode.Positional);
       assign.Value = call;
       call = new CallNode();
       assign = new AssignNode(body);
@@ -1016,15 +1016,15 @@ namespace BranoMex.Prirara.Compiler
       assign.Target = new DefaultValueNode();
       assign.Value = call;
       call.Kind = CallKind.Create;
-      call.DeclaringType = project.ExtensionAttributeType;
-      call.ResultType = project.ExtensionAttributeType;
-      call.Arguments.Add(new ConstantHandle(0), project.UnknownType, ParameterMode.Positional);
+      call.DeclaringType = project.FActionDelegateTypeDef;
+      call.ResultType = project.FActionDelegateTypeDef;
+      call.Arguments.Add(new ConstantHandle(0), project.FObjectTypeDef, ParameterMode.Positional);
       var reference = new MethodCallNode();
       reference.Type = helper.SelfType;
       reference.Method = helperGetValue;
       call.Arguments.Add(reference, (TypeReference)null, ParameterMode.Positional);
       var constructors = new MemberCollection();
-      project.ExtensionAttributeType.GetConstructors(MemberVisibility.Default, constructors);
+      project.FActionDelegateTypeDef.GetConstructors(MemberVisibility.Default, constructors);
       call.Method = constructors.At(0);
     }
 
@@ -1034,9 +1034,9 @@ namespace BranoMex.Prirara.Compiler
     private void BuildHelperExecuteAsync() {
       var method = CompilerProject.AddMethod(helper, "ExecuteAsync", "EXECUTEASYNC", MethodKind2.Method, true, AccessLevel.Public);
       method.Session = session;
-      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.ExtensionAttributeType, ParameterMode.Positional);
-      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.CharType, ParameterMode.Positional);
-      method.Signature.ResultType = project.ExtensionAttributeType;
+      CompilerProject.AddParameter(method, "aMethod", "AMETHOD", project.FActionDelegateTypeDef, ParameterMode.Positional);
+      CompilerProject.AddParameter(method, "aWantResult", "AWANTRESULT", project.FBooleanTypeDef, ParameterMode.Positional);
+      method.Signature.ResultType = project.FActionDelegateTypeDef;
       slots.SenarySlot = method;
       method.Locals.Add(new AttributeSpec("lFuture", "LFUTURE", helper));
       var body = new BlockNode2((ElementBase2)null);
@@ -1049,8 +1049,8 @@ namespace BranoMex.Prirara.Compiler
       call.Method = helperConstructor;
       call.ResultType = helper;
       call.DeclaringType = helper;
-      call.Arguments.Add(new ArgumentLoad(0), project.ExtensionAttributeType, ParameterMode.Positional);
-      call.Arguments.Add(new ConditionalExpression(new ArgumentLoad(1), new ConstantExpression(project.Int32ValueType, 2), new ConstantExpression(project.Int32ValueType, 1), project.Int32ValueType), project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(new ArgumentLoad(0), project.FActionDelegateTypeDef, ParameterMode.Positional);
+      call.Arguments.Add(new ConditionalExpression(new ArgumentLoad(1), new ConstantExpression(project.FInt32TypeDef, 2), new ConstantExpression(project.FInt32TypeDef, 1), project.FInt32TypeDef), project.FInt32TypeDef, ParameterMode.Positional);
       assign.Value = call;
       var check = new ExprNodeC(body);
       body.Add(check);
@@ -1061,15 +1061,15 @@ namespace BranoMex.Prirara.Compiler
       assign.Target = new DefaultValueNode();
       assign.Value = call;
       call.Kind = CallKind.Create;
-      call.DeclaringType = project.ExtensionAttributeType;
-      call.ResultType = project.ExtensionAttributeType;
-      call.Arguments.Add(new ConstantHandle(0), project.UnknownType, ParameterMode.Positional);
+      call.DeclaringType = project.FActionDelegateTypeDef;
+      call.ResultType = project.FActionDelegateTypeDef;
+      call.Arguments.Add(new ConstantHandle(0), project.FObjectTypeDef, ParameterMode.Positional);
       var reference = new MethodCallNode();
       reference.Type = helper.SelfType;
       reference.Method = helperGetValue;
       call.Arguments.Add(reference, (TypeReference)null, ParameterMode.Positional);
       var constructors = new MemberCollection();
-      project.ExtensionAttributeType.GetConstructors(MemberVisibility.Default, constructors);
+      project.FActionDelegateTypeDef.GetConstructors(MemberVisibility.Default, constructors);
       call.Method = constructors.At(0);
     }
 
@@ -1097,7 +1097,7 @@ namespace BranoMex.Prirara.Compiler
           project.HasFatalError = true;
           return loop;
         }
-        if (loop.Tail.Type != project.Int32ValueType) {
+        if (loop.Tail.Type != project.FInt32TypeDef) {
           project.AddDiagnostic(loop.Tail.Position, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(loop.Tail.Type) + "|Integer");
           project.HasFatalError = true;
           return loop;
@@ -1125,9 +1125,9 @@ namespace BranoMex.Prirara.Compiler
         method.MemberList.Declare("@value", "@VALUE", elementType, ParameterMode.Positional);
       }
       if (loop.Tail != null) {
-        method.MemberList.Declare(loop.Tail.Name, loop.Tail.UpperName, project.Int32ValueType, ParameterMode.Positional);
+        method.MemberList.Declare(loop.Tail.Name, loop.Tail.UpperName, project.FInt32TypeDef, ParameterMode.Positional);
       } else {
-        method.MemberList.Declare("@index", "@INDEX", project.Int32ValueType, ParameterMode.Positional);
+        method.MemberList.Declare("@index", "@INDEX", project.FInt32TypeDef, ParameterMode.Positional);
       }
       method.MemberList.Declare("@state", "@STATE", state.ContainerType, ParameterMode.Positional);
       var innerContext = context.Derive();
@@ -1167,12 +1167,12 @@ namespace BranoMex.Prirara.Compiler
           if (loop.Body.Type.IsValueType || elementType.IsValueType) {
             var typeCheck = new ExprNodeC(block);
             block.InsertChild(typeCheck, 0);
-            typeCheck.Condition = new BinaryNode(value, new LocalVariableExpression((SourcePosition)null, loop.Body.Type), project.CharType, BinaryOperator.IsNot);
+            typeCheck.Condition = new BinaryNode(value, new LocalVariableExpression((SourcePosition)null, loop.Body.Type), project.FBooleanTypeDef, BinaryOperator.IsNot);
             typeCheck.Then = new ContinueStatement(typeCheck);
           } else {
             var nilCheck = new ExprNodeC(block);
             block.InsertChild(nilCheck, 1);
-            nilCheck.Condition = new UnaryNode(assign.Target, project.CharType, UnaryOperator.Assigned);
+            nilCheck.Condition = new UnaryNode(assign.Target, project.FBooleanTypeDef, UnaryOperator.Assigned);
             nilCheck.Else = new ContinueStatement(nilCheck);
           }
         }
@@ -1192,7 +1192,7 @@ namespace BranoMex.Prirara.Compiler
       method.Origin = visitor.Visit(loop.Statement);
       // The delegate type is built with three arguments: element type, Int32 index and state
       // container. This must match the parameter order declared above.
-      var delegateType = project.MakeGenericType(state.ParameterType, new TypeReference[]{sequence.GetGenInstParam(0), project.Int32ValueType, state.ContainerType});
+      var delegateType = project.MakeGenericType(state.ParameterType, new TypeReference[]{sequence.GetGenInstParam(0), project.FInt32TypeDef, state.ContainerType});
       var callback = ExpressionResolver.ResolveCall(project, context, delegateType, method, null, null);
       if (callback == null) {
         project.HasFatalError = true;
@@ -1240,7 +1240,7 @@ namespace BranoMex.Prirara.Compiler
         project.HasFatalError = true;
         return loop;
       }
-      if (loop.Body.Type != project.Int32ValueType) {
+      if (loop.Body.Type != project.FInt32TypeDef) {
         project.AddDiagnostic(loop.Body.Position, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(loop.Body.Type) + "|Integer");
         project.HasFatalError = true;
         return loop;
@@ -1258,7 +1258,7 @@ namespace BranoMex.Prirara.Compiler
       var indexArgument = new ByRefArgument();
       var visitor = new ContinuationVisitor(method, project, innerContext, loop.Body, indexArgument, null, null, loop.Statement, state, null, null);
       method.Origin = visitor.Visit(loop.Statement);
-      var delegateType = project.MakeGenericType(state.ElementType, new TypeReference[]{project.Int32ValueType, state.ContainerType});
+      var delegateType = project.MakeGenericType(state.ElementType, new TypeReference[]{project.FInt32TypeDef, state.ContainerType});
       var callback = ExpressionResolver.ResolveCall(project, context, delegateType, method, null, null);
       if (callback == null) {
         project.HasFatalError = true;
@@ -1275,7 +1275,7 @@ namespace BranoMex.Prirara.Compiler
         project.HasFatalError = true;
         return loop;
       }
-      call.Arguments.Add(loop.Condition, project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(loop.Condition, project.FInt32TypeDef, ParameterMode.Positional);
       boundType = project.GetArgumentType(context.Frame, loop.Left);
       if (boundType == null || !Helpers.IsOrdinal(boundType.OrdinalKind)) {
         project.AddDiagnostic(loop.Left, ErrorCode.TypeMismatch, Helpers.GetDisplayTypeName(boundType) + "|Integer");
@@ -1290,15 +1290,15 @@ namespace BranoMex.Prirara.Compiler
         upperBound = loop.Left;
         ((ConstantExpression)upperBound).Value.IntValue += 1;
       } else {
-        upperBound = new BinaryNode(loop.Left, new ConstantExpression(project.Int32ValueType, 1), boundType, BinaryOperator.Add);
+        upperBound = new BinaryNode(loop.Left, new ConstantExpression(project.FInt32TypeDef, 1), boundType, BinaryOperator.Add);
         upperBound.Position.CopyFrom(loop.Left.Position);
       }
-      call.Arguments.Add(upperBound, project.Int32ValueType, ParameterMode.Positional);
+      call.Arguments.Add(upperBound, project.FInt32TypeDef, ParameterMode.Positional);
       // Without an explicit step the call passes 1, so every argument position is always filled.
       if (loop.Result != null) {
-        call.Arguments.Add(loop.Result, project.Int32ValueType, ParameterMode.Positional);
+        call.Arguments.Add(loop.Result, project.FInt32TypeDef, ParameterMode.Positional);
       } else {
-        call.Arguments.Add(new ConstantExpression(project.Int32ValueType, 1), project.Int32ValueType, ParameterMode.Positional);
+        call.Arguments.Add(new ConstantExpression(project.FInt32TypeDef, 1), project.FInt32TypeDef, ParameterMode.Positional);
       }
       call.Arguments.Add(callback, delegateType, ParameterMode.Positional);
       call.Kind = CallKind.Direct;

@@ -129,7 +129,7 @@ namespace BranoMex.Prirara.Compiler
         public void EnsureBase()
         {
             if (this.Wrapped == null)
-                this.Wrapped = this.ModuleContext.UnknownType;
+                this.Wrapped = this.ModuleContext.FObjectTypeDef;
         }
 
         /// <summary>

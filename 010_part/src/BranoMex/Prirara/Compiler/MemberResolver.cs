@@ -251,7 +251,7 @@ namespace BranoMex.Prirara.Compiler
           if (method.Virtuality == MethodFlags.Override) {
             // The Equals override is matched only with one parameter of the project's unknown type
             // passed with the In modifier.
-            if (method.NameHash == EqualsHash && method.UpperName == EqualsUpperName && method.ParameterCount == 1 && method.Signature[0].Type == project.UnknownType && method.Signature[0].Modifier == ParameterModifier.In) {
+            if (method.NameHash == EqualsHash && method.UpperName == EqualsUpperName && method.ParameterCount == 1 && method.Signature[0].Type == project.FObjectTypeDef && method.Signature[0].Modifier == ParameterModifier.In) {
               equalsMethod = method;
             }
             if (method.NameHash == GetHashCodeHash && method.UpperName == GetHashCodeUpperName && method.ParameterCount == 0) {

@@ -43,7 +43,7 @@ namespace BranoMex.Prirara.Compiler
             // or ResolveTypeReference hits the guard above.
             aSet.Completion = 1;
             aOwner.AddCompilerGeneratedAttribute(aSet);
-            aSet.Ancestor = aOwner.StringType;
+            aSet.Ancestor = aOwner.FValueTypeDef;
             aSet.ReferenceComments = true;
             aSet.IsHelper = true;
             if ((aSet.NestedIn != null) && (aSet.NestedIn.ExtraFlags != 0))
@@ -94,14 +94,14 @@ namespace BranoMex.Prirara.Compiler
                     // Bound is the highest element, not the count; 1 is added later when the words
                     // are sized.
                     aSet.Bound = ((ConstantNode)aSet.Max).Value.IntValue;
-                    aSet.ElementType = aOwner.Int32ValueType;
+                    aSet.ElementType = aOwner.FInt32TypeDef;
                 }
                 else if (aSet.Min.ValueKind == ValueKind.Constant)
                 {
                     if (((ConstantNode)aSet.Min).Value.IsIntegral)
                     {
                         aSet.Bound = ((ConstantNode)aSet.Min).Value.IntValue;
-                        aSet.ElementType = aOwner.Int32ValueType;
+                        aSet.ElementType = aOwner.FInt32TypeDef;
                     }
                     else
                     {
@@ -160,9 +160,9 @@ namespace BranoMex.Prirara.Compiler
                 {
                     if (lEntry.Attributes == null)
                     {
-                        lEntry.Children.Type = aOwner.Int32ValueType;
+                        lEntry.Children.Type = aOwner.FInt32TypeDef;
                         lEntry.Children.IntValue = lNext;
-                        lEntry.Sig = aOwner.Int32ValueType;
+                        lEntry.Sig = aOwner.FInt32TypeDef;
                         lNext++;
                     }
                     else if (MemberBuilder.ResolveVariableType(aOwner, lScope, aSet, lEntry, null))
@@ -225,7 +225,7 @@ namespace BranoMex.Prirara.Compiler
                         lEntry.Comments.Assign(aSet.Comments);
                         lEntry.SetName(lConsts[j].Name, lConsts[j].UpperName);
                         lEntry.Children.CopyFrom(lConsts[j].Value);
-                        lEntry.Sig = aOwner.Int32ValueType;
+                        lEntry.Sig = aOwner.FInt32TypeDef;
                         lEntry.Visibility = MemberVisibility.Public;
                     }
                 }
@@ -332,7 +332,7 @@ namespace BranoMex.Prirara.Compiler
                     lName = "0" + lName;
                 }
                 lField.SetName(lName, lName);
-                lField.Sig = aOwner.SingleType;
+                lField.Sig = aOwner.FUInt64TypeDef;
             }
             // @Set records the word count as a constant on the type, and USize mirrors it.
             lEntry = aSet.AddEntry();
@@ -340,8 +340,8 @@ namespace BranoMex.Prirara.Compiler
             lEntry.Static = true;
             lEntry.Final = true;
             lEntry.SetName("@Set", "@SET");
-            lEntry.Sig = aOwner.Int32ValueType;
-            lEntry.Children.Type = aOwner.Int32ValueType;
+            lEntry.Sig = aOwner.FInt32TypeDef;
+            lEntry.Children.Type = aOwner.FInt32TypeDef;
             lEntry.Children.IntValue = lWords;
             aSet.USize = lWords;
 
@@ -372,7 +372,7 @@ namespace BranoMex.Prirara.Compiler
             // The constructor takes the raw words. It raises when aData is not assigned or its
             // length differs from the word count, then copies word i from aData[i].
             lMethod = CompilerProject.AddMethod(aSet, ".ctor", ".CTOR", MethodKind2.Constructor, false, Visibility.Public);
-            CompilerProject.AddParameter(lMethod, "aData", "ADATA", aOwner.SingleType.GetAsSimpleArray(), ParameterMode.Positional);
+            CompilerProject.AddParameter(lMethod, "aData", "ADATA", aOwner.FUInt64TypeDef.GetAsSimpleArray(), ParameterMode.Positional);
             lMethod.Body = new ScopeBlock2((ElementBase2)null);
             lBody = (BlockNode2)lMethod.Body;
             ScopeContext lMethodScope = lScope.Derive((TypeSymbol)aSet, (DisplayContext)lMethod);
@@ -388,24 +388,24 @@ namespace BranoMex.Prirara.Compiler
             lEither.Condition = lNotAssigned;
             lEither.TrueValue = aOwner.CreateBooleanConstant(null, true);
             lEither.FalseValue = lLengthCheck;
-            lEither.ResultType = aOwner.CharType;
-            lAssigned.Type = aOwner.CharType;
+            lEither.ResultType = aOwner.FBooleanTypeDef;
+            lAssigned.Type = aOwner.FBooleanTypeDef;
             lAssigned.Operator = UnaryOperator.Assigned;
             lAssigned.Operand = new ArgumentLoad();
-            lNotAssigned.Type = aOwner.CharType;
+            lNotAssigned.Type = aOwner.FBooleanTypeDef;
             lNotAssigned.Operator = UnaryOperator.Not;
             lNotAssigned.Operand = lAssigned;
-            lLengthCheck.Type = aOwner.CharType;
+            lLengthCheck.Type = aOwner.FBooleanTypeDef;
             lConstant = new ConstantNode();
             lLengthCheck.Right = lConstant;
-            lConstant.Value = new ConstantValue(aOwner.Int32ValueType);
+            lConstant.Value = new ConstantValue(aOwner.FInt32TypeDef);
             lConstant.Value.IntValue = lWords;
             CallNode lLength = new CallNode();
             lLengthCheck.Left = lLength;
             lLengthCheck.Operator = BinaryOperator.NotEqual;
             lLength.Self = new ArgumentLoad();
             lMembers.Clear();
-            aOwner.AnonymousObjectType.GetProperties(MemberScope.All, "LENGTH", false, lMembers);
+            aOwner.FTArrayTypeDef.GetProperties(MemberScope.All, "LENGTH", false, lMembers);
             lLength.Method = lMembers.Get(0);
             lLength.ValueType = lMembers.Get(0).ReturnType.Sig;
             // lRaise is built once here and reused as the else branch of the case statements in
@@ -431,13 +431,13 @@ namespace BranoMex.Prirara.Compiler
                 ArgumentsNode lItem = new ArgumentsNode();
                 lAssign.Source = lItem;
                 lItem.Array = new ArgumentLoad();
-                lItem.Add(new ConstantNode(aOwner.Int32ValueType, i));
+                lItem.Add(new ConstantNode(aOwner.FInt32TypeDef, i));
             }
 
             // ToArray allocates a new array of exactly the word count and copies each word into it
             // by index.
             lMethod = CompilerProject.AddMethod(aSet, "ToArray", "TOARRAY", MethodKind2.Method, false, Visibility.Public);
-            lMethod.Signature.ReturnType = aOwner.SingleType.GetAsSimpleArray();
+            lMethod.Signature.ReturnType = aOwner.FUInt64TypeDef.GetAsSimpleArray();
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lAssign = new AssignNode(lMethod.Body);
@@ -447,7 +447,7 @@ namespace BranoMex.Prirara.Compiler
             lNewArray.ResultType = lMethod.Signature.ReturnType;
             lConstant = new ConstantNode();
             lNewArray.Dimensions.Add().Expression = lConstant;
-            lConstant.Value = new ConstantValue(aOwner.Int32ValueType);
+            lConstant.Value = new ConstantValue(aOwner.FInt32TypeDef);
             lConstant.Value.IntValue = lWords;
             lAssign.Target = new DefaultValueNode();
             for (int j = 0; j < lWords; j++)
@@ -461,7 +461,7 @@ namespace BranoMex.Prirara.Compiler
                 ArgumentsNode lResultItem = new ArgumentsNode();
                 lAssign.Target = lResultItem;
                 lResultItem.Array = new DefaultValueNode();
-                lResultItem.Add(new ConstantNode(aOwner.Int32ValueType, j));
+                lResultItem.Add(new ConstantNode(aOwner.FInt32TypeDef, j));
             }
 
             // Set adds one element. It first builds the bit mask 1 shl (aElement and 63) in el,
@@ -470,11 +470,11 @@ namespace BranoMex.Prirara.Compiler
             lMethod = CompilerProject.AddMethod(aSet, "Set", "SET", MethodKind2.Method, false, Visibility.Public);
             lParam = lMethod.Signature.AddParameter();
             lParam.Initialize("aElement", "aELEMENT");
-            lParam.Type = aOwner.Int32ValueType;
+            lParam.Type = aOwner.FInt32TypeDef;
             lLocal = new AttributeSpec();
             lMethod.Variables.Add(lLocal);
             lLocal.Define("el", "EL");
-            lLocal.VariableType = aOwner.SingleType;
+            lLocal.VariableType = aOwner.FUInt64TypeDef;
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lAssign = new AssignNode(lMethod.Body);
@@ -486,27 +486,27 @@ namespace BranoMex.Prirara.Compiler
             lShift.Right = lMask;
             lConstant = new ConstantNode();
             lShift.Left = lConstant;
-            lShift.Type = aOwner.SingleType;
+            lShift.Type = aOwner.FUInt64TypeDef;
             lShift.Operator = BinaryOperator.ShiftLeft;
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             // The 1 is 64 bits wide so that shifts up to 63 keep their bit.
             lConstant.Value.ULongValue = 1UL;
-            lMask.Type = aOwner.SingleType;
+            lMask.Type = aOwner.FUInt64TypeDef;
             lMask.Operator = BinaryOperator.And;
             lMask.Left = new ArgumentLoad();
             lConstant = new ConstantNode();
             lMask.Right = lConstant;
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.IntValue = 63;
             lCase = new ExprNodeF(lMethod.Body);
             lBody.Add(lCase);
             lIndex = new BinaryNode();
             lCase.Selector = lIndex;
-            lIndex.Type = aOwner.SingleType;
+            lIndex.Type = aOwner.FUInt64TypeDef;
             lIndex.Left = new ArgumentLoad();
             lIndex.Operator = BinaryOperator.Div;
             lConstant = new ConstantNode();
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.ULongValue = 64UL;
             lIndex.Right = lConstant;
             // Word indexes past the last word fall to the shared raise. The case has one branch
@@ -516,7 +516,7 @@ namespace BranoMex.Prirara.Compiler
             {
                 lBranch = lCase.Add();
                 lConstant = new ConstantNode();
-                lConstant.Value = new ConstantValue(aOwner.Int32ValueType);
+                lConstant.Value = new ConstantValue(aOwner.FInt32TypeDef);
                 lConstant.Value.IntValue = k;
                 lBranch.Add().Value = lConstant;
                 lAssign = new AssignNode((ElementBase2)lCase);
@@ -530,7 +530,7 @@ namespace BranoMex.Prirara.Compiler
                 // The target node is reused as the left operand, so each branch reads and writes
                 // the same word.
                 lTest.Left = lAssign.Target;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lTest.Right = new ConstantHandle();
                 lTest.Operator = BinaryOperator.Or;
             }
@@ -538,12 +538,12 @@ namespace BranoMex.Prirara.Compiler
             // SetRange is marked inline. It loops the local from aLeft to aRight and calls Set for
             // each value.
             lMethod = CompilerProject.AddMethod(aSet, "SetRange", "SETRANGE", MethodKind2.Method, false, Visibility.Public);
-            CompilerProject.AddParameter(lMethod, "aLeft", "ALEFT", aOwner.Int32ValueType, ParameterMode.Positional);
-            CompilerProject.AddParameter(lMethod, "aRight", "ARIGHT", aOwner.Int32ValueType, ParameterMode.Positional);
+            CompilerProject.AddParameter(lMethod, "aLeft", "ALEFT", aOwner.FInt32TypeDef, ParameterMode.Positional);
+            CompilerProject.AddParameter(lMethod, "aRight", "ARIGHT", aOwner.FInt32TypeDef, ParameterMode.Positional);
             lLocal = new AttributeSpec();
             lMethod.Variables.Add(lLocal);
             lLocal.Define("i", "I");
-            lLocal.VariableType = aOwner.Int32ValueType;
+            lLocal.VariableType = aOwner.FInt32TypeDef;
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lMethod.Inline = true;
@@ -567,11 +567,11 @@ namespace BranoMex.Prirara.Compiler
             lMethod = CompilerProject.AddMethod(aSet, "Clear", "CLEAR", MethodKind2.Method, false, Visibility.Public);
             lParam = lMethod.Signature.AddParameter();
             lParam.Initialize("aElement", "AELEMENT");
-            lParam.Type = aOwner.Int32ValueType;
+            lParam.Type = aOwner.FInt32TypeDef;
             lLocal = new AttributeSpec();
             lMethod.Variables.Add(lLocal);
             lLocal.Define("el", "EL");
-            lLocal.VariableType = aOwner.SingleType;
+            lLocal.VariableType = aOwner.FUInt64TypeDef;
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lAssign = new AssignNode(lMethod.Body);
@@ -582,31 +582,31 @@ namespace BranoMex.Prirara.Compiler
             lShift.Right = lMask;
             lConstant = new ConstantNode();
             lShift.Left = lConstant;
-            lShift.Type = aOwner.SingleType;
+            lShift.Type = aOwner.FUInt64TypeDef;
             lShift.Operator = BinaryOperator.ShiftLeft;
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.ULongValue = 1UL;
             lUnary = new UnaryNode();
             lAssign.Source = lUnary;
             lUnary.Operand = lShift;
             lUnary.Operator = UnaryOperator.Not;
-            lUnary.Type = aOwner.SingleType;
-            lMask.Type = aOwner.SingleType;
+            lUnary.Type = aOwner.FUInt64TypeDef;
+            lMask.Type = aOwner.FUInt64TypeDef;
             lMask.Operator = BinaryOperator.And;
             lMask.Left = new ArgumentLoad();
             lConstant = new ConstantNode();
             lMask.Right = lConstant;
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.IntValue = 63;
             lCase = new ExprNodeF(lMethod.Body);
             lBody.Add(lCase);
             lIndex = new BinaryNode();
             lCase.Selector = lIndex;
-            lIndex.Type = aOwner.SingleType;
+            lIndex.Type = aOwner.FUInt64TypeDef;
             lIndex.Left = new ArgumentLoad();
             lIndex.Operator = BinaryOperator.Div;
             lConstant = new ConstantNode();
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.IntValue = 64;
             lIndex.Right = lConstant;
             lCase.ElseStatement = lRaise;
@@ -614,7 +614,7 @@ namespace BranoMex.Prirara.Compiler
             {
                 lBranch = lCase.Add();
                 lConstant = new ConstantNode();
-                lConstant.Value = new ConstantValue(aOwner.SingleType);
+                lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
                 lConstant.Value.IntValue = l;
                 lBranch.Add().Value = lConstant;
                 lAssign = new AssignNode((ElementBase2)lCase);
@@ -626,7 +626,7 @@ namespace BranoMex.Prirara.Compiler
                 lTest = new BinaryNode();
                 lAssign.Source = lTest;
                 lTest.Left = lAssign.Target;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lTest.Right = new ConstantHandle();
                 lTest.Operator = BinaryOperator.And;
             }
@@ -635,17 +635,17 @@ namespace BranoMex.Prirara.Compiler
             // of the second argument and reports whether the masked bit is nonzero.
             lMethod = CompilerProject.AddMethod(aSet, "op_In", "OP_IN", MethodKind2.Operator, true, Visibility.Public);
             lMethod.Virtual = true;
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             lParam = lMethod.Signature.AddParameter();
             lParam.Initialize("aElement", "AELEMENT");
-            lParam.Type = aOwner.Int32ValueType;
+            lParam.Type = aOwner.FInt32TypeDef;
             lParam = lMethod.Signature.AddParameter();
             lParam.Initialize("aSource", "ASOURCE");
             lParam.Type = aSet;
             lLocal = new AttributeSpec();
             lMethod.Variables.Add(lLocal);
             lLocal.Define("el", "EL");
-            lLocal.VariableType = aOwner.SingleType;
+            lLocal.VariableType = aOwner.FUInt64TypeDef;
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lAssign = new AssignNode(lMethod.Body);
@@ -656,12 +656,12 @@ namespace BranoMex.Prirara.Compiler
             lShift.Right = lMask;
             lConstant = new ConstantNode();
             lShift.Left = lConstant;
-            lShift.Type = aOwner.SingleType;
+            lShift.Type = aOwner.FUInt64TypeDef;
             lShift.Operator = BinaryOperator.ShiftLeft;
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.ULongValue = 1UL;
             lAssign.Source = lShift;
-            lMask.Type = aOwner.SingleType;
+            lMask.Type = aOwner.FUInt64TypeDef;
             lMask.Operator = BinaryOperator.And;
             lMask.Left = new ArgumentLoad();
             lConstant = new ConstantNode();
@@ -672,11 +672,11 @@ namespace BranoMex.Prirara.Compiler
             lBody.Add(lCase);
             lIndex = new BinaryNode();
             lCase.Selector = lIndex;
-            lIndex.Type = aOwner.SingleType;
+            lIndex.Type = aOwner.FUInt64TypeDef;
             lIndex.Left = new ArgumentLoad();
             lIndex.Operator = BinaryOperator.Div;
             lConstant = new ConstantNode();
-            lConstant.Value = new ConstantValue(aOwner.SingleType);
+            lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
             lConstant.Value.ULongValue = 64UL;
             lIndex.Right = lConstant;
             lCase.ElseStatement = lRaise;
@@ -684,7 +684,7 @@ namespace BranoMex.Prirara.Compiler
             {
                 lBranch = lCase.Add();
                 lConstant = new ConstantNode();
-                lConstant.Value = new ConstantValue(aOwner.Int32ValueType);
+                lConstant.Value = new ConstantValue(aOwner.FInt32TypeDef);
                 lConstant.Value.IntValue = m;
                 lBranch.Add().Value = lConstant;
                 lAssign = new AssignNode((ElementBase2)lCase);
@@ -695,17 +695,17 @@ namespace BranoMex.Prirara.Compiler
                 lTest.Operator = BinaryOperator.NotEqual;
                 lConstant = new ConstantNode();
                 lTest.Right = lConstant;
-                lTest.Type = aOwner.CharType;
+                lTest.Type = aOwner.FBooleanTypeDef;
                 // The comparison constant keeps its default value; the test is the masked word
                 // against that value.
-                lConstant.Value = new ConstantValue(aOwner.SingleType);
+                lConstant.Value = new ConstantValue(aOwner.FUInt64TypeDef);
                 lMask = new BinaryNode();
                 lTest.Left = lMask;
                 lFieldRef = new ParamRefNode();
                 lMask.Left = lFieldRef;
                 lFieldRef.Instance = new ArgumentLoad(1);
                 lFieldRef.Field = aSet.GetField(m);
-                lMask.Type = aOwner.SingleType;
+                lMask.Type = aOwner.FUInt64TypeDef;
                 lMask.Right = new ConstantHandle();
                 lMask.Operator = BinaryOperator.And;
             }
@@ -719,10 +719,10 @@ namespace BranoMex.Prirara.Compiler
                 // lMethod still refers to the integer op_In at this point, so the call is bound
                 // before lMethod is replaced.
                 lCall.Method = lMethod;
-                lCall.ValueType = aOwner.CharType;
+                lCall.ValueType = aOwner.FBooleanTypeDef;
                 lMethod = CompilerProject.AddMethod(aSet, "op_In", "OP_IN", MethodKind2.Operator, true, Visibility.Public);
                 lMethod.Virtual = true;
-                lMethod.Signature.ReturnType = aOwner.CharType;
+                lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
                 lBody = new BlockNode2((ElementBase2)null);
                 lMethod.Body = lBody;
                 lParam = lMethod.Signature.AddParameter();
@@ -733,7 +733,7 @@ namespace BranoMex.Prirara.Compiler
                 lParam.Type = aSet;
                 lArg = lCall.Arguments.Add();
                 lArg.Expression = new ArgumentLoad();
-                lArg.ParameterType = aOwner.Int32ValueType;
+                lArg.ParameterType = aOwner.FInt32TypeDef;
                 lCall.Arguments.Add().Expression = new ArgumentLoad(1);
                 lAssign = new AssignNode(lMethod.Body);
                 lBody.Add(lAssign);
@@ -746,13 +746,13 @@ namespace BranoMex.Prirara.Compiler
             // collide, but equal sets still hash equally.
             lMethod = CompilerProject.AddMethod(aSet, "GetHashCode", "GETHASHCODE", MethodKind2.Method, false, Visibility.Public);
             lMethod.Flags = MethodFlags.Override;
-            lMethod.Signature.ReturnType = aOwner.Int32ValueType;
+            lMethod.Signature.ReturnType = aOwner.FInt32TypeDef;
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lLocal = new AttributeSpec();
             lMethod.Variables.Add(lLocal);
             lLocal.Define("el", "EL");
-            lLocal.VariableType = aOwner.SingleType;
+            lLocal.VariableType = aOwner.FUInt64TypeDef;
             lAssign = new AssignNode(lMethod.Body);
             lBody.Add(lAssign);
             lAssign.Target = new ConstantHandle();
@@ -767,7 +767,7 @@ namespace BranoMex.Prirara.Compiler
                 lTest.Left = lLeft;
                 lLeft = lTest;
                 lTest.Operator = BinaryOperator.Xor;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lFieldRef = new ParamRefNode();
                 lFieldRef.Instance = new NullExpression();
                 lFieldRef.Field = aSet.GetField(i);
@@ -779,16 +779,16 @@ namespace BranoMex.Prirara.Compiler
             lAssign.Target = new DefaultValueNode();
             lTest = new BinaryNode();
             lTest.Operator = BinaryOperator.Xor;
-            lTest.Type = aOwner.SingleType;
+            lTest.Type = aOwner.FUInt64TypeDef;
             lTest.Left = new ConstantHandle();
             lShift = new BinaryNode();
             lTest.Right = lShift;
             lConstant = new ConstantNode();
             lShift.Right = lConstant;
-            lConstant.Value = new ConstantValue(aOwner.Int32ValueType);
+            lConstant.Value = new ConstantValue(aOwner.FInt32TypeDef);
             lConstant.Value.IntValue = 32;
             lShift.Operator = BinaryOperator.ShiftRight;
-            lShift.Type = aOwner.SingleType;
+            lShift.Type = aOwner.FUInt64TypeDef;
             lShift.Left = new ConstantHandle();
             lAssign.Source = lTest;
 
@@ -798,7 +798,7 @@ namespace BranoMex.Prirara.Compiler
             lMethod.Virtual = true;
             CompilerProject.AddParameter(lMethod, "aFirst", "AFIRST", aSet, ParameterMode.Positional);
             CompilerProject.AddParameter(lMethod, "aSecond", "ASECOND", aSet, ParameterMode.Positional);
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             // Past 32 words, equality is built in chunks of 32, each assigned as its own
             // statement, to bound how deep each nested conditional gets. For 70 words, lLastChunk
             // is 2: chunk 2 covers fields 64 to 69, and chunks 1 and 0 cover 32 fields each.
@@ -808,7 +808,7 @@ namespace BranoMex.Prirara.Compiler
                 lBody.Add(lAssign);
                 lConstant = new ConstantNode();
                 lAssign.Source = lConstant;
-                lConstant.Value = new ConstantValue(aOwner.CharType);
+                lConstant.Value = new ConstantValue(aOwner.FBooleanTypeDef);
                 lConstant.Value.BoolValue = true;
                 lAssign.Target = new DefaultValueNode();
                 // When the word count is an exact multiple of 32, the top chunk would be empty, so
@@ -825,11 +825,11 @@ namespace BranoMex.Prirara.Compiler
                     {
                         lChoice = new ConditionalExpression();
                         lChoice.Condition = lLeft;
-                        lChoice.ResultType = aOwner.CharType;
+                        lChoice.ResultType = aOwner.FBooleanTypeDef;
                         lLeft = lChoice;
                         lChoice.FalseValue = aOwner.CreateBooleanConstant(null, false);
                         lTest = new BinaryNode();
-                        lTest.Type = aOwner.CharType;
+                        lTest.Type = aOwner.FBooleanTypeDef;
                         lTest.Operator = BinaryOperator.Equal;
                         lChoice.TrueValue = lTest;
                         lFieldRef = new ParamRefNode();
@@ -852,7 +852,7 @@ namespace BranoMex.Prirara.Compiler
                 lAssign = new AssignNode(lMethod.Body);
                 lBody.Add(lAssign);
                 lTest = new BinaryNode();
-                lTest.Type = aOwner.CharType;
+                lTest.Type = aOwner.FBooleanTypeDef;
                 lTest.Operator = BinaryOperator.Equal;
                 lFieldRef = new ParamRefNode();
                 lFieldRef.Instance = new ArgumentLoad(0);
@@ -867,11 +867,11 @@ namespace BranoMex.Prirara.Compiler
                 {
                     lChoice = new ConditionalExpression();
                     lChoice.Condition = lLeft;
-                    lChoice.ResultType = aOwner.CharType;
+                    lChoice.ResultType = aOwner.FBooleanTypeDef;
                     lLeft = lChoice;
                     lChoice.FalseValue = aOwner.CreateBooleanConstant(null, false);
                     lTest = new BinaryNode();
-                    lTest.Type = aOwner.CharType;
+                    lTest.Type = aOwner.FBooleanTypeDef;
                     lTest.Operator = BinaryOperator.Equal;
                     lChoice.TrueValue = lTest;
                     lFieldRef = new ParamRefNode();
@@ -897,7 +897,7 @@ namespace BranoMex.Prirara.Compiler
             lMethod.Virtual = true;
             CompilerProject.AddParameter(lMethod, "aFirst", "AFIRST", aSet, ParameterMode.Positional);
             CompilerProject.AddParameter(lMethod, "aSecond", "ASECOND", aSet, ParameterMode.Positional);
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             lCall = new CallNode();
             lCall.Kind = CallKind.Normal;
             lCall.Method = aSet.GetMethod("OP_EQUALITY");
@@ -907,9 +907,9 @@ namespace BranoMex.Prirara.Compiler
             lArg = lCall.Arguments.Add();
             lArg.ParameterType = aSet;
             lArg.Expression = new ArgumentLoad(1);
-            lCall.ValueType = aOwner.CharType;
+            lCall.ValueType = aOwner.FBooleanTypeDef;
             lUnary = new UnaryNode();
-            lUnary.Type = aOwner.CharType;
+            lUnary.Type = aOwner.FBooleanTypeDef;
             lUnary.Operator = UnaryOperator.Not;
             lUnary.Operand = lCall;
             lAssign.Source = lUnary;
@@ -924,8 +924,8 @@ namespace BranoMex.Prirara.Compiler
             lAssign = new AssignNode(lMethod.Body);
             lBody.Add(lAssign);
             lMethod.Virtual = true;
-            CompilerProject.AddParameter(lMethod, "obj", "OBJ", aOwner.UnknownType, ParameterMode.Positional);
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            CompilerProject.AddParameter(lMethod, "obj", "OBJ", aOwner.FObjectTypeDef, ParameterMode.Positional);
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             lCall = new CallNode();
             lCall.Kind = CallKind.Normal;
             lCall.Method = aSet.GetMethod("OP_EQUALITY");
@@ -940,14 +940,14 @@ namespace BranoMex.Prirara.Compiler
             lTest.Type = aSet;
             lTest.Operator = BinaryOperator.As;
             lArg.Expression = lTest;
-            lCall.ValueType = aOwner.CharType;
+            lCall.ValueType = aOwner.FBooleanTypeDef;
             lMask = new BinaryNode();
-            lMask.Type = aOwner.CharType;
+            lMask.Type = aOwner.FBooleanTypeDef;
             lMask.Operator = BinaryOperator.Is;
             lMask.Left = new ArgumentLoad();
             lMask.Right = new LocalVariableExpression((Annotation)null, (TypeSymbol)aSet);
             lChoice = new ConditionalExpression();
-            lChoice.ResultType = aOwner.CharType;
+            lChoice.ResultType = aOwner.FBooleanTypeDef;
             lChoice.Condition = lMask;
             lChoice.FalseValue = aOwner.CreateBooleanConstant(null, false);
             lChoice.TrueValue = lCall;
@@ -982,7 +982,7 @@ namespace BranoMex.Prirara.Compiler
                 lFieldRef.Instance = lRight;
                 lFieldRef.Field = aSet.GetField(i);
                 lTest.Operator = BinaryOperator.Or;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lFieldRef = new ParamRefNode();
                 lTest.Right = lFieldRef;
                 lFieldRef.Instance = lOther;
@@ -1012,7 +1012,7 @@ namespace BranoMex.Prirara.Compiler
                 lFieldRef.Instance = lRight;
                 lFieldRef.Field = aSet.GetField(i);
                 lTest.Operator = BinaryOperator.And;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lFieldRef = new ParamRefNode();
                 lTest.Right = lFieldRef;
                 lFieldRef.Instance = lOther;
@@ -1042,10 +1042,10 @@ namespace BranoMex.Prirara.Compiler
                 lFieldRef.Instance = lRight;
                 lFieldRef.Field = aSet.GetField(i);
                 lTest.Operator = BinaryOperator.And;
-                lTest.Type = aOwner.SingleType;
+                lTest.Type = aOwner.FUInt64TypeDef;
                 lUnary = new UnaryNode();
                 lTest.Right = lUnary;
-                lUnary.Type = aOwner.SingleType;
+                lUnary.Type = aOwner.FUInt64TypeDef;
                 lUnary.Operator = UnaryOperator.Not;
                 lFieldRef = new ParamRefNode();
                 lUnary.Operand = lFieldRef;
@@ -1062,7 +1062,7 @@ namespace BranoMex.Prirara.Compiler
             lMethod.Virtual = true;
             CompilerProject.AddParameter(lMethod, "aFirst", "AFIRST", aSet, ParameterMode.Positional);
             CompilerProject.AddParameter(lMethod, "aSecond", "ASECOND", aSet, ParameterMode.Positional);
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             lAssign = new AssignNode(lMethod.Body);
             lBody.Add(lAssign);
             lAssign.Target = new DefaultValueNode();
@@ -1078,7 +1078,7 @@ namespace BranoMex.Prirara.Compiler
             lArg.ParameterType = aSet;
             lArg.Expression = new ArgumentLoad(1);
             lOuterCall.Method = aSet.GetMethod("OP_EQUALITY");
-            lOuterCall.ValueType = aOwner.CharType;
+            lOuterCall.ValueType = aOwner.FBooleanTypeDef;
             lArg = lOuterCall.Arguments.Add();
             lArg.ParameterType = aSet;
             lArg.Expression = lCall;
@@ -1094,7 +1094,7 @@ namespace BranoMex.Prirara.Compiler
             lMethod.Virtual = true;
             CompilerProject.AddParameter(lMethod, "aFirst", "AFIRST", aSet, ParameterMode.Positional);
             CompilerProject.AddParameter(lMethod, "aSecond", "ASECOND", aSet, ParameterMode.Positional);
-            lMethod.Signature.ReturnType = aOwner.CharType;
+            lMethod.Signature.ReturnType = aOwner.FBooleanTypeDef;
             lAssign = new AssignNode(lMethod.Body);
             lBody.Add(lAssign);
             lAssign.Target = new DefaultValueNode();
@@ -1110,7 +1110,7 @@ namespace BranoMex.Prirara.Compiler
             lArg.ParameterType = aSet;
             lArg.Expression = new ArgumentLoad(0);
             lOuterCall.Method = aSet.GetMethod("OP_EQUALITY");
-            lOuterCall.ValueType = aOwner.CharType;
+            lOuterCall.ValueType = aOwner.FBooleanTypeDef;
             lArg = lOuterCall.Arguments.Add();
             lArg.ParameterType = aSet;
             lArg.Expression = lCall;

@@ -323,7 +323,7 @@ internal static class TypeResolver {
     }
     var globals = new ClassSymbol(context.Session, context.Host);
     context.Session.parentNode = globals;
-    globals.Ancestor = context.Host.UnknownType;
+    globals.Ancestor = context.Host.FObjectTypeDef;
     globals.AssignAsType(name, key);
     globals.IsStatic = true;
     globals.IsSealed = true;
