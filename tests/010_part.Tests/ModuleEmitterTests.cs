@@ -178,12 +178,12 @@ public class ModuleEmitterTests
     }
 
     /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
-    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests")
+    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true)
     {
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
         emitter.Initialize();
-        emitter.IsLibrary = true;
+        emitter.IsLibrary = library;
         var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
         mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
         emitter.SetCompilationParameter("References", new[] { mscorlib });
@@ -191,7 +191,7 @@ public class ModuleEmitterTests
         emitter.SetCompilationParameter("DebugPDB", false);
         emitter.OutputName = Path.Combine(Path.GetTempPath(), name + ".dll");
         Assert.True(emitter.Generator.Begin(emitter));
-        Assert.True(emitter.EmitTypes(types));
+        Assert.True(types == null ? emitter.EmitProjectTypes() : emitter.EmitTypes(types)); // null: what Generate emits
         // Generate's own strong-name check stands between here and the file; the image is written directly.
         var file = (PEFile)emitter.Generator.GetModule();
         var image = new MemoryStream();

@@ -144,17 +144,27 @@ namespace App.Codegen
         public IReference た(IReference method, System.Collections.Generic.IList<TypeReference> arguments) { return this.MakeGenericMethod(method, arguments); }
 
         /// <summary>
-        /// Starts the output (Begin), hands it the project's source types (EmitTypes) and writes it;
+        /// Starts the output (Begin), hands it the project's source types (EmitProjectTypes) and writes it;
         /// false when errors were reported.
         /// </summary>
         public bool Generate()
         {
             if (this.HasErrors || !this.Generator.Begin(this))
                 return false;
-            ᅂ.CompilerProject project = this.Project as ᅂ.CompilerProject;
-            if (project != null && !this.EmitTypes(project.TypesToEmit))
-                this.HasErrors = true;
+            this.EmitProjectTypes();
             return this.Generator.Generate() && !this.HasErrors;
+        }
+
+        /// <summary>Hands the back end each type the project's sources declare or its rewriters made (they have a session).</summary>
+        public bool EmitProjectTypes()
+        {
+            var types = new System.Collections.Generic.List<TypeReference>();
+            foreach (TypeReference type in this.Project.typesByName.Values)
+                if (type.Kind == TypeKind.Regular && type.Session != null)
+                    types.Add(type);
+            if (!this.EmitTypes(types))
+                this.HasErrors = true;
+            return !this.HasErrors;
         }
 
         public void Dispose()

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// The compile job behind the key checks, as ProjectCompiler joins it: CompilerProject.Compile
+/// (InitializeSystemTypes, then ValidateProject, each run on from behind its check) and the
+/// module emitter's walk; grouped by what each test holds to.
+/// </summary>
+public class CompileJobTests
+{
+    private const string Counting = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+        "implementation\nclass method Program.Main;\nvar i: Integer;\n    w: NativeUInt;\nbegin\n  for i := 1 to 3 do\n    System.Console.Write(i);\n  System.Console.WriteLine;\nend;\nend.";
+
+    // 1. Each system-type slot InitializeSystemTypes fills is named after the type it holds
+    // (FByteTypeDef System.Byte, ...; SequenceType, the language's sequence, IEnumerable<T>).
+    [Fact]
+    public void EachSystemTypeSlotIsNamedAfterTheTypeItHolds()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        var wrong = new List<string>();
+        foreach (PropertyInfo slot in typeof(OverloadResolver).GetProperties())
+        {
+            TypeReference type = slot.PropertyType == typeof(TypeReference) && System.Text.RegularExpressions.Regex.IsMatch(slot.Name, "Type|Def|Class|Exception|^I[A-Z]") && slot.Name != "SequenceType" ? slot.GetValue(project) as TypeReference : null;
+            string held = type == null ? "" : System.Text.RegularExpressions.Regex.Replace(type.NameWithCase, @"^.*\.(I(?=[A-Z]))?|`1|Attribute", "");
+            if (held.Length > 0 && slot.Name.ToUpperInvariant().IndexOf(held.Substring(0, System.Math.Min(6, held.Length)).ToUpperInvariant()) < 0)
+                wrong.Add(slot.Name + " holds " + type.NameWithCase);
+        }
+        Assert.Empty(wrong);
+    }
+
+    // 2. Behind the checks the system types and the aliases are registered to the end (NativeUInt
+    // is System.UIntPtr) and the unit resolves without a message about the imported types.
+    [Fact]
+    public void BehindTheChecksTheSystemTypesAndAliasesAreRegisteredToTheEnd()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        Assert.Equal(new[] { "demo.pas(11) : msgStringWarning : (PW5) ewLocalVariableNotUsed w" }, Messages(project));
+        Assert.NotNull(project.FindTypeByName(Helpers.PriraraSystemUpper + ".NATIVEUINT"));
+    }
+
+    // 3. What Generate emits: the unit's ordinary class, which runs.
+    [Fact]
+    public void GenerateEmitsTheUnitsOrdinaryClass()
+    {
+        Assert.Equal("123\n", Run(CompileBehindChecks(Counting), "CompileJobTests3"));
+    }
+
+    /// <summary>Compile's steps, each begun right behind its key check.</summary>
+    internal static ᅂ.CompilerProject CompileBehindChecks(string source)
+    {
+        var project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        Assert.True(project.AddSource("demo.pas", source));
+        project.ResolvePrimitiveTypes();
+        if (project.RegisterSystemTypes())
+        {
+            project.RegisterPrimitiveAliases();
+            project.RegisterOtherAliases();
+            project.ValidateSources();
+        }
+        return project;
+    }
+
+    /// <summary>The project's messages as the build logs them.</summary>
+    internal static List<string> Messages(ᅂ.CompilerProject project)
+    {
+        var result = new List<string>();
+        foreach (Compiler.CompilerMessage message in project.Messages)
+            result.Add(Build.ProjectCompiler.FormatErrorForLog(message));
+        return result;
+    }
+
+    /// <summary>Emits what Generate emits as an exe, loads it and runs its entry point; what it printed.</summary>
+    internal static string Run(ᅂ.CompilerProject project, string name)
+    {
+        Assembly image = ModuleEmitterTests.Write(project, null, name, false);
+        var output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try { image.EntryPoint.Invoke(null, null); }
+        finally { System.Console.SetOut(console); }
+        return output.ToString().Replace(System.Environment.NewLine, "\n");
+    }
+}
