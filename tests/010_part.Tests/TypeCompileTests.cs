@@ -10,7 +10,7 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Counter = public class\n  private\n    fCount: System.Int32;\n  public\n" +
             "    constructor;\n    property Count: System.Int32 read fCount write fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := 2;\n  c.Count := c.Count + 10;\n" +
-            "  System.Console.Write(c.Count);\nend;\nend.", "Counter"));
+            "  System.Console.Write(c.Count);\nend;\nend."));
     }
 
     [Fact]
@@ -19,6 +19,6 @@ public class TypeCompileTests
         Assert.Equal("7", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\n" +
-            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  System.Console.Write(p.Sum);\nend;\nend.", "Point"));
+            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  System.Console.Write(p.Sum);\nend;\nend."));
     }
 }
