@@ -2164,6 +2164,7 @@ internal static class TypeParser
         context.Unit.Tokenizer.FillPosition(enumType.Position);
         enumType.SealedFlag = true;
         enumType.IsValueType = true;
+        enumType.ParentType = TypeResolver.LookupTypeInContext(context, null, "SYSTEM.ENUM", null);
         if (declaringType != null)
         {
             enumType.DeclaringType = declaringType;

@@ -21,4 +21,13 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\n" +
             "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  System.Console.Write(p.Sum);\nend;\nend."));
     }
+
+    [Fact]
+    public void AnEnumsElementsHaveItsTypeAndItsValues()
+    {
+        Assert.Equal("Blue True", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
+            "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
+    }
 }

@@ -36,6 +36,11 @@ namespace ᅂ
                 return true;
             if (!TypeValidator.ValidateTypeDefinition(project, declared))
                 return false;
+            // An enum of the interface section gets its element values here, before the bodies use them.
+            if (declared.IsEnum)
+                foreach (EntryView element in declared.Elements)
+                    if (element.Attributes != null || element.Children == null || element.Children.Kind == 0)
+                        return BindEnum(project, declared);
             ScopeContext typeScope = ScopeContext.Resolve(declared.Session as Session, scope, declared, null);
             return TypeValidator.BindGenericParameters(project, typeScope, declared);
         }

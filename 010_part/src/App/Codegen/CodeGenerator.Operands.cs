@@ -42,7 +42,7 @@ namespace App.Codegen
     
         /// <summary>
         /// Pushes a constant's value by its kind (0 null, 1 boolean, 2 char, 3-8 the 8- to 32-bit
-        /// integers, 9/10 the 64-bit ones, 11 single, 12 double, 13 string, 15/16 native integers).
+        /// integers, 9/10 the 64-bit ones, 203 an enum's element, 11 single, 12 double, 13 string, 15/16 native integers).
         /// The caller counts the push. False for a kind that has no single load (decimals, arrays,
         /// ANSI strings); the callers report that.
         /// </summary>
@@ -72,6 +72,14 @@ namespace App.Codegen
                     return true;
                 case 9:
                     context.Builder.EmitInt64(value.AsInt64);
+                    return true;
+                case 203:
+                    // an enum's element: its value as the enum's underlying integer
+                    TypeReference underlying = value.DeclaredType == null ? null : value.DeclaredType.EnumBaseType;
+                    if (underlying != null && (underlying.TypeCode == 9 || underlying.TypeCode == 10))
+                        context.Builder.EmitInt64(value.AsInt64);
+                    else
+                        context.Builder.EmitInt32((int)value.AsInt64);
                     return true;
                 case 10:
                     context.Builder.EmitInt64(value.AsUInt64);
