@@ -30,4 +30,13 @@ public class TypeCompileTests
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
     }
+
+    // (The image does not run yet: a set literal's elements are read as the set's literal fields.)
+    [Fact]
+    public void ASetOfAnInterfaceEnumIsBuiltAndInFindsItsOperator()
+    {
+        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar s: Colors;\nbegin\n  if not (Color.Red in s) then System.Console.Write('empty');\nend;\nend.")));
+    }
 }

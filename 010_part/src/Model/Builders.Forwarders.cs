@@ -147,8 +147,8 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>1 once SetTypeEmitter started on the set (guards re-entry).</summary>
         public int Completion { get; set; }
 
-        /// <summary>The set's size in 32-bit words (the @Set constant).</summary>
-        public int USize { get; set; }
+        /// <summary>The set's size in 64-bit words (the @Set constant): its Ordinal, which IsSet answers.</summary>
+        public int USize { get { return Ordinal; } set { Ordinal = value; } }
 
         /// <summary>The set's entries share its comments; the type is a compiler-made helper.</summary>
         public bool ReferenceComments { get; set; }

@@ -203,14 +203,16 @@ namespace ڄ
 
         /// <summary>
         /// Adds the operator methods of this type and its parents for an operator kind; their
-        /// names start with "OP_".
+        /// names start with "OP_". A source or generated one (a set's) is known by its name.
         /// </summary>
         public override void GetBinOperators(OperatorKind op, MethodList methods)
         {
             foreach (MemberDefinition member in DeclaredMembers)
             {
                 MethodSymbol method = member as MethodSymbol;
-                if (method == null || !method.IsStatic || method.MethodKind != MethodKind2.Operator || method.OperatorKind != op)
+                OperatorKind named;
+                if (method == null || !method.IsStatic || !(method.MethodKind == MethodKind2.Operator && method.OperatorKind == op
+                    || ᅂ.AssemblyImporter.Operators.TryGetValue(method.Name, out named) && named == op))
                     continue;
                 if (!methods.ContainsSignature(method)) methods.Add(method);
             }

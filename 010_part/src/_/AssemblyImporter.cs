@@ -477,7 +477,7 @@ namespace ᅂ
             return symbol;
         }
 
-        private static readonly Dictionary<string, OperatorKind> Operators = new Dictionary<string, OperatorKind>
+        internal static readonly Dictionary<string, OperatorKind> Operators = new Dictionary<string, OperatorKind>
         {
             { "op_Addition", OperatorKind.Add }, { "op_Subtraction", OperatorKind.Subtract }, { "op_Multiply", OperatorKind.Multiply },
             { "op_Division", OperatorKind.Divide }, { "op_Modulus", OperatorKind.Modulo }, { "op_LeftShift", OperatorKind.ShiftLeft },

@@ -1096,6 +1096,12 @@ namespace ᅂ {
                 if (!GenericBinder.ValidateGenericClass(this, scope, classType, false))
                     HasFatalError = true;
             }
+            // a set type of the interface section gets its members before the bodies use them; the
+            // walk reads a copy, as building one can register types
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
+                if (entry.Value.Session != null && entry.Value is BranoMex.Prirara.Compiler.OrdinalTypeElement && !BranoMex.Prirara.Compiler.SetTypeEmitter.BuildSetType(this, (BranoMex.Prirara.Compiler.OrdinalTypeElement)entry.Value))
+                    HasFatalError = true;
+            }
             DeferredTypes = null;
             return true;
         }

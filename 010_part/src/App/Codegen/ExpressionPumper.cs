@@ -1077,6 +1077,16 @@ namespace App.Codegen
         /// </summary>
         internal static Boolean PrepareNode(EmitContext context, ExpressionNode node, EmitMode mode)
         {
+            // An array or set literal read as a value is built first, in the local its emission
+            // loads (EmitNode's InlineArray case).
+            ArrayExpression literal = node as ArrayExpression;
+            if (literal != null && literal.Type != null && literal.Storage == null && (mode == EmitMode.get_value || mode == EmitMode.get_default))
+            {
+                if (literal.Type.IsSet > 0)
+                    return CodeGenerator.EmitSetLiteral(context, literal);
+                literal.Storage = context.Locals.Allocate(literal.Type);
+                return CodeGenerator.EmitArrayValue(context, literal);
+            }
             if (node == null || mode != EmitMode.set_value && mode != EmitMode.set_indirect)
                 return true;
 

@@ -125,7 +125,9 @@ namespace BranoMex.Prirara.Compiler
                     return false;
                 }
             }
-            else if (aSet.SetType is ForwardTypeSymbol)
+            // The element type, named (set of T) or read from Min in the interface section, can still
+            // be a forward name.
+            if (aSet.SetType is ForwardTypeSymbol)
             {
                 lType = aOwner.ResolveTypeReference(lScope, (ForwardTypeSymbol)aSet.SetType);
                 if (lType == null)
