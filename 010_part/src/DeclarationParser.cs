@@ -1992,7 +1992,7 @@ internal static class DeclarationParser
         BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
         if (reference == null)
         {
-            return type;
+            return OverloadResolver.UnwrapLink(type);
         }
         TypeReference resolved = context.Host.ResolveTypeReference(context, reference);
         return resolved == null ? type : OverloadResolver.UnwrapLink(resolved);

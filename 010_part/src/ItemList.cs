@@ -216,14 +216,14 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
     /// A type as the list compares it: a declaration read in a unit's interface still holds its
     /// types as forward references (ResolveMemberSignatures binds them later), while the
     /// implementation matched against it holds them resolved; a forward reference is looked up in
-    /// the scope it was written in.
+    /// the scope it was written in, a link (List<Int32> as the interface keeps it) is its target.
     /// </summary>
     private static TypeReference Bound(TypeReference type)
     {
         BranoMex.Prirara.Compiler.ForwardTypeSymbol forward = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
         ScopeContext scope = forward == null ? null : forward.Compiler as ScopeContext;
         if (scope == null || scope.Session.isBuilt)
-            return type;
+            return OverloadResolver.UnwrapLink(type);
         return scope.Host.ResolveTypeReference(scope, forward) ?? type;
     }
 

@@ -85,6 +85,8 @@ namespace ᅂ
                     project.ReportError(call, OpCode.CallExpected, call.MethodName ?? "");
                     return false;
                 }
+                // kept as the call's owner: a method of a generic instance is called on the instance
+                call.OwnerType = OverloadResolver.UnwrapLink(owner);
                 MethodList candidates = new MethodList();
                 TypeFindMethodsMask relation = Helpers.GetTypeRelation(scope.ContextReference, owner, call.Self == null || call.Self.ValueKind == ValueKind.Self);
                 string name = call.Kind == CallKind.Constructor ? ".ctor" : call.MethodName ?? "";

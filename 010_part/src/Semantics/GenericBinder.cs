@@ -20,6 +20,21 @@ namespace ᅂ
         /// </summary>
         internal static bool Ⱚ(CompilerProject project, ScopeContext scope, TypeReference type)
         {
+            // A generic instance named in an interface section (List<Int32>) is kept as a link with
+            // its generic type and arguments (ParserType): bound, it links to the instance.
+            ProjectedType projected = type as ProjectedType;
+            if (projected != null && projected.LinkTypeNo == null && projected.UnderlyingType != null)
+            {
+                ScopeContext own = projected.Container as ScopeContext ?? scope;
+                List<TypeReference> arguments = new List<TypeReference>();
+                foreach (TypeReference argument in projected.Members)
+                    arguments.Add(Bind(project, own, argument));
+                TypeReference generic = Bind(project, own, projected.UnderlyingType);
+                if (generic == null || arguments.Contains(null))
+                    return false;
+                projected.LinkTypeNo = Instantiate(projected.Session as Session ?? own.Session, projected.Position, generic, arguments);
+                return projected.LinkTypeNo != null;
+            }
             type = OverloadResolver.UnwrapLink(type);
             if (type == null)
                 return true;
@@ -43,6 +58,15 @@ namespace ᅂ
                         return BindEnum(project, declared);
             ScopeContext typeScope = ScopeContext.Resolve(declared.Session as Session, scope, declared, null);
             return TypeValidator.BindGenericParameters(project, typeScope, declared);
+        }
+
+        // A type as a projected one names it: a forward name resolved, a link bound to its target.
+        private static TypeReference Bind(CompilerProject project, ScopeContext scope, TypeReference type)
+        {
+            BranoMex.Prirara.Compiler.ForwardTypeSymbol forward = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+            if (forward != null)
+                type = project.ResolveTypeReference(scope, forward);
+            return type != null && Ⱚ(project, scope, type) ? OverloadResolver.UnwrapLink(type) : null;
         }
 
         /// <summary>

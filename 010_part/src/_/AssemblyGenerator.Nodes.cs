@@ -31,9 +31,11 @@ namespace Ӕ
         /// <summary>The model's type; null for a link type made by name.</summary>
         public TypeReference Symbol { get; private set; }
 
+        /// <summary>A method of this type: on a generic instance, a reference whose parent is the instance.</summary>
         public IReference ResolveType(MethodSymbol method)
         {
-            return this.generator.Emitter.GetMethodRef(method);
+            GenericInstance instance = this.Symbol as GenericInstance;
+            return instance != null && instance.GenInstParamCount > 0 ? this.generator.Instantiate(instance, method) : this.generator.Emitter.GetMethodRef(method);
         }
 
         public IMemberReference ResolveMember(MemberDefinition member)
@@ -601,7 +603,7 @@ namespace Ӕ
             {
                 parameters[i] = this.ResolveType(onInstance.GetParameter(i).Type, true);
             }
-            return new MethodSignatureHandle(this, owner.AddMethod(onInstance.Name, returnType, parameters, !onInstance.IsStatic));
+            return new MethodSignatureHandle(this, owner.AddMethod(onInstance.IsConstructor ? ".ctor" : onInstance.Name, returnType, parameters, !onInstance.IsStatic));
         }
 
         /// <summary>Member references on generic instances are made by the generator itself.</summary>

@@ -1,0 +1,15 @@
+using Xunit;
+
+/// <summary>Issue 27, item 8: generic instances in signatures, calls on them, generic static members and lambdas.</summary>
+public class GenericCompileTests
+{
+    [Fact]
+    public void AListOfInt32ParameterMatchesItsDeclarationAndItsMethodsRunOnTheInstance()
+    {
+        Assert.Equal("2", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Total(l: System.Collections.Generic.List<System.Int32>): System.Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Total(l: System.Collections.Generic.List<System.Int32>): System.Int32;\nbegin\n  result := l.Count;\nend;\n" +
+            "class method Program.Main;\nvar l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n" +
+            "  l.Add(5);\n  l.Add(6);\n  System.Console.Write(Total(l));\nend;\nend."));
+    }
+}
