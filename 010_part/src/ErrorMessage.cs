@@ -419,6 +419,10 @@ public class ErrorMessage : CompilerMessage
             case OpCode.DocNotDocumented:
             case OpCode.DocParameterNotDocumented: return Resources.FormatOneArgMessage071(text);
             case OpCode.EqualsWithoutGetHashCode: return Resources.EcwOverridingEqualsAndGetHashCodeShouldAlsoImplementOther;
+            case OpCode.UnknownIdentifier: return Resources.FormatOneArgMessage062(text);
+            case OpCode.InternalError: return Resources.FormatOneArgBj(text);
+            case OpCode.GenTypeMismatchAssign: parts = (text + "|").Split('|'); return Resources.FormatTwoArgMessage009(parts[0], parts[1]);
+            case OpCode.GenReferenceNotFound: return Resources.FormatOneArgBi(text);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

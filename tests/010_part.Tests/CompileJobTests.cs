@@ -48,6 +48,20 @@ public class CompileJobTests
         Assert.Equal("123\n", Run(CompileBehindChecks(Counting), "CompileJobTests3"));
     }
 
+    // 4. Parse, resolve and assignment mistakes are reported at their lines, with their argument.
+    [Fact]
+    public void MistakesAreReportedAtTheirLinesWithTheirArgument()
+    {
+        const string head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar x: Integer;\n    s: String;\nbegin\n  s := 'abc';\n";
+        Assert.Contains("demo.pas(14) : msgStringError : (PE16) ecSyntaxError", Messages(CompileBehindChecks(head + "  if then\n    x := 1;\nend;\nend.")));
+        Assert.Contains("demo.pas(14) : msgStringError : (PE339) ecUnknownIdentifier y", Messages(CompileBehindChecks(head + "  y := s;\nend;\nend.")));
+        ᅂ.CompilerProject mismatch = CompileBehindChecks(head + "  x := s;\n  x := 'text';\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
+        Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",
+            "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
+    }
+
     /// <summary>Compile's steps, each begun right behind its key check.</summary>
     internal static ᅂ.CompilerProject CompileBehindChecks(string source)
     {

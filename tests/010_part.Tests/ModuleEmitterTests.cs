@@ -177,7 +177,7 @@ public class ModuleEmitterTests
         return project;
     }
 
-    /// <summary>The types handed to the back end by the walk, written as an image and loaded.</summary>
+    /// <summary>The types handed to the back end by the walk, written as an image and loaded; null after the back end's errors.</summary>
     internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true)
     {
         var emitter = new ModuleEmitter(project, null);
@@ -191,7 +191,8 @@ public class ModuleEmitterTests
         emitter.SetCompilationParameter("DebugPDB", false);
         emitter.OutputName = Path.Combine(Path.GetTempPath(), name + ".dll");
         Assert.True(emitter.Generator.Begin(emitter));
-        Assert.True(types == null ? emitter.EmitProjectTypes() : emitter.EmitTypes(types)); // null: what Generate emits
+        if (!(types == null ? emitter.EmitProjectTypes() : emitter.EmitTypes(types))) // null: what Generate emits
+            return null; // the back end reported errors (project.Messages)
         // Generate's own strong-name check stands between here and the file; the image is written directly.
         var file = (PEFile)emitter.Generator.GetModule();
         var image = new MemoryStream();

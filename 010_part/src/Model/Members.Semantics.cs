@@ -94,9 +94,10 @@ namespace ڄ
     /// </summary>
     public partial class SourcePosition : SourceLocation
     {
-        /// <summary>Copies the position of location; a location with no position leaves this one as it is.</summary>
+        /// <summary>Copies the position of location (a session's: its current token); a location with no position leaves this one as it is.</summary>
         public void Assign(SourceLocation location)
         {
+            if (location is Session) { ((Session)location).Tokenizer.MarkStart(this); return; }
             SourcePosition position = location as SourcePosition;
             if (position == null && location is ExpressionNode) position = ((ExpressionNode)location).Position;
             if (position == null && location is TypeReference) position = ((TypeReference)location).Position;

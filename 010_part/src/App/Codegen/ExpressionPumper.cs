@@ -1226,8 +1226,8 @@ namespace App.Codegen
                             item.Value = new ConstantHandle(context.Scope.AllocateTemp(locals[i].DeclaredType ?? item.Type));
                         }
                         var result = true;
-                        for (var i = 0; result && i < block.Count; i++)
-                            result = EmitStatement(context, block[i]);
+                        for (var i = 0; i < block.Count; i++) // each statement's mistakes are reported
+                            result = EmitStatement(context, block[i]) && result;
                         for (var i = 0; i < locals.Count; i++)
                         {
                             var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
@@ -1245,7 +1245,13 @@ namespace App.Codegen
                         if (assign.Value == null)
                             return true;
                         if (assign.Target != null)
+                        {
+                            var value = assign.Value;
+                            if (!CodeGenerator.CheckAssignment(context, assign.Target, ref value))
+                                return false;
+                            assign.Value = value;
                             return CodeGenerator.EmitImplicitConversion(context, assign.Value, assign.Target);
+                        }
                         var depth = context.StackDepth;
                         if (!CodeGenerator.EmitNode(context, assign.Value, EmitMode.get_value))
                             return false;

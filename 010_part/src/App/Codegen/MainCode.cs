@@ -286,7 +286,7 @@ namespace App.Codegen {
 
 			if (target.ValueKind == ValueKind.Wrapper)
 			{
-				return CheckAssignment(context, (ExpressionNode)((ExpressionWrapper)target).Inner.Data, ref value);
+				return CheckAssignment(context, ((ExpressionWrapper)target).Inner.Value, ref value);
 			}
 			TypeReference targetType = context.Resolver.GetArgumentType(context.Scope, target);
 			TypeReference valueType = context.Resolver.GetArgumentType(context.Scope, value);

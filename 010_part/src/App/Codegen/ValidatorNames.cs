@@ -46,7 +46,8 @@ internal static class ValidatorNames {
   /// to it (a constant converted, or null after its range error was reported).
   /// </summary>
   public static ExpressionNode ApplyImplicitConversion(this ValidatorBase validator, DisplayContext scope, ExpressionNode value, TypeReference target) {
-    return validator.ConvertConstantToType(scope, value, target);
+    try { return validator.ConvertConstantToType(scope, value, target); }
+    catch (EvaluationException) { return value; } // a constant of another kind ('text' for an Int32): the compatibility check reports it
   }
 
   // MainCode's forms of IsCompatible: no widening, with or without the generic arguments.
