@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using BranoMex.Prirara.Cirrus;
 using Xunit;
 using ڄ;
 
@@ -60,6 +61,29 @@ public class CompileJobTests
         Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",
             "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
+    }
+
+    // 10. What an aspect reads of a compiled property and event through the host: the implicit
+    // fields MemberBuilder made, a read clause as a value; a field given to an event as its storage.
+    [Fact]
+    public void AnAspectReadsAPropertysAndAnEventsStorage()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    fName: String;\n  public\n" +
+            "    property Count: Integer;\n    property Name: String read fName;\n    event Changed: System.EventHandler;\n  end;\nimplementation\nend.");
+        var box = (ClassSymbol)project.FindTypeByName("DEMO.BOX");
+        var host = new AspectBinding.CompilerHost(project);
+        var count = (IPropertyDefinition)host.WrapProperty(box.GetProperty(0));
+        var name = (IPropertyDefinition)host.WrapProperty(box.GetProperty(1));
+        var changed = (IEventDefinition)host.WrapEvent(box.GetEvent(0));
+        Assert.True(count.ImplicitField);
+        Assert.Equal("@p_Count", count.GetImplicitField().Name);
+        Assert.False(name.ImplicitField);
+        Assert.Equal("fName", ((BranoMex.Prirara.Cirrus.Values.FieldValue)name.ReadExpression).Field.Name);
+        Assert.Null(name.WriteExpression);
+        Assert.True(changed.ImplicitField);
+        Assert.Equal("@e_Changed", changed.GetImplicitField().Name);
+        changed.SetMember(count.GetImplicitField(), true);
+        Assert.Same(((AspectBinding.MemberBase)count.GetImplicitField()).field, ((NamedTypedNode)box.GetEvent(0).EventBody).Target);
     }
 
     /// <summary>Compile's steps, each begun right behind its key check.</summary>

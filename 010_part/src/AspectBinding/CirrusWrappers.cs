@@ -980,12 +980,23 @@ namespace AspectBinding
 			set { if (value) propertyDefinition.ExplicitOwner = null; }
 		}
 
-		// The model keeps no read/write expression nor implicit backing field for a declared
-		// property apart from its accessor methods; these wait on the parser's property model.
-		public Value ReadExpression { get { throw new NotSupportedException("ReadExpression"); } set { throw new NotSupportedException("ReadExpression"); } }
-		public Value WriteExpression { get { throw new NotSupportedException("WriteExpression"); } set { throw new NotSupportedException("WriteExpression"); } }
-		public bool ImplicitField { get { throw new NotSupportedException("ImplicitField"); } set { throw new NotSupportedException("ImplicitField"); } }
-		public IFieldDefinition GetImplicitField() { throw new NotSupportedException("GetImplicitField"); }
+		// The read and write clauses as the parser keeps them (DeclaringScope, ImplementedScope): an
+		// expression is a ValueHolderNode; with neither clause MemberBuilder gives the property its
+		// implicit field @p_<name>, which the clauses then read and write.
+		public Value ReadExpression { get { return Expression(propertyDefinition.DeclaringScope); } set { propertyDefinition.DeclaringScope = Holder(value); } }
+		public Value WriteExpression { get { return Expression(propertyDefinition.ImplementedScope); } set { propertyDefinition.ImplementedScope = Holder(value); } }
+		public bool ImplicitField {
+			get { return GetImplicitField() != null || propertyDefinition.DeclaringScope == null && propertyDefinition.ImplementedScope == null; }
+			set { if (value) { propertyDefinition.DeclaringScope = null; propertyDefinition.ImplementedScope = null; } }
+		}
+		public IFieldDefinition GetImplicitField() { return Host.WrapField(propertyDefinition.DeclaringType.GetVar(ڄ.TypeFindMethodsMask.All, "@P_" + propertyDefinition.UpperName)) as IFieldDefinition; }
+		Value Expression(Prirara.Compiler.ElementBase clause) { return clause is ValueHolderNode ? Host.ToCirrusValue(((ValueHolderNode)clause).Value) : null; }
+		ValueHolderNode Holder(Value value) {
+			if (value == null) return null;
+			ValueHolderNode holder = new ValueHolderNode();
+			holder.Value = Host.BuildValue(propertyDefinition, null, value);
+			return holder;
+		}
 
 		public int EndCol { get { return propertyDefinition.Position.EndColumn; } }
 		public int EndRow { get { return propertyDefinition.Position.EndLine; } }
@@ -1041,11 +1052,17 @@ namespace AspectBinding
 		IMethod IEvent.RemoveMethod { get { return RemoveMethod; } }
 		IMethod IEvent.RaiseMethod { get { return RaiseMethod; } }
 
-		// The model keeps no backing field for a declared event apart from its accessor methods;
-		// these wait on the parser's event model.
-		public bool ImplicitField { get { throw new NotSupportedException("ImplicitField"); } }
-		public IFieldDefinition GetImplicitField() { throw new NotSupportedException("GetImplicitField"); }
-		public void SetMember(IFieldDefinition field, bool aRaise) { throw new NotSupportedException("SetMember"); }
+		// The event's storage as the parser keeps it (EventBody): none (or only a raise visibility)
+		// gets the implicit field @e_<name> from MemberBuilder; a field named as its storage is a
+		// NamedTypedNode, whose Flag asks for a raise method.
+		public bool ImplicitField { get { return GetImplicitField() != null || eventDefinition.EventBody == null || eventDefinition.EventBody is KindedNode; } }
+		public IFieldDefinition GetImplicitField() { return Host.WrapField(eventDefinition.DeclaringType.GetVar(ڄ.TypeFindMethodsMask.All, "@E_" + eventDefinition.UpperName)) as IFieldDefinition; }
+		public void SetMember(IFieldDefinition field, bool aRaise) {
+			NamedTypedNode storage = new NamedTypedNode();
+			storage.Target = ((MemberBase)field).field;
+			storage.Flag = aRaise;
+			eventDefinition.EventBody = storage;
+		}
 
 		public int EndCol { get { return eventDefinition.Position.EndColumn; } }
 		public int EndRow { get { return eventDefinition.Position.EndLine; } }

@@ -31,14 +31,8 @@ namespace BranoMex.Prirara.Commandline
         Console.Error.WriteLine(e.Message);
         return 1;
       }
-      int errorCount = -1;
+      int errorCount = 0;
       BuildProject(project, options.StopOnFirstError, ref errorCount);
-      if (errorCount < 0)
-      {
-        // Program.Build.cs is left out of this build until Build/ProjectCompiler.cs compiles.
-        Console.Error.WriteLine("The build step (Build.ProjectCompiler) is not part of this build of the compiler.");
-        return 2;
-      }
       return errorCount == 0 ? 0 : 1;
     }
 
