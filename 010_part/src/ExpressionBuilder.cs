@@ -233,7 +233,7 @@ public abstract class ExpressionBuilder
       return null;
     }
     // This depends on the comparison operators lying next to each other between Equal and
-    // GreaterOrEqual in the enum; they give a CharType result instead of the unknown type.
+    // GreaterOrEqual in the enum; they give a FBooleanTypeDef result instead of the unknown type.
     bool isComparison = (op >= OperatorKind.Equal && op <= OperatorKind.GreaterOrEqual);
     funcType = context.Host.InstantiateInterface(funcType, new TypeReference[4]
     {
@@ -467,7 +467,7 @@ public abstract class ExpressionBuilder
     TypeReference currentType = context.Host.GetArgumentType(context.Member, source.Self);
     bool isStatic = false;
     // For a static call the receiver is a type reference. It is swapped for a parameter expression
-    // of that type, and the delegate slot takes BooleanType.
+    // of that type, and the delegate slot takes FTypeTypeDef.
     if(source.Self.ValueKind == ValueKind.TypeName)
     {
       currentType = context.Host.FTypeTypeDef;

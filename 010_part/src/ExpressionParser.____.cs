@@ -446,7 +446,7 @@ internal static class ResolutionRules {
             }
         }
         // Both helper types must be present. Statement bodies and untyped results use
-        // ExtensionAttributeType; bodies with a known result type use TypeOfMarkerType.
+        // FActionDelegateTypeDef; bodies with a known result type use FFuncGenDelegateTypeDef.
         if (scope.Host.FFuncGenDelegateTypeDef == null || scope.Host.FActionDelegateTypeDef == null) {
             scope.Host.ReportError(scope.Session, OpCode.EcRequiredTypeNotFound, "System.Func<TResult>/System.Action");
             return ResolveResult.Failed;
@@ -1836,7 +1836,7 @@ internal static class ResolutionRules {
 
 	/// <summary>
 	/// Wraps a statement body in its own block scope and turns it into a call typed with
-	/// ExtensionAttributeType, so that it has no result value.
+	/// FActionDelegateTypeDef, so that it has no result value.
 	/// </summary>
 	internal static ExpressionNode ParseBlockBody(ScopeContext scope) {
 		TypeSymbol block = new TypeSymbol(false, false, false);

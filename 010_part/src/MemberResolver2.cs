@@ -994,7 +994,7 @@ internal static class MemberResolver2
           if (interfaceResult != ResolveResult.NotFound)
             return interfaceResult;
         }
-        // An interface's ancestors are its base interfaces, searched above. The UnknownType that
+        // An interface's ancestors are its base interfaces, searched above. The FObjectTypeDef that
         // follows is the parent for interfaces.
         type = context.Host.FObjectTypeDef;
       }

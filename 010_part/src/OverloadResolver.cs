@@ -1208,7 +1208,7 @@ public partial class OverloadResolver
 		if (AllowWidening)
 		{
 			// Implicit conversion operators are tried last, and only when widening is allowed.
-			// Code 2 also tries a conversion to CommonNumericType.
+			// Code 2 also tries a conversion to FStringTypeDef.
 			if (HasImplicitConversion(ParamType, IsCompatibleWith2) || rightCode == 2 && HasImplicitConversion(ParamType, FStringTypeDef))
 				return true;
 		}
@@ -1527,7 +1527,7 @@ public partial class OverloadResolver
 					break;
 				}
 				// An untyped nil, or a constant with value code 0, counts as exact only when the
-				// parameter type is UnknownType.
+				// parameter type is FObjectTypeDef.
 				if (argument.ValueKind == ValueKind.Nil && ((LiteralNode)argument).LiteralType == null
 					|| argument.ValueKind == ValueKind.Constant && ((ConstantInitializer)argument).Value.Kind == 0)
 				{
@@ -2004,7 +2004,7 @@ public partial class OverloadResolver
 		if (Reference == null)
 			return 0;
 
-		// An integral constant whose type has code 8 prefers a parameter that is Int32ValueType or
+		// An integral constant whose type has code 8 prefers a parameter that is FInt32TypeDef or
 		// UInt32Type. It has no preference when both parameters are of those types.
 		if (Reference.TypeCode == 8
 			&& item.ValueKind == ValueKind.Constant
@@ -2627,7 +2627,7 @@ public partial class OverloadResolver
 		TypeReference result;
 		// Chooses the literal type from the range bounds. Non-negative ranges step through 255,
 		// 65535 and 4294967295, and signed ranges step through the 8-, 16- and 32-bit limits.
-		// Anything wider maps to UInt64Type.
+		// Anything wider maps to FInt64TypeDef.
 		if (range.LowValue >= 0L)
 		{
 			if (range.HighValue <= 255L)
@@ -2694,7 +2694,7 @@ public partial class OverloadResolver
 				result = FindCommonSuperType(result, itemType);
 			}
 		}
-		// Unrelated item types fall back to UnknownType.
+		// Unrelated item types fall back to FObjectTypeDef.
 		if (result == null)
 			return FObjectTypeDef;
 		if (result.IsValueType)
@@ -2725,7 +2725,7 @@ public partial class OverloadResolver
 	{
 		if (left == null || right == null)
 			return null;
-		// An integer mixed with CommonNumericType widens to CommonNumericType. A float mixed with
+		// An integer mixed with FStringTypeDef widens to FStringTypeDef. A float mixed with
 		// an ordinal stays the float. Two floats keep the higher code.
 		if (Compare(left, FStringTypeDef, false) && Compare(right, FCharTypeDef, false)
 			|| Compare(right, FStringTypeDef, false) && Compare(left, FCharTypeDef, false))

@@ -176,7 +176,7 @@ internal partial class ExpressionResolver
             return false;
         }
 
-        // A generic instance compatible with StringBuilderType and having exactly one argument is
+        // A generic instance compatible with FExpressionTypeDef and having exactly one argument is
         // unwrapped to that argument before the Invoke method is looked up.
         if (ascope.FExpressionTypeDef is not null && ascope.FExpressionTypeDef.IsCompatibleWith(contextType, null) && contextType is GenericInstance genericType && genericType.TypeArguments.Count == 1)
             contextType = contextType.GetGenInstParam(0);
@@ -393,7 +393,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         // argument before the common supertype is sought.
         if (type.IsFuture)
             type = type.GetGenInstParam(0);
-        // If no common supertype exists, the result becomes UnknownType rather than null, so later
+        // If no common supertype exists, the result becomes FObjectTypeDef rather than null, so later
         // returns do not restart the merge.
         type = this.scope.Host.FindCommonSuperType(this.resultType, type);
         if (type == null)

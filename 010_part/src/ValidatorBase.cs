@@ -507,7 +507,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 					ExpressionWrapper wrapper = (ExpressionWrapper)expression;
 					if (!wrapper.Value.IsReadOnly) {
 						// A deferred value is made async only when its inner value is writable and
-						// TaskValueType exists. Otherwise it is rejected and made synchronous.
+						// TypedReferenceType exists. Otherwise it is rejected and made synchronous.
 						if (wrapper.Value.MethodKind == MethodKind.Deferred && wrapper.Value.Value != null) {
 							if (validate) {
 								if (this.RequiresValidation(scope, wrapper.Value.Value, validate) && this.TypedReferenceType != null) {
@@ -872,7 +872,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			return ResolveResult.None;
 		}
 		MethodList candidates = new MethodList();
-		// A chain such as a+b+c on CommonNumericType is folded into one call. The call takes up to
+		// A chain such as a+b+c on FStringTypeDef is folded into one call. The call takes up to
 		// four operands directly; from the fifth on they are packed into a single array argument,
 		// e.g. five operands become one array of five.
 		if (left != null && left.ValueKind == ValueKind.Call && ((CallNode)left).Expression is BinaryNode && leftType == this.FStringTypeDef) {
@@ -938,7 +938,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			this.FindBestMatch(null, null, scope, leftType, candidates, leftOperands);
 			scope.Flags = leftSavedFlags;
 			if (candidates.Count != 0) {
-				// A lifted == or != keeps the binary node, typed CharType, instead of calling the
+				// A lifted == or != keeps the binary node, typed FBooleanTypeDef, instead of calling the
 				// user operator.
 				if (lifted) {
 					if (op == OperatorKind.NotEqual || op == OperatorKind.Equal) {

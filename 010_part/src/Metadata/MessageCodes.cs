@@ -546,7 +546,7 @@ public enum OpCode : int {
   EcInheritedConstructorCallRequiredBeforeThisStatement = InheritedConstructorCallRequiredBeforeThisStatement,
   // MemberResolver2's name for the error of an obsolete member used (its message follows the member).
   Value85 = IsObsolete,
-  // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FutureBaseType).
+  // ReferenceResolver's name: a for-in over a non-generic IEnumerable (the validator's FIEnumerableTypeDef).
   ForInOnFuture = CannotDeriveElementTypeFromIEnumerable,
   // MemberResolver's and ExpressionVerifier's names, joined by the message each reports (the key
   // ErrorMessage formats for the code and the arguments the caller passes).

@@ -43,7 +43,7 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
     
     /// <summary>
     /// True only when no reference, value-type or constructor flag is set, no constraints are
-    /// declared, and Wrapped is still the UnknownType placeholder set by ComputeConstraints.
+    /// declared, and Wrapped is still the FObjectTypeDef placeholder set by ComputeConstraints.
     /// </summary>
     public bool IsUnconstrained()
     {
@@ -159,7 +159,7 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
 
         interfaces = constraints.ToArray();
 
-        // UnknownType marks "no class constraint". IsUnconstrained and the test below compare
+        // FObjectTypeDef marks "no class constraint". IsUnconstrained and the test below compare
         // against it by reference.
         if (Wrapped == null)
             Wrapped = ModuleContext.FObjectTypeDef;

@@ -7,7 +7,7 @@ using MemberSymbol = ڄ.MemberDefinition;
 namespace ᅂ {
     /// <summary>
     /// Converts a lambda that targets an expression tree into static calls on the factory type held
-    /// in scope.Host.StringBuilderType. Every converter returns null once a diagnostic has been
+    /// in scope.Host.FExpressionTypeDef. Every converter returns null once a diagnostic has been
     /// reported, and callers pass that null upward unchanged.
     /// </summary>
     internal class ExpressionConverter {

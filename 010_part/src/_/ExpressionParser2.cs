@@ -469,7 +469,7 @@ namespace ᅂ
 
         /// <summary>
         /// Builds a WrappedOperand, the same node type used for while. Its condition is a constant
-        /// literal made from Host.CharType rather than a parsed expression, and its body is one
+        /// literal made from Host.FBooleanTypeDef rather than a parsed expression, and its body is one
         /// statement.
         /// </summary>
         internal static WrappedOperand ParseNestedGroup(ScopeContext context, ElementBase2 parent)
@@ -1529,7 +1529,7 @@ namespace ᅂ
                 }
                 node.Add(item);
                 // A missing type is an error, except for locking and for unnamed with items. The
-                // item then gets UnknownType, so later code does not see null.
+                // item then gets FObjectTypeDef, so later code does not see null.
                 if (!context.Source.SuppressErrors && item.Type == null && keyword != TokenKind.Locking)
                 {
                     if (keyword != TokenKind.With || item.Name != null)
@@ -1593,7 +1593,7 @@ namespace ᅂ
         /// <summary>
         /// Parses the except part. With on, each "on [name :] T1[, T2...] [where cond] do stmt"
         /// adds one clause per listed type. Without on, the statements form one clause with
-        /// UnknownType and no variable.
+        /// FObjectTypeDef and no variable.
         /// </summary>
         internal static Symbol2 ParseCatchClauses(ScopeContext context, PairNode owner)
         {
@@ -1816,7 +1816,7 @@ namespace ᅂ
                 return true;
             }
             // A type compatible with the future base is reported, but true is returned with
-            // UnknownType, so the loop is still parsed.
+            // FObjectTypeDef, so the loop is still parsed.
             if (context.Host.FIEnumerableTypeDef.IsCompatibleWith(elementType, null))
             {
                 context.Host.ReportError(context.Source, OpCode.Value229, "");

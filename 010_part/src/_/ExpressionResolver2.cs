@@ -169,8 +169,8 @@ namespace ᅂ {
                   }
                   break;
                 case ڄ.OperatorKind.Assigned:
-                  // Assigned always yields CharType, and the Not built for nil comparisons uses
-                  // CharType too. An operand with no type is reported against Object.
+                  // Assigned always yields FBooleanTypeDef, and the Not built for nil comparisons uses
+                  // FBooleanTypeDef too. An operand with no type is reported against Object.
                   if (type != null) {
                     unary.Type = project.FBooleanTypeDef;
                   } else {
@@ -197,7 +197,7 @@ namespace ᅂ {
                         }
                         break;
                       // The same widening for kind 6: Int64 when it fits kind 5, otherwise
-                      // Int32ValueType.
+                      // FInt32TypeDef.
                       case 6:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
@@ -211,7 +211,7 @@ namespace ᅂ {
                         }
                         break;
                       // Kind 8 is only folded when the operand is not lifted. It is widened to
-                      // Int32ValueType when it fits kind 7, otherwise to UInt64.
+                      // FInt32TypeDef when it fits kind 7, otherwise to UInt64.
                       case 8:
                         if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                           if (!lifted) {
@@ -611,7 +611,7 @@ namespace ᅂ {
           }
           type = project.ResolveBinaryOperatorType(scope, binary.Left, binary.Right, binary.Operator);
           // When the resolved result type is kind 13 and an operand is kind 2, that operand is
-          // wrapped in a cast to CommonNumericType. The cast is resolved again, so a constant
+          // wrapped in a cast to FStringTypeDef. The cast is resolved again, so a constant
           // operand is converted by the Cast branch.
           if (binary.Operator == ڄ.OperatorKind.Add) {
             if (type != null) {

@@ -16,7 +16,7 @@ namespace ڄ
 
         public override void GetBinOperators(OperatorKind op, MethodList methods)
         {
-            // Only binary requests get FutureValueType's static CONCAT methods, and only when that
+            // Only binary requests get FLinqQueryableClass's static CONCAT methods, and only when that
             // type is available; they go into methods before the base operators.
             if (op == OperatorKind.Binary && Resolver.FLinqQueryableClass != null)
             {

@@ -801,7 +801,7 @@ namespace ᅂ
       return value;
     }
     /// <summary>
-    /// Builds the expansion "if value is &lt;NullableBaseType&gt; then
+    /// Builds the expansion "if value is &lt;FIDisposableTypeDef&gt; then
     /// &lt;cast&gt;(value).Dispose(); value := nil". The nil assignment runs whether or not the
     /// check passes. The same value node is shared by the check, the cast and the assignment
     /// target.
@@ -835,7 +835,7 @@ namespace ᅂ
       ڄ.MethodList methods = new ڄ.MethodList();
       disposeCall.TargetType.GetMethods(ڄ.TypeFindMethodsMask.Instance, "DISPOSE", methods);
       // The first DISPOSE instance method found is taken. Get(0) assumes at least one exists on
-      // NullableBaseType.
+      // FIDisposableTypeDef.
       disposeCall.Method = methods.Get(0);
       disposeCall.Kind = ڄ.CallKind.Resolved;
       disposeStatement.Value = disposeCall;

@@ -34,7 +34,7 @@ namespace ᅂ
                 elementType = null;
             }
             // The error is raised only when the result type matches none of the listed types and
-            // both SequenceType and QueryableSequenceType are present. If either is null, no error
+            // both SequenceType and FIEnumeratorOfTypeDef are present. If either is null, no error
             // is reported here.
             if (!OverloadResolver.Compare(resultType, project.FIEnumerableTypeDef, false) && (project.SequenceType != null) && !OverloadResolver.Compare(resultType, project.SequenceType, false) && !OverloadResolver.Compare(resultType, project.FIEnumeratorTypeDef, false) && (project.FIEnumeratorOfTypeDef != null) && !OverloadResolver.Compare(resultType, project.FIEnumeratorOfTypeDef, false))
             {
@@ -216,7 +216,7 @@ namespace ᅂ
                 }
             }
             // From here the definition becomes the class's MoveNext: it is moved into the closure,
-            // made non-IsStatic and given the CharType result, and its Attributes moves to the outer method.
+            // made non-IsStatic and given the FBooleanTypeDef result, and its Attributes moves to the outer method.
             original.IsStatic = method.IsStatic;
             method.Scope = method.ClosureClass;
             method.IsStatic = false;
@@ -285,7 +285,7 @@ namespace ᅂ
             currentField.Static = true;
             currentField.Final = true;
             currentField.Position.Assign(method.Position);
-            // Without an element type, @Current falls back to UnknownType and only the non-generic
+            // Without an element type, @Current falls back to FObjectTypeDef and only the non-generic
             // members exist.
             currentField.Type = project.InstantiateGenerics(selfType, elementType == null ? project.FObjectTypeDef : elementType);
             currentField.SetNames("@Current", "@CURRENT");
@@ -341,7 +341,7 @@ namespace ᅂ
             dispose.IsFinal = true;
             dispose.Flags = (MethodFlags)1;
             dispose.Body = new BlockNode2(null);
-            // Dispose gets an empty body, and NullableBaseType is added to the implemented list
+            // Dispose gets an empty body, and FIDisposableTypeDef is added to the implemented list
             // here.
             method.ClosureClass.AddInterface(project.FIDisposableTypeDef);
             MethodDefinition reset = CompilerProject.CreateMethod(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
@@ -351,7 +351,7 @@ namespace ᅂ
             reset.Body = new BlockNode2(null);
             reset.Visibility = AccessLevel.Public;
             // Reset's body is a single expression that calls a constructor of
-            // ParallelSequenceType, or of LazyBaseType when that is null, resolved in a scope
+            // FNotImplementedException, or of FExceptionTypeDef when that is null, resolved in a scope
             // derived from owner.
             ExprNodeD raise = new ExprNodeD(reset.Body);
             ((BlockNode2)reset.Body).Add(raise);

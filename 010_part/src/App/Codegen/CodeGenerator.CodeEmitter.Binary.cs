@@ -322,7 +322,7 @@ namespace App.Codegen
                 return true;
             }
 
-            // The shift count is converted to the type of Int32ValueType unless it already has
+            // The shift count is converted to the type of FInt32TypeDef unless it already has
             // kind code 7. Otherwise the narrower right operand is widened to the left operand's
             // kind.
             if ((node.Operator == OperatorKind.RightShift) || (node.Operator == OperatorKind.LeftShift))

@@ -143,7 +143,7 @@ partial class MetaClassBuilder
                     }
                 }
             }
-            // With no metaclass ancestor, the base becomes CustomAttributeType if the class is
+            // With no metaclass ancestor, the base becomes FMarshalByRefObjTypeDef if the class is
             // compatible with it, and the unknown type otherwise.
             if ((metaClass.ParentType == null || metaClass.ParentType == project.FObjectTypeDef)
                 && project.FMarshalByRefObjTypeDef != null && project.FMarshalByRefObjTypeDef.IsCompatibleWith(classSymbol, null))

@@ -498,7 +498,7 @@ namespace ڄ
         }
 
         /// <summary>
-        /// Only a type whose Index is 203 reports a SubType, the context's Int32ValueType. Every
+        /// Only a type whose Index is 203 reports a SubType, the context's FInt32TypeDef. Every
         /// other type gives null unless overridden.
         /// </summary>
         public virtual TypeReference SubType
@@ -605,7 +605,7 @@ namespace ڄ
         public virtual Boolean IsUnmanagedPtr { get { return false; } }
 
         /// <summary>
-        /// True when this type or any ancestor is the module's ExceptionBaseType. The recursion
+        /// True when this type or any ancestor is the module's FAttributeTypeDef. The recursion
         /// follows ParentType until it is null.
         /// </summary>
         public virtual Boolean IsAttribute

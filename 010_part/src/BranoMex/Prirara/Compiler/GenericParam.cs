@@ -124,7 +124,7 @@ namespace BranoMex.Prirara.Compiler
         }
 
         /// <summary>
-        /// Gives an unset Wrapped the context's UnknownType. An existing Wrapped is left alone.
+        /// Gives an unset Wrapped the context's FObjectTypeDef. An existing Wrapped is left alone.
         /// </summary>
         public void EnsureBase()
         {
