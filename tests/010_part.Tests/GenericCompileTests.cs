@@ -12,4 +12,13 @@ public class GenericCompileTests
             "class method Program.Main;\nvar l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n" +
             "  l.Add(5);\n  l.Add(6);\n  System.Console.Write(Total(l));\nend;\nend."));
     }
+
+    // Default's type is Comparer<Int32>, and the abstract Compare is dispatched on it.
+    [Fact]
+    public void AStaticMemberOfAGenericInstanceHasTheInstancesTypes()
+    {
+        Assert.Equal("-1", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(System.Collections.Generic.Comparer<System.Int32>.Default.Compare(1, 2));\nend;\nend."));
+    }
 }

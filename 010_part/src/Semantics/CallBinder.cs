@@ -131,6 +131,9 @@ namespace ᅂ
                 if (call.Kind == CallKind.Normal)
                     call.Kind = CallKind.Static;
             }
+            // A virtual method called on a value (not inherited's) is dispatched on it.
+            if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
+                call.Kind = CallKind.Virtual;
             int parameterCount = method.ParameterCount;
             bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
             if (call.Arguments.Count > parameterCount && !hasParams)
@@ -158,8 +161,9 @@ namespace ᅂ
                 project.ReportError(call, OpCode.CannotCallAbstractMethod, method.Name);
                 result = false;
             }
+            // on a generic instance the result is in the instance's arguments (Comparer<Int32>.Default)
             if (call.ResolvedType == null && method.Result != null)
-                call.ResolvedType = method.Result.Type;
+                call.ResolvedType = project.InstantiateGenerics(call.OwnerType, method.Result.Type);
             return result;
         }
 
