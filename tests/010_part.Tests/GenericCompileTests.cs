@@ -21,4 +21,15 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(System.Collections.Generic.Comparer<System.Int32>.Default.Compare(1, 2));\nend;\nend."));
     }
+
+    // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
+    [Fact]
+    public void ALambdasParameterHasTheDelegatesTypeAndAClosureReadsTheOuterLocal()
+    {
+        Assert.Equal("42 15", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Apply(f: System.Func<System.Int32, System.Int32>; v: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Apply(f: System.Func<System.Int32, System.Int32>; v: System.Int32): System.Int32;\nbegin\n  result := f(v);\nend;\n" +
+            "class method Program.Main;\nvar k: System.Int32;\n    add: System.Func<System.Int32, System.Int32>;\nbegin\n  k := 10;\n" +
+            "  add := method(x: System.Int32): System.Int32 begin result := x + k; end;\n  System.Console.Write(Apply(x -> x * 2, 21).ToString + ' ' + add(5).ToString);\nend;\nend."));
+    }
 }

@@ -201,7 +201,9 @@ namespace ڄ
         public MethodSymbol Method { get; set; }
         public ExpressionNode Self { get; set; }
         public CallKind Kind { get; set; }
-        public TypeReference ResolvedType { get; set; }
+        /// <summary>The call's value type; a constructor call (as the rewriters make one) is of the type it creates.</summary>
+        public TypeReference ResolvedType { get { return resolvedType ?? (Kind == CallKind.Constructor ? OwnerType : null); } set { resolvedType = value; } }
+        private TypeReference resolvedType;
         public TypeReference InstantiatedType { get; set; }
 
         /// <summary>The instance the method is called on, as the validator names it (the same as Self).</summary>

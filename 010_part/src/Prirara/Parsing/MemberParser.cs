@@ -567,10 +567,7 @@ namespace ᅂ
                     accessor = new EmptyNode();
                 else
                 {
-                    // read as MemberBuilder.BuildPropertyAccessor resolves it: a field or a method of the type
-                    ScopeContext accessorContext = ValueContext(context).Derive();
-                    accessorContext.Context = isStatic ? ContextKind.ClassProperty : ContextKind.Property;
-                    ExpressionNode value = ExpressionParser.ParseFullExpression(accessorContext);
+                    ExpressionNode value = ExpressionParser.ParseFullExpression(ValueContext(context));
                     if (value == null)
                     {
                         ParseHelpers.SkipToMemberBoundary(context);
