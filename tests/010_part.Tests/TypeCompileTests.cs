@@ -31,12 +31,13 @@ public class TypeCompileTests
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
     }
 
-    // (The image does not run yet: a set literal's elements are read as the set's literal fields.)
     [Fact]
-    public void ASetOfAnInterfaceEnumIsBuiltAndInFindsItsOperator()
+    public void ASetOfAnInterfaceEnumOrARangeHoldsTheElementsOfItsLiteral()
     {
-        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
-            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method Program.Main;\nvar s: Colors;\nbegin\n  if not (Color.Red in s) then System.Console.Write('empty');\nend;\nend.")));
+        Assert.Equal("red green-out 157", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Small = public set of 0..31;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar s: Colors;\n    n: Small;\n    i: System.Int32;\nbegin\n" +
+            "  s := [Color.Red, Color.Blue];\n  if Color.Red in s then System.Console.Write('red ');\n  if not (Color.Green in s) then System.Console.Write('green-out ');\n" +
+            "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
 }

@@ -138,6 +138,15 @@ namespace BranoMex.Prirara.Compiler
     {
         /// <summary>The set's entries (the type's elements: AddElement, Elements).</summary>
         public EntryView AddEntry() { return AddElement(); }
+
+        /// <summary>The set's word field at index (AddField order): the entries, constants among the fields, are not counted.</summary>
+        public new FieldSymbol GetField(int index)
+        {
+            foreach (MemberDefinition member in DeclaredMembers)
+                if (member is FieldSymbol && !(member is EntryView) && index-- == 0)
+                    return (FieldSymbol)member;
+            return null;
+        }
         public int EntryCount { get { return Elements.Count; } }
         public EntryView GetEntry(int index) { return Elements[index]; }
 
