@@ -6,8 +6,9 @@ using ڄ;
 
 /// <summary>
 /// What an aspect asks of the compiler through its host (AspectBinding.CompilerHost): a type by
-/// name (IServices.GetType / FindContextType hand the name to ResolveTypeName), and a new method
-/// body from the aspect's statement tree (IMethodDefinition.ReplaceMethodBody, as SetBody calls it).
+/// name (IServices.GetType / FindContextType hand the name to ResolveTypeName), a new method
+/// body from the aspect's statement tree (IMethodDefinition.ReplaceMethodBody, as SetBody calls it),
+/// and a compiled body as code that builds it again (MethodBodyToStatementAnonymous).
 /// </summary>
 public class AspectBindingTests
 {
@@ -71,5 +72,31 @@ public class AspectBindingTests
         CodeModel.ConstantInitializer value = Assert.IsType<CodeModel.ConstantInitializer>(exit.Value);
         Assert.Equal(5, value.Value.AsInt32);
         Assert.Same(int32, value.Value.DeclaredType);
+    }
+
+    // What AutoInjectIntoTargetAttribute asks of a compiled method: its body as a StatementDelegate
+    // over a new method of the owner. That method, emitted and run with another project's services,
+    // gives the body's statement, which becomes the body of a method there and runs as the original.
+    [Fact]
+    public void AMethodsBodyBecomesAStatementDelegate()
+    {
+        const string source = "namespace Demo;\ninterface\ntype\n  Greeter = public class\n  public\n    class method Hello(aName: String): Integer;\n" +
+            "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer;\nbegin\n" +
+            "  i := 0;\n  while i < 3 do\n    i := i + 1;\n  repeat\n    i := i - 1;\n    if i = 1 then break;\n  until i <= 0;\n" +
+            "  if aName = nil then raise new System.Exception('none');\n  exit i * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
+        ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly);
+        var host = new AspectBinding.CompilerHost(aspect);
+        NewValue block = Assert.IsType<NewValue>(((IMethodDefinition)host.WrapMethod(((ClassSymbol)aspect.FindTypeByName("DEMO.GREETER")).GetMethod(0))).MethodBodyToStatementAnonymous());
+        Assert.Equal("BranoMex.Prirara.Cirrus.StatementDelegate", block.Type.Fullname);
+        IMethod builder = Assert.IsType<ProcPtrValue>(Assert.Single(block.Parameters)).Method;
+        System.Type greeter = ModuleEmitterTests.Write(aspect, null, "AspectBindingTests", true, typeof(Statement).Assembly).GetType("Demo.Greeter");
+        var targetHost = new AspectBinding.CompilerHost(target);
+        var copy = (IMethodDefinition)targetHost.WrapMethod(((ClassSymbol)target.FindTypeByName("DEMO.GREETER")).GetMethod(1));
+        copy.ReplaceMethodBody((Statement)greeter.GetMethod(builder.Name).Invoke(System.Activator.CreateInstance(greeter), new object[] { targetHost, copy }));
+        Assert.Empty(CompileJobTests.Messages(aspect));
+        Assert.Empty(CompileJobTests.Messages(target));
+        System.Reflection.MethodInfo copied = ModuleEmitterTests.Write(target, null, "AspectBindingTests2").GetType("Demo.Greeter").GetMethod("Copy");
+        Assert.Equal(2, copied.Invoke(null, new object[] { "a" }));
+        Assert.Equal("none", Assert.Throws<System.Reflection.TargetInvocationException>(() => copied.Invoke(null, new object[] { null })).InnerException.Message);
     }
 }

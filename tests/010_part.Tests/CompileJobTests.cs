@@ -87,11 +87,12 @@ public class CompileJobTests
     }
 
     /// <summary>Compile's steps, each begun right behind its key check.</summary>
-    internal static ᅂ.CompilerProject CompileBehindChecks(string source)
+    internal static ᅂ.CompilerProject CompileBehindChecks(string source, params Assembly[] references)
     {
         var project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        foreach (Assembly reference in references) project.Resolver.LoadAssembly(reference.Location, false, null);
         Assert.True(project.AddSource("demo.pas", source));
         project.ResolvePrimitiveTypes();
         if (project.RegisterSystemTypes())

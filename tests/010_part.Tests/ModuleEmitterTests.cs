@@ -178,7 +178,7 @@ public class ModuleEmitterTests
     }
 
     /// <summary>The types handed to the back end by the walk, written as an image and loaded; null after the back end's errors.</summary>
-    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true)
+    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true, params Assembly[] more)
     {
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");
@@ -186,7 +186,9 @@ public class ModuleEmitterTests
         emitter.IsLibrary = library;
         var mscorlib = new BranoMex.Prirara.Output.DotNet.CompileReference();
         mscorlib.LoadAssemblyName(typeof(object).Assembly.GetName());
-        emitter.SetCompilationParameter("References", new[] { mscorlib });
+        var references = new List<BranoMex.Prirara.Output.DotNet.CompileReference> { mscorlib };
+        foreach (Assembly assembly in more) { references.Add(new BranoMex.Prirara.Output.DotNet.CompileReference()); references[references.Count - 1].LoadAssemblyName(assembly.GetName()); }
+        emitter.SetCompilationParameter("References", references.ToArray());
         emitter.SetCompilationParameter("DebugMDB", false);
         emitter.SetCompilationParameter("DebugPDB", false);
         emitter.OutputName = Path.Combine(Path.GetTempPath(), name + ".dll");

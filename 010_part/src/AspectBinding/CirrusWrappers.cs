@@ -908,12 +908,19 @@ namespace AspectBinding
 		}
 
 		/// <summary>
-		/// The body as code that builds it again (a statement delegate); null for a method without a
-		/// body. Turning a built body back into plug-in statements is not written yet.
+		/// The body as code that builds it again: a StatementDelegate over a new method of the owner,
+		/// @b_<name>(aServices, aMethod), which returns the body's statement (its block declares the
+		/// method's locals); null for a method without a body.
 		/// </summary>
 		public Value MethodBodyToStatementAnonymous() {
 			if (methodDefinition.Body == null) return null;
-			throw new NotSupportedException("MethodBodyToStatementAnonymous");
+			IMethodDefinition builder = Owner.AddMethod("@b_" + Name, (IType)Host.GetType("BranoMex.Prirara.Cirrus.Statements.Statement"), false);
+			builder.AddParameter("aServices", ParameterModifier.In, (IType)Host.GetType("BranoMex.Prirara.Cirrus.IServices"));
+			builder.AddParameter("aMethod", ParameterModifier.In, (IType)Host.GetType("BranoMex.Prirara.Cirrus.IMethodDefinition"));
+			BeginStatement body = (BeginStatement)Host.ToCirrusStatement(methodDefinition.Body, new ParamValue(0), methodDefinition.Locals);
+			for (int i = 0; i < methodDefinition.Locals.Count; i++) body.Locals.Add(new LocalVariable(methodDefinition.Locals[i].Name, Host.WrapType(methodDefinition.Locals[i].Type)));
+			builder.ReplaceMethodBody(new ExitStatement(body.ToValue(new ParamValue(0), Host)));
+			return new NewValue((IType)Host.GetType("BranoMex.Prirara.Cirrus.StatementDelegate"), new ProcPtrValue(new SelfValue(), builder));
 		}
 
 		public int EndCol { get { return methodDefinition.Position.EndColumn; } }

@@ -589,7 +589,8 @@ namespace AspectBinding
                             parentType = WrapType(call.Method.DeclaringType);
                         return new NewValue(parentType, parameters);
                     }
-                    return new ProcValue(ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
+                    // A static call keeps its type in SelfType (BuildValue clears Self), as a proc pointer does.
+                    return new ProcValue(call.Self == null ? new TypeValue(WrapType(call.SelfType)) : ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
 
                 case ڄ.ValueKind.CollectionLiteral:
                     ڄ.CompositeValue coalesce = (ڄ.CompositeValue)expression;
@@ -614,6 +615,76 @@ namespace AspectBinding
                     return new UndefinedValue();
             }
         }
+
+        /// <summary>
+        /// The reverse of BuildStatement, for MethodBodyToStatementAnonymous: a compiled statement as
+        /// the aspect statement whose values are quoted (QuoteValue), so that its ToValue is code that
+        /// builds the statement again. A statement kind not turned here is reported, as ToCirrusValue
+        /// reports a value, and stands as an empty block.
+        /// </summary>
+        internal Statement ToCirrusStatement(CodeModel.ElementBase2 node, Value services, ItemList locals)
+        {
+            if (node is global::BlockNode2)
+            {
+                BeginStatement begin = new BeginStatement();
+                for (int i = 0; i < ((global::BlockNode2)node).Count; i++) begin.Add(ToCirrusStatement(((global::BlockNode2)node)[i], services, locals));
+                return begin;
+            }
+            if (node is global::AssignNode) return new AssignmentStatement(Quote(((global::AssignNode)node).Target, services, locals), Quote(((global::AssignNode)node).Value, services, locals));
+            if (node is global::ReferenceTemp) return new ExitStatement(Quote(((global::ReferenceTemp)node).Value, services, locals));
+            if (node is global::ExprNodeD) return new RaiseStatement(Quote(((global::ExprNodeD)node).Exception, services, locals));
+            if (node is global::ExprNodeC) return new IfStatement(Quote(((global::ExprNodeC)node).Condition, services, locals), ToCirrusStatement(((global::ExprNodeC)node).ThenStatement, services, locals), ToCirrusStatement(((global::ExprNodeC)node).ElseStatement, services, locals));
+            if (node is WrappedOperand) return new WhileStatement(Quote(((WrappedOperand)node).Value, services, locals), ToCirrusStatement(((WrappedOperand)node).Code, services, locals));
+            if (node is StateExpression) return new RepeatStatement(Quote(((StateExpression)node).Value, services, locals), ToCirrusStatement(((StateExpression)node).Code, services, locals));
+            if (node is global::BreakStatement) return new BreakStatement();
+            if (node is global::ContinueStatement) return new ContinueStatement();
+            if (node == null) return null;
+            Context.ReportError(node, Metadata.OpCode.NotSupportedInAspect, "");
+            Context.HasFatalError = true;
+            return new BeginStatement();
+        }
+
+        private ڄ.ExpressionNode quoted; // the expression QuoteValue turns, where a value it cannot turn is reported
+        private Value Quote(ڄ.ExpressionNode expression, Value services, ItemList locals) { quoted = expression; return expression == null ? null : QuoteValue(ToCirrusValue(expression), services, locals); }
+
+        /// <summary>
+        /// A value as the code that makes it (a new of its own class), types looked up by name through
+        /// the services, a call's method by name on its receiver, a local of the method by its name.
+        /// </summary>
+        internal Value QuoteValue(Value value, Value services, ItemList locals)
+        {
+            if (value == null) return new NilValue();
+            IType type = (IType)GetType(value.GetType().FullName);
+            switch (value.Kind)
+            {
+                case ValueKind.Nil:
+                case ValueKind.Self:
+                case ValueKind.Result:
+                    return new NewValue(type);
+                case ValueKind.ParamVar:
+                    return new NewValue(type, new DataValue(((ParamValue)value).ParamNo));
+                case ValueKind.LocalVar: // by its name, among the locals of the block that holds the body
+                    return new NewValue((IType)GetType(typeof(NamedLocalValue).FullName), new DataValue(locals[((LocalValue)value).LocalNo].Name));
+                case ValueKind.Type:
+                    return new NewValue(type, QuoteType(((TypeValue)value).Type, services));
+                case ValueKind.Data:
+                    return new NewValue(type, QuoteType(((DataValue)value).Type, services), new DataValue(((DataValue)value).Value));
+                case ValueKind.BinValueOp:
+                    BinaryValue binary = (BinaryValue)value;
+                    return new NewValue(type, QuoteValue(binary.Left, services, locals), QuoteValue(binary.Right, services, locals), new DataValue((IType)GetType(typeof(BinaryOperator).FullName), (int)binary.Operator));
+                case ValueKind.Proc:
+                case ValueKind.New:
+                    ProcValue proc = value as ProcValue;
+                    List<Value> parameters = proc != null ? new List<Value> { QuoteValue(proc.Self, services, locals), new DataValue(proc.Method == null ? proc.Name : proc.Method.Name) } : new List<Value> { QuoteType(((NewValue)value).Type, services) };
+                    foreach (Value parameter in ((ParameterizedValue)value).Parameters) parameters.Add(QuoteValue(parameter, services, locals));
+                    return new NewValue(type, parameters.ToArray());
+            }
+            Context.ReportError(quoted, Metadata.OpCode.ValueNotSupportedInAspect, "");
+            Context.HasFatalError = true;
+            return new UndefinedValue();
+        }
+
+        private Value QuoteType(IType type, Value services) { return type == null ? (Value)new NilValue() : new ProcValue(services, "GetType", new DataValue(type.Fullname)); }
 
         /// <summary>
         /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter

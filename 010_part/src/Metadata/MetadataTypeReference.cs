@@ -282,7 +282,7 @@ namespace Metadata
         {
             ConstantValue constant = MakeValue(type, value);
             if (constant == null) return null;
-            CodeModel.ConstantInitializer result = new CodeModel.ConstantInitializer(type);
+            CodeModel.ConstantInitializer result = new CodeModel.ConstantInitializer(constant.DeclaredType);
             result.Value = constant;
             return result;
         }
@@ -292,7 +292,8 @@ namespace Metadata
             // A System.Type argument is kept as its type name, the form the attribute readers take
             // (OverloadResolver.ReadAttributes parses it back).
             if (value is Cecil.TypeReference) value = ((Cecil.TypeReference)value).FullName.Replace('/', '.');
-            ConstantValue constant = new ConstantValue(type);
+            // a null (a class-typed parameter's nil default) stays untyped, as nil is
+            ConstantValue constant = new ConstantValue(value == null ? null : type);
             try
             {
                 constant.Value = value;

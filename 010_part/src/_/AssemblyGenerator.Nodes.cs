@@ -612,7 +612,7 @@ namespace Ӕ
             get { return this; }
         }
 
-        /// <summary>The constructor of the project's helper type that takes one value (NewHelperObject passes 1).</summary>
+        /// <summary>String's constructor (Char, Int32): NewHelperObject makes a Char a String, new String(c, 1).</summary>
         internal MethodSymbol HelperCtor
         {
             get { return this.helperCtor; }
@@ -622,7 +622,7 @@ namespace Ӕ
         {
             if (this.helperCtor == null)
             {
-                this.helperCtor = FindMethod(this.Validator.HelperType, null, 1);
+                this.helperCtor = FindMethod(this.Validator.FStringTypeDef, null, 2);
             }
         }
 

@@ -1521,7 +1521,8 @@ namespace Ӕ
                     }
                     if ((type is ArrayTypeBase) || (type.ArrayDim == 1))
                     {
-                        if (!(type is ArrayType))
+                        // a simple array (array of T, an imported T[]) is a plain vector, with no marker of its shape
+                        if (!(type is ArrayType) || type.ArrayDim == 1 && type.LowBounds == null && type.HighBounds == null)
                         {
                             signature = new VectorSignature(this.ResolveType(type.SubType, true));
                             result = new TypeReferenceHandle(this, signature, type);

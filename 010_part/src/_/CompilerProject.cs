@@ -1630,7 +1630,7 @@ namespace ᅂ {
                         return false;
                     }
                 }
-                if (argument.Value.ValueKind == ڄ.ValueKind.CollectionLiteral) {
+                if (argument.Value.ValueKind == ڄ.ValueKind.InlineArray) {
                     if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.Value, targetType, genericArguments))
                         return false;
                 } else {
@@ -1729,7 +1729,7 @@ namespace ᅂ {
                     if (paramsCount == 1) {
                         paramsParameter = parameter;
                         ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
-                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.CollectionLiteral) || (value.ValueKind == ڄ.ValueKind.Nil)))
+                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.InlineArray) || (value.ValueKind == ڄ.ValueKind.Nil)))
                             passedAsArray = true;
                     } else
                         passedAsArray = false;
@@ -1932,7 +1932,7 @@ namespace ᅂ {
                     leftType = FTArrayTypeDef;
                 else leftType = rightType;
             }
-            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.CollectionLiteral) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
+            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.InlineArray) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
                 ((ڄ.ArrayExpression)right).Type = FObjectTypeDef.GetAsSimpleArray();
                 return FBooleanTypeDef;
             }
@@ -2715,7 +2715,7 @@ namespace ᅂ {
                 value = creation;
                 return true;
             }
-            if ((value == null || ((value.ValueKind != ڄ.ValueKind.InlineArray) && (value.ValueKind != ڄ.ValueKind.CollectionLiteral) && !CallBinder.Check(this, scope, value))))
+            if ((value == null || ((value.ValueKind != ڄ.ValueKind.NewArray) && (value.ValueKind != ڄ.ValueKind.InlineArray) && !CallBinder.Check(this, scope, value))))
                 return false;
             if ((ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
                 ڄ.MethodList methods = new ڄ.MethodList();
