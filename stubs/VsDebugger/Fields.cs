@@ -28,10 +28,14 @@ namespace VsDebugger
             Size = size;
         }
 
-        /// <summary>A symbol carries the category bits of its type (primitive, class, array ...).</summary>
+        /// <summary>
+        /// A symbol carries the category bits of its type (primitive, class, array ...); one of class
+        /// type is a class field, as "this" is, so the evaluator lists its type's members.
+        /// </summary>
         public static Field Symbol(string name, enum_FIELD_KIND role, Field type)
         {
-            return new Field(name, enum_FIELD_KIND.FIELD_KIND_SYMBOL | role | (type.Kind & enum_FIELD_KIND.FIELD_TYPE_MASK), type);
+            enum_FIELD_KIND kind = enum_FIELD_KIND.FIELD_KIND_SYMBOL | role | (type.Kind & enum_FIELD_KIND.FIELD_TYPE_MASK);
+            return (kind & enum_FIELD_KIND.FIELD_TYPE_CLASS) != 0 ? new ClassField(name, kind, 0, type) : new Field(name, kind, type);
         }
 
         public int GetInfo(enum_FIELD_INFO_FIELDS dwFields, FIELD_INFO[] pFieldInfo)
@@ -114,7 +118,7 @@ namespace VsDebugger
         }
     }
 
-    /// <summary>A class or primitive type, or the "this" symbol of a method (which is typed as a class).</summary>
+    /// <summary>A class or primitive type, or a symbol of class type ("this", a local, parameter or member).</summary>
     public class ClassField : Field, IDebugClassField
     {
         public List<Field> Members = new List<Field>();

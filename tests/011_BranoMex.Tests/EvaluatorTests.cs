@@ -70,6 +70,13 @@ namespace BranoMex.Tests
         }
 
         [Fact]
+        public void ClassTypedLocalExpandsToItsFields()
+        {
+            var fields = StoppedProgram.Children(program.Evaluate("p"), System.Guid.Empty);
+            Assert.Equal(new[] { "X=1", "Y=2", "Static members=[TPoint]" }, fields.Select(f => f.bstrName + "=" + f.bstrValue));
+        }
+
+        [Fact]
         public void ArrayExpandsToItsElements()
         {
             var elements = StoppedProgram.Children(program.Evaluate("arr"), System.Guid.Empty);
