@@ -2276,7 +2276,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     return null;
                 var method = SelectOverload(aOwner == null ? GetGenericContext() : aOwner.GetMyGenInfo(), aCandidates, args) as Microsoft.VisualStudio.Debugger.Interop.IDebugMethodField;
                 if (method == null)
-                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEECannotCallInstanceMemberXOnStaticTypeFormat(aName));
+                    throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEENoOverloadForXWithTheseParametersFormat(aName));
                 if (((uint)EvalFlags & EvalNoSideEffects) != 0 && properties == null)
                     throw new SideEffectException();
                 if (aOwner != null && aOwner.IsNull && aNullConditional)

@@ -100,6 +100,13 @@ namespace BranoMex.Tests
         }
 
         [Fact]
+        public void CallWithWrongArgumentsHasNoOverload()
+        {
+            Assert.Equal("No overload for Scaled with these parameters", program.ValueOf("Scaled(1, 2)"));
+            Assert.Equal("No overload for Scaled with these parameters", program.ValueOf("p.Scaled(p)"));
+        }
+
+        [Fact]
         public void Casts()
         {
             DEBUG_PROPERTY_INFO info = StoppedProgram.Info(program.Evaluate("System.Byte(i)"));
