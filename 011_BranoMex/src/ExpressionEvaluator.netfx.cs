@@ -1165,6 +1165,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         }
         if (valueThis == null && valueThat == null) {
           if(aOperator == BinaryOperator.Equal || aOperator == BinaryOperator.NotEqual) {
+            // Strings are compared by their text.
+            if (oThis is string || oThat is string)
+              return new ValueProperty(this, "Value", string.Equals(oThis, oThat) == (aOperator == BinaryOperator.Equal));
             // Value types are compared through their Equals method, and inequality is that result
             // negated.
             if (aLeft.IsValueType && aRight.IsValueType) {
@@ -1176,7 +1179,11 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             // Compare for equality two objects of unknown type
             objThis = GetObject(aLeft);
             objThat = GetObject(aRight);
-            objThis.IsEqual(objThat, out isEqual);
+            // A literal has no object in the program: nil equals only a null reference.
+            if (objThis == null || objThat == null)
+              isEqual = aLeft.IsNull && aRight.IsNull ? 1 : 0;
+            else
+              objThis.IsEqual(objThat, out isEqual);
             if(aOperator == BinaryOperator.Equal)
               return new ValueProperty(this, "Value", isEqual!=0);
             return new ValueProperty(this, "Value", isEqual==0);

@@ -107,6 +107,17 @@ namespace BranoMex.Tests
         }
 
         [Fact]
+        public void StringsCompareByTextAndNilOnlyWithNil()
+        {
+            Assert.Equal("true", program.ValueOf("'ab' = 'ab'"));
+            Assert.Equal("true", program.ValueOf("title = 'Corner'"));
+            Assert.Equal("true", program.ValueOf("title <> 'Corn'"));
+            Assert.Equal("false", program.ValueOf("nil = p"));
+            Assert.Equal("true", program.ValueOf("p <> nil"));
+            Assert.Equal("false", program.ValueOf("p = self"));
+        }
+
+        [Fact]
         public void Casts()
         {
             DEBUG_PROPERTY_INFO info = StoppedProgram.Info(program.Evaluate("System.Byte(i)"));
@@ -140,7 +151,7 @@ namespace BranoMex.Tests
             IDebugProperty2 method;
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
-            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
         }
     }
 }

@@ -7,8 +7,9 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30] and p = TPoint(X = 1, Y = 2). TPoint.Scaled(factor)
-    /// returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then EvaluateSync.
+    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2) and title = 'Corner'.
+    /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
+    /// EvaluateSync.
     /// </summary>
     public class StoppedProgram
     {
@@ -30,7 +31,7 @@ namespace BranoMex.Tests
             Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
             Symbols.AddType(new ClassField("System.Char", primitive, 2));
             Symbols.AddType(new ClassField("System.Double", primitive, 8));
-            Symbols.AddType(new ClassField("System.String", klass));
+            ClassField text = Symbols.AddType(new ClassField("System.String", klass));
             Symbols.AddType(new ClassField("System.Object", klass));
 
             point = Symbols.AddType(new ClassField("TPoint", klass));
@@ -53,6 +54,7 @@ namespace BranoMex.Tests
                 array.Elements.Add(DebugValue.Of(Int32, element));
             Local(show, "arr", arrayType, array);
             Local(show, "p", point, NewPoint(1, 2));
+            Local(show, "title", text, DebugValue.Of(text, "Corner"));
         }
 
         private DebugValue NewPoint(int xValue, int yValue)
