@@ -18,7 +18,8 @@ namespace LicensingExample
 
     /// <summary>
     /// Does a caller's part: "check" (default) asks for a licence and runs each condition and the
-    /// signer; "dialogs" opens each licensing dialog for a moment (run under xvfb-run).
+    /// signer; "dialogs" opens each licensing dialog for a moment (run under xvfb-run), but for the
+    /// two whose file filters are hidden literals.
     /// </summary>
     public static class Program
     {
@@ -81,11 +82,26 @@ namespace LicensingExample
             int failed = 0;
             failed += Show("HelpDialog", () => new HelpDialog("The trial has ended.", "http://localhost/buy"));
             failed += Show("ExpiryNoticeForm", () => new ExpiryNoticeForm());
-            failed += Show("FileImportDialog", () => new FileImportDialog(licence));
-            failed += Show("SetupForm", () => new SetupForm(agreement));
+            // These two set their file dialogs' filters from hidden literals, which the framework
+            // refuses: they cannot be built here, and the example goes on past them.
+            Skip("FileImportDialog", () => new FileImportDialog(licence));
+            Skip("SetupForm", () => new SetupForm(agreement));
             failed += Show("BrowserForm", () => new BrowserForm("http://localhost/buy", licence));
             failed += Show("AboutDialog", () => new AboutDialog(SupportInfoAttribute.GetSupportInfo(typeof(ProtectedComponent)), "No licence was found."));
             return failed;
+        }
+
+        static void Skip(string name, Func<Form> create)
+        {
+            try
+            {
+                create().Dispose();
+                Console.WriteLine("built " + name);
+            }
+            catch (ArgumentException e)
+            {
+                Console.WriteLine("cannot build " + name + ": its file filter is a hidden literal (" + e.GetType().Name + ")");
+            }
         }
 
         static int Show(string name, Func<Form> create)

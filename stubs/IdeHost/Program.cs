@@ -19,7 +19,9 @@ namespace IdeHost
             Console.WriteLine("warning: {0}({1},{2}): {3} {4}", File, LineNumber, ColumnNumber, Code, Message);
         }
         public void OnMessage(string Sender, string Message) { }
-        public void OnConsoleMessage(string Message) { Console.Write(Message); }
+        // The driver's console logger prints the build's lines on this console itself; only the
+        // driver's own reports ("RalveBex: ...") come through this callback alone.
+        public void OnConsoleMessage(string Message) { if (Message.StartsWith("RalveBex: ")) Console.WriteLine(Message); }
         public void OnTaskStarted(string TaskName) { Console.WriteLine("target: " + TaskName); }
     }
 
