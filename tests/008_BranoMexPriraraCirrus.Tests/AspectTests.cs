@@ -109,7 +109,7 @@ namespace BranoMex.Prirara.Cirrus.Tests
             using (var runner = new Runner { Services = Fakes.Services(), Timeout = TimeSpan.FromSeconds(10) })
                 runner.ProcessImplementation(runner.CreateAttribute(typeof(LogCallsAspect).AssemblyQualifiedName), method.Object);
 
-            Assert.Equal(string.Join(Environment.NewLine, "begin", "  var", "  System.Console.WriteLine('Run');", "  {PLACEHOLDER}", "end"), body.ToString());
+            Assert.Equal(string.Join(Environment.NewLine, "begin", "  System.Console.WriteLine('Run');", "  {PLACEHOLDER}", "end"), body.ToString());
         }
 
         [Fact]

@@ -22,7 +22,6 @@ namespace BranoMex.Prirara.Cirrus.Tests
             Assert.Equal(Lines(
                 "for i := 1 to 10 do",
                 "  begin",
-                "    var",
                 "    x := (x + i);",
                 "    if (x > 100) then",
                 "      break",
@@ -93,8 +92,25 @@ namespace BranoMex.Prirara.Cirrus.Tests
             Assert.Equal(Lines("  begin", "    var", "      n: System.Int32;", "    n := 1;", "    continue", "  end"), sb.ToString());
 
             Assert.Equal(Lines("if c then", "begin end"), new IfStatement(N("c"), null).ToString());
-            Assert.Equal(Lines("repeat", "  var", "  a := 1", "", "until ", "c"),
-                new RepeatStatement(N("c"), new BeginStatement(new AssignmentStatement(N("a"), new DataValue(1)))).ToString());
+        }
+
+        [Fact]
+        public void StatementsPrintTheirKeywordsAndRebuildWhole()
+        {
+            // A block without locals has no var section; exit keeps its keyword; until has its condition.
+            Assert.Equal(Lines("repeat", "  exit r", "", "until c"),
+                new RepeatStatement(N("c"), new BeginStatement(new ExitStatement(N("r")))).ToString());
+            Assert.Equal(Lines("locking self do", "  exit"), new LockingStatement(new SelfValue(), new ExitStatement(), null).ToString());
+            Assert.Equal(Lines("locking l := self do", "  exit"), new LockingStatement(new SelfValue(), new ExitStatement(), "l").ToString());
+
+            var t = new TryStatement(new StandaloneStatement(new ProcValue(new SelfValue(), "Run")), null,
+                new ExceptStatement(new ExceptStatementItem(new BreakStatement(), null, null, Fakes.Type("E"))));
+            Assert.Equal(
+                "new BranoMex.Prirara.Cirrus.Statements.TryStatement(" +
+                "new BranoMex.Prirara.Cirrus.Statements.StandaloneStatement(self.Run()), nil, " +
+                "new BranoMex.Prirara.Cirrus.Statements.ExceptStatement([new BranoMex.Prirara.Cirrus.Statements.ExceptStatementItem(" +
+                "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), nil, nil, param0.GetType('E'))]), nil)",
+                t.ToValue(new ParamValue(0), Fakes.Services()).ToString());
         }
 
         [Fact]
@@ -103,7 +119,7 @@ namespace BranoMex.Prirara.Cirrus.Tests
             var handlers = new ExceptStatement(
                 new ExceptStatementItem(new RaiseStatement(), null, "E", Fakes.Type("System.Exception")));
             var t = new TryStatement(new ExitStatement(N("r")), null, handlers, new AssignmentStatement(N("a"), new NilValue()));
-            Assert.Equal(Lines("try", "  r", "except", "on E: System.Exception do", "    raise ;", "finally", "  a := nil", "end"), t.ToString());
+            Assert.Equal(Lines("try", "  exit r", "except", "on E: System.Exception do", "    raise ;", "finally", "  a := nil", "end"), t.ToString());
 
             // One handler without a type is written as its bare body.
             var bare = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ContinueStatement()));

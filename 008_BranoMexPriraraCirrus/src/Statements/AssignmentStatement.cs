@@ -30,11 +30,10 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
         public override Value ToValue(Value aServicesParameter, IServices aServices)
         {
-            // Without a destination, the bare source value is wrapped as a block statement instead
-            // of an assignment.
+            // Without a destination, the bare source value is rebuilt as a standalone statement.
             if (p_Dest != null)
                 return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.AssignmentStatement"), p_Dest, p_Source);
-            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.BeginStatement"),
+            return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.StandaloneStatement"),
                 p_Source);
         }
 

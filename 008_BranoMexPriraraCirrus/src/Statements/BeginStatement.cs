@@ -87,8 +87,9 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
         public void BuildStatementNoBegin(Int32 anIndent, StringBuilder sb)
         {
-            // The "var" header is printed even when there are no locals.
-            sb.AppendLine(Statement.Spaces(anIndent) + "var");
+            // The "var" header is printed only when there is a local to declare.
+            if (Locals.Any(l => l.Type != null))
+                sb.AppendLine(Statement.Spaces(anIndent) + "var");
             for (Int32 i = 0; i < Locals.Count; i++)
                 if (Locals[i].Type != null)
                     sb.AppendLine(Statement.Spaces(anIndent + 2) + Locals[i].Name + ": " + Locals[i].Type.Fullname + ";");

@@ -37,7 +37,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				var lThisItem = this[i];
 				lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExceptStatementItem"),
 					lThisItem.Body == null ? new NilValue() : lThisItem.Body.ToValue(aServicesParameter, aServices),
-					lThisItem.Condition, 
+					lThisItem.Condition == null ? new NilValue() : lThisItem.Condition,
 					lThisItem.Name == null ? (Values.Value)new NilValue() : new DataValue(lThisItem.Name),
 					lThisItem.Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(lThisItem.Type.Fullname))));
 			}			

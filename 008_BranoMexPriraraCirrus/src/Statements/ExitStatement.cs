@@ -37,14 +37,14 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// Only the indent and the value text are written, with no keyword. With a null value the
-		/// output is just the indent.
+		/// Written as "exit", followed by the value when there is one.
 		/// </summary>
 		public override void BuildStatement(int anIndent, StringBuilder sb)
 		{
 			sb.Append(Spaces(anIndent));
+			sb.Append("exit");
 			if (p_ExitValue != null)
-				sb.Append(p_ExitValue);
+				sb.Append(" " + p_ExitValue);
 		}
 	}
 }

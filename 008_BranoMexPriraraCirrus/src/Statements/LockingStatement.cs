@@ -69,15 +69,15 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// The Type property is never printed, so the output is always "locking name := value do"
-		/// regardless of the type.
+		/// The Type property is never printed, so the output is "locking name := value do", or
+		/// "locking value do" when no name is bound.
 		/// </summary>
 		public override void BuildStatement(int anIndent, StringBuilder sb)
 		{
 			sb.Append(Spaces(anIndent));
 			sb.Append("locking ");
-			sb.Append(Name);
-			sb.Append(" := ");
+			if (Name != null)
+				sb.Append(Name + " := ");
 			sb.Append(Value);
 			sb.AppendLine(" do");
 			if (Body != null)

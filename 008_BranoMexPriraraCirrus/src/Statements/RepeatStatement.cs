@@ -61,9 +61,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				Body.BuildStatement(anIndent + 2, sb);
 			sb.AppendLine();
 			sb.Append(Spaces(anIndent));
-			// AppendLine puts a line break after "until", so the condition is printed at the start
-			// of the next line without indentation.
-			sb.AppendLine("until ");
+			sb.Append("until ");
 			sb.Append(Condition);
 		}
 

@@ -4,7 +4,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
     using BranoMex.Prirara.Cirrus.Values;
 
     /// <summary>
-    /// An assignment with no destination, so it prints and rebuilds as the bare value.
+    /// An assignment with no destination, so it prints as the bare value.
     /// </summary>
     [Serializable]
     public class StandaloneStatement : AssignmentStatement
