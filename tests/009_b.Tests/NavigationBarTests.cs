@@ -27,6 +27,10 @@ namespace CodeModel.Tests
           "    method Bar(x: Integer): String;\n" +      // line 7
           "  end;\n" +
           "implementation\n" +
+          "method TFoo.Bar(x: Integer): String;\n" +   // line 10
+          "begin\n" +
+          "  result := 'a';\n" +                        // line 12
+          "end;\n" +
           "end.\n";
         Stopwatch watch = Stopwatch.StartNew();
         while (document.Unit == null && watch.ElapsedMilliseconds < 20000)
@@ -48,6 +52,13 @@ namespace CodeModel.Tests
       Assert.Equal(2, document.FMembersList.Count);
       Assert.Equal(1, document.MemberIndex);
       Assert.Contains("Bar", document.FMembersList[1].Text);
+
+      // In Bar's body in the implementation section: Bar's declaration and its type.
+      document.UpdateDropdowns(new b.SourcePosition(4, 0));
+      Assert.Equal(-1, document.MemberIndex);
+      document.UpdateDropdowns(new b.SourcePosition(12, 4));
+      Assert.Equal(0, document.TypeIndex);
+      Assert.Equal(1, document.MemberIndex);
     }
   }
 }

@@ -84,7 +84,10 @@ namespace b
             }
         }
 
-        /// <summary>Selects the innermost type and then the member the caret is in.</summary>
+        /// <summary>
+        /// Selects the innermost type and then the member the caret is in. A caret in a method of
+        /// the implementation section selects the method's declaration and the type declaring it.
+        /// </summary>
         public void UpdateDropdowns(SourcePosition caret)
         {
             int typeIndex = -1;
@@ -92,6 +95,13 @@ namespace b
             {
                 if (Contains(typesList[i].Node, caret) && (typeIndex < 0 || Contains(typesList[typeIndex].Node, typesList[i].Node.GetStartPoint())))
                     typeIndex = i;
+            }
+            MethodDeclaration method = null;
+            if (typeIndex < 0 && Root != null)
+            {
+                method = Root.FindNodeAt(caret.Line, caret.Column)?.GetOutermostMethod();
+                if (method != null)
+                    typeIndex = typesList.FindIndex(entry => entry.Node == method.FindName());
             }
             if (typeIndex != TypeIndex || membersList.Count == 0)
             {
@@ -103,7 +113,8 @@ namespace b
             MemberIndex = -1;
             for (int i = 0; i < membersList.Count; i++)
             {
-                if (Contains(membersList[i].Node, caret))
+                MethodNode declaration = membersList[i].Node as MethodNode;
+                if (Contains(membersList[i].Node, caret) || (method != null && declaration != null && Root.FindImplementation(declaration, Host) == method))
                     MemberIndex = i;
             }
         }
