@@ -50,17 +50,15 @@ namespace ᅂ
             }
         }
 
-        // A condition is checked and must be boolean (the project's CharType is System.Boolean:
-        // InitializeSystemTypes' names do not match the types they hold, and callers go by what
-        // they hold).
+        // A condition is checked and must be boolean.
         private static bool CheckCondition(CompilerProject project, ScopeContext scope, ExpressionNode condition)
         {
             if (!Check(project, scope, condition))
                 return false;
             TypeReference type = project.GetArgumentType(scope.ContextReference, condition);
-            if (type == null || OverloadResolver.Compare(type, project.CharType, false))
+            if (type == null || OverloadResolver.Compare(type, project.FBooleanTypeDef, false))
                 return true;
-            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.CharType));
+            project.ReportError(condition, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(type) + "|" + Helpers.GetDisplayTypeName(project.FBooleanTypeDef));
             return false;
         }
 
@@ -94,7 +92,13 @@ namespace ᅂ
                     owner.GetConstructors(relation, candidates);
                 else if (call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter)
                 {
-                    // A property read (written) calls its read (write) accessor.
+                    // A property read (written) calls its read (write) accessor. A body can be bound
+                    // before its types' members are, so a source property's accessors are built here
+                    // when it is first called (MemberBuilder builds each once).
+                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                        for (int i = 0; i < type.PropertyCount; i++)
+                            if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
+                                MemberBuilder.ResolvePropertyAccessors(project, scope, type, type.GetProperty(i));
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                 }
@@ -115,8 +119,9 @@ namespace ᅂ
             }
             MethodSymbol method = call.Method;
             // A static method named through its type (System.Console.WriteLine) is called with no
-            // receiver: the type stays the call's owner, and a plain call becomes a static one.
-            if (method.IsStatic && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
+            // receiver: the type stays the call's owner, and a plain call becomes a static one. So
+            // is a constructor named through its type (new T).
+            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
             {
                 if (call.OwnerType == null)
                     call.OwnerType = ((LocalVariableExpression)call.Self).Type;

@@ -16,11 +16,11 @@ namespace ڄ
 
         public override void GetBinOperators(OperatorKind op, MethodList methods)
         {
-            // Only binary requests get DelegateValueType's static CONCAT methods, and only when
+            // Only binary requests get FLinqParallelEnumerableClass's static CONCAT methods, and only when
             // that type is available; they go into methods before the base operators.
-            if (op == OperatorKind.Binary && Resolver.DelegateValueType != null)
+            if (op == OperatorKind.Binary && Resolver.FLinqParallelEnumerableClass != null)
             {
-                Resolver.DelegateValueType.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
+                Resolver.FLinqParallelEnumerableClass.GetStaticMethods(TypeFindMethodsMask.All, "CONCAT", methods);
             }
             base.GetBinOperators(op, methods);
         }

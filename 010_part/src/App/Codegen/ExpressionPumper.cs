@@ -451,13 +451,13 @@ namespace App.Codegen
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.Resolver.س(context.Resolver.Int32ValueType, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
+                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
                             {
                                 context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
                                 return false;
                             }
 
-                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.Int32ValueType, false))
+                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.FInt32TypeDef, false))
                                 return false;
 
                             // The index is consumed here. The result replaces the base value, and
@@ -1226,8 +1226,8 @@ namespace App.Codegen
                             item.Value = new ConstantHandle(context.Scope.AllocateTemp(locals[i].DeclaredType ?? item.Type));
                         }
                         var result = true;
-                        for (var i = 0; result && i < block.Count; i++)
-                            result = EmitStatement(context, block[i]);
+                        for (var i = 0; i < block.Count; i++) // each statement's mistakes are reported
+                            result = EmitStatement(context, block[i]) && result;
                         for (var i = 0; i < locals.Count; i++)
                         {
                             var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
@@ -1245,7 +1245,13 @@ namespace App.Codegen
                         if (assign.Value == null)
                             return true;
                         if (assign.Target != null)
+                        {
+                            var value = assign.Value;
+                            if (!CodeGenerator.CheckAssignment(context, assign.Target, ref value))
+                                return false;
+                            assign.Value = value;
                             return CodeGenerator.EmitImplicitConversion(context, assign.Value, assign.Target);
+                        }
                         var depth = context.StackDepth;
                         if (!CodeGenerator.EmitNode(context, assign.Value, EmitMode.get_value))
                             return false;
@@ -1603,7 +1609,8 @@ namespace App.Codegen
                 context.AdjustStack(-1);
                 return true;
             }
-            if (handler.Variable.Target.Value == null)
+            // The parser makes the variable its own value (ParseCatchClauses): its local comes here.
+            if (handler.Variable.Target.Value == null || handler.Variable.Target.Value == handler.Variable)
                 handler.Variable.Target.Value = new ConstantHandle(context.Scope.AllocateTemp(handler.ExceptionType ?? handler.Variable.Target.Type));
             return CodeGenerator.EmitNode(context, handler.Variable, EmitMode.set_value);
         }

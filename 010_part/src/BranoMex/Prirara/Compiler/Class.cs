@@ -498,7 +498,7 @@ namespace ڄ
         }
 
         /// <summary>
-        /// Only a type whose Index is 203 reports a SubType, the context's Int32ValueType. Every
+        /// Only a type whose Index is 203 reports a SubType, the context's FInt32TypeDef. Every
         /// other type gives null unless overridden.
         /// </summary>
         public virtual TypeReference SubType
@@ -506,7 +506,7 @@ namespace ڄ
             get
             {
                 if (this.Index == 203)
-                    return this.fModuleContext.Int32ValueType;
+                    return this.fModuleContext.FInt32TypeDef;
                 return null;
             }
         }
@@ -605,14 +605,14 @@ namespace ڄ
         public virtual Boolean IsUnmanagedPtr { get { return false; } }
 
         /// <summary>
-        /// True when this type or any ancestor is the module's ExceptionBaseType. The recursion
+        /// True when this type or any ancestor is the module's FAttributeTypeDef. The recursion
         /// follows ParentType until it is null.
         /// </summary>
         public virtual Boolean IsAttribute
         {
             get
             {
-                if (this == this.fModuleContext.ExceptionBaseType)
+                if (this == this.fModuleContext.FAttributeTypeDef)
                     return true;
 
                 var lParent = ParentType;
@@ -655,7 +655,7 @@ namespace ڄ
 
         public virtual TypeReference GetAsSimpleArray()
         {
-            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.FTArrayTypeDef, this);
             if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;
@@ -663,7 +663,7 @@ namespace ڄ
 
         public virtual TypeReference GetAsMultiDimArray()
         {
-            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.AnonymousObjectType, this);
+            TypeReference lResult = new ArrayType(this.fRoslynSymbol, this.fModuleContext, this.fModuleContext.FTArrayTypeDef, this);
             if (this.Kind == TypeKind.Regular)
                 this.fModuleContext.RegisterType(lResult);
             return lResult;

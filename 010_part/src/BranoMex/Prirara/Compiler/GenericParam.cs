@@ -124,12 +124,12 @@ namespace BranoMex.Prirara.Compiler
         }
 
         /// <summary>
-        /// Gives an unset Wrapped the context's UnknownType. An existing Wrapped is left alone.
+        /// Gives an unset Wrapped the context's FObjectTypeDef. An existing Wrapped is left alone.
         /// </summary>
         public void EnsureBase()
         {
             if (this.Wrapped == null)
-                this.Wrapped = this.ModuleContext.UnknownType;
+                this.Wrapped = this.ModuleContext.FObjectTypeDef;
         }
 
         /// <summary>

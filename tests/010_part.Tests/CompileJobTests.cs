@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using BranoMex.Prirara.Cirrus;
+using Xunit;
+using ڄ;
+
+/// <summary>
+/// The compile job behind the key checks, as ProjectCompiler joins it: CompilerProject.Compile
+/// (InitializeSystemTypes, then ValidateProject, each run on from behind its check) and the
+/// module emitter's walk; grouped by what each test holds to.
+/// </summary>
+public class CompileJobTests
+{
+    private const string Counting = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+        "implementation\nclass method Program.Main;\nvar i: Integer;\n    w: NativeUInt;\nbegin\n  for i := 1 to 3 do\n    System.Console.Write(i);\n  System.Console.WriteLine;\nend;\nend.";
+
+    // 1. Each system-type slot InitializeSystemTypes fills is named after the type it holds
+    // (FByteTypeDef System.Byte, ...; SequenceType, the language's sequence, IEnumerable<T>).
+    [Fact]
+    public void EachSystemTypeSlotIsNamedAfterTheTypeItHolds()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        var wrong = new List<string>();
+        foreach (PropertyInfo slot in typeof(OverloadResolver).GetProperties())
+        {
+            TypeReference type = slot.PropertyType == typeof(TypeReference) && System.Text.RegularExpressions.Regex.IsMatch(slot.Name, "Type|Def|Class|Exception|^I[A-Z]") && slot.Name != "SequenceType" ? slot.GetValue(project) as TypeReference : null;
+            string held = type == null ? "" : System.Text.RegularExpressions.Regex.Replace(type.NameWithCase, @"^.*\.(I(?=[A-Z]))?|`1|Attribute", "");
+            if (held.Length > 0 && slot.Name.ToUpperInvariant().IndexOf(held.Substring(0, System.Math.Min(6, held.Length)).ToUpperInvariant()) < 0)
+                wrong.Add(slot.Name + " holds " + type.NameWithCase);
+        }
+        Assert.Empty(wrong);
+    }
+
+    // 2. Behind the checks the system types and the aliases are registered to the end (NativeUInt
+    // is System.UIntPtr) and the unit resolves without a message about the imported types.
+    [Fact]
+    public void BehindTheChecksTheSystemTypesAndAliasesAreRegisteredToTheEnd()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        Assert.Equal(new[] { "demo.pas(11) : msgStringWarning : (PW5) ewLocalVariableNotUsed w" }, Messages(project));
+        Assert.NotNull(project.FindTypeByName(Helpers.PriraraSystemUpper + ".NATIVEUINT"));
+    }
+
+    // 3. What Generate emits: the unit's ordinary class, which runs.
+    [Fact]
+    public void GenerateEmitsTheUnitsOrdinaryClass()
+    {
+        Assert.Equal("123\n", Run(CompileBehindChecks(Counting), "CompileJobTests3"));
+    }
+
+    // 4. Parse, resolve and assignment mistakes are reported at their lines, with their argument.
+    [Fact]
+    public void MistakesAreReportedAtTheirLinesWithTheirArgument()
+    {
+        const string head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar x: Integer;\n    s: String;\nbegin\n  s := 'abc';\n";
+        Assert.Contains("demo.pas(14) : msgStringError : (PE16) ecSyntaxError", Messages(CompileBehindChecks(head + "  if then\n    x := 1;\nend;\nend.")));
+        Assert.Contains("demo.pas(14) : msgStringError : (PE339) ecUnknownIdentifier y", Messages(CompileBehindChecks(head + "  y := s;\nend;\nend.")));
+        ᅂ.CompilerProject mismatch = CompileBehindChecks(head + "  x := s;\n  x := 'text';\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
+        Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",
+            "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
+    }
+
+    // 10. What an aspect reads of a compiled property and event through the host: the implicit
+    // fields MemberBuilder made, a read clause as a value; a field given to an event as its storage.
+    [Fact]
+    public void AnAspectReadsAPropertysAndAnEventsStorage()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    fName: String;\n  public\n" +
+            "    property Count: Integer;\n    property Name: String read fName;\n    event Changed: System.EventHandler;\n  end;\nimplementation\nend.");
+        var box = (ClassSymbol)project.FindTypeByName("DEMO.BOX");
+        var host = new AspectBinding.CompilerHost(project);
+        var count = (IPropertyDefinition)host.WrapProperty(box.GetProperty(0));
+        var name = (IPropertyDefinition)host.WrapProperty(box.GetProperty(1));
+        var changed = (IEventDefinition)host.WrapEvent(box.GetEvent(0));
+        Assert.True(count.ImplicitField);
+        Assert.Equal("@p_Count", count.GetImplicitField().Name);
+        Assert.False(name.ImplicitField);
+        Assert.Equal("fName", ((BranoMex.Prirara.Cirrus.Values.FieldValue)name.ReadExpression).Field.Name);
+        Assert.Null(name.WriteExpression);
+        Assert.True(changed.ImplicitField);
+        Assert.Equal("@e_Changed", changed.GetImplicitField().Name);
+        changed.SetMember(count.GetImplicitField(), true);
+        Assert.Same(((AspectBinding.MemberBase)count.GetImplicitField()).field, ((NamedTypedNode)box.GetEvent(0).EventBody).Target);
+    }
+
+    /// <summary>Compile's steps, each begun right behind its key check.</summary>
+    internal static ᅂ.CompilerProject CompileBehindChecks(string source)
+    {
+        var project = new ᅂ.CompilerProject();
+        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        Assert.True(project.AddSource("demo.pas", source));
+        project.ResolvePrimitiveTypes();
+        if (project.RegisterSystemTypes())
+        {
+            project.RegisterPrimitiveAliases();
+            project.RegisterOtherAliases();
+            project.ValidateSources();
+        }
+        return project;
+    }
+
+    /// <summary>The project's messages as the build logs them.</summary>
+    internal static List<string> Messages(ᅂ.CompilerProject project)
+    {
+        var result = new List<string>();
+        foreach (Compiler.CompilerMessage message in project.Messages)
+            result.Add(Build.ProjectCompiler.FormatErrorForLog(message));
+        return result;
+    }
+
+    /// <summary>Emits what Generate emits as an exe, loads it and runs its entry point; what it printed.</summary>
+    internal static string Run(ᅂ.CompilerProject project, string name)
+    {
+        Assembly image = ModuleEmitterTests.Write(project, null, name, false);
+        var output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try { image.EntryPoint.Invoke(null, null); }
+        finally { System.Console.SetOut(console); }
+        return output.ToString().Replace(System.Environment.NewLine, "\n");
+    }
+}
