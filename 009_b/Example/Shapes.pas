@@ -11,7 +11,7 @@ type
     fName: String;
   public
     property Name: String read fName;
-    method Area: Double;
+    method Area: Double; virtual;
   end;
 
   Circle = public class(Shape)

@@ -62,6 +62,58 @@ namespace CodeModel.Tests
       Assert.Equal("TFoo.Bar", implementation.Header.Name.GetString(false));
     }
 
+    // A class whose methods carry directives (as 010's compiler reads them after a routine's
+    // signature), parsed as the update thread does it: no error, the directives are the methods'
+    // modifiers, and completion lists the virtual and overriding methods.
+    private const string DirectiveSource =
+      "namespace Demo;\n" +
+      "interface\n" +
+      "type\n" +
+      "  TShape = public abstract class\n" +
+      "  public\n" +
+      "    method Area: Double; virtual; abstract;\n" +
+      "    method Draw; virtual;\n" +
+      "    class method Make: TShape; static;\n" +
+      "  end;\n" +
+      "  TCircle = public class(TShape)\n" +
+      "  public\n" +
+      "    method Area: Double; override;\n" +
+      "    method Draw; override; final; sealed;\n" +
+      "    method Grow(aBy: Integer); reintroduce;\n" +
+      "    method Nothing; empty;\n" +
+      "  end;\n" +
+      "implementation\n" +
+      "method TCircle.Grow(aBy: Integer);\n" +      // line 17 (from 0)
+      "begin\n" +
+      "  Draw;\n" +                                   // line 19
+      "end;\n" +
+      "end.\n";
+
+    [Fact]
+    public void ClassWithMethodDirectivesParsesAndItsMethodsAreFound()
+    {
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = DirectiveSource;
+      var parse = System.Threading.Tasks.Task.Run(() => document.Update());
+      Assert.True(parse.Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages.Cast<b.CompilerMessage>().Select(m => m.Message + " at line " + (m.Element.GetStartPoint().Line + 1)));
+
+      ڄ.TypeReference circle = provider.FindType(null, null, document, "TCIRCLE");
+      ڄ.MemberEntry[] members = null;
+      circle.GetMembers(ref members);
+      Assert.Equal(new[] { "Area", "Draw", "Grow", "Nothing" }, members.Select(m => m.Name).ToArray());
+      b.MethodNode draw = ((b.Scope)document.Unit.FindSymbol("tcircle")).Members.OfType<b.MethodNode>().ElementAt(1);
+      Assert.True(draw.HasModifier(Tokens.TokenKind.Override) && draw.HasModifier(Tokens.TokenKind.Final), "Draw's directives");
+
+      a.SymbolContext context = provider.GetContext(document, new b.SourcePosition(19, 3), true, true);
+      // A virtual or overriding method is listed like any other.
+      var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
+      provider.GetMembersOf(context, circle, false, items, false);
+      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      Assert.True(names.Contains("Area") && names.Contains("Draw"), "listed: " + string.Join(",", names));
+    }
+
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
     // expression), or broke it off (a generic type's arguments), which left the unit unparsed.

@@ -155,7 +155,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                 MemberEntry member = members[i];
                 // Skips empty entries, constructors and special-name methods (accessors, operators).
                 if (member.Kind == MemberEntryKind.None || member.Kind == MemberEntryKind.Constructor || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
-                if (member.Entity is MethodSymbol && ((MethodSymbol)member.Entity).IsHidden) continue;
+                if (member.Entity is MethodSymbol && ((MethodSymbol)member.Entity).IsSpecialName) continue;
                 if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {

@@ -147,6 +147,7 @@ namespace b
                 case Tokens.TokenKind.Final:
                 case Tokens.TokenKind.Reintroduce:
                 case Tokens.TokenKind.Sealed:
+                case Tokens.TokenKind.Static:
                 case Tokens.TokenKind.Deprecated:
                 case Tokens.TokenKind.Platform:
                 case Tokens.TokenKind.Empty:

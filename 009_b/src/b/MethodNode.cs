@@ -19,13 +19,15 @@ namespace b
 
         public MethodNode(TokenList parser, TokenList modifiers) : base(parser)
         {
-            m_Modifiers = modifiers;
+            // The base constructor has parsed the header and its directives into the list already.
+            m_Modifiers.AddRange(modifiers);
         }
 
         protected override void DoParse()
         {
             header = new MethodHeaderNode(Reader);
             Add(header);
+            ParseDirectives(false, DirectiveFlags.Calling | DirectiveFlags.Value2);
         }
 
         /// <summary>The method's header (Header).</summary>
