@@ -64,7 +64,8 @@ namespace CodeModel.Tests
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's
     // signature), parsed as the update thread does it: no error, the directives are the methods'
-    // modifiers, and completion lists the virtual and overriding methods.
+    // modifiers, and a caret in an implementation's body takes the class's method as its member
+    // (the unit's FindDeclaration, through the type's FindMember).
     private const string DirectiveSource =
       "namespace Demo;\n" +
       "interface\n" +
@@ -107,6 +108,7 @@ namespace CodeModel.Tests
       Assert.True(draw.HasModifier(Tokens.TokenKind.Override) && draw.HasModifier(Tokens.TokenKind.Final), "Draw's directives");
 
       a.SymbolContext context = provider.GetContext(document, new b.SourcePosition(19, 3), true, true);
+      Assert.Same(members[2].Target, context.Member);
       // A virtual or overriding method is listed like any other.
       var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
       provider.GetMembersOf(context, circle, false, items, false);

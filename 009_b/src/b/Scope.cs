@@ -17,8 +17,8 @@ namespace b
 
     /// <summary>
     /// A class, record or interface declaration of a type section, "Name[&lt;T&gt;] = [modifiers]
-    /// class[(Ancestor, ...)] members end;": the keyword, the ancestors and the body with the
-    /// members (TypeBodyNode). "class;" alone is a forward declaration (IsForward, no body);
+    /// class[(Ancestor, ...)] members end;": the keyword, the ancestors and the members, which
+    /// the body (TypeBodyNode) lists. "class;" alone is a forward declaration (IsForward, no body);
     /// "class of T" a class reference type (no body either). The kind tells the three apart:
     /// a class is Value112, a record Value144, an interface Value166 (the kinds the completion's
     /// dispatch sends to the class body handler).
@@ -119,7 +119,14 @@ namespace b
                 }
             }
             body = new TypeBodyNode(Reader, keyword == TokenKind.Interface);
-            AddChild(body);
+            // The members are the declaration's own children, as a class block's are and as the
+            // unit's lookups (FindDeclaration, FindRead/WriteAccessor) read them; the body keeps
+            // its list for the sections, and its own messages move here with its children.
+            foreach (SyntaxNode child in body.Children)
+                AddChild(child);
+            foreach (CompilerMessage message in body.Notifications)
+                if (message.Element == body)
+                    AttachNotification(message);
             if (Reader.PeekKind() == TokenKind.End)
             {
                 Consume(new KeywordNode(Reader, Reader.Current));
