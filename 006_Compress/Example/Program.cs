@@ -29,6 +29,12 @@ namespace CompressExample
             if (File.Exists(archive))
                 File.Delete(archive);
             comp.CompressFile(archive, ref name, method);
+            if (name == "")
+            {
+                // CompressFile empties the name of a file it could not open.
+                Console.Error.WriteLine("cannot open {0}", file);
+                return 1;
+            }
             Console.WriteLine("compressed {0} into {1} ({2}% smaller)", file, archive, comp.CompressedPercentage);
 
             var info = new TStringList();

@@ -108,6 +108,18 @@ namespace Compress.Tests
         }
 
         [Fact]
+        public void Example_reports_a_missing_input_file()
+        {
+            var main = Type.GetType("CompressExample.Program, CompressExample").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var err = new StringWriter();
+            TextWriter old = Console.Error;
+            Console.SetError(err);
+            try { Assert.Equal(1, main.Invoke(null, new object[] { new[] { Path.Combine(src, "missing.txt"), arc } })); }
+            finally { Console.SetError(old); }
+            Assert.Contains("cannot open", err.ToString());
+        }
+
+        [Fact]
         public void Wildcards_pick_matching_files()
         {
             Directory.CreateDirectory(Path.Combine(src, "sub"));
