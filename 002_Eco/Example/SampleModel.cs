@@ -1,7 +1,7 @@
 // A small model declared the way a caller of the framework declares one: a package type listing
 // its classes and associations, classes whose properties read and write the object's content
-// through IContent, an association, a derived attribute and a state machine (a person is a
-// candidate until hired by a company, and may then quit).
+// through IContent, an association, a derived attribute, versioned classes and a state
+// machine (a person is a candidate until hired by a company, and may then quit).
 using System.ComponentModel;
 using Eco.Handles;
 using Eco.ObjectImplementation;
@@ -55,6 +55,7 @@ namespace Eco.Tests.Sample
     }
 
     [UmlElement]
+    [UmlTaggedValue("Eco.Versioned", "True")]
     [StateMachine("Career",
         "<StateMachine StateAttribute='State'>" +
         "<Vertexes><Vertex Name='Start' Kind='InitialState'/><Vertex Name='Candidate'/><Vertex Name='Employed'/></Vertexes>" +
@@ -108,6 +109,7 @@ namespace Eco.Tests.Sample
     }
 
     [UmlElement]
+    [UmlTaggedValue("Eco.Versioned", "True")]
     public class Company : SampleObject
     {
         public Company(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }

@@ -10,10 +10,11 @@ namespace Eco.Tests
 {
     public class PersistenceTests
     {
-        private static SampleEcoSpace NewSpace(PersistenceMapper mapper)
+        private static SampleEcoSpace NewSpace(PersistenceMapper mapper, bool optimisticLocking = false)
         {
             SampleEcoSpace space = new SampleEcoSpace();
             space.PersistenceMapper = mapper;
+            space.OptimisticLocking = optimisticLocking;
             space.Active = true;
             return space;
         }
@@ -98,6 +99,55 @@ namespace Eco.Tests
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             Assert.Equal(1, space.Versioning.MaxSavedVersion);
             Assert.Throws<ArgumentNullException>(() => space.Versioning.ElementVersion(null));
+        }
+
+        [Fact]
+        public void AStaleSaveIsRefused()
+        {
+            PersistenceMapperMemory mapper = new PersistenceMapperMemory();
+            SampleEcoSpace space = NewSpace(mapper);
+            new Person(space).Name = "Ann";
+            space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            SampleEcoSpace first = NewSpace(mapper, true), second = NewSpace(mapper, true);
+            Person inFirst = first.Extents.AllInstances<Person>().Single();
+            Person inSecond = second.Extents.AllInstances<Person>().Single();
+            inFirst.Name = "Anna";
+            first.Persistence.UpdateDatabaseWithList(first.DirtyList.AllDirtyObjects());
+            inFirst.Age = 42;
+            first.Persistence.UpdateDatabaseWithList(first.DirtyList.AllDirtyObjects());
+            inSecond.Name = "Annie";
+            Assert.Throws<OptimisticLockException>(() => second.Persistence.UpdateDatabaseWithList(second.DirtyList.AllDirtyObjects()));
+            Person saved = NewSpace(mapper).Extents.AllInstances<Person>().Single();
+            Assert.Equal("Anna", saved.Name);
+            Assert.Equal(42, saved.Age);
+        }
+
+        [Fact]
+        public void AVersionedObjectIsReadAsSavedAtAnOldVersion()
+        {
+            PersistenceMapperMemory mapper = new PersistenceMapperMemory();
+            SampleEcoSpace space = NewSpace(mapper);
+            Company acme = new Company(space);
+            acme.Name = "Acme";
+            new Person(space) { Name = "Ann", Employer = acme };
+            space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            DateTime between = DateTime.Now;
+            System.Threading.Thread.Sleep(20);
+            acme.Name = "Acme Ltd";
+            new Person(space) { Name = "Bob", Employer = acme };
+            space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+
+            SampleEcoSpace other = NewSpace(mapper);
+            Assert.Equal(1, other.Versioning.VersionAtTime(between));
+            Assert.Equal(2, other.Versioning.VersionAtTime(DateTime.Now));
+            Assert.True(other.Versioning.TimeForVersion(1) <= between && other.Versioning.TimeForVersion(2) > between);
+            Company current = other.Extents.AllInstances<Company>().Single();
+            Company old = (Company)((IObject)other.Versioning.GetVersion(1, current.AsIObject())).AsObject;
+            Assert.Equal("Acme", old.Name);
+            Assert.Equal(1, other.Versioning.ElementVersion(old.AsIObject()));
+            Assert.Equal(new[] { "Ann" }, old.Employees.Select(p => p.Name));
+            Assert.Equal("Acme Ltd", current.Name);
+            Assert.Equal(2, current.Employees.Count);
         }
     }
 }

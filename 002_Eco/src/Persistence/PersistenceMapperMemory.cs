@@ -14,14 +14,18 @@ namespace Eco.Persistence
     /// (attributes and links stored in the object), gives new objects their permanent ids, answers
     /// fetches (computing links kept at the other end from the stored opposite links), class
     /// extent conditions and OCL conditions (TBoldOclCondition), whose light-weight tree it
-    /// evaluates over the stored objects. It is not versioned and does not synchronize between
-    /// mappers.
+    /// evaluates over the stored objects. Each update is a new version with its time; it refuses a
+    /// stale save (the optimistic-locking precondition's timestamps and old values against what it
+    /// holds), and keeps the saved states of versioned classes, so fetches at an old version answer
+    /// from them. It does not synchronize between mappers.
     /// </summary>
     public class PersistenceMapperMemory : PersistenceMapper, IPersistenceMapper
     {
         private readonly Dictionary<string, ObjectContents> m_Objects = new Dictionary<string, ObjectContents>();
         private IEcoTypeSystem m_TypeSystem;
         private int m_Version;
+        private readonly List<DateTime> m_Times = new List<DateTime> { DateTime.Now };
+        private readonly Dictionary<string, List<ObjectContents>> m_History = new Dictionary<string, List<ObjectContents>>();
 
         public override IPersistenceMapper GetPersistenceMapper(ITypeSystemService typeSystemService)
         {
@@ -43,6 +47,8 @@ namespace Eco.Persistence
 
         private static string KeyOf(ObjectId id)
         {
+            if (id == null)
+                return null;
             return id.ClassId.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + id.Key;
         }
 
@@ -57,6 +63,13 @@ namespace Eco.Persistence
         public void Update(Datablock datablock, UpdatePrecondition precondition, out IdTranslationList translationList, out int version, out SyncVersion syncVersion, out UpdateResult result)
         {
             translationList = new IdTranslationList();
+            syncVersion = SyncVersion.None;
+            result = Check(precondition as OptimisticLockingPrecondition);
+            version = m_Version;
+            if (result.Failed)
+                return;
+            version = ++m_Version;
+            m_Times.Add(DateTime.Now);
             List<ObjectContents> written = new List<ObjectContents>();
             foreach (ObjectContents contents in datablock)
             {
@@ -64,6 +77,7 @@ namespace Eco.Persistence
                 if (contents.ExistenceState == ExistenceState.Deleted)
                 {
                     m_Objects.Remove(KeyOf(id));
+                    KeepVersion(id, null);
                     continue;
                 }
                 ObjectId storedId = id;
@@ -81,15 +95,99 @@ namespace Eco.Persistence
                 for (int m = 0; m < contents.MemberCount; m++)
                     if (contents.IsMemberAssigned(m))
                         stored.SetMember(m, contents.GetMember(m));
+                stored.Timestamp = version;
+                translationList.AddTranslation(id, storedId, version);
                 written.Add(stored);
             }
             // Links to objects saved in the same update now name their permanent ids.
             foreach (ObjectContents stored in written)
+            {
                 stored.ApplyTranslationList(translationList);
-            m_Version++;
-            version = m_Version;
-            syncVersion = SyncVersion.None;
-            result = new OkResult();
+                KeepVersion(stored.ObjectId, stored);
+            }
+        }
+
+        /// <summary>
+        /// The objects of the precondition whose timestamp or old member values differ from what is
+        /// stored, or that are no longer stored.
+        /// </summary>
+        private UpdateResult Check(OptimisticLockingPrecondition precondition)
+        {
+            OptimisticLockingResult result = new OptimisticLockingResult();
+            if (precondition == null)
+                return new OkResult();
+            foreach (ObjectContents expected in precondition.Datablock)
+            {
+                ObjectContents stored = Stored(expected.ObjectId);
+                bool stale = stored == null || (expected.Timestamp != -1 && expected.Timestamp != stored.Timestamp);
+                IStructuralFeatureCollection features = m_TypeSystem.AllClasses[expected.ObjectId.ClassId].AllStructuralFeatures;
+                for (int m = 0; !stale && m < expected.MemberCount; m++)
+                {
+                    if (!expected.IsMemberAssigned(m))
+                        continue;
+                    ObjectContents now = new ObjectContents(stored.ObjectId);
+                    FetchMember(stored.ObjectId, stored, features[m], now, m_Objects.Values);
+                    stale = !SameValue(expected.GetMember(m), now.IsMemberAssigned(m) ? now.GetMember(m) : null);
+                }
+                if (stale)
+                    result.Conflicts.GetEnsuredObjectContents(expected.ObjectId).ExistenceState = stored == null ? ExistenceState.Deleted : ExistenceState.Existing;
+            }
+            return result.Failed ? result : (UpdateResult)new OkResult();
+        }
+
+        private static bool SameValue(object a, object b)
+        {
+            if (a is SingleAssociationEnd && b is SingleAssociationEnd)
+                return KeyOf(((SingleAssociationEnd)a).Id) == KeyOf(((SingleAssociationEnd)b).Id);
+            if (a is MultiAssociationEnd && b is MultiAssociationEnd)
+                return new HashSet<string>(KeysOf(((MultiAssociationEnd)a).List)).SetEquals(KeysOf(((MultiAssociationEnd)b).List));
+            return Equals(a, b);
+        }
+
+        private static IEnumerable<string> KeysOf(ObjectIdList ids)
+        {
+            foreach (ObjectId id in ids)
+                yield return KeyOf(id);
+        }
+
+        /// <summary>Keeps a copy of the saved state (null: deleted) of an object of a versioned class.</summary>
+        private void KeepVersion(ObjectId id, ObjectContents stored)
+        {
+            if (!m_TypeSystem.AllClasses[id.ClassId].Versioned)
+                return;
+            ObjectContents copy = new ObjectContents(id) { Timestamp = m_Version, ExistenceState = ExistenceState.Deleted };
+            if (stored != null)
+            {
+                copy.ExistenceState = ExistenceState.Existing;
+                for (int m = 0; m < stored.MemberCount; m++)
+                    if (stored.IsMemberAssigned(m))
+                        copy.SetMember(m, stored.GetMember(m));
+            }
+            List<ObjectContents> history;
+            if (!m_History.TryGetValue(KeyOf(id), out history))
+                m_History[KeyOf(id)] = history = new List<ObjectContents>();
+            history.Add(copy);
+        }
+
+        /// <summary>
+        /// The objects as saved at a version: the kept state of versioned classes, the current one
+        /// of the others.
+        /// </summary>
+        private Dictionary<string, ObjectContents> ObjectsAt(int version)
+        {
+            if (version >= m_Version)
+                return m_Objects;
+            Dictionary<string, ObjectContents> result = new Dictionary<string, ObjectContents>();
+            foreach (KeyValuePair<string, ObjectContents> current in m_Objects)
+                if (!m_TypeSystem.AllClasses[current.Value.ObjectId.ClassId].Versioned)
+                    result.Add(current.Key, current.Value);
+            foreach (KeyValuePair<string, List<ObjectContents>> history in m_History)
+            {
+                ObjectContents found = history.Value.FindLast(c => c.Timestamp <= version);
+                if (found != null && found.ExistenceState != ExistenceState.Deleted)
+                    result.Add(history.Key, found);
+            }
+            return result;
         }
 
         public void Fetch(ObjectIdList idList, out Datablock datablock, int[] memberIdList, FetchStrategy fetchStrategy)
@@ -97,32 +195,58 @@ namespace Eco.Persistence
             datablock = new Datablock();
             foreach (ObjectId id in idList)
             {
+                // An id with a timestamp asks for the object as saved at that version.
+                Dictionary<string, ObjectContents> objects = ObjectsAt(id.Timestamp);
                 ObjectContents result = datablock.GetEnsuredObjectContents(id);
-                result.Timestamp = -1;
-                ObjectContents stored = Stored(id);
-                if (stored == null)
+                ObjectContents stored;
+                if (!objects.TryGetValue(KeyOf(id), out stored))
                 {
                     result.ExistenceState = ExistenceState.Deleted;
                     continue;
                 }
+                result.Timestamp = stored.Timestamp;
                 result.ExistenceState = ExistenceState.Existing;
                 IClass umlClass = m_TypeSystem.AllClasses[id.ClassId];
                 IStructuralFeatureCollection features = umlClass.AllStructuralFeatures;
                 if (memberIdList != null && memberIdList.Length > 0)
                 {
                     foreach (int m in memberIdList)
-                        FetchMember(id, stored, features[m], result);
+                        FetchMember(id, stored, features[m], result, objects.Values);
                 }
                 else
                 {
                     for (int m = 0; m < features.Count; m++)
                         if (features[m].Persistent && !features[m].IsDerived)
-                            FetchMember(id, stored, features[m], result);
+                            FetchMember(id, stored, features[m], result, objects.Values);
                 }
+                for (int m = 0; objects != m_Objects && m < result.MemberCount; m++)
+                    if (result.IsMemberAssigned(m))
+                        result.SetMember(m, LinksAt(result.GetMember(m), id.Timestamp));
             }
         }
 
-        private void FetchMember(ObjectId id, ObjectContents stored, IStructuralFeature feature, ObjectContents result)
+        /// <summary>Links of an object fetched at a version name the versioned objects at that version.</summary>
+        private object LinksAt(object member, int version)
+        {
+            SingleAssociationEnd single = member as SingleAssociationEnd;
+            if (single != null)
+                return new SingleAssociationEnd(IdAt(single.Id, version), single.OrderNo);
+            if (!(member is MultiAssociationEnd))
+                return member;
+            ObjectIdList ids = new ObjectIdList();
+            foreach (ObjectId id in ((MultiAssociationEnd)member).List)
+                ids.Add(IdAt(id, version));
+            return new MultiAssociationEnd(ids);
+        }
+
+        private ObjectId IdAt(ObjectId id, int version)
+        {
+            if (id is DefaultId && m_TypeSystem.AllClasses[id.ClassId].Versioned)
+                return ((DefaultId)id).CloneWithTimestamp(version);
+            return id;
+        }
+
+        private void FetchMember(ObjectId id, ObjectContents stored, IStructuralFeature feature, ObjectContents result, IEnumerable<ObjectContents> objects)
         {
             int index = feature.IndexInAllStructuralFeatures;
             if (stored.IsMemberAssigned(index))
@@ -137,7 +261,7 @@ namespace Eco.Persistence
             int oppositeIndex = end.OppositeEnd.IndexInAllStructuralFeatures;
             string key = KeyOf(id);
             ObjectIdList linked = new ObjectIdList();
-            foreach (ObjectContents other in m_Objects.Values)
+            foreach (ObjectContents other in objects)
             {
                 if (!other.IsMemberAssigned(oppositeIndex) || !m_TypeSystem.AllClasses[other.ObjectId.ClassId].IsA(end.Type_))
                     continue;
@@ -259,7 +383,7 @@ namespace Eco.Persistence
             private object MemberOf(ObjectContents owner, TBoldOLWMember node)
             {
                 ObjectContents value = new ObjectContents(owner.ObjectId);
-                m_Mapper.FetchMember(owner.ObjectId, owner, node.MemberMeta, value);
+                m_Mapper.FetchMember(owner.ObjectId, owner, node.MemberMeta, value, m_Mapper.m_Objects.Values);
                 if (!value.IsMemberAssigned(node.MemberIndex))
                     return null;
                 object member = value.GetMember(node.MemberIndex);
@@ -342,14 +466,20 @@ namespace Eco.Persistence
             Fetch(ids, out result, new int[0], FetchStrategy.FetchObjects);
         }
 
+        /// <summary>The last version saved at or before the time (0 before the first save).</summary>
         public void VersionForTime(DateTime clockTime, out int version)
         {
-            version = VersionConst.CurrentVersion;
+            version = m_Times.FindLastIndex(t => t <= clockTime);
+            if (version < 0)
+                version = 0;
         }
 
+        /// <summary>The time a version was saved; a version not yet saved is the current time.</summary>
         public void TimeForVersion(int version, out DateTime clockTime)
         {
-            clockTime = DateTime.Now;
+            if (version < 0)
+                throw new ArgumentOutOfRangeException("version");
+            clockTime = version < m_Times.Count ? m_Times[version] : DateTime.Now;
         }
 
         public bool SupportsSync

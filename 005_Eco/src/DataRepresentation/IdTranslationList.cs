@@ -12,6 +12,14 @@ namespace Eco.DataRepresentation
     {
         private readonly List<ObjectId> m_OldIds = new List<ObjectId>();
         private readonly Dictionary<ObjectId, ObjectId> m_NewIdByOldId = new Dictionary<ObjectId, ObjectId>();
+        private readonly Dictionary<ObjectId, int> m_Timestamps = new Dictionary<ObjectId, int>();
+
+        /// <summary>A translation that also gives the object's committed timestamp.</summary>
+        public void AddTranslation(ObjectId oldId, ObjectId newId, int timestamp)
+        {
+            AddTranslation(oldId, newId);
+            m_Timestamps[oldId] = timestamp;
+        }
 
         public void AddTranslation(ObjectId oldId, ObjectId newId)
         {
@@ -31,12 +39,15 @@ namespace Eco.DataRepresentation
         }
 
         /// <summary>
-        /// The committed timestamp an update gave the object: the timestamp of its new id, or -1
-        /// when the id has no translation or the new id carries no timestamp.
+        /// The committed timestamp an update gave the object: the one given with its translation, or
+        /// the timestamp of its new id, or -1 when it has neither.
         /// </summary>
         public int TranslateTimestamp(ObjectId oldId)
         {
             ObjectId newId;
+            int timestamp;
+            if (oldId != null && m_Timestamps.TryGetValue(oldId, out timestamp))
+                return timestamp;
             if (oldId != null && m_NewIdByOldId.TryGetValue(oldId, out newId) && newId != null
                 && newId.Timestamp != int.MaxValue)
                 return newId.Timestamp;
