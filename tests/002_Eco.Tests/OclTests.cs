@@ -35,5 +35,18 @@ namespace Eco.Tests
             Assert.Contains("Syntax error", e.Message);
             Assert.Null(ocl.ExpressionType("self.nosuchmember", person, false));
         }
+
+        [Fact]
+        public void NumbersAndCollectionsHaveAsString()
+        {
+            SampleEcoSpace space = new SampleEcoSpace();
+            space.Active = true;
+            Company acme = new Company(space) { Name = "Acme" };
+            new Person(space) { Age = 41, Employer = acme };
+            Person bob = new Person(space) { Age = 7, Employer = acme };
+            Assert.Equal("7", space.Ocl.Evaluate(bob.AsIObject(), "age.asString").AsObject);
+            Assert.Equal("2", space.Ocl.Evaluate(acme.AsIObject(), "employees->size.asString").AsObject);
+            Assert.Equal("Acme", space.Ocl.Evaluate(bob.AsIObject(), "employer.name.asString").AsObject);
+        }
     }
 }

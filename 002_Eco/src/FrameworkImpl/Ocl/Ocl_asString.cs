@@ -11,8 +11,9 @@ namespace Eco.FrameworkImpl.Ocl
 	{
 		protected override void Init()
 		{
+		    // Any value: Evaluate handles types, primitives, collections and objects.
 		    base.InternalInit("asString", new IOclType[] {
-					this.Support.ObjectType
+					this.Support.AnyType
 				}, this.Support.StringType);
 		}
 
