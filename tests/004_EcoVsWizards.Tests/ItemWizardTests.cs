@@ -85,6 +85,8 @@ namespace Eco.VsWizards.Tests
             Assert.DoesNotContain("$", string.Concat(project.Files().Select(Text)));
             // The class is named by the item.
             Assert.Contains("class " + Path.GetFileNameWithoutExtension(fileName) + " : ", string.Concat(project.Files().Select(Text)));
+            // The code holds an object space of the type the wizard found.
+            Assert.Contains("= new Shop.Spaces.OrdersSpace();", string.Concat(project.Files().Select(Text)));
         }
 
         [Fact]

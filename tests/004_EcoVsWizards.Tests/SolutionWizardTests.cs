@@ -93,6 +93,35 @@ namespace Eco.VsWizards.Tests
         }
 
         [Fact]
+        public void AspProject_WebFormsUseTheObjectSpaceAndCompile()
+        {
+            Run("Shop", form =>
+            {
+                form.Storage = Storage.Xml;
+                form.Persistence = Persistence.Local;
+                form.UseWinform = false;
+                form.UseASP = true;
+                form.UseEDSWebForm = true;
+                return DialogResult.OK;
+            });
+
+            HostProject asp = host.Solution.Find("Shop");
+            Assert.Contains("Images/NextEnabled.gif", asp.Files());
+            string[] code = { "WebForm1.aspx.cs", "WebForm1.aspx.designer.cs", "AutoForm.aspx.cs", "AutoForm.aspx.designer.cs" };
+            Assert.All(code.Where(f => !f.Contains("designer")), f => Assert.Contains("= new Shop.ShopEcoSpace();", Text("Shop", f)));
+            // The readmes name only what their handler holds when it writes them.
+            Assert.All(host.Solution.Projects, p => Assert.DoesNotContain("$", Text(p.Name, "ReadMe.html")));
+            Assert.Contains("<title>Shop</title>", Text("Shop.EcoSpace", "ReadMe.html"));
+
+            // The code-behind builds against the object space's API (a DefaultEcoSpace of that name here).
+            var parameters = new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Web.dll",
+                typeof(Eco.Handles.DefaultEcoSpace).Assembly.Location, typeof(Eco.ObjectRepresentation.IElement).Assembly.Location });
+            var built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+                code.Select(f => Text("Shop", f)).Concat(new[] { "namespace Shop { public class ShopEcoSpace : Eco.Handles.DefaultEcoSpace {} }" }).ToArray());
+            Assert.Empty(built.Errors);
+        }
+
+        [Fact]
         public void CancelledDialog_CreatesNothing()
         {
             Assert.Throws<WizardCancelledException>(() => Run("Shop", form => DialogResult.Cancel));

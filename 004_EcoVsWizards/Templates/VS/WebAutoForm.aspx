@@ -1,2 +1,9 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="$safeitemname$.aspx.cs" Inherits="$rootnamespace$.$safeitemname$" %>
-<html><body><form id="form1" runat="server"></form></body></html>
+<html>
+<head runat="server"><title>$safeitemname$</title></head>
+<body>
+  <form id="form1" runat="server">
+    <asp:DetailsView ID="Details" runat="server" AutoGenerateRows="true" />
+  </form>
+</body>
+</html>
