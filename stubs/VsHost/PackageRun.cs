@@ -2,7 +2,8 @@
 // framework's package (003_EcoIdeVS2005) as when it loads it: sites it, has it fill the toolbox,
 // lists it as an installed product (Help > About), runs its About and ContextAgent commands from the
 // Tools menu, opens a solution of two projects (in output folder) and builds it, so the framework's
-// IDE service answers for them (a reference not built yet goes to the ECO output pane), and prints
+// IDE service answers for them (a reference not built yet goes to the ECO output pane; Model still
+// refers to the ECO 4 core assembly, so the project upgrader runs), and prints
 // what happened. The package's dialogs need a display (xvfb-run -a); the example plays the user and
 // closes each one.
 //   mono VsHost.exe package [output folder]
@@ -27,7 +28,8 @@ namespace VsHost
         {
             HostDte host = new HostDte();
             EcoVsPackage package = new EcoVsPackage();
-            using (HostUser user = new HostUser(form => DialogResult.OK))
+            // The user upgrades the ECO 4 project (the upgrader's Yes/No box) and answers OK elsewhere.
+            using (HostUser user = new HostUser(form => form.Text == "Eco upgrader" ? DialogResult.Yes : DialogResult.OK))
             {
                 int hr = host.LoadPackage(package);
                 Console.WriteLine("package loaded: {0}", hr == 0 ? "ok" : "failed 0x" + hr.ToString("x8"));
@@ -65,7 +67,8 @@ namespace VsHost
 
         /// <summary>
         /// Opens a solution of two projects, Model and App, with a file each, and builds it; prints
-        /// what the framework's IDE service hears and answers.
+        /// what the framework's IDE service hears and answers. Model still refers to the ECO 4 core
+        /// assembly, so opening runs the package's project upgrader.
         /// </summary>
         static void OpenSolution(HostDte host, string outDir)
         {
@@ -93,7 +96,11 @@ namespace VsHost
             VSLangProj.VSProject references = (VSLangProj.VSProject)app.Proxy.Object;
             references.References.Add("System.Drawing");
             references.References.AddProject(host.Solution.Find("Model").Proxy);
+            host.Solution.Find("Model").References.Add("Eco.Core");
             host.Events.RaiseOpened();
+            foreach (HostProject project in host.Solution.Projects)
+                Console.WriteLine("project {0} after opening: target framework 0x{1:x8}, references {2}", project.Name,
+                    project.Properties.Values["TargetFramework"], string.Join(", ", project.References));
             host.Events.RaiseBuild("Debug", "Any CPU", Tuple.Create(@"Model\Model.csproj", true), Tuple.Create(@"App\App.csproj", true));
 
             IIdeProject active = ide.GetActiveProject();
