@@ -105,18 +105,27 @@ namespace Eco.Tests
         public void AStaleSaveIsRefused()
         {
             PersistenceMapperMemory mapper = new PersistenceMapperMemory();
-            SampleEcoSpace space = NewSpace(mapper);
+            // New objects have nothing stored to compare and are saved.
+            SampleEcoSpace space = NewSpace(mapper, true);
             new Person(space).Name = "Ann";
+            new Person(space).Name = "Bob";
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             SampleEcoSpace first = NewSpace(mapper, true), second = NewSpace(mapper, true);
-            Person inFirst = first.Extents.AllInstances<Person>().Single();
-            Person inSecond = second.Extents.AllInstances<Person>().Single();
+            Person inFirst = first.Extents.AllInstances<Person>().Single(p => p.Name == "Ann");
+            Person inSecond = second.Extents.AllInstances<Person>().Single(p => p.Name == "Ann");
+            Person bobInSecond = second.Extents.AllInstances<Person>().Single(p => p.Name == "Bob");
             inFirst.Name = "Anna";
             first.Persistence.UpdateDatabaseWithList(first.DirtyList.AllDirtyObjects());
             inFirst.Age = 42;
             first.Persistence.UpdateDatabaseWithList(first.DirtyList.AllDirtyObjects());
+            first.Extents.AllInstances<Person>().Single(p => p.Name == "Bob").AsIObject().Delete();
+            first.Persistence.UpdateDatabaseWithList(first.DirtyList.AllDirtyObjects());
+
             inSecond.Name = "Annie";
-            Assert.Throws<OptimisticLockException>(() => second.Persistence.UpdateDatabaseWithList(second.DirtyList.AllDirtyObjects()));
+            Assert.Throws<OptimisticLockException>(() => second.Persistence.UpdateDatabaseWithList(new[] { inSecond }));
+            // An object deleted meanwhile is refused too.
+            bobInSecond.Age = 3;
+            Assert.Throws<OptimisticLockException>(() => second.Persistence.UpdateDatabaseWithList(new[] { bobInSecond }));
             Person saved = NewSpace(mapper).Extents.AllInstances<Person>().Single();
             Assert.Equal("Anna", saved.Name);
             Assert.Equal(42, saved.Age);
