@@ -119,7 +119,7 @@ namespace BranoMex.Prirara.Cirrus.Tests
             var handlers = new ExceptStatement(
                 new ExceptStatementItem(new RaiseStatement(), null, "E", Fakes.Type("System.Exception")));
             var t = new TryStatement(new ExitStatement(N("r")), null, handlers, new AssignmentStatement(N("a"), new NilValue()));
-            Assert.Equal(Lines("try", "  exit r", "except", "on E: System.Exception do", "    raise ;", "finally", "  a := nil", "end"), t.ToString());
+            Assert.Equal(Lines("try", "  exit r", "except", "  on E: System.Exception do", "    raise ;", "finally", "  a := nil", "end"), t.ToString());
 
             // One handler without a type is written as its bare body.
             var bare = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ContinueStatement()));

@@ -64,7 +64,10 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			}
 			else
 				for (int i = 0; i < this.Count; i++)
+				{
+					sb.Append(Statement.Spaces(anIndent));
 					this[i].BuildStatement(anIndent, sb);
+				}
 
 		}
 

@@ -52,7 +52,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// The indent is not written before "on", so the caller is responsible for positioning.
+		/// The caller writes the indent before "on".
 		/// Every clause ends with ";" on its own line, even when it is the last one.
 		/// </summary>
 		public void BuildStatement(int anIndent, StringBuilder sb)
