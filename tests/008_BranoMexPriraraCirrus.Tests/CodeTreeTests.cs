@@ -98,7 +98,7 @@ namespace BranoMex.Prirara.Cirrus.Tests
         public void StatementsPrintTheirKeywordsAndRebuildWhole()
         {
             // A block without locals has no var section; exit keeps its keyword; until has its condition.
-            Assert.Equal(Lines("repeat", "  exit r", "", "until c"),
+            Assert.Equal(Lines("repeat", "  exit r", "until c"),
                 new RepeatStatement(N("c"), new BeginStatement(new ExitStatement(N("r")))).ToString());
             Assert.Equal(Lines("locking self do", "  exit"), new LockingStatement(new SelfValue(), new ExitStatement(), null).ToString());
             Assert.Equal(Lines("locking l := self do", "  exit"), new LockingStatement(new SelfValue(), new ExitStatement(), "l").ToString());

@@ -58,8 +58,10 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				((BeginStatement)Body).BuildStatementNoBegin(anIndent + 2, sb);
 			else
 			if (Body != null)
+			{
 				Body.BuildStatement(anIndent + 2, sb);
-			sb.AppendLine();
+				sb.AppendLine();
+			}
 			sb.Append(Spaces(anIndent));
 			sb.Append("until ");
 			sb.Append(Condition);
