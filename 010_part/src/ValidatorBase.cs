@@ -868,6 +868,11 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			rightType = rightType.GetGenInstParam(0);
 			lifted = true;
 		}
+		// A set literal beside a set takes the set's type (s + [x]), as one assigned to a set does.
+		if (right is ArrayExpression && rightType == null && leftType != null && leftType.IsSet > 0 && this.CanPassArguments(scope.ContextReference, (ArrayExpression)right, leftType, null)) {
+			((ArrayExpression)right).Type = leftType;
+			rightType = leftType;
+		}
 		if (leftType == null) {
 			return ResolveResult.None;
 		}

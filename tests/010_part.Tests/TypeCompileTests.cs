@@ -32,12 +32,13 @@ public class TypeCompileTests
     }
 
     [Fact]
-    public void ASetOfAnInterfaceEnumOrARangeHoldsTheElementsOfItsLiteral()
+    public void ASetOfAnInterfaceEnumOrARangeHoldsTheElementsOfItsLiteralsAndUnion()
     {
-        Assert.Equal("red green-out 157", ConstructorCallTests.Run(
+        Assert.Equal("red green-out green-in 157", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Small = public set of 0..31;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar s: Colors;\n    n: Small;\n    i: System.Int32;\nbegin\n" +
             "  s := [Color.Red, Color.Blue];\n  if Color.Red in s then System.Console.Write('red ');\n  if not (Color.Green in s) then System.Console.Write('green-out ');\n" +
+            "  s := s + [Color.Green];\n  if Color.Green in s then System.Console.Write('green-in ');\n" +
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
 }

@@ -44,6 +44,7 @@ namespace BranoMex.Prirara.Compiler
             aSet.Completion = 1;
             aOwner.AddCompilerGeneratedAttribute(aSet);
             aSet.Ancestor = aOwner.FValueTypeDef;
+            aSet.IsValueType = true;
             aSet.ReferenceComments = true;
             aSet.IsHelper = true;
             if ((aSet.NestedIn != null) && (aSet.NestedIn.ExtraFlags != 0))
