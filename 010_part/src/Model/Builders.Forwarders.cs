@@ -138,6 +138,15 @@ namespace BranoMex.Prirara.Compiler
     {
         /// <summary>The set's entries (the type's elements: AddElement, Elements).</summary>
         public EntryView AddEntry() { return AddElement(); }
+
+        /// <summary>The set's word field at index (AddField order): the entries, constants among the fields, are not counted.</summary>
+        public new FieldSymbol GetField(int index)
+        {
+            foreach (MemberDefinition member in DeclaredMembers)
+                if (member is FieldSymbol && !(member is EntryView) && index-- == 0)
+                    return (FieldSymbol)member;
+            return null;
+        }
         public int EntryCount { get { return Elements.Count; } }
         public EntryView GetEntry(int index) { return Elements[index]; }
 
@@ -147,8 +156,8 @@ namespace BranoMex.Prirara.Compiler
         /// <summary>1 once SetTypeEmitter started on the set (guards re-entry).</summary>
         public int Completion { get; set; }
 
-        /// <summary>The set's size in 32-bit words (the @Set constant).</summary>
-        public int USize { get; set; }
+        /// <summary>The set's size in 64-bit words (the @Set constant): its Ordinal, which IsSet answers.</summary>
+        public int USize { get { return Ordinal; } set { Ordinal = value; } }
 
         /// <summary>The set's entries share its comments; the type is a compiler-made helper.</summary>
         public bool ReferenceComments { get; set; }

@@ -44,6 +44,7 @@ namespace BranoMex.Prirara.Compiler
             aSet.Completion = 1;
             aOwner.AddCompilerGeneratedAttribute(aSet);
             aSet.Ancestor = aOwner.FValueTypeDef;
+            aSet.IsValueType = true;
             aSet.ReferenceComments = true;
             aSet.IsHelper = true;
             if ((aSet.NestedIn != null) && (aSet.NestedIn.ExtraFlags != 0))
@@ -125,7 +126,9 @@ namespace BranoMex.Prirara.Compiler
                     return false;
                 }
             }
-            else if (aSet.SetType is ForwardTypeSymbol)
+            // The element type, named (set of T) or read from Min in the interface section, can still
+            // be a forward name.
+            if (aSet.SetType is ForwardTypeSymbol)
             {
                 lType = aOwner.ResolveTypeReference(lScope, (ForwardTypeSymbol)aSet.SetType);
                 if (lType == null)
