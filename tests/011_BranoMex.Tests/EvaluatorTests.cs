@@ -70,6 +70,13 @@ namespace BranoMex.Tests
         }
 
         [Fact]
+        public void ClassTypedLocalExpandsToItsFields()
+        {
+            var fields = StoppedProgram.Children(program.Evaluate("p"), System.Guid.Empty);
+            Assert.Equal(new[] { "X=1", "Y=2", "Static members=[TPoint]" }, fields.Select(f => f.bstrName + "=" + f.bstrValue));
+        }
+
+        [Fact]
         public void ArrayExpandsToItsElements()
         {
             var elements = StoppedProgram.Children(program.Evaluate("arr"), System.Guid.Empty);
@@ -90,6 +97,24 @@ namespace BranoMex.Tests
         {
             Assert.Equal("14", program.ValueOf("Scaled(2)"));
             Assert.Equal("21", program.ValueOf("p.Scaled(i)"));
+        }
+
+        [Fact]
+        public void CallWithWrongArgumentsHasNoOverload()
+        {
+            Assert.Equal("No overload for Scaled with these parameters", program.ValueOf("Scaled(1, 2)"));
+            Assert.Equal("No overload for Scaled with these parameters", program.ValueOf("p.Scaled(p)"));
+        }
+
+        [Fact]
+        public void StringsCompareByTextAndNilOnlyWithNil()
+        {
+            Assert.Equal("true", program.ValueOf("'ab' = 'ab'"));
+            Assert.Equal("true", program.ValueOf("title = 'Corner'"));
+            Assert.Equal("true", program.ValueOf("title <> 'Corn'"));
+            Assert.Equal("false", program.ValueOf("nil = p"));
+            Assert.Equal("true", program.ValueOf("p <> nil"));
+            Assert.Equal("false", program.ValueOf("p = self"));
         }
 
         [Fact]
@@ -126,7 +151,7 @@ namespace BranoMex.Tests
             IDebugProperty2 method;
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
-            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
         }
     }
 }

@@ -37,7 +37,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				var lThisItem = this[i];
 				lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExceptStatementItem"),
 					lThisItem.Body == null ? new NilValue() : lThisItem.Body.ToValue(aServicesParameter, aServices),
-					lThisItem.Condition, 
+					lThisItem.Condition == null ? new NilValue() : lThisItem.Condition,
 					lThisItem.Name == null ? (Values.Value)new NilValue() : new DataValue(lThisItem.Name),
 					lThisItem.Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(lThisItem.Type.Fullname))));
 			}			
@@ -64,7 +64,10 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			}
 			else
 				for (int i = 0; i < this.Count; i++)
+				{
+					sb.Append(Statement.Spaces(anIndent));
 					this[i].BuildStatement(anIndent, sb);
+				}
 
 		}
 

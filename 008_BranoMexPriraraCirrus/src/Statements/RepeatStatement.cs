@@ -58,12 +58,12 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				((BeginStatement)Body).BuildStatementNoBegin(anIndent + 2, sb);
 			else
 			if (Body != null)
+			{
 				Body.BuildStatement(anIndent + 2, sb);
-			sb.AppendLine();
+				sb.AppendLine();
+			}
 			sb.Append(Spaces(anIndent));
-			// AppendLine puts a line break after "until", so the condition is printed at the start
-			// of the next line without indentation.
-			sb.AppendLine("until ");
+			sb.Append("until ");
 			sb.Append(Condition);
 		}
 
