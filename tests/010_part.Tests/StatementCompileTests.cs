@@ -28,4 +28,12 @@ public class StatementCompileTests
             "class method Program.Main;\nbegin\n  try\n    raise new System.InvalidOperationException('boom');\n  except\n" +
             "    on E: System.ArgumentException do System.Console.Write('wrong');\n    on E: System.Exception do System.Console.Write('caught ' + E.Message);\n  end;\nend;\nend."));
     }
+
+    [Fact]
+    public void AnInstanceMethodCallsAFrameworkClass()
+    {
+        Assert.Equal("hi", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    constructor;\n    method Greet;\n    class method Main;\n  end;\nimplementation\nconstructor Program;\nbegin\nend;\n" +
+            "method Program.Greet;\nbegin\n  System.Console.Write('hi');\nend;\nclass method Program.Main;\nbegin\n  new Program().Greet;\nend;\nend."));
+    }
 }
