@@ -36,4 +36,11 @@ public class StatementCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    constructor;\n    method Greet;\n    class method Main;\n  end;\nimplementation\nconstructor Program;\nbegin\nend;\n" +
             "method Program.Greet;\nbegin\n  System.Console.Write('hi');\nend;\nclass method Program.Main;\nbegin\n  new Program().Greet;\nend;\nend."));
     }
+
+    [Fact]
+    public void ACharConstantIsPassedAsAString()
+    {
+        Assert.Equal("x\ny", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  System.Console.WriteLine('x');\n  System.Console.Write(new System.Exception('y').Message);\nend;\nend."));
+    }
 }

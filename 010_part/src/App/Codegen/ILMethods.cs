@@ -325,6 +325,8 @@ namespace App.Codegen
                                 ((LiteralNode)argument.Expression).Kind = LiteralKind.NilReference;
                             }
                         }
+                        // a constant is fitted to the parameter (in place) before its type is read
+                        PrepareArgument(context, argument.ParameterType, argument.Expression);
                         TypeReference argumentType = context.Resolver.GetArgumentType(context.Scope, argument.Expression);
                         TypeReference parameterType = context.Resolver.InstantiateType(call.SelfType, call.Method.GetParameter(index).Type);
                         // A conversion node is inserted only when the argument converts to the
@@ -366,7 +368,6 @@ namespace App.Codegen
                                 }
                             }
                         }
-                        PrepareArgument(context, argument.ParameterType, argument.Expression);
                         if (!ResolveNode(context, argument.Expression, EmitMode.Value)
                             || !EmitNode(context, argument.Expression, EmitMode.Value))
                         {
