@@ -99,4 +99,29 @@ public class AspectBindingTests
         Assert.Equal(2, copied.Invoke(null, new object[] { "a" }));
         Assert.Equal("none", Assert.Throws<System.Reflection.TargetInvocationException>(() => copied.Invoke(null, new object[] { null })).InnerException.Message);
     }
+
+    // A class carrying an aspect of an aspect assembly (this one, as the importer reads it) gets it
+    // applied as the unit compiles: the interface pass gives the class a method the bodies call,
+    // the implementation pass that method's body.
+    [Fact]
+    public void AClassesAspectIsAppliedWhenTheUnitCompiles()
+    {
+        Assert.Equal("applied", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n" +
+            "  [aspect: Greet]\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  Greet;\nend;\nend.",
+            typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+    }
+}
+
+namespace AspectTests
+{
+    public sealed class GreetAttribute : System.Attribute, ITypeInterfaceDecorator, ITypeImplementationDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type) { type.AddMethod("Greet", null, true).ReplaceMethodBody(new BeginStatement()); }
+
+        public void HandleImplementation(IServices services, ITypeDefinition type)
+        {
+            ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
 }

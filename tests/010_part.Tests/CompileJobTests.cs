@@ -91,7 +91,8 @@ public class CompileJobTests
     {
         var project = new ᅂ.CompilerProject();
         project.Resolver = new ᅂ.AssemblyImporter(project);
-        project.TraceEnabled = true; // as ProjectCompiler sets it: extension methods are looked up
+        project.TraceEnabled = true; // as ProjectCompiler sets them: extension methods are looked up, aspects
+        project.Context = new ڄ.ContextInfo(); // run in the context's domain
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references) project.Resolver.LoadAssembly(reference.Location, false, null);
         Assert.True(project.AddSource("demo.pas", source));

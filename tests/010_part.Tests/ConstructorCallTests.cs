@@ -15,9 +15,9 @@ public class ConstructorCallTests
     }
 
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>
-    internal static string Run(string source)
+    internal static string Run(string source, params System.Reflection.Assembly[] references)
     {
-        ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(source);
+        ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(source, references);
         Assert.Empty(CompileJobTests.Messages(project));
         return CompileJobTests.Run(project, "Run" + (uint)source.GetHashCode());
     }

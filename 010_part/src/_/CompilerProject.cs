@@ -2472,12 +2472,14 @@ namespace ᅂ {
                     HasFatalError = true;
                 }
             }
+            ApplyAspects(true);
             for (int i = 0; i < SourceFiles.Count; i++) {
                 if (!ParseHelpers.TryParseMemberList(SourceFiles[i].RootScope))
                     HasFatalError = true;
             }
             if (!ResolveMemberSignatures())
                 HasFatalError = true;
+            ApplyAspects(false);
             if (!RewriteContracts())
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.NamespaceDocumentation> entry in ResultCache) {
@@ -2489,6 +2491,34 @@ namespace ᅂ {
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// The aspects' passes (AttributeApplier.AssociateWith): before the bodies are parsed, a
+        /// type's aspects are bound (ValidateAttributes, aspects only) and take their interface pass;
+        /// once the bodies and signatures are bound, they take their implementation pass, and the
+        /// aspects of the methods (bound with their bodies) both passes.
+        /// </summary>
+        internal void ApplyAspects(bool interfacePass) {
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
+                ڄ.ClassSymbol type = entry.Value as ڄ.ClassSymbol;
+                if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular)
+                    continue;
+                if (interfacePass && !ValidateAttributes(type.CustomAttributes, ScopeContext.Resolve(this, type, null), type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, true))
+                    HasFatalError = true;
+                AssociateAspects(type.CustomAttributes, type, interfacePass);
+                for (int i = 0; !interfacePass && i < type.MethodCount; i++) {
+                    AssociateAspects(type.GetMethod(i).CustomAttributes, type.GetMethod(i), true);
+                    AssociateAspects(type.GetMethod(i).CustomAttributes, type.GetMethod(i), false);
+                }
+            }
+        }
+
+        private static void AssociateAspects(ڄ.AttributeList attributes, CodeModel.ModelElement member, bool interfacePass) {
+            if (attributes != null)
+                foreach (ڄ.AspectDeclaration aspect in attributes.Aspects)
+                    if (aspect.Aspect != null)
+                        aspect.Aspect.AssociateWith(member, interfacePass);
         }
 
         protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.SymbolOwner member) {
@@ -2611,7 +2641,7 @@ namespace ᅂ {
                         ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.TypeKind.Regular && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == ڄ.TypeKind.Regular && attributeType.Session != null && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
