@@ -2495,21 +2495,26 @@ namespace ᅂ {
 
         /// <summary>
         /// The aspects' passes (AttributeApplier.AssociateWith): before the bodies are parsed, a
-        /// type's aspects are bound (ValidateAttributes, aspects only) and take their interface pass;
-        /// once the bodies and signatures are bound, they take their implementation pass, and the
-        /// aspects of the methods (bound with their bodies) both passes.
+        /// type's and its methods' aspects are bound (ValidateAttributes, aspects only) and take
+        /// their interface pass; once the bodies and signatures are bound, their implementation pass.
         /// </summary>
         internal void ApplyAspects(bool interfacePass) {
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
                 ڄ.ClassSymbol type = entry.Value as ڄ.ClassSymbol;
                 if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular)
                     continue;
-                if (interfacePass && !ValidateAttributes(type.CustomAttributes, ScopeContext.Resolve(this, type, null), type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, true))
+                ScopeContext scope = ScopeContext.Resolve(this, type, null);
+                if (interfacePass && !ValidateAttributes(type.CustomAttributes, scope, type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, true))
                     HasFatalError = true;
                 AssociateAspects(type.CustomAttributes, type, interfacePass);
-                for (int i = 0; !interfacePass && i < type.MethodCount; i++) {
-                    AssociateAspects(type.GetMethod(i).CustomAttributes, type.GetMethod(i), true);
-                    AssociateAspects(type.GetMethod(i).CustomAttributes, type.GetMethod(i), false);
+                for (int i = 0; i < type.MethodCount; i++) {
+                    ڄ.MethodDefinition method = type.GetMethod(i);
+                    if (interfacePass && !ValidateAttributes(method.CustomAttributes, scope, System.AttributeTargets.Method, method, true))
+                        HasFatalError = true;
+                    // an aspect written at the implementation is bound with the body: both passes now
+                    if (!interfacePass)
+                        AssociateAspects(method.CustomAttributes, method, true);
+                    AssociateAspects(method.CustomAttributes, method, interfacePass);
                 }
             }
         }
