@@ -14,6 +14,13 @@ public class ConstructorCallTests
             "  System.Console.WriteLine(c.fName + ', ' + e.Message);\nend;\nend."));
     }
 
+    [Fact]
+    public void NewMakesAnObjectOfAClassThatDeclaresNoConstructor()
+    {
+        Assert.Equal("Demo.Box", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
+    }
+
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>
     internal static string Run(string source, params System.Reflection.Assembly[] references)
     {

@@ -2471,6 +2471,9 @@ namespace ᅂ {
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
+                // a class that declares no constructor has the parameterless one (calling the inherited one) before the bodies use it
+                else if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
+                    ((ڄ.ClassSymbol)type).ᕼ(0);
             }
             ApplyAspects(true);
             for (int i = 0; i < SourceFiles.Count; i++) {

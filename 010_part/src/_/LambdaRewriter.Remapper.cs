@@ -62,6 +62,7 @@ namespace ᅂ
 			CompilerProject project = (CompilerProject)type.Resolver;
 			MethodDefinition constructor = CompilerProject.CreateMethod(type, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
 			constructor.Body = new ScopeBlock2(null);
+			constructor.Body.Position.CopyFrom(type.Position); // where a missing inherited constructor is reported
 			ExpressionVerifier.CheckObjectCreation(project, (BlockNode2)constructor.Body, type, constructor);
 			constructor.ᛒ = true;
 			return constructor;
