@@ -13,6 +13,16 @@ public class GenericCompileTests
             "  l.Add(5);\n  l.Add(6);\n  System.Console.Write(Total(l));\nend;\nend."));
     }
 
+    // l[i] is the imported type's default property (List`1's [DefaultMember] Item), read and written.
+    [Fact]
+    public void AnImportedTypesDefaultIndexerIsReadAndWritten()
+    {
+        Assert.Equal("8", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
+            "  l[1] := l[1] + 1;\n  System.Console.Write(l[1]);\nend;\nend."));
+    }
+
     // Default's type is Comparer<Int32>, and the abstract Compare is dispatched on it.
     [Fact]
     public void AStaticMemberOfAGenericInstanceHasTheInstancesTypes()

@@ -100,6 +100,15 @@ namespace Metadata
             }
         }
 
+        /// <summary>The indexed property [DefaultMember] names (List`1's Item), which x[i] reads; null for none.</summary>
+        public override string GetDefaultPropertyName()
+        {
+            if (definition != null)
+                foreach (Cecil.CustomAttribute attribute in definition.CustomAttributes)
+                    if (IsNamed(attribute.AttributeType, "System.Reflection.DefaultMemberAttribute")) return attribute.ConstructorArguments[0].Value as string;
+            return base.GetDefaultPropertyName();
+        }
+
         public override AccessLevel NestedAccess
         {
             get
