@@ -1099,6 +1099,11 @@ internal static class DeclarationParser
         {
             return false;
         }
+        // An async method's bound body and locals move to a method its stub queues on the thread pool.
+        if (method.IsAsync && !MemberBuilder.BuildAsyncStateMachine(context.Host, method.DeclaringClass, method))
+        {
+            context.Host.HasFatalError = true;
+        }
         return MemberBuilder.ResolveAttributeArguments(context.Host, methodContext, method.DeclaringClass, method) || true;
     }
 
@@ -1970,6 +1975,12 @@ internal static class DeclarationParser
             for (int i = 0; i < declared.MethodCount; i++)
             {
                 ResolveDeclaredSignature(context, declared.GetMethod(i));
+                // An iterator's declaration becomes its enumerator's MoveNext, which its body goes
+                // onto (Implementation), and a new method with its signature builds the enumerator.
+                if (declared.GetMethod(i).ClosureClass != null)
+                {
+                    IteratorRewriter.RewriteIterator(context.Host, declared, declared.GetMethod(i));
+                }
             }
             for (int i = 0; i < declared.FieldCount; i++)
             {

@@ -73,6 +73,9 @@ namespace ڄ
         /// <summary>The class an iterator or a method with captured variables is rewritten into; null for any other method.</summary>
         public ClassSymbol ClosureClass { get; set; }
 
+        /// <summary>Declared async: its body runs on the thread pool (MemberBuilder.BuildAsyncStateMachine).</summary>
+        public bool IsAsync { get; set; }
+
         /// <summary>Declared virtual (the iterator class's generated interface implementations are).</summary>
         public bool Virtual { get; set; }
 

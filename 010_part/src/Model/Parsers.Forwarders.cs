@@ -186,13 +186,27 @@ namespace ڄ
     {
         private readonly System.Collections.Generic.List<global::YieldStatement> yieldStatements = new System.Collections.Generic.List<global::YieldStatement>();
 
-        public IteratorInfo(MethodDefinition owner)
+        private readonly MethodDefinition method;
+
+        public IteratorInfo(MethodDefinition method)
         {
-            Owner = owner;
+            this.method = method;
         }
 
-        /// <summary>The iterator method; its Signature's ElementType is what each yield gives.</summary>
-        public MethodDefinition Owner { get; private set; }
+        /// <summary>
+        /// The iterator method as declared: once rewritten, the one of the enumerator's outer class
+        /// whose IteratorBody is this MoveNext. Its Signature's ElementType is what each yield gives.
+        /// </summary>
+        public MethodDefinition Owner
+        {
+            get
+            {
+                ClassSymbol outer = method.ClosureClass.NestedIn as ClassSymbol;
+                for (int i = 0; outer != null && i < outer.MethodCount; i++)
+                    if (outer.GetMethod(i).IteratorBody == method) return outer.GetMethod(i);
+                return method;
+            }
+        }
 
         public System.Collections.Generic.List<global::YieldStatement> YieldStatements { get { return yieldStatements; } }
     }

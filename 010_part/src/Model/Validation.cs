@@ -105,7 +105,17 @@ namespace ڄ
 
         public string ContextName { get { return DeclaringType == null ? Name : DeclaringType.FullName + "." + Name; } }
         public bool IsExternal { get { return IsExternalMethod; } set { IsExternalMethod = value; } }
-        public ClassSymbol Scope { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
+        /// <summary>The class that declares the method; set, the method moves into it (an iterator's declaration into its enumerator as MoveNext).</summary>
+        public ClassSymbol Scope
+        {
+            get { return DeclaringType as ClassSymbol; }
+            set
+            {
+                if (Scope != null) Scope.RemoveMethod(this);
+                DeclaringType = value;
+                value.AddMember(this);
+            }
+        }
         public bool IsGenericContext { get { return GenericParameterCount > 0; } }
 
         public TypeReference GetGenericArgument(int index)

@@ -178,6 +178,7 @@ namespace Scanning
       { "FINAL", TokenKind.Final },
       { "IMPLEMENTS", TokenKind.Implements },
       { "IMPLIES", TokenKind.Implies },
+      { "ITERATOR", TokenKind.Iterator },
       { "LET", TokenKind.Let },
       { "LOCKED", TokenKind.Locked },
       { "OLD", TokenKind.Old },

@@ -41,7 +41,9 @@ namespace ᅂ
             if (type.Kind == TypeKind.GenericInstance)
             {
                 GenericInstance instance = (GenericInstance)type;
-                bool bound = Ⱚ(project, scope, instance.GenericType);
+                // A sequence of T in an interface section is only registered there (ParserType): its
+                // forward arguments are resolved here, as BindSequence does in an implementation.
+                bool bound = BindWrapped(project, scope, instance) && Ⱚ(project, scope, instance.GenericType);
                 for (int i = 0; i < instance.TypeArguments.Count; i++)
                     bound &= Ⱚ(project, scope, instance.TypeArguments[i]);
                 return bound;

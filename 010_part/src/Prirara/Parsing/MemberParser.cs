@@ -467,7 +467,7 @@ namespace ᅂ
 
         /// <summary>
         /// Reads the directives after a routine's signature, each ended by ";": virtual, override,
-        /// abstract, final/sealed, static, reintroduce, empty. The first token that is none of
+        /// abstract, final/sealed, static, reintroduce, empty, iterator, async. The first token that is none of
         /// them is left for the caller. False after a missing ";" (reported).
         /// </summary>
         private static bool ParseDirectives(ScopeContext context, MethodDefinition method)
@@ -495,6 +495,14 @@ namespace ᅂ
                         break;
                     case TokenKind.Reintroduce:
                     case TokenKind.Empty:
+                        break;
+                    // An iterator's enumerator class, which IteratorRewriter.RewriteIterator builds
+                    // once the signature is bound (the method's Iterator while its body is read).
+                    case TokenKind.Iterator:
+                        method.ClosureClass = new ClassSymbol(context.Unit, context.Host);
+                        break;
+                    case TokenKind.Async:
+                        method.IsAsync = true;
                         break;
                     default:
                         return true;

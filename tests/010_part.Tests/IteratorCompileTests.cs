@@ -1,0 +1,38 @@
+using Xunit;
+
+/// <summary>Issue 27, item 9: a method declared iterator (its yields bind in its enumerator's MoveNext) and one declared async (run on the thread pool).</summary>
+public class IteratorCompileTests
+{
+    private const string Head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n";
+
+    [Fact]
+    public void AnIteratorsBodyGoesIntoItsEnumeratorsMoveNextAndYieldOutsideOneIsReported()
+    {
+        ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    yield i * i;\nend;\n" +
+            "class method Program.Main;\nbegin\nend;\nend.");
+        Assert.Empty(CompileJobTests.Messages(project));
+        var program = (ڄ.ClassSymbol)project.FindTypeByName("DEMO.PROGRAM");
+        ڄ.MethodDefinition squares = null;
+        for (int i = 0; i < program.MethodCount; i++)
+            if (program.GetMethod(i).Name == "Squares") squares = program.GetMethod(i);
+        ڄ.MethodDefinition moveNext = squares.IteratorBody;
+        Assert.Equal("MoveNext", moveNext.Name);
+        Assert.Contains(moveNext.DeclaringType, program.NestedTypes);
+        Assert.Same(squares, moveNext.Iterator.Owner);
+        Assert.Single(moveNext.Iterator.YieldStatements);
+        Assert.Contains("demo.pas(11) : msgStringError : (PE200) ecArrayExpected", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
+    }
+
+    [Fact]
+    public void AnAsyncMethodRunsOnTheThreadPoolAndOneWithAResultIsReported()
+    {
+        Assert.Equal("42", ConstructorCallTests.Run(Head + "    class method Work(n: Int32); async;\n    class var Done: Int32;\n  end;\nimplementation\n" +
+            "class method Program.Work(n: Int32);\nvar k: Int32;\nbegin\n  k := n * 2;\n  Done := k;\nend;\n" +
+            "class method Program.Main;\nvar t: Int32;\nbegin\n  Work(21);\n  t := 0;\n  while (Done = 0) and (t < 500) do begin\n    System.Threading.Thread.Sleep(10);\n    t := t + 1;\n  end;\n" +
+            "  System.Console.Write(Done);\nend;\nend."));
+        Assert.Equal(new[] { "demo.pas(7) : msgStringError : (PE106) ecAsyncMethodCannotHaveResult" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "    class method Work: Int32; async;\n  end;\nimplementation\nclass method Program.Work: Int32;\nbegin\n  result := 1;\nend;\nclass method Program.Main;\nbegin\nend;\nend.")));
+    }
+}
