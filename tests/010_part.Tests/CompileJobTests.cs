@@ -90,6 +90,7 @@ public class CompileJobTests
     internal static ᅂ.CompilerProject CompileBehindChecks(string source)
     {
         var project = new ᅂ.CompilerProject();
+        project.TraceEnabled = true; // as ProjectCompiler sets it: the unit's extension-method index
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         Assert.True(project.AddSource("demo.pas", source));

@@ -6,7 +6,7 @@ public class IteratorCompileTests
     private const string Head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n";
 
     [Fact]
-    public void AnIteratorsBodyGoesIntoItsEnumeratorsMoveNextAndYieldOutsideOneIsReported()
+    public void AnIteratorsBodyGoesIntoItsEnumeratorsMoveNextWhichRunsAndYieldOutsideOneIsReported()
     {
         ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
             "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    yield i * i;\nend;\n" +
@@ -21,6 +21,10 @@ public class IteratorCompileTests
         Assert.Contains(moveNext.DeclaringType, program.NestedTypes);
         Assert.Same(squares, moveNext.Iterator.Owner);
         Assert.Single(moveNext.Iterator.YieldStatements);
+        // The enumerator is emitted with its interfaces' methods (IEnumerator<Int32>.Current, ...) and for each runs its MoveNext.
+        Assert.Equal("123", ConstructorCallTests.Run(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    System.Console.Write(i);\nend;\n" +
+            "class method Program.Main;\nvar x: Int32;\nbegin\n  for each x in Squares(3) do\n    System.Console.Write(x);\nend;\nend."));
         Assert.Contains("demo.pas(11) : msgStringError : (PE200) ecArrayExpected", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
             "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
     }

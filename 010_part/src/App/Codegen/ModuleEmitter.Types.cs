@@ -137,12 +137,13 @@ namespace App.Codegen
                 if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
                     hasConstructor = true;
             }
-            // An implements clause (an interface method implemented by a method of another name) is a method override entry.
+            // An implements clause (an interface method implemented by a method of another name) is a method override entry;
+            // a method of a generic interface is referenced on the instance the entry names (ValueType: IEnumerator<Int32>).
             foreach (Prirara.Compiler.ConstantExpression entry in type.ImplementsEntries)
             {
                 MethodDefinition body = entry.Owner as MethodDefinition;
                 if (body != null && body.Payload != null && entry.Container != null)
-                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.Container));
+                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.ValueType as GenericInstance, entry.Container));
             }
             for (int i = 0; i < type.PropertyCount; i++)
             {
