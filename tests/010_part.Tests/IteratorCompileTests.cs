@@ -25,7 +25,7 @@ public class IteratorCompileTests
         Assert.Equal("123", ConstructorCallTests.Run(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
             "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    System.Console.Write(i);\nend;\n" +
             "class method Program.Main;\nvar x: Int32;\nbegin\n  for each x in Squares(3) do\n    System.Console.Write(x);\nend;\nend."));
-        Assert.Contains("demo.pas(11) : msgStringError : (PE200) ecArrayExpected", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+        Assert.Contains("demo.pas(11) : msgStringError : (PE197) ecYieldOnlyWorksInIteratorMethod", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
             "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
     }
 

@@ -390,7 +390,6 @@ public enum OpCode : int {
   Value169 = 169,
   Value183 = 183,
   Value195 = 195,
-  Value200 = 200,
   Value212 = 212,
   Value229 = 229,
   Value244 = 244,

@@ -1166,7 +1166,7 @@ namespace ᅂ
             else if (((MethodDefinition)context.Member).Iterator == null)
             {
                 context.Host.HasErrors = true;
-                context.Host.ReportError(context.Source, OpCode.Value200, "");
+                context.Host.ReportError(context.Source, OpCode.YieldOnlyWorksInIteratorMethod, "");
             }
             else
             {
