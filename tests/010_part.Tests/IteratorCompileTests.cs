@@ -21,10 +21,13 @@ public class IteratorCompileTests
         Assert.Contains(moveNext.DeclaringType, program.NestedTypes);
         Assert.Same(squares, moveNext.Iterator.Owner);
         Assert.Single(moveNext.Iterator.YieldStatements);
-        // The enumerator is emitted with its interfaces' methods (IEnumerator<Int32>.Current, ...) and for each runs its MoveNext.
-        Assert.Equal("123", ConstructorCallTests.Run(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
-            "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    System.Console.Write(i);\nend;\n" +
-            "class method Program.Main;\nvar x: Int32;\nbegin\n  for each x in Squares(3) do\n    System.Console.Write(x);\nend;\nend."));
+        // for each (its variable x found in its body) runs MoveNext, which resumes after the yield it stopped at (a loop's counter and bound kept in fields).
+        Assert.Equal("1 4 9 16 ; 10 20 ; ", ConstructorCallTests.Run(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n" +
+            "    class method Two: sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    yield i * i;\nend;\n" +
+            "class method Program.Two: sequence of Int32;\nbegin\n  yield 10;\n  yield 20;\nend;\n" +
+            "class method Program.Main;\nbegin\n  for each x in Squares(4) do\n    System.Console.Write(x.ToString + ' ');\n" +
+            "  System.Console.Write('; ');\n  for each x in Two do\n    System.Console.Write(x.ToString + ' ');\n  System.Console.Write('; ');\nend;\nend."));
         Assert.Contains("demo.pas(11) : msgStringError : (PE197) ecYieldOnlyWorksInIteratorMethod", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
             "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
     }

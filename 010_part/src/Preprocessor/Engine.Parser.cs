@@ -67,7 +67,8 @@ namespace ڄ
             }
         }
 
-        public string TokenName { get { return Text; } }
+        /// <summary>The name a loop, with, on or index variable is registered under: its lookup key, which ResolveCandidate compares with UpperText.</summary>
+        public string TokenName { get { return Key; } }
         public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>

@@ -1201,8 +1201,8 @@ namespace App.Codegen
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
     /// with, using and locking, try with its except (and where filters) and finally parts, exit,
-    /// raise, break, continue, goto and labels. yield is reported as an internal error (S + its
-    /// kind).
+    /// raise, break, continue, goto and labels, and an iterator's yield (a resume point of its
+    /// MoveNext). A statement it cannot emit is reported as an internal error (S + its kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1385,10 +1385,63 @@ namespace App.Codegen
                         context.Builder.EmitBranch(context.TryDepth > context.LoopTryDepth ? ScopeKind.Leave : ScopeKind.Always, target);
                         return true;
                     }
+                case CodeModel.NodeKind2.Yield:
+                    {
+                        // yield: its value becomes Current, @State its number (where MoveNext resumes), and MoveNext returns true
+                        var iterator = context.Scope.ClosureClass == null ? null : context.Scope.Iterator;
+                        var number = iterator == null ? -1 : iterator.YieldStatements.IndexOf((YieldStatement)statement) + 1;
+                        if (number <= 0 || context.TryDepth > 0)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            return false;
+                        }
+                        if (!CodeGenerator.EmitImplicitConversion(context, ((YieldStatement)statement).Value, context.Scope.ClosureClass.Current)
+                            || !CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), number), StateField(context.Scope))
+                            || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
+                            return false;
+                        context.Builder.SetCodeGen(context.GetLabel(statement));
+                        return true;
+                    }
                 default:
                     context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
                     return false;
             }
+        }
+
+        private static ParamRefNode StateField(MethodDefinition moveNext)
+        {
+            return new ParamRefNode(moveNext.ClosureClass.GetVar((TypeFindMethodsMask)2, "@STATE"), new NullExpression());
+        }
+
+        /// <summary>An iterator's MoveNext begins by going on after the yield its @State names (0: from the start).</summary>
+        internal static Boolean EmitResumePoints(EmitContext context, MethodDefinition method)
+        {
+            var yields = method.ClosureClass == null ? null : method.Iterator.YieldStatements;
+            for (var i = 0; yields != null && i < yields.Count; i++)
+            {
+                var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(method), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), i + 1), OperatorKind.Equal, false);
+                if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                    return false;
+                context.HasBranches = true;
+                context.Builder.EmitBranch(ScopeKind.IfTrue, context.GetLabel(yields[i]));
+                context.AdjustStack(-1);
+            }
+            return true;
+        }
+
+        /// <summary>A temporary of an iterator's MoveNext that yields: a field of its enumerator, so it outlives a yield; null elsewhere.</summary>
+        private static ExpressionNode HoistedTemp(EmitContext context, TypeReference type)
+        {
+            var method = context.Scope;
+            if (method.ClosureClass == null || method.Iterator.YieldStatements.Count == 0)
+                return null;
+            var variable = new AttributeSpec();
+            variable.SetName("@temp", "@TEMP");
+            variable.VariableType = type;
+            ᅂ.IteratorRewriter.AddHoistedField((ᅂ.CompilerProject)context.Resolver, method, variable);
+            var field = method.ClosureClass.GetField(method.ClosureClass.FieldCount - 1);
+            context.Module.DefineField((ITypeBuilder)method.ClosureClass.Payload, field);
+            return new ParamRefNode(field, new NullExpression());
         }
 
         /// <summary>The condition's value and a jump to falseLabel when it is false.</summary>
@@ -1428,7 +1481,7 @@ namespace App.Codegen
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
                 return false;
             var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
-            var last = new ConstantHandle(context.Scope.AllocateTemp(counterType));
+            var last = HoistedTemp(context, counterType) ?? new ConstantHandle(context.Scope.AllocateTemp(counterType));
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Left, last))
                 return false;
             var top = context.Builder.GetCodeGen();
@@ -1445,7 +1498,8 @@ namespace App.Codegen
                 return false;
             context.Builder.EmitBranch(ScopeKind.Always, top);
             context.Builder.SetCodeGen(end);
-            context.Scope.ReleaseTemp(last.LocalIndex);
+            if (last is ConstantHandle)
+                context.Scope.ReleaseTemp(((ConstantHandle)last).LocalIndex);
             return true;
         }
 

@@ -123,11 +123,7 @@ namespace App.Codegen
                     field.Payload = constant;
                     continue;
                 }
-                IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
-                fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
-                fieldBuilder.SetVisibility(field.Visibility);
-                fieldBuilder.SetInitOnly(field.IsInitOnly);
-                field.Payload = fieldBuilder;
+                this.DefineField(builder, field);
             }
             bool hasConstructor = false;
             for (int i = 0; i < type.MethodCount; i++)
@@ -277,6 +273,15 @@ namespace App.Codegen
             builder.SetKindConstraints(parameter.HasIsReferenceConstraint, parameter.HasIsValueTypeConstraint, parameter.EmptyPublicCtors);
         }
 
+        internal void DefineField(ITypeBuilder builder, FieldSymbol field)
+        {
+            IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
+            fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
+            fieldBuilder.SetVisibility(field.Visibility);
+            fieldBuilder.SetInitOnly(field.IsInitOnly);
+            field.Payload = fieldBuilder;
+        }
+
         /// <summary>
         /// A method's body: its statements, then a return of Result (a local of its own for a
         /// function), then its locals (the temporaries the statements took among them) and max stack.
@@ -297,7 +302,7 @@ namespace App.Codegen
             builder.BeginCode(context);
             // exit jumps to the body's end (a leave out of a try block), where Result is returned
             context.ExitLabel = builder.GetCodeGen();
-            if (!ㅐ.EmitStatement(context, method.Body))
+            if (!ㅐ.EmitResumePoints(context, method) || !ㅐ.EmitStatement(context, method.Body))
                 return false;
             builder.SetCodeGen(context.ExitLabel);
             context.ExitLabel = null;
