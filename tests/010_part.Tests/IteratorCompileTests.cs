@@ -33,6 +33,16 @@ public class IteratorCompileTests
     }
 
     [Fact]
+    public void AnIteratorStaysEndedAfterMoveNextReturnedFalse()
+    {
+        // The end leaves @State -1: MoveNext again returns false without running the body again.
+        Assert.Equal("start . . end False", ConstructorCallTests.Run(Head + "    class method Two: sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Two: sequence of Int32;\nbegin\n  System.Console.Write('start ');\n  yield 10;\n  yield 20;\n  System.Console.Write('end ');\nend;\n" +
+            "class method Program.Main;\nvar e: System.Collections.IEnumerator;\nbegin\n  e := Two.GetEnumerator;\n" +
+            "  while e.MoveNext do\n    System.Console.Write('. ');\n  System.Console.Write(e.MoveNext);\nend;\nend."));
+    }
+
+    [Fact]
     public void AnAsyncMethodRunsOnTheThreadPoolAndOneWithAResultIsReported()
     {
         Assert.Equal("42", ConstructorCallTests.Run(Head + "    class method Work(n: Int32); async;\n    class var Done: Int32;\n  end;\nimplementation\n" +

@@ -1396,11 +1396,11 @@ namespace App.Codegen
                             return false;
                         }
                         if (!CodeGenerator.EmitImplicitConversion(context, ((YieldStatement)statement).Value, context.Scope.ClosureClass.Current)
-                            || !CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), number), StateField(context.Scope))
+                            || !SetState(context, number)
                             || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
                             return false;
                         context.Builder.SetCodeGen(context.GetLabel(statement));
-                        return true;
+                        return SetState(context, -1);
                     }
                 default:
                     context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
@@ -1413,20 +1413,29 @@ namespace App.Codegen
             return new ParamRefNode(moveNext.ClosureClass.GetVar((TypeFindMethodsMask)2, "@STATE"), new NullExpression());
         }
 
-        /// <summary>An iterator's MoveNext begins by going on after the yield its @State names (0: from the start).</summary>
+        /// <summary>@State := state (-1: running or ended, which GetEnumerator, testing for 0, does not hand out again).</summary>
+        private static Boolean SetState(EmitContext context, int state)
+        {
+            return CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
+        }
+
+        /// <summary>
+        /// An iterator's MoveNext begins by going on after the yield its @State names, or by
+        /// returning false when it is -1 (ended); from 0 (the start) it sets -1 and runs the body.
+        /// </summary>
         internal static Boolean EmitResumePoints(EmitContext context, MethodDefinition method)
         {
             var yields = method.ClosureClass == null ? null : method.Iterator.YieldStatements;
-            for (var i = 0; yields != null && i < yields.Count; i++)
+            for (var i = 0; yields != null && i <= yields.Count; i++)
             {
-                var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(method), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), i + 1), OperatorKind.Equal, false);
+                var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(method), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), i < yields.Count ? i + 1 : -1), OperatorKind.Equal, false);
                 if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
                     return false;
                 context.HasBranches = true;
-                context.Builder.EmitBranch(ScopeKind.IfTrue, context.GetLabel(yields[i]));
+                context.Builder.EmitBranch(ScopeKind.IfTrue, i < yields.Count ? context.GetLabel(yields[i]) : context.ExitLabel);
                 context.AdjustStack(-1);
             }
-            return true;
+            return yields == null || SetState(context, -1);
         }
 
         /// <summary>A temporary of an iterator's MoveNext that yields: a field of its enumerator, so it outlives a yield; null elsewhere.</summary>
