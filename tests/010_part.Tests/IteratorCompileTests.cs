@@ -33,13 +33,20 @@ public class IteratorCompileTests
     }
 
     [Fact]
-    public void AnIteratorStaysEndedAfterMoveNextReturnedFalse()
+    public void AnIteratorStaysEndedAndTheTemporariesOfItsStatementsOutliveAYield()
     {
         // The end leaves @State -1: MoveNext again returns false without running the body again.
-        Assert.Equal("start . . end False", ConstructorCallTests.Run(Head + "    class method Two: sequence of Int32; iterator;\n  end;\nimplementation\n" +
+        // A for each's enumerator and variable, a with's value and a block's var are fields of the enumerator, as its locals are.
+        Assert.Equal("start . . end False; ab ab! cd cd! 5 10 12 13 ", ConstructorCallTests.Run(Head + "    class method Two: sequence of Int32; iterator;\n" +
+            "    class method Items(n: Int32): sequence of String; iterator;\n  end;\nimplementation\n" +
             "class method Program.Two: sequence of Int32;\nbegin\n  System.Console.Write('start ');\n  yield 10;\n  yield 20;\n  System.Console.Write('end ');\nend;\n" +
+            "class method Program.Items(n: Int32): sequence of String;\nvar l: System.Collections.ArrayList;\nbegin\n  l := new System.Collections.ArrayList;\n" +
+            "  l.Add('ab');\n  l.Add('cd');\n  for each s: String in l do begin\n    yield s;\n    yield s + '!';\n  end;\n" +
+            "  with w := n + 1 do begin\n    yield w.ToString;\n    yield (w * 2).ToString;\n  end;\n" +
+            "  begin\n    var k := n * 3;\n    yield k.ToString;\n    yield (k + 1).ToString;\n  end;\nend;\n" +
             "class method Program.Main;\nvar e: System.Collections.IEnumerator;\nbegin\n  e := Two.GetEnumerator;\n" +
-            "  while e.MoveNext do\n    System.Console.Write('. ');\n  System.Console.Write(e.MoveNext);\nend;\nend."));
+            "  while e.MoveNext do\n    System.Console.Write('. ');\n  System.Console.Write(e.MoveNext);\n  System.Console.Write('; ');\n" +
+            "  for each x in Items(4) do\n    System.Console.Write(x + ' ');\nend;\nend."));
     }
 
     [Fact]

@@ -1221,7 +1221,7 @@ namespace App.Codegen
                     return true;
                 case CodeModel.NodeKind2.Block:
                     {
-                        // The locals the block declares (var x := v) get a local of the method each
+                        // The locals the block declares (var x := v) get a temporary each (Temp)
                         // for the block's statements: a use of one reads its item's Value, which
                         // held the initializer (the block's assignment of it stays).
                         var block = (BlockNode2)statement;
@@ -1233,7 +1233,7 @@ namespace App.Codegen
                             if (item == null)
                                 continue;
                             initializers[i] = item.Value;
-                            item.Value = new ConstantHandle(context.Scope.AllocateTemp(locals[i].DeclaredType ?? item.Type));
+                            item.Value = Temp(context, locals[i].DeclaredType ?? item.Type);
                         }
                         var result = true;
                         for (var i = 0; i < block.Count; i++) // each statement's mistakes are reported
@@ -1243,7 +1243,7 @@ namespace App.Codegen
                             var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
                             if (item != null)
                             {
-                                context.Scope.ReleaseTemp(((ConstantHandle)item.Value).LocalIndex);
+                                ReleaseTemp(context, item.Value);
                                 item.Value = initializers[i];
                             }
                         }
@@ -1453,6 +1453,18 @@ namespace App.Codegen
             return new ParamRefNode(field, new NullExpression());
         }
 
+        /// <summary>A temporary of the statement emitter: a local, or HoistedTemp's field in an iterator that yields.</summary>
+        private static ExpressionNode Temp(EmitContext context, TypeReference type)
+        {
+            return HoistedTemp(context, type) ?? new ConstantHandle(context.Scope.AllocateTemp(type));
+        }
+
+        private static void ReleaseTemp(EmitContext context, ExpressionNode temp)
+        {
+            if (temp is ConstantHandle)
+                context.Scope.ReleaseTemp(((ConstantHandle)temp).LocalIndex);
+        }
+
         /// <summary>The condition's value and a jump to falseLabel when it is false.</summary>
         private static Boolean EmitCondition(EmitContext context, ExpressionNode condition, object falseLabel)
         {
@@ -1490,7 +1502,7 @@ namespace App.Codegen
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
                 return false;
             var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
-            var last = HoistedTemp(context, counterType) ?? new ConstantHandle(context.Scope.AllocateTemp(counterType));
+            var last = Temp(context, counterType);
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Left, last))
                 return false;
             var top = context.Builder.GetCodeGen();
@@ -1507,8 +1519,7 @@ namespace App.Codegen
                 return false;
             context.Builder.EmitBranch(ScopeKind.Always, top);
             context.Builder.SetCodeGen(end);
-            if (last is ConstantHandle)
-                context.Scope.ReleaseTemp(((ConstantHandle)last).LocalIndex);
+            ReleaseTemp(context, last);
             return true;
         }
 
@@ -1697,28 +1708,26 @@ namespace App.Codegen
         private static Boolean EmitWith(EmitContext context, StatementBlock node)
         {
             var values = new ExpressionNode[node.Count];
-            var temps = new int[node.Count];
+            var temps = new ExpressionNode[node.Count];
             var result = true;
             for (var i = 0; result && i < node.Count; i++)
             {
                 var item = node[i];
                 values[i] = item.Value;
-                temps[i] = -1;
                 if (item.Value == null)
                     continue;
                 if (item.MethodKind == MethodKind.ᐒ)
                 {
-                    temps[i] = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE"));
+                    temps[i] = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE")));
                     result = CodeGenerator.EmitNode(context, item.Value, EmitMode.get_or_address);
-                    item.Value = new ConstantHandle(temps[i]);
+                    item.Value = temps[i];
                     result = result && CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_indirect);
                 }
                 else
                 {
-                    temps[i] = context.Scope.AllocateTemp(item.Type);
-                    var local = new ConstantHandle(temps[i]);
-                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, local);
-                    item.Value = local;
+                    temps[i] = Temp(context, item.Type);
+                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, temps[i]);
+                    item.Value = temps[i];
                 }
             }
             if (result)
@@ -1740,7 +1749,7 @@ namespace App.Codegen
             for (var i = 0; i < node.Count; i++)
             {
                 node[i].Value = values[i];
-                context.Scope.ReleaseTemp(temps[i]);
+                ReleaseTemp(context, temps[i]);
             }
             return result;
         }
@@ -1804,28 +1813,29 @@ namespace App.Codegen
                 return false;
             }
             var currentType = context.Resolver.InstantiateType(enumeratorType, current.Result.Type);
-            var enumerator = context.Scope.AllocateTemp(enumeratorType);
+            var enumerator = Temp(context, enumeratorType);
+            Func<bool> load = () => CodeGenerator.EmitNode(context, enumerator, enumeratorType.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
             var source = -1;
             if (sourceType.IsValueType)
             {
                 source = context.Scope.AllocateTemp(sourceType);
-                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)))
+                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)) || !CodeGenerator.PrepareNode(context, enumerator, EmitMode.set_value))
                     return false;
                 context.Builder.EmitLoadLocal(source, true);
                 context.AdjustStack(1);
             }
-            else if (!CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
+            else if (!CodeGenerator.PrepareNode(context, enumerator, EmitMode.set_value) || !CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
                 return false;
             EmitInstanceCall(context, sourceType, getEnumerator, false);
-            context.Builder.EmitLdcI4(enumerator);
-            context.AdjustStack(-1);
+            if (!CodeGenerator.EmitNode(context, enumerator, EmitMode.set_value))
+                return false;
             var itemValue = item.Value;
             if (item.Value == null)
-                item.Value = new ConstantHandle(context.Scope.AllocateTemp(item.Type));
+                item.Value = Temp(context, item.Type);
             var index = loop.Alternative == null ? null : loop.Tail;
             var indexValue = index == null ? null : index.Value;
             if (index != null && index.Value == null)
-                index.Value = new ConstantHandle(context.Scope.AllocateTemp(index.Type));
+                index.Value = Temp(context, index.Type);
             if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
                 return false;
 
@@ -1836,13 +1846,14 @@ namespace App.Codegen
                 var end = context.Builder.GetCodeGen();
                 context.HasBranches = true;
                 context.Builder.SetCodeGen(top);
-                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
-                context.AdjustStack(1);
+                if (!load())
+                    return false;
                 EmitInstanceCall(context, enumeratorType, moveNext, true);
                 context.Builder.EmitBranch(ScopeKind.IfFalse, end);
                 context.AdjustStack(-1);
-                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
-                context.AdjustStack(1);
+                // the store into the variable (a field of the enumerator, in an iterator) takes its receiver first
+                if (!loop.IsNegated && !CodeGenerator.PrepareNode(context, new ExpressionWrapper(item), EmitMode.set_value) || !load())
+                    return false;
                 EmitInstanceCall(context, enumeratorType, current, true);
                 if (loop.IsNegated)
                 {
@@ -1854,6 +1865,8 @@ namespace App.Codegen
                     context.Builder.EmitLoadLocal(candidate, false);
                     context.Builder.EmitIsInst(context.Module.GetTypeRef(item.Type));
                     context.Builder.EmitBranch(ScopeKind.IfFalse, next);
+                    if (!CodeGenerator.PrepareNode(context, new ExpressionWrapper(item), EmitMode.set_value))
+                        return false;
                     context.Builder.EmitLoadLocal(candidate, false);
                     if (item.Type.IsValueType)
                         context.Builder.EmitUnbox(context.Module.GetTypeRef(item.Type), true);
@@ -1879,18 +1892,20 @@ namespace App.Codegen
             if (dispose != null && disposable.IsCompatibleWith(enumeratorType, null))
                 result = EmitFinally(context, rounds, () =>
                 {
-                    context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                    if (!load())
+                        return false;
                     if (enumeratorType.IsValueType)
                         context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(enumeratorType), context.Module.GetMethodRef(dispose));
                     else
                     {
                         var skip = context.Builder.GetCodeGen();
                         context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
-                        context.Builder.EmitLoadLocal(enumerator, false);
+                        context.AdjustStack(-1);
+                        if (!load())
+                            return false;
                         context.Builder.EmitCall(RefKind.CallVirtual, context.Module.GetMethodRef(dispose));
                         context.Builder.SetCodeGen(skip);
                     }
-                    context.AdjustStack(1);
                     context.AdjustStack(-1);
                     return true;
                 });
@@ -1899,7 +1914,7 @@ namespace App.Codegen
             item.Value = itemValue;
             if (index != null)
                 index.Value = indexValue;
-            context.Scope.ReleaseTemp(enumerator);
+            ReleaseTemp(context, enumerator);
             context.Scope.ReleaseTemp(source);
             return result;
         }
