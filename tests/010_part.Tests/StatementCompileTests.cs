@@ -43,4 +43,14 @@ public class StatementCompileTests
         Assert.Equal("x\ny", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  System.Console.WriteLine('x');\n  System.Console.Write(new System.Exception('y').Message);\nend;\nend."));
     }
+
+    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
+    [Fact]
+    public void AStatementsMistakeIsReportedWithTheMessageItsParserNames()
+    {
+        Assert.Equal(new[] { "demo.pas(12) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
+            "demo.pas(17) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
+            "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
+    }
 }
