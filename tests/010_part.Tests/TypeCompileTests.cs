@@ -41,4 +41,14 @@ public class TypeCompileTests
             "  s := s + [Color.Green];\n  if Color.Green in s then System.Console.Write('green-in ');\n" +
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
+
+    // An interface's property accessor is called virtually (callvirt), as its methods are.
+    [Fact]
+    public void APropertyIsReadThroughAnInterface()
+    {
+        Assert.Equal("ab", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.ArrayList;\n    e: System.Collections.IEnumerator;\nbegin\n  l := new System.Collections.ArrayList;\n  l.Add('a');\n  l.Add('b');\n" +
+            "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
+    }
 }

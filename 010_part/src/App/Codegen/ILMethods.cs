@@ -458,7 +458,8 @@ namespace App.Codegen
             {
                 methodRef = context.Module.MakeGenericMethod(methodRef, call.Arguments.GenericArguments);
             }
-            switch (call.Kind)
+            // An accessor is dispatched as a method is: a virtual one (an interface's) on its receiver, unless inherited's.
+            switch ((call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter) && method.IsVirtual && !method.IsFinal && call.Self != null && call.Self.ValueKind != ValueKind.Inherited ? CallKind.Virtual : call.Kind)
             {
             case CallKind.Constructor:
                 // When the value-type temp path was taken, the constructor is invoked with Call on
