@@ -187,6 +187,8 @@ namespace ᅂ
                 ((ParamRefNode)method.ClosureClass.Self).Instance = new Prirara.Compiler.NullExpression();
                 ((ParamRefNode)method.ClosureClass.Self).Position.Assign(method.Position);
             }
+            // The body, now MoveNext's, resolves the owner's members through it (ResolveIndirectMember).
+            method.SelfExpression = method.ClosureClass.Self;
             method.ClosureClass.Visibility = AccessLevel.Private;
             MethodDefinition constructor = CompilerProject.CreateMethod(method.ClosureClass, ".ctor", ".CTOR", MethodKind2.Constructor, false, AccessLevel.Public);
             constructor.Body = new ScopeBlock2(null);
