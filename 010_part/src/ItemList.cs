@@ -216,10 +216,13 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
     /// A type as the list compares it: a declaration read in a unit's interface still holds its
     /// types as forward references (ResolveMemberSignatures binds them later), while the
     /// implementation matched against it holds them resolved; a forward reference is looked up in
-    /// the scope it was written in, a link (List<Int32> as the interface keeps it) is its target.
+    /// the scope it was written in, a link (List<Int32> as the interface keeps it) is its target,
+    /// an array's forward element (array of Int32) is bound in place.
     /// </summary>
     private static TypeReference Bound(TypeReference type)
     {
+        if (type is ArrayTypeBase && ((ArrayTypeBase)type).ElementType is BranoMex.Prirara.Compiler.ForwardTypeSymbol)
+            ((ArrayTypeBase)type).TargetType = Bound(((ArrayTypeBase)type).ElementType);
         BranoMex.Prirara.Compiler.ForwardTypeSymbol forward = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
         ScopeContext scope = forward == null ? null : forward.Compiler as ScopeContext;
         if (scope == null || scope.Session.isBuilt)

@@ -51,4 +51,16 @@ public class TypeCompileTests
             "var l: System.Collections.ArrayList;\n    e: System.Collections.IEnumerator;\nbegin\n  l := new System.Collections.ArrayList;\n  l.Add('a');\n  l.Add('b');\n" +
             "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
     }
+
+    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's; for each takes
+    // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable.
+    [Fact]
+    public void AnArrayParameterMatchesItsDeclarationAndForEachReadsItsElements()
+    {
+        Assert.Equal("40 4", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Digits(a: array of Int32): Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
+            "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
+            "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString);\nend;\nend."));
+    }
 }

@@ -260,8 +260,10 @@ internal partial class CodeGenerator
       }
       else
         if (!target.IsCompatibleWith(source, null) && !source.IsUnmanagedPtr) {
-        // A nil source needs no cast to a class target.
-        if (source.Kind != TypeKind.Nil || target.Kind != TypeKind.Class)
+        // A nil source needs no cast to a class target; an object is unboxed to a value type.
+        if (target.IsValueType && source.Kind != TypeKind.Nil)
+          context.Builder.EmitUnbox(context.Module.GetTypeRef(target), true);
+        else if (source.Kind != TypeKind.Nil || target.Kind != TypeKind.Class)
           context.Builder.EmitCastClass(context.Module.GetTypeRef(target));
       }
     }

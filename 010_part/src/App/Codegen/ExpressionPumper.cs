@@ -1929,6 +1929,9 @@ namespace App.Codegen
             for (var i = 0; i < methods.Count; i++)
                 if (!methods.GetItem(i).IsStatic && methods.GetItem(i).ParameterCount == 0)
                     return methods.GetItem(i);
+            var inherited = type.ParentType == type ? null : FindInstanceMethod(type.ParentType, name);
+            if (inherited != null)
+                return inherited;
             var interfaces = type.Interfaces;
             for (var i = 0; interfaces != null && i < interfaces.Length; i++)
             {
