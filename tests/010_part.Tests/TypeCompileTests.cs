@@ -53,14 +53,14 @@ public class TypeCompileTests
     }
 
     // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's; for each takes
-    // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable.
+    // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable; length(a) is System.Array's Length.
     [Fact]
-    public void AnArrayParameterMatchesItsDeclarationAndForEachReadsItsElements()
+    public void AnArrayParameterMatchesItsDeclarationAndForEachAndLengthReadIt()
     {
-        Assert.Equal("40 4", ConstructorCallTests.Run(
+        Assert.Equal("40 4 3", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Digits(a: array of Int32): Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
-            "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString);\nend;\nend."));
+            "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
     }
 }

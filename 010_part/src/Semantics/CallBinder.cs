@@ -45,9 +45,30 @@ namespace ᅂ
                         result &= Check(project, scope, chain.WhenTrue);
                         return Check(project, scope, chain.WhenFalse) && result;
                     }
+                case ValueKind.Cast:
+                    return CheckLength(project, scope, (Prirara.Compiler.CastExpression)expression);
                 default:
                     return true;
             }
+        }
+
+        // length(x) (IntrinsicResolver.BuildCollectionSource) calls the Length (a string's, an array's, in System.Array) or Count getter of x's type or its bases.
+        private static bool CheckLength(CompilerProject project, ScopeContext scope, Prirara.Compiler.CastExpression length)
+        {
+            if (!Check(project, scope, length.Operand))
+                return false;
+            MethodList getters = new MethodList();
+            for (TypeReference type = project.GetArgumentType(scope.ContextReference, length.Operand); type != null && getters.Count == 0; type = type.ParentType == type ? null : type.ParentType)
+            {
+                type.GetProperties(Helpers.GetTypeRelation(scope.ContextReference, type, false), "Length", false, getters);
+                if (getters.Count == 0)
+                    type.GetProperties(Helpers.GetTypeRelation(scope.ContextReference, type, false), "Count", false, getters);
+                length.Type = type;
+            }
+            if (getters.Count == 0)
+                return false;
+            length.TargetType = getters.GetItem(0);
+            return true;
         }
 
         // A condition is checked and must be boolean.
