@@ -110,6 +110,16 @@ public class AspectBindingTests
             "  [aspect: Greet]\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  Greet;\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
+
+    // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
+    // method's pass: each body but Main's becomes a write of the method's name.
+    [Fact]
+    public void AClassesAspectDecoratesEachMethod()
+    {
+        Assert.Equal("A;B;", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Named]\n  Program = public class\n  public\n" +
+            "    class method Main;\n    class method A;\n    class method B;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  A;\n  B;\nend;\n" +
+            "class method Program.A;\nbegin\nend;\nclass method Program.B;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+    }
 }
 
 namespace AspectTests
@@ -122,6 +132,18 @@ namespace AspectTests
         {
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
+
+    public sealed class NamedAttribute : System.Attribute, ITypeInterfaceDecorator, IMethodImplementationDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type) { }
+
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            if (method.Name != "Main")
+                method.ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                    new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue(method.Name + ";")))));
         }
     }
 }

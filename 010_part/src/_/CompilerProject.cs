@@ -2499,7 +2499,8 @@ namespace ᅂ {
         /// <summary>
         /// The aspects' passes (AttributeApplier.AssociateWith): before the bodies are parsed, a
         /// type's and its methods' aspects are bound (ValidateAttributes, aspects only) and take
-        /// their interface pass; once the bodies and signatures are bound, their implementation pass.
+        /// their interface pass, a type's aspect for each method too where it decorates members;
+        /// once the bodies and signatures are bound, their implementation pass.
         /// </summary>
         internal void ApplyAspects(bool interfacePass) {
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
@@ -2514,6 +2515,9 @@ namespace ᅂ {
                     ڄ.MethodDefinition method = type.GetMethod(i);
                     if (interfacePass && !ValidateAttributes(method.CustomAttributes, scope, System.AttributeTargets.Method, method, true))
                         HasFatalError = true;
+                    // the type's aspects that decorate members: the Flags ValidateAttributes handed on
+                    if (method.CustomAttributes.Flags != AspectBinding.AttributeFlags.None)
+                        AssociateAspects(type.CustomAttributes, method, interfacePass);
                     // an aspect written at the implementation is bound with the body: both passes now
                     if (!interfacePass)
                         AssociateAspects(method.CustomAttributes, method, true);
@@ -2706,6 +2710,7 @@ namespace ᅂ {
                             }
                         }
                     }
+                    attributes.Flags |= attribute.AspectUsage;
                 }
                 if (attributes.DocComment != null) {
                     Session session = ((attributes.Position.File != null) && SourceFilesByName.ContainsKey(attributes.Position.File)) ? SourceFilesByName[attributes.Position.File] : null;
