@@ -120,6 +120,17 @@ public class AspectBindingTests
             "    class method Main;\n    class method A;\n    class method B;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  A;\n  B;\nend;\n" +
             "class method Program.A;\nbegin\nend;\nclass method Program.B;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
+
+    // A field's, a property's and an event's own aspects are bound and take their interface pass:
+    // each gives the class a method writing the member's name, which Main calls.
+    [Fact]
+    public void AFieldsAPropertysAndAnEventsAspectsAreApplied()
+    {
+        Assert.Equal("fCount;Count;Changed;", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Shown] class fCount: Integer;\n    [aspect: Shown] class property Count: Integer read fCount;\n    [aspect: Shown] class event Changed: System.EventHandler;\n" +
+            "    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  ShowfCount;\n  ShowCount;\n  ShowChanged;\nend;\nend.",
+            typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+    }
 }
 
 namespace AspectTests
@@ -133,6 +144,19 @@ namespace AspectTests
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
         }
+    }
+
+    public sealed class ShownAttribute : System.Attribute, IFieldInterfaceDecorator, IPropertyInterfaceDecorator, IEventInterfaceDecorator
+    {
+        private static void Show(IServices services, IMemberDefinition member)
+        {
+            member.Owner.AddMethod("Show" + member.Name, null, true).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue(member.Name + ";")))));
+        }
+
+        public void HandleInterface(IServices services, IFieldDefinition field) { Show(services, field); }
+        public void HandleInterface(IServices services, IPropertyDefinition property) { Show(services, property); }
+        public void HandleInterface(IServices services, IEventDefinition @event) { Show(services, @event); }
     }
 
     public sealed class NamedAttribute : System.Attribute, ITypeInterfaceDecorator, IMethodImplementationDecorator

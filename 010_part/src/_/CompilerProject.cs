@@ -2498,8 +2498,8 @@ namespace ᅂ {
 
         /// <summary>
         /// The aspects' passes (AttributeApplier.AssociateWith): before the bodies are parsed, a
-        /// type's and its methods' aspects are bound (ValidateAttributes, aspects only) and take
-        /// their interface pass, a type's aspect for each method too where it decorates members;
+        /// type's and its members' aspects are bound (ValidateAttributes, aspects only) and take
+        /// their interface pass, a type's aspect for each member too where it decorates members;
         /// once the bodies and signatures are bound, their implementation pass.
         /// </summary>
         internal void ApplyAspects(bool interfacePass) {
@@ -2511,19 +2511,27 @@ namespace ᅂ {
                 if (interfacePass && !ValidateAttributes(type.CustomAttributes, scope, type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, true))
                     HasFatalError = true;
                 AssociateAspects(type.CustomAttributes, type, interfacePass);
-                for (int i = 0; i < type.MethodCount; i++) {
-                    ڄ.MethodDefinition method = type.GetMethod(i);
-                    if (interfacePass && !ValidateAttributes(method.CustomAttributes, scope, System.AttributeTargets.Method, method, true))
-                        HasFatalError = true;
-                    // the type's aspects that decorate members: the Flags ValidateAttributes handed on
-                    if (method.CustomAttributes.Flags != AspectBinding.AttributeFlags.None)
-                        AssociateAspects(type.CustomAttributes, method, interfacePass);
-                    // an aspect written at the implementation is bound with the body: both passes now
-                    if (!interfacePass)
-                        AssociateAspects(method.CustomAttributes, method, true);
-                    AssociateAspects(method.CustomAttributes, method, interfacePass);
-                }
+                for (int i = 0; i < type.MethodCount; i++)
+                    ApplyAspects(type, type.GetMethod(i), scope, System.AttributeTargets.Method, interfacePass);
+                for (int i = 0; i < type.FieldCount; i++)
+                    ApplyAspects(type, type.GetField(i), scope, System.AttributeTargets.Field, interfacePass);
+                for (int i = 0; i < type.PropertyCount; i++)
+                    ApplyAspects(type, type.GetProperty(i), scope, System.AttributeTargets.Property, interfacePass);
+                for (int i = 0; i < type.EventCount; i++)
+                    ApplyAspects(type, type.GetEvent(i), scope, System.AttributeTargets.Event, interfacePass);
             }
+        }
+
+        private void ApplyAspects(ڄ.ClassSymbol type, ڄ.MemberDefinition member, ScopeContext scope, System.AttributeTargets target, bool interfacePass) {
+            if (interfacePass && !ValidateAttributes(member.CustomAttributes, scope, target, (ڄ.SymbolOwner)member, true))
+                HasFatalError = true;
+            // the type's aspects that decorate members: the Flags ValidateAttributes handed on
+            if (member.CustomAttributes.Flags != AspectBinding.AttributeFlags.None)
+                AssociateAspects(type.CustomAttributes, member, interfacePass);
+            // an aspect written at a method's implementation is bound with the body: both passes now
+            if (!interfacePass)
+                AssociateAspects(member.CustomAttributes, member, true);
+            AssociateAspects(member.CustomAttributes, member, interfacePass);
         }
 
         private static void AssociateAspects(ڄ.AttributeList attributes, CodeModel.ModelElement member, bool interfacePass) {

@@ -43,6 +43,8 @@ namespace ᅂ
                 names.Clear();
                 upperNames.Clear();
                 locations.Clear();
+                // the attributes written before the fields are theirs (as a method's, a property's, an event's)
+                AttributeList attributes = ParseHelpers.TakePendingAttributes(context);
                 while (true)
                 {
                     SourcePosition span = new SourcePosition();
@@ -134,6 +136,8 @@ namespace ᅂ
                     field.InitialValue = initializer;
                     field.Visibility = visibility;
                     field.IsStatic = isStatic;
+                    if (attributes != null)
+                        field.CustomAttributes = attributes;
                 }
             }
             while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
