@@ -131,6 +131,30 @@ public class AspectBindingTests
             "    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  ShowfCount;\n  ShowCount;\n  ShowChanged;\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
+
+    // A property an interface redeclares with new over a read-only one of its base
+    // (IMemberDefinition.Visibility over IMember.Visibility) is written through the redeclaration,
+    // in source and in the code AutoInjectIntoTarget's implementation pass builds (set_Visibility
+    // on an IMethodDefinition): the class's emitted handlers inject the method into another
+    // project's class, where it runs as the original.
+    [Fact]
+    public void AWriteFindsTheWritableRedeclaration()
+    {
+        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Program = public class\n  public\n" +
+            "    class method Hide(m: IMethodDefinition; v: Visibility);\n  end;\nimplementation\nclass method Program.Hide(m: IMethodDefinition; v: Visibility);\nbegin\n  m.Visibility := v;\nend;\nend.",
+            typeof(Statement).Assembly)));
+        ᅂ.CompilerProject injecting = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Helper = public class\n  public\n" +
+            "    [aspect: AutoInjectIntoTarget] method Hello: Integer;\n  end;\nimplementation\nmethod Helper.Hello: Integer;\nbegin\n  exit 5;\nend;\nend.", typeof(Statement).Assembly);
+        Assert.Empty(CompileJobTests.Messages(injecting));
+        var helper = (IAutoGenMethodImplementationDecorator)System.Activator.CreateInstance(ModuleEmitterTests.Write(injecting, null, "AspectBindingTests3", true, typeof(Statement).Assembly).GetType("Demo.Helper"));
+        ᅂ.CompilerProject target = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Target = public class\n  end;\nimplementation\nend.", typeof(Statement).Assembly);
+        var host = new AspectBinding.CompilerHost(target);
+        var type = (ITypeDefinition)host.WrapType(target.FindTypeByName("DEMO.TARGET"));
+        helper.AutoGenHandleInterface(host, type);
+        helper.AutoGenHandleImplementation(host, type);
+        System.Type injected = ModuleEmitterTests.Write(target, null, "AspectBindingTests4", true, typeof(Statement).Assembly).GetType("Demo.Target");
+        Assert.Equal(5, injected.GetMethod("Hello").Invoke(System.Activator.CreateInstance(injected), null));
+    }
 }
 
 namespace AspectTests

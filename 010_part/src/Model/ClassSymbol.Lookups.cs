@@ -63,7 +63,11 @@ namespace ڄ
                 if (!list.ContainsSignature(method)) list.Add(method);
             }
             if (ParentType != null) ParentType.GetMethods(relation, name, list);
+            foreach (TypeReference ancestor in InterfaceAncestors) ancestor.GetMethods(relation, name, list);
         }
+
+        // An interface's ancestors are its base interfaces (as MemberResolver2 searches them).
+        private TypeReference[] InterfaceAncestors { get { return IsInterface ? Interfaces : new TypeReference[0]; } }
 
         /// <summary>
         /// The static methods among those GetMethods finds for the same relation; one the list
@@ -321,6 +325,7 @@ namespace ڄ
         {
             CollectAccessors(MemberKind.Property, false, name, write ? EventProcKind.Remove : EventProcKind.Add, methods);
             if (ParentType != null) ParentType.GetProperties(relation, name, write, methods);
+            foreach (TypeReference ancestor in InterfaceAncestors) ancestor.GetProperties(relation, name, write, methods);
         }
 
         public override void GetStaticProperties(TypeFindMethodsMask relation, string name, bool write, MethodList methods)
