@@ -2526,7 +2526,7 @@ namespace ᅂ {
             if (interfacePass && !ValidateAttributes(member.CustomAttributes, scope, target, (ڄ.SymbolOwner)member, true))
                 HasFatalError = true;
             // the type's aspects that decorate members: the Flags ValidateAttributes handed on
-            if (member.CustomAttributes.Flags != AspectBinding.AttributeFlags.None)
+            if ((member.CustomAttributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)
                 AssociateAspects(type.CustomAttributes, member, interfacePass);
             // an aspect written at a method's implementation is bound with the body: both passes now
             if (!interfacePass)
