@@ -1,24 +1,16 @@
+// A document a designer works on (DocumentCommonDesigner: Language.FileDocData, a file of the
+// designer's hierarchy that hands out the buffer editor the designer's code is written through) is
+// the code model's build source, b.IBuildSource; that buffer editor (CodeEditorBase:
+// Utilities.BufferUtil) is its unit builder, b.IUnitBuilder.
+global using DocumentCommonDesigner = b.IBuildSource;
+global using CodeEditorBase = b.IUnitBuilder;
+
 namespace DesignerCore
 {
     using System;
     using Microsoft.VisualStudio.OLE.Interop;
     using BranoMex.Prirara.VisualStudio.Language;
     using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
-
-    /// <summary>
-    /// A document a designer works on (Language.FileDocData: a file of the designer's hierarchy,
-    /// which hands out the buffer editor the designer's code is written through).
-    /// </summary>
-    public abstract class DocumentCommonDesigner
-    {
-    }
-
-    /// <summary>
-    /// The buffer editor a designer writes its code through (Utilities.BufferUtil).
-    /// </summary>
-    public abstract class CodeEditorBase
-    {
-    }
 
     /// <summary>
     /// The doc data of a designer over a form's two files (Language.DesignerDocData): the code

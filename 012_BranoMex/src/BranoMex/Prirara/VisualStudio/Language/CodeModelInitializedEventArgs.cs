@@ -1,3 +1,6 @@
+// FileDocData's DataChanged is its build source's Changed (b.IBuildSource), one handler type.
+global using CodeModelInitializedEventHandler = b.ItemEventHandler;
+
 using System;
 using DesignerCore;
 
@@ -6,7 +9,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
 	/// <summary>
 	/// FileDocData's DataChanged notice: the buffer editor it has just made over its file.
 	/// </summary>
-	public class CodeModelInitializedEventArgs : EventArgs
+	public class CodeModelInitializedEventArgs : b.ItemEventArgs
 	{
 		private readonly CodeEditorBase updater;
 
@@ -20,6 +23,4 @@ namespace BranoMex.Prirara.VisualStudio.Language
 			get { return updater; }
 		}
 	}
-
-	public delegate void CodeModelInitializedEventHandler(object sender, CodeModelInitializedEventArgs e);
 }

@@ -172,5 +172,18 @@ namespace BranoMex.Prirara.VisualStudio.Language
 			add { codeModelInitialized += value; }
 			remove { codeModelInitialized -= value; }
 		}
+
+		// As the code model's build source (b.IBuildSource): the builder is the buffer editor,
+		// Changed is DataChanged.
+		b.IUnitBuilder b.IBuildSource.GetBuilder()
+		{
+			return CreateBufferUtil();
+		}
+
+		event b.ItemEventHandler b.IBuildSource.Changed
+		{
+			add { DataChanged += value; }
+			remove { DataChanged -= value; }
+		}
 	}
 }
