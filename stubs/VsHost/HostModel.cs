@@ -13,6 +13,8 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VsHost
 {
+    using Project = EnvDTE.Project; // not 010's namespace Project
+
     public partial class HostDte
     {
         public readonly HostSolution Solution;
