@@ -23,12 +23,7 @@ namespace VsHost
         public int LoadPackage(IVsPackage package)
         {
             Services[typeof(IToolboxService).GUID] = StandIn.Of<IToolboxService>(Toolbox);
-            // The host is the shell, whose task context this is (packages use ThreadHelper's).
-#pragma warning disable VSSDK005
-            if (taskContext == null)
-                taskContext = new JoinableTaskContext();
-#pragma warning restore VSSDK005
-            Services[typeof(SVsTaskSchedulerService).GUID] = StandIn.Of<IVsTaskSchedulerService>(this, typeof(IVsTaskSchedulerService2));
+            OfferTaskContext();
             int hr = package.SetSite((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)Proxy);
             if (hr == 0)
                 hr = package.ResetDefaults((uint)__VSPKGRESETFLAGS.PKGRF_TOOLBOXITEMS);
@@ -36,6 +31,17 @@ namespace VsHost
         }
 
         JoinableTaskContext taskContext;
+
+        /// <summary>Offers the shell's task context (SVsTaskSchedulerService) on the calling thread, the host's main thread.</summary>
+        public void OfferTaskContext()
+        {
+            // The host is the shell, whose task context this is (packages use ThreadHelper's).
+#pragma warning disable VSSDK005
+            if (taskContext == null)
+                taskContext = new JoinableTaskContext();
+#pragma warning restore VSSDK005
+            Services[typeof(SVsTaskSchedulerService).GUID] = StandIn.Of<IVsTaskSchedulerService>(this, typeof(IVsTaskSchedulerService2));
+        }
 
         /// <summary>
         /// The shell's task context (SVsTaskSchedulerService), which tells the shell framework its

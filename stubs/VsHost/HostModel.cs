@@ -13,6 +13,8 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VsHost
 {
+    using Project = EnvDTE.Project; // 012, built beside, has a namespace Project
+
     public partial class HostDte
     {
         public readonly HostSolution Solution;

@@ -19,7 +19,7 @@ namespace VsHost
         /// <summary>Solution.Projects: the projects, in the order they were added.</summary>
         public IEnumerator GetEnumerator()
         {
-            List<Project> all = new List<Project>();
+            List<EnvDTE.Project> all = new List<EnvDTE.Project>();
             foreach (HostProject project in Projects)
                 all.Add(project.Proxy);
             return all.GetEnumerator();

@@ -10,6 +10,9 @@
 // With "package", it loads the framework's package, runs its commands and opens a solution in
 // output folder (see PackageRun):
 //   mono VsHost.exe package [output folder]
+// With "language", it loads the language's editor, opens the .pas files given and runs the jobs
+// named (see LanguageRun):
+//   mono VsHost.exe language <file.pas> [more.pas ...] [job ...]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +29,8 @@ namespace VsHost
         {
             if (args.Length >= 1 && args[0] == "package")
                 return PackageRun.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "EcoPackageExample"));
+            if (args.Length >= 2 && args[0] == "language")
+                return LanguageRun.Run(args.Skip(1).ToArray(), Console.Out);
             if (args.Length >= 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3], args.Skip(4));
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");

@@ -43,8 +43,24 @@ namespace App.Interop
             /// <summary>The text has been parsed once (HasCompileResult).</summary>
             public bool ᇅ { get { return document.HasCompileResult; } }
 
-            /// <summary>Set after an edit: the document parses its text again (ScheduleLoad, after the delay the IDE manager reads files with).</summary>
-            public bool ᇉ { set { if (value) document.ScheduleLoad(1000); } }
+            /// <summary>
+            /// Set after an edit: the document takes the text of its open buffer (the running
+            /// document table's, as the user edits it) and parses it again; a file not open in the
+            /// editor is parsed again as last read (ScheduleLoad).
+            /// </summary>
+            public bool ᇉ
+            {
+                set
+                {
+                    if (!value)
+                        return;
+                    BuildNotifier.DocumentHolder open = BuildNotifier.DocumentHolder.Open(document.FilePath);
+                    if (open != null)
+                        document.Text = open.GetName();
+                    else
+                        document.ScheduleLoad(1000);
+                }
+            }
         }
 
         extension(global::a.CodeCompletionProvider provider)
