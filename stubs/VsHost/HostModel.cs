@@ -13,7 +13,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VsHost
 {
-    using Project = EnvDTE.Project; // not 010's namespace Project
+    using Project = EnvDTE.Project; // 012, built beside, has a namespace Project
 
     public partial class HostDte
     {
