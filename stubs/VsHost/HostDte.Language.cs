@@ -27,6 +27,9 @@ namespace VsHost
                     page.Values["TabSize"] = (short)4;
                     page.Values["InsertTabs"] = false;
                 }
+                // The task list's comment tokens (Environment/TaskList) as the shell ships them: name:priority.
+                if (Category == "Environment" && Page == "TaskList")
+                    page.Values["CommentTokens"] = new object[] { "TODO:2", "HACK:2", "UNDONE:2", "UnresolvedMergeConflict:3" };
             }
             return page.Proxy;
         }

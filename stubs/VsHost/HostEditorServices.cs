@@ -13,7 +13,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace VsHost
 {
-    public class HostEditorServices
+    public partial class HostEditorServices
     {
         readonly HostDte dte;
 
@@ -40,6 +40,7 @@ namespace VsHost
             dte.Services[typeof(SVsTextManager).GUID] = dte.Services[typeof(IVsTextManager).GUID] = textManager;
             dte.Services[typeof(ILocalRegistry).GUID] = dte.Services[typeof(SLocalRegistry).GUID] = StandIn.Of<ILocalRegistry>(this);
             dte.Services[typeof(SOleComponentManager).GUID] = StandIn.Of<IOleComponentManager>(this);
+            dte.Services[typeof(SVsInvisibleEditorManager).GUID] = StandIn.Of<IVsInvisibleEditorManager>(this);
             dte.Services[typeof(SVsTaskList).GUID] = dte.Services[typeof(IVsTaskList).GUID] = dte.Services[typeof(SVsErrorList).GUID];
         }
 

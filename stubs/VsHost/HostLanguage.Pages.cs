@@ -24,7 +24,7 @@ namespace VsHost
         /// (the user's edit) and applies it, then prints the value the project file holds after.
         /// The general page is also given an icon file that does not exist.
         /// </summary>
-        public static void PropertyPages(TextWriter output, HostLanguageProject project)
+        static void ShowPropertyPages(TextWriter output, HostLanguageProject project)
         {
             var edits = new Dictionary<Type, Tuple<string, object, Func<object>>>
             {
@@ -64,7 +64,7 @@ namespace VsHost
         /// Tools > Options: each of the language service's pages (GetPropertyPage) with the settings
         /// it shows; then the outlining page, made by its CLSID, with a setting changed and saved.
         /// </summary>
-        public static void OptionsPages(TextWriter output, BranoMex.Prirara.VisualStudio.Language.LanguageService language)
+        static void ShowOptionsPages(TextWriter output, BranoMex.Prirara.VisualStudio.Language.LanguageService language)
         {
             foreach (Type type in new[] { typeof(OptionsProperties), typeof(OptionsSmartBlocks), typeof(OptionsTypeDecl), typeof(OptionsCC), typeof(OptionsProjectPrirara) })
             {

@@ -1,7 +1,8 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost), the "language" run: 012's project jobs
 // as the language's project system (HostLanguageProject) and the shell start them on a project of
-// the .pas files given: the project information and the compiler the IDE asks, the property pages
-// and options pages, the item wizard and the contained-language support of a page's code.
+// the .pas files given (Project.prproj beside the first; written when missing): the project
+// information and the compiler the IDE asks, the property and options pages, the item wizard, the
+// code model, the designer's code provider, the single-file generator and a page's code.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,29 +14,52 @@ namespace VsHost
 {
     public static partial class LanguageJobs
     {
-        /// <summary>
-        /// Opens a project of the files (Project.prproj beside the first) and prints what the
-        /// project information holds of it: each file with the types its parse declares, and what
-        /// the compiler the IDE asks for answers.
-        /// </summary>
-        public static HostLanguageProject OpenProject(TextWriter output, string[] files)
+        static readonly Dictionary<LanguageSession, HostLanguageProject> projects = new Dictionary<LanguageSession, HostLanguageProject>();
+
+        /// <summary>The session's project of the files it opened, opened by the project system on first use.</summary>
+        public static HostLanguageProject ProjectOf(LanguageSession session)
         {
-            string projectFile = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(files[0])), "Project.prproj");
-            HostLanguageProject project = new HostLanguageProject(projectFile, files);
-            output.WriteLine("project {0}: {1} files, framework folder \"{2}\"", Path.GetFileName(projectFile), project.Info.Project.Files.Count, project.Info.GetFrameworkFolder());
-            foreach (KeyValuePair<string, IPriraraFileInfo> file in project.Files)
+            HostLanguageProject project;
+            if (!projects.TryGetValue(session, out project))
             {
-                b.CodeDocument document = project.Info.Project.Files[file.Key];
-                _ = document.Tree;
-                output.WriteLine("    {0}: namespace {1}, types {2}", Path.GetFileName(file.Key), document.Namespace,
-                    string.Join(", ", document.Items.Select(t => t.FullName)));
+                string[] files = session.Editors.Select(e => e.Buffer.FileName).ToArray();
+                projects[session] = project = new HostLanguageProject(session.Dte, Path.Combine(Path.GetDirectoryName(files[0]), "Project.prproj"), files);
+            }
+            return project;
+        }
+
+        /// <summary>
+        /// What the project information holds of the project: each file with the types its parse
+        /// declares, and what the compiler the IDE asks for answers (debug launch, build actions).
+        /// </summary>
+        public static void Project(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            TextWriter output = session.Out;
+            output.WriteLine("project {0}: {1} files, framework folder \"{2}\"", Path.GetFileName(project.FileName), project.Info.Project.Files.Count, project.Info.GetFrameworkFolder());
+            foreach (string file in project.Files.Keys)
+            {
+                b.CodeDocument document = project.Info.Project.Files[file];
+                // The project's parse of the file runs on the parse queue.
+                for (int wait = 0; wait < 600 && !document.IsInitialized; wait++)
+                    System.Threading.Thread.Sleep(50);
+                output.WriteLine("    {0}: namespace {1}, types {2}", Path.GetFileName(file), document.Namespace, string.Join(", ", document.Items.Select(t => t.FullName)));
             }
             IVSPriraraCompiler compiler = new VSPriraraCompilerFactory().GetCompiler();
             output.WriteLine("compiler {0}: debug launch {1}", compiler.GetType().Name, project.Info.DisableDebugLaunch() ? "disabled" : "enabled");
             IPriraraFileInfo first = project.Files.Values.First();
-            first.LoadBuildActions(files[0]);
+            first.LoadBuildActions(project.Files.Keys.First());
             output.WriteLine("build actions: " + string.Join(", ", Enumerable.Range(0, first.GetBuildActionCount()).Select(first.GetBuildAction)));
-            return project;
+        }
+
+        public static void PropertyPages(LanguageSession session)
+        {
+            ShowPropertyPages(session.Out, ProjectOf(session));
+        }
+
+        public static void OptionsPages(LanguageSession session)
+        {
+            ShowOptionsPages(session.Out, session.Package.Service);
         }
     }
 }

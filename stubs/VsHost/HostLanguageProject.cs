@@ -18,6 +18,8 @@ namespace VsHost
         public readonly PriraraProject File = new PriraraProject();
         public readonly string FileName;
         public readonly IVsHierarchy Hierarchy;
+        /// <summary>The project in the automation model (Solution Explorer's view of it).</summary>
+        public readonly HostProject Automation;
         public readonly ProjectInfo Info;
         /// <summary>The source files' information (ProjectInfo.AddFile) and nodes, by path.</summary>
         public readonly Dictionary<string, IPriraraFileInfo> Files = new Dictionary<string, IPriraraFileInfo>();
@@ -30,15 +32,18 @@ namespace VsHost
         /// system does: the project information for the file, Open, each file, then the end of
         /// loading, which reads the settings and parses the files.
         /// </summary>
-        public HostLanguageProject(string fileName, params string[] sources)
+        public HostLanguageProject(HostDte dte, string fileName, params string[] sources)
         {
             FileName = Path.GetFullPath(fileName);
+            Automation = new HostProject(dte, Path.GetFileNameWithoutExtension(FileName), FileName);
+            dte.Solution.Projects.Add(Automation);
+            dte.Services[typeof(SVsSolutionBuildManager).GUID] = dte.Services[typeof(IVsSolutionBuildManager).GUID] = StandIn.Of<IVsSolutionBuildManager>(this);
             if (!System.IO.File.Exists(FileName))
             {
                 File.Options.Name = File.Options.AssemblyName = File.Options.DefaultNamespace = Path.GetFileNameWithoutExtension(FileName);
                 File.AddConfiguration().Name = "Debug";
                 foreach (string source in sources)
-                    File.AddFile(Path.GetFileName(source));
+                    File.AddFile().Filename = Path.GetFileName(source);
                 File.SaveMsBuildFile(FileName);
             }
             File.LoadFromFile(FileName);
@@ -48,6 +53,7 @@ namespace VsHost
             for (int i = 0; i < File.FileCount; i++)
             {
                 string path = Path.Combine(Path.GetDirectoryName(FileName), File.File(i).Filename);
+                Automation.Items.AddFromFile(path);
                 Files[path] = Info.AddFile(path, true);
                 Nodes[path] = new HostLanguageFile(this, path);
                 Files[path].SetNodeInterface(Nodes[path]);
@@ -57,6 +63,19 @@ namespace VsHost
         }
 
         public void Save() { File.SaveMsBuildFile(FileName); }
+
+        // The solution build manager (IVsSolutionBuildManager): the project's active configuration.
+        public int FindActiveProjectCfg(IntPtr pvReserved1, IntPtr pvReserved2, IVsHierarchy pIVsHierarchy_RequestedProject, IVsProjectCfg[] ppIVsProjectCfg_Active)
+        {
+            ppIVsProjectCfg_Active[0] = StandIn.Of<IVsProjectCfg>(this);
+            return 0;
+        }
+
+        public int get_DisplayName(out string pbstrDisplayName)
+        {
+            pbstrDisplayName = C.Name + "|" + (C.Platform ?? "AnyCPU");
+            return 0;
+        }
 
         // The hierarchy (IVsHierarchy): the root's canonical name, and the framework folder and
         // conditional defines ProjectInfo asks for under the designer's property ids.
@@ -71,7 +90,7 @@ namespace VsHost
         public IVsSingleFileGenerator GetGenerator(Guid aCLSID) { return null; }
         public void ReInitRefs() { Calls.Add("ReInitRefs"); }
         public void RescanRefs(bool aForce) { Calls.Add("RescanRefs"); }
-        public EnvDTE.Project GetDTEProject() { return null; }
+        public EnvDTE.Project GetDTEProject() { return Automation.Proxy; }
         public void OpenFiles(string[] aFiles) { Calls.Add("OpenFiles " + string.Join(", ", aFiles)); }
         public void DoAfterFileSave(uint aItemId) { }
 
@@ -148,5 +167,13 @@ namespace VsHost
         public string DesignableClassName { get; set; }
         public void RunGenerator() { Runs++; }
         public void Refresh() { }
+    }
+}
+
+namespace VsHost
+{
+    public partial class HostProject
+    {
+        public string get_FileName() { return FullName; }
     }
 }

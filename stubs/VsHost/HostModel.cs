@@ -199,7 +199,7 @@ namespace VsHost
     }
 
     /// <summary>The items of a project or of a folder item, on disk in folder.</summary>
-    public class HostItems
+    public partial class HostItems
     {
         readonly HostProject project;
         readonly string folder;
@@ -315,6 +315,8 @@ namespace VsHost
 
         public string get_Name() { return Name; }
         public short get_FileCount() { return 1; }
+        /// <summary>The item's kind: a physical folder or a physical file.</summary>
+        public string get_Kind() { return IsFolder ? "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}" : "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}"; }
         public ProjectItems get_ProjectItems() { return Children.Proxy; }
         public EnvDTE.Properties get_Properties() { return Properties.Proxy; }
         public Project get_ContainingProject() { return project.Proxy; }

@@ -23,6 +23,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             new EditSiteSetter().SetEditSite(site);
             SyntaxTree.SettingsHolder.Default = new MonoPathProvider("", null);
             b.UpdateQueue.Start();
+            Utilities.VSPriraraCompilerFactory.CompilerType = typeof(Utilities.VSPriraraCompiler);
 
             IOleComponentManager manager = services.GetService(typeof(SOleComponentManager)) as IOleComponentManager;
             if (manager != null) {

@@ -1,0 +1,122 @@
+// Part of the Visual Studio host stand-in (stubs/VsHost), the "language" run: the automation
+// model's and the designer's use of 012's code model on the project's first file (its file
+// information, as the project system holds it): the EnvDTE code model of the file (its namespaces,
+// classes and members, and a member added through it), the code provider the form designer asks
+// for (its parse of the file's class, and a field written back through the unit builder), and
+// Add New Item with the language's item wizard (Visual Studio's part: AddFromTemplate).
+using System;
+using System.CodeDom;
+using System.IO;
+using System.Linq;
+using BranoMex.Prirara.VisualStudio.Utilities;
+
+namespace VsHost
+{
+    public static partial class LanguageJobs
+    {
+        /// <summary>Lists the first file's code model, then adds a field to its first class through it.</summary>
+        public static void CodeModel(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            string file = project.Files.Keys.First();
+            EnvDTE.ProjectItem item = project.Automation.Items.Items.First(i => i.Path == file).Proxy;
+            EnvDTE.FileCodeModel model = project.Files[file].GetFileCodeModel(item);
+            EnvDTE.CodeClass first = null;
+            foreach (EnvDTE.CodeElement space in model.CodeElements)
+            {
+                session.Out.WriteLine("{0} {1}", space.Kind, space.FullName);
+                foreach (EnvDTE.CodeElement type in ((EnvDTE.CodeNamespace)space).Members)
+                {
+                    session.Out.WriteLine("    {0} {1}", type.Kind, type.Name);
+                    if (type is EnvDTE.CodeClass)
+                    {
+                        first = first ?? (EnvDTE.CodeClass)type;
+                        foreach (EnvDTE.CodeElement member in ((EnvDTE.CodeClass)type).Members)
+                            session.Out.WriteLine("        {0} {1}", member.Kind, member.Name);
+                    }
+                }
+            }
+            first.AddVariable("fNote", "String", -1, EnvDTE.vsCMAccess.vsCMAccessPrivate);
+            session.Out.WriteLine("added fNote: String to {0}; the buffer now reads:", first.Name);
+            PrintBuffer(session, file);
+        }
+
+        /// <summary>
+        /// The form designer's code provider for the first file: its parse of the file's class,
+        /// then a field written back through the provider's unit builder (b.IUnitBuilder).
+        /// </summary>
+        public static void Designer(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            string file = project.Files.Keys.First();
+            App.Levels.CodeDomProviderWrapper wrapper = (App.Levels.CodeDomProviderWrapper)project.Files[file].GetCodeDomProvider();
+            DesignTime.DesignTimeCodeProvider provider = (DesignTime.DesignTimeCodeProvider)wrapper.CodeDomProvider;
+            CodeCompileUnit unit = provider.CreateParser().Parse(new StringReader(session.Services.Documents[file].Text));
+            foreach (CodeNamespace space in unit.Namespaces)
+                foreach (CodeTypeDeclaration type in space.Types)
+                    session.Out.WriteLine("designer parse: {0}.{1}: {2}", space.Name, type.Name,
+                        string.Join(", ", type.Members.Cast<CodeTypeMember>().Select(m => m.GetType().Name.Replace("CodeMember", "").ToLower() + " " + m.Name)));
+            b.IUnitBuilder builder = provider.Updater;
+            builder.Reset();
+            builder.AddProperty("button1: System.Windows.Forms.Button;", false, b.ScopeKind.Private, true);
+            builder.Complete(true);
+            session.Out.WriteLine("designer wrote button1 through {0}; the buffer now reads:", builder.GetType().Name);
+            PrintBuffer(session, file);
+        }
+
+        /// <summary>
+        /// Add New Item with the language's item wizard: the template named by the item's
+        /// "file=" parameter, from the installation's internal items folder, into the project.
+        /// A parameter without '=' is not the wizard's and is passed over.
+        /// </summary>
+        public static void Wizard(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            Install();
+            string templates = FileUtils.InternalItemsTemplatePath;
+            object[] context = { "{0F90E1D1-4999-11D1-B6D1-00A0C90F2744}", project.Automation.Name, project.Automation.Items.Proxy,
+                project.Automation.Directory, "Invoice.pas", FileUtils.InstallDir };
+            object[] custom = { "file=Class.pas", "reference" };
+            EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultSuccess;
+            new BranoMex.Prirara.VisualStudio.ItemWizard().Execute(session.Dte.Proxy, IntPtr.Zero, ref context, ref custom, ref result);
+            session.Out.WriteLine("item wizard from {0}: the project has {1}", Path.GetFileName(templates),
+                string.Join(", ", project.Automation.Items.Items.Select(i => i.Name)));
+            session.Out.WriteLine("Invoice.pas: " + File.ReadAllText(Path.Combine(project.Automation.Directory, "Invoice.pas")).Trim().Replace("\n", " | "));
+        }
+
+        /// <summary>
+        /// The language's installation as its setup leaves it: the install folder in the registry,
+        /// with the internal item templates (here one class unit) under it.
+        /// </summary>
+        static void Install()
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\BranoMex\Prirara"))
+            {
+                if (key.GetValue("InstallDir") == null)
+                    key.SetValue("InstallDir", Path.Combine(Path.GetTempPath(), "PriraraInstall"));
+            }
+            string folder = FileUtils.InternalItemsTemplatePath.Replace('\\', '/');
+            Directory.CreateDirectory(folder);
+            if (!File.Exists(Path.Combine(folder, "Class.pas")))
+                File.WriteAllText(Path.Combine(folder, "Class.pas"), "namespace Shop;\n\ninterface\n\ntype\n  TNewClass = public class\n  end;\n\nimplementation\n\nend.\n");
+        }
+
+        static void PrintBuffer(LanguageSession session, string file)
+        {
+            HostTextBuffer buffer = session.Services.Documents[file];
+            for (int line = 0; line < buffer.Lines.Count; line++)
+                session.Out.WriteLine("{0,3}: {1}", line + 1, buffer.Lines[line].TrimEnd('\r', '\n'));
+        }
+    }
+
+    public partial class HostItems
+    {
+        /// <summary>Add New Item from a template: the template copied into the folder under the item's name.</summary>
+        public EnvDTE.ProjectItem AddFromTemplate(string FileName, string Name)
+        {
+            string path = Path.Combine(folder, Name);
+            File.Copy(FileName, path, true);
+            return AddFromFile(path);
+        }
+    }
+}
