@@ -1,7 +1,8 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost): what the running-document table does for
 // a project's listeners (the language's project information): it keeps the sinks advised to it,
 // by cookie; and the invisible-editor manager, which gives a file's buffer without a window: the
-// open one, else one read from disk and put in the table. See StandIn.
+// open one, else one read from disk and put in the table; the shell's locale (IUIHostLocale), whose
+// dialog font the language's pages take (8 pt Tahoma). See StandIn.
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell.Interop;
 
@@ -37,6 +38,15 @@ namespace VsHost
                 ppDocData = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(buffer.Proxy);
                 return 0;
             }
+        }
+
+        public int GetDialogFont(UIDLGLOGFONT[] pLOGFONT)
+        {
+            UIDLGLOGFONT font = new UIDLGLOGFONT { lfHeight = -11, lfWeight = 400, lfCharSet = 1, lfFaceName = new ushort[32] };
+            for (int i = 0; i < "Tahoma".Length; i++)
+                font.lfFaceName[i] = "Tahoma"[i];
+            pLOGFONT[0] = font;
+            return 0;
         }
 
         public int UnadviseRunningDocTableEvents(uint dwCookie)

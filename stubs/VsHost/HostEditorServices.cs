@@ -41,6 +41,7 @@ namespace VsHost
             dte.Services[typeof(ILocalRegistry).GUID] = dte.Services[typeof(SLocalRegistry).GUID] = StandIn.Of<ILocalRegistry>(this);
             dte.Services[typeof(SOleComponentManager).GUID] = StandIn.Of<IOleComponentManager>(this);
             dte.Services[typeof(SVsInvisibleEditorManager).GUID] = StandIn.Of<IVsInvisibleEditorManager>(this);
+            dte.Services[typeof(SUIHostLocale).GUID] = dte.Services[typeof(IUIHostLocale).GUID] = StandIn.Of<IUIHostLocale>(this);
             dte.Services[typeof(SVsTaskList).GUID] = dte.Services[typeof(IVsTaskList).GUID] = dte.Services[typeof(SVsErrorList).GUID];
         }
 

@@ -1,7 +1,7 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost), the "language" run: the automation
 // model's and the designer's use of 012's code model on the project's first file (its file
 // information, as the project system holds it): the EnvDTE code model of the file (its namespaces,
-// classes and members, and a member added through it), the code provider the form designer asks
+// classes and members, and a nested class added through it), the code provider the form designer asks
 // for (its parse of the file's class, and a field written back through the unit builder), and
 // Add New Item with the language's item wizard (Visual Studio's part: AddFromTemplate).
 using System;
@@ -14,7 +14,7 @@ namespace VsHost
 {
     public static partial class LanguageJobs
     {
-        /// <summary>Lists the first file's code model, then adds a field to its first class through it.</summary>
+        /// <summary>Lists the first file's code model, then adds a nested class to its first class through it.</summary>
         public static void CodeModel(LanguageSession session)
         {
             HostLanguageProject project = ProjectOf(session);
@@ -36,8 +36,8 @@ namespace VsHost
                     }
                 }
             }
-            first.AddVariable("fNote", "String", -1, EnvDTE.vsCMAccess.vsCMAccessPrivate);
-            session.Out.WriteLine("added fNote: String to {0}; the buffer now reads:", first.Name);
+            EnvDTE.CodeClass added = first.AddClass("TLine", -1, null, null, EnvDTE.vsCMAccess.vsCMAccessPublic);
+            session.Out.WriteLine("added class TLine nested in {0} ({1}); the buffer now reads:", first.Name, added == null ? "not found after the parse" : added.FullName);
             PrintBuffer(session, file);
         }
 
@@ -79,7 +79,7 @@ namespace VsHost
             object[] custom = { "file=Class.pas", "reference" };
             EnvDTE.wizardResult result = EnvDTE.wizardResult.wizardResultSuccess;
             new BranoMex.Prirara.VisualStudio.ItemWizard().Execute(session.Dte.Proxy, IntPtr.Zero, ref context, ref custom, ref result);
-            session.Out.WriteLine("item wizard from {0}: the project has {1}", Path.GetFileName(templates),
+            session.Out.WriteLine("item wizard, parameters {0}: the project has {1}", string.Join(", ", custom),
                 string.Join(", ", project.Automation.Items.Items.Select(i => i.Name)));
             session.Out.WriteLine("Invoice.pas: " + File.ReadAllText(Path.Combine(project.Automation.Directory, "Invoice.pas")).Trim().Replace("\n", " | "));
         }

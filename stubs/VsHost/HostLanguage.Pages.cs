@@ -35,7 +35,9 @@ namespace VsHost
             };
             foreach (var edit in edits)
             {
-                PropertyPage page = (PropertyPage)Activator.CreateInstance(edit.Key);
+                PropertyPage page = (PropertyPage)Create(output, "property page", edit.Key);
+                if (page == null)
+                    continue;
                 List<string> status = new List<string>();
                 page.SetPageSite(StandIn.Of<IPropertyPageSite>(new PageSite(status)));
                 page.SetObjects(1, new object[] { project });
@@ -69,13 +71,22 @@ namespace VsHost
             foreach (Type type in new[] { typeof(OptionsProperties), typeof(OptionsSmartBlocks), typeof(OptionsTypeDecl), typeof(OptionsCC), typeof(OptionsProjectPrirara) })
             {
                 int handle;
-                language.GetPropertyPage(type.GUID, out handle);
+                try
+                {
+                    language.GetPropertyPage(type.GUID, out handle);
+                }
+                catch (Exception e) when (MonoStop(output, "options page", type, e))
+                {
+                    continue;
+                }
                 Control page = Control.FromHandle(new IntPtr(handle));
                 output.WriteLine("options page {0} ({1}): {2}", type.Name, page.GetType().Name, Values(page));
             }
             Guid outlining = new Guid("9495B4CC-59EE-4d0e-9CB0-C43263AF965D");
             Type pageType = typeof(OptionsCC).Assembly.GetTypes().First(t => t.IsDefined(typeof(GuidAttribute), false) && t.GUID == outlining);
-            using (Control page = (Control)Activator.CreateInstance(pageType))
+            Control created = (Control)Create(output, "options page", pageType);
+            if (created != null)
+            using (Control page = created)
             {
                 output.WriteLine("options page {0}: {1}", pageType.Name, Values(page));
                 CheckBox regions = (CheckBox)Find(page, "cbRegions");
@@ -90,6 +101,32 @@ namespace VsHost
                     output.WriteLine("    saving stopped: {0}: {1}", e.InnerException.GetType().Name, e.InnerException.Message);
                 }
             }
+        }
+
+        /// <summary>Creates a page as the shell does (by its class); null when Mono stops its constructor.</summary>
+        static object Create(TextWriter output, string what, Type type)
+        {
+            try
+            {
+                return Activator.CreateInstance(type);
+            }
+            catch (TargetInvocationException e) when (MonoStop(output, what, type, e.InnerException))
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Every page takes the shell's dialog font in its constructor (LanguageService.Setup):
+        /// Font.FromLogFont of the shell's UIDLGLOGFONT, which Mono's System.Drawing refuses (it
+        /// casts the argument to its own internal LOGFONT). Prints that stop.
+        /// </summary>
+        static bool MonoStop(TextWriter output, string what, Type type, Exception e)
+        {
+            if (!(e is InvalidCastException) || !e.StackTrace.Contains("FromLogFont"))
+                return false;
+            output.WriteLine("{0} {1}: stopped by Mono: Font.FromLogFont takes only Mono's own LOGFONT, not the shell's dialog font (UIDLGLOGFONT)", what, type.Name);
+            return true;
         }
 
         static BranoMex.Prirara.Project.PriraraProject Reloaded(HostLanguageProject project)

@@ -24,6 +24,10 @@ namespace VsHost
             {
                 string[] files = session.Editors.Select(e => e.Buffer.FileName).ToArray();
                 projects[session] = project = new HostLanguageProject(session.Dte, Path.Combine(Path.GetDirectoryName(files[0]), "Project.prproj"), files);
+                // The project's parse of each file runs on the parse queue.
+                foreach (b.CodeDocument document in project.Info.Project.Files.Values)
+                    for (int wait = 0; wait < 600 && !document.IsInitialized; wait++)
+                        System.Threading.Thread.Sleep(50);
             }
             return project;
         }
@@ -40,9 +44,6 @@ namespace VsHost
             foreach (string file in project.Files.Keys)
             {
                 b.CodeDocument document = project.Info.Project.Files[file];
-                // The project's parse of the file runs on the parse queue.
-                for (int wait = 0; wait < 600 && !document.IsInitialized; wait++)
-                    System.Threading.Thread.Sleep(50);
                 output.WriteLine("    {0}: namespace {1}, types {2}", Path.GetFileName(file), document.Namespace, string.Join(", ", document.Items.Select(t => t.FullName)));
             }
             IVSPriraraCompiler compiler = new VSPriraraCompilerFactory().GetCompiler();

@@ -470,7 +470,8 @@ public partial class BufferUtil : CodeEditorBase
 	
 	private void CreateInsertionPoint(InsertionPoint[] points, AccessLevel level, bool bySection)
 	{
-		InsertionPoint point = new InsertionPoint((TypeBodyNode)(object)currentContainer, level, bySection);
+		// The container is the class declaration (b.Scope); the points lie in its body of members.
+		InsertionPoint point = new InsertionPoint(((MarkerItem)currentContainer).ᆒ, level, bySection);
 		points[(int)level] = point;
 		// Only the section-based set picks the default. The first existing section in call order
 		// wins (private, protected, assembly, assembly and protected, assembly or protected,

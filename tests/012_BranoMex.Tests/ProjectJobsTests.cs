@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using VsHost;
+using Xunit;
+
+namespace BranoMex.Prirara.VisualStudio.Tests
+{
+	/// <summary>
+	/// The language loaded in the Visual Studio stand-in with a project of the two sample files
+	/// (copied to a fresh folder), once for the project jobs' tests; each test runs one job as
+	/// "VsHost.exe language Orders.pas Customers.pas Job" does and reads what it printed.
+	/// </summary>
+	public sealed class ProjectSession
+	{
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "PriraraProject" + Guid.NewGuid().ToString("N"));
+		readonly StringWriter output = new StringWriter();
+		readonly LanguageSession session;
+
+		public ProjectSession()
+		{
+			Directory.CreateDirectory(Folder);
+			session = new LanguageSession(output);
+			foreach (string name in new[] { "Orders.pas", "Customers.pas" })
+			{
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", name), Path.Combine(Folder, name));
+				session.Open(Path.Combine(Folder, name));
+			}
+		}
+
+		public string Run(Action<LanguageSession> job)
+		{
+			output.GetStringBuilder().Clear();
+			job(session);
+			return output.ToString();
+		}
+	}
+
+	[CollectionDefinition("ProjectSession")]
+	public class ProjectSessionCollection : ICollectionFixture<ProjectSession>, ICollectionFixture<Eco.VsWizards.Tests.Display>
+	{
+	}
+
+	[Collection("ProjectSession")]
+	public class ProjectJobsTests
+	{
+		readonly ProjectSession project;
+
+		public ProjectJobsTests(ProjectSession project)
+		{
+			this.project = project;
+		}
+
+		[Fact]
+		public void ProjectInformationHoldsEachFilesTypesAndTheCompilerAnswers()
+		{
+			string printed = project.Run(LanguageJobs.Project);
+			Assert.Contains("Orders.pas: namespace Shop, types Shop.TOrder", printed);
+			Assert.Contains("Customers.pas: namespace Shop, types Shop.TCustomer", printed);
+			Assert.Contains("compiler VSPriraraCompiler: debug launch enabled", printed);
+			Assert.Contains("build actions: Compile, EmbeddedResource, Content, None", printed);
+		}
+
+		[Fact]
+		public void CodeModelListsTheClassAndANestedClassAddedThroughItLandsInTheBuffer()
+		{
+			string printed = project.Run(LanguageJobs.CodeModel);
+			Assert.Contains("vsCMElementNamespace Shop", printed);
+			Assert.Contains("vsCMElementClass TOrder", printed);
+			Assert.Contains("TLine nested in TOrder = public class", printed);
+		}
+
+		[Fact]
+		public void DesignerParsesTheClassAndWritesAFieldBackThroughTheUnitBuilder()
+		{
+			string printed = project.Run(LanguageJobs.Designer);
+			Assert.Contains("designer parse: Shop.TOrder: field fTotal, method Add", printed);
+			Assert.Contains("through BufferUtil", printed);
+			Assert.Contains("button1: System.Windows.Forms.Button;", printed);
+		}
+
+		// Mono stops every page in its constructor: the shell's dialog font does not become a Font.
+		[Fact]
+		public void PagesStopAtTheDialogFontOnMono()
+		{
+			string printed = project.Run(LanguageJobs.PropertyPages) + project.Run(LanguageJobs.OptionsPages);
+			Assert.Contains("property page ConfigBuildProperties: stopped by Mono: Font.FromLogFont", printed);
+			Assert.Contains("options page OutliningOptionsPage: stopped by Mono: Font.FromLogFont", printed);
+		}
+
+		[Fact]
+		public void PageCodeGetsTheLanguagesContainedLanguage()
+		{
+			string printed = project.Run(LanguageJobs.Page);
+			Assert.Contains("code provider \"Prirara\", .pas compilable: yes", printed);
+			Assert.Contains("contained language ContainedLanguage, language service the language's", printed);
+		}
+
+		[Fact]
+		public void ItemWizardAddsTheTemplatesItemToTheProject()
+		{
+			string printed = project.Run(LanguageJobs.Wizard);
+			// The parameter without '=' (the mistake) is passed over: only the template's item is added.
+			Assert.Contains("parameters file=Class.pas, reference: the project has Orders.pas, Customers.pas, Invoice.pas", printed);
+			Assert.True(File.Exists(Path.Combine(project.Folder, "Invoice.pas")));
+		}
+	}
+}

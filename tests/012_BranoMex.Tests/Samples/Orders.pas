@@ -1,0 +1,21 @@
+namespace Shop;
+
+interface
+
+type
+  TOrder = public class
+  private
+    fTotal: Integer;
+  public
+    method Add(amount: Integer);
+    property Total: Integer read fTotal;
+  end;
+
+implementation
+
+method TOrder.Add(amount: Integer);
+begin
+  fTotal := fTotal + amount;
+end;
+
+end.
