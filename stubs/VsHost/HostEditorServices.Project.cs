@@ -2,7 +2,8 @@
 // a project's listeners (the language's project information): it keeps the sinks advised to it,
 // by cookie; and the invisible-editor manager, which gives a file's buffer without a window: the
 // open one, else one read from disk and put in the table; the shell's locale (IUIHostLocale), whose
-// dialog font the language's pages take (8 pt Tahoma). See StandIn.
+// dialog font the language's pages take (8 pt Tahoma); and the query-edit service, which lets every
+// file be edited and saved (no source control). See StandIn.
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell.Interop;
 
@@ -46,6 +47,21 @@ namespace VsHost
             for (int i = 0; i < "Tahoma".Length; i++)
                 font.lfFaceName[i] = "Tahoma"[i];
             pLOGFONT[0] = font;
+            return 0;
+        }
+
+        public int UnlockDocument(uint grfRDTLockType, uint dwCookie) { return 0; }
+
+        public int QueryEditFiles(uint rgfQueryEdit, int cFiles, string[] rgpszMkDocuments, uint[] rgrgf, VSQEQS_FILE_ATTRIBUTE_DATA[] rgFileInfo, out uint pfEditVerdict, out uint prgfMoreInfo)
+        {
+            pfEditVerdict = (uint)tagVSQueryEditResult.QER_EditOK;
+            prgfMoreInfo = 0;
+            return 0;
+        }
+
+        public int QuerySaveFile(string pszMkDocument, uint rgf, VSQEQS_FILE_ATTRIBUTE_DATA[] pFileInfo, out uint pdwQSResult)
+        {
+            pdwQSResult = (uint)tagVSQuerySaveResult.QSR_SaveOK;
             return 0;
         }
 

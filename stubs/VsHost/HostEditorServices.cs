@@ -42,6 +42,7 @@ namespace VsHost
             dte.Services[typeof(SOleComponentManager).GUID] = StandIn.Of<IOleComponentManager>(this);
             dte.Services[typeof(SVsInvisibleEditorManager).GUID] = StandIn.Of<IVsInvisibleEditorManager>(this);
             dte.Services[typeof(SUIHostLocale).GUID] = dte.Services[typeof(IUIHostLocale).GUID] = StandIn.Of<IUIHostLocale>(this);
+            dte.Services[typeof(SVsQueryEditQuerySave).GUID] = StandIn.Of<IVsQueryEditQuerySave2>(this);
             dte.Services[typeof(SVsTaskList).GUID] = dte.Services[typeof(IVsTaskList).GUID] = dte.Services[typeof(SVsErrorList).GUID];
         }
 

@@ -120,3 +120,31 @@ namespace VsHost
         }
     }
 }
+
+namespace VsHost
+{
+    public static partial class LanguageJobs
+    {
+        /// <summary>
+        /// Run Custom Tool on a resource file of the project (Strings.resx, open in the shell):
+        /// RunCustomTool2 with the resource generator, whose output file it writes.
+        /// </summary>
+        public static void CustomTool(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            string resx = Path.Combine(project.Automation.Directory, "Strings.resx");
+            using (System.Resources.ResXResourceWriter writer = new System.Resources.ResXResourceWriter(resx))
+                writer.AddResource("Greeting", "Hello");
+            session.Services.Documents[resx] = new HostTextBuffer(resx, File.ReadAllText(resx));
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(FileUtils.GetVisualStudioRegistryPath() + @"\Generators\{5133A728-E83E-4C0D-BCB9-AB02B9C172C0}\ResXFileCodeGenerator"))
+                key.SetValue("CLSID", HostResXGenerator.Clsid.ToString("B"));
+            IPriraraFileInfo info = project.Info.AddFile(resx, true);
+            info.SetNodeInterface(new HostLanguageFile(project, resx));
+            string output;
+            info.RunCustomTool2("ResXFileCodeGenerator", "Shop", project, project.Automation.Items.AddFromFile(resx), 0, out output);
+            session.Out.WriteLine("custom tool ResXFileCodeGenerator on Strings.resx wrote {0}:", Path.GetFileName(output));
+            foreach (string line in File.ReadAllLines(output))
+                session.Out.WriteLine("    " + line);
+        }
+    }
+}

@@ -6,7 +6,6 @@
 // file (Default.aspx.$$background$$.pas), whose text the web host's page parser writes. See StandIn.
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
@@ -42,27 +41,6 @@ namespace VsHost
             language.GetLanguageServiceID(out service);
             session.Out.WriteLine("page {0}: contained language {1}, language service {2}", Path.GetFileName(page), language.GetType().Name,
                 service == typeof(BranoMex.Prirara.VisualStudio.Language.LanguageService).GUID ? "the language's" : service.ToString());
-            IVsEnumCodeBlocks blocks;
-            ((IVsContainedCode)language).EnumOriginalCodeBlocks(out blocks);
-            TextSpanAndCookie[] block = new TextSpanAndCookie[1];
-            uint fetched;
-            while (blocks != null && blocks.Next(1, block, out fetched) == 0 && fetched == 1)
-                session.Out.WriteLine("    code block {0}: lines {1}-{2}", block[0].ulHTMLCookie, block[0].CodeSpan.iStartLine + 1, block[0].CodeSpan.iEndLine + 1);
-            IVsColorizer colorizer;
-            language.GetColorizer(out colorizer);
-            string line = "  Title := 'Orders';";
-            uint[] attributes = new uint[line.Length + 1];
-            // In the platform's own character set, as the colorizer reads it (PtrToStringAuto).
-            IntPtr chars = Marshal.StringToCoTaskMemAuto(line);
-            try
-            {
-                colorizer.ColorizeLine(14, line.Length, chars, 0, attributes);
-            }
-            finally
-            {
-                Marshal.FreeCoTaskMem(chars);
-            }
-            session.Out.WriteLine("    colours of \"{0}\": {1}", line.Trim(), string.Join(" ", attributes));
         }
 
         /// <summary>The web project system as the IntelliSense project's host, and its hierarchy with the page as item 1.</summary>

@@ -143,9 +143,9 @@ namespace VsHost
             {
                 page.Activate(dialog.Handle, new[] { new RECT { right = 640, bottom = 440 } }, 0);
             }
-            catch (DllNotFoundException e)
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {
-                // Mono has no user32: the page's window is put into the dialog as Windows' SetParent would.
+                // Mono has no user32 SetParent: the page's window is put into the dialog as SetParent would.
                 output.WriteLine("    (Activate: {0}; the page is placed in the dialog directly)", e.Message);
                 dialog.Controls.Add(page);
             }

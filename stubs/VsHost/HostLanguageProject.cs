@@ -3,17 +3,19 @@
 // information (012's ProjectInfoFactory/ProjectInfo), keeps a node for the project and each source
 // file, and hands its property pages the project's settings and those of its active configuration,
 // writing a changed value back to the project file. Its hierarchy answers with the project's name
-// and the two settings ProjectInfo reads (framework folder, conditional defines). See StandIn.
+// and the two settings ProjectInfo reads (framework folder, conditional defines); it creates a
+// file's custom tool by class id and offers the tool the language's code provider. See StandIn.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BranoMex.Prirara.Project;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace VsHost
 {
-    public class HostLanguageProject : IPriraraProjectNode, IPriraraProjectNodeProperties, IPriraraProjectConfigProperties
+    public class HostLanguageProject : IPriraraProjectNode, IPriraraProjectNodeProperties, IPriraraProjectConfigProperties, Microsoft.VisualStudio.OLE.Interop.IServiceProvider
     {
         public readonly PriraraProject File = new PriraraProject();
         public readonly string FileName;
@@ -87,7 +89,15 @@ namespace VsHost
         }
 
         // The project node (IPriraraProjectNode).
-        public IVsSingleFileGenerator GetGenerator(Guid aCLSID) { return null; }
+        public IVsSingleFileGenerator GetGenerator(Guid aCLSID) { return aCLSID == HostResXGenerator.Clsid ? new HostResXGenerator() : null; }
+
+        /// <summary>What the project offers a custom tool's site: the code provider of the project's language.</summary>
+        public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+        {
+            object service = guidService == typeof(Microsoft.VisualStudio.Designer.Interfaces.IVSMDCodeDomProvider).GUID ? Files.Values.First().GetCodeDomProvider() : null;
+            ppvObject = service == null ? IntPtr.Zero : System.Runtime.InteropServices.Marshal.GetIUnknownForObject(service);
+            return service == null ? unchecked((int)0x80004002) : 0;
+        }
         public void ReInitRefs() { Calls.Add("ReInitRefs"); }
         public void RescanRefs(bool aForce) { Calls.Add("RescanRefs"); }
         public EnvDTE.Project GetDTEProject() { return Automation.Proxy; }

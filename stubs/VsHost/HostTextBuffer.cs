@@ -34,7 +34,7 @@ namespace VsHost
             FileName = fileName;
             newLine = text.Contains("\r\n") ? "\r\n" : "\n";
             Lines = text.Replace("\r\n", "\n").Split('\n').ToList();
-            Proxy = StandIn.Of<IVsTextLines>(this, typeof(IVsTextBuffer), typeof(IVsUserData), typeof(IConnectionPointContainer), typeof(IVsCompoundAction));
+            Proxy = StandIn.Of<IVsTextLines>(this, typeof(IVsTextBuffer), typeof(IVsUserData), typeof(IConnectionPointContainer), typeof(IVsCompoundAction), typeof(Microsoft.VisualStudio.Shell.Interop.IVsPersistDocData));
         }
 
         public string Text

@@ -96,11 +96,20 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		}
 
 		[Fact]
+		public void CustomToolWritesTheResourceClassThroughTheLanguagesCodeProvider()
+		{
+			string printed = project.Run(LanguageJobs.CustomTool);
+			Assert.Contains("custom tool ResXFileCodeGenerator on Strings.resx wrote Strings.Designer.pas:", printed);
+			Assert.Contains("class property Greeting: System.String read get_Greeting;", printed);
+		}
+
+		[Fact]
 		public void ItemWizardAddsTheTemplatesItemToTheProject()
 		{
 			string printed = project.Run(LanguageJobs.Wizard);
 			// The parameter without '=' (the mistake) is passed over: only the template's item is added.
-			Assert.Contains("parameters file=Class.pas, reference: the project has Orders.pas, Customers.pas, Invoice.pas", printed);
+			// (Strings.resx is there when the custom tool's test ran first.)
+			Assert.Matches(@"parameters file=Class.pas, reference: the project has Orders.pas, Customers.pas(, Strings.resx)?, Invoice.pas\r?\n", printed);
 			Assert.True(File.Exists(Path.Combine(project.Folder, "Invoice.pas")));
 		}
 	}
