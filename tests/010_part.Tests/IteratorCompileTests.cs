@@ -60,14 +60,14 @@ public class IteratorCompileTests
             "    class method Work: Int32; async;\n  end;\nimplementation\nclass method Program.Work: Int32;\nbegin\n  result := 1;\nend;\nclass method Program.Main;\nbegin\nend;\nend.")));
     }
 
-    // The body, moved into the enumerator's MoveNext, still finds the owner's members by bare name: a class method's through the type, an instance field through @Self.
+    // The body, moved into the enumerator's MoveNext, still finds the owner's members by bare name: a class method's through the type, an instance field and a class method (called without the receiver) through @Self.
     [Fact]
     public void AnIteratorsBodyCallsItsOwnersMembersByBareName()
     {
         Assert.Equal("2 3 42 ", ConstructorCallTests.Run(Head + "    class method Two: Int32;\n    class method Items: sequence of Int32; iterator;\n" +
             "    fBase: Int32;\n    constructor;\n    method More: sequence of Int32; iterator;\n  end;\nimplementation\nconstructor Program;\nbegin\n  fBase := 40;\nend;\n" +
             "class method Program.Two: Int32;\nbegin\n  result := 2;\nend;\nclass method Program.Items: sequence of Int32;\nbegin\n  yield Two;\n  yield Two + 1;\nend;\n" +
-            "method Program.More: sequence of Int32;\nbegin\n  yield fBase + 2;\nend;\n" +
+            "method Program.More: sequence of Int32;\nbegin\n  yield fBase + Two;\nend;\n" +
             "class method Program.Main;\nbegin\n  for each x in Items do\n    System.Console.Write(x.ToString + ' ');\n" +
             "  for each x in new Program().More do\n    System.Console.Write(x.ToString + ' ');\nend;\nend."));
     }
