@@ -607,6 +607,10 @@ namespace AspectBinding
                         sliceParameters[i] = ToCirrusValue(slice[i]);
                     return new SubArrayValue(ToCirrusValue(slice.Target), sliceParameters);
 
+                case ڄ.ValueKind.Wrapped when ((ڄ.ExpressionWrapper)expression).Target != null && ((ڄ.ExpressionWrapper)expression).Target.Name != null:
+                    // a variable a statement declares, by its name (BuildValue finds a NamedLocalValue among the statements around it)
+                    return new NamedLocalValue(((ڄ.ExpressionWrapper)expression).Target.Name);
+
                 default:
                     Context.ReportError(expression, Metadata.OpCode.ValueNotSupportedInAspect, "");
                     // Marking the build fatal ensures compilation stops even though conversion
@@ -636,6 +640,55 @@ namespace AspectBinding
             if (node is global::ExprNodeC) return new IfStatement(Quote(((global::ExprNodeC)node).Condition, services, locals), ToCirrusStatement(((global::ExprNodeC)node).ThenStatement, services, locals), ToCirrusStatement(((global::ExprNodeC)node).ElseStatement, services, locals));
             if (node is WrappedOperand) return new WhileStatement(Quote(((WrappedOperand)node).Value, services, locals), ToCirrusStatement(((WrappedOperand)node).Code, services, locals));
             if (node is StateExpression) return new RepeatStatement(Quote(((StateExpression)node).Value, services, locals), ToCirrusStatement(((StateExpression)node).Code, services, locals));
+            if (node is NegatedConditional)
+            {
+                NegatedConditional forIn = (NegatedConditional)node;
+                return new ForInStatement(forIn.Body.Name, WrapType(forIn.Body.Type), forIn.IsNegated, Quote(forIn.Guard, services, locals), ToCirrusStatement(forIn.Code, services, locals), forIn.Tail == null ? null : forIn.Tail.Name, forIn.Tail == null ? null : WrapType(forIn.Tail.Type));
+            }
+            Value counter = node is ConditionalNode && ((ConditionalNode)node).Body == null ? ToCirrusValue(((ConditionalNode)node).Right) : null;
+            if (node is ConditionalNode && (counter == null || counter is LocalValue)) // the loop's own variable, or a local of the method under its name
+            {
+                ConditionalNode loop = (ConditionalNode)node;
+                return new ForStatement(loop.Body != null ? loop.Body.Name : locals[((LocalValue)counter).LocalNo].Name, WrapType(loop.Body != null ? loop.Body.Type : locals[((LocalValue)counter).LocalNo].Type), Quote(loop.Condition, services, locals), Quote(loop.Left, services, locals), loop.Result == null ? new NilValue() : Quote(loop.Result, services, locals), ToCirrusStatement(loop.Code, services, locals), loop.IsSimple);
+            }
+            if (node is global::ExprNodeF)
+            {
+                global::ExprNodeF caseNode = (global::ExprNodeF)node;
+                CaseStatement caseStatement = new CaseStatement(Quote(caseNode.Selector, services, locals), ToCirrusStatement(caseNode.ElseCode, services, locals));
+                for (int i = 0; i < caseNode.Count; i++)
+                {
+                    CaseItem item = new CaseItem(ToCirrusStatement(caseNode[i].Code, services, locals));
+                    for (int j = 0; j < caseNode[i].Count; j++)
+                    {
+                        quoted = caseNode[i][j].Low;
+                        item.Values.Add(caseNode[i][j].High == null ? Quote(caseNode[i][j].Low, services, locals) : QuoteValue(new RangeValue(ToCirrusValue(caseNode[i][j].Low), ToCirrusValue(caseNode[i][j].High)), services, locals));
+                    }
+                    caseStatement.Items.Add(item);
+                }
+                return caseStatement;
+            }
+            if (node is PairNode)
+            {
+                PairNode tryNode = (PairNode)node;
+                ExceptStatement except = null;
+                if (tryNode.Symbol != null)
+                {
+                    except = new ExceptStatement();
+                    for (int i = 0; i < tryNode.Symbol.Count; i++)
+                    {
+                        global::ExceptItem handler = tryNode.Symbol[i];
+                        except.Add(new ExceptStatementItem(ToCirrusStatement(handler.Code, services, locals), Quote(handler.Condition, services, locals), handler.ExceptionVariable == null ? null : handler.ExceptionVariable.Variable.Name, WrapType(handler.ExceptionType)));
+                    }
+                }
+                return new TryStatement(ToCirrusStatement(tryNode.Code, services, locals), ToCirrusStatement(tryNode.Second, services, locals), except, ToCirrusStatement(tryNode.First, services, locals));
+            }
+            if (node is StatementBlock) // with; using and locking are with blocks whose body was lowered (LowerSpecialCall)
+            {
+                StatementBlock with = (StatementBlock)node;
+                WithStatement withStatement = new WithStatement(ToCirrusStatement(with.Code, services, locals));
+                for (int i = 0; i < with.Count; i++) withStatement.Items.Add(new WithItem(with[i].Name, WrapType(with[i].Type), Quote(with[i].Value, services, locals)));
+                return withStatement;
+            }
             if (node is global::BreakStatement) return new BreakStatement();
             if (node is global::ContinueStatement) return new ContinueStatement();
             if (node == null) return null;
@@ -669,6 +722,21 @@ namespace AspectBinding
                     return new NewValue(type, QuoteType(((TypeValue)value).Type, services));
                 case ValueKind.Data:
                     return new NewValue(type, QuoteType(((DataValue)value).Type, services), new DataValue(((DataValue)value).Value));
+                case ValueKind.NamedLocalValue: // a variable a statement declares (for, for each, with, on), by its name
+                    return new NewValue(type, new DataValue(((NamedLocalValue)value).Name));
+                case ValueKind.UnValueOp:
+                    UnaryValue unary = (UnaryValue)value;
+                    return new NewValue(type, QuoteValue(unary.SubValue, services, locals), new DataValue((IType)GetType(typeof(UnaryOperator).FullName), (int)unary.Operator), QuoteType(unary.Type, services));
+                case ValueKind.FieldVar: // the field by its name on its owner
+                    return new NewValue(type, QuoteValue(((FieldValue)value).Instance, services, locals), new ProcValue(QuoteType(((FieldValue)value).Field.Owner, services), "GetField", new DataValue(((FieldValue)value).Field.Name)));
+                case ValueKind.StaticVar:
+                    return new NewValue(type, QuoteType(((StaticValue)value).Type, services), new ProcValue(QuoteType(((StaticValue)value).Field.Owner, services), "GetStaticField", new DataValue(((StaticValue)value).Field.Name)));
+                case ValueKind.Range:
+                    return new NewValue(type, QuoteValue(((RangeValue)value).Left, services, locals), QuoteValue(((RangeValue)value).Right, services, locals));
+                case ValueKind.SubArray:
+                    List<Value> indexes = new List<Value> { QuoteValue(((SubArrayValue)value).Self, services, locals) };
+                    foreach (Value index in ((SubArrayValue)value).Parameters) indexes.Add(QuoteValue(index, services, locals));
+                    return new NewValue(type, indexes.ToArray());
                 case ValueKind.BinValueOp:
                     BinaryValue binary = (BinaryValue)value;
                     return new NewValue(type, QuoteValue(binary.Left, services, locals), QuoteValue(binary.Right, services, locals), new DataValue((IType)GetType(typeof(BinaryOperator).FullName), (int)binary.Operator));

@@ -1499,6 +1499,8 @@ namespace App.Codegen
         /// </summary>
         private static Boolean EmitFor(EmitContext context, ConditionalNode loop)
         {
+            if (loop.Body != null && loop.Body.Value == null) // a variable the loop declares is stored in a temporary, as for each's
+                loop.Body.Value = Temp(context, loop.Body.Type);
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
                 return false;
             var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
