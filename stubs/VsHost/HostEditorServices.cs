@@ -13,7 +13,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace VsHost
 {
-    public class HostEditorServices
+    public partial class HostEditorServices
     {
         readonly HostDte dte;
 
@@ -104,6 +104,16 @@ namespace VsHost
         }
     }
 
+    public partial class HostEditorServices
+    {
+        /// <summary>The shell shuts down: each registered component is told (Terminate).</summary>
+        public void Shutdown()
+        {
+            foreach (IOleComponent component in Components)
+                component.Terminate();
+        }
+    }
+
     /// <summary>A buffer's outlining session: the hidden regions added to it.</summary>
     public class HostHiddenTextSession
     {
@@ -133,7 +143,7 @@ namespace VsHost
         }
 
         /// <summary>The valid regions (the range and filter are not narrowed: every region of the buffer).</summary>
-        public int EnumHiddenRegions(uint dwFindFlags, uint dwCookie, TextSpan[] ptsRange, out IVsEnumHiddenRegions ppEnum)
+        public int EnumHiddenRegions(uint dwFindFlags, IntPtr dwCookie, TextSpan[] ptsRange, out IVsEnumHiddenRegions ppEnum)
         {
             ppEnum = StandIn.Of<IVsEnumHiddenRegions>(new HostHiddenRegions(Regions.Where(r => r.Valid).Select(r => r.Proxy).ToList()));
             return 0;

@@ -155,6 +155,12 @@ namespace VsHost
             return 0;
         }
 
+        public int GetNearestPosition(int iLine, int iCol, out int piPos, out int piVirtualSpaces)
+        {
+            piVirtualSpaces = 0;
+            return Buffer.GetPositionOfLineIndex(iLine, iCol, out piPos);
+        }
+
         public int CenterLines(int iTopLine, int iCount) { return 0; }
         public int EnsureSpanVisible(TextSpan span) { return 0; }
 

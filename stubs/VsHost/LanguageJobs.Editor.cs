@@ -1,5 +1,5 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost): the editor's jobs of the language mode
-// (see LanguageRun), each done on the first file opened as the user does it, printing what the
+// (see LanguageRun), each done on the file opened last as the user does it, printing what the
 // editor shows.
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace VsHost
         /// <summary>The colour of each token of each line, as the editor paints it (ColorizeLine).</summary>
         public static void Colours(LanguageSession session)
         {
-            HostEditor editor = session.Editors[0];
+            HostEditor editor = session.Editors.Last();
             for (int line = 0; line < editor.Buffer.Lines.Count; line++)
             {
                 string text = editor.Buffer.Lines[line];
@@ -37,6 +37,191 @@ namespace VsHost
                 }
                 session.Out.WriteLine("{0,3}: {1}", line + 1, string.Join(" ", tokens));
             }
+        }
+
+        /// <summary>
+        /// Typing "." after an identifier, then the member-list command (Ctrl+J): the list the
+        /// view shows each time, on a new line after the first "begin".
+        /// </summary>
+        public static void Completion(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  fName");
+            session.Wait(editor);
+            editor.View.Type(".");
+            session.Wait(editor);
+            PrintCompletion(session, editor, "after \"" + editor.Buffer.Lines[line + 1].Trim() + "\"");
+            editor.View.Completion = null;
+            editor.View.Exec(Microsoft.VisualStudio.VSConstants.VSStd2KCmdID.SHOWMEMBERLIST);
+            PrintCompletion(session, editor, "member list");
+        }
+
+        static void PrintCompletion(LanguageSession session, HostEditor editor, string what)
+        {
+            IVsCompletionSet set = editor.View.Completion;
+            if (set == null)
+            {
+                session.Out.WriteLine("{0}: no list shown", what);
+                return;
+            }
+            List<string> entries = new List<string>();
+            for (int i = 0; i < set.GetCount(); i++)
+            {
+                string text;
+                set.GetDisplayText(i, out text, new int[1]);
+                entries.Add(text);
+            }
+            session.Out.WriteLine("{0}: {1} entries: {2}", what, entries.Count, string.Join(", ", entries.Take(30)));
+        }
+
+        /// <summary>The method tip after typing a call's "(" (on a new line after the first "begin").</summary>
+        public static void Tips(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  Describe");
+            session.Wait(editor);
+            editor.View.Type("(");
+            session.Wait(editor);
+            HostMethodTipWindow window = session.Services.TipWindows.FirstOrDefault(w => editor.View.Tip != null && StandIn.ModelOf(editor.View.Tip) == w);
+            if (window == null)
+                session.Out.WriteLine("after \"{0}\": no tip shown", editor.Buffer.Lines[line + 1].Trim());
+            else
+                foreach (string tip in window.Lines())
+                    session.Out.WriteLine("after \"{0}\": tip {1}", editor.Buffer.Lines[line + 1].Trim(), tip);
+        }
+
+        /// <summary>
+        /// The navigation bar: its types and the members of the type selected, following the caret
+        /// (put on the last declaration of a method Area), and choosing the first member moves the caret there.
+        /// </summary>
+        public static void Navigation(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            PrintBar(session, editor, "opened");
+            int line = editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area"));
+            editor.View.SetCaretPos(line, 12);
+            session.Services.Idle();
+            PrintBar(session, editor, "caret on line " + (line + 1));
+            if (editor.Window.Bar != null && editor.Window.Bar.Entries(1).Count > 0)
+            {
+                editor.Window.Bar.Choose(1, 0);
+                session.Out.WriteLine("chose member \"{0}\": caret on line {1}", editor.Window.Bar.Entries(1)[0], editor.View.CaretLine + 1);
+            }
+        }
+
+        static void PrintBar(LanguageSession session, HostEditor editor, string when)
+        {
+            HostDropdownBar bar = editor.Window.Bar;
+            if (bar == null)
+            {
+                session.Out.WriteLine("{0}: no navigation bar", when);
+                return;
+            }
+            for (int combo = 0; combo < bar.Selection.Length; combo++)
+            {
+                List<string> entries = bar.Entries(combo);
+                session.Out.WriteLine("{0}: {1} [{2}] selected {3}", when, combo == 0 ? "types" : "members",
+                    string.Join(", ", entries), bar.Selection[combo] >= 0 && bar.Selection[combo] < entries.Count ? "\"" + entries[bar.Selection[combo]] + "\"" : "none");
+            }
+        }
+
+        /// <summary>The hidden (outlining) regions of the parsed unit, then toggling them all (Ctrl+M, Ctrl+L).</summary>
+        public static void Outlining(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            PrintRegions(session, editor, "region");
+            editor.View.Exec(Microsoft.VisualStudio.VSConstants.VSStd2KCmdID.OUTLN_TOGGLE_ALL);
+            PrintRegions(session, editor, "toggled");
+        }
+
+        static void PrintRegions(LanguageSession session, HostEditor editor, string what)
+        {
+            HostHiddenTextSession hidden;
+            if (!session.Services.Sessions.TryGetValue(editor.Buffer.Proxy, out hidden))
+            {
+                session.Out.WriteLine("{0}: no outlining session", what);
+                return;
+            }
+            if (!hidden.Regions.Any(r => r.Valid))
+                session.Out.WriteLine("{0}: none", what);
+            foreach (HostHiddenRegion region in hidden.Regions.Where(r => r.Valid))
+            {
+                TextSpan span = region.Region.tsHiddenText;
+                session.Out.WriteLine("{0} {1}:{2}-{3}:{4} {5} \"{6}\"", what, span.iStartLine + 1, span.iStartIndex, span.iEndLine + 1, span.iEndIndex,
+                    region.Expanded ? "expanded" : "collapsed", region.Region.pszBanner);
+            }
+        }
+
+        /// <summary>
+        /// The task list: the parse's errors and the comment tasks, after an edit that adds a
+        /// comment with a TODO and a statement missing its ";" at the end of the first method.
+        /// </summary>
+        public static void Tasks(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            PrintTasks(session, "opened");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  // TODO check the name\n  fName := fName +");
+            session.Wait(editor);
+            PrintTasks(session, "edited");
+        }
+
+        static void PrintTasks(LanguageSession session, string when)
+        {
+            List<string> tasks = session.Dte.ErrorList.Tasks;
+            session.Out.WriteLine("{0}: {1} task(s)", when, tasks.Count);
+            foreach (string task in tasks)
+                session.Out.WriteLine("    " + task);
+        }
+
+        /// <summary>The Prirara command set of the view's filter (format, extract method, rename class).</summary>
+        static readonly Guid PriraraCommands = new Guid("571bc518-f103-437c-a111-36b5e862fa24");
+
+        /// <summary>
+        /// The smart tags the parse put on the buffer (line markers), then the refactoring commands
+        /// of the view's filter: document formatting, extract method on the first statement of
+        /// the last method, and renaming the class the caret is in (the user answers "TRound" in
+        /// its dialog); each prints the lines it changed.
+        /// </summary>
+        public static void Commands(LanguageSession session)
+        {
+            HostEditor editor = session.Editors.Last();
+            session.Out.WriteLine("smart tags: {0}", editor.Buffer.Markers.Count == 0 ? "none" : string.Join("; ", editor.Buffer.Markers));
+            // The user answers a dialog asking for a name: "TRound" for the class, "Compute" else.
+            using (HostUser user = new HostUser(form =>
+            {
+                foreach (System.Windows.Forms.TextBox box in form.Controls.OfType<System.Windows.Forms.TextBox>())
+                    box.Text = form.Text.Contains("Class") ? "TRound" : "Compute";
+                return System.Windows.Forms.DialogResult.OK;
+            }))
+            {
+                Command(session, editor, "format document", 265);
+                int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin") + 1;
+                editor.View.SetSelection(line, 0, line, editor.Buffer.Lines[line].Length);
+                Command(session, editor, "extract method", 273);
+                editor.View.SetCaretPos(editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area")), 12);
+                Command(session, editor, "rename class", 1539);
+                foreach (string dialog in user.Seen)
+                    session.Out.WriteLine("user answered: " + dialog);
+            }
+        }
+
+        static void Command(LanguageSession session, HostEditor editor, string name, uint id)
+        {
+            List<string> before = editor.Buffer.Lines.ToList();
+            int hr = editor.View.Exec(PriraraCommands, id, IntPtr.Zero);
+            session.Wait(editor);
+            List<string> removed = before.Except(editor.Buffer.Lines).ToList(), added = editor.Buffer.Lines.Except(before).ToList();
+            session.Out.WriteLine("{0}: 0x{1:x}, {2} line(s) changed", name, hr, Math.Max(removed.Count, added.Count));
+            foreach (string text in removed)
+                session.Out.WriteLine("  - " + text);
+            foreach (string text in added)
+                session.Out.WriteLine("  + " + text);
         }
     }
 }

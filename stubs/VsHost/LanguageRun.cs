@@ -32,18 +32,31 @@ namespace VsHost
             LanguageSession session = new LanguageSession(output);
             foreach (string file in files)
                 session.Open(file);
-            foreach (string job in jobs)
+            try
             {
-                MethodInfo method = typeof(LanguageJobs).GetMethod(job, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
-                if (method == null)
-                {
-                    output.WriteLine("no job \"{0}\"", job);
-                    return 1;
-                }
-                output.WriteLine("== " + method.Name);
-                method.Invoke(null, new object[] { session });
+                foreach (string job in jobs)
+                    if (!RunJob(session, job))
+                        return 1;
+                return 0;
             }
-            return 0;
+            finally
+            {
+                session.Services.Shutdown();
+            }
+        }
+
+        /// <summary>Runs the job of that name (a method of LanguageJobs) on the session; false when there is none.</summary>
+        public static bool RunJob(LanguageSession session, string job)
+        {
+            MethodInfo method = typeof(LanguageJobs).GetMethod(job, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+            if (method == null)
+            {
+                session.Out.WriteLine("no job \"{0}\"", job);
+                return false;
+            }
+            session.Out.WriteLine("== " + method.Name);
+            method.Invoke(null, new object[] { session });
+            return true;
         }
     }
 
@@ -93,8 +106,11 @@ namespace VsHost
         public void Wait(HostEditor editor)
         {
             Stopwatch time = Stopwatch.StartNew();
-            while (time.ElapsedMilliseconds < 60000 && (!editor.Document.IsInitialized || b.UpdateQueue.Count > 0 || editor.Document.IsUpdating))
+            // (A parse whose notification threw keeps the document marked as updating: only the queue is watched.)
+            while (time.ElapsedMilliseconds < 60000 && (!editor.Document.IsInitialized || b.UpdateQueue.Count > 0))
                 System.Threading.Thread.Sleep(20);
+            // The shell's idle loop runs again and again while the user waits.
+            Services.Idle();
             Services.Idle();
         }
     }

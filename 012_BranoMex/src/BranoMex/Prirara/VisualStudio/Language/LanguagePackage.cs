@@ -47,7 +47,8 @@ namespace BranoMex.Prirara.VisualStudio.Language {
         public void OnActivationChange(IOleComponent pic, int fSameComponent, OLECRINFO[] pcrinfo, int fHostIsActivating, OLECHOSTINFO[] pchostinfo, uint dwReserved) { }
         public int FContinueMessageLoop(uint uReason, IntPtr pvLoopData, MSG[] pMsgPeeked) { return 1; }
         public int FQueryTerminate(int fPromptUser) { return 1; }
-        public void Terminate() { }
+        /// <summary>The shell shuts down: the parse queue's thread ends.</summary>
+        public void Terminate() { b.UpdateQueue.Stop(); }
         public IntPtr HwndGetWindow(uint dwWhich, uint dwReserved) { return IntPtr.Zero; }
     }
 }

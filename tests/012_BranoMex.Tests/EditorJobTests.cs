@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Interop;
+using BuildNotifier;
+using Editing;
+using Eco.VsWizards.Tests;
+using Microsoft.VisualStudio;
+using VsHost;
+using Xunit;
+
+namespace BranoMex.Prirara.VisualStudio.Tests
+{
+    /// <summary>
+    /// The language loaded once in the Visual Studio stand-in (its start and the shell's global
+    /// services hold for the process, as in Visual Studio); each test opens its own copy of a sample.
+    /// </summary>
+    public sealed class LanguageHost : IDisposable
+    {
+        public readonly StringWriter Output = new StringWriter();
+        public readonly LanguageSession Session;
+
+        public LanguageHost()
+        {
+            Session = new LanguageSession(Output);
+        }
+
+        /// <summary>Opens a fresh copy of the sample in the editor.</summary>
+        public HostEditor Open(string sample)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, sample);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", sample), file);
+            return Session.Open(file);
+        }
+
+        /// <summary>Opens the sample, runs the job on it and returns what it printed.</summary>
+        public string Run(string sample, string job)
+        {
+            Open(sample);
+            Output.GetStringBuilder().Clear();
+            Assert.True(LanguageRun.RunJob(Session, job));
+            return Output.ToString();
+        }
+
+        public void Dispose()
+        {
+            Session.Services.Shutdown();
+        }
+    }
+
+    [CollectionDefinition("Language")]
+    public class LanguageCollection : ICollectionFixture<Display>, ICollectionFixture<LanguageHost>
+    {
+    }
+
+    /// <summary>The editor's jobs, each through the language's start in the stand-in, as VsHost's language mode runs them.</summary>
+    [Collection("Language")]
+    public class EditorJobTests
+    {
+        readonly LanguageHost host;
+
+        public EditorJobTests(LanguageHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void ColoursEachTokenByItsKind()
+        {
+            string output = host.Run("Shapes.pas", "Colours");
+            Assert.Contains("  9: TShape:4 =:7 public:1 class:1", output);
+            Assert.Contains(" 36: // TODO: every shape has an area:2", output);
+            Assert.Contains(" 47: inherited:1 constructor:1 (:8 'circle':5 );:8", output);
+        }
+
+        [Fact]
+        public void CompletionStopsAtThePublicKeyCheckOfAnUnsignedBuild()
+        {
+            string output = host.Run("Shapes.pas", "Completion");
+            Assert.Contains("after \"fName.\": no list shown", output);
+            Assert.Contains("member list: no list shown", output);
+        }
+
+        [Fact]
+        public void NavigationBarFollowsTheCaretAndMovesIt()
+        {
+            string output = host.Run("Shapes.pas", "Navigation");
+            Assert.Contains("caret on line 24: types [TShape, TCircle] selected \"TCircle\"", output);
+            Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
+        }
+
+        /// <summary>
+        /// Behind the banner check (which throws on this unsigned build before the session is
+        /// asked): the regions the manager builds, added to the buffer's session, and Toggle All
+        /// Outlining through the view's filter.
+        /// </summary>
+        [Fact]
+        public void OutliningRegionsToggle()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            Microsoft.VisualStudio.TextManager.Interop.IVsHiddenTextSession session;
+            host.Session.Services.GetHiddenTextSession(editor.Buffer.Proxy, out session);
+            HostHiddenTextSession hidden = (HostHiddenTextSession)StandIn.ModelOf(session);
+            Assert.Empty(hidden.Regions);
+            var regions = new HiddenRegionBuilder(editor.Document.Root, editor.Buffer.Proxy).HiddenRegions;
+            Assert.NotEmpty(regions);
+            session.AddHiddenRegions(0, regions.Length, regions, null);
+            bool expanded = hidden.Regions[0].Expanded;
+
+            editor.View.Exec(VSConstants.VSStd2KCmdID.OUTLN_TOGGLE_ALL);
+
+            Assert.All(hidden.Regions, r => Assert.NotEqual(expanded, r.Expanded));
+        }
+
+        /// <summary>
+        /// Behind the banner check (the code window manager's parse handler throws first, so the
+        /// buffer's task provider never hears the parse): after an edit, a task provider made for
+        /// the buffer lists the error of the edited text, not of the file on disk.
+        /// </summary>
+        [Fact]
+        public void TaskListShowsTheErrorOfTheEditedBuffer()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  fName := ;");
+            host.Session.Wait(editor);
+
+            var provider = new BufferTaskProvider(editor.Buffer.Proxy, new LineTokenizer(new DocumentHolder(editor.Buffer.Proxy)), editor.Document);
+            try
+            {
+                Assert.Contains(host.Session.Dte.ErrorList.Tasks, t => t.Length > 0);
+                Assert.Contains("fName := ;", File.ReadAllText(editor.Buffer.FileName) + editor.Document.Text);
+                Assert.DoesNotContain("fName := ;", File.ReadAllText(editor.Buffer.FileName));
+            }
+            finally
+            {
+                provider.Close();
+            }
+        }
+
+        [Fact]
+        public void FormatDocumentRewritesTheBuffer()
+        {
+            string output = host.Run("Shapes.pas", "Commands");
+            Assert.Contains("format document: 0x0, 12 line(s) changed", output);
+        }
+
+        /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>
+        [Fact]
+        public void SyntaxErrorIsListedAndTheEditorKeepsWorking()
+        {
+            HostEditor editor = host.Open("Broken.pas");
+            var provider = new BufferTaskProvider(editor.Buffer.Proxy, new LineTokenizer(new DocumentHolder(editor.Buffer.Proxy)), editor.Document);
+            try
+            {
+                Assert.NotEmpty(host.Session.Dte.ErrorList.Tasks);
+            }
+            finally
+            {
+                provider.Close();
+            }
+            host.Output.GetStringBuilder().Clear();
+            LanguageRun.RunJob(host.Session, "Colours");
+            Assert.Contains(" 15: result:1 :=:7 ;:8", host.Output.ToString());
+        }
+    }
+}
