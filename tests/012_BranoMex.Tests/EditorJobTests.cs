@@ -13,16 +13,26 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 {
     /// <summary>
     /// The language loaded once in the Visual Studio stand-in (its start and the shell's global
-    /// services hold for the process, as in Visual Studio); each test opens its own copy of a sample.
+    /// services hold for the process, as in Visual Studio): one session for every fixture of the
+    /// "Language" collection; each editor test opens its own copy of a sample and closes it after.
     /// </summary>
     public sealed class LanguageHost : IDisposable
     {
-        public readonly StringWriter Output = new StringWriter();
-        public readonly LanguageSession Session;
+        static readonly StringWriter output = new StringWriter();
+        static LanguageSession session;
+        static int users;
+
+        public StringWriter Output { get { return output; } }
+        public LanguageSession Session { get { return session; } }
 
         public LanguageHost()
         {
-            Session = new LanguageSession(Output);
+            lock (output)
+            {
+                if (session == null)
+                    session = new LanguageSession(output);
+                users++;
+            }
         }
 
         /// <summary>Opens a fresh copy of the sample in the editor.</summary>
@@ -35,23 +45,27 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             return Session.Open(file);
         }
 
-        /// <summary>Opens the sample, runs the job on it and returns what it printed.</summary>
+        /// <summary>Opens the sample, runs the job on it, closes it and returns what the job printed.</summary>
         public string Run(string sample, string job)
         {
-            Open(sample);
+            HostEditor editor = Open(sample);
             Output.GetStringBuilder().Clear();
             Assert.True(LanguageRun.RunJob(Session, job));
+            Session.Editors.Remove(editor);
             return Output.ToString();
         }
 
+        /// <summary>The last fixture of the collection ends the session (the parse queue's thread).</summary>
         public void Dispose()
         {
-            Session.Services.Shutdown();
+            lock (output)
+                if (--users == 0)
+                    Session.Services.Shutdown();
         }
     }
 
     [CollectionDefinition("Language")]
-    public class LanguageCollection : ICollectionFixture<Display>, ICollectionFixture<LanguageHost>
+    public class LanguageCollection : ICollectionFixture<Display>, ICollectionFixture<LanguageHost>, ICollectionFixture<ProjectSession>
     {
     }
 
