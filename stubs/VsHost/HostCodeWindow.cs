@@ -18,10 +18,12 @@ namespace VsHost
         /// <summary>The frame's properties set by guid (the editor's guid, ...).</summary>
         public readonly Dictionary<int, Guid> FrameGuids = new Dictionary<int, Guid>();
         readonly IVsWindowFrame frame;
+        readonly HostDte shell;
 
-        public HostCodeWindow(HostTextView view)
+        public HostCodeWindow(HostTextView view, HostDte shell)
         {
             View = view;
+            this.shell = shell;
             Proxy = StandIn.Of<IVsCodeWindow>(this, typeof(IVsDropdownBarManager), typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider));
             frame = StandIn.Of<IVsWindowFrame>(this);
         }
@@ -68,11 +70,13 @@ namespace VsHost
             return 0;
         }
 
-        /// <summary>The window's services: its frame (SVsWindowFrame).</summary>
+        /// <summary>The window's services: its frame (SVsWindowFrame), else the shell's.</summary>
         public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
         {
-            ppvObject = guidService == typeof(SVsWindowFrame).GUID ? System.Runtime.InteropServices.Marshal.GetIUnknownForObject(frame) : IntPtr.Zero;
-            return ppvObject == IntPtr.Zero ? unchecked((int)0x80004002) : 0;
+            if (guidService != typeof(SVsWindowFrame).GUID)
+                return shell.QueryService(ref guidService, ref riid, out ppvObject);
+            ppvObject = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(frame);
+            return 0;
         }
 
         public int SetGuidProperty(int propid, ref Guid rguid)

@@ -20,6 +20,19 @@ namespace VsHost
         /// <summary>The open buffers by file (the running-document table).</summary>
         public readonly Dictionary<string, HostTextBuffer> Documents = new Dictionary<string, HostTextBuffer>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The view of each open buffer.</summary>
+        public readonly Dictionary<object, HostTextView> Views = new Dictionary<object, HostTextView>();
+
+        /// <summary>Shows the buffer's view with the caret at the position (the text manager's navigation).</summary>
+        public int NavigateToLineAndColumn(IVsTextBuffer pBuffer, ref Guid guidDocViewType, int iStartRow, int iStartIndex, int iEndRow, int iEndIndex)
+        {
+            HostTextView view;
+            if (!Views.TryGetValue(pBuffer, out view))
+                return unchecked((int)0x80004005);
+            view.SetSelection(iStartRow, iStartIndex, iEndRow, iEndIndex);
+            return 0;
+        }
+
         /// <summary>The outlining sessions by buffer.</summary>
         public readonly Dictionary<object, HostHiddenTextSession> Sessions = new Dictionary<object, HostHiddenTextSession>();
 

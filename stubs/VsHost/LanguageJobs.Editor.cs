@@ -96,7 +96,8 @@ namespace VsHost
 
         /// <summary>
         /// The navigation bar: its types and the members of the type selected, following the caret
-        /// (put on the last declaration of a method Area), and choosing the first member moves the caret there.
+        /// (put on the last declaration of a method Area), and choosing the first and the last member moves the caret to
+        /// it (a method to its implementation).
         /// </summary>
         public static void Navigation(LanguageSession session)
         {
@@ -106,10 +107,11 @@ namespace VsHost
             editor.View.SetCaretPos(line, 12);
             session.Services.Idle();
             PrintBar(session, editor, "caret on line " + (line + 1));
-            if (editor.Window.Bar != null && editor.Window.Bar.Entries(1).Count > 0)
+            List<string> members = editor.Window.Bar == null ? new List<string>() : editor.Window.Bar.Entries(1);
+            foreach (int index in new[] { 0, members.Count - 1 }.Where(i => i >= 0).Distinct())
             {
-                editor.Window.Bar.Choose(1, 0);
-                session.Out.WriteLine("chose member \"{0}\": caret on line {1}", editor.Window.Bar.Entries(1)[0], editor.View.CaretLine + 1);
+                editor.Window.Bar.Choose(1, index);
+                session.Out.WriteLine("chose member \"{0}\": caret on line {1}", members[index], editor.View.CaretLine + 1);
             }
         }
 

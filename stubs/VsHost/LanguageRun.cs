@@ -129,7 +129,8 @@ namespace VsHost
             Buffer = new HostTextBuffer(file, File.ReadAllText(file));
             session.Services.Documents[file] = Buffer;
             View = new HostTextView(Buffer);
-            Window = new HostCodeWindow(View);
+            Window = new HostCodeWindow(View, session.Dte);
+            session.Services.Views[Buffer.Proxy] = View;
             BranoMex.Prirara.VisualStudio.Language.LanguageService language = session.Package.Service;
             IVsColorizer colorizer;
             language.GetColorizer(Buffer.Proxy, out colorizer);

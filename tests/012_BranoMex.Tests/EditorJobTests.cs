@@ -103,6 +103,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             string output = host.Run("Shapes.pas", "Navigation");
             Assert.Contains("caret on line 24: types [TShape, TCircle] selected \"TCircle\"", output);
             Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
+            Assert.Contains("chose member \"fRadius\": caret on line 21", output);
+            Assert.Contains("chose member \"Area\": caret on line 51", output);
         }
 
         /// <summary>
