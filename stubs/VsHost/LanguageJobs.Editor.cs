@@ -186,9 +186,9 @@ namespace VsHost
 
         /// <summary>
         /// The smart tags the parse put on the buffer (line markers), then the refactoring commands
-        /// of the view's filter: document formatting, extract method on the first statement of
-        /// the last method, and renaming the class the caret is in (the user answers "TRound" in
-        /// its dialog); each prints the lines it changed.
+        /// of the view's filter: extract method on the first statement of the last method,
+        /// renaming the class the caret is in (the user answers "TRound" in its dialog), and
+        /// document formatting; each prints the lines it changed.
         /// </summary>
         public static void Commands(LanguageSession session)
         {
@@ -202,12 +202,12 @@ namespace VsHost
                 return System.Windows.Forms.DialogResult.OK;
             }))
             {
-                Command(session, editor, "format document", 265);
                 int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin") + 1;
                 editor.View.SetSelection(line, 0, line, editor.Buffer.Lines[line].Length);
                 Command(session, editor, "extract method", 273);
                 editor.View.SetCaretPos(editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area")), 12);
                 Command(session, editor, "rename class", 1539);
+                Command(session, editor, "format document", 265);
                 foreach (string dialog in user.Seen)
                     session.Out.WriteLine("user answered: " + dialog);
             }

@@ -158,9 +158,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         }
 
         [Fact]
-        public void FormatDocumentRewritesTheBuffer()
+        public void ExtractMethodAndFormatDocumentRewriteTheBuffer()
         {
             string output = host.Run("Shapes.pas", "Commands");
+            Assert.Contains("extract method: 0x0, 3 line(s) changed", output);
+            Assert.Contains("  + method TCircle.ExtractedMethod;", output);
             Assert.Contains("format document: 0x0, 12 line(s) changed", output);
         }
 
