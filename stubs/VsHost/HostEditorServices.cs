@@ -20,6 +20,19 @@ namespace VsHost
         /// <summary>The open buffers by file (the running-document table).</summary>
         public readonly Dictionary<string, HostTextBuffer> Documents = new Dictionary<string, HostTextBuffer>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The view of each open buffer.</summary>
+        public readonly Dictionary<object, HostTextView> Views = new Dictionary<object, HostTextView>();
+
+        /// <summary>Shows the buffer's view with the caret at the position (the text manager's navigation).</summary>
+        public int NavigateToLineAndColumn(IVsTextBuffer pBuffer, ref Guid guidDocViewType, int iStartRow, int iStartIndex, int iEndRow, int iEndIndex)
+        {
+            HostTextView view;
+            if (!Views.TryGetValue(pBuffer, out view))
+                return unchecked((int)0x80004005);
+            view.SetSelection(iStartRow, iStartIndex, iEndRow, iEndIndex);
+            return 0;
+        }
+
         /// <summary>The outlining sessions by buffer.</summary>
         public readonly Dictionary<object, HostHiddenTextSession> Sessions = new Dictionary<object, HostHiddenTextSession>();
 
@@ -107,6 +120,16 @@ namespace VsHost
         }
     }
 
+    public partial class HostEditorServices
+    {
+        /// <summary>The shell shuts down: each registered component is told (Terminate).</summary>
+        public void Shutdown()
+        {
+            foreach (IOleComponent component in Components)
+                component.Terminate();
+        }
+    }
+
     /// <summary>A buffer's outlining session: the hidden regions added to it.</summary>
     public class HostHiddenTextSession
     {
@@ -136,7 +159,7 @@ namespace VsHost
         }
 
         /// <summary>The valid regions (the range and filter are not narrowed: every region of the buffer).</summary>
-        public int EnumHiddenRegions(uint dwFindFlags, uint dwCookie, TextSpan[] ptsRange, out IVsEnumHiddenRegions ppEnum)
+        public int EnumHiddenRegions(uint dwFindFlags, IntPtr dwCookie, TextSpan[] ptsRange, out IVsEnumHiddenRegions ppEnum)
         {
             ppEnum = StandIn.Of<IVsEnumHiddenRegions>(new HostHiddenRegions(Regions.Where(r => r.Valid).Select(r => r.Proxy).ToList()));
             return 0;

@@ -10,21 +10,29 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 	/// (copied to a fresh folder), once for the project jobs' tests; each test runs one job as
 	/// "VsHost.exe language Orders.pas Customers.pas Job" does and reads what it printed.
 	/// </summary>
-	public sealed class ProjectSession
+	public sealed class ProjectSession : IDisposable
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "PriraraProject" + Guid.NewGuid().ToString("N"));
-		readonly StringWriter output = new StringWriter();
+		// The process's one session (the editor tests' LanguageHost, in the same collection).
+		readonly LanguageHost host = new LanguageHost();
+		readonly StringWriter output;
 		readonly LanguageSession session;
 
 		public ProjectSession()
 		{
 			Directory.CreateDirectory(Folder);
-			session = new LanguageSession(output);
+			output = host.Output;
+			session = host.Session;
 			foreach (string name in new[] { "Orders.pas", "Customers.pas" })
 			{
 				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", name), Path.Combine(Folder, name));
 				session.Open(Path.Combine(Folder, name));
 			}
+		}
+
+		public void Dispose()
+		{
+			host.Dispose();
 		}
 
 		public string Run(Action<LanguageSession> job)
@@ -35,12 +43,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		}
 	}
 
-	[CollectionDefinition("ProjectSession")]
-	public class ProjectSessionCollection : ICollectionFixture<ProjectSession>, ICollectionFixture<Eco.VsWizards.Tests.Display>
-	{
-	}
-
-	[Collection("ProjectSession")]
+	[Collection("Language")]
 	public class ProjectJobsTests
 	{
 		readonly ProjectSession project;

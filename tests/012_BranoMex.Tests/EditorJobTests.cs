@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using App.Interop;
+using BuildNotifier;
+using Editing;
+using Eco.VsWizards.Tests;
+using Microsoft.VisualStudio;
+using VsHost;
+using Xunit;
+
+namespace BranoMex.Prirara.VisualStudio.Tests
+{
+    /// <summary>
+    /// The language loaded once in the Visual Studio stand-in (its start and the shell's global
+    /// services hold for the process, as in Visual Studio): one session for every fixture of the
+    /// "Language" collection; each editor test opens its own copy of a sample and closes it after.
+    /// </summary>
+    public sealed class LanguageHost : IDisposable
+    {
+        static readonly StringWriter output = new StringWriter();
+        static LanguageSession session;
+        static int users;
+
+        public StringWriter Output { get { return output; } }
+        public LanguageSession Session { get { return session; } }
+
+        public LanguageHost()
+        {
+            lock (output)
+            {
+                if (session == null)
+                    session = new LanguageSession(output);
+                users++;
+            }
+        }
+
+        /// <summary>Opens a fresh copy of the sample in the editor.</summary>
+        public HostEditor Open(string sample)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, sample);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samples", sample), file);
+            return Session.Open(file);
+        }
+
+        /// <summary>Opens the sample, runs the job on it, closes it and returns what the job printed.</summary>
+        public string Run(string sample, string job)
+        {
+            HostEditor editor = Open(sample);
+            Output.GetStringBuilder().Clear();
+            Assert.True(LanguageRun.RunJob(Session, job));
+            Session.Editors.Remove(editor);
+            return Output.ToString();
+        }
+
+        /// <summary>The last fixture of the collection ends the session (the parse queue's thread).</summary>
+        public void Dispose()
+        {
+            lock (output)
+                if (--users == 0)
+                    Session.Services.Shutdown();
+        }
+    }
+
+    [CollectionDefinition("Language")]
+    public class LanguageCollection : ICollectionFixture<Display>, ICollectionFixture<LanguageHost>, ICollectionFixture<ProjectSession>
+    {
+    }
+
+    /// <summary>The editor's jobs, each through the language's start in the stand-in, as VsHost's language mode runs them.</summary>
+    [Collection("Language")]
+    public class EditorJobTests
+    {
+        readonly LanguageHost host;
+
+        public EditorJobTests(LanguageHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void ColoursEachTokenByItsKind()
+        {
+            string output = host.Run("Shapes.pas", "Colours");
+            Assert.Contains("  9: TShape:4 =:7 public:1 class:1", output);
+            Assert.Contains(" 36: // TODO: every shape has an area:2", output);
+            Assert.Contains(" 47: inherited:1 constructor:1 (:8 'circle':5 );:8", output);
+        }
+
+        [Fact]
+        public void CompletionStopsAtThePublicKeyCheckOfAnUnsignedBuild()
+        {
+            string output = host.Run("Shapes.pas", "Completion");
+            Assert.Contains("after \"fName.\": no list shown", output);
+            Assert.Contains("member list: no list shown", output);
+        }
+
+        [Fact]
+        public void NavigationBarFollowsTheCaretAndMovesIt()
+        {
+            string output = host.Run("Shapes.pas", "Navigation");
+            Assert.Contains("caret on line 24: types [TShape, TCircle] selected \"TCircle\"", output);
+            Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
+            Assert.Contains("chose member \"fRadius\": caret on line 21", output);
+            Assert.Contains("chose member \"Area\": caret on line 51", output);
+        }
+
+        /// <summary>
+        /// Behind the banner check (which throws on this unsigned build before the session is
+        /// asked): the regions the manager builds, added to the buffer's session, and Toggle All
+        /// Outlining through the view's filter.
+        /// </summary>
+        [Fact]
+        public void OutliningRegionsToggle()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            Microsoft.VisualStudio.TextManager.Interop.IVsHiddenTextSession session;
+            host.Session.Services.GetHiddenTextSession(editor.Buffer.Proxy, out session);
+            HostHiddenTextSession hidden = (HostHiddenTextSession)StandIn.ModelOf(session);
+            Assert.Empty(hidden.Regions);
+            var regions = new HiddenRegionBuilder(editor.Document.Root, editor.Buffer.Proxy).HiddenRegions;
+            Assert.NotEmpty(regions);
+            session.AddHiddenRegions(0, regions.Length, regions, null);
+            bool expanded = hidden.Regions[0].Expanded;
+
+            editor.View.Exec(VSConstants.VSStd2KCmdID.OUTLN_TOGGLE_ALL);
+
+            Assert.All(hidden.Regions, r => Assert.NotEqual(expanded, r.Expanded));
+        }
+
+        /// <summary>
+        /// Behind the banner check (the code window manager's parse handler throws first, so the
+        /// buffer's task provider never hears the parse): after an edit, a task provider made for
+        /// the buffer lists the error of the edited text, not of the file on disk.
+        /// </summary>
+        [Fact]
+        public void TaskListShowsTheErrorOfTheEditedBuffer()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  fName := ;");
+            host.Session.Wait(editor);
+
+            var provider = new BufferTaskProvider(editor.Buffer.Proxy, new LineTokenizer(new DocumentHolder(editor.Buffer.Proxy)), editor.Document);
+            try
+            {
+                Assert.Contains(host.Session.Dte.ErrorList.Tasks, t => t.Length > 0);
+                Assert.Contains("fName := ;", File.ReadAllText(editor.Buffer.FileName) + editor.Document.Text);
+                Assert.DoesNotContain("fName := ;", File.ReadAllText(editor.Buffer.FileName));
+            }
+            finally
+            {
+                provider.Close();
+            }
+        }
+
+        [Fact]
+        public void ExtractMethodAndFormatDocumentRewriteTheBuffer()
+        {
+            string output = host.Run("Shapes.pas", "Commands");
+            Assert.Contains("extract method: 0x0, 3 line(s) changed", output);
+            Assert.Contains("  + method TCircle.ExtractedMethod;", output);
+            Assert.Contains("format document: 0x0, 12 line(s) changed", output);
+        }
+
+        /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>
+        [Fact]
+        public void SyntaxErrorIsListedAndTheEditorKeepsWorking()
+        {
+            HostEditor editor = host.Open("Broken.pas");
+            var provider = new BufferTaskProvider(editor.Buffer.Proxy, new LineTokenizer(new DocumentHolder(editor.Buffer.Proxy)), editor.Document);
+            try
+            {
+                Assert.NotEmpty(host.Session.Dte.ErrorList.Tasks);
+            }
+            finally
+            {
+                provider.Close();
+            }
+            host.Output.GetStringBuilder().Clear();
+            LanguageRun.RunJob(host.Session, "Colours");
+            Assert.Contains(" 15: result:1 :=:7 ;:8", host.Output.ToString());
+        }
+    }
+}
