@@ -21,6 +21,21 @@ public class ConstructorCallTests
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
     }
 
+    // inherited constructor(...) and inherited M run the parent's, on self (not self's own again, nor a new object).
+    [Fact]
+    public void InheritedCallsTheParentsConstructorAndMethod()
+    {
+        Assert.Equal("rex 4 a<woof>", Run("namespace Demo;\ninterface\ntype\n  Animal = public class\n  public\n    fName: System.String;\n    fLegs: System.Int32;\n" +
+            "    constructor(aName: System.String; aLegs: System.Int32);\n    method Sound: System.String; virtual;\n  end;\n" +
+            "  Dog = public class(Animal)\n  public\n    constructor(aName: System.String);\n    method Sound: System.String; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Animal(aName: System.String; aLegs: System.Int32);\nbegin\n  fName := aName;\n  fLegs := aLegs;\nend;\n" +
+            "method Animal.Sound: System.String;\nbegin\n  result := 'woof';\nend;\n" +
+            "constructor Dog(aName: System.String);\nbegin\n  inherited constructor(aName, 4);\nend;\n" +
+            "method Dog.Sound: System.String;\nbegin\n  result := 'a<' + inherited Sound + '>';\nend;\n" +
+            "class method Program.Main;\nvar a: Animal;\nbegin\n  a := new Dog('rex');\n  System.Console.Write(a.fName + ' ' + a.fLegs.ToString + ' ' + a.Sound);\nend;\nend."));
+    }
+
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>
     internal static string Run(string source, params System.Reflection.Assembly[] references)
     {

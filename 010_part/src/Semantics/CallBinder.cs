@@ -80,6 +80,8 @@ namespace ᅂ
                 // A call made on a type name (a constructor's "new T", a static call) is owned by
                 // that type; a call on a value by the value's type.
                 TypeReference owner = call.OwnerType ?? (call.Self is LocalVariableExpression ? ((LocalVariableExpression)call.Self).Type : project.GetArgumentType(scope.ContextReference, call.Self));
+                if (call.IsInherited && owner != null && owner.ParentType != null)
+                    owner = owner.ParentType; // inherited: the parent's method, called on self
                 if (owner == null)
                 {
                     project.ReportError(call, OpCode.CallExpected, call.MethodName ?? "");
@@ -131,8 +133,14 @@ namespace ᅂ
                 if (call.Kind == CallKind.Normal)
                     call.Kind = CallKind.Static;
             }
+            // inherited constructor(...) runs the parent's constructor on self: it creates no object.
+            if (call.Kind == CallKind.Constructor && call.IsInherited && call.Self != null)
+            {
+                call.Kind = CallKind.Direct;
+                call.ResolvedType = null;
+            }
             // A virtual method called on a value (not inherited's) is dispatched on it.
-            if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
+            if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !call.IsInherited && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
                 call.Kind = CallKind.Virtual;
             int parameterCount = method.ParameterCount;
             bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
