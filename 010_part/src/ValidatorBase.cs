@@ -415,6 +415,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			case ValueKind.EventAccess:
 			case ValueKind.Dereference:
 			case ValueKind.Indexer:
+			case ValueKind.ArrayIndex: // an element a[i], as ArgumentsNode names it
 			case ValueKind.Result:
 				{
 					return true;

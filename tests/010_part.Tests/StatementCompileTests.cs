@@ -43,4 +43,11 @@ public class StatementCompileTests
         Assert.Equal("x\ny", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  System.Console.WriteLine('x');\n  System.Console.Write(new System.Exception('y').Message);\nend;\nend."));
     }
+
+    [Fact]
+    public void AnArrayElementIsAssigned()
+    {
+        Assert.Equal("07", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[2];\n  a[1] := 7;\n  System.Console.Write(a[0].ToString + a[1].ToString);\nend;\nend."));
+    }
 }
