@@ -324,6 +324,7 @@ internal static class MemberResolver2
           else
             call.SetName(type.GetDefaultPropertyName(), SymbolHelpers.NormalizeName(type.GetDefaultPropertyName()));
           call.Self = expression;
+          call.OwnerType = type is ClassSymbol ? ((ClassSymbol)type).SelfType : type; // where it was found, as a method's (an array's Length is System.Array's)
           // If the property reads or writes a plain field and that field is accessible here, the
           // access is rewritten as direct field access and no accessor call is made.
           FieldSymbol propertyField = type.GetPropertyField(relation, call.UpperName, call.Kind == CallKind.PropertySet);

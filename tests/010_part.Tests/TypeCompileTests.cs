@@ -41,4 +41,12 @@ public class TypeCompileTests
             "  s := s + [Color.Green];\n  if Color.Green in s then System.Console.Write('green-in ');\n" +
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
+
+    // A property found on a parent is called on it (an array's Length is System.Array's).
+    [Fact]
+    public void AnArraysLengthIsSystemArrays()
+    {
+        Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[3];\n  System.Console.Write(a.Length);\nend;\nend."));
+    }
 }
