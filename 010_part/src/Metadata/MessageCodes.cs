@@ -312,7 +312,8 @@ public enum OpCode : int {
   UnexpectedDeclaration = 402,
   UnexpectedToken = 403,
   InitializerWithMultipleNames = 404,
-  EcUnknownMemberInType = 405,
+  // the parsers' "type|name|value.name", as ErrorMessage formats Error223 (ecUnknownMember), which nothing else reports
+  EcUnknownMemberInType = Error223,
   EcNoDefaultProperty = 406,
   DocCommentNotAllowed = 407,
   ProtectedExpected = 408,
