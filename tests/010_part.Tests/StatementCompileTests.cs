@@ -50,4 +50,12 @@ public class StatementCompileTests
         Assert.Equal("07", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[2];\n  a[1] := 7;\n  System.Console.Write(a[0].ToString + a[1].ToString);\nend;\nend."));
     }
+
+    // A loop's, with's or handler's variable is found by its key (ex, not only E).
+    [Fact]
+    public void AHandlersLowerCaseVariableIsFound()
+    {
+        Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
+    }
 }

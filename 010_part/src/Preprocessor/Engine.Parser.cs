@@ -67,11 +67,12 @@ namespace ڄ
             }
         }
 
-        public string TokenName { get { return Text; } }
         public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
         public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
+        /// <summary>The key a loop, with or on variable is registered under (NamedValue, matched with UpperText).</summary>
+        public string TokenName { get { return Key; } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
         public string IdentifierKey { get { return Key; } }
