@@ -58,4 +58,12 @@ public class StatementCompileTests
         Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
     }
+
+    [Fact]
+    public void ForEachRunsOverAnArray()
+    {
+        Assert.Equal("a,bb,", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
+            "  for each w in a do\n    System.Console.Write(w + ',');\nend;\nend."));
+    }
 }

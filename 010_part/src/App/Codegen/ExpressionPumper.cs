@@ -1858,7 +1858,7 @@ namespace App.Codegen
                 if (found != null)
                     return found;
             }
-            return null;
+            return FindInstanceMethod(type.ParentType, name); // an array's are System.Array's
         }
 
         /// <summary>
