@@ -91,6 +91,7 @@ public class CompileJobTests
     internal static ᅂ.CompilerProject CompileBehindChecks(string source, params Assembly[] references)
     {
         var project = new ᅂ.CompilerProject();
+        project.TraceEnabled = true; // as ProjectCompiler sets it: the unit's extension-method index
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.TraceEnabled = true; // as ProjectCompiler sets them: extension methods are looked up, aspects
         project.Context = new ڄ.ContextInfo(); // run in the context's domain

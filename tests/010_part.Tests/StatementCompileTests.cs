@@ -66,4 +66,14 @@ public class StatementCompileTests
             "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
             "  for each w in a do\n    System.Console.Write(w + ',');\nend;\nend."));
     }
+
+    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
+    [Fact]
+    public void AStatementsMistakeIsReportedWithTheMessageItsParserNames()
+    {
+        Assert.Equal(new[] { "demo.pas(12) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
+            "demo.pas(17) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
+            "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
+    }
 }

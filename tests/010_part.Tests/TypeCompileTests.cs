@@ -49,4 +49,14 @@ public class TypeCompileTests
         Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[3];\n  System.Console.Write(a.Length);\nend;\nend."));
     }
+
+    // An interface's property accessor is called virtually (callvirt), as its methods are.
+    [Fact]
+    public void APropertyIsReadThroughAnInterface()
+    {
+        Assert.Equal("ab", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.ArrayList;\n    e: System.Collections.IEnumerator;\nbegin\n  l := new System.Collections.ArrayList;\n  l.Add('a');\n  l.Add('b');\n" +
+            "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
+    }
 }

@@ -67,12 +67,12 @@ namespace ڄ
             }
         }
 
+        /// <summary>The name a loop, with, on or index variable is registered under: its lookup key, which ResolveCandidate compares with UpperText.</summary>
+        public string TokenName { get { return Key; } }
         public string Identifier { get { return Text; } }
 
         /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
         public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
-        /// <summary>The key a loop, with or on variable is registered under (NamedValue, matched with UpperText).</summary>
-        public string TokenName { get { return Key; } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
         public string IdentifierKey { get { return Key; } }

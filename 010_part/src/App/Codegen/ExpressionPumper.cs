@@ -1201,8 +1201,8 @@ namespace App.Codegen
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
     /// with, using and locking, try with its except (and where filters) and finally parts, exit,
-    /// raise, break, continue, goto and labels. yield is reported as an internal error (S + its
-    /// kind).
+    /// raise, break, continue, goto and labels, and an iterator's yield (a resume point of its
+    /// MoveNext). A statement it cannot emit is reported as an internal error (S + its kind).
     /// </summary>
     internal static class ㅐ
     {
@@ -1221,7 +1221,7 @@ namespace App.Codegen
                     return true;
                 case CodeModel.NodeKind2.Block:
                     {
-                        // The locals the block declares (var x := v) get a local of the method each
+                        // The locals the block declares (var x := v) get a temporary each (Temp)
                         // for the block's statements: a use of one reads its item's Value, which
                         // held the initializer (the block's assignment of it stays).
                         var block = (BlockNode2)statement;
@@ -1233,7 +1233,7 @@ namespace App.Codegen
                             if (item == null)
                                 continue;
                             initializers[i] = item.Value;
-                            item.Value = new ConstantHandle(context.Scope.AllocateTemp(locals[i].DeclaredType ?? item.Type));
+                            item.Value = Temp(context, locals[i].DeclaredType ?? item.Type);
                         }
                         var result = true;
                         for (var i = 0; i < block.Count; i++) // each statement's mistakes are reported
@@ -1243,7 +1243,7 @@ namespace App.Codegen
                             var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
                             if (item != null)
                             {
-                                context.Scope.ReleaseTemp(((ConstantHandle)item.Value).LocalIndex);
+                                ReleaseTemp(context, item.Value);
                                 item.Value = initializers[i];
                             }
                         }
@@ -1385,10 +1385,84 @@ namespace App.Codegen
                         context.Builder.EmitBranch(context.TryDepth > context.LoopTryDepth ? ScopeKind.Leave : ScopeKind.Always, target);
                         return true;
                     }
+                case CodeModel.NodeKind2.Yield:
+                    {
+                        // yield: its value becomes Current, @State its number (where MoveNext resumes), and MoveNext returns true
+                        var iterator = context.Scope.ClosureClass == null ? null : context.Scope.Iterator;
+                        var number = iterator == null ? -1 : iterator.YieldStatements.IndexOf((YieldStatement)statement) + 1;
+                        if (number <= 0 || context.TryDepth > 0)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            return false;
+                        }
+                        if (!CodeGenerator.EmitImplicitConversion(context, ((YieldStatement)statement).Value, context.Scope.ClosureClass.Current)
+                            || !SetState(context, number)
+                            || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
+                            return false;
+                        context.Builder.SetCodeGen(context.GetLabel(statement));
+                        return SetState(context, -1);
+                    }
                 default:
                     context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
                     return false;
             }
+        }
+
+        private static ParamRefNode StateField(MethodDefinition moveNext)
+        {
+            return new ParamRefNode(moveNext.ClosureClass.GetVar((TypeFindMethodsMask)2, "@STATE"), new NullExpression());
+        }
+
+        /// <summary>@State := state (-1: running or ended, which GetEnumerator, testing for 0, does not hand out again).</summary>
+        private static Boolean SetState(EmitContext context, int state)
+        {
+            return CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
+        }
+
+        /// <summary>
+        /// An iterator's MoveNext begins by going on after the yield its @State names, or by
+        /// returning false when it is -1 (ended); from 0 (the start) it sets -1 and runs the body.
+        /// </summary>
+        internal static Boolean EmitResumePoints(EmitContext context, MethodDefinition method)
+        {
+            var yields = method.ClosureClass == null ? null : method.Iterator.YieldStatements;
+            for (var i = 0; yields != null && i <= yields.Count; i++)
+            {
+                var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(method), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), i < yields.Count ? i + 1 : -1), OperatorKind.Equal, false);
+                if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                    return false;
+                context.HasBranches = true;
+                context.Builder.EmitBranch(ScopeKind.IfTrue, i < yields.Count ? context.GetLabel(yields[i]) : context.ExitLabel);
+                context.AdjustStack(-1);
+            }
+            return yields == null || SetState(context, -1);
+        }
+
+        /// <summary>A temporary of an iterator's MoveNext that yields: a field of its enumerator, so it outlives a yield; null elsewhere.</summary>
+        private static ExpressionNode HoistedTemp(EmitContext context, TypeReference type)
+        {
+            var method = context.Scope;
+            if (method.ClosureClass == null || method.Iterator.YieldStatements.Count == 0)
+                return null;
+            var variable = new AttributeSpec();
+            variable.SetName("@temp", "@TEMP");
+            variable.VariableType = type;
+            ᅂ.IteratorRewriter.AddHoistedField((ᅂ.CompilerProject)context.Resolver, method, variable);
+            var field = method.ClosureClass.GetField(method.ClosureClass.FieldCount - 1);
+            context.Module.DefineField((ITypeBuilder)method.ClosureClass.Payload, field);
+            return new ParamRefNode(field, new NullExpression());
+        }
+
+        /// <summary>A temporary of the statement emitter: a local, or HoistedTemp's field in an iterator that yields.</summary>
+        private static ExpressionNode Temp(EmitContext context, TypeReference type)
+        {
+            return HoistedTemp(context, type) ?? new ConstantHandle(context.Scope.AllocateTemp(type));
+        }
+
+        private static void ReleaseTemp(EmitContext context, ExpressionNode temp)
+        {
+            if (temp is ConstantHandle)
+                context.Scope.ReleaseTemp(((ConstantHandle)temp).LocalIndex);
         }
 
         /// <summary>The condition's value and a jump to falseLabel when it is false.</summary>
@@ -1428,7 +1502,7 @@ namespace App.Codegen
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Condition, loop.Right))
                 return false;
             var counterType = context.Resolver.GetArgumentType(context.Scope, loop.Right);
-            var last = new ConstantHandle(context.Scope.AllocateTemp(counterType));
+            var last = Temp(context, counterType);
             if (!CodeGenerator.EmitImplicitConversion(context, loop.Left, last))
                 return false;
             var top = context.Builder.GetCodeGen();
@@ -1445,7 +1519,7 @@ namespace App.Codegen
                 return false;
             context.Builder.EmitBranch(ScopeKind.Always, top);
             context.Builder.SetCodeGen(end);
-            context.Scope.ReleaseTemp(last.LocalIndex);
+            ReleaseTemp(context, last);
             return true;
         }
 
@@ -1634,28 +1708,26 @@ namespace App.Codegen
         private static Boolean EmitWith(EmitContext context, StatementBlock node)
         {
             var values = new ExpressionNode[node.Count];
-            var temps = new int[node.Count];
+            var temps = new ExpressionNode[node.Count];
             var result = true;
             for (var i = 0; result && i < node.Count; i++)
             {
                 var item = node[i];
                 values[i] = item.Value;
-                temps[i] = -1;
                 if (item.Value == null)
                     continue;
                 if (item.MethodKind == MethodKind.ᐒ)
                 {
-                    temps[i] = context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE"));
+                    temps[i] = new ConstantHandle(context.Scope.AllocateTemp(context.Resolver.FindType("SYSTEM.TYPEDREFERENCE")));
                     result = CodeGenerator.EmitNode(context, item.Value, EmitMode.get_or_address);
-                    item.Value = new ConstantHandle(temps[i]);
+                    item.Value = temps[i];
                     result = result && CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.set_indirect);
                 }
                 else
                 {
-                    temps[i] = context.Scope.AllocateTemp(item.Type);
-                    var local = new ConstantHandle(temps[i]);
-                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, local);
-                    item.Value = local;
+                    temps[i] = Temp(context, item.Type);
+                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, temps[i]);
+                    item.Value = temps[i];
                 }
             }
             if (result)
@@ -1677,7 +1749,7 @@ namespace App.Codegen
             for (var i = 0; i < node.Count; i++)
             {
                 node[i].Value = values[i];
-                context.Scope.ReleaseTemp(temps[i]);
+                ReleaseTemp(context, temps[i]);
             }
             return result;
         }
@@ -1741,28 +1813,29 @@ namespace App.Codegen
                 return false;
             }
             var currentType = context.Resolver.InstantiateType(enumeratorType, current.Result.Type);
-            var enumerator = context.Scope.AllocateTemp(enumeratorType);
+            var enumerator = Temp(context, enumeratorType);
+            Func<bool> load = () => CodeGenerator.EmitNode(context, enumerator, enumeratorType.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
             var source = -1;
             if (sourceType.IsValueType)
             {
                 source = context.Scope.AllocateTemp(sourceType);
-                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)))
+                if (!CodeGenerator.EmitImplicitConversion(context, loop.Guard, new ConstantHandle(source)) || !CodeGenerator.PrepareNode(context, enumerator, EmitMode.set_value))
                     return false;
                 context.Builder.EmitLoadLocal(source, true);
                 context.AdjustStack(1);
             }
-            else if (!CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
+            else if (!CodeGenerator.PrepareNode(context, enumerator, EmitMode.set_value) || !CodeGenerator.EmitNode(context, loop.Guard, EmitMode.get_value))
                 return false;
             EmitInstanceCall(context, sourceType, getEnumerator, false);
-            context.Builder.EmitLdcI4(enumerator);
-            context.AdjustStack(-1);
+            if (!CodeGenerator.EmitNode(context, enumerator, EmitMode.set_value))
+                return false;
             var itemValue = item.Value;
             if (item.Value == null)
-                item.Value = new ConstantHandle(context.Scope.AllocateTemp(item.Type));
+                item.Value = Temp(context, item.Type);
             var index = loop.Alternative == null ? null : loop.Tail;
             var indexValue = index == null ? null : index.Value;
             if (index != null && index.Value == null)
-                index.Value = new ConstantHandle(context.Scope.AllocateTemp(index.Type));
+                index.Value = Temp(context, index.Type);
             if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
                 return false;
 
@@ -1773,13 +1846,14 @@ namespace App.Codegen
                 var end = context.Builder.GetCodeGen();
                 context.HasBranches = true;
                 context.Builder.SetCodeGen(top);
-                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
-                context.AdjustStack(1);
+                if (!load())
+                    return false;
                 EmitInstanceCall(context, enumeratorType, moveNext, true);
                 context.Builder.EmitBranch(ScopeKind.IfFalse, end);
                 context.AdjustStack(-1);
-                context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
-                context.AdjustStack(1);
+                // the store into the variable (a field of the enumerator, in an iterator) takes its receiver first
+                if (!loop.IsNegated && !CodeGenerator.PrepareNode(context, new ExpressionWrapper(item), EmitMode.set_value) || !load())
+                    return false;
                 EmitInstanceCall(context, enumeratorType, current, true);
                 if (loop.IsNegated)
                 {
@@ -1791,6 +1865,8 @@ namespace App.Codegen
                     context.Builder.EmitLoadLocal(candidate, false);
                     context.Builder.EmitIsInst(context.Module.GetTypeRef(item.Type));
                     context.Builder.EmitBranch(ScopeKind.IfFalse, next);
+                    if (!CodeGenerator.PrepareNode(context, new ExpressionWrapper(item), EmitMode.set_value))
+                        return false;
                     context.Builder.EmitLoadLocal(candidate, false);
                     if (item.Type.IsValueType)
                         context.Builder.EmitUnbox(context.Module.GetTypeRef(item.Type), true);
@@ -1816,18 +1892,20 @@ namespace App.Codegen
             if (dispose != null && disposable.IsCompatibleWith(enumeratorType, null))
                 result = EmitFinally(context, rounds, () =>
                 {
-                    context.Builder.EmitLoadLocal(enumerator, enumeratorType.IsValueType);
+                    if (!load())
+                        return false;
                     if (enumeratorType.IsValueType)
                         context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(enumeratorType), context.Module.GetMethodRef(dispose));
                     else
                     {
                         var skip = context.Builder.GetCodeGen();
                         context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
-                        context.Builder.EmitLoadLocal(enumerator, false);
+                        context.AdjustStack(-1);
+                        if (!load())
+                            return false;
                         context.Builder.EmitCall(RefKind.CallVirtual, context.Module.GetMethodRef(dispose));
                         context.Builder.SetCodeGen(skip);
                     }
-                    context.AdjustStack(1);
                     context.AdjustStack(-1);
                     return true;
                 });
@@ -1836,7 +1914,7 @@ namespace App.Codegen
             item.Value = itemValue;
             if (index != null)
                 index.Value = indexValue;
-            context.Scope.ReleaseTemp(enumerator);
+            ReleaseTemp(context, enumerator);
             context.Scope.ReleaseTemp(source);
             return result;
         }

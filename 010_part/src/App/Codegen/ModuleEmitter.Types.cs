@@ -123,11 +123,7 @@ namespace App.Codegen
                     field.Payload = constant;
                     continue;
                 }
-                IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
-                fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
-                fieldBuilder.SetVisibility(field.Visibility);
-                fieldBuilder.SetInitOnly(field.IsInitOnly);
-                field.Payload = fieldBuilder;
+                this.DefineField(builder, field);
             }
             bool hasConstructor = false;
             for (int i = 0; i < type.MethodCount; i++)
@@ -137,12 +133,13 @@ namespace App.Codegen
                 if (method.Kind == MethodKind2.Constructor && !method.IsStatic)
                     hasConstructor = true;
             }
-            // An implements clause (an interface method implemented by a method of another name) is a method override entry.
+            // An implements clause (an interface method implemented by a method of another name) is a method override entry;
+            // a method of a generic interface is referenced on the instance the entry names (ValueType: IEnumerator<Int32>).
             foreach (Prirara.Compiler.ConstantExpression entry in type.ImplementsEntries)
             {
                 MethodDefinition body = entry.Owner as MethodDefinition;
                 if (body != null && body.Payload != null && entry.Container != null)
-                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.Container));
+                    builder.AddMethodOverride((IReference)body.Payload, this.GetMethodRef(entry.ValueType as GenericInstance, entry.Container));
             }
             for (int i = 0; i < type.PropertyCount; i++)
             {
@@ -276,6 +273,15 @@ namespace App.Codegen
             builder.SetKindConstraints(parameter.HasIsReferenceConstraint, parameter.HasIsValueTypeConstraint, parameter.EmptyPublicCtors);
         }
 
+        internal void DefineField(ITypeBuilder builder, FieldSymbol field)
+        {
+            IFieldBuilder fieldBuilder = builder.AddField(field.Name, field.IsStatic);
+            fieldBuilder.SetFieldType(this.GetTypeRef(field.FieldType));
+            fieldBuilder.SetVisibility(field.Visibility);
+            fieldBuilder.SetInitOnly(field.IsInitOnly);
+            field.Payload = fieldBuilder;
+        }
+
         /// <summary>
         /// A method's body: its statements, then a return of Result (a local of its own for a
         /// function), then its locals (the temporaries the statements took among them) and max stack.
@@ -296,7 +302,7 @@ namespace App.Codegen
             builder.BeginCode(context);
             // exit jumps to the body's end (a leave out of a try block), where Result is returned
             context.ExitLabel = builder.GetCodeGen();
-            if (!ㅐ.EmitStatement(context, method.Body))
+            if (!ㅐ.EmitResumePoints(context, method) || !ㅐ.EmitStatement(context, method.Body))
                 return false;
             builder.SetCodeGen(context.ExitLabel);
             context.ExitLabel = null;
