@@ -76,4 +76,12 @@ public class StatementCompileTests
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
             "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
     }
+
+    // A cast node (here the Char a String is joined with, as the resolver wraps it) is emitted.
+    [Fact]
+    public void AStringAndACharAreJoined()
+    {
+        Assert.Equal("abb", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
+    }
 }

@@ -28,7 +28,7 @@ namespace App.Codegen
 
             // User-defined conversion operators are tried first for non-lifted casts; only NoMatch
             // falls through to the built-in cast handling.
-            if (el.Operator == OperatorKind.ExplicitCast && !el.Lifted)
+            if ((el.Operator == OperatorKind.ExplicitCast || el.Operator == OperatorKind.Cast) && !el.Lifted) // Cast: as the parsers and resolvers make it
             {
                 switch (EmitUserConversion(ctx, lValType, resultType, el.Operand))
                 {
@@ -146,6 +146,7 @@ namespace App.Codegen
                     ctx.Builder.Emit(StackOp.Negate);
                     break;
                 case OperatorKind.ExplicitCast:
+                case OperatorKind.Cast:
                     // Identity casts and reference-to-reference casts where the types are
                     // compatible emit nothing.
                     if (OverloadResolver.SameType(resultType, lValType, false)
