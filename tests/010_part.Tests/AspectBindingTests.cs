@@ -110,6 +110,51 @@ public class AspectBindingTests
             "  [aspect: Greet]\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  Greet;\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
+
+    // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
+    // method's pass: each body but Main's becomes a write of the method's name.
+    [Fact]
+    public void AClassesAspectDecoratesEachMethod()
+    {
+        Assert.Equal("A;B;", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Named]\n  Program = public class\n  public\n" +
+            "    class method Main;\n    class method A;\n    class method B;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  A;\n  B;\nend;\n" +
+            "class method Program.A;\nbegin\nend;\nclass method Program.B;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+    }
+
+    // A field's, a property's and an event's own aspects are bound and take their interface pass:
+    // each gives the class a method writing the member's name, which Main calls.
+    [Fact]
+    public void AFieldsAPropertysAndAnEventsAspectsAreApplied()
+    {
+        Assert.Equal("fCount;Count;Changed;", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Shown] class fCount: Integer;\n    [aspect: Shown] class property Count: Integer read fCount;\n    [aspect: Shown] class event Changed: System.EventHandler;\n" +
+            "    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  ShowfCount;\n  ShowCount;\n  ShowChanged;\nend;\nend.",
+            typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+    }
+
+    // A property an interface redeclares with new over a read-only one of its base
+    // (IMemberDefinition.Visibility over IMember.Visibility) is written through the redeclaration,
+    // in source and in the code AutoInjectIntoTarget's implementation pass builds (set_Visibility
+    // on an IMethodDefinition): the class's emitted handlers inject the method into another
+    // project's class, where it runs as the original.
+    [Fact]
+    public void AWriteFindsTheWritableRedeclaration()
+    {
+        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Program = public class\n  public\n" +
+            "    class method Hide(m: IMethodDefinition; v: Visibility);\n  end;\nimplementation\nclass method Program.Hide(m: IMethodDefinition; v: Visibility);\nbegin\n  m.Visibility := v;\nend;\nend.",
+            typeof(Statement).Assembly)));
+        ᅂ.CompilerProject injecting = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Helper = public class\n  public\n" +
+            "    [aspect: AutoInjectIntoTarget] method Hello: Integer;\n  end;\nimplementation\nmethod Helper.Hello: Integer;\nbegin\n  exit 5;\nend;\nend.", typeof(Statement).Assembly);
+        Assert.Empty(CompileJobTests.Messages(injecting));
+        var helper = (IAutoGenMethodImplementationDecorator)System.Activator.CreateInstance(ModuleEmitterTests.Write(injecting, null, "AspectBindingTests3", true, typeof(Statement).Assembly).GetType("Demo.Helper"));
+        ᅂ.CompilerProject target = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Target = public class\n  end;\nimplementation\nend.", typeof(Statement).Assembly);
+        var host = new AspectBinding.CompilerHost(target);
+        var type = (ITypeDefinition)host.WrapType(target.FindTypeByName("DEMO.TARGET"));
+        helper.AutoGenHandleInterface(host, type);
+        helper.AutoGenHandleImplementation(host, type);
+        System.Type injected = ModuleEmitterTests.Write(target, null, "AspectBindingTests4", true, typeof(Statement).Assembly).GetType("Demo.Target");
+        Assert.Equal(5, injected.GetMethod("Hello").Invoke(System.Activator.CreateInstance(injected), null));
+    }
 }
 
 namespace AspectTests
@@ -122,6 +167,31 @@ namespace AspectTests
         {
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
+
+    public sealed class ShownAttribute : System.Attribute, IFieldInterfaceDecorator, IPropertyInterfaceDecorator, IEventInterfaceDecorator
+    {
+        private static void Show(IServices services, IMemberDefinition member)
+        {
+            member.Owner.AddMethod("Show" + member.Name, null, true).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue(member.Name + ";")))));
+        }
+
+        public void HandleInterface(IServices services, IFieldDefinition field) { Show(services, field); }
+        public void HandleInterface(IServices services, IPropertyDefinition property) { Show(services, property); }
+        public void HandleInterface(IServices services, IEventDefinition @event) { Show(services, @event); }
+    }
+
+    public sealed class NamedAttribute : System.Attribute, ITypeInterfaceDecorator, IMethodImplementationDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type) { }
+
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            if (method.Name != "Main")
+                method.ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                    new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue(method.Name + ";")))));
         }
     }
 }
