@@ -42,6 +42,14 @@ public class TypeCompileTests
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
 
+    // A property found on a parent is called on it (an array's Length is System.Array's).
+    [Fact]
+    public void AnArraysLengthIsSystemArrays()
+    {
+        Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[3];\n  System.Console.Write(a.Length);\nend;\nend."));
+    }
+
     // An interface's property accessor is called virtually (callvirt), as its methods are.
     [Fact]
     public void APropertyIsReadThroughAnInterface()
