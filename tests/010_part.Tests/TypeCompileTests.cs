@@ -71,4 +71,14 @@ public class TypeCompileTests
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
     }
+
+    // An interface's method is abstract, called virtually; its implementation takes the slot (virtual, final).
+    [Fact]
+    public void AClassMethodIsCalledThroughItsInterface()
+    {
+        Assert.Equal("hello", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\n" +
+            "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
+    }
 }

@@ -466,6 +466,11 @@ namespace ᅂ
             }
             if (!isDelegate)
                 ParseDirectives(context, method);
+            if (owner.IsInterface) // an interface's member is abstract: classes implement it
+            {
+                method.Flags = MethodFlags.Abstract;
+                method.IsAbstract = true;
+            }
             return method;
         }
 
