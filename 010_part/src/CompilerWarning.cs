@@ -108,6 +108,8 @@ public class CompilerWarning : CompilerMessage
                 return Resources.FormatTwoArgMessage096(values[0], values[1]);
             case ElementType.EwClsTypeHasMemberWithSameName:
                 return Resources.FormatTwoArgMessage097(values[0], values[1]);
+            case ElementType.DuplicateIdentifier:
+                return Resources.FormatOneArgAh(this.text);
             default:
                 return (Resources.EcwUnknownWarning);
         }

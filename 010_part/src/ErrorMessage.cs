@@ -275,6 +275,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.PointerToArrayMustBeSingleDimAndStartAtZero: return Resources.EcPointerToArrayMustBeSingleDimAndStartAtZero;
             case OpCode.GenericParametersNotExpected: return Resources.GenericParametersNotExpected;
             case OpCode.PartialExpected: return Resources.EcPartialExpected;
+            case OpCode.MethodNotFound: // CompilerProject's code for the resolver's NoMatchingConstructor
             case OpCode.NoOverloadedConstructorWithTheseParameters:
                 if (text == null || text == "")
                     return Resources.EcNoOverloadedConstructorWithTheseParameters1;
@@ -423,6 +424,8 @@ public class ErrorMessage : CompilerMessage
             case OpCode.InternalError: return Resources.FormatOneArgBj(text);
             case OpCode.GenTypeMismatchAssign: parts = (text + "|").Split('|'); return Resources.FormatTwoArgMessage009(parts[0], parts[1]);
             case OpCode.GenReferenceNotFound: return Resources.FormatOneArgBi(text);
+            case OpCode.GenTypeMismatch: parts = (text + "|").Split('|'); return string.Format(Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgTypeMismatch), parts[0], parts[1]);
+            case OpCode.IntegerDivision: return Resources.EcwIntDivIntHint;
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;
