@@ -66,6 +66,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			string printed = project.Run(LanguageJobs.CodeModel);
 			Assert.Contains("vsCMElementNamespace Shop", printed);
 			Assert.Contains("vsCMElementClass TOrder", printed);
+			Assert.Contains("vsCMElementVariable fTotal", printed);
+			Assert.Contains("vsCMElementFunction Add", printed);
 			Assert.Contains("TLine nested in TOrder = public class", printed);
 		}
 

@@ -59,7 +59,7 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     return result;
   }
 
-  protected override string GetName() => ((ڄ.MemberDefinition)self).Name;
+  protected override string GetName() => MemberInfo.Name;
   protected override void SetName(string value) => NotImplemented("VariableElement.SetName");
   protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(self);
 }

@@ -13,7 +13,7 @@ public class NamespaceCollection : CodeElements {
     cache = new global::System.Collections.Generic.Dictionary<string, NamespaceElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
     global::System.Collections.Generic.List<ڄ.TypeReference> types = ((DocumentCodeModel)codeModel).DocData.Types;
     if (types != null) foreach (ڄ.TypeReference type in types) {
-        if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new NamespaceElement(codeModel, element, type.Namespace, true));
+        if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new NamespaceElement(codeModel, element, type.Namespace, false));
       }
   }
 

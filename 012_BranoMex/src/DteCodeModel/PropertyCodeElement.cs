@@ -85,7 +85,7 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     return result;
   }
 
-  protected override string GetName() => ((ڄ.MemberDefinition)this.self).Name;
+  protected override string GetName() => MemberInfo.Name;
   protected override void SetName(string value) => NotImplemented("PropertyElement.SetName");
   protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(this.self);
 }
