@@ -158,11 +158,14 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         }
 
         [Fact]
-        public void ExtractMethodAndFormatDocumentRewriteTheBuffer()
+        public void ExtractMethodRenameClassAndFormatDocumentRewriteTheBuffer()
         {
             string output = host.Run("Shapes.pas", "Commands");
             Assert.Contains("extract method: 0x0, 3 line(s) changed", output);
             Assert.Contains("  + method TCircle.ExtractedMethod;", output);
+            Assert.Contains("rename class: 0x0, 4 line(s) changed", output);
+            Assert.Contains("  + method TRound.Area: Double;", output);
+            Assert.Contains("  + constructor TRound(aRadius: Double);", output);
             Assert.Contains("format document: 0x0, 12 line(s) changed", output);
         }
 

@@ -116,7 +116,6 @@ namespace a
 						case b.MessageCode.Value166:
 						case b.MessageCode.Value168:
 						case b.MessageCode.Value112:
-						case b.MessageCode.ClassDeclaration:
 						case b.MessageCode.RecordDeclaration:
 						case b.MessageCode.InterfaceDeclaration:
 						case b.MessageCode.EnumDeclaration:

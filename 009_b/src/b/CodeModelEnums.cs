@@ -166,7 +166,7 @@ namespace b {
     Call = 230,
     CharLiteral = 231,
     ClassBlockNode = 232,
-    ClassDeclaration = 233,
+    ClassDeclaration = Value112,
     Colon = 234,
     ColonNode = 235,
     Comma = 236,

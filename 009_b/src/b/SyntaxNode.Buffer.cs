@@ -142,15 +142,18 @@ public static class BufferNodeNames
             get { return name.GetString(false); }
         }
 
-        /// <summary>Where the name's last identifier ends (before any generic arguments); the node's end for a name without one.</summary>
+        /// <summary>Where the type part of a method's name ends ("TCircle" of "TCircle.Area": the identifier before the last); the last identifier's end for a name of one, the node's for one without.</summary>
         public b.SourcePosition GetNameEndPoint(bool inclusive)
         {
+            b.SyntaxNode last = null;
             for (int i = name.ChildCount - 1; i >= 0; i--)
             {
-                if (name[i] is b.Identifier)
+                if (name[i] is b.Identifier && last != null)
                     return name[i].GetEndPoint(inclusive);
+                if (name[i] is b.Identifier)
+                    last = name[i];
             }
-            return name.GetEndPoint(inclusive);
+            return last != null ? last.GetEndPoint(inclusive) : name.GetEndPoint(inclusive);
         }
     }
 
