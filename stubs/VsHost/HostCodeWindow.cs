@@ -34,11 +34,13 @@ namespace VsHost
             return 0;
         }
 
-        /// <summary>The window is not split: no second view.</summary>
+        /// <summary>The second view of a split window; none until the user splits it.</summary>
+        public HostTextView Second;
+
         public int GetSecondaryView(out IVsTextView ppView)
         {
-            ppView = null;
-            return unchecked((int)0x80004005);
+            ppView = Second == null ? null : Second.Proxy;
+            return Second == null ? unchecked((int)0x80004005) : 0;
         }
 
         public int GetLastActiveView(out IVsTextView ppView)

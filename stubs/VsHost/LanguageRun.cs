@@ -142,6 +142,14 @@ namespace VsHost
             View.Focus();
         }
 
+        /// <summary>The user splits the window: the shell makes a second view of the buffer and hands it to the manager (OnNewView).</summary>
+        public HostTextView Split()
+        {
+            Window.Second = new HostTextView(Buffer);
+            Manager.OnNewView(Window.Second.Proxy);
+            return Window.Second;
+        }
+
         /// <summary>The file's code document (the parse the editor reads).</summary>
         public b.CodeDocument Document
         {

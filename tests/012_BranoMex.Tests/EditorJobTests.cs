@@ -97,6 +97,21 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("member list: no list shown", output);
         }
 
+        /// <summary>A split window's second view gets the language's filter (OnNewView): Return there indents as in the first.</summary>
+        [Fact]
+        public void SplitViewTypesThroughTheLanguageFilter()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            foreach (HostTextView view in new[] { editor.View, editor.Split() })
+            {
+                view.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+                view.Exec(VSConstants.VSStd2KCmdID.RETURN);
+            }
+            Assert.Equal(editor.Buffer.Lines[line + 1], editor.Buffer.Lines[line + 2]);
+            Assert.NotEqual("", editor.Buffer.Lines[line + 1]);
+        }
+
         [Fact]
         public void NavigationBarFollowsTheCaretAndMovesIt()
         {
