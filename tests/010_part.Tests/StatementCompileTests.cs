@@ -43,4 +43,45 @@ public class StatementCompileTests
         Assert.Equal("x\ny", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  System.Console.WriteLine('x');\n  System.Console.Write(new System.Exception('y').Message);\nend;\nend."));
     }
+
+    [Fact]
+    public void AnArrayElementIsAssigned()
+    {
+        Assert.Equal("07", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[2];\n  a[1] := 7;\n  System.Console.Write(a[0].ToString + a[1].ToString);\nend;\nend."));
+    }
+
+    // A loop's, with's or handler's variable is found by its key (ex, not only E).
+    [Fact]
+    public void AHandlersLowerCaseVariableIsFound()
+    {
+        Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
+    }
+
+    [Fact]
+    public void ForEachRunsOverAnArray()
+    {
+        Assert.Equal("a,bb,", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
+            "  for each w in a do\n    System.Console.Write(w + ',');\nend;\nend."));
+    }
+
+    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
+    [Fact]
+    public void AStatementsMistakeIsReportedWithTheMessageItsParserNames()
+    {
+        Assert.Equal(new[] { "demo.pas(12) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
+            "demo.pas(17) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
+            "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
+    }
+
+    // A cast node (here the Char a String is joined with, as the resolver wraps it) is emitted.
+    [Fact]
+    public void AStringAndACharAreJoined()
+    {
+        Assert.Equal("abb", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
+    }
 }

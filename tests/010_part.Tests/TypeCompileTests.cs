@@ -41,4 +41,34 @@ public class TypeCompileTests
             "  s := s + [Color.Green];\n  if Color.Green in s then System.Console.Write('green-in ');\n" +
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
+
+    // A property found on a parent is called on it (an array's Length is System.Array's).
+    [Fact]
+    public void AnArraysLengthIsSystemArrays()
+    {
+        Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[3];\n  System.Console.Write(a.Length);\nend;\nend."));
+    }
+
+    // An interface's property accessor is called virtually (callvirt), as its methods are.
+    [Fact]
+    public void APropertyIsReadThroughAnInterface()
+    {
+        Assert.Equal("ab", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.ArrayList;\n    e: System.Collections.IEnumerator;\nbegin\n  l := new System.Collections.ArrayList;\n  l.Add('a');\n  l.Add('b');\n" +
+            "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
+    }
+
+    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's; for each takes
+    // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable; length(a) is System.Array's Length.
+    [Fact]
+    public void AnArrayParameterMatchesItsDeclarationAndForEachAndLengthReadIt()
+    {
+        Assert.Equal("40 4 3", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Digits(a: array of Int32): Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
+            "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
+            "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
+    }
 }
