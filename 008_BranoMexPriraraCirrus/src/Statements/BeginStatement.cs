@@ -57,7 +57,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
             for (int i = 0; i < fLocals.Count; i++)
                 v1.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.LocalVariable"),
                     new DataValue(fLocals[i].Name),
-                    new ProcValue(aServicesParameter, "GetType", new DataValue(fLocals[i].Type?.Fullname))));
+                    TypeToValue(aServicesParameter, fLocals[i].Type)));
             ArrayValue v2 = new ArrayValue();
             for (int i = 0; i < fStatements.Count; i++)
                 v2.Add(fStatements[i].ToValue(aServicesParameter, aServices));

@@ -39,7 +39,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 					lThisItem.Body == null ? new NilValue() : lThisItem.Body.ToValue(aServicesParameter, aServices),
 					lThisItem.Condition == null ? new NilValue() : lThisItem.Condition,
 					lThisItem.Name == null ? (Values.Value)new NilValue() : new DataValue(lThisItem.Name),
-					lThisItem.Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(lThisItem.Type.Fullname))));
+					Statement.TypeToValue(aServicesParameter, lThisItem.Type)));
 			}			
 			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExceptStatement"), lItems);
 		}

@@ -97,12 +97,12 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		{
 			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ForInStatement"), 
 				new DataValue(p_Name), 
-				p_Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_Type.Fullname)), 
+				TypeToValue(aServicesParameter, p_Type), 
 				new DataValue(p_Matching),
 				p_Source,
 				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices),
 				p_IndexName == null ? (Values.Value)new NilValue() : new DataValue(p_IndexName),
-				p_IndexType == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_IndexType.Fullname)),
+				TypeToValue(aServicesParameter, p_IndexType),
 				new DataValue(p_Parallel));
 		}
 

@@ -97,7 +97,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		{
 			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ForStatement"), 
 				new DataValue(p_Name), 
-				p_Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_Type.Fullname)), 
+				TypeToValue(aServicesParameter, p_Type), 
 				p_Start, 
 				p_End, 
 				p_Step, 

@@ -65,7 +65,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				p_Value,
 				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices), 
 				new DataValue(p_Name), 
-				p_Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(p_Type.Fullname)));
+				TypeToValue(aServicesParameter, p_Type));
 		}
 
 		/// <summary>

@@ -36,6 +36,16 @@ namespace BranoMex.Prirara.Cirrus.Statements
         /// </summary>
         public abstract Value ToValue(Value aServicesParameter, IServices aServices);
 
+        /// <summary>
+        /// The code that finds aType again through the services: GetType by its full name, a simple
+        /// array through CreateArray over its element type (GetType finds no "array of T").
+        /// </summary>
+        public static Value TypeToValue(Value aServicesParameter, IType aType)
+        {
+            if (aType is ISimpleArrayType) return new ProcValue(aServicesParameter, "CreateArray", TypeToValue(aServicesParameter, ((ISimpleArrayType)aType).SubType));
+            return aType == null ? (Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(aType.Fullname));
+        }
+
         internal static String Spaces(Int32 i)
         {
             return new String(' ', i);

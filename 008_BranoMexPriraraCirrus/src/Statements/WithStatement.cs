@@ -64,7 +64,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			for (int i = 0; i < fItems.Count; i++)
 				lItems.Add(new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.WithItem"),
 					new DataValue(fItems[i].Name),
-					fItems[i].Type == null ? (Values.Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(fItems[i].Type.Fullname)),
+					TypeToValue(aServicesParameter, fItems[i].Type),
 					fItems[i].Value,
 					new DataValue(fItems[i].Matching)));
 			return new NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.WithStatement"),

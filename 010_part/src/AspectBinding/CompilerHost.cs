@@ -746,13 +746,41 @@ namespace AspectBinding
                     List<Value> parameters = proc != null ? new List<Value> { QuoteValue(proc.Self, services, locals), new DataValue(proc.Method == null ? proc.Name : proc.Method.Name) } : new List<Value> { QuoteType(((NewValue)value).Type, services) };
                     foreach (Value parameter in ((ParameterizedValue)value).Parameters) parameters.Add(QuoteValue(parameter, services, locals));
                     return new NewValue(type, parameters.ToArray());
+                case ValueKind.ArrayCtorCall: // new T[n]: the array type, then its dimension sizes
+                case ValueKind.Coalesce:
+                case ValueKind.Array:
+                    List<Value> items = new List<Value>();
+                    if (value.Kind == ValueKind.ArrayCtorCall) items.Add(QuoteType(((ArrayCtorCallValue)value).Array, services));
+                    if (value.Kind == ValueKind.Array) for (int i = 0; i < ((ArrayValue)value).Count; i++) items.Add(QuoteValue(((ArrayValue)value)[i], services, locals));
+                    else foreach (Value item in ((ParameterizedValue)value).Parameters) items.Add(QuoteValue(item, services, locals));
+                    return new NewValue(type, items.ToArray());
+                case ValueKind.IIf:
+                    return new NewValue(type, QuoteValue(((IIfValue)value).Condition, services, locals), QuoteValue(((IIfValue)value).True, services, locals), QuoteValue(((IIfValue)value).False, services, locals));
+                case ValueKind.Between:
+                    BetweenValue between = (BetweenValue)value;
+                    IType op = (IType)GetType(typeof(BinaryOperator).FullName);
+                    return new NewValue(type, QuoteValue(between.Left, services, locals), QuoteValue(between.Middle, services, locals), QuoteValue(between.Right, services, locals), new DataValue(op, (int)between.LeftOp), new DataValue(op, (int)between.RightOp));
+                case ValueKind.Length:
+                    return new NewValue(type, QuoteValue(((LengthValue)value).SubValue, services, locals));
+                case ValueKind.NotNil:
+                    return new NewValue(type, QuoteValue(((NotNilValue)value).SubValue, services, locals));
+                case ValueKind.TypeOf:
+                    return new NewValue(type, QuoteType(((TypeOfValue)value).Type, services));
+                case ValueKind.SizeOf:
+                    return new NewValue(type, QuoteType(((SizeOfValue)value).Type, services));
+                case ValueKind.Default:
+                    return new NewValue(type, QuoteType(((DefaultValue)value).Type, services));
+                case ValueKind.FieldOf: // the field by its name on its owner, as a field's value
+                    return new NewValue(type, new ProcValue(QuoteType(((FieldOfValue)value).Field.Owner, services), "GetField", new DataValue(((FieldOfValue)value).Field.Name)), QuoteType(((FieldOfValue)value).Type, services));
+                case ValueKind.ProcPtr: // the method by its name on its receiver, as a call's
+                    return new NewValue(type, QuoteValue(((ProcPtrValue)value).Self, services, locals), new DataValue(((ProcPtrValue)value).Method == null ? ((ProcPtrValue)value).Name : ((ProcPtrValue)value).Method.Name));
             }
             Context.ReportError(quoted, Metadata.OpCode.ValueNotSupportedInAspect, "");
             Context.HasFatalError = true;
             return new UndefinedValue();
         }
 
-        private Value QuoteType(IType type, Value services) { return type == null ? (Value)new NilValue() : new ProcValue(services, "GetType", new DataValue(type.Fullname)); }
+        private Value QuoteType(IType type, Value services) { return Statement.TypeToValue(services, type); }
 
         /// <summary>
         /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter
@@ -2141,6 +2169,9 @@ namespace AspectBinding
             if (subType == null)
                 throw new ArgumentNullException("subtype");
 
+            // once the types are resolved (a body rebuilt in the implementation pass), the element
+            // type's own array, as the binder takes it for "array of T" in a body (ParseTypeName)
+            if (Context.DeferredTypes == null) return WrapType(UnwrapType(subType).GetAsSimpleArray()) as ISimpleArrayType;
             ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
