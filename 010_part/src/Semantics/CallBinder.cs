@@ -45,9 +45,30 @@ namespace ᅂ
                         result &= Check(project, scope, chain.WhenTrue);
                         return Check(project, scope, chain.WhenFalse) && result;
                     }
+                case ValueKind.Cast:
+                    return CheckLength(project, scope, (Prirara.Compiler.CastExpression)expression);
                 default:
                     return true;
             }
+        }
+
+        // length(x) (IntrinsicResolver.BuildCollectionSource) calls the Length (a string's, an array's, in System.Array) or Count getter of x's type or its bases.
+        private static bool CheckLength(CompilerProject project, ScopeContext scope, Prirara.Compiler.CastExpression length)
+        {
+            if (!Check(project, scope, length.Operand))
+                return false;
+            MethodList getters = new MethodList();
+            for (TypeReference type = project.GetArgumentType(scope.ContextReference, length.Operand); type != null && getters.Count == 0; type = type.ParentType == type ? null : type.ParentType)
+            {
+                type.GetProperties(Helpers.GetTypeRelation(scope.ContextReference, type, false), "Length", false, getters);
+                if (getters.Count == 0)
+                    type.GetProperties(Helpers.GetTypeRelation(scope.ContextReference, type, false), "Count", false, getters);
+                length.Type = type;
+            }
+            if (getters.Count == 0)
+                return false;
+            length.TargetType = getters.GetItem(0);
+            return true;
         }
 
         // A condition is checked and must be boolean.
@@ -80,6 +101,8 @@ namespace ᅂ
                 // A call made on a type name (a constructor's "new T", a static call) is owned by
                 // that type; a call on a value by the value's type.
                 TypeReference owner = call.OwnerType ?? (call.Self is LocalVariableExpression ? ((LocalVariableExpression)call.Self).Type : project.GetArgumentType(scope.ContextReference, call.Self));
+                if (call.IsInherited && owner != null && owner.ParentType != null)
+                    owner = owner.ParentType; // inherited: the parent's method, called on self
                 if (owner == null)
                 {
                     project.ReportError(call, OpCode.CallExpected, call.MethodName ?? "");
@@ -122,17 +145,23 @@ namespace ᅂ
             MethodSymbol method = call.Method;
             // A static method named through its type (System.Console.WriteLine) is called with no
             // receiver: the type stays the call's owner, and a plain call becomes a static one. So
-            // is a constructor named through its type (new T).
-            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
+            // is a constructor named through its type (new T), and a static method named through a value (p.Two).
+            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && (call.Self.ValueKind == ValueKind.TypeName || method.IsStatic && call.Kind == CallKind.Normal))
             {
                 if (call.OwnerType == null)
-                    call.OwnerType = ((LocalVariableExpression)call.Self).Type;
+                    call.OwnerType = call.Self is LocalVariableExpression ? ((LocalVariableExpression)call.Self).Type : method.DeclaringType;
                 call.Self = null;
                 if (call.Kind == CallKind.Normal)
                     call.Kind = CallKind.Static;
             }
+            // inherited constructor(...) runs the parent's constructor on self: it creates no object.
+            if (call.Kind == CallKind.Constructor && call.IsInherited && call.Self != null)
+            {
+                call.Kind = CallKind.Direct;
+                call.ResolvedType = null;
+            }
             // A virtual method called on a value (not inherited's) is dispatched on it.
-            if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
+            if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !call.IsInherited && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
                 call.Kind = CallKind.Virtual;
             int parameterCount = method.ParameterCount;
             bool hasParams = parameterCount > 0 && method.GetParameter(parameterCount - 1).IsParams;
