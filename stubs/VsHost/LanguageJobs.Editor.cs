@@ -76,7 +76,10 @@ namespace VsHost
             session.Out.WriteLine("{0}: {1} entries: {2}", what, entries.Count, string.Join(", ", entries.Take(30)));
         }
 
-        /// <summary>The method tip after typing a call's "(" (on a new line after the first "begin").</summary>
+        /// <summary>
+        /// The method tip after typing a call's "(" (on a new line after the first "begin"): the filter asks at once, on the
+        /// tree parsed before the "(", so the user asks again (Ctrl+Shift+Space, PARAMINFO) once the parse is done.
+        /// </summary>
         public static void Tips(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
@@ -86,6 +89,7 @@ namespace VsHost
             session.Wait(editor);
             editor.View.Type("(");
             session.Wait(editor);
+            editor.View.Exec(Microsoft.VisualStudio.VSConstants.VSStd2KCmdID.PARAMINFO);
             HostMethodTipWindow window = session.Services.TipWindows.FirstOrDefault(w => editor.View.Tip != null && StandIn.ModelOf(editor.View.Tip) == w);
             if (window == null)
                 session.Out.WriteLine("after \"{0}\": no tip shown", editor.Buffer.Lines[line + 1].Trim());

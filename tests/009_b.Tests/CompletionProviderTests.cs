@@ -113,6 +113,18 @@ namespace Tests009
       "\n" +
       "end.\n";
 
+    /// <summary>Parameter hints after a call's "(": the kinds the walk reads are the parser's (ParenthesisNode, ArgumentList).</summary>
+    [Fact]
+    public void ParameterHintsAfterTheOpeningParenthesisOfACall()
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lProvider, Source.Replace("  a;\n", "  Add(\n"), lDocument =>
+      {
+        var lHints = lProvider.GetParameterHints(lDocument, new SourcePosition(16, 6));
+        Assert.Equal(1, lHints.Count);
+      });
+    }
+
     [Fact]
     public void CompletionListsMembersOfAnImportedType()
     {

@@ -245,9 +245,18 @@ namespace a
       return IsInsideSpecialStatement(node);
     }
 
-    /// <summary>The link of the whole expression around the start link, which the hinted call is read from (FindExpressionRoot).</summary>
+    /// <summary>
+    /// The link the hinted call is read from: the expression (a designator, a new-expression) whose
+    /// argument list (MethodCall) is nearest around the start link; else the whole expression around it (FindExpressionRoot).
+    /// </summary>
     private void FindCallLink(SymbolContext context, out ChainLink callLink)
     {
+      for (callLink = context.Start; callLink != null && callLink.Next != null; callLink = callLink.Next)
+        if (callLink.NodeType == b.MessageCode.MethodCall && callLink.Next.Node is b.ParseNode)
+        {
+          callLink = callLink.Next;
+          return;
+        }
       FindExpressionRoot(context, out callLink);
     }
   }
