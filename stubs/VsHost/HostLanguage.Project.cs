@@ -53,6 +53,25 @@ namespace VsHost
             output.WriteLine("build actions: " + string.Join(", ", Enumerable.Range(0, first.GetBuildActionCount()).Select(first.GetBuildAction)));
         }
 
+        /// <summary>
+        /// The comment tasks the single-file generator feeds from the project's parse: a file of the
+        /// project that no code window shows (Notes.pas, written beside the others when missing), so
+        /// no outlining handler stops its parse's notifications; the task list's comment tasks after it.
+        /// </summary>
+        public static void CommentTasks(LanguageSession session)
+        {
+            HostLanguageProject project = ProjectOf(session);
+            string file = Path.Combine(Path.GetDirectoryName(project.FileName), "Notes.pas");
+            if (!File.Exists(file))
+                File.WriteAllText(file, "namespace Shop;\n\ninterface\n\ntype\n  TNote = public class\n  // TODO: keep the notes\n    fText: String;\n  // HACK: one line\n    method Show;\n  end;\n\nimplementation\n\nmethod TNote.Show;\nbegin\n  // TODO: show the text\n  fText := fText;\nend;\n\nend.\n");
+            project.Info.AddFile(file, true);
+            // The generator's handler (added first) has run when the parse's CompilationFinished reaches this one.
+            var parsed = new System.Threading.ManualResetEvent(false);
+            project.Info.Project.Files[file].CompilationFinished += (sender, e) => parsed.Set();
+            parsed.WaitOne(30000);
+            PrintTasks(session, "comment tasks of Notes.pas");
+        }
+
         public static void PropertyPages(LanguageSession session)
         {
             ShowPropertyPages(session.Out, ProjectOf(session));

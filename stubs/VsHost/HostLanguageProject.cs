@@ -47,6 +47,8 @@ namespace VsHost
                 foreach (string source in sources)
                     File.AddFile().Filename = Path.GetFileName(source);
                 File.SaveMsBuildFile(FileName);
+                // Loaded back below as the project system opens it (the load adds to what is held).
+                File.Clear();
             }
             File.LoadFromFile(FileName);
             Hierarchy = StandIn.Of<IVsHierarchy>(this);

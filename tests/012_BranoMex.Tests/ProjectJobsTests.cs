@@ -108,6 +108,16 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			Assert.Contains("class property Greeting: System.String read get_Greeting;", printed);
 		}
 
+		// The generator hears of the parse of a project file no code window shows (no outlining banner check).
+		[Fact]
+		public void CommentTasksOfAProjectFileReachTheTaskList()
+		{
+			string printed = project.Run(LanguageJobs.CommentTasks);
+			Assert.Contains("TODO: keep the notes", printed);
+			Assert.Contains("HACK: one line", printed);
+			Assert.Contains("TODO: show the text", printed);
+		}
+
 		[Fact]
 		public void ItemWizardAddsTheTemplatesItemToTheProject()
 		{

@@ -89,7 +89,8 @@ namespace App.Interop
         /// </summary>
         private void processNode(global::b.SyntaxNode n)
         {
-            if (n.NodeType == global::b.MessageCode.Comment)
+            // 009 makes a "//" comment a Comment node only before a member; elsewhere a ListNode (Value117).
+            if (n.NodeType == global::b.MessageCode.Comment || n is global::b.ListNode)
             {
                 string sss = n.GetString(true).Trim();
                 foreach (var item in lCommentMatch.Keys)
