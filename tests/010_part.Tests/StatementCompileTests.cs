@@ -84,4 +84,12 @@ public class StatementCompileTests
         Assert.Equal("abb", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
     }
+
+    // A literal with a fraction is a Double (the scanner's RealLiteral); / on two integers divides them as integers.
+    [Fact]
+    public void ARealLiteralIsADoubleInArithmetic()
+    {
+        Assert.Equal("3.5 3 3.5", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar x: Int32;\n    d: Double;\nbegin\n  x := 6;\n  d := x / 2 + 0.5;\n" +
+            "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString);\nend;\nend."));
+    }
 }

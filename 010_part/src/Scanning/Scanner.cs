@@ -460,6 +460,7 @@ namespace Scanning
       }
       while (char.IsDigit(Current))
         Advance();
+      int start = position;
       if (Current == '.' && char.IsDigit(PeekChar(1)))
       {
         Advance();
@@ -474,7 +475,7 @@ namespace Scanning
         while (char.IsDigit(Current))
           Advance();
       }
-      return TokenKind.Number;
+      return position > start ? TokenKind.RealLiteral : TokenKind.Number;
     }
 
     /// <summary>
