@@ -81,4 +81,14 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\n" +
             "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
     }
+
+    // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final).
+    [Fact]
+    public void AClassPropertyIsReadThroughItsInterface()
+    {
+        Assert.Equal("Ann", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  INamed = public interface\n    property Name: String read;\n  end;\n  Person = public class(INamed)\n  private\n    fName: String;\n  public\n" +
+            "    constructor;\n    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+    }
 }

@@ -5,8 +5,8 @@ namespace ڄ
     public partial class MethodDefinition
     {
         /// <summary>The method's virtuality (Flags), as the builders copy it from a property or event
-        /// (PropertyDefinition/EventDefinition.Attributes); the attribute list is CustomAttributes.</summary>
-        public MethodFlags Attributes { get { return Flags; } set { Flags = value; } }
+        /// (PropertyDefinition/EventDefinition.Attributes), an abstract one's IsAbstract with it; the attribute list is CustomAttributes.</summary>
+        public MethodFlags Attributes { get { return Flags; } set { Flags = value; IsAbstract = value == MethodFlags.Abstract; } }
 
         /// <summary>Declared override: Flags Override (MemberParser sets it so); the builders copy it from a property or event.</summary>
         public bool IsOverride

@@ -299,6 +299,19 @@ namespace ᅂ
                 if (!MemberBuilder.BuildEventAccessors(project, typeScope, type, type.GetEvent(i)))
                     result = false;
             }
+            // An interface's property accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
+            for (int i = 0; !type.IsInterface && i < type.InterfaceCount; i++)
+            {
+                ClassSymbol face = OverloadResolver.UnwrapLink(type.GetInterface(i)) as ClassSymbol;
+                for (int j = 0; face != null && face.Session != null && j < face.PropertyCount; j++)
+                {
+                    Prirara.Compiler.PropertyDefinition property = face.GetProperty(j);
+                    MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, property);
+                    foreach (MethodSymbol accessor in new MethodSymbol[] { property.ContainingType, property.ExplicitOwner })
+                        if (accessor != null)
+                            BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { face, type }), true, type, face, accessor);
+                }
+            }
             // A parsed body's prologue (MemberBuilder.CaptureOuterVariables): its locals' initial
             // values, and a new value for an out parameter or result of a static array type.
             for (int i = 0; i < type.MethodCount; i++)

@@ -607,6 +607,10 @@ namespace ᅂ
                 ParseHelpers.SkipToMemberBoundary(context);
                 return false;
             }
+            if (owner.IsInterface) // as an interface's method: classes implement it
+            {
+                property.Attributes = MethodFlags.Abstract;
+            }
             while (true)
             {
                 switch (context.Unit.Tokenizer.SoftToken)
