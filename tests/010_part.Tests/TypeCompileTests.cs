@@ -82,13 +82,15 @@ public class TypeCompileTests
             "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
     }
 
-    // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final).
+    // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
     [Fact]
     public void AClassPropertyIsReadThroughItsInterface()
     {
-        Assert.Equal("Ann", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  INamed = public interface\n    property Name: String read;\n  end;\n  Person = public class(INamed)\n  private\n    fName: String;\n  public\n" +
-            "    constructor;\n    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+        const string head = "namespace Demo;\ninterface\ntype\n  INamed = public interface\n    property Name: String read;\n  end;\n  Person = public class(INamed)\n  private\n    fName: String;\n  public\n    constructor;\n";
+        Assert.Equal(new[] { "demo.pas(7) : msgStringError : (PE67) ecPropertyGetterNotImplemented Demo.INamed.Name" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(head + "  end;\nimplementation\nconstructor Person;\nbegin\nend;\nend.")));
+        Assert.Equal("Ann", ConstructorCallTests.Run(head +
+            "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
     }
 }

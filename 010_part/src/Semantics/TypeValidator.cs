@@ -308,8 +308,11 @@ namespace ᅂ
                     Prirara.Compiler.PropertyDefinition property = face.GetProperty(j);
                     MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, property);
                     foreach (MethodSymbol accessor in new MethodSymbol[] { property.ContainingType, property.ExplicitOwner })
-                        if (accessor != null)
-                            BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { face, type }), true, type, face, accessor);
+                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { face, type }), true, type, face, accessor))
+                        {
+                            project.ReportError(type, accessor == property.ContainingType ? OpCode.PropertyReadNotImplemented : OpCode.PropertyWriteNotImplemented, face.NameWithCase + "." + property.Name);
+                            result = false;
+                        }
                 }
             }
             // A parsed body's prologue (MemberBuilder.CaptureOuterVariables): its locals' initial
