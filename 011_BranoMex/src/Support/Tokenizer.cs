@@ -169,11 +169,10 @@ internal class Tokenizer
             case Tokens.TokenKind.Number:
                 if (text.StartsWith("$"))
                     kind = TokenKind.HexLiteral;
-                else if (text.IndexOfAny(new[] { '.', 'e', 'E' }) >= 0)
-                    kind = TokenKind.FloatLiteral;
                 else
                     kind = TokenKind.IntegerLiteral;
                 break;
+            case Tokens.TokenKind.RealLiteral: kind = TokenKind.FloatLiteral; break;
             case Tokens.TokenKind.StringLiteral: kind = TokenKind.StringLiteral; break;
             case Tokens.TokenKind.CharLiteral: kind = TokenKind.CharLiteral; break;
             case Tokens.TokenKind.Plus: kind = TokenKind.Plus; break;
