@@ -250,9 +250,10 @@ namespace VsHost
             return lines;
         }
 
+        /// <summary>The language hands each text as a task-memory string (StringToCoTaskMemAuto), which the window reads to its terminating null.</summary>
         static string Text(IntPtr text)
         {
-            return text == IntPtr.Zero ? "" : Marshal.PtrToStringBSTR(text);
+            return text == IntPtr.Zero ? "" : Marshal.PtrToStringAuto(text);
         }
     }
 }

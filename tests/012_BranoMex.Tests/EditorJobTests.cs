@@ -172,6 +172,29 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             }
         }
 
+        /// <summary>
+        /// Behind the banner check (it throws in SetUnit's Parsed event, before 009's AddDocument
+        /// registers the unit's types): the rest of AddDocument done here, Ctrl+Shift+Space after
+        /// "Describe(" shows Describe's parameters in the tip window.
+        /// </summary>
+        [Fact]
+        public void MethodTipShowsTheParametersOfTheCall()
+        {
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  Describe(");
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+
+            editor.View.Exec(VSConstants.VSStd2KCmdID.PARAMINFO);
+
+            Assert.NotNull(editor.View.Tip);
+            var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
+            Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix") && l.Contains("aCount"));
+        }
+
         [Fact]
         public void ExtractMethodRenameClassAndFormatDocumentRewriteTheBuffer()
         {
