@@ -46,8 +46,7 @@ namespace VsHost
         public static void Completion(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
-            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
-            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            int line = editor.CaretAfterFirstBegin();
             editor.View.Type("\n  fName");
             session.Wait(editor);
             editor.View.Type(".");
@@ -83,8 +82,7 @@ namespace VsHost
         public static void Tips(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
-            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
-            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            int line = editor.CaretAfterFirstBegin();
             editor.View.Type("\n  Describe");
             session.Wait(editor);
             editor.View.Type("(");
@@ -170,8 +168,7 @@ namespace VsHost
         {
             HostEditor editor = session.Editors.Last();
             PrintTasks(session, "opened");
-            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
-            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.CaretAfterFirstBegin();
             editor.View.Type("\n  // TODO check the name\n  fName := fName +");
             session.Wait(editor);
             PrintTasks(session, "edited");

@@ -150,6 +150,14 @@ namespace VsHost
             return Window.Second;
         }
 
+        /// <summary>The user puts the caret at the end of the first "begin" line; answers that line's index.</summary>
+        public int CaretAfterFirstBegin()
+        {
+            int line = Buffer.Lines.FindIndex(l => l.Trim() == "begin");
+            View.SetCaretPos(line, Buffer.Lines[line].Length);
+            return line;
+        }
+
         /// <summary>The file's code document (the parse the editor reads).</summary>
         public b.CodeDocument Document
         {

@@ -154,8 +154,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         public void TaskListShowsTheErrorOfTheEditedBuffer()
         {
             HostEditor editor = host.Open("Shapes.pas");
-            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
-            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.CaretAfterFirstBegin();
             editor.View.Type("\n  fName := ;");
             host.Session.Wait(editor);
 
@@ -181,8 +180,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         public void MethodTipShowsTheParametersOfTheCall()
         {
             HostEditor editor = host.Open("Shapes.pas");
-            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "begin");
-            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.CaretAfterFirstBegin();
             editor.View.Type("\n  Describe(");
             host.Session.Wait(editor);
             editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
