@@ -180,8 +180,9 @@ namespace b
                     try
                     {
                         // Removal happens even after a failed or skipped update. A document
-                        // re-enqueued during Update is also dropped here.
-                        queue.Remove(currentObject);
+                        // whose text changed during Update (Dirty again) stays queued.
+                        if (currentObject.State != ConstantKind.Dirty)
+                            queue.Remove(currentObject);
                     }
                     finally
                     {
