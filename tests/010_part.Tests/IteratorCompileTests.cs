@@ -49,6 +49,19 @@ public class IteratorCompileTests
             "  for each x in Items(4) do\n    System.Console.Write(x + ' ');\nend;\nend."));
     }
 
+    // A yield inside try ... finally resumes there (MoveNext jumps to the try block's start, which goes on to the yield), and the finally part runs once, when the body ends;
+    // yield of a whole sequence is a for each whose enumerator is disposed in a finally part.
+    [Fact]
+    public void AYieldInsideTryResumesThereAndItsFinallyRunsWhenTheBodyEnds()
+    {
+        Assert.Equal("1 2 f; 1 2 f; 3 ", ConstructorCallTests.Run(Head + "    class method Two: sequence of Int32; iterator;\n" +
+            "    class method All: sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Two: sequence of Int32;\nbegin\n  try\n    yield 1;\n    yield 2;\n  finally\n    System.Console.Write('f; ');\n  end;\nend;\n" +
+            "class method Program.All: sequence of Int32;\nbegin\n  yield Two;\n  yield 3;\nend;\n" +
+            "class method Program.Main;\nbegin\n  for each x in Two do\n    System.Console.Write(x.ToString + ' ');\n" +
+            "  for each x in All do\n    System.Console.Write(x.ToString + ' ');\nend;\nend."));
+    }
+
     [Fact]
     public void AnAsyncMethodRunsOnTheThreadPoolAndOneWithAResultIsReported()
     {

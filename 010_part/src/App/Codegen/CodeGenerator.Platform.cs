@@ -52,6 +52,13 @@ namespace App.Codegen
         public int TryDepth { get; set; }
         public int LoopTryDepth { get; set; }
 
+        /// <summary>
+        /// In an iterator's MoveNext, the resume points of the block a yield resumes in (the body, or a
+        /// try block with a finally part, at TryDepth ResumeDepth): each yield's number and where it goes on.
+        /// </summary>
+        public System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, object>> Resumes { get; set; }
+        public int ResumeDepth { get; set; }
+
         private System.Collections.Generic.Dictionary<object, object> labels;
 
         /// <summary>The label a goto's target (a label statement) is marked with; made at the first use.</summary>

@@ -1390,7 +1390,7 @@ namespace App.Codegen
                         // yield: its value becomes Current, @State its number (where MoveNext resumes), and MoveNext returns true
                         var iterator = context.Scope.ClosureClass == null ? null : context.Scope.Iterator;
                         var number = iterator == null ? -1 : iterator.YieldStatements.IndexOf((YieldStatement)statement) + 1;
-                        if (number <= 0 || context.TryDepth > 0)
+                        if (number <= 0 || context.Resumes == null || context.TryDepth != context.ResumeDepth)
                         {
                             context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
                             return false;
@@ -1400,6 +1400,7 @@ namespace App.Codegen
                             || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
                             return false;
                         context.Builder.SetCodeGen(context.GetLabel(statement));
+                        context.Resumes.Add(new System.Collections.Generic.KeyValuePair<int, object>(number, context.GetLabel(statement)));
                         return SetState(context, -1);
                     }
                 default:
@@ -1420,22 +1421,59 @@ namespace App.Codegen
         }
 
         /// <summary>
-        /// An iterator's MoveNext begins by going on after the yield its @State names, or by
-        /// returning false when it is -1 (ended); from 0 (the start) it sets -1 and runs the body.
+        /// An iterator's MoveNext (body) returns false when its @State is -1 (ended); from 0 (the start) it
+        /// sets -1 and runs the body, and with a yield's number it goes on after that yield (EmitResumable).
         /// </summary>
-        internal static Boolean EmitResumePoints(EmitContext context, MethodDefinition method)
+        internal static Boolean EmitResumePoints(EmitContext context, MethodDefinition method, Func<bool> body)
         {
-            var yields = method.ClosureClass == null ? null : method.Iterator.YieldStatements;
-            for (var i = 0; yields != null && i <= yields.Count; i++)
+            if (method.ClosureClass == null || method.Iterator.YieldStatements.Count == 0)
+                return body();
+            return EmitStateTest(context, -1, OperatorKind.Equal, context.ExitLabel)
+                && EmitResumable(context, () => SetState(context, -1) && body(), context.ExitLabel);
+        }
+
+        /// <summary>
+        /// A block a yield resumes in (an iterator's body, or a try block with a finally part, which a jump
+        /// enters only at its start): resuming, it goes from its start to its resume points after it, each a
+        /// yield's own or the start of the inner try block holding the yield; then on to after.
+        /// </summary>
+        private static Boolean EmitResumable(EmitContext context, Func<bool> block, object after)
+        {
+            var outer = context.Resumes;
+            var outerDepth = context.ResumeDepth;
+            var resumes = context.Resumes = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, object>>();
+            context.ResumeDepth = context.TryDepth;
+            var start = context.Builder.GetCodeGen();
+            var dispatch = context.Builder.GetCodeGen();
+            context.Builder.SetCodeGen(start);
+            var result = EmitStateTest(context, 0, OperatorKind.Greater, dispatch) && block();
+            context.Resumes = outer;
+            context.ResumeDepth = outerDepth;
+            if (!result)
+                return false;
+            context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, after);
+            context.Builder.SetCodeGen(dispatch);
+            foreach (var resume in resumes)
             {
-                var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(method), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), i < yields.Count ? i + 1 : -1), OperatorKind.Equal, false);
-                if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                if (!EmitStateTest(context, resume.Key, OperatorKind.Equal, resume.Value))
                     return false;
-                context.HasBranches = true;
-                context.Builder.EmitBranch(ScopeKind.IfTrue, i < yields.Count ? context.GetLabel(yields[i]) : context.ExitLabel);
-                context.AdjustStack(-1);
+                if (outer != null)
+                    outer.Add(new System.Collections.Generic.KeyValuePair<int, object>(resume.Key, start));
             }
-            return yields == null || SetState(context, -1);
+            context.Builder.EmitBranch(context.TryDepth > 0 ? ScopeKind.Leave : ScopeKind.Always, after);
+            return true;
+        }
+
+        /// <summary>A jump to label when @State compares (kind) true with state.</summary>
+        private static Boolean EmitStateTest(EmitContext context, int state, OperatorKind kind, object label)
+        {
+            var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(context.Scope), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), kind, false);
+            if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
+                return false;
+            context.HasBranches = true;
+            context.Builder.EmitBranch(ScopeKind.IfTrue, label);
+            context.AdjustStack(-1);
+            return true;
         }
 
         /// <summary>A temporary of an iterator's MoveNext that yields: a field of its enumerator, so it outlives a yield; null elsewhere.</summary>
@@ -1599,7 +1637,9 @@ namespace App.Codegen
             var end = context.Builder.GetCodeGen();
             context.Builder.BeginTry();
             context.TryDepth++;
-            var result = body();
+            // in an iterator, a yield may resume in the try block, and while MoveNext returns at one (@State its number) the finally part is skipped
+            var resumable = context.Resumes != null && context.ResumeDepth == context.TryDepth - 1;
+            var result = resumable ? EmitResumable(context, body, end) : body();
             if (result)
                 context.Builder.EmitBranch(ScopeKind.Leave, end);
             context.TryDepth--;
@@ -1608,7 +1648,9 @@ namespace App.Codegen
                 return false;
             context.Builder.BeginFinally(block);
             context.TryDepth++;
-            result = final();
+            var skip = context.Builder.GetCodeGen();
+            result = (!resumable || EmitStateTest(context, 0, OperatorKind.Greater, skip)) && final();
+            context.Builder.SetCodeGen(skip);
             context.TryDepth--;
             context.Builder.EndFinally(block);
             context.Builder.SetCodeGen(end);

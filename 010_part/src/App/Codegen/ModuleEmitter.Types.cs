@@ -302,7 +302,7 @@ namespace App.Codegen
             builder.BeginCode(context);
             // exit jumps to the body's end (a leave out of a try block), where Result is returned
             context.ExitLabel = builder.GetCodeGen();
-            if (!ㅐ.EmitResumePoints(context, method) || !ㅐ.EmitStatement(context, method.Body))
+            if (!ㅐ.EmitResumePoints(context, method, () => ㅐ.EmitStatement(context, method.Body)))
                 return false;
             builder.SetCodeGen(context.ExitLabel);
             context.ExitLabel = null;
