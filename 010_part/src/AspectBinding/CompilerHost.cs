@@ -409,6 +409,8 @@ namespace AspectBinding
                             return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((ڄ.UnaryNode)expression).Type));
                         case ڄ.OperatorKind.AddressOf:
                             return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((ڄ.UnaryNode)expression).Type));
+                        case ڄ.OperatorKind.Assigned: // assigned(x) is x <> nil (the resolver makes a nullable's <> nil this check)
+                            return new BinaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), new NilValue(), BinaryOperator.NotEqual);
                         default:
                             return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((ڄ.UnaryNode)expression).Type));
                     }
@@ -1329,6 +1331,8 @@ namespace AspectBinding
                     {
                         coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
                     }
+                    if (!Context.ResolveCoalesce(GetScope(displayContext), coalesceValue))
+                        return null;
                     result = coalesceValue;
                     break;
 
