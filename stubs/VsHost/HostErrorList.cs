@@ -52,6 +52,13 @@ namespace VsHost
             return 0;
         }
 
+        /// <summary>A provider leaves the list: its tasks go (its place stays, so the other cookies hold).</summary>
+        public int UnregisterTaskProvider(uint dwProviderCookie)
+        {
+            providers[(int)dwProviderCookie - 1].Value.Clear();
+            return 0;
+        }
+
         public int BringToFront()
         {
             InFront = true;

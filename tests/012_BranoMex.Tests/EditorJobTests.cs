@@ -147,27 +147,33 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 
         /// <summary>
         /// Behind the banner check (the code window manager's parse handler throws first, so the
-        /// buffer's task provider never hears the parse): after an edit, a task provider made for
-        /// the buffer lists the error of the edited text, not of the file on disk.
+        /// buffer's task provider never hears the parse, nor the single-file generator the
+        /// CompilationFinished after it): after an edit, a task provider made for the buffer lists
+        /// the error of the edited text, not of the file on disk, and the language's comment scan
+        /// (what the generator does on CompilationFinished) its new TODO comment.
         /// </summary>
         [Fact]
-        public void TaskListShowsTheErrorOfTheEditedBuffer()
+        public void TaskListShowsTheErrorAndTheCommentTaskOfTheEditedBuffer()
         {
             HostEditor editor = host.Open("Shapes.pas");
             editor.CaretAfterFirstBegin();
-            editor.View.Type("\n  fName := ;");
+            editor.View.Type("\n  // TODO check the name\n  fName := ;");
             host.Session.Wait(editor);
 
             var provider = new BufferTaskProvider(editor.Buffer.Proxy, new LineTokenizer(new DocumentHolder(editor.Buffer.Proxy)), editor.Document);
+            var comments = new CommentTaskProvider();
             try
             {
                 Assert.Contains(host.Session.Dte.ErrorList.Tasks, t => t.Length > 0);
                 Assert.Contains("fName := ;", File.ReadAllText(editor.Buffer.FileName) + editor.Document.Text);
                 Assert.DoesNotContain("fName := ;", File.ReadAllText(editor.Buffer.FileName));
+                SyntaxTree.CommandRouter.SetParentsForCodeModel(comments, editor.Document.Root, true);
+                Assert.Contains("TODO check the name", host.Session.Dte.ErrorList.Tasks);
             }
             finally
             {
                 provider.Close();
+                comments.Unregister();
             }
         }
 
@@ -191,6 +197,33 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.NotNull(editor.View.Tip);
             var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
             Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix") && l.Contains("aCount"));
+        }
+
+        /// <summary>
+        /// Behind the banner check (it throws in SetUnit's Parsed event, before the marker client's
+        /// handler): with the rest of AddDocument done, the marker client's refresh puts a smart tag
+        /// on the interface a class names among its ancestors (ImplementInterfaceAction).
+        /// </summary>
+        [Fact]
+        public void SmartTagMarksTheInterfaceAClassImplements()
+        {
+            ۍ.TextMarkerClient client = null;
+            ۍ.ErrorCallback created = e => client = e.Owner;
+            ۍ.TextMarkerClient.InstanceCreated += created;
+            HostEditor editor = host.Open("Shapes.pas");
+            ۍ.TextMarkerClient.InstanceCreated -= created;
+            int line = editor.Buffer.Lines.FindIndex(l => l.Contains("class(TShape)"));
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length - 1);
+            editor.View.Type(", IShape");
+            editor.View.SetCaretPos(line, 0);
+            editor.View.Type("  IShape = public interface end;\n");
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+
+            client.RefreshMarkers(null);
+
+            Assert.Contains(string.Format("marker 23 at {0}:{1}-", line + 1, editor.Buffer.Lines[line + 1].IndexOf("IShape")), string.Join("; ", editor.Buffer.Markers));
         }
 
         [Fact]
