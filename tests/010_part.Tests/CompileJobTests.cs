@@ -65,7 +65,7 @@ public class CompileJobTests
         List<string> more = Messages(CompileBehindChecks(head + "  for each x in new Integer[1] do\n    x := 1;\n  new System.Exception('a', 'b', 'c');\n  x := length(5);\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringWarning : (PW34) ecDuplicateIdentifier x", more);
         Assert.Contains("demo.pas(16) : msgStringError : (PE340) ecNoOverloadedConstructorWithTheseParameters2 System.Exception 3", more);
-        Assert.Contains("demo.pas(17) : msgStringError : (PE352) ecgTypeMismatch System.Int32 String/Array/ICollection", more);
+        Assert.Equal(new[] { "demo.pas(17) : msgStringError : (PE352) ecgTypeMismatch System.Int32 String/Array/ICollection" }, more.FindAll(m => m.StartsWith("demo.pas(17)")));
     }
 
     // 10. What an aspect reads of a compiled property and event through the host: the implicit

@@ -559,7 +559,7 @@ namespace ᅂ
         }
         result = IntrinsicResolver.BuildCollectionSource(context, operand);
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return result != null ? ڄ.ResolveResult.Handled : ڄ.ResolveResult.Failed; // null after its diagnostic, as dispose's and inc's
       }
       if (hash == LowId && name == LowName)
       {
