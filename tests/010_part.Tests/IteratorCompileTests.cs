@@ -60,7 +60,7 @@ public class IteratorCompileTests
             "    class method Work: Int32; async;\n  end;\nimplementation\nclass method Program.Work: Int32;\nbegin\n  result := 1;\nend;\nclass method Program.Main;\nbegin\nend;\nend.")));
     }
 
-    // The body, moved into the enumerator's MoveNext, still finds the owner's members by bare name: a class method's through the type, an instance field and a class method (called without the receiver) through @Self.
+    // The body, moved into the enumerator's MoveNext, still finds the owner's members by bare name: a class method's through the type, an instance field and a class method (its receiver run, then dropped) through @Self.
     [Fact]
     public void AnIteratorsBodyCallsItsOwnersMembersByBareName()
     {

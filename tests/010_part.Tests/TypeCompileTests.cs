@@ -82,6 +82,17 @@ public class TypeCompileTests
             "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
     }
 
+    // A class method named through a value (a call, an array's element) runs the value first, then the method on the type.
+    [Fact]
+    public void AClassMethodNamedThroughAValueEvaluatesTheValue()
+    {
+        Assert.Equal("mhm22", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Make: Program;\n" +
+            "    class method Hello;\n    class method Two: Int32;\n    class method Main;\n  end;\nimplementation\nclass method Program.Make: Program;\nbegin\n" +
+            "  System.Console.Write('m');\n  result := new Program;\nend;\nclass method Program.Hello;\nbegin\n  System.Console.Write('h');\nend;\n" +
+            "class method Program.Two: Int32;\nbegin\n  result := 2;\nend;\nclass method Program.Main;\nvar a: array of Program := new Program[1];\nbegin\n" +
+            "  Make.Hello;\n  System.Console.Write(Make.Two.ToString + a[0].Two.ToString);\nend;\nend."));
+    }
+
     // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
     [Fact]
     public void AClassPropertyIsReadThroughItsInterface()

@@ -145,8 +145,9 @@ namespace ᅂ
             MethodSymbol method = call.Method;
             // A static method named through its type (System.Console.WriteLine) is called with no
             // receiver: the type stays the call's owner, and a plain call becomes a static one. So
-            // is a constructor named through its type (new T), and a static method named through a value (p.Two).
-            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && (call.Self.ValueKind == ValueKind.TypeName || method.IsStatic && call.Kind == CallKind.Normal))
+            // is a constructor named through its type (new T). One named through a value (p.Two) keeps
+            // the value, which the emitter runs and drops.
+            if ((method.IsStatic || call.Kind == CallKind.Constructor) && call.Self != null && call.Self.ValueKind == ValueKind.TypeName)
             {
                 if (call.OwnerType == null)
                     call.OwnerType = call.Self is LocalVariableExpression ? ((LocalVariableExpression)call.Self).Type : method.DeclaringType;

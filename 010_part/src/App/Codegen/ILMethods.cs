@@ -147,7 +147,17 @@ namespace App.Codegen
             }
             TypeReference selfType = null;
             int temp;
-            if (call.Self != null)
+            if (call.Self != null && method.IsStatic && call.Kind != CallKind.Constructor)
+            {
+                // A class method named through a value: the value is run, then dropped.
+                if (!EmitNode(context, call.Self, EmitMode.Value))
+                {
+                    return false;
+                }
+                context.Builder.EmitOp(SimpleOpCode.Pop);
+                context.AdjustStack(-1);
+            }
+            else if (call.Self != null)
             {
                 selfType = context.Resolver.GetArgumentType(context.Scope, call.Self);
                 if (selfType == null)
@@ -513,7 +523,7 @@ namespace App.Codegen
                 {
                     context.AdjustStack(1);
                 }
-                if (call.Self != null)
+                if (call.Self != null && !method.IsStatic)
                 {
                     context.AdjustStack(-1);
                 }
