@@ -174,7 +174,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         /// <summary>
         /// Behind the banner check (it throws in SetUnit's Parsed event, before 009's AddDocument
         /// registers the unit's types): the rest of AddDocument done here, Ctrl+Shift+Space after
-        /// "Describe(" shows Describe's parameters in the tip window.
+        /// "Describe(" shows Describe's parameters with their types in the tip window.
         /// </summary>
         [Fact]
         public void MethodTipShowsTheParametersOfTheCall()
@@ -190,7 +190,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 
             Assert.NotNull(editor.View.Tip);
             var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
-            Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix") && l.Contains("aCount"));
+            Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix: System.String, aCount: System.Int32)"));
         }
 
         [Fact]

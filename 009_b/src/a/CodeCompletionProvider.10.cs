@@ -131,7 +131,8 @@ namespace a {
 	                        result += "&";
 	                    result += type.Name;
 	                } else {                 
-	                    string name = type.Name, fullName = type.FullName;
+	                    // A type's Name is its upper-case key; the text shows it as declared (FullName).
+	                    string name = type.FullName, fullName = type.FullName;
 	                    int dot = fullName.LastIndexOf('.');
 	                    // The namespace prefix is dropped only when the document's uses clause for
 	                    // the current section already lists that namespace. The implementation

@@ -451,6 +451,7 @@ namespace a {
           if (base.FLinqParallelEnumerableClass != null) RegisterType(base.FLinqParallelEnumerableClass);
           base.FBaseAspectType = Settings.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT");
           RegEquivalences(cirrusPrefix + "WideChar", prefix + "WIDECHAR", base.FCharTypeDef);
+          RegEquivalences(cirrusPrefix + "String", prefix + "STRING", base.FStringTypeDef);
           RegEquivalences(cirrusPrefix + "WideString", prefix + "WIDESTRING", base.FStringTypeDef);
           RegEquivalences(cirrusPrefix + "ShortInt", prefix + "SHORTINT", base.FSByteTypeDef);
           RegEquivalences(cirrusPrefix + "Word", prefix + "WORD", base.FUInt16TypeDef);

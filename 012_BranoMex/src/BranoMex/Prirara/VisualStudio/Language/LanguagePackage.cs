@@ -22,6 +22,8 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             Service.Init(site);
             new EditSiteSetter().SetEditSite(site);
             SyntaxTree.SettingsHolder.Default = new MonoPathProvider("", null);
+            // The framework's types (mscorlib) for that model, which no project's references load.
+            SyntaxTree.SettingsHolder.Default.RebuildAssemblies();
             b.UpdateQueue.Start();
             Utilities.VSPriraraCompilerFactory.CompilerType = typeof(Utilities.VSPriraraCompiler);
 
