@@ -1080,6 +1080,7 @@ public partial class OverloadResolver
 			case ValueKind.Unary:
 				return (Expression as UnaryNode).Type;
 			case ValueKind.TypeCheck:
+			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
@@ -1111,10 +1112,13 @@ public partial class OverloadResolver
 			case ValueKind.Ordinal:
 				return fInt32TypeDef;
 			case ValueKind.FuncValue:
+			case ValueKind.MethodOf: // methodof (Prirara.Compiler.CallExpression)
 				return fMethodInfoTypeDef;
 			case ValueKind.PointerValue:
+			case ValueKind.FieldOf: // fieldof (Prirara.Compiler.AssignmentExpression)
 				return fFieldInfoTypeDef;
 			case ValueKind.ConvertibleValue:
+			case ValueKind.Index: // constructorof (Prirara.Compiler.IndexExpression)
 				return fConstructorInfoTypeDef;
 			default:
 				return GetExtendedTypeNo(ContextReference, Expression);

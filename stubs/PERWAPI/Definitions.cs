@@ -133,10 +133,10 @@ namespace BranoMex.Prirara.PERWAPI
 
     public abstract partial class MetaDataItem
     {
-        /// <summary>A method of this class (of another assembly), by name and signature.</summary>
-        public AttributeConstructorRef AddMethod(string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis)
+        /// <summary>A method of this class (of another assembly), by name and signature (a generic one's with its number of type parameters).</summary>
+        public AttributeConstructorRef AddMethod(string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis, int genericParameterCount = 0)
         {
-            return new MethodRef(this, name, returnType, parameters, hasThis);
+            return new MethodRef(this, name, returnType, parameters, hasThis, genericParameterCount);
         }
 
         /// <summary>A field of this class (of another assembly).</summary>
@@ -154,14 +154,16 @@ namespace BranoMex.Prirara.PERWAPI
         private readonly TypeSignature returnType;
         private readonly TypeSignature[] parameters;
         private readonly bool hasThis;
+        private readonly int genericParameterCount;
 
-        internal MethodRef(MetaDataItem parent, string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis)
+        internal MethodRef(MetaDataItem parent, string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis, int genericParameterCount)
         {
             this.parent = parent;
             this.name = name;
             this.returnType = returnType;
             this.parameters = parameters;
             this.hasThis = hasThis;
+            this.genericParameterCount = genericParameterCount;
         }
 
         public override string MemberName
@@ -178,6 +180,10 @@ namespace BranoMex.Prirara.PERWAPI
         {
             MethodReference result = new MethodReference(this.name, this.returnType.Resolve(module), this.parent.Resolve(module));
             result.HasThis = this.hasThis;
+            for (int i = 0; i < this.genericParameterCount; i++)
+            {
+                result.GenericParameters.Add(new GenericParameter(result));
+            }
             foreach (TypeSignature parameter in this.parameters)
             {
                 result.Parameters.Add(new ParameterDefinition(parameter.Resolve(module)));

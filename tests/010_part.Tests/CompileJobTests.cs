@@ -121,10 +121,10 @@ public class CompileJobTests
         return result;
     }
 
-    /// <summary>Emits what Generate emits as an exe, loads it and runs its entry point; what it printed.</summary>
-    internal static string Run(ᅂ.CompilerProject project, string name)
+    /// <summary>Emits what Generate emits as an exe (referencing the given assemblies beside mscorlib), loads it and runs its entry point; what it printed.</summary>
+    internal static string Run(ᅂ.CompilerProject project, string name, params Assembly[] references)
     {
-        Assembly image = ModuleEmitterTests.Write(project, null, name, false);
+        Assembly image = ModuleEmitterTests.Write(project, null, name, false, references);
         var output = new StringWriter();
         TextWriter console = System.Console.Out;
         System.Console.SetOut(output);

@@ -41,6 +41,6 @@ public class ConstructorCallTests
     {
         ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(source, references);
         Assert.Empty(CompileJobTests.Messages(project));
-        return CompileJobTests.Run(project, "Run" + (uint)source.GetHashCode());
+        return CompileJobTests.Run(project, "Run" + (uint)source.GetHashCode(), references);
     }
 }

@@ -41,5 +41,10 @@ public class GenericCompileTests
             "implementation\nclass method Program.Apply(f: System.Func<System.Int32, System.Int32>; v: System.Int32): System.Int32;\nbegin\n  result := f(v);\nend;\n" +
             "class method Program.Main;\nvar k: System.Int32;\n    add: System.Func<System.Int32, System.Int32>;\nbegin\n  k := 10;\n" +
             "  add := method(x: System.Int32): System.Int32 begin result := x + k; end;\n  System.Console.Write(Apply(x -> x * 2, 21).ToString + ' ' + add(5).ToString);\nend;\nend."));
+        // Given as an Expression<...>, the lambda is built as a tree (Parameter's typeOf, Field's fieldof, New's constructorof, Property's methodof, the generic Lambda<T>) and compiled.
+        Assert.Equal("12", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fValue: System.Int32;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<Box, System.Int32>>;\n    b: Box;\nbegin\n  b := new Box;\n  b.fValue := 4;\n" +
+            "  e := x -> x.fValue + new System.Exception(x.ToString).Message.Length;\n  System.Console.Write(e.Compile()(b));\nend;\nend.", typeof(System.Linq.Expressions.Expression).Assembly));
     }
 }

@@ -266,13 +266,14 @@ namespace CodeModel
     public partial class ArgumentItem
     {
         /// <summary>
-        /// The item stands for its value in place rather than for a copy of it (MethodKind is
-        /// not Copy): a with over a record works on the record itself.
+        /// The item is held as a typed reference to its value (MethodKind Copy, as ExpressionPumper
+        /// reads it): a with over a record works on the record itself. Otherwise it is a plain
+        /// local (the expression tree's parameter nodes).
         /// </summary>
         public bool IsByReference
         {
-            get { return MethodKind != ڄ.MethodKind.Copy; }
-            set { MethodKind = value ? ڄ.MethodKind.Synchronous : ڄ.MethodKind.Copy; }
+            get { return MethodKind == ڄ.MethodKind.Copy; }
+            set { MethodKind = value ? ڄ.MethodKind.Copy : ڄ.MethodKind.Synchronous; }
         }
 
         /// <summary>Names are looked up on the value itself (IsByReference).</summary>

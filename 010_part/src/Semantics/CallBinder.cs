@@ -192,9 +192,9 @@ namespace ᅂ
                 project.ReportError(call, OpCode.CannotCallAbstractMethod, method.Name);
                 result = false;
             }
-            // on a generic instance the result is in the instance's arguments (Comparer<Int32>.Default)
+            // on a generic instance the result is in the instance's arguments (Comparer<Int32>.Default), of a generic method in the call's (Expression.Lambda<T>)
             if (call.ResolvedType == null && method.Result != null)
-                call.ResolvedType = project.InstantiateGenerics(call.OwnerType, method.Result.Type);
+                call.ResolvedType = project.InstantiateGenerics((GenericInstance)null, call.Arguments.GenericArguments, project.InstantiateGenerics(call.OwnerType, method.Result.Type));
             return result;
         }
 

@@ -557,6 +557,12 @@ namespace Ӕ
             {
                 return null;
             }
+            string name = method.IsConstructor ? (method.IsStatic ? ".cctor" : ".ctor") : method.Name;
+            if (method.GenericParameterCount != 0)
+            {
+                // Its own type parameters (!!n) in its signature are found through its handle (GetTypeRef): one without a signature stands for it meanwhile.
+                method.Payload = new MethodSignatureHandle(this, owner.AddMethod(name, PrimitiveType.Void, new TypeSignature[0], !method.IsStatic, method.GenericParameterCount));
+            }
             TypeSignature returnType = (method.Result == null || method.Result.Type == null) ? PrimitiveType.Void : this.ResolveType(method.Result.Type, true);
             if (method.Result != null && method.Result.Type != null && method.Result.Modifier == ParameterMode.Var)
             {
@@ -573,8 +579,7 @@ namespace Ӕ
                     parameters[i] = new ByRefSignature(parameters[i]);
                 }
             }
-            string name = method.IsConstructor ? (method.IsStatic ? ".cctor" : ".ctor") : method.Name;
-            return new MethodSignatureHandle(this, owner.AddMethod(name, returnType, parameters, !method.IsStatic));
+            return new MethodSignatureHandle(this, owner.AddMethod(name, returnType, parameters, !method.IsStatic, method.GenericParameterCount));
         }
 
         public override IMemberReference GetFieldRef(MemberDefinition member)
