@@ -78,31 +78,33 @@ public class AspectBindingTests
     // over a new method of the owner. That method, emitted and run with another project's services,
     // gives the body's statement, which becomes the body of a method there and runs as the original
     // (loops, for each, case, try with finally and except, with, a class field, a unary minus, a local
-    // of an array type, new Integer[2], iif, length, assigned, coalesce).
+    // of an array type, new Integer[2], iif, length, assigned, coalesce, a lambda built as an expression
+    // tree: its parameter's local, typeOf, methodof, constructorof, Expression.Lambda<T> of a generic instance).
     [Fact]
     public void AMethodsBodyBecomesAStatementDelegate()
     {
         const string source = "namespace Demo;\ninterface\ntype\n  Greeter = public class\n  public\n    class fCount: Integer;\n    class method Hello(aName: String): Integer;\n" +
-            "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer; a: array of Integer;\nbegin\n" +
+            "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer; a: array of Integer; tree: System.Linq.Expressions.Expression<System.Func<String, Integer>>;\nbegin\n" +
             "  i := 0;\n  while i < 3 do\n    i := i + 1;\n  repeat\n    i := i - 1;\n    if i = 1 then break;\n  until i <= 0;\n" +
             "  if aName = nil then raise new System.Exception('none');\n" +
             "  if assigned(aName) then i := i + coalesce(aName, 'xy').Length - 1 else exit 0;\n  for j: Integer := 1 to 3 do\n    i := i + j;\n  for each c in aName do\n    i := i + 1;\n" +
             "  case i of\n    8: i := -i;\n  else\n    i := 0;\n  end;\n  try\n    i := i - 1;\n  finally\n    fCount := i;\n  end;\n" +
             "  try\n    raise new System.Exception('xy');\n  except\n    on E: System.Exception do\n      i := i + E.Message.Length;\n  end;\n" +
             "  with k := fCount do\n    i := i - k;\n  a := new Integer[2];\n  i := i + iif(i > 100, 1, 0) + a[0] + sizeof(Integer) - 4 + length(a) - 2;\n" +
-            "  exit i * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
-        ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly);
+            "  tree := s -> s.Length + new System.Exception(s).Message.Length;\n  exit (i + tree.Compile()(aName) - 2) * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
+        System.Reflection.Assembly core = typeof(System.Linq.Expressions.Expression).Assembly;
+        ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core);
         var host = new AspectBinding.CompilerHost(aspect);
         NewValue block = Assert.IsType<NewValue>(((IMethodDefinition)host.WrapMethod(((ClassSymbol)aspect.FindTypeByName("DEMO.GREETER")).GetMethod(0))).MethodBodyToStatementAnonymous());
         Assert.Equal("BranoMex.Prirara.Cirrus.StatementDelegate", block.Type.Fullname);
         IMethod builder = Assert.IsType<ProcPtrValue>(Assert.Single(block.Parameters)).Method;
         Assert.Empty(CompileJobTests.Messages(aspect));
-        System.Type greeter = ModuleEmitterTests.Write(aspect, null, "AspectBindingTests", true, typeof(Statement).Assembly).GetType("Demo.Greeter");
+        System.Type greeter = ModuleEmitterTests.Write(aspect, null, "AspectBindingTests", true, typeof(Statement).Assembly, core).GetType("Demo.Greeter");
         var targetHost = new AspectBinding.CompilerHost(target);
         var copy = (IMethodDefinition)targetHost.WrapMethod(((ClassSymbol)target.FindTypeByName("DEMO.GREETER")).GetMethod(1));
         copy.ReplaceMethodBody((Statement)greeter.GetMethod(builder.Name).Invoke(System.Activator.CreateInstance(greeter), new object[] { targetHost, copy }));
         Assert.Empty(CompileJobTests.Messages(target));
-        System.Reflection.MethodInfo copied = ModuleEmitterTests.Write(target, null, "AspectBindingTests2").GetType("Demo.Greeter").GetMethod("Copy");
+        System.Reflection.MethodInfo copied = ModuleEmitterTests.Write(target, null, "AspectBindingTests2", true, core).GetType("Demo.Greeter").GetMethod("Copy");
         Assert.Equal(4, copied.Invoke(null, new object[] { "a" }));
         Assert.Equal("none", Assert.Throws<System.Reflection.TargetInvocationException>(() => copied.Invoke(null, new object[] { null })).InnerException.Message);
     }

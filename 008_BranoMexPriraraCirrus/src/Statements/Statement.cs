@@ -38,11 +38,20 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
         /// <summary>
         /// The code that finds aType again through the services: GetType by its full name, a simple
-        /// array through CreateArray over its element type (GetType finds no "array of T").
+        /// array through CreateArray over its element type (GetType finds no "array of T"), a generic
+        /// instance through CreateGenericInstance over its generic type and arguments.
         /// </summary>
         public static Value TypeToValue(Value aServicesParameter, IType aType)
         {
             if (aType is ISimpleArrayType) return new ProcValue(aServicesParameter, "CreateArray", TypeToValue(aServicesParameter, ((ISimpleArrayType)aType).SubType));
+            if (aType is IGenericInstantiationType)
+            {
+                IGenericInstantiationType instance = (IGenericInstantiationType)aType;
+                Value[] parameters = new Value[instance.ParameterCount + 1];
+                parameters[0] = TypeToValue(aServicesParameter, instance.GenericType);
+                for (int i = 0; i < instance.ParameterCount; i++) parameters[i + 1] = TypeToValue(aServicesParameter, instance.GetParameter(i));
+                return new ProcValue(aServicesParameter, "CreateGenericInstance", parameters);
+            }
             return aType == null ? (Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(aType.Fullname));
         }
 

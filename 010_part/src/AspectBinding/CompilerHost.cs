@@ -508,8 +508,8 @@ namespace AspectBinding
                 case ڄ.ValueKind.TypeReference:
                     return new TypeValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case ڄ.ValueKind.TypeOf:
-                    return new TypeOfValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
+                case ڄ.ValueKind.Parameter: // typeOf(T), as BuildValue makes it
+                    return new TypeOfValue(WrapType(((Prirara.Compiler.ParameterExpression)expression).Type));
 
                 case ڄ.ValueKind.Conditional:
                     return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
@@ -633,6 +633,7 @@ namespace AspectBinding
             if (node is global::BlockNode2)
             {
                 BeginStatement begin = new BeginStatement();
+                for (int i = 0; i < ((global::BlockNode2)node).Locals.Count; i++) begin.Locals.Add(new LocalVariable(((global::BlockNode2)node).Locals[i].Name, WrapType(((global::BlockNode2)node).Locals[i].DeclaredType))); // as BuildBegin declares them
                 for (int i = 0; i < ((global::BlockNode2)node).Count; i++) begin.Add(ToCirrusStatement(((global::BlockNode2)node)[i], services, locals));
                 return begin;
             }
@@ -746,6 +747,7 @@ namespace AspectBinding
                 case ValueKind.New:
                     ProcValue proc = value as ProcValue;
                     List<Value> parameters = proc != null ? new List<Value> { QuoteValue(proc.Self, services, locals), new DataValue(proc.Method == null ? proc.Name : proc.Method.Name) } : new List<Value> { QuoteType(((NewValue)value).Type, services) };
+                    if (proc != null && proc.GenericParameters != null && proc.GenericParameters.Length != 0) parameters.Add(QuoteTypes(proc.GenericParameters, services)); // a generic method's type arguments (Expression.Lambda<T>)
                     foreach (Value parameter in ((ParameterizedValue)value).Parameters) parameters.Add(QuoteValue(parameter, services, locals));
                     return new NewValue(type, parameters.ToArray());
                 case ValueKind.ArrayCtorCall: // new T[n]: the array type, then its dimension sizes
@@ -772,6 +774,13 @@ namespace AspectBinding
                     return new NewValue(type, QuoteType(((SizeOfValue)value).Type, services));
                 case ValueKind.Default:
                     return new NewValue(type, QuoteType(((DefaultValue)value).Type, services));
+                case ValueKind.MethodOf: // the method by its name and place among its owner's overloads of that name
+                    IMethod method = ((MethodOfValue)value).Method;
+                    Value methods = new ProcValue(QuoteType(method.Owner, services), method.Static ? "GetStaticMethods" : "GetMethods", new DataValue(method.Name));
+                    return new NewValue(type, new SubArrayValue(methods, new DataValue(System.Array.IndexOf(method.Static ? method.Owner.GetStaticMethods(method.Name) : method.Owner.GetMethods(method.Name), method))), QuoteType(((MethodOfValue)value).Type, services), QuoteTypes(((MethodOfValue)value).GenericParameters, services));
+                case ValueKind.ConstructorOf: // the constructor by its place among its owner's
+                    IMethod constructor = ((ConstructorOfValue)value).Constructor;
+                    return new NewValue(type, new SubArrayValue(new ProcValue(QuoteType(constructor.Owner, services), "GetConstructors"), new DataValue(System.Array.IndexOf(constructor.Owner.GetConstructors(), constructor))), QuoteType(((ConstructorOfValue)value).Type, services));
                 case ValueKind.FieldOf: // the field by its name on its owner, as a field's value
                     return new NewValue(type, new ProcValue(QuoteType(((FieldOfValue)value).Field.Owner, services), "GetField", new DataValue(((FieldOfValue)value).Field.Name)), QuoteType(((FieldOfValue)value).Type, services));
                 case ValueKind.ProcPtr: // the method by its name on its receiver, as a call's
@@ -783,6 +792,7 @@ namespace AspectBinding
         }
 
         private Value QuoteType(IType type, Value services) { return Statement.TypeToValue(services, type); }
+        private Value QuoteTypes(IEnumerable<IType> types, Value services) { return types == null ? (Value)new NilValue() : new ArrayValue(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(types, t => QuoteType(t, services)))); }
 
         /// <summary>
         /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter

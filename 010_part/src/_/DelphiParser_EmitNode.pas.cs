@@ -145,6 +145,7 @@ namespace ᅂ {
                         // The "@" prefix keeps the generated name out of the range a source
                         // identifier could take.
                         local.Name = "@LambdaParameter_" + parameter.SourceName;
+                        local.Declaration.Argument.Name = local.Name;
                         local.Declaration.Argument.IsByReference = false;
                         local.Declaration.Argument.Type = project.FParameterExpressionTypeDef;
                         parameter.Tag = local.Declaration;
@@ -875,6 +876,7 @@ namespace ᅂ {
                 local.Declaration.Argument = new ArgumentItem();
                 local.Declaration.Argument.IsByReference = false;
                 local.Name = "@LambdaParameter_" + parameter.SourceName;
+                local.Declaration.Argument.Name = local.Name;
                 local.Declaration.Argument.Type = project.FParameterExpressionTypeDef;
                 parameter.Tag = local.Declaration;
             }
