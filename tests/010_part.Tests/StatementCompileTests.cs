@@ -59,12 +59,13 @@ public class StatementCompileTests
             "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
     }
 
+    // for each from c in a (the query's from clause) names the variable as for each c in a does.
     [Fact]
     public void ForEachRunsOverAnArray()
     {
-        Assert.Equal("a,bb,", ConstructorCallTests.Run(Head +
+        Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
-            "  for each w in a do\n    System.Console.Write(w + ',');\nend;\nend."));
+            "  for each w in a do\n    System.Console.Write(w + ',');\n  for each from c in a do\n    System.Console.Write(c + '.');\nend;\nend."));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.

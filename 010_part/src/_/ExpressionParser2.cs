@@ -1869,7 +1869,7 @@ namespace ᅂ
             ConditionalNode loop;
             // "for each from" takes its variable and collection from CastParser.ParseFromClause.
             // An index in that label is rejected.
-            if (context.Source.Tokenizer.Token == TokenKind.From && isEach && !isMatching)
+            if (context.Source.Tokenizer.KeywordToken == TokenKind.From && isEach && !isMatching)
             {
                 variable = new ArgumentItem();
                 context.Source.Tokenizer.SetStart(variable.Position);
