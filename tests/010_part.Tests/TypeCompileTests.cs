@@ -93,6 +93,16 @@ public class TypeCompileTests
             "  Make.Hello;\n  System.Console.Write(Make.Two.ToString + a[0].Two.ToString);\nend;\nend."));
     }
 
+    // A virtual class method's override runs when called through the descendant's name.
+    [Fact]
+    public void AVirtualClassMethodsOverrideRunsThroughTheDescendant()
+    {
+        Assert.Equal("ab", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class method Make: String; virtual;\n  end;\n" +
+            "  Derived = public class(Base)\n  public\n    class method Make: String; override;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Base.Make: String;\nbegin\n  result := 'a';\nend;\nclass method Derived.Make: String;\nbegin\n  result := 'b';\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Base.Make + Derived.Make);\nend;\nend."));
+    }
+
     // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
     [Fact]
     public void AClassPropertyIsReadThroughItsInterface()

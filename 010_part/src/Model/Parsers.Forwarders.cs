@@ -47,7 +47,7 @@ namespace ڄ
     {
         extension(SourceLocation location)
         {
-            /// <summary>The file position a location stands for (a position itself, or a node's, type's, member's or ancestor list's).</summary>
+            /// <summary>The file position a location stands for (a position itself, or a node's, type's, member's, ancestor list's or syntax element's).</summary>
             public SourcePosition Position
             {
                 get
@@ -59,6 +59,7 @@ namespace ڄ
                     if (location is MemberDefinition) return ((MemberDefinition)location).Position;
                     if (location is CodeModel.ElementBase2) return ((CodeModel.ElementBase2)location).Position;
                     if (location is Prirara.Compiler.ScopeBlock) return ((Prirara.Compiler.ScopeBlock)location).Span;
+                    if (location is Prirara.Compiler.ElementBase) return ((Prirara.Compiler.ElementBase)location).Span;
                     return null;
                 }
             }

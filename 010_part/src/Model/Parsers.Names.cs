@@ -34,8 +34,8 @@ namespace ڄ
 
     public partial class MethodDefinition
     {
-        /// <summary>The class that declares the method (DeclaringType).</summary>
-        public ClassSymbol DeclaringClass { get { return DeclaringType as ClassSymbol; } set { DeclaringType = value; } }
+        /// <summary>The class that declares the method (DeclaringType); set, the method moves among its members (MetaClassBuilder moves a class method onto the metaclass).</summary>
+        public ClassSymbol DeclaringClass { get { return DeclaringType as ClassSymbol; } set { if (DeclaringClass != null) DeclaringClass.RemoveMethod(this); DeclaringType = value; if (value != null) value.AddMember(this); } }
 
         /// <summary>The method a nested method is declared in (Parent).</summary>
         public MethodDefinition ParentMethod { get { return Parent; } set { Parent = value; } }

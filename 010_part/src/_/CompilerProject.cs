@@ -1068,6 +1068,8 @@ namespace ᅂ {
                 MemberResolver.EnsureTypeMembersResolved(this, (ڄ.ClassSymbol)type, members);
                 members.Clear();
             }
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName))
+                BuildMetaClasses(entry.Value as ڄ.ClassSymbol);
             if (!ValidateAttributes(Target, scope, System.AttributeTargets.Module, null, false) || !ValidateAttributes(Source, scope, System.AttributeTargets.Assembly, null, false))
                 HasFatalError = true;
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
@@ -1104,6 +1106,18 @@ namespace ᅂ {
             }
             DeferredTypes = null;
             return true;
+        }
+
+        // A class with a virtual (abstract, override) class method, which a static method cannot be, gets its metaclass (MetaClassBuilder), its ancestors' first.
+        private void BuildMetaClasses(ڄ.ClassSymbol type) {
+            if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular || type.IsInterface || type.IsValueType || type.IsDelegate)
+                return;
+            BuildMetaClasses(ڄ.OverloadResolver.UnwrapLink(type.ParentType) as ڄ.ClassSymbol);
+            for (int i = 0; i < type.MethodCount; i++)
+                if (type.GetMethod(i).IsStatic && type.GetMethod(i).Flags != ڄ.MethodFlags.None) {
+                    MetaClassBuilder.BuildMetaClassMembers(this, ScopeContext.Resolve(this, type, null), type);
+                    return;
+                }
         }
 
         internal bool ResolveTypeAttributes(ScopeContext scope, ڄ.ClassSymbol type, ڄ.AttributeList attributes) {

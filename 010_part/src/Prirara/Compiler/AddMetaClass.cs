@@ -168,7 +168,7 @@ namespace Prirara.Compiler
 				stub.Position.Assign(method.Position);
 				stub.SetName(method.SourceName, method.UpperName);
 				stub.Attributes = MethodFlags.None;
-				stub.Context = method.Context;
+				stub.Unit = method.Unit;
 				stub.IsCompilerGenerated = true;
 				TypeSymbol ownerType = classSymbol;
 				List<TypeSymbol> stubGenericParameters = null;
