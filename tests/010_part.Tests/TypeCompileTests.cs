@@ -93,14 +93,14 @@ public class TypeCompileTests
             "  Make.Hello;\n  System.Console.Write(Make.Two.ToString + a[0].Two.ToString);\nend;\nend."));
     }
 
-    // A virtual class method's override runs when called through the descendant's name.
+    // A virtual class method is its class's metaclass's: its override runs when called through the descendant's name, or through a Base's metaclass.
     [Fact]
     public void AVirtualClassMethodsOverrideRunsThroughTheDescendant()
     {
-        Assert.Equal("ab", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class method Make: String; virtual;\n  end;\n" +
+        Assert.Equal("abb", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class method Make: String; virtual;\n  end;\n" +
             "  Derived = public class(Base)\n  public\n    class method Make: String; override;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Base.Make: String;\nbegin\n  result := 'a';\nend;\nclass method Derived.Make: String;\nbegin\n  result := 'b';\nend;\n" +
-            "class method Program.Main;\nbegin\n  System.Console.Write(Base.Make + Derived.Make);\nend;\nend."));
+            "class method Program.Main;\nvar b: Base := new Derived;\nbegin\n  System.Console.Write(Base.Make + Derived.Make + b.GetMetaClass.Make);\nend;\nend."));
     }
 
     // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
