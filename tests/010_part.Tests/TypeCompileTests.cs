@@ -93,14 +93,18 @@ public class TypeCompileTests
             "  Make.Hello;\n  System.Console.Write(Make.Two.ToString + a[0].Two.ToString);\nend;\nend."));
     }
 
-    // A virtual class method is its class's metaclass's: its override runs when called through the descendant's name, or through a Base's metaclass.
+    // A virtual class method is its class's metaclass's: its override runs when called through the descendant's name, a Base's metaclass, or a class of Base holding Derived;
+    // a class only a class of names has its metaclass too, whose New runs the descendant's virtual constructor.
     [Fact]
     public void AVirtualClassMethodsOverrideRunsThroughTheDescendant()
     {
-        Assert.Equal("abb", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class method Make: String; virtual;\n  end;\n" +
-            "  Derived = public class(Base)\n  public\n    class method Make: String; override;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method Base.Make: String;\nbegin\n  result := 'a';\nend;\nclass method Derived.Make: String;\nbegin\n  result := 'b';\nend;\n" +
-            "class method Program.Main;\nvar b: Base := new Derived;\nbegin\n  System.Console.Write(Base.Make + Derived.Make + b.GetMetaClass.Make);\nend;\nend."));
+        const string main = "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar c: BaseClass := Derived;\nbegin\n  System.Console.Write(";
+        Assert.Equal("abbb", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class method Make: String; virtual;\n  end;\n  BaseClass = class of Base;\n" +
+            "  Derived = public class(Base)\n  public\n    class method Make: String; override;\n  end;\n" + main + "Base.Make + Derived.Make + new Derived().GetMetaClass.Make + c.Make);\nend;\n" +
+            "class method Base.Make: String;\nbegin\n  result := 'a';\nend;\nclass method Derived.Make: String;\nbegin\n  result := 'b';\nend;\nend."));
+        Assert.Equal("b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    constructor; virtual;\n    method Name: String; virtual;\n  end;\n  BaseClass = class of Base;\n" +
+            "  Derived = public class(Base)\n  public\n    constructor; override;\n    method Name: String; override;\n  end;\n" + main + "c.New.Name);\nend;\n" +
+            "constructor Base;\nbegin\nend;\nconstructor Derived;\nbegin\nend;\nmethod Base.Name: String;\nbegin\n  result := 'a';\nend;\nmethod Derived.Name: String;\nbegin\n  result := 'b';\nend;\nend."));
     }
 
     // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.

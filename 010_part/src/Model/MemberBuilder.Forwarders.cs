@@ -8,18 +8,9 @@ namespace ڄ
         /// (PropertyDefinition/EventDefinition.Attributes), an abstract one's IsAbstract with it; the attribute list is CustomAttributes.</summary>
         public MethodFlags Attributes { get { return Flags; } set { Flags = value; IsAbstract = value == MethodFlags.Abstract; } }
 
-        /// <summary>Declared override: Flags Override (MemberParser sets it so); the builders copy it from a property or event.</summary>
-        public bool IsOverride
-        {
-            get { return Flags == MethodFlags.Override; }
-            set
-            {
-                if (value)
-                    Flags = MethodFlags.Override;
-                else if (Flags == MethodFlags.Override)
-                    Flags = MethodFlags.None;
-            }
-        }
+        /// <summary>Declared override (Flags Override, as MemberParser sets it), or marked as redeclaring an inherited member (the builders copy the mark from a property or event; a plain constructor's metaclass new wrapper has it): the duplicate check passes it over. Setting it leaves Flags as they are.</summary>
+        public bool IsOverride { get { return Flags == MethodFlags.Override || redeclares; } set { redeclares = value; } }
+        private bool redeclares;
 
         /// <summary>Seen from outside the assembly: declared public, protected or assembly-or-protected in an
         /// exported type (the members GenericBinder.IsVisibleEnough checks); the types its signature names are

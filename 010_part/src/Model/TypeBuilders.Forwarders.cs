@@ -20,6 +20,9 @@ namespace ڄ
         /// <summary>The class's MetaClass (MetaClassSymbol, which MetaClassBuilder sets).</summary>
         public override TypeReference MetaClass { get { return MetaClassSymbol; } }
 
+        /// <summary>On a MetaClass: the class it is the MetaClass of (MetaClassOwner); a class of T names it.</summary>
+        public override TypeReference IsMetaClassFor { get { return MetaClassOwner; } }
+
         /// <summary>The source file (a Session) the class is declared in (Session), as the rewriters and TypeSynthesizer read it.</summary>
         public new object Owner { get { return Session; } }
 

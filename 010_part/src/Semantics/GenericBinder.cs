@@ -35,6 +35,16 @@ namespace ᅂ
                 projected.LinkTypeNo = Instantiate(projected.Session as Session ?? own.Session, projected.Position, generic, arguments);
                 return projected.LinkTypeNo != null;
             }
+            // A class of T named in an interface section links to T until bound (ParserType): bound, it links to T's metaclass, as one in an implementation section does.
+            TypeLinkDefinition classReference = type as TypeLinkDefinition;
+            if (classReference != null && classReference.IsDeferred)
+            {
+                TypeReference target = Bind(project, scope, classReference.LinkTarget);
+                if (target == null || !Prirara.Compiler.MetaClassBuilder.EnsureMetaClass(classReference.Position, scope, project, target, true))
+                    return false;
+                classReference.LinkTypeNo = target.MetaClass;
+                classReference.IsDeferred = false;
+            }
             type = OverloadResolver.UnwrapLink(type);
             if (type == null)
                 return true;

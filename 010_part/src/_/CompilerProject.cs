@@ -1108,16 +1108,18 @@ namespace ᅂ {
             return true;
         }
 
-        // A class with a virtual (abstract, override) class method, which a static method cannot be, gets its metaclass (MetaClassBuilder), its ancestors' first.
+        // A class with a virtual (abstract, override) class method, which a static method cannot be, one a class of names (its metaclass added, EnsureMetaClass),
+        // and a descendant of one with a metaclass get their metaclass built (MetaClassBuilder), their ancestors' first.
         private void BuildMetaClasses(ڄ.ClassSymbol type) {
             if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular || type.IsInterface || type.IsValueType || type.IsDelegate)
                 return;
-            BuildMetaClasses(ڄ.OverloadResolver.UnwrapLink(type.ParentType) as ڄ.ClassSymbol);
-            for (int i = 0; i < type.MethodCount; i++)
-                if (type.GetMethod(i).IsStatic && type.GetMethod(i).Flags != ڄ.MethodFlags.None) {
-                    MetaClassBuilder.BuildMetaClassMembers(this, ScopeContext.Resolve(this, type, null), type);
-                    return;
-                }
+            ڄ.TypeReference parent = ڄ.OverloadResolver.UnwrapLink(type.ParentType);
+            BuildMetaClasses(parent as ڄ.ClassSymbol);
+            bool build = type.MetaClassSymbol != null || (parent != null && parent.MetaClass != null);
+            for (int i = 0; i < type.MethodCount && !build; i++)
+                build = type.GetMethod(i).IsStatic && type.GetMethod(i).Flags != ڄ.MethodFlags.None;
+            if (build)
+                MetaClassBuilder.BuildMetaClassMembers(this, ScopeContext.Resolve(this, type, null), type);
         }
 
         internal bool ResolveTypeAttributes(ScopeContext scope, ڄ.ClassSymbol type, ڄ.AttributeList attributes) {

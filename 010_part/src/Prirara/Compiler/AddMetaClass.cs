@@ -43,7 +43,7 @@ namespace Prirara.Compiler
 				wrapper.Position.Assign(method.Position);
 				wrapper.SetName("new", "NEW");
 				wrapper.Attributes = method.Attributes;
-				wrapper.Context = method.Context;
+				wrapper.Unit = method.Unit;
 				wrapper.IsOverride = method.IsOverride;
 				wrapper.Visibility = method.Visibility;
 				for (var i = 0; i < wrapper.Signature.Count; i++)
