@@ -1080,7 +1080,10 @@ public partial class OverloadResolver
 			case ValueKind.Unary:
 				return (Expression as UnaryNode).Type;
 			case ValueKind.TypeCheck:
+			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
+			case ValueKind.ChainedComparison: // a <= b < c (BuildRangeExpression: each comparison a Boolean)
+				return fBooleanTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
 			case ValueKind.Constant:

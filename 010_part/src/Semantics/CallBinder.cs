@@ -262,6 +262,7 @@ namespace ᅂ
                     return false;
                 }
                 creation.Method = bound.Method;
+                creation.Self = bound.Self; // none, as a constructor named through its type: the instance is an argument
                 creation.Kind = bound.Kind;
                 creation.ResolvedType = bound.ResolvedType;
                 creation.InstantiatedType = bound.InstantiatedType;
@@ -418,6 +419,17 @@ namespace ᅂ
                 return null;
             if (operand.ValueKind == ValueKind.MethodAddress)
                 return operand;
+            // @M names a method (a call the name resolver left unbound, without arguments): a
+            // reference to it, as a delegate's creation takes it (CoerceExpression).
+            CallNode named = operand as CallNode;
+            if (named != null && named.Method == null && named.Arguments.Count == 0 && named.Kind == CallKind.Method)
+            {
+                MethodCallNode reference = new MethodCallNode();
+                reference.Position.Assign(operand.Position);
+                reference.Target = named.Self;
+                reference.SetName(named.MethodName, null);
+                return reference;
+            }
             if (!Check(project, scope, operand))
                 return null;
             if (!IsAssignable(operand))

@@ -462,6 +462,7 @@ namespace App.Codegen
             switch ((call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter) && method.IsVirtual && !method.IsFinal && call.Self != null && call.Self.ValueKind != ValueKind.Inherited ? CallKind.Virtual : call.Kind)
             {
             case CallKind.Constructor:
+            case CallKind.DelegateConstruction: // new D(instance, method), as FindValidDelegateMethod binds it
                 // When the value-type temp path was taken, the constructor is invoked with Call on
                 // the temp's address and pushes nothing. Otherwise NewObject consumes the
                 // arguments and pushes the new object, so the stack shrinks by one less than the
