@@ -508,8 +508,8 @@ namespace AspectBinding
                 case ڄ.ValueKind.TypeReference:
                     return new TypeValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
 
-                case ڄ.ValueKind.TypeOf:
-                    return new TypeOfValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
+                case ڄ.ValueKind.Parameter: // typeOf(T), as SpecialFunctions and BuildValue make it
+                    return new TypeOfValue(WrapType(((Prirara.Compiler.ParameterExpression)expression).Type));
 
                 case ڄ.ValueKind.Conditional:
                     return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
@@ -566,9 +566,9 @@ namespace AspectBinding
                     IType[] genericParameters = new IType[call.Parameters.GenericArguments == null ? 0 : call.Parameters.GenericArguments.Count];
                     for (int i = 0; i < call.Parameters.Count; i++) parameters[i] = ToCirrusValue(call.Parameters[i].Value);
                     if (call.Parameters.GenericArguments != null) for (int i = 0; i < call.Parameters.GenericArguments.Count; i++) genericParameters[i] = WrapType(call.Parameters.GenericArguments[i]);
-                    // Object initializer calls become NewValue. Every other call becomes a
+                    // Object initializer calls and delegate creations become NewValue. Every other call becomes a
                     // ProcValue with its receiver, method, generic arguments and inherited flag.
-                    if (call.CallKind == ڄ.CallKind.ObjectInitializer)
+                    if (call.CallKind == ڄ.CallKind.ObjectInitializer || call.CallKind == ڄ.CallKind.DelegateConstruction)
                     {
                         // Delegate construction arrives as two arguments: the target object and a
                         // proc pointer. They are folded into one ProcPtrValue whose Self is the

@@ -236,7 +236,8 @@ namespace ᅂ
         /// </summary>
         internal static bool CheckDelegateCreation(CompilerProject project, ScopeContext scope, CallNode creation)
         {
-            TypeReference delegateType = OverloadResolver.UnwrapLink(creation.ResolvedType ?? creation.OwnerType);
+            // The delegate type is the creation's, or the type it is named through (new D(...) as the aspect host's BuildValue builds it).
+            TypeReference delegateType = OverloadResolver.UnwrapLink(creation.ResolvedType ?? creation.OwnerType ?? (creation.Self is LocalVariableExpression ? ((LocalVariableExpression)creation.Self).Type : null));
             if (delegateType == null || !delegateType.IsDelegate)
             {
                 project.ReportError(creation, OpCode.DelegateExpected, delegateType == null ? "" : Helpers.GetDisplayTypeName(delegateType));
