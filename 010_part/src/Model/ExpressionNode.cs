@@ -176,7 +176,7 @@ namespace ڄ
         public TypeReference Type { get; set; }
     }
 
-    /// <summary>A node that sits inside a parent expression (a call or member access).</summary>
+    /// <summary>A call or member access; Parent is the value it is taken on (a call's Self, a member's Instance), a nil-safe access's AssignmentTarget (x:y) among them.</summary>
     public abstract partial class ExpressionRef : ExpressionNode
     {
         public ExpressionNode Parent { get; set; }
@@ -199,7 +199,7 @@ namespace ڄ
         public override ValueKind ValueKind { get { return ValueKind.Call; } }
         public ArgumentList Arguments { get { return arguments; } }
         public MethodSymbol Method { get; set; }
-        public ExpressionNode Self { get; set; }
+        public ExpressionNode Self { get { return Parent; } set { Parent = value; } }
         public CallKind Kind { get; set; }
         /// <summary>The call's value type; a constructor call (as the rewriters make one) is of the type it creates.</summary>
         public TypeReference ResolvedType { get { return resolvedType ?? (Kind == CallKind.Constructor ? OwnerType : null); } set { resolvedType = value; } }
@@ -436,7 +436,7 @@ namespace ڄ
     public partial class ParamRefNode : ExpressionRef
     {
         public override ValueKind ValueKind { get { return ValueKind.MemberAccess; } }
-        public ExpressionNode Instance { get; set; }
+        public ExpressionNode Instance { get { return Parent; } set { Parent = value; } }
         public FieldSymbol Member { get; set; }
 
         /// <summary>The field as the validator reads it (the same as Member).</summary>
