@@ -91,6 +91,10 @@ namespace ᅂ
         /// </summary>
         internal static bool CheckCall(CompilerProject project, ScopeContext scope, CallNode call)
         {
+            // new D(M) and new D(@M) create a delegate of the method named (as BuildValue checks new D(...)): D's constructor takes the instance and the method
+            if (call.Kind == CallKind.Constructor && call.Method == null && call.Arguments.Count == 1 && call.ResolvedType != null && call.ResolvedType.IsDelegate && call.Arguments[0].Value != null
+                && (call.Arguments[0].Value = AsMethodReference(call.Arguments[0].Value)).ValueKind == ValueKind.MethodAddress)
+                return CheckDelegateCreation(project, scope, call);
             bool result = Check(project, scope, call.Self);
             for (int i = 0; i < call.Arguments.Count; i++)
                 result &= Check(project, scope, call.Arguments[i].Value);
@@ -414,23 +418,28 @@ namespace ᅂ
         /// checked, must be assignable (a variable, field, element or dereference), and becomes
         /// its address, typed as an unmanaged pointer to the operand's type. Null after an error.
         /// </summary>
+        // A method named without arguments (a call the name resolver left unbound), where a method
+        // is taken rather than called (@M, new D(M)): a reference to it, as a delegate's creation takes
+        // it (CoerceExpression, CheckDelegateCreation). Any other operand is returned as it is.
+        private static ExpressionNode AsMethodReference(ExpressionNode operand)
+        {
+            CallNode named = operand as CallNode;
+            if (named == null || named.Method != null || named.Arguments.Count != 0 || named.Kind != CallKind.Method)
+                return operand;
+            MethodCallNode reference = new MethodCallNode();
+            reference.Position.Assign(operand.Position);
+            reference.Target = named.Self;
+            reference.SetName(named.MethodName, null);
+            return reference;
+        }
+
         internal static ExpressionNode ⲗ(CompilerProject project, ScopeContext scope, ExpressionNode operand)
         {
             if (operand == null)
                 return null;
+            operand = AsMethodReference(operand);
             if (operand.ValueKind == ValueKind.MethodAddress)
                 return operand;
-            // @M names a method (a call the name resolver left unbound, without arguments): a
-            // reference to it, as a delegate's creation takes it (CoerceExpression).
-            CallNode named = operand as CallNode;
-            if (named != null && named.Method == null && named.Arguments.Count == 0 && named.Kind == CallKind.Method)
-            {
-                MethodCallNode reference = new MethodCallNode();
-                reference.Position.Assign(operand.Position);
-                reference.Target = named.Self;
-                reference.SetName(named.MethodName, null);
-                return reference;
-            }
             if (!Check(project, scope, operand))
                 return null;
             if (!IsAssignable(operand))
