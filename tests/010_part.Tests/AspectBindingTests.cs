@@ -83,7 +83,7 @@ public class AspectBindingTests
     [Fact]
     public void AMethodsBodyBecomesAStatementDelegate()
     {
-        const string source = "namespace Demo;\ninterface\ntype\n  Counter = public delegate(x: Integer): Integer;\n  Greeter = public class\n  public\n    class fCount: Integer;\n    class method Hello(aName: String): Integer;\n" +
+        const string source = "namespace Demo;\ninterface\ntype\n  Counter = public method(x: Integer): Integer;\n  Greeter = public class\n  public\n    class fCount: Integer;\n    class method Hello(aName: String): Integer;\n" +
             "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer; a: array of Integer; f: Counter;\nbegin\n" +
             "  i := 0;\n  while i < 3 do\n    i := i + 1;\n  repeat\n    i := i - 1;\n    if i = 1 then break;\n  until i <= 0;\n" +
             "  if aName = nil then raise new System.Exception('none');\n" +

@@ -394,7 +394,7 @@ namespace ᅂ
             }
             SourcePosition span = new SourcePosition();
             context.Unit.Tokenizer.MarkStart(span);
-            if (!isDelegate || context.Unit.Tokenizer.SoftToken == TokenKind.Delegate)
+            if (!isDelegate || context.Unit.Tokenizer.SoftToken == TokenKind.Delegate || context.Unit.Tokenizer.SoftToken == TokenKind.Method || context.Unit.Tokenizer.SoftToken == TokenKind.Function || context.Unit.Tokenizer.SoftToken == TokenKind.Procedure)
                 context.Unit.Tokenizer.Next();
             string[] names = new string[2];
             if (isDelegate)
