@@ -92,7 +92,7 @@ public class AspectBindingTests
             "  try\n    raise new System.Exception('xy');\n  except\n    on E: System.Exception do\n      i := i + E.Message.Length;\n  end;\n" +
             "  with k := fCount do\n    i := i - k;\n  a := new Integer[2];\n  i := i + iif(i > 100, 1, 0) + a[0] + sizeof(Integer) - 4 + length(a) - 2;\n" +
             "  f := @System.Math.Abs;\n  i := i + iif(0 <= i < 100, f(-typeOf(Integer).Name.Length), 0) - 5;\n" +
-            "  i := i + default(System.DateTime).Year - 1 + coalesce(aName:ToUpper, 'xyz').Length - 1;\n" +
+            "  i := i + default(System.DateTime).Year - 1 + coalesce(aName:Length, 9) - 1;\n" +
             "  exit i * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
         ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly);
         var host = new AspectBinding.CompilerHost(aspect);

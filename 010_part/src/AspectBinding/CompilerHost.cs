@@ -1446,6 +1446,9 @@ namespace AspectBinding
                     }
                     if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
                         return null;
+                    // Taken on a nil-safe receiver (x:M), a value type's result is nullable, as the parser types it.
+                    if (procResult.Self is ڄ.AssignmentTarget && procResult.ResultType != null && procResult.ResultType.IsValueType && !procResult.ResultType.IsNullable)
+                        ((ڄ.AssignmentTarget)procResult.Self).NullableResultType = new ڄ.NullableType(Context, Context.NullableTypeMarker, procResult.ResultType);
                     result = procResult;
                     break;
 
