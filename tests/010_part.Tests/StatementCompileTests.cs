@@ -86,13 +86,13 @@ public class StatementCompileTests
     }
 
     // A literal with a fraction is a Double (the scanner's RealLiteral); / on two integers divides them as integers.
-    // typeOf(T) is a System.Type, 0 <= x < 6 a Boolean; @M and new D(M) a method as a delegate (ldftn, newobj); e:Message nil while e is.
+    // typeOf(T) is a System.Type, -1 <= x < 6 a Boolean; @M and new D(M) a method as a delegate (ldftn, newobj); e:Message nil while e is.
     [Fact]
     public void ARealLiteralATypeOfABetweenAMethodPointerAndANilSafeReadAreValues()
     {
         Assert.Equal("3.5 3 3.5 Int32 False 3.5 Main nil m Main", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar x: Int32;\n    d: Double;\n    f: System.Func<Double, Double>;\n    p: System.Action;\n" +
             "    e: System.Exception;\nbegin\n  x := 6;\n  d := x / 2 + 0.5;\n  f := @System.Math.Abs;\n  p := @Main;\n" +
-            "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (0 <= x < 6).ToString);\n" +
+            "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (-1 <= x < 6).ToString);\n" +
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
     }
 }

@@ -276,6 +276,9 @@ namespace ᅂ {
         }
 
         internal static ڄ.ExpressionNode BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode middle, ڄ.ExpressionNode right, ڄ.OperatorKind leftOperator, ڄ.OperatorKind rightOperator, ڄ.SourceLocation location) {
+            // Its operands are resolved first, as an operator's are: a bound such as -1 is an operator node, with no type till then.
+            if (!ValueResolver.ResolveValueRef(project, scope, ref left) || !ValueResolver.ResolveValueRef(project, scope, ref middle) || !ValueResolver.ResolveValueRef(project, scope, ref right))
+                return null;
             ڄ.TypeReference leftType = project.GetArgumentType(scope.ContextReference, left);
             ڄ.TypeReference middleType = project.GetArgumentType(scope.ContextReference, middle);
             ڄ.TypeReference rightType = project.GetArgumentType(scope.ContextReference, right);
