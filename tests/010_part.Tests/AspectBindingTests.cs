@@ -79,19 +79,19 @@ public class AspectBindingTests
     // gives the body's statement, which becomes the body of a method there and runs as the original
     // (loops, for each, case, try with finally and except, with, a class field, a unary minus, a local
     // of an array type, new Integer[2], iif, length, assigned, coalesce, a between, typeOf, a local
-    // of a delegate type given @M, default, a nil-safe read x:M).
+    // of a delegate type and one of a generic instance given @M, default, a nil-safe read x:M).
     [Fact]
     public void AMethodsBodyBecomesAStatementDelegate()
     {
         const string source = "namespace Demo;\ninterface\ntype\n  Counter = public method(x: Integer): Integer;\n  Greeter = public class\n  public\n    class fCount: Integer;\n    class method Hello(aName: String): Integer;\n" +
-            "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer; a: array of Integer; f: Counter;\nbegin\n" +
+            "    class method Copy(aName: String): Integer;\n  end;\nimplementation\nclass method Greeter.Hello(aName: String): Integer;\nvar i: Integer; a: array of Integer; f: Counter; g: System.Func<Integer, Integer>;\nbegin\n" +
             "  i := 0;\n  while i < 3 do\n    i := i + 1;\n  repeat\n    i := i - 1;\n    if i = 1 then break;\n  until i <= 0;\n" +
             "  if aName = nil then raise new System.Exception('none');\n" +
             "  if assigned(aName) then i := i + coalesce(aName, 'xy').Length - 1 else exit 0;\n  for j: Integer := 1 to 3 do\n    i := i + j;\n  for each c in aName do\n    i := i + 1;\n" +
             "  case i of\n    8: i := -i;\n  else\n    i := 0;\n  end;\n  try\n    i := i - 1;\n  finally\n    fCount := i;\n  end;\n" +
             "  try\n    raise new System.Exception('xy');\n  except\n    on E: System.Exception do\n      i := i + E.Message.Length;\n  end;\n" +
             "  with k := fCount do\n    i := i - k;\n  a := new Integer[2];\n  i := i + iif(i > 100, 1, 0) + a[0] + sizeof(Integer) - 4 + length(a) - 2;\n" +
-            "  f := @System.Math.Abs;\n  i := i + iif(0 <= i < 100, f(-typeOf(Integer).Name.Length), 0) - 5;\n" +
+            "  f := @System.Math.Abs;\n  g := @System.Math.Abs;\n  i := i + iif(0 <= i < 100, f(-g(-typeOf(Integer).Name.Length)), 0) - 5;\n" +
             "  i := i + default(System.DateTime).Year - 1 + coalesce(aName:Length, 9) - 1;\n" +
             "  exit i * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
         ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly);

@@ -38,11 +38,19 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
         /// <summary>
         /// The code that finds aType again through the services: GetType by its full name, a simple
-        /// array through CreateArray over its element type (GetType finds no "array of T").
+        /// array through CreateArray over its element type (GetType finds no "array of T"), a generic
+        /// instance through CreateGenericInstance of its generic type and arguments (nor "F<A, B>").
         /// </summary>
         public static Value TypeToValue(Value aServicesParameter, IType aType)
         {
             if (aType is ISimpleArrayType) return new ProcValue(aServicesParameter, "CreateArray", TypeToValue(aServicesParameter, ((ISimpleArrayType)aType).SubType));
+            if (aType is IGenericInstantiationType)
+            {
+                Value[] lParameters = new Value[((IGenericInstantiationType)aType).ParameterCount + 1];
+                lParameters[0] = TypeToValue(aServicesParameter, ((IGenericInstantiationType)aType).GenericType);
+                for (int i = 1; i < lParameters.Length; i++) lParameters[i] = TypeToValue(aServicesParameter, ((IGenericInstantiationType)aType).GetParameter(i - 1));
+                return new ProcValue(aServicesParameter, "CreateGenericInstance", lParameters);
+            }
             return aType == null ? (Value)new NilValue() : new ProcValue(aServicesParameter, "GetType", new DataValue(aType.Fullname));
         }
 

@@ -268,6 +268,7 @@ namespace ᅂ
                 }
                 creation.Method = bound.Method;
                 creation.Self = bound.Self; // none, as a constructor named through its type: the instance is an argument
+                creation.OwnerType = delegateType; // which that type stays, as CheckCall keeps it
                 creation.Kind = bound.Kind;
                 creation.ResolvedType = bound.ResolvedType;
                 creation.InstantiatedType = bound.InstantiatedType;
