@@ -1082,6 +1082,8 @@ public partial class OverloadResolver
 			case ValueKind.TypeCheck:
 			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
+			case ValueKind.ChainedComparison: // a <= b < c (BuildRangeExpression: each comparison a Boolean)
+				return fBooleanTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
 			case ValueKind.Constant:
