@@ -566,9 +566,9 @@ namespace AspectBinding
                     IType[] genericParameters = new IType[call.Parameters.GenericArguments == null ? 0 : call.Parameters.GenericArguments.Count];
                     for (int i = 0; i < call.Parameters.Count; i++) parameters[i] = ToCirrusValue(call.Parameters[i].Value);
                     if (call.Parameters.GenericArguments != null) for (int i = 0; i < call.Parameters.GenericArguments.Count; i++) genericParameters[i] = WrapType(call.Parameters.GenericArguments[i]);
-                    // Object initializer calls become NewValue. Every other call becomes a
+                    // Object initializer calls and delegate creations become NewValue. Every other call becomes a
                     // ProcValue with its receiver, method, generic arguments and inherited flag.
-                    if (call.CallKind == ڄ.CallKind.ObjectInitializer)
+                    if (call.CallKind == ڄ.CallKind.ObjectInitializer || call.CallKind == ڄ.CallKind.DelegateConstruction)
                     {
                         // Delegate construction arrives as two arguments: the target object and a
                         // proc pointer. They are folded into one ProcPtrValue whose Self is the
@@ -1456,6 +1456,9 @@ namespace AspectBinding
                     }
                     if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
                         return null;
+                    // Taken on a nil-safe receiver (x:M), a value type's result is nullable, as the parser types it.
+                    if (procResult.Self is ڄ.AssignmentTarget && procResult.ResultType != null && procResult.ResultType.IsValueType && !procResult.ResultType.IsNullable)
+                        ((ڄ.AssignmentTarget)procResult.Self).NullableResultType = new ڄ.NullableType(Context, Context.NullableTypeMarker, procResult.ResultType);
                     result = procResult;
                     break;
 
