@@ -30,6 +30,11 @@ public class GenericCompileTests
         Assert.Equal("-1", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(System.Collections.Generic.Comparer<System.Int32>.Default.Compare(1, 2));\nend;\nend."));
+        // A generic method's type arguments inferred from its argument (Count<TSource> takes List<Int32> as is), and given with no call on System.Array (array is a soft keyword).
+        Assert.Equal("2 0", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
+            "  System.Console.Write(System.Linq.Enumerable.Count(l).ToString + ' ' + System.Array.Empty<System.Int32>.Length.ToString);\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.

@@ -43,7 +43,6 @@ namespace Scanning
       { "PROTECTED", TokenKind.Protected },
       { "PUBLIC", TokenKind.Public },
       { "PUBLISHED", TokenKind.Published },
-      { "ARRAY", TokenKind.Array },
       { "AS", TokenKind.As },
       { "BEGIN", TokenKind.Begin },
       { "CASE", TokenKind.Case },
@@ -103,6 +102,7 @@ namespace Scanning
     {
       { "ABSTRACT", TokenKind.Abstract },
       { "ASPECT", TokenKind.Aspect },
+      { "ARRAY", TokenKind.Array }, // soft: the parsers take it as a type only before "of" or "[" (System.Array is a name)
       { "ASSEMBLY", TokenKind.Assembly },
       { "ASYNC", TokenKind.Async },
       { "AWAIT", TokenKind.Await },
