@@ -1082,7 +1082,6 @@ public partial class OverloadResolver
 			case ValueKind.Unary:
 				return (Expression as UnaryNode).Type;
 			case ValueKind.TypeCheck:
-			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
