@@ -59,13 +59,17 @@ public class StatementCompileTests
             "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
     }
 
-    // for each from c in a (the query's from clause) names the variable as for each c in a does.
+    // for each from c in a (the query's from clause) names the variable as for each c in a does; for each c from
+    // <query> runs over the query, and a query is a value (Enumerable's Where and Select, found through uses).
     [Fact]
     public void ForEachRunsOverAnArray()
     {
-        Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head +
-            "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
+        const string array = "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n";
+        Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head + array +
             "  for each w in a do\n    System.Console.Write(w + ',');\n  for each from c in a do\n    System.Console.Write(c + '.');\nend;\nend."));
+        Assert.Equal("bb;2;", ConstructorCallTests.Run(Head.Replace("interface\n", "interface\nuses System.Linq;\n") + array +
+            "  for each c from x in a where x.Length > 1 select x do\n    System.Console.Write(c + ';');\n" +
+            "  var q := from x in a where x.Length > 1 select x.Length;\n  for each n in q do\n    System.Console.Write(n.ToString + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.

@@ -35,8 +35,8 @@ namespace ڄ
         Value = Positional,
         // a member of a query's anonymous range type (CastParser): an ordinary one, or a
         // transparent identifier that carries the earlier range variables
-        Normal,
-        Transparent,
+        Normal = Positional,
+        Transparent = Out + 1,
         // a parameter written with no modifier, as the code model (009) names it
         None = Positional,
         // the place of a result (a function's or a property's read type), as the variance check

@@ -264,8 +264,8 @@ namespace Prirara.Compiler
 {
     public sealed partial class StringExpression
     {
-        /// <summary>The argument a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...).</summary>
-        public ڄ.ExpressionNode Argument { get; set; }
+        /// <summary>The argument list a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...), the next part of its chain as a written call's.</summary>
+        public ڄ.ExpressionNode Argument { get { return Next; } set { Next = value; } }
     }
 }
 

@@ -470,8 +470,8 @@ namespace ᅂ
       }
       ExpressionNode Result;
       ڄ.UnaryNode newOp;
-      // new, true and false are soft keywords (identifiers to the scanner with the keyword kind).
-      switch (scope.ݩ.ӱ.jnt == TokenKind.New || scope.ݩ.ӱ.jnt == TokenKind.True || scope.ݩ.ӱ.jnt == TokenKind.False ? scope.ݩ.ӱ.jnt : scope.ݩ.ӱ.ڌ)
+      // new, true, false and from are soft keywords (identifiers to the scanner with the keyword kind).
+      switch (scope.ݩ.ӱ.jnt == TokenKind.New || scope.ݩ.ӱ.jnt == TokenKind.True || scope.ݩ.ӱ.jnt == TokenKind.False || scope.ݩ.ӱ.jnt == TokenKind.From ? scope.ݩ.ӱ.jnt : scope.ݩ.ӱ.ڌ)
       {
         case TokenKind.Identifier:
         case TokenKind.Typeof:

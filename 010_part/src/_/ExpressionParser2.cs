@@ -1924,7 +1924,7 @@ namespace ᅂ
                     // The identifier names a new loop variable only when ':', in or from follows,
                     // or when the loop is parallel. Otherwise the tokens are re-read as an
                     // existing assignable expression.
-                    if (context.Source.Tokenizer.Token != TokenKind.Colon && context.Source.Tokenizer.Token != TokenKind.In && context.Source.Tokenizer.Token != TokenKind.From && !isParallel)
+                    if (context.Source.Tokenizer.Token != TokenKind.Colon && context.Source.Tokenizer.Token != TokenKind.In && context.Source.Tokenizer.KeywordToken != TokenKind.From && !isParallel)
                     {
                         name = null;
                         context.Source.Tokenizer.RestorePosition();
@@ -1942,7 +1942,7 @@ namespace ᅂ
                     name = null;
                     displayName = null;
                 }
-                if (context.Source.Tokenizer.Token == TokenKind.Colon || context.Source.Tokenizer.Token == TokenKind.In || context.Source.Tokenizer.Token == TokenKind.From)
+                if (context.Source.Tokenizer.Token == TokenKind.Colon || context.Source.Tokenizer.Token == TokenKind.In || context.Source.Tokenizer.KeywordToken == TokenKind.From)
                 {
                     if (variable == null)
                     {
@@ -1998,7 +1998,7 @@ namespace ᅂ
                     ParseHelpers.CheckDuplicateMember(name, displayName, context, context.Source, true);
                     variableName = new NamedValue(displayName, variableExpression);
                 }
-                if (context.Source.Tokenizer.Token == TokenKind.In || context.Source.Tokenizer.Token == TokenKind.From)
+                if (context.Source.Tokenizer.Token == TokenKind.In || context.Source.Tokenizer.KeywordToken == TokenKind.From)
                 {
                     NegatedConditional eachLoop = new NegatedConditional(parent);
                     loop = eachLoop;
