@@ -197,9 +197,9 @@ internal partial class ExpressionResolver
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
-                // Unspecified counts as Positional, so a parameter written with no modifier
+                // Unspecified (and a query's transparent range variable) counts as Positional, so a parameter written with no modifier
                 // matches a plain Invoke parameter, while any other kind must match exactly.
-                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default || parameter.Modifier == ParameterMode.Transparent ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return false;
@@ -307,7 +307,7 @@ internal partial class ExpressionResolver
             for (int i = 0; i < invokeMethod.ParameterCount; i++)
             {
                 var parameter = codeParameters.MemberList[i];
-                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default ? ParameterMode.Positional : parameter.Modifier))
+                if (invokeMethod.GetParameter(i).Modifier != (parameter.Modifier == ParameterMode.Default || parameter.Modifier == ParameterMode.Transparent ? ParameterMode.Positional : parameter.Modifier))
                 {
                     ascope.ReportError(codeParameters, OpCode.NoMatchingMethodDeclaration, Helpers.GetDisplayTypeName(contextType));
                     return null;

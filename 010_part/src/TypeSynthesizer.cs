@@ -407,6 +407,7 @@ internal class TypeSynthesizer
 				property.Position.Assign( position );
 				property.Parameters.Result = context.Host.ApplyGenericOffset( ownerType.GenericParameterCount, clause.Type, anonymousType, null );
 				clause.Property = property;
+				MemberBuilder.ResolvePropertyAccessors( context.Host, context, anonymousType, property ); // its field and read accessor, as a source type's
 			}
 			if ( !TypeValidator.ValidateTypeSemantics( context.Host, anonymousType ) )
 			{

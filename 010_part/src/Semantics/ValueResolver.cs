@@ -145,6 +145,9 @@ namespace ᅂ
                             name = method.Locals[index].Name;
                         break;
                     }
+                case ValueKind.ParameterReference: // a lambda's (a query's range variable)
+                    name = ((ConstantNode)value).Owner.MemberList[((ConstantNode)value).ParameterIndex].Name;
+                    break;
                 case ValueKind.Call:
                     {
                         CallNode call = (CallNode)value;
@@ -244,8 +247,8 @@ namespace ᅂ
         }
 
         /// <summary>
-        /// The member of an anonymous type named name, read from instance: the field that holds it
-        /// (the generated fields carry a three-character prefix before the member's name); null
+        /// The member of an anonymous type named name, read from instance through the property over the
+        /// field that holds it (the generated fields carry a three-character prefix before the member's name); null
         /// when the type has no such member.
         /// </summary>
         internal static ExpressionNode ResolveAnonymousMember(ExpressionNode instance, TypeReference instanceType, AnonymousType type, string name)
@@ -257,9 +260,12 @@ namespace ᅂ
                 FieldSymbol field = type.GetField(i);
                 if (field.Name == null || field.Name.Length <= 3 || !string.Equals(field.Name.Substring(3), name, System.StringComparison.OrdinalIgnoreCase))
                     continue;
-                ParamRefNode access = new ParamRefNode();
-                access.Instance = instance;
-                access.Member = field;
+                // read through its property's read accessor (ResolvePropertyAccessors made it): the field is private
+                CallNode access = new CallNode();
+                access.Self = instance;
+                access.Method = type.GetProperty(i).ContainingType;
+                access.ResultType = access.Method.Result.Type;
+                access.Kind = CallKind.PropertyGetter;
                 if (instance != null)
                     access.Position.Assign(instance.Position);
                 return access;

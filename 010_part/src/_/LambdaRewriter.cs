@@ -429,9 +429,9 @@ namespace ᅂ
 			}
 			for (int i = 0; i < scope.Symbol.MemberList.Count; i++)
 			{
-				// Parameters of this kind are declared as plain positional parameters on the
+				// Parameters of these kinds (a query's transparent range variable too) are declared as plain positional parameters on the
 				// closure method; all others keep their kind.
-				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.Default)
+				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.Default || scope.Symbol.MemberList[i].Modifier == ParameterMode.Transparent)
 				{
 					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
 				}

@@ -61,11 +61,11 @@ namespace Prirara.Parsing {
                 }
                 // Ascending is the default when neither asc nor desc follows the key.
                 bool ascending = true;
-                if (context.Parser.Scanner.Token == TokenKind.Asc) {
+                if (context.Parser.Scanner.KeywordToken == TokenKind.Asc) {
                     context.Parser.Scanner.Next();
                     ascending = true;
                 }
-                else if (context.Parser.Scanner.Token == TokenKind.Desc) {
+                else if (context.Parser.Scanner.KeywordToken == TokenKind.Desc) {
                     context.Parser.Scanner.Next();
                     ascending = false;
                 }
@@ -385,7 +385,7 @@ namespace Prirara.Parsing {
             }
             string intoName = null;
             string intoKey = null;
-            if (context.Parser.Scanner.Token == TokenKind.Into) {
+            if (context.Parser.Scanner.KeywordToken == TokenKind.Into) {
                 context.Parser.Scanner.Next();
                 if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
@@ -395,7 +395,7 @@ namespace Prirara.Parsing {
                 context.Parser.Scanner.Next();
             }
             ExpressionNode resultSelector = null;
-            if (context.Parser.Scanner.Token == TokenKind.Select) {
+            if (context.Parser.Scanner.KeywordToken == TokenKind.Select) {
                 context.Parser.Scanner.Next();
                 resultSelector = ExpressionParser.ParseFullExpression(context);
                 if (resultSelector == null) {
@@ -596,7 +596,7 @@ namespace Prirara.Parsing {
             parameter.MemberList.AddItem(state.Name, state.Key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             parameter.MemberList.AddItem(name, key, null, state.IsTransparent ? ParameterMode.Transparent : ParameterMode.Normal);
             lambda.Parameters.Add().Value = parameter;
-            if (context.Parser.Scanner.Token == TokenKind.Select) {
+            if (context.Parser.Scanner.KeywordToken == TokenKind.Select) {
                 context.Parser.Scanner.Next();
                 ExpressionNode selector = ExpressionParser.ParseFullExpression(context);
                 if (selector == null) {
@@ -668,7 +668,7 @@ namespace Prirara.Parsing {
         private static bool ParseGroupBy(ScopeContext context, QueryState state) {
             context.Parser.Scanner.Next();
             ExpressionNode element;
-            if (context.Parser.Scanner.Token != TokenKind.By) {
+            if (context.Parser.Scanner.KeywordToken != TokenKind.By) {
                 element = ExpressionParser.ParseFullExpression(context);
                 if (element == null) {
                     return false;
@@ -685,7 +685,7 @@ namespace Prirara.Parsing {
             if (keySelector == null) {
                 return false;
             }
-            if (element == null && context.Parser.Scanner.Token == TokenKind.Select) {
+            if (element == null && context.Parser.Scanner.KeywordToken == TokenKind.Select) {
                 context.Parser.Scanner.Next();
                 element = ExpressionParser.ParseFullExpression(context);
                 if (element == null) {
@@ -694,7 +694,7 @@ namespace Prirara.Parsing {
             }
             string intoName = null;
             string intoKey = null;
-            if (context.Parser.Scanner.Token == TokenKind.Into) {
+            if (context.Parser.Scanner.KeywordToken == TokenKind.Into) {
                 context.Parser.Scanner.Next();
                 if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
@@ -773,7 +773,7 @@ namespace Prirara.Parsing {
             parameter.Origin = new ReferenceTemp(null, selector);
             parameter.Origin.Position.CopyFrom(selector);
             lambda.Parameters.Add().Value = parameter;
-            if (context.Parser.Scanner.Token == TokenKind.Into) {
+            if (context.Parser.Scanner.KeywordToken == TokenKind.Into) {
                 context.Parser.Scanner.Next();
                 if (!context.Host.CheckUnitFeature(context.Parser, TokenKind.Identifier, OpCode.IdentifierExpected)) {
                     return false;
