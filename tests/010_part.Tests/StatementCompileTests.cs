@@ -61,20 +61,22 @@ public class StatementCompileTests
 
     // for each from c in a (the query's from clause) names the variable as for each c in a does; for each c from
     // <query> runs over the query, and a query is a value (Enumerable's Where and Select, found through uses);
-    // with, a second from and join pair their range variables in an anonymous type read through its properties.
+    // with, a second from and join pair their range variables in an anonymous type read through its properties;
+    // from x: T in casts each element (Cast<T>).
     [Fact]
     public void ForEachRunsOverAnArray()
     {
         const string array = "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n";
         Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head + array +
             "  for each w in a do\n    System.Console.Write(w + ',');\n  for each from c in a do\n    System.Console.Write(c + '.');\nend;\nend."));
-        Assert.Equal("bb;2;bb2;abb;bba;2;1;", ConstructorCallTests.Run(Head.Replace("interface\n", "interface\nuses System.Linq;\n") + array +
+        Assert.Equal("bb;2;bb2;abb;bba;2;1;A;BB;", ConstructorCallTests.Run(Head.Replace("interface\n", "interface\nuses System.Linq;\n") + array +
             "  for each c from x in a where x.Length > 1 select x do\n    System.Console.Write(c + ';');\n" +
             "  var q := from x in a where x.Length > 1 select x.Length;\n  for each n in q do\n    System.Console.Write(n.ToString + ';');\n" +
             "  for each c from x in a with n := x.Length where n > 1 select x + n.ToString do\n    System.Console.Write(c + ';');\n" +
             "  for each c from x in a from y in a where x.Length < y.Length select x + y do\n    System.Console.Write(c + ';');\n" +
             "  for each c from x in a join y in a on x.Length equals y.Length + 1 select x + y do\n    System.Console.Write(c + ';');\n" +
-            "  for each c from x in a order by x.Length desc select x.Length into n group by n into g select g.Key do\n    System.Console.Write(c.ToString + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
+            "  for each c from x in a order by x.Length desc select x.Length into n group by n into g select g.Key do\n    System.Console.Write(c.ToString + ';');\n" +
+            "  for each c from x: String in new System.Collections.ArrayList(a) do\n    System.Console.Write(c.ToUpper + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.

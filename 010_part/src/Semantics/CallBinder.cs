@@ -454,6 +454,21 @@ namespace ᅂ
             if (arguments == null)
                 return true;
             bool result = BindArguments(project, scope, arguments.Parameters, methodReferences);
+            // the generic arguments a query's cast carries (from x: T in ...: Cast<T>), as written ones are bound
+            for (int i = 0; arguments.Parameters != null && arguments.Parameters.GenericArguments != null && i < arguments.Parameters.GenericArguments.Count; i++)
+            {
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = arguments.Parameters.GenericArguments[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+                if (reference == null)
+                    continue;
+                TypeReference resolved = project.ResolveTypeReference(scope, reference);
+                if (resolved == null)
+                {
+                    project.ReportError(reference, OpCode.TypeNotFound, reference.Name);
+                    result = false;
+                }
+                else
+                    arguments.Parameters.GenericArguments[i] = resolved;
+            }
             if (arguments.Body != null)
                 for (int i = 0; i < arguments.Body.Count; i++)
                 {
