@@ -345,6 +345,8 @@ public class ErrorMessage : CompilerMessage
             case OpCode.Error224: return Resources.FormatOneArgMessage060(text);
             case OpCode.OnExpected: return Resources.EcOnExpected;
             case OpCode.EqualsExpected: return Resources.EqualsExpected;
+            case OpCode.QuerySelectExpected: return Resources.EcSelectExpected;
+            case OpCode.QueryClauseAfterSelect: return Resources.EcNoItemsAfterLINQSelect;
             case OpCode.Error227: return Resources.FormatOneArgMessage055(text);
             case OpCode.Error228: return Resources.FormatOneArgT(text);
             case OpCode.CannotDeriveElementTypeFromIEnumerable: return Resources.CannotDeriveElementTypeFromIEnumerable;

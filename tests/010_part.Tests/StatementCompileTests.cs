@@ -79,14 +79,17 @@ public class StatementCompileTests
             "  for each c from x: String in new System.Collections.ArrayList(a) do\n    System.Console.Write(c.ToUpper + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
-    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
+    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports; a query
+    // that ends on a merged range variable, or goes on after its select.
     [Fact]
     public void AStatementsMistakeIsReportedWithTheMessageItsParserNames()
     {
-        Assert.Equal(new[] { "demo.pas(12) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
-            "demo.pas(17) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
+            "demo.pas(15) : msgStringError : (PE416) ecSelectExpected", "demo.pas(16) : msgStringError : (PE417) ecNoItemsAfterLINQSelect",
+            "demo.pas(20) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head.Replace("interface\n", "interface\nuses System.Linq;\n") +
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
-            "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
+            "  var q := from x in new Int32[1] with n := x;\n  var r := from x in new Int32[1] select x where x > 0;\n  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.",
+            typeof(System.Linq.Enumerable).Assembly)));
     }
 
     // A cast node (here the Char a String is joined with, as the resolver wraps it) is emitted.
