@@ -1006,8 +1006,6 @@ public partial class OverloadResolver
 				return GetArgumentType(ContextReference, ((ParenthesizedNode)Expression).Inner);
 			case ValueKind.TypeOf:
 				return ((TypeOfExpression)Expression).Type;
-			case ValueKind.Parameter: // typeOf(T) (ParameterExpression): a System.Type
-				return FTypeTypeDef;
 			case ValueKind.Cast: // length(x): its getter's result
 				return ((Prirara.Compiler.CastExpression)Expression).TargetType == null ? null : ((Prirara.Compiler.CastExpression)Expression).TargetType.Result.Type;
 			case ValueKind.CollectionLiteral:
@@ -1082,6 +1080,7 @@ public partial class OverloadResolver
 			case ValueKind.Unary:
 				return (Expression as UnaryNode).Type;
 			case ValueKind.TypeCheck:
+			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;
