@@ -59,23 +59,37 @@ public class StatementCompileTests
             "class method Program.Main;\nbegin\n  try\n    raise new System.Exception('boom');\n  except\n    on ex: System.Exception do System.Console.Write('caught ' + ex.Message);\n  end;\nend;\nend."));
     }
 
-    // for each from c in a (the query's from clause) names the variable as for each c in a does.
+    // for each from c in a (the query's from clause) names the variable as for each c in a does; for each c from
+    // <query> runs over the query, and a query is a value (Enumerable's Where and Select, found through uses);
+    // with, a second from and join pair their range variables in an anonymous type read through its properties;
+    // from x: T in casts each element (Cast<T>).
     [Fact]
     public void ForEachRunsOverAnArray()
     {
-        Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head +
-            "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
+        const string array = "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n";
+        Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head + array +
             "  for each w in a do\n    System.Console.Write(w + ',');\n  for each from c in a do\n    System.Console.Write(c + '.');\nend;\nend."));
+        Assert.Equal("bb;2;bb2;abb;bba;2;1;A;BB;", ConstructorCallTests.Run(Head.Replace("interface\n", "interface\nuses System.Linq;\n") + array +
+            "  for each c from x in a where x.Length > 1 select x do\n    System.Console.Write(c + ';');\n" +
+            "  var q := from x in a where x.Length > 1 select x.Length;\n  for each n in q do\n    System.Console.Write(n.ToString + ';');\n" +
+            "  for each c from x in a with n := x.Length where n > 1 select x + n.ToString do\n    System.Console.Write(c + ';');\n" +
+            "  for each c from x in a from y in a where x.Length < y.Length select x + y do\n    System.Console.Write(c + ';');\n" +
+            "  for each c from x in a join y in a on x.Length equals y.Length + 1 select x + y do\n    System.Console.Write(c + ';');\n" +
+            "  for each c from x in a order by x.Length desc select x.Length into n group by n into g select g.Key do\n    System.Console.Write(c.ToString + ';');\n" +
+            "  for each c from x: String in new System.Collections.ArrayList(a) do\n    System.Console.Write(c.ToUpper + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
-    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
+    // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports; a query
+    // that ends on a merged range variable, or goes on after its select.
     [Fact]
     public void AStatementsMistakeIsReportedWithTheMessageItsParserNames()
     {
-        Assert.Equal(new[] { "demo.pas(12) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
-            "demo.pas(17) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE226) ecCannotDeriveElementTypeFromIEnumerable",
+            "demo.pas(15) : msgStringError : (PE416) ecSelectExpected", "demo.pas(16) : msgStringError : (PE417) ecNoItemsAfterLINQSelect",
+            "demo.pas(20) : msgStringError : (PE180) ecSemicolonNotAllowedBeforeElse" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head.Replace("interface\n", "interface\nuses System.Linq;\n") +
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
-            "  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.")));
+            "  var q := from x in new Int32[1] with n := x;\n  var r := from x in new Int32[1] select x where x > 0;\n  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.",
+            typeof(System.Linq.Enumerable).Assembly)));
     }
 
     // A cast node (here the Char a String is joined with, as the resolver wraps it) is emitted.
