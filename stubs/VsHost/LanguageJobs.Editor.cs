@@ -187,7 +187,8 @@ namespace VsHost
 
         /// <summary>
         /// The smart tags the parse put on the buffer (line markers), then the refactoring commands
-        /// of the view's filter: extract method on the first statement of the last method,
+        /// of the view's filter: extract method on the first statement of the last method (then the
+        /// lines from that method on: the call, and the new method below),
         /// renaming the class the caret is in (the user answers "TRound" in its dialog), and
         /// document formatting; each prints the lines it changed.
         /// </summary>
@@ -206,6 +207,8 @@ namespace VsHost
                 int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin") + 1;
                 editor.View.SetSelection(line, 0, line, editor.Buffer.Lines[line].Length);
                 Command(session, editor, "extract method", 273);
+                int method = editor.Buffer.Lines.FindLastIndex(line, l => l.StartsWith("method "));
+                session.Out.WriteLine("  from the method on: " + string.Join(" | ", editor.Buffer.Lines.Skip(method).TakeWhile(l => l != "end.").Where(l => l.Trim() != "").Select(l => l.Trim())));
                 editor.View.SetCaretPos(editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area")), 12);
                 Command(session, editor, "rename class", 1539);
                 Command(session, editor, "format document", 265);

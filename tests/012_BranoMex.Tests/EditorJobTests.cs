@@ -231,11 +231,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         {
             string output = host.Run("Shapes.pas", "Commands");
             Assert.Contains("extract method: 0x0, 3 line(s) changed", output);
-            Assert.Contains("  + method TCircle.ExtractedMethod;", output);
+            Assert.Contains("  +     method ExtractedMethod;", output);
+            Assert.Contains("method on: method TCircle.Area: Double; | begin | ExtractedMethod; | end; | method TCircle.ExtractedMethod; | begin | result := 3.14159 * fRadius * fRadius; | end;", output);
             Assert.Contains("rename class: 0x0, 4 line(s) changed", output);
             Assert.Contains("  + method TRound.Area: Double;", output);
             Assert.Contains("  + constructor TRound(aRadius: Double);", output);
-            Assert.Contains("format document: 0x0, 12 line(s) changed", output);
+            Assert.Contains("format document: 0x0, 13 line(s) changed", output);
         }
 
         /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>

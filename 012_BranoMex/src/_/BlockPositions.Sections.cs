@@ -4,9 +4,10 @@ namespace ۍ {
 
     /// <summary>
     /// The four positions BlockPositions takes from a class body for one visibility section (ᅝ
-    /// start: after the section's keyword; ᅞ inner: after the section's last member; the end: where
-    /// the section's text stops; the outer: before the section's keyword, where a section beside it
-    /// goes). A section the body lacks is pending: every position is then the end of the body's
+    /// start: the start of the line after the section's keyword; ᅞ inner: the start of the line
+    /// after the section's last member; the end: where the section's text stops; the outer: before
+    /// the section's keyword, where a section beside it goes). BufferUtil inserts a member there as
+    /// its own line, followed by the text that stood before the position on that line. A section the body lacks is pending: every position is then the end of the body's
     /// last child, and the saved position (the line whose indent inserted code follows) is there too.
     /// </summary>
     public static class BlockPositionsSections
@@ -19,7 +20,7 @@ namespace ۍ {
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? tail.GetEndPoint(true) : keyword.GetStartPoint();
-                return pending ? saved : keyword.GetEndPoint(true);
+                return pending ? saved : new TextPosition(keyword.GetEndPoint(true).Line + 1, 0);
             }
 
             public TextPosition ᅞ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
@@ -28,7 +29,7 @@ namespace ۍ {
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? tail.GetEndPoint(true) : keyword.GetStartPoint();
-                return pending ? saved : last.GetEndPoint(true);
+                return pending ? saved : new TextPosition(last.GetEndPoint(true).Line + 1, 0);
             }
 
             public TextPosition __n8aed537463a417c14d71ee87(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)

@@ -586,12 +586,12 @@ public partial class BufferUtil : CodeEditorBase
 	}
 	
 	/// <summary>
-	/// ShiftMappedLines moves every mapped line, wherever it lies. Callers use it when the
-	/// insertion sits ahead of all lines still being tracked.
+	/// ShiftMappedLines moves the mapped lines from the position's line (a tree position, in
+	/// original-line terms) on; lines already unmapped stay at -1.
 	/// </summary>
 	private void ShiftMappedLines(TextPosition position, int delta)
 	{
-		for (int i = 0; i < lineMap.Length; i++)
+		for (int i = position.Line; i < lineMap.Length; i++)
 		{
 			if (lineMap[i] != -1)
 				lineMap[i] = lineMap[i] + delta;
@@ -2802,7 +2802,8 @@ bool reparse)
 		string prefix;
 		ReadIndent(out indent, insertAt, out prefix);
 		TextPosition result = insertAt;
-		int lines = CountLineBreaks(code);
+		// The break appended after the code below ends a line of its own.
+		int lines = CountLineBreaks(code) + 1;
 		AddSectionHeader(ref code, level, point, indent, ref result, ref lines);
 		// The original indentation prefix is re-appended after the line break, so the text that
 		// followed the insertion point keeps its column.
@@ -2889,7 +2890,7 @@ bool reparse)
 		string prefix;
 		ReadIndent(out indent, insertAt, out prefix);
 		TextPosition result = insertAt;
-		int lines = CountLineBreaks(code);
+		int lines = CountLineBreaks(code) + 1;
 		AddSectionHeader(ref code, level, point, indent, ref result, ref lines);
 		code = string.Concat(code.Trim(), "\r\n", prefix);
 		int anchorIndent = GetPreviousIndentation(lineMap[point.Anchor.Line]);
@@ -3000,7 +3001,7 @@ bool reparse)
 		string prefix;
 		ReadIndent(out indent, insertAt, out prefix);
 		TextPosition result = insertAt;
-		int lines = CountLineBreaks(code);
+		int lines = CountLineBreaks(code) + 1;
 		AddSectionHeader(ref code, level, point, indent, ref result, ref lines);
 		code = string.Concat(code.Trim(), "\r\n", prefix);
 		// An inserted const is followed by the declaration that was at the insertion point. If
@@ -3042,7 +3043,7 @@ bool reparse)
 		string prefix;
 		ReadIndent(out indent, insertAt, out prefix);
 		TextPosition result = insertAt;
-		int lines = CountLineBreaks(code);
+		int lines = CountLineBreaks(code) + 1;
 		AddSectionHeader(ref code, level, point, indent, ref result, ref lines);
 		// This check must run on the code before it is trimmed and prefixed.
 		bool isClassVar = code.ToLower().StartsWith("class ");
@@ -3087,7 +3088,7 @@ bool reparse)
 		string prefix;
 		ReadIndent(out indent, insertAt, out prefix);
 		TextPosition result = insertAt;
-		int lines = CountLineBreaks(code);
+		int lines = CountLineBreaks(code) + 1;
 		AddSectionHeader(ref code, level, point, indent, ref result, ref lines);
 		code = string.Concat(code.Trim(), "\r\n", prefix);
 		int anchorIndent = GetPreviousIndentation(lineMap[point.Anchor.Line]);
