@@ -53,5 +53,31 @@ namespace CodeModel.Tests
       }
       Assert.Equal(new[] { "System.Text", "System.IO", "System.Xml", "System.Linq" }, document.Usings);
     }
+
+    // The buffer's batch edit (BufferUtil.BeginUpdate .. EndUpdate sets IsUpdating) holds the
+    // document's parse: an edit of the batch handed over as its text is parsed after the batch.
+    [Fact]
+    public void ABatchEditHoldsTheParseUntilItEnds()
+    {
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      b.UpdateQueue.Start();
+      try
+      {
+        document.IsUpdating = true;
+        document.Text = "namespace Demo;\ninterface\nimplementation\nend.\n";
+        System.Threading.Thread.Sleep(500);
+        Assert.Null(document.Unit);
+        document.IsUpdating = false;
+        Stopwatch watch = Stopwatch.StartNew();
+        while (document.Unit == null && watch.ElapsedMilliseconds < 20000)
+          System.Threading.Thread.Sleep(20);
+        Assert.NotNull(document.Unit);
+      }
+      finally
+      {
+        b.UpdateQueue.Stop();
+      }
+    }
   }
 }

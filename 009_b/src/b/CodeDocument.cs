@@ -418,9 +418,14 @@ namespace b
         public bool IsUpdating
         {
             get { return state == ConstantKind.Updating; }
-            // The buffer's batch edit (BufferUtil.BeginUpdate/EndUpdate) holds the state at Updating, which UpdateQueue skips.
-            set { lock (this) state = value ? ConstantKind.Updating : ConstantKind.Value0; }
+            // The buffer's batch edit (BufferUtil.BeginUpdate/EndUpdate) holds the state at Updating, which UpdateQueue skips;
+            // an edit of the batch handed over as Text makes it Dirty, so the batch also holds the document in the queue
+            // (IsHeld): its edits find their places in the tree the batch began with.
+            set { lock (this) { state = value ? ConstantKind.Updating : ConstantKind.Value0; IsHeld = value; } }
         }
+
+        /// <summary>Whether a batch edit holds the document: UpdateQueue keeps it queued, unparsed, until the batch ends.</summary>
+        public bool IsHeld { get; private set; }
 
         /// <summary>Whether a parse came in since the reader last cleared the flag (the editor refreshes its lists then).</summary>
         public bool HasChanged

@@ -120,10 +120,10 @@ namespace b
                         if (queue != null)
                         {
                             // Picks the first due document in insertion order, not the earliest
-                            // due one.
+                            // due one, that no batch edit holds.
                             foreach (CodeDocument temp in queue)
                             {
-                                if (temp.DueDate <= DateTime.Now)
+                                if (temp.DueDate <= DateTime.Now && !temp.IsHeld)
                                 {
                                     currentObject = temp;
                                     break;
