@@ -237,6 +237,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("  + method TRound.Area: Double;", output);
             Assert.Contains("  + constructor TRound(aRadius: Double);", output);
             Assert.Contains("format document: 0x0, 13 line(s) changed", output);
+
+            // A class with no private section gets one before its end, for the new method.
+            output = host.Run("Customers.pas", "Commands");
+            Assert.Contains("extract method: 0x0, 4 line(s) changed\n  +   private\n", output);
+            Assert.Contains("method on: method TCustomer.Name: String; | begin | ExtractedMethod; | end; | method TCustomer.ExtractedMethod; | begin | result := 'Ann'; | end;", output);
         }
 
         /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>
