@@ -98,19 +98,18 @@ namespace VsHost
 
         /// <summary>
         /// The navigation bar: its types and the members of the type selected, following the caret
-        /// (put on the last declaration of a method Area), and choosing the first and the last member moves the caret to
+        /// (put on the last method declared before the implementation), and choosing the first and the last member moves the caret to
         /// it (a method to its implementation).
         /// </summary>
         public static void Navigation(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
             PrintBar(session, editor, "opened");
-            int line = editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area"));
-            editor.View.SetCaretPos(line, 12);
+            int line = editor.CaretOnLastMethodDeclaration();
             session.Services.Idle();
             PrintBar(session, editor, "caret on line " + (line + 1));
             List<string> members = editor.Window.Bar == null ? new List<string>() : editor.Window.Bar.Entries(1);
-            foreach (int index in new[] { 0, members.Count - 1 }.Where(i => i >= 0).Distinct())
+            foreach (int index in new[] { 0, members.Count - 1 }.Where(i => i >= 0 && i < members.Count).Distinct())
             {
                 editor.Window.Bar.Choose(1, index);
                 session.Out.WriteLine("chose member \"{0}\": caret on line {1}", members[index], editor.View.CaretLine + 1);
@@ -209,7 +208,7 @@ namespace VsHost
                 Command(session, editor, "extract method", 273);
                 int method = editor.Buffer.Lines.FindLastIndex(line, l => l.StartsWith("method "));
                 session.Out.WriteLine("  from the method on: " + string.Join(" | ", editor.Buffer.Lines.Skip(method).TakeWhile(l => l != "end.").Where(l => l.Trim() != "").Select(l => l.Trim())));
-                editor.View.SetCaretPos(editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area")), 12);
+                editor.CaretOnLastMethodDeclaration();
                 Command(session, editor, "rename class", 1539);
                 Command(session, editor, "format document", 265);
                 foreach (string dialog in user.Seen)

@@ -27,6 +27,12 @@ namespace VsHost
         {
             List<string> files = args.Where(a => a.EndsWith(".pas", StringComparison.OrdinalIgnoreCase)).ToList();
             List<string> jobs = args.Except(files).ToList();
+            string missing = files.FirstOrDefault(f => !File.Exists(f));
+            if (missing != null)
+            {
+                output.WriteLine("no file \"{0}\"", missing);
+                return 1;
+            }
             if (jobs.Count == 0)
                 jobs.AddRange(EditorJobs);
             LanguageSession session = new LanguageSession(output);
@@ -155,6 +161,15 @@ namespace VsHost
         {
             int line = Buffer.Lines.FindIndex(l => l.Trim() == "begin");
             View.SetCaretPos(line, Buffer.Lines[line].Length);
+            return line;
+        }
+
+        /// <summary>The user puts the caret on the name of the last method declared before the implementation; answers that line's index (-1: none).</summary>
+        public int CaretOnLastMethodDeclaration()
+        {
+            int end = Buffer.Lines.FindIndex(l => l.Trim() == "implementation");
+            int line = Buffer.Lines.FindLastIndex(end < 0 ? Buffer.Lines.Count - 1 : end, l => l.TrimStart().StartsWith("method "));
+            View.SetCaretPos(line, line < 0 ? 0 : Buffer.Lines[line].IndexOf("method ") + 8);
             return line;
         }
 

@@ -120,6 +120,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
             Assert.Contains("chose member \"fRadius\": caret on line 21", output);
             Assert.Contains("chose member \"Area\": caret on line 51", output);
+
+            // A unit with no method Area: the caret goes on its last method declared.
+            output = host.Run("Customers.pas", "Navigation");
+            Assert.Contains("caret on line 9: members [Name] selected \"Name\"", output);
+            Assert.Contains("chose member \"Name\": caret on line 14", output);
         }
 
         /// <summary>
@@ -242,9 +247,10 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             output = host.Run("Customers.pas", "Commands");
             Assert.Contains("extract method: 0x0, 4 line(s) changed\n  +   private\n", output);
             Assert.Contains("method on: method TCustomer.Name: String; | begin | ExtractedMethod; | end; | method TCustomer.ExtractedMethod; | begin | result := 'Ann'; | end;", output);
+            Assert.Contains("  + method TRound.Name: String;", output);
         }
 
-        /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>
+        /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it; a missing file is named.</summary>
         [Fact]
         public void SyntaxErrorIsListedAndTheEditorKeepsWorking()
         {
@@ -261,6 +267,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             host.Output.GetStringBuilder().Clear();
             LanguageRun.RunJob(host.Session, "Colours");
             Assert.Contains(" 15: result:1 :=:7 ;:8", host.Output.ToString());
+
+            // A file that does not exist is named, and nothing opens.
+            StringWriter missing = new StringWriter();
+            Assert.Equal(1, LanguageRun.Run(new[] { "Missing.pas", "Colours" }, missing));
+            Assert.Equal("no file \"Missing.pas\"", missing.ToString().Trim());
         }
     }
 }
