@@ -85,6 +85,11 @@ namespace VsHost
             return 0;
         }
 
+        public int OutputString(string pszOutputString)
+        {
+            return OutputStringThreadSafe(pszOutputString);
+        }
+
         public int Activate()
         {
             Visible = true;

@@ -189,8 +189,9 @@ namespace VsHost
         /// The smart tags the parse put on the buffer (line markers), then the refactoring commands
         /// of the view's filter: extract method on the first statement of the last method (then the
         /// lines from that method on: the call, and the new method below),
-        /// renaming the class the caret is in (the user answers "TRound" in its dialog), and
-        /// document formatting; each prints the lines it changed.
+        /// renaming the class the caret is in (the user answers "TRound" in its dialog),
+        /// document formatting, and completing the class after the user declares a method "Check"
+        /// below the extracted one; each prints the lines it changed.
         /// </summary>
         public static void Commands(LanguageSession session)
         {
@@ -212,6 +213,11 @@ namespace VsHost
                 editor.View.SetCaretPos(editor.Buffer.Lines.FindLastIndex(l => l.Contains("method Area")), 12);
                 Command(session, editor, "rename class", 1539);
                 Command(session, editor, "format document", 265);
+                int declared = editor.Buffer.Lines.FindIndex(l => l.Trim() == "method ExtractedMethod;");
+                editor.View.SetCaretPos(declared, editor.Buffer.Lines[declared].Length);
+                editor.View.Type("\nmethod Check;");
+                session.Wait(editor);
+                Command(session, editor, "complete class", 257);
                 foreach (string dialog in user.Seen)
                     session.Out.WriteLine("user answered: " + dialog);
             }

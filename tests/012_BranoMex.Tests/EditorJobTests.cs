@@ -242,6 +242,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             output = host.Run("Customers.pas", "Commands");
             Assert.Contains("extract method: 0x0, 4 line(s) changed\n  +   private\n", output);
             Assert.Contains("method on: method TCustomer.Name: String; | begin | ExtractedMethod; | end; | method TCustomer.ExtractedMethod; | begin | result := 'Ann'; | end;", output);
+            // Complete class implements the new Check alone; the methods with both parts are not declared again.
+            Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TCustomer.Check;\n", output);
+
+            // Declare method from a call (BufferUtil.AddMethod): the undeclared call in a statement is declared in the class.
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.CaretAfterFirstBegin() + 1;
+            editor.View.Type("\n  Grow;");
+            host.Session.Wait(editor);
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].IndexOf("Grow") + 1);
+            new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy)).AddMethod();
+            Assert.Equal("    method Grow;", editor.Buffer.Lines[editor.Buffer.Lines.FindIndex(l => l.Contains("fName: String;")) + 1]);
         }
 
         /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it.</summary>

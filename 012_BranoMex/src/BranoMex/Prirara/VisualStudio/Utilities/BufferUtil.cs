@@ -1020,7 +1020,7 @@ public partial class BufferUtil : CodeEditorBase
 		foreach (ClassMemberNode implementation in implementations)
 		{
 			found = false;
-			name = implementation.Header.Name.FullName;
+			name = implementation.Header.Name.FullName.ToLower();
 			// A constructor or finalizer implementation not named "create" or "finalize" is
 			// compared by kind alone. Its name is swapped for a word that no declaration name can
 			// equal.
@@ -1052,7 +1052,7 @@ public partial class BufferUtil : CodeEditorBase
 						break;
 					}
 				}
-				else if ((header.Name.GetString(false).ToLower() == name
+				else if ((string.Concat(className, ".", header.Name.GetString(false).ToLower()) == name
 					|| (implementation.Header.Kind == MethodKind.Constructor && header.Kind == MethodKind.Constructor)
 					|| (implementation.Header.Kind == MethodKind.Finalizer && header.Kind == MethodKind.Finalizer))
 					&& header.Matches(implementation.Header, Resolver))
@@ -1992,7 +1992,7 @@ public partial class BufferUtil : CodeEditorBase
 					parameters = list.ToString();
 				}
 			}
-			if (!node.IsInside(NodeKind.Block, NodeKind.Statement, NodeKind.StatementList, NodeKind.Expression))
+			if (!node.IsInside(NodeKind.Block, NodeKind._Statement, NodeKind.StatementList, NodeKind.Expression))
 				return;
 			view.PushNavigation();
 			ClassMemberNode caller = node.EnclosingMember();
