@@ -72,14 +72,15 @@ public class TypeCompileTests
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
     }
 
-    // An interface's method is abstract, called virtually; its implementation takes the slot (virtual, final).
+    // An interface's method is abstract, called virtually (also as a statement); its implementation takes the slot (virtual, final),
+    // its parameters' types matched once the interface section's names are bound.
     [Fact]
     public void AClassMethodIsCalledThroughItsInterface()
     {
-        Assert.Equal("hello", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n  end;\n" +
-            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\n" +
-            "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
+        Assert.Equal("hello!", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n    method Say(s: String);\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n    method Say(s: String);\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\nmethod Polite.Say(s: String);\nbegin\n  System.Console.Write(s);\nend;\n" +
+            "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\n  g.Say('!');\nend;\nend."));
     }
 
     // A class method named through a value (a call, an array's element) runs the value first, then the method on the type.

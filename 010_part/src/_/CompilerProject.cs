@@ -1024,6 +1024,9 @@ namespace ᅂ {
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
+            // The member checks below compare signatures (overrides, implementations): the types
+            // the interface sections left as forward references are resolved first.
+            DeclarationParser.ResolveDeclaredTypes(scope);
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind == ڄ.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
@@ -1055,9 +1058,6 @@ namespace ᅂ {
                     continue;
                 MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
             }
-            // The member checks below compare signatures (overrides, implementations): the types
-            // the interface sections left as forward references are resolved first.
-            DeclarationParser.ResolveDeclaredTypes(scope);
             ڄ.MethodList members = new ڄ.MethodList();
             // a type's member signatures can register new array types, so the walk reads a copy
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {

@@ -338,7 +338,7 @@ namespace ᅂ
                                     node.Value = expression;
                                 }
                             }
-                            else if (ParseHelpers.TryBindDependencies(context, call.Method) && (!call.IsVirtual || !call.Method.IsAbstract))
+                            else if (ParseHelpers.TryBindDependencies(context, call.Method) && (call.IsVirtual || !call.Method.IsAbstract))
                             {
                                 node.Value = expression;
                             }
