@@ -60,7 +60,7 @@ public class TypeCompileTests
             "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
     }
 
-    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's; for each takes
+    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's, a field's array of String is bound; for each takes
     // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable; length(a) is System.Array's Length.
     [Fact]
     public void AnArrayParameterMatchesItsDeclarationAndForEachAndLengthReadIt()
@@ -70,6 +70,8 @@ public class TypeCompileTests
             "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
+        Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
 
     // An interface's method is abstract, called virtually (also as a statement); its implementation takes the slot (virtual, final),
