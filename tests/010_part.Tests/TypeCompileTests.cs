@@ -3,13 +3,14 @@ using Xunit;
 /// <summary>Issue 27, item 7: instance properties, a record's method, enums and sets, compiled from source and run.</summary>
 public class TypeCompileTests
 {
+    // A class constant read from another class is evaluated first (its type is its value's).
     [Fact]
     public void AnInstancePropertyOverAFieldIsReadAndWrittenFromAnotherClass()
     {
         Assert.Equal("12", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  Counter = public class\n  private\n    fCount: System.Int32;\n  public\n" +
+            "namespace Demo;\ninterface\ntype\n  Counter = public class\n  private\n    fCount: System.Int32;\n  public\n    const Start = 2;\n" +
             "    constructor;\n    property Count: System.Int32 read fCount write fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := 2;\n  c.Count := c.Count + 10;\n" +
+            "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := Counter.Start;\n  c.Count := c.Count + 10;\n" +
             "  System.Console.Write(c.Count);\nend;\nend."));
     }
 
