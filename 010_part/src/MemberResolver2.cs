@@ -199,6 +199,9 @@ internal static class MemberResolver2
             {
               eventDefinition = null;
             }
+            // a body can be bound before its type's members are: the event's storage and accessors are built when first used, as a property's
+            if (eventDefinition != null)
+              MemberBuilder.BuildEventAccessors(context.Host, context, (ClassSymbol)(type is GenericInstance ? ((GenericInstance)type).GenericType : type), eventDefinition);
 
             // Inside a type that can see the backing field, reading or raising the event goes
             // straight to that field instead of through the event accessors.
@@ -695,6 +698,8 @@ internal static class MemberResolver2
           {
             staticEvent = null;
           }
+          if (staticEvent != null)
+            MemberBuilder.BuildEventAccessors(context.Host, context, (ClassSymbol)(type is GenericInstance ? ((GenericInstance)type).GenericType : type), staticEvent);
 
           if (staticEvent != null && staticEvent.EventBody is NamedTypedNode && SymbolHelpers.IsAccessible(((NamedTypedNode)staticEvent.EventBody).Target.Visibility, relation))
           {

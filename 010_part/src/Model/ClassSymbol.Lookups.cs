@@ -144,6 +144,16 @@ namespace ڄ
             return FindProperty(true, name, ref isIndexed) || (ParentType != null && ParentType.HasStaticProperty(relation, name, ref isIndexed));
         }
 
+        public override bool HasEvent(TypeFindMethodsMask relation, string name)
+        {
+            return FindEvent(false, name) != null || (ParentType != null && ParentType.HasEvent(relation, name));
+        }
+
+        public override bool HasStaticEvent(TypeFindMethodsMask relation, string name)
+        {
+            return FindEvent(true, name) != null || (ParentType != null && ParentType.HasStaticEvent(relation, name));
+        }
+
         private bool FindProperty(bool isStatic, string name, ref bool isIndexed)
         {
             foreach (MemberDefinition member in DeclaredMembers)
@@ -363,7 +373,7 @@ namespace ڄ
 
         // A property's read accessor is its ReadMethod and its write accessor the ImplementedAccessor
         // (Add/Remove stand for read/write here); an event's are AddMethod (Add), SetMethod (Remove)
-        // and GetMethod (Raise).
+        // and GetMethod (Raise), a source event's its Getter, Adder and Setter.
         private void CollectAccessors(MemberKind kind, bool isStatic, string name, EventProcKind which, MethodList methods)
         {
             foreach (MemberDefinition member in DeclaredMembers)
@@ -378,11 +388,13 @@ namespace ڄ
                     if (property != null) AddAccessor(which == EventProcKind.Remove ? property.ImplementedAccessor : property.ReadMethod, methods);
                     continue;
                 }
+                // a source event's accessors as MemberBuilder.BuildEventAccessors makes them: Getter add_, Adder remove_, Setter raise_
+                Prirara.Compiler.EventDefinition source = owner as Prirara.Compiler.EventDefinition;
                 IEvent @event = owner as IEvent;
                 if (@event == null) continue;
-                if (which == EventProcKind.Unknown || which == EventProcKind.Add) AddAccessor(@event.AddMethod, methods);
-                if (which == EventProcKind.Unknown || which == EventProcKind.Remove) AddAccessor(@event.SetMethod, methods);
-                if (which == EventProcKind.Unknown || which == EventProcKind.Raise) AddAccessor(@event.GetMethod, methods);
+                if (which == EventProcKind.Unknown || which == EventProcKind.Add) AddAccessor(source != null ? source.Getter : @event.AddMethod, methods);
+                if (which == EventProcKind.Unknown || which == EventProcKind.Remove) AddAccessor(source != null ? source.Adder : @event.SetMethod, methods);
+                if (which == EventProcKind.Unknown || which == EventProcKind.Raise) AddAccessor(source != null ? source.Setter : @event.GetMethod, methods);
             }
         }
 

@@ -219,7 +219,7 @@ namespace Scanning
     private bool returnComments;
     private bool returnDirectives;
     private bool returnNewLines;
-    private bool allowExtensions;
+    private bool allowExtensions = true;
     private bool includeDirectives = true;
     private bool allowUnicode = true;
 

@@ -131,6 +131,17 @@ namespace ᅂ
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                 }
+                else if (call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove || call.Kind == CallKind.EventRaise)
+                {
+                    // += (-=, a raise) calls the event's add (remove, raise) accessor, built when first called, as a property's
+                    EventProcKind which = call.Kind == CallKind.EventAdd ? EventProcKind.Add : call.Kind == CallKind.EventRemove ? EventProcKind.Remove : EventProcKind.Raise;
+                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                        for (int i = 0; i < type.EventCount; i++)
+                            if (string.Equals(type.GetEvent(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
+                                MemberBuilder.BuildEventAccessors(project, scope, type, type.GetEvent(i));
+                    owner.GetEventProcs(relation, call.MethodName, which, candidates);
+                    owner.GetStaticEventProcs(relation, call.MethodName, which, candidates);
+                }
                 else
                 {
                     owner.GetMethods(relation, call.MethodName, candidates);

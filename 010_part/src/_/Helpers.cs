@@ -1136,7 +1136,7 @@ namespace ڄ
 				case AccessLevel.AssemblyAndProtected:
 					return ((relation & TypeFindMethodsMask.SameAssembly) != 0) && ((relation & TypeFindMethodsMask.Inherited) != 0);
 			}
-			return visibility == 0 && (relation & TypeFindMethodsMask.SameType) != 0;
+			return visibility == AccessLevel.Private && (relation & TypeFindMethodsMask.SameType) != 0;
 		}
 
 		#endregion
