@@ -523,6 +523,11 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 					}
 					return false;
 				}
+			case ValueKind.Self:
+				{
+					// a record's self is the record's address: its methods, constructors and property clauses (no scope) write its fields
+					return scope == null || scope.DeclaringType != null && scope.DeclaringType.IsValueType;
+				}
 			case ValueKind.Argument:
 				{
 					if (scope != null) {

@@ -14,13 +14,14 @@ public class TypeCompileTests
             "  System.Console.Write(c.Count);\nend;\nend."));
     }
 
+    // and writes them (its self is the record's address)
     [Fact]
     public void ARecordsMethodReadsItsFieldsThroughSelf()
     {
-        Assert.Equal("7", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n  end;\n" +
-            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\n" +
-            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  System.Console.Write(p.Sum);\nend;\nend."));
+        Assert.Equal("8", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n    method Grow;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\nmethod Point.Grow;\nbegin\n  X := X + 1;\nend;\n" +
+            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  System.Console.Write(p.Sum);\nend;\nend."));
     }
 
     [Fact]
