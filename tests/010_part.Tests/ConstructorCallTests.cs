@@ -19,6 +19,8 @@ public class ConstructorCallTests
     {
         Assert.Equal("Demo.Box", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
+        Assert.Equal("Demo.Box+Lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box.Lid().ToString);\nend;\nend."));
     }
 
     // inherited constructor(...) and inherited M run the parent's, on self (not self's own again, nor a new object).

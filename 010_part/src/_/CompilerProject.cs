@@ -2468,6 +2468,18 @@ namespace ᅂ {
             return ValidateSources();
         }
 
+        /// <summary>
+        /// A class that declares no constructor has the parameterless one (calling the inherited one)
+        /// before the bodies use it; so has each class nested in it (not among typesByName).
+        /// </summary>
+        private void AddImplicitConstructor(ڄ.TypeReference type) {
+            if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
+                ((ڄ.ClassSymbol)type).ᕼ(0);
+            foreach (ڄ.TypeReference nested in type.NestedTypes)
+                if (nested.Kind == ڄ.TypeKind.Regular)
+                    AddImplicitConstructor(nested);
+        }
+
         /// <summary>The rest of ValidateProject, behind RegisterAliasTypes' key check: the sources are resolved and bound.</summary>
         protected internal bool ValidateSources() {
             RaiseFinished();
@@ -2490,9 +2502,8 @@ namespace ᅂ {
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
-                // a class that declares no constructor has the parameterless one (calling the inherited one) before the bodies use it
-                else if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
-                    ((ڄ.ClassSymbol)type).ᕼ(0);
+                else
+                    AddImplicitConstructor(type);
             }
             ApplyAspects(true);
             for (int i = 0; i < SourceFiles.Count; i++) {
