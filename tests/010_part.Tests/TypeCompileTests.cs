@@ -77,14 +77,16 @@ public class TypeCompileTests
     }
 
     // An interface's method is abstract, called virtually (also as a statement); its implementation takes the slot (virtual, final),
-    // its parameters' types matched once the interface section's names are bound.
+    // its parameters' types matched once the interface section's names are bound; an interface's value is an Object; an abstract class's abstract method leaves a warning of two arguments.
     [Fact]
     public void AClassMethodIsCalledThroughItsInterface()
     {
         Assert.Equal("hello!", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n    method Say(s: String);\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n    method Say(s: String);\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\nmethod Polite.Say(s: String);\nbegin\n  System.Console.Write(s);\nend;\n" +
-            "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\n  g.Say('!');\nend;\nend."));
+            "class method Program.Main;\nvar g: IGreeter := new Polite;\n    o: Object;\nbegin\n  System.Console.Write(g.Hello);\n  o := g;\n  if o is IGreeter then g.Say('!');\nend;\nend."));
+        Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
+            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }
 
     // A class method named through a value (a call, an array's element) runs the value first, then the method on the type.

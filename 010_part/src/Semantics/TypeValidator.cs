@@ -215,7 +215,7 @@ namespace ᅂ
                     if (implemented)
                         continue;
                     if (type.IsAbstract)
-                        project.AddWarning(type, ElementType.EwNonAbstractClassDoesNotImplementMethod, interfaces[i].NameWithCase + "." + method.Name);
+                        project.AddWarning(type, ElementType.EwNonAbstractClassDoesNotImplementMethod, interfaces[i].NameWithCase + "." + method.Name + "|" + type.NameWithCase); // two arguments, as the message reads them
                     else
                     {
                         project.ReportError(type, OpCode.MethodNotImplemented, interfaces[i].NameWithCase + "." + method.Name);

@@ -743,8 +743,8 @@ namespace ڄ
                     && lCur.Kind == TypeKind.GenericParameter && lCur.HasIsReferenceConstraint && LeftClass.HasIsReferenceConstraint)
                     return true;
 
-                // Continue with the parent. Reaching a type without one means no match.
-                lCur = lCur.ParentType;
+                // Continue with the parent (an interface's is Object, which it converts to). Reaching a type without one means no match.
+                lCur = lCur.ParentType ?? (lCur.IsInterface && lCur.Resolver != null ? lCur.Resolver.FObjectTypeDef : null);
             }
             return false;
         }
