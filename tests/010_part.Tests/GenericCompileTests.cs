@@ -47,4 +47,15 @@ public class GenericCompileTests
             "implementation\nclass method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<Box, System.Int32>>;\n    b: Box;\nbegin\n  b := new Box;\n  b.fValue := 4;\n" +
             "  e := x -> x.fValue + new System.Exception(x.ToString).Message.Length;\n  System.Console.Write(e.Compile()(b));\nend;\nend.", typeof(System.Linq.Expressions.Expression).Assembly));
     }
+
+    // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),
+    // and a property read on an instance of it (Box<String>.Count) has its accessor built as on the class.
+    [Fact]
+    public void AGenericClassOfTheUnitUsesItsFieldsAndPropertiesOnItsInstance()
+    {
+        Assert.Equal("x1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  private\n    fValue: T;\n    fCount: Int32;\n  public\n" +
+            "    constructor(v: T);\n    method Get: T;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\n" +
+            "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString);\nend;\nend."));
+    }
 }

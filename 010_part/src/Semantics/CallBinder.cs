@@ -124,7 +124,7 @@ namespace ᅂ
                     // A property read (written) calls its read (write) accessor. A body can be bound
                     // before its types' members are, so a source property's accessors are built here
                     // when it is first called (MemberBuilder builds each once).
-                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                    for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
                         for (int i = 0; i < type.PropertyCount; i++)
                             if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
                                 MemberBuilder.ResolvePropertyAccessors(project, scope, type, type.GetProperty(i));
@@ -135,7 +135,7 @@ namespace ᅂ
                 {
                     // += (-=, a raise) calls the event's add (remove, raise) accessor, built when first called, as a property's
                     EventProcKind which = call.Kind == CallKind.EventAdd ? EventProcKind.Add : call.Kind == CallKind.EventRemove ? EventProcKind.Remove : EventProcKind.Raise;
-                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                    for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
                         for (int i = 0; i < type.EventCount; i++)
                             if (string.Equals(type.GetEvent(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
                                 MemberBuilder.BuildEventAccessors(project, scope, type, type.GetEvent(i));

@@ -38,9 +38,11 @@ namespace Ӕ
             return instance != null && instance.GenInstParamCount > 0 ? this.generator.Instantiate(instance, method) : this.generator.Emitter.GetMethodRef(method);
         }
 
+        /// <summary>A field of this type: on a generic instance, a reference whose parent is the instance.</summary>
         public IMemberReference ResolveMember(MemberDefinition member)
         {
-            return this.generator.Emitter.GetFieldRef(member);
+            GenericInstance instance = this.Symbol as GenericInstance;
+            return instance != null && instance.GenInstParamCount > 0 ? this.generator.Instantiate(instance, member) : this.generator.Emitter.GetFieldRef(member);
         }
 
         public int GetTypeCode()
@@ -586,6 +588,18 @@ namespace Ӕ
         {
             FieldSymbol field = member as FieldSymbol;
             MetaDataItem owner = this.ResolveType(member.DeclaringType, false) as MetaDataItem;
+            if (field == null || owner == null)
+            {
+                return null;
+            }
+            return new FieldReferenceHandle(owner.AddField(field.Name, this.ResolveType(field.FieldType, true)));
+        }
+
+        /// <summary>The field (of a generic type) on the instance, as a method is instantiated on it.</summary>
+        internal IMemberReference Instantiate(GenericInstance instance, MemberDefinition member)
+        {
+            FieldSymbol field = member as FieldSymbol;
+            MetaDataItem owner = this.ResolveType(instance, false) as MetaDataItem;
             if (field == null || owner == null)
             {
                 return null;

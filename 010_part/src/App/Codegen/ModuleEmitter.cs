@@ -93,13 +93,29 @@ namespace App.Codegen
         /// <summary>A method as a member of the given (generic instance) type; with no owner, the method itself.</summary>
         public IReference GetMethodRef(TypeReference owner, MethodSymbol method)
         {
+            owner = OwnInstance(owner ?? method.DeclaringType) ?? owner;
             return owner == null ? this.GetMethodRef(method) : this.GetTypeRef(owner).ResolveType(method);
         }
 
         /// <summary>A field as a member of the given (generic instance) type; with no owner, the field itself.</summary>
         public IMemberReference GetFieldRef(TypeReference owner, MemberDefinition field)
         {
+            owner = OwnInstance(owner ?? field.DeclaringType) ?? owner;
             return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
+        }
+
+        /// <summary>
+        /// A generic type named as itself (its own members used in its bodies) is its instance over its
+        /// own parameters (Stack`1&lt;!0&gt;::fItems); null for any other type.
+        /// </summary>
+        private TypeReference OwnInstance(TypeReference type)
+        {
+            if (type == null || type is GenericInstance || type.GenericParameterCount == 0)
+                return null;
+            TypeReference[] parameters = new TypeReference[type.GenericParameterCount];
+            for (int i = 0; i < parameters.Length; i++)
+                parameters[i] = type.GetGenericParameter(i);
+            return this.Project.InstantiateGeneric(type, parameters);
         }
 
         /// <summary>
