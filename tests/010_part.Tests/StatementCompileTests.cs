@@ -49,6 +49,9 @@ public class StatementCompileTests
     {
         Assert.Equal("07", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[2];\n  a[1] := 7;\n  System.Console.Write(a[0].ToString + a[1].ToString);\nend;\nend."));
+        // a record's element is stored in place (ldelema, stobj)
+        Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  P = public record\n  public\n    X: Int32;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
+            "class method Program.Main;\nvar a: array of P := new P[2];\n    p: P;\nbegin\n  p.X := 5;\n  a[1] := p;\n  System.Console.Write(a[1].X);\nend;\nend."));
     }
 
     // A loop's, with's or handler's variable is found by its key (ex, not only E).

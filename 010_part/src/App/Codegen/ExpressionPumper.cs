@@ -1162,6 +1162,13 @@ namespace App.Codegen
                             }
                         }
 
+                        // a record element (no stelem of its own) is stored in place: EmitStoreElement's stobj takes its address
+                        TypeReference element = count == 1 ? type.SubType : null;
+                        if (element != null && element.IsValueType && !element.IsEnum && !(element.TypeCode >= 1 && element.TypeCode <= 12 || element.TypeCode == 15 || element.TypeCode == 16))
+                        {
+                            context.Builder.ジ(context.Module.ա(element), true);
+                            context.AdjustStack(-1);
+                        }
                         return true;
                     }
             }
