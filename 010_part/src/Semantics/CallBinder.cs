@@ -95,6 +95,11 @@ namespace ᅂ
             if (call.Kind == CallKind.Constructor && call.Method == null && call.Arguments.Count == 1 && call.ResolvedType != null && call.ResolvedType.IsDelegate && call.Arguments[0].Value != null
                 && (call.Arguments[0].Value = AsMethodReference(call.Arguments[0].Value)).ValueKind == ValueKind.MethodAddress)
                 return CheckDelegateCreation(project, scope, call);
+            // a handler named (b.E += M, parsed in the handler's context) is a reference to the method, as new D(M) takes it
+            if ((scope.Kind == ContextKind.EventHandler || scope.Kind == ContextKind.StaticEventHandler) && AsMethodReference(call) != call)
+                return true;
+            if ((call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove) && call.Arguments.Count == 1 && call.Arguments[0].Value != null)
+                call.Arguments[0].Value = AsMethodReference(call.Arguments[0].Value);
             bool result = Check(project, scope, call.Self);
             for (int i = 0; i < call.Arguments.Count; i++)
                 result &= Check(project, scope, call.Arguments[i].Value);
@@ -141,6 +146,17 @@ namespace ᅂ
                                 MemberBuilder.BuildEventAccessors(project, scope, type, type.GetEvent(i));
                     owner.GetEventProcs(relation, call.MethodName, which, candidates);
                     owner.GetStaticEventProcs(relation, call.MethodName, which, candidates);
+                    if (candidates.Count == 1 && call.Arguments.Count == 1 && call.Arguments[0].Value != null && call.Arguments[0].Value.ValueKind == ValueKind.MethodAddress && candidates.GetItem(0).ParameterCount == 1)
+                    {
+                        CallNode creation = new CallNode();
+                        creation.Position.Assign(call.Arguments[0].Value.Position);
+                        creation.Kind = CallKind.Constructor;
+                        creation.ResolvedType = candidates.GetItem(0).GetParameter(0).Type;
+                        creation.Arguments.Add(call.Arguments[0].Value, null, ParameterMode.Value);
+                        if (!CheckDelegateCreation(project, scope, creation))
+                            return false;
+                        call.Arguments[0].Value = creation;
+                    }
                 }
                 else
                 {
