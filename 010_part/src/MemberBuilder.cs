@@ -1358,7 +1358,7 @@ internal static class MemberBuilder {
                         lDirectCall.Location.CopyFrom(lAssign.Location);
                         lDirectCall.SourceName = lPointer.ProcPtr.SourceName;
                         lDirectCall.UpperName = lPointer.ProcPtr.UpperName;
-                        lDirectCall.CallKind = CallKind.Direct;
+                        lDirectCall.CallKind = CallKind.Normal; // the binder dispatches a virtual accessor method (not an inherited one) on self
                         lDirectCall.IsInherited = lPointer.ProcPtr.IsInherited;
                         lDirectCall.Self = lPointer.ProcPtr.Self;
                         for (int i = 0; i < aProperty.Parameters.Count; i++) {
@@ -1454,7 +1454,7 @@ internal static class MemberBuilder {
                     lCall.Location.CopyFrom(lAssign.Location);
                     lCall.SourceName = lWriteRef.SourceName;
                     lCall.UpperName = lWriteRef.UpperName;
-                    lCall.CallKind = CallKind.Direct;
+                    lCall.CallKind = CallKind.Normal;
                     lCall.Self = lWriteRef.Self;
                     ArgumentLoad lLoad;
                     for (int i = 0; i < aProperty.Parameters.Count; i++) {

@@ -12,6 +12,11 @@ public class TypeCompileTests
             "    constructor;\n    property Count: System.Int32 read fCount write fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := Counter.Start;\n  c.Count := c.Count + 10;\n" +
             "  System.Console.Write(c.Count);\nend;\nend."));
+        // A class property is static (its IsStatic overrides the member's); a property read through a virtual, abstract method dispatches on self.
+        Assert.Equal("3cat", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Animal = public abstract class\n  public\n    class var fCount: Int32;\n    class property Count: Int32 read fCount write fCount;\n" +
+            "    property Name: String read GetName;\n    method GetName: String; virtual; abstract;\n  end;\n  Cat = public class(Animal)\n  public\n    method GetName: String; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Cat.GetName: String;\nbegin\n  result := 'cat';\nend;\n" +
+            "class method Program.Main;\nvar a: Animal := new Cat;\nbegin\n  Animal.Count := 3;\n  System.Console.Write(Animal.Count.ToString + a.Name);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)

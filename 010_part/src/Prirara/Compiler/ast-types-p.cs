@@ -115,7 +115,7 @@ namespace Prirara.Compiler
 		/// has.
 		/// </summary>
 		public ItemList Parameters { get { return ParametersValue; } }
-		public bool IsStatic { get { return IsStaticValue; } set { IsStaticValue = value; } }
+		public override bool IsStatic { get { return IsStaticValue; } set { IsStaticValue = value; } }
 		public bool IsVirtual { get { return IsVirtualValue; } set { IsVirtualValue = value; } }
 		public bool IsOverride { get { return IsOverrideValue; } set { IsOverrideValue = value; } }
 		public ExpressionNode Implements { get { return ImplementsValue; } set { ImplementsValue = value; } }
@@ -285,7 +285,7 @@ namespace Prirara.Compiler
 				}
 			}
 		}
-		public bool IsStatic { get { return IsStaticValue; } set { IsStaticValue = value; } }
+		public override bool IsStatic { get { return IsStaticValue; } set { IsStaticValue = value; } }
 		public TypeReference EventType { get { return EventTypeValue; } set { EventTypeValue = value; } }
 		public ElementBaseWithMembers EventBody { get { return EventBodyValue; } set { EventBodyValue = value; } }
 		public MethodFlags Attributes { get { return AttributesValue; } set { AttributesValue = value; } }
