@@ -275,9 +275,9 @@ internal static class MemberResolver2
           // The handler expression is parsed in an event handler context, static or instance
           // depending on the current method, and the caller's kind is restored afterwards.
           context.Kind = context.CurrentMethod.IsStatic ? ContextKind.StaticEventHandler : ContextKind.EventHandler;
-          // A method reference, delegate or address-of is resolved as a method group, so it can be
-          // converted to the event's delegate type.
-          if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate || context.Source.Tokenizer.Token == TokenKind.AddressOf)
+          // A method reference or delegate is resolved as a method group, so it can be converted to
+          // the event's delegate type; an address-of (@M) is the unary @'s method reference.
+          if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate)
             value = ResolutionRules.ResolveExpression(context, null, InferenceMode.MethodReference);
           else
             value = ExpressionParser.ParseFullExpression(context);
@@ -762,7 +762,7 @@ internal static class MemberResolver2
           call.Kind = CallKind.EventAdd;
         else
           call.Kind = CallKind.EventRemove;
-        if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate || context.Source.Tokenizer.Token == TokenKind.AddressOf)
+        if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate)
           value = ResolutionRules.ResolveExpression(context, null, InferenceMode.MethodReference);
         else
           value = ExpressionParser.ParseFullExpression(context);

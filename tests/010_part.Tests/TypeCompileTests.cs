@@ -132,13 +132,13 @@ public class TypeCompileTests
     }
 
     // An event is found on its class (HasEvent); += and -= are scanned as such and call its add_ and remove_ (built when first used);
-    // inside its class it is read and raised through its private storage field; a handler named (+= OnClick) is the method as the event's delegate.
+    // inside its class it is read and raised through its private storage field; a handler named (+= OnClick) or taken (-= @OnClick) is the method as the event's delegate.
     [Fact]
     public void AnEventIsAddedToRaisedAndRemovedFrom()
     {
         Assert.Equal("clicked;", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Notify = public delegate(msg: String);\n  Button = public class\n  public\n    event Clicked: Notify;\n    method Click;\n  end;\n" +
             "  Program = public class\n  public\n    class method OnClick(msg: String);\n    class method Main;\n  end;\nimplementation\nmethod Button.Click;\nbegin\n  if assigned(Clicked) then\n    Clicked('clicked');\nend;\n" +
             "class method Program.OnClick(msg: String);\nbegin\n  System.Console.Write(msg + ';');\nend;\nclass method Program.Main;\nvar b: Button := new Button;\nbegin\n" +
-            "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= new Notify(OnClick);\n  b.Click;\nend;\nend."));
+            "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= @OnClick;\n  b.Click;\nend;\nend."));
     }
 }
