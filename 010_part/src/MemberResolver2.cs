@@ -199,6 +199,9 @@ internal static class MemberResolver2
             {
               eventDefinition = null;
             }
+            // a body can be bound before its type's members are: the event's storage and accessors are built when first used, as a property's
+            if (eventDefinition != null)
+              MemberBuilder.BuildEventAccessors(context.Host, context, (ClassSymbol)(type is GenericInstance ? ((GenericInstance)type).GenericType : type), eventDefinition);
 
             // Inside a type that can see the backing field, reading or raising the event goes
             // straight to that field instead of through the event accessors.
@@ -272,9 +275,9 @@ internal static class MemberResolver2
           // The handler expression is parsed in an event handler context, static or instance
           // depending on the current method, and the caller's kind is restored afterwards.
           context.Kind = context.CurrentMethod.IsStatic ? ContextKind.StaticEventHandler : ContextKind.EventHandler;
-          // A method reference, delegate or address-of is resolved as a method group, so it can be
-          // converted to the event's delegate type.
-          if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate || context.Source.Tokenizer.Token == TokenKind.AddressOf)
+          // A method reference or delegate is resolved as a method group, so it can be converted to
+          // the event's delegate type; an address-of (@M) is the unary @'s method reference.
+          if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate)
             value = ResolutionRules.ResolveExpression(context, null, InferenceMode.MethodReference);
           else
             value = ExpressionParser.ParseFullExpression(context);
@@ -636,6 +639,9 @@ internal static class MemberResolver2
         ConstantSymbol constantSymbol = type.GetConst(relation, upperName);
         if (context.Host.ShowWarnings)
           context.Host.CheckFileNameCase(context.Source, name, constantSymbol);
+        // a constant still holding its value as written is evaluated before it is read, as the expression binder's lookup does
+        if (constantSymbol is EntryView && ((EntryView)constantSymbol).Attributes != null)
+          MemberBuilder.ResolveVariableType(context.Host, null, type as ClassSymbol, (EntryView)constantSymbol, null);
         TypeSymbol constantType = constantSymbol.Type;
         // A wrapper modifier is removed, so the constant's value is typed by the type it wraps.
         if (constantType is ModifiedType && ((ModifiedType)constantType).IsWrapper)
@@ -692,6 +698,8 @@ internal static class MemberResolver2
           {
             staticEvent = null;
           }
+          if (staticEvent != null)
+            MemberBuilder.BuildEventAccessors(context.Host, context, (ClassSymbol)(type is GenericInstance ? ((GenericInstance)type).GenericType : type), staticEvent);
 
           if (staticEvent != null && staticEvent.EventBody is NamedTypedNode && SymbolHelpers.IsAccessible(((NamedTypedNode)staticEvent.EventBody).Target.Visibility, relation))
           {
@@ -754,7 +762,7 @@ internal static class MemberResolver2
           call.Kind = CallKind.EventAdd;
         else
           call.Kind = CallKind.EventRemove;
-        if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate || context.Source.Tokenizer.Token == TokenKind.AddressOf)
+        if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate)
           value = ResolutionRules.ResolveExpression(context, null, InferenceMode.MethodReference);
         else
           value = ExpressionParser.ParseFullExpression(context);

@@ -3,23 +3,30 @@ using Xunit;
 /// <summary>Issue 27, item 7: instance properties, a record's method, enums and sets, compiled from source and run.</summary>
 public class TypeCompileTests
 {
+    // A class constant read from another class is evaluated first (its type is its value's).
     [Fact]
     public void AnInstancePropertyOverAFieldIsReadAndWrittenFromAnotherClass()
     {
         Assert.Equal("12", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  Counter = public class\n  private\n    fCount: System.Int32;\n  public\n" +
+            "namespace Demo;\ninterface\ntype\n  Counter = public class\n  private\n    fCount: System.Int32;\n  public\n    const Start = 2;\n" +
             "    constructor;\n    property Count: System.Int32 read fCount write fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := 2;\n  c.Count := c.Count + 10;\n" +
+            "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := Counter.Start;\n  c.Count := c.Count + 10;\n" +
             "  System.Console.Write(c.Count);\nend;\nend."));
+        // A class property is static (its IsStatic overrides the member's); a property read through a virtual, abstract method dispatches on self.
+        Assert.Equal("3cat", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Animal = public abstract class\n  public\n    class var fCount: Int32;\n    class property Count: Int32 read fCount write fCount;\n" +
+            "    property Name: String read GetName;\n    method GetName: String; virtual; abstract;\n  end;\n  Cat = public class(Animal)\n  public\n    method GetName: String; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Cat.GetName: String;\nbegin\n  result := 'cat';\nend;\n" +
+            "class method Program.Main;\nvar a: Animal := new Cat;\nbegin\n  Animal.Count := 3;\n  System.Console.Write(Animal.Count.ToString + a.Name);\nend;\nend."));
     }
 
+    // and writes them (its self is the record's address)
     [Fact]
     public void ARecordsMethodReadsItsFieldsThroughSelf()
     {
-        Assert.Equal("7", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n  end;\n" +
-            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\n" +
-            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  System.Console.Write(p.Sum);\nend;\nend."));
+        Assert.Equal("8", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n    method Grow;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\nmethod Point.Grow;\nbegin\n  X := X + 1;\nend;\n" +
+            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  System.Console.Write(p.Sum);\nend;\nend."));
     }
 
     [Fact]
@@ -60,7 +67,7 @@ public class TypeCompileTests
             "  e := l.GetEnumerator;\n  while e.MoveNext do\n    System.Console.Write(e.Current);\nend;\nend."));
     }
 
-    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's; for each takes
+    // The declaration's array of Int32 (its element a forward name until bound) matches the implementation's, a field's array of String is bound; for each takes
     // the array's GetEnumerator from System.Array, and each item, an object, is unboxed into the Int32 variable; length(a) is System.Array's Length.
     [Fact]
     public void AnArrayParameterMatchesItsDeclarationAndForEachAndLengthReadIt()
@@ -70,16 +77,21 @@ public class TypeCompileTests
             "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
+        Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
 
-    // An interface's method is abstract, called virtually; its implementation takes the slot (virtual, final).
+    // An interface's method is abstract, called virtually (also as a statement); its implementation takes the slot (virtual, final),
+    // its parameters' types matched once the interface section's names are bound; an interface's value is an Object; an abstract class's abstract method leaves a warning of two arguments.
     [Fact]
     public void AClassMethodIsCalledThroughItsInterface()
     {
-        Assert.Equal("hello", ConstructorCallTests.Run(
-            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n  end;\n" +
-            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\n" +
-            "class method Program.Main;\nvar g: IGreeter := new Polite;\nbegin\n  System.Console.Write(g.Hello);\nend;\nend."));
+        Assert.Equal("hello!", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n    method Say(s: String);\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n    method Say(s: String);\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\nmethod Polite.Say(s: String);\nbegin\n  System.Console.Write(s);\nend;\n" +
+            "class method Program.Main;\nvar g: IGreeter := new Polite;\n    o: Object;\nbegin\n  System.Console.Write(g.Hello);\n  o := g;\n  if o is IGreeter then g.Say('!');\nend;\nend."));
+        Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
+            "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }
 
     // A class method named through a value (a call, an array's element) runs the value first, then the method on the type.
@@ -117,5 +129,16 @@ public class TypeCompileTests
         Assert.Equal("Ann", ConstructorCallTests.Run(head +
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+    }
+
+    // An event is found on its class (HasEvent); += and -= are scanned as such and call its add_ and remove_ (built when first used);
+    // inside its class it is read and raised through its private storage field; a handler named (+= OnClick) or taken (-= @OnClick) is the method as the event's delegate.
+    [Fact]
+    public void AnEventIsAddedToRaisedAndRemovedFrom()
+    {
+        Assert.Equal("clicked;", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Notify = public delegate(msg: String);\n  Button = public class\n  public\n    event Clicked: Notify;\n    method Click;\n  end;\n" +
+            "  Program = public class\n  public\n    class method OnClick(msg: String);\n    class method Main;\n  end;\nimplementation\nmethod Button.Click;\nbegin\n  if assigned(Clicked) then\n    Clicked('clicked');\nend;\n" +
+            "class method Program.OnClick(msg: String);\nbegin\n  System.Console.Write(msg + ';');\nend;\nclass method Program.Main;\nvar b: Button := new Button;\nbegin\n" +
+            "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= @OnClick;\n  b.Click;\nend;\nend."));
     }
 }

@@ -95,6 +95,11 @@ namespace ᅂ
             if (call.Kind == CallKind.Constructor && call.Method == null && call.Arguments.Count == 1 && call.ResolvedType != null && call.ResolvedType.IsDelegate && call.Arguments[0].Value != null
                 && (call.Arguments[0].Value = AsMethodReference(call.Arguments[0].Value)).ValueKind == ValueKind.MethodAddress)
                 return CheckDelegateCreation(project, scope, call);
+            // a handler named (b.E += M, parsed in the handler's context) is a reference to the method, as new D(M) takes it
+            if ((scope.Kind == ContextKind.EventHandler || scope.Kind == ContextKind.StaticEventHandler) && AsMethodReference(call) != call)
+                return true;
+            if ((call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove) && call.Arguments.Count == 1 && call.Arguments[0].Value != null)
+                call.Arguments[0].Value = AsMethodReference(call.Arguments[0].Value);
             bool result = Check(project, scope, call.Self);
             for (int i = 0; i < call.Arguments.Count; i++)
                 result &= Check(project, scope, call.Arguments[i].Value);
@@ -124,12 +129,34 @@ namespace ᅂ
                     // A property read (written) calls its read (write) accessor. A body can be bound
                     // before its types' members are, so a source property's accessors are built here
                     // when it is first called (MemberBuilder builds each once).
-                    for (ClassSymbol type = owner as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                    for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
                         for (int i = 0; i < type.PropertyCount; i++)
                             if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
                                 MemberBuilder.ResolvePropertyAccessors(project, scope, type, type.GetProperty(i));
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
+                }
+                else if (call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove || call.Kind == CallKind.EventRaise)
+                {
+                    // += (-=, a raise) calls the event's add (remove, raise) accessor, built when first called, as a property's
+                    EventProcKind which = call.Kind == CallKind.EventAdd ? EventProcKind.Add : call.Kind == CallKind.EventRemove ? EventProcKind.Remove : EventProcKind.Raise;
+                    for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                        for (int i = 0; i < type.EventCount; i++)
+                            if (string.Equals(type.GetEvent(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
+                                MemberBuilder.BuildEventAccessors(project, scope, type, type.GetEvent(i));
+                    owner.GetEventProcs(relation, call.MethodName, which, candidates);
+                    owner.GetStaticEventProcs(relation, call.MethodName, which, candidates);
+                    if (candidates.Count == 1 && call.Arguments.Count == 1 && call.Arguments[0].Value != null && call.Arguments[0].Value.ValueKind == ValueKind.MethodAddress && candidates.GetItem(0).ParameterCount == 1)
+                    {
+                        CallNode creation = new CallNode();
+                        creation.Position.Assign(call.Arguments[0].Value.Position);
+                        creation.Kind = CallKind.Constructor;
+                        creation.ResolvedType = candidates.GetItem(0).GetParameter(0).Type;
+                        creation.Arguments.Add(call.Arguments[0].Value, null, ParameterMode.Value);
+                        if (!CheckDelegateCreation(project, scope, creation))
+                            return false;
+                        call.Arguments[0].Value = creation;
+                    }
                 }
                 else
                 {

@@ -1024,6 +1024,9 @@ namespace ᅂ {
                     TypesToEmit.Add(type);
             }
             DeferredTypes.Clear();
+            // The member checks below compare signatures (overrides, implementations): the types
+            // the interface sections left as forward references are resolved first.
+            DeclarationParser.ResolveDeclaredTypes(scope);
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind == ڄ.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
@@ -1055,9 +1058,6 @@ namespace ᅂ {
                     continue;
                 MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
             }
-            // The member checks below compare signatures (overrides, implementations): the types
-            // the interface sections left as forward references are resolved first.
-            DeclarationParser.ResolveDeclaredTypes(scope);
             ڄ.MethodList members = new ڄ.MethodList();
             // a type's member signatures can register new array types, so the walk reads a copy
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
@@ -2468,6 +2468,18 @@ namespace ᅂ {
             return ValidateSources();
         }
 
+        /// <summary>
+        /// A class that declares no constructor has the parameterless one (calling the inherited one)
+        /// before the bodies use it; so has each class nested in it (not among typesByName).
+        /// </summary>
+        private void AddImplicitConstructor(ڄ.TypeReference type) {
+            if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
+                ((ڄ.ClassSymbol)type).ᕼ(0);
+            foreach (ڄ.TypeReference nested in type.NestedTypes)
+                if (nested.Kind == ڄ.TypeKind.Regular)
+                    AddImplicitConstructor(nested);
+        }
+
         /// <summary>The rest of ValidateProject, behind RegisterAliasTypes' key check: the sources are resolved and bound.</summary>
         protected internal bool ValidateSources() {
             RaiseFinished();
@@ -2490,9 +2502,8 @@ namespace ᅂ {
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
-                // a class that declares no constructor has the parameterless one (calling the inherited one) before the bodies use it
-                else if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
-                    ((ڄ.ClassSymbol)type).ᕼ(0);
+                else
+                    AddImplicitConstructor(type);
             }
             ApplyAspects(true);
             for (int i = 0; i < SourceFiles.Count; i++) {
