@@ -1975,6 +1975,12 @@ internal static class DeclarationParser
             for (int i = 0; i < declared.MethodCount; i++)
             {
                 ResolveDeclaredSignature(context, declared.GetMethod(i));
+                // A declared operator takes its CLR name (op_Addition) once, by which its
+                // implementation (ParseMethodDeclaration maps the written name the same way) is matched.
+                if (declared.GetMethod(i).MethodKind == MethodKind2.Operator && !declared.GetMethod(i).IsSpecialName && !MemberBuilder.ResolveOperatorBody(context.Host, ScopeContext.Resolve(context.Host, declared, declared.GetMethod(i)), declared, declared.GetMethod(i)))
+                {
+                    context.Host.HasFatalError = true;
+                }
                 // An iterator's declaration becomes its enumerator's MoveNext, which its body goes
                 // onto (Implementation), and a new method with its signature builds the enumerator.
                 if (declared.GetMethod(i).ClosureClass != null)

@@ -27,6 +27,12 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n    method Grow;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\nmethod Point.Grow;\nbegin\n  X := X + 1;\nend;\n" +
             "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  System.Console.Write(p.Sum);\nend;\nend."));
+        // A class operator declared as Add and Equal is implemented and used as + and =.
+        Assert.Equal("5True", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Money = public record\n  public\n    Cents: Int32;\n    class operator Add(a, b: Money): Money;\n    class operator Equal(a, b: Money): Boolean;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass operator Money.Add(a, b: Money): Money;\nbegin\n  result.Cents := a.Cents + b.Cents;\nend;\n" +
+            "class operator Money.Equal(a, b: Money): Boolean;\nbegin\n  result := a.Cents = b.Cents;\nend;\n" +
+            "class method Program.Main;\nvar m1, m2, m3: Money;\nbegin\n  m1.Cents := 2;\n  m2.Cents := 3;\n  m3 := m1 + m2;\n  m1.Cents := 5;\n  System.Console.Write(m3.Cents.ToString + (m3 = m1).ToString);\nend;\nend."));
     }
 
     [Fact]

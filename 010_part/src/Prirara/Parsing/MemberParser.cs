@@ -419,8 +419,10 @@ namespace ᅂ
                     ParseHelpers.SkipToMemberBoundary(context);
                     return null;
                 }
-                names[0] = context.Unit.Tokenizer.TokenText;
-                names[1] = context.Unit.Tokenizer.TokenUpper;
+                // An operator is named op_ and its word (op_Add): MemberBuilder.ResolveOperatorBody
+                // reads the word past those three characters and gives it its CLR name (op_Addition).
+                names[0] = (methodKind == MethodKind2.Operator ? "op_" : "") + context.Unit.Tokenizer.TokenText;
+                names[1] = (methodKind == MethodKind2.Operator ? "OP_" : "") + context.Unit.Tokenizer.TokenUpper;
                 context.Unit.Tokenizer.Next();
             }
             ClassContainer typeParameters = null;
