@@ -1138,6 +1138,10 @@ internal static class ResolutionRules {
                     if (scope.Host.ShowWarnings) {
                         scope.Host.CheckFileNameCase(scope.Session, scope.Session.Lexer.Text, entry);
                     }
+                    // A constant still holding its value as written is evaluated first, as a type's is.
+                    if (entry.Attributes != null) {
+                        MemberBuilder.ResolveVariableType(scope.Host, scope, method.DeclaringClass, entry, method);
+                    }
                     // Array-literal constants are accessed through their backing field. Other
                     // constants are copied into a fresh constant value.
                     if (entry.Attributes != null && entry.Attributes.ValueKind == ValueKind.InlineArray) {

@@ -636,6 +636,9 @@ internal static class MemberResolver2
         ConstantSymbol constantSymbol = type.GetConst(relation, upperName);
         if (context.Host.ShowWarnings)
           context.Host.CheckFileNameCase(context.Source, name, constantSymbol);
+        // A constant still holding its value as written is evaluated first, as a qualified name's is.
+        if (constantSymbol is EntryView && ((EntryView)constantSymbol).Attributes != null)
+          MemberBuilder.ResolveVariableType(context.Host, null, constantSymbol.DeclaringType as ClassSymbol, (EntryView)constantSymbol, null);
         TypeSymbol constantType = constantSymbol.Type;
         // A wrapper modifier is removed, so the constant's value is typed by the type it wraps.
         if (constantType is ModifiedType && ((ModifiedType)constantType).IsWrapper)

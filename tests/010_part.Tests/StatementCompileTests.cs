@@ -96,4 +96,12 @@ public class StatementCompileTests
             "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (-1 <= x < 6).ToString);\n" +
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
     }
+
+    // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).
+    [Fact]
+    public void AConstantOfAMethodATypeOrTheUnitHasItsValue()
+    {
+        Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
+    }
 }
