@@ -12,6 +12,8 @@ public class StatementCompileTests
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for i := 0 to 6 do\n    case i of\n" +
             "      0: System.Console.Write('zero ');\n      1..3: System.Console.Write('few ');\n      4, 5: System.Console.Write('some ');\n" +
             "    else\n      System.Console.Write('many ');\n    end;\nend;\nend."));
+        // A String selector against a one-letter label (a Char, made a String where it is compared).
+        Assert.Equal("b", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  case 'b' + '' of\n    'a', 'ab': System.Console.Write('a');\n    'b': System.Console.Write('b');\n  end;\nend;\nend."));
     }
 
     [Fact]

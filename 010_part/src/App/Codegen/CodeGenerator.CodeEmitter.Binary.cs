@@ -185,8 +185,12 @@ namespace App.Codegen
                 self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
             }
 
+            // The Char made a String is compared as one.
             if ((lefttemp != null) && (righttemp != null) && (lefttemp.TypeCode == 2) && (righttemp.TypeCode == 13))
+            {
                 self.Builder.Emit(StackOp.ConvertToString);
+                lefttemp = righttemp;
+            }
 
             // Runtime widening of the left operand to the right's wider numeric kind. It uses the
             // same shift and pointer exclusions as the constant widening above.
@@ -231,6 +235,7 @@ namespace App.Codegen
                 else if ((lefttemp != null) && (righttemp != null) && (righttemp.TypeCode == 2) && (lefttemp.TypeCode == 13))
                 {
                     self.Builder.Emit(StackOp.ConvertToString);
+                    righttemp = lefttemp;
                 }
                 else if ((lefttemp != null) && lefttemp.IsUnmanagedPtr)
                 {
