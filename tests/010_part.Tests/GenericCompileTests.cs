@@ -30,6 +30,9 @@ public class GenericCompileTests
         Assert.Equal("-1", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(System.Collections.Generic.Comparer<System.Int32>.Default.Compare(1, 2));\nend;\nend."));
+        // n := 5 is Nullable<Int32>'s op_Implicit, which the emitter's conversion names through its owner (CallNode.InstanceType).
+        Assert.Equal("6", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar n: nullable Int32;\nbegin\n  n := 5;\n  System.Console.Write(n + 1);\nend;\nend."));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.

@@ -13,8 +13,8 @@ namespace ڄ
         /// <summary>The receiver of the call (the same as Self).</summary>
         public ExpressionNode Target { get { return Self; } set { Self = value; } }
 
-        /// <summary>The type a constructor call creates (the same as InstantiatedType).</summary>
-        public TypeReference InstanceType { get { return InstantiatedType; } set { InstantiatedType = value; } }
+        /// <summary>The type whose method is called, a constructor's the type it creates (the same as OwnerType).</summary>
+        public TypeReference InstanceType { get { return OwnerType; } set { OwnerType = value; } }
 
         /// <summary>The name called while Method is not resolved (the same as MemberName).</summary>
         public string MethodName { get { return MemberName; } set { MemberName = value; } }
