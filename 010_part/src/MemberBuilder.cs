@@ -114,7 +114,7 @@ internal static class MemberBuilder {
     }
 
     internal static bool IsUntypedValueNode(TypeReference aType) {
-        return aType != null && aType.Kind == TypeKind.Array && !(aType is BoundedArray) && ((ArrayType)aType).Constructor.ParameterCount == 0;
+        return aType != null && aType.Kind == TypeKind.StaticArray && !(aType is BoundedArray) && ((ArrayType)aType).Constructor.ParameterCount == 0;
     }
 
     internal static bool CaptureOuterVariables(CompilerProject aProject, ClassSymbol aType, MethodDefinition aMethod) {

@@ -51,6 +51,8 @@ public class StatementCompileTests
     {
         Assert.Equal("07", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[2];\n  a[1] := 7;\n  System.Console.Write(a[0].ToString + a[1].ToString);\nend;\nend."));
+        // A local of an array type with bounds is created as the body begins (MemberBuilder.CaptureOuterVariables).
+        Assert.Equal("z3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar c: array[1..3] of String;\nbegin\n  c[3] := 'z';\n  System.Console.Write(c[3] + length(c).ToString);\nend;\nend."));
     }
 
     // A loop's, with's or handler's variable is found by its key (ex, not only E).
