@@ -108,4 +108,13 @@ public class StatementCompileTests
         Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
     }
+
+    // A var or out parameter is stored through its address (PrepareNode); one of a generic instance's method is by reference (Dictionary<K, V>.TryGetValue).
+    [Fact]
+    public void AVarOrOutParameterIsStoredThroughItsAddress()
+    {
+        Assert.Equal("8 2 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Twice(x: Integer; out y: Integer; var z: Integer);\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Twice(x: Integer; out y: Integer; var z: Integer);\nbegin\n  y := x * 2;\n  z := z + 1;\nend;\nclass method Program.Main;\nvar n, z: Integer;\n    d: System.Collections.Generic.Dictionary<String, Integer>;\nbegin\n  z := 1;\n  Twice(4, out n, var z);\n  System.Console.Write(n.ToString + ' ' + z.ToString);\n" +
+            "  d := new System.Collections.Generic.Dictionary<String, Integer>;\n  d.Add('a', 1);\n  d.TryGetValue('a', out z);\n  System.Console.Write(' ' + z.ToString);\nend;\nend."));
+    }
 }

@@ -607,6 +607,10 @@ namespace Ӕ
             for (int i = 0; i < parameters.Length; i++)
             {
                 parameters[i] = this.ResolveType(onInstance.GetParameter(i).Type, true);
+                if (onInstance.GetParameter(i).Modifier == ParameterMode.Var || onInstance.GetParameter(i).Modifier == ParameterMode.Out)
+                {
+                    parameters[i] = new ByRefSignature(parameters[i]);
+                }
             }
             return new MethodSignatureHandle(this, owner.AddMethod(onInstance.IsConstructor ? ".ctor" : onInstance.Name, returnType, parameters, !onInstance.IsStatic));
         }

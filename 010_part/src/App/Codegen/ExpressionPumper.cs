@@ -1093,6 +1093,11 @@ namespace App.Codegen
             TypeReference type;
             switch (node.ValueKind)
             {
+                case ValueKind.ᘇ:
+                    // A var or out parameter is stored through the address it holds (EmitNode's set
+                    // path), pushed as its address is read.
+                    return context.Scope.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
+
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
                         type = context.Resolver.GetArgumentType(context.Scope, member.jtr);
