@@ -1018,7 +1018,7 @@ namespace ᅂ
           return null;
         }
         type = context.Host.GetArgumentType(context.CurrentMember, amount);
-        if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode))
+        if (type == null || !ڄ.Helpers.IsIntegerKind(type.TypeCode))
         {
           context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
           return null;
@@ -1050,7 +1050,7 @@ namespace ᅂ
       {
         type = type.GetGenInstParam(0);
       }
-      if (type == null || !ڄ.Helpers.IsIntegerKindCode(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
+      if (type == null || !ڄ.Helpers.IsIntegerKind(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
       {
         context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
         return null;
