@@ -21,7 +21,8 @@ public class StatementCompileTests
     {
         Assert.Equal("3", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar x: System.Int32;\nbegin\n  x := 0;\n  repeat\n    x := x + 1;\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
-        // inc and dec take an Int32 (any integer kind) and an Int32 step.
+        // inc and dec take an Int32 (any integer kind) and an Int32 step; so does a for loop's step that is not a constant.
+        Assert.Equal("0369", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i, k: Int32;\nbegin\n  k := 3;\n  for i := 0 to 10 step k do\n    System.Console.Write(i);\nend;\nend."));
         Assert.Equal("3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar x: Int32;\nbegin\n  x := 0;\n  repeat\n    inc(x, 2);\n    dec(x);\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
     }
 

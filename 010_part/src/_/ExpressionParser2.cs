@@ -2207,7 +2207,7 @@ namespace ᅂ
                         TypeReference stepType = context.Host.GetArgumentType(context.Member, step);
                         if (!context.Source.SuppressErrors)
                         {
-                            if (stepType == null || !Helpers.IsIntegerKindCode(stepType.TypeCode))
+                            if (stepType == null || !Helpers.IsIntegerKind(stepType.TypeCode))
                             {
                                 context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
                                 context.Host.HasErrors = true;
