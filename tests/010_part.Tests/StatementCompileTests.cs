@@ -91,6 +91,8 @@ public class StatementCompileTests
     {
         Assert.Equal("abb", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
+        // ord and chr make a conversion node (Convert), emitted as a cast.
+        Assert.Equal("65B", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write(ord('A').ToString + chr(66));\nend;\nend."));
     }
 
     // A literal with a fraction is a Double (the scanner's RealLiteral); / on two integers divides them as integers.

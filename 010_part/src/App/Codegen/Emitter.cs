@@ -147,6 +147,7 @@ namespace App.Codegen
                     break;
                 case OperatorKind.ExplicitCast:
                 case OperatorKind.Cast:
+                case OperatorKind.Convert:
                     // Identity casts and reference-to-reference casts where the types are
                     // compatible emit nothing.
                     if (OverloadResolver.SameType(resultType, lValType, false)
