@@ -29,6 +29,10 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
+        // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
+        Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  for c := Color.Red to Color.Green do\n    System.Console.Write(c.ToString + Integer(c).ToString + ' ');\nend;\nend."));
     }
 
     [Fact]

@@ -190,7 +190,7 @@ namespace ᅂ
             if (source == null || target == null)
                 return true;
             if (project.IsCompatibleWith(target, source) || project.IsCompatibleWith(source, target) || project.HasCompatibleConversion(source, target, true)
-                || source.IsInterface || target.IsInterface || Helpers.IsIntegerKind(source.TypeCode) && Helpers.IsIntegerKind(target.TypeCode))
+                || source.IsInterface || target.IsInterface || (Helpers.IsOrdinalCode(source.TypeCode) || source.TypeCode == 203) && (Helpers.IsOrdinalCode(target.TypeCode) || target.TypeCode == 203))
                 return true;
             project.ReportError(expression, OpCode.GenTypeMismatch, Helpers.GetDisplayTypeName(source) + "|" + Helpers.GetDisplayTypeName(target));
             return false;

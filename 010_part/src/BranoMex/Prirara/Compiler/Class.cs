@@ -498,14 +498,14 @@ namespace ڄ
         }
 
         /// <summary>
-        /// Only a type whose Index is 203 reports a SubType, the context's FInt32TypeDef. Every
-        /// other type gives null unless overridden.
+        /// Only a type whose code (TypeCode, the first commit's Index) is 203, an enum, reports a
+        /// SubType, the context's FInt32TypeDef. Every other type gives null unless overridden.
         /// </summary>
         public virtual TypeReference SubType
         {
             get
             {
-                if (this.Index == 203)
+                if (this.TypeCode == 203)
                     return this.fModuleContext.FInt32TypeDef;
                 return null;
             }
