@@ -11,6 +11,11 @@ public class TypeCompileTests
             "    constructor;\n    property Count: System.Int32 read fCount write fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nconstructor Counter;\nbegin\nend;\nclass method Program.Main;\nvar c: Counter;\nbegin\n  c := new Counter;\n  c.Count := 2;\n  c.Count := c.Count + 10;\n" +
             "  System.Console.Write(c.Count);\nend;\nend."));
+        // x[i] reads a class's default indexed property, declared before the class's properties are built.
+        Assert.Equal("b", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(new Bag()[1]);\nend;\nend."));
     }
 
     [Fact]

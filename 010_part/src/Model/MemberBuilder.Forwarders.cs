@@ -56,6 +56,9 @@ namespace ڄ
 
         public override string GetDefaultPropertyName()
         {
+            // a body can be bound before MemberBuilder goes through the class's properties: the first declared default
+            for (int i = 0; defaultPropertyName == null && i < PropertyCount; i++)
+                if (GetProperty(i).IsVirtual) return GetProperty(i).SourceName;
             return defaultPropertyName;
         }
 
