@@ -21,6 +21,10 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
             "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
             "  l[1] := l[1] + 1;\n  System.Console.Write(l[1]);\nend;\nend."));
+        // Named, an imported indexed property takes its index in brackets (String.Chars[i], List<T>.Item[i]).
+        Assert.Equal("e4", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.Generic.List<System.Int32>;\n    t: String;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  t := 'hello';\n  System.Console.Write(t.Chars[1].ToString + l.Item[0].ToString);\nend;\nend."));
     }
 
     // Default's type is Comparer<Int32>, and the abstract Compare is dispatched on it.

@@ -153,7 +153,8 @@ namespace ڄ
                     || !string.Equals(property.Name, name, StringComparison.OrdinalIgnoreCase))
                     continue;
                 Prirara.Compiler.PropertyDefinition definition = property as Prirara.Compiler.PropertyDefinition;
-                isIndexed = definition != null && definition.Parameters.Count > 0;
+                // an imported property (MetadataProperty) counts its accessor's index parameters
+                isIndexed = definition != null ? definition.Parameters.Count > 0 : property is IParameterizedMember && ((IParameterizedMember)property).ParameterCount > 0;
                 return true;
             }
             return false;
