@@ -32,6 +32,9 @@ public class StatementCompileTests
         Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  try\n    raise new System.InvalidOperationException('boom');\n  except\n" +
             "    on E: System.ArgumentException do System.Console.Write('wrong');\n    on E: System.Exception do System.Console.Write('caught ' + E.Message);\n  end;\nend;\nend."));
+        // A handler's where condition (a soft keyword, read as the for loop's step is) filters the exceptions it takes.
+        Assert.Equal("filtered", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  try\n    raise new System.FormatException('f');\n  except\n    on E: System.Exception where E is System.FormatException do System.Console.Write('filtered');\n  end;\nend;\nend."));
     }
 
     [Fact]

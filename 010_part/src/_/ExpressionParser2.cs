@@ -1681,7 +1681,7 @@ namespace ᅂ
                         ParseHelpers.CheckDuplicateMember(name, displayName, context, context.Source, false);
                         clauseContext.Children.Add(new NamedValue(displayName, variable));
                     }
-                    if (context.Source.Tokenizer.Token == TokenKind.Where)
+                    if (context.Source.Tokenizer.KeywordToken == TokenKind.Where)
                     {
                         context.Source.Tokenizer.Next();
                         condition = ExpressionParser.ParseFullExpression(clauseContext);
