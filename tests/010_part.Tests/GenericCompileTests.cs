@@ -39,6 +39,14 @@ public class GenericCompileTests
             "class method Program.Main;\nvar n: nullable Int32;\nbegin\n  n := 5;\n  System.Console.Write(n + 1);\nend;\nend."));
     }
 
+    // A generic method's parameter of its own type parameter (Array.Sort<T>(T[]), Array.IndexOf<T>(T[], T)) takes the call's type arguments.
+    [Fact]
+    public void AGenericMethodsParametersTakeTheCallsTypeArguments()
+    {
+        Assert.Equal("12", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := [3, 1, 2];\n  &Array.Sort(a);\n  System.Console.Write(a[0].ToString + &Array.IndexOf(a, 3).ToString);\nend;\nend."));
+    }
+
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
     [Fact]
     public void ALambdasParameterHasTheDelegatesTypeAndAClosureReadsTheOuterLocal()

@@ -182,8 +182,8 @@ namespace ᅂ
                 if (index < 0 || index >= parameterCount)
                     continue;
                 ParameterSymbol parameter = method.GetParameter(index);
-                // the slot holds its bound parameter's type (the emitter converts the argument to it)
-                if (call.Arguments[i].Type == null) call.Arguments[i].Type = project.InstantiateGenerics(call.OwnerType, parameter.Type);
+                // the slot holds its bound parameter's type (the emitter converts the argument to it), a generic method's in the call's arguments as its result is
+                if (call.Arguments[i].Type == null) call.Arguments[i].Type = project.InstantiateGenerics((GenericInstance)null, call.Arguments.GenericArguments, project.InstantiateGenerics(call.OwnerType, parameter.Type));
                 if (parameter.Modifier != ParameterMode.Var && parameter.Modifier != ParameterMode.Out)
                     continue;
                 if (!IsAssignable(call.Arguments[i].Value))
