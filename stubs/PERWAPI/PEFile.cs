@@ -458,7 +458,9 @@ namespace BranoMex.Prirara.PERWAPI
             Mono.Cecil.TypeReference result;
             if (!this.resolved.TryGetValue(module, out result))
             {
-                result = new Mono.Cecil.TypeReference(this.NameSpace, this.Name, module, this.scope, this.isValueType);
+                // a typed reference (a with item's over a record) is its own element type in a signature
+                result = this.NameSpace == "System" && this.Name == "TypedReference" && this.enclosing == null ? module.TypeSystem.TypedReference
+                    : new Mono.Cecil.TypeReference(this.NameSpace, this.Name, module, this.scope, this.isValueType);
                 if (this.enclosing != null)
                 {
                     result.DeclaringType = this.enclosing.Resolve(module);

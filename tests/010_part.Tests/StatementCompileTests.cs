@@ -76,6 +76,9 @@ public class StatementCompileTests
         Assert.Equal("a,bb,a.bb.", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar a: array of System.String;\nbegin\n  a := new System.String[2];\n  a[0] := 'a';\n  a[1] := 'bb';\n" +
             "  for each w in a do\n    System.Console.Write(w + ',');\n  for each from c in a do\n    System.Console.Write(c + '.');\nend;\nend."));
+        // A with over a value of a generic value type (KeyValuePair<K, V>) holds it as a typed reference, a signature's own element type.
+        Assert.Equal("a1", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: System.Collections.Generic.Dictionary<String, Int32>;\nbegin\n  d := new System.Collections.Generic.Dictionary<String, Int32>;\n  d.Add('a', 1);\n" +
+            "  for each kv in d do\n    with kv do\n      System.Console.Write(Key + Value.ToString);\nend;\nend."));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports.
