@@ -21,6 +21,10 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
             "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
             "  l[1] := l[1] + 1;\n  System.Console.Write(l[1]);\nend;\nend."));
+        // Named, an imported indexed property takes its index in brackets (String.Chars[i], List<T>.Item[i]).
+        Assert.Equal("e4", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var l: System.Collections.Generic.List<System.Int32>;\n    t: String;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  t := 'hello';\n  System.Console.Write(t.Chars[1].ToString + l.Item[0].ToString);\nend;\nend."));
     }
 
     // Default's type is Comparer<Int32>, and the abstract Compare is dispatched on it.
@@ -35,6 +39,17 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
             "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
             "  System.Console.Write(System.Linq.Enumerable.Count(l).ToString + ' ' + System.Array.Empty<System.Int32>.Length.ToString);\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
+        // n := 5 is Nullable<Int32>'s op_Implicit, which the emitter's conversion names through its owner (CallNode.InstanceType).
+        Assert.Equal("6", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar n: nullable Int32;\nbegin\n  n := 5;\n  System.Console.Write(n + 1);\nend;\nend."));
+    }
+
+    // A generic method's parameter of its own type parameter (Array.Sort<T>(T[]), Array.IndexOf<T>(T[], T)) takes the call's type arguments.
+    [Fact]
+    public void AGenericMethodsParametersTakeTheCallsTypeArguments()
+    {
+        Assert.Equal("12", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := [3, 1, 2];\n  &Array.Sort(a);\n  System.Console.Write(a[0].ToString + &Array.IndexOf(a, 3).ToString);\nend;\nend."));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.

@@ -12,6 +12,8 @@ public class StatementCompileTests
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for i := 0 to 6 do\n    case i of\n" +
             "      0: System.Console.Write('zero ');\n      1..3: System.Console.Write('few ');\n      4, 5: System.Console.Write('some ');\n" +
             "    else\n      System.Console.Write('many ');\n    end;\nend;\nend."));
+        // A String selector against a one-letter label (a Char, made a String where it is compared).
+        Assert.Equal("b", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  case 'b' + '' of\n    'a', 'ab': System.Console.Write('a');\n    'b': System.Console.Write('b');\n  end;\nend;\nend."));
     }
 
     [Fact]
@@ -19,6 +21,9 @@ public class StatementCompileTests
     {
         Assert.Equal("3", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar x: System.Int32;\nbegin\n  x := 0;\n  repeat\n    x := x + 1;\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
+        // inc and dec take an Int32 (any integer kind) and an Int32 step; so does a for loop's step that is not a constant.
+        Assert.Equal("0369", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i, k: Int32;\nbegin\n  k := 3;\n  for i := 0 to 10 step k do\n    System.Console.Write(i);\nend;\nend."));
+        Assert.Equal("3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar x: Int32;\nbegin\n  x := 0;\n  repeat\n    inc(x, 2);\n    dec(x);\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
     }
 
     [Fact]
@@ -27,6 +32,9 @@ public class StatementCompileTests
         Assert.Equal("caught boom", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  try\n    raise new System.InvalidOperationException('boom');\n  except\n" +
             "    on E: System.ArgumentException do System.Console.Write('wrong');\n    on E: System.Exception do System.Console.Write('caught ' + E.Message);\n  end;\nend;\nend."));
+        // A handler's where condition (a soft keyword, read as the for loop's step is) filters the exceptions it takes.
+        Assert.Equal("filtered", ConstructorCallTests.Run(Head +
+            "class method Program.Main;\nbegin\n  try\n    raise new System.FormatException('f');\n  except\n    on E: System.Exception where E is System.FormatException do System.Console.Write('filtered');\n  end;\nend;\nend."));
     }
 
     [Fact]
@@ -52,6 +60,8 @@ public class StatementCompileTests
         // a record's element is stored in place (ldelema, stobj)
         Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  P = public record\n  public\n    X: Int32;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
             "class method Program.Main;\nvar a: array of P := new P[2];\n    p: P;\nbegin\n  p.X := 5;\n  a[1] := p;\n  System.Console.Write(a[1].X);\nend;\nend."));
+        // A local of an array type with bounds is created as the body begins (MemberBuilder.CaptureOuterVariables).
+        Assert.Equal("z3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar c: array[1..3] of String;\nbegin\n  c[3] := 'z';\n  System.Console.Write(c[3] + length(c).ToString);\nend;\nend."));
     }
 
     // A loop's, with's or handler's variable is found by its key (ex, not only E).
@@ -80,6 +90,9 @@ public class StatementCompileTests
             "  for each c from x in a join y in a on x.Length equals y.Length + 1 select x + y do\n    System.Console.Write(c + ';');\n" +
             "  for each c from x in a order by x.Length desc select x.Length into n group by n into g select g.Key do\n    System.Console.Write(c.ToString + ';');\n" +
             "  for each c from x: String in new System.Collections.ArrayList(a) do\n    System.Console.Write(c.ToUpper + ';');\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
+        // A with over a value of a generic value type (KeyValuePair<K, V>) holds it as a typed reference, a signature's own element type.
+        Assert.Equal("a1", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: System.Collections.Generic.Dictionary<String, Int32>;\nbegin\n  d := new System.Collections.Generic.Dictionary<String, Int32>;\n  d.Add('a', 1);\n" +
+            "  for each kv in d do\n    with kv do\n      System.Console.Write(Key + Value.ToString);\nend;\nend."));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports; a query
@@ -101,6 +114,8 @@ public class StatementCompileTests
     {
         Assert.Equal("abb", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
+        // ord and chr make a conversion node (Convert), emitted as a cast.
+        Assert.Equal("65B", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write(ord('A').ToString + chr(66));\nend;\nend."));
     }
 
     // A literal with a fraction is a Double (the scanner's RealLiteral); / on two integers divides them as integers.
@@ -112,5 +127,22 @@ public class StatementCompileTests
             "    e: System.Exception;\nbegin\n  x := 6;\n  d := x / 2 + 0.5;\n  f := @System.Math.Abs;\n  p := @Main;\n" +
             "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (-1 <= x < 6).ToString);\n" +
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
+    }
+
+    // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).
+    [Fact]
+    public void AConstantOfAMethodATypeOrTheUnitHasItsValue()
+    {
+        Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
+    }
+
+    // A var or out parameter is stored through its address (PrepareNode); one of a generic instance's method is by reference (Dictionary<K, V>.TryGetValue).
+    [Fact]
+    public void AVarOrOutParameterIsStoredThroughItsAddress()
+    {
+        Assert.Equal("8 2 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Twice(x: Integer; out y: Integer; var z: Integer);\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Twice(x: Integer; out y: Integer; var z: Integer);\nbegin\n  y := x * 2;\n  z := z + 1;\nend;\nclass method Program.Main;\nvar n, z: Integer;\n    d: System.Collections.Generic.Dictionary<String, Integer>;\nbegin\n  z := 1;\n  Twice(4, out n, var z);\n  System.Console.Write(n.ToString + ' ' + z.ToString);\n" +
+            "  d := new System.Collections.Generic.Dictionary<String, Integer>;\n  d.Add('a', 1);\n  d.TryGetValue('a', out z);\n  System.Console.Write(' ' + z.ToString);\nend;\nend."));
     }
 }

@@ -17,6 +17,11 @@ public class TypeCompileTests
             "    property Name: String read GetName;\n    method GetName: String; virtual; abstract;\n  end;\n  Cat = public class(Animal)\n  public\n    method GetName: String; override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Cat.GetName: String;\nbegin\n  result := 'cat';\nend;\n" +
             "class method Program.Main;\nvar a: Animal := new Cat;\nbegin\n  Animal.Count := 3;\n  System.Console.Write(Animal.Count.ToString + a.Name);\nend;\nend."));
+        // x[i] reads a class's default indexed property, declared before the class's properties are built.
+        Assert.Equal("b", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(new Bag()[1]);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)
@@ -42,6 +47,10 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
+        // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
+        Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  for c := Color.Red to Color.Green do\n    System.Console.Write(c.ToString + Integer(c).ToString + ' ');\nend;\nend."));
     }
 
     [Fact]

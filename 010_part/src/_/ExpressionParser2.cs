@@ -1681,7 +1681,7 @@ namespace ᅂ
                         ParseHelpers.CheckDuplicateMember(name, displayName, context, context.Source, false);
                         clauseContext.Children.Add(new NamedValue(displayName, variable));
                     }
-                    if (context.Source.Tokenizer.Token == TokenKind.Where)
+                    if (context.Source.Tokenizer.KeywordToken == TokenKind.Where)
                     {
                         context.Source.Tokenizer.Next();
                         condition = ExpressionParser.ParseFullExpression(clauseContext);
@@ -2207,7 +2207,7 @@ namespace ᅂ
                         TypeReference stepType = context.Host.GetArgumentType(context.Member, step);
                         if (!context.Source.SuppressErrors)
                         {
-                            if (stepType == null || !Helpers.IsIntegerKindCode(stepType.TypeCode))
+                            if (stepType == null || !Helpers.IsIntegerKind(stepType.TypeCode))
                             {
                                 context.Host.ReportCodedError(context.Source, OpCode.TypeMismatch, Helpers.GetDisplayTypeName(stepType) + "|Integer");
                                 context.Host.HasErrors = true;
