@@ -35,6 +35,9 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
             "var l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n  l.Add(4);\n  l.Add(7);\n" +
             "  System.Console.Write(System.Linq.Enumerable.Count(l).ToString + ' ' + System.Array.Empty<System.Int32>.Length.ToString);\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
+        // Extension methods called on an array: its Int32[] is taken as IEnumerable<TSource>, TSource as Int32.
+        Assert.Equal("2 3", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Linq;\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
+            "var a: array of Int32 := [3, 1, 2];\nbegin\n  System.Console.Write(a.Where(x -> x > 1).Count().ToString + ' ' + a.First().ToString);\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
