@@ -110,6 +110,10 @@ public class CompilerWarning : CompilerMessage
                 return Resources.FormatTwoArgMessage097(values[0], values[1]);
             case ElementType.DuplicateIdentifier:
                 return Resources.FormatOneArgAh(this.text);
+            case ElementType.RefCompareStringLeftSide:
+                return Resources.FormatOneArgMessage026(this.text);
+            case ElementType.RefCompareStringRightSide:
+                return Resources.FormatOneArgMessage027(this.text);
             default:
                 return (Resources.EcwUnknownWarning);
         }

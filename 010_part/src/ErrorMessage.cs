@@ -173,6 +173,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.InExpected: return Resources.EcInExpected;
             case OpCode.IndexPropertiesMustHaveParameters: return Resources.EcIndexPropertiesMustHaveParameters;
             case OpCode.DuplicateDefaultPropertyName: return Resources.FormatOneArgAg(text);
+            case OpCode.EcNoDefaultProperty: // the expression parser's code for an index on a type with no default property
             case OpCode.CannotFindDefaultProperty: return Resources.CannotFindDefaultProperty;
             case OpCode.PropertyMustBeDefault: return Resources.EcPropertyMustBeDefault;
             case OpCode.CannotApplyPartial: return Resources.CannotApplyPartial;
@@ -351,6 +352,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.Error228: return Resources.FormatOneArgT(text);
             case OpCode.CannotDeriveElementTypeFromIEnumerable: return Resources.CannotDeriveElementTypeFromIEnumerable;
             case OpCode.ValueTypeOrReferenceConstraintExpected: return Resources.EcValueTypeOrReferenceConstraintExpected;
+            case OpCode.InvalidTypecast: // the code generator's cast it cannot emit, 'from|to'
             case OpCode.Error231: return Resources.FormatTwoArgsC(parts[0], parts[1]);
             case OpCode.StaticClassCannotHaveAncestors: return Resources.EcStaticClassCannotHaveAncestors;
             case OpCode.NestedMethodNotAllowedInAnonymousMethodOrLambda: return Resources.EcNestedMethodNotAllowedInAnonymousMethodOrLambda;
@@ -428,6 +430,8 @@ public class ErrorMessage : CompilerMessage
             case OpCode.GenReferenceNotFound: return Resources.FormatOneArgBi(text);
             case OpCode.GenTypeMismatch: parts = (text + "|").Split('|'); return string.Format(Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgTypeMismatch), parts[0], parts[1]);
             case OpCode.IntegerDivision: return Resources.EcwIntDivIntHint;
+            case OpCode.ConstantOutOfRange: parts = (text + "||").Split('|'); return Resources.FormatThreeArgMessage005(parts[0], parts[1], parts[2]);
+            case OpCode.IncompatibleOperands: return Resources.FormatThreeArgMessage011(parts[0], parts[1], parts[2]);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

@@ -66,6 +66,12 @@ public class CompileJobTests
         Assert.Contains("demo.pas(14) : msgStringWarning : (PW34) ecDuplicateIdentifier x", more);
         Assert.Contains("demo.pas(16) : msgStringError : (PE340) ecNoOverloadedConstructorWithTheseParameters2 System.Exception 3", more);
         Assert.Equal(new[] { "demo.pas(17) : msgStringError : (PE352) ecgTypeMismatch System.Int32 String/Array/ICollection" }, more.FindAll(m => m.StartsWith("demo.pas(17)")));
+        // An index on a type with no default property; the back end's: a constant out of its type's range, operands of a value and a reference type, a String compared by reference, a cast it cannot make.
+        ᅂ.CompilerProject back = CompileBehindChecks(head + "  var o: Object := s;\n  var d: Double := 1.5;\n  var b: Byte := 300;\n  if (o = 1) or (s = o) or (o = s) then\n    x := Integer(d);\n  x := o[1];\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(back, null, "CompileJobTests5", false));
+        Assert.Equal(new[] { "demo.pas(19) : msgStringError : (PE406) ecCannotFindDefaultProperty", "demo.pas(16) : msgStringError : (PE289) ecgOutOfTypeRange 300 0 255",
+            "demo.pas(17) : msgStringError : (PE369) ecgTypeMismatchCalc System.Object = System.Int32", "demo.pas(17) : msgStringWarning : (PW38) echRefCompareStringRightSide string",
+            "demo.pas(17) : msgStringWarning : (PW37) echRefCompareStringLeftSide string", "demo.pas(18) : msgStringError : (PE359) ecCannotCast System.Double System.Int32" }, Messages(back));
     }
 
     // 10. What an aspect reads of a compiled property and event through the host: the implicit
