@@ -118,7 +118,8 @@ namespace CodeModel.Tests
 
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
-    // expression), or broke it off (a generic type's arguments), which left the unit unparsed.
+    // expression), or broke it off (a generic type's arguments; the member after "inherited"),
+    // which left the unit unparsed.
     [Theory]
     [InlineData("result := a + b * 2;")]
     [InlineData("x := new TFoo;")]
@@ -127,6 +128,7 @@ namespace CodeModel.Tests
     [InlineData("if not (a > 0) then exit 1 else exit 0;")]
     [InlineData("while result > 100 do result := result - 1;")]
     [InlineData("var l: List<Integer> := new List<Integer>;")]
+    [InlineData("inherited constructor('circle');")]
     public void MethodBodyStatementParses(string statement)
     {
       string source =

@@ -1270,7 +1270,7 @@ namespace b
                     || token == Tokens.TokenKind.Future || token == Tokens.TokenKind.Array
                     || token == Tokens.TokenKind.Queryable
                     || token == Tokens.TokenKind.Inherited || token == Tokens.TokenKind.EscapedIdentifier
-                    || Parser.Token.IsSoftKeyword;
+                    || Parser.Token.IsSoftKeyword || token == Tokens.TokenKind.Constructor && node is InheritedNode;
                 }
                 if( isName )
                 {
@@ -1345,6 +1345,9 @@ namespace b
               AttachNotification( MessageKind.ExpressionExpected, BranoMex.Prirara.Compiler.Properties.Resources.ᨸ, MessageSeverity.Value2 );
               return;
             }
+            // "inherited" is followed by the member it calls (a name, or "constructor"): the next atom.
+            if( node is InheritedNode && ( Parser.Token.IsIdentifier || Parser.Token.IsSoftKeyword || Parser.CurrentKind() == Tokens.TokenKind.Constructor ) )
+              continue;
             state = DesignatorState.Suffix;
             break;
         }
