@@ -147,6 +147,14 @@ namespace Tests009
 
         // After the class's name only its class (static) members: "class method Make".
         Assert.Equal(new[] { "Make" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(31, 10))));
+
+        // The type of a field and of a local as expressions (ResolveExpressionType), as declaring
+        // a method from a call types its arguments.
+        foreach (var lAt in new[] { new SourcePosition(20, 3), new SourcePosition(26, 3) })
+        {
+          SyntaxNode lName = lDocument.Unit.Find(lAt);
+          Assert.Equal("System.String", lProvider.ResolveExpressionType(lProvider.GetContext(lDocument, lName, false, false), (ParseNode)lName.Parent, null)?.FullName);
+        }
       });
     }
 

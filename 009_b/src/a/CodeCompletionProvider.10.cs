@@ -169,10 +169,11 @@ namespace a {
         }
 
         /// <summary>
-        /// Gives the type of the expression at a node. For type names, plain expressions and
-        /// methods, the expected type is returned only when it fits: a metaclass, an array, or any
-        /// non-null expected type. If it does not fit, the result stays null. Events use their
-        /// declared type. Every other kind asks the base class.
+        /// Gives the type of the expression at a node. For type names (a ClassReference; 010's Type is
+        /// TypeName, which a field's TypeValue reports), plain expressions and methods, the expected
+        /// type is returned only when it fits: a metaclass, an array, or any non-null expected type.
+        /// If it does not fit, the result stays null. Events use their declared type. Every other
+        /// kind asks the base class.
         /// </summary>
         public ڄ.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference expectedType) {
 	            ڄ.TypeReference result = default (ڄ.TypeReference);
@@ -183,7 +184,7 @@ namespace a {
 	                ڄ.ExpressionNode symbol = ResolveSymbol(context, node);
 	                if (symbol == null) return result;
 	                switch (symbol.ValueKind) {
-	                    case ڄ.ValueKind.Type:
+	                    case ڄ.ValueKind.ClassReference:
 	                        if (expectedType != null && expectedType.IsMetaClassFor != null) result = expectedType;
 	                        break;
 	                    case ڄ.ValueKind.Expression:

@@ -4,7 +4,8 @@ namespace a
 
   /// <summary>
   /// A value the provider knows only by its type: an expression evaluated to an instance of Type
-  /// (a local, an operator's result, an operand passed on to overload resolution).
+  /// (a local, an operator's result, an operand passed on to overload resolution). Its kind is no
+  /// plain Expression, which ResolveExpressionType types only by an expected array.
   /// </summary>
   public class TypedValue : TypedNode
   {
@@ -13,6 +14,6 @@ namespace a
       Type = type;
     }
 
-    public override ValueKind ValueKind { get { return ValueKind.Expression; } }
+    public override ValueKind ValueKind { get { return ValueKind.ExpressionValue; } }
   }
 }

@@ -786,7 +786,8 @@ namespace b
 		public Argument(ParseNode argumentValue) => value = argumentValue;
 
 		public QualifiedName Name { get => name; }
-		public ParseNode Value { get => value; }
+		/// <summary>The argument's value: an attribute's (value), else a parsed call's (Expression).</summary>
+		public ParseNode Value { get => value ?? expression; }
 	}
 
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
