@@ -242,6 +242,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("  + method TRound.Area: Double;", output);
             Assert.Contains("  + constructor TRound(aRadius: Double);", output);
             Assert.Contains("format document: 0x0, 13 line(s) changed", output);
+            // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
+            Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 
             // A class with no private section gets one before its end, for the new method.
             output = host.Run("Customers.pas", "Commands");
@@ -251,14 +253,18 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             // Complete class implements the new Check alone; the methods with both parts are not declared again.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 
-            // Declare method from a call (BufferUtil.AddMethod): the undeclared call in a statement is declared in the class.
+            // Declare method from a call (BufferUtil.AddMethod): the undeclared call in a statement is declared in the class,
+            // its parameters typed as its arguments (a field, a parameter). The field's class is found behind the banner
+            // check (it stops AddDocument in SetUnit's Parsed event, before the unit's types are collected).
             HostEditor editor = host.Open("Shapes.pas");
             int line = editor.CaretAfterFirstBegin() + 1;
-            editor.View.Type("\n  Grow;");
+            editor.View.Type("\n  Grow(fName, aName);");
             host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
             editor.View.SetCaretPos(line, editor.Buffer.Lines[line].IndexOf("Grow") + 1);
             new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy)).AddMethod();
-            Assert.Equal("    method Grow;", editor.Buffer.Lines[editor.Buffer.Lines.FindIndex(l => l.Contains("fName: String;")) + 1]);
+            Assert.Equal("    method Grow(fName: System.String; aName: System.String);", editor.Buffer.Lines[editor.Buffer.Lines.FindIndex(l => l.Contains("fName: String;")) + 1]);
         }
 
         /// <summary>A unit with a syntax error: its error reaches the task list, and the editor still colours it; a missing file is named.</summary>

@@ -1957,7 +1957,7 @@ public partial class BufferUtil : CodeEditorBase
 		if (container != null)
 		{
 			string parameters = "";
-			if (node.Parent.NodeType == NodeKind.QualifiedName)
+			if (node.Parent.NodeType == NodeKind._LocalName)
 			{
 				ArgumentListNode arguments = node.NextSibling(true) as ArgumentListNode;
 				if (arguments != null && arguments.Arguments != null && arguments.Arguments.Count > 0)
@@ -1973,7 +1973,7 @@ public partial class BufferUtil : CodeEditorBase
 						else if (argument.IsOut)
 							list.Append("out ");
 						ExpressionNode value = argument.Value;
-						if (value != null && value.ChildCount == 1 && value.GetChild(0).NodeType == NodeKind.QualifiedName && value.GetChild(0).ChildCount == 1)
+						if (value != null && value.ChildCount == 1 && value.GetChild(0).NodeType == NodeKind._LocalName && value.GetChild(0).ChildCount == 1)
 							list.Append(value.ToString());
 						else
 						{
