@@ -397,12 +397,16 @@ namespace ᅂ
         /// <summary>Resolves the generic arguments written after a name (types still standing as forward references) in place.</summary>
         internal static bool BindGenericArguments(CompilerProject project, ScopeContext scope, Prirara.Compiler.ArrayExpression2 arguments)
         {
-            if (arguments == null)
-                return true;
+            return arguments == null || BindTypes(project, scope, arguments.Elements);
+        }
+
+        /// <summary>Resolves the types of a list still standing as forward references in place.</summary>
+        static bool BindTypes(CompilerProject project, ScopeContext scope, System.Collections.IList types)
+        {
             bool result = true;
-            for (int i = 0; i < arguments.Elements.Count; i++)
+            for (int i = 0; i < types.Count; i++)
             {
-                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = arguments.Elements[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = types[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
                 if (reference == null)
                     continue;
                 TypeReference resolved = project.ResolveTypeReference(scope, reference);
@@ -412,7 +416,7 @@ namespace ᅂ
                     result = false;
                     continue;
                 }
-                arguments.Elements[i] = resolved;
+                types[i] = resolved;
             }
             return result;
         }
@@ -505,20 +509,8 @@ namespace ᅂ
                 return true;
             bool result = BindArguments(project, scope, arguments.Parameters, methodReferences);
             // the generic arguments a query's cast carries (from x: T in ...: Cast<T>), as written ones are bound
-            for (int i = 0; arguments.Parameters != null && arguments.Parameters.GenericArguments != null && i < arguments.Parameters.GenericArguments.Count; i++)
-            {
-                BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = arguments.Parameters.GenericArguments[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
-                if (reference == null)
-                    continue;
-                TypeReference resolved = project.ResolveTypeReference(scope, reference);
-                if (resolved == null)
-                {
-                    project.ReportError(reference, OpCode.TypeNotFound, reference.Name);
-                    result = false;
-                }
-                else
-                    arguments.Parameters.GenericArguments[i] = resolved;
-            }
+            if (arguments.Parameters != null && arguments.Parameters.GenericArguments != null && !BindTypes(project, scope, arguments.Parameters.GenericArguments))
+                result = false;
             if (arguments.Body != null)
                 for (int i = 0; i < arguments.Body.Count; i++)
                 {
