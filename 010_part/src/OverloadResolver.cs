@@ -1083,6 +1083,7 @@ public partial class OverloadResolver
 			case ValueKind.Parameter: // typeOf(T) (Prirara.Compiler.ParameterExpression)
 				return fTypeTypeDef;
 			case ValueKind.ChainedComparison: // a <= b < c (BuildRangeExpression: each comparison a Boolean)
+			case ValueKind.In: // x in [a, b] (Prirara.Compiler.MemberAccessExpression)
 				return fBooleanTypeDef;
 			case ValueKind.Binary:
 				return (Expression as BinaryNode).Type;

@@ -610,6 +610,12 @@ namespace ᅂ {
             }
           }
           type = project.ResolveBinaryOperatorType(scope, binary.Left, binary.Right, binary.Operator);
+          // x in [a, b..c] (a list with no type of its own) is the In node, which the back end tests as a chain of comparisons.
+          if (type != null && binary.Operator == ڄ.OperatorKind.In && binary.Right.ValueKind == ڄ.ValueKind.InlineArray) {
+            expression = new Prirara.Compiler.MemberAccessExpression { Target = binary.Left, Member = (ڄ.ArrayExpression)binary.Right };
+            expression.Position.CopyFrom(binary.Position);
+            return true;
+          }
           // When the resolved result type is kind 13 and an operand is kind 2, that operand is
           // wrapped in a cast to FStringTypeDef. The cast is resolved again, so a constant
           // operand is converted by the Cast branch.

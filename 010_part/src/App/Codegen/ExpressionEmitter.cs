@@ -665,7 +665,7 @@ internal partial class CodeGenerator
     internal static ExpressionNode CreateBinary(EmitContext context, ExpressionNode left, ExpressionNode right, OperatorKind op, bool logical)
     {
       if (logical)
-        return new BinaryNode(left, right, context.Resolver.FTypeTypeDef, op);
+        return new BinaryNode(left, right, context.Resolver.FBooleanTypeDef, op);
       var handled = false;
       return ResolveBinaryOperator(context, context.Resolver.GetArgumentType(context.Scope, left), context.Resolver.GetArgumentType(context.Scope, right), left, right, op, ref handled);
     }
