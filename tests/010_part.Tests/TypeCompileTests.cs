@@ -28,10 +28,11 @@ public class TypeCompileTests
     [Fact]
     public void ARecordsMethodReadsItsFieldsThroughSelf()
     {
-        Assert.Equal("8", ConstructorCallTests.Run(
+        // with p do Y := 5 writes p's own field (a source record's with item is held by its address).
+        Assert.Equal("9", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n    method Grow;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\nmethod Point.Grow;\nbegin\n  X := X + 1;\nend;\n" +
-            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  System.Console.Write(p.Sum);\nend;\nend."));
+            "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  with p do Y := 5;\n  System.Console.Write(p.Sum);\nend;\nend."));
         // A class operator declared as Add and Equal is implemented and used as + and =.
         Assert.Equal("5True", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Money = public record\n  public\n    Cents: Int32;\n    class operator Add(a, b: Money): Money;\n    class operator Equal(a, b: Money): Boolean;\n  end;\n" +

@@ -51,7 +51,8 @@ namespace ڄ
         /// the nil takes its target's type), so no type reports this kind.
         /// </summary>
         Nil = Delegate + 1,
-        // ExpressionParser2's: a value type of plain kind (a with item over it is not copied)
+        // ExpressionParser2's: a plain type read from metadata (IsExternal), whose value a with
+        // item copies; one over a source record is held by reference
         Simple = Regular,
         // DeclarationParser's (SubstituteTypeParameters): a set, nullable and sequence type of their
         // own kind; no type of the model has these (a set is an OrdinalTypeElement, a nullable or

@@ -1520,9 +1520,9 @@ namespace ᅂ
                 }
                 if (item.Type != null && item.Type.IsValueType)
                 {
-                    // A value type is copied unless its kind is Simple and it has no
-                    // HasIsValueTypeConstraint.
-                    if (item.Type.Kind != TypeKind.Simple || item.Type.HasIsValueTypeConstraint)
+                    // A value type is held by reference (Copy) unless its kind is Simple (read
+                    // from metadata, not a source record) and it has no HasIsValueTypeConstraint.
+                    if (item.Type.Kind != TypeKind.Simple || !item.Type.IsExternal || item.Type.HasIsValueTypeConstraint)
                     {
                         item.CopyKind = MethodKind.Copy;
                     }
