@@ -432,6 +432,14 @@ public class ErrorMessage : CompilerMessage
             case OpCode.IntegerDivision: return Resources.EcwIntDivIntHint;
             case OpCode.ConstantOutOfRange: parts = (text + "||").Split('|'); return Resources.FormatThreeArgMessage005(parts[0], parts[1], parts[2]);
             case OpCode.IncompatibleOperands: return Resources.FormatThreeArgMessage011(parts[0], parts[1], parts[2]);
+            case OpCode.GenElementWasRemovedButIsStillReference: return string.Format(Resources.GenElementWasRemovedButIsStillReference, text);
+            case OpCode.EcgUnquotingNotSupportedHere: return Resources.EcgUnquotingNotSupportedHere;
+            case OpCode.GenPinnedVariableCanOnlyBeSetOnce: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgPinnedVariableCanOnlyBeSetOnce);
+            case OpCode.GenCannotAssignToReadonlyVariable: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgCannotAssignToReadonlyVariable);
+            case OpCode.GenArrayLengthMismatch: parts = (text + "||").Split('|'); return string.Format(Resources.GenArrayDimsDoNotMatch, parts[0], parts[1], parts[2]); // 'dimension|count|length'
+            case OpCode.GenAddressOfMustBePinned: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgAddressOfMustBePinned);
+            case OpCode.GenTypeMismatchAssignExplicitExists: parts = (text + "|").Split('|'); return string.Format(Resources.GenTypeMismatchAssignExplicitExists, parts[0], parts[1]);
+            case OpCode.GenNotInLoop: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgNotInLoop);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

@@ -72,6 +72,14 @@ public class CompileJobTests
         Assert.Equal(new[] { "demo.pas(19) : msgStringError : (PE406) ecCannotFindDefaultProperty", "demo.pas(16) : msgStringError : (PE289) ecgOutOfTypeRange 300 0 255",
             "demo.pas(17) : msgStringError : (PE369) ecgTypeMismatchCalc System.Object = System.Int32", "demo.pas(17) : msgStringWarning : (PW38) echRefCompareStringRightSide string",
             "demo.pas(17) : msgStringWarning : (PW37) echRefCompareStringLeftSide string", "demo.pas(18) : msgStringError : (PE359) ecCannotCast System.Double System.Int32" }, Messages(back));
+        // The emitter's: an array literal of another length, exit with a value where there is no result (or one of another type), break outside a loop.
+        ᅂ.CompilerProject emitted = CompileBehindChecks(head + "  x := 0;\n  var a: array[0..1] of Integer := [1, 2, 3];\n  exit 5;\n  break;\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(emitted, null, "CompileJobTests6", false));
+        Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE365) ecgArrayDimsDoNotMatch 1 3 2", "demo.pas(16) : msgStringError : (PE139) ecMethodDoesNotHaveAResult",
+            "demo.pas(17) : msgStringError : (PE361) ecgNotInLoop" }, Messages(emitted));
+        ᅂ.CompilerProject function = CompileBehindChecks(head.Replace("Main;", "Main: Integer;") + "  exit 'text';\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(function, null, "CompileJobTests7", false));
+        Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32", Messages(function));
     }
 
     // 10. What an aspect reads of a compiled property and event through the host: the implicit

@@ -484,6 +484,7 @@ public enum OpCode : int {
   UnknownMember = 358,
   InvalidTypecast = 359,
   InvalidArrayIndex = 360,
+  GenNotInLoop = 361, // break or continue outside a loop
   EcgUnquotingNotSupportedHere = 362,
   GenPinnedVariableCanOnlyBeSetOnce = 363,
   GenCannotAssignToReadonlyVariable = 364,

@@ -1348,7 +1348,14 @@ namespace App.Codegen
                 case CodeModel.NodeKind2.Return:
                     {
                         var exit = (ReferenceTemp)statement;
-                        if (exit.Value != null && !CodeGenerator.EmitImplicitConversion(context, exit.Value, context.ResultNode))
+                        var value = exit.Value;
+                        if (value != null && context.ResultNode == null)
+                        {
+                            context.Resolver.ReportError(statement, Metadata.OpCode.MethodDoesNotHaveAResult, "");
+                            return false;
+                        }
+                        // the value is stored in Result, checked as an assignment's is
+                        if (value != null && (!CodeGenerator.CheckAssignment(context, context.ResultNode, ref value) || !CodeGenerator.EmitImplicitConversion(context, value, context.ResultNode)))
                             return false;
                         if (context.ExitLabel != null)
                         {
@@ -1390,7 +1397,7 @@ namespace App.Codegen
                         var target = statement.Kind == CodeModel.NodeKind2.Break ? context.BreakLabel : context.ContinueLabel;
                         if (target == null)
                         {
-                            context.Resolver.ReportError(statement, Metadata.OpCode.GenInternalError, "S" + (int)statement.Kind);
+                            context.Resolver.ReportError(statement, Metadata.OpCode.GenNotInLoop, "");
                             return false;
                         }
                         context.HasBranches = true;
