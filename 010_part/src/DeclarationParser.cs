@@ -556,6 +556,14 @@ internal static class DeclarationParser
                 if (candidate.MethodKind == MethodKind2.Constructor && names[0] == "" || candidate.UpperName == names[1])
                 {
                     ResolveDeclaredSignature(context, candidate);
+                    // T of the implementation's own list, read before its method was known, is
+                    // the candidate's parameter of the same index, as the declaration's is.
+                    if (typeParameters != null && ParametersMatch(candidate, typeParameters))
+                    {
+                        parameters.ReturnType = SubstituteTypeParameters(candidate, parameters.ReturnType);
+                        for (int j = 0; j < parameters.Count; j++)
+                            parameters[j].ParameterType = SubstituteTypeParameters(candidate, parameters[j].ParameterType);
+                    }
                     if (candidate.IsStatic == isStatic && candidate.MethodKind == methodKind && candidate.Parameters.Matches(parameters, true) && ParametersMatch(candidate, typeParameters))
                     {
                         if (context.Host.ShowWarnings)
@@ -1997,10 +2005,10 @@ internal static class DeclarationParser
 
     private static void ResolveDeclaredSignature(ScopeContext context, MethodDefinition declaration)
     {
-        declaration.Parameters.ReturnType = ResolveDeclaredType(context, declaration.Parameters.ReturnType);
+        declaration.Parameters.ReturnType = SubstituteTypeParameters(declaration, ResolveDeclaredType(context, declaration.Parameters.ReturnType));
         for (int i = 0; i < declaration.Parameters.Count; i++)
         {
-            declaration.Parameters[i].Type = ResolveDeclaredType(context, declaration.Parameters[i].Type);
+            declaration.Parameters[i].Type = SubstituteTypeParameters(declaration, ResolveDeclaredType(context, declaration.Parameters[i].Type));
         }
     }
 
@@ -2034,6 +2042,9 @@ internal static class DeclarationParser
             case TypeKind.Pointer:
                 ((PointerType)type).TargetType = SubstituteTypeParameters(method, ((PointerType)type).SubType);
                 break;
+            case TypeKind.Array:
+                ((ArrayTypeBase)type).TargetType = SubstituteTypeParameters(method, ((ArrayTypeBase)type).ElementType);
+                break;
             case TypeKind.Nullable:
             case TypeKind.Sequence:
                 ((WrappedType)type).InnerType = SubstituteTypeParameters(method, ((WrappedType)type).InnerType);
@@ -2053,7 +2064,9 @@ internal static class DeclarationParser
             case TypeKind.GenericParameter:
                 // Index refers to the method's full generic list, inherited parameters first,
                 // which is why those were inserted at the front.
-                return method.GetGenericParameter(((FieldReference)type).ParamNumber);
+                // Only TypeResolver's placeholder for a name of the list is replaced: a class's
+                // parameter, or one already replaced, stays.
+                return type is FieldReference ? method.GetGenericParameter(((FieldReference)type).ParamNumber) : type;
         }
         return type;
     }

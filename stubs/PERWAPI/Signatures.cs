@@ -180,8 +180,9 @@ namespace ዡ
         internal override Mono.Cecil.TypeReference Resolve(ModuleDefinition module)
         {
             // Cecil numbers a parameter by its place in its owner's list, so an owner with
-            // position + 1 parameters stands for the type or method the signature belongs to.
-            IGenericParameterProvider owner = this.ofMethod ? (IGenericParameterProvider) new MethodReference("", module.TypeSystem.Void) : new Mono.Cecil.TypeReference("", "", module, null);
+            // position + 1 parameters stands for the type or method the signature belongs to
+            // (a method's of this module: an instruction's operand, ldelem !!0, is looked up there).
+            IGenericParameterProvider owner = this.ofMethod ? (IGenericParameterProvider) new MethodReference("", module.TypeSystem.Void, module.TypeSystem.Object) : new Mono.Cecil.TypeReference("", "", module, null);
             for (int i = 0; i <= this.position; i++)
             {
                 owner.GenericParameters.Add(new GenericParameter(owner));
