@@ -1983,6 +1983,8 @@ internal static class DeclarationParser
             for (int i = 0; i < declared.MethodCount; i++)
             {
                 ResolveDeclaredSignature(context, declared.GetMethod(i));
+                // a generic method's constraints too (where T is IComparable<T>), which its body calls through
+                TypeValidator.ValidateMethodParameters(context.Host, context, declared.GetMethod(i));
                 // A declared operator takes its CLR name (op_Addition) once, by which its
                 // implementation (ParseMethodDeclaration maps the written name the same way) is matched.
                 if (declared.GetMethod(i).MethodKind == MethodKind2.Operator && !declared.GetMethod(i).IsSpecialName && !MemberBuilder.ResolveOperatorBody(context.Host, ScopeContext.Resolve(context.Host, declared, declared.GetMethod(i)), declared, declared.GetMethod(i)))

@@ -197,7 +197,7 @@ namespace ᅂ
                     constraint = project.InstantiateGenerics(instance, constraint);
                 if (methodArguments != null && constraint != null)
                     constraint = PutInMethodArguments(project, constraint, methodArguments, depth);
-                if (constraint != null && !OverloadResolver.Compare(argument, constraint, true) && !argument.IsCompatibleWith(constraint, null))
+                if (constraint != null && !OverloadResolver.Compare(argument, constraint, true) && !constraint.IsCompatibleWith(argument, null))
                     return false;
             }
             return true;

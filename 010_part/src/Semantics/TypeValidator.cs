@@ -404,6 +404,11 @@ namespace ᅂ
                         result = false;
                     else if (resolved != null)
                         parameter.SetConstraintAt(c, resolved);
+                    // a generic instance named there (IComparable<T>) is a link until bound, as a signature's is
+                    else if (!GenericBinder.Ⱚ(project, scope, parameter.GetConstraint(c)))
+                        result = false;
+                    else
+                        parameter.SetConstraintAt(c, OverloadResolver.UnwrapLink(parameter.GetConstraint(c)));
                 }
                 parameter.ComputeConstraints();
             }

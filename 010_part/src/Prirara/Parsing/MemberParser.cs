@@ -169,14 +169,15 @@ namespace ᅂ
         }
     
         /// <summary>
-        /// Parses a "where" clause (the "where" token current) for the generic parameters of type:
+        /// Parses a "where" clause (the "where" token current) for the generic parameters of type
+        /// (of method, when one is given):
         /// "T is SomeType" (a class or interface constraint), "T is class" (a reference type),
         /// "T is record" (a value type), "T has constructor" (a public parameterless constructor),
         /// separated by commas. Each constraint goes onto the parameter, whose constraint set is
         /// then computed; the constrained parameters are listed in constraints. The clause's
         /// closing ";" is left for the caller.
         /// </summary>
-        internal static bool ParseTypeParameters(ScopeContext context, ClassSymbol type, GenericParameterList constraints)
+        internal static bool ParseTypeParameters(ScopeContext context, ClassSymbol type, GenericParameterList constraints, MethodSymbol method = null)
         {
             context.Unit.Tokenizer.Next();
             while (true)
@@ -184,9 +185,9 @@ namespace ᅂ
                 if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Identifier, OpCode.IdentifierExpected))
                     return false;
                 BranoMex.Prirara.Compiler.GenericParam parameter = null;
-                for (int i = 0; i < type.GenericParameterCount && parameter == null; i++)
+                for (int i = 0; i < (method == null ? type.GenericParameterCount : method.GenericParameterCount) && parameter == null; i++)
                 {
-                    GenericParameterSymbol item = type.GetGenericParameter(i);
+                    GenericParameterSymbol item = method == null ? type.GetGenericParameter(i) : method.GetGenericParameter(i);
                     if (string.Equals(item.Name, context.Unit.Tokenizer.TokenUpper, System.StringComparison.OrdinalIgnoreCase))
                         parameter = item as BranoMex.Prirara.Compiler.GenericParam;
                 }
@@ -468,6 +469,14 @@ namespace ᅂ
             }
             if (!isDelegate)
                 ParseDirectives(context, method);
+            // A generic method's constraints ("where T is IComparable<T>;"), read in its own scope
+            // as a type's are (DeclarationParser.ResolveDeclaredTypes binds them: TypeValidator.ValidateMethodParameters).
+            if (typeParameters != null && context.Unit.Tokenizer.SoftToken == TokenKind.Where)
+            {
+                if (!ParseTypeParameters(context.Derive(owner, (DisplayContext)method), owner, new GenericParameterList(), method) || !context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
+                    return null;
+                context.Unit.Tokenizer.Next();
+            }
             if (owner.IsInterface) // an interface's member is abstract: classes implement it
             {
                 method.Flags = MethodFlags.Abstract;
