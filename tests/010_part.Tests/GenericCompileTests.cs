@@ -78,13 +78,13 @@ public class GenericCompileTests
     }
 
     // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),
-    // and a property read on an instance of it (Box<String>.Count) has its accessor built as on the class.
+    // and a property read on an instance of it (Box<String>.Count) has its accessor built as on the class; its generic method is called on the instance (Box`1<string>::Pair<int32>).
     [Fact]
     public void AGenericClassOfTheUnitUsesItsFieldsAndPropertiesOnItsInstance()
     {
-        Assert.Equal("x1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  private\n    fValue: T;\n    fCount: Int32;\n  public\n" +
-            "    constructor(v: T);\n    method Get: T;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
-            "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\n" +
-            "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString);\nend;\nend."));
+        Assert.Equal("x1x2", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  private\n    fValue: T;\n    fCount: Int32;\n  public\n" +
+            "    constructor(v: T);\n    method Get: T;\n    method Pair<U>(u: U): String;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\nmethod Box<T>.Pair<U>(u: U): String;\nbegin\n  result := fValue.ToString + u.ToString;\nend;\n" +
+            "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString + b.Pair<Int32>(2));\nend;\nend."));
     }
 }

@@ -626,7 +626,7 @@ namespace Ӕ
                     parameters[i] = new ByRefSignature(parameters[i]);
                 }
             }
-            return new MethodSignatureHandle(this, owner.AddMethod(onInstance.IsConstructor ? ".ctor" : onInstance.Name, returnType, parameters, !onInstance.IsStatic));
+            return new MethodSignatureHandle(this, owner.AddMethod(onInstance.IsConstructor ? ".ctor" : onInstance.Name, returnType, parameters, !onInstance.IsStatic, onInstance.GenericParameterCount));
         }
 
         /// <summary>Member references on generic instances are made by the generator itself.</summary>
