@@ -53,6 +53,12 @@ public class GenericCompileTests
     {
         Assert.Equal("12", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := [3, 1, 2];\n  &Array.Sort(a);\n  System.Console.Write(a[0].ToString + &Array.IndexOf(a, 3).ToString);\nend;\nend."));
+        // A generic method of the unit: its T (declaration and implementation) is its own parameter, given or inferred at the call.
+        Assert.Equal("33", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method First<T>(a: array of T): T;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.First<T>(a: array of T): T;\nbegin\n  result := a[0];\nend;\nclass method Program.Main;\nvar a: array of Int32 := [3, 1];\nbegin\n  System.Console.Write(First<Int32>(a).ToString + First(a).ToString);\nend;\nend."));
+        // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
+        Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
@@ -72,13 +78,13 @@ public class GenericCompileTests
     }
 
     // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),
-    // and a property read on an instance of it (Box<String>.Count) has its accessor built as on the class.
+    // and a property read on an instance of it (Box<String>.Count) has its accessor built as on the class; its generic method is called on the instance (Box`1<string>::Pair<int32>).
     [Fact]
     public void AGenericClassOfTheUnitUsesItsFieldsAndPropertiesOnItsInstance()
     {
-        Assert.Equal("x1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  private\n    fValue: T;\n    fCount: Int32;\n  public\n" +
-            "    constructor(v: T);\n    method Get: T;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
-            "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\n" +
-            "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString);\nend;\nend."));
+        Assert.Equal("x1x2", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  private\n    fValue: T;\n    fCount: Int32;\n  public\n" +
+            "    constructor(v: T);\n    method Get: T;\n    method Pair<U>(u: U): String;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\nmethod Box<T>.Pair<U>(u: U): String;\nbegin\n  result := fValue.ToString + u.ToString;\nend;\n" +
+            "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString + b.Pair<Int32>(2));\nend;\nend."));
     }
 }
