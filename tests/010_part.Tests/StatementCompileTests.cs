@@ -16,6 +16,8 @@ public class StatementCompileTests
         Assert.Equal("b", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  case 'b' + '' of\n    'a', 'ab': System.Console.Write('a');\n    'b': System.Console.Write('b');\n  end;\nend;\nend."));
         // x in [a, b] (a list of no type of its own) tests x against each value, in a condition and as an argument.
         Assert.Equal("179True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32;\nbegin\n  for i := 0 to 9 do\n    if i in [1, 7, 9] then System.Console.Write(i);\n  i := 7;\n  System.Console.Write(i in [1, 7, 9]);\nend;\nend."));
+        // A range in the list (a..b) tests low <= x <= high.
+        Assert.Equal("13459", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32;\nbegin\n  for i := 0 to 9 do\n    if i in [1, 3..5, 9] then System.Console.Write(i);\nend;\nend."));
     }
 
     [Fact]

@@ -98,7 +98,7 @@ namespace ڄ
 
     public partial class ArrayExpression
     {
-        /// <summary>The list's items are pairs (a :: b), as _/ExpressionParser.cs marks them.</summary>
+        /// <summary>The list holds ranges (a..b), as _/ExpressionParser.cs marks it.</summary>
         public bool ጮ { get; set; }
     }
 

@@ -1009,9 +1009,9 @@ namespace ᅂ
           {
             return false;
           }
-          // The token between two expressions forms a pair, and the list records that it holds
-          // pairs.
-          if (scope.ݩ.ӱ.ڌ == TokenKind.DoubleColon)
+          // '..' between two expressions forms a range, and the list records that it holds
+          // ranges.
+          if (scope.ݩ.ӱ.ڌ == TokenKind.DotDot)
           {
             scope.ݩ.ӱ.ڍ();
             item = new ڄ.BinaryExpression(item, ParseBinaryExpression(scope));
