@@ -337,7 +337,7 @@ public class DynamicExpressionBuilder
 		binderType = this.binaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// One argument info per operand, left then right, each with no flags and a null name.
-		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.FTypeTypeDef, false), new ConstantInitializer(context.Host.FTypeTypeDef, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.FBooleanTypeDef, false), new ConstantInitializer(context.Host.FBooleanTypeDef, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }), ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -392,7 +392,7 @@ public class DynamicExpressionBuilder
 		binderType = this.unaryOperationBinderType;
 		ExpressionNode[] arguments;
 		// A unary operation carries a single argument info for its one operand.
-		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.FTypeTypeDef, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
+		arguments = new ExpressionNode[] { new ConstantInitializer(this.expressionTypeType, expressionType), new ConstantInitializer(context.Host.FBooleanTypeDef, false), new ArrayExpression(new ExpressionNode[] { ExpressionHelper.BuildCallExpression(context, this.argumentInfoType, new ExpressionNode[] { new ConstantInitializer(this.argumentInfoFlagsType, 0), new LiteralNode() }) }) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -409,7 +409,7 @@ public class DynamicExpressionBuilder
 		binderType = this.convertBinderType;
 		ExpressionNode[] arguments;
 		// Conversion kind 1 is used for an explicit cast and 0 for an implicit one.
-		arguments = new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(targetType), new ConstantInitializer(this.conversionKindType, isExplicit ? 1 : 0), new ConstantInitializer(context.Host.FTypeTypeDef, false) };
+		arguments = new ExpressionNode[] { new Prirara.Compiler.ParameterExpression(targetType), new ConstantInitializer(this.conversionKindType, isExplicit ? 1 : 0), new ConstantInitializer(context.Host.FBooleanTypeDef, false) };
 		return ExpressionHelper.BuildCallExpression(callContext, binderType, arguments);
 	}
 
@@ -444,7 +444,7 @@ public class DynamicExpressionBuilder
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.FValueTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.getMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.FStringTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -473,7 +473,7 @@ public class DynamicExpressionBuilder
 		}
 		else
 		{
-			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.FValueTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.setMemberBinderType, new ExpressionNode[] { new ConstantInitializer(context.Host.FStringTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), argumentInfos });
 		}
 	}
 
@@ -516,7 +516,7 @@ public class DynamicExpressionBuilder
 			{
 				typeArgumentList = new LiteralNode();
 			}
-			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new ConstantInitializer(context.Host.FValueTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), typeArgumentList, argumentInfos });
+			return ExpressionHelper.BuildCallExpression(context, this.invokeMemberBinderType, new ExpressionNode[] { new ConstantInitializer(this.callFlagsType, 0), new ConstantInitializer(context.Host.FStringTypeDef, name), new Prirara.Compiler.ParameterExpression(context.ContextReference.Scope.SelfType), typeArgumentList, argumentInfos });
 		}
 	}
 }
