@@ -379,6 +379,14 @@ namespace ᅂ
                         result = false;
                     else if (resolved != null)
                         parameter.SetConstraintAt(c, resolved);
+                    else
+                    {
+                        // a generic instance named there (IComparable<T>) is a link until bound, as a signature's is;
+                        // it is off the parameter meanwhile, as binding one of its own class (where T is Node<T>) binds these again
+                        parameter.SetConstraintAt(c, null);
+                        result &= GenericBinder.Ⱚ(project, scope, constraint);
+                        parameter.SetConstraintAt(c, OverloadResolver.UnwrapLink(constraint));
+                    }
                 }
                 parameter.ComputeConstraints();
             }

@@ -142,6 +142,7 @@ public abstract partial class GenericParameterSymbol : TypeForwarder
     public void ComputeConstraints()
     {
         List<TypeReference> constraints = new List<TypeReference>(ConstraintCount);
+        Wrapped = null; // from the constraints as they are now: a link read before it was bound (IComparable<T>) stays no class constraint
 
         for (int i = 0; i < ConstraintCount; i++)
         {
