@@ -228,6 +228,26 @@ namespace VsDebugger
         }
     }
 
+    /// <summary>A property: its getter, a method the function evaluation runs, and setter.</summary>
+    public class PropertyField : Field, IDebugPropertyField
+    {
+        public MethodField Getter, Setter;
+
+        public PropertyField(string name, MethodField getter)
+            : base(name, enum_FIELD_KIND.FIELD_KIND_SYMBOL | enum_FIELD_KIND.FIELD_TYPE_PROP | enum_FIELD_KIND.FIELD_SYM_MEMBER, getter.Type)
+        {
+            Getter = getter;
+        }
+
+        public int GetPropertyGetter(out IDebugMethodField ppField) { ppField = Getter; return S_OK; }
+        public int GetPropertySetter(out IDebugMethodField ppField) { ppField = Setter; return Setter == null ? S_FALSE : S_OK; }
+
+        public int EnumFields(enum_FIELD_KIND dwKindFilter, enum_FIELD_MODIFIERS dwModifiersFilter, string pszNameFilter, NAME_MATCH nameMatch, out IEnumDebugFields ppEnum)
+        {
+            return Filter(new Field[0], dwKindFilter, dwModifiersFilter, pszNameFilter, nameMatch, out ppEnum);
+        }
+    }
+
     public class FieldEnum : IEnumDebugFields
     {
         private readonly List<IDebugField> fields;

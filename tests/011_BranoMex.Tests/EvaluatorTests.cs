@@ -30,6 +30,7 @@ namespace BranoMex.Tests
             Assert.Equal("6", program.ValueOf("(i + n) div 2"));
             Assert.Equal("true", program.ValueOf("i * 2 > n"));
             Assert.Equal("false", program.ValueOf("(i = 7) and (n <> 5)"));
+            Assert.Equal("'Corner!'", program.ValueOf("title + '!'"));
         }
 
         [Fact]
@@ -58,6 +59,8 @@ namespace BranoMex.Tests
             Assert.Equal("1", program.ValueOf("p.X"));
             Assert.Equal("4", program.ValueOf("Y"));
             Assert.Equal("5", program.ValueOf("self.X + p.y"));
+            Assert.Equal("5", program.ValueOf("line.Start.X"));
+            Assert.Equal("6", program.ValueOf("title.Length"));
             // The scanner returns "?" and "." apart; the evaluator reads them as one null-conditional dot.
             Assert.Equal("1", program.ValueOf("p?.X"));
         }
@@ -67,6 +70,7 @@ namespace BranoMex.Tests
         {
             Assert.Equal("20", program.ValueOf("arr[1]"));
             Assert.Equal("40", program.ValueOf("arr[i - 5] + 10"));
+            Assert.Equal("3", program.ValueOf("arr.Length"));
         }
 
         [Fact]
@@ -97,6 +101,7 @@ namespace BranoMex.Tests
         {
             Assert.Equal("14", program.ValueOf("Scaled(2)"));
             Assert.Equal("21", program.ValueOf("p.Scaled(i)"));
+            Assert.Equal("'CORNER'", program.ValueOf("title.ToUpper"));
         }
 
         [Fact]
@@ -151,7 +156,7 @@ namespace BranoMex.Tests
             IDebugProperty2 method;
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
-            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
         }
     }
 }

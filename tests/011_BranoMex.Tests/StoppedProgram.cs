@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 using Microsoft.VisualStudio.Debugger.Interop;
 using VsDebugger;
@@ -7,7 +8,8 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2) and title = 'Corner'.
+    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6)).
+    /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
     /// </summary>
@@ -33,6 +35,14 @@ namespace BranoMex.Tests
             Symbols.AddType(new ClassField("System.Double", primitive, 8));
             ClassField text = Symbols.AddType(new ClassField("System.String", klass));
             Symbols.AddType(new ClassField("System.Object", klass));
+            MethodField textLength = text.Add(new MethodField("get_Length", Int32));
+            textLength.Body = (self, args) => DebugValue.Of(Int32, self.Bytes.Length / 2 - 1);
+            text.Add(new PropertyField("Length", textLength));
+            text.Add(new MethodField("ToUpper", text)).Body = (self, args) => DebugValue.Of(text, Encoding.Unicode.GetString(self.Bytes).ToUpperInvariant().TrimEnd('\0'));
+            ClassField arrays = Symbols.AddType(new ClassField("System.Array", klass));
+            MethodField arrayLength = arrays.Add(new MethodField("get_Length", Int32));
+            arrayLength.Body = (self, args) => DebugValue.Of(Int32, ((ArrayValue)self).Elements.Count);
+            arrays.Add(new PropertyField("Length", arrayLength));
 
             point = Symbols.AddType(new ClassField("TPoint", klass));
             x = point.Add(Field.Symbol("X", enum_FIELD_KIND.FIELD_SYM_MEMBER, Int32));
@@ -55,6 +65,11 @@ namespace BranoMex.Tests
             Local(show, "arr", arrayType, array);
             Local(show, "p", point, NewPoint(1, 2));
             Local(show, "title", text, DebugValue.Of(text, "Corner"));
+            ClassField lineType = Symbols.AddType(new ClassField("TLine", klass));
+            Field start = lineType.Add(Field.Symbol("Start", enum_FIELD_KIND.FIELD_SYM_MEMBER, point));
+            var line = new DebugValue(lineType);
+            line.Members[start] = NewPoint(5, 6);
+            Local(show, "line", lineType, line);
         }
 
         private DebugValue NewPoint(int xValue, int yValue)
