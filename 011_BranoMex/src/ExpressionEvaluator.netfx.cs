@@ -1135,6 +1135,10 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         if (oThat is RawTextValue)
             return aRight;
 
+        // "+" joins a String with a String or a Char.
+        if (aOperator == BinaryOperator.Add && (oThis is string && (oThat is string || oThat is char) || oThis is char && oThat is string))
+            return new ValueProperty(this, "Value", string.Concat(oThis, oThat));
+
         NumericValue valueThis = NumericConverter.FromObject(oThis);
         NumericValue valueThat = NumericConverter.FromObject(oThat);
         Microsoft.VisualStudio.Debugger.Interop.IDebugObject objThis, objThat;
