@@ -105,8 +105,30 @@ public class CompileJobTests
         Assert.Same(((AspectBinding.MemberBase)count.GetImplicitField()).field, ((NamedTypedNode)box.GetEvent(0).EventBody).Target);
     }
 
+    // A program of two units, as a project's files: the second uses the first's namespace, implements its
+    // interface, makes its class and reads its property (a private field); Main reads its arguments.
+    [Fact]
+    public void AProgramOfTwoUnitsUsesTheOthersClassAndInterface()
+    {
+        ᅂ.CompilerProject project = CompileBehindChecks(new[] { "namespace Demo.Shapes;\ninterface\ntype\n  IShape = public interface\n    method Area: Integer;\n  end;\n" +
+            "  Counter = public class\n  private\n    fCount: Integer;\n  public\n    method Add(n: Integer);\n    property Count: Integer read fCount;\n  end;\n" +
+            "implementation\nmethod Counter.Add(n: Integer);\nbegin\n  fCount := fCount + n;\nend;\nend.",
+            "namespace Demo.App;\ninterface\nuses Demo.Shapes;\ntype\n  Square = public class(IShape)\n  public\n    Side: Integer;\n    method Area: Integer;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main(args: array of String);\n  end;\nimplementation\nmethod Square.Area: Integer;\nbegin\n  result := Side * Side;\nend;\n" +
+            "class method Program.Main(args: array of String);\nvar c: Counter;\n    s: IShape;\n    q: Square;\nbegin\n  c := new Counter;\n  c.Add(args.Length);\n  q := new Square;\n  q.Side := 3;\n  s := q;\n" +
+            "  System.Console.Write(s.Area.ToString + ' ' + c.Count.ToString + ' ' + args[1]);\nend;\nend." });
+        Assert.Empty(Messages(project));
+        Assert.Equal("9 2 b", Run(project, "CompileJobTests5", new[] { "a", "b" }));
+    }
+
     /// <summary>Compile's steps, each begun right behind its key check.</summary>
     internal static ᅂ.CompilerProject CompileBehindChecks(string source, params Assembly[] references)
+    {
+        return CompileBehindChecks(new[] { source }, references);
+    }
+
+    /// <summary>Several sources, added in order as ProjectCompiler adds a project's files (demo.pas, demo1.pas, ...).</summary>
+    internal static ᅂ.CompilerProject CompileBehindChecks(string[] sources, params Assembly[] references)
     {
         var project = new ᅂ.CompilerProject();
         project.TraceEnabled = true; // as ProjectCompiler sets it: the unit's extension-method index
@@ -115,7 +137,8 @@ public class CompileJobTests
         project.Context = new ڄ.ContextInfo(); // run in the context's domain
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references) project.Resolver.LoadAssembly(reference.Location, false, null);
-        Assert.True(project.AddSource("demo.pas", source));
+        for (int i = 0; i < sources.Length; i++)
+            Assert.True(project.AddSource(i == 0 ? "demo.pas" : "demo" + i + ".pas", sources[i]));
         project.ResolvePrimitiveTypes();
         if (project.RegisterSystemTypes())
         {
@@ -138,11 +161,17 @@ public class CompileJobTests
     /// <summary>Emits what Generate emits as an exe (referencing the given assemblies beside mscorlib), loads it and runs its entry point; what it printed.</summary>
     internal static string Run(ᅂ.CompilerProject project, string name, params Assembly[] references)
     {
+        return Run(project, name, null, references);
+    }
+
+    /// <summary>As Run, handing Main the given arguments (none: a Main without parameters).</summary>
+    internal static string Run(ᅂ.CompilerProject project, string name, string[] args, params Assembly[] references)
+    {
         Assembly image = ModuleEmitterTests.Write(project, null, name, false, references);
         var output = new StringWriter();
         TextWriter console = System.Console.Out;
         System.Console.SetOut(output);
-        try { image.EntryPoint.Invoke(null, null); }
+        try { image.EntryPoint.Invoke(null, args == null ? null : new object[] { args }); }
         finally { System.Console.SetOut(console); }
         return output.ToString().Replace(System.Environment.NewLine, "\n");
     }

@@ -132,7 +132,7 @@ namespace ᅂ
                     for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
                         for (int i = 0; i < type.PropertyCount; i++)
                             if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
-                                MemberBuilder.ResolvePropertyAccessors(project, scope, type, type.GetProperty(i));
+                                MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(i));
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                 }
@@ -143,7 +143,7 @@ namespace ᅂ
                     for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
                         for (int i = 0; i < type.EventCount; i++)
                             if (string.Equals(type.GetEvent(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
-                                MemberBuilder.BuildEventAccessors(project, scope, type, type.GetEvent(i));
+                                MemberBuilder.BuildEventAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetEvent(i));
                     owner.GetEventProcs(relation, call.MethodName, which, candidates);
                     owner.GetStaticEventProcs(relation, call.MethodName, which, candidates);
                     if (candidates.Count == 1 && call.Arguments.Count == 1 && call.Arguments[0].Value != null && call.Arguments[0].Value.ValueKind == ValueKind.MethodAddress && candidates.GetItem(0).ParameterCount == 1)
