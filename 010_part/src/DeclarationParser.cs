@@ -1025,6 +1025,9 @@ internal static class DeclarationParser
                     {
                         ((BlockNode2)method.Body).InsertChild(method.Initialization, 0);
                     }
+                    // A constructor that calls no inherited constructor calls the parent's (with its arguments, else none) first.
+                    if (method.Kind == MethodKind2.Constructor && !method.IsStatic && method.Body is ScopeBlock2 && !ExpressionVerifier.CheckObjectCreation(context.Host, (BlockNode2)method.Body, (ClassSymbol)method.DeclaringType, method))
+                        context.Host.HasFatalError = true;
                     if (declaration != null)
                     {
                         declaration.Locals.Clear();

@@ -33,6 +33,7 @@ internal static class ExpressionVerifier
             case ValueKind.Literal:
             case ValueKind.Local:
             case ValueKind.Parameter:
+            case ValueKind.Argument: // a parameter read (ArgumentLoad)
             case ValueKind.Constant:
             case ValueKind.TypeOf:
             case ValueKind.SizeOf:

@@ -36,6 +36,11 @@ public class ConstructorCallTests
             "constructor Dog(aName: System.String);\nbegin\n  inherited constructor(aName, 4);\nend;\n" +
             "method Dog.Sound: System.String;\nbegin\n  result := 'a<' + inherited Sound + '>';\nend;\n" +
             "class method Program.Main;\nvar a: Animal;\nbegin\n  a := new Dog('rex');\n  System.Console.Write(a.fName + ' ' + a.fLegs.ToString + ' ' + a.Sound);\nend;\nend."));
+        // a constructor that writes no inherited call runs the parent's (here the one without parameters) first
+        Assert.Equal("base1", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fTag: System.String;\n    constructor;\n  end;\n" +
+            "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Base;\nbegin\n  fTag := 'base';\nend;\nconstructor Leaf(n: System.Int32);\nbegin\n  fTag := fTag + n.ToString;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(new Leaf(1).fTag);\nend;\nend."));
     }
 
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>
