@@ -135,7 +135,7 @@ public class TypeCompileTests
             "constructor Base;\nbegin\nend;\nconstructor Derived;\nbegin\nend;\nmethod Base.Name: String;\nbegin\n  result := 'a';\nend;\nmethod Derived.Name: String;\nbegin\n  result := 'b';\nend;\nend."));
     }
 
-    // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
+    // An interface's property accessor is abstract (an imported interface's too); the class's getter takes its slot (virtual, final), or is reported missing.
     [Fact]
     public void AClassPropertyIsReadThroughItsInterface()
     {
@@ -145,6 +145,11 @@ public class TypeCompileTests
         Assert.Equal("Ann", ConstructorCallTests.Run(head +
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+
+        // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
+        Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +
+            "class method Program.Main;\nvar e: System.Collections.IEnumerator := new Once;\nbegin\n  System.Console.Write(e.Current);\nend;\nend."));
     }
 
     // An event is found on its class (HasEvent); += and -= are scanned as such and call its add_ and remove_ (built when first used);

@@ -207,6 +207,10 @@ namespace ᅂ
                 for (int j = 0; j < required.Count; j++)
                 {
                     MethodSymbol method = required.GetItem(j);
+                    // an imported interface's accessor (get_Name) is met by the class's property, whose accessors are built here, as a call builds them
+                    for (int k = 0; method.IsAccessor && k < type.PropertyCount; k++)
+                        if (string.Equals("get_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase) || string.Equals("set_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase))
+                            MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(k));
                     found.Clear();
                     type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
                     bool implemented = false;
