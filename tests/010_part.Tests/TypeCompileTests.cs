@@ -44,10 +44,11 @@ public class TypeCompileTests
     [Fact]
     public void AnEnumsElementsHaveItsTypeAndItsValues()
     {
-        Assert.Equal("Blue True", ConstructorCallTests.Run(
+        // its one instance field, value__, is written once (4 public fields with its elements)
+        Assert.Equal("Blue True 4", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
-            "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
+            "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString + ' ' + typeOf(Color).GetFields.Length.ToString);\nend;\nend."));
         // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +

@@ -106,7 +106,7 @@ namespace App.Codegen
             for (int i = 0; i < type.FieldCount; i++)
             {
                 FieldSymbol field = type.GetField(i);
-                if (field.FieldType == null || (field is ConstantSymbol && type.IsEnum))
+                if (field.FieldType == null || (type.IsEnum && (field is ConstantSymbol || !field.IsStatic))) // an enum's value__ is written above
                     continue;
                 if (field is ConstantSymbol)
                 {
