@@ -21,6 +21,9 @@ public class ConstructorCallTests
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
         Assert.Equal("Demo.Box+Lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box.Lid().ToString);\nend;\nend."));
+        // its constructor (and a declared one) begins with the fields' initializers
+        Assert.Equal("box/lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fName: String := 'box';\n  end;\n  Lid = public class\n  public\n    fName: String := 'lid';\n    constructor;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nconstructor Lid;\nbegin\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().fName + '/' + new Lid().fName);\nend;\nend."));
     }
 
     // inherited constructor(...) and inherited M run the parent's, on self (not self's own again, nor a new object).

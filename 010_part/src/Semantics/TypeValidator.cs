@@ -326,6 +326,9 @@ namespace ᅂ
                 MethodDefinition method = type.GetMethod(i);
                 if (method.Body != null && !MemberBuilder.CaptureOuterVariables(project, type, method))
                     result = false;
+                // a constructor's body begins with the fields' initializers (after its inherited call where they read self)
+                if (method.Kind == MethodKind2.Constructor && !method.IsStatic && method.Body is ScopeBlock2 && !MemberBuilder.ResolveCallArguments(project, typeScope, type, method, (ScopeBlock2)method.Body))
+                    result = false;
             }
             for (int i = 0; i < type.FieldCount; i++)
             {
