@@ -44,10 +44,11 @@ public class TypeCompileTests
     [Fact]
     public void AnEnumsElementsHaveItsTypeAndItsValues()
     {
-        Assert.Equal("Blue True", ConstructorCallTests.Run(
+        // its one instance field, value__, is written once (4 public fields with its elements)
+        Assert.Equal("Blue True 4", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
-            "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString);\nend;\nend."));
+            "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString + ' ' + typeOf(Color).GetFields.Length.ToString);\nend;\nend."));
         // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
@@ -135,7 +136,7 @@ public class TypeCompileTests
             "constructor Base;\nbegin\nend;\nconstructor Derived;\nbegin\nend;\nmethod Base.Name: String;\nbegin\n  result := 'a';\nend;\nmethod Derived.Name: String;\nbegin\n  result := 'b';\nend;\nend."));
     }
 
-    // An interface's property accessor is abstract; the class's getter takes its slot (virtual, final), or is reported missing.
+    // An interface's property accessor is abstract (an imported interface's too); the class's getter takes its slot (virtual, final), or is reported missing.
     [Fact]
     public void AClassPropertyIsReadThroughItsInterface()
     {
@@ -145,6 +146,11 @@ public class TypeCompileTests
         Assert.Equal("Ann", ConstructorCallTests.Run(head +
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+
+        // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
+        Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +
+            "class method Program.Main;\nvar e: System.Collections.IEnumerator := new Once;\nbegin\n  System.Console.Write(e.Current);\nend;\nend."));
     }
 
     // An event is found on its class (HasEvent); += and -= are scanned as such and call its add_ and remove_ (built when first used);

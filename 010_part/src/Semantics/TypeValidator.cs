@@ -207,6 +207,10 @@ namespace ᅂ
                 for (int j = 0; j < required.Count; j++)
                 {
                     MethodSymbol method = required.GetItem(j);
+                    // an imported interface's accessor (get_Name) is met by the class's property, whose accessors are built here, as a call builds them
+                    for (int k = 0; method.IsAccessor && k < type.PropertyCount; k++)
+                        if (string.Equals("get_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase) || string.Equals("set_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase))
+                            MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(k));
                     found.Clear();
                     type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
                     bool implemented = false;
@@ -321,6 +325,9 @@ namespace ᅂ
             {
                 MethodDefinition method = type.GetMethod(i);
                 if (method.Body != null && !MemberBuilder.CaptureOuterVariables(project, type, method))
+                    result = false;
+                // a constructor's body begins with the fields' initializers (after its inherited call where they read self)
+                if (method.Kind == MethodKind2.Constructor && !method.IsStatic && method.Body is ScopeBlock2 && !MemberBuilder.ResolveCallArguments(project, typeScope, type, method, (ScopeBlock2)method.Body))
                     result = false;
             }
             for (int i = 0; i < type.FieldCount; i++)
