@@ -24,6 +24,11 @@ public class ConstructorCallTests
         // its constructor (and a declared one) begins with the fields' initializers
         Assert.Equal("box/lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fName: String := 'box';\n  end;\n  Lid = public class\n  public\n    fName: String := 'lid';\n    constructor;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nconstructor Lid;\nbegin\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().fName + '/' + new Lid().fName);\nend;\nend."));
+        // a generic new (its arguments named as the body's are, a generic class's own among them)
+        Assert.Equal("1/0", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: System.Collections.Generic.List<String> := new System.Collections.Generic.List<String>;\n  end;\n" +
+            "  Bag<T> = public class\n  public\n    fItems: System.Collections.Generic.List<T> := new System.Collections.Generic.List<T>;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Box;\nbegin\n  b := new Box;\n  b.fItems.Add('x');\n" +
+            "  System.Console.Write(b.fItems.Count.ToString + '/' + new Bag<Int32>().fItems.Count.ToString);\nend;\nend."));
     }
 
     // inherited constructor(...) and inherited M run the parent's, on self (not self's own again, nor a new object).

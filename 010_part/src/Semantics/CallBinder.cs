@@ -407,6 +407,17 @@ namespace ᅂ
             for (int i = 0; i < types.Count; i++)
             {
                 BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = types[i] as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
+                // a name as a deferred parse leaves it (a field's initializer) names its type as a value does
+                ExpressionNode name = types[i] as Prirara.Compiler.TypedExpression;
+                if (name != null && !ValueResolver.ResolveValueRef(project, scope, ref name))
+                    result = false;
+                else if (name is LocalVariableExpression)
+                    types[i] = ((LocalVariableExpression)name).Type;
+                else if (name != null)
+                {
+                    project.ReportError(name, OpCode.TypeNotFound, global::Compiler.Printing.Printer.Format(scope, name));
+                    result = false;
+                }
                 if (reference == null)
                     continue;
                 TypeReference resolved = project.ResolveTypeReference(scope, reference);
