@@ -319,6 +319,16 @@ namespace ᅂ
                         }
                 }
             }
+            // a class field's initializer runs in the class constructor: the one written, else an empty one made for it
+            bool hasClassConstructor = false;
+            for (int i = 0; i < type.MethodCount; i++)
+                hasClassConstructor |= type.GetMethod(i).Kind == MethodKind2.Constructor && type.GetMethod(i).IsStatic;
+            for (int i = 0; !hasClassConstructor && i < type.FieldCount; i++)
+                if (type.GetField(i).IsClassMember && type.GetField(i).Attributes != null)
+                {
+                    CompilerProject.CreateMethod(type, ".cctor", ".CCTOR", MethodKind2.Constructor, true, AccessLevel.Private).Body = new ScopeBlock2(null);
+                    hasClassConstructor = true;
+                }
             // A parsed body's prologue (MemberBuilder.CaptureOuterVariables): its locals' initial
             // values, and a new value for an out parameter or result of a static array type.
             for (int i = 0; i < type.MethodCount; i++)
@@ -326,8 +336,8 @@ namespace ᅂ
                 MethodDefinition method = type.GetMethod(i);
                 if (method.Body != null && !MemberBuilder.CaptureOuterVariables(project, type, method))
                     result = false;
-                // a constructor's body begins with the fields' initializers (after its inherited call where they read self)
-                if (method.Kind == MethodKind2.Constructor && !method.IsStatic && method.Body is ScopeBlock2 && !MemberBuilder.ResolveCallArguments(project, typeScope, type, method, (ScopeBlock2)method.Body))
+                // a constructor's body begins with the fields' initializers (after its inherited call where they read self), a class constructor's with the class fields'
+                if (method.Kind == MethodKind2.Constructor && method.Body is ScopeBlock2 && !MemberBuilder.ResolveCallArguments(project, typeScope, type, method, (ScopeBlock2)method.Body))
                     result = false;
             }
             for (int i = 0; i < type.FieldCount; i++)
