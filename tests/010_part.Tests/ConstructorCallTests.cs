@@ -29,11 +29,11 @@ public class ConstructorCallTests
             "  Bag<T> = public class\n  public\n    fItems: System.Collections.Generic.List<T> := new System.Collections.Generic.List<T>;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Box;\nbegin\n  b := new Box;\n  b.fItems.Add('x');\n" +
             "  System.Console.Write(b.fItems.Count.ToString + '/' + new Bag<Int32>().fItems.Count.ToString);\nend;\nend."));
-        // a class field's initializer runs in the class constructor (an implicit one, or the one written)
-        Assert.Equal("5/7 1", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    class var Count: Integer := 5;\n  end;\n" +
+        // a class field's initializer runs in the class constructor (an implicit one, or the one written, once; new takes the implicit instance one)
+        Assert.Equal("Demo.Lid 5/7 1", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    class var Count: Integer := 5;\n  end;\n" +
             "  Lid = public class\n  public\n    class var Count: Integer := 6;\n    class var Names: System.Collections.Generic.List<String> := new System.Collections.Generic.List<String>;\n    class constructor;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass constructor Lid;\nbegin\n  Count := Count + 1;\n  Names.Add('x');\nend;\n" +
-            "class method Program.Main;\nbegin\n  System.Console.Write(Box.Count.ToString + '/' + Lid.Count.ToString + ' ' + Lid.Names.Count.ToString);\nend;\nend."));
+            "class method Program.Main;\nbegin\n  System.Console.Write(new Lid().ToString + ' ' + Box.Count.ToString + '/' + Lid.Count.ToString + ' ' + Lid.Names.Count.ToString);\nend;\nend."));
     }
 
     // inherited constructor(...) and inherited M run the parent's, on self (not self's own again, nor a new object).

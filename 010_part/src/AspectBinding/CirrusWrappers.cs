@@ -483,13 +483,10 @@ namespace AspectBinding
 		/// <summary>The element the attributes of this type are kept on.</summary>
 		internal CodeModel.ModelElement Element { get { return Symbol; } }
 
-		/// <summary>The class constructor (a static constructor) of a type read from metadata; null when it has none.</summary>
+		/// <summary>The class constructor (a static constructor, .cctor; GetConstructors gives the instance ones) of a type read from metadata; null when it has none.</summary>
 		public virtual IMethod GetClassConstructor() {
-			ڄ.MethodList list = new ڄ.MethodList();
-			Symbol.GetConstructors(ڄ.TypeFindMethodsMask.All, list);
-			for (int i = 0; i < list.Count; i++)
-				if (list.GetItem(i).IsStatic) return Host.WrapMethod(list.GetItem(i));
-			return null;
+			ڄ.ClassSymbol type = (Symbol is ڄ.GenericInstance ? ((ڄ.GenericInstance)Symbol).GenericType : Symbol) as ڄ.ClassSymbol;
+			return type == null ? null : Host.WrapMethod(type.FindMember(".cctor", null, CodeModel.LookupFlags.DeclaredOnly, true) as ڄ.MethodSymbol);
 		}
 
 		/// <summary>The type of an enum's value__ field; null for any other type.</summary>

@@ -87,7 +87,7 @@ namespace ڄ
             foreach (MemberDefinition member in DeclaredMembers)
             {
                 MethodSymbol method = member as MethodSymbol;
-                if (method != null && method.IsConstructor) list.Add(method);
+                if (method != null && method.IsConstructor && !method.IsStatic) list.Add(method);
             }
         }
 
