@@ -141,10 +141,19 @@ public class StatementCompileTests
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
     }
 
-    // A var or out parameter is stored through its address (PrepareNode); one of a generic instance's method is by reference (Dictionary<K, V>.TryGetValue).
+    // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out
+    // parameter is stored through its address (PrepareNode); one of a generic instance's method is by reference (Dictionary<K, V>.TryGetValue).
     [Fact]
-    public void AVarOrOutParameterIsStoredThroughItsAddress()
+    public void AParameterIsStoredInItsSlotAVarOrOutOneThroughItsAddress()
     {
+        Assert.Equal("a=1 b=102 x=10 y=20 6 76 9", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Calc = public class\n  public\n    method Gcd(a, b: Integer): Integer;\n" +
+            "    method Add(a, b: Integer): Integer;\n  end;\n  Program = public class\n  public\n    class method Bump(a, b: Integer): String;\n    class method Twice(a: Integer): Integer;\n" +
+            "    class method Main;\n  end;\nimplementation\nmethod Calc.Gcd(a, b: Integer): Integer;\nvar t: Integer;\nbegin\n  while b <> 0 do begin\n    t := a mod b;\n    a := b;\n    b := t;\n  end;\n" +
+            "  result := a;\nend;\nmethod Calc.Add(a, b: Integer): Integer;\nbegin\n  inc(a, b);\n  inc(b);\n  result := a * 10 + b;\nend;\n" +
+            "class method Program.Bump(a, b: Integer): String;\nvar x, y: Integer;\nbegin\n  x := 10;\n  y := 20;\n  b := b + 100;\n" +
+            "  result := 'a=' + a.ToString + ' b=' + b.ToString + ' x=' + x.ToString + ' y=' + y.ToString;\nend;\n" +
+            "class method Program.Twice(a: Integer): Integer;\nbegin\n  a := a * 2;\n  inc(a);\n  result := a;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Bump(1, 2) + ' ' + new Calc().Gcd(12, 18).ToString + ' ' + new Calc().Add(2, 5).ToString + ' ' + Twice(4).ToString);\nend;\nend."));
         Assert.Equal("8 2 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Twice(x: Integer; out y: Integer; var z: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Twice(x: Integer; out y: Integer; var z: Integer);\nbegin\n  y := x * 2;\n  z := z + 1;\nend;\nclass method Program.Main;\nvar n, z: Integer;\n    d: System.Collections.Generic.Dictionary<String, Integer>;\nbegin\n  z := 1;\n  Twice(4, out n, var z);\n  System.Console.Write(n.ToString + ' ' + z.ToString);\n" +
             "  d := new System.Collections.Generic.Dictionary<String, Integer>;\n  d.Add('a', 1);\n  d.TryGetValue('a', out z);\n  System.Console.Write(' ' + z.ToString);\nend;\nend."));

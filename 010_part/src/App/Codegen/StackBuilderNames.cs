@@ -20,7 +20,8 @@ internal static class StackBuilderNames {
   public static void ゟ(this IStackBuilder builder, int index, bool address) { builder.EmitLoadLocal(index, address); }
   /// <summary>A store into a local (Builders.cs's EmitLdcI4 writes stloc).</summary>
   public static void StoreLocal(this IStackBuilder builder, int index) { builder.EmitLdcI4(index); }
-  public static void ゞ(this IStackBuilder builder, int index) { builder.EmitLdcI4(index); }
+  /// <summary>A store into an argument (starg).</summary>
+  public static void ゞ(this IStackBuilder builder, int index) { builder.EmitStoreArg(index); }
 
   public static void EmitInt(this IStackBuilder builder, int value) { builder.EmitInt32(value); }
   public static void EmitInt(this IStackBuilder builder, uint value) { builder.EmitInt32(value); }
