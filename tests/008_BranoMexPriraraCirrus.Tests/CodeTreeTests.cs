@@ -111,6 +111,19 @@ namespace BranoMex.Prirara.Cirrus.Tests
                 "new BranoMex.Prirara.Cirrus.Statements.ExceptStatement([new BranoMex.Prirara.Cirrus.Statements.ExceptStatementItem(" +
                 "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), nil, nil, param0.GetType('E'))]), nil)",
                 t.ToValue(new ParamValue(0), Fakes.Services()).ToString());
+
+            // An if without else as the then-branch of an if with else keeps its meaning in begin ... end.
+            var nested = new IfStatement(new BinaryValue(N("x"), new DataValue(0), BinaryOperator.Greater),
+                new IfStatement(new BinaryValue(N("y"), new DataValue(0), BinaryOperator.Greater), new AssignmentStatement(N("a"), new DataValue(1))),
+                new AssignmentStatement(N("a"), new DataValue(2)));
+            Assert.Equal(Lines("if (x > 0) then", "  begin", "    if (y > 0) then", "      a := 1", "  end", "else", "  a := 2"), nested.ToString());
+
+            // A for without a step (the parallel one too) rebuilds the missing step as nil.
+            var loop = new ForStatement("j", null, new DataValue(1), new DataValue(10), null, new BreakStatement(), false, true);
+            Assert.Equal(
+                "new BranoMex.Prirara.Cirrus.Statements.ForStatement('j', nil, 1, 10, nil, " +
+                "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), false, true)",
+                loop.ToValue(new ParamValue(0), Fakes.Services()).ToString());
         }
 
         [Fact]

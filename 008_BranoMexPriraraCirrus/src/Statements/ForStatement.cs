@@ -100,7 +100,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				TypeToValue(aServicesParameter, p_Type), 
 				p_Start, 
 				p_End, 
-				p_Step, 
+				p_Step == null ? new NilValue() : p_Step, 
 				p_Body == null ? new NilValue() : p_Body.ToValue(aServicesParameter, aServices), 
 				new DataValue(p_Downto),
 				new DataValue(p_Parallel));

@@ -59,7 +59,8 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		/// <summary>
 		/// The else branch starts on a new line after the then branch. When both branches are null,
 		/// "begin end" is appended directly after "then" and its line break, so the statement stays
-		/// syntactically complete.
+		/// syntactically complete. A then branch that is an if without else goes inside begin ... end
+		/// when there is an else, so the else stays with this if.
 		/// </summary>
 		public override void BuildStatement(int anIndent, StringBuilder sb)
 		{
@@ -67,7 +68,9 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			sb.Append("if ");
 			sb.Append(p_Condition);
 			sb.AppendLine(" then");
-			if (p_TrueCode != null)
+			if (p_FalseCode != null && p_TrueCode is IfStatement && ((IfStatement)p_TrueCode).FalseCode == null)
+				new BeginStatement(p_TrueCode).BuildStatement(anIndent + 2, sb);
+			else if (p_TrueCode != null)
 				p_TrueCode.BuildStatement(anIndent + 2, sb);
 			if (p_FalseCode != null)
 			{
