@@ -2,6 +2,7 @@ namespace Compilation
 {
   using System;
   using System.CodeDom;
+  using System.Collections.Generic;
   using System.CodeDom.Compiler;
   using System.Globalization;
   using System.IO;
@@ -854,7 +855,7 @@ namespace Compilation
     private void GenerateBody(CodeStatementCollection statements, CodeConstructor constructor)
     {
       bool lFirst = true;
-      foreach (CodeStatement lStatement in statements)
+      foreach (CodeStatement lStatement in NestedStatements(statements))
       {
         var lVariable = lStatement as CodeVariableDeclarationStatement;
         if (lVariable == null)
@@ -889,6 +890,39 @@ namespace Compilation
       Indent--;
       Output.WriteLine("end;");
       Output.WriteLineNoTabs(string.Empty);
+    }
+
+    /// <summary>
+    /// The statements of the list, each followed by those nested in it at any depth (in an if,
+    /// a loop, a try), so the var block declares every variable of the body.
+    /// </summary>
+    private static IEnumerable<CodeStatement> NestedStatements(CodeStatementCollection statements)
+    {
+      foreach (CodeStatement lStatement in statements)
+      {
+        yield return lStatement;
+        var lNested = new CodeStatementCollection();
+        if (lStatement is CodeConditionStatement lCondition)
+        {
+          lNested.AddRange(lCondition.TrueStatements);
+          lNested.AddRange(lCondition.FalseStatements);
+        }
+        else if (lStatement is CodeIterationStatement lLoop)
+        {
+          if (lLoop.InitStatement != null)
+            lNested.Add(lLoop.InitStatement);
+          lNested.AddRange(lLoop.Statements);
+        }
+        else if (lStatement is CodeTryCatchFinallyStatement lTry)
+        {
+          lNested.AddRange(lTry.TryStatements);
+          foreach (CodeCatchClause lClause in lTry.CatchClauses)
+            lNested.AddRange(lClause.Statements);
+          lNested.AddRange(lTry.FinallyStatements);
+        }
+        foreach (CodeStatement lInner in NestedStatements(lNested))
+          yield return lInner;
+      }
     }
     #endregion
 
