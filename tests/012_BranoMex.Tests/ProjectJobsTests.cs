@@ -106,6 +106,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			string printed = project.Run(LanguageJobs.CustomTool);
 			Assert.Contains("custom tool ResXFileCodeGenerator on Strings.resx wrote Strings.Designer.pas:", printed);
 			Assert.Contains("class property Greeting: System.String read get_Greeting;", printed);
+			// A static property's getter is a class method; the variable its if declares stands in its var section.
+			Assert.Matches(@"class method Strings.get_ResourceManager: System.Resources.ResourceManager;\r?\n\s+var\r?\n\s+temp: System.Resources.ResourceManager;", printed);
 		}
 
 		// The generator hears of the parse of a project file no code window shows (no outlining banner check).

@@ -704,12 +704,14 @@ namespace Compilation
     {
       if (e.HasGet && GetReadField(e) == null)
       {
+        OutputClassPrefix(e.Attributes);
         Output.Write("method get_" + e.Name + ": ");
         OutputType(e.Type);
         Output.WriteLine(';');
       }
       if (e.HasSet && GetWriteField(e) == null)
       {
+        OutputClassPrefix(e.Attributes);
         Output.Write("method set_" + e.Name + "(");
         OutputTypeNamePair(e.Type, "aValue");
         Output.WriteLine(");");
@@ -838,6 +840,7 @@ namespace Compilation
     {
       if (e.HasGet && GetReadField(e) == null)
       {
+        OutputClassPrefix(e.Attributes);
         Output.Write("method " + CreateEscapedIdentifier(c.Name) + ".get_" + e.Name + ": ");
         OutputType(e.Type);
         Output.WriteLine(';');
@@ -845,6 +848,7 @@ namespace Compilation
       }
       if (e.HasSet && GetWriteField(e) == null)
       {
+        OutputClassPrefix(e.Attributes);
         Output.Write("method " + CreateEscapedIdentifier(c.Name) + ".set_" + e.Name + "(");
         OutputTypeNamePair(e.Type, "aValue");
         Output.WriteLine(");");
