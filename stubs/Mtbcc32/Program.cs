@@ -32,6 +32,10 @@ namespace StandIn
 
             int next = -1, done = 0, failed = 0;
             object output = new object();
+            // the console's writer is set up before the workers start: Mono's text writers, first used by
+            // two threads at once (a line here, an object file there), sometimes come out half set up and
+            // the first line dies in StreamWriter.WriteSpan (NullReferenceException), before it is out
+            Console.Out.Flush();
             var workers = new List<Thread>();
             for (int t = 0; t < Math.Max(1, threads); t++)
             {
