@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using Eco.ObjectImplementation;
 using Eco.ObjectRepresentation;
 using Eco.Persistence;
+using Eco.Services;
 using Eco.Tests.Sample;
+using Eco.UmlCodeAttributes;
 using Eco.UmlRt;
 using Xunit;
 
@@ -157,6 +160,139 @@ namespace Eco.Tests
             Assert.Equal(new[] { "Ann" }, old.Employees.Select(p => p.Name));
             Assert.Equal("Acme Ltd", current.Name);
             Assert.Equal(2, current.Employees.Count);
+        }
+
+        [UmlElement("Package")]
+        [UmlMetaAttribute("ownedElement", typeof(Item))]
+        [UmlMetaAttribute("ownedElement", typeof(Warehouse))]
+        [UmlMetaAttribute("ownedElement", typeof(Depot))]
+        public abstract class StockPackage
+        {
+            [UmlElement("Association")]
+            public class Stocking { }
+
+            [UmlElement("Association")]
+            public class Keeping { }
+        }
+
+        [UmlElement]
+        [UmlTaggedValue("Eco.Versioned", "True")]
+        public class Item : SampleObject
+        {
+            public Item(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+            protected Item(IContent content) : base(content) { }
+
+            [UmlElement(Index = 0)]
+            public int Quantity
+            {
+                get { return (int)eco_Content.get_MemberByIndex(0); }
+                set { eco_Content.set_MemberByIndex(0, value); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 1)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Stocking))]
+            [UmlMetaAttribute("multiplicity", "0..1")]
+            public Warehouse Store
+            {
+                get { return (Warehouse)eco_Content.get_MemberByIndex(1); }
+                set { eco_Content.set_MemberByIndex(1, value); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 2)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Keeping))]
+            [UmlMetaAttribute("multiplicity", "0..1")]
+            public Depot Keeper
+            {
+                get { return (Depot)eco_Content.get_MemberByIndex(2); }
+                set { eco_Content.set_MemberByIndex(2, value); }
+            }
+        }
+
+        [UmlElement]
+        [UmlTaggedValue("Eco.Versioned", "True")]
+        public class Warehouse : SampleObject
+        {
+            public Warehouse(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+            protected Warehouse(IContent content) : base(content) { }
+
+            [UmlElement(Index = 0)]
+            public string Name
+            {
+                get { return (string)eco_Content.get_MemberByIndex(0); }
+                set { eco_Content.set_MemberByIndex(0, value); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 1)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Stocking))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Item> Items
+            {
+                get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+        }
+
+        /// <summary>A warehouse whose class is not versioned.</summary>
+        [UmlElement]
+        public class Depot : SampleObject
+        {
+            public Depot(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+            protected Depot(IContent content) : base(content) { }
+
+            [UmlElement(Index = 0)]
+            public string Name
+            {
+                get { return (string)eco_Content.get_MemberByIndex(0); }
+                set { eco_Content.set_MemberByIndex(0, value); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 1)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Keeping))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Item> Items
+            {
+                get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+        }
+
+        [EcoSpace("StockModel")]
+        [EcoSpacePackage(typeof(StockPackage))]
+        public class StockEcoSpace : Eco.Handles.DefaultEcoSpace
+        {
+            private static ITypeSystemService typeSystemProvider;
+
+            protected override ITypeSystemService GetTypeSystemProvider()
+            {
+                if (typeSystemProvider == null)
+                    typeSystemProvider = MakeTypeService(typeof(StockEcoSpace));
+                return typeSystemProvider;
+            }
+        }
+
+        [Fact]
+        public void AnOldVersionLinksTheObjectsItLinkedThen()
+        {
+            PersistenceMapperMemory mapper = new PersistenceMapperMemory();
+            StockEcoSpace space = new StockEcoSpace { PersistenceMapper = mapper, Active = true };
+            Item item = new Item(space) { Store = new Warehouse(space) { Name = "Porto" }, Keeper = new Depot(space) { Name = "Porto" } };
+            for (int quantity = 1; quantity <= 3; quantity++)
+            {
+                item.Quantity = quantity;
+                space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            }
+
+            StockEcoSpace other = new StockEcoSpace { PersistenceMapper = mapper, Active = true };
+            Item current = other.Extents.AllInstances<Item>().Single();
+            // The current links are loaded first.
+            Assert.Equal("Porto", current.Store.Name);
+            Assert.Equal("Porto", current.Keeper.Name);
+            for (int version = 1; version <= 3; version++)
+            {
+                Item old = (Item)((IObject)other.Versioning.GetVersion(version, current.AsIObject())).AsObject;
+                Assert.Equal(version, old.Quantity);
+                Assert.Equal("Porto", old.Store.Name);
+                Assert.Equal(version, other.Versioning.ElementVersion(old.Store.AsIObject()));
+                Assert.Same(current.Keeper, old.Keeper);
+            }
         }
     }
 }

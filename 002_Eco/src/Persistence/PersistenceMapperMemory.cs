@@ -222,7 +222,7 @@ namespace Eco.Persistence
                         if (features[m].Persistent && !features[m].IsDerived)
                             FetchMember(id, stored, features[m], result, objects.Values);
                 }
-                for (int m = 0; objects != m_Objects && m < result.MemberCount; m++)
+                for (int m = 0; id.Timestamp != int.MaxValue && m < result.MemberCount; m++)
                     if (result.IsMemberAssigned(m))
                         result.SetMember(m, LinksAt(result.GetMember(m), id.Timestamp));
             }

@@ -387,7 +387,9 @@ namespace Eco.Framework.DefaultImpl
             Eco.UmlRt.IAssociationEnd otherEnd= assocEnd.OppositeEnd;
             if (assocEnd.IsStoredInObject)
             {
-                if (otherLocator != null)
+                // An old version's link to an object of another version (the current one, whose
+                // class is not versioned) is no part of that object's loaded links.
+                if (otherLocator != null && Cache.GetIdByLocator(otherLocator).Timestamp == Cache.GetIdByLocator(loc).Timestamp)
                 {
                     PersistenceState pState = Cache.GetMemberPersistenceState(otherLocator, otherEnd);
                     // The other object has already loaded its back-reference. If that reference
