@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using Compress;
 using Elrevia.Vcl;
+using Elrevia.Vcl.Units;
 
 namespace CompressExample
 {
@@ -21,17 +22,35 @@ namespace CompressExample
             string archive = Path.GetFullPath(args.Length > 1 ? args[1] : file + ".arc");
             string code = args.Length > 2 ? args[2].ToUpperInvariant() : "LH5";
             var comp = new TCompress(null);
-            TCompressionMethod method = comp.Recognize(code);
+            TCompressionMethod method;
+            try
+            {
+                method = comp.Recognize(code);
+            }
+            catch (EUnrecognizedCompressionMethod e)
+            {
+                Console.Error.WriteLine(e.Message);
+                return 1;
+            }
 
             // The component's paths use '\' between folder and name.
             comp.TargetPath = Path.GetDirectoryName(file) + "\\";
             string name = comp.TargetPath + Path.GetFileName(file);
             if (File.Exists(archive))
                 File.Delete(archive);
-            comp.CompressFile(archive, ref name, method);
+            try
+            {
+                comp.CompressFile(archive, ref name, method);
+            }
+            catch (EFCreateError e)
+            {
+                Console.Error.WriteLine(e.Message);
+                return 1;
+            }
             if (name == "")
             {
-                // CompressFile empties the name of a file it could not open.
+                // CompressFile empties the name of a file it could not open, and leaves the archive it began.
+                File.Delete(archive);
                 Console.Error.WriteLine("cannot open {0}", file);
                 return 1;
             }

@@ -108,15 +108,26 @@ namespace Compress.Tests
         }
 
         [Fact]
-        public void Example_reports_a_missing_input_file()
+        public void Example_reports_a_missing_input_file_an_unknown_method_and_a_missing_folder()
         {
             var main = Type.GetType("CompressExample.Program, CompressExample").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            var err = new StringWriter();
-            TextWriter old = Console.Error;
-            Console.SetError(err);
-            try { Assert.Equal(1, main.Invoke(null, new object[] { new[] { Path.Combine(src, "missing.txt"), arc } })); }
-            finally { Console.SetError(old); }
-            Assert.Contains("cannot open", err.ToString());
+            string missingFolder = Path.Combine(root, "nowhere", "test.arc");
+            var cases = new[]
+            {
+                new[] { Path.Combine(src, "missing.txt"), arc, "cannot open" },
+                new[] { Path.Combine(src, "a.txt"), arc, "ZIP", "Unrecognized compression method" },
+                new[] { Path.Combine(src, "a.txt"), missingFolder, "Cannot create file" },
+            };
+            foreach (string[] args in cases)
+            {
+                var err = new StringWriter();
+                TextWriter old = Console.Error;
+                Console.SetError(err);
+                try { Assert.Equal(1, main.Invoke(null, new object[] { args.Take(args.Length - 1).ToArray() })); }
+                finally { Console.SetError(old); }
+                Assert.Contains(args.Last(), err.ToString());
+                Assert.False(File.Exists(args[1]));
+            }
         }
 
         [Fact]
