@@ -127,7 +127,7 @@ namespace VsHost
     {
         /// <summary>
         /// Run Custom Tool on a resource file of the project (Strings.resx, open in the shell):
-        /// RunCustomTool2 with the resource generator, whose output file it writes.
+        /// RunCustomTool2 with the resource generator and the project's (default) namespace, whose output file it writes.
         /// </summary>
         public static void CustomTool(LanguageSession session)
         {
@@ -141,7 +141,7 @@ namespace VsHost
             IPriraraFileInfo info = project.Info.AddFile(resx, true);
             info.SetNodeInterface(new HostLanguageFile(project, resx));
             string output;
-            info.RunCustomTool2("ResXFileCodeGenerator", "Shop", project, project.Automation.Items.AddFromFile(resx), 0, out output);
+            info.RunCustomTool2("ResXFileCodeGenerator", project.DefaultNamespace, project, project.Automation.Items.AddFromFile(resx), 0, out output);
             session.Out.WriteLine("custom tool ResXFileCodeGenerator on Strings.resx wrote {0}:", Path.GetFileName(output));
             foreach (string line in File.ReadAllLines(output))
                 session.Out.WriteLine("    " + line);

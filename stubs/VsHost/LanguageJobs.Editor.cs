@@ -40,14 +40,17 @@ namespace VsHost
         }
 
         /// <summary>
-        /// Typing "." after an identifier, then the member-list command (Ctrl+J): the list the
-        /// view shows each time, on a new line after the first "begin".
+        /// Typing "." after the unit's first field (see FirstField), then the member-list command (Ctrl+J):
+        /// the list the view shows each time, on a new line after the first "begin".
         /// </summary>
         public static void Completion(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
+            string field = FirstField(session, editor);
+            if (field == null)
+                return;
             int line = editor.CaretAfterFirstBegin();
-            editor.View.Type("\n  fName");
+            editor.View.Type("\n  " + field);
             session.Wait(editor);
             editor.View.Type(".");
             session.Wait(editor);
@@ -76,14 +79,23 @@ namespace VsHost
         }
 
         /// <summary>
-        /// The method tip after typing a call's "(" (on a new line after the first "begin"): the filter asks at once, on the
-        /// tree parsed before the "(", so the user asks again (Ctrl+Shift+Space, PARAMINFO) once the parse is done.
+        /// The method tip after typing a call's "(" (the unit's first method with parameters, on a new line after the first
+        /// "begin"): the filter asks at once, on the tree parsed before the "(", so the user asks again (Ctrl+Shift+Space,
+        /// PARAMINFO) once the parse is done.
         /// </summary>
         public static void Tips(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
+            b.MethodNode method = Nodes(editor.Document.Root).OfType<b.MethodNode>().FirstOrDefault(m => m.Header != null
+                && new[] { b.MethodKind.Method, b.MethodKind.Function, b.MethodKind.Procedure }.Contains(m.Header.Kind)
+                && m.Header.Parameters != null && m.Header.Parameters.GetCount() > 0);
+            if (method == null)
+            {
+                session.Out.WriteLine("no method with parameters in the unit");
+                return;
+            }
             int line = editor.CaretAfterFirstBegin();
-            editor.View.Type("\n  Describe");
+            editor.View.Type("\n  " + method.Name);
             session.Wait(editor);
             editor.View.Type("(");
             session.Wait(editor);
@@ -161,16 +173,41 @@ namespace VsHost
 
         /// <summary>
         /// The task list: the parse's errors and the comment tasks, after an edit that adds a
-        /// comment with a TODO and a statement missing its ";" at the end of the first method.
+        /// comment with a TODO and an unfinished statement (on the unit's first field) at the start of the first method.
         /// </summary>
         public static void Tasks(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
             PrintTasks(session, "opened");
+            string field = FirstField(session, editor);
+            if (field == null)
+                return;
             editor.CaretAfterFirstBegin();
-            editor.View.Type("\n  // TODO check the name\n  fName := fName +");
+            editor.View.Type(string.Format("\n  // TODO check the name\n  {0} := {0} +", field));
             session.Wait(editor);
             PrintTasks(session, "edited");
+        }
+
+        /// <summary>The first field of the unit's first class, from the opened unit's parse; null (said so) when there is none.</summary>
+        static string FirstField(LanguageSession session, HostEditor editor)
+        {
+            b.Scope type = Nodes(editor.Document.Root).OfType<b.Scope>().FirstOrDefault(t => t.NodeType == b.MessageCode.ClassDeclaration && t.Members != null);
+            b.VariableField field = type == null ? null : type.Members.SelectMany(m => m is b.FieldListNode ? ((b.FieldListNode)m).Fields.Cast<b.SyntaxNode>() : new[] { m })
+                .OfType<b.VariableField>().FirstOrDefault();
+            if (field == null)
+                session.Out.WriteLine("no field in the unit's first class");
+            return field == null ? null : field.GetName(0).GetString(false).Trim();
+        }
+
+        /// <summary>The nodes of the parse under node, in the order of the text.</summary>
+        static IEnumerable<b.SyntaxNode> Nodes(b.SyntaxNode node)
+        {
+            foreach (b.SyntaxNode child in node == null ? new List<b.SyntaxNode>() : node.Children.Where(c => c != null))
+            {
+                yield return child;
+                foreach (b.SyntaxNode inner in Nodes(child))
+                    yield return inner;
+            }
         }
 
         static void PrintTasks(LanguageSession session, string when)

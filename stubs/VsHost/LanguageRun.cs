@@ -27,6 +27,11 @@ namespace VsHost
         {
             List<string> files = args.Where(a => a.EndsWith(".pas", StringComparison.OrdinalIgnoreCase)).ToList();
             List<string> jobs = args.Except(files).ToList();
+            if (files.Count == 0)
+            {
+                output.WriteLine("usage: VsHost language <file.pas> [more.pas ...] [job ...]");
+                return 1;
+            }
             string missing = files.FirstOrDefault(f => !File.Exists(f));
             if (missing != null)
             {

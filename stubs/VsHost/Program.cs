@@ -29,7 +29,7 @@ namespace VsHost
         {
             if (args.Length >= 1 && args[0] == "package")
                 return PackageRun.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "EcoPackageExample"));
-            if (args.Length >= 2 && args[0] == "language")
+            if (args.Length >= 1 && args[0] == "language")
                 return LanguageRun.Run(args.Skip(1).ToArray(), Console.Out);
             if (args.Length >= 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3], args.Skip(4));

@@ -95,6 +95,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             string output = host.Run("Shapes.pas", "Completion");
             Assert.Contains("after \"fName.\": no list shown", output);
             Assert.Contains("member list: no list shown", output);
+
+            // On a unit of one's own, completion, the tip and the task list's edit type its names (its first class's
+            // first field, its first method with parameters), not the sample's.
+            HostEditor editor = host.Open("Orders.pas");
+            host.Output.GetStringBuilder().Clear();
+            foreach (string job in new[] { "Completion", "Tips", "Tasks" })
+                Assert.True(LanguageRun.RunJob(host.Session, job));
+            host.Session.Editors.Remove(editor);
+            Assert.Contains("after \"fTotal.\": no list shown", host.Output.ToString());
+            Assert.Contains("after \"Add(\": no tip shown", host.Output.ToString());
+            Assert.Contains(editor.Buffer.Lines, l => l.Trim() == "fTotal := fTotal +");
         }
 
         /// <summary>A split window's second view gets the language's filter (OnNewView): Return there indents as in the first.</summary>
@@ -289,6 +300,10 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             StringWriter missing = new StringWriter();
             Assert.Equal(1, LanguageRun.Run(new[] { "Missing.pas", "Colours" }, missing));
             Assert.Equal("no file \"Missing.pas\"", missing.ToString().Trim());
+            // No file at all: the usage, and nothing opens.
+            StringWriter none = new StringWriter();
+            Assert.Equal(1, LanguageRun.Run(new[] { "Colours" }, none));
+            Assert.StartsWith("usage: ", none.ToString());
         }
     }
 }

@@ -106,6 +106,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			string printed = project.Run(LanguageJobs.CustomTool);
 			Assert.Contains("custom tool ResXFileCodeGenerator on Strings.resx wrote Strings.Designer.pas:", printed);
 			Assert.Contains("class property Greeting: System.String read get_Greeting;", printed);
+			// The resource class goes into the project's namespace (its default namespace, the project's name here).
+			Assert.Contains("    namespace Project;", printed);
 		}
 
 		// The generator hears of the parse of a project file no code window shows (no outlining banner check).
