@@ -108,6 +108,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			Assert.Contains("class property Greeting: System.String read get_Greeting;", printed);
 			// A static property's getter is a class method; the variable its if declares stands in its var section.
 			Assert.Matches(@"class method Strings.get_ResourceManager: System.Resources.ResourceManager;\r?\n\s+var\r?\n\s+temp: System.Resources.ResourceManager;", printed);
+			// The resource class goes into the project's namespace (its default namespace, the project's name here).
+			Assert.Contains("    namespace Project;", printed);
 		}
 
 		// The generator hears of the parse of a project file no code window shows (no outlining banner check).
