@@ -158,6 +158,52 @@ namespace Tests009
       });
     }
 
+    private const string BookSource =
+      "namespace Books;\n" +
+      "\n" +
+      "interface\n" +
+      "\n" +
+      "uses\n" +
+      "  System;\n" +
+      "\n" +
+      "type\n" +
+      "  Book = public class\n" +
+      "  private\n" +
+      "    fTitle: String;\n" +
+      "  public\n" +
+      "    method Describe(aPrefix: String): String;\n" +
+      "  end;\n" +
+      "\n" +
+      "implementation\n" +
+      "\n" +
+      "method Book.Describe(aPrefix: String): String;\n" +
+      "begin\n" +
+      "  %s\n" +
+      "end;\n" +
+      "\n" +
+      "end.\n";
+
+    /// <summary>In an expression of a method body (after "result := "): what is in scope there, no statement keywords; after "self." the class's members.</summary>
+    [Fact]
+    public void CompletionInAnExpressionListsWhatIsInScope()
+    {
+      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      lProvider.RebuildAssemblies();
+      foreach (string lLine in new[] { "result := aPrefix + fTitle;", "result := " })
+        WithDocument(lProvider, BookSource.Replace("%s", lLine), lDocument =>
+        {
+          string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 12)));
+          foreach (string lName in new[] { "aPrefix", "result", "self", "fTitle", "Describe" })
+            Assert.Contains(lName, lNames);
+          foreach (string lKeyword in new[] { "begin", "case", "for", "var" })
+            Assert.DoesNotContain(lKeyword, lNames);
+        });
+      WithDocument(lProvider, BookSource.Replace("%s", "result := self."), lDocument =>
+      {
+        Assert.Equal(new[] { "Describe", "fTitle" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 17))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+      });
+    }
+
     private const string ChainSource =
       "namespace Demo;\n" +
       "\n" +

@@ -93,7 +93,10 @@ namespace a
 				}
 				else if (!node.IsCodeNode)
 				{
-					node = SkipNode(node);
+					// A hidden node (whitespace, a comment) before an expression of its parent (after
+					// "result := ") stands in that expression's place; else the parent is the context.
+					b.SyntaxNode next = node.NextSibling(true);
+					node = next != null && next.NodeType == b.MessageCode.Value129 ? next : SkipNode(node);
 				}
 				context.ContextNode = node;
 				ChainLink previous = null;

@@ -103,8 +103,13 @@ namespace a
         if (!string.IsNullOrEmpty(name))
           items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
       }
+      // "result" and "self" where they evaluate (ProcessSyntaxNode): a method with a result type, a type's code.
+      ڄ.MethodSymbol method = context.Member as ڄ.MethodSymbol;
+      if (method != null && method.Result != null && method.Result.Type != null)
+        items.Add(new b.CompletionItem2(b.Operator.Keyword, "result", ""), false);
       if (context.Scope != null)
       {
+        items.Add(new b.CompletionItem2(b.Operator.Keyword, "self", ""), false);
         ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
         if (member == null || !member.IsStatic)
           AddMembers(context, context.Scope, context.Scope, false, items);
