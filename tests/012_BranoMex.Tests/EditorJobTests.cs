@@ -202,6 +202,21 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.NotNull(editor.View.Tip);
             var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
             Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix: System.String, aCount: System.Int32)"));
+
+            // In a class's method, an inherited method it does not override: once, with the
+            // types the compiler's aliases name (Double, Boolean).
+            editor = host.Open("Savings.pas");
+            int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  Withdraw(");
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+
+            editor.View.Exec(VSConstants.VSStd2KCmdID.PARAMINFO);
+
+            window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
+            Assert.Contains("Withdraw(aAmount: System.Double) : System.Boolean", Assert.Single(window.Lines(), l => l.Contains("Withdraw(")));
         }
 
         /// <summary>

@@ -4,14 +4,16 @@ namespace ڄ
   // own symbol model in this namespace lives in 010.
 
   /// <summary>
-  /// How a symbol lookup ended: found, not there, or stopped by a failed resolution or an error.
+  /// How a symbol lookup ended: found, not there, or stopped by a failed resolution (Error is
+  /// the name a/'s interface and intrinsic lookups give the same outcome, which their callers
+  /// read as Failed).
   /// </summary>
   public enum LookupOutcome
   {
     NotFound,
     Found,
     Failed,
-    Error,
+    Error = Failed,
   }
 
   /// <summary>

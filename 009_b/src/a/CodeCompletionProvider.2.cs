@@ -299,8 +299,9 @@ namespace a
           string qualifier = null;
           type = keyValuePair.Value;
           // The registry also holds the types made on the way without a name of their own (array
-          // and pointer types under a generated key); they are no entries of the list.
-          if (type.IsExternal || type.Name == null)
+          // and pointer types under a generated key, "@..."; the alias Pointer names one of them
+          // later); they are no entries of the list.
+          if (type.IsExternal || type.Name == null || text.StartsWith("@", StringComparison.Ordinal))
             continue;
           if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
             continue;
