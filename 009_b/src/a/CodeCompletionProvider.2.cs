@@ -299,9 +299,8 @@ namespace a
           string qualifier = null;
           type = keyValuePair.Value;
           // The registry also holds the types made on the way without a name of their own (array
-          // and pointer types under a generated key, "@..."; the alias Pointer names one of them
-          // later); they are no entries of the list.
-          if (type.IsExternal || type.Name == null || text.StartsWith("@", StringComparison.Ordinal))
+          // and pointer types under a generated key); they are no entries of the list.
+          if (type.IsExternal || type.Name == null)
             continue;
           if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
             continue;

@@ -31,6 +31,27 @@ namespace a
         if (current == outer) return true;
       return false;
     }
+
+    /// <summary>
+    /// Registers the language's own name of a system type (WideChar for System.Char, ShortInt
+    /// for System.SByte...) as an alias of it, as the compiler does (RegisterTypeAlias).
+    /// </summary>
+    private void RegEquivalences(string displayName, string upperName, TypeReference target)
+    {
+      if (target == null)
+        return;
+      if (string.IsNullOrEmpty(target.UniqueName))
+      {
+        // A target without a name of its own (Pointer's unmanaged pointer type) is linked to
+        // directly, as RegisterTypeAlias links a named one.
+        TypeLinkDefinition link = new TypeLinkDefinition(target.SourceElement, this);
+        link.SetNames(displayName, upperName);
+        link.LinkTypeNo = target;
+        RegisterType(link);
+        return;
+      }
+      RegisterTypeAlias(upperName, displayName, target.UniqueName);
+    }
   
     /// <summary>
     /// The type a type reference node names, in a member's scope: a name is looked up as

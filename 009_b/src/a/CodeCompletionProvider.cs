@@ -323,6 +323,8 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
+      string prefix = ڄ.Helpers.__n98487298a64a135521f82915 + ".";
+      string cirrusPrefix = "BranoMex.Prirara.System.";
       EnterLock();
       try {
         try {
@@ -448,9 +450,28 @@ namespace a {
           base.FLinqParallelEnumerableClass = Settings.ទ("SYSTEM.LINQ.PARALLELENUMERABLE");
           if (base.FLinqParallelEnumerableClass != null) RegisterType(base.FLinqParallelEnumerableClass);
           base.FBaseAspectType = Settings.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT");
-          // The language's names of the system types (Integer, Double, Pointer...), as the compiler registers them.
-          RegisterPrimitiveAliases();
-          RegisterOtherAliases();
+          RegEquivalences(cirrusPrefix + "Byte", prefix + "BYTE", base.FByteTypeDef);
+          RegEquivalences(cirrusPrefix + "Boolean", prefix + "BOOLEAN", base.FBooleanTypeDef);
+          RegEquivalences(cirrusPrefix + "Char", prefix + "CHAR", base.FCharTypeDef);
+          RegEquivalences(cirrusPrefix + "WideChar", prefix + "WIDECHAR", base.FCharTypeDef);
+          RegEquivalences(cirrusPrefix + "String", prefix + "STRING", base.FStringTypeDef);
+          RegEquivalences(cirrusPrefix + "WideString", prefix + "WIDESTRING", base.FStringTypeDef);
+          RegEquivalences(cirrusPrefix + "ShortInt", prefix + "SHORTINT", base.FSByteTypeDef);
+          RegEquivalences(cirrusPrefix + "Word", prefix + "WORD", base.FUInt16TypeDef);
+          RegEquivalences(cirrusPrefix + "SmallInt", prefix + "SMALLINT", base.FInt16TypeDef);
+          RegEquivalences(cirrusPrefix + "LongInt", prefix + "LONGINT", base.FInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Integer", prefix + "INTEGER", base.FInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Cardinal", prefix + "CARDINAL", base.FUInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "LongWord", prefix + "LONGWORD", base.FUInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Int64", prefix + "INT64", base.FInt64TypeDef);
+          RegEquivalences(cirrusPrefix + "UInt64", prefix + "UINT64", base.FUInt64TypeDef);
+          RegEquivalences(cirrusPrefix + "Single", prefix + "SINGLE", base.FSingleTypeDef);
+          RegEquivalences(cirrusPrefix + "Double", prefix + "DOUBLE", base.FDoubleTypeDef);
+          RegEquivalences(cirrusPrefix + "NativeInt", prefix + "NATIVEINT", base.FIntPtrTypeDef);
+          RegEquivalences(cirrusPrefix + "NativeUInt", prefix + "NATIVEUINT", base.FUIntPtrTypeDef);
+          RegEquivalences(cirrusPrefix + "Extended", prefix + "EXTENDED", base.FDoubleTypeDef);
+          RegEquivalences(cirrusPrefix + "Real", prefix + "REAL", base.FDoubleTypeDef);
+          if (base.FVoidType != null) RegEquivalences(cirrusPrefix + "Pointer", prefix + "POINTER", base.FVoidType.GetAsUnmanagedPointer());
         }
         finally {
           ExitLock();

@@ -1390,6 +1390,89 @@ namespace ᅂ {
             RegisterOtherAliases();
         }
 
+        /// <summary>The aliases RegisterAliasTypes registers before its key check.</summary>
+        protected internal void RegisterPrimitiveAliases() {
+            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
+            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
+            RegisterTypeAlias(upperPrefix + "BYTE"
+                , prefix + "Byte", "SYSTEM.BYTE"
+                );
+            RegisterTypeAlias(upperPrefix + "BOOLEAN"
+                , prefix + "Boolean", "SYSTEM.BOOLEAN"
+                );
+            RegisterTypeAlias(upperPrefix + "CHAR"
+                , prefix + "Char", "SYSTEM.CHAR"
+                );
+            RegisterTypeAlias(upperPrefix + "STRING"
+                , prefix + "String", "SYSTEM.STRING"
+                );
+            RegisterTypeAlias(upperPrefix + "WIDECHAR"
+                , prefix + "WideChar", "SYSTEM.CHAR"
+                );
+            RegisterTypeAlias(upperPrefix + "WIDESTRING"
+                , prefix + "WideString", "SYSTEM.STRING"
+                );
+            RegisterTypeAlias(upperPrefix + "SHORTINT"
+                , prefix + "ShortInt", "SYSTEM.SBYTE"
+                );
+            RegisterTypeAlias(upperPrefix + "WORD"
+                , prefix + "Word", "SYSTEM.UINT16"
+                );
+            RegisterTypeAlias(upperPrefix + "SMALLINT"
+                , prefix + "SmallInt", "SYSTEM.INT16"
+                );
+            RegisterTypeAlias(upperPrefix + "LONGINT"
+                , prefix + "LongInt", "SYSTEM.INT32"
+                );
+            RegisterTypeAlias(upperPrefix + "INTEGER"
+                , prefix + "Integer", "SYSTEM.INT32"
+                );
+            RegisterTypeAlias(upperPrefix + "CARDINAL"
+                , prefix + "Cardinal", "SYSTEM.UINT32"
+                );
+        }
+
+        /// <summary>The rest of RegisterAliasTypes, behind its key check.</summary>
+        protected internal void RegisterOtherAliases() {
+            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
+            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
+            RegisterTypeAlias(upperPrefix + "LONGWORD"
+                , prefix + "LongWord", "SYSTEM.UINT32"
+                );
+            RegisterTypeAlias(upperPrefix + "INT64"
+                , prefix + "Int64", "SYSTEM.INT64"
+                );
+            RegisterTypeAlias(upperPrefix + "UINT64"
+                , prefix + "UInt64", "SYSTEM.UINT64"
+                );
+            RegisterTypeAlias(upperPrefix + "SINGLE"
+                , prefix + "Single", "SYSTEM.SINGLE"
+                );
+            RegisterTypeAlias(upperPrefix + "DOUBLE"
+                , prefix + "Double", "SYSTEM.DOUBLE"
+                );
+            RegisterTypeAlias(upperPrefix + "NATIVEINT"
+                , prefix + "NativeInt", "SYSTEM.INTPTR"
+                );
+            RegisterTypeAlias(upperPrefix + "NATIVEUINT"
+                , prefix + "NativeUInt", "SYSTEM.UINTPTR"
+                );
+            RegisterTypeAlias(upperPrefix + "EXTENDED"
+                , prefix + "Extended", "SYSTEM.DOUBLE"
+                );
+            RegisterTypeAlias(upperPrefix + "REAL"
+                , prefix + "Real", "SYSTEM.DOUBLE"
+                );
+            ڄ.TypeReference pointer = FindTypeByName("SYSTEM.VOID"
+                );
+            if (pointer != null) {
+                pointer = pointer.GetAsUnmanagedPointer();
+                pointer.SetNames(prefix + "Pointer", upperPrefix + "POINTER"
+                    );
+                RegisterType(pointer);
+            }
+        }
+
         protected internal override bool AnonIsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
             if (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) {
                 if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
