@@ -450,6 +450,9 @@ namespace a {
           base.FLinqParallelEnumerableClass = Settings.ទ("SYSTEM.LINQ.PARALLELENUMERABLE");
           if (base.FLinqParallelEnumerableClass != null) RegisterType(base.FLinqParallelEnumerableClass);
           base.FBaseAspectType = Settings.ទ("BRANOMEX.PRIRARA.CIRRUS.IBASEASPECT");
+          RegEquivalences(cirrusPrefix + "Byte", prefix + "BYTE", base.FByteTypeDef);
+          RegEquivalences(cirrusPrefix + "Boolean", prefix + "BOOLEAN", base.FBooleanTypeDef);
+          RegEquivalences(cirrusPrefix + "Char", prefix + "CHAR", base.FCharTypeDef);
           RegEquivalences(cirrusPrefix + "WideChar", prefix + "WIDECHAR", base.FCharTypeDef);
           RegEquivalences(cirrusPrefix + "String", prefix + "STRING", base.FStringTypeDef);
           RegEquivalences(cirrusPrefix + "WideString", prefix + "WIDESTRING", base.FStringTypeDef);
@@ -460,6 +463,10 @@ namespace a {
           RegEquivalences(cirrusPrefix + "Integer", prefix + "INTEGER", base.FInt32TypeDef);
           RegEquivalences(cirrusPrefix + "Cardinal", prefix + "CARDINAL", base.FUInt32TypeDef);
           RegEquivalences(cirrusPrefix + "LongWord", prefix + "LONGWORD", base.FUInt32TypeDef);
+          RegEquivalences(cirrusPrefix + "Int64", prefix + "INT64", base.FInt64TypeDef);
+          RegEquivalences(cirrusPrefix + "UInt64", prefix + "UINT64", base.FUInt64TypeDef);
+          RegEquivalences(cirrusPrefix + "Single", prefix + "SINGLE", base.FSingleTypeDef);
+          RegEquivalences(cirrusPrefix + "Double", prefix + "DOUBLE", base.FDoubleTypeDef);
           RegEquivalences(cirrusPrefix + "NativeInt", prefix + "NATIVEINT", base.FIntPtrTypeDef);
           RegEquivalences(cirrusPrefix + "NativeUInt", prefix + "NATIVEUINT", base.FUIntPtrTypeDef);
           RegEquivalences(cirrusPrefix + "Extended", prefix + "EXTENDED", base.FDoubleTypeDef);
