@@ -242,6 +242,21 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("  + method TRound.Area: Double;", output);
             Assert.Contains("  + constructor TRound(aRadius: Double);", output);
             Assert.Contains("format document: 0x0, 13 line(s) changed", output);
+            // Format document reads each line's tokens: the words of a comment or a string count for nothing,
+            // a class declared forward opens no level, and an interface type opens one as a class does.
+            string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Nodes.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(unit));
+            File.WriteAllText(unit, "namespace Nodes;\n\ninterface\n\ntype\n  TNode = class;\n\n  IVisitor = public interface\n    method Visit(aNode: TNode);\n  end;\n\n" +
+                "  TNode = public class\n  private\n    fNext: TNode;\n  public\n    method Last: TNode;\n  end;\n\nimplementation\n\n" +
+                "method TNode.Last: TNode;\nbegin\n  // we stop at the end of the list\n  result := self;\n  while result.fNext <> nil do begin\n    result := result.fNext;\n  end;\n" +
+                "  Console.WriteLine('begin with a case');\nend;\n\nend.\n");
+            HostEditor nodes = host.Session.Open(unit);
+            new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).formatDocument();
+            Assert.Equal("namespace Nodes;||interface||type|TNode = class;||IVisitor = public interface|  method Visit(aNode: TNode);|end;||" +
+                "TNode = public class|  private|  fNext: TNode;|  public|  method Last: TNode;|end;||implementation||" +
+                "method TNode.Last: TNode;|begin|  // we stop at the end of the list|  result := self;|  while result.fNext <> nil do begin|    result := result.fNext;|  end;|" +
+                "  Console.WriteLine('begin with a case');|end;||end.|", string.Join("|", nodes.Buffer.Lines));
+            host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 

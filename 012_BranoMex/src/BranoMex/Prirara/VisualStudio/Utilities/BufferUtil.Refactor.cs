@@ -6,41 +6,70 @@ using SyntaxTree;
 
 /// <summary>
 /// The view filter's "format document" command: each line is indented again by its block depth
-/// (two columns a level), a line opening a block (begin, try, case, repeat, record, class) adding
-/// one level for the lines after it and a line closing one (end, until) taking it away before
-/// itself; the edits go through the buffer's ReplaceText. "Clean up uses" drops the uses
+/// (two columns a level), a line opening a block (begin, try, case, repeat, record, or the class or
+/// interface of a type declared with a body) adding one level for the lines after it and a line
+/// closing one (end, until) taking it away before itself; the words are the line's tokens as the
+/// colorizer's scanner reads them, so comments and strings count for nothing. The edits go through
+/// the buffer's ReplaceText. "Clean up uses" drops the uses
 /// entries (interface and implementation sections) whose namespace no name of the unit resolves
 /// into (the provider's FindType of the namespace and a name of the unit). "Extract method" moves the statements the selection
 /// covers into a new method of the class at the caret, called where they stood.
 /// </summary>
 public partial class BufferUtil
 {
-	private static readonly string[] blockOpeners = { "begin", "try", "case", "repeat", "record", "class" };
-	private static readonly string[] blockClosers = { "end", "until" };
+	private static readonly TokenId[] blockOpeners = { TokenId.Begin, TokenId.Try, TokenId.Case, TokenId.Repeat, TokenId.Record };
+	private static readonly TokenId[] blockClosers = { TokenId.End, TokenId.Until };
 
 	public void formatDocument()
 	{
+		// The tokens of each line (whitespace and comments left out), read before the first edit.
+		LineTokenizer tokenizer = LineTokenizer.Instances[model.Title];
+		List<ParseContext>[] lines = new List<ParseContext>[model.LineCount];
+		for (int line = 0; line < lines.Length; line++)
+		{
+			lines[line] = new List<ParseContext>();
+			foreach (ParseContext part in tokenizer[line])
+				if (part.Type != TokenWrapper.TokenType.Whitespace && part.Type != TokenWrapper.TokenType.Comment && part.Type != TokenWrapper.TokenType.DocComment)
+					lines[line].Add(part);
+		}
 		int depth = 0;
 		for (int line = 0; line < model.LineCount; line++)
 		{
 			string text = model.GetNameAt(line);
 			string content = text.TrimStart(' ', '\t');
-			string[] words = content.ToLowerInvariant().Split(new char[] { ' ', '\t', ';', '(', ')', '.', ':' }, StringSplitOptions.RemoveEmptyEntries);
+			List<ParseContext> words = lines[line];
 			int opened = 0;
-			foreach (string word in words)
+			for (int i = 0; i < words.Count; i++)
 			{
-				if (Array.IndexOf(blockOpeners, word) >= 0)
+				if (Array.IndexOf(blockOpeners, words[i].Token.Kind) >= 0 || OpensType(words, i))
 					opened++;
-				else if (Array.IndexOf(blockClosers, word) >= 0)
+				else if (Array.IndexOf(blockClosers, words[i].Token.Kind) >= 0)
 					opened--;
 			}
-			int leading = words.Length > 0 && Array.IndexOf(blockClosers, words[0]) >= 0 ? 1 : 0;
+			int leading = words.Count > 0 && Array.IndexOf(blockClosers, words[0].Token.Kind) >= 0 ? 1 : 0;
 			depth = Math.Max(0, depth - leading);
 			string indented = content.Length == 0 ? "" : new string(' ', depth * 2) + content;
 			if (indented != text)
 				model.ReplaceText(indented, new TextRange(line, 0, line, text.Length));
 			depth = Math.Max(0, depth + opened + leading);
 		}
+	}
+
+	/// <summary>
+	/// Whether the word is the class or interface of a type declared with a body: it follows the
+	/// declaration's "=" (and the modifiers after it), and no ";" follows it (a forward declaration,
+	/// "TNode = class;", opens nothing).
+	/// </summary>
+	private static bool OpensType(List<ParseContext> words, int index)
+	{
+		if (words[index].Token.Kind != TokenId.Class && words[index].Token.Kind != TokenId.Interface)
+			return false;
+		if (index + 1 < words.Count && words[index + 1].Token.Kind == TokenId.Semicolon)
+			return false;
+		int before = index - 1;
+		while (before >= 0 && words[before].Type == TokenWrapper.TokenType.Keyword)
+			before--;
+		return before >= 0 && words[before].Token.Kind == TokenId.Equal;
 	}
 
 	public void cleanUpUses()
