@@ -167,11 +167,12 @@ namespace a
         }
       }
 
-      /// <summary>The type the declaration is nested in (the enclosing type declaration); null for a top-level type.</summary>
+      /// <summary>The type the declaration is nested in (the one its "nested in" names, else the enclosing type declaration); null for a top-level type.</summary>
       public OuterTypeName OuterType
       {
         get
         {
+          if (declaration.NestedInName != null) return new OuterTypeName(declaration.NestedInName, null);
           NamedSymbol outer = declaration.GetEnclosingSymbol();
           if (outer == null || outer.NameNode == null) return null;
           return new OuterTypeName(outer.NameNode, null);

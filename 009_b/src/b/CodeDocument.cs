@@ -222,9 +222,9 @@ namespace b
                     continue;
                 }
                 items.Add(type);
-                // A type declared in another type's body is no global type: the host attaches it
-                // to its outer type from the pending list.
-                if (host != null && declaration.GetEnclosingSymbol() == null)
+                // A type declared in another type's body or nested in one is no global type: the
+                // host attaches it to its outer type from the pending list.
+                if (host != null && declaration.GetEnclosingSymbol() == null && declaration.NestedInName == null)
                 {
                     lock (host.GlobalTypes)
                     {
@@ -390,10 +390,25 @@ namespace b
             get { return unit; }
         }
 
-        /// <summary>The last parse of the text (Unit).</summary>
+        /// <summary>
+        /// The parse of the text as it is now (Unit): a text handed over and not parsed yet (Dirty)
+        /// is taken off the parse queue and parsed here first, as the code model reads the unit
+        /// right after it has edited the text.
+        /// </summary>
         public CompilationUnit ParsedUnit
         {
-            get { return unit; }
+            get
+            {
+                lock (this)
+                {
+                    if (state != ConstantKind.Dirty || IsHeld)
+                        return unit;
+                    state = ConstantKind.Updating;
+                }
+                UpdateQueue.Remove(this);
+                Update();
+                return unit;
+            }
         }
 
         /// <summary>Whether the text has been parsed once (IsLoaded).</summary>

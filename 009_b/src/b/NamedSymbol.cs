@@ -44,6 +44,9 @@ namespace b
             protected set { fNameNode = value; }
         }
 
+        /// <summary>The outer type named in "Name nested in Outer = ..."; null for a declaration without the clause.</summary>
+        public QualifiedName NestedInName { get; set; }
+
         /// <summary>The declared name as written, with its qualifier.</summary>
         public string FullName
         {

@@ -5,7 +5,7 @@ namespace b
 
     /// <summary>
     /// A type section: the "type" keyword and the type declarations that follow it, each
-    /// "Name[&lt;T&gt;] = [modifiers] definition". The definition decides the node: a class, record or
+    /// "Name[&lt;T&gt;] [nested in Outer] = [modifiers] definition". The definition decides the node: a class, record or
     /// interface (Scope), an enum, a delegate type, or another type's name (an alias). The sections of a unit's interface and
     /// implementation (SectionNode.UsesClauses) are searched by name for the symbols they declare.
     /// </summary>
@@ -41,6 +41,16 @@ namespace b
             ParameterList genericParameters = null;
             if (Reader.PeekKind() == TokenKind.LessThan)
                 genericParameters = new ParameterList(Reader);
+            // "Name nested in Outer = ...": the type is declared in Outer (NestedInName); the clause's
+            // nodes stand before the "=" in the declaration.
+            List<SyntaxNode> nesting = new List<SyntaxNode>();
+            foreach (TokenKind keyword in new[] { TokenKind.Nested, TokenKind.In })
+                if (Reader.PeekKind() == keyword && (keyword == TokenKind.Nested || nesting.Count > 0))
+                {
+                    nesting.Add(new KeywordNode(Reader, Reader.Current));
+                    Reader.Advance(nesting[nesting.Count - 1]);
+                }
+            QualifiedName outer = nesting.Count > 0 ? new QualifiedName(Reader, QualifiedNameMode.Value0) : null;
             if (Reader.PeekKind() != TokenKind.Equal)
             {
                 AddChild(name);
@@ -57,31 +67,44 @@ namespace b
                 Reader.Advance(visibility);
             }
             ModifierNode modifiers = ModifierNode.IsModifier(Reader.PeekKind()) ? new ModifierNode(Reader) : null;
+            NamedSymbol declaration;
             switch (Reader.PeekKind())
             {
                 case TokenKind.Enum:
                 case TokenKind.Flags:
-                    return new EnumDeclaration(Reader, attributes, name, genericParameters, assignment, modifiers);
+                    declaration = new EnumDeclaration(Reader, attributes, name, genericParameters, assignment, modifiers);
+                    break;
                 case TokenKind.Delegate:
                 case TokenKind.Reference:
                 case TokenKind.Procedure:
                 case TokenKind.Function:
                 case TokenKind.Method:
-                    return new ParsedDelegateType(Reader, attributes, name, visibility, assignment, modifiers, genericParameters);
+                    declaration = new ParsedDelegateType(Reader, attributes, name, visibility, assignment, modifiers, genericParameters);
+                    break;
                 case TokenKind.Class:
                 case TokenKind.Record:
                 case TokenKind.Interface:
-                    return genericParameters != null
+                    declaration = genericParameters != null
                         ? new GenericScope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers)
                         : new Scope(Reader, attributes, name, genericParameters, assignment, visibility, modifiers);
+                    break;
                 case TokenKind.Identifier:
-                    return new TypeAliasDeclaration(Reader, name, assignment, modifiers);
+                    declaration = new TypeAliasDeclaration(Reader, name, assignment, modifiers);
+                    break;
                 default:
                     AddChild(name);
                     AddChild(assignment);
                     ReportExpected(TokenKind.Identifier);
                     return null;
             }
+            if (outer != null)
+            {
+                nesting.Add(outer);
+                for (int i = nesting.Count - 1; i >= 0; i--)
+                    declaration.InsertChild(declaration.Children.IndexOf(assignment), nesting[i]);
+                declaration.NestedInName = outer;
+            }
+            return declaration;
         }
 
         /// <summary>The declaration whose name is lowerName (lower case); null when there is none.</summary>

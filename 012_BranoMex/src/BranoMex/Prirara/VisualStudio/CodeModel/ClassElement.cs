@@ -300,14 +300,15 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			} finally {
 				buffer.EndEdit( false );
 			}
-			// Forces a reparse, then finds the new type by its nested name, Outer/Name. Returns
-			// null if it is not found.
+			// Hands the edited text to the document (a window may show the file through another one)
+			// and forces a reparse, then finds the new type: the one named Name that the parse nests in
+			// this class. Returns null if it is not found.
+			( (DocumentCodeModel)Model ).DocData.Text = buffer.Host.GetName();
 			_ = ( (DocumentCodeModel)Model ).DocData.ParsedUnit;
-			string searchedName = Symbol.FullName + "/" + Name;
 			var types = ( (DocumentCodeModel)Model ).DocData.Types;
 			if( types != null )
 				foreach( var item in types ) {
-					if( item.FullName == searchedName ) {
+					if( item is TypeNode && ( (TypeNode)item ).Node.FullName == Name && ( (TypeNode)item ).Container?.FullName == Symbol.FullName ) {
 						return new ClassElement( Model, Parent, item, true );
 					}
 				}
