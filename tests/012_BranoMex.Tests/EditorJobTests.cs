@@ -283,6 +283,18 @@ namespace BranoMex.Prirara.VisualStudio.Tests
                 "method TNode.Last: TNode;|begin|  // we stop at the end of the list|  result := self;|  while result.fNext <> nil do begin|    result := result.fNext;|  end;|" +
                 "  Console.WriteLine('begin with a case');|end;||end.|", string.Join("|", nodes.Buffer.Lines));
             host.Session.Editors.Remove(nodes);
+            // On the class declared forward too, extract method finds the class's full declaration (the forward one has no members),
+            // and rename class renames the class part of each method implementation once.
+            string copy = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Nodes.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(unit, copy);
+            nodes = host.Session.Open(copy);
+            host.Output.GetStringBuilder().Clear();
+            Assert.True(LanguageRun.RunJob(host.Session, "Commands"));
+            Assert.Contains("extract method: 0x0, 3 line(s) changed", host.Output.ToString());
+            Assert.Contains("  + method TRound.Last: TNode;\n  + method TRound.ExtractedMethod;\nformat document:", host.Output.ToString());
+            Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", host.Output.ToString());
+            host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 

@@ -107,11 +107,11 @@ namespace b
             return declaration;
         }
 
-        /// <summary>The declaration whose name is lowerName (lower case); null when there is none.</summary>
+        /// <summary>The declaration whose name is lowerName (lower case), not a forward one ("class;"); null when there is none.</summary>
         public NamedSymbol FindSymbol(string lowerName)
         {
             foreach (NamedSymbol declaration in fDeclarations)
-                if (declaration.NameNode != null && declaration.NameNode.LowerName == lowerName)
+                if (declaration.NameNode != null && declaration.NameNode.LowerName == lowerName && !(declaration is Scope && ((Scope)declaration).IsForward))
                     return declaration;
             return null;
         }

@@ -1309,7 +1309,9 @@ public partial class BufferUtil : CodeEditorBase
 					else
 						renameRanges.Add(key, new KeyedRange(((SyntaxNode)container.Qualifier.Qualifier).GetStartPoint(), ((SyntaxNode)container.Qualifier.Qualifier).GetEndPoint(true)));
 					ArrayList methods = new ArrayList();
-					node.File.FindMethods(container.TypeName.ToLower(), methods);
+					// A class declared forward ("class;") is declared again with its members: its methods are collected there, once.
+					if (!declaration.IsForward)
+						node.File.FindMethods(container.TypeName.ToLower(), methods);
 					foreach (ClassMemberNode method in methods)
 					{
 						// A constructor or finalizer not named "create" or "finalize" is renamed
