@@ -227,7 +227,8 @@ namespace VsHost
         /// lines from that method on: the call, and the new method below),
         /// renaming the class the caret is in (the user answers "TRound" in its dialog),
         /// document formatting, and completing the class after the user declares a method "Check"
-        /// below the extracted one; each prints the lines it changed.
+        /// below the extracted one (below the last method declared, when extract changed nothing);
+        /// each prints the lines it changed.
         /// </summary>
         public static void Commands(LanguageSession session)
         {
@@ -243,13 +244,13 @@ namespace VsHost
             {
                 int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin") + 1;
                 editor.View.SetSelection(line, 0, line, editor.Buffer.Lines[line].Length);
-                Command(session, editor, "extract method", 273);
+                bool extracted = Command(session, editor, "extract method", 273) > 0;
                 int method = editor.Buffer.Lines.FindLastIndex(line, l => l.StartsWith("method "));
-                session.Out.WriteLine("  from the method on: " + string.Join(" | ", editor.Buffer.Lines.Skip(method).TakeWhile(l => l != "end.").Where(l => l.Trim() != "").Select(l => l.Trim())));
+                session.Out.WriteLine(extracted ? "  from the method on: " + string.Join(" | ", editor.Buffer.Lines.Skip(method).TakeWhile(l => l != "end.").Where(l => l.Trim() != "").Select(l => l.Trim())) : "  nothing extracted");
                 editor.CaretOnLastMethodDeclaration();
                 Command(session, editor, "rename class", 1539);
                 Command(session, editor, "format document", 265);
-                int declared = editor.Buffer.Lines.FindIndex(l => l.Trim() == "method ExtractedMethod;");
+                int declared = extracted ? editor.Buffer.Lines.FindIndex(l => l.Trim() == "method ExtractedMethod;") : editor.CaretOnLastMethodDeclaration();
                 editor.View.SetCaretPos(declared, editor.Buffer.Lines[declared].Length);
                 editor.View.Type("\nmethod Check;");
                 session.Wait(editor);
@@ -259,7 +260,7 @@ namespace VsHost
             }
         }
 
-        static void Command(LanguageSession session, HostEditor editor, string name, uint id)
+        static int Command(LanguageSession session, HostEditor editor, string name, uint id)
         {
             List<string> before = editor.Buffer.Lines.ToList();
             int hr = editor.View.Exec(PriraraCommands, id, IntPtr.Zero);
@@ -270,6 +271,7 @@ namespace VsHost
                 session.Out.WriteLine("  - " + text);
             foreach (string text in added)
                 session.Out.WriteLine("  + " + text);
+            return Math.Max(removed.Count, added.Count);
         }
     }
 }
