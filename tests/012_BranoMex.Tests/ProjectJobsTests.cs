@@ -82,7 +82,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			string printed = project.Run(LanguageJobs.Designer);
 			Assert.Contains("designer parse: Shop.TOrder: field fTotal, method Add", printed);
 			Assert.Contains("through BufferUtil", printed);
-			Assert.Contains("button1: System.Windows.Forms.Button;", printed);
+			// The private field goes into the private section, on the line after its keyword, indented as its fields.
+			Assert.Matches(@"\d+:   private\r?\n *\d+:     button1: System\.Windows\.Forms\.Button;\r?\n *\d+:     fTotal: Integer;", printed);
 		}
 
 		// Mono stops every page in its constructor: the shell's dialog font does not become a Font.

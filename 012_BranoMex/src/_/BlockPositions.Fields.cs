@@ -16,7 +16,7 @@ namespace ۍ {
         // BufferUtil's names (it holds a class body's block positions as its insertion points):
         // a section still to be written is IsMissing (Pending), the line whose indent the
         // inserted code follows its Anchor (SavedPosition), and where another missing section
-        // goes beside this one its Position (OuterPosition, before the section's header).
+        // goes beside this one its Position (SavedPosition, before the section's header).
 
         public bool IsMissing {
             get { return pending; }
@@ -27,7 +27,7 @@ namespace ۍ {
         }
 
         public TextPosition Position {
-            get { return outerPosition; }
+            get { return savedPosition; }
         }
     }
 }

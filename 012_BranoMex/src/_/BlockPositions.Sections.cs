@@ -5,12 +5,13 @@ namespace ۍ {
     /// <summary>
     /// The four positions BlockPositions takes from a class body for one visibility section (ᅝ
     /// start: the start of the line after the section's keyword; ᅞ inner: the start of the line
-    /// after the section's last member; the end: where the section's text stops; the outer: before
-    /// the section's keyword, where a section beside it goes). BufferUtil inserts a member there as
-    /// its own line, followed by the text that stood before the position on that line. A section
-    /// the body lacks is pending: every position is then the end of the body's last child with the
-    /// whitespace after it (where the body's end starts, the new section going before it), and the
-    /// saved position (the line whose indent inserted code follows) is there too.
+    /// after the section's last member; the end: where the section's text stops; the outer: the
+    /// start of the line after the section's keyword too, where a field or constant not put at the
+    /// end goes; a section beside it goes before the keyword, the saved position). BufferUtil inserts
+    /// a member there as its own line, followed by the text that stood before the position on that
+    /// line. A section the body lacks is pending: every position is then the end of the body's last
+    /// child with the whitespace after it (where the body's end starts, the new section going before
+    /// it), and the saved position (the line whose indent inserted code follows) is there too.
     /// </summary>
     public static class BlockPositionsSections
     {
@@ -45,7 +46,7 @@ namespace ۍ {
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? tail.GetEndPoint(false) : keyword.GetStartPoint();
-                return pending ? saved : keyword.GetStartPoint();
+                return pending ? saved : new TextPosition(keyword.GetEndPoint(true).Line + 1, 0);
             }
 
             /// <summary>
