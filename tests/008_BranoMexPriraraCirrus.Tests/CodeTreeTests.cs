@@ -117,6 +117,9 @@ namespace BranoMex.Prirara.Cirrus.Tests
                 new IfStatement(new BinaryValue(N("y"), new DataValue(0), BinaryOperator.Greater), new AssignmentStatement(N("a"), new DataValue(1))),
                 new AssignmentStatement(N("a"), new DataValue(2)));
             Assert.Equal(Lines("if (x > 0) then", "  begin", "    if (y > 0) then", "      a := 1", "  end", "else", "  a := 2"), nested.ToString());
+            // So does one that a loop's body ends in.
+            var looped = new IfStatement(N("c"), new WhileStatement(N("d"), new IfStatement(N("e"), new BreakStatement())), new BreakStatement());
+            Assert.Equal(Lines("if c then", "  begin", "    while d do", "      if e then", "        break", "  end", "else", "  break"), looped.ToString());
 
             // A for without a step (the parallel one too) rebuilds the missing step as nil.
             var loop = new ForStatement("j", null, new DataValue(1), new DataValue(10), null, new BreakStatement(), false, true);

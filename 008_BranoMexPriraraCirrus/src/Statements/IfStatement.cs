@@ -59,8 +59,9 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		/// <summary>
 		/// The else branch starts on a new line after the then branch. When both branches are null,
 		/// "begin end" is appended directly after "then" and its line break, so the statement stays
-		/// syntactically complete. A then branch that is an if without else goes inside begin ... end
-		/// when there is an else, so the else stays with this if.
+		/// syntactically complete. A then branch that ends in an if without else (itself, the last
+		/// if of an else-if chain, or a loop's or block's body) goes inside begin ... end when there
+		/// is an else, so the else stays with this if.
 		/// </summary>
 		public override void BuildStatement(int anIndent, StringBuilder sb)
 		{
@@ -68,7 +69,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			sb.Append("if ");
 			sb.Append(p_Condition);
 			sb.AppendLine(" then");
-			if (p_FalseCode != null && p_TrueCode is IfStatement && ((IfStatement)p_TrueCode).FalseCode == null)
+			if (p_FalseCode != null && EndsInOpenIf(p_TrueCode))
 				new BeginStatement(p_TrueCode).BuildStatement(anIndent + 2, sb);
 			else if (p_TrueCode != null)
 				p_TrueCode.BuildStatement(anIndent + 2, sb);
@@ -84,6 +85,16 @@ namespace BranoMex.Prirara.Cirrus.Statements
 				if (p_TrueCode == null)
 					sb.Append("begin end");
 			}
+		}
+
+		private static bool EndsInOpenIf(Statement aStatement)
+		{
+			IfStatement lIf = aStatement as IfStatement;
+			if (lIf != null)
+				return lIf.FalseCode == null || EndsInOpenIf(lIf.FalseCode);
+			Statement lBody = (aStatement as WhileStatement)?.Body ?? (aStatement as ForStatement)?.Body ?? (aStatement as ForInStatement)?.Body
+				?? (aStatement as WithStatement)?.Body ?? (aStatement as LockingStatement)?.Body ?? (aStatement as UsingStatement)?.Body;
+			return lBody != null && EndsInOpenIf(lBody);
 		}
 
 		/// <summary>
