@@ -22,27 +22,18 @@ namespace CompressExample
             string archive = Path.GetFullPath(args.Length > 1 ? args[1] : file + ".arc");
             string code = args.Length > 2 ? args[2].ToUpperInvariant() : "LH5";
             var comp = new TCompress(null);
-            TCompressionMethod method;
-            try
-            {
-                method = comp.Recognize(code);
-            }
-            catch (EUnrecognizedCompressionMethod e)
-            {
-                Console.Error.WriteLine(e.Message);
-                return 1;
-            }
 
             // The component's paths use '\' between folder and name.
             comp.TargetPath = Path.GetDirectoryName(file) + "\\";
             string name = comp.TargetPath + Path.GetFileName(file);
-            if (File.Exists(archive))
-                File.Delete(archive);
             try
             {
+                TCompressionMethod method = comp.Recognize(code);
+                if (File.Exists(archive))
+                    File.Delete(archive);
                 comp.CompressFile(archive, ref name, method);
             }
-            catch (EFCreateError e)
+            catch (Exception e) when (e is EUnrecognizedCompressionMethod || e is EFCreateError)
             {
                 Console.Error.WriteLine(e.Message);
                 return 1;
