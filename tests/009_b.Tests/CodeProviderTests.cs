@@ -93,9 +93,11 @@ namespace Tests009
         new CodeBinaryOperatorExpression(i, CodeBinaryOperatorType.LessThan, new CodePrimitiveExpression(3)),
         new CodeAssignStatement(i, new CodeBinaryOperatorExpression(i, CodeBinaryOperatorType.Add, new CodePrimitiveExpression(1))),
         new CodeExpressionStatement(new CodeMethodInvokeExpression(new CodeTypeReferenceExpression("Console"), "WriteLine", i)),
-        // Variables declared in nested statements (an if in the loop, a try) stand in the var block too.
+        // Variables declared in nested statements (an if in the loop, a try) stand in the var block too,
+        // a name declared in both branches once.
         new CodeConditionStatement(new CodeBinaryOperatorExpression(i, CodeBinaryOperatorType.GreaterThan, new CodePrimitiveExpression(1)),
-          new CodeVariableDeclarationStatement("String", "s", new CodePrimitiveExpression("many")))));
+          new CodeStatement[] { new CodeVariableDeclarationStatement("String", "s", new CodePrimitiveExpression("many")) },
+          new CodeStatement[] { new CodeVariableDeclarationStatement("String", "s", new CodePrimitiveExpression("few")) })));
       lConstructor.Statements.Add(new CodeTryCatchFinallyStatement(
         new CodeStatement[] { new CodeVariableDeclarationStatement("Int32", "n", i) }, new CodeCatchClause[0],
         new CodeStatement[] { new CodeAssignStatement(i, new CodePrimitiveExpression(0)) }));
@@ -108,7 +110,7 @@ namespace Tests009
       Assert.Contains("  public\n    constructor(aName: String);\n", lText);
       Assert.Contains(
         "constructor Worker(aName: String);\nvar\n  i: Int32;\n  s: String;\n  n: Int32;\nbegin\n  inherited constructor(aName);\n  i := 0;\n" +
-        "  i := 0;\n  while (i < 3) do begin\n    Console.WriteLine(i);\n    if (i > 1) then begin\n      s := 'many';\n    end;\n    i := (i + 1);\n  end;\n" +
+        "  i := 0;\n  while (i < 3) do begin\n    Console.WriteLine(i);\n    if (i > 1) then begin\n      s := 'many';\n    end\n    else begin\n      s := 'few';\n    end;\n    i := (i + 1);\n  end;\n" +
         "  try\n    n := i;\n  finally\n    i := 0;\n  end;\nend;\n", lText);
     }
 

@@ -859,10 +859,11 @@ namespace Compilation
     private void GenerateBody(CodeStatementCollection statements, CodeConstructor constructor)
     {
       bool lFirst = true;
+      var lDeclared = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
       foreach (CodeStatement lStatement in NestedStatements(statements))
       {
         var lVariable = lStatement as CodeVariableDeclarationStatement;
-        if (lVariable == null)
+        if (lVariable == null || !lDeclared.Add(lVariable.Name))
           continue;
         if (lFirst)
         {
