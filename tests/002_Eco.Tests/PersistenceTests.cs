@@ -293,6 +293,34 @@ namespace Eco.Tests
                 Assert.Equal(version, other.Versioning.ElementVersion(old.Store.AsIObject()));
                 Assert.Same(current.Keeper, old.Keeper);
             }
+
+            // An item saved on three depots in turn, another left on the first: reading their old
+            // versions, before or after the current links and in the space that saved them,
+            // leaves each current depot's items as they are.
+            string[] depots = { "Attic", "Study", "Lounge", "Lounge", "Study", "Study", null };
+            space = new StockEcoSpace { PersistenceMapper = mapper, Active = true };
+            Depot attic = new Depot(space) { Name = "Attic" }, study = new Depot(space) { Name = "Study" }, lounge = new Depot(space) { Name = "Lounge" };
+            Item dune = new Item(space), emma = new Item(space) { Quantity = 20, Keeper = attic };
+            foreach (string depot in depots)
+            {
+                dune.Quantity++;
+                dune.Keeper = new[] { attic, study, lounge }.FirstOrDefault(d => d.Name == depot);
+                space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            }
+            int first = space.Versioning.MaxSavedVersion - depots.Length + 1;
+            for (int run = 0; run < 3; run++)
+            {
+                StockEcoSpace reader = run == 2 ? space : new StockEcoSpace { PersistenceMapper = mapper, Active = true };
+                Depot[] shelves = new[] { "Attic", "Study", "Lounge" }.Select(n => reader.Extents.AllInstances<Depot>().Single(d => d.Name == n)).ToArray();
+                if (run > 0)
+                    Assert.Equal(new[] { 1, 0, 0 }, shelves.Select(d => d.Items.Count));
+                Item[] olds = new[] { depots.Length, 20 }.SelectMany(q => Enumerable.Range(first, depots.Length).Select(v =>
+                    (Item)((IObject)reader.Versioning.GetVersion(v, reader.Extents.AllInstances<Item>().Single(i => i.Quantity == q).AsIObject())).AsObject)).ToArray();
+                Assert.Equal(depots.Concat(depots.Select(d => "Attic")), olds.Select(o => o.Keeper?.Name));
+                Assert.Equal(new[] { "20", "", "" }, shelves.Select(d => string.Join(",", d.Items.Select(i => i.Quantity))));
+                Assert.Equal(depots.Concat(depots.Select(d => "Attic")), olds.Select(o => o.Keeper?.Name));
+                Assert.Same(shelves[0], olds.Last().Keeper);
+            }
         }
     }
 }

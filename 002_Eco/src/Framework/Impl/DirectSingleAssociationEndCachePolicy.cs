@@ -29,7 +29,9 @@ namespace Eco.Framework.Impl
             CacheLocator owningObject)
         {
             CacheLocator newLocator = GetContentsAsLocator(owningObject);
-            if (newLocator != null)
+            // An old version's link to an object of another version (the current one, whose class
+            // is not versioned) is no part of that object's links.
+            if (newLocator != null && newLocator.ObjectId.Timestamp == owningObject.ObjectId.Timestamp)
                 MainOppositeEndController.LinkTo_CurrentAndFetched(owningObject, newLocator);
         }
         private void AddToOtherEnd_Current(
@@ -59,7 +61,7 @@ namespace Eco.Framework.Impl
             CacheLocator owningObject)
         {
             CacheLocator oldLocator = GetContentsAsLocator(owningObject);
-            if (oldLocator != null)
+            if (oldLocator != null && oldLocator.ObjectId.Timestamp == owningObject.ObjectId.Timestamp)
                 MainOppositeEndController.Unlink_CurrentAndFetched(owningObject,
                     oldLocator);
         }
