@@ -75,6 +75,13 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fValue: System.Int32;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<Box, System.Int32>>;\n    b: Box;\nbegin\n  b := new Box;\n  b.fValue := 4;\n" +
             "  e := x -> x.fValue + new System.Exception(x.ToString).Message.Length;\n  System.Console.Write(e.Compile()(b));\nend;\nend.", typeof(System.Linq.Expressions.Expression).Assembly));
+        // The anonymous method stores into what it captured (tally := tally + 1, inc(tally), the parameter start): each store is into the closure's field, its receiver pushed first.
+        Assert.Equal("9 12 8", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Counter(start: Integer): String;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Counter(start: Integer): String;\nvar bump: System.Action;\n    tally: Integer;\nbegin\n  tally := start;\n" +
+            "  bump := method begin tally := tally + 1; end;\n  bump();\n  bump();\n  result := tally.ToString;\n" +
+            "  bump := method begin inc(tally); inc(tally, 2); start := start + 1; end;\n  bump();\n  result := result + ' ' + tally.ToString + ' ' + start.ToString;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Counter(7));\nend;\nend."));
     }
 
     // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),

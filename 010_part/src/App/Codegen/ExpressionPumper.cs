@@ -1105,6 +1105,10 @@ namespace App.Codegen
                         return EmitNode(context, member.jtr, type != null && type.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
                     }
 
+                case ValueKind.ᘔ:
+                    // A captured value, inside its anonymous method, is stored as the value its entry holds (EmitNode's case).
+                    return PrepareNode(context, ((AnonymousFieldValue)node).jig.ඨ, mode);
+
                 case ValueKind.ᗼ:{
                         var call = (ExpressionWrapper)node;
                         if (call.ո.jis != MethodKind.ᐒ)
