@@ -2845,7 +2845,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             hr = ((BranoMex.Prirara.VisualStudio.ExpressionEvaluator.IHACKDebugField)aTarget.GetField()).GetInfo(Microsoft.VisualStudio.Debugger.Interop.enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out info);
             if (hr != 0 || ((uint)info.dwModifiers & ModConstant) != 0)
                 return E_FAIL;
-            Microsoft.VisualStudio.Debugger.Interop.IDebugObject target = aTarget.GetObject();
+            Microsoft.VisualStudio.Debugger.Interop.IDebugObject target = GetObject(aTarget);
             // Without an object, the field is bound as static.
             if (target == null)
                 Binder.Bind(null, aTarget.GetField(), out target);

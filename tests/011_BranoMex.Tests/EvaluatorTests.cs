@@ -63,6 +63,9 @@ namespace BranoMex.Tests
             Assert.Equal("6", program.ValueOf("title.Length"));
             // The scanner returns "?" and "." apart; the evaluator reads them as one null-conditional dot.
             Assert.Equal("1", program.ValueOf("p?.X"));
+            // A field given a new value in the watch window is written into its object.
+            Assert.Equal(0, program.Evaluate("p.X").SetValueAsString("-4", 10, 1000));
+            Assert.Equal("-4", program.ValueOf("p.X"));
         }
 
         [Fact]
