@@ -269,16 +269,19 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("  + constructor TRound(aRadius: Double);", output);
             Assert.Contains("format document: 0x0, 13 line(s) changed", output);
             // Format document reads each line's tokens: the words of a comment or a string count for nothing,
-            // a class declared forward opens no level, and an interface type opens one as a class does.
+            // a class declared forward, a class with no body and a class reference open no level, and an interface
+            // type opens one as a class does.
             string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Nodes.pas");
             Directory.CreateDirectory(Path.GetDirectoryName(unit));
-            File.WriteAllText(unit, "namespace Nodes;\n\ninterface\n\ntype\n  TNode = class;\n\n  IVisitor = public interface\n    method Visit(aNode: TNode);\n  end;\n\n" +
+            File.WriteAllText(unit, "namespace Nodes;\n\ninterface\n\ntype\n  TNode = class;\n\n  EFineError = public class(Exception);\n\n  TShelfItemClass = class of TShelfItem;\n\n" +
+                "  IVisitor = public interface\n    method Visit(aNode: TNode);\n  end;\n\n" +
                 "  TNode = public class\n  private\n    fNext: TNode;\n  public\n    method Last: TNode;\n  end;\n\nimplementation\n\n" +
                 "method TNode.Last: TNode;\nbegin\n  // we stop at the end of the list\n  result := self;\n  while result.fNext <> nil do begin\n    result := result.fNext;\n  end;\n" +
                 "  Console.WriteLine('begin with a case');\nend;\n\nend.\n");
             HostEditor nodes = host.Session.Open(unit);
             new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).formatDocument();
-            Assert.Equal("namespace Nodes;||interface||type|TNode = class;||IVisitor = public interface|  method Visit(aNode: TNode);|end;||" +
+            Assert.Equal("namespace Nodes;||interface||type|TNode = class;||EFineError = public class(Exception);||TShelfItemClass = class of TShelfItem;||" +
+                "IVisitor = public interface|  method Visit(aNode: TNode);|end;||" +
                 "TNode = public class|  private|  fNext: TNode;|  public|  method Last: TNode;|end;||implementation||" +
                 "method TNode.Last: TNode;|begin|  // we stop at the end of the list|  result := self;|  while result.fNext <> nil do begin|    result := result.fNext;|  end;|" +
                 "  Console.WriteLine('begin with a case');|end;||end.|", string.Join("|", nodes.Buffer.Lines));

@@ -57,14 +57,22 @@ public partial class BufferUtil
 
 	/// <summary>
 	/// Whether the word is the class or interface of a type declared with a body: it follows the
-	/// declaration's "=" (and the modifiers after it), and no ";" follows it (a forward declaration,
-	/// "TNode = class;", opens nothing).
+	/// declaration's "=" (and the modifiers after it), and no ";" follows it or its ancestors, nor "of"
+	/// (a forward declaration "TNode = class;", a class with no body "EError = class(Exception);"
+	/// and a class reference "TNodeClass = class of TNode;" open nothing, as the parser's Scope reads them).
 	/// </summary>
 	private static bool OpensType(List<ParseContext> words, int index)
 	{
 		if (words[index].Token.Kind != TokenId.Class && words[index].Token.Kind != TokenId.Interface)
 			return false;
-		if (index + 1 < words.Count && words[index + 1].Token.Kind == TokenId.Semicolon)
+		int after = index + 1;
+		if (after < words.Count && words[after].Token.Kind == TokenId.OpenParen)
+		{
+			while (after < words.Count && words[after].Token.Kind != TokenId.CloseParen)
+				after++;
+			after++;
+		}
+		if (after < words.Count && (words[after].Token.Kind == TokenId.Semicolon || words[after].Token.Kind == TokenId.Of))
 			return false;
 		int before = index - 1;
 		while (before >= 0 && words[before].Type == TokenWrapper.TokenType.Keyword)
