@@ -80,6 +80,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		public void DesignerParsesTheClassAndWritesAFieldBackThroughTheUnitBuilder()
 		{
 			string printed = project.Run(LanguageJobs.Designer);
+			// Orders.pas declares TOrder forward ("TOrder = class;") before its full declaration, which the parse and the write-back take.
 			Assert.Contains("designer parse: Shop.TOrder: field fTotal, method Add", printed);
 			Assert.Contains("through BufferUtil", printed);
 			// The private field goes into the private section, on the line after its keyword, indented as its fields.

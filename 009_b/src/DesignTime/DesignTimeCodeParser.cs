@@ -64,7 +64,8 @@ namespace DesignTime
                 foreach (object item in section)
                 {
                     var candidate = item as NamedSymbol;
-                    if ((candidate is Scope || candidate is ClassBlockNode) && (aName == null || candidate.Name == aName)) return candidate;
+                    // A class declared forward ("class;") has no members: its full declaration follows.
+                    if ((candidate is Scope && !((Scope)candidate).IsForward || candidate is ClassBlockNode) && (aName == null || candidate.Name == aName)) return candidate;
                 }
             }
             return null;

@@ -3,6 +3,8 @@ namespace Shop;
 interface
 
 type
+  TOrder = class;
+
   TOrder = public class
   private
     fTotal: Integer;

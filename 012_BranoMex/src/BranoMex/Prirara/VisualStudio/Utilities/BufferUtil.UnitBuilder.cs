@@ -54,7 +54,8 @@ public partial class BufferUtil
 
 	static MarkerItem FirstClass(SyntaxNode node)
 	{
-		if (node == null || node is MarkerItem)
+		// A class declared forward ("class;") has no body: its full declaration follows.
+		if (node == null || node is MarkerItem && !((MarkerItem)node).IsForward)
 			return (MarkerItem)node;
 		foreach (SyntaxNode child in node)
 		{
