@@ -297,6 +297,14 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("extract method: 0x0, 3 line(s) changed", host.Output.ToString());
             Assert.Contains("  + method TRound.Last: TNode;\n  + method TRound.ExtractedMethod;\nformat document:", host.Output.ToString());
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", host.Output.ToString());
+            // With the caret on the forward line, complete class completes the class's full declaration.
+            int check = nodes.Buffer.Lines.FindIndex(l => l.Trim() == "method Check;");
+            nodes.View.SetCaretPos(check, nodes.Buffer.Lines[check].Length);
+            nodes.View.Type("\nmethod Archive;");
+            host.Session.Wait(nodes);
+            nodes.View.SetCaretPos(nodes.Buffer.Lines.IndexOf("TRound = class;"), 2);
+            new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).CompleteClass();
+            Assert.Contains("method TRound.Archive;", nodes.Buffer.Lines);
             host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);

@@ -947,6 +947,9 @@ public partial class BufferUtil : CodeEditorBase
 		ArrayList undeclared = new ArrayList();
 		ArrayList unimplemented = new ArrayList();
 		ContainerNode container = node.EnclosingContainer();
+		// A class declared forward ("class;") is completed in its full declaration.
+		if (container is MarkerItem && ((MarkerItem)container).IsForward)
+			container = Tree.FindSymbol(container.TypeName);
 		// Only classes and records take part.
 		if (container == null || !(container.Kind == ContainerKind.Class || container.Kind == ContainerKind.Record))
 			return;
