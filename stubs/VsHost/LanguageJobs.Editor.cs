@@ -223,8 +223,8 @@ namespace VsHost
 
         /// <summary>
         /// The smart tags the parse put on the buffer (line markers), then the refactoring commands
-        /// of the view's filter: extract method on the first statement of the last method (then the
-        /// lines from that method on: the call, and the new method below),
+        /// of the view's filter: extract method on the first statement of the last method with one (then the
+        /// lines from that method on: the call, and the new method below; nothing selected when no method has one),
         /// renaming the class the caret is in (the user answers "TRound" in its dialog),
         /// document formatting, and completing the class after the user declares a method "Check"
         /// below the extracted one (below the last method declared, when extract changed nothing);
@@ -242,8 +242,10 @@ namespace VsHost
                 return System.Windows.Forms.DialogResult.OK;
             }))
             {
-                int line = editor.Buffer.Lines.FindLastIndex(l => l.Trim() == "begin") + 1;
-                editor.View.SetSelection(line, 0, line, editor.Buffer.Lines[line].Length);
+                // The first statement of the last method body that has one (an empty body holds only its end); with none, nothing is selected.
+                b.SyntaxNode statement = Nodes(editor.Document.Root).OfType<b.MethodDeclaration>().Where(m => m.Body != null && m.Body.LastMember != null).Select(m => m.Body.FirstMember).LastOrDefault();
+                int line = statement == null ? 0 : statement.GetStartPoint().Line, last = statement == null ? 0 : statement.GetEndPoint().Line;
+                editor.View.SetSelection(line, 0, last, statement == null ? 0 : editor.Buffer.Lines[last].Length);
                 bool extracted = Command(session, editor, "extract method", 273) > 0;
                 int method = editor.Buffer.Lines.FindLastIndex(line, l => l.StartsWith("method "));
                 session.Out.WriteLine(extracted ? "  from the method on: " + string.Join(" | ", editor.Buffer.Lines.Skip(method).TakeWhile(l => l != "end.").Where(l => l.Trim() != "").Select(l => l.Trim())) : "  nothing extracted");
