@@ -1,6 +1,6 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost), the "language" run: 012's project jobs
 // as the language's project system (HostLanguageProject) and the shell start them on a project of
-// the .pas files given (Project.prproj beside the first; written when missing): the project
+// the .pas files given (Project.prproj beside the first; written when missing or lacking one): the project
 // information and the compiler the IDE asks, the property and options pages, the item wizard, the
 // code model, the designer's code provider, the single-file generator and a page's code.
 using System;

@@ -30,7 +30,7 @@ namespace VsHost
         public readonly List<string> Calls = new List<string>();
 
         /// <summary>
-        /// Writes a project file beside the sources (if none is there) and opens it as the project
+        /// Writes a project file beside the sources (if none there lists them all) and opens it as the project
         /// system does: the project information for the file, Open, each file, then the end of
         /// loading, which reads the settings and parses the files.
         /// </summary>
@@ -40,16 +40,20 @@ namespace VsHost
             Automation = new HostProject(dte, Path.GetFileNameWithoutExtension(FileName), FileName);
             dte.Solution.Projects.Add(Automation);
             dte.Services[typeof(SVsSolutionBuildManager).GUID] = dte.Services[typeof(IVsSolutionBuildManager).GUID] = StandIn.Of<IVsSolutionBuildManager>(this);
-            if (!System.IO.File.Exists(FileName))
+            if (System.IO.File.Exists(FileName))
+                File.LoadFromFile(FileName);
+            // Written when missing, or when it lacks a source given (an earlier run's, on other files).
+            if (sources.Any(s => !Enumerable.Range(0, File.FileCount).Any(i => string.Equals(File.File(i).Filename, Path.GetFileName(s), StringComparison.OrdinalIgnoreCase))))
             {
+                File.Clear();
                 File.Options.Name = File.Options.AssemblyName = File.Options.DefaultNamespace = Path.GetFileNameWithoutExtension(FileName);
                 File.AddConfiguration().Name = "Debug";
                 foreach (string source in sources)
                     File.AddFile().Filename = Path.GetFileName(source);
                 File.SaveMsBuildFile(FileName);
-                // Loaded back below as the project system opens it (the load adds to what is held).
-                File.Clear();
             }
+            // Loaded (again) as the project system opens it (the load adds to what is held).
+            File.Clear();
             File.LoadFromFile(FileName);
             Hierarchy = StandIn.Of<IVsHierarchy>(this);
             Info = (ProjectInfo)new ProjectInfoFactory().GetProject(FileName, Hierarchy);
