@@ -53,6 +53,10 @@ namespace Eco.Tests
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->select(p | p.age > 40)->size").AsObject);
             Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
             Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
+            Assert.Equal("older", ocl.Evaluate(ann.AsIObject(), "if age > 40 then 'older' else 'younger' endif").AsObject);
+            Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->includes(employees->first)").AsObject);
+            Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->indexOf(employees->last)").AsObject);
+            Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->count(41)").AsObject);
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

@@ -86,7 +86,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("if", new IOclType[] { Support.BooleanType }, OclResultTypeDeduceMethod.LeastCommonType_FirstAndSecondParam);
+      InternalInit("if", new IOclType[] { Support.BooleanType, null, null }, OclResultTypeDeduceMethod.LeastCommonType_FirstAndSecondParam);
       IsInfix = true;
     }
 
@@ -133,9 +133,8 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("includes", new IOclType[] { Support.ListType }, Support.BooleanType);
-      // The element to look for is the second value, which is not listed in the signature. It is
-      // checked for a common type with the list.
+      InternalInit("includes", new IOclType[] { Support.ListType, null }, Support.BooleanType);
+      // The element to look for is the second value. It is checked for a common type with the list.
       ArgsNeedCommonType = true;
     }
 
@@ -163,7 +162,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("indexOf", new IOclType[] { Support.ListType }, Support.IntegerType);
+      InternalInit("indexOf", new IOclType[] { Support.ListType, null }, Support.IntegerType);
       ArgsNeedCommonType = true;
     }
 
@@ -193,7 +192,7 @@ namespace Eco.FrameworkImpl.Ocl
   {
     protected override void Init()
     {
-      InternalInit("count", new IOclType[] { Support.ListType }, Support.IntegerType);
+      InternalInit("count", new IOclType[] { Support.ListType, null }, Support.IntegerType);
       ArgsNeedCommonType = true;
     }
 
