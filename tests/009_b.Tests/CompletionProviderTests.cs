@@ -236,12 +236,13 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32).
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array.
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
     [InlineData("Radius.", "CompareTo")]
     [InlineData("Get(1).", "Substring")]
+    [InlineData("var a: array of Shape; a.", "Rank")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

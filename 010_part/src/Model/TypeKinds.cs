@@ -149,7 +149,7 @@ namespace ڄ
         public override int ArrayDim { get { return lowBounds != null ? lowBounds.Length : dimensions; } }
         public override int[] LowBounds { get { return lowBounds; } set { lowBounds = value; } }
         public override int[] HighBounds { get { return highBounds; } set { highBounds = value; } }
-        public override TypeReference ParentType { get { return baseType ?? Resolver.FObsoleteTypeDef; } set { } }
+        public override TypeReference ParentType { get { return baseType ?? Resolver.FTArrayTypeDef; } set { } }
         public override string FullName { get { return Helpers.GetDisplayTypeName(ElementType) + "[" + new string(',', dimensions - 1) + "]"; } }
     }
 
