@@ -10,7 +10,7 @@ using Xunit;
 
 namespace BranoMex.Prirara.Cirrus.Tests
 {
-    /// <summary>An aspect that puts a logging call before the original body.</summary>
+    /// <summary>An aspect that sets each method's body to a logging call and a placeholder.</summary>
     public class LogCallsAspect : Attribute, IMethodImplementationDecorator
     {
         public void HandleImplementation(IServices Services, IMethodDefinition aMethod)
