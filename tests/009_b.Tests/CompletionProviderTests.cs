@@ -236,13 +236,14 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array.
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance.
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
     [InlineData("Radius.", "CompareTo")]
     [InlineData("Get(1).", "Substring")]
     [InlineData("var a: array of Shape; a.", "Rank")]
+    [InlineData("var l: System.Collections.Generic.List<Shape>; l.", "Add")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

@@ -5,10 +5,11 @@ namespace ڄ
     /// caller puts the instance's arguments into what it reads (OverloadResolver.InstantiateGenerics /
     /// InstantiateType with the instance as owner), as LambdaRewriter does with a delegate's Invoke.
     /// Without these an instance answered nothing (TypeReference's defaults): no Invoke for
-    /// Func&lt;Integer&gt;, no Add for List&lt;T&gt;.
+    /// Func&lt;Integer&gt;, no Add for List&lt;T&gt;, no members in a completion list.
     /// </summary>
     public partial class GenericInstance
     {
+        public override void GetMembers(ref MemberEntry[] result) { result = null; if (genericType != null) genericType.GetMembers(ref result); }
         public override void GetMethods(TypeFindMethodsMask relation, string name, MethodList result) { if (genericType != null) genericType.GetMethods(relation, name, result); }
         public override void GetStaticMethods(TypeFindMethodsMask relation, string name, MethodList result) { if (genericType != null) genericType.GetStaticMethods(relation, name, result); }
         public override void GetConstructors(TypeFindMethodsMask relation, MethodList result) { if (genericType != null) genericType.GetConstructors(relation, result); }
