@@ -34,8 +34,13 @@ namespace VsHost
             if (args.Length >= 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3], args.Skip(4));
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
-            Storage storage = args.Length > 1 ? (Storage)Enum.Parse(typeof(Storage), args[1], true) : Storage.Xml;
-            Persistence persistence = args.Length > 2 ? (Persistence)Enum.Parse(typeof(Persistence), args[2], true) : Persistence.Local;
+            Storage storage = Storage.Xml;
+            Persistence persistence = Persistence.Local;
+            if (args.Length > 1 && !Enum.TryParse(args[1], true, out storage) || args.Length > 2 && !Enum.TryParse(args[2], true, out persistence))
+            {
+                Console.Error.WriteLine("storage is one of {0}; persistence one of {1}", string.Join(", ", Enum.GetNames(typeof(Storage))), string.Join(", ", Enum.GetNames(typeof(Persistence))));
+                return 1;
+            }
 
             HostDte host = new HostDte();
             Dictionary<string, string> replacements = new Dictionary<string, string>();
@@ -80,6 +85,11 @@ namespace VsHost
                 project.ReferencePaths[Path.GetFileNameWithoutExtension(reference)] = Path.GetFullPath(reference);
             }
             string vstemplate = Path.Combine(TemplateEngine.TemplateDir, template);
+            if (!File.Exists(vstemplate))
+            {
+                Console.Error.WriteLine("no item template {0}: one of {1}", template, string.Join(", ", Directory.GetFiles(TemplateEngine.TemplateDir, "*Item.vstemplate").Select(Path.GetFileName)));
+                return 1;
+            }
             Dictionary<string, string> replacements = new Dictionary<string, string>();
             TemplateEngine.RunItemWizard(TemplateEngine.CreateWizard(vstemplate), project, vstemplate, fileName,
                 replacements, form => DialogResult.OK);
