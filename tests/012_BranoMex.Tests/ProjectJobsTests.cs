@@ -57,7 +57,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		public void ProjectInformationHoldsEachFilesTypesAndTheCompilerAnswers()
 		{
 			string printed = project.Run(LanguageJobs.Project);
-			Assert.Contains("Orders.pas: namespace Shop, types Shop.TOrder", printed);
+			Assert.Contains("Orders.pas: namespace Shop, types Shop.TOrder, Shop.EOrderError", printed);
 			Assert.Contains("Customers.pas: namespace Shop, types Shop.TCustomer", printed);
 			Assert.Contains("compiler VSPriraraCompiler: debug launch enabled", printed);
 			Assert.Contains("build actions: Compile, EmbeddedResource, Content, None", printed);
@@ -80,7 +80,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		public void DesignerParsesTheClassAndWritesAFieldBackThroughTheUnitBuilder()
 		{
 			string printed = project.Run(LanguageJobs.Designer);
-			// Orders.pas declares TOrder forward ("TOrder = class;") before its full declaration, which the parse and the write-back take.
+			// Orders.pas declares TOrder forward ("TOrder = class;") and EOrderError with no body before TOrder's full declaration, which the parse and the write-back take.
 			Assert.Contains("designer parse: Shop.TOrder: field fTotal, method Add", printed);
 			Assert.Contains("through BufferUtil", printed);
 			// The private field goes into the private section, on the line after its keyword, indented as its fields.

@@ -4,6 +4,7 @@ interface
 
 type
   TOrder = class;
+  EOrderError = public class(Exception);
 
   TOrder = public class
   private

@@ -54,8 +54,8 @@ public partial class BufferUtil
 
 	static MarkerItem FirstClass(SyntaxNode node)
 	{
-		// A class declared forward ("class;") has no body: its full declaration follows.
-		if (node == null || node is MarkerItem && !((MarkerItem)node).IsForward)
+		// A class declared forward ("class;"), one with no members ("class(Exception);") and a class reference have no body.
+		if (node == null || node is MarkerItem && ((MarkerItem)node).ᆒ != null)
 			return (MarkerItem)node;
 		foreach (SyntaxNode child in node)
 		{
