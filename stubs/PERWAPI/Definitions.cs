@@ -149,14 +149,14 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>A method named by its class, name and signature.</summary>
     public class MethodRef : AttributeConstructorRef
     {
-        private readonly MetaDataItem parent;
+        private readonly TypeSignature parent;
         private readonly string name;
         private readonly TypeSignature returnType;
         private readonly TypeSignature[] parameters;
         private readonly bool hasThis;
         private readonly int genericParameterCount;
 
-        internal MethodRef(MetaDataItem parent, string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis, int genericParameterCount)
+        internal MethodRef(TypeSignature parent, string name, TypeSignature returnType, TypeSignature[] parameters, bool hasThis, int genericParameterCount)
         {
             this.parent = parent;
             this.name = name;

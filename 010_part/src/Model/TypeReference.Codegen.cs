@@ -58,7 +58,7 @@ namespace ڄ
                     constructor.DeclaringType = this;
                     if (HighBounds == null)
                         for (int i = 0; i < ArrayDim; i++)
-                            constructor.AddParameter(new ParameterSymbol("length" + i, Resolver == null ? null : Resolver.FByteTypeDef));
+                            constructor.AddParameter(new ParameterSymbol("length" + i, Resolver == null ? null : Resolver.FInt32TypeDef));
                 }
                 return constructor;
             }
@@ -70,7 +70,7 @@ namespace ڄ
             method.Name = name;
             method.DeclaringType = this;
             for (int i = 0; i < ArrayDim; i++)
-                method.AddParameter(new ParameterSymbol("index" + i, Resolver == null ? null : Resolver.FByteTypeDef));
+                method.AddParameter(new ParameterSymbol("index" + i, Resolver == null ? null : Resolver.FInt32TypeDef));
             if (takesValue)
                 method.AddParameter(new ParameterSymbol("value", SubType));
             if (result != null)

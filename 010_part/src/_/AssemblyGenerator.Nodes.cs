@@ -554,7 +554,11 @@ namespace Ӕ
         /// <summary>A method of another assembly or of a generic instance: named by its class and signature.</summary>
         public override IReference GetMethodRef(MethodSymbol method)
         {
-            MetaDataItem owner = this.ResolveType(method.DeclaringType, false) as MetaDataItem;
+            TypeSignature owner = this.ResolveType(method.DeclaringType, false);
+            if (owner is ዡ.ModifiedType)
+            {
+                owner = ((ዡ.ModifiedType) owner).GetUnmodifiedType(); // an array's Get, Set, Address or constructor: on the array, not its bounds' marker
+            }
             if (owner == null)
             {
                 return null;
@@ -563,7 +567,7 @@ namespace Ӕ
             if (method.GenericParameterCount != 0)
             {
                 // Its own type parameters (!!n) in its signature are found through its handle (GetTypeRef): one without a signature stands for it meanwhile.
-                method.Payload = new MethodSignatureHandle(this, owner.AddMethod(name, PrimitiveType.Void, new TypeSignature[0], !method.IsStatic, method.GenericParameterCount));
+                method.Payload = new MethodSignatureHandle(this, ((MetaDataItem) owner).AddMethod(name, PrimitiveType.Void, new TypeSignature[0], !method.IsStatic, method.GenericParameterCount));
             }
             TypeSignature returnType = (method.Result == null || method.Result.Type == null) ? PrimitiveType.Void : this.ResolveType(method.Result.Type, true);
             if (method.Result != null && method.Result.Type != null && method.Result.Modifier == ParameterMode.Var)
@@ -571,9 +575,15 @@ namespace Ӕ
                 // A method that returns a reference (an array's Address).
                 returnType = new ByRefSignature(returnType);
             }
-            TypeSignature[] parameters = new TypeSignature[method.ParameterCount];
+            // An array's constructor takes one length per dimension, those of its declared bounds too (ILMethods pushes them).
+            TypeSignature[] parameters = new TypeSignature[method.IsConstructor && method.DeclaringType.IsArray ? method.DeclaringType.ArrayDim : method.ParameterCount];
             for (int i = 0; i < parameters.Length; i++)
             {
+                if (i >= method.ParameterCount)
+                {
+                    parameters[i] = PrimitiveType.Int32;
+                    continue;
+                }
                 ParameterSymbol parameter = method.GetParameter(i);
                 parameters[i] = this.ResolveType(parameter.Type, true);
                 if (parameter.Modifier == ParameterMode.Var || parameter.Modifier == ParameterMode.Out)
@@ -581,7 +591,7 @@ namespace Ӕ
                     parameters[i] = new ByRefSignature(parameters[i]);
                 }
             }
-            return new MethodSignatureHandle(this, owner.AddMethod(name, returnType, parameters, !method.IsStatic, method.GenericParameterCount));
+            return new MethodSignatureHandle(this, new MethodRef(owner, name, returnType, parameters, !method.IsStatic, method.GenericParameterCount));
         }
 
         public override IMemberReference GetFieldRef(MemberDefinition member)
