@@ -22,6 +22,11 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(new Bag()[1]);\nend;\nend."));
+        // A read clause that is an expression reads the properties and methods it names as values (fItems.Count = 0, Count * 2, GetIt * 3), not as the getter's name.
+        Assert.Equal("True 0 3 False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    fItems: System.Collections.Generic.List<String> := new System.Collections.Generic.List<String>;\n" +
+            "    method GetIt: Int32;\n  public\n    method Add(s: String);\n    property Count: Int32 read fItems.Count;\n    property IsEmpty: Boolean read fItems.Count = 0;\n    property Twice: Int32 read Count * 2;\n    property Thrice: Int32 read GetIt * 3;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetIt: Int32;\nbegin\n  result := 1;\nend;\nmethod Bag.Add(s: String);\nbegin\n  fItems.Add(s);\nend;\n" +
+            "class method Program.Main;\nvar b: Bag := new Bag;\nbegin\n  System.Console.Write(b.IsEmpty.ToString + ' ' + b.Twice.ToString + ' ' + b.Thrice.ToString);\n  b.Add('x');\n  System.Console.Write(' ' + b.IsEmpty.ToString);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)

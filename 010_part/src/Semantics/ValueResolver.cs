@@ -70,6 +70,9 @@ namespace ᅂ
                 case ValueKind.Unary:
                 case ValueKind.Binary:
                 case ValueKind.Conditional:
+                    // An operator's operands are values, in a clause that takes a method's name too (a property's read): bound as in a body (as MemberResolver3 binds an assignment target's value).
+                    if (scope.Kind == ContextKind.MethodReference || scope.Kind == ContextKind.StaticMethodReference)
+                        scope.Kind = scope.Kind == ContextKind.MethodReference ? ContextKind.InstanceBody : ContextKind.StaticBody;
                     return ExpressionResolver2.ResolveExpression(project, scope, ref expression, expectedType);
                 default:
                     return true;
