@@ -1976,13 +1976,14 @@ internal static class DeclarationParser
     internal static void ResolveDeclaredTypes(ScopeContext context)
     {
         List<TypeReference> types = new List<TypeReference>(context.Host.typesByName.Values);
-        foreach (TypeReference type in types)
+        for (int t = 0; t < types.Count; t++)
         {
-            ClassSymbol declared = type as ClassSymbol;
+            ClassSymbol declared = types[t] as ClassSymbol;
             if (declared == null || declared.Session == null)
             {
                 continue;
             }
+            types.AddRange(declared.NestedTypes); // each class nested in it too (not among typesByName), before the bodies use their members
             for (int i = 0; i < declared.MethodCount; i++)
             {
                 ResolveDeclaredSignature(context, declared.GetMethod(i));

@@ -21,6 +21,10 @@ public class ConstructorCallTests
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
         Assert.Equal("Demo.Box+Lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box.Lid().ToString);\nend;\nend."));
+        // a nested class's fields and parameters have their declared types (Integer, String) when the bodies read them
+        Assert.Equal("A12", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  public\n    Value: Integer;\n    Name: String;\n    method Show(n: Integer): String;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box.Lid.Show(n: Integer): String;\nbegin\n  result := Name.ToUpper + Value.ToString + n.ToString;\nend;\n" +
+            "class method Program.Main;\nvar l: Box.Lid := new Box.Lid;\nbegin\n  l.Value := 1;\n  l.Name := 'a';\n  System.Console.Write(l.Show(l.Value.CompareTo(0) + 1));\nend;\nend."));
         // its constructor (and a declared one) begins with the fields' initializers
         Assert.Equal("box/lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fName: String := 'box';\n  end;\n  Lid = public class\n  public\n    fName: String := 'lid';\n    constructor;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nconstructor Lid;\nbegin\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().fName + '/' + new Lid().fName);\nend;\nend."));
