@@ -39,6 +39,11 @@ public class StatementCompileTests
         // A handler's where condition (a soft keyword, read as the for loop's step is) filters the exceptions it takes.
         Assert.Equal("filtered", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  try\n    raise new System.FormatException('f');\n  except\n    on E: System.Exception where E is System.FormatException do System.Console.Write('filtered');\n  end;\nend;\nend."));
+        // using (a soft keyword) disposes its item in a finally part, also when its statement raises; locking holds its item's monitor during its statement.
+        Assert.Equal("a;close;b;close;caught;True False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Res = public class(IDisposable)\n  public\n    method Dispose;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
+            "method Res.Dispose;\nbegin\n  System.Console.Write('close;');\nend;\nclass method Program.Main;\nvar o: Object := new Object;\nbegin\n  using r := new Res do\n    System.Console.Write('a;');\n" +
+            "  try\n    using new Res do begin\n      System.Console.Write('b;');\n      raise new System.Exception('x');\n    end;\n  except\n    System.Console.Write('caught;');\n  end;\n" +
+            "  locking o do\n    System.Console.Write(System.Threading.Monitor.IsEntered(o));\n  System.Console.Write(' ' + System.Threading.Monitor.IsEntered(o).ToString);\nend;\nend."));
     }
 
     [Fact]

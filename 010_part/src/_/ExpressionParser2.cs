@@ -1372,7 +1372,7 @@ namespace ᅂ
         internal static StatementBlock ParseLocalDeclaration(ScopeContext context, ElementBase2 parent)
         {
             bool failed = false;
-            TokenKind keyword = context.Source.Tokenizer.Token;
+            TokenKind keyword = StatementToken(context); // using and locking are soft keywords
             StatementBlock node = new StatementBlock(parent);
             if (keyword == TokenKind.Using)
             {

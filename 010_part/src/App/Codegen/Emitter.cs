@@ -148,6 +148,7 @@ namespace App.Codegen
                 case OperatorKind.ExplicitCast:
                 case OperatorKind.Cast:
                 case OperatorKind.Convert:
+                case OperatorKind.InterfaceCast: // a using's item as the IDisposable it is disposed through (LowerSpecialCall)
                     // Identity casts and reference-to-reference casts where the types are
                     // compatible emit nothing.
                     if (OverloadResolver.SameType(resultType, lValType, false)

@@ -1769,8 +1769,8 @@ namespace App.Codegen
         /// <summary>
         /// with (using, locking) items do Statement: each item's value is read once into a temporary
         /// the item's uses then read (an item held by reference, ᐒ, keeps a typed reference to its
-        /// value); using disposes each item that is not nil after the statement, locking holds the
-        /// item's monitor during it; both in a finally part.
+        /// value); using's Dispose and locking's Monitor calls are in the statement, in a finally
+        /// part, as the parser lowered it (ExpressionVerifier.LowerSpecialCall).
         /// </summary>
         private static Boolean EmitWith(EmitContext context, StatementBlock node)
         {
@@ -1798,66 +1798,13 @@ namespace App.Codegen
                 }
             }
             if (result)
-            {
-                switch (node.Mode)
-                {
-                    case StatementBlock.AccessMode.Using:
-                        result = EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitDisposals(context, node));
-                        break;
-                    case StatementBlock.AccessMode.Locking:
-                        result = EmitMonitorCall(context, node[0], "ENTER")
-                            && EmitFinally(context, () => EmitStatement(context, node.Statement), () => EmitMonitorCall(context, node[0], "EXIT"));
-                        break;
-                    default:
-                        result = EmitStatement(context, node.Statement);
-                        break;
-                }
-            }
+                result = EmitStatement(context, node.Statement);
             for (var i = 0; i < node.Count; i++)
             {
                 node[i].Value = values[i];
                 ReleaseTemp(context, temps[i]);
             }
             return result;
-        }
-
-        /// <summary>IDisposable.Dispose on each item of a using statement that is not nil, the last item first.</summary>
-        private static Boolean EmitDisposals(EmitContext context, StatementBlock node)
-        {
-            var methods = new MethodList();
-            var disposable = context.Resolver.FindType("SYSTEM.IDISPOSABLE");
-            if (disposable != null)
-                disposable.GetMethods(TypeFindMethodsMask.None, "DISPOSE", methods);
-            if (methods.Count == 0)
-            {
-                context.Resolver.ReportError(node, OpCode.GenInternalError, "S" + (int)node.Kind);
-                return false;
-            }
-            var dispose = context.Module.GetMethodRef(methods.GetItem(0));
-            for (var i = node.Count - 1; i >= 0; i--)
-            {
-                var item = new ExpressionWrapper(node[i]);
-                if (node[i].Type != null && node[i].Type.IsValueType)
-                {
-                    if (!CodeGenerator.EmitNode(context, item, EmitMode.get_or_address))
-                        return false;
-                    context.Builder.EmitConstrainedCall(context.Module.GetTypeRef(node[i].Type), dispose);
-                    context.AdjustStack(-1);
-                    continue;
-                }
-                var skip = context.Builder.GetCodeGen();
-                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
-                    return false;
-                context.HasBranches = true;
-                context.Builder.EmitBranch(ScopeKind.IfFalse, skip);
-                context.AdjustStack(-1);
-                if (!CodeGenerator.EmitNode(context, item, EmitMode.get_value))
-                    return false;
-                context.Builder.EmitCall(RefKind.CallVirtual, dispose);
-                context.AdjustStack(-1);
-                context.Builder.SetCodeGen(skip);
-            }
-            return true;
         }
 
         /// <summary>
@@ -2026,24 +1973,6 @@ namespace App.Codegen
                 context.Builder.EmitCall(method.IsVirtual || method.DeclaringType.IsInterface ? RefKind.CallVirtual : RefKind.Call, reference);
             if (method.Result == null || method.Result.Type == null)
                 context.AdjustStack(-1);
-        }
-
-        /// <summary>System.Threading.Monitor.Enter or Exit (name) on a locking statement's item.</summary>
-        private static Boolean EmitMonitorCall(EmitContext context, CodeModel.ArgumentItem item, string name)
-        {
-            var methods = new MethodList();
-            var monitor = context.Resolver.FindType("SYSTEM.THREADING.MONITOR");
-            if (monitor != null)
-                monitor.GetMethods(TypeFindMethodsMask.None, name, methods);
-            MethodSymbol method = null;
-            for (var i = 0; i < methods.Count && method == null; i++)
-                if (methods.GetItem(i).ParameterCount == 1)
-                    method = methods.GetItem(i);
-            if (method == null || !CodeGenerator.EmitNode(context, new ExpressionWrapper(item), EmitMode.get_value))
-                return false;
-            context.Builder.EmitCall(RefKind.Call, context.Module.GetMethodRef(method));
-            context.AdjustStack(-1);
-            return true;
         }
     }
 }
