@@ -39,6 +39,11 @@ public class StatementCompileTests
         // A handler's where condition (a soft keyword, read as the for loop's step is) filters the exceptions it takes.
         Assert.Equal("filtered", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nbegin\n  try\n    raise new System.FormatException('f');\n  except\n    on E: System.Exception where E is System.FormatException do System.Console.Write('filtered');\n  end;\nend;\nend."));
+        // using (a soft keyword) disposes its item in a finally part, also when its statement raises; locking holds its item's monitor during its statement.
+        Assert.Equal("a;close;b;close;caught;True False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Res = public class(IDisposable)\n  public\n    method Dispose;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
+            "method Res.Dispose;\nbegin\n  System.Console.Write('close;');\nend;\nclass method Program.Main;\nvar o: Object := new Object;\nbegin\n  using r := new Res do\n    System.Console.Write('a;');\n" +
+            "  try\n    using new Res do begin\n      System.Console.Write('b;');\n      raise new System.Exception('x');\n    end;\n  except\n    System.Console.Write('caught;');\n  end;\n" +
+            "  locking o do\n    System.Console.Write(System.Threading.Monitor.IsEntered(o));\n  System.Console.Write(' ' + System.Threading.Monitor.IsEntered(o).ToString);\nend;\nend."));
     }
 
     [Fact]
@@ -66,6 +71,9 @@ public class StatementCompileTests
             "class method Program.Main;\nvar a: array of P := new P[2];\n    p: P;\nbegin\n  p.X := 5;\n  a[1] := p;\n  System.Console.Write(a[1].X);\nend;\nend."));
         // A local of an array type with bounds is created as the body begins (MemberBuilder.CaptureOuterVariables).
         Assert.Equal("z3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar c: array[1..3] of String;\nbegin\n  c[3] := 'z';\n  System.Console.Write(c[3] + length(c).ToString);\nend;\nend."));
+        // One of two dimensions is made by the array's constructor (a length each) and read and written through its Get and Set (an Int32 index each).
+        Assert.Equal("32 11 0 6", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar m: array[1..3, 1..2] of String;\n    n: array[0..2, 0..2] of Integer;\n    i, j: Integer;\nbegin\n" +
+            "  for i := 1 to 3 do\n    for j := 1 to 2 do\n      m[i, j] := i.ToString + j.ToString;\n  System.Console.Write(m[3, 2] + ' ' + m[1, 1] + ' ' + n[1, 2].ToString + ' ' + length(m).ToString);\nend;\nend."));
     }
 
     // A loop's, with's or handler's variable is found by its key (ex, not only E).
