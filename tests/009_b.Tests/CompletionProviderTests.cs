@@ -216,6 +216,7 @@ namespace Tests009
       "  Shape = public class\n" +
       "  public\n" +
       "    fName: String;\n" +
+      "    fItems: array of String;\n" +
       "    property Name: String read fName;\n" +
       "    method Area: Double; virtual;\n" +
       "    method Get(i: Integer): String;\n" +
@@ -225,6 +226,7 @@ namespace Tests009
       "    Radius: Integer;\n" +
       "    method Area: Double; override;\n" +
       "  end;\n" +
+      "  Genre = enum (Novel, Poem);\n" +
       "\n" +
       "implementation\n" +
       "\n" +
@@ -236,7 +238,8 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance.
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance;
+    // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -244,13 +247,16 @@ namespace Tests009
     [InlineData("Get(1).", "Substring")]
     [InlineData("var a: array of Shape; a.", "Rank")]
     [InlineData("var l: System.Collections.Generic.List<Shape>; l.", "Add")]
+    [InlineData("var a: array of Shape; a[0].", "Area")]
+    [InlineData("fItems[0].", "Substring")]
+    [InlineData("Genre.Novel.", "CompareTo")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
       lProvider.RebuildAssemblies();
       WithDocument(lProvider, ChainSource.Replace("%s", aLine), lDocument =>
       {
-        Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(25, 2 + aLine.Length))));
+        Assert.Contains(aExpected, Names(lProvider.GetCompletions(lDocument, new SourcePosition(27, 2 + aLine.Length))));
       });
     }
   }

@@ -4,7 +4,8 @@ namespace a
   using ڄ;
 
   // The fields of a source type as the compiler's lookups (HasVar/GetVar) find them: the type's
-  // FieldMember elements, handed out as field symbols standing for them.
+  // FieldMember elements, handed out as field symbols standing for them; its enum values as
+  // constants (HasConst/GetConst), as a namespace's are (GlobalConstant).
   public partial class SourceClass
   {
     private FieldMember FindField(string upperName, bool isStatic)
@@ -38,6 +39,22 @@ namespace a
     {
       FieldMember field = FindField(aName, true);
       return field != null ? new SourceField(field) : null;
+    }
+
+    public override bool HasConst(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      return GetConst(aBindingContext, aName) != null;
+    }
+
+    public override ConstantSymbol GetConst(TypeFindMethodsMask aBindingContext, string aName)
+    {
+      foreach (object member in Members)
+      {
+        EnumValueMember value = member as EnumValueMember;
+        if (value != null && value.UpperName == aName)
+          return new GlobalConstant(value);
+      }
+      return null;
     }
   }
 

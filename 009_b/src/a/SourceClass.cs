@@ -161,7 +161,7 @@ namespace a
     /// <summary>
     /// Resolves the ancestors written after the class keyword ("class(TBase, IFoo)") in the
     /// type's document: the first one that is no interface is the parent, the others its
-    /// interfaces. A name that does not resolve is left out.
+    /// interfaces. A name that does not resolve is left out. An enum's parent is System.Enum.
     /// </summary>
     private void EnsureAncestors()
     {
@@ -188,7 +188,8 @@ namespace a
               interfaces.Add(type);
           }
         }
-        parent = found;
+        // An enum derives from System.Enum, as the compiler gives it (its declaration names no ancestor).
+        parent = found ?? (IsEnum && provider != null ? provider.FindType("SYSTEM.ENUM") : null);
         ancestors = interfaces.ToArray();
       }
       finally

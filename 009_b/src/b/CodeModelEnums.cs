@@ -161,7 +161,7 @@ namespace b {
     Block = 225,
     Bracket = 226,
     BracketNode = 227,
-    BracketedValue = 228,
+    BracketedValue = ArrayIndex,
     BuiltinType = 229,
     Call = 230,
     CharLiteral = 231,
