@@ -239,7 +239,8 @@ namespace Tests009
 
     [Theory]
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance;
-    // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's).
+    // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
+    // a namespace-qualified type (its static members) and a value of it.
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -250,6 +251,8 @@ namespace Tests009
     [InlineData("var a: array of Shape; a[0].", "Area")]
     [InlineData("fItems[0].", "Substring")]
     [InlineData("Genre.Novel.", "CompareTo")]
+    [InlineData("System.String.", "Format")]
+    [InlineData("System.DayOfWeek.Monday.", "CompareTo")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

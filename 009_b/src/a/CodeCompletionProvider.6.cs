@@ -208,7 +208,7 @@ namespace a
 
                         if (node == null) return new ErrorValue(Resources.UnknownIdentifier(identifierText));
                         nextNode = node.NextSibling(true);
-                        if (node is Identifier)
+                        if (node is Identifier || node is NameNode)
                         {
                             // The system namespace is resolved through the intrinsic lookup, not
                             // through a unit search.

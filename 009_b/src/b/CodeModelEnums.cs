@@ -216,7 +216,7 @@ namespace b {
     Literal = 278,
     LiteralNode = 279,
     MemberAccess = 280,
-    MemberQualification = 281,
+    MemberQualification = MemberAccess,
     MemberQualificationBlockStart = 282,
     MethodCall = ArgumentList,
     MethodImplementation = 284,
