@@ -80,7 +80,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		public void DesignerParsesTheClassAndWritesAFieldBackThroughTheUnitBuilder()
 		{
 			string printed = project.Run(LanguageJobs.Designer);
-			// Orders.pas declares TOrder forward ("TOrder = class;") and EOrderError with no body before TOrder's full declaration, which the parse and the write-back take.
+			// Orders.pas declares TOrder forward ("TOrder = class;"), EOrderError with no body and the record TOrderLine before TOrder's full declaration, which the parse and the write-back take.
 			Assert.Contains("designer parse: Shop.TOrder: field fTotal, method Add", printed);
 			Assert.Contains("through BufferUtil", printed);
 			// The private field goes into the private section, on the line after its keyword, indented as its fields.

@@ -5,6 +5,9 @@ interface
 type
   TOrder = class;
   EOrderError = public class(Exception);
+  TOrderLine = public record
+    Qty: Integer;
+  end;
 
   TOrder = public class
   private

@@ -54,8 +54,8 @@ public partial class BufferUtil
 
 	static MarkerItem FirstClass(SyntaxNode node)
 	{
-		// A class declared forward ("class;"), one with no members ("class(Exception);") and a class reference have no body.
-		if (node == null || node is MarkerItem && ((MarkerItem)node).ᆒ != null)
+		// A class declared forward ("class;"), one with no members ("class(Exception);") and a class reference have no body; a record or interface is no form class.
+		if (node == null || node is MarkerItem && ((MarkerItem)node).ᆒ != null && node.NodeType == NodeKind.ClassDeclaration)
 			return (MarkerItem)node;
 		foreach (SyntaxNode child in node)
 		{
