@@ -57,7 +57,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 		public void ProjectInformationHoldsEachFilesTypesAndTheCompilerAnswers()
 		{
 			string printed = project.Run(LanguageJobs.Project);
-			Assert.Contains("Orders.pas: namespace Shop, types Shop.TOrder, Shop.EOrderError", printed);
+			Assert.Contains("Orders.pas: namespace Shop, types Shop.TOrder, Shop.EOrderError, Shop.TOrderLine", printed);
 			Assert.Contains("Customers.pas: namespace Shop, types Shop.TCustomer", printed);
 			Assert.Contains("compiler VSPriraraCompiler: debug launch enabled", printed);
 			Assert.Contains("build actions: Compile, EmbeddedResource, Content, None", printed);
