@@ -74,6 +74,16 @@ namespace Tests009
         // After "fNext." the members of fNext's type (Counter) are listed.
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       });
+
+      // A body still being written, its "end;" not yet typed (the unit's "end." follows): the
+      // body's missing ";" is reported on the body, every message has a place, and the class is
+      // still there for the list after "fNext.".
+      var lUnfinished = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lUnfinished, Source.Replace("  fNext.\nend;\n", "  fNext.\n\n"), lDocument =>
+      {
+        Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
+        Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lUnfinished.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+      });
     }
 
     private const string StringSource =

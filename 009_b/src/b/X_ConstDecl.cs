@@ -866,7 +866,7 @@ namespace b
 			if (missing != TokenKind.None)
 			{
 				ParseUntil(new TokenKind[]{TokenKind.Method, TokenKind.Type, TokenKind.Var, TokenKind.Property, TokenKind.Class, TokenKind.Const, TokenKind.Constructor, TokenKind.Procedure, TokenKind.Finalizer, TokenKind.Operator}, false);
-				GetRoot().ReportExpected(missing, MessageSeverity.None);
+				ReportExpected(missing, MessageSeverity.None);
 			}
 		}
 
