@@ -567,7 +567,7 @@ namespace Ӕ
             if (method.GenericParameterCount != 0)
             {
                 // Its own type parameters (!!n) in its signature are found through its handle (GetTypeRef): one without a signature stands for it meanwhile.
-                method.Payload = new MethodSignatureHandle(this, ((MetaDataItem) owner).AddMethod(name, PrimitiveType.Void, new TypeSignature[0], !method.IsStatic, method.GenericParameterCount));
+                method.Payload = new MethodSignatureHandle(this, new MethodRef(owner, name, PrimitiveType.Void, new TypeSignature[0], !method.IsStatic, method.GenericParameterCount));
             }
             TypeSignature returnType = (method.Result == null || method.Result.Type == null) ? PrimitiveType.Void : this.ResolveType(method.Result.Type, true);
             if (method.Result != null && method.Result.Type != null && method.Result.Modifier == ParameterMode.Var)
