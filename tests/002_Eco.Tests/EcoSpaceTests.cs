@@ -148,6 +148,8 @@ namespace Eco.Tests
             Assert.Equal("Ann", annCopy.Name);
             Assert.Equal("Acme", annCopy.Employer.Name);
             Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
+            InvalidOperationException notASpace = Assert.Throws<InvalidOperationException>(() => new SampleEcoSpace().Deserialize(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("\u0005hello"))));
+            Assert.Equal("The stream could not be deserialized: The stream does not hold a serialized space.", notASpace.Message);
         }
 
         [Fact]
