@@ -61,8 +61,12 @@ namespace Eco.Tests
             bob.Name = "Bob";
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             ann.Name = "Anna";
+            // A deleted saved object leaves the extent at once and stays out after the save.
+            Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
             bob.AsIObject().Delete();
+            Assert.Same(ann, space.Extents.AllInstances<Person>().Single());
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            Assert.Equal(1, space.Ocl.Evaluate("Person.allInstances->size").AsObject);
             Assert.Equal(1, mapper.Count);
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);

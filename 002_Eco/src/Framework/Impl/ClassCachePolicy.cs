@@ -357,14 +357,15 @@ namespace Eco.Framework.Impl {
     }
 
     /// <summary>
-    /// Notifies the owner only when the state really changes and the object is not Clean.
+    /// Notifies the owner only when the state really changes, and the object is deleted or not
+    /// Current.
     /// </summary>
     public void SetExistenceState(object[] objectContents, CacheLocator locator, ExistenceState value) {
       if (value == GetExistenceState(objectContents))
         return;
 
       InternalSetExistenceState(objectContents, value);
-      if (GetPersistenceState(objectContents) != PersistenceState.Current)
+      if (value == ExistenceState.Deleted || GetPersistenceState(objectContents) != PersistenceState.Current)
         Owner.OnExistenceChanged(locator);
     }
 
