@@ -164,6 +164,11 @@ namespace Eco.Tests
             Assert.Equal(new[] { "Ann" }, old.Employees.Select(p => p.Name));
             Assert.Equal("Acme Ltd", current.Name);
             Assert.Equal(2, current.Employees.Count);
+            // allInstancesAtTime lists the objects as saved then, with that version's values and
+            // links, an object deleted since among them.
+            other.Extents.AllInstances<Person>().Single(p => p.Name == "Ann").AsIObject().Delete();
+            other.Persistence.UpdateDatabaseWithList(other.DirtyList.AllDirtyObjects());
+            Assert.Equal(new[] { "Acme" }, ((IElementCollection)other.Ocl.Evaluate("Person.allInstancesAtTime(1)->collect(employer.name)")).Cast<IElement>().Select(e => e.AsObject));
         }
 
         [UmlElement("Package")]

@@ -280,13 +280,14 @@ namespace Eco.Persistence
 
         /// <summary>
         /// Answers class extent conditions (AllInstancesCondition: the ids of the class and its
-        /// subclasses) and OCL conditions (the objects the expression gives).
+        /// subclasses as saved at the condition's version) and OCL conditions (the objects the
+        /// expression gives).
         /// </summary>
         public void FetchIDListWithCondition(AbstractCondition condition, out ObjectIdList result, int maxResults, int offset)
         {
             List<ObjectContents> found = new List<ObjectContents>();
             if (condition is AllInstancesCondition)
-                found = AllInstances(m_TypeSystem.AllClasses[condition.ClassId]);
+                found = AllInstances(m_TypeSystem.AllClasses[condition.ClassId], condition.Version);
             else if (condition is TBoldOclCondition)
                 found = AsList(new OlwEvaluator(this, (TBoldOclCondition)condition).Evaluate(((TBoldOclCondition)condition).RootNode));
             else
@@ -296,14 +297,14 @@ namespace Eco.Persistence
             {
                 if (maxResults >= 0 && result.Count >= maxResults)
                     break;
-                result.Add(found[i].ObjectId);
+                result.Add(IdAt(found[i].ObjectId, condition.Version));
             }
         }
 
-        private List<ObjectContents> AllInstances(IClassifier umlClass)
+        private List<ObjectContents> AllInstances(IClassifier umlClass, int version = VersionConst.CurrentVersion)
         {
             List<ObjectContents> result = new List<ObjectContents>();
-            foreach (ObjectContents stored in m_Objects.Values)
+            foreach (ObjectContents stored in ObjectsAt(version).Values)
                 if (m_TypeSystem.AllClasses[stored.ObjectId.ClassId].IsA(umlClass))
                     result.Add(stored);
             return result;
