@@ -61,8 +61,12 @@ namespace Eco.Tests
             bob.Name = "Bob";
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             ann.Name = "Anna";
+            // A deleted saved object leaves the extent at once and stays out after the save.
+            Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
             bob.AsIObject().Delete();
+            Assert.Same(ann, space.Extents.AllInstances<Person>().Single());
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            Assert.Equal(1, space.Ocl.Evaluate("Person.allInstances->size").AsObject);
             Assert.Equal(1, mapper.Count);
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
@@ -160,6 +164,11 @@ namespace Eco.Tests
             Assert.Equal(new[] { "Ann" }, old.Employees.Select(p => p.Name));
             Assert.Equal("Acme Ltd", current.Name);
             Assert.Equal(2, current.Employees.Count);
+            // allInstancesAtTime lists the objects as saved then, with that version's values and
+            // links, an object deleted since among them.
+            other.Extents.AllInstances<Person>().Single(p => p.Name == "Ann").AsIObject().Delete();
+            other.Persistence.UpdateDatabaseWithList(other.DirtyList.AllDirtyObjects());
+            Assert.Equal(new[] { "Acme" }, ((IElementCollection)other.Ocl.Evaluate("Person.allInstancesAtTime(1)->collect(employer.name)")).Cast<IElement>().Select(e => e.AsObject));
         }
 
         [UmlElement("Package")]
