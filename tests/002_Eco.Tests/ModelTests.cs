@@ -20,6 +20,7 @@ namespace Eco.Tests
             Assert.Same(company, ts.GetClassifierByType(typeof(Company)));
             IAttribute age = (IAttribute)person.AllStructuralFeatures.GetItemByName("Age");
             Assert.Same(ts.GetClassifierByType(typeof(int)), age.Type_);
+            Assert.Contains("abc", Assert.Throws<ArgumentException>(() => ((ISimpleType)age.Type_).AsObjectFromString("abc")).Message);
             IAssociationEnd employer = (IAssociationEnd)person.AllStructuralFeatures.GetItemByName("Employer");
             Assert.True(employer.Multiplicity.IsSingle);
             Assert.Same(company, employer.Type_);
