@@ -306,6 +306,16 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).CompleteClass();
             Assert.Contains("method TRound.Archive;", nodes.Buffer.Lines);
             host.Session.Editors.Remove(nodes);
+            // Extract method in a method of a class declared without a body finds no section to add to and changes nothing;
+            // the batch it began does not hold the document, so its later edits are parsed.
+            string loose = Path.Combine(Path.GetDirectoryName(copy), "Loose.pas");
+            File.WriteAllText(loose, "namespace Loose;\n\ninterface\n\ntype\n  ELooseError = public class(Exception);\n\nimplementation\n\n" +
+                "method ELooseError.Describe: String;\nbegin\n  result := 'loose';\nend;\n\nend.\n");
+            nodes = host.Session.Open(loose);
+            nodes.View.SetSelection(11, 0, 11, nodes.Buffer.Lines[11].Length);
+            nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 273, IntPtr.Zero);
+            Assert.False(nodes.Document.IsHeld);
+            host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 

@@ -2771,7 +2771,6 @@ bool reparse)
 	public void BeginUpdate(ContainerNode container)
 	{
 		currentContainer = container;
-		Document.IsUpdating = true;
 		lineMap = new int[model.LineCount + 1];
 		for (int i = 0; i < lineMap.Length; i++)
 			lineMap[i] = i;
@@ -2779,6 +2778,9 @@ bool reparse)
 		// adding a local variable, must not use the access-level insert methods.
 		if (container != null)
 			CreateInsertionPoints();
+		// The document is held only once the batch has begun: callers begin it before their try, so
+		// a container whose points cannot be built (a class without a body) leaves it free.
+		Document.IsUpdating = true;
 		// Variable names queued by MarkForRemoval are collected here and only applied in
 		// EndUpdate. Several names can then be taken out of one declaration in a single rewrite.
 		pendingRemovals = new Dictionary<VariableDeclarationNode, List<string>>();
