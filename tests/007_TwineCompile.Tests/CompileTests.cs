@@ -76,6 +76,17 @@ namespace TwineCompile.Tests
             Assert.False(File.Exists(Path.Combine(outDir, "bad.obj")));
         }
 
+        // The wrapper writes a warning without a column as "Warning: file line: code text" (the stand-in writes none).
+        [Fact]
+        public void ParallelCompileReportsAWarningWithoutAColumnWithFileLineAndCode()
+        {
+            var task = new TCCompileU.TCCompile { BuildEngine = engine };
+            typeof(TCCompileU.TCCompile).GetMethod("LogEventsFromTextOutput", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(task, new object[] { "Warning: a.cpp 3: W8004 'n' is never used", MessageImportance.Normal });
+            BuildWarningEventArgs w = engine.WarningEvents.Single();
+            Assert.Equal(new object[] { "a.cpp", 3, "W8004", "'n' is never used" }, new object[] { w.File, w.LineNumber, w.Code, w.Message });
+        }
+
         [Fact]
         public void PlainCompileParsesTheCompilersMessagesThroughTheMetadataPatterns()
         {

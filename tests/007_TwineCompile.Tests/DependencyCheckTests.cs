@@ -18,7 +18,8 @@ namespace TwineCompile.Tests
         public readonly System.Collections.Generic.List<BuildErrorEventArgs> ErrorEvents = new System.Collections.Generic.List<BuildErrorEventArgs>();
         public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
         public void LogErrorEvent(BuildErrorEventArgs e) { lock (ErrorEvents) { Errors++; ErrorEvents.Add(e); } }
-        public void LogWarningEvent(BuildWarningEventArgs e) { }
+        public readonly System.Collections.Generic.List<BuildWarningEventArgs> WarningEvents = new System.Collections.Generic.List<BuildWarningEventArgs>();
+        public void LogWarningEvent(BuildWarningEventArgs e) { lock (WarningEvents) WarningEvents.Add(e); }
         public void LogMessageEvent(BuildMessageEventArgs e) { lock (Messages) Messages.Add(e.Message); }
         public void LogCustomEvent(CustomBuildEventArgs e) { }
         public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs) => true;

@@ -115,7 +115,7 @@ namespace TCCompileU {
 				{
 					if(ma.Success)
 					{
-                        ((ITCCallBackObject)callBackObject).LogWarning("C++", ma.Groups[5].Value, "", ma.Groups[2].Value, lineNumber, colNumber, ma.Groups[6].Value);
+                        ((ITCCallBackObject)callBackObject).LogWarning("C++", subcategory, "", fileName, lineNumber, colNumber, message);
 						return;
 					}
 				}
