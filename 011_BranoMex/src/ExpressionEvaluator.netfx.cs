@@ -1135,8 +1135,8 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         if (oThat is RawTextValue)
             return aRight;
 
-        // "+" joins a String with a String or a Char.
-        if (aOperator == BinaryOperator.Add && (oThis is string && (oThat is string || oThat is char) || oThis is char && oThat is string))
+        // "+" joins Strings and Chars (two Chars too, as the compiler does).
+        if (aOperator == BinaryOperator.Add && (oThis is string || oThis is char) && (oThat is string || oThat is char))
             return new ValueProperty(this, "Value", string.Concat(oThis, oThat));
 
         NumericValue valueThis = NumericConverter.FromObject(oThis);

@@ -31,6 +31,7 @@ namespace BranoMex.Tests
             Assert.Equal("true", program.ValueOf("i * 2 > n"));
             Assert.Equal("false", program.ValueOf("(i = 7) and (n <> 5)"));
             Assert.Equal("'Corner!'", program.ValueOf("title + '!'"));
+            Assert.Equal("'xy'", program.ValueOf("'x' + 'y'"));
         }
 
         [Fact]
