@@ -2465,7 +2465,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No valid transition from state {0} to state {1} via {2}.
+        ///   Looks up a localized string similar to Unable to find a transition for trigger {0} from state {1} in class {2}.
         /// </summary>
         public static string sNoTransition(object param0, object param1, object param2)
         {
