@@ -18,6 +18,7 @@ namespace Eco.Tests
             Assert.Equal("Candidate", ann.State);
             Assert.False(sm.CanTrigger("Hire", new object[0]));
             Assert.Equal("Unable to find a transition for trigger Hire from state Candidate in class Person.", Assert.Throws<NoTransitionException>(() => sm.Trigger("Hire", new object[0])).Message);
+            Assert.Equal("Trigger Hire: found 1 parameters, expected 0.", Assert.Throws<InvalidOperationException>(() => sm.Trigger("Hire", new object[] { 1 })).Message);
             Assert.Equal("Candidate", ann.State);
 
             ann.Employer = new Company(space);

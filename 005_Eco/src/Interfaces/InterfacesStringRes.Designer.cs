@@ -1648,7 +1648,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ambiguous name {0}.{1}.
+        ///   Looks up a localized string similar to Ambiguous name {0}: {1}.
         /// </summary>
         public static string sNameAmbiguous(object param0, object param1)
         {
@@ -1738,7 +1738,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown {0} {1}.
+        ///   Looks up a localized string similar to Unknown member {1} of {0}.
         /// </summary>
         public static string sUnknownMember(object param0, object param1)
         {
@@ -1827,7 +1827,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Association end {0}.{1} is already set..
+        ///   Looks up a localized string similar to End {1} of association {0} is already set..
         /// </summary>
         public static string sAssociationEndAlreadySet(object param0, object param1)
         {
@@ -1835,7 +1835,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Association {4} both ends {0}.{1} and {2}.{3} are embedded aggregations..
+        ///   Looks up a localized string similar to Association {0}: both ends {1}.{2} and {3}.{4} are embedded aggregations..
         /// </summary>
         public static string sBothEndsEmbedded(object param0, object param1, object param2, object param3, object param4)
         {
@@ -1862,7 +1862,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Class already belongs to a package. Class name: {0}. New package name: {1}..
+        ///   Looks up a localized string similar to Class already belongs to a package. Class name: {0}. Package name: {1}..
         /// </summary>
         public static string sClassAlreadyBelongsToPackage(object param0, object param1)
         {
@@ -1870,7 +1870,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Package already belongs to a package. Package name: {0}. New package name: {1}..
+        ///   Looks up a localized string similar to Package already belongs to a package. Package name: {0}. Owning package name: {1}..
         /// </summary>
         public static string sPackageAlreadyBelongsToPackage(object param0, object param1)
         {
@@ -1878,7 +1878,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Association already belongs to a package. Association name: {0}. New package name: {1}..
+        ///   Looks up a localized string similar to Association already belongs to a package. Association name: {0}. Package name: {1}..
         /// </summary>
         public static string sAssociationAlreadyBelongsToPackage(object param0, object param1)
         {
@@ -1910,7 +1910,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid loopback index: {0} {1} for target {2}:{3}.
+        ///   Looks up a localized string similar to Invalid loopback index {2} for {0}.{1}: the class has {3} members.
         /// </summary>
         public static string sInvalidLoopbackIndex(object param0, object param1, object param2, object param3)
         {
@@ -1918,7 +1918,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conflicting loopback indexes for {0} {1} and {2} {3}.
+        ///   Looks up a localized string similar to Conflicting loopback index {3} for {0} and {1} in class {2}.
         /// </summary>
         public static string sConflictingLoopbackIndexes(object param0, object param1, object param2, object param3)
         {
@@ -1972,7 +1972,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Association end {0} of association {1} refers to unknown type {2}..
+        ///   Looks up a localized string similar to Association end {0} has type {1}, but the opposite end belongs to {2}..
         /// </summary>
         public static string sAssociationEndTypeMismatch(object param0, object param1, object param2)
         {
@@ -1980,7 +1980,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Invalid initial value: {0} for attribute {1} of type {2}.
+        ///   Looks up a localized string similar to Invalid initial value for attribute {0}.{1}: {2}.
         /// </summary>
         public static string sInvalidInitialValue(object param0, object param1, object param2)
         {
@@ -1996,7 +1996,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Object is not a subclass of IAssociationEnd {0}. It is {1}..
+        ///   Looks up a localized string similar to Association end {1} of class {0} belongs to no association..
         /// </summary>
         public static string sAssociationEndNotAssociation(object param0, object param1)
         {
@@ -2020,7 +2020,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Member name collision: same name ({0}) for {1} and attribute..
+        ///   Looks up a localized string similar to Member name collision: {1} of class {0} has the name of an inherited member..
         /// </summary>
         public static string sMemberNameCollision(object param0, object param1)
         {
@@ -2049,7 +2049,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Type {0} not found. Namespace {1}. Assembly {2}..
+        ///   Looks up a localized string similar to {0}.{1}: type {2} not found..
         /// </summary>
         public static string sTypeNotFound(object param0, object param1, object param2)
         {
@@ -2073,7 +2073,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Internal error: Attempt using a state machine, but state attribute not properly intialized for class {0}, attribute {1}..
+        ///   Looks up a localized string similar to Internal error: Attempt using a state machine, but state attribute not properly intialized for class {1}, attribute {0}..
         /// </summary>
         public static string sIsStateAttributeNotSet(object param0, object param1)
         {
@@ -2081,7 +2081,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The attribute specified as the state attribute is not an attribute on class {0}, attribute {1}..
+        ///   Looks up a localized string similar to The attribute specified as the state attribute is not an attribute on class {1}, attribute {0}..
         /// </summary>
         public static string sStateAttributeNotAnAttributeOnClass(object param0, object param1)
         {
@@ -2089,7 +2089,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Trigger specified is not the name of an operation on class {0}, operation {1}..
+        ///   Looks up a localized string similar to Trigger specified is not the name of an operation on class {1}, operation {0}..
         /// </summary>
         public static string sTriggerIsNotAMethodOnClass(object param0, object param1)
         {
@@ -2105,7 +2105,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error initializing state machine: No root state for {0}.
+        ///   Looks up a localized string similar to Error initializing state machine for {0}.
         /// </summary>
         public static string sErrorInitializingStateMachine(object param0)
         {
@@ -2158,7 +2158,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Invalid value for state variable state attribute for {0}, attribute {1}. Value: {2}.
+        ///   Looks up a localized string similar to Invalid value for state variable state attribute for {0}, attribute {2}. Value: {1}.
         /// </summary>
         public static string sInvalidValueForStateVariable(object param0, object param1, object param2)
         {
@@ -2257,7 +2257,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Duplicated EcoAssociationAttribute name: {0}. New class {1}..
+        ///   Looks up a localized string similar to Duplicated EcoAssociationAttribute name: {1}. New class {0}..
         /// </summary>
         public static string sDuplicateAssociationName(object param0, object param1)
         {
@@ -2289,7 +2289,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Duplicate class name in EcoSpace model: {0}. New class {1}..
+        ///   Looks up a localized string similar to Duplicate class name in EcoSpace model: {1}. New class {0}..
         /// </summary>
         public static string sDuplicateClassName(object param0, object param1)
         {
@@ -2305,7 +2305,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Association end {0} of class {1} is refering to unknown association {2}.
+        ///   Looks up a localized string similar to Association end {1} of class {0} is refering to unknown association {2}.
         /// </summary>
         public static string sAssociationEndRefersToUnknownAssociation(object param0, object param1, object param2)
         {
@@ -2329,7 +2329,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Class {0} is not marked with UmlElementAttribute and not included in included package {1}. Missing UmlElementAttribute?.
+        ///   Looks up a localized string similar to Class {0} is not marked with UmlElementAttribute and not included in a package of {1}. Missing UmlElementAttribute?.
         /// </summary>
         public static string sClassNotInIncludedPackage(object param0, object param1)
         {
@@ -2337,7 +2337,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Association {0} is not marked with UmlElementAttribute and not included in included package {1}. Missing UmlElementAttribute?.
+        ///   Looks up a localized string similar to Association {0} is not marked with UmlElementAttribute and not included in a package of {1}. Missing UmlElementAttribute?.
         /// </summary>
         public static string sAssociationNotInIncludedPackage(object param0, object param1)
         {
@@ -2353,7 +2353,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Attribute type {0} not found. Namespace {1}. Assembly {2}..
+        ///   Looks up a localized string similar to Attribute type {2} of {0}.{1} not found..
         /// </summary>
         public static string sInvalidAttributeType(object param0, object param1, object param2)
         {
@@ -2361,7 +2361,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Attribute type {0} does not denote an eco type. Namespace {1}. Assembly {2}. (Maybe an ECO class that should be marked with UmlElementAttribute?).
+        ///   Looks up a localized string similar to Attribute type {2} of {0}.{1} does not denote an eco type. (Maybe an ECO class that should be marked with UmlElementAttribute?).
         /// </summary>
         public static string sInvalidAttributeTypeDomainClass(object param0, object param1, object param2)
         {
@@ -2369,7 +2369,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Unknown type of other association end (nonnavigable): {0}. Namespace {1}. Assembly {2}.
+        ///   Looks up a localized string similar to Unknown type of other association end (nonnavigable) {0}.{1}: {2}.
         /// </summary>
         public static string UnknownTypeOfOtherEnd(object param0, object param1, object param2)
         {
@@ -2377,7 +2377,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Owned element &apos;{0}&apos; not marked with AttributeAttribute. Owning element is {1}.
+        ///   Looks up a localized string similar to Owned element &apos;{1}&apos; not marked with UmlElementAttribute. Owning element is {0}.
         /// </summary>
         public static string sOwnedElementWithNoUmlElementAttribute(object param0, object param1)
         {
@@ -2385,7 +2385,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Source {0} is not a vertex for region {1}.
+        ///   Looks up a localized string similar to Source {0}{1} is not a vertex.
         /// </summary>
         public static string sSourceIsNotAVertex(object param0, object param1)
         {
@@ -2393,7 +2393,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Target {0} is not a vertex for region {1}.
+        ///   Looks up a localized string similar to Target {0}{1} is not a vertex.
         /// </summary>
         public static string sTargetIsNotAVertex(object param0, object param1)
         {
@@ -2409,7 +2409,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Wrong number of parameters to method {1} on hit {0}. Expected {2}.
+        ///   Looks up a localized string similar to Trigger {0}: found {1} parameters, expected {2}.
         /// </summary>
         public static string sWrongParamCount(object param0, object param1, object param2)
         {
@@ -2417,7 +2417,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Parameter type mismatch for {0}.{1}: parameter {2} type {4} not compatible with {3}.
+        ///   Looks up a localized string similar to Trigger {0} Parameter {1}[{2}], Expected {3}, found {4}.
         /// </summary>
         public static string sInvalidParamType(object param0, object param1, object param2, object param3, object param4)
         {
@@ -2449,7 +2449,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ambiguous transition in state {0}. Trigger was {1}. Spurious transitions were from {2} via {3}.
+        ///   Looks up a localized string similar to State {0} has ambiguous transitions for trigger {1}, guards &quot;{2}&quot;, &quot;{3}&quot; both valid.
         /// </summary>
         public static string sAmbiguousTransitionsForTrigger(object param0, object param1, object param2, object param3)
         {
@@ -2457,7 +2457,7 @@ namespace Eco.Interfaces
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No valid initial transition from state {0} to state {1}.
+        ///   Looks up a localized string similar to No valid initial transition from state {0} in class {1}.
         /// </summary>
         public static string sNoValidInitialTransition(object param0, object param1)
         {
@@ -2493,7 +2493,7 @@ namespace Eco.Interfaces
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to State variable state attribute {1} of class {0} allows null, it should not allow null..
+        ///   Looks up a localized string similar to State variable state attribute {0} of class {1} allows null, it should not allow null..
         /// </summary>
         public static string sRootStateAttributeAllowsNull(object param0, object param1)
         {
