@@ -250,7 +250,7 @@ namespace Tests009
     [Theory]
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
-    // a namespace-qualified type (its static members) and a value of it.
+    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -263,6 +263,7 @@ namespace Tests009
     [InlineData("Genre.Novel.", "CompareTo")]
     [InlineData("System.String.", "Format")]
     [InlineData("System.DayOfWeek.Monday.", "CompareTo")]
+    [InlineData("System.Collections.", "Generic")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

@@ -205,7 +205,13 @@ namespace a
           break;
       }
       if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment != dot)
-        return false;
+      {
+        // Names and dots that spell a namespace (System.Collections.) are no value: its types and namespaces are listed.
+        string name = "";
+        for (segment = designator.GetFirstChild(); segment != dot && (segment is b.NameNode || segment is b.MemberAccessNode); segment = segment.NextSibling(true))
+          name += segment.GetString(false);
+        return segment == dot && IsKnownNamespace(ڄ.Helpers.ToUpperFast(name)) && CollectCompletions(context, name + ".", items);
+      }
       ڄ.ClassReference named = value as ڄ.ClassReference;
       ڄ.TypeReference type = named != null ? named.ReferencedType : GetArgumentType((ڄ.DisplayContext)null, value);
       if (type == null)
