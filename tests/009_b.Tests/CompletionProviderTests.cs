@@ -84,6 +84,15 @@ namespace Tests009
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lUnfinished.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       });
+
+      // A property without its type (the ":" is missing): reported on the property, with a place,
+      // and the class is still there for the list after "Demo.".
+      var lNoType = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lNoType, Source.Replace("    method Add", "    property Last read fLast;\n    method Add"), lDocument =>
+      {
+        Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
+        Assert.Equal(new[] { "Counter" }, Names(lNoType.GetCompletions(lDocument, new SourcePosition(8, 16))));
+      });
     }
 
     private const string StringSource =

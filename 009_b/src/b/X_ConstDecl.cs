@@ -421,13 +421,13 @@ namespace b
 		}
 
 		/// <summary>
-		/// Recovery skips to the next recovery token first and then reports on the root node, so
-		/// the error is recorded at the tree level rather than on this half-built declaration.
+		/// Recovery skips to the next recovery token first and then reports on this declaration
+		/// (it is not in the tree yet while it parses; Add carries the message up to the unit).
 		/// </summary>
 		public void ExpectAndRecover(TokenKind kind)
 		{
 			ParseUntil(m_recoveryTokens, false);
-			GetRoot().ReportExpected(kind, MessageSeverity.None);
+			ReportExpected(kind, MessageSeverity.None);
 		}
 
 		// Properties
