@@ -103,9 +103,9 @@ namespace a
       {
         // A literal starts a chain with a value of its type; the "." between two names is
         // stepped over (the next name is applied to the value so far).
-        if (result == null && segment is b.LiteralNode)
+        if (result == null && (segment is b.LiteralNode || segment is b.StringNode))
         {
-          result = LiteralValue((b.LiteralNode)segment);
+          result = LiteralValue((b.TokenNode)segment);
           if (result == null) break;
           segment = segment.NextSibling(true);
           continue;
@@ -123,7 +123,7 @@ namespace a
     }
 
     /// <summary>A literal's value: one of the type its token writes (integer, real, character, string, boolean); null for nil or an unknown type.</summary>
-    internal ExpressionNode LiteralValue(b.LiteralNode literal)
+    internal ExpressionNode LiteralValue(b.TokenNode literal)
     {
       if (literal.Token == null) return null;
       string typeName;
