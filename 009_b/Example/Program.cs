@@ -58,7 +58,17 @@ namespace CodeModelExample
       }
 
       Console.WriteLine("== Completions at {0}:{1} ({2})", line, column, lines[line - 1].Trim());
-      var items = provider.GetCompletions(document, new b.SourcePosition(line - 1, column - 1));
+      BranoMex.Prirara.CodeModel.IDEListItemCollection items;
+      try
+      {
+        items = provider.GetCompletions(document, new b.SourcePosition(line - 1, column - 1));
+      }
+      catch (Exception e) when (e is Parsing.CompletionUnavailableException || e is Parsing.InvalidContextException)
+      {
+        // No list at this caret (a name being declared, a comment): the editor shows none.
+        Console.WriteLine("no completion here");
+        return 0;
+      }
       Console.WriteLine(string.Join(", ", items.ToArray().Select(i => i.Name)));
       return 0;
     }
