@@ -60,6 +60,11 @@ namespace CodeModel.Tests
       b.MethodDeclaration implementation = ((a.ICodeElement)bar).Scope;
       Assert.NotNull(implementation);
       Assert.Equal("TFoo.Bar", implementation.Header.Name.GetString(false));
+
+      // A comment and a blank line before "namespace" (the code provider writes such a header) are no error.
+      document.Text = "// Demo unit\n\n" + Source;
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

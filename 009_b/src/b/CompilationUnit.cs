@@ -20,6 +20,9 @@ namespace b {
         public CompilationUnit(TokenList parser) {
             fParser = parser;
             fParser.SetCurrentNode(this);
+            // Blank lines and comments before the first token are the unit's trivia (Advance skips
+            // them after every later token).
+            fParser.First(this);
             // The node registers with the parser before parsing so that messages raised while
             // parsing can be attached to it.
             DoParse();
