@@ -84,6 +84,15 @@ namespace Tests009
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
         Assert.Equal(new[] { "Add", "fLast", "fNext" }, Names(lUnfinished.GetCompletions(lDocument, new SourcePosition(17, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       });
+
+      // A property without its type (the ":" is missing): reported on the property, with a place,
+      // and the class is still there for the list after "Demo.".
+      var lNoType = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lNoType, Source.Replace("    method Add", "    property Last read fLast;\n    method Add"), lDocument =>
+      {
+        Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
+        Assert.Equal(new[] { "Counter" }, Names(lNoType.GetCompletions(lDocument, new SourcePosition(8, 16))));
+      });
     }
 
     private const string StringSource =
@@ -248,21 +257,23 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a generic instance;
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type; a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
-    // a namespace-qualified type (its static members) and a value of it.
+    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
     [InlineData("Radius.", "CompareTo")]
     [InlineData("Get(1).", "Substring")]
     [InlineData("var a: array of Shape; a.", "Rank")]
+    [InlineData("var s := 'abc'; s.", "Substring")]
     [InlineData("var l: System.Collections.Generic.List<Shape>; l.", "Add")]
     [InlineData("var a: array of Shape; a[0].", "Area")]
     [InlineData("fItems[0].", "Substring")]
     [InlineData("Genre.Novel.", "CompareTo")]
     [InlineData("System.String.", "Format")]
     [InlineData("System.DayOfWeek.Monday.", "CompareTo")]
+    [InlineData("System.Collections.", "Generic")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
