@@ -24,9 +24,10 @@ namespace VsHost
             {
                 string[] files = session.Editors.Select(e => e.Buffer.FileName).ToArray();
                 projects[session] = project = new HostLanguageProject(session.Dte, Path.Combine(Path.GetDirectoryName(files[0]), "Project.prproj"), files);
-                // The project's parse of each file runs on the parse queue.
+                // The project's parse of each file runs on the parse queue, which drops the file once the
+                // parse is taken into the code model (its unit is set before its types are collected).
                 foreach (b.CodeDocument document in project.Info.Project.Files.Values)
-                    for (int wait = 0; wait < 600 && !document.IsInitialized; wait++)
+                    for (int wait = 0; wait < 600 && (!document.IsInitialized || b.UpdateQueue.Contains(document)); wait++)
                         System.Threading.Thread.Sleep(50);
             }
             return project;
