@@ -1,5 +1,5 @@
 // Part of the Visual Studio host stand-in (stubs/VsHost), the "language" run: the automation
-// model's and the designer's use of 012's code model on the project's first file (its file
+// model's and the designer's use of 012's code model on the first file given (its file
 // information, as the project system holds it): the EnvDTE code model of the file (its namespaces,
 // classes and members, and a nested class added through it), the code provider the form designer asks
 // for (its parse of the file's class, and a field written back through the unit builder), and
@@ -18,7 +18,7 @@ namespace VsHost
         public static void CodeModel(LanguageSession session)
         {
             HostLanguageProject project = ProjectOf(session);
-            string file = project.Files.Keys.First();
+            string file = session.Editors[0].Buffer.FileName;
             EnvDTE.ProjectItem item = project.Automation.Items.Items.First(i => i.Path == file).Proxy;
             EnvDTE.FileCodeModel model = project.Files[file].GetFileCodeModel(item);
             EnvDTE.CodeClass first = null;
@@ -48,7 +48,7 @@ namespace VsHost
         public static void Designer(LanguageSession session)
         {
             HostLanguageProject project = ProjectOf(session);
-            string file = project.Files.Keys.First();
+            string file = session.Editors[0].Buffer.FileName;
             App.Levels.CodeDomProviderWrapper wrapper = (App.Levels.CodeDomProviderWrapper)project.Files[file].GetCodeDomProvider();
             DesignTime.DesignTimeCodeProvider provider = (DesignTime.DesignTimeCodeProvider)wrapper.CodeDomProvider;
             CodeCompileUnit unit = provider.CreateParser().Parse(new StringReader(session.Services.Documents[file].Text));
