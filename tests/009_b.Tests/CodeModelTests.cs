@@ -148,6 +148,23 @@ namespace CodeModel.Tests
       Assert.Single(document.Items);
     }
 
+    // A body cut off where the text ends, as an editor sees a file being typed (an argument, a
+    // "using" with nothing after it): the parse reads to the end without an internal error.
+    [Theory]
+    [InlineData("inherited constructor('ci")]
+    [InlineData("using")]
+    public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
+    {
+      string source =
+        "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n    method Sum(a, b: Integer): Integer;\n  end;\n" +
+        "implementation\nmethod TFoo.Sum(a, b: Integer): Integer;\nbegin\n  " + statement;
+      var provider = new a.CodeCompletionProvider("Pascal", null);
+      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = source;
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.DoesNotContain(document.Unit.Messages.Cast<b.CompilerMessage>(), m => m.InnerException != null);
+    }
+
     // The case-label state's chain (012 CaseLabelState) on a class: the resolver's context in a
     // document, a type's static members listed (as an enum's values are), and the type's name as
     // written there.

@@ -334,7 +334,7 @@ namespace b
 				// The next token is peeked before the expression is parsed so that only a single
 				// token followed by an assign is read as a named argument; for "x := 5",
 				// Expression is x and NamedValue is 5.
-				bool named = Parser.PeekNext().Kind == Tokens.TokenKind.Assign;
+				bool named = Parser.PeekNext() != null && Parser.PeekNext().Kind == Tokens.TokenKind.Assign;
 				expression = ParseNode.ParseExpression(Parser);
 				AddChild(expression);
 				// The assign is checked again after parsing, so NamedValue and AssignOperator stay

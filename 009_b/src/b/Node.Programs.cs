@@ -548,7 +548,7 @@ namespace b
       // A colon or ":=" right after the first token means "using x: T := e do", which is a
       // declaration. Any other token means the resource is a single expression, as in "using
       // CreateThing do".
-      Tokens.TokenKind next = Parser.PeekNext().Kind;
+      Tokens.TokenKind next = Parser.PeekNext() != null ? Parser.PeekNext().Kind : Tokens.TokenKind.None;
       if( next == Tokens.TokenKind.Colon || next == Tokens.TokenKind.Assign )
       {
         variable = new VariableDeclaration();
