@@ -93,6 +93,15 @@ namespace Tests009
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
         Assert.Equal(new[] { "Counter" }, Names(lNoType.GetCompletions(lDocument, new SourcePosition(8, 16))));
       });
+
+      // A buffer that ends right after "constructor" in the implementation (no class name yet):
+      // the caret there gets the list the same text gets with the unit's "end." after it.
+      string lCut = Source.Substring(0, Source.IndexOf("method Counter.Add")) + "constructor";
+      string[] lMidFile = null;
+      var lMid = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lMid, lCut + "\n\nend.\n", lDocument => lMidFile = Names(lMid.GetCompletions(lDocument, new SourcePosition(14, 11))));
+      var lAtEnd = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lAtEnd, lCut, lDocument => Assert.Equal(lMidFile, Names(lAtEnd.GetCompletions(lDocument, new SourcePosition(14, 11)))));
     }
 
     private const string StringSource =

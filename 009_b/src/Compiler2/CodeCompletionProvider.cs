@@ -198,7 +198,7 @@ namespace a
 						else
 						{
 							b.MethodKind kind = routine.Header.Kind;
-							if (kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2)
+							if ((kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2) && className != null)
 							{
 								context.Scope = FindType((ڄ.MethodSymbol)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
