@@ -266,7 +266,7 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type; a generic instance;
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
     [InlineData("Name.", "Substring")]
@@ -276,6 +276,7 @@ namespace Tests009
     [InlineData("Get(1).", "Substring")]
     [InlineData("var a: array of Shape; a.", "Rank")]
     [InlineData("var s := 'abc'; s.", "Substring")]
+    [InlineData("fName := 'abc'.", "Substring")]
     [InlineData("var l: System.Collections.Generic.List<Shape>; l.", "Add")]
     [InlineData("var a: array of Shape; a[0].", "Area")]
     [InlineData("fItems[0].", "Substring")]

@@ -199,6 +199,12 @@ namespace a
           segment = segment.NextSibling(true);
           continue;
         }
+        // A literal starts the chain with a value of its type, as the evaluator (䀹) reads one.
+        if (value == null && (segment is b.LiteralNode || segment is b.StringNode) && (value = LiteralValue((b.TokenNode)segment)) != null)
+        {
+          segment = segment.NextSibling(true);
+          continue;
+        }
         b.SyntaxNode before = segment;
         value = ProcessSyntaxNode(context, designator, value, ref segment);
         if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment == before)
