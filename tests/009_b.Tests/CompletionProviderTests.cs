@@ -93,6 +93,15 @@ namespace Tests009
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
         Assert.Equal(new[] { "Counter" }, Names(lNoType.GetCompletions(lDocument, new SourcePosition(8, 16))));
       });
+
+      // A buffer that ends right after "constructor" in the implementation (no class name yet):
+      // the caret there gets the list the same text gets with the unit's "end." after it.
+      string lCut = Source.Substring(0, Source.IndexOf("method Counter.Add")) + "constructor";
+      string[] lMidFile = null;
+      var lMid = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lMid, lCut + "\n\nend.\n", lDocument => lMidFile = Names(lMid.GetCompletions(lDocument, new SourcePosition(14, 11))));
+      var lAtEnd = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lAtEnd, lCut, lDocument => Assert.Equal(lMidFile, Names(lAtEnd.GetCompletions(lDocument, new SourcePosition(14, 11)))));
     }
 
     private const string StringSource =
@@ -257,7 +266,7 @@ namespace Tests009
       "end.\n";
 
     [Theory]
-    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type; a generic instance;
+    // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
     [InlineData("Name.", "Substring")]
@@ -267,6 +276,7 @@ namespace Tests009
     [InlineData("Get(1).", "Substring")]
     [InlineData("var a: array of Shape; a.", "Rank")]
     [InlineData("var s := 'abc'; s.", "Substring")]
+    [InlineData("fName := 'abc'.", "Substring")]
     [InlineData("var l: System.Collections.Generic.List<Shape>; l.", "Add")]
     [InlineData("var a: array of Shape; a[0].", "Area")]
     [InlineData("fItems[0].", "Substring")]
