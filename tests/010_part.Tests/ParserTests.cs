@@ -23,6 +23,10 @@ public class ParserTests
             "  Shape = public class\n" +
             "  private\n" +
             "    fName: String;\n" +
+            // After a field, a soft keyword of the body (event, assembly) starts a member or a section.
+            "    event Renamed: System.EventHandler;\n" +
+            "  assembly\n" +
+            "    fTag: String;\n" +
             "  public\n" +
             "    constructor;\n" +
             "    method Draw; virtual;\n" +
@@ -84,6 +88,8 @@ public class ParserTests
         // exit are the statements of Draw's body.
         var body = (BlockNode2)((MethodDefinition)draw.GetItem(0)).Body;
         Assert.Equal(5, body.Count);
+        Assert.True(shape.HasEvent(TypeFindMethodsMask.All, "RENAMED"));
+        Assert.Equal(MemberVisibility.Assembly, shape.GetVar(TypeFindMethodsMask.All, "FTAG").Visibility);
         Assert.True(project.FindTypeByName("DEMO.HANDLER").IsDelegate);
         // A generic type gets the parameters its name declares, with their constraints.
         TypeReference box = project.FindTypeByName("DEMO.BOX`1");

@@ -140,7 +140,9 @@ namespace ᅂ
                         field.CustomAttributes = attributes;
                 }
             }
-            while (context.Unit.Tokenizer.Token == TokenKind.Identifier);
+            // A soft keyword the type's body reads (assembly, event, finalizer, destructor) starts a section or a member, not another field.
+            while (context.Unit.Tokenizer.Token == TokenKind.Identifier && context.Unit.Tokenizer.SoftToken != TokenKind.Assembly && context.Unit.Tokenizer.SoftToken != TokenKind.Event
+                && context.Unit.Tokenizer.SoftToken != TokenKind.Finalizer && context.Unit.Tokenizer.SoftToken != TokenKind.Destructor);
             return result;
         }
     
