@@ -1239,18 +1239,19 @@ public partial class OverloadResolver
 
 	public bool HasImplicitConversion(TypeReference left, TypeReference right)
 	{
-		// Conversion operators are searched on both sides. An operator's target type, or source
-		// type, is instantiated against its declaring instance before comparing.
+		// Whether right converts implicitly to left (callers pass the target first): an operator of
+		// left that takes right, or one of right that gives left. Its source or target type is
+		// instantiated against its declaring instance before comparing.
 		ConversionOperator[] operators = left.GetImplicitConversions();
 		for (int i = operators.Length - 1; i >= 0; i--)
 		{
-			if (Compare(InstantiateGenerics(left, operators[i].TargetType), right, false))
+			if (Compare(InstantiateGenerics(left, operators[i].SourceType), right, false))
 				return true;
 		}
 		operators = right.GetImplicitConversions();
 		for (int i = operators.Length - 1; i >= 0; i--)
 		{
-			if (Compare(InstantiateGenerics(right, operators[i].SourceType), left, false))
+			if (Compare(InstantiateGenerics(right, operators[i].TargetType), left, false))
 				return true;
 		}
 		return false;

@@ -44,6 +44,11 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass operator Money.Add(a, b: Money): Money;\nbegin\n  result.Cents := a.Cents + b.Cents;\nend;\n" +
             "class operator Money.Equal(a, b: Money): Boolean;\nbegin\n  result := a.Cents = b.Cents;\nend;\n" +
             "class method Program.Main;\nvar m1, m2, m3: Money;\nbegin\n  m1.Cents := 2;\n  m2.Cents := 3;\n  m3 := m1 + m2;\n  m1.Cents := 5;\n  System.Console.Write(m3.Cents.ToString + (m3 = m1).ToString);\nend;\nend."));
+        // An implicit operator (a record's own, Decimal's from Int32) takes an Int32 where its type is expected: as an argument, as an operator's operand (d * 2).
+        Assert.Equal("700 6", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Money = public record\n  public\n    Cents: Int64;\n    class operator Implicit(i: Int32): Money;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Show(m: Money; d: Decimal): String;\n    class method Main;\n  end;\nimplementation\nclass operator Money.Implicit(i: Int32): Money;\nbegin\n  result.Cents := i * 100;\nend;\n" +
+            "class method Program.Show(m: Money; d: Decimal): String;\nbegin\n  result := m.Cents.ToString + ' ' + (d * 2).ToString;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Show(7, 3));\nend;\nend."));
     }
 
     [Fact]

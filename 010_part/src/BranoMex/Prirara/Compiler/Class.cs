@@ -369,8 +369,8 @@ namespace ڄ
                 // Each entry maps the operator's first parameter type to its result type.
                 for (int i = lOperators.Count - 1; i >= 0; i--)
                 {
-                    this.fImplicitConversions[i].Source = lOperators.GetItem(i).GetParameter(0).ArgumentType;
-                    this.fImplicitConversions[i].Target = lOperators.GetItem(i).Result.ArgumentType;
+                    this.fImplicitConversions[i].Source = lOperators.GetItem(i).GetParameter(0).Type;
+                    this.fImplicitConversions[i].Target = lOperators.GetItem(i).Result.Type;
                 }
             }
             catch
@@ -410,8 +410,8 @@ namespace ڄ
             {
                 for (int i = lOperators.Count - 1; i >= 0; i--)
                 {
-                    lResult[i].Source = lOperators.GetItem(i).GetParameter(0).ArgumentType;
-                    lResult[i].Target = lOperators.GetItem(i).Result.ArgumentType;
+                    lResult[i].Source = lOperators.GetItem(i).GetParameter(0).Type;
+                    lResult[i].Target = lOperators.GetItem(i).Result.Type;
                 }
             }
             catch
