@@ -165,5 +165,8 @@ public class StatementCompileTests
         Assert.Equal("8 2 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Twice(x: Integer; out y: Integer; var z: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Twice(x: Integer; out y: Integer; var z: Integer);\nbegin\n  y := x * 2;\n  z := z + 1;\nend;\nclass method Program.Main;\nvar n, z: Integer;\n    d: System.Collections.Generic.Dictionary<String, Integer>;\nbegin\n  z := 1;\n  Twice(4, out n, var z);\n  System.Console.Write(n.ToString + ' ' + z.ToString);\n" +
             "  d := new System.Collections.Generic.Dictionary<String, Integer>;\n  d.Add('a', 1);\n  d.TryGetValue('a', out z);\n  System.Console.Write(' ' + z.ToString);\nend;\nend."));
+        // An instance's field stands for a var or out parameter (its address: ldflda).
+        Assert.Equal("5 10", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fCount, fTotal: Integer;\n  end;\n  Program = public class\n  public\n    class method Bump(var n: Integer);\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Bump(var n: Integer);\nbegin\n  n := n + 10;\nend;\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  Int32.TryParse('5', out b.fCount);\n  Bump(var b.fTotal);\n  System.Console.Write(b.fCount.ToString + ' ' + b.fTotal.ToString);\nend;\nend."));
     }
 }

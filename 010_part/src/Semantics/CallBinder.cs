@@ -248,6 +248,7 @@ namespace ᅂ
                 case ValueKind.ParameterReference:
                 case ValueKind.Result:
                 case ValueKind.FieldAccess:
+                case ValueKind.MemberAccess:
                 case ValueKind.ArrayIndex:
                 case ValueKind.Index:
                 case ValueKind.Dereference:
