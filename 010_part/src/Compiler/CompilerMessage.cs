@@ -46,14 +46,14 @@ public abstract class CompilerMessage
     }
 
     /// <summary>
-    /// Sets only the start; SetPosition sets the end.
+    /// Sets only the start (of Position too, which SourceInfo shows); SetPosition sets the end.
     /// </summary>
     public void SetSource(string file, int offset, int line, int column)
     {
-        this.sourceInfo.FileName = file;
-        this.sourceInfo.StartOffset = offset;
-        this.sourceInfo.StartLine = line;
-        this.sourceInfo.StartColumn = column;
+        this.sourceInfo.FileName = this.position.File = file;
+        this.sourceInfo.StartOffset = this.position.StartOffset = offset;
+        this.sourceInfo.StartLine = this.position.Line = line;
+        this.sourceInfo.StartColumn = this.position.Column = column;
     }
 
     public void SetPosition(int offset, int line, int column)

@@ -1106,8 +1106,8 @@ namespace ᅂ
                     // The message is moved to the previous token, so a missing semicolon is
                     // reported at the end of the preceding statement rather than at the following
                     // token.
-                    message.SetSource(context.Source.FileName, (int)context.Source.Tokenizer.PreviousLine, (int)context.Source.Tokenizer.PreviousColumn, (int)context.Source.Tokenizer.PreviousOffset);
-                    message.SetPosition((int)context.Source.Tokenizer.PreviousLine, (int)context.Source.Tokenizer.PreviousColumn, (int)context.Source.Tokenizer.PreviousOffset);
+                    message.SetSource(context.Source.FileName, (int)context.Source.Tokenizer.PreviousOffset, (int)context.Source.Tokenizer.PreviousLine, (int)context.Source.Tokenizer.PreviousColumn);
+                    message.SetPosition((int)context.Source.Tokenizer.PreviousOffset, (int)context.Source.Tokenizer.PreviousLine, (int)context.Source.Tokenizer.PreviousColumn);
                     context.Host.HasErrors = true;
                     // If recovery cannot reach a member boundary, the whole list is abandoned.
                     if (!ParseHelpers.SkipToMemberBoundary(context))
