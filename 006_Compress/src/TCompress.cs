@@ -343,7 +343,7 @@ namespace Compress
             hdr.ArchiveType = aType;
             hdr.Checksum = 0;
             hdr.Locked = 0;
-            if (Key > 0)
+            if (Key != 0)
                 hdr.Locked = 2;
         }
 
@@ -776,7 +776,7 @@ namespace Compress
             endpos = compressedStream.Position;
             FHdr.CompressedSize = compressedsize_;
             FHdr.CompressedMode = CompressionMode;
-            if (Key > 0)
+            if (Key != 0)
                 FHdr.Locked = FHdr.Locked | 2;
             compressedStream.Seek(destpos, Elrevia.Vcl.TSeekOrigin.soBeginning);
             WriteFileHeader(compressedStream, ref FHdr);

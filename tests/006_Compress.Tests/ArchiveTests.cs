@@ -92,6 +92,12 @@ namespace Compress.Tests
             var right = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true, Key = 4711 };
             right.ExpandFiles(arc, null);
             Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.txt")), File.ReadAllBytes(Path.Combine(outDir, "b.txt")));
+
+            // a negative key locks the archive as well, and opens it
+            File.Delete(arc);
+            Packer(key: -4711);
+            Assert.True(((TCompressedFileInfo)Scan(right).get_Objects(0)).Locked);
+            new TCompress(null) { TargetPath = outDir + "\\", Key = -4711 }.ExpandFiles(arc, null);
         }
 
         [Fact]

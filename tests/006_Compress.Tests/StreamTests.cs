@@ -40,6 +40,19 @@ namespace Compress.Tests
             var unpacked = new TMemoryStream();
             comp.Expand(unpacked, packed);
             Assert.Equal(data, unpacked.ToArray());
+
+            Assert.Equal(data, KeyedRoundTrip(-7, data, method));
+        }
+
+        private static byte[] KeyedRoundTrip(int key, byte[] data, TCompressionMethod method)
+        {
+            var comp = new TCompress(null) { Key = key };
+            var packed = new TMemoryStream();
+            comp.Compress(packed, StreamOf(data), method);
+            packed.Seek(0, TSeekOrigin.soBeginning);
+            var unpacked = new TMemoryStream();
+            comp.Expand(unpacked, packed);
+            return unpacked.ToArray();
         }
     }
 }
