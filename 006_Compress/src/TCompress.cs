@@ -719,7 +719,7 @@ namespace Compress
             compressionMethod = TCompressionMethod.coNone;
             pos = unexpandedStream.Position;
             size_ = unexpandedStream.Size - pos;
-            if (size_ > 21L)
+            if (size_ >= 21L)
             {
                 ReadHeader(unexpandedStream, ref hdr);
                 if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a".Substring(0, 5), false) == 0)

@@ -42,6 +42,7 @@ namespace Compress.Tests
             Assert.Equal(data, unpacked.ToArray());
 
             Assert.Equal(data, KeyedRoundTrip(-7, data, method));
+            Assert.Empty(KeyedRoundTrip(5, new byte[0], method));
         }
 
         private static byte[] KeyedRoundTrip(int key, byte[] data, TCompressionMethod method)
