@@ -1089,7 +1089,7 @@ namespace Compress
             {
                 CheckHeader(compressedstream, ref hdr, ref CID);
                 insize = 0L;
-                while (GetFileHeader(compressedstream, ref Fhdr, ref Filename) && (insize < hdr.Fullsize || hdr.ArchiveType == TCompressArchiveType.caMulti && hdr.Fullsize == 0L))
+                while (GetFileHeader(compressedstream, ref Fhdr, ref Filename) && (insize < hdr.Fullsize || Fhdr.Fullsize == 0L || hdr.ArchiveType == TCompressArchiveType.caMulti && hdr.Fullsize == 0L))
                 {
                     if (whichfiles != null && !FileInList(whichfiles, Filename))
                         compressedstream.Seek(Fhdr.CompressedSize, Elrevia.Vcl.TSeekOrigin.soCurrent);

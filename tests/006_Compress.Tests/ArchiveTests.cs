@@ -75,6 +75,13 @@ namespace Compress.Tests
             comp.ExpandFiles(arc, List("a.txt"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(src, "a.txt")), File.ReadAllBytes(Path.Combine(outDir, "a.txt")));
             Assert.False(File.Exists(Path.Combine(outDir, "c.dat")));
+
+            // an empty file last in the archive is expanded too
+            File.WriteAllBytes(Path.Combine(src, "e.dat"), new byte[0]);
+            File.Delete(arc);
+            new TCompress(null) { TargetPath = src + "\\" }.CompressFiles(arc, List(src + "\\c.dat", src + "\\e.dat"), TCompressionMethod.coLZH5);
+            comp.ExpandFiles(arc, null);
+            Assert.True(File.Exists(Path.Combine(outDir, "e.dat")));
         }
 
         [Fact]
