@@ -53,6 +53,8 @@ namespace Compress.Tests
         [Fact]
         public void Archive_is_written_listed_expanded_and_pruned()
         {
+            var date = new DateTime(2001, 2, 3, 4, 5, 6);
+            File.SetLastWriteTime(Path.Combine(src, "c.dat"), date);
             Packer();
             var comp = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true };
             TStringList info = Scan(comp);
@@ -67,6 +69,7 @@ namespace Compress.Tests
             comp.ExpandFiles(arc, null);
             foreach (string f in new[] { "a.txt", "b.txt", "c.dat" })
                 Assert.Equal(File.ReadAllBytes(Path.Combine(src, f)), File.ReadAllBytes(Path.Combine(outDir, f)));
+            Assert.Equal(date, File.GetLastWriteTime(Path.Combine(outDir, "c.dat")));
 
             comp.DeleteFiles(arc, List("b.txt"));
             info = Scan(comp);
