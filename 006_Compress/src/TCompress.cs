@@ -1139,6 +1139,8 @@ namespace Compress
                                 Elrevia.Vcl.Units.SysUtils.DeleteFile(chkname);
                                 throw;
                             }
+                            if (Fhdr.DateTime != 0)
+                                Elrevia.Vcl.Units.SysUtils.FileSetDate(chkname, Fhdr.DateTime);
                             list.Add(chkname);
                         }
                         finally
@@ -1146,8 +1148,6 @@ namespace Compress
                             if (expandedStream != null)
                             {
                                 expandedStream.Free();
-                                if (Fhdr.DateTime != 0)
-                                    Elrevia.Vcl.Units.SysUtils.FileSetDate(chkname, Fhdr.DateTime);
                                 Elrevia.Vcl.Units.SysUtils.FileSetAttr(chkname, Fhdr.Attributes);
                             }
                         }

@@ -88,6 +88,9 @@ namespace Elrevia.Vcl
             try
             {
                 Inner.Write(buffer, offset, count);
+                // Written to the file at once, as the runtime's streams do: a date set on the file before the
+                // stream is freed is not stamped over by a last buffered write.
+                Inner.Flush();
             }
             catch (IOException)
             {
