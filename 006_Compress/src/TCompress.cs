@@ -343,7 +343,7 @@ namespace Compress
             hdr.ArchiveType = aType;
             hdr.Checksum = 0;
             hdr.Locked = 0;
-            if (Key > 0)
+            if (Key != 0)
                 hdr.Locked = 2;
         }
 
@@ -719,7 +719,7 @@ namespace Compress
             compressionMethod = TCompressionMethod.coNone;
             pos = unexpandedStream.Position;
             size_ = unexpandedStream.Size - pos;
-            if (size_ > 21L)
+            if (size_ >= 21L)
             {
                 ReadHeader(unexpandedStream, ref hdr);
                 if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(hdr.ComId, 0, 5), "DRALEZA\u001a".Substring(0, 5), false) == 0)
@@ -776,7 +776,7 @@ namespace Compress
             endpos = compressedStream.Position;
             FHdr.CompressedSize = compressedsize_;
             FHdr.CompressedMode = CompressionMode;
-            if (Key > 0)
+            if (Key != 0)
                 FHdr.Locked = FHdr.Locked | 2;
             compressedStream.Seek(destpos, Elrevia.Vcl.TSeekOrigin.soBeginning);
             WriteFileHeader(compressedStream, ref FHdr);
@@ -1089,7 +1089,7 @@ namespace Compress
             {
                 CheckHeader(compressedstream, ref hdr, ref CID);
                 insize = 0L;
-                while (GetFileHeader(compressedstream, ref Fhdr, ref Filename) && (insize < hdr.Fullsize || hdr.ArchiveType == TCompressArchiveType.caMulti && hdr.Fullsize == 0L))
+                while (GetFileHeader(compressedstream, ref Fhdr, ref Filename) && (insize < hdr.Fullsize || Fhdr.Fullsize == 0L || hdr.ArchiveType == TCompressArchiveType.caMulti && hdr.Fullsize == 0L))
                 {
                     if (whichfiles != null && !FileInList(whichfiles, Filename))
                         compressedstream.Seek(Fhdr.CompressedSize, Elrevia.Vcl.TSeekOrigin.soCurrent);

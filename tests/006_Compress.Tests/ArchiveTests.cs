@@ -53,6 +53,8 @@ namespace Compress.Tests
         [Fact]
         public void Archive_is_written_listed_expanded_and_pruned()
         {
+            var date = new DateTime(2001, 2, 3, 4, 5, 6);
+            File.SetLastWriteTime(Path.Combine(src, "c.dat"), date);
             Packer();
             var comp = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true };
             TStringList info = Scan(comp);
@@ -67,6 +69,7 @@ namespace Compress.Tests
             comp.ExpandFiles(arc, null);
             foreach (string f in new[] { "a.txt", "b.txt", "c.dat" })
                 Assert.Equal(File.ReadAllBytes(Path.Combine(src, f)), File.ReadAllBytes(Path.Combine(outDir, f)));
+            Assert.Equal(date, File.GetLastWriteTime(Path.Combine(outDir, "c.dat")));
 
             comp.DeleteFiles(arc, List("b.txt"));
             info = Scan(comp);
@@ -75,6 +78,13 @@ namespace Compress.Tests
             comp.ExpandFiles(arc, List("a.txt"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(src, "a.txt")), File.ReadAllBytes(Path.Combine(outDir, "a.txt")));
             Assert.False(File.Exists(Path.Combine(outDir, "c.dat")));
+
+            // an empty file last in the archive is expanded too
+            File.WriteAllBytes(Path.Combine(src, "e.dat"), new byte[0]);
+            File.Delete(arc);
+            new TCompress(null) { TargetPath = src + "\\" }.CompressFiles(arc, List(src + "\\c.dat", src + "\\e.dat"), TCompressionMethod.coLZH5);
+            comp.ExpandFiles(arc, null);
+            Assert.True(File.Exists(Path.Combine(outDir, "e.dat")));
         }
 
         [Fact]
@@ -92,6 +102,12 @@ namespace Compress.Tests
             var right = new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true, Key = 4711 };
             right.ExpandFiles(arc, null);
             Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.txt")), File.ReadAllBytes(Path.Combine(outDir, "b.txt")));
+
+            // a negative key locks the archive as well, and opens it
+            File.Delete(arc);
+            Packer(key: -4711);
+            Assert.True(((TCompressedFileInfo)Scan(right).get_Objects(0)).Locked);
+            new TCompress(null) { TargetPath = outDir + "\\", Key = -4711 }.ExpandFiles(arc, null);
         }
 
         [Fact]
