@@ -196,11 +196,13 @@ namespace CodeModel.Tests
       Assert.Equal("Demo.TFoo", provider.FindOriginalText(context, foo), ignoreCase: true);
     }
 
-    // An enum's values, as the case-label state writes one label per value.
-    [Fact]
-    public void EnumValuesAreListedForCaseLabels()
+    // An enum's values, as the case-label state writes one label per value; with and without "enum".
+    [Theory]
+    [InlineData("public enum (Red, Green, Blue)")]
+    [InlineData("(Red, Green, Blue)")]
+    public void EnumValuesAreListedForCaseLabels(string definition)
     {
-      string source = "namespace Demo;\ninterface\ntype\n  TColor = public enum (Red, Green, Blue);\nimplementation\nend.\n";
+      string source = "namespace Demo;\ninterface\ntype\n  TColor = " + definition + ";\nimplementation\nend.\n";
       var provider = new a.CodeCompletionProvider("Pascal", null);
       b.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;

@@ -71,8 +71,11 @@ namespace b
             switch (Reader.PeekKind())
             {
                 case TokenKind.Enum:
-                case TokenKind.Flags:
                     declaration = new EnumDeclaration(Reader, attributes, name, genericParameters, assignment, modifiers);
+                    break;
+                case TokenKind.Flags:
+                case TokenKind.OpenParenthesis:
+                    declaration = new EnumDeclarationNode(Reader, attributes, name, genericParameters, assignment, modifiers);
                     break;
                 case TokenKind.Delegate:
                 case TokenKind.Reference:
