@@ -196,13 +196,13 @@ namespace CodeModel.Tests
       Assert.Equal("Demo.TFoo", provider.FindOriginalText(context, foo), ignoreCase: true);
     }
 
-    // An enum's values, as the case-label state writes one label per value; with and without "enum".
+    // An enum's values, as the case-label state writes one label per value; with and without "enum", with its base type.
     [Theory]
-    [InlineData("public enum (Red, Green, Blue)")]
+    [InlineData("public enum (Red, Green, Blue) of Byte")]
     [InlineData("(Red, Green, Blue)")]
     public void EnumValuesAreListedForCaseLabels(string definition)
     {
-      string source = "namespace Demo;\ninterface\ntype\n  TColor = " + definition + ";\nimplementation\nend.\n";
+      string source = "namespace Demo;\ninterface\ntype\n  TColor = " + definition + ";\n  TAfter = public class\n  end;\nimplementation\nend.\n";
       var provider = new a.CodeCompletionProvider("Pascal", null);
       b.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;
@@ -212,6 +212,7 @@ namespace CodeModel.Tests
       ڄ.TypeReference color = provider.FindType(null, null, document, "TCOLOR");
       Assert.True(color != null, "TColor not found");
       Assert.True(color.IsEnum, "not an enum");
+      Assert.True(provider.FindType(null, null, document, "TAFTER") != null, "TAfter not found");
       a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
       var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
       provider.GetMembersOf(context, color, true, items, false);

@@ -71,8 +71,6 @@ namespace b
             switch (Reader.PeekKind())
             {
                 case TokenKind.Enum:
-                    declaration = new EnumDeclaration(Reader, attributes, name, genericParameters, assignment, modifiers);
-                    break;
                 case TokenKind.Flags:
                 case TokenKind.OpenParenthesis:
                     declaration = new EnumDeclarationNode(Reader, attributes, name, genericParameters, assignment, modifiers);
