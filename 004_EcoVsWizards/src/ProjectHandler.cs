@@ -436,10 +436,10 @@ namespace Eco.VsWizards
     public override void SetVariables(Dictionary<string, string> variables)
     {
       // Dots in the package name become underscores, e.g. "A.B" gives code name "A_BPackage",
-      // field type "A.B.A_BPackage" and field name "IncludeEcoPackage_A.B_A_BPackage".
+      // field type "A.B.A_BPackage" and field name "IncludeEcoPackage_A_B_A_BPackage".
       string PackageCodeName = PackageName.Replace(".", "_") + "Package";
       variables["PackageFieldType"] = string.Format("{0}.{1}", PackageName, PackageCodeName);
-      variables["PackageFieldName"] = String.Format(@"{0}{1}_{2}", "IncludeEcoPackage_", PackageName, PackageCodeName);
+      variables["PackageFieldName"] = String.Format(@"{0}{1}_{2}", "IncludeEcoPackage_", PackageName.Replace(".", "_"), PackageCodeName);
       variables["PackageName"] = PackageName;
       variables["PackageCodeName"] = PackageCodeName;
     }

@@ -71,6 +71,18 @@ namespace Eco.VsWizards.Tests
         static readonly object prjBuildActionNone = VSLangProj.prjBuildAction.prjBuildActionNone;
 
         [Fact]
+        public void PackageNameWithADot_TheObjectSpaceIncludesThePackageByAnIdentifier()
+        {
+            Run("Shop", form =>
+            {
+                form.PackageName = "Sales.Core";
+                return DialogResult.OK;
+            });
+
+            Assert.Contains("private Sales.Core.Sales_CorePackage IncludeEcoPackage_Sales_Core_Sales_CorePackage;", Text("Shop.EcoSpace", "ShopEcoSpace.cs"));
+        }
+
+        [Fact]
         public void SqlServerStorageInConsoleServer_ServesTheProviderUnderTheServerName()
         {
             Run("Shop", form =>
