@@ -47,9 +47,10 @@ namespace Eco.FrameworkImpl.Ocl
 		{
 		    base.InternalInit("orderGeneric", new IOclType[] {
 					this.Support.ListType,
+					null,
 					this.Support.OclSortDirection,
 				}, OclResultTypeDeduceMethod.TypeOfSource);
-            // The list and sort direction parameters repeat as a pair for each sort key.
+            // The sort key and its direction repeat as a pair for each sort key.
             RepeatParameters = 2;
 		}
 
