@@ -58,6 +58,7 @@ namespace Eco.Tests
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->indexOf(employees->last)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->count(41)").AsObject);
             Assert.Equal(0, ocl.Evaluate(acme.AsIObject(), "employees->orderGeneric(age, #ascending)->first.age").AsObject);
+            Assert.Equal(41, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first.age").AsObject);
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

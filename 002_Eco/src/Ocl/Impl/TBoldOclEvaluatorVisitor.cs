@@ -420,7 +420,7 @@ namespace Eco.Ocl.Impl
 			IFeatured featured = null;
 			N.MemberOf.AcceptVisitor(this);
 			IOclType tempType = N.MemberOf.OclType;
-			if ((tempType.HasUmlType()) && (tempType.UMLType.ClassifierType == ClassifierType.Class || tempType.UMLType.ClassifierType == ClassifierType.Class))
+			if ((tempType.HasUmlType()) && (tempType.UMLType.ClassifierType == ClassifierType.Class || tempType.UMLType.ClassifierType == ClassifierType.Tuple))
 			{
 				IObject memberOf = null;
 				if (N.MemberOf.Element != null)
