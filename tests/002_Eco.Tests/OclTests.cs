@@ -33,6 +33,7 @@ namespace Eco.Tests
             IClass person = TypeService.TypeSystem.GetClassByType(typeof(Person));
             EBoldOCLAbort e = Assert.Throws<EBoldOCLAbort>(() => ocl.ExpressionType("self.age + ", person, true));
             Assert.Contains("Syntax error", e.Message);
+            Assert.Contains("\"#2001-02-30\" to System.DateTime", Assert.Throws<EBoldOCLAbort>(() => ocl.ExpressionType("#2001-02-30", person, true)).Message);
             Assert.Null(ocl.ExpressionType("self.nosuchmember", person, false));
         }
 

@@ -310,7 +310,7 @@ namespace Eco.Ocl.Impl
 			}
 			catch (ArgumentException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, Date.lexeme().lexeme(), "System.DateTime");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(Date.lexeme().lexeme()), "System.DateTime");
 			}
 			dt.Position = Offs;
 			result.Node = dt;
@@ -348,7 +348,7 @@ namespace Eco.Ocl.Impl
 			}
 			catch (ArgumentException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, DateTime.lexeme().lexeme(), "System.DateTime");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(DateTime.lexeme().lexeme()), "System.DateTime");
 			}
 			dt.Position = Offs;
 			result.Node = dt;
@@ -374,15 +374,15 @@ namespace Eco.Ocl.Impl
 			}
 			catch (FormatException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Float.lexeme().lexeme(), "System.Double");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Float.lexeme().lexeme()), "System.Double");
 			}
 			catch (ArgumentNullException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Float.lexeme().lexeme(), "System.Double");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Float.lexeme().lexeme()), "System.Double");
 			}
 			catch (OverflowException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Float.lexeme().lexeme(), "System.Double");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Float.lexeme().lexeme()), "System.Double");
 			}
 			NumLiteral.Position = Offs;
 			result.Node = NumLiteral;
@@ -402,15 +402,15 @@ namespace Eco.Ocl.Impl
 			}
 			catch (FormatException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Int.lexeme().lexeme(), "System.Int32");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Int.lexeme().lexeme()), "System.Int32");
 			}
 			catch (ArgumentNullException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Int.lexeme().lexeme(), "System.Int32");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Int.lexeme().lexeme()), "System.Int32");
 			}
 			catch (OverflowException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, __Int.lexeme().lexeme(), "System.Int32");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(__Int.lexeme().lexeme()), "System.Int32");
 			}
 			IntLiteral.Position = Offs;
 			result.Node = IntLiteral;
@@ -502,7 +502,7 @@ namespace Eco.Ocl.Impl
 			}
 			catch (ArgumentOutOfRangeException)
 			{
-				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, Time.lexeme().lexeme(), "Sysem.TimeSpan");
+				throw EBoldOCLAbort.CreateFmt("{0}:Conversion failed in OCL parser (tried to convert \"{1}\" to {2})", Offs, new String(Time.lexeme().lexeme()), "System.TimeSpan");
 			}
 			tl.Position = Offs;
 			result.Node = tl;
