@@ -2586,7 +2586,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return TypeInt16;
             case "System.Int32":
                 return TypeInt32;
-            case "System.Long":
+            case "System.Int64":
                 return TypeInt64;
             case "System.Byte":
                 return TypeByte;
@@ -2596,7 +2596,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return TypeUInt32;
             case "System.UInt64":
                 return TypeUInt64;
-            case "System.Float":
+            case "System.Single":
                 return TypeSingle;
             case "System.Double":
                 return TypeDouble;
@@ -2764,7 +2764,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return typeof(short);
             case "System.Int32":
                 return typeof(int);
-            case "System.Long":
+            case "System.Int64":
                 return typeof(long);
             case "System.Byte":
                 return typeof(byte);
@@ -2774,7 +2774,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return typeof(uint);
             case "System.UInt64":
                 return typeof(ulong);
-            case "System.Float":
+            case "System.Single":
                 return typeof(float);
             case "System.Double":
                 return typeof(double);

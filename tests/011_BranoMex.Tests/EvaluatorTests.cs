@@ -133,6 +133,8 @@ namespace BranoMex.Tests
             Assert.Equal("7", info.bstrValue);
             Assert.Equal("System.Byte", info.bstrType);
             Assert.Equal("'A'", program.ValueOf("System.Char(65)"));
+            Assert.Equal("7000000000", program.ValueOf("System.Int64(i) * 1000000000"));
+            Assert.Equal("3.5", program.ValueOf("System.Single(i) / 2"));
             Assert.Equal("[[Invalid conversion]]", program.ValueOf("System.Byte(big)"));
         }
 

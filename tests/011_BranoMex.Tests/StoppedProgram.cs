@@ -33,6 +33,8 @@ namespace BranoMex.Tests
             Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
             Symbols.AddType(new ClassField("System.Char", primitive, 2));
             Symbols.AddType(new ClassField("System.Double", primitive, 8));
+            Symbols.AddType(new ClassField("System.Int64", primitive, 8));
+            Symbols.AddType(new ClassField("System.Single", primitive, 4));
             ClassField text = Symbols.AddType(new ClassField("System.String", klass));
             Symbols.AddType(new ClassField("System.Object", klass));
             MethodField textLength = text.Add(new MethodField("get_Length", Int32));
