@@ -2937,7 +2937,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             uint flags = ParseExpressionFlag;
             var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, Radix, aExpression);
             Microsoft.VisualStudio.Debugger.Interop.IDebugProperty2 value;
-            parsed.EvaluateSync(flags, aTimeout, SymbolProvider, null, Binder, "string", out value);
+            parsed.EvaluateSync(flags, aTimeout, SymbolProvider, Address, Binder, "string", out value);
             hr = AssignValue(aTarget, value as PropertyBase);
         } else
             hr = 0;
