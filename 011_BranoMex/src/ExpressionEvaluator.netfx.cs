@@ -2831,9 +2831,10 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
     }
 
     /// <summary>
-    /// Writes aSource into the target's storage. Strings are assigned by reference. Other
-    /// primitives are converted from the source's display text and written as raw bytes. The result
-    /// is an HRESULT, and E_FAIL is returned for constants and unsupported types.
+    /// Writes aSource into the target's storage. Strings are assigned by reference, and a Char
+    /// takes the source's value (its display text is quoted). Other primitives are converted from
+    /// the source's display text and written as raw bytes. The result is an HRESULT, and E_FAIL is
+    /// returned for constants and unsupported types.
     /// </summary>
     internal int AssignValue(PropertyBase aTarget, PropertyBase aSource) {
         int hr = E_FAIL;
@@ -2883,7 +2884,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 else if (type == typeof(ushort))
                     data = MarshalValue(System.Convert.ToUInt16(text), 2);
                 else if (type == typeof(char))
-                    data = MarshalValue(System.Convert.ToChar(text), 1);
+                    data = System.BitConverter.GetBytes(System.Convert.ToChar(aSource.GetRawValue()));
                 else if (type == typeof(bool))
                     data = MarshalValue(System.Convert.ToBoolean(text), 1);
                 else if (type == typeof(uint))

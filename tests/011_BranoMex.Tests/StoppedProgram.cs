@@ -8,7 +8,7 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6)).
+    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-').
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -31,7 +31,7 @@ namespace BranoMex.Tests
             Int32 = Symbols.AddType(new ClassField("System.Int32", primitive, 4));
             ClassField byteType = Symbols.AddType(new ClassField("System.Byte", primitive, 1));
             Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
-            Symbols.AddType(new ClassField("System.Char", primitive, 2));
+            ClassField charType = Symbols.AddType(new ClassField("System.Char", primitive, 2));
             Symbols.AddType(new ClassField("System.Double", primitive, 8));
             Symbols.AddType(new ClassField("System.Int64", primitive, 8));
             Symbols.AddType(new ClassField("System.Single", primitive, 4));
@@ -71,6 +71,8 @@ namespace BranoMex.Tests
             Field start = lineType.Add(Field.Symbol("Start", enum_FIELD_KIND.FIELD_SYM_MEMBER, point));
             var line = new DebugValue(lineType);
             line.Members[start] = NewPoint(5, 6);
+            Field mark = lineType.Add(Field.Symbol("Mark", enum_FIELD_KIND.FIELD_SYM_MEMBER, charType));
+            line.Members[mark] = new DebugValue(charType) { Bytes = System.BitConverter.GetBytes('-') };
             Local(show, "line", lineType, line);
         }
 
