@@ -55,6 +55,7 @@ namespace BranoMex.Tests
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
+            Assert.Equal("-2147483648", program.ValueOf("-2147483648"));
         }
 
         [Fact]

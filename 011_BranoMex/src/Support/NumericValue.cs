@@ -195,11 +195,18 @@ internal class NumericValue
     public void Or(NumericValue other, NumericValue result) { Bitwise(other, result, (a, b) => a | b, (a, b) => a || b); }
     public void Xor(NumericValue other, NumericValue result) { Bitwise(other, result, (a, b) => a ^ b, (a, b) => a ^ b); }
 
+    /// <summary>An unsigned value negates into the signed kind that holds it: -2147483648 is an Int64.</summary>
     public void Negate(NumericValue result)
     {
         if (Kind == KindBoolean)
             throw new InvalidOperationException();
-        Store(result, unchecked(-AsInt64()), unchecked(0 - AsUInt64()), -AsDouble(), false);
+        long negated = unchecked(-AsInt64());
+        if (IsUnsigned) {
+            result.Kind = GetSuperType(Kind, KindInt32);
+            result.SetSigned(negated);
+            return;
+        }
+        Store(result, negated, 0, -AsDouble(), false);
     }
 
     /// <summary>Logical not for Booleans, the bitwise complement for integers.</summary>
