@@ -1138,6 +1138,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         // "+" joins Strings and Chars (two Chars too, as the compiler does).
         if (aOperator == BinaryOperator.Add && (oThis is string || oThis is char) && (oThat is string || oThat is char))
             return new ValueProperty(this, "Value", string.Concat(oThis, oThat));
+        // = and <> take a Char beside a String as a String, as the compiler does: title = 'C'.
+        if ((aOperator == BinaryOperator.Equal || aOperator == BinaryOperator.NotEqual) && (oThis is string && oThat is char || oThis is char && oThat is string))
+            return new ValueProperty(this, "Value", string.Equals(oThis.ToString(), oThat.ToString()) == (aOperator == BinaryOperator.Equal));
 
         NumericValue valueThis = NumericConverter.FromObject(oThis);
         NumericValue valueThat = NumericConverter.FromObject(oThat);

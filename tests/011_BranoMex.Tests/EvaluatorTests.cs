@@ -130,6 +130,7 @@ namespace BranoMex.Tests
             Assert.Equal("true", program.ValueOf("'ab' = 'ab'"));
             Assert.Equal("true", program.ValueOf("title = 'Corner'"));
             Assert.Equal("true", program.ValueOf("title <> 'Corn'"));
+            Assert.Equal("true", program.ValueOf("title <> 'C'"));
             Assert.Equal("false", program.ValueOf("nil = p"));
             Assert.Equal("true", program.ValueOf("p <> nil"));
             Assert.Equal("false", program.ValueOf("p = self"));
