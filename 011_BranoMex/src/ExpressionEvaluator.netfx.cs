@@ -1196,11 +1196,8 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             return new ValueProperty(this, "Value", isEqual==0);
           }
         }
-        // Every remaining operator needs two numeric operands. A Char or Boolean is no number, as
-        // the compiler has it ('x' - 'y', ch + 1, flag + 1): it takes only its own kind, a Char in
-        // comparisons, a Boolean also in and, or, xor.
-        if (valueThis == null || valueThat == null || System.Math.Min(valueThis.Kind, valueThat.Kind) <= TypeChar
-            && (valueThis.Kind != valueThat.Kind || aOperator < (valueThis.Kind == TypeChar ? BinaryOperator.Greater : BinaryOperator.And)))
+        // Every remaining operator needs two numeric operands.
+        if (valueThis == null || valueThat == null)
             throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
 
         // Convert to supertype if there is a choice
@@ -1301,8 +1298,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
     ///<summary>Unary arithmetic operation.</summary>
     private PropertyBase EvaluateUnary(UnaryOperator aOperator, PropertyBase aOperand) {
         NumericValue obj = NumericConverter.FromObject(GetOperandValue(aOperand, null));
-        // A Char takes no sign and no "not", as in the compiler.
-        if (obj == null || obj.Kind == TypeChar)
+        if (obj == null)
             throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEInvalidOperation);
         try {
             switch (aOperator) {

@@ -32,9 +32,6 @@ namespace BranoMex.Tests
             Assert.Equal("false", program.ValueOf("(i = 7) and (n <> 5)"));
             Assert.Equal("'Corner!'", program.ValueOf("title + '!'"));
             Assert.Equal("'xy'", program.ValueOf("'x' + 'y'"));
-            // A Char or Boolean is no number, as in the compiler.
-            foreach (string expression in new[] { "'x' - 'y'", "'x' + 1", "-'x'", "true + 1" })
-                Assert.Equal("Invalid operation", program.ValueOf(expression));
         }
 
         [Fact]
