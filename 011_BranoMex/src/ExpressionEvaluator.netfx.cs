@@ -1138,6 +1138,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         // "+" joins Strings and Chars (two Chars too, as the compiler does).
         if (aOperator == BinaryOperator.Add && (oThis is string || oThis is char) && (oThat is string || oThat is char))
             return new ValueProperty(this, "Value", string.Concat(oThis, oThat));
+        // = and <> take a Char beside a String as a String, as the compiler does: title = 'C'.
+        if ((aOperator == BinaryOperator.Equal || aOperator == BinaryOperator.NotEqual) && (oThis is string && oThat is char || oThis is char && oThat is string))
+            return new ValueProperty(this, "Value", string.Equals(oThis.ToString(), oThat.ToString()) == (aOperator == BinaryOperator.Equal));
 
         NumericValue valueThis = NumericConverter.FromObject(oThis);
         NumericValue valueThat = NumericConverter.FromObject(oThat);
@@ -2586,7 +2589,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return TypeInt16;
             case "System.Int32":
                 return TypeInt32;
-            case "System.Long":
+            case "System.Int64":
                 return TypeInt64;
             case "System.Byte":
                 return TypeByte;
@@ -2596,7 +2599,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return TypeUInt32;
             case "System.UInt64":
                 return TypeUInt64;
-            case "System.Float":
+            case "System.Single":
                 return TypeSingle;
             case "System.Double":
                 return TypeDouble;
@@ -2764,7 +2767,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return typeof(short);
             case "System.Int32":
                 return typeof(int);
-            case "System.Long":
+            case "System.Int64":
                 return typeof(long);
             case "System.Byte":
                 return typeof(byte);
@@ -2774,7 +2777,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 return typeof(uint);
             case "System.UInt64":
                 return typeof(ulong);
-            case "System.Float":
+            case "System.Single":
                 return typeof(float);
             case "System.Double":
                 return typeof(double);
@@ -2831,9 +2834,10 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
     }
 
     /// <summary>
-    /// Writes aSource into the target's storage. Strings are assigned by reference. Other
-    /// primitives are converted from the source's display text and written as raw bytes. The result
-    /// is an HRESULT, and E_FAIL is returned for constants and unsupported types.
+    /// Writes aSource into the target's storage. Strings are assigned by reference, and a Char
+    /// takes the source's value (its display text is quoted). Other primitives are converted from
+    /// the source's display text and written as raw bytes. The result is an HRESULT, and E_FAIL is
+    /// returned for constants and unsupported types.
     /// </summary>
     internal int AssignValue(PropertyBase aTarget, PropertyBase aSource) {
         int hr = E_FAIL;
@@ -2883,7 +2887,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 else if (type == typeof(ushort))
                     data = MarshalValue(System.Convert.ToUInt16(text), 2);
                 else if (type == typeof(char))
-                    data = MarshalValue(System.Convert.ToChar(text), 1);
+                    data = System.BitConverter.GetBytes(System.Convert.ToChar(aSource.GetRawValue()));
                 else if (type == typeof(bool))
                     data = MarshalValue(System.Convert.ToBoolean(text), 1);
                 else if (type == typeof(uint))
@@ -2937,7 +2941,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             uint flags = ParseExpressionFlag;
             var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, Radix, aExpression);
             Microsoft.VisualStudio.Debugger.Interop.IDebugProperty2 value;
-            parsed.EvaluateSync(flags, aTimeout, SymbolProvider, null, Binder, "string", out value);
+            parsed.EvaluateSync(flags, aTimeout, SymbolProvider, Address, Binder, "string", out value);
             hr = AssignValue(aTarget, value as PropertyBase);
         } else
             hr = 0;

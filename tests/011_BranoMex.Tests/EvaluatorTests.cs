@@ -52,6 +52,7 @@ namespace BranoMex.Tests
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
+            Assert.Equal("-2147483648", program.ValueOf("-2147483648"));
         }
 
         [Fact]
@@ -67,6 +68,11 @@ namespace BranoMex.Tests
             // A field given a new value in the watch window is written into its object.
             Assert.Equal(0, program.Evaluate("p.X").SetValueAsString("-4", 10, 1000));
             Assert.Equal("-4", program.ValueOf("p.X"));
+            // The new value may name the frame's locals; a Char takes a Char.
+            Assert.Equal(0, program.Evaluate("p.Y").SetValueAsString("i + 1", 10, 1000));
+            Assert.Equal("8", program.ValueOf("p.Y"));
+            Assert.Equal(0, program.Evaluate("line.Mark").SetValueAsString("'x'", 10, 1000));
+            Assert.Equal("'x'", program.ValueOf("line.Mark"));
         }
 
         [Fact]
@@ -121,6 +127,7 @@ namespace BranoMex.Tests
             Assert.Equal("true", program.ValueOf("'ab' = 'ab'"));
             Assert.Equal("true", program.ValueOf("title = 'Corner'"));
             Assert.Equal("true", program.ValueOf("title <> 'Corn'"));
+            Assert.Equal("true", program.ValueOf("title <> 'C'"));
             Assert.Equal("false", program.ValueOf("nil = p"));
             Assert.Equal("true", program.ValueOf("p <> nil"));
             Assert.Equal("false", program.ValueOf("p = self"));
@@ -133,6 +140,8 @@ namespace BranoMex.Tests
             Assert.Equal("7", info.bstrValue);
             Assert.Equal("System.Byte", info.bstrType);
             Assert.Equal("'A'", program.ValueOf("System.Char(65)"));
+            Assert.Equal("7000000000", program.ValueOf("System.Int64(i) * 1000000000"));
+            Assert.Equal("3.5", program.ValueOf("System.Single(i) / 2"));
             Assert.Equal("[[Invalid conversion]]", program.ValueOf("System.Byte(big)"));
         }
 
