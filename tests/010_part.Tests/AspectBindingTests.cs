@@ -122,6 +122,10 @@ public class AspectBindingTests
         Assert.Equal("applied", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n" +
             "  [aspect: Greet]\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  Greet;\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // An aspect's constructor gets its arguments as its parameters' types: 'x' (a Char constant) as a String.
+        Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Said('x')] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.",
+            typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -194,6 +198,18 @@ namespace AspectTests
         public void HandleInterface(IServices services, IFieldDefinition field) { Show(services, field); }
         public void HandleInterface(IServices services, IPropertyDefinition property) { Show(services, property); }
         public void HandleInterface(IServices services, IEventDefinition @event) { Show(services, @event); }
+    }
+
+    public sealed class SaidAttribute : System.Attribute, IMethodImplementationDecorator
+    {
+        private readonly string text;
+        public SaidAttribute(string text) { this.text = text; }
+
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            method.ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
+                new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue(text)))));
+        }
     }
 
     public sealed class NamedAttribute : System.Attribute, ITypeInterfaceDecorator, IMethodImplementationDecorator

@@ -63,7 +63,7 @@ namespace AspectBinding
 			try
 			{
 				for (int i = 0; i < aspect.ArgumentCount; i++)
-					lArgs[i] = this.CreateValue(aspect.Arguments[i].Expression);
+					lArgs[i] = this.CreateValue(aspect.Arguments[i].Expression, aspect.Constructor.GetParameter(aspect.Arguments.Order == null ? i : aspect.Arguments.Order[i]).Type);
 
 				AttributeApplier result = new AttributeApplier(this, aspect, lAspectType, lArgs);
 
@@ -259,12 +259,18 @@ namespace AspectBinding
 
 		/// <summary>
 		/// Aspect arguments must be compile-time constants, and the raw constant value is passed to
-		/// the runner.
+		/// the runner; a constructor's argument first takes its parameter's type (a one-letter string
+		/// is a Char constant), as ApplyAttribute gives a named argument its member's.
 		/// </summary>
-		private object CreateValue(ExpressionNode @value)
+		private object CreateValue(ExpressionNode @value, TypeReference type = null)
 		{
 			if (@value.ValueKind == ValueKind.Constant)
-				return ((CodeModel.ConstantInitializer)@value).Value.Value;
+			{
+				ConstantValue constant = ((CodeModel.ConstantInitializer)@value).Value;
+				if (type != null && type.TypeCode != 18 && constant.Kind != 0)
+					constant = ConstantValue.CloneAs(constant, type) ?? constant;
+				return constant.Value;
+			}
 			else
 				throw new Exception(Resources.ConstantExpected);
 		}
