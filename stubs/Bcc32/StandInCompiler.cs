@@ -2,7 +2,7 @@
 // It reads the switches the tasks write (-n<dir>, -o<file>, the rest ignored) and, for each
 // source, writes an object file (a text file naming its source) or reports what is wrong with
 // the source in the compiler's message form: "#error" lines, braces that do not match, a missing
-// file. Shared by bcc32.exe and the mtbcc32.exe stand-in.
+// file, an object file that cannot be written. Shared by bcc32.exe and the mtbcc32.exe stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +15,7 @@ namespace StandIn
         public string Code;
         public string File;
         public int Line;
+        public int Column;    // 0 when the fault has no place in the source
         public string Message;
     }
 
@@ -55,20 +56,26 @@ namespace StandIn
             {
                 string t = lines[i].Trim();
                 if (t.StartsWith("#error"))
-                    return new Diagnostic { Kind = "Error", Code = "E1001", File = source, Line = i + 1, Message = "Error directive " + t.Substring(6).Trim() };
-                foreach (char c in lines[i])
+                    return new Diagnostic { Kind = "Error", Code = "E1001", File = source, Line = i + 1, Column = lines[i].IndexOf('#') + 1, Message = "Error directive " + t.Substring(6).Trim() };
+                for (int j = 0; j < lines[i].Length; j++)
                 {
-                    if (c == '{') depth++;
-                    else if (c == '}' && --depth < 0)
-                        return new Diagnostic { Kind = "Error", Code = "E1002", File = source, Line = i + 1, Message = "Unexpected }" };
+                    if (lines[i][j] == '{') depth++;
+                    else if (lines[i][j] == '}' && --depth < 0)
+                        return new Diagnostic { Kind = "Error", Code = "E1002", File = source, Line = i + 1, Column = j + 1, Message = "Unexpected }" };
                 }
             }
             if (depth > 0)
-                return new Diagnostic { Kind = "Error", Code = "E1003", File = source, Line = lines.Length, Message = "Missing } at end of file" };
+                return new Diagnostic { Kind = "Error", Code = "E1003", File = source, Line = lines.Length, Column = lines[lines.Length - 1].Length + 1, Message = "Missing } at end of file" };
             string obj = ObjectFileOf(source);
-            string dir = Path.GetDirectoryName(Path.GetFullPath(obj));
-            Directory.CreateDirectory(dir);
-            System.IO.File.WriteAllText(obj, "OBJ " + Path.GetFullPath(source) + Environment.NewLine);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(obj)));
+                System.IO.File.WriteAllText(obj, "OBJ " + Path.GetFullPath(source) + Environment.NewLine);
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                return new Diagnostic { Kind = "Fatal", Code = "F1001", File = source, Line = 0, Message = "Unable to create output file " + obj };
+            }
             return null;
         }
     }

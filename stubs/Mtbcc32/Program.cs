@@ -1,7 +1,7 @@
 // Stand-in for the parallel compiler wrapper mtbcc32.exe: takes the wrapper's switches
 // (-ide2009, -threadsN, -jb- and the rest, which it accepts and ignores) and the compiler's
 // switches, compiles the sources on N threads with the compiler stand-in, and prints progress
-// ("file: 1 of 2") and faults in the wrapper's form ("Error: file 3: (Col: 1) E1001 message").
+// ("file: 1 of 2") and faults in the wrapper's form ("Error: file 3: (Col: 5) E1001 message").
 // Unless -jb- is given, no new source is started after a failure. Exit code 1 when one failed.
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace StandIn
                             Console.WriteLine("{0}: {1} of {2}", source, ++done, compiler.Sources.Count);
                             if (d != null)
                             {
-                                Console.WriteLine("{0}: {1} {2}: (Col: 1) {3} {4}", d.Kind, d.File, d.Line, d.Code, d.Message);
+                                Console.WriteLine("{0}: {1} {2}: (Col: {3}) {4} {5}", d.Kind, d.File, d.Line, d.Column, d.Code, d.Message);
                                 failed++;
                             }
                         }
