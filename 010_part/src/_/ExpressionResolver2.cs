@@ -353,7 +353,7 @@ namespace ᅂ {
                   break;
                 case ڄ.OperatorKind.Not:
                   if (type != null) {
-                    if (ڄ.Helpers.IsNumericKind(type.TypeCode) || type.TypeCode == 1 || type.IsEnum) {
+                    if (ڄ.Helpers.IsIntegerKind(type.TypeCode) || type.TypeCode == 1 || type.IsEnum) {
                       if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
                         // Before complementing an integral constant that is not an integer kind
                         // code, it moves to the type of the next kind code when its value fits
