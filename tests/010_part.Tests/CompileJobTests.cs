@@ -62,6 +62,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(14) : msgStringError : (PE3) ecSemiColonExpected", Messages(CompileBehindChecks(head + "  x := 1\n  s := 'b';\nend;\nend.")));
         // not takes an ordinal or a Boolean, not a Double.
         Assert.Contains("demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.Double msgCOOrdinalType", Messages(CompileBehindChecks(head + "  var d: Double := 2.5;\n  s := (not d).ToString;\nend;\nend.")));
+        // A Char constant and an Integer one have no common type, as a Char variable and an Integer have none.
+        Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.Char +", Messages(CompileBehindChecks(head + "  s := ('x' + 1).ToString;\nend;\nend.")));
         ᅂ.CompilerProject mismatch = CompileBehindChecks(head + "  x := s;\n  x := 'text';\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",

@@ -234,8 +234,16 @@ namespace ڄ
 {
     public partial class OverloadResolver
     {
-        /// <summary>The type two operands share (FindCommonSuperType), as ExpressionResolver2 types two constants of a comparison.</summary>
-        public TypeReference GetCommonType(TypeReference left, TypeReference right) { return FindCommonSuperType(left, right); }
+        /// <summary>
+        /// The type two operands share (FindCommonSuperType), as ExpressionResolver2 types two constants of a comparison:
+        /// a number or one of their own types, which a constant can take; null for unrelated kinds ('x' and 1 share
+        /// only System.ValueType), left to the operator's check to report.
+        /// </summary>
+        public TypeReference GetCommonType(TypeReference left, TypeReference right)
+        {
+            TypeReference common = FindCommonSuperType(left, right);
+            return common != null && (Helpers.IsNumericCode(common.TypeCode) || common == left || common == right) ? common : null;
+        }
     }
 }
 
