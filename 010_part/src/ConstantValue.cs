@@ -2326,6 +2326,12 @@ public partial class ConstantValue
 		case 203:
 			destination.AsInt64 = this.AsInt64 % other.AsInt64;
 			break;
+		case 11:
+			destination.AsSingle = this.AsSingle % other.AsSingle;
+			break;
+		case 12:
+			destination.AsDouble = this.AsDouble % other.AsDouble;
+			break;
 		}
 	}
 
