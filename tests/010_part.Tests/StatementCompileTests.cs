@@ -149,6 +149,8 @@ public class StatementCompileTests
     {
         Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
+        // Two constants compared with = or <> fold to a Boolean.
+        Assert.Equal("TrueFalse", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n  System.Console.Write((Max = 10).ToString + (Max <> 10).ToString);\nend;\nend."));
     }
 
     // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out
