@@ -139,6 +139,8 @@ public class StatementCompileTests
             "    e: System.Exception;\nbegin\n  x := 6;\n  d := x / 2 + 0.5;\n  f := @System.Math.Abs;\n  p := @Main;\n" +
             "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (-1 <= x < 6).ToString);\n" +
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
+        // mod on two constants folds as on two values: a Double's remainder.
+        Assert.Equal("1.5", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write((7.5 mod 2).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).
@@ -147,6 +149,8 @@ public class StatementCompileTests
     {
         Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
+        // Two constants compared with = or <> fold to a Boolean.
+        Assert.Equal("TrueFalse", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n  System.Console.Write((Max = 10).ToString + (Max <> 10).ToString);\nend;\nend."));
     }
 
     // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out
