@@ -29,8 +29,13 @@ namespace VsHost
         {
             if (args.Length >= 1 && args[0] == "package")
                 return PackageRun.Run(args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "EcoPackageExample"));
+            // The editor watches each opened file (SingleFileGenerator); Mono's inotify watcher can hang the
+            // process's exit now and then, so the language run has Mono's own polling watcher.
             if (args.Length >= 1 && args[0] == "language")
+            {
+                Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "1");
                 return LanguageRun.Run(args.Skip(1).ToArray(), Console.Out);
+            }
             if (args.Length >= 4 && args[0] == "item")
                 return AddItem(args[1], args[2], args[3], args.Skip(4));
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
