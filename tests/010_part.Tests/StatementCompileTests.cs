@@ -147,6 +147,9 @@ public class StatementCompileTests
     {
         Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
+        // Constants compared by = and <> are folded to a Boolean (not started from the left operand's value).
+        Assert.Equal("True False True True", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n" +
+            "  System.Console.Write((Max = 10).ToString + ' ' + ('a' = 'b').ToString + ' ' + ('abc' <> 'abd').ToString + ' ' + (Max <> 2.5).ToString);\nend;\nend."));
     }
 
     // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out

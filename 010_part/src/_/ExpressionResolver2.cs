@@ -689,9 +689,9 @@ namespace ᅂ {
               ((CodeModel.ConstantInitializer)current).Value.DeclaredType = type;
               ((CodeModel.ConstantInitializer)current).Expression = expression;
               expression = current;
-              // Arithmetic and bitwise operators ordered before Less start from a copy of the left
+              // Arithmetic and bitwise operators ordered before Equal start from a copy of the left
               // value and combine the right value into it. Comparisons only set BoolValue.
-              if (binary.Operator < ڄ.OperatorKind.Less) {
+              if (binary.Operator < ڄ.OperatorKind.Equal) {
                 ((CodeModel.ConstantInitializer)current).Value.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
               }
               // Folding errors become diagnostics. An OverflowException reports a math overflow,
