@@ -1059,7 +1059,7 @@ namespace BranoMex.Prirara.Compiler
             // This yields op_Equality(aFirst * aSecond, aFirst), which is true exactly when every
             // element of aFirst is also in aSecond. It depends on op_Multiply and op_Equality
             // being added earlier.
-            lMethod = CompilerProject.AddMethod(aSet, "op_GreaterThanOrEqual", "OP_GREATERTHANOREQUAL", MethodKind2.Method, true, Visibility.Public);
+            lMethod = CompilerProject.AddMethod(aSet, "op_LessThanOrEqual", "OP_LESSTHANOREQUAL", MethodKind2.Method, true, Visibility.Public);
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lMethod.Virtual = true;
@@ -1091,7 +1091,7 @@ namespace BranoMex.Prirara.Compiler
 
             // This yields op_Equality(aSecond * aFirst, aSecond), which is true exactly when every
             // element of aSecond is also in aFirst.
-            lMethod = CompilerProject.AddMethod(aSet, "op_LessThanOrEqual", "OP_LESSTHANOREQUAL", MethodKind2.Method, true, Visibility.Public);
+            lMethod = CompilerProject.AddMethod(aSet, "op_GreaterThanOrEqual", "OP_GREATERTHANOREQUAL", MethodKind2.Method, true, Visibility.Public);
             lBody = new BlockNode2((ElementBase2)null);
             lMethod.Body = lBody;
             lMethod.Virtual = true;
