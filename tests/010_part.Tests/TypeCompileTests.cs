@@ -68,6 +68,9 @@ public class TypeCompileTests
     [Fact]
     public void ASetOfAnInterfaceEnumOrARangeHoldsTheElementsOfItsLiteralsAndUnion()
     {
+        // <= is a subset of, >= a superset of (op_LessThanOrEqual, op_GreaterThanOrEqual), as a constant's are folded.
+        Assert.Equal("True False False True", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Small = public set of 0..31;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar a, b: Small;\nbegin\n  a := [1];\n  b := [1, 2];\n  System.Console.Write((a <= b).ToString + ' ' + (b <= a).ToString + ' ' + (a >= b).ToString + ' ' + (b >= a).ToString);\nend;\nend."));
         Assert.Equal("red green-out green-in 157", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Small = public set of 0..31;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar s: Colors;\n    n: Small;\n    i: System.Int32;\nbegin\n" +
@@ -117,6 +120,13 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n    method Say(s: String);\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n    method Say(s: String);\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\nmethod Polite.Say(s: String);\nbegin\n  System.Console.Write(s);\nend;\n" +
             "class method Program.Main;\nvar g: IGreeter := new Polite;\n    o: Object;\nbegin\n  System.Console.Write(g.Hello);\n  o := g;\n  if o is IGreeter then g.Say('!');\nend;\nend."));
+        // A method of an interface's ancestor (IB = interface(IA)) takes its slot too; a class implements a generic interface's instance (IComparable<Item>, a unit's IHolder<Integer>).
+        Assert.Equal("ab 3 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n    method Bar: String;\n  end;\n" +
+            "  IHolder<T> = public interface\n    method Get: T;\n  end;\n  Item = public class(IComparable<Item>, IB, IHolder<Integer>)\n  public\n    N: Integer;\n    method Foo: String;\n    method Bar: String;\n    method CompareTo(other: Item): Integer;\n    method Get: Integer;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Foo: String;\nbegin\n  result := 'a';\nend;\nmethod Item.Bar: String;\nbegin\n  result := 'b';\nend;\n" +
+            "method Item.CompareTo(other: Item): Integer;\nbegin\n  result := N - other.N;\nend;\nmethod Item.Get: Integer;\nbegin\n  result := N;\nend;\n" +
+            "class method Program.Main;\nvar b: IB := new Item;\n    l: System.Collections.Generic.List<Item> := new System.Collections.Generic.List<Item>;\n    h: IHolder<Integer>;\nbegin\n" +
+            "  l.Add(new Item);\n  l.Add(new Item);\n  l[0].N := 3;\n  l[1].N := 1;\n  h := l[0];\n  l.Sort;\n  System.Console.Write(b.Foo + b.Bar + ' ' + h.Get.ToString + ' ' + l[0].N.ToString);\nend;\nend."));
         Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }

@@ -19,6 +19,7 @@ namespace ڄ
         public override void GetStaticEventProcs(TypeFindMethodsMask relation, string name, EventProcKind accessor, MethodList result) { if (genericType != null) genericType.GetStaticEventProcs(relation, name, accessor, result); }
         public override void GetBinOperators(OperatorKind op, MethodList result) { if (genericType != null) genericType.GetBinOperators(op, result); }
         public override void GetUnOperators(OperatorKind op, MethodList result) { if (genericType != null) genericType.GetUnOperators(op, result); }
+        public override void GetAbstractMethods(MethodList result) { if (genericType != null) genericType.GetAbstractMethods(result); }
         public override FieldSymbol GetVar(TypeFindMethodsMask relation, string name) { return genericType == null ? null : genericType.GetVar(relation, name); }
         public override FieldSymbol GetStaticVar(TypeFindMethodsMask relation, string name) { return genericType == null ? null : genericType.GetStaticVar(relation, name); }
         public override FieldSymbol GetPropertyField(TypeFindMethodsMask relation, string name, bool isWrite) { return genericType == null ? null : genericType.GetPropertyField(relation, name, isWrite); }

@@ -84,6 +84,9 @@ namespace ᅂ
                 }
                 type.ParentType = parent;
             }
+            // A generic instance named in the interface section (IComparable<T>) is a link until bound: bound, the type takes the instance.
+            if (parent is ProjectedType)
+                type.ParentType = GenericBinder.Ⱚ(project, scope, parent) ? OverloadResolver.UnwrapLink(parent) : null;
             // The parser takes a class's first listed type as its ancestor; when that is an
             // interface, the class implements it and has the default ancestor.
             if (type.ParentType != null && type.ParentType.Kind != TypeKind.Reference && type.ParentType.IsInterface && !type.IsInterface)
@@ -96,6 +99,8 @@ namespace ᅂ
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
             {
+                if (interfaces[i] is ProjectedType)
+                    type.SetInterface(i, GenericBinder.Ⱚ(project, scope, interfaces[i]) ? OverloadResolver.UnwrapLink(interfaces[i]) : null);
                 if (interfaces[i] == null || interfaces[i].Kind != TypeKind.Reference)
                     continue;
                 TypeReference resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)interfaces[i]);
@@ -215,7 +220,7 @@ namespace ᅂ
                     type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
                     bool implemented = false;
                     for (int k = 0; k < found.Count && !implemented; k++)
-                        implemented = !found.GetItem(k).IsAbstract && found.GetItem(k).HasSameSignature(method);
+                        implemented = !found.GetItem(k).IsAbstract && Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false); // a generic instance's parameters with its arguments
                     if (implemented)
                         continue;
                     if (type.IsAbstract)

@@ -309,6 +309,9 @@ namespace BranoMex.Prirara.Compiler
       // Clears the list so the caller can reuse it for the next interface. The method always
       // reports true; failures are signalled through HasFatalError.
       methods.Clear();
+      // The interface's own ancestors (IB = interface(IA)) are implemented by the class too.
+      for (int i = 0; interfaceType.Interfaces != null && i < interfaceType.Interfaces.Length; i++)
+        CheckAbstractMemberImplementation(project, type, interfaceType.Interfaces[i], methods);
       return true;
     }
 
