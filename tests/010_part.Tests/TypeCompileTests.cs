@@ -59,6 +59,9 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString + ' ' + typeOf(Color).GetFields.Length.ToString);\nend;\nend."));
+        // A flags enum's values are its bits (1, 2, 4), which or joins and in tests.
+        Assert.Equal("5 True False 8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Perm = public flags (Read, Write, Exec, Admin);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar p: Perm := Perm.Read or Perm.Exec;\nbegin\n  System.Console.Write(Integer(p).ToString + ' ' + (Perm.Read in p).ToString + ' ' + (Perm.Write in p).ToString + ' ' + Integer(Perm.Admin).ToString);\nend;\nend."));
         // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +

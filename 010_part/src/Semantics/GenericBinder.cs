@@ -587,14 +587,15 @@ namespace ᅂ
     
         /// <summary>
         /// Gives the elements of an enum their values: an element written with a value takes that
-        /// constant (an integer), one without takes the previous value plus one (the first 0).
-        /// Each value is stored in the element's Children typed as the enum.
+        /// constant (an integer), one without takes the previous value plus one (the first 0); in a
+        /// flags enum, twice the previous value (the first 1). Each value is stored in the element's
+        /// Children typed as the enum.
         /// </summary>
         internal static bool BindEnum(CompilerProject project, ClassSymbol enumType)
         {
             ScopeContext scope = ScopeContext.Resolve(project, enumType, null);
             bool result = true;
-            long next = 0;
+            long next = enumType.IsEnumFlags ? 1 : 0;
             foreach (EntryView element in enumType.Elements)
             {
                 if (element.Attributes != null)
@@ -611,7 +612,7 @@ namespace ᅂ
                 }
                 element.Children = new ConstantValue(enumType);
                 element.Children.AsInt64 = next;
-                next++;
+                next = enumType.IsEnumFlags ? next * 2 : next + 1;
             }
             return result;
         }
