@@ -886,8 +886,9 @@ namespace ᅂ
 
     internal static ڄ.ConstantValue ParseStringLiteral(ScopeContext scope)
     {
-      // Adjacent string and character-code tokens join into one literal; two string tokens in a
-      // row insert a single quote between them, and a third string token in a row ends the run.
+      // Adjacent string and character-code tokens join into one literal (a token may itself be a
+      // run, 'a'#13'b': Helpers.UnquoteRun); two string tokens in a row insert a single quote
+      // between them, and a third string token in a row ends the run.
       var text = "";
       var quoted = false;
       var lastWasString = false;
@@ -908,7 +909,7 @@ namespace ᅂ
             quoted = true;
           }
 
-          part = ڄ.Helpers.ڟ(part);
+          part = ڄ.Helpers.UnquoteRun(part);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
@@ -926,15 +927,13 @@ namespace ᅂ
         else
         {
           lastWasString = false;
-          try
-          {
-            text = text + ڄ.Helpers.ڠ(scope.ݩ.ӱ.ڞ);
-          }
-          catch
+          part = ڄ.Helpers.UnquoteRun(scope.ݩ.ӱ.ڞ);
+          if (part == null)
           {
             scope.Host.HasFatalError = true;
             scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
           }
+          text += part;
 
           scope.ݩ.ӱ.ڍ();
         }

@@ -687,6 +687,26 @@ namespace ڄ
 			return value;
 		}
 
+		/// <summary>
+		/// The text of a string run as the scanner gives it in one token ('a'#13'b', #65#66, 'it''s'):
+		/// each quoted part unquoted (Unquote), each #n or #$n code its character. Null for a run
+		/// that is not made of these alone, or a code out of range.
+		/// </summary>
+		public static string UnquoteRun(string value)
+		{
+			StringBuilder text = new StringBuilder();
+			int length = 0;
+			foreach (System.Text.RegularExpressions.Match part in System.Text.RegularExpressions.Regex.Matches(value, "'(?:[^']|'')*'|\"(?:[^\"]|\"\")*\"|#\\$[0-9A-Fa-f]+|#[0-9]+"))
+			{
+				if (part.Index != length)
+					return null;
+				length += part.Length;
+				try { text.Append(part.Value[0] == '#' ? ParseCharLiteral(part.Value).ToString() : Unquote(part.Value)); }
+				catch (OverflowException) { return null; }
+			}
+			return length == value.Length ? text.ToString() : null;
+		}
+
 		static Helpers()
 		{
 			InitUpperCaseTable();
