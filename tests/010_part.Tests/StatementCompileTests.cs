@@ -14,6 +14,9 @@ public class StatementCompileTests
             "    else\n      System.Console.Write('many ');\n    end;\nend;\nend."));
         // A String selector against a one-letter label (a Char, made a String where it is compared).
         Assert.Equal("b", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  case 'b' + '' of\n    'a', 'ab': System.Console.Write('a');\n    'b': System.Console.Write('b');\n  end;\nend;\nend."));
+        // case x type of tests the selector against each label's type (is).
+        Assert.Equal("int str other ", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar a: array of Object := new Object[3];\nbegin\n  a[0] := 1;\n  a[1] := 'two';\n" +
+            "  for each x in a do\n    case x type of\n      Int32: System.Console.Write('int ');\n      String: System.Console.Write('str ');\n    else\n      System.Console.Write('other ');\n    end;\nend;\nend."));
         // x in [a, b] (a list of no type of its own) tests x against each value, in a condition and as an argument.
         Assert.Equal("179True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32;\nbegin\n  for i := 0 to 9 do\n    if i in [1, 7, 9] then System.Console.Write(i);\n  i := 7;\n  System.Console.Write(i in [1, 7, 9]);\nend;\nend."));
         // A range in the list (a..b) tests low <= x <= high.

@@ -1606,7 +1606,7 @@ namespace App.Codegen
                 {
                     var clause = branch[j];
                     var test = clause.High == null
-                        ? CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.Equal, false)
+                        ? CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, node.CaseMode == Core.Visibility2.ByType ? OperatorKind.Is : OperatorKind.Equal, node.CaseMode == Core.Visibility2.ByType)
                         : CodeGenerator.NodeFactory.CreateBinary(context,
                             CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.Low, OperatorKind.GreaterOrEqual, false),
                             CodeGenerator.NodeFactory.CreateBinary(context, selector, clause.High, OperatorKind.LessOrEqual, false),
