@@ -1704,6 +1704,7 @@ internal static class DeclarationParser
                         parameter.Modifier = modifier;
                         parameter.IsConst = isConst;
                         parameter.IsLocked = isParams;
+                        parameter.IsParams = isParams; // as overload resolution reads it
                         parameter.Tag = defaultValue;
                         // The parameter span starts at the current token, which follows the whole
                         // group, not at the name itself.

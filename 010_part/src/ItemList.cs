@@ -132,6 +132,7 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
             copy.Tag = original.Tag;
             copy.Initializer = original.Initializer;
             copy.IsLocked = original.IsLocked;
+            copy.IsParams = original.IsParams;
         }
     }
 
