@@ -170,6 +170,10 @@ public class TypeCompileTests
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
 
+        // A property written through an interface (the unit's, IList's indexer) calls its abstract setter virtually, as a statement too.
+        Assert.Equal("9 5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IValue = public interface\n    property Value: Integer read write;\n  end;\n  Cell = public class(IValue)\n  private\n    fV: Integer;\n  public\n    property Value: Integer read fV write fV;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar v: IValue := new Cell;\n    l: System.Collections.IList := new System.Collections.ArrayList;\nbegin\n" +
+            "  v.Value := 9;\n  l.Add(1);\n  l[0] := 5;\n  System.Console.Write(v.Value.ToString + ' ' + l[0].ToString);\nend;\nend."));
         // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
         Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +

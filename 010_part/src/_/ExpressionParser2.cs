@@ -338,7 +338,10 @@ namespace ᅂ
                                     node.Value = expression;
                                 }
                             }
-                            else if (ParseHelpers.TryBindDependencies(context, call.Method) && (call.IsVirtual || !call.Method.IsAbstract))
+                            // An abstract method's call is kept when dispatched virtually: a virtual call, or a
+                            // property write on a value (not inherited), as ILMethods dispatches it.
+                            else if (ParseHelpers.TryBindDependencies(context, call.Method) && (call.IsVirtual || !call.Method.IsAbstract
+                                || call.Kind == CallKind.PropertySetter && call.Self != null && call.Self.ValueKind != ValueKind.Inherited))
                             {
                                 node.Value = expression;
                             }
