@@ -174,6 +174,9 @@ public class TypeCompileTests
         Assert.Equal("9 5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IValue = public interface\n    property Value: Integer read write;\n  end;\n  Cell = public class(IValue)\n  private\n    fV: Integer;\n  public\n    property Value: Integer read fV write fV;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar v: IValue := new Cell;\n    l: System.Collections.IList := new System.Collections.ArrayList;\nbegin\n" +
             "  v.Value := 9;\n  l.Add(1);\n  l[0] := 5;\n  System.Console.Write(v.Value.ToString + ' ' + l[0].ToString);\nend;\nend."));
+        // A write-only property's setter takes the property's visibility (no PW10 that no accessor matches it).
+        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Cell = public class\n  private\n    method SetName(s: String);\n  public\n    property Name: String write SetName;\n  end;\n" +
+            "implementation\nmethod Cell.SetName(s: String);\nbegin\nend;\nend.")));
         // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
         Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +

@@ -121,10 +121,11 @@ namespace Prirara.Compiler
 		public ExpressionNode Implements { get { return ImplementsValue; } set { ImplementsValue = value; } }
 		public ExpressionNode ImplementsAccessor { get { return ImplementsAccessorValue; } set { ImplementsAccessorValue = value; } }
 		/// <summary>
-		/// Both access levels stay Default until the parser sets them.
+		/// The getter's access level is the property's (the parser sets it); the setter's stays
+		/// unspecified until MemberBuilder gives it the property's.
 		/// </summary>
 		private AccessLevel AccessibilityValue = AccessLevel.Default;
-		private AccessLevel SetterAccessibilityValue = AccessLevel.Default;
+		private AccessLevel SetterAccessibilityValue = AccessLevel.Unspecified;
 		public PropertyDefinition(ClassSymbol owner) : base(owner)
 		{
 			// Created here so Parameters is never null and its list is tied to this property.
