@@ -2021,8 +2021,8 @@ internal static class DeclarationParser
 
     private static TypeReference ResolveDeclaredType(ScopeContext context, TypeReference type)
     {
-        // an array's forward element (a field's array of String) is bound in place, as ItemList.Bound binds it
-        if (type is ArrayTypeBase && ((ArrayTypeBase)type).ElementType is BranoMex.Prirara.Compiler.ForwardTypeSymbol)
+        // an array's forward element (a field's array of String, an array of array of Integer's) is bound in place, as ItemList.Bound binds it
+        if (type is ArrayTypeBase && (((ArrayTypeBase)type).ElementType is BranoMex.Prirara.Compiler.ForwardTypeSymbol || ((ArrayTypeBase)type).ElementType is ArrayTypeBase))
             ((ArrayTypeBase)type).TargetType = ResolveDeclaredType(context, ((ArrayTypeBase)type).ElementType);
         BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
         if (reference == null)

@@ -110,6 +110,10 @@ public class TypeCompileTests
             "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
+        // so does an array of arrays (its element an array whose element is a forward name)
+        Assert.Equal("21", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Last(m: array of array of Int32): Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Last(m: array of array of Int32): Int32;\nbegin\n  result := m[length(m) - 1][1];\nend;\n" +
+            "class method Program.Main;\nvar m: array of array of Int32 := new array of Int32[3];\nbegin\n  m[2] := new Int32[2];\n  m[2][1] := 21;\n  System.Console.Write(Last(m));\nend;\nend."));
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
