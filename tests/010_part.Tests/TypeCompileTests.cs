@@ -196,5 +196,8 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method OnClick(msg: String);\n    class method Main;\n  end;\nimplementation\nmethod Button.Click;\nbegin\n  if assigned(Clicked) then\n    Clicked('clicked');\nend;\n" +
             "class method Program.OnClick(msg: String);\nbegin\n  System.Console.Write(msg + ';');\nend;\nclass method Program.Main;\nvar b: Button := new Button;\nbegin\n" +
             "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= @OnClick;\n  b.Click;\nend;\nend."));
+        // An interface's event is abstract, as its methods are: its accessors have no body and no storage.
+        Assert.Equal("True 0", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  INotifier = public interface\n    event Fired: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(INotifier).GetEvent('Fired').GetAddMethod.IsAbstract.ToString + ' ' + typeOf(INotifier).GetFields(System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).Length.ToString);\nend;\nend."));
     }
 }

@@ -925,6 +925,8 @@ namespace ᅂ
                 return false;
             }
             context.Unit.Tokenizer.Next();
+            if (owner.IsInterface) // as an interface's method: classes implement it
+                @event.Attributes = MethodFlags.Abstract;
             while (true)
             {
                 switch (context.Unit.Tokenizer.SoftToken)
