@@ -14,6 +14,9 @@ public class StatementCompileTests
             "    else\n      System.Console.Write('many ');\n    end;\nend;\nend."));
         // A String selector against a one-letter label (a Char, made a String where it is compared).
         Assert.Equal("b", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  case 'b' + '' of\n    'a', 'ab': System.Console.Write('a');\n    'b': System.Console.Write('b');\n  end;\nend;\nend."));
+        // case x type of tests the selector against each label's type (is).
+        Assert.Equal("int str other ", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar a: array of Object := new Object[3];\nbegin\n  a[0] := 1;\n  a[1] := 'two';\n" +
+            "  for each x in a do\n    case x type of\n      Int32: System.Console.Write('int ');\n      String: System.Console.Write('str ');\n    else\n      System.Console.Write('other ');\n    end;\nend;\nend."));
         // x in [a, b] (a list of no type of its own) tests x against each value, in a condition and as an argument.
         Assert.Equal("179True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32;\nbegin\n  for i := 0 to 9 do\n    if i in [1, 7, 9] then System.Console.Write(i);\n  i := 7;\n  System.Console.Write(i in [1, 7, 9]);\nend;\nend."));
         // A range in the list (a..b) tests low <= x <= high.
@@ -126,6 +129,8 @@ public class StatementCompileTests
     {
         Assert.Equal("abb", ConstructorCallTests.Run(Head +
             "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
+        // A run of quoted parts and character codes, one token as scanned, is one String: 'a'#65'b', #66#67, 'it''s'.
+        Assert.Equal("aAb BC it's 3", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write('a'#65'b' + ' ' + #66#$43 + ' ' + 'it''s' + ' ' + length('x'#9'y').ToString);\nend;\nend."));
         // ord and chr make a conversion node (Convert), emitted as a cast.
         Assert.Equal("65B", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write(ord('A').ToString + chr(66));\nend;\nend."));
     }
@@ -149,8 +154,9 @@ public class StatementCompileTests
     {
         Assert.Equal("10abc 13", ConstructorCallTests.Run("namespace Demo;\ninterface\nconst Limit = 7;\ntype\n  Program = public class\n  public\n    const Size = 3;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nconst Max = 10;\n      Name = 'abc';\nbegin\n  System.Console.Write(Max.ToString + Name + ' ' + (Limit + Program.Size + Size).ToString);\nend;\nend."));
-        // Two constants compared with = or <> fold to a Boolean.
-        Assert.Equal("TrueFalse", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n  System.Console.Write((Max = 10).ToString + (Max <> 10).ToString);\nend;\nend."));
+        // Constants compared by = and <> are folded to a Boolean (not started from the left operand's value).
+        Assert.Equal("True False True True", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n" +
+            "  System.Console.Write((Max = 10).ToString + ' ' + ('a' = 'b').ToString + ' ' + ('abc' <> 'abd').ToString + ' ' + (Max <> 2.5).ToString);\nend;\nend."));
     }
 
     // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out
@@ -169,6 +175,10 @@ public class StatementCompileTests
         Assert.Equal("8 2 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Twice(x: Integer; out y: Integer; var z: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Twice(x: Integer; out y: Integer; var z: Integer);\nbegin\n  y := x * 2;\n  z := z + 1;\nend;\nclass method Program.Main;\nvar n, z: Integer;\n    d: System.Collections.Generic.Dictionary<String, Integer>;\nbegin\n  z := 1;\n  Twice(4, out n, var z);\n  System.Console.Write(n.ToString + ' ' + z.ToString);\n" +
             "  d := new System.Collections.Generic.Dictionary<String, Integer>;\n  d.Add('a', 1);\n  d.TryGetValue('a', out z);\n  System.Console.Write(' ' + z.ToString);\nend;\nend."));
+        // A params parameter (the unit's own) takes the arguments after the others as its array, or none, or an array.
+        Assert.Equal("a-b-c|x|y", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Join(sep: String; params items: array of String): String;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Join(sep: String; params items: array of String): String;\nbegin\n  result := String.Join(sep, items);\nend;\nclass method Program.Main;\nvar a: array of String := new String[2];\nbegin\n  a[0] := 'x';\n  a[1] := 'y';\n" +
+            "  System.Console.Write(Join('-', 'a', 'b', 'c') + '|' + Join('') + Join('|', a));\nend;\nend."));
         // An instance's field stands for a var or out parameter (its address: ldflda).
         Assert.Equal("5 10", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fCount, fTotal: Integer;\n  end;\n  Program = public class\n  public\n    class method Bump(var n: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Bump(var n: Integer);\nbegin\n  n := n + 10;\nend;\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  Int32.TryParse('5', out b.fCount);\n  Bump(var b.fTotal);\n  System.Console.Write(b.fCount.ToString + ' ' + b.fTotal.ToString);\nend;\nend."));

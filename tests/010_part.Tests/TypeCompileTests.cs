@@ -59,6 +59,9 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  c := Color.Blue;\n" +
             "  System.Console.Write(c.ToString + ' ' + (c = Color.Blue).ToString + ' ' + typeOf(Color).GetFields.Length.ToString);\nend;\nend."));
+        // A flags enum's values are its bits (1, 2, 4), which or joins and in tests.
+        Assert.Equal("5 True False 8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Perm = public flags (Read, Write, Exec, Admin);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar p: Perm := Perm.Read or Perm.Exec;\nbegin\n  System.Console.Write(Integer(p).ToString + ' ' + (Perm.Read in p).ToString + ' ' + (Perm.Write in p).ToString + ' ' + Integer(Perm.Admin).ToString);\nend;\nend."));
         // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
@@ -68,6 +71,9 @@ public class TypeCompileTests
     [Fact]
     public void ASetOfAnInterfaceEnumOrARangeHoldsTheElementsOfItsLiteralsAndUnion()
     {
+        // <= is a subset of, >= a superset of (op_LessThanOrEqual, op_GreaterThanOrEqual), as a constant's are folded.
+        Assert.Equal("True False False True", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Small = public set of 0..31;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar a, b: Small;\nbegin\n  a := [1];\n  b := [1, 2];\n  System.Console.Write((a <= b).ToString + ' ' + (b <= a).ToString + ' ' + (a >= b).ToString + ' ' + (b >= a).ToString);\nend;\nend."));
         Assert.Equal("red green-out green-in 157", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Colors = public set of Color;\n  Small = public set of 0..31;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar s: Colors;\n    n: Small;\n    i: System.Int32;\nbegin\n" +
@@ -104,6 +110,10 @@ public class TypeCompileTests
             "implementation\nclass method Program.Digits(a: array of Int32): Int32;\nbegin\n  for each x in a do\n    result := result * 10 + x;\nend;\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := new Int32[3];\n  a.SetValue(4, 1);\n" +
             "  System.Console.Write(Digits(a).ToString + ' ' + a[1].ToString + ' ' + length(a).ToString);\nend;\nend."));
+        // so does an array of arrays (its element an array whose element is a forward name)
+        Assert.Equal("21", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Last(m: array of array of Int32): Int32;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Last(m: array of array of Int32): Int32;\nbegin\n  result := m[length(m) - 1][1];\nend;\n" +
+            "class method Program.Main;\nvar m: array of array of Int32 := new array of Int32[3];\nbegin\n  m[2] := new Int32[2];\n  m[2][1] := 21;\n  System.Console.Write(Last(m));\nend;\nend."));
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
@@ -117,6 +127,13 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n    method Say(s: String);\n  end;\n  Polite = public class(IGreeter)\n  public\n    method Hello: String;\n    method Say(s: String);\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Polite.Hello: String;\nbegin\n  result := 'hello';\nend;\nmethod Polite.Say(s: String);\nbegin\n  System.Console.Write(s);\nend;\n" +
             "class method Program.Main;\nvar g: IGreeter := new Polite;\n    o: Object;\nbegin\n  System.Console.Write(g.Hello);\n  o := g;\n  if o is IGreeter then g.Say('!');\nend;\nend."));
+        // A method of an interface's ancestor (IB = interface(IA)) takes its slot too; a class implements a generic interface's instance (IComparable<Item>, a unit's IHolder<Integer>).
+        Assert.Equal("ab 3 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n    method Bar: String;\n  end;\n" +
+            "  IHolder<T> = public interface\n    method Get: T;\n  end;\n  Item = public class(IComparable<Item>, IB, IHolder<Integer>)\n  public\n    N: Integer;\n    method Foo: String;\n    method Bar: String;\n    method CompareTo(other: Item): Integer;\n    method Get: Integer;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Foo: String;\nbegin\n  result := 'a';\nend;\nmethod Item.Bar: String;\nbegin\n  result := 'b';\nend;\n" +
+            "method Item.CompareTo(other: Item): Integer;\nbegin\n  result := N - other.N;\nend;\nmethod Item.Get: Integer;\nbegin\n  result := N;\nend;\n" +
+            "class method Program.Main;\nvar b: IB := new Item;\n    l: System.Collections.Generic.List<Item> := new System.Collections.Generic.List<Item>;\n    h: IHolder<Integer>;\nbegin\n" +
+            "  l.Add(new Item);\n  l.Add(new Item);\n  l[0].N := 3;\n  l[1].N := 1;\n  h := l[0];\n  l.Sort;\n  System.Console.Write(b.Foo + b.Bar + ' ' + h.Get.ToString + ' ' + l[0].N.ToString);\nend;\nend."));
         Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }
@@ -157,6 +174,13 @@ public class TypeCompileTests
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
 
+        // A property written through an interface (the unit's, IList's indexer) calls its abstract setter virtually, as a statement too.
+        Assert.Equal("9 5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IValue = public interface\n    property Value: Integer read write;\n  end;\n  Cell = public class(IValue)\n  private\n    fV: Integer;\n  public\n    property Value: Integer read fV write fV;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar v: IValue := new Cell;\n    l: System.Collections.IList := new System.Collections.ArrayList;\nbegin\n" +
+            "  v.Value := 9;\n  l.Add(1);\n  l[0] := 5;\n  System.Console.Write(v.Value.ToString + ' ' + l[0].ToString);\nend;\nend."));
+        // A write-only property's setter takes the property's visibility (no PW10 that no accessor matches it).
+        Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Cell = public class\n  private\n    method SetName(s: String);\n  public\n    property Name: String write SetName;\n  end;\n" +
+            "implementation\nmethod Cell.SetName(s: String);\nbegin\nend;\nend.")));
         // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
         Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +
@@ -172,5 +196,8 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method OnClick(msg: String);\n    class method Main;\n  end;\nimplementation\nmethod Button.Click;\nbegin\n  if assigned(Clicked) then\n    Clicked('clicked');\nend;\n" +
             "class method Program.OnClick(msg: String);\nbegin\n  System.Console.Write(msg + ';');\nend;\nclass method Program.Main;\nvar b: Button := new Button;\nbegin\n" +
             "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= @OnClick;\n  b.Click;\nend;\nend."));
+        // An interface's event is abstract, as its methods are: its accessors have no body and no storage.
+        Assert.Equal("True 0", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  INotifier = public interface\n    event Fired: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(INotifier).GetEvent('Fired').GetAddMethod.IsAbstract.ToString + ' ' + typeOf(INotifier).GetFields(System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).Length.ToString);\nend;\nend."));
     }
 }
