@@ -30,6 +30,10 @@ public class StatementCompileTests
             "class method Program.Main;\nvar x: System.Int32;\nbegin\n  x := 0;\n  repeat\n    x := x + 1;\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
         // inc and dec take an Int32 (any integer kind) and an Int32 step; so does a for loop's step that is not a constant.
         Assert.Equal("0369", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i, k: Int32;\nbegin\n  k := 3;\n  for i := 0 to 10 step k do\n    System.Console.Write(i);\nend;\nend."));
+        // A for loop ends at its last value, also one its counter's type cannot step past (a Byte's 255, Int32.MaxValue); the guard stops a loop that wraps.
+        Assert.Equal("254 255 2147483647 ", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar b: Byte;\n    i, k: Int32;\nbegin\n" +
+            "  for b := 254 to 255 do begin\n    System.Console.Write(b.ToString + ' ');\n    inc(k);\n    if k > 3 then break;\n  end;\n" +
+            "  for i := Int32.MaxValue to Int32.MaxValue do begin\n    System.Console.Write(i.ToString + ' ');\n    inc(k);\n    if k > 5 then break;\n  end;\nend;\nend."));
         Assert.Equal("3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar x: Int32;\nbegin\n  x := 0;\n  repeat\n    inc(x, 2);\n    dec(x);\n  until x >= 3;\n  System.Console.Write(x);\nend;\nend."));
     }
 

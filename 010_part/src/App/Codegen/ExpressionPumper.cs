@@ -1576,6 +1576,10 @@ namespace App.Codegen
             if (test == null || !EmitCondition(context, test, end) || !EmitLoopBody(context, loop.Statement, end, next))
                 return false;
             context.Builder.SetCodeGen(next);
+            // the loop ends at its last value before stepping past it, which the counter's type may not hold (a Byte's 255 + 1)
+            var atLast = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, last, OperatorKind.NotEqual, false);
+            if (atLast == null || !EmitCondition(context, atLast, end))
+                return false;
             var step = loop.Result ?? new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1);
             var stepped = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, step, loop.IsSimple ? OperatorKind.Subtract : OperatorKind.Add, false);
             if (stepped == null || !CodeGenerator.EmitImplicitConversion(context, stepped, loop.Right))
