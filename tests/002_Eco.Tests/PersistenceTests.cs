@@ -60,8 +60,13 @@ namespace Eco.Tests
             Person bob = new Person(space);
             bob.Name = "Bob";
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
+            // A saved object whose delete is undone is back in the extent at once; a deleted saved
+            // object leaves it at once and stays out after the save.
+            Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
+            space.Undo.StartUndoBlock("scrap");
+            ann.AsIObject().Delete();
+            space.Undo.UndoBlock("scrap");
             ann.Name = "Anna";
-            // A deleted saved object leaves the extent at once and stays out after the save.
             Assert.Equal(2, space.Extents.AllInstances<Person>().Count);
             bob.AsIObject().Delete();
             Assert.Same(ann, space.Extents.AllInstances<Person>().Single());

@@ -182,8 +182,8 @@ namespace Eco.Services.Impl
         {
             // Deleted objects are handled by DoUndo's final pass and must not reach this method.
             System.Diagnostics.Debug.Assert(objectContents.ExistenceState == ExistenceState.Existing);
-            m_Cache.SetPersistenceState(loc, objectContents.PersistenceState);
             m_Cache.SetExistenceState(loc, objectContents.ExistenceState);
+            m_Cache.SetPersistenceState(loc, objectContents.PersistenceState);
             foreach (IStructuralFeature featur in  m_Cache.GetUmlClass(loc).AllStructuralFeatures)
             {
                 MemberContent val = objectContents.ValueByIndex(featur.IndexInAllStructuralFeatures);
