@@ -173,6 +173,14 @@ public class TypeCompileTests
         Assert.Equal("Ann", ConstructorCallTests.Run(head +
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+        // so does the property of an interface's ancestor (IVessel = interface(INamed)), read through each, or reported missing
+        const string fleet = "namespace Demo;\ninterface\ntype\n  INamed = public interface\n    property Caption: String read;\n    method Rank: Integer;\n  end;\n" +
+            "  IVessel = public interface(INamed)\n    method Tons: Integer;\n  end;\n  Ferry = public class(IVessel)\n  public\n    method Rank: Integer;\n    method Tons: Integer;\n";
+        const string bodies = "method Ferry.Rank: Integer;\nbegin\n  result := 2;\nend;\nmethod Ferry.Tons: Integer;\nbegin\n  result := 900;\nend;\n";
+        Assert.Equal(new[] { "demo.pas(11) : msgStringError : (PE67) ecPropertyGetterNotImplemented Demo.INamed.Caption" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(fleet + "  end;\nimplementation\n" + bodies + "end.")));
+        Assert.Equal("Skye 2 900", ConstructorCallTests.Run(fleet + "    property Caption: String read 'Skye';\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" + bodies +
+            "class method Program.Main;\nvar v: IVessel := new Ferry;\n    n: INamed := v;\nbegin\n  if v.Caption = n.Caption then System.Console.Write(n.Caption + ' ' + n.Rank.ToString + ' ' + v.Tons.ToString);\nend;\nend."));
 
         // A property written through an interface (the unit's, IList's indexer) calls its abstract setter virtually, as a statement too.
         Assert.Equal("9 5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IValue = public interface\n    property Value: Integer read write;\n  end;\n  Cell = public class(IValue)\n  private\n    fV: Integer;\n  public\n    property Value: Integer read fV write fV;\n  end;\n" +

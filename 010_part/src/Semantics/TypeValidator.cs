@@ -309,9 +309,16 @@ namespace ᅂ
                     result = false;
             }
             // An interface's property accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
+            // The interface's own ancestors (IB = interface(IA)) are implemented by the class too, each once.
+            List<TypeReference> faces = new List<TypeReference>();
             for (int i = 0; !type.IsInterface && i < type.InterfaceCount; i++)
+                faces.Add(OverloadResolver.UnwrapLink(type.GetInterface(i)));
+            for (int i = 0; i < faces.Count; i++)
             {
-                ClassSymbol face = OverloadResolver.UnwrapLink(type.GetInterface(i)) as ClassSymbol;
+                ClassSymbol face = faces[i] as ClassSymbol;
+                for (int k = 0; face != null && k < face.InterfaceCount; k++)
+                    if (!faces.Contains(OverloadResolver.UnwrapLink(face.GetInterface(k))))
+                        faces.Add(OverloadResolver.UnwrapLink(face.GetInterface(k)));
                 for (int j = 0; face != null && face.Session != null && j < face.PropertyCount; j++)
                 {
                     Prirara.Compiler.PropertyDefinition property = face.GetProperty(j);
