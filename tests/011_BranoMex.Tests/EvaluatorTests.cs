@@ -170,6 +170,16 @@ namespace BranoMex.Tests
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
             Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            // Locals with arguments (self, n, the locals) are listed again after a Reset.
+            var plusArgs = new System.Guid("E74721BB-10C0-40F5-807F-920D37F95419");
+            IEnumDebugPropertyInfo2 all;
+            method.EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref plusArgs, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
+            var infos = new DEBUG_PROPERTY_INFO[8];
+            uint fetched;
+            all.Next(8, infos, out fetched);
+            all.Reset();
+            Assert.Equal(0, all.Next(2, infos, out fetched));
+            Assert.Equal("self n", infos[0].bstrName + " " + infos[1].bstrName);
         }
     }
 }

@@ -312,11 +312,12 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         }
 
         /// <summary>
-        /// pos is not reset here, so Next still continues from the old position after Reset.
+        /// Next starts again at the first field, as the inner enumerators do.
         /// </summary>
         public int Reset()
         {
             int hr = 0;
+            pos = 0;
             if (idfsParameters != null)
             {
                 hr = idfsParameters.Reset();
