@@ -3055,10 +3055,13 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             case System.TypeCode.Int32:
             case System.TypeCode.Int64:
                 long signedValue = System.Convert.ToInt64(aValue);
+                // In hex and binary a negative value shows the bits of its own size: -1 as an
+                // Integer is $ffffffff.
+                ulong bits = unchecked((ulong)signedValue) & (ulong.MaxValue >> (64 - 8 * System.Runtime.InteropServices.Marshal.SizeOf(aValue)));
                 if (Radix == 16)
-                    return "$" + signedValue.ToString("x");
+                    return "$" + bits.ToString("x");
                 if (Radix == 2)
-                    return "%" + System.Convert.ToString(signedValue, 2);
+                    return "%" + System.Convert.ToString(unchecked((long)bits), 2);
                 return signedValue.ToString();
 
             case System.TypeCode.Byte:

@@ -48,6 +48,7 @@ namespace BranoMex.Tests
         public void LiteralsAndDisplay()
         {
             Assert.Equal("$ff", program.ValueOf("$FF", 16));
+            Assert.Equal("$fffffff9", program.ValueOf("-i", 16));
             Assert.Equal("5", program.ValueOf("%101"));
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
