@@ -3079,9 +3079,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
 
             case System.TypeCode.Char:
                 char ch = (char)aValue;
-                // Control characters and characters above 128 are shown as codes: a tab becomes
-                // #9.
-                if (ch < ' ' || ch > 128)
+                // Control characters, characters above 128 and the quote are shown as codes: a tab
+                // becomes #9, a quote #39 (as in a String).
+                if (ch < ' ' || ch > 128 || ch == '\'')
                     return "#" + ((int)ch).ToString();
                 return "'" + aValue + "'";
 
