@@ -97,6 +97,11 @@ namespace BranoMex.Tests
         {
             var elements = StoppedProgram.Children(program.Evaluate("arr"), System.Guid.Empty);
             Assert.Equal(new[] { "[0]=10", "[1]=20", "[2]=30" }, elements.Select(e => e.bstrName + "=" + e.bstrValue));
+            // Skipping all three elements reaches the end and succeeds.
+            IEnumDebugPropertyInfo2 all;
+            var none = System.Guid.Empty;
+            program.Evaluate("arr").EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref none, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
+            Assert.Equal(0, all.Skip(3));
         }
 
         [Fact]

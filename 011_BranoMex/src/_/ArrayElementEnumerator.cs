@@ -73,9 +73,9 @@ namespace ә
 
         public int Skip(uint requested)
         {
-            // Skipping exactly to the end fails with E_FAIL and leaves the position unchanged,
-            // e.g. position 2, count 5, skip 3.
-            if ((this.position + requested) < this.count)
+            // Skipping past the end fails with E_FAIL and leaves the position unchanged, e.g.
+            // position 2, count 5, skip 4; skipping exactly to the end (skip 3) succeeds.
+            if ((this.position + requested) <= this.count)
             {
                 this.position += requested;
             }
