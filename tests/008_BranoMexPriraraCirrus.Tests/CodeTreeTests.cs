@@ -127,6 +127,11 @@ namespace BranoMex.Prirara.Cirrus.Tests
                 "new BranoMex.Prirara.Cirrus.Statements.ForStatement('j', nil, 1, 10, nil, " +
                 "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), false, true)",
                 loop.ToValue(new ParamValue(0), Fakes.Services()).ToString());
+
+            // Overflow checking set on a case reaches its items and its else branch.
+            var otherwise = new BreakStatement();
+            new CaseStatement(N("x"), otherwise, new CaseItem(new ContinueStatement(), new DataValue(1))).SetOverflowCheckRecursive(true);
+            Assert.True(otherwise.OverflowCheck);
         }
 
         [Fact]

@@ -134,8 +134,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// Item bodies are not null-checked, and the else branch does not get the setting from this
-		/// method.
+		/// Item bodies are not null-checked; the else branch gets the setting too.
 		/// </summary>
 		public override void SetOverflowCheckRecursive(bool value)
 		{
@@ -143,6 +142,8 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 			foreach (var item in fItems)
 				item.Body.SetOverflowCheckRecursive(value);
+			if (Else != null)
+				Else.SetOverflowCheckRecursive(value);
 		}
 	}
 }
