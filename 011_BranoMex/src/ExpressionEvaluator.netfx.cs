@@ -2939,7 +2939,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         int hr;
         if (Binder != null && aTarget != null) {
             uint flags = ParseExpressionFlag;
-            var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, Radix, aExpression);
+            // AssignValue reads the value back from its text through System.Convert, so a computed
+            // or literal value is written in decimal, not in the window's radix ($ff).
+            var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, 10, aExpression);
             Microsoft.VisualStudio.Debugger.Interop.IDebugProperty2 value;
             parsed.EvaluateSync(flags, aTimeout, SymbolProvider, Address, Binder, "string", out value);
             hr = AssignValue(aTarget, value as PropertyBase);

@@ -70,6 +70,9 @@ namespace BranoMex.Tests
             // A field given a new value in the watch window is written into its object.
             Assert.Equal(0, program.Evaluate("p.X").SetValueAsString("-4", 10, 1000));
             Assert.Equal("-4", program.ValueOf("p.X"));
+            // So it is in hexadecimal display.
+            Assert.Equal(0, program.Evaluate("p.X", 16).SetValueAsString("-5", 16, 1000));
+            Assert.Equal("-5", program.ValueOf("p.X"));
             // The new value may name the frame's locals; a Char takes a Char.
             Assert.Equal(0, program.Evaluate("p.Y").SetValueAsString("i + 1", 10, 1000));
             Assert.Equal("8", program.ValueOf("p.Y"));
