@@ -2939,7 +2939,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         int hr;
         if (Binder != null && aTarget != null) {
             uint flags = ParseExpressionFlag;
-            var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, Radix, aExpression);
+            // AssignValue reads the value back from its text through System.Convert, so a computed
+            // or literal value is written in decimal, not in the window's radix ($ff).
+            var parsed = new ParsedExpression((Microsoft.VisualStudio.Debugger.Interop.enum_PARSEFLAGS)flags, 10, aExpression);
             Microsoft.VisualStudio.Debugger.Interop.IDebugProperty2 value;
             parsed.EvaluateSync(flags, aTimeout, SymbolProvider, Address, Binder, "string", out value);
             hr = AssignValue(aTarget, value as PropertyBase);
@@ -3055,10 +3057,13 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
             case System.TypeCode.Int32:
             case System.TypeCode.Int64:
                 long signedValue = System.Convert.ToInt64(aValue);
+                // In hex and binary a negative value shows the bits of its own size: -1 as an
+                // Integer is $ffffffff.
+                ulong bits = unchecked((ulong)signedValue) & (ulong.MaxValue >> (64 - 8 * System.Runtime.InteropServices.Marshal.SizeOf(aValue)));
                 if (Radix == 16)
-                    return "$" + signedValue.ToString("x");
+                    return "$" + bits.ToString("x");
                 if (Radix == 2)
-                    return "%" + System.Convert.ToString(signedValue, 2);
+                    return "%" + System.Convert.ToString(unchecked((long)bits), 2);
                 return signedValue.ToString();
 
             case System.TypeCode.Byte:
@@ -3076,9 +3081,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
 
             case System.TypeCode.Char:
                 char ch = (char)aValue;
-                // Control characters and characters above 128 are shown as codes: a tab becomes
-                // #9.
-                if (ch < ' ' || ch > 128)
+                // Control characters, characters above 128 and the quote are shown as codes: a tab
+                // becomes #9, a quote #39 (as in a String).
+                if (ch < ' ' || ch > 128 || ch == '\'')
                     return "#" + ((int)ch).ToString();
                 return "'" + aValue + "'";
 

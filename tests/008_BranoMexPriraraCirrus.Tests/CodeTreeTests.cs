@@ -127,6 +127,11 @@ namespace BranoMex.Prirara.Cirrus.Tests
                 "new BranoMex.Prirara.Cirrus.Statements.ForStatement('j', nil, 1, 10, nil, " +
                 "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), false, true)",
                 loop.ToValue(new ParamValue(0), Fakes.Services()).ToString());
+
+            // Overflow checking set on a case reaches its items and its else branch.
+            var otherwise = new BreakStatement();
+            new CaseStatement(N("x"), otherwise, new CaseItem(new ContinueStatement(), new DataValue(1))).SetOverflowCheckRecursive(true);
+            Assert.True(otherwise.OverflowCheck);
         }
 
         [Fact]
@@ -140,6 +145,11 @@ namespace BranoMex.Prirara.Cirrus.Tests
             // One handler without a type is written as its bare body.
             var bare = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ContinueStatement()));
             Assert.Equal(Lines("try", "  break", "except", "  continue", "end"), bare.ToString());
+
+            // A handler without a body (on E: T do ;) takes overflow checking as the other parts do.
+            var empty = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ExceptStatementItem(null, null, "E", Fakes.Type("E"))));
+            empty.SetOverflowCheckRecursive(true);
+            Assert.True(empty.OverflowCheck);
         }
 
         [Fact]

@@ -48,8 +48,10 @@ namespace BranoMex.Tests
         public void LiteralsAndDisplay()
         {
             Assert.Equal("$ff", program.ValueOf("$FF", 16));
+            Assert.Equal("$fffffff9", program.ValueOf("-i", 16));
             Assert.Equal("5", program.ValueOf("%101"));
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
+            Assert.Equal("#39", program.ValueOf("''''"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
             Assert.Equal("-2147483648", program.ValueOf("-2147483648"));
@@ -68,6 +70,9 @@ namespace BranoMex.Tests
             // A field given a new value in the watch window is written into its object.
             Assert.Equal(0, program.Evaluate("p.X").SetValueAsString("-4", 10, 1000));
             Assert.Equal("-4", program.ValueOf("p.X"));
+            // So it is in hexadecimal display.
+            Assert.Equal(0, program.Evaluate("p.X", 16).SetValueAsString("-5", 16, 1000));
+            Assert.Equal("-5", program.ValueOf("p.X"));
             // The new value may name the frame's locals; a Char takes a Char.
             Assert.Equal(0, program.Evaluate("p.Y").SetValueAsString("i + 1", 10, 1000));
             Assert.Equal("8", program.ValueOf("p.Y"));
@@ -95,6 +100,11 @@ namespace BranoMex.Tests
         {
             var elements = StoppedProgram.Children(program.Evaluate("arr"), System.Guid.Empty);
             Assert.Equal(new[] { "[0]=10", "[1]=20", "[2]=30" }, elements.Select(e => e.bstrName + "=" + e.bstrValue));
+            // Skipping all three elements reaches the end and succeeds.
+            IEnumDebugPropertyInfo2 all;
+            var none = System.Guid.Empty;
+            program.Evaluate("arr").EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref none, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
+            Assert.Equal(0, all.Skip(3));
         }
 
         [Fact]
@@ -170,6 +180,16 @@ namespace BranoMex.Tests
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
             Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            // Locals with arguments (self, n, the locals) are listed again after a Reset.
+            var plusArgs = new System.Guid("E74721BB-10C0-40F5-807F-920D37F95419");
+            IEnumDebugPropertyInfo2 all;
+            method.EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref plusArgs, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
+            var infos = new DEBUG_PROPERTY_INFO[8];
+            uint fetched;
+            all.Next(8, infos, out fetched);
+            all.Reset();
+            Assert.Equal(0, all.Next(2, infos, out fetched));
+            Assert.Equal("self n", infos[0].bstrName + " " + infos[1].bstrName);
         }
     }
 }
