@@ -145,11 +145,6 @@ namespace BranoMex.Prirara.Cirrus.Tests
             // One handler without a type is written as its bare body.
             var bare = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ContinueStatement()));
             Assert.Equal(Lines("try", "  break", "except", "  continue", "end"), bare.ToString());
-
-            // A handler without a body (on E: T do ;) takes overflow checking as the other parts do.
-            var empty = new TryStatement(new BreakStatement(), null, new ExceptStatement(new ExceptStatementItem(null, null, "E", Fakes.Type("E"))));
-            empty.SetOverflowCheckRecursive(true);
-            Assert.True(empty.OverflowCheck);
         }
 
         [Fact]

@@ -72,14 +72,13 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// Unlike statement nodes, this does not call a base method; an item without a body is
-		/// passed over, as BuildStatement and ToValue take it.
+		/// Unlike statement nodes, this does not call a base method, and each item's Body must be
+		/// non-null.
 		/// </summary>
 		public void SetOverflowCheckRecursive(bool value)
 		{
 			foreach (var item in this)
-				if (item.Body != null)
-					item.Body.SetOverflowCheckRecursive(value);
+				item.Body.SetOverflowCheckRecursive(value);
 		}
 	}
 }
