@@ -139,6 +139,9 @@ namespace Eco.VsWizards.Tests
             Assert.Throws<WizardCancelledException>(() => Run("Shop", form => DialogResult.Cancel));
             Assert.Empty(host.Solution.Projects);
             Assert.False(Directory.Exists(outDir));
+            // so does the example given a number that names no persistence
+            Assert.Equal(1, VsHost.Program.Main(new[] { outDir, "Xml", "9" }));
+            Assert.False(Directory.Exists(outDir));
         }
     }
 }
