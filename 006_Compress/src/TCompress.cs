@@ -641,7 +641,7 @@ namespace Compress
 
         public void Compress(Elrevia.Vcl.TStream compressedStream, Elrevia.Vcl.TStream uncompressedStream, TCompressionMethod compressionMethod)
         {
-            long startPos, endPos, compressedsize_; // Local
+            long startPos, endPos, compressedsize_, inPos; // Local
             TCompressHeader hdr = default(TCompressHeader); // Local
             int checksum; // Local
             string CID; // Local
@@ -651,13 +651,14 @@ namespace Compress
             if (compressionMethod == TCompressionMethod.coCustom && FOnCompress == null)
                 compressionMethod = TCompressionMethod.coNone;
             startPos = compressedStream.Position;
+            inPos = uncompressedStream.Position;
             if (uncompressedStream.Size < 21L)
                 compressionMethod = TCompressionMethod.coNone;
             CID = "";
             if (compressionMethod != TCompressionMethod.coNone || Key != 0)
             {
                 CID = global::Compress.Units.Compress.CompressionCodes[(int) compressionMethod];
-                SetHeader(ref hdr, CID, TCompressArchiveType.caSingle, uncompressedStream.Size);
+                SetHeader(ref hdr, CID, TCompressArchiveType.caSingle, uncompressedStream.Size - inPos);
                 WriteHeader(compressedStream, ref hdr);
                 if (compressionMethod != TCompressionMethod.coNone)
                     FMustCompressByAtLeast = 21L;
@@ -675,7 +676,7 @@ namespace Compress
                 {
                     FMustCompressByAtLeast = 0L;
                     compressionMethod = TCompressionMethod.coNone;
-                    uncompressedStream.Seek(0L, Elrevia.Vcl.TSeekOrigin.soBeginning);
+                    uncompressedStream.Seek(inPos, Elrevia.Vcl.TSeekOrigin.soBeginning);
                     if (Key != 0)
                     {
                         compressedStream.Seek(startPos + SizeOfHeader(hdr), Elrevia.Vcl.TSeekOrigin.soBeginning);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using Compress;
 using Elrevia.Vcl;
@@ -83,6 +84,17 @@ namespace Compress.Tests
             Assert.Equal(data.Length, packed.Size);
             packed.Seek(0, TSeekOrigin.soBeginning);
             var unpacked = new TMemoryStream();
+            comp.Expand(unpacked, packed);
+            Assert.Equal(data, unpacked.ToArray());
+
+            // so is the data from where the stream stands, after a prefix of the caller's own, under a key
+            TMemoryStream tail = StreamTests.StreamOf(new byte[] { 9, 9, 9 }.Concat(data).ToArray());
+            tail.Seek(3, TSeekOrigin.soBeginning);
+            comp.Key = 7;
+            packed = new TMemoryStream();
+            comp.Compress(packed, tail, TCompressionMethod.coLZH5);
+            packed.Seek(0, TSeekOrigin.soBeginning);
+            unpacked = new TMemoryStream();
             comp.Expand(unpacked, packed);
             Assert.Equal(data, unpacked.ToArray());
         }
