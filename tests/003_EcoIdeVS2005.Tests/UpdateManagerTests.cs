@@ -49,9 +49,16 @@ namespace Eco.Ide.VS2005.Tests
                 UpdateManager.CheckForUpdates(true);
                 Assert.Single(messages);
                 Assert.StartsWith("Update check failed", messages[0]);
+
+                // so does an address that is no web address (the scheme left out)
+                Environment.SetEnvironmentVariable("ECO_UPDATE_URL", "localhost:9/eco");
+                messages.Clear();
+                UpdateManager.CheckForUpdates(true);
+                Assert.StartsWith("Update check failed", Assert.Single(messages));
             }
             finally
             {
+                Environment.SetEnvironmentVariable("ECO_UPDATE_URL", null);
                 server.Close();
             }
         }

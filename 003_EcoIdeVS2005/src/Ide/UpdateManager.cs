@@ -42,7 +42,7 @@ namespace Eco.Design.WebUpdate
 			{
 				text = Download(UpdateUrl + "version.txt").Trim();
 			}
-			catch (WebException e)
+			catch (Exception e)
 			{
 				if (showAlways && messages != null)
 					messages.AddMessage("Update check failed: " + e.Message);
@@ -67,7 +67,7 @@ namespace Eco.Design.WebUpdate
 			ThreadPool.QueueUserWorkItem(delegate
 			{
 				try { Download(url); }
-				catch (WebException) { }
+				catch (Exception) { }
 			});
 		}
 
