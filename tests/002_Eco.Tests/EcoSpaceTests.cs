@@ -34,6 +34,16 @@ namespace Eco.Tests
             bob.AsIObject().Delete();
             Assert.Same(ann, acme.Employees.Single());
             Assert.Throws<InvalidOperationException>(() => bob.AsIObject().Delete());
+
+            // An ordered end keeps the places its objects are put at; a many-to-many link is made.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Item first = new PersistenceTests.Item(stock) { Store = porto }, second = new PersistenceTests.Item(stock);
+            porto.Items.Insert(0, second);
+            Assert.Equal(new[] { second, first }, porto.Items);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            Assert.Same(porto, attic.Warehouses.Single());
         }
 
         [Fact]

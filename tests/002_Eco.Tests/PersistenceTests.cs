@@ -182,6 +182,9 @@ namespace Eco.Tests
 
             [UmlElement("Association")]
             public class Keeping { }
+
+            [UmlElement("Association")]
+            public class Supplying { }
         }
 
         [UmlElement]
@@ -234,9 +237,18 @@ namespace Eco.Tests
             [UmlElement("AssociationEnd", Index = 1)]
             [UmlMetaAttribute("association", typeof(StockPackage.Stocking))]
             [UmlMetaAttribute("multiplicity", "0..*")]
+            [UmlTaggedValue("Eco.Ordered", "True")]
             public IEcoList<Item> Items
             {
                 get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 2)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Supplying))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Depot> Depots
+            {
+                get { return (IEcoList<Depot>)eco_Content.get_MemberByIndex(2); }
             }
         }
 
@@ -260,6 +272,14 @@ namespace Eco.Tests
             public IEcoList<Item> Items
             {
                 get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 2)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Supplying))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Warehouse> Warehouses
+            {
+                get { return (IEcoList<Warehouse>)eco_Content.get_MemberByIndex(2); }
             }
         }
 

@@ -132,13 +132,13 @@ namespace Eco.Framework.Impl
         }
 
         /// <summary>
-        /// An ordered end counts as in order without checking, because only an unordered end keeps
+        /// An unordered end counts as in order without checking, because only an ordered end keeps
         /// its own order numbers.
         /// </summary>
         protected override bool IsInOrder(CacheLocator owningObject)
         {
             int count = GetCount(owningObject);
-            if (count < 2 || AssociationEnd.Ordering != OrderingKind.Unordered)
+            if (count < 2 || AssociationEnd.Ordering != OrderingKind.Ordered)
                 return true;
             int teststart = GetLinkObjectOwnLinkOrderNo(0, owningObject); ;
 
@@ -198,10 +198,10 @@ namespace Eco.Framework.Impl
             {
                 InternalAddLocator(owningObject, linkTargetLocator);
             }
-            // For an unordered end, the new link object gets the number of its predecessor plus
+            // For an ordered end, the new link object gets the number of its predecessor plus
             // one, or 0 when it is the only one. For example, if the last existing order number is
             // 4, the new one gets 5.
-            if (AssociationEnd.Ordering == OrderingKind.Unordered)
+            if (AssociationEnd.Ordering == OrderingKind.Ordered)
             {
                 int linkOrder;
                 int linkCount = GetCount(owningObject);

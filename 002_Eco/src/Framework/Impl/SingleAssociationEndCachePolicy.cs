@@ -20,11 +20,11 @@ namespace Eco.Framework.Impl
             : base(owner, associationEnd, memberContentIndex, flagIndex)
         {
             // An order number slot is only kept when the opposite end is a multi end and
-            // unordered. In that case this end stores its position within the opposite list.
+            // ordered. In that case this end stores its position within the opposite list.
             if ((associationEnd.AssociationEndKind == AssociationEndKind.Normal
              || associationEnd.AssociationEndKind ==  AssociationEndKind.InnerLink)
              && !((IStructuralFeature)associationEnd.OppositeEnd).Multiplicity.IsSingle
-             && associationEnd.OppositeEnd.Ordering == OrderingKind.Unordered)
+             && associationEnd.OppositeEnd.Ordering == OrderingKind.Ordered)
                 m_OrderNoIndex = memberContentIndex + 1;
             else
                 m_OrderNoIndex = -1;
