@@ -35,7 +35,8 @@ namespace Eco.Tests
             Assert.Same(ann, acme.Employees.Single());
             Assert.Throws<InvalidOperationException>(() => bob.AsIObject().Delete());
 
-            // An ordered end keeps the places its objects are put at; a many-to-many link is made.
+            // An ordered end keeps the places its objects are put at; an object with many-to-many
+            // links is deleted.
             PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
             PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
             PersistenceTests.Item first = new PersistenceTests.Item(stock) { Store = porto }, second = new PersistenceTests.Item(stock);
@@ -44,6 +45,8 @@ namespace Eco.Tests
             PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
             porto.Depots.Add(attic);
             Assert.Same(porto, attic.Warehouses.Single());
+            attic.AsIObject().Delete();
+            Assert.Empty(porto.Depots);
         }
 
         [Fact]

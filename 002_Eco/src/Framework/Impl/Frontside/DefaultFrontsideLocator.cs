@@ -493,9 +493,10 @@ namespace Eco.Framework.Impl.Frontside
               break;
           }
         }
-        else
+        else if (assocEnd.AssociationEndKind != AssociationEndKind.ToLinkObject)
         {
-          // Links of every other end are removed: defer to class policy (null is passed as value)
+          // Links of every other end are removed: defer to class policy (null is passed as value).
+          // The read-only list of link objects goes with the links of its main end.
           ClassPolicy.GetMemberPolicy(i).ApplyMemberValue(this, null, false);
         }
       }
