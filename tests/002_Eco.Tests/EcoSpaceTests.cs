@@ -193,6 +193,16 @@ namespace Eco.Tests
             Assert.Empty(subscriber.Events);
             acme.Name = "Acme";
             Assert.NotEmpty(subscriber.Events);
+
+            // A many-to-many link removed from a watched object is heard of.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            Eco.Subscription.TestSubscriber watcher = new Eco.Subscription.TestSubscriber(null);
+            Assert.Equal(1, stock.Ocl.EvaluateAndSubscribe(porto.AsIObject(), "depots->size", watcher, watcher).AsObject);
+            porto.Depots.Remove(attic);
+            Assert.NotEmpty(watcher.Events);
         }
     }
 }

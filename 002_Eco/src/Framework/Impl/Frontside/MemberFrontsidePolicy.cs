@@ -34,7 +34,7 @@ namespace Eco.Framework.Impl.Frontside
             Type type = feature.Type_.ObjectType;
             // Attributes, strings, nullable types and arrays can hold null. Non-attribute members
             // of a non-nullable value type cannot.
-            m_TypeHandlesNull = !( feature.FeatureType != UmlRt.FeatureType.Attribute && type != typeof(string) && !TypeSupport.IsNullable(type)) || type.IsArray;
+            m_TypeHandlesNull = !( feature.FeatureType != UmlRt.FeatureType.Attribute && type != typeof(string) && !TypeSupport.IsNullable(type)) || (type != null && type.IsArray);
         }
         #endregion
 
