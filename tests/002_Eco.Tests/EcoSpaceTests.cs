@@ -103,6 +103,16 @@ namespace Eco.Tests
             space.Undo.RedoBlock("rename");
             Assert.Equal("Anna", ann.Name);
             Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
+
+            // A removed many-to-many link comes back.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            stock.Undo.StartUndoBlock("unlink");
+            porto.Depots.Remove(attic);
+            stock.Undo.UndoBlock("unlink");
+            Assert.Same(attic, porto.Depots.Single());
         }
 
         [Fact]

@@ -218,7 +218,7 @@ namespace Eco.Framework.Impl.Frontside
             {
                 ICache cache = GetCache();
                 DefaultFrontsideLocator locator = (DefaultFrontsideLocator)cache.CreateNewObject(UmlClass);
-                cache.SetExistenceState(locator, ExistenceState.NotCreated);
+                cache.SetExistenceState(locator, ExistenceState.Existing);
                 cache.SetPersistenceState(locator, PersistenceState.Modified);
                 locator.LoopbackValid();
                 return locator;
