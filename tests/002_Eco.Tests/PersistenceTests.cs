@@ -48,6 +48,17 @@ namespace Eco.Tests
             IClass companyClass = other.TypeSystem.GetClassByType(typeof(Company));
             IObjectList companies = other.Persistence.GetAllWithCondition(new AllInstancesCondition(companyClass.InternalIndex));
             Assert.Equal("Acme", ((Company)companies[0].AsObject).Name);
+
+            // An ordered end is read back in its order.
+            PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
+            StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Warehouse porto = new Warehouse(stock);
+            new Item(stock) { Quantity = 1, Store = porto };
+            porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Warehouse portoAgain = stockAgain.Extents.AllInstances<Warehouse>().Single();
+            Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
         }
 
         [Fact]

@@ -264,13 +264,25 @@ namespace Eco.Persistence
             int oppositeIndex = end.OppositeEnd.IndexInAllStructuralFeatures;
             string key = KeyOf(id);
             ObjectIdList linked = new ObjectIdList();
+            List<int> orderNos = new List<int>();
             foreach (ObjectContents other in objects)
             {
                 if (!other.IsMemberAssigned(oppositeIndex) || !m_TypeSystem.AllClasses[other.ObjectId.ClassId].IsA(end.Type_))
                     continue;
                 SingleAssociationEnd link = other.GetMember(oppositeIndex) as SingleAssociationEnd;
                 if (link != null && link.Id != null && KeyOf(link.Id) == key)
+                {
                     linked.Add(other.ObjectId);
+                    orderNos.Add(link.OrderNo);
+                }
+            }
+            // An ordered end lists them by the order numbers they were saved with.
+            if (end.Ordering == OrderingKind.Ordered)
+            {
+                ObjectId[] ids = linked.ToArray();
+                Array.Sort(orderNos.ToArray(), ids);
+                linked.Clear();
+                linked.AddRange(ids);
             }
             if (end.Multiplicity.IsSingle)
                 result.SetMember(index, new SingleAssociationEnd(linked.Count > 0 ? linked[0] : null, -1));
