@@ -49,16 +49,20 @@ namespace Eco.Tests
             IObjectList companies = other.Persistence.GetAllWithCondition(new AllInstancesCondition(companyClass.InternalIndex));
             Assert.Equal("Acme", ((Company)companies[0].AsObject).Name);
 
-            // An ordered end is read back in its order.
+            // An ordered end is read back in its order, a many-to-many association from its link
+            // objects.
             PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
             StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
             Warehouse porto = new Warehouse(stock);
             new Item(stock) { Quantity = 1, Store = porto };
             porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
+            porto.Depots.Add(new Depot(stock) { Name = "Attic" });
             stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
             StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
             Warehouse portoAgain = stockAgain.Extents.AllInstances<Warehouse>().Single();
             Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
+            Assert.Equal("Attic", portoAgain.Depots.Single().Name);
+            Assert.Equal(1, stockAgain.OclPs.Execute("Depot.allInstances->select(d | d.warehouses->notEmpty)").Count);
         }
 
         [Fact]

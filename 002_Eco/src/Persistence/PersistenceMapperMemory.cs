@@ -260,9 +260,29 @@ namespace Eco.Persistence
             IAssociationEnd end = feature as IAssociationEnd;
             if (end == null || end.IsStoredInObject)
                 return;
+            string key = KeyOf(id);
+            if (end.AssociationClass != null)
+            {
+                // A link kept in link objects: those whose end pointing here names this object,
+                // each with the object its end pointing away names.
+                int hereIndex = end.AssociationClassEndPointingHere.IndexInAllStructuralFeatures, awayIndex = end.AssociationClassEndPointingAway.IndexInAllStructuralFeatures;
+                ObjectIdList links = new ObjectIdList(), others = new ObjectIdList();
+                foreach (ObjectContents other in objects)
+                {
+                    SingleAssociationEnd here = m_TypeSystem.AllClasses[other.ObjectId.ClassId].IsA(end.AssociationClass) && other.IsMemberAssigned(hereIndex) ? other.GetMember(hereIndex) as SingleAssociationEnd : null;
+                    if (here == null || here.Id == null || KeyOf(here.Id) != key)
+                        continue;
+                    links.Add(other.ObjectId);
+                    others.Add(((SingleAssociationEnd)other.GetMember(awayIndex)).Id);
+                }
+                if (end.Multiplicity.IsSingle)
+                    result.SetMember(index, new IndirectSingleAssociationEnd(links.Count > 0 ? links[0] : null, links.Count > 0 ? others[0] : null));
+                else
+                    result.SetMember(index, new IndirectMultiAssociationEnd(links, others));
+                return;
+            }
             // A link kept at the other end: the objects whose opposite end points here.
             int oppositeIndex = end.OppositeEnd.IndexInAllStructuralFeatures;
-            string key = KeyOf(id);
             ObjectIdList linked = new ObjectIdList();
             List<int> orderNos = new List<int>();
             foreach (ObjectContents other in objects)
@@ -407,6 +427,10 @@ namespace Eco.Persistence
                     return m_Mapper.Stored(((SingleAssociationEnd)member).Id);
                 if (member is MultiAssociationEnd)
                     return ExternalValue(((MultiAssociationEnd)member).List);
+                if (member is IndirectMultiAssociationEnd)
+                    return ExternalValue(((IndirectMultiAssociationEnd)member).List2);
+                if (member is IndirectSingleAssociationEnd)
+                    return m_Mapper.Stored(((IndirectSingleAssociationEnd)member).Id2);
                 return member;
             }
 
