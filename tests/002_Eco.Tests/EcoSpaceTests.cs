@@ -175,6 +175,17 @@ namespace Eco.Tests
             Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
             InvalidOperationException notASpace = Assert.Throws<InvalidOperationException>(() => new SampleEcoSpace().Deserialize(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("\u0005hello"))));
             Assert.Equal("The stream could not be deserialized: The stream does not hold a serialized space.", notASpace.Message);
+
+            // A many-to-many link is restored at both ends.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            new PersistenceTests.Warehouse(stock) { Name = "Porto" }.Depots.Add(new PersistenceTests.Depot(stock) { Name = "Attic" });
+            stream = new System.IO.MemoryStream();
+            stock.Serialize(stream);
+            stream.Position = 0;
+            PersistenceTests.StockEcoSpace stockCopy = new PersistenceTests.StockEcoSpace();
+            stockCopy.Deserialize(stream);
+            Assert.Equal("Attic", stockCopy.Extents.AllInstances<PersistenceTests.Warehouse>().Single().Depots.Single().Name);
+            Assert.Equal("Porto", stockCopy.Extents.AllInstances<PersistenceTests.Depot>().Single().Warehouses.Single().Name);
         }
 
         [Fact]

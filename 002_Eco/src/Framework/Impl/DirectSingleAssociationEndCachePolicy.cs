@@ -294,7 +294,7 @@ namespace Eco.Framework.Impl
                 Eco.DataRepresentation.ObjectId id = ObjectId.DeserializeId(source);
                 // Setting the value this way also updates the opposite end, so the order number is
                 // written after that to avoid it being reset.
-                SetLocator_CurrentAndFetched((CacheLocator)DoDeserialize_FromId(id), locator);
+                SetCurrentAndFetchedValue(DoDeserialize_FromId(id), locator);
 
                 if (OrderNoIndex != -1)
                 {
