@@ -17,10 +17,12 @@ namespace Eco.Tests
             SerializationSupport.Write(stream, 12.75m, false);
             SerializationSupport.Write(stream, "text", true);
             SerializationSupport.Write(stream, null, true);
+            SerializationSupport.Write(stream, (double?)2.5, true);
             stream.Position = 0;
             Assert.Equal(12.75m, SerializationSupport.Read(stream, typeof(decimal), false));
             Assert.Equal("text", SerializationSupport.Read(stream, typeof(string), true));
             Assert.Null(SerializationSupport.Read(stream, typeof(string), true));
+            Assert.Equal(2.5, SerializationSupport.Read(stream, typeof(double?), true));
         }
 
         [Fact]

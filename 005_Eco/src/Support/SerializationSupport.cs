@@ -57,6 +57,8 @@ namespace Eco.Support {
 				if (isNull)
 					return null;
 			}
+			// A nullable value was written as the value of its underlying type.
+			type = TypeSupport.StripNullable(type);
 			if (type == typeof(string))
 				return r.ReadString();
 			else if (type == typeof(bool))
