@@ -151,6 +151,23 @@ namespace Eco.Tests
             Person saved = NewSpace(mapper).Extents.AllInstances<Person>().Single();
             Assert.Equal("Anna", saved.Name);
             Assert.Equal(42, saved.Age);
+
+            // A class that locks its modified members only (Item) saves a change to another member
+            // than the one saved meanwhile.
+            PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
+            StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            new Item(stock) { Quantity = 1 };
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockFirst = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            StockEcoSpace stockSecond = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            Item itemSecond = stockSecond.Extents.AllInstances<Item>().Single();
+            stockFirst.Extents.AllInstances<Item>().Single().Quantity = 2;
+            stockFirst.Persistence.UpdateDatabaseWithList(stockFirst.DirtyList.AllDirtyObjects());
+            itemSecond.Keeper = new Depot(stockSecond) { Name = "Attic" };
+            stockSecond.Persistence.UpdateDatabaseWithList(stockSecond.DirtyList.AllDirtyObjects());
+            Item both = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true }.Extents.AllInstances<Item>().Single();
+            Assert.Equal(2, both.Quantity);
+            Assert.Equal("Attic", both.Keeper.Name);
         }
 
         [Fact]
@@ -204,6 +221,7 @@ namespace Eco.Tests
 
         [UmlElement]
         [UmlTaggedValue("Eco.Versioned", "True")]
+        [UmlTaggedValue("Eco.OptimisticLocking", "ModifiedMembers")]
         public class Item : SampleObject
         {
             public Item(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }

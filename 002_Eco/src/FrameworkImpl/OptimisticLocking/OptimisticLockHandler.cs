@@ -209,8 +209,8 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							// mode-specific conditions below.
 							if (oldValue == null && Cache.GetMemberPersistenceState(loc, sf) == PersistenceState.Current) {
 								// if losing old value that points to something, object must be free!
-								if ((mode == OptimisticLockingMode.AllMembers && Cache.GetExistenceState(loc) == ExistenceState.Deleted)
-								|| ((mode == OptimisticLockingMode.ModifiedMembers))
+								if ((mode == OptimisticLockingMode.ModifiedMembers && Cache.GetExistenceState(loc) == ExistenceState.Deleted)
+								|| ((mode == OptimisticLockingMode.AllMembers))
 								|| (sf.EncouragesOptimisticLockingOnDeletedOnly))
 								oldValue = DataBlockConverter.GetDatablockFetchedValue(Cache, loc, sf);
 							}
