@@ -83,6 +83,11 @@ namespace Eco.Tests
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             Assert.Equal(1, space.Ocl.Evaluate("Person.allInstances->size").AsObject);
             Assert.Equal(1, mapper.Count);
+            // Discarded changes give the saved values back.
+            ann.Name = "Annie";
+            space.Persistence.DiscardChanges(new[] { ann });
+            Assert.Equal("Anna", ann.Name);
+            Assert.False(space.DirtyList.HasDirtyObjects());
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());

@@ -357,7 +357,7 @@ namespace Eco.Services.Impl
 
         /// <summary>
         /// New objects are marked nonexistent and destroyed last. Deleted objects are marked
-        /// existent again. Then stale persistent members are reset to Hollow.
+        /// existent again. Then modified persistent members are made Invalid, to be fetched again.
         /// </summary>
         private void DiscardChanges(IEcoObject obj)
         {
@@ -396,7 +396,7 @@ namespace Eco.Services.Impl
                 {
                     IStructuralFeature member = (IStructuralFeature)members.Current;
                     if (member.Persistent && !member.IsDerived &&
-                        this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Invalid) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
+                        this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Modified) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
                         this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Invalid);
                 }
             }
