@@ -173,6 +173,13 @@ namespace Eco.Tests
             Item both = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true }.Extents.AllInstances<Item>().Single();
             Assert.Equal(2, both.Quantity);
             Assert.Equal("Attic", both.Keeper.Name);
+            // An object with many-to-many links is deleted without a conflict.
+            new Warehouse(stock).Depots.Add(new Depot(stock) { Name = "Study" });
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockThird = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            stockThird.Extents.AllInstances<Depot>().Single(d => d.Name == "Study").AsIObject().Delete();
+            stockThird.Persistence.UpdateDatabaseWithList(stockThird.DirtyList.AllDirtyObjects());
+            Assert.Equal("Attic", new StockEcoSpace { PersistenceMapper = stockMapper, Active = true }.Extents.AllInstances<Depot>().Single().Name);
         }
 
         [Fact]

@@ -144,6 +144,8 @@ namespace Eco.Persistence
                 return KeyOf(((SingleAssociationEnd)a).Id) == KeyOf(((SingleAssociationEnd)b).Id);
             if (a is MultiAssociationEnd && b is MultiAssociationEnd)
                 return new HashSet<string>(KeysOf(((MultiAssociationEnd)a).List)).SetEquals(KeysOf(((MultiAssociationEnd)b).List));
+            if (a is IndirectMultiAssociationEnd && b is IndirectMultiAssociationEnd)
+                return new HashSet<string>(KeysOf(((IndirectMultiAssociationEnd)a).List1)).SetEquals(KeysOf(((IndirectMultiAssociationEnd)b).List1));
             return Equals(a, b);
         }
 
