@@ -34,6 +34,19 @@ namespace Eco.Tests
             bob.AsIObject().Delete();
             Assert.Same(ann, acme.Employees.Single());
             Assert.Throws<InvalidOperationException>(() => bob.AsIObject().Delete());
+
+            // An ordered end keeps the places its objects are put at; an object with many-to-many
+            // links is deleted.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Item first = new PersistenceTests.Item(stock) { Store = porto }, second = new PersistenceTests.Item(stock);
+            porto.Items.Insert(0, second);
+            Assert.Equal(new[] { second, first }, porto.Items);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            Assert.Same(porto, attic.Warehouses.Single());
+            attic.AsIObject().Delete();
+            Assert.Empty(porto.Depots);
         }
 
         [Fact]
@@ -90,6 +103,16 @@ namespace Eco.Tests
             space.Undo.RedoBlock("rename");
             Assert.Equal("Anna", ann.Name);
             Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
+
+            // A removed many-to-many link comes back.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            stock.Undo.StartUndoBlock("unlink");
+            porto.Depots.Remove(attic);
+            stock.Undo.UndoBlock("unlink");
+            Assert.Same(attic, porto.Depots.Single());
         }
 
         [Fact]
@@ -152,6 +175,17 @@ namespace Eco.Tests
             Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
             InvalidOperationException notASpace = Assert.Throws<InvalidOperationException>(() => new SampleEcoSpace().Deserialize(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("\u0005hello"))));
             Assert.Equal("The stream could not be deserialized: The stream does not hold a serialized space.", notASpace.Message);
+
+            // A many-to-many link is restored at both ends.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            new PersistenceTests.Warehouse(stock) { Name = "Porto" }.Depots.Add(new PersistenceTests.Depot(stock) { Name = "Attic" });
+            stream = new System.IO.MemoryStream();
+            stock.Serialize(stream);
+            stream.Position = 0;
+            PersistenceTests.StockEcoSpace stockCopy = new PersistenceTests.StockEcoSpace();
+            stockCopy.Deserialize(stream);
+            Assert.Equal("Attic", stockCopy.Extents.AllInstances<PersistenceTests.Warehouse>().Single().Depots.Single().Name);
+            Assert.Equal("Porto", stockCopy.Extents.AllInstances<PersistenceTests.Depot>().Single().Warehouses.Single().Name);
         }
 
         [Fact]
@@ -180,6 +214,16 @@ namespace Eco.Tests
             Assert.Empty(subscriber.Events);
             acme.Name = "Acme";
             Assert.NotEmpty(subscriber.Events);
+
+            // A many-to-many link removed from a watched object is heard of.
+            PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
+            PersistenceTests.Warehouse porto = new PersistenceTests.Warehouse(stock);
+            PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
+            porto.Depots.Add(attic);
+            Eco.Subscription.TestSubscriber watcher = new Eco.Subscription.TestSubscriber(null);
+            Assert.Equal(1, stock.Ocl.EvaluateAndSubscribe(porto.AsIObject(), "depots->size", watcher, watcher).AsObject);
+            porto.Depots.Remove(attic);
+            Assert.NotEmpty(watcher.Events);
         }
     }
 }

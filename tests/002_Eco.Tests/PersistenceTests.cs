@@ -48,6 +48,21 @@ namespace Eco.Tests
             IClass companyClass = other.TypeSystem.GetClassByType(typeof(Company));
             IObjectList companies = other.Persistence.GetAllWithCondition(new AllInstancesCondition(companyClass.InternalIndex));
             Assert.Equal("Acme", ((Company)companies[0].AsObject).Name);
+
+            // An ordered end is read back in its order, a many-to-many association from its link
+            // objects.
+            PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
+            StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Warehouse porto = new Warehouse(stock);
+            new Item(stock) { Quantity = 1, Store = porto };
+            porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
+            porto.Depots.Add(new Depot(stock) { Name = "Attic" });
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Warehouse portoAgain = stockAgain.Extents.AllInstances<Warehouse>().Single();
+            Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
+            Assert.Equal("Attic", portoAgain.Depots.Single().Name);
+            Assert.Equal(1, stockAgain.OclPs.Execute("Depot.allInstances->select(d | d.warehouses->notEmpty)").Count);
         }
 
         [Fact]
@@ -73,6 +88,11 @@ namespace Eco.Tests
             space.Persistence.UpdateDatabaseWithList(space.DirtyList.AllDirtyObjects());
             Assert.Equal(1, space.Ocl.Evaluate("Person.allInstances->size").AsObject);
             Assert.Equal(1, mapper.Count);
+            // Discarded changes give the saved values back.
+            ann.Name = "Annie";
+            space.Persistence.DiscardChanges(new[] { ann });
+            Assert.Equal("Anna", ann.Name);
+            Assert.False(space.DirtyList.HasDirtyObjects());
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());
@@ -141,6 +161,30 @@ namespace Eco.Tests
             Person saved = NewSpace(mapper).Extents.AllInstances<Person>().Single();
             Assert.Equal("Anna", saved.Name);
             Assert.Equal(42, saved.Age);
+
+            // A class that locks its modified members only (Item) saves a change to another member
+            // than the one saved meanwhile.
+            PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
+            StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            new Item(stock) { Quantity = 1 };
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockFirst = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            StockEcoSpace stockSecond = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            Item itemSecond = stockSecond.Extents.AllInstances<Item>().Single();
+            stockFirst.Extents.AllInstances<Item>().Single().Quantity = 2;
+            stockFirst.Persistence.UpdateDatabaseWithList(stockFirst.DirtyList.AllDirtyObjects());
+            itemSecond.Keeper = new Depot(stockSecond) { Name = "Attic" };
+            stockSecond.Persistence.UpdateDatabaseWithList(stockSecond.DirtyList.AllDirtyObjects());
+            Item both = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true }.Extents.AllInstances<Item>().Single();
+            Assert.Equal(2, both.Quantity);
+            Assert.Equal("Attic", both.Keeper.Name);
+            // An object with many-to-many links is deleted without a conflict.
+            new Warehouse(stock).Depots.Add(new Depot(stock) { Name = "Study" });
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            StockEcoSpace stockThird = new StockEcoSpace { PersistenceMapper = stockMapper, OptimisticLocking = true, Active = true };
+            stockThird.Extents.AllInstances<Depot>().Single(d => d.Name == "Study").AsIObject().Delete();
+            stockThird.Persistence.UpdateDatabaseWithList(stockThird.DirtyList.AllDirtyObjects());
+            Assert.Equal("Attic", new StockEcoSpace { PersistenceMapper = stockMapper, Active = true }.Extents.AllInstances<Depot>().Single().Name);
         }
 
         [Fact]
@@ -187,10 +231,14 @@ namespace Eco.Tests
 
             [UmlElement("Association")]
             public class Keeping { }
+
+            [UmlElement("Association")]
+            public class Supplying { }
         }
 
         [UmlElement]
         [UmlTaggedValue("Eco.Versioned", "True")]
+        [UmlTaggedValue("Eco.OptimisticLocking", "ModifiedMembers")]
         public class Item : SampleObject
         {
             public Item(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
@@ -239,9 +287,18 @@ namespace Eco.Tests
             [UmlElement("AssociationEnd", Index = 1)]
             [UmlMetaAttribute("association", typeof(StockPackage.Stocking))]
             [UmlMetaAttribute("multiplicity", "0..*")]
+            [UmlTaggedValue("Eco.Ordered", "True")]
             public IEcoList<Item> Items
             {
                 get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 2)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Supplying))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Depot> Depots
+            {
+                get { return (IEcoList<Depot>)eco_Content.get_MemberByIndex(2); }
             }
         }
 
@@ -265,6 +322,14 @@ namespace Eco.Tests
             public IEcoList<Item> Items
             {
                 get { return (IEcoList<Item>)eco_Content.get_MemberByIndex(1); }
+            }
+
+            [UmlElement("AssociationEnd", Index = 2)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Supplying))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            public IEcoList<Warehouse> Warehouses
+            {
+                get { return (IEcoList<Warehouse>)eco_Content.get_MemberByIndex(2); }
             }
         }
 
