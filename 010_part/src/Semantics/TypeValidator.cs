@@ -235,7 +235,7 @@ namespace ᅂ
             return result;
         }
 
-        private static void CollectInterfaces(TypeReference type, List<TypeReference> result)
+        internal static void CollectInterfaces(TypeReference type, List<TypeReference> result)
         {
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)

@@ -227,8 +227,11 @@ namespace BranoMex.Prirara.Compiler
         methods.Clear();
       }
 
-      for (int i = 0; i < type.InterfaceCount; i++) {
-        CheckAbstractMemberImplementation(project, type, type.GetInterface(i), methods);
+      // The interfaces' own ancestors (IB = interface(IA)) are implemented by the class too, each checked once.
+      List<TypeSymbol> faces = new List<TypeSymbol>();
+      TypeValidator.CollectInterfaces(type, faces);
+      for (int i = 0; i < faces.Count; i++) {
+        CheckAbstractMemberImplementation(project, type, faces[i], methods);
       }
 
       if (type.NestedTypes != null) {
@@ -309,9 +312,6 @@ namespace BranoMex.Prirara.Compiler
       // Clears the list so the caller can reuse it for the next interface. The method always
       // reports true; failures are signalled through HasFatalError.
       methods.Clear();
-      // The interface's own ancestors (IB = interface(IA)) are implemented by the class too.
-      for (int i = 0; interfaceType.Interfaces != null && i < interfaceType.Interfaces.Length; i++)
-        CheckAbstractMemberImplementation(project, type, interfaceType.Interfaces[i], methods);
       return true;
     }
 
