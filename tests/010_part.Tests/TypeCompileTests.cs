@@ -22,6 +22,11 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(new Bag()[1]);\nend;\nend."));
+        // so does a descendant's (Sack's, its parent's) and an interface's whose ancestor declares it (IBox = interface(IBag)).
+        Assert.Equal("ba", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IBag = public interface\n    property Items[i: Int32]: String read; default;\n  end;\n  IBox = public interface(IBag)\n  end;\n" +
+            "  Bag = public class(IBox)\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n  Sack = public class(Bag)\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
+            "class method Program.Main;\nvar s: Sack := new Sack;\n    b: IBox := s;\nbegin\n  System.Console.Write(s[1] + b[0]);\nend;\nend."));
         // A read clause that is an expression reads the properties and methods it names as values (fItems.Count = 0, Count * 2, GetIt * 3), not as the getter's name.
         Assert.Equal("True 0 3 False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    fItems: System.Collections.Generic.List<String> := new System.Collections.Generic.List<String>;\n" +
             "    method GetIt: Int32;\n  public\n    method Add(s: String);\n    property Count: Int32 read fItems.Count;\n    property IsEmpty: Boolean read fItems.Count = 0;\n    property Twice: Int32 read Count * 2;\n    property Thrice: Int32 read GetIt * 3;\n  end;\n" +

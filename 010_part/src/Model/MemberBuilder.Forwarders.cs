@@ -59,7 +59,10 @@ namespace ڄ
             // a body can be bound before MemberBuilder goes through the class's properties: the first declared default
             for (int i = 0; defaultPropertyName == null && i < PropertyCount; i++)
                 if (GetProperty(i).IsVirtual) return GetProperty(i).SourceName;
-            return defaultPropertyName;
+            // none of its own: an interface's ancestor's (IB = interface(IA)), a class's parent's; the call finds the property there
+            for (int i = 0; defaultPropertyName == null && IsInterface && i < InterfaceCount; i++)
+                if (GetInterface(i) != null && GetInterface(i).GetDefaultPropertyName() != null) return GetInterface(i).GetDefaultPropertyName();
+            return defaultPropertyName ?? (ParentType == null ? null : ParentType.GetDefaultPropertyName());
         }
 
         /// <summary>How far the member checks got for the class (ResolveStage).</summary>

@@ -128,11 +128,16 @@ namespace ᅂ
                 {
                     // A property read (written) calls its read (write) accessor. A body can be bound
                     // before its types' members are, so a source property's accessors are built here
-                    // when it is first called (MemberBuilder builds each once).
-                    for (ClassSymbol type = (owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner) as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
-                        for (int i = 0; i < type.PropertyCount; i++)
-                            if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
-                                MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(i));
+                    // when it is first called (MemberBuilder builds each once); an interface's ancestors' (IB = interface(IA)) too, whose
+                    // default property it answers.
+                    System.Collections.Generic.List<TypeReference> owners = new System.Collections.Generic.List<TypeReference> { owner is GenericInstance ? ((GenericInstance)owner).GenericType : owner };
+                    if (owner.IsInterface)
+                        TypeValidator.CollectInterfaces(owner, owners);
+                    foreach (TypeReference each in owners)
+                        for (ClassSymbol type = each as ClassSymbol; type != null; type = type.ParentType as ClassSymbol)
+                            for (int i = 0; i < type.PropertyCount; i++)
+                                if (string.Equals(type.GetProperty(i).Name, call.MethodName, System.StringComparison.OrdinalIgnoreCase))
+                                    MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(i));
                     owner.GetProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                     owner.GetStaticProperties(relation, call.MethodName, call.Kind == CallKind.PropertySetter, candidates);
                 }
