@@ -139,6 +139,10 @@ public class TypeCompileTests
             "method Item.CompareTo(other: Item): Integer;\nbegin\n  result := N - other.N;\nend;\nmethod Item.Get: Integer;\nbegin\n  result := N;\nend;\n" +
             "class method Program.Main;\nvar b: IB := new Item;\n    l: System.Collections.Generic.List<Item> := new System.Collections.Generic.List<Item>;\n    h: IHolder<Integer>;\nbegin\n" +
             "  l.Add(new Item);\n  l.Add(new Item);\n  l[0].N := 3;\n  l[1].N := 1;\n  h := l[0];\n  l.Sort;\n  System.Console.Write(b.Foo + b.Bar + ' ' + h.Get.ToString + ' ' + l[0].N.ToString);\nend;\nend."));
+        // an interface's generic method (Map<T>) is met by the class's of the same generic parameters
+        Assert.Equal("m3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Map<T>(x: T): T;\n  end;\n  Item = public class(IA)\n  public\n    method Map<T>(x: T): T;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Map<T>(x: T): T;\nbegin\n  result := x;\nend;\n" +
+            "class method Program.Main;\nvar a: IA := new Item;\nbegin\n  System.Console.Write(a.Map<String>('m') + a.Map(3).ToString);\nend;\nend."));
         // The ancestor's method left out is reported as a listed interface's is (by both checks), once though the class lists the ancestor too.
         Assert.Equal(new[] { "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo", "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo: System.String" },
             CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n  end;\n  Item = public class(IB, IA)\n  end;\nimplementation\nend.")));

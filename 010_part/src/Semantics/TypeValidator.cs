@@ -220,7 +220,9 @@ namespace ᅂ
                     type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
                     bool implemented = false;
                     for (int k = 0; k < found.Count && !implemented; k++)
-                        implemented = !found.GetItem(k).IsAbstract && Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false); // a generic instance's parameters with its arguments
+                        implemented = !found.GetItem(k).IsAbstract && (found.GetItem(k) is MethodDefinition // a source method's generic parameters (Map<T>) by position, as MemberResolver matches it
+                            ? Helpers.ParametersMatch(new CompositeType(project, new TypeReference[] { interfaces[i], type }), (MethodDefinition)found.GetItem(k), method, false, false)
+                            : Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false)); // a generic instance's parameters with its arguments
                     if (implemented)
                         continue;
                     if (type.IsAbstract)
