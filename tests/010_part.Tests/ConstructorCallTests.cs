@@ -53,6 +53,10 @@ public class ConstructorCallTests
             "constructor Dog(aName: System.String);\nbegin\n  inherited constructor(aName, 4);\nend;\n" +
             "method Dog.Sound: System.String;\nbegin\n  result := 'a<' + inherited Sound + '>';\nend;\n" +
             "class method Program.Main;\nvar a: Animal;\nbegin\n  a := new Dog('rex');\n  System.Console.Write(a.fName + ' ' + a.fLegs.ToString + ' ' + a.Sound);\nend;\nend."));
+        // so does an imported parent's (StringWriter's), whose members name types not yet registered (Char[], ...)
+        Assert.Equal("A", Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.StringWriter)\n  public\n    method Write(c: Char); override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Writer.Write(c: Char);\nbegin\n  inherited Write(Char.ToUpper(c));\nend;\n" +
+            "class method Program.Main;\nvar w: Writer := new Writer;\nbegin\n  w.Write('a');\n  System.Console.Write(w.ToString);\nend;\nend."));
         // a constructor that writes no inherited call runs the parent's (here the one without parameters) first
         Assert.Equal("base1", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fTag: System.String;\n    constructor;\n  end;\n" +
             "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +

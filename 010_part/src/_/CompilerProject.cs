@@ -966,7 +966,8 @@ namespace ᅂ {
                 }
             }
             DeferredTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+            // binding a class to an imported parent (StringWriter) can register the types its members name, so the walk reads a copy
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
@@ -1027,7 +1028,8 @@ namespace ᅂ {
             // The member checks below compare signatures (overrides, implementations): the types
             // the interface sections left as forward references are resolved first.
             DeclarationParser.ResolveDeclaredTypes(scope);
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
+            // as can the checks reading an imported parent's members: the walk reads a copy
+            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind == ڄ.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
                     HasFatalError = true;
