@@ -17,6 +17,9 @@ public class TypeCompileTests
             "    property Name: String read GetName;\n    method GetName: String; virtual; abstract;\n  end;\n  Cat = public class(Animal)\n  public\n    method GetName: String; override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Cat.GetName: String;\nbegin\n  result := 'cat';\nend;\n" +
             "class method Program.Main;\nvar a: Animal := new Cat;\nbegin\n  Animal.Count := 3;\n  System.Console.Write(Animal.Count.ToString + a.Name);\nend;\nend."));
+        // A property overriding an imported parent's abstract one (TextWriter's Encoding) meets it.
+        Assert.Equal("utf-8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.TextWriter)\n  public\n    property Encoding: System.Text.Encoding read System.Text.Encoding.UTF8; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Writer().Encoding.WebName);\nend;\nend."));
         // x[i] reads a class's default indexed property, declared before the class's properties are built.
         Assert.Equal("b", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +

@@ -192,6 +192,9 @@ namespace ᅂ
             if (!type.IsAbstract)
             {
                 MethodList abstractMethods = new MethodList();
+                // a parent's abstract accessor (an imported TextWriter's get_Encoding) is met by the class's property, whose accessors are built here, as a call builds them
+                for (int k = 0; k < type.PropertyCount; k++)
+                    MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(k));
                 type.GetAbstractMethods(abstractMethods);
                 for (int i = 0; i < abstractMethods.Count; i++)
                 {
