@@ -57,6 +57,10 @@ public class ConstructorCallTests
         Assert.Equal("A", Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.StringWriter)\n  public\n    method Write(c: Char); override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Writer.Write(c: Char);\nbegin\n  inherited Write(Char.ToUpper(c));\nend;\n" +
             "class method Program.Main;\nvar w: Writer := new Writer;\nbegin\n  w.Write('a');\n  System.Console.Write(w.ToString);\nend;\nend."));
+        // a reintroduced method hides the parent's on purpose: no warning, and the parent's runs through a Base
+        Assert.Equal("lb", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    method Foo: String; virtual;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; reintroduce;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Base.Foo: String;\nbegin\n  result := 'b';\nend;\nmethod Leaf.Foo: String;\nbegin\n  result := 'l';\nend;\n" +
+            "class method Program.Main;\nvar l: Leaf := new Leaf;\n    b: Base := l;\nbegin\n  System.Console.Write(l.Foo + b.Foo);\nend;\nend."));
         // a constructor that writes no inherited call runs the parent's (here the one without parameters) first
         Assert.Equal("base1", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fTag: System.String;\n    constructor;\n  end;\n" +
             "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +

@@ -65,7 +65,7 @@ namespace ڄ
     public partial class MethodDefinition
     {
         /// <summary>
-        /// Set on a method that hides an inherited one on purpose (MemberResolver's interface
+        /// Set on a method that hides an inherited one on purpose (reintroduce, MemberResolver's interface
         /// delegation stubs), so no hiding warning is reported for it.
         /// </summary>
         public bool IsReintroduced { get; set; }

@@ -516,6 +516,8 @@ namespace ᅂ
                         method.IsStatic = true;
                         break;
                     case TokenKind.Reintroduce:
+                        method.IsReintroduced = true;
+                        break;
                     case TokenKind.Empty:
                         break;
                     // An iterator's enumerator class, which IteratorRewriter.RewriteIterator builds
