@@ -146,6 +146,10 @@ public class TypeCompileTests
         Assert.Equal("m3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Map<T>(x: T): T;\n  end;\n  Item = public class(IA)\n  public\n    method Map<T>(x: T): T;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Map<T>(x: T): T;\nbegin\n  result := x;\nend;\n" +
             "class method Program.Main;\nvar a: IA := new Item;\nbegin\n  System.Console.Write(a.Map<String>('m') + a.Map(3).ToString);\nend;\nend."));
+        // a default parameter of an interface's method (of an abstract one: no body evaluates it) fills an argument left out through the interface
+        Assert.Equal("1d2x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo(a: Integer; b: String := 'd'): String;\n  end;\n  Item = public class(IA)\n  public\n    method Foo(a: Integer; b: String := 'd'): String;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Foo(a: Integer; b: String): String;\nbegin\n  result := a.ToString + b;\nend;\n" +
+            "class method Program.Main;\nvar i: IA := new Item;\nbegin\n  System.Console.Write(i.Foo(1) + i.Foo(2, 'x'));\nend;\nend."));
         // The ancestor's method left out is reported as a listed interface's is (by both checks), once though the class lists the ancestor too.
         Assert.Equal(new[] { "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo", "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo: System.String" },
             CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n  end;\n  Item = public class(IB, IA)\n  end;\nimplementation\nend.")));

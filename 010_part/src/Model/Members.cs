@@ -231,13 +231,13 @@ namespace ڄ
         public virtual ParameterSymbol GetParameter(int index) { return parameters[index]; }
         public void AddParameter(ParameterSymbol parameter) { parameters.Add(parameter); }
 
-        /// <summary>Number of trailing parameters that have a default value.</summary>
+        /// <summary>Number of trailing parameters that have a default value (or one not evaluated yet, the declaration's Tag, as overload resolution takes it).</summary>
         public int DefaultParameterCount
         {
             get
             {
                 int count = 0;
-                for (int i = ParameterCount - 1; i >= 0 && GetParameter(i).DefaultValue != null; i--) count++;
+                for (int i = ParameterCount - 1; i >= 0 && (GetParameter(i).DefaultValue != null || GetParameter(i) is CodeModel.SymbolDefinition && ((CodeModel.SymbolDefinition)GetParameter(i)).Tag != null); i--) count++;
                 return count;
             }
         }

@@ -291,6 +291,9 @@ namespace ᅂ
                     else if (resolved != null)
                         method.Result.Type = resolved;
                 }
+                // a method without a body (an interface's, an abstract one) has its parameters' defaults evaluated here, as a body's parse does
+                if (type.IsInterface || method.IsAbstract)
+                    MemberBuilder.ResolveAttributeArguments(project, typeScope, type, method);
             }
             for (int i = 0; i < type.FieldCount; i++)
             {
