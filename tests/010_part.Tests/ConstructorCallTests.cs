@@ -61,6 +61,9 @@ public class ConstructorCallTests
         Assert.Equal("lb", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    method Foo: String; virtual;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; reintroduce;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Base.Foo: String;\nbegin\n  result := 'b';\nend;\nmethod Leaf.Foo: String;\nbegin\n  result := 'l';\nend;\n" +
             "class method Program.Main;\nvar l: Leaf := new Leaf;\n    b: Base := l;\nbegin\n  System.Console.Write(l.Foo + b.Foo);\nend;\nend."));
+        // inherited of an abstract method has nothing to run: refused (not left to fail as bad IL)
+        Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE165) ecCannotCallAbstractMethod" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n" +
+            "    method Foo: String; virtual; abstract;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; override;\n  end;\nimplementation\nmethod Leaf.Foo: String;\nbegin\n  result := inherited Foo;\nend;\nend.")));
         // a constructor that writes no inherited call runs the parent's (here the one without parameters) first
         Assert.Equal("base1", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fTag: System.String;\n    constructor;\n  end;\n" +
             "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +

@@ -224,7 +224,7 @@ namespace ᅂ
                     result = false;
                 }
             }
-            if (method.IsAbstract && call.Kind == CallKind.Direct)
+            if (method.IsAbstract && (call.Kind == CallKind.Direct || call.IsInherited || (call.Self != null && call.Self.ValueKind == ValueKind.Inherited))) // inherited M calls it without dispatch
             {
                 project.ReportError(call, OpCode.CannotCallAbstractMethod, method.Name);
                 result = false;
