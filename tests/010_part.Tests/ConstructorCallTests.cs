@@ -21,6 +21,9 @@ public class ConstructorCallTests
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
         Assert.Equal("Demo.Box+Lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box.Lid().ToString);\nend;\nend."));
+        // not of an abstract one: it is made only as a descendant's part
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE44) ecCannotCreateAbstractClass Demo.Box" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public abstract class\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend.")));
         // a nested class's fields and parameters have their declared types (Integer, String) when the bodies read them
         Assert.Equal("A12", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  public\n    Value: Integer;\n    Name: String;\n    method Show(n: Integer): String;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box.Lid.Show(n: Integer): String;\nbegin\n  result := Name.ToUpper + Value.ToString + n.ToString;\nend;\n" +

@@ -197,6 +197,12 @@ namespace ᅂ
                 call.Kind = CallKind.Direct;
                 call.ResolvedType = null;
             }
+            // any other creates one: never of an abstract class (ecCannotCreateAbstractClass)
+            if (call.Kind == CallKind.Constructor && method.DeclaringType != null && method.DeclaringType.IsAbstract)
+            {
+                project.ReportError(call, OpCode.Error44, Helpers.GetDisplayTypeName(method.DeclaringType));
+                return false;
+            }
             // A virtual method called on a value (not inherited's) is dispatched on it.
             if (call.Kind == CallKind.Normal && !method.IsStatic && method.IsVirtual && !call.IsInherited && !(call.Self != null && call.Self.ValueKind == ValueKind.Inherited))
                 call.Kind = CallKind.Virtual;
