@@ -20,6 +20,10 @@ public class TypeCompileTests
         // A property overriding an imported parent's abstract one (TextWriter's Encoding) meets it.
         Assert.Equal("utf-8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.TextWriter)\n  public\n    property Encoding: System.Text.Encoding read System.Text.Encoding.UTF8; override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Writer().Encoding.WebName);\nend;\nend."));
+        // as one overriding a source parent's abstract property (read; abstract) does, read and written through the parent
+        Assert.Equal("leaf!3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n    property Name: String read write; abstract;\n    property Size: Integer read; abstract;\n  end;\n" +
+            "  Leaf = public class(Base)\n  private\n    fName: String := 'leaf';\n  public\n    property Name: String read fName write fName; override;\n    property Size: Integer read 3; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Base := new Leaf;\nbegin\n  b.Name := b.Name + '!';\n  System.Console.Write(b.Name + b.Size.ToString);\nend;\nend."));
         // x[i] reads a class's default indexed property, declared before the class's properties are built.
         Assert.Equal("b", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +

@@ -192,9 +192,14 @@ namespace ᅂ
             if (!type.IsAbstract)
             {
                 MethodList abstractMethods = new MethodList();
-                // a parent's abstract accessor (an imported TextWriter's get_Encoding) is met by the class's property, whose accessors are built here, as a call builds them
-                for (int k = 0; k < type.PropertyCount; k++)
-                    MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(k));
+                // a parent's abstract accessor (an imported TextWriter's get_Encoding) is met by the class's property, whose accessors are built here, as a call builds them;
+                // a source parent's first, which an override's are checked against
+                List<ClassSymbol> chain = new List<ClassSymbol>();
+                for (ClassSymbol parent = type; parent != null && parent.Session != null; parent = parent.ParentType as ClassSymbol)
+                    chain.Insert(0, parent);
+                foreach (ClassSymbol each in chain)
+                    for (int k = 0; k < each.PropertyCount; k++)
+                        MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, each, null), each, each.GetProperty(k));
                 type.GetAbstractMethods(abstractMethods);
                 for (int i = 0; i < abstractMethods.Count; i++)
                 {

@@ -643,7 +643,6 @@ namespace ᅂ
                         property.Attributes = MethodFlags.Override;
                         break;
                     case TokenKind.Abstract:
-                        property.IsAbstract = true;
                         property.Attributes = MethodFlags.Abstract;
                         break;
                     default:
