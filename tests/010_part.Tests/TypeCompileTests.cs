@@ -157,6 +157,9 @@ public class TypeCompileTests
         // The ancestor's method left out is reported as a listed interface's is (by both checks), once though the class lists the ancestor too.
         Assert.Equal(new[] { "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo", "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo: System.String" },
             CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n  end;\n  Item = public class(IB, IA)\n  end;\nimplementation\nend.")));
+        // an interface among its own ancestors is refused, as a class among its parents (each walk up them would not end)
+        Assert.Equal(new[] { "demo.pas(4) : msgStringError : (PE25) ecRecursivelyUsedType2 Demo.IA" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
+            "namespace Demo;\ninterface\ntype\n  IA = public interface(IB)\n  end;\n  IB = public interface(IA)\n  end;\nimplementation\nend.")));
         Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }

@@ -135,6 +135,16 @@ namespace ᅂ
                     return false;
                 }
             }
+            // so is an interface among its own ancestors (IA = interface(IB), IB = interface(IA)); its list is dropped, or each walk up them would not end
+            List<TypeReference> ancestors = new List<TypeReference>();
+            CollectInterfaces(type, ancestors);
+            if (type.IsInterface && ancestors.Contains(type))
+            {
+                project.ReportError(type, OpCode.RecursivelyUsedType, type.NameWithCase);
+                while (type.InterfaceCount > 0)
+                    type.RemoveInterface(0);
+                return false;
+            }
             if (parent != null && !type.IsInterface)
             {
                 if (parent.IsInterface)
