@@ -215,6 +215,10 @@ public class TypeCompileTests
         // A write-only property's setter takes the property's visibility (no PW10 that no accessor matches it).
         Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Cell = public class\n  private\n    method SetName(s: String);\n  public\n    property Name: String write SetName;\n  end;\n" +
             "implementation\nmethod Cell.SetName(s: String);\nbegin\nend;\nend.")));
+        // an interface's getter and method are met by those an imported parent declares (ArrayList's Count; Object's ToString, spelt otherwise: a forwarding stub)
+        Assert.Equal("Demo.Bag 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IShow = public interface\n    method tostring: String;\n    property Count: Integer read;\n  end;\n" +
+            "  Bag = public class(System.Collections.ArrayList, IShow)\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar b: Bag := new Bag;\n    s: IShow := b;\nbegin\n  b.Add(1);\n  System.Console.Write(s.tostring + ' ' + s.Count.ToString);\nend;\nend."));
         // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
         Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +

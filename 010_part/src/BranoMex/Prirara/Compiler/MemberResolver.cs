@@ -53,7 +53,8 @@ namespace BranoMex.Prirara.Compiler
     internal static bool ResolveMemberLookup(CompilerProject project, ClassSymbol owner, TypeSymbol context, bool allowStubs, TypeSymbol type, TypeSymbol interfaceType, MethodSymbol interfaceMethod)
     {
       string upperName = interfaceMethod.UpperName;
-      if (type != null && type.Kind == TypeKind.Class) {
+      // An imported class (a parent read from metadata) has no source methods: it is asked as other types are below.
+      if (type != null && type.Kind == TypeKind.Class && !type.IsExternal) {
         var classSymbol = (ClassSymbol)type;
         for (int i = 0; i < classSymbol.Implementations.Count; i++) {
           TypeSymbol implementedType = project.GetMemberOwnerType(interfaceType, interfaceMethod);
@@ -155,6 +156,7 @@ namespace BranoMex.Prirara.Compiler
       MethodDefinition stub = CompilerProject.CreateMethod(owner, interfaceMethod.Name, interfaceMethod.Name, MethodKind2.Implementation, false, MemberVisibility.Public);
       stub.Virtuality = MethodFlags.Virtual;
       stub.IsCompilerGenerated = true;
+      stub.IsReintroduced = true; // beside the target it forwards to: no hiding warning
       // Forwarding to a non-virtual target makes the stub final, so nothing can override it.
       if (!target.IsVirtual) {
         stub.IsFinal = true;
@@ -185,6 +187,7 @@ namespace BranoMex.Prirara.Compiler
       call.Self = new NullExpression();
       call.Arguments.GenericArguments = genericArguments;
       call.ResultType = project.InstantiateType(context, genericArguments, interfaceMethod.Result.Type);
+      stub.Parameters.ResultType = call.ResultType;
       for (int i = 0; i < interfaceMethod.ParameterCount; i++) {
         IParameterSymbol parameter = interfaceMethod.GetParameter(i);
         CompilerProject.AddParameter(stub, parameter.Name, parameter.UpperName, project.InstantiateType(context, genericArguments, parameter.Type), parameter.Modifier);
