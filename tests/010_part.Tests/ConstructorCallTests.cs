@@ -21,6 +21,9 @@ public class ConstructorCallTests
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend."));
         Assert.Equal("Demo.Box+Lid", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box.Lid().ToString);\nend;\nend."));
+        // not of an abstract one: it is made only as a descendant's part
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE44) ecCannotCreateAbstractClass Demo.Box" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public abstract class\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().ToString);\nend;\nend.")));
         // a nested class's fields and parameters have their declared types (Integer, String) when the bodies read them
         Assert.Equal("A12", Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  end;\n  Lid nested in Box = public class\n  public\n    Value: Integer;\n    Name: String;\n    method Show(n: Integer): String;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box.Lid.Show(n: Integer): String;\nbegin\n  result := Name.ToUpper + Value.ToString + n.ToString;\nend;\n" +
@@ -53,6 +56,17 @@ public class ConstructorCallTests
             "constructor Dog(aName: System.String);\nbegin\n  inherited constructor(aName, 4);\nend;\n" +
             "method Dog.Sound: System.String;\nbegin\n  result := 'a<' + inherited Sound + '>';\nend;\n" +
             "class method Program.Main;\nvar a: Animal;\nbegin\n  a := new Dog('rex');\n  System.Console.Write(a.fName + ' ' + a.fLegs.ToString + ' ' + a.Sound);\nend;\nend."));
+        // so does an imported parent's (StringWriter's), whose members name types not yet registered (Char[], ...)
+        Assert.Equal("A", Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.StringWriter)\n  public\n    method Write(c: Char); override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Writer.Write(c: Char);\nbegin\n  inherited Write(Char.ToUpper(c));\nend;\n" +
+            "class method Program.Main;\nvar w: Writer := new Writer;\nbegin\n  w.Write('a');\n  System.Console.Write(w.ToString);\nend;\nend."));
+        // a reintroduced method hides the parent's on purpose: no warning, and the parent's runs through a Base
+        Assert.Equal("lb", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    method Foo: String; virtual;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; reintroduce;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Base.Foo: String;\nbegin\n  result := 'b';\nend;\nmethod Leaf.Foo: String;\nbegin\n  result := 'l';\nend;\n" +
+            "class method Program.Main;\nvar l: Leaf := new Leaf;\n    b: Base := l;\nbegin\n  System.Console.Write(l.Foo + b.Foo);\nend;\nend."));
+        // inherited of an abstract method has nothing to run: refused (not left to fail as bad IL)
+        Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE165) ecCannotCallAbstractMethod" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n" +
+            "    method Foo: String; virtual; abstract;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; override;\n  end;\nimplementation\nmethod Leaf.Foo: String;\nbegin\n  result := inherited Foo;\nend;\nend.")));
         // a constructor that writes no inherited call runs the parent's (here the one without parameters) first
         Assert.Equal("base1", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fTag: System.String;\n    constructor;\n  end;\n" +
             "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +

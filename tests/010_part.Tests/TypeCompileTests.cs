@@ -17,11 +17,23 @@ public class TypeCompileTests
             "    property Name: String read GetName;\n    method GetName: String; virtual; abstract;\n  end;\n  Cat = public class(Animal)\n  public\n    method GetName: String; override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Cat.GetName: String;\nbegin\n  result := 'cat';\nend;\n" +
             "class method Program.Main;\nvar a: Animal := new Cat;\nbegin\n  Animal.Count := 3;\n  System.Console.Write(Animal.Count.ToString + a.Name);\nend;\nend."));
+        // A property overriding an imported parent's abstract one (TextWriter's Encoding) meets it.
+        Assert.Equal("utf-8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Writer = public class(System.IO.TextWriter)\n  public\n    property Encoding: System.Text.Encoding read System.Text.Encoding.UTF8; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Writer().Encoding.WebName);\nend;\nend."));
+        // as one overriding a source parent's abstract property (read; abstract) does, read and written through the parent
+        Assert.Equal("leaf!3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n    property Name: String read write; abstract;\n    property Size: Integer read; abstract;\n  end;\n" +
+            "  Leaf = public class(Base)\n  private\n    fName: String := 'leaf';\n  public\n    property Name: String read fName write fName; override;\n    property Size: Integer read 3; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Base := new Leaf;\nbegin\n  b.Name := b.Name + '!';\n  System.Console.Write(b.Name + b.Size.ToString);\nend;\nend."));
         // x[i] reads a class's default indexed property, declared before the class's properties are built.
         Assert.Equal("b", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(new Bag()[1]);\nend;\nend."));
+        // so does a descendant's (Sack's, its parent's) and an interface's whose ancestor declares it (IBox = interface(IBag)).
+        Assert.Equal("ba", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IBag = public interface\n    property Items[i: Int32]: String read; default;\n  end;\n  IBox = public interface(IBag)\n  end;\n" +
+            "  Bag = public class(IBox)\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n  Sack = public class(Bag)\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetItem(i: Int32): String;\nbegin\n  result := 'ab'.Substring(i, 1);\nend;\n" +
+            "class method Program.Main;\nvar s: Sack := new Sack;\n    b: IBox := s;\nbegin\n  System.Console.Write(s[1] + b[0]);\nend;\nend."));
         // A read clause that is an expression reads the properties and methods it names as values (fItems.Count = 0, Count * 2, GetIt * 3), not as the getter's name.
         Assert.Equal("True 0 3 False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    fItems: System.Collections.Generic.List<String> := new System.Collections.Generic.List<String>;\n" +
             "    method GetIt: Int32;\n  public\n    method Add(s: String);\n    property Count: Int32 read fItems.Count;\n    property IsEmpty: Boolean read fItems.Count = 0;\n    property Twice: Int32 read Count * 2;\n    property Thrice: Int32 read GetIt * 3;\n  end;\n" +
@@ -134,6 +146,20 @@ public class TypeCompileTests
             "method Item.CompareTo(other: Item): Integer;\nbegin\n  result := N - other.N;\nend;\nmethod Item.Get: Integer;\nbegin\n  result := N;\nend;\n" +
             "class method Program.Main;\nvar b: IB := new Item;\n    l: System.Collections.Generic.List<Item> := new System.Collections.Generic.List<Item>;\n    h: IHolder<Integer>;\nbegin\n" +
             "  l.Add(new Item);\n  l.Add(new Item);\n  l[0].N := 3;\n  l[1].N := 1;\n  h := l[0];\n  l.Sort;\n  System.Console.Write(b.Foo + b.Bar + ' ' + h.Get.ToString + ' ' + l[0].N.ToString);\nend;\nend."));
+        // an interface's generic method (Map<T>) is met by the class's of the same generic parameters
+        Assert.Equal("m3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Map<T>(x: T): T;\n  end;\n  Item = public class(IA)\n  public\n    method Map<T>(x: T): T;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Map<T>(x: T): T;\nbegin\n  result := x;\nend;\n" +
+            "class method Program.Main;\nvar a: IA := new Item;\nbegin\n  System.Console.Write(a.Map<String>('m') + a.Map(3).ToString);\nend;\nend."));
+        // a default parameter of an interface's method (of an abstract one: no body evaluates it) fills an argument left out through the interface
+        Assert.Equal("1d2x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo(a: Integer; b: String := 'd'): String;\n  end;\n  Item = public class(IA)\n  public\n    method Foo(a: Integer; b: String := 'd'): String;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Item.Foo(a: Integer; b: String): String;\nbegin\n  result := a.ToString + b;\nend;\n" +
+            "class method Program.Main;\nvar i: IA := new Item;\nbegin\n  System.Console.Write(i.Foo(1) + i.Foo(2, 'x'));\nend;\nend."));
+        // The ancestor's method left out is reported as a listed interface's is (by both checks), once though the class lists the ancestor too.
+        Assert.Equal(new[] { "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo", "demo.pas(9) : msgStringError : (PE48) ecMethodNotImplemented Demo.IA.Foo: System.String" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  IA = public interface\n    method Foo: String;\n  end;\n  IB = public interface(IA)\n  end;\n  Item = public class(IB, IA)\n  end;\nimplementation\nend.")));
+        // an interface among its own ancestors is refused, as a class among its parents (each walk up them would not end)
+        Assert.Equal(new[] { "demo.pas(4) : msgStringError : (PE25) ecRecursivelyUsedType2 Demo.IA" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
+            "namespace Demo;\ninterface\ntype\n  IA = public interface(IB)\n  end;\n  IB = public interface(IA)\n  end;\nimplementation\nend.")));
         Assert.Equal(new[] { "demo.pas(7) : msgStringWarning : (PW13) ewNonAbstractClassDoesNotImplementMethod Demo.IGreeter.Hello Demo.Base" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(
             "namespace Demo;\ninterface\ntype\n  IGreeter = public interface\n    method Hello: String;\n  end;\n  Base = public abstract class(IGreeter)\n  public\n    method Hello: String; virtual; abstract;\n  end;\nimplementation\nend.")));
     }
@@ -189,6 +215,10 @@ public class TypeCompileTests
         // A write-only property's setter takes the property's visibility (no PW10 that no accessor matches it).
         Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Cell = public class\n  private\n    method SetName(s: String);\n  public\n    property Name: String write SetName;\n  end;\n" +
             "implementation\nmethod Cell.SetName(s: String);\nbegin\nend;\nend.")));
+        // an interface's getter and method are met by those an imported parent declares (ArrayList's Count; Object's ToString, spelt otherwise: a forwarding stub)
+        Assert.Equal("Demo.Bag 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IShow = public interface\n    method tostring: String;\n    property Count: Integer read;\n  end;\n" +
+            "  Bag = public class(System.Collections.ArrayList, IShow)\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar b: Bag := new Bag;\n    s: IShow := b;\nbegin\n  b.Add(1);\n  System.Console.Write(s.tostring + ' ' + s.Count.ToString);\nend;\nend."));
         // an imported interface's getter (IEnumerator.get_Current) is met by the class's property
         Assert.Equal("one", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Once = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n    property Current: Object read 'one';\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Once.MoveNext: Boolean;\nbegin\nend;\nmethod Once.Reset;\nbegin\nend;\n" +

@@ -135,6 +135,16 @@ namespace ᅂ
                     return false;
                 }
             }
+            // so is an interface among its own ancestors (IA = interface(IB), IB = interface(IA)); its list is dropped, or each walk up them would not end
+            List<TypeReference> ancestors = new List<TypeReference>();
+            CollectInterfaces(type, ancestors);
+            if (type.IsInterface && ancestors.Contains(type))
+            {
+                project.ReportError(type, OpCode.RecursivelyUsedType, type.NameWithCase);
+                while (type.InterfaceCount > 0)
+                    type.RemoveInterface(0);
+                return false;
+            }
             if (parent != null && !type.IsInterface)
             {
                 if (parent.IsInterface)
@@ -192,6 +202,14 @@ namespace ᅂ
             if (!type.IsAbstract)
             {
                 MethodList abstractMethods = new MethodList();
+                // a parent's abstract accessor (an imported TextWriter's get_Encoding) is met by the class's property, whose accessors are built here, as a call builds them;
+                // a source parent's first, which an override's are checked against
+                List<ClassSymbol> chain = new List<ClassSymbol>();
+                for (ClassSymbol parent = type; parent != null && parent.Session != null; parent = parent.ParentType as ClassSymbol)
+                    chain.Insert(0, parent);
+                foreach (ClassSymbol each in chain)
+                    for (int k = 0; k < each.PropertyCount; k++)
+                        MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, each, null), each, each.GetProperty(k));
                 type.GetAbstractMethods(abstractMethods);
                 for (int i = 0; i < abstractMethods.Count; i++)
                 {
@@ -220,7 +238,9 @@ namespace ᅂ
                     type.GetMethods(TypeFindMethodsMask.All, method.Name, found);
                     bool implemented = false;
                     for (int k = 0; k < found.Count && !implemented; k++)
-                        implemented = !found.GetItem(k).IsAbstract && Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false); // a generic instance's parameters with its arguments
+                        implemented = !found.GetItem(k).IsAbstract && (found.GetItem(k) is MethodDefinition // a source method's generic parameters (Map<T>) by position, as MemberResolver matches it
+                            ? Helpers.ParametersMatch(new CompositeType(project, new TypeReference[] { interfaces[i], type }), (MethodDefinition)found.GetItem(k), method, false, false)
+                            : Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false)); // a generic instance's parameters with its arguments
                     if (implemented)
                         continue;
                     if (type.IsAbstract)
@@ -235,7 +255,7 @@ namespace ᅂ
             return result;
         }
 
-        private static void CollectInterfaces(TypeReference type, List<TypeReference> result)
+        internal static void CollectInterfaces(TypeReference type, List<TypeReference> result)
         {
             TypeReference[] interfaces = type.Interfaces;
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
@@ -286,6 +306,9 @@ namespace ᅂ
                     else if (resolved != null)
                         method.Result.Type = resolved;
                 }
+                // a method without a body (an interface's, an abstract one) has its parameters' defaults evaluated here, as a body's parse does
+                if (type.IsInterface || method.IsAbstract)
+                    MemberBuilder.ResolveAttributeArguments(project, typeScope, type, method);
             }
             for (int i = 0; i < type.FieldCount; i++)
             {

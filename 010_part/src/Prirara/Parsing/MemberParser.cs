@@ -516,6 +516,8 @@ namespace ᅂ
                         method.IsStatic = true;
                         break;
                     case TokenKind.Reintroduce:
+                        method.IsReintroduced = true;
+                        break;
                     case TokenKind.Empty:
                         break;
                     // An iterator's enumerator class, which IteratorRewriter.RewriteIterator builds
@@ -641,7 +643,6 @@ namespace ᅂ
                         property.Attributes = MethodFlags.Override;
                         break;
                     case TokenKind.Abstract:
-                        property.IsAbstract = true;
                         property.Attributes = MethodFlags.Abstract;
                         break;
                     default:

@@ -53,7 +53,8 @@ namespace BranoMex.Prirara.Compiler
     internal static bool ResolveMemberLookup(CompilerProject project, ClassSymbol owner, TypeSymbol context, bool allowStubs, TypeSymbol type, TypeSymbol interfaceType, MethodSymbol interfaceMethod)
     {
       string upperName = interfaceMethod.UpperName;
-      if (type != null && type.Kind == TypeKind.Class) {
+      // An imported class (a parent read from metadata) has no source methods: it is asked as other types are below.
+      if (type != null && type.Kind == TypeKind.Class && !type.IsExternal) {
         var classSymbol = (ClassSymbol)type;
         for (int i = 0; i < classSymbol.Implementations.Count; i++) {
           TypeSymbol implementedType = project.GetMemberOwnerType(interfaceType, interfaceMethod);
@@ -155,6 +156,7 @@ namespace BranoMex.Prirara.Compiler
       MethodDefinition stub = CompilerProject.CreateMethod(owner, interfaceMethod.Name, interfaceMethod.Name, MethodKind2.Implementation, false, MemberVisibility.Public);
       stub.Virtuality = MethodFlags.Virtual;
       stub.IsCompilerGenerated = true;
+      stub.IsReintroduced = true; // beside the target it forwards to: no hiding warning
       // Forwarding to a non-virtual target makes the stub final, so nothing can override it.
       if (!target.IsVirtual) {
         stub.IsFinal = true;
@@ -185,6 +187,7 @@ namespace BranoMex.Prirara.Compiler
       call.Self = new NullExpression();
       call.Arguments.GenericArguments = genericArguments;
       call.ResultType = project.InstantiateType(context, genericArguments, interfaceMethod.Result.Type);
+      stub.Parameters.ResultType = call.ResultType;
       for (int i = 0; i < interfaceMethod.ParameterCount; i++) {
         IParameterSymbol parameter = interfaceMethod.GetParameter(i);
         CompilerProject.AddParameter(stub, parameter.Name, parameter.UpperName, project.InstantiateType(context, genericArguments, parameter.Type), parameter.Modifier);
@@ -227,8 +230,11 @@ namespace BranoMex.Prirara.Compiler
         methods.Clear();
       }
 
-      for (int i = 0; i < type.InterfaceCount; i++) {
-        CheckAbstractMemberImplementation(project, type, type.GetInterface(i), methods);
+      // The interfaces' own ancestors (IB = interface(IA)) are implemented by the class too, each checked once.
+      List<TypeSymbol> faces = new List<TypeSymbol>();
+      TypeValidator.CollectInterfaces(type, faces);
+      for (int i = 0; i < faces.Count; i++) {
+        CheckAbstractMemberImplementation(project, type, faces[i], methods);
       }
 
       if (type.NestedTypes != null) {
@@ -309,9 +315,6 @@ namespace BranoMex.Prirara.Compiler
       // Clears the list so the caller can reuse it for the next interface. The method always
       // reports true; failures are signalled through HasFatalError.
       methods.Clear();
-      // The interface's own ancestors (IB = interface(IA)) are implemented by the class too.
-      for (int i = 0; interfaceType.Interfaces != null && i < interfaceType.Interfaces.Length; i++)
-        CheckAbstractMemberImplementation(project, type, interfaceType.Interfaces[i], methods);
       return true;
     }
 
