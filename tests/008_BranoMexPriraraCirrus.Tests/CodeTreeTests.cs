@@ -127,6 +127,9 @@ namespace BranoMex.Prirara.Cirrus.Tests
                 "new BranoMex.Prirara.Cirrus.Statements.ForStatement('j', nil, 1, 10, nil, " +
                 "new BranoMex.Prirara.Cirrus.Statements.BreakStatement(), false, true)",
                 loop.ToValue(new ParamValue(0), Fakes.Services()).ToString());
+            // So do an exit and a raise without a value (a bare exit; the raise; of a handler) their missing value.
+            Assert.IsType<NilValue>(((NewValue)new ExitStatement().ToValue(new ParamValue(0), Fakes.Services())).Parameters[0]);
+            Assert.IsType<NilValue>(((NewValue)new RaiseStatement().ToValue(new ParamValue(0), Fakes.Services())).Parameters[0]);
 
             // Overflow checking set on a case reaches its items and its else branch.
             var otherwise = new BreakStatement();

@@ -33,7 +33,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new Values.NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExitStatement"), p_ExitValue);
+			return new Values.NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.ExitStatement"), p_ExitValue == null ? new Values.NilValue() : p_ExitValue);
 		}
 
 		/// <summary>

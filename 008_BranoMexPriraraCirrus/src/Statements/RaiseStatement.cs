@@ -34,7 +34,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		public override Values.Value ToValue(Values.Value aServicesParameter, IServices aServices)
 		{
-			return new Values.NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.RaiseStatement"), p_RaiseValue);
+			return new Values.NewValue((IType)aServices.GetType("BranoMex.Prirara.Cirrus.Statements.RaiseStatement"), p_RaiseValue == null ? new Values.NilValue() : p_RaiseValue);
 		}
 
 		/// <summary>
