@@ -72,6 +72,13 @@ public class AspectBindingTests
         CodeModel.ConstantInitializer value = Assert.IsType<CodeModel.ConstantInitializer>(exit.Value);
         Assert.Equal(5, value.Value.AsInt32);
         Assert.Same(int32, value.Value.DeclaredType);
+
+        // An on clause's variable (ExceptLocalValue) is found from its handler's body: on E: Exception do raise E.
+        ExceptStatementItem handler = new ExceptStatementItem(null, null, "E", host.GetType(box, count, "System.Exception"));
+        handler.Body = new RaiseStatement(new ExceptLocalValue(handler));
+        target.ReplaceMethodBody(new TryStatement(new ExitStatement(new DataValue(integer, 5)), null, new ExceptStatement(handler)));
+        global::ExceptItem on = Assert.IsType<PairNode>(count.Body).Symbol[0];
+        Assert.Same(on.ExceptionVariable, Assert.IsType<ExprNodeD>(on.Code).Exception);
     }
 
     // What AutoInjectIntoTargetAttribute asks of a compiled method: its body as a StatementDelegate

@@ -1760,6 +1760,7 @@ namespace AspectBinding
                 for (int i = 0; i < statement.Except.Count; i++)
                 {
                     global::ExceptItem exceptItem = tryItem.Symbol.Add();
+                    exceptItem.Data = statement.Except[i];
                     ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
                     if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
