@@ -43,6 +43,12 @@ public class AspectBindingTests
         Assert.Equal("TResult", host.ResolveTypeName(box, map, "!!1").Name, ignoreCase: true);
         Assert.Equal("Box", host.ResolveTypeName(box, map, "Box").Name, ignoreCase: true);
         Assert.Throws<System.IndexOutOfRangeException>(() => host.ResolveTypeName(box, map, "!3"));
+
+        // An imported type's property is found through its accessors, with its owner and type.
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        BranoMex.Prirara.Cirrus.IProperty length = Assert.Single(host.GetType(box, map, "System.String").GetProperties("Length"));
+        Assert.Equal("System.String", length.Owner.Fullname);
+        Assert.Equal("System.Int32", length.Type.Fullname);
     }
 
     // begin exit 5 end (5 typed by the type the aspect asked for) given for a function returning

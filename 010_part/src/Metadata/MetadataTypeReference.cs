@@ -225,7 +225,7 @@ namespace Metadata
         private readonly MethodSymbol getter, setter;
 
         public MetadataProperty(string name, MethodSymbol getter, MethodSymbol setter)
-            : base(null)
+            : base((getter ?? setter).DeclaringType as ClassSymbol)
         {
             Name = name;
             this.getter = getter;
@@ -260,7 +260,7 @@ namespace Metadata
         private readonly TypeReference ownerType;
 
         public MetadataEvent(ᅂ.AssemblyImporter importer, Cecil.EventDefinition definition, TypeReference ownerType, MethodSymbol add, MethodSymbol remove, MethodSymbol raise)
-            : base(null)
+            : base(ownerType as ClassSymbol)
         {
             this.importer = importer;
             this.definition = definition;

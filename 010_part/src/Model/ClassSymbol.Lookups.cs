@@ -362,14 +362,26 @@ namespace ڄ
         public override IProperty GetPropertyForMethod(MethodSymbol method)
         {
             MethodDefinition definition = method as MethodDefinition;
-            return definition == null ? null : definition.OwnerMember as IProperty;
+            return definition != null ? definition.OwnerMember as IProperty : AccessorOwner(method) as IProperty;
         }
 
         /// <summary>The event a method found by GetEventProcs is an accessor of; null for a plain method.</summary>
         public override IEvent GetEventForMethod(MethodSymbol method)
         {
             MethodDefinition definition = method as MethodDefinition;
-            return definition == null ? null : definition.OwnerMember as IEvent;
+            return definition != null ? definition.OwnerMember as IEvent : AccessorOwner(method) as IEvent;
+        }
+
+        // An imported accessor is a plain MethodSymbol, without OwnerMember: the property or event of its declaring type that holds it.
+        private static MemberDefinition AccessorOwner(MethodSymbol method)
+        {
+            ClassSymbol owner = method == null ? null : method.DeclaringType as ClassSymbol;
+            if (owner != null)
+                foreach (MemberDefinition member in owner.DeclaredMembers)
+                    if (member is IProperty ? ((IProperty)member).ReadMethod == method || ((IProperty)member).ImplementedAccessor == method
+                        : member is IEvent && (((IEvent)member).AddMethod == method || ((IEvent)member).SetMethod == method || ((IEvent)member).GetMethod == method))
+                        return member;
+            return null;
         }
 
         // A property's read accessor is its ReadMethod and its write accessor the ImplementedAccessor
