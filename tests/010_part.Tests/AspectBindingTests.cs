@@ -139,6 +139,9 @@ public class AspectBindingTests
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
             "    [aspect: Said('x')] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // An operator the interface pass adds (AddOperator, named op_Addition) is the class's + operator.
+        Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Added]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program + new Program);\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -197,6 +200,15 @@ namespace AspectTests
         {
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
+
+    public sealed class AddedAttribute : System.Attribute, ITypeInterfaceDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type)
+        {
+            IType integer = (IType)services.GetType("System.Int32");
+            type.AddOperator(BinaryOperator.Add, integer, type, type).ReplaceMethodBody(new ExitStatement(new DataValue(integer, 7)));
         }
     }
 
