@@ -139,6 +139,9 @@ public class AspectBindingTests
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
             "    [aspect: Said('x')] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // A call's argument is resolved before the call is bound: Write(iif(2 > 1, 'yes', 'no')) takes Write(String).
+        Assert.Equal("yes", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Chosen] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
         // An operator the interface pass adds (AddOperator, named op_Addition) is the class's + operator.
         Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Added]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program + new Program);\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
@@ -200,6 +203,16 @@ namespace AspectTests
         {
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
+
+    public sealed class ChosenAttribute : System.Attribute, IMethodImplementationDecorator
+    {
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            IType integer = (IType)services.GetType("System.Int32");
+            method.ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write",
+                new IIfValue(new BinaryValue(new DataValue(integer, 2), new DataValue(integer, 1), BinaryOperator.Greater), new DataValue("yes"), new DataValue("no")))));
         }
     }
 

@@ -1392,6 +1392,8 @@ namespace AspectBinding
                         // A parameter that builds to null is passed as a nil literal, so the
                         // argument count stays aligned with the method's parameters.
                         if (param == null) param = new ڄ.LiteralNode();
+                        if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref param))
+                            return null;
                         procResult.Parameters.Add(param, null, ڄ.ParameterMode.Positional);
                     }
                     // When the method is already fixed, the argument count must match exactly. No
