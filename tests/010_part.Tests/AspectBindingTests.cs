@@ -43,6 +43,12 @@ public class AspectBindingTests
         Assert.Equal("TResult", host.ResolveTypeName(box, map, "!!1").Name, ignoreCase: true);
         Assert.Equal("Box", host.ResolveTypeName(box, map, "Box").Name, ignoreCase: true);
         Assert.Throws<System.IndexOutOfRangeException>(() => host.ResolveTypeName(box, map, "!3"));
+
+        // An imported type's property is found through its accessors, with its owner and type.
+        project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
+        BranoMex.Prirara.Cirrus.IProperty length = Assert.Single(host.GetType(box, map, "System.String").GetProperties("Length"));
+        Assert.Equal("System.String", length.Owner.Fullname);
+        Assert.Equal("System.Int32", length.Type.Fullname);
     }
 
     // begin exit 5 end (5 typed by the type the aspect asked for) given for a function returning
@@ -72,6 +78,13 @@ public class AspectBindingTests
         CodeModel.ConstantInitializer value = Assert.IsType<CodeModel.ConstantInitializer>(exit.Value);
         Assert.Equal(5, value.Value.AsInt32);
         Assert.Same(int32, value.Value.DeclaredType);
+
+        // An on clause's variable (ExceptLocalValue) is found from its handler's body: on E: Exception do raise E.
+        ExceptStatementItem handler = new ExceptStatementItem(null, null, "E", host.GetType(box, count, "System.Exception"));
+        handler.Body = new RaiseStatement(new ExceptLocalValue(handler));
+        target.ReplaceMethodBody(new TryStatement(new ExitStatement(new DataValue(integer, 5)), null, new ExceptStatement(handler)));
+        global::ExceptItem on = Assert.IsType<PairNode>(count.Body).Symbol[0];
+        Assert.Same(on.ExceptionVariable, Assert.IsType<ExprNodeD>(on.Code).Exception);
     }
 
     // What AutoInjectIntoTargetAttribute asks of a compiled method: its body as a StatementDelegate
@@ -126,6 +139,12 @@ public class AspectBindingTests
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
             "    [aspect: Said('x')] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // A call's argument is resolved before the call is bound: Write(iif(2 > 1, 'yes', 'no')) takes Write(String).
+        Assert.Equal("yes", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Chosen] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // An operator the interface pass adds (AddOperator, named op_Addition) is the class's + operator.
+        Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Added]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program + new Program);\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -184,6 +203,25 @@ namespace AspectTests
         {
             ((IMethodDefinition)type.GetMethods("Greet")[0]).ReplaceMethodBody(new BeginStatement(new StandaloneStatement(
                 new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("applied")))));
+        }
+    }
+
+    public sealed class ChosenAttribute : System.Attribute, IMethodImplementationDecorator
+    {
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            IType integer = (IType)services.GetType("System.Int32");
+            method.ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write",
+                new IIfValue(new BinaryValue(new DataValue(integer, 2), new DataValue(integer, 1), BinaryOperator.Greater), new DataValue("yes"), new DataValue("no")))));
+        }
+    }
+
+    public sealed class AddedAttribute : System.Attribute, ITypeInterfaceDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type)
+        {
+            IType integer = (IType)services.GetType("System.Int32");
+            type.AddOperator(BinaryOperator.Add, integer, type, type).ReplaceMethodBody(new ExitStatement(new DataValue(integer, 7)));
         }
     }
 
