@@ -93,6 +93,13 @@ namespace Eco.Tests
             space.Persistence.DiscardChanges(new[] { ann });
             Assert.Equal("Anna", ann.Name);
             Assert.False(space.DirtyList.HasDirtyObjects());
+            // A deleted new object is not dirty; an undone delete puts it back in the extent.
+            Person cid = new Person(space);
+            space.Undo.StartUndoBlock("cid");
+            cid.AsIObject().Delete();
+            Assert.False(space.DirtyList.HasDirtyObjects());
+            space.Undo.UndoBlock("cid");
+            Assert.Contains(cid, space.Extents.AllInstances<Person>());
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());

@@ -357,15 +357,14 @@ namespace Eco.Framework.Impl {
     }
 
     /// <summary>
-    /// Notifies the owner only when the state really changes, and the object is deleted or not
-    /// Current.
+    /// Notifies the owner only when the state really changes and the object is not Invalid.
     /// </summary>
     public void SetExistenceState(object[] objectContents, CacheLocator locator, ExistenceState value) {
       if (value == GetExistenceState(objectContents))
         return;
 
       InternalSetExistenceState(objectContents, value);
-      if (value == ExistenceState.Deleted || GetPersistenceState(objectContents) != PersistenceState.Current)
+      if (GetPersistenceState(objectContents) != PersistenceState.Invalid)
         Owner.OnExistenceChanged(locator);
     }
 

@@ -552,9 +552,9 @@ namespace Eco.Framework.Impl.Frontside
     {
       ICache cache = FrontsidePolicy.Cache;
 
-      // A deleted object that is saved and unchanged becomes modified, so its deletion is saved;
-      // a modified one stays modified. Only an object that is not persistent at all (Transient)
-      // is destroyed in the cache at once.
+      // A deleted object that is saved (Current) becomes Modified, so its deletion is saved; a new
+      // one (Modified, never saved) becomes Current. It and an object that is not persistent at
+      // all (Transient) are destroyed in the cache at once.
       cache.SetExistenceState(this, ExistenceState.Deleted);
       switch (cache.GetPersistenceState(this))
       {
@@ -566,6 +566,7 @@ namespace Eco.Framework.Impl.Frontside
           break;
 
         case PersistenceState.Modified:
+          cache.SetPersistenceState(this, PersistenceState.Current);
           break;
       }
 
