@@ -58,6 +58,8 @@ namespace Eco.Tests
             porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
             porto.Depots.Add(new Depot(stock) { Name = "Attic" });
             stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            // A member the database assigns to a new object is read from it after the save.
+            Assert.True(stock.GetEcoService<IStateService>().IsInvalid(porto.AsIObject().Properties["Number"]));
             StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
             Warehouse portoAgain = stockAgain.Extents.AllInstances<Warehouse>().Single();
             Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
@@ -306,6 +308,14 @@ namespace Eco.Tests
             public IEcoList<Depot> Depots
             {
                 get { return (IEcoList<Depot>)eco_Content.get_MemberByIndex(2); }
+            }
+
+            /// <summary>A number the database assigns.</summary>
+            [UmlElement(Index = 3)]
+            [UmlTaggedValue("Eco.SaveAction", "DbAssign")]
+            public int Number
+            {
+                get { return (int)eco_Content.get_MemberByIndex(3); }
             }
         }
 

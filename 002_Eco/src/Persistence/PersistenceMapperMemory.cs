@@ -118,9 +118,6 @@ namespace Eco.Persistence
                 return new OkResult();
             foreach (ObjectContents expected in precondition.Datablock)
             {
-                // An object not saved yet (its id is not storable) has nothing stored to compare.
-                if (!expected.ObjectId.IsStorable)
-                    continue;
                 ObjectContents stored = Stored(expected.ObjectId);
                 bool stale = stored == null || (expected.Timestamp != -1 && expected.Timestamp != stored.Timestamp);
                 IStructuralFeatureCollection features = m_TypeSystem.AllClasses[expected.ObjectId.ClassId].AllStructuralFeatures;

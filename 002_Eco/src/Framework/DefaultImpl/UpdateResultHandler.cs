@@ -133,9 +133,9 @@ namespace Eco.Framework.DefaultImpl
         // update
         if (Cache.GetPersistenceState(locator) == PersistenceState.Modified)
         {
-          // NotLoaded on a dirty object marks it as newly created, which EndUpdateMembers needs
-          // for runtime-only members.
-          isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.NotCreated;
+          // Existing (not Deleted) on a dirty object marks it as newly created, which
+          // EndUpdateMembers needs for runtime-only members.
+          isNew = Cache.GetExistenceState(locator) == Eco.Cache.ExistenceState.Existing;
           Cache.SetPersistenceState(locator, PersistenceState.Current);
         }
 

@@ -336,13 +336,13 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 		}
 
 		/// <summary>
-		/// An object counts as new if it is changed but does not exist yet in storage, or if its
-		/// persistence state is Deleted; either way there is no database value to check.
+		/// An object counts as new if it is changed (Modified) and Existing, so not stored yet, or if
+		/// its persistence state is Transient; either way there is no database value to check.
 		/// </summary>
 		private bool IsNewObject(Locator Loc) {
 			bool result;
 			if (Cache.GetPersistenceState(Loc) == PersistenceState.Modified) {
-				result = Cache.GetExistenceState(Loc) == ExistenceState.NotCreated;
+				result = Cache.GetExistenceState(Loc) == ExistenceState.Existing;
 			}
 			else
 			result = (Cache.GetPersistenceState(Loc) == PersistenceState.Transient);
