@@ -58,6 +58,8 @@ namespace Eco.Tests
             porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
             porto.Depots.Add(new Depot(stock) { Name = "Attic" });
             stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            // A member the database assigns to a new object is read from it after the save.
+            Assert.True(stock.GetEcoService<IStateService>().IsInvalid(porto.AsIObject().Properties["Number"]));
             StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
             Warehouse portoAgain = stockAgain.Extents.AllInstances<Warehouse>().Single();
             Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
@@ -93,6 +95,13 @@ namespace Eco.Tests
             space.Persistence.DiscardChanges(new[] { ann });
             Assert.Equal("Anna", ann.Name);
             Assert.False(space.DirtyList.HasDirtyObjects());
+            // A deleted new object is not dirty; an undone delete puts it back in the extent.
+            Person cid = new Person(space);
+            space.Undo.StartUndoBlock("cid");
+            cid.AsIObject().Delete();
+            Assert.False(space.DirtyList.HasDirtyObjects());
+            space.Undo.UndoBlock("cid");
+            Assert.Contains(cid, space.Extents.AllInstances<Person>());
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());
@@ -299,6 +308,14 @@ namespace Eco.Tests
             public IEcoList<Depot> Depots
             {
                 get { return (IEcoList<Depot>)eco_Content.get_MemberByIndex(2); }
+            }
+
+            /// <summary>A number the database assigns.</summary>
+            [UmlElement(Index = 3)]
+            [UmlTaggedValue("Eco.SaveAction", "DbAssign")]
+            public int Number
+            {
+                get { return (int)eco_Content.get_MemberByIndex(3); }
             }
         }
 
