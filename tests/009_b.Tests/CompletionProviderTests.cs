@@ -268,7 +268,8 @@ namespace Tests009
     [Theory]
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
-    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
+    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
+    // a for-each loop's variable (its declared type).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -284,6 +285,7 @@ namespace Tests009
     [InlineData("System.String.", "Format")]
     [InlineData("System.DayOfWeek.Monday.", "CompareTo")]
     [InlineData("System.Collections.", "Generic")]
+    [InlineData("for each s: String in fItems do s.", "Substring")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

@@ -63,6 +63,16 @@ namespace a
                         return result;
                     }
 
+                    // A loop's or an exception handler's variable.
+                    var variable = context.Locals[i] as TypeReferenceSymbol;
+                    if (variable != null && ڄ.Helpers.ToUpperFast(variable.ShortName) == identifierKey)
+                    {
+                        if (variable.ResolvedType == null) result = new ErrorValue(Resources.VariableHasNoType(variable.RawName));
+                        else result = new TypedValue(variable.ResolvedType);
+                        node = node.NextSibling(true);
+                        return result;
+                    }
+
                     var member = context.Locals[i] as Member;
                     if (member != null && member.UpperName == identifierKey)
                     {
