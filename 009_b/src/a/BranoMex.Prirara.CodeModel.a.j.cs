@@ -221,7 +221,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("ord", Resources.AnyTypeName, Resources.OrdHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FByteTypeDef);
+				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -247,7 +247,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("assigned", "Boolean", Resources.AssignedHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FTypeTypeDef);
+				result = new TypedValue(base.FBooleanTypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -258,7 +258,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("futureAssigned", "Boolean", Resources.FutureAssignedHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FTypeTypeDef);
+				result = new TypedValue(base.FBooleanTypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -269,7 +269,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("length", "Integer", Resources.LengthHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FByteTypeDef);
+				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -280,7 +280,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("low", "Integer", Resources.LowHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FByteTypeDef);
+				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -291,7 +291,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("high", "Integer", Resources.HighHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FByteTypeDef);
+				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}
@@ -302,7 +302,7 @@ namespace a {
 					context.Signatures.Add(new b.MethodSignature("sizeOf", "Integer", Resources.SizeOfHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
-				result = new TypedValue(base.FByteTypeDef);
+				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
 				return ڄ.LookupOutcome.Found;
 			}

@@ -143,7 +143,7 @@ namespace a
 									{
 										// With two loop variables, the second is typed as Int32
 										// whenever no type is declared.
-										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = FByteTypeDef });
+										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = FInt32TypeDef });
 										else
 										{
 											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Collection, null);
@@ -157,7 +157,7 @@ namespace a
 												if (elementType is GenericInstance) elementType = (elementType as GenericInstance).TypeArguments[0];
 												else elementType = null;
 											}
-											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? FSingleTypeDef });
+											context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = elementType ?? FObjectTypeDef });
 										}
 									}
 									else context.Items.Add(new TypeReferenceSymbol(this, context, variable));

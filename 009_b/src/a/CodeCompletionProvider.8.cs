@@ -183,7 +183,7 @@ namespace a
                         {
                             resultType = rightType;
                         }
-                        else if ((leftType == this.FTypeTypeDef) && (rightType == this.FTypeTypeDef))
+                        else if ((leftType == this.FBooleanTypeDef) && (rightType == this.FBooleanTypeDef))
                         {
                             resultType = leftType;
                         }
@@ -199,25 +199,25 @@ namespace a
                             // signed, or when their size classes differ.
                             if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode)))
                             {
-                                resultType = this.FTypeTypeDef;
+                                resultType = this.FBooleanTypeDef;
                             }
                         }
                         else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            resultType = this.FTypeTypeDef;
+                            resultType = this.FBooleanTypeDef;
                         }
                         else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
                             if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
                             {
-                                resultType = this.FTypeTypeDef;
+                                resultType = this.FBooleanTypeDef;
                             }
                         }
                         else if ((leftType.TypeCode == 13) || (leftType.TypeCode == 2))
                         {
                             if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
-                                resultType = this.FTypeTypeDef;
+                                resultType = this.FBooleanTypeDef;
                             }
                         }
                         break;
@@ -229,13 +229,13 @@ namespace a
                         // is -1.
                         if ((base.IsCompatibleWith(rightType, leftType) || base.IsCompatibleWith(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
-                            resultType = this.FTypeTypeDef;
+                            resultType = this.FBooleanTypeDef;
                         }
                         break;
 
                     case b.BinaryOperator.Is:
                     case b.BinaryOperator.IsNot:
-                        return new TypedValue(this.FTypeTypeDef);
+                        return new TypedValue(this.FBooleanTypeDef);
 
                     case b.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
@@ -252,7 +252,7 @@ namespace a
                         return new TypedValue(rightType);
 
                     case b.BinaryOperator.In:
-                        return new TypedValue(this.FTypeTypeDef);
+                        return new TypedValue(this.FBooleanTypeDef);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.

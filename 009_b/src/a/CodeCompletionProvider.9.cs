@@ -105,7 +105,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         returnType = InstantiateGenerics(delegateType, ((IMethod)invoke).ReturnParameter.Type);
         // A nullable Boolean body is accepted where the delegate returns Boolean. Every other pair
         // goes through the normal assignability test.
-        if (bodyType != null && bodyType.IsNullable && bodyType.GetGenInstParam(0) == FTypeTypeDef && returnType == FTypeTypeDef) result = true; else result = IsAssignable(returnType, bodyType, typeArguments);
+        if (bodyType != null && bodyType.IsNullable && bodyType.GetGenInstParam(0) == FBooleanTypeDef && returnType == FBooleanTypeDef) result = true; else result = IsAssignable(returnType, bodyType, typeArguments);
         SetScope(context, lambda.Body, false);
         if (locals != null)
         {
