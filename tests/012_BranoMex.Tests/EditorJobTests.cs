@@ -106,6 +106,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("after \"fTotal.\": no list shown", host.Output.ToString());
             Assert.Contains("after \"Add(\": no tip shown", host.Output.ToString());
             Assert.Contains(editor.Buffer.Lines, l => l.Trim() == "fTotal := fTotal +");
+
+            // A space typed after "new" asks for the list (HandleSpaceKey): the line up to the caret ends with that space.
+            Assert.True(new CompletionSet(null).EndsWithKeyword("    x := new ", "new"));
         }
 
         /// <summary>A split window's second view gets the language's filter (OnNewView): Return there indents as in the first.</summary>

@@ -327,7 +327,7 @@ namespace App.Interop
         /// </summary>
         public bool EndsWithKeyword(string lineFull, string word)
         {
-            return Regex.IsMatch(lineFull, String.Format(".*[\\s\\W]{0}s*$", word), RegexOptions.IgnoreCase);
+            return Regex.IsMatch(lineFull, String.Format(".*[\\s\\W]{0}\\s*$", word), RegexOptions.IgnoreCase);
         }
 
         public void OnWebsiteTick(object sender, EventArgs e)
