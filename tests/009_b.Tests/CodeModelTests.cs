@@ -65,6 +65,12 @@ namespace CodeModel.Tests
       document.Text = "// Demo unit\n\n" + Source;
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
+
+      // A field declaration of two names ("fCount, fSize: Integer;"): each name is a member, the comma none.
+      document.Text = Source.Replace("fCount: Integer;", "fCount, fSize: Integer;");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "fSize", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

@@ -111,7 +111,7 @@ namespace a {
 
     public string RawName {
       get {
-        return this.node[this.nameIndex].GetString(false);
+        return this.node.GetName(this.nameIndex).GetString(false);
       }
     }
 

@@ -79,8 +79,8 @@ namespace b
     }
 
     /// <summary>
-    /// One field declaration of a class, "a, b: T;": its names are its first children (NameCount
-    /// of them), its type the FieldType.
+    /// One field declaration of a class, "a, b: T;": its names are its first name children (NameCount
+    /// of them, with the commas between them), its type the FieldType.
     /// </summary>
     public sealed class VariableField : FieldNode
     {
@@ -142,7 +142,7 @@ namespace b
             {
                 if (i > 0)
                     names.Append(", ");
-                names.Append(this[i].GetString(false));
+                names.Append(GetName(i).GetString(false));
             }
             return names.ToString();
         }

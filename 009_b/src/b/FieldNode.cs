@@ -53,13 +53,16 @@ namespace b
             get { return TypeNode; }
         }
 
-        /// <summary>How many names the declaration has; they are its first children.</summary>
+        /// <summary>How many names the declaration has; they are its first name children (a comma between two is a child too).</summary>
         public int NameCount { get; protected set; }
 
-        /// <summary>The name at the given place among the first NameCount children.</summary>
+        /// <summary>The name at the given place among the NameCount name children.</summary>
         public QualifiedName GetName(int index)
         {
-            return this[index] as QualifiedName;
+            foreach (SyntaxNode child in Children)
+                if (child is QualifiedName && index-- == 0)
+                    return (QualifiedName)child;
+            return null;
         }
 
         /// <summary>
