@@ -71,6 +71,13 @@ namespace CodeModel.Tests
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal(new[] { "fCount", "fSize", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+
+      // An event of the class: a member, its type after the colon read as the event's (no field of that name).
+      document.Text = Source.Replace("    method Bar", "    event Changed: EventHandler;\n    method Bar");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

@@ -661,7 +661,7 @@ namespace b
 			}
 			if (Context.CurrentTokenKind() == TokenKind.Identifier)
 			{
-				DataType = new Identifier(Context);
+				DataType = new IReturnReference(Context);
 				AddAndAdvance(DataType);
 			}
 			else
