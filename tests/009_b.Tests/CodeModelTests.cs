@@ -78,6 +78,12 @@ namespace CodeModel.Tests
       Assert.Empty(document.Unit.Messages);
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+
+      // A type alias before the class (Total = Integer;): no error, and the class is still found.
+      document.Text = Source.Replace("type\n", "type\n  Total = Integer;\n");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

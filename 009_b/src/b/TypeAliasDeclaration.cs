@@ -1,11 +1,11 @@
 namespace b {
 
   /// <summary>
-  /// Parses "Name = Identifier;" as a type alias; a missing semicolon is reported but the alias is
-  /// still kept.
+  /// Parses "Name = Type;" as a type alias (the type a type reference); a missing semicolon is
+  /// reported but the alias is still kept.
   /// </summary>
   public sealed class TypeAliasDeclaration : NamedSymbol {
-    private Identifier expression;
+    private IReturnReference expression;
 
     public TypeAliasDeclaration(TokenList scanner, QualifiedName name, SyntaxNode assignment, ModifierNode modifiers) {
       this.Initialize(scanner, false);
@@ -26,7 +26,7 @@ namespace b {
     }
 
     protected override void DoParse() {
-      this.expression = new Identifier(this.Scanner);
+      this.expression = new IReturnReference(this.Scanner);
       this.AddChild(this.expression);
       if (this.Scanner.PeekKind() == Tokens.TokenKind.Semicolon) {
         this.Consume(new SemicolonNode(this.Scanner, this.Scanner.CurrentToken));
@@ -37,7 +37,7 @@ namespace b {
       return;
     }
 
-    public Identifier Expression {
+    public IReturnReference Expression {
       get {
         return this.expression;
       }
