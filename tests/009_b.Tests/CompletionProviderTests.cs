@@ -254,7 +254,7 @@ namespace Tests009
       "    Radius: Integer;\n" +
       "    method Area: Double; override;\n" +
       "  end;\n" +
-      "  Genre = enum (Novel, Poem);\n" +
+      "  Genre = enum (Novel, Poem); IShape = public interface method Size: Integer; end;\n" +
       "\n" +
       "implementation\n" +
       "\n" +
@@ -269,7 +269,7 @@ namespace Tests009
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
-    // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean).
+    // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -287,6 +287,7 @@ namespace Tests009
     [InlineData("System.Collections.", "Generic")]
     [InlineData("for each s: String in fItems do s.", "Substring")]
     [InlineData("assigned(fName).", "CompareTo")]
+    [InlineData("var s: IShape; s.", "Size")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

@@ -236,8 +236,9 @@ namespace b
         protected override void DoParse()
         {
             SyntaxNode prefix = null;
-            // The visibility section the members are in (none before the first section keyword).
-            ScopeKind section = ScopeKind.Value0;
+            // The visibility section the members are in (none before the first section keyword;
+            // an interface's members, which have no sections, are public).
+            ScopeKind section = isInterface ? ScopeKind.Public : ScopeKind.Value0;
             while (!Reader.AtEnd)
             {
                 TokenList tokens = TakeCommentTokens();
