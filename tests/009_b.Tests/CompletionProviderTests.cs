@@ -247,7 +247,7 @@ namespace Tests009
       "    fItems: array of String;\n" +
       "    property Name: String read fName;\n" +
       "    method Area: Double; virtual;\n" +
-      "    method Get(i: Integer): String;\n" +
+      "    method Get(i: Integer): String; class property Main: Shape read fMain;\n" +
       "  end;\n" +
       "  Circle = public class(Shape)\n" +
       "  public\n" +
@@ -269,7 +269,8 @@ namespace Tests009
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
-    // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public).
+    // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public);
+    // a class's name (its class property).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -288,6 +289,7 @@ namespace Tests009
     [InlineData("for each s: String in fItems do s.", "Substring")]
     [InlineData("assigned(fName).", "CompareTo")]
     [InlineData("var s: IShape; s.", "Size")]
+    [InlineData("Shape.", "Main")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

@@ -288,7 +288,7 @@ namespace a
         IPropertyElement property = member as IPropertyElement;
         if (property != null)
         {
-          entries.Add(new MemberEntry(property.Name, MemberTypes.Property, property.Accessibility, false, property));
+          entries.Add(new MemberEntry(property.Name, MemberTypes.Property, property.Accessibility, property.IsStatic, property));
           continue;
         }
         EventSymbol evt = member as EventSymbol;
