@@ -151,6 +151,12 @@ namespace Tests009
         var lHints = lProvider.GetParameterHints(lDocument, new SourcePosition(16, 6));
         Assert.Equal(1, lHints.Count);
       });
+      // A call that is the value of a local whose type it gives ("var n := fTitle.Substring("): each overload once.
+      lProvider.RebuildAssemblies();
+      WithDocument(lProvider, BookSource.Replace("%s", "var n := fTitle.Substring("), lDocument =>
+      {
+        Assert.Equal(2, lProvider.GetParameterHints(lDocument, new SourcePosition(19, 28)).Count);
+      });
     }
 
     [Fact]

@@ -332,6 +332,9 @@ namespace a
 						}
 					}
 				}
+				// The locals resolved above may have collected this call's hints already (a var,
+				// for or with statement's value holding the call): they are collected once, here.
+				context.ParameterHints = new b.CustomAttributeCollection();
 				// callLink is filled by FindCallLink and assumed non-null here.
 				ResolveExpressionType(context, callLink.Node as b.ParseNode);
 				result = context.ParameterHints;
