@@ -59,6 +59,13 @@ namespace CodeModel.Tests
       document.UpdateDropdowns(new b.SourcePosition(12, 4));
       Assert.Equal(0, document.TypeIndex);
       Assert.Equal(1, document.MemberIndex);
+
+      // The same type as a record: the caret in its method's body selects the method too.
+      document.Text = document.Text.Replace("public class", "public record");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      document.CreateDropdownData();
+      document.UpdateDropdowns(new b.SourcePosition(12, 4));
+      Assert.Equal(1, document.MemberIndex);
     }
   }
 }

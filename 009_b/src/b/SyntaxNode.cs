@@ -1416,7 +1416,8 @@ namespace b
             return null;
         }
         /// <summary>
-        /// Returns the nearest enclosing Value112 or TypeDeclaration ancestor. Otherwise it takes
+        /// Returns the nearest enclosing class, record or interface declaration (Value112, Value144,
+        /// Value166) or TypeDeclaration ancestor. Otherwise it takes
         /// the name of the outermost method and looks it up in the root. For example, "foo.create"
         /// is looked up as "foo", because 7 characters are cut (9 for ".finalize").
         /// </summary>
@@ -1424,7 +1425,7 @@ namespace b
         {
             SyntaxNode node;
             string name = "";
-            node = FindFirstNodeOfType(new MessageCode[] { MessageCode.Value112, MessageCode.TypeDeclaration });
+            node = FindFirstNodeOfType(new MessageCode[] { MessageCode.Value112, MessageCode.Value144, MessageCode.Value166, MessageCode.TypeDeclaration });
             if (node != null)
                 return (NamedSymbol)node;
             MethodDeclaration method = GetOutermostMethod();
