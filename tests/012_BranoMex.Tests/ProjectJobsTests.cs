@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using VsHost;
 using Xunit;
 
@@ -74,6 +75,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			Assert.Contains("TLine nested in TOrder = public class", printed);
 			// AddClass gives the caller the new class's element, found in the parse of the edited text.
 			Assert.Contains("added class TLine nested in TOrder (Shop.TLine);", printed);
+
+			// A method's parameter element is named as declared (Add(amount: Integer)).
+			project.Run(session =>
+			{
+				string file = session.Editors[0].Buffer.FileName;
+				HostLanguageProject languageProject = LanguageJobs.ProjectOf(session);
+				EnvDTE.FileCodeModel model = languageProject.Files[file].GetFileCodeModel(languageProject.Automation.Items.Items.First(i => i.Path == file).Proxy);
+				EnvDTE.CodeClass order = ((EnvDTE.CodeNamespace)model.CodeElements.Item(1)).Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeClass>().First(c => c.Name == "TOrder");
+				EnvDTE.CodeFunction add = order.Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeFunction>().First(f => f.Name == "Add");
+				Assert.Equal("amount", add.Parameters.Cast<EnvDTE.CodeElement>().Single().Name);
+			});
 		}
 
 		[Fact]

@@ -65,6 +65,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		}
 
 		public ParameterElement(ProjectNode aProject, object parent, Parameter parameter) : base(aProject, parent) { this.parameter = parameter; }
+		protected override string GetName() { return parameter.Name; }
 
 		public DTE.CodeAttribute AddAttribute(string Name, string Value, object Position) { external("ParameterElement.AddAttribute"); return null; }
 		/// <summary>
