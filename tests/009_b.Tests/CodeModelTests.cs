@@ -65,6 +65,25 @@ namespace CodeModel.Tests
       document.Text = "// Demo unit\n\n" + Source;
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
+
+      // A field declaration of two names ("fCount, fSize: Integer;"): each name is a member, the comma none.
+      document.Text = Source.Replace("fCount: Integer;", "fCount, fSize: Integer;");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "fSize", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+
+      // An event of the class: a member, its type after the colon read as the event's (no field of that name).
+      document.Text = Source.Replace("    method Bar", "    event Changed: EventHandler;\n    method Bar");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+
+      // A type alias before the class (Total = Integer;): no error, and the class is still found.
+      document.Text = Source.Replace("type\n", "type\n  Total = Integer;\n");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

@@ -151,6 +151,12 @@ namespace Tests009
         var lHints = lProvider.GetParameterHints(lDocument, new SourcePosition(16, 6));
         Assert.Equal(1, lHints.Count);
       });
+      // A call that is the value of a local whose type it gives ("var n := fTitle.Substring("): each overload once.
+      lProvider.RebuildAssemblies();
+      WithDocument(lProvider, BookSource.Replace("%s", "var n := fTitle.Substring("), lDocument =>
+      {
+        Assert.Equal(2, lProvider.GetParameterHints(lDocument, new SourcePosition(19, 28)).Count);
+      });
     }
 
     [Fact]
@@ -247,14 +253,14 @@ namespace Tests009
       "    fItems: array of String;\n" +
       "    property Name: String read fName;\n" +
       "    method Area: Double; virtual;\n" +
-      "    method Get(i: Integer): String;\n" +
+      "    method Get(i: Integer): String; class property Main: Shape read fMain;\n" +
       "  end;\n" +
       "  Circle = public class(Shape)\n" +
       "  public\n" +
       "    Radius: Integer;\n" +
       "    method Area: Double; override;\n" +
       "  end;\n" +
-      "  Genre = enum (Novel, Poem);\n" +
+      "  Genre = enum (Novel, Poem); IShape = public interface method Size: Integer; end;\n" +
       "\n" +
       "implementation\n" +
       "\n" +
@@ -268,7 +274,9 @@ namespace Tests009
     [Theory]
     // An inherited property's type; a call's result in a chain; an alias type (Integer = Int32); an array; a string literal's type (through a local, right before the dot); a generic instance;
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
-    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces).
+    // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
+    // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public);
+    // a class's name (its class property).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -284,6 +292,10 @@ namespace Tests009
     [InlineData("System.String.", "Format")]
     [InlineData("System.DayOfWeek.Monday.", "CompareTo")]
     [InlineData("System.Collections.", "Generic")]
+    [InlineData("for each s: String in fItems do s.", "Substring")]
+    [InlineData("assigned(fName).", "CompareTo")]
+    [InlineData("var s: IShape; s.", "Size")]
+    [InlineData("Shape.", "Main")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);
