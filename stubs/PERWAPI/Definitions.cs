@@ -91,7 +91,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public partial class PropertyDefBuilder
+    public partial class PropertyDefBuilder : ዡ.MetaDataMember
     {
         internal readonly PropertyDefinition Definition;
 
@@ -99,6 +99,12 @@ namespace BranoMex.Prirara.PERWAPI
         {
             this.Definition = definition;
         }
+
+        internal override ICustomAttributeProvider AttributeOwner { get { return this.Definition; } }
+
+        internal override ModuleDefinition OwnerModule { get { return this.Definition.Module; } }
+
+        public override uint GetToken() { return this.Definition.MetadataToken.ToUInt32(); }
     }
 
     public partial class EventDefBuilder

@@ -347,7 +347,7 @@ namespace Ӕ
         }
     }
 
-    internal class PropertyNode : IPropertyBuilder
+    internal class PropertyNode : IPropertyBuilder, IResolvedNode
     {
         public PropertyNode(PropertyDefBuilder property)
         {
@@ -355,6 +355,11 @@ namespace Ӕ
         }
 
         public PropertyDefBuilder Property { get; private set; }
+
+        public MetaDataMember GetResolution()
+        {
+            return this.Property;
+        }
 
         public void Define(ITypeScope type, IReference getter, IReference setter)
         {

@@ -2532,7 +2532,8 @@ namespace ᅂ {
         /// The aspects' passes (AttributeApplier.AssociateWith): before the bodies are parsed, a
         /// type's and its members' aspects are bound (ValidateAttributes, aspects only) and take
         /// their interface pass, a type's aspect for each member too where it decorates members;
-        /// once the bodies and signatures are bound, their implementation pass.
+        /// once the bodies and signatures are bound, the plain attributes are bound (ValidateAttributes,
+        /// all: their constructors, which the emitter writes) and the aspects take their implementation pass.
         /// </summary>
         internal void ApplyAspects(bool interfacePass) {
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
@@ -2540,7 +2541,7 @@ namespace ᅂ {
                 if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular)
                     continue;
                 ScopeContext scope = ScopeContext.Resolve(this, type, null);
-                if (interfacePass && !ValidateAttributes(type.CustomAttributes, scope, type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, true))
+                if (!ValidateAttributes(type.CustomAttributes, scope, type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, interfacePass))
                     HasFatalError = true;
                 AssociateAspects(type.CustomAttributes, type, interfacePass);
                 for (int i = 0; i < type.MethodCount; i++)
@@ -2555,7 +2556,7 @@ namespace ᅂ {
         }
 
         private void ApplyAspects(ڄ.ClassSymbol type, ڄ.MemberDefinition member, ScopeContext scope, System.AttributeTargets target, bool interfacePass) {
-            if (interfacePass && !ValidateAttributes(member.CustomAttributes, scope, target, (ڄ.SymbolOwner)member, true))
+            if (!ValidateAttributes(member.CustomAttributes, scope, target, (ڄ.SymbolOwner)member, interfacePass))
                 HasFatalError = true;
             // the type's aspects that decorate members: the Flags ValidateAttributes handed on
             if ((member.CustomAttributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)

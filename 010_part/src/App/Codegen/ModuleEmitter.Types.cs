@@ -146,7 +146,7 @@ namespace App.Codegen
                 Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
                 TypeReference propertyType = property.Parameters.ResultType;
                 if (propertyType != null && (property.ContainingType != null || property.ExplicitOwner != null))
-                    builder.DefineProperty(property.Name).Define(this.GetTypeRef(propertyType), AccessorOf(property.ContainingType), AccessorOf(property.ExplicitOwner));
+                    ((IPropertyBuilder)(property.Payload = builder.DefineProperty(property.Name))).Define(this.GetTypeRef(propertyType), AccessorOf(property.ContainingType), AccessorOf(property.ExplicitOwner));
             }
             for (int i = 0; i < type.EventCount; i++)
             {
@@ -316,7 +316,7 @@ namespace App.Codegen
             return true;
         }
 
-        /// <summary>The custom attributes of the assembly (the project's Source list) and of each type, field and method written.</summary>
+        /// <summary>The custom attributes of the assembly (the project's Source list) and of each type, field, method and property written.</summary>
         private bool EmitAttributes()
         {
             bool result = this.Generator.GenerateAttributes(null, this.Generator.GetAssembly(), this.Project.Source);
@@ -334,6 +334,12 @@ namespace App.Codegen
                 {
                     MethodDefinition method = type.GetMethod(i);
                     if (method.Payload != null && !this.Generator.GenerateAttributes(method, method.Payload, method.CustomAttributes))
+                        result = false;
+                }
+                for (int i = 0; i < type.PropertyCount; i++)
+                {
+                    Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
+                    if (property.Payload != null && !this.Generator.GenerateAttributes(property, property.Payload, property.CustomAttributes))
                         result = false;
                 }
             }
