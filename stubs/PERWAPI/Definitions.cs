@@ -107,7 +107,7 @@ namespace BranoMex.Prirara.PERWAPI
         public override uint GetToken() { return this.Definition.MetadataToken.ToUInt32(); }
     }
 
-    public partial class EventDefBuilder
+    public partial class EventDefBuilder : ዡ.MetaDataMember
     {
         internal readonly EventDefinition Definition;
 
@@ -115,6 +115,12 @@ namespace BranoMex.Prirara.PERWAPI
         {
             this.Definition = definition;
         }
+
+        internal override ICustomAttributeProvider AttributeOwner { get { return this.Definition; } }
+
+        internal override ModuleDefinition OwnerModule { get { return this.Definition.Module; } }
+
+        public override uint GetToken() { return this.Definition.MetadataToken.ToUInt32(); }
     }
 
     public partial class FieldDefBuilder

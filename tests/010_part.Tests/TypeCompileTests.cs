@@ -94,16 +94,16 @@ public class TypeCompileTests
             "  n := [1, 5, 7];\n  for i := 0 to 9 do\n    if i in n then System.Console.Write(i);\nend;\nend."));
     }
 
-    // A plain attribute (the unit's own, with a named argument; an imported one) is bound to its constructor and emitted on a class, a field, a method and a property.
+    // A plain attribute (the unit's own, with a named argument; an imported one) is bound to its constructor and emitted on a class, a field, a method, a property and an event.
     [Fact]
     public void ATypesAndItsMembersAttributesAreEmittedWithTheirArguments()
     {
-        Assert.Equal("cls:n fld True 1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  TagAttribute = public class(System.Attribute)\n  public\n    Note: String;\n    Name: String;\n" +
-            "    constructor(aName: String);\n  end;\n  [Tag('cls', Note := 'n')]\n  Program = public class\n  public\n    [Tag('fld')] F: Integer;\n    [Tag('prop')] property P: Integer read F;\n" +
+        Assert.Equal("cls:n fld True 1ev", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  TagAttribute = public class(System.Attribute)\n  public\n    Note: String;\n    Name: String;\n" +
+            "    constructor(aName: String);\n  end;\n  [Tag('cls', Note := 'n')]\n  Program = public class\n  public\n    [Tag('fld')] F: Integer;\n    [Tag('prop')] property P: Integer read F;\n    [Tag('ev')] event E: System.EventHandler;\n" +
             "    [System.Obsolete('m', true)] class method Old;\n    class method Main;\n  end;\nimplementation\nconstructor TagAttribute(aName: String);\nbegin\n  Name := aName;\nend;\n" +
             "class method Program.Old;\nbegin\nend;\nclass method Program.Main;\nvar t: TagAttribute := TagAttribute(typeOf(Program).GetCustomAttributes(typeOf(TagAttribute), false)[0]);\nbegin\n" +
             "  System.Console.Write(t.Name + ':' + t.Note + ' ' + TagAttribute(typeOf(Program).GetField('F').GetCustomAttributes(false)[0]).Name + ' ' +\n" +
-            "    System.ObsoleteAttribute(typeOf(Program).GetMethod('Old').GetCustomAttributes(false)[0]).IsError.ToString + ' ' + typeOf(Program).GetProperty('P').GetCustomAttributes(false).Length.ToString);\nend;\nend."));
+            "    System.ObsoleteAttribute(typeOf(Program).GetMethod('Old').GetCustomAttributes(false)[0]).IsError.ToString + ' ' + typeOf(Program).GetProperty('P').GetCustomAttributes(false).Length.ToString +\n    TagAttribute(typeOf(Program).GetEvent('E').GetCustomAttributes(false)[0]).Name);\nend;\nend."));
     }
 
     // A property found on a parent is called on it (an array's Length is System.Array's).

@@ -367,7 +367,7 @@ namespace Ӕ
         }
     }
 
-    internal class EventNode : IEventBuilder
+    internal class EventNode : IEventBuilder, IResolvedNode
     {
         public EventNode(EventDefBuilder @event)
         {
@@ -375,6 +375,11 @@ namespace Ӕ
         }
 
         public EventDefBuilder Event { get; private set; }
+
+        public MetaDataMember GetResolution()
+        {
+            return this.Event;
+        }
 
         public void Define(ITypeScope type, IReference adder, IReference remover, IReference raiser)
         {

@@ -152,7 +152,7 @@ namespace App.Codegen
             {
                 Prirara.Compiler.EventDefinition @event = type.GetEvent(i);
                 if (@event.EventType != null && @event.Getter != null && @event.Adder != null)
-                    builder.DefineEvent(@event.Name).Define(this.GetTypeRef(@event.EventType), AccessorOf(@event.Getter), AccessorOf(@event.Adder), AccessorOf(@event.Setter));
+                    ((IEventBuilder)(@event.Payload = builder.DefineEvent(@event.Name))).Define(this.GetTypeRef(@event.EventType), AccessorOf(@event.Getter), AccessorOf(@event.Adder), AccessorOf(@event.Setter));
             }
             if (!hasConstructor && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed))
                 this.DefineDefaultConstructor(builder, type);
@@ -316,7 +316,7 @@ namespace App.Codegen
             return true;
         }
 
-        /// <summary>The custom attributes of the assembly (the project's Source list) and of each type, field, method and property written.</summary>
+        /// <summary>The custom attributes of the assembly (the project's Source list) and of each type, field, method, property and event written.</summary>
         private bool EmitAttributes()
         {
             bool result = this.Generator.GenerateAttributes(null, this.Generator.GetAssembly(), this.Project.Source);
@@ -340,6 +340,12 @@ namespace App.Codegen
                 {
                     Prirara.Compiler.PropertyDefinition property = type.GetProperty(i);
                     if (property.Payload != null && !this.Generator.GenerateAttributes(property, property.Payload, property.CustomAttributes))
+                        result = false;
+                }
+                for (int i = 0; i < type.EventCount; i++)
+                {
+                    Prirara.Compiler.EventDefinition @event = type.GetEvent(i);
+                    if (@event.Payload != null && !this.Generator.GenerateAttributes(@event, @event.Payload, @event.CustomAttributes))
                         result = false;
                 }
             }
