@@ -39,6 +39,9 @@ public class TypeCompileTests
             "    method GetIt: Int32;\n  public\n    method Add(s: String);\n    property Count: Int32 read fItems.Count;\n    property IsEmpty: Boolean read fItems.Count = 0;\n    property Twice: Int32 read Count * 2;\n    property Thrice: Int32 read GetIt * 3;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetIt: Int32;\nbegin\n  result := 1;\nend;\nmethod Bag.Add(s: String);\nbegin\n  fItems.Add(s);\nend;\n" +
             "class method Program.Main;\nvar b: Bag := new Bag;\nbegin\n  System.Console.Write(b.IsEmpty.ToString + ' ' + b.Twice.ToString + ' ' + b.Thrice.ToString);\n  b.Add('x');\n  System.Console.Write(' ' + b.IsEmpty.ToString);\nend;\nend."));
+        // A read clause naming a property of a class declared later (Shape's Size) calls its getter, built first.
+        Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fShape: Shape := new Shape;\n  public\n    property Area: Integer read fShape.Size;\n  end;\n" +
+            "  Shape = public class\n  public\n    property Size: Integer read 7;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Area);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)

@@ -225,7 +225,8 @@ namespace ᅂ
         /// <summary>
         /// Makes sure a property named in a member chain is usable before it is looked up: the
         /// declaring class's header is bound and the property's type, when still a forward
-        /// reference, resolved in the class's scope.
+        /// reference, resolved in the class's scope; its accessors are built (a read clause naming a
+        /// property declared later calls its get_ method), as a call builds them.
         /// </summary>
         internal static void EnsureProperty(CompilerProject project, ScopeContext scope, ClassSymbol type, string name)
         {
@@ -246,6 +247,7 @@ namespace ᅂ
                     else
                         property.Parameters.ResultType = resolved;
                 }
+                MemberBuilder.ResolvePropertyAccessors(project, typeScope, type, property);
             }
         }
 
