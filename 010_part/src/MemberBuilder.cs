@@ -1361,6 +1361,7 @@ internal static class MemberBuilder {
                         lDirectCall.CallKind = CallKind.Normal; // the binder dispatches a virtual accessor method (not an inherited one) on self
                         lDirectCall.IsInherited = lPointer.ProcPtr.IsInherited;
                         lDirectCall.Self = lPointer.ProcPtr.Self;
+                        lDirectCall.TargetType = lPointer.ProcPtr.TargetType; // the type the reference was found on, as the overload call's
                         for (int i = 0; i < aProperty.Parameters.Count; i++) {
                             ArgumentLoad lLoad = new ArgumentLoad();
                             lLoad.Location.CopyFrom(lAssign.Location);

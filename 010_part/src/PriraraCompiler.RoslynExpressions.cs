@@ -138,6 +138,7 @@ internal class MemberResolver3
 					}
 					else {
 						lMethodRef.Target = aTarget;
+						lMethodRef.DeclaringType = aType is ClassSymbol ? ((ClassSymbol)aType).SelfType : aType; // where it was found, as a call's (an array's Length is System.Array's)
 					}
 					lMethodRef.SetName(aPart.Text, aPart.Format);
 					lMethodRef.IsProperty = true;

@@ -42,6 +42,9 @@ public class TypeCompileTests
         // A read clause naming a property of a class declared later (Shape's Size) calls its getter, built first.
         Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fShape: Shape := new Shape;\n  public\n    property Area: Integer read fShape.Size;\n  end;\n" +
             "  Shape = public class\n  public\n    property Size: Integer read 7;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Area);\nend;\nend."));
+        // one naming an array field's Length calls it on System.Array, where it was found
+        Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fItems: array of String := new String[3];\n  public\n    property Count: Integer read fItems.Length;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Count);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)

@@ -104,7 +104,7 @@ namespace ڄ
         /// <summary>The type the method is taken from (InstanceType).</summary>
         public TypeReference SelfType { get { return InstanceType; } set { InstanceType = value; } }
 
-        /// <summary>The type the implicit self of the reference belongs to (InstanceType), as MemberResolver3 names it.</summary>
+        /// <summary>The type the implicit self of the reference belongs to, or a named property's found on (InstanceType), as MemberResolver3 names it.</summary>
         public TypeReference DeclaringType { get { return InstanceType; } set { InstanceType = value; } }
 
         /// <summary>The reference names a property, taken by its read accessor.</summary>
