@@ -767,6 +767,13 @@ internal static class DeclarationParser
                 }
                 if (parameters[i].Value != null)
                 {
+                    // The declared one is still a parse tree (ResolveAttributeArguments evaluates it
+                    // after the body): it is evaluated now, once, to be compared.
+                    if (method.Parameters[i].Value == null && method.Parameters[i].Tag is ExpressionNode)
+                    {
+                        method.Parameters[i].Initializer = GenericBinder.EvaluateDefault(context.Host, methodContext, (ExpressionNode)method.Parameters[i].Tag);
+                        method.Parameters[i].Tag = null;
+                    }
                     if (method.Parameters[i].Value != null)
                     {
                         try

@@ -132,6 +132,9 @@ public class TypeCompileTests
         Assert.Equal("21", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Last(m: array of array of Int32): Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Last(m: array of array of Int32): Int32;\nbegin\n  result := m[length(m) - 1][1];\nend;\n" +
             "class method Program.Main;\nvar m: array of array of Int32 := new array of Int32[3];\nbegin\n  m[2] := new Int32[2];\n  m[2][1] := 21;\n  System.Console.Write(Last(m));\nend;\nend."));
+        // a default repeated in the implementation is compared with the declared one, evaluated first
+        Assert.Equal("03", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Foo(a: Integer := 0);\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Foo(a: Integer := 0);\nbegin\n  System.Console.Write(a);\nend;\nclass method Program.Main;\nbegin\n  Foo;\n  Foo(3);\nend;\nend."));
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
