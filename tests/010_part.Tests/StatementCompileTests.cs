@@ -150,6 +150,8 @@ public class StatementCompileTests
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
         // mod on two constants folds as on two values: a Double's remainder.
         Assert.Equal("1.5", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write((7.5 mod 2).ToString);\nend;\nend."));
+        // A Single assigned to a Double and back is converted (conv.r8, conv.r4), not boxed.
+        Assert.Equal("1.5 0.375", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: Double;\n    s: Single := 1.5;\nbegin\n  d := s;\n  s := d / 4;\n  System.Console.Write(d.ToString + ' ' + s.ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

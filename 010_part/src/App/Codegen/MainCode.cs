@@ -18,10 +18,11 @@ namespace App.Codegen {
 			return EndConditionalAssignment(context, expression, keepValue);
 		}
 
-		// ExpressionEmitter's name for EmitNumericConversion (false: no built-in conv applies, the caller falls back).
+		// ExpressionEmitter's name for EmitNumericConversion (false: no built-in conv applies, the caller falls back);
+		// a Single or Double made the other (implicitly: a value cast from either is refused) takes its conv as an integer does.
 		internal static bool EmitBuiltinConversion(EmitContext context, TypeReference source, TypeReference target)
 		{
-			return EmitNumericConversion(context, source, target);
+			return EmitNumericConversion(context, Helpers.IsFloatKind(source.TypeCode) && Helpers.IsFloatKind(target.TypeCode) ? null : source, target);
 		}
 
 		// ExpressionPumper's name for EmitNullCheck (a wrapped receiver x?. just emitted).
