@@ -39,6 +39,12 @@ public class TypeCompileTests
             "    method GetIt: Int32;\n  public\n    method Add(s: String);\n    property Count: Int32 read fItems.Count;\n    property IsEmpty: Boolean read fItems.Count = 0;\n    property Twice: Int32 read Count * 2;\n    property Thrice: Int32 read GetIt * 3;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Bag.GetIt: Int32;\nbegin\n  result := 1;\nend;\nmethod Bag.Add(s: String);\nbegin\n  fItems.Add(s);\nend;\n" +
             "class method Program.Main;\nvar b: Bag := new Bag;\nbegin\n  System.Console.Write(b.IsEmpty.ToString + ' ' + b.Twice.ToString + ' ' + b.Thrice.ToString);\n  b.Add('x');\n  System.Console.Write(' ' + b.IsEmpty.ToString);\nend;\nend."));
+        // A read clause naming a property of a class declared later (Shape's Size) calls its getter, built first.
+        Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fShape: Shape := new Shape;\n  public\n    property Area: Integer read fShape.Size;\n  end;\n" +
+            "  Shape = public class\n  public\n    property Size: Integer read 7;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Area);\nend;\nend."));
+        // one naming an array field's Length calls it on System.Array, where it was found
+        Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fItems: array of String := new String[3];\n  public\n    property Count: Integer read fItems.Length;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Count);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)
@@ -138,6 +144,9 @@ public class TypeCompileTests
         Assert.Equal("21", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Last(m: array of array of Int32): Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Last(m: array of array of Int32): Int32;\nbegin\n  result := m[length(m) - 1][1];\nend;\n" +
             "class method Program.Main;\nvar m: array of array of Int32 := new array of Int32[3];\nbegin\n  m[2] := new Int32[2];\n  m[2][1] := 21;\n  System.Console.Write(Last(m));\nend;\nend."));
+        // a default repeated in the implementation is compared with the declared one, evaluated first
+        Assert.Equal("03", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Foo(a: Integer := 0);\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Foo(a: Integer := 0);\nbegin\n  System.Console.Write(a);\nend;\nclass method Program.Main;\nbegin\n  Foo;\n  Foo(3);\nend;\nend."));
         Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fItems: array of String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fItems := new String[2];\n  b.fItems[0] := 'x';\n  System.Console.Write(b.fItems[0]);\nend;\nend."));
     }
