@@ -24,6 +24,12 @@ public class TypeCompileTests
         Assert.Equal("leaf!3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n    property Name: String read write; abstract;\n    property Size: Integer read; abstract;\n  end;\n" +
             "  Leaf = public class(Base)\n  private\n    fName: String := 'leaf';\n  public\n    property Name: String read fName write fName; override;\n    property Size: Integer read 3; override;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Base := new Leaf;\nbegin\n  b.Name := b.Name + '!';\n  System.Console.Write(b.Name + b.Size.ToString);\nend;\nend."));
+        // inherited V reads and writes the parent's virtual property on self without dispatch (call, not callvirt: fIn shows a re-entry).
+        Assert.Equal("41", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    fV: Int32;\n    property V: Int32 read fV write fV; virtual;\n  end;\n" +
+            "  Leaf = public class(Base)\n  public\n    fIn: Boolean;\n    method GetV: Int32;\n    method SetV(x: Int32);\n    property V: Int32 read GetV write SetV; override;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Leaf.GetV: Int32;\nbegin\n  if fIn then exit -100;\n  fIn := true;\n  result := inherited V + 1;\n  fIn := false;\nend;\n" +
+            "method Leaf.SetV(x: Int32);\nbegin\n  if fIn then exit;\n  fIn := true;\n  inherited V := x * 10;\n  fIn := false;\nend;\n" +
+            "class method Program.Main;\nvar b: Base := new Leaf;\nbegin\n  b.V := 4;\n  System.Console.Write(b.V);\nend;\nend."));
         // x[i] reads a class's default indexed property, declared before the class's properties are built.
         Assert.Equal("b", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    method GetItem(i: Int32): String;\n  public\n    property Items[i: Int32]: String read GetItem; default;\n  end;\n" +
