@@ -163,6 +163,9 @@ public class StatementCompileTests
         // Constants compared by = and <> are folded to a Boolean (not started from the left operand's value).
         Assert.Equal("True False True True", ConstructorCallTests.Run(Head + "class method Program.Main;\nconst Max = 10;\nbegin\n" +
             "  System.Console.Write((Max = 10).ToString + ' ' + ('a' = 'b').ToString + ' ' + ('abc' <> 'abd').ToString + ' ' + (Max <> 2.5).ToString);\nend;\nend."));
+        // A type's constant named bare in a field's initializer (beside a class var) or before a member (Max.ToString) is the constant, not an instance field.
+        Assert.Equal("114", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    const Max = 4;\n    class var Count: Integer := 7;\n    var fA: Integer := Max + Count;\n    method Show: String;\n  end;\n" +
+            Head.Substring(Head.IndexOf("  Program")) + "method Box.Show: String;\nbegin\n  result := fA.ToString + Max.ToString;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Box().Show);\nend;\nend."));
     }
 
     // A parameter is stored in its own slot (starg; an instance method's slot 0 is self), with locals or without, by := and inc; a var or out

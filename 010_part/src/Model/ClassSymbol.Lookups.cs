@@ -183,7 +183,8 @@ namespace ڄ
 
         public override bool HasVar(TypeFindMethodsMask relation, string name)
         {
-            return GetVar(relation, name) != null;
+            FieldSymbol field = GetVar(relation, name);
+            return field != null && !field.IsStatic; // a static field's or a constant's is HasStaticVar's or HasConst's
         }
 
         public override FieldSymbol GetStaticVar(TypeFindMethodsMask relation, string name)
