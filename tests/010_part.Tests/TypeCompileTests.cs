@@ -267,5 +267,8 @@ public class TypeCompileTests
         // An interface's event is abstract, as its methods are: its accessors have no body and no storage.
         Assert.Equal("True 0", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  INotifier = public interface\n    event Fired: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(INotifier).GetEvent('Fired').GetAddMethod.IsAbstract.ToString + ' ' + typeOf(INotifier).GetFields(System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).Length.ToString);\nend;\nend."));
+        // An event's accessors take its section's visibility, as a property's do (a private one's add_ is private).
+        Assert.Equal("True True", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    event Hidden: EventHandler;\n  public\n    event Shown: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(Box).GetMethod('add_Hidden', System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).IsPrivate.ToString + ' ' + typeOf(Box).GetMethod('add_Shown').IsPublic.ToString);\nend;\nend."));
     }
 }

@@ -872,6 +872,7 @@ namespace ᅂ
             @event.SetName(name, upperName);
             @event.Position.Assign(span);
             @event.IsStatic = isStatic;
+            @event.Visibility = Helpers.ToAccessLevel(visibility);
             @event.EventType = eventType;
             if (attributes != null)
             {
