@@ -825,7 +825,7 @@ namespace ᅂ
             }
             else
             {
-              scope.Host.ReportError(scope.ݩ,(OpCode)95,"");
+              scope.Host.ReportError(scope.ݩ,OpCode.CallExpected,"");
               return null;
             }
             break;
@@ -838,7 +838,7 @@ namespace ᅂ
         // this.
         if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.ClassConstructor)
         {
-          scope.Host.ReportError(scope.ݩ,(OpCode)95,"");
+          scope.Host.ReportError(scope.ݩ,OpCode.CallExpected,"");
           return null;
         }
 
@@ -1233,7 +1233,7 @@ namespace ᅂ
 
             if (scope.ݩ.ӱ.ڌ != TokenKind.Assign)
             {
-              scope.Host.ReportError(scope.ݩ,(OpCode)54,"");
+              scope.Host.ReportError(scope.ݩ,OpCode.AssignmentExpected,"");
               scope.Host.HasFatalError = true;
               return null;
             }
@@ -1407,7 +1407,7 @@ namespace ᅂ
 
           if ((type.GetNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null))
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)175,ڄ.Helpers.GetDisplayTypeName(type)+"."+names[1]);
+            scope.Host.ReportError(scope.ݩ,OpCode.UnknownType,ڄ.Helpers.GetDisplayTypeName(type)+"."+names[1]);
             return null;
           }
           scope.ݩ.ӱ.ڍ();
@@ -1624,15 +1624,15 @@ namespace ᅂ
         {
           if (type.IsInterface)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)190,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value190,ڄ.Helpers.GetDisplayTypeName(type));
           }
           else if (type is ڄ.GenericParameterSymbol)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)166,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value166,ڄ.Helpers.GetDisplayTypeName(type));
           }
           else
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)167,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value167,ڄ.Helpers.GetDisplayTypeName(type));
           }
 
           scope.Host.HasFatalError = true;
