@@ -451,7 +451,7 @@ public enum OpCode : int {
   SecurityAttributeFailed = 333,
   SecurityAttributeInSameModule = 334,
   SymbolWriterUnavailable = 335,
-  TypeNotFound = 336,
+  TypeNotFound = Error175, // a type name not found, in the front end too: ecUnknownType with the name
   UnsignedReference = 337,
   WriteFailed = 338,
   // CompilerProject's lookups and checks.
