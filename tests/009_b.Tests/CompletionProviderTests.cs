@@ -190,6 +190,10 @@ namespace Tests009
           Assert.Equal("System.String", lProvider.ResolveExpressionType(lProvider.GetContext(lDocument, lName, false, false), (ParseNode)lName.Parent, null)?.FullName);
         }
       });
+
+      // In the uses clause after "System.": System's namespaces.
+      WithDocument(lProvider, StringSource.Replace("  System;", "  System.;"), lDocument =>
+        Assert.Contains("Collections", Names(lProvider.GetCompletions(lDocument, new SourcePosition(5, 9)))));
     }
 
     private const string BookSource =

@@ -290,7 +290,8 @@ namespace b {
     ᄭ = Identifier,
     ᄲ = 351,
     㽵 = Symbol,
-    㽼 = 353,
+    // The uses clause (b.NameListNode, UsesClause): GetQualifiedName climbs to it for the name typed there.
+    㽼 = Value176,
     㽽 = 354,
     㾈 = 355,
     㾝 = 356,
