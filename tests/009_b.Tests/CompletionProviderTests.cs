@@ -191,6 +191,10 @@ namespace Tests009
         }
       });
 
+      // A constant of the method's const section: its type's members.
+      WithDocument(lProvider, StringSource.Replace("begin\n  var s: String;", "const s = 'abc';\nbegin"), lDocument =>
+        Assert.Contains("Substring", Names(lProvider.GetCompletions(lDocument, new SourcePosition(26, 4)))));
+
       // In the uses clause after "System.": System's namespaces.
       WithDocument(lProvider, StringSource.Replace("  System;", "  System.;"), lDocument =>
         Assert.Contains("Collections", Names(lProvider.GetCompletions(lDocument, new SourcePosition(5, 9)))));

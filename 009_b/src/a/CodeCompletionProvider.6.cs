@@ -73,6 +73,16 @@ namespace a
                         return result;
                     }
 
+                    // A constant of the method's const section.
+                    var constant = context.Locals[i] as ConstantReference;
+                    if (constant != null && ڄ.Helpers.ToUpperFast(constant.ShortName) == identifierKey)
+                    {
+                        if (constant.ResolvedType == null) result = new ErrorValue(Resources.VariableHasNoType(constant.RawName));
+                        else result = new TypedValue(constant.ResolvedType);
+                        node = node.NextSibling(true);
+                        return result;
+                    }
+
                     var member = context.Locals[i] as Member;
                     if (member != null && member.UpperName == identifierKey)
                     {
