@@ -72,6 +72,8 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			Assert.Contains("vsCMElementClass TOrder", printed);
 			Assert.Contains("vsCMElementVariable fTotal", printed);
 			Assert.Contains("vsCMElementFunction Add", printed);
+			// An event is named as declared (event Changed: EventHandler).
+			Assert.Contains("vsCMElementEvent Changed", printed);
 			Assert.Contains("TLine nested in TOrder = public class", printed);
 			// AddClass gives the caller the new class's element, found in the parse of the edited text.
 			Assert.Contains("added class TLine nested in TOrder (Shop.TLine);", printed);

@@ -102,5 +102,6 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
     return result;
   }
 
+  protected override string GetName() => MemberInfo.Name;
   protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(eventMember);
 }

@@ -15,6 +15,7 @@ type
   public
     method Add(amount: Integer);
     property Total: Integer read fTotal;
+    event Changed: EventHandler;
   end;
 
 implementation
