@@ -162,6 +162,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             editor.View.Exec(VSConstants.VSStd2KCmdID.OUTLN_TOGGLE_ALL);
 
             Assert.All(hidden.Regions, r => Assert.NotEqual(expanded, r.Expanded));
+
+            // A method with an empty body (TSavings.Close, line 25) gets its region too.
+            HostEditor savings = host.Open("Savings.pas");
+            Assert.Contains(new HiddenRegionBuilder(savings.Document.Root, savings.Buffer.Proxy).HiddenRegions, r => r.tsHiddenText.iStartLine == 24);
+            host.Session.Editors.Remove(savings);
         }
 
         /// <summary>

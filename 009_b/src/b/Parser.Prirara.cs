@@ -848,7 +848,7 @@ namespace b
 			if (Reader.PeekKind() == Tokens.TokenKind.Ensure) ensureSection = Consume(new EnsureBlock(Reader)) as EnsureBlock;
 			// lastHiddenNode comes from the body, so it stays null when the begin block is
 			// missing.
-			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body.LastMember; }
+			if (Reader.PeekKind() == Tokens.TokenKind.Begin) { body = new DeclarationList(Reader, this); Add(body); lastHiddenNode = body; }
 			else ReportExpected(Tokens.TokenKind.Begin, MessageSeverity.Value1);
 		}
 		public bool HandlesToken(Tokens.TokenKind kind) => false;
