@@ -190,6 +190,14 @@ namespace Tests009
           Assert.Equal("System.String", lProvider.ResolveExpressionType(lProvider.GetContext(lDocument, lName, false, false), (ParseNode)lName.Parent, null)?.FullName);
         }
       });
+
+      // A constant of the method's const section: its type's members.
+      WithDocument(lProvider, StringSource.Replace("begin\n  var s: String;", "const s = 'abc';\nbegin"), lDocument =>
+        Assert.Contains("Substring", Names(lProvider.GetCompletions(lDocument, new SourcePosition(26, 4)))));
+
+      // In the uses clause after "System.": System's namespaces.
+      WithDocument(lProvider, StringSource.Replace("  System;", "  System.;"), lDocument =>
+        Assert.Contains("Collections", Names(lProvider.GetCompletions(lDocument, new SourcePosition(5, 9)))));
     }
 
     private const string BookSource =
