@@ -126,6 +126,7 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
             // The scopes field is copied before Initialize runs.
             copy.scopes = original.Scopes;
             copy.Initialize(original.SourceName, original.ResolvedFileName);
+            copy.Position.Assign(original.Position);
             copy.Mode = original.Mode;
             copy.Type = original.Type;
             copy.Flags = original.Flags;

@@ -68,6 +68,8 @@ public class CompileJobTests
         Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",
             "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
+        // A default value written only in the implementation, reported at the declared parameter.
+        Assert.Contains("demo.pas(7) : msgStringError : (PE257) ecDefaultParametersHaveToBeDefinedInTheInterfaceSection", Messages(CompileBehindChecks(head.Replace("Main;\n  end;", "Main;\n    class method Greet(n: Integer);\n  end;") + "end;\nclass method Program.Greet(n: Integer := 5);\nbegin\nend;\nend.")));
         List<string> more = Messages(CompileBehindChecks(head + "  for each x in new Integer[1] do\n    x := 1;\n  new System.Exception('a', 'b', 'c');\n  x := length(5);\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringWarning : (PW34) ecDuplicateIdentifier x", more);
         Assert.Contains("demo.pas(16) : msgStringError : (PE340) ecNoOverloadedConstructorWithTheseParameters2 System.Exception 3", more);
