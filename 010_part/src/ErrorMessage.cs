@@ -440,6 +440,8 @@ public class ErrorMessage : CompilerMessage
             case OpCode.GenAddressOfMustBePinned: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgAddressOfMustBePinned);
             case OpCode.GenTypeMismatchAssignExplicitExists: parts = (text + "|").Split('|'); return string.Format(Resources.GenTypeMismatchAssignExplicitExists, parts[0], parts[1]);
             case OpCode.GenNotInLoop: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgNotInLoop);
+            case OpCode.GenMathOverflowError: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgMathOverflowError);
+            case OpCode.GenMathError: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgMathError);
             // Any code without its own case, including ones added to OpCode later, shows the
             // generic unknown-error message rather than throwing.
             default: return Resources.EcgUnknownError;

@@ -70,6 +70,9 @@ public class CompileJobTests
             "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
         // A default value written only in the implementation, reported at the declared parameter.
         Assert.Contains("demo.pas(7) : msgStringError : (PE257) ecDefaultParametersHaveToBeDefinedInTheInterfaceSection", Messages(CompileBehindChecks(head.Replace("Main;\n  end;", "Main;\n    class method Greet(n: Integer);\n  end;") + "end;\nclass method Program.Greet(n: Integer := 5);\nbegin\nend;\nend.")));
+        // Constant folding's faults: a division by zero, an overflow.
+        Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE391) ecgMathError", "demo.pas(15) : msgStringError : (PE390) ecgMathOverflowError" },
+            Messages(CompileBehindChecks(head + "  x := 1 div 0;\n  x := 2147483647 * 3;\nend;\nend.")).FindAll(m => m.Contains("msgStringError")));
         List<string> more = Messages(CompileBehindChecks(head + "  for each x in new Integer[1] do\n    x := 1;\n  new System.Exception('a', 'b', 'c');\n  x := length(5);\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringWarning : (PW34) ecDuplicateIdentifier x", more);
         Assert.Contains("demo.pas(16) : msgStringError : (PE340) ecNoOverloadedConstructorWithTheseParameters2 System.Exception 3", more);
