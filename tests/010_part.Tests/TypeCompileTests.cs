@@ -80,6 +80,10 @@ public class TypeCompileTests
         // A flags enum's values are its bits (1, 2, 4), which or joins and in tests.
         Assert.Equal("5 True False 8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Perm = public flags (Read, Write, Exec, Admin);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar p: Perm := Perm.Read or Perm.Exec;\nbegin\n  System.Console.Write(Integer(p).ToString + ' ' + (Perm.Read in p).ToString + ' ' + (Perm.Write in p).ToString + ' ' + Integer(Perm.Admin).ToString);\nend;\nend."));
+        // An element as a parameter's default and as a constant's value: a constant, not a field read.
+        Assert.Equal("Green Blue ", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n    class method Paint(c: Color := Color.Green);\n  end;\n" +
+            "const Last = Color.Blue;\nimplementation\nclass method Program.Paint(c: Color);\nbegin\n  System.Console.Write(c.ToString + ' ');\nend;\nclass method Program.Main;\nbegin\n  Paint;\n  Paint(Last);\nend;\nend."));
         // A for loop counts over an enum (its SubType, Int32, is the counter's code), and Integer(c) casts one to its value.
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +

@@ -189,7 +189,7 @@ namespace ڄ
         public override FieldSymbol GetStaticVar(TypeFindMethodsMask relation, string name)
         {
             FieldSymbol field = GetVar(relation, name);
-            return field != null && field.IsStatic ? field : null;
+            return field != null && field.IsStatic && !(field is ConstantSymbol) ? field : null;
         }
 
         public override bool HasStaticVar(TypeFindMethodsMask relation, string name)
