@@ -78,6 +78,8 @@ public class StatementCompileTests
             "class method Program.Main;\nvar a: array of P := new P[2];\n    p: P;\nbegin\n  p.X := 5;\n  a[1] := p;\n  System.Console.Write(a[1].X);\nend;\nend."));
         // A local of an array type with bounds is created as the body begins (MemberBuilder.CaptureOuterVariables).
         Assert.Equal("z3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar c: array[1..3] of String;\nbegin\n  c[3] := 'z';\n  System.Console.Write(c[3] + length(c).ToString);\nend;\nend."));
+        // So is one a var statement declares, as its block begins (ExpressionPumper's Block case).
+        Assert.Equal("5", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  var b: array[1..3] of Integer;\n  b[1] := 5;\n  System.Console.Write(b[1]);\nend;\nend."));
         // One of two dimensions is made by the array's constructor (a length each) and read and written through its Get and Set (an Int32 index each).
         Assert.Equal("32 11 0 6", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar m: array[1..3, 1..2] of String;\n    n: array[0..2, 0..2] of Integer;\n    i, j: Integer;\nbegin\n" +
             "  for i := 1 to 3 do\n    for j := 1 to 2 do\n      m[i, j] := i.ToString + j.ToString;\n  System.Console.Write(m[3, 2] + ' ' + m[1, 1] + ' ' + n[1, 2].ToString + ' ' + length(m).ToString);\nend;\nend."));

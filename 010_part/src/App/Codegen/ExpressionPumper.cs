@@ -1239,10 +1239,13 @@ namespace App.Codegen
                     {
                         // The locals the block declares (var x := v) get a temporary each (Temp)
                         // for the block's statements: a use of one reads its item's Value, which
-                        // held the initializer (the block's assignment of it stays).
+                        // held the initializer (the block's assignment of it stays). One of an
+                        // array type with bounds and no initializer is created in it, as a var
+                        // section's local is (MemberBuilder.CaptureOuterVariables).
                         var block = (BlockNode2)statement;
                         var locals = block.Locals;
                         var initializers = new ExpressionNode[locals.Count];
+                        var result = true;
                         for (var i = 0; i < locals.Count; i++)
                         {
                             var item = locals[i].Declaration == null ? null : locals[i].Declaration.Target;
@@ -1250,8 +1253,9 @@ namespace App.Codegen
                                 continue;
                             initializers[i] = item.Value;
                             item.Value = Temp(context, locals[i].DeclaredType ?? item.Type);
+                            if (initializers[i] == null && MemberBuilder.IsUntypedValueNode(locals[i].DeclaredType))
+                                result = EmitStatement(context, new AssignNode(block) { Target = locals[i].Declaration, Value = new CallNode { CallKind = CallKind.Constructor, Method = ((ArrayType)locals[i].DeclaredType).Constructor, Type = locals[i].DeclaredType } }) && result;
                         }
-                        var result = true;
                         for (var i = 0; i < block.Count; i++) // each statement's mistakes are reported
                             result = EmitStatement(context, block[i]) && result;
                         for (var i = 0; i < locals.Count; i++)
