@@ -99,11 +99,11 @@ namespace Eco.FrameworkImpl.Ocl
       if (__Params.Values[0] is IOclNamedEnumLiteral || __Params.Values[1] is IOclNamedEnumLiteral)
         return CompareEnumLiterals(__Params);
 
-      // A null element equals only another null element.
+      // A null element (nil) equals only another null element or an empty object reference.
       if (__Params.Values[0].Element == null)
-        return __Params.Values[1].Element == null;
+        return __Params.Values[1].Element == null || __Params.Values[1].Element.AsObject == null;
       if (__Params.Values[1].Element == null)
-        return false;
+        return __Params.Values[0].Element.AsObject == null;
 
       return CompareElements(__Params.Values[0].Element, __Params.Values[1].Element);
     }
