@@ -325,8 +325,8 @@ namespace Eco.FrameworkImpl.Ocl
 			{
 				throw new EBoldOclRunTimeError(string.Format("{0}:Argument of '{1}' is not a type", __Params.Pos, "->oclIsKindOf"));
 			}
-			// A null source gives false. IsA accepts the type itself or any subtype.
-			Support.MakeNewBoolean(__Params.Result, ((__Params.Values[0].Element != null) && (__Params.Values[0].Element.UmlType.IsA(Support.GetAsType(__Params.Values[1])))));
+			// A null source or empty link gives false. IsA accepts the type itself or any subtype.
+			Support.MakeNewBoolean(__Params.Result, ((__Params.Values[0].Element != null) && (__Params.Values[0].Element.AsObject != null) && (__Params.Values[0].Element.UmlType.IsA(Support.GetAsType(__Params.Values[1])))));
 		}
 	}
 
