@@ -68,6 +68,7 @@ namespace Eco.Tests
             Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
             Assert.Equal("older", ocl.Evaluate(ann.AsIObject(), "if age > 40 then 'older' else 'younger' endif").AsObject);
             Assert.Equal(true, ocl.Evaluate(new Person(space).AsIObject(), "employer = nil and not employer.oclIsKindOf(Company)").AsObject);
+            Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->at(3).isNull").AsObject);
             Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->includes(employees->first)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->indexOf(employees->last)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->count(41)").AsObject);

@@ -300,9 +300,8 @@ namespace Eco.FrameworkImpl.Ocl
 
     public override void Evaluate(IOclOperationParameters __Params)
     {
-      // Reads through Element without a null check, so a value with no element is not reported as
-      // null.
-      Support.MakeNewBoolean(__Params.Result, (__Params.Values[0].Element.AsObject == null));
+      // A value with no element (nil, an item past the end) is null too.
+      Support.MakeNewBoolean(__Params.Result, (__Params.Values[0].Element == null || __Params.Values[0].Element.AsObject == null));
     }
   }
 
