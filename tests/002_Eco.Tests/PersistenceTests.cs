@@ -54,7 +54,7 @@ namespace Eco.Tests
             PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
             StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
             Warehouse porto = new Warehouse(stock);
-            new Item(stock) { Quantity = 1, Store = porto };
+            new Item(stock) { Quantity = 1, Store = porto, Grade = Grade.Fragile };
             porto.Items.Insert(0, new Item(stock) { Quantity = 2 });
             porto.Depots.Add(new Depot(stock) { Name = "Attic" });
             stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
@@ -65,6 +65,7 @@ namespace Eco.Tests
             Assert.Equal(new[] { 2, 1 }, portoAgain.Items.Select(i => i.Quantity));
             Assert.Equal("Attic", portoAgain.Depots.Single().Name);
             Assert.Equal(1, stockAgain.OclPs.Execute("Depot.allInstances->select(d | d.warehouses->notEmpty)").Count);
+            Assert.Equal(1, stockAgain.OclPs.Execute("Item.allInstances->select(i | i.grade = #Fragile)").Count);
         }
 
         [Fact]
@@ -245,6 +246,8 @@ namespace Eco.Tests
             public class Supplying { }
         }
 
+        public enum Grade { Plain, Fragile }
+
         [UmlElement]
         [UmlTaggedValue("Eco.Versioned", "True")]
         [UmlTaggedValue("Eco.OptimisticLocking", "ModifiedMembers")]
@@ -276,6 +279,13 @@ namespace Eco.Tests
             {
                 get { return (Depot)eco_Content.get_MemberByIndex(2); }
                 set { eco_Content.set_MemberByIndex(2, value); }
+            }
+
+            [UmlElement(Index = 3)]
+            public Grade Grade
+            {
+                get { return (Grade)eco_Content.get_MemberByIndex(3); }
+                set { eco_Content.set_MemberByIndex(3, value); }
             }
         }
 

@@ -430,7 +430,8 @@ namespace Eco.Persistence
                     return ExternalValue(((IndirectMultiAssociationEnd)member).List2);
                 if (member is IndirectSingleAssociationEnd)
                     return m_Mapper.Stored(((IndirectSingleAssociationEnd)member).Id2);
-                return member;
+                // An enumeration value is its integer, as the literal it is compared with.
+                return member is Enum ? (object)Convert.ToInt32(member) : member;
             }
 
             private object Iterate(TBoldOLWIteration node)
