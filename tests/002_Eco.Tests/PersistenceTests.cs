@@ -127,6 +127,7 @@ namespace Eco.Tests
             IObjectList found = other.OclPs.Execute("Person.allInstances->select(p | p.name = 'Bob' or p.employer->isEmpty)");
             Assert.Equal(new[] { "Bob", "Cid" }, found.Cast<IObjectInstance>().Select(o => ((Person)o.AsObject).Name).OrderBy(n => n));
             Assert.Equal(2, other.OclPs.Execute("Person.allInstances->select(p | p.employer.name = 'Acme')").Count);
+            Assert.Equal(3, other.OclPs.Execute("Person.allInstances->select(p | p.age < 0.5 and p.age = 0.0)").Count);
             Assert.ThrowsAny<Exception>(() => other.OclPs.Execute("Person.allInstances->size"));
         }
     

@@ -470,8 +470,8 @@ namespace Eco.Persistence
                 switch (node.OperationName)
                 {
                     case "allInstances": return m_Mapper.AllInstances((IClassifier)args[0]);
-                    case "=": return Equals(args[0], args[1]);
-                    case "<>": return !Equals(args[0], args[1]);
+                    case "=": return Same(args);
+                    case "<>": return !Same(args);
                     case "<": return Compare(args) < 0;
                     case ">": return Compare(args) > 0;
                     case "<=": return Compare(args) <= 0;
@@ -490,10 +490,19 @@ namespace Eco.Persistence
                 throw new NotSupportedException("Operation " + node.OperationName + " is not supported by the memory mapper");
             }
 
+            /// <summary>Values (an Integer and a Double too) are equal as Compare orders them.</summary>
+            private static bool Same(object[] args)
+            {
+                return args[0] is ValueType && args[1] is ValueType ? Compare(args) == 0 : Equals(args[0], args[1]);
+            }
+
+            /// <summary>A Double is compared with an Integer as a Double, so the Integer side is converted.</summary>
             private static int Compare(object[] args)
             {
                 if (args[0] == null || args[1] == null)
                     return args[0] == null ? (args[1] == null ? 0 : -1) : 1;
+                if (args[1] is double && !(args[0] is double))
+                    return -Compare(new[] { args[1], args[0] });
                 object right = Convert.ChangeType(args[1], args[0].GetType(), System.Globalization.CultureInfo.InvariantCulture);
                 return ((IComparable)args[0]).CompareTo(right);
             }
