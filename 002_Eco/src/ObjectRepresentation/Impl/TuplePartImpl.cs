@@ -111,7 +111,7 @@ namespace Eco.ObjectRepresentation.Impl
       if (UmlType is ICollectionType)
         return new ElementCollectionConstantImpl(m_Owner.ElementImplContext, UmlType as ICollectionType, this);
       else
-        return new ElementCollectionConstantImpl(m_Owner.ElementImplContext, UmlType.CollectionType, this);
+        return Value.GetAsCollection();
     }
 
     public bool Mutable
