@@ -262,7 +262,7 @@ namespace Eco.ObjectRepresentation.Impl
 
     public IElementCollection GetAsCollection()
     {
-      return new ElementCollectionConstantImpl(ElementImplContext, UmlTupleType.CollectionType, this);
+      return new ElementCollectionConstantImpl(ElementImplContext, UmlTupleType.CollectionType, new object[] { this });
     }
 
     public bool Mutable
