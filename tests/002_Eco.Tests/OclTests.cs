@@ -24,6 +24,8 @@ namespace Eco.Tests
             Assert.Equal(ClassifierType.Collection, t.ClassifierType);
             Assert.Same(person, ((ICollectionType)t).ElementType);
             Assert.Same(TypeService.TypeSystem.GetClassifierByType(typeof(string)), ocl.ExpressionType("name", person, true));
+            Assert.False(ocl.ExpressionIsReadOnly("if age > 3 then name else employer.name endif", person, true));
+            Assert.True(ocl.ExpressionIsReadOnly("if age > 3 then 'x' else name endif", person, true));
         }
 
         [Fact]

@@ -92,9 +92,9 @@ namespace Eco.FrameworkImpl.Ocl
 
     public override bool ResultIsReadOnly(bool[] Args)
     {
-      // The result is writable only when three arguments are present and the first branch is
-      // writable while the second is not. Any other combination is read-only.
-      bool Result = ((Args.Length < 3) || (!Args[1]) || (Args[2]));
+      // The result is writable only when three arguments are present and both branches are
+      // writable. Any other combination is read-only.
+      bool Result = ((Args.Length < 3) || (Args[1]) || (Args[2]));
       return Result;
     }
 
