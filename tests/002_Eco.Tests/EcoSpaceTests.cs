@@ -67,11 +67,16 @@ namespace Eco.Tests
             Assert.Equal(7, ocl.Evaluate("1 + 2 * 3").AsObject);
             Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
             Assert.Equal("older", ocl.Evaluate(ann.AsIObject(), "if age > 40 then 'older' else 'younger' endif").AsObject);
+            Assert.Equal(true, ocl.Evaluate(new Person(space).AsIObject(), "employer = nil and not employer.oclIsKindOf(Company)").AsObject);
+            Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->at(3).isNull").AsObject);
             Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->includes(employees->first)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->indexOf(employees->last)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->count(41)").AsObject);
             Assert.Equal(0, ocl.Evaluate(acme.AsIObject(), "employees->orderGeneric(age, #ascending)->first.age").AsObject);
             Assert.Equal(41, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first.age").AsObject);
+            Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, employer)->select(t | t.employer->notEmpty)->size").AsObject);
+            Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first->size").AsObject);
+            Assert.Equal("Ann", ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->orderBy(age)->last.name").AsObject);
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

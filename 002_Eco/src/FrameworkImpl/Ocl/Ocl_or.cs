@@ -92,9 +92,9 @@ namespace Eco.FrameworkImpl.Ocl
 
     public override bool ResultIsReadOnly(bool[] Args)
     {
-      // The result is writable only when three arguments are present and the first branch is
-      // writable while the second is not. Any other combination is read-only.
-      bool Result = ((Args.Length < 3) || (!Args[1]) || (Args[2]));
+      // The result is writable only when three arguments are present and both branches are
+      // writable. Any other combination is read-only.
+      bool Result = ((Args.Length < 3) || (Args[1]) || (Args[2]));
       return Result;
     }
 
@@ -300,9 +300,8 @@ namespace Eco.FrameworkImpl.Ocl
 
     public override void Evaluate(IOclOperationParameters __Params)
     {
-      // Reads through Element without a null check, so a value with no element is not reported as
-      // null.
-      Support.MakeNewBoolean(__Params.Result, (__Params.Values[0].Element.AsObject == null));
+      // A value with no element (nil, an item past the end) is null too.
+      Support.MakeNewBoolean(__Params.Result, (__Params.Values[0].Element == null || __Params.Values[0].Element.AsObject == null));
     }
   }
 
