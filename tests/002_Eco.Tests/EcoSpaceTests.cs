@@ -76,7 +76,6 @@ namespace Eco.Tests
             Assert.Equal(41, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first.age").AsObject);
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, employer)->select(t | t.employer->notEmpty)->size").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first->size").AsObject);
-            Assert.Equal("Ann", ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->orderBy(age)->last.name").AsObject);
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

@@ -1012,11 +1012,11 @@ namespace Eco.Ocl.Impl
                   // using it to check if we're referring to a feature in the implicit
                   // type...
                   IOclType t = null;
-                  if (ImplClassType.IsFeaturedType()) {
+                  if (ImplClassType.IsObjectType()) {
                       t = ImplClassType;
                   }
-                  // For a list implicit variable, its element class (or tuple) is searched for the feature.
-                  if (ImplClassType.IsListType() && ImplClassType.ElementType.IsFeaturedType()) {
+                  // For a list implicit variable, its element class is searched for the feature.
+                  if (ImplClassType.IsListType() && ImplClassType.ElementType.IsObjectType()) {
                       t = ImplClassType.ElementType;
                   }
                   if (t != null) {
