@@ -1023,7 +1023,7 @@ namespace Compress
                         whichfiles.Delete(I);
                         if (Elrevia.Delphi.Units.System.stringcompare(D, "*", false) != 0)
                             continue;
-                        for (Cix = whichfiles.Count - 1; Cix > I; Cix--)
+                        for (Cix = whichfiles.Count - 1; Cix >= I; Cix--)
                             whichfiles.Delete(Cix);
                         break;
                     }

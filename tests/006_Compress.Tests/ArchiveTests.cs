@@ -85,6 +85,12 @@ namespace Compress.Tests
             new TCompress(null) { TargetPath = src + "\\" }.CompressFiles(arc, List(src + "\\c.dat", src + "\\e.dat"), TCompressionMethod.coLZH5);
             comp.ExpandFiles(arc, null);
             Assert.True(File.Exists(Path.Combine(outDir, "e.dat")));
+
+            // "*" from the file check stops the deleting: the files after it stay
+            comp.OnCheckFile += (ref string name, TCProcessMode mode) => { if (name == "c.dat") name = "*"; };
+            comp.DeleteFiles(arc, List("b.txt", "c.dat", "e.dat"));
+            info = Scan(comp);
+            Assert.Equal(new[] { "c.dat", "e.dat" }, Enumerable.Range(0, info.Count).Select(info.get_Strings));
         }
 
         [Fact]
