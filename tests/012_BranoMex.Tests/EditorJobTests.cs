@@ -216,6 +216,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.NotNull(editor.View.Tip);
             var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
             Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix: System.String, aCount: System.Int32)"));
+            // The "(" or "," just before the caret counts: the first parameter, then the second, is current.
+            Assert.Equal(0, window.Data.GetCurrentParameter(window.Data.GetCurMethod()));
+            editor.View.Type("'a',");
+            host.Session.Wait(editor);
+            editor.View.Exec(VSConstants.VSStd2KCmdID.PARAMINFO);
+            Assert.Equal(1, window.Data.GetCurrentParameter(window.Data.GetCurMethod()));
 
             // In a class's method, an inherited method it does not override: once, with the
             // types the compiler's aliases name (Double, Boolean).

@@ -67,14 +67,14 @@ namespace App.Interop
 					SyntaxNode node = result == null || result.Parameters == null ? null : result.Parameters.FirstChild();
 	        miCurrentParam = -1;
           while (node != null) {
-            // Compares against the column before the caret so the parameter just typed still
-            // counts as current.
-            if (node.Range.IsInside(position.x,position.y - 1)) break;
 	          // A type or inherited-type node resets the count to 0, and each separator moves on
 	          // to the next parameter.
 	          if (result.IsSquared ? node.NodeType == NodeKind.ntInherited && node.Range.leType == ParserEntryType.ntiInherited
 	                   : node.NodeType == NodeKind.ntType && node.Range.leType == ParserEntryType.ntiType) miCurrentParam = 0;
             else if (node is SeparatorNode) miCurrentParam ++;
+            // Compares against the column before the caret so the parameter just typed (or the
+            // "(" or "," just typed) still counts as current.
+            if (node.Range.IsInside(position.x,position.y - 1)) break;
 		        node = node.NextSibling(false);
           }
           if (node == null && !searchStack && !reset) return ShowMethodTip(aNode,currentView,true,true,false); // Try stack...
