@@ -134,6 +134,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
             Assert.Contains("chose member \"fRadius\": caret on line 21", output);
             Assert.Contains("chose member \"Area\": caret on line 51", output);
+            // Toggle declaration (the Prirara command 259) in a method's body goes to its declaration in the class.
+            HostEditor editor = host.Open("Shapes.pas");
+            editor.View.SetCaretPos(41, 4);
+            editor.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 259, IntPtr.Zero);
+            Assert.Equal(14, editor.View.CaretLine);
+            host.Session.Editors.Remove(editor);
 
             // A unit with no method Area: the caret goes on its last method declared.
             output = host.Run("Customers.pas", "Navigation");

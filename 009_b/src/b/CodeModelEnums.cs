@@ -219,7 +219,7 @@ namespace b {
     MemberQualification = MemberAccess,
     MemberQualificationBlockStart = 282,
     MethodCall = ArgumentList,
-    MethodImplementation = 284,
+    MethodImplementation = Value158,
     Modifier = 285,
     ModifierExpression = 286,
     ModifierList = 287,
