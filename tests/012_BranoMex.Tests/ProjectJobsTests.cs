@@ -62,6 +62,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			Assert.Contains("Customers.pas: namespace Shop, types Shop.TCustomer", printed);
 			Assert.Contains("compiler VSPriraraCompiler: debug launch enabled", printed);
 			Assert.Contains("build actions: Compile, EmbeddedResource, Content, None", printed);
+			// Removing a file the project's parse does not hold (a resource file) leaves the parsed files as they are.
+			project.Run(session => LanguageJobs.ProjectOf(session).Info.RemoveFile(Path.Combine(project.Folder, "Strings.resx")));
+			Assert.Contains("Orders.pas: namespace Shop", project.Run(LanguageJobs.Project));
 		}
 
 		[Fact]

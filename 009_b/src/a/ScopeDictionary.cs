@@ -3,8 +3,9 @@ namespace a
     using System.Collections.Generic;
     using b;
 
-    /// <summary>The completion provider's open documents, keyed by file path.</summary>
+    /// <summary>The completion provider's open documents, keyed by file path; a path it does not hold gives null (the project's RemoveFile and GetFileInfo read it so).</summary>
     public class ScopeDictionary : Dictionary<string, CodeDocument>
     {
+        public new CodeDocument this[string key] { get { CodeDocument document; TryGetValue(key, out document); return document; } set { base[key] = value; } }
     }
 }
