@@ -209,7 +209,8 @@ namespace VsHost
             switch ((VSConstants.VSStd2KCmdID)nCmdID)
             {
                 case VSConstants.VSStd2KCmdID.TYPECHAR:
-                    span = buffer.Replace(line, column, line, column, ((char)(ushort)Marshal.GetObjectForNativeVariant(pvaIn)).ToString());
+                    // A caret past the line's end (virtual space, where the language's smart indent puts it) is filled with spaces first.
+                    span = buffer.Replace(line, Math.Min(column, buffer.Lines[line].Length), line, Math.Min(column, buffer.Lines[line].Length), new string(' ', Math.Max(0, column - buffer.Lines[line].Length)) + ((char)(ushort)Marshal.GetObjectForNativeVariant(pvaIn)).ToString());
                     break;
                 case VSConstants.VSStd2KCmdID.RETURN:
                     span = buffer.Replace(line, column, line, column, "\n");

@@ -124,6 +124,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             }
             Assert.Equal(editor.Buffer.Lines[line + 1], editor.Buffer.Lines[line + 2]);
             Assert.NotEqual("", editor.Buffer.Lines[line + 1]);
+            // Return before a line's ";" puts the caret at the indent, past the ";" left on the new line; typing there fills the gap.
+            int field = editor.Buffer.Lines.FindIndex(l => l.Trim() == "fName: String;");
+            editor.View.SetCaretPos(field, editor.Buffer.Lines[field].Length - 1);
+            editor.View.Type("\nx");
+            Assert.Equal(";   x", editor.Buffer.Lines[field + 1]);
         }
 
         [Fact]
