@@ -124,6 +124,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             }
             Assert.Equal(editor.Buffer.Lines[line + 1], editor.Buffer.Lines[line + 2]);
             Assert.NotEqual("", editor.Buffer.Lines[line + 1]);
+            // Return before a line's ";" puts the caret at the indent, past the ";" left on the new line; typing there fills the gap.
+            int field = editor.Buffer.Lines.FindIndex(l => l.Trim() == "fName: String;");
+            editor.View.SetCaretPos(field, editor.Buffer.Lines[field].Length - 1);
+            editor.View.Type("\nx");
+            Assert.Equal(";   x", editor.Buffer.Lines[field + 1]);
         }
 
         [Fact]
@@ -134,6 +139,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
             Assert.Contains("chose member \"fRadius\": caret on line 21", output);
             Assert.Contains("chose member \"Area\": caret on line 51", output);
+            // Toggle declaration (the Prirara command 259) in a method's body goes to its declaration in the class.
+            HostEditor editor = host.Open("Shapes.pas");
+            editor.View.SetCaretPos(41, 4);
+            editor.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 259, IntPtr.Zero);
+            Assert.Equal(14, editor.View.CaretLine);
+            host.Session.Editors.Remove(editor);
 
             // A unit with no method Area: the caret goes on its last method declared.
             output = host.Run("Customers.pas", "Navigation");
@@ -221,6 +232,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.NotNull(editor.View.Tip);
             var window = (HostMethodTipWindow)StandIn.ModelOf(editor.View.Tip);
             Assert.Contains(window.Lines(), l => l.Contains("Describe(aPrefix: System.String, aCount: System.Int32)"));
+            // The "(" or "," just before the caret counts: the first parameter, then the second, is current.
+            Assert.Equal(0, window.Data.GetCurrentParameter(window.Data.GetCurMethod()));
+            editor.View.Type("'a',");
+            host.Session.Wait(editor);
+            editor.View.Exec(VSConstants.VSStd2KCmdID.PARAMINFO);
+            Assert.Equal(1, window.Data.GetCurrentParameter(window.Data.GetCurMethod()));
 
             // In a class's method, an inherited method it does not override: once, with the
             // types the compiler's aliases name (Double, Boolean).
