@@ -105,6 +105,9 @@ namespace BranoMex.Tests
             var none = System.Guid.Empty;
             program.Evaluate("arr").EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref none, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
             Assert.Equal(0, all.Skip(3));
+            // Each element has its own attributes: false after true is not marked true.
+            var flags = StoppedProgram.Children(program.Evaluate("flags"), System.Guid.Empty);
+            Assert.Equal((enum_DBG_ATTRIB_FLAGS)0, flags[1].dwAttrib & enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_BOOLEAN_TRUE);
         }
 
         [Fact]
@@ -179,7 +182,7 @@ namespace BranoMex.Tests
             IDebugProperty2 method;
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
-            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "flags=array [0..1] of Boolean", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
             // Locals with arguments (self, n, the locals) are listed again after a Reset.
             var plusArgs = new System.Guid("E74721BB-10C0-40F5-807F-920D37F95419");
             IEnumDebugPropertyInfo2 all;

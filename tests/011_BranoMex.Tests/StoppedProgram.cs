@@ -8,7 +8,7 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-').
+    /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-').
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -30,7 +30,7 @@ namespace BranoMex.Tests
             const enum_FIELD_KIND klass = enum_FIELD_KIND.FIELD_KIND_TYPE | enum_FIELD_KIND.FIELD_TYPE_CLASS;
             Int32 = Symbols.AddType(new ClassField("System.Int32", primitive, 4));
             ClassField byteType = Symbols.AddType(new ClassField("System.Byte", primitive, 1));
-            Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
+            ClassField boolType = Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
             ClassField charType = Symbols.AddType(new ClassField("System.Char", primitive, 2));
             Symbols.AddType(new ClassField("System.Double", primitive, 8));
             Symbols.AddType(new ClassField("System.Int64", primitive, 8));
@@ -65,6 +65,11 @@ namespace BranoMex.Tests
             foreach (int element in new[] { 10, 20, 30 })
                 array.Elements.Add(DebugValue.Of(Int32, element));
             Local(show, "arr", arrayType, array);
+            var flagsType = new ArrayField(boolType);
+            var flags = new ArrayValue(flagsType);
+            flags.Elements.Add(DebugValue.Of(boolType, true));
+            flags.Elements.Add(DebugValue.Of(boolType, false));
+            Local(show, "flags", flagsType, flags);
             Local(show, "p", point, NewPoint(1, 2));
             Local(show, "title", text, DebugValue.Of(text, "Corner"));
             ClassField lineType = Symbols.AddType(new ClassField("TLine", klass));

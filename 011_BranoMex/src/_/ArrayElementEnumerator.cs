@@ -46,7 +46,6 @@ namespace ә
             {
                 throw new COMException();
             }
-            DEBUG_PROPERTY_INFO[] asInfo = new DEBUG_PROPERTY_INFO[1];
             fetched = requested;
             for (uint i = 0; i < requested; i++)
             {
@@ -58,6 +57,7 @@ namespace ә
                     break;
                 }
                 DebugArrayIndexObject item = new DebugArrayIndexObject(this.evaluator, this.bounds, this.position);
+                DEBUG_PROPERTY_INFO[] asInfo = new DEBUG_PROPERTY_INFO[1];
                 item.GetPropertyInfo((uint) this.fields, this.evaluator.fArrIndex, 0, null, 0, asInfo);
                 elements[i] = asInfo[0];
                 this.position++;
