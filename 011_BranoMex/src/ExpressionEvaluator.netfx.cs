@@ -2895,9 +2895,9 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 else if (type == typeof(ulong))
                     data = MarshalValue(System.Convert.ToUInt64(text), 8);
                 else if (type == typeof(float))
-                    data = MarshalValue(System.Convert.ToSingle(text), 4);
+                    data = MarshalValue(System.Convert.ToSingle(text, System.Globalization.CultureInfo.InvariantCulture), 4);
                 else if (type == typeof(double))
-                    data = MarshalValue(System.Convert.ToDouble(text), 8);
+                    data = MarshalValue(System.Convert.ToDouble(text, System.Globalization.CultureInfo.InvariantCulture), 8);
                 if (data != null)
                     hr = target.SetValue(data, (uint)data.Length);
             }

@@ -78,6 +78,12 @@ namespace BranoMex.Tests
             Assert.Equal("8", program.ValueOf("p.Y"));
             Assert.Equal(0, program.Evaluate("line.Mark").SetValueAsString("'x'", 10, 1000));
             Assert.Equal("'x'", program.ValueOf("line.Mark"));
+            // A real is read back in the language's notation on any system: 3.25 on a German one.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(0, program.Evaluate("line.Ratio").SetValueAsString("3.25", 10, 1000)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("3.25", program.ValueOf("line.Ratio"));
         }
 
         [Fact]

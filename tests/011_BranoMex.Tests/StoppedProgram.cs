@@ -8,7 +8,7 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-').
+    /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5).
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -32,7 +32,7 @@ namespace BranoMex.Tests
             ClassField byteType = Symbols.AddType(new ClassField("System.Byte", primitive, 1));
             ClassField boolType = Symbols.AddType(new ClassField("System.Boolean", primitive, 1));
             ClassField charType = Symbols.AddType(new ClassField("System.Char", primitive, 2));
-            Symbols.AddType(new ClassField("System.Double", primitive, 8));
+            ClassField doubleType = Symbols.AddType(new ClassField("System.Double", primitive, 8));
             Symbols.AddType(new ClassField("System.Int64", primitive, 8));
             Symbols.AddType(new ClassField("System.Single", primitive, 4));
             ClassField text = Symbols.AddType(new ClassField("System.String", klass));
@@ -78,6 +78,8 @@ namespace BranoMex.Tests
             line.Members[start] = NewPoint(5, 6);
             Field mark = lineType.Add(Field.Symbol("Mark", enum_FIELD_KIND.FIELD_SYM_MEMBER, charType));
             line.Members[mark] = new DebugValue(charType) { Bytes = System.BitConverter.GetBytes('-') };
+            Field ratio = lineType.Add(Field.Symbol("Ratio", enum_FIELD_KIND.FIELD_SYM_MEMBER, doubleType));
+            line.Members[ratio] = new DebugValue(doubleType) { Bytes = System.BitConverter.GetBytes(0.5) };
             Local(show, "line", lineType, line);
         }
 
