@@ -254,9 +254,9 @@ internal abstract class FieldPropertyBase : PropertyBase
         {
 
             if (OverrideField != null)
-                return 0 != (OverrideKind & enum_FIELD_KIND.FIELD_TYPE_TYPEDEF);
+                return 0 != (OverrideKind & enum_FIELD_KIND.FIELD_TYPE_ENUM);
             else
-                return 0 != (Kind & enum_FIELD_KIND.FIELD_TYPE_TYPEDEF);
+                return 0 != (Kind & enum_FIELD_KIND.FIELD_TYPE_ENUM);
         }
     }
 

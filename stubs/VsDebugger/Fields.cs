@@ -188,6 +188,41 @@ namespace VsDebugger
         }
     }
 
+    /// <summary>An enum type over an integer type: its elements' names, valued 0, 1, 2 ... in order.</summary>
+    public class EnumField : Field, IDebugEnumField
+    {
+        public string[] Names;
+
+        public EnumField(string name, Field underlying, params string[] names)
+            : base(name, enum_FIELD_KIND.FIELD_KIND_TYPE | enum_FIELD_KIND.FIELD_TYPE_ENUM, underlying, underlying.Size)
+        {
+            Names = names;
+        }
+
+        public int GetUnderlyingSymbol(out IDebugField ppField) { ppField = Type; return S_OK; }
+
+        public int GetStringFromValue(ulong value, out string pbstrValue)
+        {
+            pbstrValue = value < (ulong)Names.Length ? Names[value] : null;
+            return pbstrValue == null ? S_FALSE : S_OK;
+        }
+
+        public int GetValueFromString(string pszValue, out ulong pValue) { return Find(pszValue, StringComparison.Ordinal, out pValue); }
+        public int GetValueFromStringCaseInsensitive(string pszValue, out ulong pValue) { return Find(pszValue, StringComparison.OrdinalIgnoreCase, out pValue); }
+
+        private int Find(string name, StringComparison comparison, out ulong value)
+        {
+            int index = Array.FindIndex(Names, element => string.Equals(element, name, comparison));
+            value = index < 0 ? 0 : (ulong)index;
+            return index < 0 ? S_FALSE : S_OK;
+        }
+
+        public int EnumFields(enum_FIELD_KIND dwKindFilter, enum_FIELD_MODIFIERS dwModifiersFilter, string pszNameFilter, NAME_MATCH nameMatch, out IEnumDebugFields ppEnum)
+        {
+            return Filter(new Field[0], dwKindFilter, dwModifiersFilter, pszNameFilter, nameMatch, out ppEnum);
+        }
+    }
+
     /// <summary>A method: its parameters, locals and "this", and a body the function evaluation runs.</summary>
     public class MethodField : Field, IDebugMethodField
     {

@@ -64,6 +64,7 @@ namespace BranoMex.Tests
             Assert.Equal("4", program.ValueOf("Y"));
             Assert.Equal("5", program.ValueOf("self.X + p.y"));
             Assert.Equal("5", program.ValueOf("line.Start.X"));
+            Assert.Equal("TColor.Green", program.ValueOf("line.Color"));
             Assert.Equal("6", program.ValueOf("title.Length"));
             // The scanner returns "?" and "." apart; the evaluator reads them as one null-conditional dot.
             Assert.Equal("1", program.ValueOf("p?.X"));
