@@ -2489,6 +2489,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     } else if (current.IsArray) {
                         indexes = ParseArguments(true);
                         current = GetArrayElement(current, indexes);
+                        more = true;
                     }
                     break;
             }

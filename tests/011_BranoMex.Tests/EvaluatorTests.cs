@@ -93,6 +93,8 @@ namespace BranoMex.Tests
             Assert.Equal("20", program.ValueOf("arr[1]"));
             Assert.Equal("40", program.ValueOf("arr[i - 5] + 10"));
             Assert.Equal("3", program.ValueOf("arr.Length"));
+            // After an index the designator goes on, here to a member of the element.
+            Assert.Equal("8", program.ValueOf("(line.Ends)[1].Y"));
         }
 
         [Fact]

@@ -8,7 +8,8 @@ namespace BranoMex.Tests
 {
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
-    /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5, Color = TColor.Green).
+    /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5, Color = TColor.Green,
+    /// Ends = [TPoint(X = 5, Y = 6), TPoint(X = 7, Y = 8)]).
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -82,6 +83,10 @@ namespace BranoMex.Tests
             line.Members[ratio] = new DebugValue(doubleType) { Bytes = System.BitConverter.GetBytes(0.5) };
             EnumField colorType = Symbols.AddType(new EnumField("TColor", Int32, "Red", "Green", "Blue"));
             line.Members[lineType.Add(Field.Symbol("Color", enum_FIELD_KIND.FIELD_SYM_MEMBER, colorType))] = DebugValue.Of(colorType, 1);
+            var ends = new ArrayValue(new ArrayField(point));
+            ends.Elements.Add(line.Members[start]);
+            ends.Elements.Add(NewPoint(7, 8));
+            line.Members[lineType.Add(Field.Symbol("Ends", enum_FIELD_KIND.FIELD_SYM_MEMBER, ends.RuntimeType))] = ends;
             Local(show, "line", lineType, line);
         }
 
