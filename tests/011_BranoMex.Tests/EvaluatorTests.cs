@@ -64,6 +64,7 @@ namespace BranoMex.Tests
             Assert.Equal("4", program.ValueOf("Y"));
             Assert.Equal("5", program.ValueOf("self.X + p.y"));
             Assert.Equal("5", program.ValueOf("line.Start.X"));
+            Assert.Equal("TColor.Green", program.ValueOf("line.Color"));
             Assert.Equal("6", program.ValueOf("title.Length"));
             // The scanner returns "?" and "." apart; the evaluator reads them as one null-conditional dot.
             Assert.Equal("1", program.ValueOf("p?.X"));
@@ -78,6 +79,12 @@ namespace BranoMex.Tests
             Assert.Equal("8", program.ValueOf("p.Y"));
             Assert.Equal(0, program.Evaluate("line.Mark").SetValueAsString("'x'", 10, 1000));
             Assert.Equal("'x'", program.ValueOf("line.Mark"));
+            // A real is read back in the language's notation on any system: 3.25 on a German one.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(0, program.Evaluate("line.Ratio").SetValueAsString("3.25", 10, 1000)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("3.25", program.ValueOf("line.Ratio"));
         }
 
         [Fact]
@@ -86,6 +93,8 @@ namespace BranoMex.Tests
             Assert.Equal("20", program.ValueOf("arr[1]"));
             Assert.Equal("40", program.ValueOf("arr[i - 5] + 10"));
             Assert.Equal("3", program.ValueOf("arr.Length"));
+            // After an index the designator goes on, here to a member of the element.
+            Assert.Equal("8", program.ValueOf("(line.Ends)[1].Y"));
         }
 
         [Fact]
@@ -105,6 +114,9 @@ namespace BranoMex.Tests
             var none = System.Guid.Empty;
             program.Evaluate("arr").EnumChildren(enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_STANDARD, 10, ref none, enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_ALL, null, 1000, out all);
             Assert.Equal(0, all.Skip(3));
+            // Each element has its own attributes: false after true is not marked true.
+            var flags = StoppedProgram.Children(program.Evaluate("flags"), System.Guid.Empty);
+            Assert.Equal((enum_DBG_ATTRIB_FLAGS)0, flags[1].dwAttrib & enum_DBG_ATTRIB_FLAGS.DBG_ATTRIB_VALUE_BOOLEAN_TRUE);
         }
 
         [Fact]
@@ -179,7 +191,7 @@ namespace BranoMex.Tests
             IDebugProperty2 method;
             new PriraraExpressionEvaluator().GetMethodProperty(program.Symbols, program.Address, program.Binder, 0, out method);
             var locals = StoppedProgram.Children(method, Locals);
-            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
+            Assert.Equal(new[] { "i=7", "big=300", "arr=array [0..2] of Integer", "flags=array [0..1] of Boolean", "p=[TPoint]", "title='Corner'", "line=[TLine]" }, locals.Select(l => l.bstrName + "=" + l.bstrValue));
             // Locals with arguments (self, n, the locals) are listed again after a Reset.
             var plusArgs = new System.Guid("E74721BB-10C0-40F5-807F-920D37F95419");
             IEnumDebugPropertyInfo2 all;
