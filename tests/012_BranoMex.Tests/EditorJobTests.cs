@@ -144,6 +144,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             editor.View.SetCaretPos(41, 4);
             editor.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 259, IntPtr.Zero);
             Assert.Equal(14, editor.View.CaretLine);
+            // Behind the banner check (the rest of AddDocument done here): quick info over a field in a body names it.
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            var buffer = new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy));
+            Assert.Equal("Shapes.TShape.fName : System.String", buffer.getTextAtRowCol(new SyntaxTree.TextPosition(41, 24)));
             host.Session.Editors.Remove(editor);
 
             // A unit with no method Area: the caret goes on its last method declared.

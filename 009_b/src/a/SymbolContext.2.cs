@@ -133,8 +133,8 @@ namespace a
         /// <summary>What the evaluated name stands for (a local, parameter or member).</summary>
         public object ResultContext { get; set; }
 
-        /// <summary>The symbol at the cursor GetSymbolAt gives.</summary>
-        public ڄ.Symbol ResolvedSymbol { get; set; }
+        /// <summary>The symbol at the cursor GetSymbolAt gives: what the lookups recorded for the cursor's name (a member found on a type, else the name's local, parameter or member).</summary>
+        public ڄ.Symbol ResolvedSymbol { get { return (FoundSymbol ?? ResultContext) as ڄ.Symbol; } }
 
         public ڄ.TypeReference ResultType { get; set; }
         public ڄ.TypeReference DeclaredType { get; set; }

@@ -1364,8 +1364,6 @@ public partial class BufferUtil : CodeEditorBase
 		{
 			TextPosition caret = view.Caret;
 			SyntaxNode node = Tree.NodeAt(caret.Line, caret.Column);
-			if (node.NodeType == NodeKind.Name)
-				node = node.Parent;
 			SyntaxNode definition = null;
 			MetaMember member = Resolver.ResolveMember(Document, node);
 			if (member == null)
@@ -1416,8 +1414,6 @@ public partial class BufferUtil : CodeEditorBase
 		{
 			TextPosition caret = view.Caret;
 			SyntaxNode node = Tree.NodeAt(caret.Line, caret.Column);
-			if (node.NodeType == NodeKind.Name)
-				node = node.Parent;
 			MetaMember member = Resolver.ResolveMember(Document, node);
 			MetaType type = null;
 			if (member is MetaTypedMember)
@@ -1446,8 +1442,6 @@ public partial class BufferUtil : CodeEditorBase
 	{
 		StringBuilder text;
 		SyntaxNode node = Tree.NodeAt(position.Line, position.Column);
-		if (node.NodeType == NodeKind.Name)
-			node = node.Parent;
 		MetaMember member = Resolver.ResolveMember(Document, node);
 		string summary = "";
 		string documentation = "";
