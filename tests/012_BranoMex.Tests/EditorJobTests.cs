@@ -150,6 +150,21 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             var buffer = new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy));
             Assert.Equal("Shapes.TShape.fName : System.String", buffer.getTextAtRowCol(new SyntaxTree.TextPosition(41, 24)));
             host.Session.Editors.Remove(editor);
+            // Go to definition on a field and a method in a body goes to its declaration (a unit whose types no other test adds).
+            string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Stock.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(unit));
+            File.WriteAllText(unit, "namespace Stock;\n\ninterface\n\ntype\n  TItem = public class\n  private\n    fCount: Integer;\n  public\n" +
+                "    method Take;\n  end;\n\nimplementation\n\nmethod TItem.Take;\nbegin\n  fCount := fCount - 1;\n  Take;\nend;\n\nend.\n");
+            editor = host.Session.Open(unit);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            foreach (int line in new[] { 16, 17 })
+            {
+                editor.View.SetCaretPos(line, 3);
+                editor.View.Exec(typeof(VSConstants.VSStd97CmdID).GUID, (uint)VSConstants.VSStd97CmdID.GotoDefn, IntPtr.Zero);
+                Assert.Equal(line == 16 ? 7 : 9, editor.View.CaretLine);
+            }
+            host.Session.Editors.Remove(editor);
 
             // A unit with no method Area: the caret goes on its last method declared.
             output = host.Run("Customers.pas", "Navigation");

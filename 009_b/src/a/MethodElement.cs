@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember
+  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember, ISourceElement
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
@@ -779,5 +779,10 @@ namespace a
     bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
     b.SyntaxNode INodeElement.Node { get { return SourceNode as b.SyntaxNode; } }
     string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
+
+    // The same as a source member (what go to definition navigates to: the declaration node).
+    bool ISourceElement.IsExternal() { return IsExternal; }
+    b.SyntaxNode ISourceElement.Node { get { return ((INodeElement)this).Node; } }
+    string ISourceElement.SourceText { get { return ((INodeElement)this).SourceText; } }
   }
 }

@@ -62,7 +62,7 @@ namespace a
   /// A field of a source type as the compiler's lookups hand it out: a FieldSymbol standing for
   /// the code model's element (Element), with its name, declaring type, type and static flag.
   /// </summary>
-  public sealed class SourceField : FieldSymbol
+  public sealed class SourceField : FieldSymbol, ISourceElement
   {
     public SourceField(FieldMember element)
     {
@@ -75,5 +75,10 @@ namespace a
 
     /// <summary>The code model's field the symbol stands for.</summary>
     public FieldMember Element { get; private set; }
+
+    // Its element's source (what go to definition navigates to: the field's name).
+    bool ISourceElement.IsExternal() { return ((ISourceElement)Element).IsExternal(); }
+    SyntaxNode ISourceElement.Node { get { return Element.Node; } }
+    string ISourceElement.SourceText { get { return Element.SourceText; } }
   }
 }
