@@ -154,10 +154,13 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Stock.pas");
             Directory.CreateDirectory(Path.GetDirectoryName(unit));
             File.WriteAllText(unit, "namespace Stock;\n\ninterface\n\ntype\n  TItem = public class\n  private\n    fCount: Integer;\n  public\n" +
-                "    method Take;\n  end;\n\nimplementation\n\nmethod TItem.Take;\nbegin\n  fCount := fCount - 1;\n  Take;\nend;\n\nend.\n");
+                "    method Take(aCount: Integer);\n  end;\n\nimplementation\n\nmethod TItem.Take(aCount: Integer);\nbegin\n  fCount := fCount - aCount;\n  Take(1);\nend;\n\nend.\n");
             editor = host.Session.Open(unit);
             editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
             editor.Document.Host.ResolvePendingTypes();
+            // Quick info over a call names the method with its parameters.
+            var stock = new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy));
+            Assert.Equal("Stock.TItem.Take(aCount: System.Int32)", stock.getTextAtRowCol(new SyntaxTree.TextPosition(17, 3)));
             foreach (int line in new[] { 16, 17 })
             {
                 editor.View.SetCaretPos(line, 3);

@@ -3,8 +3,8 @@ namespace ڄ
     using System;
 
     /// <summary>
-    /// What the code model's symbol lookups give (GetSymbolAt): a type or a member of one, read by
-    /// its name.
+    /// What the code model's symbol lookups give (GetSymbolAt): a type, a member of one or a
+    /// parameter, read by its name.
     /// </summary>
     public interface Symbol
     {
@@ -16,6 +16,10 @@ namespace ڄ
     }
 
     public abstract partial class TypeReference : Symbol
+    {
+    }
+
+    public partial class ParameterSymbol : Symbol
     {
     }
 
