@@ -144,6 +144,29 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             editor.View.SetCaretPos(41, 4);
             editor.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 259, IntPtr.Zero);
             Assert.Equal(14, editor.View.CaretLine);
+            // Behind the banner check (the rest of AddDocument done here): quick info over a field in a body names it.
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            var buffer = new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy));
+            Assert.Equal("Shapes.TShape.fName : System.String", buffer.getTextAtRowCol(new SyntaxTree.TextPosition(41, 24)));
+            host.Session.Editors.Remove(editor);
+            // Go to definition on a field and a method in a body goes to its declaration (a unit whose types no other test adds).
+            string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Stock.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(unit));
+            File.WriteAllText(unit, "namespace Stock;\n\ninterface\n\ntype\n  TItem = public class\n  private\n    fCount: Integer;\n  public\n" +
+                "    method Take(aCount: Integer);\n  end;\n\nimplementation\n\nmethod TItem.Take(aCount: Integer);\nbegin\n  fCount := fCount - aCount;\n  Take(1);\nend;\n\nend.\n");
+            editor = host.Session.Open(unit);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            // Quick info over a call names the method with its parameters.
+            var stock = new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy));
+            Assert.Equal("Stock.TItem.Take(aCount: System.Int32)", stock.getTextAtRowCol(new SyntaxTree.TextPosition(17, 3)));
+            foreach (int line in new[] { 16, 17 })
+            {
+                editor.View.SetCaretPos(line, 3);
+                editor.View.Exec(typeof(VSConstants.VSStd97CmdID).GUID, (uint)VSConstants.VSStd97CmdID.GotoDefn, IntPtr.Zero);
+                Assert.Equal(line == 16 ? 7 : 9, editor.View.CaretLine);
+            }
             host.Session.Editors.Remove(editor);
 
             // A unit with no method Area: the caret goes on its last method declared.
