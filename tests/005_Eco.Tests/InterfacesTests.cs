@@ -75,6 +75,7 @@ namespace Eco.Tests
             var items = new[] { "a", "b c", "d,e" };
             string text = CommaTextSupport.StringCollectionToCommaText(items);
             Assert.Equal(items, CommaTextSupport.CommaTextToStringCollection(text));
+            Assert.Equal(new[] { "a", "", "b", "" }, CommaTextSupport.CommaTextToStringCollection("a,,b,"));
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Eco.Support {
 						if (c == Delimiter) {
 							result.Add(sb.ToString());
 							sb = new StringBuilder();
-							state = State.Between;
+							state = State.BetweenDelimiterFound;
 						}
 						else if (c != Space)
 							sb.Append(c);
