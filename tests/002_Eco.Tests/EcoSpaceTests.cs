@@ -133,6 +133,14 @@ namespace Eco.Tests
             Assert.Throws<ArgumentNullException>(() => space.Extents.AllInstances("NoSuchClass"));
         }
 
+        class NamedIdSpace : SampleEcoSpace
+        {
+            protected override Eco.Services.Impl.ExternalIdServiceBase CreateExternalIdService(Eco.UmlRt.IEcoTypeSystem typeSystem)
+            {
+                return new Eco.Services.Impl.ExternalIdServiceImpl_Name(typeSystem);
+            }
+        }
+
         [Fact]
         public void ExternalIdsFindTheirObjectsAgain()
         {
@@ -145,6 +153,10 @@ namespace Eco.Tests
             Assert.Same(ann, space.ExternalIds.ObjectForId(annId).AsObject);
             Assert.Same(acme, space.ExternalIds.ObjectForId(acmeId).AsObject);
             Assert.Throws<ArgumentException>(() => NewActiveSpace().ExternalIds.ObjectForId(annId));
+            // a key of another type (here a mapper's text key) goes as a SOAP envelope after its class
+            space = new NamedIdSpace { Active = true };
+            IObjectInstance keyed = space.CacheContent.GetObject("P-7", typeof(Person));
+            Assert.Same(keyed, space.ExternalIds.ObjectForId(space.ExternalIds.IdForObject(keyed)));
         }
 
         [Fact]

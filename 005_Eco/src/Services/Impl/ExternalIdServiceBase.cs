@@ -169,7 +169,7 @@ namespace Eco.Services.Impl
 					else
 					{
 						string ss = GetSoapEnvelopeForId(id as DefaultId);
-						return string.Format("{0}{1}C{1}{2}", id.ClassId.ToString(System.Globalization.CultureInfo.InvariantCulture), separator, ss);
+						return string.Format("{0}{1}C{1}{2}", classtoken, separator, ss);
 					}
 				}
 				else
