@@ -2042,8 +2042,9 @@ internal static class DeclarationParser
 
     internal static TypeReference SubstituteTypeParameters(MethodDefinition method, TypeReference type)
     {
-        // Rewrites the type tree in place and replaces generic-parameter leaves with the method's
-        // parameter at the same index. Types that hold no generic parameter come back unchanged.
+        // Rewrites the type tree in place (a changed generic instance is a new one) and replaces
+        // generic-parameter leaves with the method's parameter at the same index. Types that hold no
+        // generic parameter come back unchanged.
         if (type == null)
         {
             return type;
@@ -2064,13 +2065,18 @@ internal static class DeclarationParser
                 ((WrappedType)type).InnerType = SubstituteTypeParameters(method, ((WrappedType)type).InnerType);
                 break;
             case TypeKind.GenericInstance:
+                // An instance is shared by every declaration naming it (InstantiateInterface), so one
+                // whose arguments change is left as it is: the instance of the new arguments is returned.
                 GenericInstance instance = (GenericInstance)type;
-                for (int i = 0; i < instance.TypeArguments.Count; i++)
+                TypeReference[] arguments = new TypeReference[instance.TypeArguments.Count];
+                bool changed = false;
+                for (int i = 0; i < arguments.Length; i++)
                 {
-                    instance.TypeArguments[i] = SubstituteTypeParameters(method, instance.TypeArguments[i]);
+                    arguments[i] = SubstituteTypeParameters(method, instance.TypeArguments[i]);
+                    changed |= arguments[i] != instance.TypeArguments[i];
                 }
                 instance.TargetType = SubstituteTypeParameters(method, instance.TargetType);
-                break;
+                return changed ? instance.Resolver.InstantiateInterface(instance.TargetType, arguments) : instance;
             case TypeKind.Modified:
                 ((ModifiedType)type).BaseType = SubstituteTypeParameters(method, ((ModifiedType)type).BaseType);
                 ((ModifiedType)type).ModifierType = SubstituteTypeParameters(method, ((ModifiedType)type).ModifierType);

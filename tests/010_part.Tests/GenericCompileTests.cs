@@ -59,6 +59,11 @@ public class GenericCompileTests
         // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
         Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));
+        // Two methods' List<R> and List<T> are two instances: Largest's x is its own T, not Last's R.
+        Assert.Equal("83", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Last<R>(l: List<R>): R;\n" +
+            "    class method Largest<T>(l: List<T>): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\nclass method Program.Last<R>(l: List<R>): R;\nbegin\n  result := l[l.Count - 1];\nend;\n" +
+            "class method Program.Largest<T>(l: List<T>): T;\nbegin\n  for each x in l do\n    if x.CompareTo(result) > 0 then result := x;\nend;\n" +
+            "class method Program.Main;\nvar l: List<Int32> := new List<Int32>;\nbegin\n  l.Add(8);\n  l.Add(3);\n  System.Console.Write(Largest(l).ToString + Last(l).ToString);\nend;\nend."));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
