@@ -2189,6 +2189,7 @@ public partial class OverloadResolver
 			return null;
 		x.Method = found.GetItem(0);
 		x.ResolvedType = target;
+		x.OwnerType = target; // the constructor is the delegate type's, an instance's (Predicate<Int32>) as named
 		x.Kind = CallKind.DelegateConstruction;
 
 		return x;

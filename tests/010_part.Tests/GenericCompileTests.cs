@@ -87,6 +87,10 @@ public class GenericCompileTests
             "  bump := method begin tally := tally + 1; end;\n  bump();\n  bump();\n  result := tally.ToString;\n" +
             "  bump := method begin inc(tally); inc(tally, 2); start := start + 1; end;\n  bump();\n  result := result + ' ' + tally.ToString + ' ' + start.ToString;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(Counter(7));\nend;\nend."));
+        // A method named for a generic instance's delegate parameter (List<Int32>.FindAll's Predicate<T>) is made a delegate of the instance (Predicate<Int32>::.ctor).
+        Assert.Equal("2", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method IsEven(x: Int32): Boolean;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.IsEven(x: Int32): Boolean;\nbegin\n  result := x mod 2 = 0;\nend;\n" +
+            "class method Program.Main;\nvar l: List<Int32> := new List<Int32>;\nbegin\n  l.Add(4);\n  l.Add(1);\n  l.Add(6);\n  System.Console.Write(l.FindAll(@IsEven).Count);\nend;\nend."));
     }
 
     // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),
