@@ -2250,7 +2250,10 @@ public partial class OverloadResolver
 						{
 							i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.GetParameter(c).Type);
 							i2 = InstantiateGenerics(RemS, null, Template.GetParameter(c).Type);
-							if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !IsCompatibleWith(i1, i2, Tags))
+							// A value-type argument reaches the method as it is (a delegate's call neither
+							// boxes nor widens it), so the method's parameter must be of that type.
+							if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !IsCompatibleWith(i1, i2, Tags)
+								|| i2 != null && i2.IsValueType && !Compare(i1, i2, false, Tags, false))
 							{
 								same = false;
 								break;

@@ -150,6 +150,10 @@ public class StatementCompileTests
             "    e: System.Exception;\nbegin\n  x := 6;\n  d := x / 2 + 0.5;\n  f := @System.Math.Abs;\n  p := @Main;\n" +
             "  System.Console.Write((7.0 / 2).ToString + ' ' + (x / 2.0).ToString + ' ' + d.ToString + ' ' + typeOf(Int32).Name + ' ' + (-1 <= x < 6).ToString);\n" +
             "  System.Console.Write(' ' + f(-d).ToString + ' ' + p.&Method.Name + ' ' + coalesce(e:Message, 'nil'));\n  e := new System.Exception('m');\n  p := new System.Action(Main);\n  System.Console.Write(' ' + e:Message + ' ' + p.&Method.Name);\nend;\nend."));
+        // Of overloads, @Show for a Converter<Int32, String> is the one taking Int32 as it is, not the one that would need it boxed.
+        Assert.Equal("int5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Show(x: Object): String;\n    class method Show(x: Int32): String;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Show(x: Object): String;\nbegin\n  result := 'obj';\nend;\nclass method Program.Show(x: Int32): String;\nbegin\n  result := 'int' + x.ToString;\nend;\n" +
+            "class method Program.Main;\nvar f: Converter<Int32, String>;\nbegin\n  f := @Show;\n  System.Console.Write(f(5));\nend;\nend."));
         // mod on two constants folds as on two values: a Double's remainder.
         Assert.Equal("1.5", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write((7.5 mod 2).ToString);\nend;\nend."));
         // A Single assigned to a Double and back is converted (conv.r8, conv.r4), not boxed.
