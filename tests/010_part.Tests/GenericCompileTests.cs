@@ -59,6 +59,9 @@ public class GenericCompileTests
         // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
         Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));
+        // Each of two type parameters has its own number: B is inferred and given as the second.
+        Assert.Equal("1x2y", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Two<A, B>(a: A; b: B): String;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Two<A, B>(a: A; b: B): String;\nbegin\n  result := a.ToString + b.ToString;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Two(1, 'x') + Two<Int32, String>(2, 'y'));\nend;\nend."));
         // Two methods' List<R> and List<T> are two instances: Largest's x is its own T, not Last's R.
         Assert.Equal("83", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Last<R>(l: List<R>): R;\n" +
             "    class method Largest<T>(l: List<T>): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\nclass method Program.Last<R>(l: List<R>): R;\nbegin\n  result := l[l.Count - 1];\nend;\n" +

@@ -212,11 +212,12 @@ namespace ڄ
         public void ClearGenericParameters() { genericParameters.Clear(); }
 
         /// <summary>
-        /// Appends a new generic parameter owned by this method (numbered by the caller) and returns it.
+        /// Appends a new generic parameter owned by this method (numbered by its place) and returns it.
         /// </summary>
         public BranoMex.Prirara.Compiler.GenericParam AddGenericParameter()
         {
             BranoMex.Prirara.Compiler.GenericParam parameter = new BranoMex.Prirara.Compiler.GenericParam(null, this, null, DeclaringType == null ? null : DeclaringType.Resolver);
+            parameter.SetParameterNo(GenericParameterCount);
             AddGenericParameter(parameter);
             return parameter;
         }
