@@ -11,6 +11,9 @@ public class GenericCompileTests
             "implementation\nclass method Program.Total(l: System.Collections.Generic.List<System.Int32>): System.Int32;\nbegin\n  result := l.Count;\nend;\n" +
             "class method Program.Main;\nvar l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n" +
             "  l.Add(5);\n  l.Add(6);\n  System.Console.Write(Total(l));\nend;\nend."));
+        // Called on an interface instance, a method its ancestor declares is the ancestor's as the instance names it (ICollection<Int32>.Add on an IList<Int32>, IEnumerator.MoveNext).
+        Assert.Equal("1True", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar l: IList<Int32> := new List<Int32>;\nbegin\n  l.Add(5);\n  System.Console.Write(l.Count.ToString + l.GetEnumerator.MoveNext.ToString);\nend;\nend."));
     }
 
     // l[i] is the imported type's default property (List`1's [DefaultMember] Item), read and written.

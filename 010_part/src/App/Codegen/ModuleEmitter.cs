@@ -93,8 +93,26 @@ namespace App.Codegen
         /// <summary>A method as a member of the given (generic instance) type; with no owner, the method itself.</summary>
         public IReference GetMethodRef(TypeReference owner, MethodSymbol method)
         {
-            owner = OwnInstance(owner ?? method.DeclaringType) ?? owner;
+            owner = OwnInstance(owner ?? method.DeclaringType) ?? (owner is GenericInstance ? DeclaringInstance(owner, method.DeclaringType) ?? owner : owner);
             return owner == null ? this.GetMethodRef(method) : this.GetTypeRef(owner).ResolveType(method);
+        }
+
+        /// <summary>
+        /// The type or its ancestor (parent or interface, as the instance names it) that declares a
+        /// method found through it (ICollection&lt;String&gt; for Add called on an IList&lt;String&gt;);
+        /// null for none.
+        /// </summary>
+        private static TypeReference DeclaringInstance(TypeReference type, TypeReference declaring)
+        {
+            if (type == null || type == declaring || type.GenInstType == declaring)
+                return type;
+            foreach (TypeReference ancestor in type.Interfaces)
+            {
+                TypeReference found = DeclaringInstance(ancestor, declaring);
+                if (found != null)
+                    return found;
+            }
+            return DeclaringInstance(type.ParentType, declaring);
         }
 
         /// <summary>A field as a member of the given (generic instance) type; with no owner, the field itself.</summary>
