@@ -235,6 +235,12 @@ public partial class OverloadResolver
 			left = left.GenInstType;
 		if ((right.Kind == TypeKind.GenericInstance) && (right.GenInstParamCount == 0) && (right.GenInstType != null))
 			right = right.GenInstType;
+		// A generic type's instance over its own parameters (Box<T> in Box<T>'s bodies) is the type
+		// itself, the type self has there.
+		if ((left.Kind == TypeKind.GenericInstance) && (left.GenInstType == right) && IsOwnInstance(left))
+			return true;
+		if ((right.Kind == TypeKind.GenericInstance) && (right.GenInstType == left) && IsOwnInstance(right))
+			return true;
 		// A free parameter matches a method generic parameter with the same index in either
 		// direction. This lets open signatures line up.
 		if ((left.Kind == TypeKind.GenericFreeParameter) && (right.Kind == TypeKind.GenericParameter)
@@ -367,6 +373,15 @@ public partial class OverloadResolver
 			return Compare(right, Tags[n], CouldBeConstraint, null, AllowReversedVariance);
 		}
 		return false;
+	}
+
+	/// <summary>Whether the instance's arguments are its definition's own parameters, in order.</summary>
+	private static bool IsOwnInstance(TypeReference instance)
+	{
+		for (int i = 0; i < instance.GenInstParamCount; i++)
+			if (instance.GetGenInstParam(i).Kind != TypeKind.GenericParameter || instance.GetGenInstParam(i).GenOwnerType != instance.GenInstType || instance.GetGenInstParam(i).GenParameterNo != i)
+				return false;
+		return true;
 	}
 
 	/// <summary>

@@ -108,6 +108,9 @@ public class GenericCompileTests
             "    constructor(v: T);\n    method Get: T;\n    method Pair<U>(u: U): String;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\nmethod Box<T>.Pair<U>(u: U): String;\nbegin\n  result := fValue.ToString + u.ToString;\nend;\n" +
             "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString + b.Pair<Int32>(2));\nend;\nend."));
+        // In its bodies self is a Box<T>: a method returning its own class returns self.
+        Assert.Equal("q", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  public\n    Val: T;\n    method Me: Box<T>;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "method Box<T>.Me: Box<T>;\nbegin\n  result := self;\nend;\nclass method Program.Main;\nvar b: Box<String> := new Box<String>;\nbegin\n  b.Val := 'q';\n  System.Console.Write(b.Me.Val);\nend;\nend."));
         // Its constraint (where T is IComparable<T>) gives its bodies T's CompareTo, and Int32 meets it (no class constraint is written).
         Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class where T is IComparable<T>;\n  public\n    method Max(a, b: T): T;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Max(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\n" +
