@@ -235,6 +235,12 @@ public partial class OverloadResolver
 			left = left.GenInstType;
 		if ((right.Kind == TypeKind.GenericInstance) && (right.GenInstParamCount == 0) && (right.GenInstType != null))
 			right = right.GenInstType;
+		// A generic type's instance over its own parameters (Box<T> in Box<T>'s bodies) is the type
+		// itself, the type self has there.
+		if ((left.Kind == TypeKind.GenericInstance) && (left.GenInstType == right) && IsOwnInstance(left))
+			return true;
+		if ((right.Kind == TypeKind.GenericInstance) && (right.GenInstType == left) && IsOwnInstance(right))
+			return true;
 		// A free parameter matches a method generic parameter with the same index in either
 		// direction. This lets open signatures line up.
 		if ((left.Kind == TypeKind.GenericFreeParameter) && (right.Kind == TypeKind.GenericParameter)
@@ -367,6 +373,15 @@ public partial class OverloadResolver
 			return Compare(right, Tags[n], CouldBeConstraint, null, AllowReversedVariance);
 		}
 		return false;
+	}
+
+	/// <summary>Whether the instance's arguments are its definition's own parameters, in order.</summary>
+	private static bool IsOwnInstance(TypeReference instance)
+	{
+		for (int i = 0; i < instance.GenInstParamCount; i++)
+			if (instance.GetGenInstParam(i).Kind != TypeKind.GenericParameter || instance.GetGenInstParam(i).GenOwnerType != instance.GenInstType || instance.GetGenInstParam(i).GenParameterNo != i)
+				return false;
+		return true;
 	}
 
 	/// <summary>
@@ -2189,6 +2204,7 @@ public partial class OverloadResolver
 			return null;
 		x.Method = found.GetItem(0);
 		x.ResolvedType = target;
+		x.OwnerType = target; // the constructor is the delegate type's, an instance's (Predicate<Int32>) as named
 		x.Kind = CallKind.DelegateConstruction;
 
 		return x;
@@ -2249,7 +2265,10 @@ public partial class OverloadResolver
 						{
 							i1 = InstantiateGenerics(RemS, MethodGenericArgs, info.GetParameter(c).Type);
 							i2 = InstantiateGenerics(RemS, null, Template.GetParameter(c).Type);
-							if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !IsCompatibleWith(i1, i2, Tags))
+							// A value-type argument reaches the method as it is (a delegate's call neither
+							// boxes nor widens it), so the method's parameter must be of that type.
+							if (info.GetParameter(c).Modifier != Template.GetParameter(c).Modifier || !IsCompatibleWith(i1, i2, Tags)
+								|| i2 != null && i2.IsValueType && !Compare(i1, i2, false, Tags, false))
 							{
 								same = false;
 								break;

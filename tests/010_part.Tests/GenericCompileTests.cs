@@ -11,6 +11,9 @@ public class GenericCompileTests
             "implementation\nclass method Program.Total(l: System.Collections.Generic.List<System.Int32>): System.Int32;\nbegin\n  result := l.Count;\nend;\n" +
             "class method Program.Main;\nvar l: System.Collections.Generic.List<System.Int32>;\nbegin\n  l := new System.Collections.Generic.List<System.Int32>;\n" +
             "  l.Add(5);\n  l.Add(6);\n  System.Console.Write(Total(l));\nend;\nend."));
+        // Called on an interface instance, a method its ancestor declares is the ancestor's as the instance names it (ICollection<Int32>.Add on an IList<Int32>, IEnumerator.MoveNext).
+        Assert.Equal("1True", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar l: IList<Int32> := new List<Int32>;\nbegin\n  l.Add(5);\n  System.Console.Write(l.Count.ToString + l.GetEnumerator.MoveNext.ToString);\nend;\nend."));
     }
 
     // l[i] is the imported type's default property (List`1's [DefaultMember] Item), read and written.
@@ -59,6 +62,14 @@ public class GenericCompileTests
         // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
         Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));
+        // Each of two type parameters has its own number: B is inferred and given as the second.
+        Assert.Equal("1x2y", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Two<A, B>(a: A; b: B): String;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Two<A, B>(a: A; b: B): String;\nbegin\n  result := a.ToString + b.ToString;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Two(1, 'x') + Two<Int32, String>(2, 'y'));\nend;\nend."));
+        // Two methods' List<R> and List<T> are two instances: Largest's x is its own T, not Last's R.
+        Assert.Equal("83", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Last<R>(l: List<R>): R;\n" +
+            "    class method Largest<T>(l: List<T>): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\nclass method Program.Last<R>(l: List<R>): R;\nbegin\n  result := l[l.Count - 1];\nend;\n" +
+            "class method Program.Largest<T>(l: List<T>): T;\nbegin\n  for each x in l do\n    if x.CompareTo(result) > 0 then result := x;\nend;\n" +
+            "class method Program.Main;\nvar l: List<Int32> := new List<Int32>;\nbegin\n  l.Add(8);\n  l.Add(3);\n  System.Console.Write(Largest(l).ToString + Last(l).ToString);\nend;\nend."));
     }
 
     // x -> x * 2 takes Func<Int32, Int32>'s parameter type; the anonymous method reads the local k through its closure.
@@ -82,6 +93,10 @@ public class GenericCompileTests
             "  bump := method begin tally := tally + 1; end;\n  bump();\n  bump();\n  result := tally.ToString;\n" +
             "  bump := method begin inc(tally); inc(tally, 2); start := start + 1; end;\n  bump();\n  result := result + ' ' + tally.ToString + ' ' + start.ToString;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(Counter(7));\nend;\nend."));
+        // A method named for a generic instance's delegate parameter (List<Int32>.FindAll's Predicate<T>) is made a delegate of the instance (Predicate<Int32>::.ctor).
+        Assert.Equal("2", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method IsEven(x: Int32): Boolean;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.IsEven(x: Int32): Boolean;\nbegin\n  result := x mod 2 = 0;\nend;\n" +
+            "class method Program.Main;\nvar l: List<Int32> := new List<Int32>;\nbegin\n  l.Add(4);\n  l.Add(1);\n  l.Add(6);\n  System.Console.Write(l.FindAll(@IsEven).Count);\nend;\nend."));
     }
 
     // A generic class of the unit: its bodies use its fields on its instance over its own parameters (Box`1<!0>::fValue),
@@ -93,6 +108,9 @@ public class GenericCompileTests
             "    constructor(v: T);\n    method Get: T;\n    method Pair<U>(u: U): String;\n    property Count: Int32 read fCount;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Box<T>(v: T);\nbegin\n  fValue := v;\n  fCount := 1;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\nmethod Box<T>.Pair<U>(u: U): String;\nbegin\n  result := fValue.ToString + u.ToString;\nend;\n" +
             "class method Program.Main;\nvar b: Box<String> := new Box<String>('x');\nbegin\n  System.Console.Write(b.Get + b.Count.ToString + b.Pair<Int32>(2));\nend;\nend."));
+        // In its bodies self is a Box<T>: a method returning its own class returns self.
+        Assert.Equal("q", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  public\n    Val: T;\n    method Me: Box<T>;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "method Box<T>.Me: Box<T>;\nbegin\n  result := self;\nend;\nclass method Program.Main;\nvar b: Box<String> := new Box<String>;\nbegin\n  b.Val := 'q';\n  System.Console.Write(b.Me.Val);\nend;\nend."));
         // Its constraint (where T is IComparable<T>) gives its bodies T's CompareTo, and Int32 meets it (no class constraint is written).
         Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class where T is IComparable<T>;\n  public\n    method Max(a, b: T): T;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Max(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\n" +
