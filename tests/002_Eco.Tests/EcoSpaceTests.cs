@@ -72,6 +72,7 @@ namespace Eco.Tests
             Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->includes(employees->first)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->indexOf(employees->last)").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->count(41)").AsObject);
+            Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->includes(41.0)").AsObject);
             Assert.Equal(0, ocl.Evaluate(acme.AsIObject(), "employees->orderGeneric(age, #ascending)->first.age").AsObject);
             Assert.Equal(41, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first.age").AsObject);
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, employer)->select(t | t.employer->notEmpty)->size").AsObject);

@@ -5,7 +5,7 @@ namespace Eco.FrameworkImpl.Ocl
 
   /// <summary>
   /// Shared equality logic for '=' and '&lt;&gt;', so the two always agree on type nodes, enum
-  /// literals, nulls and conversions.
+  /// literals, nulls and conversions; includes, indexOf and count compare their items by it too.
   /// </summary>
   public abstract class Ocl_AbstractCompare : OclOperationBase
   {

@@ -129,7 +129,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpincludes")]
-  public class Ocl_includes : OclOperationBase
+  public class Ocl_includes : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -146,7 +146,7 @@ namespace Eco.FrameworkImpl.Ocl
       {
         for (int i = 0; i < lst.Count; i++)
         {
-          if (lst[i].IsEqual(__Params.Values[1].Element))
+          if (__Params.Values[1].Element != null && CompareElements(lst[i], __Params.Values[1].Element))
           {
             Result = true;
             break;
@@ -158,7 +158,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpindexOf")]
-  public class Ocl_IndexOf : OclOperationBase
+  public class Ocl_IndexOf : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -176,7 +176,7 @@ namespace Eco.FrameworkImpl.Ocl
       {
         for (int i = 0; i < lst.Count; i++)
         {
-          if (lst[i].IsEqual(__Params.Values[1].Element))
+          if (__Params.Values[1].Element != null && CompareElements(lst[i], __Params.Values[1].Element))
           {
             res = i;
             break;
@@ -188,7 +188,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpCount")]
-  public class Ocl_Count : OclOperationBase
+  public class Ocl_Count : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -209,7 +209,7 @@ namespace Eco.FrameworkImpl.Ocl
       IElement elem = __Params.Values[1].Element;
       for (int i = 0; i < lst.Count; i++)
       {
-        if (lst[i].IsEqual(elem))
+        if (elem != null && CompareElements(lst[i], elem))
           Count++;
       }
       Support.MakeNewInteger(__Params.Result, Count);
