@@ -169,7 +169,12 @@ namespace Eco.FrameworkImpl.Ocl
                     }
                     else
                     {
-                        collection.Add(__Params.Values[1].Element);
+                        // A value narrower than the expression's type (if c then 1 else 2.5 endif
+                        // is a Double) is converted to it, as the list takes only that type.
+                        IElement element = __Params.Values[1].Element;
+                        if (element != null && !element.UmlType.IsA(__Params.Values[1].OclType.UMLType))
+                            element = Support.CreateNewConstant(__Params.Values[1].OclType, Support.ConvertElement(__Params.Values[1].OclType, element));
+                        collection.Add(element);
                     }
                 }
                 else

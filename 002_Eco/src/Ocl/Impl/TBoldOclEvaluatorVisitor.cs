@@ -552,7 +552,12 @@ namespace Eco.Ocl.Impl
 				for (i = 0; i < N.Elements.Count(); i++)
 				{
 					N.Elements[i].AcceptVisitor(this);
-					value.Add(N.Elements[i].Element);
+					// An element narrower than the common type the check settled on is converted to it
+					// (Sequence{1, 2.5} holds 1.0), as the list takes only its element type.
+					IElement element = N.Elements[i].Element;
+					if (element != null && !element.UmlType.IsA(N.OclType.ElementType.UMLType))
+						element = fHelp.CreateNewConstant(N.OclType.ElementType, fHelp.ConvertElement(N.OclType.ElementType, element));
+					value.Add(element);
 				}
 			}
 
