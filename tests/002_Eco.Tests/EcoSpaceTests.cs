@@ -77,6 +77,7 @@ namespace Eco.Tests
             Assert.Equal(0, ocl.Evaluate(acme.AsIObject(), "employees->orderGeneric(age, #ascending)->first.age").AsObject);
             Assert.Equal(41, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first.age").AsObject);
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, employer)->select(t | t.employer->notEmpty)->size").AsObject);
+            Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "Person.allInstances->collect(employer)->select(c | c.name = 'Acme')->size").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first->size").AsObject);
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);

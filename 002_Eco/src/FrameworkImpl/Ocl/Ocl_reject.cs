@@ -174,7 +174,9 @@ namespace Eco.FrameworkImpl.Ocl
                         IElement element = __Params.Values[1].Element;
                         if (element != null && !element.UmlType.IsA(__Params.Values[1].OclType.UMLType))
                             element = Support.CreateNewConstant(__Params.Values[1].OclType, Support.ConvertElement(__Params.Values[1].OclType, element));
-                        collection.Add(element);
+                        // An empty single link is left out, as the shorthand (.link) leaves it out.
+                        if (!(element is IObject) || ((IObject)element).Count > 0)
+                            collection.Add(element);
                     }
                 }
                 else
