@@ -838,7 +838,7 @@ public partial class BufferUtil : CodeEditorBase
 	
 	public void ImplementInterface(MarkerItem container, MetaType interfaceType)
 	{
-		MetaType type = Resolver.FindType(NameUtil.Normalize(((ContainerNode)container).FullName));
+		MetaType type = Resolver.FindType(null, null, Document, NameUtil.Normalize(((ContainerNode)container).FullName));
 		MetaType baseType = type.ParentType;
 		IDEListItemCollection candidates = new IDEListItemCollection();
 		ResolveContext context = Resolver.CreateContext(Document, (SyntaxNode)container, false, false);
