@@ -59,7 +59,7 @@ public static class BufferInterfaceMembers
 		/// <summary>
 		/// Adds the members of an interface and of the interfaces it extends to items, one
 		/// MemberListItem each, seen from the context's type: the instance ones, or the static ones
-		/// when staticOnly; constructors and hidden methods (accessors) are left out.
+		/// when staticOnly; constructors are left out (an interface's methods all count as hidden).
 		/// </summary>
 		public void CollectInterfaceMembers(a.SymbolContext context, MetaType interfaceType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted)
 		{
@@ -79,7 +79,7 @@ public static class BufferInterfaceMembers
 			{
 				if (MemberRef.KindOf(member.Kind) == 0 || member.IsStatic != staticOnly)
 					continue;
-				if (member.Entity is ElementKey method && (method.IsHidden || method.IsConstructor))
+				if (member.Entity is ElementKey method && method.IsConstructor)
 					continue;
 				items.Add(new MemberListItem(context.Scope, member, type, provider), sorted);
 			}
