@@ -281,7 +281,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         /// <summary>
         /// Behind the banner check (it throws in SetUnit's Parsed event, before the marker client's
         /// handler): with the rest of AddDocument done, the marker client's refresh puts a smart tag
-        /// on the interface a class names among its ancestors (ImplementInterfaceAction).
+        /// on the interface a class names among its ancestors (ImplementInterfaceAction), whose command writes the missing members.
         /// </summary>
         [Fact]
         public void SmartTagMarksTheInterfaceAClassImplements()
@@ -303,6 +303,24 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             client.RefreshMarkers(null);
 
             Assert.Contains(string.Format("marker 23 at {0}:{1}-", line + 1, editor.Buffer.Lines[line + 1].IndexOf("IShape")), string.Join("; ", editor.Buffer.Markers));
+
+            // The tag's command on a class with no named base writes the interface's method into its declaration and implementation.
+            string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Garden.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(unit));
+            File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  IPlant = public interface\n    method Water;\n  end;\n\n" +
+                "  TPlant = public class(IPlant)\n  end;\n\nimplementation\n\nend.\n");
+            ۍ.TextMarkerClient.InstanceCreated += created;
+            editor = host.Session.Open(unit);
+            ۍ.TextMarkerClient.InstanceCreated -= created;
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            client.RefreshMarkers(null);
+            Guid group = new Guid("{0B914F39-F7F0-4679-8095-8004FA470A7B}");
+            client.Markers.Single().Exec(ref group, 0x3000, 0, IntPtr.Zero, IntPtr.Zero);
+            host.Session.Editors.Remove(editor);
+            Assert.Equal(2, editor.Buffer.Lines.Count(l => l.Trim() == "method Water;"));
+            Assert.Contains("method TPlant.Water;", editor.Buffer.Lines);
         }
 
         [Fact]

@@ -850,8 +850,8 @@ public partial class BufferUtil : CodeEditorBase
 			if (item == null)
 				continue;
 			// Members of an interface that the base type already inherits are skipped, since the
-			// base already provides them.
-			if (((CodeListItem)item).DeclaringType.IsInterface && InheritsFrom(baseType, ((CodeListItem)item).DeclaringType))
+			// base already provides them (a class naming no base has none here).
+			if (((CodeListItem)item).DeclaringType.IsInterface && baseType != null && InheritsFrom(baseType, ((CodeListItem)item).DeclaringType))
 				continue;
 			MemberRef reference = item.Member;
 			switch ((int)reference.Kind)
