@@ -26,7 +26,7 @@ public partial class BufferUtil
 				implementation = (ClassMemberNode)node;
 			if (implementation == null || implementation.Header == null || implementation.Header.Name == null)
 				return;
-			NamedCodeNode declaration = Tree.FindDeclaration(implementation, Resolver, true, false);
+			NamedCodeNode declaration = Tree.FindDeclaration(implementation, Resolver, true, true);
 			if (declaration == null)
 				return;
 			from = implementation.Header;
@@ -40,7 +40,7 @@ public partial class BufferUtil
 				declaration = (NamedCodeNode)node;
 			if (declaration == null || declaration.Header == null || declaration.Header.Name == null)
 				return;
-			ClassMemberNode implementation = declaration.File.FindImplementation(declaration, Resolver, true, false);
+			ClassMemberNode implementation = declaration.File.FindImplementation(declaration, Resolver, true, true);
 			if (implementation == null)
 				return;
 			from = declaration.Header;
