@@ -55,11 +55,12 @@ public partial class BufferUtil
 		try
 		{
 			// The result type comes after the parameters on the line, so it is written first and
-			// the parameters' columns stay as the tree gives them.
+			// the parameters' columns stay as the tree gives them; it is written to the model
+			// directly, as ReplaceNode would mark its line modified and stop the parameters' edit.
 			SyntaxNode fromResult = from.ReturnType as SyntaxNode;
 			SyntaxNode toResult = to.ReturnType as SyntaxNode;
 			if (fromResult != null && toResult != null)
-				ReplaceNode(toResult, fromResult.Text);
+				model.ReplaceText(fromResult.Text.Trim(), new TextRange(MapPosition(toResult.GetStartPoint()), MapPosition(toResult.GetEndPoint())));
 			if (from.Parameters != null && to.Parameters != null)
 				ReplaceNode(to.Parameters, from.Parameters.Text);
 			else if (from.Parameters != null)
