@@ -382,6 +382,16 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 273, IntPtr.Zero);
             Assert.False(nodes.Document.IsHeld);
             host.Session.Editors.Remove(nodes);
+            // Synchronize signatures on a declaration whose parameters changed gives them to its implementation.
+            nodes = host.Open("Shapes.pas");
+            int describe = nodes.Buffer.Lines.FindIndex(l => l.Contains("method Describe("));
+            nodes.View.SetCaretPos(describe, nodes.Buffer.Lines[describe].IndexOf(")"));
+            nodes.View.Type("; aWidth: Integer");
+            host.Session.Wait(nodes);
+            nodes.View.SetCaretPos(describe, 8);
+            nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 258, IntPtr.Zero);
+            Assert.Contains("method TShape.Describe(aPrefix: String; aCount: Integer; aWidth: Integer): String;", nodes.Buffer.Lines);
+            host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);
 

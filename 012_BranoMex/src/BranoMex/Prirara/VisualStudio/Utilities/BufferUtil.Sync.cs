@@ -60,11 +60,11 @@ public partial class BufferUtil
 			SyntaxNode fromResult = from.ReturnType as SyntaxNode;
 			SyntaxNode toResult = to.ReturnType as SyntaxNode;
 			if (fromResult != null && toResult != null)
-				model.ReplaceText(fromResult.Text.Trim(), new TextRange(MapPosition(toResult.GetStartPoint()), MapPosition(toResult.GetEndPoint())));
+				model.ReplaceText(fromResult.GetString(true).Trim(), new TextRange(MapPosition(toResult.GetStartPoint()), MapPosition(toResult.GetEndPoint())));
 			if (from.Parameters != null && to.Parameters != null)
-				ReplaceNode(to.Parameters, from.Parameters.Text);
+				ReplaceNode(to.Parameters, from.Parameters.GetString(true));
 			else if (from.Parameters != null)
-				InsertAtNode(to.Name, from.Parameters.Text, false);
+				InsertAtNode(to.Name, from.Parameters.GetString(true), false);
 			else if (to.Parameters != null)
 				RemoveNode(to.Parameters);
 		}
