@@ -319,7 +319,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Guid group = new Guid("{0B914F39-F7F0-4679-8095-8004FA470A7B}");
             client.Markers.Single().Exec(ref group, 0x3000, 0, IntPtr.Zero, IntPtr.Zero);
             host.Session.Editors.Remove(editor);
-            Assert.Equal(2, editor.Buffer.Lines.Count(l => l.Trim() == "method Water;"));
+            // The class has no section: a public one is written before its end.
+            int plant = editor.Buffer.Lines.IndexOf("  TPlant = public class(IPlant)");
+            Assert.Equal("  public|method Water;|  end;", editor.Buffer.Lines[plant + 1] + "|" + editor.Buffer.Lines[plant + 2].Trim() + "|" + editor.Buffer.Lines[plant + 3]);
             Assert.Contains("method TPlant.Water;", editor.Buffer.Lines);
         }
 

@@ -10,7 +10,7 @@ namespace ۍ {
     /// end goes; a section beside it goes before the keyword, the saved position). BufferUtil inserts
     /// a member there as its own line, followed by the text that stood before the position on that
     /// line. A section the body lacks is pending: every position is then the end of the body's last
-    /// child with the whitespace after it (where the body's end starts, the new section going before
+    /// child with the whitespace after it, or the body's start when it has none (where the body's end starts, the new section going before
     /// it), and the saved position (the line whose indent inserted code follows) is there too.
     /// </summary>
     public static class BlockPositionsSections
@@ -22,7 +22,7 @@ namespace ۍ {
                 b.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
-                saved = pending ? tail.GetEndPoint(false) : keyword.GetStartPoint();
+                saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
                 return pending ? saved : new TextPosition(keyword.GetEndPoint(true).Line + 1, 0);
             }
 
@@ -31,7 +31,7 @@ namespace ۍ {
                 b.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
-                saved = pending ? tail.GetEndPoint(false) : keyword.GetStartPoint();
+                saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
                 return pending ? saved : new TextPosition(last.GetEndPoint(true).Line + 1, 0);
             }
 
@@ -45,7 +45,7 @@ namespace ۍ {
                 b.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
-                saved = pending ? tail.GetEndPoint(false) : keyword.GetStartPoint();
+                saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
                 return pending ? saved : new TextPosition(keyword.GetEndPoint(true).Line + 1, 0);
             }
 
