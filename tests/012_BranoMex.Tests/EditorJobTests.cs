@@ -304,10 +304,10 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 
             Assert.Contains(string.Format("marker 23 at {0}:{1}-", line + 1, editor.Buffer.Lines[line + 1].IndexOf("IShape")), string.Join("; ", editor.Buffer.Markers));
 
-            // The tag's command on a class with no named base writes the interface's method into its declaration and implementation.
+            // The tag's command on a class with no named base writes the interface's members into its declaration and implementation.
             string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Garden.pas");
             Directory.CreateDirectory(Path.GetDirectoryName(unit));
-            File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  IPlant = public interface\n    method Water;\n  end;\n\n" +
+            File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  IPlant = public interface\n    method Water;\n    property Height: Integer read;\n  end;\n\n" +
                 "  TPlant = public class(IPlant)\n  end;\n\nimplementation\n\nend.\n");
             ۍ.TextMarkerClient.InstanceCreated += created;
             editor = host.Session.Open(unit);
@@ -319,9 +319,10 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Guid group = new Guid("{0B914F39-F7F0-4679-8095-8004FA470A7B}");
             client.Markers.Single().Exec(ref group, 0x3000, 0, IntPtr.Zero, IntPtr.Zero);
             host.Session.Editors.Remove(editor);
-            // The class has no section: a public one is written before its end.
+            // The class has no section: a public one is written before its end, and a protected one for the property's field.
             int plant = editor.Buffer.Lines.IndexOf("  TPlant = public class(IPlant)");
-            Assert.Equal("  public|method Water;|  end;", editor.Buffer.Lines[plant + 1] + "|" + editor.Buffer.Lines[plant + 2].Trim() + "|" + editor.Buffer.Lines[plant + 3]);
+            Assert.Equal("public|method Water;|property Height: System.Int32 read fHeight;|protected|fHeight: System.Int32;|end;",
+                string.Join("|", editor.Buffer.Lines.Skip(plant + 1).Take(6).Select(l => l.Trim())));
             Assert.Contains("method TPlant.Water;", editor.Buffer.Lines);
         }
 

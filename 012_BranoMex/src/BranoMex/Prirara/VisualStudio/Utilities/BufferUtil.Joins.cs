@@ -4,7 +4,7 @@ public static class BufferStepNames
 {
 	extension(Configuration.ParseOptions step)
 	{
-		/// <summary>The visibility section the member goes into (DefaultVisibility, as a section); None for a scope that is no access level.</summary>
+		/// <summary>The visibility section the member goes into (DefaultVisibility, as a section; ProtectedStatic, where generated accessor members go, is the protected one); None for a scope that is no access level.</summary>
 		public SyntaxTree.AccessLevel Visibility
 		{
 			get
@@ -12,7 +12,8 @@ public static class BufferStepNames
 				switch (step.DefaultVisibility)
 				{
 					case b.ScopeKind.Private: return SyntaxTree.AccessLevel.Private;
-					case b.ScopeKind.Protected: return SyntaxTree.AccessLevel.Protected;
+					case b.ScopeKind.Protected:
+					case b.ScopeKind.ProtectedStatic: return SyntaxTree.AccessLevel.Protected;
 					case b.ScopeKind.Assembly: return SyntaxTree.AccessLevel.Assembly;
 					case b.ScopeKind.AssemblyAndProtected: return SyntaxTree.AccessLevel.AssemblyAndProtected;
 					case b.ScopeKind.AssemblyOrProtected: return SyntaxTree.AccessLevel.AssemblyOrProtected;
