@@ -281,7 +281,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         /// <summary>
         /// Behind the banner check (it throws in SetUnit's Parsed event, before the marker client's
         /// handler): with the rest of AddDocument done, the marker client's refresh puts a smart tag
-        /// on the interface a class names among its ancestors (ImplementInterfaceAction).
+        /// on the interface a class names among its ancestors (ImplementInterfaceAction), whose command writes the missing members.
         /// </summary>
         [Fact]
         public void SmartTagMarksTheInterfaceAClassImplements()
@@ -303,6 +303,27 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             client.RefreshMarkers(null);
 
             Assert.Contains(string.Format("marker 23 at {0}:{1}-", line + 1, editor.Buffer.Lines[line + 1].IndexOf("IShape")), string.Join("; ", editor.Buffer.Markers));
+
+            // The tag's command on a class with no named base writes the interface's members into its declaration and implementation.
+            string unit = Path.Combine(Path.GetTempPath(), "LanguageTest" + Guid.NewGuid().ToString("N"), "Garden.pas");
+            Directory.CreateDirectory(Path.GetDirectoryName(unit));
+            File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  IPlant = public interface\n    method Water;\n    property Height: Integer read;\n  end;\n\n" +
+                "  TPlant = public class(IPlant)\n  end;\n\nimplementation\n\nend.\n");
+            ۍ.TextMarkerClient.InstanceCreated += created;
+            editor = host.Session.Open(unit);
+            ۍ.TextMarkerClient.InstanceCreated -= created;
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            client.RefreshMarkers(null);
+            Guid group = new Guid("{0B914F39-F7F0-4679-8095-8004FA470A7B}");
+            client.Markers.Single().Exec(ref group, 0x3000, 0, IntPtr.Zero, IntPtr.Zero);
+            host.Session.Editors.Remove(editor);
+            // The class has no section: a public one is written before its end, and a protected one for the property's field.
+            int plant = editor.Buffer.Lines.IndexOf("  TPlant = public class(IPlant)");
+            Assert.Equal("public|method Water;|property Height: System.Int32 read fHeight;|protected|fHeight: System.Int32;|end;",
+                string.Join("|", editor.Buffer.Lines.Skip(plant + 1).Take(6).Select(l => l.Trim())));
+            Assert.Contains("method TPlant.Water;", editor.Buffer.Lines);
         }
 
         [Fact]
@@ -363,6 +384,16 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             nodes.View.SetSelection(11, 0, 11, nodes.Buffer.Lines[11].Length);
             nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 273, IntPtr.Zero);
             Assert.False(nodes.Document.IsHeld);
+            host.Session.Editors.Remove(nodes);
+            // Synchronize signatures on a declaration whose parameters changed gives them to its implementation.
+            nodes = host.Open("Shapes.pas");
+            int describe = nodes.Buffer.Lines.FindIndex(l => l.Contains("method Describe("));
+            nodes.View.SetCaretPos(describe, nodes.Buffer.Lines[describe].IndexOf(")"));
+            nodes.View.Type("; aWidth: Integer");
+            host.Session.Wait(nodes);
+            nodes.View.SetCaretPos(describe, 8);
+            nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 258, IntPtr.Zero);
+            Assert.Contains("method TShape.Describe(aPrefix: String; aCount: Integer; aWidth: Integer): String;", nodes.Buffer.Lines);
             host.Session.Editors.Remove(nodes);
             // Shapes.pas parses ("inherited constructor(...)"), so complete class runs on it.
             Assert.Contains("complete class: 0x0, 1 line(s) changed\n  + method TRound.Check;\n", output);

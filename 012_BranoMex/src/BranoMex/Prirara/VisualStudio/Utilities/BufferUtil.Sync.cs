@@ -26,7 +26,7 @@ public partial class BufferUtil
 				implementation = (ClassMemberNode)node;
 			if (implementation == null || implementation.Header == null || implementation.Header.Name == null)
 				return;
-			NamedCodeNode declaration = Tree.FindDeclaration(implementation, Resolver, true, false);
+			NamedCodeNode declaration = Tree.FindDeclaration(implementation, Resolver, true, true);
 			if (declaration == null)
 				return;
 			from = implementation.Header;
@@ -40,7 +40,7 @@ public partial class BufferUtil
 				declaration = (NamedCodeNode)node;
 			if (declaration == null || declaration.Header == null || declaration.Header.Name == null)
 				return;
-			ClassMemberNode implementation = declaration.File.FindImplementation(declaration, Resolver, true, false);
+			ClassMemberNode implementation = declaration.File.FindImplementation(declaration, Resolver, true, true);
 			if (implementation == null)
 				return;
 			from = declaration.Header;
@@ -55,15 +55,16 @@ public partial class BufferUtil
 		try
 		{
 			// The result type comes after the parameters on the line, so it is written first and
-			// the parameters' columns stay as the tree gives them.
+			// the parameters' columns stay as the tree gives them; it is written to the model
+			// directly, as ReplaceNode would mark its line modified and stop the parameters' edit.
 			SyntaxNode fromResult = from.ReturnType as SyntaxNode;
 			SyntaxNode toResult = to.ReturnType as SyntaxNode;
 			if (fromResult != null && toResult != null)
-				ReplaceNode(toResult, fromResult.Text);
+				model.ReplaceText(fromResult.GetString(true).Trim(), new TextRange(MapPosition(toResult.GetStartPoint()), MapPosition(toResult.GetEndPoint())));
 			if (from.Parameters != null && to.Parameters != null)
-				ReplaceNode(to.Parameters, from.Parameters.Text);
+				ReplaceNode(to.Parameters, from.Parameters.GetString(true));
 			else if (from.Parameters != null)
-				InsertAtNode(to.Name, from.Parameters.Text, false);
+				InsertAtNode(to.Name, from.Parameters.GetString(true), false);
 			else if (to.Parameters != null)
 				RemoveNode(to.Parameters);
 		}
