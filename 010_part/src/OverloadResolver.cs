@@ -573,7 +573,7 @@ public partial class OverloadResolver
 			{
 				if (SiteValidator.GenOwnerType == selfTo)
 					return selfTo.GetGenericParameter(SiteValidator.GenParameterNo);
-				if (SiteValidator.GenOwnerType != null && SiteValidator.GenOwnerType == selfTo.NestedIn && selfTo is ContextInfo)
+				if (SiteValidator.GenOwnerType != null && SiteValidator.GenOwnerType == selfTo.NestedIn && selfTo is ClassSymbol)
 					return selfTo.GetGenericParameter(SiteValidator.GenParameterNo);
 			}
 			else if (SiteValidator != null && SiteValidator.Kind == TypeKind.GenericInstance)

@@ -28,6 +28,14 @@ public class IteratorCompileTests
             "class method Program.Two: sequence of Int32;\nbegin\n  yield 10;\n  yield 20;\nend;\n" +
             "class method Program.Main;\nbegin\n  for each x in Squares(4) do\n    System.Console.Write(x.ToString + ' ');\n" +
             "  System.Console.Write('; ');\n  for each x in Two do\n    System.Console.Write(x.ToString + ' ');\n  System.Console.Write('; ');\nend;\nend."));
+        // A generic iterator method (its enumerator class takes T after another iterator's) and an iterator of a generic class (its enumerator takes the class's K and T, in their places).
+        Assert.Equal("1 2 ; a a ", ConstructorCallTests.Run(Head + "    class method Two: sequence of Int32; iterator;\n" +
+            "    class method Gen<T>(a: array of T): sequence of T; iterator;\n  end;\n  Bag<K, T> = public class\n  public\n    Item: T;\n    method Items: sequence of T; iterator;\n  end;\nimplementation\n" +
+            "class method Program.Two: sequence of Int32;\nbegin\n  yield 10;\nend;\n" +
+            "class method Program.Gen<T>(a: array of T): sequence of T;\nbegin\n  for each x in a do\n    yield x;\nend;\n" +
+            "method Bag<K, T>.Items: sequence of T;\nbegin\n  yield Item;\n  yield Item;\nend;\n" +
+            "class method Program.Main;\nvar b: Bag<Int32, String>;\nbegin\n  for each x in Gen<Int32>([1, 2]) do\n    System.Console.Write(x.ToString + ' ');\n  System.Console.Write('; ');\n" +
+            "  b := new Bag<Int32, String>;\n  b.Item := 'a';\n  for each x in b.Items do\n    System.Console.Write(x + ' ');\nend;\nend."));
         Assert.Contains("demo.pas(11) : msgStringError : (PE197) ecYieldOnlyWorksInIteratorMethod", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
             "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
     }

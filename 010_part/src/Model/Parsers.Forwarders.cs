@@ -196,7 +196,8 @@ namespace ڄ
 
         /// <summary>
         /// The iterator method as declared: once rewritten, the one of the enumerator's outer class
-        /// whose IteratorBody is this MoveNext. Its Signature's ElementType is what each yield gives.
+        /// whose IteratorBody is this MoveNext. When its Signature has an ElementType, each yield gives
+        /// the enumerator's @Current type (that element type in the enumerator's own type parameters).
         /// </summary>
         public MethodDefinition Owner
         {

@@ -267,6 +267,7 @@ namespace ᅂ
             {
                 GenericParameterSymbol source = owner.GetGenericParameter(i);
                 BranoMex.Prirara.Compiler.GenericParam parameter = type.AddGenericParameter();
+                parameter.SetParameterNo(i);
                 parameter.SetNames(source.Name, source.UniqueName);
                 parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
                 parameter.SetIsReference(source.IsReference);

@@ -1175,6 +1175,9 @@ namespace ᅂ
             {
                 ((MethodDefinition)context.Member).Iterator.YieldStatements.Add(node);
                 TypeReference elementType = ((MethodDefinition)context.Member).Iterator.Owner.Signature.ElementType;
+                // The body is MoveNext's: it sees the element type in the enumerator's type parameters.
+                if (elementType != null)
+                    elementType = ((MethodDefinition)context.Member).ClosureClass.Current.Field.Type;
                 // The value is first coerced to the iterator's element type. The check below uses
                 // the type after coercion.
                 if (!context.Host.CoerceExpression(context, elementType, ref value))

@@ -57,12 +57,15 @@ namespace ᅂ
             int index;
             GenericParam genericParam;
             // The method's own generic parameters are appended after whatever GenericBinder.Ⱅ
-            // already placed on the class. Lines 118 and 128 depend on this order.
+            // already placed on the class, owned by it and numbered there, so the body (MoveNext) names
+            // the class's and the outer signature maps onto the new method's. Lines 118 and 128 depend on this order.
             if (method.GenericParameterCount > 0)
             {
                 for (index = 0; index < method.GenericParameterCount; index += 1)
                 {
                     genericParam = (GenericParam)method.GetGenericParameter(index);
+                    genericParam.SetOwner(method.ClosureClass);
+                    genericParam.SetParameterNo(method.ClosureClass.GenericParameterCount);
                     method.ClosureClass.AddGenericParameter(genericParam);
                 }
             }
