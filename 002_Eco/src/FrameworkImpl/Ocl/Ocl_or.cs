@@ -349,14 +349,18 @@ namespace Eco.FrameworkImpl.Ocl
 
     /// <summary>
     /// Adds only items not already in Target. Duplicates within Source, or already in Target, are
-    /// therefore dropped.
+    /// therefore dropped. An item narrower than ElementType (an Integer in a union settled on Double)
+    /// is converted to it first, as Target takes only that type.
     /// </summary>
-    public void Evaluate_AddList(IElementCollection Target, IElementCollection Source)
+    public void Evaluate_AddList(IElementCollection Target, IElementCollection Source, IOclType ElementType)
     {
       for (int i = 0; i < Source.Count; i++)
       {
-        if (!Target.Contains(Source[i]))
-          Target.Add(Source[i]);
+        IElement element = Source[i];
+        if (element != null && !element.UmlType.IsA(ElementType.UMLType))
+          element = Support.CreateNewConstant(ElementType, Support.ConvertElement(ElementType, element));
+        if (!Target.Contains(element))
+          Target.Add(element);
       }
     }
 
@@ -376,14 +380,14 @@ namespace Eco.FrameworkImpl.Ocl
         {
           lst = Support.CreateNewVariable(__Params.Result.OclType) as IElementCollection;
           __Params.Result.SetOwnedElement(lst);
-          Evaluate_AddList(lst, Support.GetAsList(__Params.Values[0]));
+          Evaluate_AddList(lst, Support.GetAsList(__Params.Values[0]), __Params.Result.OclType.ElementType);
         }
         else
           Support.TransferOrClone(__Params.Values[0], __Params.Result);
         lst = Support.GetAsList(__Params.Result);
         IElementCollection val = Support.GetAsList(__Params.Values[1]);
         if (val != null)
-          Evaluate_AddList(lst, val);
+          Evaluate_AddList(lst, val, __Params.Result.OclType.ElementType);
       }
     }
   }
@@ -537,17 +541,19 @@ namespace Eco.FrameworkImpl.Ocl
       else
       {
         // Items in A but not in B come first, then items in B but not in A. Duplicates within one
-        // list are all kept.
+        // list are all kept. An item narrower than the result's element type (an Integer beside a
+        // Double) is converted to it, as the list takes only that type.
         IElementCollection lst = Support.CreateNewVariable(__Params.Result.OclType) as IElementCollection;
+        IOclType t = __Params.Result.OclType.ElementType;
         for (int i = 0; i < lstA.Count; i++)
         {
           if (!lstB.Contains(lstA[i]))
-            lst.Add(lstA[i]);
+            lst.Add(lstA[i] == null || lstA[i].UmlType.IsA(t.UMLType) ? lstA[i] : Support.CreateNewConstant(t, Support.ConvertElement(t, lstA[i])));
         }
         for (int i = 0; i < lstB.Count; i++)
         {
           if (!lstA.Contains(lstB[i]))
-            lst.Add(lstB[i]);
+            lst.Add(lstB[i] == null || lstB[i].UmlType.IsA(t.UMLType) ? lstB[i] : Support.CreateNewConstant(t, Support.ConvertElement(t, lstB[i])));
         }
         __Params.Result.SetOwnedElement(lst);
       }
