@@ -93,6 +93,10 @@ public class GenericCompileTests
             "  bump := method begin tally := tally + 1; end;\n  bump();\n  bump();\n  result := tally.ToString;\n" +
             "  bump := method begin inc(tally); inc(tally, 2); start := start + 1; end;\n  bump();\n  result := result + ' ' + tally.ToString + ' ' + start.ToString;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(Counter(7));\nend;\nend."));
+        // In a generic method of two type parameters the display class takes both, each numbered by its place: the anonymous method reads a: A and b: B.
+        Assert.Equal("1x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Pair<A, B>(a: A; b: B): String;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Pair<A, B>(a: A; b: B): String;\nvar f: System.Func<String>;\nbegin\n  f := method: String begin result := a.ToString + b.ToString; end;\n  result := f();\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Pair(1, 'x'));\nend;\nend."));
         // A method named for a generic instance's delegate parameter (List<Int32>.FindAll's Predicate<T>) is made a delegate of the instance (Predicate<Int32>::.ctor).
         Assert.Equal("2", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method IsEven(x: Int32): Boolean;\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.IsEven(x: Int32): Boolean;\nbegin\n  result := x mod 2 = 0;\nend;\n" +

@@ -253,6 +253,7 @@ namespace ᅂ
 				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					parameter = displayClass.ᕷ();
+					parameter.SetParameterNo(displayClass.GenericParameterCount - 1);
 					source = method.GetGenericParameter(i);
 					parameter.acq(source.ᆷ, source.iwf);
 					parameter.ᖡ(source.EmptyPublicCtors);
