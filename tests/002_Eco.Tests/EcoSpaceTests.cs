@@ -68,6 +68,7 @@ namespace Eco.Tests
             Assert.Equal(2.5, ocl.Evaluate("(7 - 2) / 2").AsObject);
             Assert.Equal(4, ocl.Evaluate(acme.AsIObject(), "Sequence{1, 2.5}->size + employees->collect(p | if p.age > 40 then 1 else 2.5 endif)->size").AsObject);
             Assert.Equal(5, ocl.Evaluate(acme.AsIObject(), "employees->collect(age)->union(Sequence{2.5})->size + Sequence{1}->symmetricDifference(Sequence{2.5})->size").AsObject);
+            Assert.Equal(1, ocl.Evaluate("Sequence{1, 3}->intersection(Sequence{1.0, 2.5})->size + Sequence{1}->difference(Sequence{1.0})->size + Sequence{1}->symmetricDifference(Sequence{1.0})->size").AsObject);
             Assert.Equal("older", ocl.Evaluate(ann.AsIObject(), "if age > 40 then 'older' else 'younger' endif").AsObject);
             Assert.Equal(true, ocl.Evaluate(new Person(space).AsIObject(), "employer = nil and not employer.oclIsKindOf(Company)").AsObject);
             Assert.Equal(true, ocl.Evaluate(acme.AsIObject(), "employees->at(3).isNull").AsObject);

@@ -5,7 +5,8 @@ namespace Eco.FrameworkImpl.Ocl
 
   /// <summary>
   /// Shared equality logic for '=' and '&lt;&gt;', so the two always agree on type nodes, enum
-  /// literals, nulls and conversions; includes, indexOf and count compare their items by it too.
+  /// literals, nulls and conversions; includes, indexOf, count, intersection, difference and
+  /// symmetricDifference compare their items by it too.
   /// </summary>
   public abstract class Ocl_AbstractCompare : OclOperationBase
   {
@@ -88,6 +89,18 @@ namespace Eco.FrameworkImpl.Ocl
       }
 
       return el1.IsEqual(el2);
+    }
+
+    /// <summary>
+    /// Index of the first item of lst equal to el by CompareElements (1 matches 1.0), or -1. A null
+    /// el matches nothing.
+    /// </summary>
+    protected int IndexOfElement(IElementCollection lst, IElement el)
+    {
+      for (int i = 0; i < lst.Count; i++)
+        if (el != null && CompareElements(lst[i], el))
+          return i;
+      return -1;
     }
 
     protected bool CompareEquals(IOclOperationParameters __Params)

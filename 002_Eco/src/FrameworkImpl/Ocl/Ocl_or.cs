@@ -393,7 +393,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpIntersection")]
-  public class Ocl_Intersection : OclOperationBase
+  public class Ocl_Intersection : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -416,7 +416,7 @@ namespace Eco.FrameworkImpl.Ocl
       else
       {
         // Iterates over the smaller list and probes the larger one. Items are kept in the smaller
-        // list's order.
+        // list's order, an item narrower than the result's element type converted to it.
         if (lstB.Count < lstA.Count)
         {
           swap = lstA;
@@ -424,10 +424,11 @@ namespace Eco.FrameworkImpl.Ocl
           lstB = swap;
         }
         IElementCollection lst = Support.CreateNewVariable(__Params.Result.OclType) as IElementCollection;
+        IOclType t = __Params.Result.OclType.ElementType;
         for (int i = 0; i < lstA.Count; i++)
         {
-          if (lstB.Contains(lstA[i]))
-            lst.Add(lstA[i]);
+          if (IndexOfElement(lstB, lstA[i]) != -1)
+            lst.Add(lstA[i].UmlType.IsA(t.UMLType) ? lstA[i] : Support.CreateNewConstant(t, Support.ConvertElement(t, lstA[i])));
         }
         __Params.Result.SetOwnedElement(lst);
       }
@@ -435,7 +436,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpdifference")]
-  public class Ocl_difference : OclOperationBase
+  public class Ocl_difference : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -463,7 +464,7 @@ namespace Eco.FrameworkImpl.Ocl
         {
           // Removes one matching occurrence for each occurrence in lstB. For example [a,a,b] minus
           // [a] gives [a,b].
-          int k = lstA.IndexOf(lstB[i]);
+          int k = IndexOfElement(lstA, lstB[i]);
           if (k != -1)
             lstA.RemoveAt(k);
         }
@@ -523,7 +524,7 @@ namespace Eco.FrameworkImpl.Ocl
   }
 
   [EcoOclOperationResourcedHelpAttribute("Eco.Internal.BoldOclConst:OclHelpSymmetricDifference")]
-  public class Ocl_SymmetricDifference : OclOperationBase
+  public class Ocl_SymmetricDifference : Ocl_AbstractCompare
   {
     protected override void Init()
     {
@@ -547,12 +548,12 @@ namespace Eco.FrameworkImpl.Ocl
         IOclType t = __Params.Result.OclType.ElementType;
         for (int i = 0; i < lstA.Count; i++)
         {
-          if (!lstB.Contains(lstA[i]))
+          if (IndexOfElement(lstB, lstA[i]) == -1)
             lst.Add(lstA[i] == null || lstA[i].UmlType.IsA(t.UMLType) ? lstA[i] : Support.CreateNewConstant(t, Support.ConvertElement(t, lstA[i])));
         }
         for (int i = 0; i < lstB.Count; i++)
         {
-          if (!lstA.Contains(lstB[i]))
+          if (IndexOfElement(lstA, lstB[i]) == -1)
             lst.Add(lstB[i] == null || lstB[i].UmlType.IsA(t.UMLType) ? lstB[i] : Support.CreateNewConstant(t, Support.ConvertElement(t, lstB[i])));
         }
         __Params.Result.SetOwnedElement(lst);
