@@ -258,7 +258,7 @@ namespace Tests009
       "  Shape = public class\n" +
       "  public\n" +
       "    fName: String;\n" +
-      "    fItems: array of String;\n" +
+      "    fItems: array of String; const K = 'abc';\n" +
       "    property Name: String read fName;\n" +
       "    method Area: Double; virtual;\n" +
       "    method Get(i: Integer): String; class property Main: Shape read fMain;\n" +
@@ -284,7 +284,7 @@ namespace Tests009
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
     // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public);
-    // a class's name (its class property).
+    // a class's name (its class property); a class constant (its type's members), and a class's name (its constant).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -304,6 +304,8 @@ namespace Tests009
     [InlineData("assigned(fName).", "CompareTo")]
     [InlineData("var s: IShape; s.", "Size")]
     [InlineData("Shape.", "Main")]
+    [InlineData("K.", "Substring")]
+    [InlineData("Shape.", "K")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

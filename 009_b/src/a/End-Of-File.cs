@@ -11,7 +11,7 @@ namespace a {
   /// first request and then cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ConstantReference : ISymbolSource, ڄ.IConstant {
+  public class ConstantReference : ISymbolSource, ڄ.IConstant, ڄ.IEntity {
     private int fNameHash;
     private String fShortName;
     private CodeCompletionProvider fProvider;
@@ -223,6 +223,9 @@ namespace a {
     }
     Visibility IVariable.Visibility {
       get { return b.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
+    }
+    AccessLevel ڄ.IEntity.Visibility {
+      get { return Accessibility; }
     }
     bool IVariable.IsStatic {
       get { return IsStaticMember; }

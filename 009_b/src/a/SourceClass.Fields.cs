@@ -4,8 +4,8 @@ namespace a
   using ڄ;
 
   // The fields of a source type as the compiler's lookups (HasVar/GetVar) find them: the type's
-  // FieldMember elements, handed out as field symbols standing for them; its enum values as
-  // constants (HasConst/GetConst), as a namespace's are (GlobalConstant).
+  // FieldMember elements, handed out as field symbols standing for them; its enum values and
+  // constants as constants (HasConst/GetConst), as a namespace's are (GlobalConstant).
   public partial class SourceClass
   {
     private FieldMember FindField(string upperName, bool isStatic)
@@ -53,6 +53,9 @@ namespace a
         EnumValueMember value = member as EnumValueMember;
         if (value != null && value.UpperName == aName)
           return new GlobalConstant(value);
+        ConstantReference constant = member as ConstantReference;
+        if (constant != null && Helpers.ToUpperFast(constant.ShortName) == aName)
+          return new GlobalConstant(constant);
       }
       return null;
     }

@@ -17,7 +17,7 @@ namespace a
   /// A type declared in a parsed document (CodeDocument.CollectTypes makes one per type
   /// declaration node). A type written in parts keeps every part in Declarations; its members are
   /// the code model's elements over the member nodes of all parts (MethodElement, FieldMember,
-  /// ParsedProperty, EventSymbol, EnumValueMember), built on first use and dropped by
+  /// ParsedProperty, EventSymbol, EnumValueMember, ConstantReference), built on first use and dropped by
   /// ResetMembers. Types nested in it are attached by the provider (AddNestedType).
   /// </summary>
   public partial class SourceClass : SourceTypeBase
@@ -256,6 +256,8 @@ namespace a
           list.Add(new EventSymbol((EventDeclaration)child, this, provider));
         else if (child is EnumValueNode)
           list.Add(new EnumValueMember((EnumValueNode)child, this));
+        else if (child is ConstDeclaration)
+          list.Add(new ConstantReference((ConstDeclaration)child, this, provider, null, Document));
         else
           CollectMembers(child, list);
       }
@@ -283,6 +285,12 @@ namespace a
         if (value != null)
         {
           entries.Add(new MemberEntry(value.RawName, MemberTypes.Field, value.Visibility, value.IsStatic, value));
+          continue;
+        }
+        ConstantReference constant = member as ConstantReference;
+        if (constant != null)
+        {
+          entries.Add(new MemberEntry(constant.RawName, MemberTypes.Field, constant.Accessibility, constant.IsStaticMember, constant));
           continue;
         }
         IPropertyElement property = member as IPropertyElement;

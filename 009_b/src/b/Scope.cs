@@ -309,6 +309,10 @@ namespace b
                     if (fields != null)
                         foreach (FieldNode field in fields.Fields)
                             field.Visibility = section;
+                    Clause constants = member as Clause;
+                    if (constants != null)
+                        foreach (ConstDeclaration constant in constants.Constants)
+                            constant.Visibility = section;
                 }
                 // A "class" before a method marks it (and its header, which FindImplementation
                 // compares with the implementation's) as a class member.
