@@ -122,7 +122,7 @@ namespace TwineCompile.Tests
                 SuppressBanner = true,
                 NoLink = false,
                 CallingConvention = "Stdcall",
-                Defines = "DEBUG;LEVEL=2;MSG=hello world",
+                Defines = "DEBUG;LEVEL=2;MSG=hello world;NAME=\"two words\"",
                 IncludePath = "inc;my inc",
                 OutputDir = "out dir",
                 ToolPath = BinDir,
@@ -131,7 +131,7 @@ namespace TwineCompile.Tests
 
             Assert.True(task.Execute());
             string line = engine.Messages.Single(m => m.StartsWith("-"));
-            Assert.Equal("-q -ps -DDEBUG -DLEVEL=2 -D\"MSG=hello world\" -I\"inc;my inc\" -n\"out dir\" -v- -vi -H", line);
+            Assert.Equal("-q -ps -DDEBUG -DLEVEL=2 -D\"MSG=hello world\" -DNAME=\"two words\" -I\"inc;my inc\" -n\"out dir\" -v- -vi -H", line);
             Assert.False(File.Exists(Path.Combine(dir, "a.obj")));
         }
 

@@ -174,7 +174,8 @@ namespace TwineCompile.Ref.Common.Metadata {
         /// argument) writes EnabledText when true and DisabledText when false. An argument writes
         /// EnabledText + Separator + value; a valuelist writes the EnabledText of the listed value;
         /// list types split on ValueSeparator and, with Split, write one switch per value. File
-        /// and directory values, and arguments that require quotes, are quoted when needed.
+        /// and directory values, and arguments that require quotes, are quoted when needed; a value
+        /// that holds quotes of its own is written as it is.
         /// </summary>
         public void AppendCommandLineSwitch(BaseTask task, CommandLineBuilder b) {
             PropertyInfo info = task.GetType().GetProperty(this.Name);
@@ -248,7 +249,7 @@ namespace TwineCompile.Ref.Common.Metadata {
                 }
             }
             foreach (string v in values) {
-                if (quoted) {
+                if (quoted && v.IndexOf('"') < 0) {
                     b.AppendSwitchIfNotNull(switchName, v);
                 } else {
                     b.AppendSwitchUnquotedIfNotNull(switchName, v);
