@@ -41,7 +41,7 @@ namespace VsHost
             string outDir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "EcoSolutionExample");
             Storage storage = Storage.Xml;
             Persistence persistence = Persistence.Local;
-            if (args.Length > 1 && !(Enum.TryParse(args[1], true, out storage) && Enum.IsDefined(typeof(Storage), storage)) || args.Length > 2 && !(Enum.TryParse(args[2], true, out persistence) && Enum.IsDefined(typeof(Persistence), persistence)))
+            if (args.Length > 1 && !(Enum.GetNames(typeof(Storage)).Contains(args[1], StringComparer.OrdinalIgnoreCase) && Enum.TryParse(args[1], true, out storage)) || args.Length > 2 && !(Enum.GetNames(typeof(Persistence)).Contains(args[2], StringComparer.OrdinalIgnoreCase) && Enum.TryParse(args[2], true, out persistence)))
             {
                 Console.Error.WriteLine("storage is one of {0}; persistence one of {1}", string.Join(", ", Enum.GetNames(typeof(Storage))), string.Join(", ", Enum.GetNames(typeof(Persistence))));
                 return 1;
