@@ -652,7 +652,7 @@ namespace Compress
                 compressionMethod = TCompressionMethod.coNone;
             startPos = compressedStream.Position;
             inPos = uncompressedStream.Position;
-            if (uncompressedStream.Size < 21L)
+            if (uncompressedStream.Size - inPos < 21L)
                 compressionMethod = TCompressionMethod.coNone;
             CID = "";
             if (compressionMethod != TCompressionMethod.coNone || Key != 0)

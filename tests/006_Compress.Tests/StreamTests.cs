@@ -44,6 +44,16 @@ namespace Compress.Tests
 
             Assert.Equal(data, KeyedRoundTrip(-7, data, method));
             Assert.Empty(KeyedRoundTrip(5, new byte[0], method));
+
+            // a rest under 21 bytes, past a prefix of the caller's own, is stored as it is, as a stream of that size is
+            TMemoryStream rest = StreamOf(data.Take(28).ToArray());
+            rest.Seek(24, TSeekOrigin.soBeginning);
+            packed = new TMemoryStream();
+            comp.Compress(packed, rest, method);
+            packed.Seek(0, TSeekOrigin.soBeginning);
+            unpacked = new TMemoryStream();
+            comp.Expand(unpacked, packed);
+            Assert.Equal(data.Skip(24).Take(4).ToArray(), unpacked.ToArray());
         }
 
         private static byte[] KeyedRoundTrip(int key, byte[] data, TCompressionMethod method)
