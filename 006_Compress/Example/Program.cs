@@ -21,6 +21,12 @@ namespace CompressExample
             string file = Path.GetFullPath(args[0]);
             string archive = Path.GetFullPath(args.Length > 1 ? args[1] : file + ".arc");
             string code = args.Length > 2 ? args[2].ToUpperInvariant() : "LH5";
+            if (archive == file)
+            {
+                // The archive is deleted before compressing: that would delete the input.
+                Console.Error.WriteLine("the archive {0} is the file to compress", archive);
+                return 1;
+            }
             var comp = new TCompress(null);
 
             // The component's paths use '\' between folder and name.

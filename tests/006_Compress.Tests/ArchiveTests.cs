@@ -139,6 +139,7 @@ namespace Compress.Tests
                 new[] { Path.Combine(src, "missing.txt"), arc, "cannot open" },
                 new[] { Path.Combine(src, "a.txt"), arc, "ZIP", "Unrecognized compression method" },
                 new[] { Path.Combine(src, "a.txt"), missingFolder, "Cannot create file" },
+                new[] { Path.Combine(src, "a.txt"), Path.Combine(src, ".", "a.txt"), "is the file to compress" },
             };
             foreach (string[] args in cases)
             {
@@ -148,7 +149,8 @@ namespace Compress.Tests
                 try { Assert.Equal(1, main.Invoke(null, new object[] { args.Take(args.Length - 1).ToArray() })); }
                 finally { Console.SetError(old); }
                 Assert.Contains(args.Last(), err.ToString());
-                Assert.False(File.Exists(args[1]));
+                Assert.Equal(Path.GetFullPath(args[1]) == args[0], File.Exists(args[1]));
+                Assert.Equal(StreamTests.Sample(), File.ReadAllBytes(Path.Combine(src, "a.txt")));
             }
         }
 
