@@ -79,6 +79,13 @@ namespace CodeModel.Tests
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
 
+      // A property whose name is not typed yet ("property : Integer ..."): reported, and still a member, with no name.
+      document.Text = Source.Replace("property Count:", "property :");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.NotEmpty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "Bar", null }, members.Select(m => m.Name).ToArray());
+
       // A type alias before the class (Total = Integer;): no error, and the class is still found.
       document.Text = Source.Replace("type\n", "type\n  Total = Integer;\n");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");

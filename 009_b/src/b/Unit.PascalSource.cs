@@ -1062,7 +1062,7 @@ namespace a
             _provider = aProvider;
             // Name is read from the node here only. If the node's text changes later, UpperName
             // and Index keep the values computed now.
-            _upperName = ڄ.Helpers.ToUpperFast(Name);
+            _upperName = ڄ.Helpers.ToUpperFast(Name) ?? "\0";
             _nameHash = ڄ.Helpers.GetStringHash(_upperName);
         }
 
@@ -1115,7 +1115,7 @@ namespace a
 
         public int Index { get { return _nameHash; } }
 
-        public string Name { get { return _node.Identifier.GetString(false); } }
+        public string Name { get { return _node.Identifier?.GetString(false); } }
 
         public string UpperName { get { return _upperName; } }
 
