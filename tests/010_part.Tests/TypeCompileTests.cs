@@ -241,6 +241,13 @@ public class TypeCompileTests
             CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(fleet + "  end;\nimplementation\n" + bodies + "end.")));
         Assert.Equal("Skye 2 900", ConstructorCallTests.Run(fleet + "    property Caption: String read 'Skye';\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" + bodies +
             "class method Program.Main;\nvar v: IVessel := new Ferry;\n    n: INamed := v;\nbegin\n  if v.Caption = n.Caption then System.Console.Write(n.Caption + ' ' + n.Rank.ToString + ' ' + v.Tons.ToString);\nend;\nend."));
+        // so does a generic interface's (IBox<String> = interface(IHas<String>)), read through each, or reported missing
+        const string pantry = "namespace Demo;\ninterface\ntype\n  IHas<T> = public interface\n    property Value: T read;\n  end;\n  IBox<T> = public interface(IHas<T>)\n    method Count: Integer;\n  end;\n" +
+            "  Jar = public class(IBox<String>)\n  public\n    method Count: Integer;\n";
+        Assert.Equal(new[] { "demo.pas(10) : msgStringError : (PE67) ecPropertyGetterNotImplemented Demo.IHas`1.Value" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(pantry + "  end;\nimplementation\nmethod Jar.Count: Integer;\nbegin\nend;\nend.")));
+        Assert.Equal("jar: jam jam 4", ConstructorCallTests.Run(pantry + "    property Value: String read 'jam';\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "method Jar.Count: Integer;\nbegin\n  result := 4;\nend;\nclass method Program.Main;\nvar b: IBox<String> := new Jar;\n    h: IHas<String> := b;\nbegin\n  System.Console.Write('jar: ' + b.Value + ' ' + h.Value + ' ' + b.Count.ToString);\nend;\nend."));
 
         // A property written through an interface (the unit's, IList's indexer) calls its abstract setter virtually, as a statement too.
         Assert.Equal("9 5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IValue = public interface\n    property Value: Integer read write;\n  end;\n  Cell = public class(IValue)\n  private\n    fV: Integer;\n  public\n    property Value: Integer read fV write fV;\n  end;\n" +

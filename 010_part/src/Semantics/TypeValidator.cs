@@ -338,16 +338,16 @@ namespace ᅂ
                 faces.Add(OverloadResolver.UnwrapLink(type.GetInterface(i)));
             for (int i = 0; i < faces.Count; i++)
             {
-                ClassSymbol face = faces[i] as ClassSymbol;
-                for (int k = 0; face != null && k < face.InterfaceCount; k++)
-                    if (!faces.Contains(OverloadResolver.UnwrapLink(face.GetInterface(k))))
-                        faces.Add(OverloadResolver.UnwrapLink(face.GetInterface(k)));
+                ClassSymbol face = (faces[i].GenInstType ?? faces[i]) as ClassSymbol; // a generic interface's instance (IHas<String>): its definition's properties
+                foreach (TypeReference ancestor in faces[i].Interfaces) // an instance's with its arguments put in
+                    if (!faces.Contains(OverloadResolver.UnwrapLink(ancestor)))
+                        faces.Add(OverloadResolver.UnwrapLink(ancestor));
                 for (int j = 0; face != null && face.Session != null && j < face.PropertyCount; j++)
                 {
                     Prirara.Compiler.PropertyDefinition property = face.GetProperty(j);
                     MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, property);
                     foreach (MethodSymbol accessor in new MethodSymbol[] { property.ContainingType, property.ExplicitOwner })
-                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { face, type }), true, type, face, accessor))
+                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { faces[i], type }), true, type, faces[i], accessor))
                         {
                             project.ReportError(type, accessor == property.ContainingType ? OpCode.PropertyReadNotImplemented : OpCode.PropertyWriteNotImplemented, face.NameWithCase + "." + property.Name);
                             result = false;
