@@ -275,6 +275,11 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method OnClick(msg: String);\n    class method Main;\n  end;\nimplementation\nmethod Button.Click;\nbegin\n  if assigned(Clicked) then\n    Clicked('clicked');\nend;\n" +
             "class method Program.OnClick(msg: String);\nbegin\n  System.Console.Write(msg + ';');\nend;\nclass method Program.Main;\nvar b: Button := new Button;\nbegin\n" +
             "  b.Click;\n  b.Clicked += OnClick;\n  b.Click;\n  b.Clicked -= @OnClick;\n  b.Click;\nend;\nend."));
+        // A class's event takes the slots of an interface's (IRinger's, an ancestor of IBell), to which += and -= through the interface are virtual calls.
+        Assert.Equal("ding", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  IRinger = public interface\n    event Rang: EventHandler;\n  end;\n  IBell = public interface(IRinger)\n  end;\n" +
+            "  Doorbell = public class(IBell)\n  public\n    event Rang: EventHandler;\n    method Press;\n  end;\n  Program = public class\n  public\n    class method Ding(sender: Object; e: EventArgs);\n    class method Main;\n  end;\nimplementation\n" +
+            "method Doorbell.Press;\nbegin\n  if Rang <> nil then Rang(self, EventArgs.Empty);\nend;\nclass method Program.Ding(sender: Object; e: EventArgs);\nbegin\n  System.Console.Write('ding');\nend;\n" +
+            "class method Program.Main;\nvar d: Doorbell := new Doorbell;\n    b: IBell := d;\nbegin\n  b.Rang += Ding;\n  d.Press;\n  b.Rang -= Ding;\n  d.Press;\nend;\nend."));
         // An interface's event is abstract, as its methods are: its accessors have no body and no storage.
         Assert.Equal("True 0", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  INotifier = public interface\n    event Fired: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(INotifier).GetEvent('Fired').GetAddMethod.IsAbstract.ToString + ' ' + typeOf(INotifier).GetFields(System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).Length.ToString);\nend;\nend."));

@@ -331,7 +331,7 @@ namespace ᅂ
                 if (!MemberBuilder.BuildEventAccessors(project, typeScope, type, type.GetEvent(i)))
                     result = false;
             }
-            // An interface's property accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
+            // An interface's property and event accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
             // The interface's own ancestors (IB = interface(IA)) are implemented by the class too, each once.
             List<TypeReference> faces = new List<TypeReference>();
             for (int i = 0; !type.IsInterface && i < type.InterfaceCount; i++)
@@ -350,6 +350,18 @@ namespace ᅂ
                         if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { faces[i], type }), true, type, faces[i], accessor))
                         {
                             project.ReportError(type, accessor == property.ContainingType ? OpCode.PropertyReadNotImplemented : OpCode.PropertyWriteNotImplemented, face.NameWithCase + "." + property.Name);
+                            result = false;
+                        }
+                }
+                // so do an interface's event accessors (add, remove)
+                for (int j = 0; face != null && face.Session != null && j < face.EventCount; j++)
+                {
+                    Prirara.Compiler.EventDefinition evt = face.GetEvent(j);
+                    MemberBuilder.BuildEventAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, evt);
+                    foreach (MethodSymbol accessor in new MethodSymbol[] { evt.Getter, evt.Adder })
+                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { faces[i], type }), true, type, faces[i], accessor))
+                        {
+                            project.ReportError(type, accessor == evt.Getter ? OpCode.EventAddNotImplemented : OpCode.EventRemoveNotImplemented, face.NameWithCase + "." + evt.Name);
                             result = false;
                         }
                 }

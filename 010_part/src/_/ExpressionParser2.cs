@@ -339,9 +339,9 @@ namespace ᅂ
                                 }
                             }
                             // An abstract method's call is kept when dispatched virtually: a virtual call, or a
-                            // property write on a value (not inherited), as ILMethods dispatches it.
+                            // property write or an event's += and -= on a value (not inherited), as ILMethods dispatches it.
                             else if (ParseHelpers.TryBindDependencies(context, call.Method) && (call.IsVirtual || !call.Method.IsAbstract
-                                || call.Kind == CallKind.PropertySetter && call.Self != null && call.Self.ValueKind != ValueKind.Inherited))
+                                || (call.Kind == CallKind.PropertySetter || call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove) && call.Self != null && call.Self.ValueKind != ValueKind.Inherited))
                             {
                                 node.Value = expression;
                             }

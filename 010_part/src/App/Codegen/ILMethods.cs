@@ -468,8 +468,8 @@ namespace App.Codegen
             {
                 methodRef = context.Module.MakeGenericMethod(methodRef, call.Arguments.GenericArguments);
             }
-            // An accessor is dispatched as a method is: a virtual one (an interface's) on its receiver, unless inherited's.
-            switch ((call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter) && method.IsVirtual && !method.IsFinal && !call.IsInherited && call.Self != null && call.Self.ValueKind != ValueKind.Inherited ? CallKind.Virtual : call.Kind)
+            // An accessor (a property's, an event's add and remove) is dispatched as a method is: a virtual one (an interface's) on its receiver, unless inherited's.
+            switch ((call.Kind == CallKind.PropertyGetter || call.Kind == CallKind.PropertySetter || call.Kind == CallKind.EventAdd || call.Kind == CallKind.EventRemove) && method.IsVirtual && !method.IsFinal && !call.IsInherited && call.Self != null && call.Self.ValueKind != ValueKind.Inherited ? CallKind.Virtual : call.Kind)
             {
             case CallKind.Constructor:
             case CallKind.DelegateConstruction: // new D(instance, method), as FindValidDelegateMethod binds it
