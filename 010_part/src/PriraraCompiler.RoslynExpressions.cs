@@ -1268,7 +1268,7 @@ internal class MemberResolver3
 					aProject.ReportError(aNode.Position, OpCode.UnknownIdentifier, ((StringExpression)aNode).Text);
 				}
 				else {
-					aProject.ReportError(aNode.Position, OpCode.MemberNotFound, SymbolUtil.GetDisplayTypeName(lType) + "|" + ((StringExpression)aNode).Text + "|" + global::Compiler.Printing.Printer.Format(aScope, aTarget) + "." + ((StringExpression)aNode).Text);
+					aProject.ReportError(aNode.Position, OpCode.EcUnknownMemberInType, SymbolUtil.GetDisplayTypeName(lType) + "|" + ((StringExpression)aNode).Text + "|" + global::Compiler.Printing.Printer.Format(aScope, aTarget) + "." + ((StringExpression)aNode).Text);
 				}
 				return false;
 			}

@@ -58,6 +58,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(14) : msgStringError : (PE16) ecSyntaxError", Messages(CompileBehindChecks(head + "  if then\n    x := 1;\nend;\nend.")));
         Assert.Contains("demo.pas(14) : msgStringError : (PE339) ecUnknownIdentifier y", Messages(CompileBehindChecks(head + "  y := s;\nend;\nend.")));
         Assert.Contains("demo.pas(14) : msgStringError : (PE220) ecUnknownMember System.String Lenght s.Lenght", Messages(CompileBehindChecks(head + "  x := s.Lenght;\nend;\nend.")));
+        // so is one in a property's read clause
+        Assert.Contains("demo.pas(8) : msgStringError : (PE220) ecUnknownMember array of System.String Lenght fBooks.Lenght", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Shelf = public class\n  private\n    fBooks: array of String;\n  public\n    property Slots: Integer read fBooks.Lenght;\n  end;\nimplementation\nend.")));
         // A missing semicolon is reported where the statement before it ends, not at the next one.
         Assert.Contains("demo.pas(14) : msgStringError : (PE3) ecSemiColonExpected", Messages(CompileBehindChecks(head + "  x := 1\n  s := 'b';\nend;\nend.")));
         // not takes an ordinal or a Boolean, not a Double.
