@@ -331,25 +331,37 @@ namespace ᅂ
                 if (!MemberBuilder.BuildEventAccessors(project, typeScope, type, type.GetEvent(i)))
                     result = false;
             }
-            // An interface's property accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
+            // An interface's property and event accessors, built after ResolveTypes matched its methods: the class's own take their slots (virtual, final).
             // The interface's own ancestors (IB = interface(IA)) are implemented by the class too, each once.
             List<TypeReference> faces = new List<TypeReference>();
             for (int i = 0; !type.IsInterface && i < type.InterfaceCount; i++)
                 faces.Add(OverloadResolver.UnwrapLink(type.GetInterface(i)));
             for (int i = 0; i < faces.Count; i++)
             {
-                ClassSymbol face = faces[i] as ClassSymbol;
-                for (int k = 0; face != null && k < face.InterfaceCount; k++)
-                    if (!faces.Contains(OverloadResolver.UnwrapLink(face.GetInterface(k))))
-                        faces.Add(OverloadResolver.UnwrapLink(face.GetInterface(k)));
+                ClassSymbol face = (faces[i].GenInstType ?? faces[i]) as ClassSymbol; // a generic interface's instance (IHas<String>): its definition's properties
+                foreach (TypeReference ancestor in faces[i].Interfaces) // an instance's with its arguments put in
+                    if (!faces.Contains(OverloadResolver.UnwrapLink(ancestor)))
+                        faces.Add(OverloadResolver.UnwrapLink(ancestor));
                 for (int j = 0; face != null && face.Session != null && j < face.PropertyCount; j++)
                 {
                     Prirara.Compiler.PropertyDefinition property = face.GetProperty(j);
                     MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, property);
                     foreach (MethodSymbol accessor in new MethodSymbol[] { property.ContainingType, property.ExplicitOwner })
-                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { face, type }), true, type, face, accessor))
+                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { faces[i], type }), true, type, faces[i], accessor))
                         {
                             project.ReportError(type, accessor == property.ContainingType ? OpCode.PropertyReadNotImplemented : OpCode.PropertyWriteNotImplemented, face.NameWithCase + "." + property.Name);
+                            result = false;
+                        }
+                }
+                // so do an interface's event accessors (add, remove)
+                for (int j = 0; face != null && face.Session != null && j < face.EventCount; j++)
+                {
+                    Prirara.Compiler.EventDefinition evt = face.GetEvent(j);
+                    MemberBuilder.BuildEventAccessors(project, ScopeContext.Resolve(face.Session as Session, scope, face, null), face, evt);
+                    foreach (MethodSymbol accessor in new MethodSymbol[] { evt.Getter, evt.Adder })
+                        if (accessor != null && !BranoMex.Prirara.Compiler.MemberResolver.ResolveMemberLookup(project, type, new CompositeType(project, new TypeReference[] { faces[i], type }), true, type, faces[i], accessor))
+                        {
+                            project.ReportError(type, accessor == evt.Getter ? OpCode.EventAddNotImplemented : OpCode.EventRemoveNotImplemented, face.NameWithCase + "." + evt.Name);
                             result = false;
                         }
                 }
