@@ -44,6 +44,10 @@ namespace Eco.Tests
             Assert.Equal(41, annAgain.Age);
             Assert.Equal("Acme", annAgain.Employer.Name);
             Assert.Same(annAgain, annAgain.Employer.Employees.Single());
+            // An object reached by a link, its many end read first, still reads its own members.
+            Company acmeByLink = NewSpace(mapper).Extents.AllInstances<Person>().Single().Employer;
+            Assert.Equal("Ann", acmeByLink.Employees.Single().Name);
+            Assert.Equal("Acme", acmeByLink.Name);
 
             IClass companyClass = other.TypeSystem.GetClassByType(typeof(Company));
             IObjectList companies = other.Persistence.GetAllWithCondition(new AllInstancesCondition(companyClass.InternalIndex));

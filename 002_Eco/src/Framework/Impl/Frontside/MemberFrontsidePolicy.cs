@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using Eco.Cache;
 using Eco.Subscription;
@@ -175,13 +176,16 @@ namespace Eco.Framework.Impl.Frontside
             if (!GetCache().GetIdByLocator(loc).IsStorable)      // TemporaryId is checked here
                 if (Feature is IAssociationEnd && ( (IAssociationEnd)Feature).AssociationEndKind == AssociationEndKind.ToLinkObject)
                     conGetter = ( (IAssociationEnd)Feature).MainAssociationEnd;
-            // A member is fetched by index only when it is delayed-fetch; an empty array fetches
-            // the object's ordinary members.
-            int[] delayedFetchMembers = conGetter.IsDelayedFetch 
-                ? new int[] { conGetter.IndexInAllStructuralFeatures } 
-                : new int[0];
+            // A member is fetched by index only when it is delayed-fetch, with the object's other
+            // members not fetched yet, as the fetched block sets every member it leaves out to its
+            // default; an empty array fetches the object's ordinary members.
+            List<int> delayedFetchMembers = new List<int>();
+            if (conGetter.IsDelayedFetch)
+                foreach (IStructuralFeature member in GetCache().GetUmlClass(loc).AllStructuralFeatures)
+                    if (member == conGetter || member.Persistent && !member.IsDerived && GetCache().GetMemberPersistenceState(loc, member) == PersistenceState.Invalid)
+                        delayedFetchMembers.Add(member.IndexInAllStructuralFeatures);
             Locator[] oArr = new Locator[] { loc };
-            Owner.Owner.PersistenceHandler.Fetch(oArr, delayedFetchMembers, FetchStrategy);
+            Owner.Owner.PersistenceHandler.Fetch(oArr, delayedFetchMembers.ToArray(), FetchStrategy);
         }
 
         public object RetrieveMemberValueViaGetter(DefaultFrontsideLocator locator)
