@@ -110,6 +110,27 @@ namespace Eco.Tests
             SampleEcoSpace other = NewSpace(mapper);
             Assert.Equal("Anna", other.Extents.AllInstances<Person>().Single().Name);
             Assert.Throws<InvalidOperationException>(() => other.PersistenceMapper = new PersistenceMapperMemory());
+            // A deleted saved object whose delete is discarded reads its stored links again, a
+            // many-to-many end and one held by the other side's single end, whichever comes first.
+            PersistenceMapperMemory stockMapper = new PersistenceMapperMemory();
+            StockEcoSpace stock = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Depot attic = new Depot(stock) { Name = "Attic" };
+            new Warehouse(stock) { Name = "Porto" }.Depots.Add(attic);
+            new Item(stock) { Quantity = 1, Keeper = attic };
+            stock.Persistence.UpdateDatabaseWithList(stock.DirtyList.AllDirtyObjects());
+            for (int run = 0; run < 2; run++)
+            {
+                StockEcoSpace stockAgain = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+                Depot atticAgain = stockAgain.Extents.AllInstances<Depot>().Single();
+                atticAgain.AsIObject().Delete();
+                stockAgain.Persistence.DiscardChanges(stockAgain.DirtyList.AllDirtyObjects());
+                Assert.Same(atticAgain, stockAgain.Extents.AllInstances<Depot>().Single());
+                if (run == 0)
+                    Assert.Equal(1, atticAgain.Items.Single().Quantity);
+                Assert.Equal("Porto", atticAgain.Warehouses.Single().Name);
+                Assert.Equal(1, atticAgain.Items.Single().Quantity);
+                Assert.False(stockAgain.DirtyList.HasDirtyObjects());
+            }
         }
     
         [Fact]

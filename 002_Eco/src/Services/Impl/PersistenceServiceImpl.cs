@@ -357,7 +357,8 @@ namespace Eco.Services.Impl
 
         /// <summary>
         /// New objects are marked nonexistent and destroyed last. Deleted objects are marked
-        /// existent again. Then modified persistent members are made Invalid, to be fetched again.
+        /// existent again. Then modified persistent members, and all those of a restored object
+        /// (whose delete emptied ends it left unmodified), are made Invalid, to be fetched again.
         /// </summary>
         private void DiscardChanges(IEcoObject obj)
         {
@@ -369,7 +370,7 @@ namespace Eco.Services.Impl
             Locator locator = ObjectRepresentationProvider.LocatorForIObject(obj.AsIObject().ObjectInstance);
 
             // Delete newly created objects
-            bool destroy = false;
+            bool destroy = false, restored = false;
             // Locator is used here before the null check further down.
             if (StateService.IsNew(obj))
             {
@@ -381,6 +382,7 @@ namespace Eco.Services.Impl
             {
                 Cache.SetExistenceState(locator, ExistenceState.Existing);
                 Cache.SetPersistenceState(locator, PersistenceState.Transient);
+                restored = true;
             }
 
             if (locator != null)
@@ -396,7 +398,7 @@ namespace Eco.Services.Impl
                 {
                     IStructuralFeature member = (IStructuralFeature)members.Current;
                     if (member.Persistent && !member.IsDerived &&
-                        this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Modified) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
+                        (restored || this.Cache.GetMemberPersistenceState(locator, member) == PersistenceState.Modified)) // Not too abusive on external changes (MemberUpdate flags will be dealt with)
                         this.Cache.SetMemberPersistenceState(locator, member, PersistenceState.Invalid);
                 }
             }
