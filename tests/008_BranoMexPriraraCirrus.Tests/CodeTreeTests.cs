@@ -120,6 +120,9 @@ namespace BranoMex.Prirara.Cirrus.Tests
             // So does one that a loop's body ends in.
             var looped = new IfStatement(N("c"), new WhileStatement(N("d"), new IfStatement(N("e"), new BreakStatement())), new BreakStatement());
             Assert.Equal(Lines("if c then", "  begin", "    while d do", "      if e then", "        break", "  end", "else", "  break"), looped.ToString());
+            // And a case's last item before the case's else.
+            var chosen = new CaseStatement(N("x"), new BreakStatement(), new CaseItem(new IfStatement(N("c"), new ContinueStatement()), new DataValue(1)));
+            Assert.Equal(Lines("case x of ", "  1:", "  begin", "    if c then", "      continue", "  end", "  else", "    break", "end"), chosen.ToString());
 
             // A for without a step (the parallel one too) rebuilds the missing step as nil.
             var loop = new ForStatement("j", null, new DataValue(1), new DataValue(10), null, new BreakStatement(), false, true);

@@ -97,7 +97,8 @@ namespace BranoMex.Prirara.Cirrus.Statements
 
 		/// <summary>
 		/// Items are separated by ";" with none after the last one, so "case x of 1: a; 2: b end"
-		/// stays valid. An item with a null body throws here.
+		/// stays valid. An item with a null body throws here. A last item ending in an if without
+		/// else goes inside begin ... end when there is an else, so the else stays with the case.
 		/// </summary>
 		public override void BuildStatement(int anIndent, StringBuilder sb)
 		{
@@ -116,7 +117,10 @@ namespace BranoMex.Prirara.Cirrus.Statements
 					sb.Append(fItems[i].Values[j]);
 				}
 				sb.AppendLine(":");
-				fItems[i].Body.BuildStatement(anIndent + 2, sb);
+				if (i == fItems.Count - 1 && Else != null && IfStatement.EndsInOpenIf(fItems[i].Body))
+					new BeginStatement(fItems[i].Body).BuildStatement(anIndent + 2, sb);
+				else
+					fItems[i].Body.BuildStatement(anIndent + 2, sb);
 				if (i != fItems.Count - 1)
 					sb.Append(";");
 				sb.AppendLine();

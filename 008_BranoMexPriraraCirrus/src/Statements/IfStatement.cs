@@ -87,7 +87,7 @@ namespace BranoMex.Prirara.Cirrus.Statements
 			}
 		}
 
-		private static bool EndsInOpenIf(Statement aStatement)
+		internal static bool EndsInOpenIf(Statement aStatement)
 		{
 			IfStatement lIf = aStatement as IfStatement;
 			if (lIf != null)
