@@ -130,7 +130,16 @@ namespace Eco.Tests
                 Assert.Equal("Porto", atticAgain.Warehouses.Single().Name);
                 Assert.Equal(1, atticAgain.Items.Single().Quantity);
                 Assert.False(stockAgain.DirtyList.HasDirtyObjects());
+                // Deleted again after the discard, its delete and its links' are saved.
+                if (run == 1)
+                {
+                    atticAgain.AsIObject().Delete();
+                    stockAgain.Persistence.UpdateDatabaseWithList(stockAgain.DirtyList.AllDirtyObjects());
+                }
             }
+            StockEcoSpace stockLast = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Assert.Empty(stockLast.Extents.AllInstances<Depot>());
+            Assert.Equal(0, stockLast.Ocl.Evaluate("Supplying.allInstances->size").AsObject);
         }
     
         [Fact]

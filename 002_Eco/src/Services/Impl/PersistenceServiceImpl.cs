@@ -381,7 +381,7 @@ namespace Eco.Services.Impl
             else if (obj.AsIObject().Deleted) // Restore deleted objects
             {
                 Cache.SetExistenceState(locator, ExistenceState.Existing);
-                Cache.SetPersistenceState(locator, PersistenceState.Transient);
+                Cache.SetPersistenceState(locator, PersistenceState.Current);
                 restored = true;
             }
 
