@@ -115,7 +115,7 @@ public partial class BufferUtil
 	{
 		if (node is UsesClauseNode)
 			return;
-		if (node.NodeType == NodeKind.Name && !string.IsNullOrEmpty(node.Text))
+		if ((node.NodeType == NodeKind.Name || node is IdentifierNode) && !string.IsNullOrEmpty(node.Text))
 			names.Add(node.Text.Trim());
 		foreach (SyntaxNode child in node.Children)
 			CollectIdentifiers(child, names);
