@@ -83,6 +83,9 @@ public class StatementCompileTests
         // One of two dimensions is made by the array's constructor (a length each) and read and written through its Get and Set (an Int32 index each).
         Assert.Equal("32 11 0 6", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar m: array[1..3, 1..2] of String;\n    n: array[0..2, 0..2] of Integer;\n    i, j: Integer;\nbegin\n" +
             "  for i := 1 to 3 do\n    for j := 1 to 2 do\n      m[i, j] := i.ToString + j.ToString;\n  System.Console.Write(m[3, 2] + ' ' + m[1, 1] + ' ' + n[1, 2].ToString + ' ' + length(m).ToString);\nend;\nend."));
+        // A field's array type with bounds, named in the interface section, has them too: the field is created with the object.
+        Assert.Equal("5 7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fOne: array[1..3] of Integer;\n    fTwo: array[0..1, 0..2] of Integer;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
+            "class method Program.Main;\nvar b: Box := new Box;\nbegin\n  b.fOne[3] := 5;\n  b.fTwo[1, 2] := 7;\n  System.Console.Write(b.fOne[3].ToString + ' ' + b.fTwo[1, 2].ToString);\nend;\nend."));
     }
 
     // A loop's, with's or handler's variable is found by its key (ex, not only E).

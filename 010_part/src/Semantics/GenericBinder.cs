@@ -48,6 +48,10 @@ namespace ᅂ
             type = OverloadResolver.UnwrapLink(type);
             if (type == null)
                 return true;
+            // An array with bounds named in an interface section keeps them unevaluated (ParserType): bound, they are its LowBounds/HighBounds.
+            ArrayType array = type as ArrayType;
+            if (array != null && array.LowBounds == null && array.Bounds.Count > 0)
+                return BindArray(project, scope, array);
             if (type.Kind == TypeKind.GenericInstance)
             {
                 GenericInstance instance = (GenericInstance)type;
