@@ -56,6 +56,9 @@ public class GenericCompileTests
     {
         Assert.Equal("12", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar a: array of Int32;\nbegin\n  a := [3, 1, 2];\n  &Array.Sort(a);\n  System.Console.Write(a[0].ToString + &Array.IndexOf(a, 3).ToString);\nend;\nend."));
+        // So does one of a type read with the system types, before System.Object was known (String.Join<T>(String, IEnumerable<T>)): its T has no class constraint.
+        Assert.Equal("3--1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar a: array of Int32 := [3, 1];\nbegin\n  System.Console.Write(String.Join('--', a));\nend;\nend."));
         // A generic method of the unit: its T (declaration and implementation) is its own parameter, given or inferred at the call.
         Assert.Equal("33", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method First<T>(a: array of T): T;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.First<T>(a: array of T): T;\nbegin\n  result := a[0];\nend;\nclass method Program.Main;\nvar a: array of Int32 := [3, 1];\nbegin\n  System.Console.Write(First<Int32>(a).ToString + First(a).ToString);\nend;\nend."));

@@ -40,6 +40,7 @@ namespace ᅂ
         private readonly Dictionary<string, MetadataTypeReference> unresolved = new Dictionary<string, MetadataTypeReference>();
         private readonly HashSet<string> misses = new HashSet<string>();
         private readonly Queue<MetadataTypeReference> pending = new Queue<MetadataTypeReference>();
+        private readonly List<GenericParameterSymbol> beforeObject = new List<GenericParameterSymbol>();
         private bool draining;
         private Cecil.AssemblyDefinition mscorlib;
         private bool useTypeCache = true;
@@ -330,6 +331,12 @@ namespace ᅂ
             try
             {
                 while (pending.Count > 0) Fill(pending.Dequeue());
+                // a parameter read before System.Object was known (the system types' first fill) gets it as "no class constraint" now
+                if (project.FObjectTypeDef != null && beforeObject.Count > 0)
+                {
+                    foreach (GenericParameterSymbol parameter in beforeObject) parameter.ComputeConstraints();
+                    beforeObject.Clear();
+                }
             }
             finally
             {
@@ -404,6 +411,7 @@ namespace ᅂ
             }
             // Interfaces become Interfaces, a class constraint becomes Wrapped.
             symbol.ComputeConstraints();
+            if (project.FObjectTypeDef == null) beforeObject.Add(symbol);
         }
 
         private MethodSymbol MakeMethod(Cecil.MethodDefinition method, MetadataTypeReference type)
