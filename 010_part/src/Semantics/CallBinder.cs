@@ -390,6 +390,9 @@ namespace ᅂ
         {
             if (arguments == null)
                 return true;
+            // Arguments that are not method references are values, in a clause that takes a method's name too (a property's read): bound as in a body (as ValueResolver binds an operator's operands).
+            if (!methodReferences && (scope.Kind == ContextKind.MethodReference || scope.Kind == ContextKind.StaticMethodReference))
+                scope.Kind = scope.Kind == ContextKind.MethodReference ? ContextKind.InstanceBody : ContextKind.StaticBody;
             bool result = true;
             for (int i = 0; i < arguments.Count; i++)
             {
