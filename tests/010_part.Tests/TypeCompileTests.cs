@@ -214,7 +214,7 @@ public class TypeCompileTests
     }
 
     // A virtual class method is its class's metaclass's: its override runs when called through the descendant's name, a Base's metaclass, or a class of Base holding Derived;
-    // a class only a class of names has its metaclass too, whose New runs the descendant's virtual constructor.
+    // a class only a class of names has its metaclass too, whose New runs the descendant's virtual constructor; an abstract class's New raises "Abstract Class".
     [Fact]
     public void AVirtualClassMethodsOverrideRunsThroughTheDescendant()
     {
@@ -224,6 +224,10 @@ public class TypeCompileTests
             "class method Base.Make: String;\nbegin\n  result := 'a';\nend;\nclass method Derived.Make: String;\nbegin\n  result := 'b';\nend;\nend."));
         Assert.Equal("b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    constructor; virtual;\n    method Name: String; virtual;\n  end;\n  BaseClass = class of Base;\n" +
             "  Derived = public class(Base)\n  public\n    constructor; override;\n    method Name: String; override;\n  end;\n" + main + "c.New.Name);\nend;\n" +
+            "constructor Base;\nbegin\nend;\nconstructor Derived;\nbegin\nend;\nmethod Base.Name: String;\nbegin\n  result := 'a';\nend;\nmethod Derived.Name: String;\nbegin\n  result := 'b';\nend;\nend."));
+        Assert.Equal("bAbstract Class", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n    constructor; virtual;\n    method Name: String; virtual;\n  end;\n  BaseClass = class of Base;\n" +
+            "  Derived = public class(Base)\n  public\n    constructor; override;\n    method Name: String; override;\n  end;\n" + main + "c.New.Name);\n  c := Base;\n" +
+            "  try\n    System.Console.Write(c.New.Name);\n  except\n    on E: Exception do System.Console.Write(E.Message);\n  end;\nend;\n" +
             "constructor Base;\nbegin\nend;\nconstructor Derived;\nbegin\nend;\nmethod Base.Name: String;\nbegin\n  result := 'a';\nend;\nmethod Derived.Name: String;\nbegin\n  result := 'b';\nend;\nend."));
     }
 

@@ -84,7 +84,7 @@ namespace Prirara.Compiler
 					exceptionCall.Position.Assign(method.Position);
 					raise.Exception = exceptionCall;
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
-					exceptionCall.Self = new LocalVariableExpression(method.Position, exceptionCall.TargetType);
+					exceptionCall.Self = new ڄ.LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{
@@ -314,7 +314,7 @@ namespace Prirara.Compiler
 					exceptionCall.Position.Assign(method.Position);
 					raise.Exception = exceptionCall;
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
-					exceptionCall.Self = new LocalVariableExpression(method.Position, exceptionCall.TargetType);
+					exceptionCall.Self = new ڄ.LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{
