@@ -385,12 +385,13 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 273, IntPtr.Zero);
             Assert.False(nodes.Document.IsHeld);
             host.Session.Editors.Remove(nodes);
-            // Clean up uses keeps a namespace whose type only a declaration names (fText: StringBuilder) and drops the one no name resolves into.
+            // Clean up uses keeps a namespace whose type only a declaration names (fText: StringBuilder), and a generic type's
+            // (fNotes: List<TNote>, List`1), and drops the one no name resolves into.
             string note = Path.Combine(Path.GetDirectoryName(copy), "Note.pas");
-            File.WriteAllText(note, "namespace Note;\n\ninterface\n\nuses\n  System.Text,\n  System.IO;\n\ntype\n  TNote = public class\n  private\n    fText: StringBuilder;\n  end;\n\nimplementation\n\nend.\n");
+            File.WriteAllText(note, "namespace Note;\n\ninterface\n\nuses\n  System.Text,\n  System.IO,\n  System.Collections.Generic;\n\ntype\n  TNote = public class\n  private\n    fText: StringBuilder;\n    fNotes: List<TNote>;\n  end;\n\nimplementation\n\nend.\n");
             nodes = host.Session.Open(note);
             nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 266, IntPtr.Zero);
-            Assert.Equal("uses System.Text;", nodes.Buffer.Lines[4]);
+            Assert.Equal("uses System.Text, System.Collections.Generic;", nodes.Buffer.Lines[4]);
             host.Session.Editors.Remove(nodes);
             // Synchronize signatures on a declaration whose parameters changed gives them to its implementation.
             nodes = host.Open("Shapes.pas");

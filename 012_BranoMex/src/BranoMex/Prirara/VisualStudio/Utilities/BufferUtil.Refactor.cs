@@ -117,6 +117,8 @@ public partial class BufferUtil
 			return;
 		if ((node.NodeType == NodeKind.Name || node is IdentifierNode) && !string.IsNullOrEmpty(node.Text))
 			names.Add(node.Text.Trim());
+		if (node is TypeRefNode reference && reference.GenericArguments != null)
+			names.Add(reference.Name.LastIdentifier + "`" + reference.GenericArguments.Units.Count);
 		foreach (SyntaxNode child in node.Children)
 			CollectIdentifiers(child, names);
 	}
