@@ -91,6 +91,13 @@ namespace CodeModel.Tests
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
       Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
+
+      // A class named with a soft keyword (Order) before it: no error, and both are found.
+      document.Text = Source.Replace("type\n", "type\n  Order = public class\n  end;\n");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      Assert.NotNull(provider.FindType(null, null, document, "ORDER"));
+      Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

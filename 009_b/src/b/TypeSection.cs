@@ -20,7 +20,7 @@ namespace b
         protected override void DoParse()
         {
             AddAndAdvance(new KeywordNode(Reader, Reader.Current));
-            while (Reader.PeekKind() == TokenKind.Identifier || Reader.PeekKind() == TokenKind.OpenBracket)
+            while (Reader.PeekKind() == TokenKind.Identifier || Reader.PeekKind() == TokenKind.OpenBracket || Reader.Current != null && Reader.Current.IsSoftKeyword)
             {
                 NamedSymbol declaration = ParseDeclaration();
                 if (declaration == null)
