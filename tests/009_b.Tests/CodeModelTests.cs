@@ -98,6 +98,16 @@ namespace CodeModel.Tests
       Assert.Empty(document.Unit.Messages);
       Assert.NotNull(provider.FindType(null, null, document, "ORDER"));
       Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
+
+      // A type section in the class body ends at the soft keyword after it (event, public): no error, the event is one,
+      // and the members after "public" are public.
+      document.Text = Source.Replace("    fCount: Integer;\n", "    fCount: Integer;\n    type Grain = Integer;\n    event Changed: EventHandler;\n    type Seed = Integer;\n");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
+      Assert.Equal(System.Reflection.MemberTypes.Event, members[1].MemberType);
+      Assert.Equal(ڄ.AccessLevel.Public, members[2].Access);
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

@@ -20,7 +20,7 @@ namespace b
         protected override void DoParse()
         {
             AddAndAdvance(new KeywordNode(Reader, Reader.Current));
-            while (Reader.PeekKind() == TokenKind.Identifier || Reader.PeekKind() == TokenKind.OpenBracket || Reader.Current != null && Reader.Current.IsSoftKeyword)
+            while (Reader.PeekKind() == TokenKind.Identifier || Reader.PeekKind() == TokenKind.OpenBracket || Reader.Current != null && Reader.Current.IsSoftKeyword && Reader.PeekNext() != null && System.Array.IndexOf(new[] { TokenKind.Equal, TokenKind.LessThan, TokenKind.Nested }, Reader.PeekNext().Kind) >= 0)
             {
                 NamedSymbol declaration = ParseDeclaration();
                 if (declaration == null)
