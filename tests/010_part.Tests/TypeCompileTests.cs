@@ -294,5 +294,10 @@ public class TypeCompileTests
         // An event's accessors take its section's visibility, as a property's do (a private one's add_ is private).
         Assert.Equal("True True", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    event Hidden: EventHandler;\n  public\n    event Shown: EventHandler;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(typeOf(Box).GetMethod('add_Hidden', System.Reflection.BindingFlags.NonPublic or System.Reflection.BindingFlags.Instance).IsPrivate.ToString + ' ' + typeOf(Box).GetMethod('add_Shown').IsPublic.ToString);\nend;\nend."));
+        // A generic instance's event (Box<Double>'s Changed: Action<T>) takes a handler for its delegate in the instance's arguments.
+        Assert.Equal("now 21.5;", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  public\n    event Changed: System.Action<T>;\n    method Put(v: T);\n  end;\n" +
+            "  Program = public class\n  public\n    class method Show(v: Double);\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Put(v: T);\nbegin\n  if Changed <> nil then Changed(v);\nend;\n" +
+            "class method Program.Show(v: Double);\nbegin\n  System.Console.Write('now ' + v.ToString + ';');\nend;\nclass method Program.Main;\nvar b: Box<Double> := new Box<Double>;\nbegin\n" +
+            "  b.Changed += Show;\n  b.Put(21.5);\n  b.Changed -= Show;\n  b.Put(30);\nend;\nend."));
     }
 }

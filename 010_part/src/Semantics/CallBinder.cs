@@ -156,7 +156,7 @@ namespace ᅂ
                         CallNode creation = new CallNode();
                         creation.Position.Assign(call.Arguments[0].Value.Position);
                         creation.Kind = CallKind.Constructor;
-                        creation.ResolvedType = candidates.GetItem(0).GetParameter(0).Type;
+                        creation.ResolvedType = project.InstantiateGenerics(call.OwnerType, candidates.GetItem(0).GetParameter(0).Type); // an instance's event (IWatch<Double>) takes its delegate in the instance's arguments
                         creation.Arguments.Add(call.Arguments[0].Value, null, ParameterMode.Value);
                         if (!CheckDelegateCreation(project, scope, creation))
                             return false;
