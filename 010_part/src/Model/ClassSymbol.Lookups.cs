@@ -146,12 +146,23 @@ namespace ڄ
 
         public override bool HasEvent(TypeFindMethodsMask relation, string name)
         {
-            return FindEvent(false, name) != null || (ParentType != null && ParentType.HasEvent(relation, name));
+            return DeclaresEvent(false, name) || (ParentType != null && ParentType.HasEvent(relation, name));
         }
 
         public override bool HasStaticEvent(TypeFindMethodsMask relation, string name)
         {
-            return FindEvent(true, name) != null || (ParentType != null && ParentType.HasStaticEvent(relation, name));
+            return DeclaresEvent(true, name) || (ParentType != null && ParentType.HasStaticEvent(relation, name));
+        }
+
+        // a source event (EventDefinition) or an imported one (MetadataEvent)
+        private bool DeclaresEvent(bool isStatic, string name)
+        {
+            foreach (MemberDefinition member in DeclaredMembers)
+            {
+                IMemberRef @event = member as IMemberRef;
+                if (@event != null && @event.Kind == MemberKind.Event && @event.IsStatic == isStatic && string.Equals(@event.Name, name, StringComparison.OrdinalIgnoreCase)) return true;
+            }
+            return false;
         }
 
         private bool FindProperty(bool isStatic, string name, ref bool isIndexed)
