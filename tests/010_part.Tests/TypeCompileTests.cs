@@ -299,5 +299,16 @@ public class TypeCompileTests
             "  Program = public class\n  public\n    class method Show(v: Double);\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Put(v: T);\nbegin\n  if Changed <> nil then Changed(v);\nend;\n" +
             "class method Program.Show(v: Double);\nbegin\n  System.Console.Write('now ' + v.ToString + ';');\nend;\nclass method Program.Main;\nvar b: Box<Double> := new Box<Double>;\nbegin\n" +
             "  b.Changed += Show;\n  b.Put(21.5);\n  b.Changed -= Show;\n  b.Put(30);\nend;\nend."));
+        // A framework class's event (Component.Disposed) is added to and removed from as a source class's is.
+        Assert.Equal("gone;", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Gone(sender: Object; e: EventArgs);\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Gone(sender: Object; e: EventArgs);\nbegin\n  System.Console.Write('gone;');\nend;\nclass method Program.Main;\nvar c: System.ComponentModel.Component := new System.ComponentModel.Component;\n    d: System.ComponentModel.Component := new System.ComponentModel.Component;\nbegin\n" +
+            "  c.Disposed += Gone;\n  d.Disposed += Gone;\n  d.Disposed -= Gone;\n  c.Dispose;\n  d.Dispose;\nend;\nend.", typeof(System.ComponentModel.Component).Assembly));
+        // A class's event takes a framework interface's slots (INotifyPropertyChanged's); one left out is refused once, as a source interface's.
+        const string notify = "namespace Demo;\ninterface\ntype\n  Person = public class(System.ComponentModel.INotifyPropertyChanged)\n  public\n    event PropertyChanged: System.ComponentModel.PropertyChangedEventHandler;\n    method Rename;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Changed(sender: Object; e: System.ComponentModel.PropertyChangedEventArgs);\n    class method Main;\n  end;\nimplementation\nmethod Person.Rename;\nbegin\n  if PropertyChanged <> nil then PropertyChanged(self, new System.ComponentModel.PropertyChangedEventArgs('Name'));\nend;\n" +
+            "class method Program.Changed(sender: Object; e: System.ComponentModel.PropertyChangedEventArgs);\nbegin\n  System.Console.Write(e.PropertyName + ';');\nend;\nclass method Program.Main;\nvar p: Person := new Person;\n    n: System.ComponentModel.INotifyPropertyChanged := p;\nbegin\n  n.PropertyChanged += Changed;\n  p.Rename;\n  n.PropertyChanged -= Changed;\n  p.Rename;\nend;\nend.";
+        Assert.Equal("Name;", ConstructorCallTests.Run(notify, typeof(System.ComponentModel.Component).Assembly));
+        Assert.Equal(new[] { "demo.pas(4) : msgStringError : (PE68) ecEventAddMethodNotImplemented System.ComponentModel.INotifyPropertyChanged.PropertyChanged", "demo.pas(4) : msgStringError : (PE69) ecEventRemoveMethodNotImplemented System.ComponentModel.INotifyPropertyChanged.PropertyChanged" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(notify.Replace("event PropertyChanged", "event Changed"), typeof(System.ComponentModel.Component).Assembly)).FindAll(m => m.StartsWith("demo.pas(4)")));
     }
 }
