@@ -193,6 +193,8 @@ namespace Eco.Tests
             Person annCopy = copy.Extents.AllInstances<Person>().Single();
             Assert.Equal("Ann", annCopy.Name);
             Assert.Equal("Acme", annCopy.Employer.Name);
+            // The restored new objects are dirty, so the copy saves them.
+            Assert.Equal(2, copy.DirtyList.AllDirtyObjects().Count);
             Assert.Throws<InvalidOperationException>(() => copy.Deserialize(new System.IO.MemoryStream(new byte[] { 1 })));
             InvalidOperationException notASpace = Assert.Throws<InvalidOperationException>(() => new SampleEcoSpace().Deserialize(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes("\u0005hello"))));
             Assert.Equal("The stream could not be deserialized: The stream does not hold a serialized space.", notASpace.Message);

@@ -91,6 +91,18 @@ namespace Eco.Services.Impl
             m_Cache.ExistenceChanged += CacheDirtyChanged;
         }
 
+        /// <summary>
+        /// The space restores its cache before this part, without dirty notifications, so the
+        /// restored dirty objects are listed from the cache.
+        /// </summary>
+        protected override void DoDeserialize(System.IO.Stream source)
+        {
+            base.DoDeserialize(source);
+            foreach (Locator locator in m_Cache.GetAllLocators())
+                if (m_Cache.IsDirty(locator))
+                    m_DirtyLocators.Add(locator);
+        }
+
         protected override void DoDeactivate()
         {
             m_Cache.DirtyChanged -= CacheDirtyChanged;
