@@ -161,6 +161,8 @@ public class StatementCompileTests
         Assert.Equal("1.5", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write((7.5 mod 2).ToString);\nend;\nend."));
         // A Single assigned to a Double and back is converted (conv.r8, conv.r4), not boxed.
         Assert.Equal("1.5 0.375", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: Double;\n    s: Single := 1.5;\nbegin\n  d := s;\n  s := d / 4;\n  System.Console.Write(d.ToString + ' ' + s.ToString);\nend;\nend."));
+        // A decimal literal above Int64.MaxValue is a UInt64 (as $FFFFFFFFFFFFFFFF is), not 0.
+        Assert.Equal("18446744073709551615 9223372036854775808", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar u: UInt64 := 18446744073709551615;\nbegin\n  System.Console.Write(u.ToString + ' ' + (9223372036854775808).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

@@ -581,7 +581,8 @@ namespace ڄ
 				}
 				else
 				{
-					long result = Convert.ToInt64(value, 10);
+					// One above long.MaxValue is read as a UInt64, which comes back negative.
+					long result = value[0] == '-' ? Convert.ToInt64(value, 10) : (long)Convert.ToUInt64(value, 10);
 					// A decimal literal is flagged only if it is unsigned and above int.MaxValue.
 					// A leading '-' is never flagged.
 					exceedsInt32 = ((result > int.MaxValue) || (result < 0)) && (!value.StartsWith("-", StringComparison.Ordinal));
