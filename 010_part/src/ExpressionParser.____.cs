@@ -102,8 +102,11 @@ internal static class ResolutionRules {
                     } else {
                         scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, global::Compiler.Printing.Printer.Format(scope, expression) + "." + scope.Session.Lexer.Text);
                     }
-                } else if (scope.Session.Lexer.Token == TokenKind.Identifier && (scope.CurrentType == null || !MemberResolver2.CheckMemberNameConflict(scope, scope.Session.Lexer.Text, scope.Session.Lexer.UpperText, scope.CurrentType, scope.Session))) {
-                    scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, scope.Session.Lexer.Text);
+                } else if (scope.Session.Lexer.Token == TokenKind.Identifier) {
+                    // An instance member named without a self gets CheckMemberNameConflict's message only.
+                    if (scope.CurrentType == null || !MemberResolver2.CheckMemberNameConflict(scope, scope.Session.Lexer.Text, scope.Session.Lexer.UpperText, scope.CurrentType, scope.Session)) {
+                        scope.Host.ReportError(scope.Session, OpCode.EcUnknownIdentifier, scope.Session.Lexer.Text);
+                    }
                 } else {
                     scope.Host.ReportError(scope.Session, OpCode.SyntaxError, "");
                 }
