@@ -108,6 +108,19 @@ namespace CodeModel.Tests
       Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
       Assert.Equal(System.Reflection.MemberTypes.Event, members[1].MemberType);
       Assert.Equal(ڄ.AccessLevel.Public, members[2].Access);
+
+      // A generic class before it (TG<T> = public class ... end;): no error, it is found by its name and arity with its
+      // members, TFoo after it too, and a variable of an instance (lBox: TG<TFoo>) completes with the members.
+      string generic = Source.Replace("type\n", "type\n  TG<T> = public class\n  public\n    Item: T;\n    method Put(aItem: T);\n  end;\n");
+      document.Text = generic;
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TG`1").GetMembers(ref members);
+      Assert.Equal(new[] { "Item", "Put" }, members.Select(m => m.Name).ToArray());
+      Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
+      document.Text = generic.Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo>;\nbegin\n  lBox.");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

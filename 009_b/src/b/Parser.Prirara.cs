@@ -70,8 +70,10 @@ namespace b
 			// nested nodes, are attributed to it.
 			Reader.SetCurrentNode(this);
 			done = false;
+			// A type's generic parameters ("<T>", TypeSection) close at ">".
+			Tokens.TokenKind closing = openingParen.Token.Kind == Tokens.TokenKind.LessThan ? Tokens.TokenKind.GreaterThan : Tokens.TokenKind.CloseParen;
 			// An empty "()" returns here with no items, and closingParen is set.
-			if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
+			if (Reader.PeekKind() == closing)
 			{
 				closingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
 				Consume(closingParen);
@@ -87,7 +89,7 @@ namespace b
 				parameter = new Parameter(Reader, attributes);
 				Add(parameter);
 				items.Add(parameter);
-				if (Reader.PeekKind() == Tokens.TokenKind.CloseParen)
+				if (Reader.PeekKind() == closing)
 				{
 					closingParen = new ParenthesisNode(Reader, Reader.CurrentToken);
 					Consume(closingParen);
