@@ -121,6 +121,13 @@ namespace CodeModel.Tests
       document.Text = generic.Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo>;\nbegin\n  lBox.");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
+
+      // Its method's implementation before TFoo's (method TG<T>.Put(aItem: T);): no error, and TFoo.Bar's is still found.
+      document.Text = generic.Replace("implementation\n", "implementation\n\nmethod TG<T>.Put(aItem: T);\nbegin\nend;\n");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
+      Assert.Equal("TFoo.Bar", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

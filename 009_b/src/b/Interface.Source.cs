@@ -419,6 +419,11 @@ namespace b {
         public Identifier(TokenList parser) : base(parser) {
         }
 
+        // Read from the reader alone (a type parameter, a constraint's name, ...): the identifier is its current token, which it moves past.
+        protected override void DoParse() {
+            Reader.Next(this);
+        }
+
         public override MessageCode NodeType {
             get {
                 return MessageCode.Identifier;
