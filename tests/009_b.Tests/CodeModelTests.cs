@@ -128,6 +128,12 @@ namespace CodeModel.Tests
       Assert.Empty(document.Unit.Messages);
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal("TFoo.Bar", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
+
+      // Two type parameters (TG<K, V>): known by its arity 2, so a variable of TG<TFoo, TFoo> completes with its members.
+      document.Text = generic.Replace("TG<T>", "TG<K, V>").Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo, TFoo>;\nbegin\n  lBox.");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.NotNull(provider.FindType(null, null, document, "TG`2"));
+      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

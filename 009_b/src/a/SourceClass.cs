@@ -36,8 +36,8 @@ namespace a
       declarations.Add(node);
       name = node.FullName;
       // A generic type is known by its name and arity, as FindType looks it up ("List`1").
-      if (node.GenericParameters != null && node.GenericParameters.GetCount() > 0)
-        name = name + "`" + node.GenericParameters.GetCount().ToString(System.Globalization.CultureInfo.InvariantCulture);
+      if (node.GenericParameters != null && node.GenericParameters.GetNameCount() > 0)
+        name = name + "`" + node.GenericParameters.GetNameCount().ToString(System.Globalization.CultureInfo.InvariantCulture);
       string ns = document != null ? document.Namespace : "";
       string fullName = ns.Length == 0 ? name : ns + "." + name;
       SetNames(fullName, Helpers.ToUpperFast(fullName));
