@@ -128,6 +128,9 @@ namespace CodeModel.Tests
       Assert.Empty(document.Unit.Messages);
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal("TFoo.Bar", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
+      // and the generic class's method finds its own, whose class is written with its type parameters.
+      provider.FindType(null, null, document, "TG`1").GetMembers(ref members);
+      Assert.Equal("TG<T>.Put", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
 
       // Two type parameters (TG<K, V>): known by its arity 2, so a variable of TG<TFoo, TFoo> completes with its members.
       document.Text = generic.Replace("TG<T>", "TG<K, V>").Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo, TFoo>;\nbegin\n  lBox.");
