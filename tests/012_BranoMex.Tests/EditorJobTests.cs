@@ -173,6 +173,13 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             output = host.Run("Customers.pas", "Navigation");
             Assert.Contains("caret on line 9: members [Name] selected \"Name\"", output);
             Assert.Contains("chose member \"Name\": caret on line 14", output);
+
+            // The caret in the first column of a method's implementation selects that method, not the one before it.
+            editor = host.Open("Shapes.pas");
+            editor.View.SetCaretPos(50, 0);
+            host.Session.Services.Idle();
+            Assert.Equal("Area", editor.Window.Bar.Entries(1)[editor.Window.Bar.Selection[1]]);
+            host.Session.Editors.Remove(editor);
         }
 
         /// <summary>

@@ -116,8 +116,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 				ActiveData.CreateDropdownData();
 				newDropDownBar = true;
 			}
-			// The caret column is passed one lower than the view reports.
-			ActiveData.UpdateDropdowns(new TextPosition(aLine, aCol-1));
+			ActiveData.UpdateDropdowns(new TextPosition(aLine, aCol));
 			IVsDropdownBar cb;
 			((IVsDropdownBarManager)fWin).GetDropdownBar(out cb);
 			if (cb == null)
