@@ -145,6 +145,9 @@ public class AspectBindingTests
         // An operator the interface pass adds (AddOperator, named op_Addition) is the class's + operator.
         Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Added]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program + new Program);\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // An aspect's Divide is the language's / (printed so): 7.0 / 2.0 * 4 on Doubles, not a div, which takes no Double.
+        Assert.Equal("14", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
+            "    [aspect: Halved] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -213,6 +216,15 @@ namespace AspectTests
             IType integer = (IType)services.GetType("System.Int32");
             method.ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write",
                 new IIfValue(new BinaryValue(new DataValue(integer, 2), new DataValue(integer, 1), BinaryOperator.Greater), new DataValue("yes"), new DataValue("no")))));
+        }
+    }
+
+    public sealed class HalvedAttribute : System.Attribute, IMethodImplementationDecorator
+    {
+        public void HandleImplementation(IServices services, IMethodDefinition method)
+        {
+            method.ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write",
+                new BinaryValue(new BinaryValue(new DataValue(7.0), new DataValue(2.0), BinaryOperator.Divide), new DataValue(4.0), BinaryOperator.Multiply))));
         }
     }
 

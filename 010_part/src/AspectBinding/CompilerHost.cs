@@ -1174,10 +1174,10 @@ namespace AspectBinding
                         case BinaryOperator.And:
                             op = ڄ.OperatorKind.And;
                             break;
-                        // Div always becomes integer division, so the reverse mapping does not
-                        // restore a plain Divide.
+                        // Divide is the language's /, as BinaryValue prints it (on two integers it
+                        // divides as integers); the reverse mapping does not restore a div.
                         case BinaryOperator.Divide:
-                            op = ڄ.OperatorKind.IntegerDivide;
+                            op = ڄ.OperatorKind.Divide;
                             break;
                         case BinaryOperator.Equal:
                             op = ڄ.OperatorKind.Equal;
