@@ -145,6 +145,9 @@ public class AspectBindingTests
         // An operator the interface pass adds (AddOperator, named op_Addition) is the class's + operator.
         Assert.Equal("7", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Added]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program + new Program);\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // A parameterless constructor the interface pass adds (AddConstructor) is the one new Program calls, not one beside the implicit one.
+        Assert.Equal("made", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  [aspect: Made]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nbegin\n  new Program;\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
         // An aspect's Divide is the language's / (printed so): 7.0 / 2.0 * 4 on Doubles, not a div, which takes no Double.
         Assert.Equal("14", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
             "    [aspect: Halved] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
@@ -216,6 +219,14 @@ namespace AspectTests
             IType integer = (IType)services.GetType("System.Int32");
             method.ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write",
                 new IIfValue(new BinaryValue(new DataValue(integer, 2), new DataValue(integer, 1), BinaryOperator.Greater), new DataValue("yes"), new DataValue("no")))));
+        }
+    }
+
+    public sealed class MadeAttribute : System.Attribute, ITypeInterfaceDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type)
+        {
+            type.AddConstructor(false).ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("made"))));
         }
     }
 

@@ -2495,6 +2495,7 @@ namespace ᅂ {
             }
             if (!ResolveTypes())
                 HasFatalError = true;
+            ApplyAspects(true); // before the implicit constructors: an aspect's own parameterless one takes their place
             foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
                 ڄ.TypeReference type = entry.Value;
                 if (type.Kind != ڄ.TypeKind.Regular)
@@ -2507,7 +2508,6 @@ namespace ᅂ {
                 else
                     AddImplicitConstructor(type);
             }
-            ApplyAspects(true);
             for (int i = 0; i < SourceFiles.Count; i++) {
                 if (!ParseHelpers.TryParseMemberList(SourceFiles[i].RootScope))
                     HasFatalError = true;
