@@ -65,6 +65,8 @@ namespace BranoMex.Prirara.Cirrus.Tests
             Assert.Equal("#65", new DataValue('A').ToString());
             Assert.Equal("false", new DataValue(false).ToString());
             Assert.Equal("2.5", new DataValue(2.5).ToString());
+            // A whole real stays a real in the text: (3.0 / 2) is not (3 / 2), which divides as integers.
+            Assert.Equal("(3.0 / 2)", new BinaryValue(new DataValue(3.0), new DataValue(2), BinaryOperator.Divide).ToString());
             Assert.Equal("nil", new DataValue(null).ToString());
             Assert.Equal("NS.Color(3)", new DataValue(Fakes.Type("NS.Color"), 3).ToString());
             // A value that has no literal form gives the resource text instead of throwing.

@@ -190,7 +190,7 @@ public class DataValue : Value
 
   /// <summary>
   /// Strings are quoted with inner quotes doubled, characters as #code, booleans as true/false
-  /// and numbers in invariant form; a typed value is written as a cast to its type. Any other
+  /// and numbers in invariant form (a whole real with ".0"); a typed value is written as a cast to its type. Any other
   /// object gives the resource message.
   /// </summary>
   public override String ToString()
@@ -202,6 +202,8 @@ public class DataValue : Value
     else if (p_Value is Boolean) result = (Boolean)p_Value ? "true" : "false";
     else if (p_Value is IConvertible && !(p_Value is DBNull)) result = ((IConvertible)p_Value).ToString(CultureInfo.InvariantCulture);
     else return ResourceManager.eInvalidValueType;
+    // A whole Double or Single keeps a fraction, so it is not read back as an integer (3.0, not 3).
+    if ((p_Value is Double || p_Value is Single) && result.IndexOfAny(new[] { '.', 'E', 'N', 'I' }) < 0) result += ".0";
     if (p_Type != null) return p_Type.Fullname + "(" + result + ")";
     return result;
   }
