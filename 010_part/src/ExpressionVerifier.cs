@@ -360,6 +360,7 @@ internal static class ExpressionVerifier
                 }
             }
             call.Method = constructors.GetAt(0);
+            call.OwnerType = owner.ParentType; // the constructor as the parent's (Box<Int32>'s), as named
             call.ResultType = project.GetCallResultType((TypeReference)owner, (MemberSymbol)call.Method);
 
             AssignNode assign = new AssignNode(body);

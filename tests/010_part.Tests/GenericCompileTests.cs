@@ -122,5 +122,14 @@ public class GenericCompileTests
         Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class where T is IComparable<T>;\n  public\n    method Max(a, b: T): T;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Max(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write((new Box<Int32>).Max(3, 5));\nend;\nend."));
+        // A class of an instance of it (IntBox = class(Box<Integer>)) or of an imported one (List<Integer>) reaches the inherited members on that instance
+        // (Box`1<int32>::Get, ::fValue, ::get_Value, List`1<int32>::Add), its implicit constructor and its inherited constructor calls too (Box`1<int32>::.ctor).
+        Assert.Equal("6 2 5", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Box<T> = public class\n  public\n    fValue: T;\n    constructor;\n    constructor(v: T);\n" +
+            "    method Get: T;\n    property Value: T read fValue write fValue;\n  end;\n  IntBox = public class(Box<Integer>)\n  public\n    method Sum: Integer;\n  end;\n" +
+            "  TwoBox = public class(Box<Integer>)\n  public\n    constructor(a, b: Integer);\n  end;\n  IntList = public class(List<Integer>)\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Box<T>;\nbegin\nend;\nconstructor Box<T>(v: T);\nbegin\n  fValue := v;\nend;\nmethod Box<T>.Get: T;\nbegin\n  result := fValue;\nend;\n" +
+            "method IntBox.Sum: Integer;\nbegin\n  result := Get + fValue + Value;\nend;\nconstructor TwoBox(a, b: Integer);\nbegin\n  inherited constructor(a + b);\nend;\n" +
+            "class method Program.Main;\nvar b: IntBox := new IntBox;\n    l: IntList := new IntList;\nbegin\n  b.fValue := 1;\n  b.Value := b.Value + 1;\n  l.Add(4);\n  l.Add(new TwoBox(2, 3).Get);\n" +
+            "  System.Console.Write(b.Sum.ToString + ' ' + l.Count.ToString + ' ' + l[1].ToString);\nend;\nend."));
     }
 }

@@ -118,7 +118,7 @@ namespace App.Codegen
         /// <summary>A field as a member of the given (generic instance) type; with no owner, the field itself.</summary>
         public IMemberReference GetFieldRef(TypeReference owner, MemberDefinition field)
         {
-            owner = OwnInstance(owner ?? field.DeclaringType) ?? owner;
+            owner = OwnInstance(owner ?? field.DeclaringType) ?? DeclaringInstance(owner, field.DeclaringType) ?? owner;
             return owner == null ? this.GetFieldRef(field) : this.GetTypeRef(owner).ResolveMember(field);
         }
 
