@@ -122,6 +122,10 @@ public class GenericCompileTests
         Assert.Equal("5", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class where T is IComparable<T>;\n  public\n    method Max(a, b: T): T;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Max(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write((new Box<Int32>).Max(3, 5));\nend;\nend."));
+        // A constructor constraint (where T has constructor) is met by a class with only its implicit constructor, named as a parent's argument too (class(Repo<Person>)).
+        Assert.Equal("x", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Person = public class\n  public\n    Name: String := 'x';\n  end;\n  Repo<T> = public class where T has constructor;\n  public\n    method Make: T;\n  end;\n" +
+            "  PersonRepo = public class(Repo<Person>)\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Repo<T>.Make: T;\nbegin\n  result := new T;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(new PersonRepo().Make.Name);\nend;\nend."));
         // A class of an instance of it (IntBox = class(Box<Integer>)) or of an imported one (List<Integer>) reaches the inherited members on that instance
         // (Box`1<int32>::Get, ::fValue, ::get_Value, List`1<int32>::Add), its implicit constructor and its inherited constructor calls too (Box`1<int32>::.ctor).
         Assert.Equal("6 2 5", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Box<T> = public class\n  public\n    fValue: T;\n    constructor;\n    constructor(v: T);\n" +

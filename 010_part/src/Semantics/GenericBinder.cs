@@ -216,7 +216,8 @@ namespace ᅂ
                 if (constructors.GetItem(i).ParameterCount == 0)
                     return true;
             }
-            return false;
+            // a class of the sources that declares none gets the implicit one (AddImplicitConstructor, after the types are resolved)
+            return constructors.Count == 0 && type.Session != null && !type.IsDelegate && !(type.IsAbstract && type.IsSealed);
         }
 
         /// <summary>
