@@ -1179,7 +1179,7 @@ internal static class ResolutionRules {
 
         for (int i = 0; i < parent.LocalVariables.Count; i++) {
             AttributeSpec local = parent.LocalVariables[i];
-            if (local.NameHash == hash || local.UpperName == upperName) {
+            if (local.NameHash == hash && local.UpperName == upperName) {
                 if (scope.Host.ShowWarnings) {
                     scope.Host.CheckFileNameCase(scope.Session, scope.Session.Lexer.Text, local);
                 }

@@ -274,8 +274,9 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 	}
 	
 	public ExpressionNode ExpandReference(MethodDefinition method, MethodDefinition scope, ExpressionNode expression, bool capture) {
-		// Walks outward from method to scope, adding a local in each nested method that mirrors
-		// the outer variable, and returns a load of that local. It returns null when capture needs
+		// Walks outward from method to scope, adding a parameter in each nested method that mirrors
+		// the outer variable (after its declared ones; each call passes it, ProcessMemberChanges),
+		// and returns a load of that parameter. It returns null when capture needs
 		// a read-only (resolved) variable.
 		SymbolDefinition symbol;
 		ExpressionNode result;
@@ -283,13 +284,13 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			result = expression;
 			if (capture) {
 				// Each pass marks a mirror as captured by reference and moves to the enclosing
-				// method. The walk stops at a non-local, a plain local or one already marked. A
+				// method. The walk stops at a local, a declared parameter or one already marked. A
 				// resolved (read-only) mirror gives null.
 				while (scope != null) {
-					if (expression.ValueKind != ValueKind.Local) {
+					if (expression.ValueKind != ValueKind.Argument) {
 						return result;
 					}
-					symbol = scope.Locals[((ConstantHandle)expression).LocalIndex];
+					symbol = scope.Parameters[((ArgumentLoad)expression).Index];
 					if (symbol.Resolution == null) {
 						return result;
 					}
@@ -325,18 +326,18 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			info.IsResolved = false;
 		}
 		// A mirror that already targets the same variable is reused, so repeated references share
-		// one local.
-		for (int i = 0; i < method.Locals.Count; i++) {
-			if (method.Locals[i].Resolution != null && Helpers.AreSameConstant(method.Locals[i].Resolution.Target, expression)) {
-				result = new ConstantHandle();
+		// one parameter.
+		for (int i = 0; i < method.Parameters.Count; i++) {
+			if (method.Parameters[i].Resolution != null && Helpers.AreSameConstant(method.Parameters[i].Resolution.Target, expression)) {
+				result = new ArgumentLoad();
 				result.Position.Assign(expression.Position);
-				((ConstantHandle)result).LocalIndex = i;
+				((ArgumentLoad)result).Index = i;
 				return result;
 			}
 		}
-		symbol = method.Locals.AddItem();
+		symbol = method.Parameters.AddItem();
 		symbol.Type = this.GetArgumentType(scope, expression);
-		// The new local's type is re-instantiated with this method's generic parameters so it
+		// The new parameter's type is re-instantiated with this method's generic parameters so it
 		// refers to the nested method's own parameters.
 		if (scope.GenericParameterCount > 0) {
 			TypeReference[] genericParameters = new TypeReference[method.GenericParameterCount];
@@ -362,9 +363,9 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 		} else {
 			symbol.Mode = ParameterMode.Positional;
 		}
-		result = new ConstantHandle();
+		result = new ArgumentLoad();
 		result.Position.Assign(expression.Position);
-		((ConstantHandle)result).LocalIndex = method.Locals.Count - 1;
+		((ArgumentLoad)result).Index = method.Parameters.Count - 1;
 		return result;
 	}
 	
@@ -436,18 +437,7 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 				}
 			case ValueKind.Local:
 				{
-					int index = ((ConstantHandle)expression).LocalIndex;
-					bool writable = !scope.Locals[index].IsReadOnly;
-					// A writable local that mirrors an outer variable must, when validating, be
-					// promoted to by-reference capture. Null from the expansion means the outer
-					// variable is read-only.
-					if (writable && scope.Locals[index].Resolution != null && expression.ValueKind == ValueKind.Local) {
-						if (!validate) {
-							return true;
-						}
-						return !(this.ExpandReference(scope, scope, expression, true) == null);
-					}
-					return writable;
+					return !scope.Locals[((ConstantHandle)expression).LocalIndex].IsReadOnly;
 				}
 			case ValueKind.MemberAccess:
 				{
@@ -531,7 +521,15 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			case ValueKind.Argument:
 				{
 					if (scope != null) {
-						return !scope.Parameters[((ArgumentLoad)expression).Index].IsReadOnly;
+						int index = ((ArgumentLoad)expression).Index;
+						bool writable = !scope.Parameters[index].IsReadOnly;
+						// A writable parameter that mirrors an outer variable must, when validating,
+						// be promoted to by-reference capture. Null from the expansion means the
+						// outer variable is read-only.
+						if (writable && validate && scope.Parameters[index].Resolution != null) {
+							return !(this.ExpandReference(scope, scope, expression, true) == null);
+						}
+						return writable;
 					}
 					return true;
 				}

@@ -202,5 +202,12 @@ public class StatementCompileTests
         // An instance's field stands for a var or out parameter (its address: ldflda).
         Assert.Equal("5 10", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fCount, fTotal: Integer;\n  end;\n  Program = public class\n  public\n    class method Bump(var n: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Bump(var n: Integer);\nbegin\n  n := n + 10;\nend;\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  Int32.TryParse('5', out b.fCount);\n  Bump(var b.fTotal);\n  System.Console.Write(b.fCount.ToString + ' ' + b.fTotal.ToString);\nend;\nend."));
+        // A nested method's outer variables and parameters (one nesting down too) are parameters of its own after the declared ones, each call passing them,
+        // one it writes by its address (Add's also after a default left out): Add and Once write Tzaeyv, Scaled reads Ceibut (not Tzaeyv, whose name's hash is the same under Mono).
+        Assert.Equal("20 24 20 60", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Sum(Ceibut: Integer): String;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Sum(Ceibut: Integer): String;\nvar Tzaeyv: Integer;\n    log: String := '';\n  method Add(x: Integer; times: Integer := 1);\n  begin\n    Tzaeyv := Tzaeyv + x * times;\n    if Tzaeyv > Ceibut * 100 then Tzaeyv := 0;\n  end;\n" +
+            "  function Scaled(k: Integer): Integer;\n  begin\n    result := Ceibut * k + Tzaeyv;\n  end;\n  method Twice;\n    method Once;\n    begin\n      Add(Ceibut);\n      log := log + Scaled(1).ToString + ' ';\n    end;\n" +
+            "  begin\n    Once;\n    Once;\n  end;\nbegin\n  Add(3);\n  Add(9);\n  Twice;\n  result := log + Tzaeyv.ToString + ' ' + Scaled(10).ToString;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Sum(4));\nend;\nend."));
     }
 }

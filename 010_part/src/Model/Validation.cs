@@ -72,12 +72,25 @@ namespace ڄ
         private readonly ItemList parameterList = new ItemList(null);
         private readonly ItemList locals = new ItemList(null);
 
-        /// <summary>The method's local variables (captured copies of outer variables among them).</summary>
+        /// <summary>The method's local variables.</summary>
         public ItemList Locals { get { return locals; } }
 
-        /// <summary>The parameters declared in source, with the result type as the list's ResultType.</summary>
+        /// <summary>
+        /// The parameters declared in source, with the result type as the list's ResultType; a nested
+        /// method's list goes on with the outer variables it uses (ValidatorBase.ExpandReference).
+        /// </summary>
         public ItemList Parameters { get { return parameterList; } }
-        public override int ParameterCount { get { return parameterList.Count; } }
+        /// <summary>The parameters declared in source: a call names these, the outer variables after them are added to it (ProcessMemberChanges).</summary>
+        public override int ParameterCount
+        {
+            get
+            {
+                int count = parameterList.Count;
+                while (count > 0 && parameterList[count - 1].Resolution != null)
+                    count--;
+                return count;
+            }
+        }
         public override ParameterSymbol GetParameter(int index) { return parameterList[index]; }
 
         /// <summary>The method kind as the validator reads it (the same as MethodKind).</summary>

@@ -275,8 +275,9 @@ namespace ᅂ
         /// <summary>
         /// Binds the member signatures of a type (and its nested types): each method's parameter and
         /// result types and each field's type still standing as forward references are resolved in
-        /// the type's scope, an unknown name reported. (references is the list the project's later
-        /// pass, ProcessMemberChanges, works through; signature binding adds nothing to it.)
+        /// the type's scope, an unknown name reported. A nested method's calls the bodies bound
+        /// (its References) go on references, the list the project's later pass,
+        /// ProcessMemberChanges, works through to pass them the outer variables it uses.
         /// </summary>
         internal static bool ValidateTypeBodies(CompilerProject project, List<Prirara.Compiler.ResolvedReference> references, ScopeContext scope, ClassSymbol type)
         {
@@ -293,6 +294,8 @@ namespace ᅂ
             for (int i = 0; i < type.MethodCount; i++)
             {
                 MethodDefinition method = type.GetMethod(i);
+                if (method.References != null)
+                    references.AddRange(method.References);
                 for (int j = 0; j < method.ParameterCount; j++)
                 {
                     ParameterSymbol parameter = method.GetParameter(j);

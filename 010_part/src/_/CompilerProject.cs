@@ -758,11 +758,13 @@ namespace ᅂ {
             ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.Method;
             ڄ.ResolveResult result = ڄ.ResolveResult.None;
             int index;
-            for (index = method.ParameterCount; index < reference.Declaration.Arguments.Count; index++) {
+            for (index = 0; index < reference.Declaration.Arguments.Count; index++) {
+                // the slot of an outer variable (after the declared ones), by its parameter's index
+                int parameter = reference.Declaration.Arguments.Order == null ? index : reference.Declaration.Arguments.Order[index];
                 ڄ.ArgumentSlot slot = reference.Declaration.Arguments[index];
-                if (slot.Mode != method.Parameters[index].Modifier) {
+                if (parameter >= method.ParameterCount && slot.Mode != method.Parameters[parameter].Modifier) {
                     ExpandReference(reference.Owner, reference.Owner, slot.Value, true);
-                    slot.Mode = method.Parameters[index].Modifier;
+                    slot.Mode = method.Parameters[parameter].Modifier;
                     result = ڄ.ResolveResult.Resolved;
                 }
             }
