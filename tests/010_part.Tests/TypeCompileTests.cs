@@ -98,6 +98,11 @@ public class TypeCompileTests
         Assert.Equal("Red0 Green1 ", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  for c := Color.Red to Color.Green do\n    System.Console.Write(c.ToString + Integer(c).ToString + ' ');\nend;\nend."));
+        // low and high of an enum are its lowest and highest values (the unit's, with explicit values, an imported one), over which a for loop counts.
+        Assert.Equal("Red Green Blue 10 40 Saturday", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Level = public enum (Low = 10, Mid, High = 40);\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar c: Color;\nbegin\n  for c := low(Color) to high(Color) do\n    System.Console.Write(c.ToString + ' ');\n" +
+            "  System.Console.Write(Integer(low(Level)).ToString + ' ' + Integer(high(Level)).ToString + ' ' + high(System.DayOfWeek).ToString);\nend;\nend."));
         // An element named in a field's initializer (the unit's enum, an imported one) is its value, not a static field's load.
         Assert.Equal("Green Friday", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Color = public enum (Red, Green, Blue);\n  Box = public class\n  public\n    fColor: Color := Color.Green;\n    fDay: System.DayOfWeek := System.DayOfWeek.Friday;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  System.Console.Write(b.fColor.ToString + ' ' + b.fDay.ToString);\nend;\nend."));

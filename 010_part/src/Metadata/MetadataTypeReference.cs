@@ -50,6 +50,10 @@ namespace Metadata
         /// <summary>An enum's code is 203, as a declared enum's (ParserType gives it); the others' come from their name.</summary>
         public override int TypeCode { get { return IsEnum ? 203 : base.TypeCode; } set { base.TypeCode = value; } }
 
+        /// <summary>An enum's lowest and highest value (of its constants), as a declared enum's; the others keep the defaults.</summary>
+        public override long Low { get { return (IsEnum ? System.Linq.Enumerable.Min(GetConsts(TypeFindMethodsMask.None), c => (long?)c.Value.AsInt64) : null) ?? base.Low; } }
+        public override long High { get { return (IsEnum ? System.Linq.Enumerable.Max(GetConsts(TypeFindMethodsMask.None), c => (long?)c.Value.AsInt64) : null) ?? base.High; } }
+
         /// <summary>
         /// String's + is its static Concat over strings (two to four of them, or an array of them):
         /// the validator binds a + b with it and folds a + b + c into one call

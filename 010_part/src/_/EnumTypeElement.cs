@@ -18,5 +18,7 @@ namespace ڄ
 
     public override bool IsEnumFlags => isFlags;
     public override bool IsEnum => true;
+    public override long Low => System.Linq.Enumerable.Min(Elements, e => (long?)e.Value.AsInt64) ?? base.Low;
+    public override long High => System.Linq.Enumerable.Max(Elements, e => (long?)e.Value.AsInt64) ?? base.High;
   }
 }
