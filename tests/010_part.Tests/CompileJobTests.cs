@@ -62,6 +62,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(8) : msgStringError : (PE220) ecUnknownMember array of System.String Lenght fBooks.Lenght", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Shelf = public class\n  private\n    fBooks: array of String;\n  public\n    property Slots: Integer read fBooks.Lenght;\n  end;\nimplementation\nend.")));
         // An instance method named in a class method: its own message, no syntax error beside it.
         Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE208) ecCannotCallInstanceMemberOnType Inst" }, Messages(CompileBehindChecks(head.Replace("Main;\n  end;", "Main;\n    method Inst: Integer;\n  end;") + "  x := Inst;\nend;\nmethod Program.Inst: Integer;\nbegin\nend;\nend.")).FindAll(m => m.Contains("msgStringError")));
+        // An intrinsic's node (default(String), ord, chr) stands at its line, so a message about it does too.
+        Assert.Contains(Messages(CompileBehindChecks(head + "  if assigned(default(String)) then\n    x := 1;\nend;\nend.")), m => m.StartsWith("demo.pas(14) : msgStringError : (PE353)"));
         // A missing semicolon is reported where the statement before it ends, not at the next one.
         Assert.Contains("demo.pas(14) : msgStringError : (PE3) ecSemiColonExpected", Messages(CompileBehindChecks(head + "  x := 1\n  s := 'b';\nend;\nend.")));
         // not takes an ordinal or a Boolean, not a Double.

@@ -204,7 +204,9 @@ namespace ڄ
         /// <summary>Sets a node's position (an expression's or a statement's) to the current token.</summary>
         public void ApplyPosition(SourceLocation node)
         {
-            if (node is ExpressionNode)
+            if (node is SourcePosition)
+                MarkStart((SourcePosition)node);
+            else if (node is ExpressionNode)
                 MarkStart(((ExpressionNode)node).Position);
             else if (node is CodeModel.ElementBase2)
                 MarkStart(((CodeModel.ElementBase2)node).Position);
