@@ -1997,11 +1997,12 @@ internal static class DeclarationParser
                 ResolveDeclaredSignature(context, declared.GetMethod(i));
                 // a generic method's constraints too (where T is IComparable<T>), which its body calls through
                 TypeValidator.ValidateMethodParameters(context.Host, context, declared.GetMethod(i));
-                // A declared operator takes its CLR name (op_Addition) once, by which its
+                // A declared operator takes its CLR name (op_Addition), or its message, once, by which its
                 // implementation (ParseMethodDeclaration maps the written name the same way) is matched.
-                if (declared.GetMethod(i).MethodKind == MethodKind2.Operator && !declared.GetMethod(i).IsSpecialName && !MemberBuilder.ResolveOperatorBody(context.Host, ScopeContext.Resolve(context.Host, declared, declared.GetMethod(i)), declared, declared.GetMethod(i)))
+                if (declared.GetMethod(i).MethodKind == MethodKind2.Operator && !declared.GetMethod(i).IsSpecialName && !declared.GetMethod(i).OperatorReported && !MemberBuilder.ResolveOperatorBody(context.Host, ScopeContext.Resolve(context.Host, declared, declared.GetMethod(i)), declared, declared.GetMethod(i)))
                 {
                     context.Host.HasFatalError = true;
+                    declared.GetMethod(i).OperatorReported = true;
                 }
                 // An iterator's declaration becomes its enumerator's MoveNext, which its body goes
                 // onto (Implementation), and a new method with its signature builds the enumerator.

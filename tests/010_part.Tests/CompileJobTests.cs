@@ -64,6 +64,8 @@ public class CompileJobTests
         Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE208) ecCannotCallInstanceMemberOnType Inst" }, Messages(CompileBehindChecks(head.Replace("Main;\n  end;", "Main;\n    method Inst: Integer;\n  end;") + "  x := Inst;\nend;\nmethod Program.Inst: Integer;\nbegin\nend;\nend.")).FindAll(m => m.Contains("msgStringError")));
         // An intrinsic's node (default(String), ord, chr) stands at its line, so a message about it does too.
         Assert.Contains(Messages(CompileBehindChecks(head + "  if assigned(default(String)) then\n    x := 1;\nend;\nend.")), m => m.StartsWith("demo.pas(14) : msgStringError : (PE353)"));
+        // A declared operator with no such operator's name is reported once, at its declaration.
+        Assert.Equal(new[] { "demo.pas(6) : msgStringError : (PE91) ecOperatorInvalidName" }, Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Vec = public class\n  public\n    class operator Plux(a, b: Vec): Vec;\n  end;\nimplementation\nend.")).FindAll(m => m.Contains("PE91")));
         // A missing semicolon is reported where the statement before it ends, not at the next one.
         Assert.Contains("demo.pas(14) : msgStringError : (PE3) ecSemiColonExpected", Messages(CompileBehindChecks(head + "  x := 1\n  s := 'b';\nend;\nend.")));
         // not takes an ordinal or a Boolean, not a Double.

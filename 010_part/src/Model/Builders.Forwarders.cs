@@ -46,9 +46,10 @@ namespace ڄ
         /// <summary>A property accessor's attribute body moved onto its get_/set_ method.</summary>
         public AttributeList AccessorBody { get; set; }
 
-        /// <summary>Marks that the array-parameter and generic checks have reported once already.</summary>
+        /// <summary>Marks that the array-parameter and generic checks, and a declared operator's own check, have reported once already.</summary>
         public bool ArrayErrorReported { get; set; }
         public bool GenericsValidated { get; set; }
+        public bool OperatorReported { get; set; }
 
         /// <summary>A method the compiler made (an event's add_/remove_/raise_, a property's get_/set_).</summary>
         public bool IsGenerated { get; set; }
