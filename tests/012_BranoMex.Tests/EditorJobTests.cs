@@ -109,6 +109,26 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 
             // A space typed after "new" asks for the list (HandleSpaceKey): the line up to the caret ends with that space.
             Assert.True(new CompletionSet(null).EndsWithKeyword("    x := new ", "new"));
+
+            // Behind the check (getList's list is the provider's at the caret): committing a member after "fName." inserts
+            // its name.
+            editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "fRadius := aRadius;");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            foreach (var commit in new[] { new[] { "fName.", "Len", "Length" }, new[] { "fName.", "Sub", "Substring" } })
+            {
+                editor.View.Type("\n" + commit[0] + ";");
+                host.Session.Wait(editor);
+                editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+                editor.Document.Host.ResolvePendingTypes();
+                var set = new CompletionSet(new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy)));
+                var list = editor.Document.Host.GetCompletions(editor.Document, new b.SourcePosition(editor.View.CaretLine, editor.View.CaretColumn - 1));
+                typeof(CompletionSet).GetField("list", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(set, list);
+                string inserted;
+                Assert.Equal(0, ((Microsoft.VisualStudio.TextManager.Interop.IVsCompletionSet)set).OnCommit(commit[1], list.IndexOf(list.Find(commit.Last())), 1, '\t', out inserted));
+                Assert.Equal(commit[2], inserted);
+            }
+            host.Session.Editors.Remove(editor);
         }
 
         /// <summary>A split window's second view gets the language's filter (OnNewView): Return there indents as in the first.</summary>

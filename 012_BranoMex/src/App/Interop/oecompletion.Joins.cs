@@ -4,8 +4,9 @@
 // token under the caret, and the operator table's entries.
 global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
-// An item that gives member code to insert (b.MemberInfo, the one b.MemberCodeProvider).
-global using ჵ = b.MemberInfo;
+// An override item, whose kind (Method, Property) OnCommit switches on and whose ᆴ() gives the
+// member code to insert (b.MemberHint, CreateOverrideEntries).
+global using ჵ = b.MemberHint;
 // The node kind whose non-expression parents end listIdentifier's walk up (b.ParseNode, as the
 // completion provider's DetermineExpectedType walks through them), and the code model's readiness.
 global using __nf3234d8d26b06771855663a2 = b.ParseNode;
@@ -81,6 +82,15 @@ namespace App.Interop
             public string ᆳ()
             {
                 return item.InsertText ?? item.Name;
+            }
+        }
+
+        extension(global::b.MemberHint hint)
+        {
+            /// <summary>The override's declaration and the accessors it needs (CreateOverrideEntries).</summary>
+            public global::Configuration.ParseOptions[] ᆴ()
+            {
+                return hint.CreateOverrideEntries();
             }
         }
 
