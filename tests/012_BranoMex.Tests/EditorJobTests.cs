@@ -111,11 +111,12 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.True(new CompletionSet(null).EndsWithKeyword("    x := new ", "new"));
 
             // Behind the check (getList's list is the provider's at the caret): committing a member after "fName." inserts
-            // its name.
+            // its name, and a type of a namespace not in uses ("StringBuilder (System.Text)") its name as the settings ask (in full).
             editor = host.Open("Shapes.pas");
             int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "fRadius := aRadius;");
             editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
-            foreach (var commit in new[] { new[] { "fName.", "Len", "Length" }, new[] { "fName.", "Sub", "Substring" } })
+            foreach (var commit in new[] { new[] { "fName.", "Len", "Length" }, new[] { "fName.", "Sub", "Substring" },
+                new[] { "var b := new ", "StringB", "System.Text.StringBuilder", "StringBuilder (System.Text)" } })
             {
                 editor.View.Type("\n" + commit[0] + ";");
                 host.Session.Wait(editor);

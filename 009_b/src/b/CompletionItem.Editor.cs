@@ -19,7 +19,7 @@ namespace b
             set { Kind = value; }
         }
 
-        /// <summary>The code the item inserts after it is committed (a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
+        /// <summary>The text the item inserts (InsertText: a type's full name, a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
         public string ᆮ
         {
             get { return insertText; }
