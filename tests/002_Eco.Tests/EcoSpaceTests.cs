@@ -111,6 +111,12 @@ namespace Eco.Tests
             Assert.True(space.Undo.CanRedoBlock("rename"));
             space.Undo.RedoBlock("rename");
             Assert.Equal("Anna", ann.Name);
+            // A rolled-back transaction leaves nothing to redo.
+            space.Undo.StartTransaction();
+            ann.Name = "Bob";
+            space.Undo.RollbackTransaction();
+            space.Undo.RedoLatest();
+            Assert.Equal("Anna", ann.Name);
             Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
 
             // A removed many-to-many link comes back.

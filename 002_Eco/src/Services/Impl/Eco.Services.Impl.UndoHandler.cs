@@ -490,11 +490,13 @@ namespace Eco.Services.Impl
             if (m_TransactionNesting < 1)
                 throw new InvalidOperationException(global::UndoConst.Units.UndoConst.sUnmatchedCallToRollbackTransaction);
             // A nested rollback only marks the whole transaction to roll back. The outermost
-            // rollback undoes the transaction block and clears that mark.
+            // rollback undoes the transaction block, drops it from the redo list (as a commit
+            // leaves no block of its own) and clears that mark.
             m_TransactionNesting--;
             if (m_TransactionNesting == 0)
             {
                 UndoLatest();
+                m_RedoBlocks.InternalRemoveBlock2(m_TransactionAreaName);
                 m_TransactionRollbackOnly = false;
             }
             else
