@@ -136,7 +136,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         {
             string output = host.Run("Shapes.pas", "Navigation");
             Assert.Contains("caret on line 24: types [TShape, TCircle] selected \"TCircle\"", output);
-            Assert.Contains("caret on line 24: members [fRadius, , Area] selected \"Area\"", output);
+            Assert.Contains("caret on line 24: members [fRadius, constructor, Area] selected \"Area\"", output);
             Assert.Contains("chose member \"fRadius\": caret on line 21", output);
             Assert.Contains("chose member \"Area\": caret on line 51", output);
             // Toggle declaration (the Prirara command 259) in a method's body goes to its declaration in the class.
@@ -179,6 +179,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             editor.View.SetCaretPos(50, 0);
             host.Session.Services.Idle();
             Assert.Equal("Area", editor.Window.Bar.Entries(1)[editor.Window.Bar.Selection[1]]);
+            // Choosing the constructor (declared without a name) goes to its implementation, found by the class's name.
+            editor.Window.Bar.Choose(1, 1);
+            Assert.Equal(44, editor.View.CaretLine);
             host.Session.Editors.Remove(editor);
         }
 

@@ -52,6 +52,9 @@ namespace b
 
         protected override string GetDisplayText()
         {
+            // A nameless method shows its kind, as MethodImplementation's display text does.
+            if (header != null && header.Name == null && (header.Kind == MethodKind.Value1 || header.Kind == MethodKind.Value2))
+                return header.Kind == MethodKind.Value1 ? "constructor" : "finalizer";
             return Name;
         }
 

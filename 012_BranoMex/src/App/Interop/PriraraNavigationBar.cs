@@ -260,8 +260,9 @@ namespace App.Interop
                                 NamedCodeNode lNamedNode = (NamedCodeNode)lSelection;
                                 ContainerNode lContainer = lSelection.GetContainer();
                                 // The member is looked up by its container name, qualified with
-                                // the parent namespace name when there is one.
-                                if (lNamedNode.Namespace.Parent == null)
+                                // the parent namespace name when there is one; a nameless method
+                                // (a constructor) by its container name alone.
+                                if (lNamedNode.Namespace.Parent == null || lNamedNode.Namespace.Name == null)
                                     lMemberNameToFind = lContainer.Name;
                                 else
                                     lMemberNameToFind = lContainer.Name + "." + lNamedNode.Namespace.Parent.Name;
