@@ -137,6 +137,14 @@ namespace CodeModel.Tests
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.NotNull(provider.FindType(null, null, document, "TG`2"));
       Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
+
+      // An indexed property of two indexes in one group (Cells[x, y: Integer]): after "Cells[0, 0]." its type's members
+      // (the framework's types give the indexes' type).
+      provider.RebuildAssemblies();
+      document.Text = Source.Replace("    property Count", "    method GetCell(x, y: Integer): TFoo;\n    property Cells[x, y: Integer]: TFoo read GetCell;\n    property Count")
+        .Replace("  result := 'a';", "  Cells[0, 0].");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Equal(new[] { "Bar", "Cells", "Count", "fCount", "GetCell" }, provider.GetCompletions(document, new b.SourcePosition(19, 14)).ToArray().Select(i => i.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's

@@ -32,13 +32,16 @@ namespace a
                 // Getter (Active) takes only the index parameters; setter takes them plus the
                 // trailing value. For example, an indexer with 2 index parameters gives a getter
                 // with 2 and a setter with 3. Event accessors always take the single handler
-                // value.
+                // value. An index parameter is a name, so a group "x, y: Integer" counts two.
                 if (fProperty != null)
                 {
+                    int count = 0;
+                    for (int i = 0; i < fProperty.ParameterCount; i++)
+                        count += fProperty.GetParameter(i).Names.Count;
                     if (fKind == AccessorKind.Active)
-                        return fProperty.ParameterCount;
+                        return count;
                     else
-                        return fProperty.ParameterCount + 1;
+                        return count + 1;
                 }
                 else
                     return 1;
@@ -142,7 +145,8 @@ namespace a
             if (fProperty != null)
             {
                 for (int i = 0; i < fProperty.ParameterCount; i++)
-                    parameters.Add(new ParameterElement(fProperty.GetParameter(i), fOwner.Document as CodeDocument, this, fOwner, fProvider));
+                    for (int name = 0; name < fProperty.GetParameter(i).Names.Count; name++)
+                        parameters.Add(new ParameterElement(fProperty.GetParameter(i), fOwner.Document as CodeDocument, name, this, fOwner, fProvider));
 
                 if (fKind == AccessorKind.Default)
                     parameters.Add(new ValueParameter(fOwner, this, fOwner.Document as CodeDocument, (DisplayNodeBase)fProperty, fProvider));

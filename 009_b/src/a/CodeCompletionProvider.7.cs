@@ -66,10 +66,10 @@ namespace a
 
 				if (target.HasProperty(access, name, ref hasParameters))
 				{
-					// When the current node is a keyword, the indexer arguments are looked for one
-					// node further on.
+					// Unless the current node is the indexer itself (a default property's), the indexer
+					// arguments are looked for one node further on, after the property's name.
 					SyntaxNode nextNode = node;
-					if (nextNode.NodeType == MessageCode.Keyword) nextNode = node.NextSibling(true);
+					if (!(nextNode is IndexerArgumentsNode)) nextNode = node.NextSibling(true);
 					ڄ.ArgumentList args = new ڄ.ArgumentList();
 					MethodList members = new MethodList();
 					target.GetProperties(access, name, false, members);

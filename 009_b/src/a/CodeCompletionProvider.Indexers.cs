@@ -12,14 +12,14 @@ namespace a
   {
     extension(ArrayBounds node)
     {
-      /// <summary>The index expressions between the brackets, one a dimension, without the brackets and commas.</summary>
+      /// <summary>The index expressions between the brackets, one a dimension, without the brackets, commas, spaces and comments.</summary>
       public IList<SyntaxNode> Items
       {
         get
         {
           List<SyntaxNode> result = new List<SyntaxNode>();
           foreach (SyntaxNode child in node.Children)
-            if (!(child is BracketNode) && !(child is CommaNode)) result.Add(child);
+            if (child.IsCodeNode && !(child is BracketNode) && !(child is CommaNode)) result.Add(child);
           return result;
         }
       }
