@@ -284,7 +284,8 @@ namespace Tests009
     // an element of a local's and of a field's array; an enum value (its enum's members and System.Enum's);
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
     // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public);
-    // a class's name (its class property); a class constant (its type's members), and a class's name (its constant).
+    // a class's name (its class property); a class constant (its type's members), and a class's name (its constant);
+    // a cast written as a call (Shape(self): its instance members).
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -306,6 +307,7 @@ namespace Tests009
     [InlineData("Shape.", "Main")]
     [InlineData("K.", "Substring")]
     [InlineData("Shape.", "K")]
+    [InlineData("Shape(self).", "Name")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new a.CodeCompletionProvider("Prirara", null);

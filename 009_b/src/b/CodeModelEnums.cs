@@ -235,7 +235,8 @@ namespace b {
     OrderByClause = Value197,
     Parameter = 298,
     ParameterList = 299,
-    ParensValue = 300,
+    // The parentheses after a value (a call, a cast as T(x)) are its b.ArgumentList (ProcessSyntaxNode reads its Labels).
+    ParensValue = ArgumentList,
     Parenthesis = 301,
     ParenthesisNode = 302,
     ParenthesizedExpression = 303,
