@@ -827,11 +827,11 @@ internal class MemberResolver3
 				// class, then the globals of each used namespace. An earlier match shadows a later
 				// one.
 				if (aScope.Kind != ContextKind.TypeLookup) {
-					if (aScope.Method != null) {
-						for (Int32 i = 0; i < aScope.Method.Parameters.Count; i++) {
-							if (aScope.Method.Parameters[i].UpperName == lName.Format) {
+					if (aScope.Method != null || aScope.CurrentMember is PropertyDefinition) { // an indexed property's clauses read its index parameters, those of the accessors built from them
+						for (Int32 i = 0; i < aScope.CurrentMember.Parameters.Count; i++) {
+							if (aScope.CurrentMember.Parameters[i].UpperName == lName.Format) {
 								if (aProject.ShowWarnings)
-									aProject.CheckFileNameCase((SourceLocation)aNode, lName.Text, (ISymbolRef)aScope.Method.Parameters[i]);
+									aProject.CheckFileNameCase((SourceLocation)aNode, lName.Text, (ISymbolRef)aScope.CurrentMember.Parameters[i]);
 								aTarget = new ArgumentLoad(i);
 								aNode = aNode.Next as TypedExpression;
 								return true;

@@ -55,6 +55,10 @@ public class TypeCompileTests
         // one naming an array field's Length calls it on System.Array, where it was found
         Assert.Equal("3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Holder = public class\n  private\n    fItems: array of String := new String[3];\n  public\n    property Count: Integer read fItems.Length;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\n  System.Console.Write(new Holder().Count);\nend;\nend."));
+        // an indexed property's clauses name its index (fItems[i]), the parameter of the getter and setter built from them
+        Assert.Equal("zbBX", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    fItems: array of String := ['a', 'b'];\n    method Get(i: Integer; s: String): String;\n  public\n" +
+            "    property Items[i: Integer]: String read fItems[i] write fItems[i]; default;\n    property Up[i: Integer]: String read Get(i, 'x').ToUpper;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nmethod Bag.Get(i: Integer; s: String): String;\nbegin\n  result := fItems[i] + s;\nend;\nclass method Program.Main;\nvar b: Bag := new Bag;\nbegin\n  b[0] := 'z';\n  System.Console.Write(b[0] + b.Items[1] + b.Up[1]);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)
