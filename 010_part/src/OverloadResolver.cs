@@ -897,7 +897,7 @@ public partial class OverloadResolver
 				if (TargetType.SubType.IsValueType)
 					return false;
 			}
-			else if (!IsCompatibleWith(TargetType.SubType, GetArgumentType(ContextReference, Arguments[i])))
+			else if (!IsCompatibleWith(TargetType.SubType, GetArgumentType(ContextReference, Arguments[i]), GenericArgs))
 				return false;
 		}
 		// An untyped inline array takes the target type once every element fits.

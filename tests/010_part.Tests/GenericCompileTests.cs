@@ -62,6 +62,9 @@ public class GenericCompileTests
         // A generic method of the unit: its T (declaration and implementation) is its own parameter, given or inferred at the call.
         Assert.Equal("33", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method First<T>(a: array of T): T;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.First<T>(a: array of T): T;\nbegin\n  result := a[0];\nend;\nclass method Program.Main;\nvar a: array of Int32 := [3, 1];\nbegin\n  System.Console.Write(First<Int32>(a).ToString + First(a).ToString);\nend;\nend."));
+        // or inferred from an array literal, its elements' type (Int32, String: the result's Length).
+        Assert.Equal("5 2", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method First<T>(a: array of T): T;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.First<T>(a: array of T): T;\nbegin\n  result := a[0];\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(First([5, 1]).ToString + ' ' + First(['ab', 'cd']).Length.ToString);\nend;\nend."));
         // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
         Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));
