@@ -209,5 +209,8 @@ public class StatementCompileTests
             "  function Scaled(k: Integer): Integer;\n  begin\n    result := Ceibut * k + Tzaeyv;\n  end;\n  method Twice;\n    method Once;\n    begin\n      Add(Ceibut);\n      log := log + Scaled(1).ToString + ' ';\n    end;\n" +
             "  begin\n    Once;\n    Once;\n  end;\nbegin\n  Add(3);\n  Add(9);\n  Twice;\n  result := log + Tzaeyv.ToString + ' ' + Scaled(10).ToString;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(Sum(4));\nend;\nend."));
+        // A for loop whose counter is the outer method's variable writes it by its address too, as := does.
+        Assert.Equal("123 3", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Integer;\n  method Count;\n  begin\n    for i := 1 to 3 do\n      System.Console.Write(i);\n  end;\n" +
+            "begin\n  Count;\n  System.Console.Write(' ' + i.ToString);\nend;\nend."));
     }
 }

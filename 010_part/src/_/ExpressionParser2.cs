@@ -1992,6 +1992,13 @@ namespace ᅂ
                         ParseHelpers.SkipToMemberBoundary(context);
                         return null;
                     }
+                    // The loop writes the counter, as an assignment does: an outer method's variable is then taken by reference.
+                    if (!context.Host.IsAssignable(context.Member as MethodDefinition, variableExpression, true))
+                    {
+                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
+                        ParseHelpers.SkipToMemberBoundary(context);
+                        return null;
+                    }
                     variableName = null;
                 }
                 else
