@@ -1993,12 +1993,7 @@ namespace ᅂ
                         return null;
                     }
                     // The loop writes the counter, as an assignment does: an outer method's variable is then taken by reference.
-                    if (!context.Host.IsAssignable(context.Member as MethodDefinition, variableExpression, true))
-                    {
-                        context.Host.ReportError(context.Source, OpCode.VariableExpected, "");
-                        ParseHelpers.SkipToMemberBoundary(context);
-                        return null;
-                    }
+                    context.Host.IsAssignable(context.Member as MethodDefinition, variableExpression, true);
                     variableName = null;
                 }
                 else
