@@ -1066,9 +1066,10 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         aBase = new uint[aRank];
         int cnt;
         if (base3 != null) {
-            // Lower bounds default to 0 when the object cannot report them.
+            // Lower bounds default to 0 when the object cannot report them. HasBaseIndices gives a
+            // flag; GetBaseIndices takes the rank, one bound a dimension.
             base3.HasBaseIndices(out cnt);
-            base3.GetBaseIndices((uint)cnt, aBase);
+            base3.GetBaseIndices(cnt != 0 ? aRank : 0, aBase);
         }
         if (aRank == 1 && aDims[0] == 0)
             return new TextItem(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEEEmptyArray + itmText);
@@ -1104,7 +1105,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         int cnt;
         if (base3 != null) {
             base3.HasBaseIndices(out cnt);
-            base3.GetBaseIndices((uint)cnt, bgns);
+            base3.GetBaseIndices(cnt != 0 ? aRank : 0, bgns);
         }
 
         Microsoft.VisualStudio.Debugger.Interop.IDebugField elementType;

@@ -48,18 +48,36 @@ namespace VsDebugger
         public int GetManagedDebugObject(out IDebugManagedObject ppObject) { ppObject = null; return Field.E_NOTIMPL; }
     }
 
-    public class ArrayValue : DebugValue, IDebugArrayObject
+    /// <summary>
+    /// An array: its elements in row-major order; one dimension from 0 unless Lengths (one a
+    /// dimension) and LowerBounds are given.
+    /// </summary>
+    public class ArrayValue : DebugValue, IDebugArrayObject2
     {
         public List<DebugValue> Elements = new List<DebugValue>();
+        public uint[] Lengths, LowerBounds;
 
         public ArrayValue(ArrayField type) : base(type) { }
 
         public int GetCount(out uint pdwElements) { pdwElements = (uint)Elements.Count; return Field.S_OK; }
-        public int GetRank(out uint pdwRank) { pdwRank = 1; return Field.S_OK; }
+        public int GetRank(out uint pdwRank) { pdwRank = Lengths == null ? 1 : (uint)Lengths.Length; return Field.S_OK; }
 
         public int GetDimensions(uint dwCount, uint[] dwDimensions)
         {
-            dwDimensions[0] = (uint)Elements.Count;
+            if (Lengths == null)
+                dwDimensions[0] = (uint)Elements.Count;
+            else
+                Array.Copy(Lengths, dwDimensions, Math.Min(dwCount, (uint)Lengths.Length));
+            return Field.S_OK;
+        }
+
+        public int HasBaseIndices(out int pfHasBaseIndices) { pfHasBaseIndices = LowerBounds == null ? 0 : 1; return Field.S_OK; }
+
+        /// <summary>As through COM, only dwRank bounds come back.</summary>
+        public int GetBaseIndices(uint dwRank, uint[] dwIndices)
+        {
+            if (LowerBounds != null)
+                Array.Copy(LowerBounds, dwIndices, Math.Min(dwRank, (uint)LowerBounds.Length));
             return Field.S_OK;
         }
 

@@ -95,6 +95,9 @@ namespace BranoMex.Tests
             Assert.Equal("3", program.ValueOf("arr.Length"));
             // After an index the designator goes on, here to a member of the element.
             Assert.Equal("8", program.ValueOf("(line.Ends)[1].Y"));
+            // A two-dimensional array keeps the lower bound of each dimension.
+            Assert.Equal("array [1..2,5..7] of Integer", program.ValueOf("line.Cells"));
+            Assert.Equal("26", program.ValueOf("line.Cells[2, 6]"));
         }
 
         [Fact]

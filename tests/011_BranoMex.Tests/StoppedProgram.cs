@@ -9,7 +9,8 @@ namespace BranoMex.Tests
     /// <summary>
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
     /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5, Color = TColor.Green,
-    /// Ends = [TPoint(X = 5, Y = 6), TPoint(X = 7, Y = 8)]).
+    /// Ends = [TPoint(X = 5, Y = 6), TPoint(X = 7, Y = 8)], Cells: array [1..2, 5..7] of Integer, each element its
+    /// indexes' digits, Cells[2, 6] = 26).
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -87,6 +88,10 @@ namespace BranoMex.Tests
             ends.Elements.Add(line.Members[start]);
             ends.Elements.Add(NewPoint(7, 8));
             line.Members[lineType.Add(Field.Symbol("Ends", enum_FIELD_KIND.FIELD_SYM_MEMBER, ends.RuntimeType))] = ends;
+            var cells = new ArrayValue(new ArrayField(Int32, 2)) { Lengths = new uint[] { 2, 3 }, LowerBounds = new uint[] { 1, 5 } };
+            foreach (int element in new[] { 15, 16, 17, 25, 26, 27 })
+                cells.Elements.Add(DebugValue.Of(Int32, element));
+            line.Members[lineType.Add(Field.Symbol("Cells", enum_FIELD_KIND.FIELD_SYM_MEMBER, cells.RuntimeType))] = cells;
             Local(show, "line", lineType, line);
         }
 
