@@ -168,6 +168,9 @@ namespace BranoMex.Tests
             Assert.Equal("7000000000", program.ValueOf("System.Int64(i) * 1000000000"));
             Assert.Equal("3.5", program.ValueOf("System.Single(i) / 2"));
             Assert.Equal("[[Invalid conversion]]", program.ValueOf("System.Byte(big)"));
+            // A class is tested on the instance: a TPoint3D held as a TPoint is one.
+            Assert.Equal("true", program.ValueOf("line.Focus is TPoint3D"));
+            Assert.Equal("11", program.ValueOf("(line.Focus as TPoint3D).Z"));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace BranoMex.Tests
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
     /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5, Color = TColor.Green,
     /// Ends = [TPoint(X = 5, Y = 6), TPoint(X = 7, Y = 8)], Cells: array [1..2, 5..7] of Integer, each element its
-    /// indexes' digits, Cells[2, 6] = 26).
+    /// indexes' digits, Cells[2, 6] = 26, Focus: TPoint holding a TPoint3D(X = 9, Y = 10, Z = 11), TPoint3D deriving from TPoint).
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -92,6 +92,11 @@ namespace BranoMex.Tests
             foreach (int element in new[] { 15, 16, 17, 25, 26, 27 })
                 cells.Elements.Add(DebugValue.Of(Int32, element));
             line.Members[lineType.Add(Field.Symbol("Cells", enum_FIELD_KIND.FIELD_SYM_MEMBER, cells.RuntimeType))] = cells;
+            ClassField point3D = Symbols.AddType(new ClassField("TPoint3D", klass) { BaseClass = point });
+            DebugValue focus = NewPoint(9, 10);
+            focus.RuntimeType = point3D;
+            focus.Members[point3D.Add(Field.Symbol("Z", enum_FIELD_KIND.FIELD_SYM_MEMBER, Int32))] = DebugValue.Of(Int32, 11);
+            line.Members[lineType.Add(Field.Symbol("Focus", enum_FIELD_KIND.FIELD_SYM_MEMBER, point))] = focus;
             Local(show, "line", lineType, line);
         }
 
