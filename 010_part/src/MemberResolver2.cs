@@ -762,10 +762,14 @@ internal static class MemberResolver2
           call.Kind = CallKind.EventAdd;
         else
           call.Kind = CallKind.EventRemove;
+        ContextKind savedKind = context.Kind;
+        // the handler is parsed in an event handler context, as an instance event's is
+        context.Kind = context.CurrentMethod.IsStatic ? ContextKind.StaticEventHandler : ContextKind.EventHandler;
         if (context.Source.Tokenizer.Token == TokenKind.Method || context.Source.Tokenizer.Token == TokenKind.Delegate)
           value = ResolutionRules.ResolveExpression(context, null, InferenceMode.MethodReference);
         else
           value = ExpressionParser.ParseFullExpression(context);
+        context.Kind = savedKind;
         if (value == null)
           return ResolveResult.Failed;
         call.Arguments.AddNew().Value = value;

@@ -319,5 +319,9 @@ public class TypeCompileTests
         Assert.Equal("Name;", ConstructorCallTests.Run(notify, typeof(System.ComponentModel.Component).Assembly));
         Assert.Equal(new[] { "demo.pas(4) : msgStringError : (PE68) ecEventAddMethodNotImplemented System.ComponentModel.INotifyPropertyChanged.PropertyChanged", "demo.pas(4) : msgStringError : (PE69) ecEventRemoveMethodNotImplemented System.ComponentModel.INotifyPropertyChanged.PropertyChanged" },
             CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(notify.Replace("event PropertyChanged", "event Changed"), typeof(System.ComponentModel.Component).Assembly)).FindAll(m => m.StartsWith("demo.pas(4)")));
+        // A class event is added to and removed from through its type's name (Base.Ping, Console.CancelKeyPress), the handler named as for an instance's; raised inside a class method, it calls the handler until removed.
+        Assert.Equal("ping;ping;end", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    class event Ping: EventHandler;\n    class method Fire;\n  end;\n  Program = public class\n  public\n    class method Cancel(sender: Object; e: System.ConsoleCancelEventArgs);\n    class method Heard(sender: Object; e: EventArgs);\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Base.Fire;\nbegin\n  if Ping <> nil then Ping(nil, EventArgs.Empty);\nend;\nclass method Program.Cancel(sender: Object; e: System.ConsoleCancelEventArgs);\nbegin\nend;\nclass method Program.Heard(sender: Object; e: EventArgs);\nbegin\n  System.Console.Write('ping;');\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.CancelKeyPress += Cancel;\n  System.Console.CancelKeyPress -= Cancel;\n  Base.Fire;\n  Base.Ping += Heard;\n  Base.Fire;\n  Base.Fire;\n  Base.Ping -= Heard;\n  Base.Fire;\n  System.Console.Write('end');\nend;\nend."));
     }
 }
