@@ -55,6 +55,7 @@ namespace BranoMex.Tests
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
             Assert.Equal("-2147483648", program.ValueOf("-2147483648"));
+            Assert.Equal("TColor.Blue", program.ValueOf("TColor.Blue"));
         }
 
         [Fact]

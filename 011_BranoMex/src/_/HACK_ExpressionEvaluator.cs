@@ -227,7 +227,8 @@ namespace ә
                 }
                 else
                 {
-                    di.bstrValue = this.evaluator.FormatValue(this.value);
+                    // An enum literal shows its element's name, as a value read from memory does.
+                    di.bstrValue = this.evaluator.FormatValue(this.OverrideType is IDebugEnumField ? this.evaluator.GetEnumValue(this) : this.value);
                 }
                 di.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_VALUE;
             }
