@@ -1384,11 +1384,12 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
         }
 
         // A class is checked on the instance's own class (a TPoint3D held as a TPoint is a
-        // TPoint3D); a value with no object in the program keeps its declared type.
+        // TPoint3D); a value with no object in the program keeps its declared type. The declared
+        // type still holds: an interface it is, or extends, is never met from a class.
         Microsoft.VisualStudio.Debugger.Interop.IDebugField instanceType = null;
         if (GetObject(aValue) != null)
             Binder.ResolveRuntimeType(GetObject(aValue), out instanceType);
-        if (!InheritsFrom(GetClassField(instanceType ?? aValue.GetMyType()), iRType, null))
+        if (!InheritsFrom(GetClassField(instanceType ?? aValue.GetMyType()), iRType, null) && !InheritsFrom(GetClassField(aValue.GetMyType()), iRType, null))
             return null;
         // The value is cloned before its type is overridden, so the original item keeps its type.
         aValue = aValue.Clone();

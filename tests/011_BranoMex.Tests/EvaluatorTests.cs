@@ -172,6 +172,8 @@ namespace BranoMex.Tests
             // A class is tested on the instance: a TPoint3D held as a TPoint is one.
             Assert.Equal("true", program.ValueOf("line.Focus is TPoint3D"));
             Assert.Equal("11", program.ValueOf("(line.Focus as TPoint3D).Z"));
+            // The declared type still holds: a TPoint held as an IDrawable is one.
+            Assert.Equal("true", program.ValueOf("line.Shape is IDrawable"));
         }
 
         [Fact]

@@ -10,7 +10,8 @@ namespace BranoMex.Tests
     /// A program stopped in TPoint.Show(n = 5), with self = TPoint(X = 3, Y = 4) and the locals
     /// i = 7, big = 300, arr = [10, 20, 30], flags = [true, false], p = TPoint(X = 1, Y = 2), title = 'Corner' and line = TLine(Start = TPoint(X = 5, Y = 6), Mark = '-', Ratio = 0.5, Color = TColor.Green,
     /// Ends = [TPoint(X = 5, Y = 6), TPoint(X = 7, Y = 8)], Cells: array [1..2, 5..7] of Integer, each element its
-    /// indexes' digits, Cells[2, 6] = 26, Focus: TPoint holding a TPoint3D(X = 9, Y = 10, Z = 11), TPoint3D deriving from TPoint).
+    /// indexes' digits, Cells[2, 6] = 26, Focus: TPoint holding a TPoint3D(X = 9, Y = 10, Z = 11), TPoint3D deriving from TPoint,
+    /// Shape: IDrawable holding a TPoint(X = 1, Y = 1)).
     /// Strings have Length and ToUpper, arrays Length (System.Array's).
     /// TPoint.Scaled(factor) returns (X + Y) * factor. Evaluate does the debugger's part: Parse, then
     /// EvaluateSync.
@@ -97,6 +98,8 @@ namespace BranoMex.Tests
             focus.RuntimeType = point3D;
             focus.Members[point3D.Add(Field.Symbol("Z", enum_FIELD_KIND.FIELD_SYM_MEMBER, Int32))] = DebugValue.Of(Int32, 11);
             line.Members[lineType.Add(Field.Symbol("Focus", enum_FIELD_KIND.FIELD_SYM_MEMBER, point))] = focus;
+            ClassField drawable = Symbols.AddType(new ClassField("IDrawable", enum_FIELD_KIND.FIELD_KIND_TYPE | enum_FIELD_KIND.FIELD_TYPE_INTERFACE));
+            line.Members[lineType.Add(Field.Symbol("Shape", enum_FIELD_KIND.FIELD_SYM_MEMBER, drawable))] = NewPoint(1, 1);
             Local(show, "line", lineType, line);
         }
 
