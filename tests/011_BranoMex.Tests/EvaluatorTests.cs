@@ -55,6 +55,7 @@ namespace BranoMex.Tests
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
             Assert.Equal("-2147483648", program.ValueOf("-2147483648"));
+            Assert.Equal("TColor.Blue", program.ValueOf("TColor.Blue"));
         }
 
         [Fact]
@@ -171,6 +172,8 @@ namespace BranoMex.Tests
             // A class is tested on the instance: a TPoint3D held as a TPoint is one.
             Assert.Equal("true", program.ValueOf("line.Focus is TPoint3D"));
             Assert.Equal("11", program.ValueOf("(line.Focus as TPoint3D).Z"));
+            // The declared type still holds: a TPoint held as an IDrawable is one.
+            Assert.Equal("true", program.ValueOf("line.Shape is IDrawable"));
         }
 
         [Fact]
