@@ -2008,7 +2008,10 @@ internal static class DeclarationParser
                 // onto (Implementation), and a new method with its signature builds the enumerator.
                 if (declared.GetMethod(i).ClosureClass != null)
                 {
-                    IteratorRewriter.RewriteIterator(context.Host, declared, declared.GetMethod(i));
+                    MethodDefinition iterator = declared.GetMethod(i);
+                    IteratorRewriter.RewriteIterator(context.Host, declared, iterator);
+                    if (declared.GetMethod(i) != iterator)
+                        i--; // it moved into its enumerator (the new method is added last): the method after it now stands at i
                 }
             }
             for (int i = 0; i < declared.FieldCount; i++)

@@ -36,6 +36,13 @@ public class IteratorCompileTests
             "method Bag<K, T>.Items: sequence of T;\nbegin\n  yield Item;\n  yield Item;\nend;\n" +
             "class method Program.Main;\nvar b: Bag<Int32, String>;\nbegin\n  for each x in Gen<Int32>([1, 2]) do\n    System.Console.Write(x.ToString + ' ');\n  System.Console.Write('; ');\n" +
             "  b := new Bag<Int32, String>;\n  b.Item := 'a';\n  for each x in b.Items do\n    System.Console.Write(x + ' ');\nend;\nend."));
+        // Each of four iterators declared one after another is rewritten (the declaration that moves into its enumerator leaves the next one at its place).
+        Assert.Equal("1234", ConstructorCallTests.Run(Head + "    class method A1: sequence of Int32; iterator;\n    class method A2: sequence of Int32; iterator;\n" +
+            "    class method A3: sequence of Int32; iterator;\n    class method A4: sequence of Int32; iterator;\n  end;\nimplementation\n" +
+            "class method Program.A1: sequence of Int32;\nbegin\n  yield 1;\nend;\nclass method Program.A2: sequence of Int32;\nbegin\n  yield 2;\nend;\n" +
+            "class method Program.A3: sequence of Int32;\nbegin\n  yield 3;\nend;\nclass method Program.A4: sequence of Int32;\nbegin\n  yield 4;\nend;\n" +
+            "class method Program.Main;\nbegin\n  for each x in A1 do\n    System.Console.Write(x);\n  for each x in A2 do\n    System.Console.Write(x);\n" +
+            "  for each x in A3 do\n    System.Console.Write(x);\n  for each x in A4 do\n    System.Console.Write(x);\nend;\nend."));
         Assert.Contains("demo.pas(11) : msgStringError : (PE197) ecYieldOnlyWorksInIteratorMethod", CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
             "  end;\nimplementation\nclass method Program.Main;\nbegin\n  yield 1;\nend;\nend.")));
     }
