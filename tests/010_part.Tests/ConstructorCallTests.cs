@@ -64,6 +64,11 @@ public class ConstructorCallTests
         Assert.Equal("lb", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    method Foo: String; virtual;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; reintroduce;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Base.Foo: String;\nbegin\n  result := 'b';\nend;\nmethod Leaf.Foo: String;\nbegin\n  result := 'l';\nend;\n" +
             "class method Program.Main;\nvar l: Leaf := new Leaf;\n    b: Base := l;\nbegin\n  System.Console.Write(l.Foo + b.Foo);\nend;\nend."));
+        // an empty method's body is empty: it runs (a function gives its result type's default), and so does an override's inherited call of it
+        Assert.Equal("0 5", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    method Hook; virtual; empty;\n    method Val: Int32; virtual; empty;\n  end;\n" +
+            "  Leaf = public class(Base)\n  public\n    method Val: Int32; override;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "method Leaf.Val: Int32;\nbegin\n  result := inherited Val + 5;\nend;\nclass method Program.Main;\nvar b: Base := new Base;\nbegin\n  b.Hook;\n" +
+            "  System.Console.Write(b.Val.ToString + ' ' + new Leaf().Val.ToString);\nend;\nend."));
         // inherited of an abstract method has nothing to run: refused (not left to fail as bad IL)
         Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE165) ecCannotCallAbstractMethod" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n" +
             "    method Foo: String; virtual; abstract;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; override;\n  end;\nimplementation\nmethod Leaf.Foo: String;\nbegin\n  result := inherited Foo;\nend;\nend.")));

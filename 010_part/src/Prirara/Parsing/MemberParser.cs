@@ -518,7 +518,8 @@ namespace ᅂ
                     case TokenKind.Reintroduce:
                         method.IsReintroduced = true;
                         break;
-                    case TokenKind.Empty:
+                    case TokenKind.Empty: // its body is empty, with no implementation written
+                        method.Body = new BlockNode2((CodeModel.ElementBase2)null);
                         break;
                     // An iterator's enumerator class, which IteratorRewriter.RewriteIterator builds
                     // once the signature is bound (the method's Iterator while its body is read).
