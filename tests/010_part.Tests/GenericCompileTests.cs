@@ -65,6 +65,10 @@ public class GenericCompileTests
         // or inferred from an array literal, its elements' type (Int32, String: the result's Length).
         Assert.Equal("5 2", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method First<T>(a: array of T): T;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.First<T>(a: array of T): T;\nbegin\n  result := a[0];\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(First([5, 1]).ToString + ' ' + First(['ab', 'cd']).Length.ToString);\nend;\nend."));
+        // An Object cast to its T is unboxed as T (unbox.any), which holds for a class (String) as for a value type (Int32).
+        Assert.Equal("ab7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Pick<T>(o: Object): T;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Pick<T>(o: Object): T;\nbegin\n  result := T(o);\nend;\nclass method Program.Main;\nvar o: Object := 'ab';\n    n: Object := 7;\nbegin\n" +
+            "  System.Console.Write(Pick<String>(o) + Pick<Int32>(n).ToString);\nend;\nend."));
         // Its constraint (where T is IComparable<T>) gives its body T's CompareTo, and Int32 and Char meet it.
         Assert.Equal("57b", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Largest<T>(a, b: T): T; where T is IComparable<T>;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Largest<T>(a, b: T): T;\nbegin\n  if a.CompareTo(b) > 0 then\n    result := a\n  else\n    result := b;\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Largest<Int32>(3, 5).ToString + Largest(7, 2).ToString + Largest('a', 'b'));\nend;\nend."));

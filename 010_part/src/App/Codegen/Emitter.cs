@@ -188,11 +188,11 @@ namespace App.Codegen
                             break;
                         }
 
-                        // From type code 18 or string the value is unboxed; for a non-enum target
-                        // EmitTypeLoad follows the unbox.
+                        // From type code 18 or string the value is unboxed; for a target neither an enum
+                        // nor a generic parameter (which may stand for a class, as as's unbox takes it) EmitTypeLoad follows the unbox.
                         if (lValType.TypeCode == 18 || ReferenceEquals(lValType, ctx.Resolver.FValueTypeDef))
                         {
-                            if (resultType.IsEnum)
+                            if (resultType.IsEnum || resultType.Kind == TypeKind.GenericParameter)
                             {
                                 ctx.Builder.EmitUnbox(ctx.Module.GetTypeRef(resultType), true);
                                 break;
