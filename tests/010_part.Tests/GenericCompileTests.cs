@@ -45,6 +45,15 @@ public class GenericCompileTests
         // Extension methods called on an array: its Int32[] is taken as IEnumerable<TSource>, TSource as Int32.
         Assert.Equal("2 3", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Linq;\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nclass method Program.Main;\n" +
             "var a: array of Int32 := [3, 1, 2];\nbegin\n  System.Console.Write(a.Where(x -> x > 1).Count().ToString + ' ' + a.First().ToString);\nend;\nend.", typeof(System.Linq.Enumerable).Assembly));
+        // So are the unit's own ([Extension] on a static class and its methods), on String with arguments, on IEnumerable<T> (a List<String>, an array) and on the unit's class.
+        Assert.Equal("ab-ab-ab y 5 22", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Runtime.CompilerServices, System.Collections.Generic;\ntype\n  Box = public class\n  public\n    Value: Integer;\n  end;\n" +
+            "  [Extension]\n  Helpers = public static class\n  public\n    [Extension]\n    class method Times(s: String; n: Integer; sep: String): String;\n    [Extension]\n    class method Second<T>(e: IEnumerable<T>): T;\n" +
+            "    [Extension]\n    class method Plus(b: Box; k: Integer): Integer;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Helpers.Times(s: String; n: Integer; sep: String): String;\nbegin\n  result := s;\n  for i: Integer := 2 to n do\n    result := result + sep + s;\nend;\n" +
+            "class method Helpers.Second<T>(e: IEnumerable<T>): T;\nvar k: Integer := 0;\nbegin\n  for each x in e do begin\n    inc(k);\n    if k = 2 then exit x;\n  end;\nend;\n" +
+            "class method Helpers.Plus(b: Box; k: Integer): Integer;\nbegin\n  result := b.Value + k;\nend;\n" +
+            "class method Program.Main;\nvar l: List<String> := new List<String>;\n    b: Box := new Box;\n    a: array of Int32 := [4, 5, 6];\nbegin\n  l.Add('x');\n  l.Add('y');\n  b.Value := 21;\n" +
+            "  System.Console.Write('ab'.Times(3, '-') + ' ' + l.Second + ' ' + a.Second.ToString + ' ' + b.Plus(1).ToString);\nend;\nend."));
         // n := 5 is Nullable<Int32>'s op_Implicit, which the emitter's conversion names through its owner (CallNode.InstanceType).
         Assert.Equal("6", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar n: nullable Int32;\nbegin\n  n := 5;\n  System.Console.Write(n + 1);\nend;\nend."));

@@ -1201,8 +1201,12 @@ namespace ᅂ {
                     }
                     attribute.Type = resolved;
                 }
-                if (attribute.Type == FExtensionAttributeDef)
+                if (attribute.Type == FExtensionAttributeDef) {
+                    // an extension class's methods are indexed (GetMethodsWithAttribute) as the unit's body parse begins, before their own attributes bind
+                    for (int j = 0; attributes == type.CustomAttributes && j < type.MethodCount; j++)
+                        ResolveTypeAttributes(scope, type, type.GetMethod(j).CustomAttributes);
                     return true;
+                }
             }
             return false;
         }
