@@ -615,8 +615,9 @@ internal static class DeclarationParser
                 parentMethod.HasNestedMethods = true;
                 method.Parameters.CopyFrom(parameters);
                 // An "empty" body ends the declaration right away. No locals or body follow.
-                if (context.Unit.Tokenizer.Token == TokenKind.Empty)
+                if (context.Unit.Tokenizer.SoftToken == TokenKind.Empty)
                 {
+                    method.Body = new BlockNode2((CodeModel.ElementBase2)null);
                     context.Unit.Tokenizer.Next();
                     if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {
@@ -646,8 +647,9 @@ internal static class DeclarationParser
                 method.Unit = context.Unit;
                 method.SetName(names[0], names[1]);
                 method.Parameters.CopyFrom(parameters);
-                if (context.Unit.Tokenizer.Token == TokenKind.Empty)
+                if (context.Unit.Tokenizer.SoftToken == TokenKind.Empty)
                 {
+                    method.Body = new BlockNode2((CodeModel.ElementBase2)null);
                     context.Unit.Tokenizer.Next();
                     if (!context.Host.CheckUnitFeature(context.Unit, TokenKind.Semicolon, OpCode.SemiColonExpected))
                     {

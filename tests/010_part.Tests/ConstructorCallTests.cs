@@ -69,6 +69,9 @@ public class ConstructorCallTests
             "  Leaf = public class(Base)\n  public\n    method Val: Int32; override;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "method Leaf.Val: Int32;\nbegin\n  result := inherited Val + 5;\nend;\nclass method Program.Main;\nvar b: Base := new Base;\nbegin\n  b.Hook;\n" +
             "  System.Console.Write(b.Val.ToString + ' ' + new Leaf().Val.ToString);\nend;\nend."));
+        // so does a nested routine's and a routine's of the implementation section (empty is a soft keyword)
+        Assert.Equal("ok True", Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Glob; empty;\n" +
+            "class method Program.Main;\n  method Inner; empty;\n  method Val: String; empty;\nbegin\n  Inner;\n  Glob;\n  System.Console.Write('ok ' + (Val = nil).ToString);\nend;\nend."));
         // inherited of an abstract method has nothing to run: refused (not left to fail as bad IL)
         Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE165) ecCannotCallAbstractMethod" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Base = public abstract class\n  public\n" +
             "    method Foo: String; virtual; abstract;\n  end;\n  Leaf = public class(Base)\n  public\n    method Foo: String; override;\n  end;\nimplementation\nmethod Leaf.Foo: String;\nbegin\n  result := inherited Foo;\nend;\nend.")));
