@@ -70,7 +70,7 @@ internal static class DeclarationParser
         {
             methodKind = MethodKind2.Constructor;
         }
-        else if (context.Unit.Tokenizer.Token == TokenKind.Finalizer)
+        else if (context.Unit.Tokenizer.SoftToken == TokenKind.Finalizer)
         {
             methodKind = MethodKind2.Finalizer;
         }
@@ -486,8 +486,8 @@ internal static class DeclarationParser
                 context.Host.ReportError(context.Unit, OpCode.InvalidFinalizerName, names[0]);
                 context.Host.HasFatalError = true;
             }
-            names[0] = "~";
-            names[1] = "~";
+            names[0] = "Finalize";
+            names[1] = CompilerProject.FinalizerName;
         }
         else if (methodKind == MethodKind2.Constructor)
         {
@@ -947,7 +947,7 @@ internal static class DeclarationParser
             {
                 context.Host.ReportError(context.Unit, OpCode.DuplicateIdentifier, Resources.COConstructor);
             }
-            else if (names[0] == "~")
+            else if (names[0] == "Finalize")
             {
                 context.Host.ReportError(context.Unit, OpCode.DuplicateIdentifier, Resources.COFinalizer);
             }

@@ -1901,9 +1901,9 @@ internal static class MemberBuilder {
         // Finalize then runs after the body, even when the body throws.
         if (aMethod.Kind == MethodKind2.Finalizer && aMethod.Body != null && aMethod.Body.Location.Line != 0) {
             PairNode lTry = new PairNode(null);
-            lTry.First = aMethod.Body;
-            if (lTry.First != null)
-                lTry.First.Parent = lTry;
+            lTry.Statement = aMethod.Body;
+            if (lTry.Statement != null)
+                lTry.Statement.Parent = lTry;
             aMethod.Body = lTry;
             AssignNode lFinally = new AssignNode(lTry);
             lTry.Second = lFinally;

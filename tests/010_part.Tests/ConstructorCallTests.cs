@@ -80,6 +80,11 @@ public class ConstructorCallTests
             "  Leaf = public class(Base)\n  public\n    constructor(n: System.Int32);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Base;\nbegin\n  fTag := 'base';\nend;\nconstructor Leaf(n: System.Int32);\nbegin\n  fTag := fTag + n.ToString;\nend;\n" +
             "class method Program.Main;\nbegin\n  System.Console.Write(new Leaf(1).fTag);\nend;\nend."));
+        // a finalizer (finalizer is a soft keyword) implemented in the implementation section runs once the object is collected: its body, then the parent's finalizer
+        Assert.Equal("[leaf][base] done", Run("namespace Demo;\ninterface\ntype\n  Base = public class\n  public\n    finalizer;\n  end;\n  Leaf = public class(Base)\n  public\n    finalizer;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Make;\n    class method Main;\n  end;\nimplementation\nfinalizer Base;\nbegin\n  System.Console.Write('[base]');\nend;\n" +
+            "finalizer Leaf;\nbegin\n  System.Console.Write('[leaf]');\nend;\nclass method Program.Make;\nbegin\n  new Leaf;\nend;\n" +
+            "class method Program.Main;\nbegin\n  Make;\n  System.GC.Collect;\n  System.GC.WaitForPendingFinalizers;\n  System.GC.Collect;\n  System.GC.WaitForPendingFinalizers;\n  System.Console.Write(' done');\nend;\nend."));
     }
 
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>

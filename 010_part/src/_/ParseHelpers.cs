@@ -337,6 +337,10 @@ namespace ᅂ {
               break;
 
             default:
+              // "finalizer" is a soft keyword: the scanner gives it as an identifier.
+              if (context.Unit.Tokenizer.SoftToken == TokenKind.Finalizer) {
+                goto case TokenKind.Finalizer;
+              }
               // Apart from the listed members, only "unsafe class X;" is accepted, and only when
               // unsafe code is allowed.
               if (context.Unit.Tokenizer.Keyword != TokenKind.Unsafe || !context.Host.AllowUnsafeCode) {
