@@ -118,5 +118,9 @@ public class InvariantRewriterTests
         CallNode assert = Assert.IsType<CallNode>(((AssignNode)body[0]).Source);
         Assert.Equal("System.Diagnostics.Debug", assert.Method.DeclaringType.FullName);
         Assert.Equal("WriteLine", Assert.IsType<CallNode>(((AssignNode)body[1]).Value).Method.Name);
+        // an ensure section (soft keyword too) may follow the last statement without a semicolon, as end may; it is checked after the body
+        Assert.Equal("ensured 8 8", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Seen(n: Integer): Boolean;\n    class method Twice(n: Integer): Integer;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Seen(n: Integer): Boolean;\nbegin\n  System.Console.Write('ensured ' + n.ToString + ' ');\n  result := true;\nend;\n" +
+            "class method Program.Twice(n: Integer): Integer;\nbegin\n  result := n * 2\nensure\n  Seen(result);\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(Twice(4).ToString);\nend;\nend.", typeof(System.Diagnostics.Debug).Assembly));
     }
 }

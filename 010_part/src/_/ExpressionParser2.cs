@@ -1103,7 +1103,7 @@ namespace ᅂ
                 // After each statement the next token must be a separator or a token that closes
                 // some list, unless the statement set separatorOptional (for, while, loop, var, or
                 // a semicolon just consumed).
-                if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.Token != TokenKind.Ensure && !separatorOptional)
+                if (context.Source.Tokenizer.Token != TokenKind.Semicolon && context.Source.Tokenizer.Token != TokenKind.End && context.Source.Tokenizer.Token != TokenKind.Else && context.Source.Tokenizer.Token != TokenKind.Until && context.Source.Tokenizer.Token != TokenKind.Finally && context.Source.Tokenizer.Token != TokenKind.Except && context.Source.Tokenizer.SoftToken != TokenKind.Ensure && !separatorOptional)
                 {
                     global::Compiler.CompilerMessage message = context.Host.ReportError(context.Source, OpCode.SemiColonExpected, "");
                     // The message is moved to the previous token, so a missing semicolon is
