@@ -136,6 +136,10 @@ public class TypeCompileTests
             "class method Program.Old;\nbegin\nend;\nclass method Program.Main;\nvar t: TagAttribute := TagAttribute(typeOf(Program).GetCustomAttributes(typeOf(TagAttribute), false)[0]);\nbegin\n" +
             "  System.Console.Write(t.Name + ':' + t.Note + ' ' + TagAttribute(typeOf(Program).GetField('F').GetCustomAttributes(false)[0]).Name + ' ' +\n" +
             "    System.ObsoleteAttribute(typeOf(Program).GetMethod('Old').GetCustomAttributes(false)[0]).IsError.ToString + ' ' + typeOf(Program).GetProperty('P').GetCustomAttributes(false).Length.ToString +\n    TagAttribute(typeOf(Program).GetEvent('E').GetCustomAttributes(false)[0]).Name);\nend;\nend."));
+        // a section with the source: target (a soft keyword) holds the assembly's attributes; an attribute class and a variable named Source stay names
+        Assert.Equal("titled 1 2", ConstructorCallTests.Run("namespace Demo;\ninterface\n[source: System.Reflection.AssemblyTitle('titled')]\ntype\n  SourceAttribute = public class(System.Attribute)\n  end;\n  [Source]\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar source: Integer := 2;\nbegin\n  System.Console.Write(System.Reflection.AssemblyTitleAttribute(typeOf(Program).Assembly.GetCustomAttributes(typeOf(System.Reflection.AssemblyTitleAttribute), false)[0]).Title + ' ' +\n" +
+            "    typeOf(Program).GetCustomAttributes(typeOf(SourceAttribute), false).Length.ToString + ' ' + source.ToString);\nend;\nend."));
     }
 
     // A property found on a parent is called on it (an array's Length is System.Array's).

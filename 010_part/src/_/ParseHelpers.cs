@@ -949,7 +949,7 @@ namespace ᅂ {
             }
             context.Unit.Tokenizer.Next();
 
-          } else if (context.Unit.Tokenizer.Token == TokenKind.Source) {
+          } else if ((context.Unit.Tokenizer.Keyword == TokenKind.Source) && (context.Unit.Tokenizer.Peek() == TokenKind.Colon)) {
             if (!allowTargets) {
               context.Host.HasFatalError = true;
               context.Host.ReportError(context.Unit, OpCode.AttributeTargetNotAllowed, "");
