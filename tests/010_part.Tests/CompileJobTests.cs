@@ -160,6 +160,7 @@ public class CompileJobTests
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.TraceEnabled = true; // as ProjectCompiler sets them: extension methods are looked up, aspects
         project.Context = new ڄ.ContextInfo(); // run in the context's domain
+        project.AllowUnsafeCode = true; // as ProjectCompiler sets it
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references) project.Resolver.LoadAssembly(reference.Location, false, null);
         for (int i = 0; i < sources.Length; i++)

@@ -316,6 +316,9 @@ namespace ᅂ {
                   break;
 
                 default:
+                  if (context.Unit.Tokenizer.SoftToken == TokenKind.Event) {
+                    goto case TokenKind.Event;
+                  }
                   context.Host.ReportError(context.Unit, OpCode.ClassMemberExpected, "");
                   context.Unit.Tokenizer.Next();
                   if (!SkipToMemberBoundary(context)) {
@@ -340,6 +343,9 @@ namespace ᅂ {
               // "finalizer" is a soft keyword: the scanner gives it as an identifier.
               if (context.Unit.Tokenizer.SoftToken == TokenKind.Finalizer) {
                 goto case TokenKind.Finalizer;
+              }
+              if (context.Unit.Tokenizer.SoftToken == TokenKind.Event) {
+                goto case TokenKind.Event;
               }
               // Apart from the listed members, only "unsafe class X;" is accepted, and only when
               // unsafe code is allowed.
