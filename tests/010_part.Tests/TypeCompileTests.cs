@@ -254,6 +254,10 @@ public class TypeCompileTests
         Assert.Equal("Ann", ConstructorCallTests.Run(head +
             "    property Name: String read fName;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Person;\nbegin\n  fName := 'Ann';\nend;\nclass method Program.Main;\nvar g: INamed := new Person;\nbegin\n  System.Console.Write(g.Name);\nend;\nend."));
+        // an imported interface's property left out is reported once, as a source interface's
+        Assert.Equal(new[] { "demo.pas(4) : msgStringError : (PE67) ecPropertyGetterNotImplemented System.Collections.IEnumerator.Current" },
+            CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Walker = public class(System.Collections.IEnumerator)\n  public\n    method MoveNext: Boolean;\n    method Reset;\n  end;\nimplementation\n" +
+            "method Walker.MoveNext: Boolean;\nbegin\nend;\nmethod Walker.Reset;\nbegin\nend;\nend.")));
         // so does the property of an interface's ancestor (IVessel = interface(INamed)), read through each, or reported missing
         const string fleet = "namespace Demo;\ninterface\ntype\n  INamed = public interface\n    property Caption: String read;\n    method Rank: Integer;\n  end;\n" +
             "  IVessel = public interface(INamed)\n    method Tons: Integer;\n  end;\n  Ferry = public class(IVessel)\n  public\n    method Rank: Integer;\n    method Tons: Integer;\n";

@@ -234,7 +234,7 @@ namespace ᅂ
                     for (int k = 0; method.IsAccessor && k < type.PropertyCount; k++)
                         if (string.Equals("get_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase) || string.Equals("set_" + type.GetProperty(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase))
                             MemberBuilder.ResolvePropertyAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetProperty(k));
-                    // so is its event accessor (add_Changed) by the class's event; one left out is refused as a source interface's, once (PE68, PE69: MemberResolver.CheckAbstractMemberImplementation)
+                    // so is its event accessor (add_Changed) by the class's event; an accessor left out, a property's or an event's, is refused as a source interface's, once (PE66/PE67, PE68/PE69: MemberResolver.CheckAbstractMemberImplementation)
                     for (int k = 0; method.IsAccessor && k < type.EventCount; k++)
                         if (string.Equals("add_" + type.GetEvent(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase) || string.Equals("remove_" + type.GetEvent(k).Name, method.Name, System.StringComparison.OrdinalIgnoreCase))
                             MemberBuilder.BuildEventAccessors(project, ScopeContext.Resolve(project, type, null), type, type.GetEvent(k));
@@ -245,7 +245,7 @@ namespace ᅂ
                         implemented = !found.GetItem(k).IsAbstract && (found.GetItem(k) is MethodDefinition // a source method's generic parameters (Map<T>) by position, as MemberResolver matches it
                             ? Helpers.ParametersMatch(new CompositeType(project, new TypeReference[] { interfaces[i], type }), (MethodDefinition)found.GetItem(k), method, false, false)
                             : Helpers.ParametersMatch(project, new CompositeType(project, new TypeReference[] { interfaces[i], type }), found.GetItem(k), method, false, false)); // a generic instance's parameters with its arguments
-                    if (implemented || method.IsAccessor && (method.Name.StartsWith("add_") || method.Name.StartsWith("remove_")))
+                    if (implemented || method.IsAccessor)
                         continue;
                     if (type.IsAbstract)
                         project.AddWarning(type, ElementType.EwNonAbstractClassDoesNotImplementMethod, interfaces[i].NameWithCase + "." + method.Name + "|" + type.NameWithCase); // two arguments, as the message reads them
