@@ -244,6 +244,20 @@ namespace Tests009
       {
         Assert.Equal(new[] { "Describe", "fTitle" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 17))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
       });
+      // A generic method's body (Heavier<T>(a, b: T): T where T is IComparable): after "a." the members of a T (its constraint's and
+      // Object's), after "result := " its parameters and T; its parameters are of type T.
+      string lGeneric = BookSource.Replace("Book", "Scale").Replace("Describe(aPrefix: String): String;", "Heavier<T>(a, b: T): T;").Replace("T): T;\n  end;", "T): T; where T is IComparable;\n  end;");
+      WithDocument(lProvider, lGeneric.Replace("%s", "if a.CompareTo(b) >= 0 then result := a else result := b;"), lDocument =>
+      {
+        Assert.Equal(new[] { "CompareTo", "Equals", "GetHashCode", "GetType", "ToString" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 7))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 40)));
+        foreach (string lName in new[] { "a", "b", "result", "self", "T", "fTitle" })
+          Assert.Contains(lName, lNames);
+        ڄ.MemberEntry[] lMembers = null;
+        lProvider.FindType(null, null, lDocument, "SCALE").GetMembers(ref lMembers);
+        var lHeavier = (ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Heavier<T>").Target;
+        Assert.Equal(new[] { "T", "T" }, Enumerable.Range(0, lHeavier.ParameterCount).Select(i => lHeavier.GetParameter(i).Type.Name).ToArray());
+      });
     }
 
     private const string ChainSource =

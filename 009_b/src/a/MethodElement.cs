@@ -485,7 +485,7 @@ namespace a
       return result;
     }
     
-    public ڄ.CompilerDirective GetGenericParameter(int parameterIndex)
+    public override ڄ.GenericParameterSymbol GetGenericParameter(int parameterIndex)
     {
       EnsureGenericParameters();
       ڄ.CompilerDirective result = null;

@@ -243,7 +243,7 @@ namespace ڄ
         }
 
         public virtual int GenericParameterCount { get { return genericParameters.Count; } }
-        public GenericParameterSymbol GetGenericParameter(int index)
+        public virtual GenericParameterSymbol GetGenericParameter(int index)
         {
             return index >= 0 && index < genericParameters.Count ? genericParameters[index] : null;
         }
