@@ -1063,7 +1063,7 @@ internal class MemberResolver3
 		if (lStaticOnly)
 			lType = ((LocalVariableExpression)aTarget).Type;
 		else
-			lType = aProject.GetArgumentType(aScope.Method, aTarget);
+			lType = aProject.GetArgumentType(aScope.CurrentMember, aTarget);
 		// Members are looked up on the underlying type of a nullable value, so the target is first
 		// unwrapped through its Value property.
 		if (lType != null && lType.IsNullable) {
@@ -1095,7 +1095,7 @@ internal class MemberResolver3
 					if (!CallBinder.Bind(aProject, aScope, lAssignedValue))
 						return false;
 					lAssignment.Value = lAssignedValue;
-					lType = aProject.GetArgumentType(aScope.Method, lAssignedValue);
+					lType = aProject.GetArgumentType(aScope.CurrentMember, lAssignedValue);
 					if (lType != null) {
 						if (lType.IsNullable) {
 							lType = ((NullableType)lType).UnderlyingType;
@@ -1111,7 +1111,7 @@ internal class MemberResolver3
 				}
 				else if (lType != null && lType.IsFuture) {
 					aTarget = aProject.BindDelegateInvoke(aScope.Method, aTarget, lType);
-					lType = aProject.GetArgumentType(aScope.Method, aTarget);
+					lType = aProject.GetArgumentType(aScope.CurrentMember, aTarget);
 				}
 
 				Boolean lFound = false;
@@ -1225,7 +1225,7 @@ internal class MemberResolver3
 					if (lStaticOnly)
 						lType = ((LocalVariableExpression)aTarget).Type;
 					else
-						lType = aProject.GetArgumentType(aScope.Method, aTarget);
+						lType = aProject.GetArgumentType(aScope.CurrentMember, aTarget);
 					if (lType is AnonymousType && ((AnonymousType)lType).Fields != null) {
 						ExpressionNode lAnonymousMember = ValueResolver.ResolveAnonymousMember(aTarget, lType, lType as AnonymousType, ((StringExpression)aNode).Format);
 						if (lAnonymousMember != null) {
@@ -1240,7 +1240,7 @@ internal class MemberResolver3
 					if (aTarget is ExpressionRef) {
 						if (!CallBinder.Bind(aProject, aScope, aTarget))
 							return false;
-						lType = aProject.GetArgumentType(aScope.Method, aTarget);
+						lType = aProject.GetArgumentType(aScope.CurrentMember, aTarget);
 						ExpressionRef lReference = (ExpressionRef)aTarget;
 						// A value-type member reached through an assignment target makes that
 						// target nullable. A generic parameter needs either a class or a struct

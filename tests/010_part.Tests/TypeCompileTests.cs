@@ -59,6 +59,10 @@ public class TypeCompileTests
         Assert.Equal("zbBX", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Bag = public class\n  private\n    fItems: array of String := ['a', 'b'];\n    method Get(i: Integer; s: String): String;\n  public\n" +
             "    property Items[i: Integer]: String read fItems[i] write fItems[i]; default;\n    property Up[i: Integer]: String read Get(i, 'x').ToUpper;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nmethod Bag.Get(i: Integer; s: String): String;\nbegin\n  result := fItems[i] + s;\nend;\nclass method Program.Main;\nvar b: Bag := new Bag;\nbegin\n  b[0] := 'z';\n  System.Console.Write(b[0] + b.Items[1] + b.Up[1]);\nend;\nend."));
+        // and call a member on it (i.ToString, i.CompareTo(0)), typed as the property's parameter
+        Assert.Equal("12cm -1", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Ruler = public class\n  public\n    property Mark[i: Integer]: String read i.ToString + 'cm';\n" +
+            "    property Sign[i: Integer]: Integer read i.CompareTo(0);\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar r: Ruler := new Ruler;\nbegin\n  System.Console.Write(r.Mark[12] + ' ' + r.Sign[-5].ToString);\nend;\nend."));
     }
 
     // and writes them (its self is the record's address)

@@ -390,7 +390,7 @@ namespace Compiler.Printing {
       }
       else
       {
-        return context.Method.Parameters[node.Index].Name;
+        return context.CurrentMember.Parameters[node.Index].Name;
       }
     }
 
