@@ -57,6 +57,10 @@ public class GenericCompileTests
         // n := 5 is Nullable<Int32>'s op_Implicit, which the emitter's conversion names through its owner (CallNode.InstanceType).
         Assert.Equal("6", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar n: nullable Int32;\nbegin\n  n := 5;\n  System.Console.Write(n + 1);\nend;\nend."));
+        // A member of a nullable declared in the interface section (a parameter, a method's result) is its underlying type's, read through Value (get_Value on a call's result in a temp of the nullable type).
+        Assert.Equal("5 7", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Show(n: nullable Integer): String;\n    class method Get: nullable Integer;\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Show(n: nullable Integer): String;\nbegin\n  result := n.ToString;\nend;\nclass method Program.Get: nullable Integer;\nbegin\n  result := 7;\nend;\n" +
+            "class method Program.Main;\nbegin\n  System.Console.Write(Show(5) + ' ' + Get.ToString);\nend;\nend."));
     }
 
     // A generic method's parameter of its own type parameter (Array.Sort<T>(T[]), Array.IndexOf<T>(T[], T)) takes the call's type arguments.

@@ -355,6 +355,8 @@ namespace ᅂ
                         return false;
                     }
                     arguments[i] = resolved;
+                    if (wrapper is NullableType)
+                        ((NullableType)wrapper).UnderlyingType = resolved;
                 }
                 if (!Ⱚ(project, scope, arguments[i]))
                     return false;

@@ -187,12 +187,12 @@ namespace App.Codegen
                         {
                             // A computed value-type receiver has no address, so it is stored to a
                             // temp and the temp's address is used. A nullable receiver is
-                            // unwrapped to its underlying type first. The temp is released right
+                            // unwrapped to its underlying type first, unless the method is Nullable's own (get_Value). The temp is released right
                             // after its address is loaded, so the temp slot may be reused by later
                             // code.
                             if (call.Self.ValueKind == ValueKind.Computed)
                             {
-                                if (selfType.IsNullable)
+                                if (selfType.IsNullable && call.Method.DeclaringType != context.Resolver.NullableTypeMarker)
                                 {
                                     selfType = ((NullableType)selfType).UnderlyingType;
                                 }
