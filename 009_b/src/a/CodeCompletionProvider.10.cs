@@ -131,8 +131,8 @@ namespace a {
 	                        result += "&";
 	                    result += type.Name;
 	                } else {                 
-	                    // A type's Name is its upper-case key; the text shows it as declared (FullName).
-	                    string name = type.FullName, fullName = type.FullName;
+	                    // A type's Name is its upper-case key; the text shows it as declared (FullName), a generic parameter as declared (NameWithCase; its FullName is "!0(owner)").
+	                    string name = type.Kind == ڄ.TypeKind.GenericParameter ? type.NameWithCase : type.FullName, fullName = name;
 	                    int dot = fullName.LastIndexOf('.');
 	                    // The namespace prefix is dropped only when the document's uses clause for
 	                    // the current section already lists that namespace. The implementation
