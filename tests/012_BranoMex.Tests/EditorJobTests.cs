@@ -112,14 +112,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 
             // Behind the check (getList's list is the provider's at the caret): committing a member after "fName." inserts
             // its name, and a type of a namespace not in uses ("StringBuilder (System.Text)") its name as the settings ask (in full),
-            // a generic one with its parameters' names.
+            // a generic one with its parameters' names; a keyword on a new line after "interface" is inserted as it is, not escaped.
             editor = host.Open("Shapes.pas");
             int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "fRadius := aRadius;");
             editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
             foreach (var commit in new[] { new[] { "fName.", "Len", "Length" }, new[] { "fName.", "Sub", "Substring" },
                 new[] { "var b := new ", "StringB", "System.Text.StringBuilder", "StringBuilder (System.Text)" },
-                new[] { "var d := new ", "Concu", "System.Collections.Concurrent.ConcurrentDictionary<TKey,TValue>", "ConcurrentDictionary`2 (System.Collections.Concurrent)" } })
+                new[] { "var d := new ", "Concu", "System.Collections.Concurrent.ConcurrentDictionary<TKey,TValue>", "ConcurrentDictionary`2 (System.Collections.Concurrent)" },
+                new[] { "", "con", "const" } })
             {
+                if (commit[0] == "")
+                    editor.View.SetCaretPos(editor.Buffer.Lines.IndexOf("interface"), "interface".Length);
                 editor.View.Type("\n" + commit[0] + ";");
                 host.Session.Wait(editor);
                 editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));

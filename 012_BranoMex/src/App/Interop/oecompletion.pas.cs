@@ -838,8 +838,9 @@ namespace App.Interop
                                     // A name that is also a reserved word is escaped with '&',
                                     // unless it follows a dot or is "constructor" after
                                     // "inherited". In those two places no escaping is needed, and
-                                    // no type-argument follow-up is created either.
-                                    if (listItem.ع != ჲ.Namespace && __ndebb1e62b3fd8ec7e474b674.ᆽ.ContainsKey(commitString))
+                                    // no type-argument follow-up is created either. A keyword item is
+                                    // the word itself, not a name, and is not escaped.
+                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && __ndebb1e62b3fd8ec7e474b674.ᆽ.ContainsKey(commitString))
                                     {
                                         // The text before the typed prefix is taken from lineTo.
                                         // For example, lineTo "x.fo" with prefix "fo" leaves "x.",
