@@ -81,6 +81,7 @@ namespace Eco.Tests
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, employer)->select(t | t.employer->notEmpty)->size").AsObject);
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "Person.allInstances->collect(employer)->select(c | c.name = 'Acme')->size").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first->size").AsObject);
+            Assert.Equal(new object[] { 3, 1, 2 }, ((IElementCollection)ocl.Evaluate("Sequence{3, 1, 3, 2, 1}->asOrderedSet")).Cast<IElement>().Select(e => e.AsObject));
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

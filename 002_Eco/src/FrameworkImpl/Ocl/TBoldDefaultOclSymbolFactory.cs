@@ -27,6 +27,7 @@ namespace Eco.FrameworkImpl.Ocl
       MethodInstaller.InstallOperation(new Ocl_AllSuperTypes());
       MethodInstaller.InstallOperation(new Ocl_Append());
       MethodInstaller.InstallOperation(new Ocl_AsBag());
+      MethodInstaller.InstallOperation(new Ocl_AsOrderedSet());
       MethodInstaller.InstallOperation(new Ocl_AsSequence());
       MethodInstaller.InstallOperation(new Ocl_AsSet());
       MethodInstaller.InstallOperation(new Ocl_asString());
