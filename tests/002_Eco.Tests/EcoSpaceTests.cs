@@ -119,6 +119,9 @@ namespace Eco.Tests
             space.Undo.RedoLatest();
             Assert.Equal("Anna", ann.Name);
             Assert.Throws<ArgumentException>(() => space.Undo.UndoBlock("no such block"));
+            // A block is not merged back past a block that changed what it changed.
+            space.Undo.StartUndoBlock("first"); ann.Name = "Cy"; space.Undo.StartUndoBlock("between"); ann.Age = 1; space.Undo.StartUndoBlock("last"); ann.Age = 2;
+            Assert.Throws<InvalidOperationException>(() => space.Undo.UndoList.MergeBlocks("first", "last"));
 
             // A removed many-to-many link comes back.
             PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };

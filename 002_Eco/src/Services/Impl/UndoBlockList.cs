@@ -256,7 +256,7 @@ namespace Eco.Services.Impl
             }
             else {
                 if (curIndex > newIndex) {
-                    var insertableBlock = AssertedBlocksByIndex(newIndex);
+                    var insertableBlock = AssertedBlocksByIndex(curIndex);
                     for (int i = curIndex - 1; i > newIndex; i--) {
                        if (insertableBlock.IsDependentOn(BlocksbyIndex(i)))
                            return false;
