@@ -151,6 +151,11 @@ public class AspectBindingTests
         // An aspect's Divide is the language's / (printed so): 7.0 / 2.0 * 4 on Doubles, not a div, which takes no Double.
         Assert.Equal("14", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Program = public class\n  public\n" +
             "    [aspect: Halved] class method Main;\n  end;\nimplementation\nclass method Program.Main;\nbegin\nend;\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // The interface pass's constructor runs as one declared without inherited: the parent's, the fields' initializers, then its body; its class constructor runs the class fields' initializers.
+        Assert.Equal("base;ctor;40;5", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses AspectTests;\ntype\n  Base = public class\n  public\n    constructor;\n  end;\n" +
+            "  [aspect: Built]\n  Program = public class(Base)\n  public\n    fWeight: Integer := 40;\n    class fTally: Integer := 5;\n    class method Main;\n  end;\nimplementation\n" +
+            "constructor Base;\nbegin\n  System.Console.Write('base;');\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program().fWeight);\n  System.Console.Write(';');\n  System.Console.Write(fTally);\nend;\nend.",
+            typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -227,6 +232,15 @@ namespace AspectTests
         public void HandleInterface(IServices services, ITypeDefinition type)
         {
             type.AddConstructor(false).ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("made"))));
+        }
+    }
+
+    public sealed class BuiltAttribute : System.Attribute, ITypeInterfaceDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type)
+        {
+            type.AddConstructor(false).ReplaceMethodBody(new StandaloneStatement(new ProcValue(new TypeValue((IType)services.GetType("System.Console")), "Write", new DataValue("ctor;"))));
+            type.AddConstructor(true).ReplaceMethodBody(new BeginStatement());
         }
     }
 

@@ -882,7 +882,14 @@ namespace AspectBinding
 		public Value GetResult() { return new ResultValue(); }
 		public Value GetResult(IType aType) { return new UnaryValue(new ResultValue(), UnaryOperator.Cast, aType); }
 
-		public void ReplaceMethodBody(Statement Code) { methodDefinition.Body = Host.BuildStatement(null, methodDefinition, Code, null); }
+		public void ReplaceMethodBody(Statement Code) {
+			if (methodDefinition.Kind != ڄ.MethodKind2.Constructor || Code == null) { methodDefinition.Body = Host.BuildStatement(null, methodDefinition, Code, null); return; }
+			// a constructor's body is a parsed one's block, as one declared without inherited: the parent's constructor, the fields' initializers (TypeValidator), then the code
+			global::ScopeBlock2 block = new global::ScopeBlock2(null);
+			block.Add(Host.BuildStatement(block, methodDefinition, Code, null));
+			methodDefinition.Body = block;
+			if (!methodDefinition.IsStatic) global::ExpressionVerifier.CheckObjectCreation(Host.Context, block, (ڄ.ClassSymbol)methodDefinition.DeclaringType, methodDefinition);
+		}
 
 		/// <summary>
 		/// Puts before and after around the current body (the placeholder of the statement built here):
