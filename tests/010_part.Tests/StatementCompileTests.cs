@@ -163,6 +163,8 @@ public class StatementCompileTests
         Assert.Equal("1.5 0.375", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: Double;\n    s: Single := 1.5;\nbegin\n  d := s;\n  s := d / 4;\n  System.Console.Write(d.ToString + ' ' + s.ToString);\nend;\nend."));
         // A decimal literal above Int64.MaxValue is a UInt64 (as $FFFFFFFFFFFFFFFF is), not 0.
         Assert.Equal("18446744073709551615 9223372036854775808", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar u: UInt64 := 18446744073709551615;\nbegin\n  System.Console.Write(u.ToString + ' ' + (9223372036854775808).ToString);\nend;\nend."));
+        // not on a Byte (a Word) is a Byte (a Word) when it is widened too: 250 (65534), not -6 (-2).
+        Assert.Equal("250 65534 True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar b: Byte := 5;\n    w: Word := 1;\n    i, k: Int32;\nbegin\n  i := not b;\n  k := not w;\n  System.Console.Write(i.ToString + ' ' + k.ToString + ' ' + ((not b) = 250).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

@@ -140,7 +140,11 @@ namespace App.Codegen
                     if (el.Type.TypeCode == 1 || (el.Type.IsNullable && el.Type.GetGenInstParam(0).TypeCode == 1))
                         ctx.Builder.Emit(StackOp.LogicalNot);
                     else
+                    {
                         ctx.Builder.Emit(StackOp.BitwiseNot);
+                        if (el.Type.TypeCode == 4 || el.Type.TypeCode == 6) // a Byte's (a Word's) complement stays one: not 5 is 250, not -6
+                            ctx.Builder.EmitConvert(el.Type.TypeCode == 4 ? NumericKind.Byte : NumericKind.UInt16);
+                    }
                     break;
                 case OperatorKind.Negate:
                     ctx.Builder.Emit(StackOp.Negate);
