@@ -142,6 +142,8 @@ public class StatementCompileTests
         Assert.Equal("aAb BC it's 3", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write('a'#65'b' + ' ' + #66#$43 + ' ' + 'it''s' + ' ' + length('x'#9'y').ToString);\nend;\nend."));
         // ord and chr make a conversion node (Convert), emitted as a cast.
         Assert.Equal("65B", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write(ord('A').ToString + chr(66));\nend;\nend."));
+        // A cast to Char keeps the value unsigned (conv.u2): Char(40000) is 40000 and above 'a', not -25536.
+        Assert.Equal("40000 True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 40000;\nbegin\n  System.Console.Write(Integer(Char(i)).ToString + ' ' + (Char(i) > 'a').ToString);\nend;\nend."));
     }
 
     // A literal with a fraction is a Double (the scanner's RealLiteral); / on two integers divides them as integers.

@@ -618,10 +618,10 @@ namespace Ӕ {
                     mCilWriter.Inst(Meta.ILCode.conv_u1);
                     return;
                 case ConversionTarget.Int16:
-                case ConversionTarget.Char:
                     mCilWriter.Inst(Meta.ILCode.conv_i2);
                     return;
                 case ConversionTarget.UInt16:
+                case ConversionTarget.Char:
                     mCilWriter.Inst(Meta.ILCode.conv_u2);
                     return;
                 case ConversionTarget.Int32:
