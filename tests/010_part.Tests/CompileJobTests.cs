@@ -105,6 +105,10 @@ public class CompileJobTests
         ᅂ.CompilerProject function = CompileBehindChecks(head.Replace("Main;", "Main: Integer;") + "  exit 'text';\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(function, null, "CompileJobTests7", false));
         Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32", Messages(function));
+        // A case label of another type than its selector: the back end's mismatch at the label's line.
+        ᅂ.CompilerProject label = CompileBehindChecks(head + "  case s of\n    'a': x := 1;\n    5: x := 2;\n  end;\nend;\nend.");
+        Assert.Null(ModuleEmitterTests.Write(label, null, "CompileJobTests8", false));
+        Assert.Contains("demo.pas(16) : msgStringError : (PE369) ecgTypeMismatchCalc System.String = System.Int32", Messages(label));
     }
 
     // 10. What an aspect reads of a compiled property and event through the host: the implicit

@@ -120,7 +120,9 @@ internal partial class CodeGenerator
       return CreateCall(context, leftType, methods.GetItem(0), left, right);
     }
 
-    return new BinaryNode(left, right, context.Resolver.FBooleanTypeDef, op);
+    var comparison = new BinaryNode(left, right, context.Resolver.FBooleanTypeDef, op);
+    comparison.Position.CopyFrom(right.Position); // at the value compared with (a case label), where a mismatch is reported
+    return comparison;
   }
 
   internal static Boolean CheckOperandPair(EmitContext context, ExpressionNode value, ExpressionNode target)
