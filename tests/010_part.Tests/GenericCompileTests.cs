@@ -14,6 +14,10 @@ public class GenericCompileTests
         // Called on an interface instance, a method its ancestor declares is the ancestor's as the instance names it (ICollection<Int32>.Add on an IList<Int32>, IEnumerator.MoveNext).
         Assert.Equal("1True", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar l: IList<Int32> := new List<Int32>;\nbegin\n  l.Add(5);\n  System.Console.Write(l.Count.ToString + l.GetEnumerator.MoveNext.ToString);\nend;\nend."));
+        // Inside an array or a sequence (a field's, a parameter's, a result's) such an instance is bound to what it names, an array's forward element too (List<array of String>): the implementation matches its declaration, members are found on the elements.
+        Assert.Equal("x2 y", ConstructorCallTests.Run("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Program = public class\n  public\n    class F: array of List<String>;\n    class L: List<array of String>;\n" +
+            "    class method Firsts(a: array of List<String>): sequence of List<String>;\n    class method Main;\n  end;\nimplementation\nclass method Program.Firsts(a: array of List<String>): sequence of List<String>;\nbegin\n  result := a;\nend;\n" +
+            "class method Program.Main;\nbegin\n  F := [new List<String>];\n  F[0].Add('x');\n  L := new List<array of String>;\n  L.Add(['y']);\n  for each s in Firsts(F) do\n    System.Console.Write(s[0] + (F[0].Count + 1).ToString + ' ' + L[0][0]);\nend;\nend."));
     }
 
     // l[i] is the imported type's default property (List`1's [DefaultMember] Item), read and written.

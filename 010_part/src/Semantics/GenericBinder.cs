@@ -48,6 +48,11 @@ namespace ᅂ
             type = OverloadResolver.UnwrapLink(type);
             if (type == null)
                 return true;
+            // An array's element (array of List<String>, List<array of String>) is bound in place: a forward name resolved, a link its target.
+            ArrayTypeBase wrapper = type as ArrayTypeBase;
+            TypeReference boundElement = wrapper == null ? null : Bind(project, scope, wrapper.ElementType);
+            if (boundElement != null)
+                wrapper.TargetType = boundElement;
             // An array with bounds named in an interface section keeps them unevaluated (ParserType): bound, they are its LowBounds/HighBounds.
             ArrayType array = type as ArrayType;
             if (array != null && array.LowBounds == null && array.Bounds.Count > 0)
@@ -360,6 +365,7 @@ namespace ᅂ
                 }
                 if (!Ⱚ(project, scope, arguments[i]))
                     return false;
+                arguments[i] = OverloadResolver.UnwrapLink(arguments[i]); // a linked argument (sequence of List<String>) is its target, as a forward one is
             }
             return true;
         }
