@@ -151,6 +151,10 @@ namespace Tests009
         var lHints = lProvider.GetParameterHints(lDocument, new SourcePosition(16, 6));
         Assert.Equal(1, lHints.Count);
       });
+      // A var parameter of a source method: its hint says so.
+      var lVar = new a.CodeCompletionProvider("Prirara", null);
+      WithDocument(lVar, Source.Replace("aValue: Integer", "var aValue: Integer").Replace("  a;\n", "  Add(\n"), lDocument =>
+        Assert.StartsWith("var aValue: ", lVar.GetParameterHints(lDocument, new SourcePosition(16, 6)).Cast<MethodSignature>().Single().Parameters[0].Text));
       // A call that is the value of a local whose type it gives ("var n := fTitle.Substring("): each overload once.
       lProvider.RebuildAssemblies();
       WithDocument(lProvider, BookSource.Replace("%s", "var n := fTitle.Substring("), lDocument =>

@@ -11,6 +11,8 @@ using System.ComponentModel;
 public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement, ICodeNode {
     // The declared type as the compiler's parameter reads it.
     public override ڄ.TypeReference Type { get { return ParameterType; } }
+    // The passing mode (var, out) as the compiler's parameter reads it: Kind.
+    public override ParameterModifier Modifier { get { return Kind; } }
 
     private CodeCompletionProvider provider;
     private b.Parameter declaration;
