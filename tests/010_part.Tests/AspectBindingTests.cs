@@ -156,6 +156,9 @@ public class AspectBindingTests
             "  [aspect: Built]\n  Program = public class(Base)\n  public\n    fWeight: Integer := 40;\n    class fTally: Integer := 5;\n    class method Main;\n  end;\nimplementation\n" +
             "constructor Base;\nbegin\n  System.Console.Write('base;');\nend;\nclass method Program.Main;\nbegin\n  System.Console.Write(new Program().fWeight);\n  System.Console.Write(';');\n  System.Console.Write(fTally);\nend;\nend.",
             typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly));
+        // An aspect's warning and hint are the aspect's own messages, with its text (ASPW, ASPH), at the aspect.
+        Assert.Equal(new[] { "demo.pas(5) : msgStringWarning : (ASPW) look", "demo.pas(5) : msgStringHint : (ASPH) here" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses AspectTests;\ntype\n" +
+            "  [aspect: Noted]\n  Program = public class\n  end;\nimplementation\nend.", typeof(Statement).Assembly, typeof(AspectTests.GreetAttribute).Assembly)));
     }
 
     // A class's aspect that decorates methods (the Flags its list hands on to theirs) takes each
@@ -260,6 +263,11 @@ namespace AspectTests
             IType integer = (IType)services.GetType("System.Int32");
             type.AddOperator(BinaryOperator.Add, integer, type, type).ReplaceMethodBody(new ExitStatement(new DataValue(integer, 7)));
         }
+    }
+
+    public sealed class NotedAttribute : System.Attribute, ITypeInterfaceDecorator
+    {
+        public void HandleInterface(IServices services, ITypeDefinition type) { services.EmitWarning("look"); services.EmitHint("here"); }
     }
 
     public sealed class ShownAttribute : System.Attribute, IFieldInterfaceDecorator, IPropertyInterfaceDecorator, IEventInterfaceDecorator

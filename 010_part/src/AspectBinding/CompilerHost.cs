@@ -2021,7 +2021,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportIssue(position, Metadata.ElementType.EwGenericWarning, message);
+            Context.ReportIssue(position, Metadata.ElementType.AspWarning, message);
         }
 
         public void EmitHint(IPosition location, string message)
@@ -2038,7 +2038,7 @@ namespace AspectBinding
             }
             else
                 position.Assign(CurrentPosition);
-            Context.ReportNotice(position, Metadata.SignatureFlags.UserHint, message);
+            Context.ReportNotice(position, Metadata.SignatureFlags.AspectHint, message);
         }
 
         public ITypeDefinition CreateTypeDefinition(String @namespace, String name, TypeDefKind kind)
