@@ -402,7 +402,7 @@ namespace AspectBinding
 					case ڄ.TypeKind.ByRef:
 						return TypeKind.ManagedReference;
                     case ڄ.TypeKind.MultiDimArray:
-                        return TypeKind.SimpleArray;
+                        return TypeKind.MultiDimArray;
                     case ڄ.TypeKind.Pointer:
 						return TypeKind.Pointer;
                     case ڄ.TypeKind.Array:
