@@ -87,6 +87,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Contains("  9: TShape:4 =:7 public:1 class:1", output);
             Assert.Contains(" 36: // TODO: every shape has an area:2", output);
             Assert.Contains(" 47: inherited:1 constructor:1 (:8 'circle':5 );:8", output);
+
+            // Typing on a new line re-reads that line alone: the line below keeps its colours from its first column.
+            HostEditor editor = host.Open("Shapes.pas");
+            int line = editor.Buffer.Lines.FindIndex(l => l.Trim() == "result := 0;");
+            editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length);
+            editor.View.Type("\n  x := 1;");
+            host.Session.Wait(editor);
+            host.Output.GetStringBuilder().Clear();
+            Assert.True(LanguageRun.RunJob(host.Session, "Colours"));
+            host.Session.Editors.Remove(editor);
+            Assert.Contains(" 39: end:1 ;:8", host.Output.ToString());
         }
 
         [Fact]

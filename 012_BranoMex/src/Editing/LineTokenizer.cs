@@ -160,9 +160,9 @@ public partial class LineTokenizer
                 tokens = m_Tokenizer.ProcessText("", code, s_ParserManager.LowLevelParser.DefineCollection, true, s_ParserManager.LowLevelParser.Style);
             else
                 tokens = m_Tokenizer.ProcessText("", code, false, true, false);
-            // Trailing TokenKind.None tokens produced by the padding are dropped. This loop
-            // expects at least one other token to remain in the list.
-            while (tokens[tokens.Count - 1].Kind == TokenKind.None)
+            // The trailing EndOfFile token the tokenizer ends the padded text with is dropped. This
+            // loop expects at least one other token to remain in the list.
+            while (tokens[tokens.Count - 1].Kind == TokenKind.EndOfFile)
                 tokens.RemoveAt(tokens.Count - 1);
             for (i = 0; i < tokens.Count; i++)
             {
