@@ -233,6 +233,7 @@ namespace CodeModel.Tests
     [Theory]
     [InlineData("inherited constructor('ci")]
     [InlineData("using")]
+    [InlineData("begin begin")]
     public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
     {
       string source =

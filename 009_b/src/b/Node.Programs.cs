@@ -861,7 +861,12 @@ namespace b
 
                   default:
 
+                    int start = Parser.Position;
                     Add( new Statement( Parser ) );
+                    // A statement that starts with a token it does not know reads nothing; the
+                    // token is passed over here (as the comment below asks of the caller).
+                    if( Parser.Position == start )
+                      SkipToken( true );
                     SkipSeparator();
                     break;
                 }
