@@ -117,7 +117,7 @@ public class CompileJobTests
     public void AnAspectReadsAPropertysAndAnEventsStorage()
     {
         ᅂ.CompilerProject project = CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    fName: String;\n  public\n" +
-            "    property Count: Integer;\n    property Name: String read fName;\n    event Changed: System.EventHandler;\n    fGrid: array[0..1, 0..2] of Integer;\n  end;\nimplementation\nend.");
+            "    property Count: Integer;\n    property Name: String read fName;\n    event Changed: System.EventHandler;\n    fGrid: array[0..1, 0..2] of Integer;\n    method Take(var x);\n  end;\nimplementation\nend.");
         var box = (ClassSymbol)project.FindTypeByName("DEMO.BOX");
         var host = new AspectBinding.CompilerHost(project);
         var count = (IPropertyDefinition)host.WrapProperty(box.GetProperty(0));
@@ -134,6 +134,9 @@ public class CompileJobTests
         Assert.Same(((AspectBinding.MemberBase)count.GetImplicitField()).field, ((NamedTypedNode)box.GetEvent(0).EventBody).Target);
         // A field's type of two dimensions is of the kind whose interface its adapter has (IMultiDimArrayType, not ISimpleArrayType).
         Assert.Equal(BranoMex.Prirara.Cirrus.TypeKind.MultiDimArray, Assert.IsAssignableFrom<IMultiDimArrayType>(host.WrapType(box).GetField("fGrid").Type).Kind);
+        // So are a source class (ITypeDefinition) and an untyped parameter's type (IModifiedType), not TypeReference.
+        Assert.Equal(new[] { BranoMex.Prirara.Cirrus.TypeKind.TypeDefinition, BranoMex.Prirara.Cirrus.TypeKind.TypeModifier },
+            new[] { Assert.IsAssignableFrom<ITypeDefinition>(host.WrapType(box)).Kind, Assert.IsAssignableFrom<IModifiedType>(host.WrapType(box).GetMethods("Take")[0].GetParameter(0).Type).Kind });
     }
 
     // A program of two units, as a project's files: the second uses the first's namespace, implements its

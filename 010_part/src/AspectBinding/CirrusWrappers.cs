@@ -393,7 +393,7 @@ namespace AspectBinding
 				// Compiler kinds not listed below are all reported as Unresolved.
 				switch (this.Symbol.Kind) {
                     case ڄ.TypeKind.Regular:
-						return TypeKind.TypeReference;
+						return this.Symbol is ڄ.ClassSymbol ? TypeKind.TypeDefinition : TypeKind.TypeReference;
                     case ڄ.TypeKind.GenericInstance:
 						return TypeKind.GenericInstance; 
                     case ڄ.TypeKind.GenericParameter:
@@ -408,7 +408,7 @@ namespace AspectBinding
                     case ڄ.TypeKind.Array:
 						return TypeKind.SimpleArray;
                     case ڄ.TypeKind.Modified:
-                        return TypeKind.TypeReference;
+                        return TypeKind.TypeModifier;
 					default:
 						return TypeKind.Unresolved;
 				}
