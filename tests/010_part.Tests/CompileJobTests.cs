@@ -137,6 +137,8 @@ public class CompileJobTests
         // So are a source class (ITypeDefinition) and an untyped parameter's type (IModifiedType), not TypeReference.
         Assert.Equal(new[] { BranoMex.Prirara.Cirrus.TypeKind.TypeDefinition, BranoMex.Prirara.Cirrus.TypeKind.TypeModifier },
             new[] { Assert.IsAssignableFrom<ITypeDefinition>(host.WrapType(box)).Kind, Assert.IsAssignableFrom<IModifiedType>(host.WrapType(box).GetMethods("Take")[0].GetParameter(0).Type).Kind });
+        // A parameter an aspect adds as const (AddParameter with Const) reads back as Const, not In.
+        Assert.Equal(BranoMex.Prirara.Cirrus.ParameterModifier.Const, ((IMethodDefinition)host.WrapType(box).GetMethods("Take")[0]).AddParameter("c", BranoMex.Prirara.Cirrus.ParameterModifier.Const, host.GetType("System.Int32")).Mode);
     }
 
     // A program of two units, as a project's files: the second uses the first's namespace, implements its

@@ -657,7 +657,7 @@ namespace AspectBinding
 				switch (Symbol.Modifier) {
 					case ڄ.ParameterMode.Var: return ParameterModifier.Ref;
 					case ڄ.ParameterMode.Out: return ParameterModifier.Out;
-					default: return Symbol.IsReadOnly ? ParameterModifier.Const : ParameterModifier.In;
+					default: return Symbol.IsReadOnly || Symbol is CodeModel.SymbolDefinition { IsLocked: true } ? ParameterModifier.Const : ParameterModifier.In;
 				}
 			}
 		}
