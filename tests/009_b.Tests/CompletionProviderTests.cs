@@ -262,6 +262,18 @@ namespace Tests009
         var lHeavier = (ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Heavier<T>").Target;
         Assert.Equal(new[] { "T", "T" }, Enumerable.Range(0, lHeavier.ParameterCount).Select(i => lHeavier.GetParameter(i).Type.Name).ToArray());
       });
+      // A generic class's body (Box<T>): its own T types its field, parameters and result, after "aItem." a T's members (Object's).
+      string lBox = BookSource.Replace("Book = ", "Box<T> = ").Replace("fTitle: String;", "Item: T;").Replace("method Describe(aPrefix: String): String;", "method Put(aItem: T); method Take: T;").Replace("method Book.Describe(aPrefix: String): String;", "method Box<T>.Put(aItem: T);");
+      WithDocument(lProvider, lBox.Replace("%s", "aItem."), lDocument =>
+      {
+        Assert.Equal(new[] { "Equals", "GetHashCode", "GetType", "ToString" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+        ڄ.TypeReference lBoxType = lProvider.FindType(null, null, lDocument, "BOX`1");
+        ڄ.MemberEntry[] lMembers = null;
+        lBoxType.GetMembers(ref lMembers);
+        ڄ.TypeReference[] lTypes = { ((a.FieldMember)lMembers.Single(m => m.Name == "Item").Target).ResolvedType, ((ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Put").Target).GetParameter(0).Type, ((ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Take").Target).Result.Type };
+        Assert.All(lTypes, t => Assert.Same(lBoxType.GetGenericParameter(0), t));
+        Assert.Equal(new[] { "T", "GenericParameter" }, new[] { lTypes[0].Name, lTypes[0].Kind.ToString() });
+      });
     }
 
     private const string ChainSource =

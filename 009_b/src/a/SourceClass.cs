@@ -49,6 +49,27 @@ namespace a
       get { return declarations[0]; }
     }
 
+    /// <summary>The type's own generic parameters as its declaration names them ("Box&lt;T&gt;": T).</summary>
+    public override int GenericParameterCount
+    {
+      get { return Node.GenericParameters != null ? Node.GenericParameters.GetNameCount() : 0; }
+    }
+
+    /// <summary>The generic parameter at index, made from the declaration on first use, as MethodElement makes a method's.</summary>
+    public override GenericParameterSymbol GetGenericParameter(int index)
+    {
+      if (base.GenericParameterCount == 0)
+        for (int i = 0; i < (Node.GenericParameters != null ? Node.GenericParameters.GetCount() : 0); i++)
+          foreach (QualifiedName parameterName in Node.GenericParameters.GetItem(i).Names)
+          {
+            GenericParameter parameter = new GenericParameter(this, ModuleContext, base.GenericParameterCount);
+            ((TypeReference)parameter).SetName(parameterName.GetString(false), null);
+            parameter.EndUpdate();
+            AddGenericParameter(parameter);
+          }
+      return base.GetGenericParameter(index);
+    }
+
     /// <summary>Every declaration of the type: a type written in parts has one per part.</summary>
     public List<NamedSymbol> Declarations
     {
