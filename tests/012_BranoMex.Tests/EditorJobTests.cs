@@ -220,6 +220,17 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             editor.Window.Bar.Choose(1, 1);
             Assert.Equal(44, editor.View.CaretLine);
             host.Session.Editors.Remove(editor);
+
+            // The caret in the body of a generic class's method (method Box<T>.Put) selects the class and the method.
+            unit = Path.Combine(Path.GetDirectoryName(unit), "Store.pas");
+            File.WriteAllText(unit, "namespace Store;\n\ninterface\n\ntype\n  Box<T> = public class\n  public\n    Item: T;\n    method Put(aItem: T);\n" +
+                "    method Take: T;\n  end;\n\nimplementation\n\nmethod Box<T>.Put(aItem: T);\nbegin\n  Item := aItem;\nend;\n\nmethod Box<T>.Take: T;\nbegin\n  result := Item;\nend;\n\nend.\n");
+            editor = host.Session.Open(unit);
+            editor.View.SetCaretPos(16, 3);
+            host.Session.Services.Idle();
+            Assert.Equal("Box", editor.Window.Bar.Entries(0)[editor.Window.Bar.Selection[0]]);
+            Assert.Equal("Put", editor.Window.Bar.Entries(1)[editor.Window.Bar.Selection[1]]);
+            host.Session.Editors.Remove(editor);
         }
 
         /// <summary>
