@@ -230,6 +230,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             host.Session.Services.Idle();
             Assert.Equal("Box", editor.Window.Bar.Entries(0)[editor.Window.Bar.Selection[0]]);
             Assert.Equal("Put", editor.Window.Bar.Entries(1)[editor.Window.Bar.Selection[1]]);
+            // Choosing its method Take goes to the implementation (method Box<T>.Take), not to the declaration.
+            editor.Window.Bar.Choose(1, editor.Window.Bar.Entries(1).IndexOf("Take"));
+            Assert.Equal(19, editor.View.CaretLine);
             host.Session.Editors.Remove(editor);
         }
 

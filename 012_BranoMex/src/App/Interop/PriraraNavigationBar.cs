@@ -261,11 +261,13 @@ namespace App.Interop
                                 ContainerNode lContainer = lSelection.GetContainer();
                                 // The member is looked up by its container name, qualified with
                                 // the parent namespace name when there is one; a nameless method
-                                // (a constructor) by its container name alone.
+                                // (a constructor) by its container name alone. A class's name is the one its
+                                // implementations are qualified with (Scope.ᆌ: a generic one's with its parameters, Box<T>).
+                                string lContainerName = lContainer is global::b.Scope ? ((global::b.Scope)lContainer).ᆌ : lContainer.Name;
                                 if (lNamedNode.Namespace.Parent == null || lNamedNode.Namespace.Name == null)
-                                    lMemberNameToFind = lContainer.Name;
+                                    lMemberNameToFind = lContainerName;
                                 else
-                                    lMemberNameToFind = lContainer.Name + "." + lNamedNode.Namespace.Parent.Name;
+                                    lMemberNameToFind = lContainerName + "." + lNamedNode.Namespace.Parent.Name;
 
                                 ClassMemberNode lChildMember = ((global::b.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
                                   lMemberNameToFind, false, FLanguage.FGeneralCompilerError);
