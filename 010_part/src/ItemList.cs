@@ -133,6 +133,7 @@ public sealed partial class ItemList : INamedEntity, IItemContainer, ISignature
             copy.Tag = original.Tag;
             copy.Initializer = original.Initializer;
             copy.IsLocked = original.IsLocked;
+            copy.IsConst = original.IsConst;
             copy.IsParams = original.IsParams;
         }
     }

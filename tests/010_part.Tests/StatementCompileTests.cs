@@ -203,6 +203,11 @@ public class StatementCompileTests
         Assert.Equal("a-b-c|x|y", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Join(sep: String; params items: array of String): String;\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Join(sep: String; params items: array of String): String;\nbegin\n  result := String.Join(sep, items);\nend;\nclass method Program.Main;\nvar a: array of String := new String[2];\nbegin\n  a[0] := 'x';\n  a[1] := 'y';\n" +
             "  System.Console.Write(Join('-', 'a', 'b', 'c') + '|' + Join('') + Join('|', a));\nend;\nend."));
+        // A const parameter (a String, an Integer, a record, an array) declared and implemented so, given literals: the declaration keeps its const.
+        Assert.Equal("lit 42 7 3", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Rec = public record\n  public\n    X: Integer;\n  end;\n  Box = public class\n  public\n" +
+            "    method Take(const s: String; const i: Integer; const r: Rec; const a: array of Integer);\n    class method Main;\n  end;\nimplementation\n" +
+            "method Box.Take(const s: String; const i: Integer; const r: Rec; const a: array of Integer);\nbegin\n  System.Console.Write(s + ' ' + i.ToString + ' ' + r.X.ToString + ' ' + a.Length.ToString);\nend;\n" +
+            "class method Box.Main;\nvar r: Rec;\nbegin\n  r.X := 7;\n  new Box().Take('lit', 42, r, [1, 2, 3]);\nend;\nend."));
         // An instance's field stands for a var or out parameter (its address: ldflda).
         Assert.Equal("5 10", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fCount, fTotal: Integer;\n  end;\n  Program = public class\n  public\n    class method Bump(var n: Integer);\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Bump(var n: Integer);\nbegin\n  n := n + 10;\nend;\nclass method Program.Main;\nvar b: Box := new Box;\nbegin\n  Int32.TryParse('5', out b.fCount);\n  Bump(var b.fTotal);\n  System.Console.Write(b.fCount.ToString + ' ' + b.fTotal.ToString);\nend;\nend."));
