@@ -72,6 +72,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.Double msgCOOrdinalType", Messages(CompileBehindChecks(head + "  var d: Double := 2.5;\n  s := (not d).ToString;\nend;\nend.")));
         // A Char constant and an Integer one have no common type, as a Char variable and an Integer have none.
         Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.Char +", Messages(CompileBehindChecks(head + "  s := ('x' + 1).ToString;\nend;\nend.")));
+        // A const parameter is not assigned.
+        Assert.Contains("demo.pas(11) : msgStringError : (PE20) ecVariableExpected", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    method Take(const s: String);\n  end;\nimplementation\nmethod Box.Take(const s: String);\nbegin\n  s := 'x';\nend;\nend.")));
         // A type name not found: the unknown type's message with the name (not ecgUnknownError).
         Assert.Contains("demo.pas(6) : msgStringError : (PE172) ecUnknownType STRIN", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    X: Strin;\n  end;\nimplementation\nend.")));
         // new of an interface or of a type with no constructor: the messages of the first commit's numbers (Value190, Value167), as MemberResolver2 reports them.

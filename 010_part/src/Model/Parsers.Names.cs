@@ -249,8 +249,8 @@ namespace CodeModel
         /// <summary>Marks the variable read (IsReferenced).</summary>
         public void MarkUsed() { IsReferenced = true; }
 
-        /// <summary>Declared const (a const parameter).</summary>
-        public bool IsConst { get; set; }
+        /// <summary>Declared const (a const parameter): one that may not be assigned (IsReadOnly).</summary>
+        public bool IsConst { get { return IsReadOnly; } set { IsReadOnly = value; } }
 
         /// <summary>Declared pinned (a pinned local).</summary>
         public bool IsPinned { get; set; }
