@@ -87,6 +87,11 @@ namespace ᅂ
             BranoMex.Prirara.Compiler.ForwardTypeSymbol forward = type as BranoMex.Prirara.Compiler.ForwardTypeSymbol;
             if (forward != null)
                 type = project.ResolveTypeReference(scope, forward);
+            if (forward != null && type == null && !forward.IsMarked) // a name not found (array of Strin, List<Strin>) is reported as a plain one is (TypeValidator.BindSignatureType, BindWrapped), once however often its type is bound
+            {
+                forward.IsMarked = true;
+                project.ReportError(forward, OpCode.TypeNotFound, forward.Name);
+            }
             return type != null && Ⱚ(project, scope, type) ? OverloadResolver.UnwrapLink(type) : null;
         }
 
