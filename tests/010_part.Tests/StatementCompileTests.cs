@@ -117,6 +117,9 @@ public class StatementCompileTests
         // A with over a value of a generic value type (KeyValuePair<K, V>) holds it as a typed reference, a signature's own element type.
         Assert.Equal("a1", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: System.Collections.Generic.Dictionary<String, Int32>;\nbegin\n  d := new System.Collections.Generic.Dictionary<String, Int32>;\n  d.Add('a', 1);\n" +
             "  for each kv in d do\n    with kv do\n      System.Console.Write(Key + Value.ToString);\nend;\nend."));
+        // A matching with runs its body only when the value is of the item's type (a String, not 5, not nil).
+        Assert.Equal("ab;", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar o: Object := 'ab';\n    n: Object := 5;\nbegin\n" +
+            "  with matching s: String := o do System.Console.Write(s + ';');\n  with matching t: String := n do System.Console.Write(t + '!');\nend;\nend."));
     }
 
     // The parser's codes are the first commit's numbers (ValueN), mapped onto the message each use reports; a query

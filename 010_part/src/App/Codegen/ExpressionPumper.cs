@@ -1784,6 +1784,8 @@ namespace App.Codegen
         {
             var values = new ExpressionNode[node.Count];
             var temps = new ExpressionNode[node.Count];
+            ExpressionNode kept = null;
+            object skip = null;
             var result = true;
             for (var i = 0; result && i < node.Count; i++)
             {
@@ -1801,12 +1803,24 @@ namespace App.Codegen
                 else
                 {
                     temps[i] = Temp(context, item.Type);
-                    result = CodeGenerator.EmitImplicitConversion(context, item.Value, temps[i]);
+                    var value = item.Value;
+                    if (node.IsEnabled)
+                    {
+                        // with matching (one item): the value is kept and the body skipped unless it is of the item's type
+                        kept = value = Temp(context, context.Resolver.GetArgumentType(context.Scope, item.Value));
+                        skip = context.Builder.GetCodeGen();
+                        result = CodeGenerator.EmitImplicitConversion(context, item.Value, value)
+                            && EmitCondition(context, CodeGenerator.NodeFactory.CreateBinary(context, value, new ڄ.LocalVariableExpression { Type = item.Type }, OperatorKind.Is, true), skip);
+                    }
+                    result = result && CodeGenerator.EmitImplicitConversion(context, value, temps[i]);
                     item.Value = temps[i];
                 }
             }
             if (result)
                 result = EmitStatement(context, node.Statement);
+            if (skip != null)
+                context.Builder.SetCodeGen(skip);
+            ReleaseTemp(context, kept);
             for (var i = 0; i < node.Count; i++)
             {
                 node[i].Value = values[i];
