@@ -82,6 +82,8 @@ namespace Eco.Tests
             Assert.Equal(2, ocl.Evaluate(acme.AsIObject(), "Person.allInstances->collect(employer)->select(c | c.name = 'Acme')->size").AsObject);
             Assert.Equal(1, ocl.Evaluate(acme.AsIObject(), "employees->collect(name, age)->first->size").AsObject);
             Assert.Equal(new object[] { 3, 1, 2 }, ((IElementCollection)ocl.Evaluate("Sequence{3, 1, 3, 2, 1}->asOrderedSet")).Cast<IElement>().Select(e => e.AsObject));
+            // A literal is of its kind: a Set drops duplicates and equals another with the same members, a Bag keeps them, a Sequence its order too.
+            Assert.Equal(new object[] { 2, 2, 3, 1, true, false }, new object[] { ocl.Evaluate("Set{1, 2, 2}->size").AsObject, ocl.Evaluate("Bag{1, 1}->size").AsObject, ocl.Evaluate("Sequence{3, 1, 3}->size").AsObject, ocl.Evaluate("Sequence{3, 1, 3}->at(2)").AsObject, ocl.Evaluate("Set{3, 1, 3}").IsEqual(ocl.Evaluate("Set{1, 3}")), ocl.Evaluate("Sequence{3, 1, 3}").IsEqual(ocl.Evaluate("Sequence{1, 3, 3}")) });
             Eco.FrameworkImpl.Ocl.EBoldOCLAbort e = Assert.Throws<Eco.FrameworkImpl.Ocl.EBoldOCLAbort>(() => ocl.Evaluate(ann.AsIObject(), "self.name->"));
             Assert.Contains("Syntax error", e.Message);
         }

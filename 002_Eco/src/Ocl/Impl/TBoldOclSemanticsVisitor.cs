@@ -1106,6 +1106,10 @@ namespace Eco.Ocl.Impl
                   N.OclType = CommonType.CollectionType;
               }
           }
+          // The literal takes the kind the parser recorded (Set{1, 2, 2} holds 1, 2).
+          if (N.OclType.HasUmlType())
+              N.OclType = N.CollectionKind == TBOCollectionKind.OclSet ? N.OclType.SetType()
+                  : N.CollectionKind == TBOCollectionKind.OclBag ? N.OclType.BagType() : N.OclType.SequenceType();
       }
 
       public override void VisitTBoldOclNumericLiteral(TBoldOclNumericLiteral N) {            
