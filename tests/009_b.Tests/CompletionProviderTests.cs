@@ -244,6 +244,13 @@ namespace Tests009
           foreach (string lKeyword in new[] { "begin", "case", "for", "var" })
             Assert.DoesNotContain(lKeyword, lNames);
         });
+      // A local's type half typed ("var q: St"): the types, not the class's members.
+      WithDocument(lProvider, BookSource.Replace("%s", "var q: St"), lDocument =>
+      {
+        string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 11)));
+        Assert.Contains("Book", lNames);
+        Assert.DoesNotContain("fTitle", lNames);
+      });
       WithDocument(lProvider, BookSource.Replace("%s", "result := self."), lDocument =>
       {
         Assert.Equal(new[] { "Describe", "fTitle" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 17))).OrderBy(n => n, StringComparer.Ordinal).ToArray());

@@ -39,10 +39,11 @@ namespace a
       return GetQualifiedName(context, node, searchUp);
     }
 
-    /// <summary>The same as GetExpressionText (the name at a node, searching up).</summary>
+    /// <summary>The qualifier typed before a node (GetQualifiedName without the name the caret is on, which the editor matches).</summary>
     internal string GetNodeName(SymbolContext context, b.SyntaxNode node)
     {
-      return GetQualifiedName(context, node);
+      string name = GetQualifiedName(context, node);
+      return node != null && node.NodeType == b.MessageCode.Identifier && name.EndsWith(node.Token.Text, System.StringComparison.Ordinal) ? name.Substring(0, name.Length - node.Token.Text.Length) : name;
     }
 
     /// <summary>The context at a position of a document (GetSymbolContext).</summary>
