@@ -281,6 +281,15 @@ namespace Tests009
         Assert.All(lTypes, t => Assert.Same(lBoxType.GetGenericParameter(0), t));
         Assert.Equal(new[] { "T", "GenericParameter" }, new[] { lTypes[0].Name, lTypes[0].Kind.ToString() });
       });
+      // A type nested in the class (Tail nested in Zoo), on a name and at the start of an empty line: by its own name.
+      string lZoo = BookSource.Replace("Book", "Zoo").Replace("  end;\n\nimplementation", "  end;\n  Tail nested in Zoo = public class end;\nimplementation");
+      foreach (string lLine in new[] { "T", "" })
+        WithDocument(lProvider, lZoo.Replace("%s", lLine), lDocument =>
+        {
+          string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 2 + lLine.Length)));
+          Assert.Contains("Tail", lNames);
+          Assert.DoesNotContain("Zoos.Tail", lNames);
+        });
     }
 
     private const string ChainSource =

@@ -475,7 +475,9 @@ namespace a
             {
               if (ڄ.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
+                // A nested type is listed by its own name (its NameWithCase is its full name).
                 text = ShownName(nested);
+                text = text.Substring(text.LastIndexOf('.') + 1);
                 if (text.IndexOf('`') >= 0)
                 {
                   text = text.Substring(0, text.IndexOf('`')) + "<";

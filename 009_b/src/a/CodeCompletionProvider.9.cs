@@ -201,7 +201,9 @@ public partial class CodeCompletionProvider : OverloadResolver
                                 visibilityOffset = 0;
                                 break;
                         }
+                        // A nested type is listed by its own name (its NameWithCase is its full name).
                         string name = ShownName(nestedType);
+                        name = name.Substring(name.LastIndexOf('.') + 1);
                         // A backtick name is shown with only its own type parameters, after those
                         // of the outer type. For example, with 1 outer and 3 nested parameters,
                         // parameters 1 and 2 are listed as "Name<P1,P2>".
