@@ -244,6 +244,12 @@ namespace Tests009
           foreach (string lKeyword in new[] { "begin", "case", "for", "var" })
             Assert.DoesNotContain(lKeyword, lNames);
         });
+      // A statement's place (a blank line of a nested begin ... end, after "then ", after a bare "with "): the statement keywords, then what is in scope.
+      WithDocument(lProvider, BookSource.Replace("%s", "var n: Integer; begin\n    \n  end; if aPrefix = '' then with "), lDocument =>
+      {
+        foreach (SourcePosition lAt in new[] { new SourcePosition(20, 4), new SourcePosition(21, 28), new SourcePosition(21, 33) })
+          Assert.Empty(new[] { "begin", "case", "aPrefix", "n", "result", "self", "fTitle", "Describe" }.Except(Names(lProvider.GetCompletions(lDocument, lAt))));
+      });
       // A local's type half typed ("var q: St"): the types, not the class's members.
       WithDocument(lProvider, BookSource.Replace("%s", "var q: St"), lDocument =>
       {

@@ -20,10 +20,32 @@ namespace a
   {
     /// <summary>
     /// The symbols in scope with nothing typed yet: what a statement or expression position offers
-    /// after its keywords (CollectCompletions with an empty prefix).
+    /// after its keywords: the locals before the cursor, "result" and "self", the members of the type
+    /// the code is in (instance members only from an instance member), then the types and namespaces
+    /// in scope (CollectCompletions with an empty prefix).
     /// </summary>
     internal bool AddDefaultCompletions(SymbolContext context, IDEListItemCollection items)
     {
+      // The locals before the cursor (parameters, variables, constants) come first.
+      ResolveContext(context);
+      foreach (object local in context.Items)
+      {
+        string name = LocalName(local);
+        if (!string.IsNullOrEmpty(name))
+          items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
+      }
+      // "result" and "self" where they evaluate (ProcessSyntaxNode): a method with a result type, a type's code.
+      ڄ.MethodSymbol method = context.Member as ڄ.MethodSymbol;
+      if (method != null && method.Result != null && method.Result.Type != null)
+        items.Add(new b.CompletionItem2(b.Operator.Keyword, "result", ""), false);
+      if (context.Scope != null)
+      {
+        items.Add(new b.CompletionItem2(b.Operator.Keyword, "self", ""), false);
+        ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
+        if (member == null || !member.IsStatic)
+          AddMembers(context, context.Scope, context.Scope, false, items);
+        AddMembers(context, context.Scope, context.Scope, true, items);
+      }
       return CollectCompletions(context, "", items);
     }
 
@@ -84,8 +106,8 @@ namespace a
 
     /// <summary>
     /// Completes an expression where the link is (Compiler2's handlers end here when nothing more
-    /// particular applies): the members of the type the code is in (instance members only from an
-    /// instance member), then the types and namespaces in scope (AddDefaultCompletions).
+    /// particular applies): after "x." the members of x's type, else the symbols in scope
+    /// (AddDefaultCompletions).
     /// </summary>
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
@@ -96,26 +118,6 @@ namespace a
       if (dot != null && dot.Parent is b.ParseNode)
         return CompleteMemberAccess(context, (b.ParseNode)dot.Parent, dot, items);
       items.NonExclusive = true;
-      // The locals before the cursor (parameters, variables, constants) come first.
-      ResolveContext(context);
-      foreach (object local in context.Items)
-      {
-        string name = LocalName(local);
-        if (!string.IsNullOrEmpty(name))
-          items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
-      }
-      // "result" and "self" where they evaluate (ProcessSyntaxNode): a method with a result type, a type's code.
-      ڄ.MethodSymbol method = context.Member as ڄ.MethodSymbol;
-      if (method != null && method.Result != null && method.Result.Type != null)
-        items.Add(new b.CompletionItem2(b.Operator.Keyword, "result", ""), false);
-      if (context.Scope != null)
-      {
-        items.Add(new b.CompletionItem2(b.Operator.Keyword, "self", ""), false);
-        ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
-        if (member == null || !member.IsStatic)
-          AddMembers(context, context.Scope, context.Scope, false, items);
-        AddMembers(context, context.Scope, context.Scope, true, items);
-      }
       AddDefaultCompletions(context, items);
       return true;
     }

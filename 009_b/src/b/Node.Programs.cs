@@ -346,7 +346,6 @@ namespace b
           if( variables == null )
             variables = new System.Collections.Generic.List<VariableDeclaration>();
 
-          variables.Add( variable );
           // "matching" may come before each binding name. The keyword is kept in the tree but not
           // recorded on the variable.
           if( Parser.CurrentKind() == Tokens.TokenKind.Matching )
@@ -365,6 +364,8 @@ namespace b
             return;
           }
           variable.TypeRef = name;
+          // A binding is listed once its name is read: a "with" cut off before it has none.
+          variables.Add( variable );
           if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
           {
             Consume( new ColonNode( Parser, Parser.Context ) );
