@@ -68,6 +68,10 @@ namespace Tests009
       var lWriter = new StringWriter();
       new PriraraCodeProvider().GenerateCodeFromExpression(new CodePrimitiveExpression("it's\nok"), lWriter, new CodeGeneratorOptions());
       Assert.Equal("'it''s'#10'ok'", lWriter.ToString());
+      // A whole Double keeps a fraction: (7 / 2) would divide as integers.
+      lWriter = new StringWriter();
+      new PriraraCodeProvider().GenerateCodeFromExpression(new CodeBinaryOperatorExpression(new CodePrimitiveExpression(7), CodeBinaryOperatorType.Divide, new CodePrimitiveExpression(2.0)), lWriter, new CodeGeneratorOptions());
+      Assert.Equal("(7 / 2.0)", lWriter.ToString());
     }
 
     [Fact]

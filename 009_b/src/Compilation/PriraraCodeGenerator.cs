@@ -1412,12 +1412,16 @@ namespace Compilation
 
     protected override void GenerateSingleFloatValue(float s)
     {
-      Output.Write(s.ToString("R", CultureInfo.InvariantCulture));
+      string lText = s.ToString("R", CultureInfo.InvariantCulture);
+      // A whole real keeps a fraction, so it is not read back as an integer (1.0, not 1).
+      Output.Write(lText.IndexOfAny(new[] { '.', 'E', 'N', 'I' }) < 0 ? lText + ".0" : lText);
     }
 
     protected override void GenerateDoubleValue(double d)
     {
-      Output.Write(d.ToString("R", CultureInfo.InvariantCulture));
+      string lText = d.ToString("R", CultureInfo.InvariantCulture);
+      // A whole real keeps a fraction, so it is not read back as an integer (1.0, not 1).
+      Output.Write(lText.IndexOfAny(new[] { '.', 'E', 'N', 'I' }) < 0 ? lText + ".0" : lText);
     }
 
     protected override void GenerateDecimalValue(decimal d)
