@@ -78,6 +78,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(6) : msgStringError : (PE172) ecUnknownType STRIN", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    X: Strin;\n  end;\nimplementation\nend.")));
         // so is one named as an array's element or a generic argument inside a sequence, once each, at its line.
         Assert.Equal(new[] { "demo.pas(7) : msgStringError : (PE172) ecUnknownType STRIN", "demo.pas(8) : msgStringError : (PE172) ecUnknownType STRIN" }, Messages(CompileBehindChecks("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Box = public class\n  public\n    Bad: array of Strin;\n    Bad2: sequence of List<Strin>;\n  end;\nimplementation\nend.")).FindAll(m => m.Contains("msgStringError")));
+        // A namespace in uses that no unit or reference holds: the unknown namespace's message with the name (not ecgUnknownError).
+        Assert.Contains("demo.pas(3) : msgStringError : (PE17) ecUnknownNamespace Demo.Nothing", Messages(CompileBehindChecks("namespace Demo;\ninterface\nuses Demo.Nothing;\ntype\n  Box = public class\n  end;\nimplementation\nend.")));
         // new of an interface or of a type with no constructor: the messages of the first commit's numbers (Value190, Value167), as MemberResolver2 reports them.
         List<string> made = Messages(CompileBehindChecks(head + "  var d := new System.IDisposable;\n  var m := new System.Math;\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringError : (PE187) ecCannotCreateInterface System.IDisposable", made);

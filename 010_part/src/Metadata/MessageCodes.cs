@@ -458,7 +458,7 @@ public enum OpCode : int {
   UnknownIdentifier = 339,
   MethodNotFound = 340,
   NoAccessibleMember = 341,
-  UnknownNamespace = 342,
+  UnknownNamespace = Error17, // a uses clause's namespace not found: ecUnknownNamespace with the name
   ClassNotFound = 343,
   InternalError = 344,
   IncompleteType = 345,
