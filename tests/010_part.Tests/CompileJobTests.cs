@@ -80,6 +80,8 @@ public class CompileJobTests
         Assert.Equal(new[] { "demo.pas(7) : msgStringError : (PE172) ecUnknownType STRIN", "demo.pas(8) : msgStringError : (PE172) ecUnknownType STRIN" }, Messages(CompileBehindChecks("namespace Demo;\ninterface\nuses System.Collections.Generic;\ntype\n  Box = public class\n  public\n    Bad: array of Strin;\n    Bad2: sequence of List<Strin>;\n  end;\nimplementation\nend.")).FindAll(m => m.Contains("msgStringError")));
         // A namespace in uses that no unit or reference holds: the unknown namespace's message with the name (not ecgUnknownError).
         Assert.Contains("demo.pas(3) : msgStringError : (PE17) ecUnknownNamespace Demo.Nothing", Messages(CompileBehindChecks("namespace Demo;\ninterface\nuses Demo.Nothing;\ntype\n  Box = public class\n  end;\nimplementation\nend.")));
+        // assert with its class (System.Diagnostics.Debug, in System.dll) not referenced: the assert class's message with the name.
+        Assert.Contains("(0) : msgStringError : (PE232) ecAssertClassNotFound System.Diagnostics.Debug", Messages(CompileBehindChecks(head + "  assert(s = 'abc');\nend;\nend.")));
         // new of an interface or of a type with no constructor: the messages of the first commit's numbers (Value190, Value167), as MemberResolver2 reports them.
         List<string> made = Messages(CompileBehindChecks(head + "  var d := new System.IDisposable;\n  var m := new System.Math;\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringError : (PE187) ecCannotCreateInterface System.IDisposable", made);

@@ -459,7 +459,7 @@ public enum OpCode : int {
   MethodNotFound = 340,
   NoAccessibleMember = 341,
   UnknownNamespace = Error17, // a uses clause's namespace not found: ecUnknownNamespace with the name
-  ClassNotFound = 343,
+  ClassNotFound = Error235, // the assert class not found: ecAssertClassNotFound with its name
   InternalError = 344,
   IncompleteType = 345,
   RequiredTypesMissing = 346,
