@@ -75,6 +75,16 @@ public class ProjectFileTests
         again.LoadFromFile(saved);
         AssertSampleContent(again);
         Assert.Equal(1, again.MsBuildImports.Count);
+
+        // Its PreserveNewest file is copied by the build (before the key check ends it) when newer than the output's copy.
+        Directory.CreateDirectory(Path.Combine(dir, "bin", "Debug"));
+        File.SetLastWriteTimeUtc(Write(Path.Combine(dir, "bin", "Debug"), "readme.txt", "old"), System.DateTime.UtcNow.AddHours(-1));
+        Write(dir, "readme.txt", "new");
+        var built = new PriraraProject();
+        built.LoadFromFile(Write(dir, "Copy.prproj", Sample.Replace("<EmbeddedResource Include=\"Strings.resx\" />", "")));
+        built.SetActiveConfiguration("Debug");
+        Assert.False(new Build.ProjectCompiler().BuildProject(built, false));
+        Assert.Equal("new", File.ReadAllText(Path.Combine(dir, "bin", "Debug", "readme.txt")));
     }
 
     [Fact]

@@ -889,7 +889,7 @@ namespace Build {
       if (fileName == s)
         return;
       if (projectFile.CopyAction == FileCopyAction.PreserveNewest &&
-        File.Exists(s) && File.GetLastWriteTimeUtc(s) < File.GetLastWriteTimeUtc(fileName))
+        File.Exists(s) && File.GetLastWriteTimeUtc(s) >= File.GetLastWriteTimeUtc(fileName))
         return;
       try
       {
