@@ -458,8 +458,8 @@ public enum OpCode : int {
   UnknownIdentifier = 339,
   MethodNotFound = 340,
   NoAccessibleMember = 341,
-  UnknownNamespace = 342,
-  ClassNotFound = 343,
+  UnknownNamespace = Error17, // a uses clause's namespace not found: ecUnknownNamespace with the name
+  ClassNotFound = Error235, // the assert class not found: ecAssertClassNotFound with its name
   InternalError = 344,
   IncompleteType = 345,
   RequiredTypesMissing = 346,
