@@ -40,6 +40,8 @@ public class CompileJobTests
         ᅂ.CompilerProject project = CompileBehindChecks(Counting);
         Assert.Equal(new[] { "demo.pas(11) : msgStringWarning : (PW5) ewLocalVariableNotUsed w" }, Messages(project));
         Assert.NotNull(project.FindTypeByName(Helpers.PriraraSystemUpper + ".NATIVEUINT"));
+        // The same with the project's UseXmlDoc on, which ProjectCompiler hands on as IsCaseSensitive.
+        Assert.Equal(Messages(project), Messages(CompileBehindChecks(new ᅂ.CompilerProject { IsCaseSensitive = true }, new[] { Counting })));
     }
 
     // 3. What Generate emits: the unit's ordinary class, which runs.
@@ -174,7 +176,12 @@ public class CompileJobTests
     /// <summary>Several sources, added in order as ProjectCompiler adds a project's files (demo.pas, demo1.pas, ...).</summary>
     internal static ᅂ.CompilerProject CompileBehindChecks(string[] sources, params Assembly[] references)
     {
-        var project = new ᅂ.CompilerProject();
+        return CompileBehindChecks(new ᅂ.CompilerProject(), sources, references);
+    }
+
+    /// <summary>As above, on a project already given its settings.</summary>
+    internal static ᅂ.CompilerProject CompileBehindChecks(ᅂ.CompilerProject project, string[] sources, params Assembly[] references)
+    {
         project.TraceEnabled = true; // as ProjectCompiler sets it: the unit's extension-method index
         project.Resolver = new ᅂ.AssemblyImporter(project);
         project.TraceEnabled = true; // as ProjectCompiler sets them: extension methods are looked up, aspects

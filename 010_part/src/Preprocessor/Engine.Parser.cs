@@ -44,7 +44,7 @@ namespace ڄ
         private int[] previousEnd = new int[] { 1, 1, 0 };
         private bool peeking;
 
-        /// <summary>When set, a token's Key is its text as written; otherwise upper case.</summary>
+        /// <summary>Set where the project keeps XML documentation (CompilerProject.IsCaseSensitive, the UseXmlDoc setting); keys stay upper case.</summary>
         public bool CaseSensitive { get; set; }
         public bool ReportErrors { get; set; }
         public bool StopOnFirstError { get; set; }
@@ -71,8 +71,8 @@ namespace ڄ
         public string TokenName { get { return Key; } }
         public string Identifier { get { return Text; } }
 
-        /// <summary>The token's lookup key: the text in upper case (as written when CaseSensitive).</summary>
-        public string Key { get { return CaseSensitive ? Text : Text.ToUpperInvariant(); } }
+        /// <summary>The token's lookup key: the text in upper case.</summary>
+        public string Key { get { return Text.ToUpperInvariant(); } }
         public string TokenUpper { get { return Key; } }
         public string UpperText { get { return Key; } }
         public string IdentifierKey { get { return Key; } }
