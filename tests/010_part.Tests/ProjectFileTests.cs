@@ -76,6 +76,14 @@ public class ProjectFileTests
         AssertSampleContent(again);
         Assert.Equal(1, again.MsBuildImports.Count);
 
+        // An old-style project's FrameworkFolder is its configuration's framework folder, saved as MSBuild too.
+        var old = new PriraraProject();
+        old.LoadFromFile(Write(dir, "Old.chrome", "<AdrenochromeProject><Configurations><Configuration Name=\"Debug\" FrameworkFolder=\"fx\" /></Configurations></AdrenochromeProject>"));
+        old.SaveToFile(saved);
+        again = new PriraraProject();
+        again.LoadFromFile(saved);
+        Assert.Equal("fx", again.Configuration(0).FrameworkFolder);
+
         // Its PreserveNewest file is copied by the build (before the key check ends it) when newer than the output's copy.
         Directory.CreateDirectory(Path.Combine(dir, "bin", "Debug"));
         File.SetLastWriteTimeUtc(Write(Path.Combine(dir, "bin", "Debug"), "readme.txt", "old"), System.DateTime.UtcNow.AddHours(-1));

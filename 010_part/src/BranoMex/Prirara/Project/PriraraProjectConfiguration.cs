@@ -80,6 +80,7 @@ namespace BranoMex.Prirara.Project {
       properties.AddNameMapping(ConditionalsKey, DefineConstantsKey);
       properties.AddNameMapping(DebugMethodNameKey, AssertMethodNameKey);
       properties.AddNameMapping(RegisterComInteropKey, RegisterForComInteropKey);
+      properties.AddNameMapping(FrameworkFolderKey, FrameworkKey);
       properties.SetDefaultValue(CpuTypeKey, CpuTypeDefault.ToString());
       properties.SetDefaultValue(RuntimeVersionKey, RuntimeVersionDefault.ToString());
       properties.SetDefaultValue(GenerateMdbKey, GenerateMDBDefault.ToString());
