@@ -426,6 +426,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.EqualsWithoutGetHashCode: return Resources.EcwOverridingEqualsAndGetHashCodeShouldAlsoImplementOther;
             case OpCode.UnknownIdentifier: return Resources.FormatOneArgMessage062(text);
             case OpCode.InternalError: return Resources.FormatOneArgBj(text);
+            case OpCode.IncompleteType: return Resources.FormatOneArgMessage066(text);
             case OpCode.GenTypeMismatchAssign: parts = (text + "|").Split('|'); return Resources.FormatTwoArgMessage009(parts[0], parts[1]);
             case OpCode.GenReferenceNotFound: return Resources.FormatOneArgBi(text);
             case OpCode.GenTypeMismatch: parts = (text + "|").Split('|'); return string.Format(Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgTypeMismatch), parts[0], parts[1]);

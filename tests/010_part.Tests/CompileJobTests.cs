@@ -82,6 +82,10 @@ public class CompileJobTests
         Assert.Contains("demo.pas(3) : msgStringError : (PE17) ecUnknownNamespace Demo.Nothing", Messages(CompileBehindChecks("namespace Demo;\ninterface\nuses Demo.Nothing;\ntype\n  Box = public class\n  end;\nimplementation\nend.")));
         // assert with its class (System.Diagnostics.Debug, in System.dll) not referenced: the assert class's message with the name.
         Assert.Contains("(0) : msgStringError : (PE232) ecAssertClassNotFound System.Diagnostics.Debug", Messages(CompileBehindChecks(head + "  assert(s = 'abc');\nend;\nend.")));
+        // A class declared forward and never completed: the unsatisfied class forward's message with its name (not ecgUnknownError).
+        Assert.Contains("demo.pas(4) : msgStringError : (PE345) ecUnsatifiedClassForward DEMO.LATER", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Later = class;\n  Box = public class\n  end;\nimplementation\nend.")));
+        // A modifier after a unit-level method begins no declaration: the declaration-expected message (not ecgUnknownError).
+        Assert.Contains("demo.pas(3) : msgStringError : (PE28) ecFunctionDeclarationExpected", Messages(CompileBehindChecks("namespace Demo;\ninterface\nmethod Twice(x: Integer): Integer; public;\nimplementation\nmethod Twice(x: Integer): Integer;\nbegin\n  result := x * 2;\nend;\nend.")));
         // new of an interface or of a type with no constructor: the messages of the first commit's numbers (Value190, Value167), as MemberResolver2 reports them.
         List<string> made = Messages(CompileBehindChecks(head + "  var d := new System.IDisposable;\n  var m := new System.Math;\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringError : (PE187) ecCannotCreateInterface System.IDisposable", made);

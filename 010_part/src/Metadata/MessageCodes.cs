@@ -350,7 +350,6 @@ public enum OpCode : int {
   DuplicateDocComment = 439,
   DotExpected = 440,
   DelegateKindExpected = 441,
-  DeclarationExpected = 443,
   ConstructorNameNotAllowed = 444,
   ClassMemberExpected = 445,
   ClassExpected = 446,
@@ -396,6 +395,7 @@ public enum OpCode : int {
   Value244 = 244,
   Value259 = InheritedCallNotAllowedInValueTypes,
   DefaultValueNotInDeclaration = DefaultParametersHaveToBeDefinedInTheInterfaceSection,
+  DeclarationExpected = FunctionDeclarationExpected, // the interface section's token that begins no declaration
   CloseBracketExpected = CloseBlockExpected,
   EcCloseBracketExpected = CloseBlockExpected,
   EqualExpected = IsEqualExpected,
@@ -461,7 +461,7 @@ public enum OpCode : int {
   UnknownNamespace = Error17, // a uses clause's namespace not found: ecUnknownNamespace with the name
   ClassNotFound = Error235, // the assert class not found: ecAssertClassNotFound with its name
   InternalError = 344,
-  IncompleteType = 345,
+  IncompleteType = 345, // a class or interface declared forward and never completed: ecUnsatifiedClassForward with its name
   RequiredTypesMissing = 346,
   // The back end: Mono's symbol writer (Mono.CompilerServices.SymbolWriter) could not be loaded.
   MonoSymbolWriterMissing = 347,
