@@ -168,6 +168,9 @@ public class StatementCompileTests
         Assert.Equal("1.5 0.375", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar d: Double;\n    s: Single := 1.5;\nbegin\n  d := s;\n  s := d / 4;\n  System.Console.Write(d.ToString + ' ' + s.ToString);\nend;\nend."));
         // A decimal literal above Int64.MaxValue is a UInt64 (as $FFFFFFFFFFFFFFFF is), not 0.
         Assert.Equal("18446744073709551615 9223372036854775808", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar u: UInt64 := 18446744073709551615;\nbegin\n  System.Console.Write(u.ToString + ' ' + (9223372036854775808).ToString);\nend;\nend."));
+        // A UInt32 widened to an Int64 or a Double keeps its value (conv.u8), a negative Int32 made a UInt64 its sign (conv.i8).
+        Assert.Equal("4000000000 4000000000 8000000000 18446744073709551615", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar u: UInt32 := 4000000000;\n    i: Int32 := -1;\n    l: Int64;\n    d: Double;\n    q: UInt64;\nbegin\n  l := u;\n  d := u;\n  q := UInt64(i);\n" +
+            "  System.Console.Write(l.ToString + ' ' + d.ToString + ' ' + (u * Int64(2)).ToString + ' ' + q.ToString);\nend;\nend."));
         // not on a Byte (a Word) is a Byte (a Word) when it is widened too: 250 (65534), not -6 (-2).
         Assert.Equal("250 65534 True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar b: Byte := 5;\n    w: Word := 1;\n    i, k: Int32;\nbegin\n  i := not b;\n  k := not w;\n  System.Console.Write(i.ToString + ' ' + k.ToString + ' ' + ((not b) = 250).ToString);\nend;\nend."));
     }

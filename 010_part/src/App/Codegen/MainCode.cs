@@ -750,6 +750,9 @@ namespace App.Codegen {
 			{
 				targetType = targetType.SubType;
 			}
+			// A UInt32 (UIntPtr) widens without its sign (conv.u8) into 64 bits or a real; any other value with its sign (conv.i8, a UInt64 too).
+			if (sourceType != null && (sourceType.TypeCode == 8 || sourceType.TypeCode == 16) && targetType.TypeCode >= 9 && targetType.TypeCode <= 12)
+				context.Builder.EmitConvert(ConvOpCode.ConvU8);
 			switch (targetType.TypeCode)
 			{
 				case 12:
@@ -781,10 +784,8 @@ namespace App.Codegen {
 					context.Builder.EmitConvert(ConvOpCode.ConvU4);
 					break;
 				case 9:
-					context.Builder.EmitConvert(ConvOpCode.ConvI8);
-					break;
 				case 10:
-					context.Builder.EmitConvert(ConvOpCode.ConvU8);
+					context.Builder.EmitConvert(ConvOpCode.ConvI8);
 					break;
 				case 15:
 					context.Builder.EmitConvert(ConvOpCode.ConvI);
