@@ -691,6 +691,6 @@ public enum SignatureFlags : int {
   UserHint = 8,
   // CompilerProject's notes on a failed overload match: the parameter that did not match, the
   // candidates left out of the list.
-  ParameterMismatch = 9,
+  ParameterMismatch = Hint083, // its message (ehMethodMatchError: the method, the parameter's number, the argument's type, the parameter's)
   IgnoredItems = 10,
 }
