@@ -436,6 +436,16 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).CompleteClass();
             Assert.Contains("method TRound.Archive;", nodes.Buffer.Lines);
             host.Session.Editors.Remove(nodes);
+            // On a generic class, complete class knows the implementations qualified with its parameters (Box<T>.Put)
+            // and writes the missing one so qualified.
+            string box = Path.Combine(Path.GetDirectoryName(copy), "Box.pas");
+            File.WriteAllText(box, "namespace Store;\n\ninterface\n\ntype\n  Box<T> = public class\n  public\n    method Put(aItem: T);\n    method Peek: T;\n  end;\n\n" +
+                "implementation\n\nmethod Box<T>.Put(aItem: T);\nbegin\nend;\n\nend.\n");
+            nodes = host.Session.Open(box);
+            nodes.View.SetCaretPos(7, 6);
+            new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).CompleteClass();
+            Assert.Equal(new[] { "method Box<T>.Put(aItem: T);", "method Box<T>.Peek: T;" }, nodes.Buffer.Lines.Where(l => l.StartsWith("method ")));
+            host.Session.Editors.Remove(nodes);
             // Extract method in a method of a class declared without a body finds no section to add to and changes nothing;
             // the batch it began does not hold the document, so its later edits are parsed.
             string loose = Path.Combine(Path.GetDirectoryName(copy), "Loose.pas");

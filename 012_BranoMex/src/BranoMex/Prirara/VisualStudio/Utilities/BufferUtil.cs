@@ -973,8 +973,10 @@ public partial class BufferUtil : CodeEditorBase
 			}
 		}
 		// Matching is done on lower-cased "type.member" names, with signatures compared by
-		// Matches. Constructors and finalizers match by kind whatever their names.
-		string className = container.TypeName.ToLower();
+		// Matches. Constructors and finalizers match by kind whatever their names. The type is named
+		// as its implementations qualify it (Scope.ᆌ: a generic class with its parameters, Box<T>).
+		string qualified = container is MarkerItem ? ((MarkerItem)container).ᆌ : container.TypeName;
+		string className = qualified.ToLower();
 		Tree.FindMethods(className, implementations);
 		bool found;
 		string name;
@@ -1090,7 +1092,7 @@ public partial class BufferUtil : CodeEditorBase
 								header = ((OperatorDeclarationNode)unimplemented[i]).Header;
 								break;
 						}
-						string owner = container.TypeName;
+						string owner = qualified;
 						// A type name that is a reserved word is escaped with "&" in the generated
 						// header.
 						if (Keywords.Reserved.ContainsKey(owner.ToLower()))
