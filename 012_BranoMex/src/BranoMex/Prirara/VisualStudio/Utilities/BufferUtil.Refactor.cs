@@ -150,8 +150,9 @@ public partial class BufferUtil
 		BeginUpdate(container);
 		try
 		{
-			// The method goes in first; the selected lines are then found through lineMap.
-			InsertMethod("method " + name + ";", true, "method " + container.Name + "." + name + ";\r\nbegin\r\n" + body + "\r\nend;", false, AccessLevel.Private, false);
+			// The method goes in first; the selected lines are then found through lineMap. Its implementation is
+			// qualified as the class's others are (Scope.ᆌ: a generic class with its parameters, Box<T>).
+			InsertMethod("method " + name + ";", true, "method " + (container is MarkerItem ? ((MarkerItem)container).ᆌ : container.Name) + "." + name + ";\r\nbegin\r\n" + body + "\r\nend;", false, AccessLevel.Private, false);
 			model.ReplaceText(indent + name + ";", new TextRange(MapLine(lines.StartLine), 0, MapLine(lines.EndLine), lines.EndColumn));
 		}
 		finally
