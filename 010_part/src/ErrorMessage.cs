@@ -435,6 +435,7 @@ public class ErrorMessage : CompilerMessage
             case OpCode.IncompatibleOperands: return Resources.FormatThreeArgMessage011(parts[0], parts[1], parts[2]);
             case OpCode.GenElementWasRemovedButIsStillReference: return string.Format(Resources.GenElementWasRemovedButIsStillReference, text);
             case OpCode.EcgUnquotingNotSupportedHere: return Resources.EcgUnquotingNotSupportedHere;
+            case OpCode.EcgWrongNumberOfIndices: return Resources.FormatOneArgMessage023(text);
             case OpCode.GenPinnedVariableCanOnlyBeSetOnce: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgPinnedVariableCanOnlyBeSetOnce);
             case OpCode.GenCannotAssignToReadonlyVariable: return Resources.ResourceManagerInstance.GetString(Resources.CompilerMessageKeys.EcgCannotAssignToReadonlyVariable);
             case OpCode.GenArrayLengthMismatch: parts = (text + "||").Split('|'); return string.Format(Resources.GenArrayDimsDoNotMatch, parts[0], parts[1], parts[2]); // 'dimension|count|length'

@@ -88,6 +88,8 @@ public class CompileJobTests
         Assert.Contains("demo.pas(4) : msgStringError : (PE345) ecUnsatifiedClassForward DEMO.LATER", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Later = class;\n  Box = public class\n  end;\nimplementation\nend.")));
         // A modifier after a unit-level method begins no declaration: the declaration-expected message (not ecgUnknownError).
         Assert.Contains("demo.pas(3) : msgStringError : (PE28) ecFunctionDeclarationExpected", Messages(CompileBehindChecks("namespace Demo;\ninterface\nmethod Twice(x: Integer): Integer; public;\nimplementation\nmethod Twice(x: Integer): Integer;\nbegin\n  result := x * 2;\nend;\nend.")));
+        // Two indices on an array of arrays: the wrong-number-of-indices message with the array's rank (not ecgUnknownError).
+        Assert.Contains("demo.pas(15) : msgStringError : (PE432) ecgWrongNumberOfIndices 1", Messages(CompileBehindChecks(head + "  var m: array of array of Integer;\n  x := m[1, 2];\nend;\nend.")));
         // A call no overload takes: beside the error, the hint on the argument that did not match (the method-match message with the method, the argument's number and both types).
         Assert.Contains("demo.pas(14) : msgStringHint : (PH2) ehMethodMatchError System.Int32.Parse(s: System.String): System.Int32 1 System.Int32 System.String", Messages(CompileBehindChecks(head + "  x := Integer.Parse(5);\nend;\nend.")));
         // new of an interface or of a type with no constructor: the messages of the first commit's numbers (Value190, Value167), as MemberResolver2 reports them.
