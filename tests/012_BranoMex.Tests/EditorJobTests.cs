@@ -439,17 +439,22 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             // On a generic class, complete class knows the implementations qualified with its parameters (Box<T>.Put)
             // and writes the missing one so qualified.
             string box = Path.Combine(Path.GetDirectoryName(copy), "Box.pas");
-            File.WriteAllText(box, "namespace Store;\n\ninterface\n\ntype\n  Box<T> = public class\n  public\n    method Put(aItem: T);\n    method Peek: T;\n  end;\n\n" +
-                "implementation\n\nmethod Box<T>.Put(aItem: T);\nbegin\n  aItem := aItem;\nend;\n\nend.\n");
+            File.WriteAllText(box, "namespace Store;\n\ninterface\n\ntype\n  Box<T> = public class\n  public\n    method Put(aItem: T);\n    method Peek: T;\n    constructor(aItem: T);\n  end;\n\n" +
+                "implementation\n\nmethod Box<T>.Put(aItem: T);\nbegin\n  aItem := aItem;\nend;\n\nconstructor Box<T>(aItem: T);\nbegin\nend;\n\nend.\n");
             nodes = host.Session.Open(box);
             nodes.View.SetCaretPos(7, 6);
             new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).CompleteClass();
             Assert.Equal(new[] { "method Box<T>.Put(aItem: T);", "method Box<T>.Peek: T;" }, nodes.Buffer.Lines.Where(l => l.StartsWith("method ")));
             // Extract method there qualifies the new method's implementation so too.
             host.Session.Wait(nodes);
-            nodes.View.SetSelection(15, 0, 15, nodes.Buffer.Lines[15].Length);
+            nodes.View.SetSelection(16, 0, 16, nodes.Buffer.Lines[16].Length);
             nodes.View.Exec(new Guid("571bc518-f103-437c-a111-36b5e862fa24"), 273, IntPtr.Zero);
             Assert.Contains("method Box<T>.ExtractedMethod;", nodes.Buffer.Lines);
+            // Rename class renames the generic class's implementations (Box<T>.Put) too; its constructor keeps its generic parameters (Crate<T>).
+            host.Session.Wait(nodes);
+            new Utilities.BufferUtil(new DocumentHolder(nodes.Buffer.Proxy), new TextViewNavigator(nodes.View.Proxy)).RenameClass("Box", "Crate");
+            Assert.Equal(new[] { "  Crate<T> = public class", "method Crate<T>.Put(aItem: T);", "constructor Crate<T>(aItem: T);", "method Crate<T>.Peek: T;", "method Crate<T>.ExtractedMethod;" },
+                nodes.Buffer.Lines.Where(l => l.Contains("Box") || l.Contains("Crate")));
             host.Session.Editors.Remove(nodes);
             // Extract method in a method of a class declared without a body finds no section to add to and changes nothing;
             // the batch it began does not hold the document, so its later edits are parsed.

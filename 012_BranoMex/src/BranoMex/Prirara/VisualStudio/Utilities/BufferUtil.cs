@@ -1316,16 +1316,16 @@ public partial class BufferUtil : CodeEditorBase
 					ArrayList methods = new ArrayList();
 					// A class declared forward ("class;") is declared again with its members: its methods are collected there, once.
 					if (!declaration.IsForward)
-						node.File.FindMethods(container.TypeName.ToLower(), methods);
+						node.File.FindMethods(declaration.ᆌ.ToLower(), methods);
 					foreach (ClassMemberNode method in methods)
 					{
 						// A constructor or finalizer not named "create" or "finalize" is renamed
-						// over the tail of its header name. For a qualified container, the start
-						// is moved back by the container name's length.
+						// over the tail of its header name (a generic class's up to its parameters, Box of Box<T>).
+						// For a qualified container, the start is moved back by the container name's length.
 						if ((method.Header.Kind == MethodKind.Constructor && !method.Header.Name.FullName.EndsWith(".create", StringComparison.InvariantCulture))
 							|| (method.Header.Kind == MethodKind.Finalizer && !method.Header.Name.FullName.EndsWith(".finalize", StringComparison.InvariantCulture)))
 						{
-							end = ((SyntaxNode)method.Header.Name).GetEndPoint(true);
+							end = declaration.IsGeneric ? method.Header.Name.GetNameEndPoint(true) : ((SyntaxNode)method.Header.Name).GetEndPoint(true);
 							if (container.IsQualified)
 							{
 								start = end;
