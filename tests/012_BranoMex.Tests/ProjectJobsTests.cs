@@ -90,6 +90,19 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 				EnvDTE.CodeClass order = ((EnvDTE.CodeNamespace)model.CodeElements.Item(1)).Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeClass>().First(c => c.Name == "TOrder");
 				EnvDTE.CodeFunction add = order.Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeFunction>().First(f => f.Name == "Add");
 				Assert.Equal("amount", add.Parameters.Cast<EnvDTE.CodeElement>().Single().Name);
+				// In a generic class (Box<T>) the nested class names it as written, not by its compiled name (Box`1); the buffer is then put back.
+				HostTextBuffer buffer = session.Editors[0].Buffer;
+				b.CodeDocument document = languageProject.Info.Project.Files[file];
+				string text = buffer.Text;
+				buffer.Replace(5, 0, 5, 0, "  Box<T> = public class\n  end;\n");
+				document.Text = buffer.Text;
+				_ = document.ParsedUnit;
+				model = languageProject.Files[file].GetFileCodeModel(languageProject.Automation.Items.Items.First(i => i.Path == file).Proxy);
+				((EnvDTE.CodeNamespace)model.CodeElements.Item(1)).Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeClass>().First(c => c.Name.StartsWith("Box")).AddClass("TPart", -1, null, null, EnvDTE.vsCMAccess.vsCMAccessPublic);
+				Assert.Contains(buffer.Lines, l => l.Trim() == "TPart nested in Box<T> = public class");
+				buffer.Replace(0, 0, buffer.Lines.Count - 1, buffer.Lines[buffer.Lines.Count - 1].Length, text);
+				document.Text = text;
+				_ = document.ParsedUnit;
 			});
 		}
 
