@@ -802,8 +802,10 @@ internal class XmlAppSettingsStore {
 
 		// Only direct children are removed, but the search finds descendants too. A nested match
 		// would make RemoveChild throw.
-		foreach (XmlNode node in keys.SelectNodes(string.Format(@".//add[@key=""{0}""]", keyName))) {
-			keys.RemoveChild(node);
+		XmlNodeList nodes = keys.SelectNodes(string.Format(@".//add[@key=""{0}""]", keyName));
+
+		for (int i = nodes.Count - 1; i >= 0; i--) {
+			keys.RemoveChild(nodes[i]);
 		}
 
 		keys.OwnerDocument.Save(ConfigFilePath == null || ConfigFilePath.Length == 0 ? AppDomain.CurrentDomain.SetupInformation.ConfigurationFile : ConfigFilePath);
