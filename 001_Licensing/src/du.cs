@@ -108,7 +108,7 @@ internal class ActivationService2 : System.Web.Services.WebService {
 
 internal static class NativeErrorMessages {
 	internal static string GetLastErrorMessage() {
-		Exception ex = Marshal.GetExceptionForHR(NativeMethods.GetLastError());
+		Exception ex = new Win32Exception(NativeMethods.GetLastError());
 		return ex.Message;
 	}
 }
