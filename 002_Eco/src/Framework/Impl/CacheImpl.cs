@@ -133,13 +133,15 @@ namespace Eco.Framework.Impl
                 if (associationEnd.Multiplicity.IsSingle)
                 {
                   Locator l = (Locator)memberPolicy.GetCurrentValue(locatorInPrecondition);
-                  locatorsToStream[l] = l;
+                  if (l != null)
+                    locatorsToStream[l] = l;
                   // The fetched target is added as well, so the old link can still be resolved
                   // after deserialization when it differs from the current one.
                   if (memberPolicy.GetHasOldValue(oldContents))
                   {
                     l = (Locator)memberPolicy.GetFetchedValue(locatorInPrecondition);
-                    locatorsToStream[l] = l;
+                    if (l != null)
+                      locatorsToStream[l] = l;
                   }
                 }
                 else
