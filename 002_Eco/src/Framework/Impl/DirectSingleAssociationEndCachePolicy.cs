@@ -97,20 +97,19 @@ namespace Eco.Framework.Impl
         {
             if (!((IStructuralFeature)AssociationEnd).IsStoredInObject)
                 throw new InvalidOperationException(HandlesStringRes.sCannotSetValueOfNonembeddedLinkInCache);
-            PreChange(owningObject);
-            // The old target is always unlinked and then linked again, even when the value does
-            // not change, so that the opposite end sees a fresh add.
-            RemoveFromOtherEnd_Current(owningObject);
+            // The old target is unlinked and the new one linked only when the value changes.
             if (GetContentsAsLocator(owningObject) != newLocator)
             {
+                PreChange(owningObject);
+                RemoveFromOtherEnd_Current(owningObject);
                 SetContents(owningObject, newLocator);
                 // Clearing the link also resets its order number to -1, so no position is left on
                 // an unlinked end.
                 if (newLocator == null && OrderNoIndex != -1)
                     SetOrderNo(owningObject, -1);
                 ValueChanged(owningObject);
+                AddToOtherEnd_Current(owningObject);
             }
-            AddToOtherEnd_Current(owningObject);
         }
 
         private void InternalSetLocator(
@@ -182,8 +181,11 @@ namespace Eco.Framework.Impl
                 }
                 SetOrderNo(owningObject, orderNo);
 
-                Debug.Assert(GetContentsAsLocator(owningObject) != null);
-                ((MainMultiAssociationEndCachePolicy)MainOppositeEndController).MarkPossiblyOutOfOrder(GetContentsAsLocator(owningObject));
+                if (GetContentsAsLocator(owningObject) != null)
+                {
+                    Debug.Assert(GetContentsAsLocator(owningObject) != null);
+                    ((MainMultiAssociationEndCachePolicy)MainOppositeEndController).MarkPossiblyOutOfOrder(GetContentsAsLocator(owningObject));
+                }
             }
         }
 
