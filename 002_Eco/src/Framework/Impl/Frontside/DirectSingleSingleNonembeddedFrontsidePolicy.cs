@@ -26,6 +26,7 @@ namespace Eco.Framework.Impl.Frontside {
             Locator currentValue = (Locator) cache.GetCurrentValue(locator, Feature);
             if (object.Equals(newValue, currentValue))
                 return;
+            if (GetIsReadOnly(locator)) ThrowException("ApplyMemberValue");
             MemberFrontsidePolicy opol = GetOppositeEndPolicy();
 			// The old target is unlinked first. Without this, both the old and the new target
 			// would point back at locator.
