@@ -216,14 +216,13 @@ namespace Eco.Framework.Impl.Frontside
         }
 
         /// <summary>
-        /// Reports false even though every change throws, so callers cannot rely on this flag to
-        /// detect read-only lists.
+        /// Reports true, since every change throws.
         /// </summary>
         public bool IsReadOnly
         {
             get
             {
-                return false;
+                return true;
             }
         }
 
