@@ -403,7 +403,7 @@ namespace Eco.Framework.Impl.Frontside
         public void EnsureRange(int FromIndex, int ToIndex)
         {
             Locator[] locators = GetLocatorArray(FromIndex, ToIndex);
-            FrontsidePolicy.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.IdsOnly);
+            FrontsidePolicy.PersistenceHandler.Fetch(locators, new int[0], FetchStrategy.FetchObjects);
         }
 
         private IList GetAdaptedList()
