@@ -508,11 +508,11 @@ namespace Eco.FrameworkImpl.Frontside
           TriggerResult result = InternalTrigger(state, trigger, MakeVariableList(trigger, parameters), false);
           // The trigger succeeds if any one active state (one per orthogonal region, for instance)
           // takes a transition. States that have no matching transition are skipped without error.
+          // Only the first transition taken sets the result, so with several active states the
+          // caller gets the effect value of that first transition.
+          if (result.Transition != null && !atLeastOneTransition)
+            returnValue = result.EffectResult;
           atLeastOneTransition = result.Transition != null || atLeastOneTransition;
-          // Each pass overwrites the result, so with several active states the caller gets the
-          // effect value of the last state visited, even when that state took no transition and
-          // returned null.
-          returnValue = result.EffectResult;
         }
 
         // Reached only after every active state was tried, so the rollback below also undoes
@@ -658,7 +658,7 @@ namespace Eco.FrameworkImpl.Frontside
         // does state have outgoing triggers? then transition into
         if (state != null && state.Outgoing.Count > 0)
           InternalTrigger(state, null, null, true);
-        else
+        else if (state == null)
         {
           // no state, let's just delete.
           Owner.Delete();
