@@ -59,9 +59,9 @@ namespace Eco.FrameworkImpl.LockRegions {
           prop.SubscribeToValue(Subscriber);
         }
         if (Ensure) {
-          // Ensure assumes the property is a collection. The range covers indexes 0 through
-          // Count-1, so every element is fetched.
-          IElementCollection coll = prop as IElementCollection;
+          // Ensure works on the property's collection view, which also covers single-valued ends.
+          // The range covers indexes 0 through Count-1, so every element is fetched.
+          IElementCollection coll = prop.GetAsCollection() as IElementCollection;
           coll.EnsureRange(0, coll.Count-1);
         }
         return Factory.ObjectRepresentationProvider.IObjectListToLocatorList<IObjectInstance>(prop.GetAsCollection() as IObjectList);
@@ -310,8 +310,8 @@ namespace Eco.FrameworkImpl.LockRegions {
       ObjectId _id = null;
       result = null;
       int EntityId, EntityClassId;
-      // The 'i' prefix from GetRegionId is stripped before parsing. The locator is then always
-      // looked up through an InternalObjectId built from the parsed numbers.
+      // The 'i' prefix from GetRegionId is stripped before parsing. The locator is then looked up
+      // through an InternalObjectId or, without the prefix, a DefaultId built from the parsed numbers.
       if (RegionId[0] == 'i') {
         RootObjectLocatorFromRegionId_ExtractIdAndClass(RegionId.Substring(1), out EntityId, out EntityClassId);
       } else {
@@ -322,7 +322,10 @@ namespace Eco.FrameworkImpl.LockRegions {
       if (EntityId == -1) {
         throw new EcoInternalErrorException(String.Format("{0}.RootObjectFromRegionId: Erroneous RegionId {1}", GetType().Name, RegionId));
       }
-      _id = new InternalObjectId(EntityId, EntityClassId);
+      if (RegionId[0] == 'i')
+        _id = new InternalObjectId(EntityId, EntityClassId);
+      else
+        _id = new DefaultId(EntityId, EntityClassId);
       result = Cache.GetEnsuredLocatorById(_id);
       return (result);
     }
