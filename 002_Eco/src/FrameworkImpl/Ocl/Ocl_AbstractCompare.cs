@@ -23,6 +23,8 @@ namespace Eco.FrameworkImpl.Ocl
       {
         EnumLiteralReference = (__Params.Values[0] as IOclNamedEnumLiteral).Name;
       }
+      else if (__Params.Values[0].Element == null)
+        return false;
       else if (__Params.Values[0].Element.UmlType.ClassifierType == Eco.UmlRt.ClassifierType.Enumeration)
       {
         TempEnum = __Params.Values[0];
@@ -35,6 +37,8 @@ namespace Eco.FrameworkImpl.Ocl
         else 
           throw new EBoldOclRunTimeError($"{__Params.Pos}: Enum literals can not be compared to other enum literals ({EnumLiteralReference} and {(__Params.Values[1] as IOclNamedEnumLiteral).Name})");
       }
+      else if (__Params.Values[1].Element == null)
+        return false;
       else if (__Params.Values[1].Element.UmlType.ClassifierType == Eco.UmlRt.ClassifierType.Enumeration)
       {
         TempEnum = __Params.Values[1];
