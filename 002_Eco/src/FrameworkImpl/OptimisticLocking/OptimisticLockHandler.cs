@@ -108,7 +108,8 @@ namespace Eco.FrameworkImpl.OptimisticLocking {
 							// visited twice.
 							if (!remoteLoc.Equals(currentLoc))
 							GetRegionsForRemoteMember(currentLoc, regions, sf as IAssociationEnd);
-						}
+						} else
+						GetRegionsForRemoteMember(Cache.GetCurrentValue(loc, sf) as Locator, regions, sf as IAssociationEnd);
 					}
 				}
 			}
