@@ -247,7 +247,7 @@ namespace Eco.ObjectRepresentation.Impl
 			{
 				// With no objects, an empty list is built from the model instead: typed when
 				// memberName is an association end of UmlClass, untyped otherwise.
-				IAssociationEnd associationEnd = UmlClass.AllStructuralFeatures.GetItemByName(memberName) as IAssociationEnd;
+				IAssociationEnd associationEnd = UmlClass == null ? null : UmlClass.AllStructuralFeatures.GetItemByName(memberName) as IAssociationEnd;
 				if (associationEnd != null)
 					return ElementImplContext.VariableFactoryService.CreateTypedObjectList(associationEnd.Type_ as IClass, false);
 				else
