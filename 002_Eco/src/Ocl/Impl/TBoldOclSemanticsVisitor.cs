@@ -601,7 +601,7 @@ namespace Eco.Ocl.Impl
           
           int N1 = Op.FormalParameters.Length;
           bool FewerOrEqualsParams = (N.Args.Count() == N1 );
-          bool MoreParams = (Op.RepeatParameters > 0 &&
+          bool MoreParams = (Op.RepeatParameters > 0 && N.Args.Count() > N1 &&
                                  ((N.Args.Count() - N1) % Op.RepeatParameters == 0));
           return FewerOrEqualsParams ? true : MoreParams;
       }
