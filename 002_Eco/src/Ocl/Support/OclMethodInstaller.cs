@@ -199,7 +199,7 @@ namespace Eco.Ocl.Support
 
          // The precondition body is evaluated with the object as context, with subscription, so
          // the result follows changes to the values it reads.
-         IElement value = Support.OclService.EvaluateAndSubscribe(oclParameters.Values[0].Element, m_Method.Precondition.Body, oclParameters.SubscriberBlock.ValueChangeSubscriber, oclParameters.SubscriberBlock.ResubscribeSubscriber);
+         IElement value = Support.OclService.EvaluateAndSubscribe(oclParameters.Values[0].Element, vl, m_Method.Precondition.Body, oclParameters.SubscriberBlock.ValueChangeSubscriber, oclParameters.SubscriberBlock.ResubscribeSubscriber);
          oclParameters.Result.SetOwnedElement(value);
        }
      }
