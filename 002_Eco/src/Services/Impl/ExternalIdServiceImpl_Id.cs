@@ -64,8 +64,11 @@ namespace Eco.Services.Impl
 		{
 			if (!m_ClassIdHash.ContainsKey(externalClassId))
 				throw new ArgumentException(HandlesStringRes.sInvalidClassId(externalClassId));
-			// The result can be -1 when the id is ambiguous, and this method does not reject it.
-			return m_ClassIdHash[externalClassId];
+			// The stored value is -1 when the id is ambiguous, and such an id is rejected.
+			int index = m_ClassIdHash[externalClassId];
+			if (index == -1)
+				throw new ArgumentException(HandlesStringRes.sInvalidClassId(externalClassId));
+			return index;
 		}
 
 	}
