@@ -57,7 +57,7 @@ namespace Eco.UmlRt.Impl
 
       // Builds an array of the target type and converts each element in turn. For example, 3 items
       // give an array of length 3.
-      Array retValue = Array.CreateInstance(toType.ObjectType, ic.Count);
+      Array retValue = Array.CreateInstance(toElementType.ObjectType, ic.Count);
       int index = 0;
 
       foreach (Object o in ic)
