@@ -21,6 +21,7 @@ namespace Eco.Tests
             IAttribute age = (IAttribute)person.AllStructuralFeatures.GetItemByName("Age");
             Assert.Same(ts.GetClassifierByType(typeof(int)), age.Type_);
             Assert.Contains("abc", Assert.Throws<ArgumentException>(() => ((ISimpleType)age.Type_).AsObjectFromString("abc")).Message);
+            Assert.Equal(5, ((Eco.UmlRt.Impl.EcoTypeSystem)ts).GetEnsuredSimpleType(typeof(int?)).AsObjectFromString("5"));
             IAssociationEnd employer = (IAssociationEnd)person.AllStructuralFeatures.GetItemByName("Employer");
             Assert.True(employer.Multiplicity.IsSingle);
             Assert.Same(company, employer.Type_);

@@ -53,9 +53,9 @@ namespace Eco.UmlRt.Impl
 				if( ClassifierType == ClassifierType.Enumeration ) {
 					// Spaces map to underscores, so "Not Set" parses as the member Not_Set;
 					// matching ignores case.
-					return Enum.Parse( ObjectType, value.Replace( ' ', '_' ), true );
+					return Enum.Parse( nonNullType, value.Replace( ' ', '_' ), true );
 				}
-				return CreateBoxedFromString( ObjectType, value, true );
+				return CreateBoxedFromString( nonNullType, value, true );
             }
             catch( Exception ex )
             {
