@@ -83,12 +83,12 @@ namespace Eco.UmlRt.Impl {
 		#region IMethod Members
 
 		public bool IsImplementedAsActivity {
-			get { return m_Implementation != null; }
+			get { return Implementation != null; }
 		}
 
 		/// <summary>
 		/// Built lazily from the Body tagged value; an empty body leaves it null, so
-		/// IsImplementedAsActivity stays false until this getter has run once.
+		/// IsImplementedAsActivity is false for such a method.
 		/// </summary>
 		public IActivity Implementation {
 			get {
