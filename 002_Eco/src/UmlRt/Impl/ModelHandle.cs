@@ -266,9 +266,9 @@ namespace Eco.UmlRt.Impl
             IAssociationEnd lEnd = m_Ends[0];
             IAssociationEnd rEnd = m_Ends[1];
 
-            // Persistence defaults to Transient when the tag is missing, so an untagged
-            // association is never flagged.
-            bool isTransient = TaggedValues.ValueForTag(UmlTaggedValues.Persistence.Tag, UmlTaggedValues.PersistenceTV.Transient) == UmlTaggedValues.PersistenceTV.Transient;
+            // Persistence defaults to Persistent when the tag is missing, so an untagged
+            // association is checked like a persistent one.
+            bool isTransient = TaggedValues.ValueForTag(UmlTaggedValues.Persistence.Tag, UmlTaggedValues.PersistenceTV.Persistent) == UmlTaggedValues.PersistenceTV.Transient;
             bool noPersistence = !lEnd.Class_.Persistent || !rEnd.Class_.Persistent;
             // When both ends are persistent and stored in the object, each side would hold the
             // link, so this is reported as an error unless the association is transient or the
