@@ -917,21 +917,18 @@ public sealed class DefaultedTaggedValueImpl : ITaggedValueCollection, ICollecti
 
         /// <summary>
         /// Instances are cached by the exact string passed in, before trimming. " 1" and "1"
-        /// therefore get separate but equal instances. The lookup is repeated inside the lock so
+        /// therefore get separate but equal instances. The lookup is done inside the lock so
         /// that two racing callers store a single instance.
         /// </summary>
         public static IMultiplicity GetMultiplicity(string multiplicity)
         {
             IMultiplicity res;
-            if (!L_Dictionary.TryGetValue(multiplicity, out res))
+            lock (L_Dictionary)
             {
-                lock (L_Dictionary)
+                if (!L_Dictionary.TryGetValue(multiplicity, out res))
                 {
-                    if (!L_Dictionary.TryGetValue(multiplicity, out res))
-                    {
-                        res = new MultiplicityImpl(multiplicity);
-                        L_Dictionary[multiplicity] = res;
-                    }
+                    res = new MultiplicityImpl(multiplicity);
+                    L_Dictionary[multiplicity] = res;
                 }
             }
             return res;
