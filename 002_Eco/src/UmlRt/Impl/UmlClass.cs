@@ -268,6 +268,7 @@ namespace Eco.UmlRt.Impl
 			if (classifier == null) return null;
 			if (classifier.IsA(this)) return this;
 			if (this.IsA(classifier)) return classifier;
+			if (SuperClass == null) return null;
 			return SuperClass.LeastCommonType(classifier);
 		}
 
