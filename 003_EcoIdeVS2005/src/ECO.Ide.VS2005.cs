@@ -579,7 +579,16 @@ namespace Eco.Ide.VS2005
                     {
                         // Every project in the solution is retargeted to 3.5 here, not only the
                         // ones that reference Eco.Core.
-                        project.Properties.Item("TargetFramework").Value = Framework35;
+                        if (project.Properties != null)
+                        {
+                            try
+                            {
+                                project.Properties.Item("TargetFramework").Value = Framework35;
+                            }
+                            catch
+                            {
+                            }
+                        }
 
 
                         VSProject vsProject = this.GetVSProject(project);
@@ -587,10 +596,13 @@ namespace Eco.Ide.VS2005
                         {
                             List<string> addRefList = new List<string>();
 
-                            // References are removed while the collection is being enumerated; the
-                            // names to re-add are gathered first and added only after the loop
+                            // References are removed while a copy of the collection is enumerated;
+                            // the names to re-add are gathered first and added only after the loop
                             // ends.
+                            List<Reference> refs = new List<Reference>();
                             foreach (Reference r in vsProject.References)
+                                refs.Add(r);
+                            foreach (Reference r in refs)
                             {
                                 if (sd.ContainsKey(r.Name))
                                 {
