@@ -58,8 +58,8 @@ namespace Eco.VsWizards
         public void SetStartupProjects(System.Collections.Generic.IList<EnvDTE.Project> projects)
         {
             object[] startProjNames = new object[projects.Count];
-            // The solution build takes startup projects as an object array of project full names.
-            for (int i = 0; i < projects.Count; i++) startProjNames[i] = projects[i].FullName;
+            // The solution build takes startup projects as an object array of project unique names.
+            for (int i = 0; i < projects.Count; i++) startProjNames[i] = projects[i].UniqueName;
             SolutionBuild sb = dte2.Solution.SolutionBuild;
             sb.StartupProjects = startProjNames;
         }

@@ -60,7 +60,7 @@ namespace Eco.VsWizards.Tests
             Assert.Equal(new[] { "Shop 1.Model" }, ecoSpace.References);
             Assert.Equal(new[] { "Shop 1.Model", "Shop 1.EcoSpace" }, host.Solution.Find("Shop 1").References);
             Assert.Equal(new[] { "Shop 1.Model.csproj", "Shop 1.EcoSpace.csproj" }, host.Solution.BuildDependencies["Shop 1.csproj"]);
-            Assert.Equal(new object[] { host.Solution.Find("Shop 1").FullName }, (object[])host.Solution.StartupProjects);
+            Assert.Equal(new object[] { host.Solution.Find("Shop 1").get_UniqueName() }, (object[])host.Solution.StartupProjects);
             Assert.Equal(prjBuildActionNone, ecoSpace.FindItem("ReadMe.html").Properties.Values["BuildAction"]);
             // Last, Solution Explorer is collapsed: every project and the items below it.
             Assert.Equal(host.Solution.Projects.Select(p => p.Name), host.SolutionExplorer.Collapsed.Where(c => !c.Contains("/")));
