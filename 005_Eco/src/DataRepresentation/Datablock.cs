@@ -27,7 +27,7 @@ namespace Eco.DataRepresentation {
         /// Should be called after completing deserialization.
         /// </summary>
         public void Strip() {
-            m_List = new List<ObjectContents>(m_Hashtable.Values);
+            m_List = new List<ObjectContents>(EnsuredHashTable.Values);
             m_Hashtable = null;
         }
 
