@@ -89,7 +89,8 @@ namespace Eco.Ocl.Support
 
 			foreach(PropertyInfo pi in type.ObjectType.GetProperties(BindingFlags.Static|BindingFlags.Public|BindingFlags.Instance))
 			{
-				InstallMethodInfo(pi.Name, pi.GetGetMethod(), type, true);
+				if (pi.GetGetMethod() != null)
+					InstallMethodInfo(pi.Name, pi.GetGetMethod(), type, true);
 			}
 
 			foreach(FieldInfo fi in type.ObjectType.GetFields(BindingFlags.Instance|BindingFlags.Public))
