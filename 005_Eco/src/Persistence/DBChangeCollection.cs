@@ -53,11 +53,7 @@ namespace Eco.Persistence
 			get
 			{
 				DBChange result = null;
-				if (!EnsuredHashTable.TryGetValue(id, out result))
-				{
-					result = new DBChange(id);
-					Add(result);
-				}
+				EnsuredHashTable.TryGetValue(id, out result);
 				return result;
 			}
 		}
