@@ -198,7 +198,7 @@ namespace Eco.Services.Impl
 			System.IO.MemoryStream memstream = new System.IO.MemoryStream();
 			System.IO.StreamWriter writer = new StreamWriter(memstream);
 
-			formatter.FilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+			formatter.FilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 			formatter.TypeFormat = System.Runtime.Serialization.Formatters.FormatterTypeStyle.XsdString;
 			formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
 
