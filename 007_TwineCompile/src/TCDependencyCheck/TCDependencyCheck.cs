@@ -109,6 +109,12 @@ namespace TCDependencyCheck
                     }
                 }
             }
+            catch (Exception e)
+            {
+                Log.LogWarningFromException(e);
+                // A failed check compiles every input, as build mode does.
+                outofdate = inputfiles;
+            }
             finally
             {
             }
