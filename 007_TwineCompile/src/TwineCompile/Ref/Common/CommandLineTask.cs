@@ -48,7 +48,9 @@ namespace TwineCompile.Ref.Common
 			{
 				String basedOnPath = Path.GetFullPath(basedOn.ItemSpec);
 				String dir = Path.GetDirectoryName(basedOnPath);
-				String file = Path.GetFileName(Path.GetTempFileName());
+				String sysTempFile = Path.GetTempFileName();
+				String file = Path.GetFileName(sysTempFile);
+				File.Delete(sysTempFile);
 				tempFilename = Path.Combine(dir, file);
 				File.Copy(basedOnPath, tempFilename, overwrite: true);
 				basedOn.SetMetadata(TEMP_FN, tempFilename);
