@@ -214,7 +214,7 @@ namespace TwineCompile.Ref.Common.Metadata
                 {
                     for (int x = 0; x < paramValue.Length; x++)
                     {
-                        b.AppendSwitch(paramValue[x].ItemSpec + this.ValueSeparator);
+                        b.AppendSwitch(paramValue[x].ItemSpec + (x < paramValue.Length - 1 ? this.ValueSeparator : ""));
                     }
                 }
             }
