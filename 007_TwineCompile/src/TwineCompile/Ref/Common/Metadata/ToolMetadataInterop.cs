@@ -102,6 +102,9 @@ namespace TwineCompile.Ref.Common.Metadata
 
         public TwineCompile.Ref.Common.Metadata.IToolParameter[] Inputs()
         {
+            if (metadata.Inputs == null)
+                return null;
+
             IToolParameter[] parameters = new IToolParameter[metadata.Inputs.Length];
 
             int index = 0;
