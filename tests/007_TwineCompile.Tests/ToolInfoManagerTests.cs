@@ -22,10 +22,13 @@ namespace TwineCompile.Tests
                 string values = "";
                 foreach (IArgumentValueList v in calling.Argument().ValueList())
                     values += v.Value() + "=" + v.EnabledText() + " ";
-                return string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}",
+                // Loading the same resource again, here or in a second manager, gives the loaded tool.
+                IToolMetadata again = manager.LoadFromResource(assemblyFile, "RalveBex.mtbcc32task.xml");
+                IToolMetadata other = new ToolInfoManager().LoadFromResource(assemblyFile, "RalveBex.mtbcc32task.xml");
+                return string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}|{7}|{8}",
                     ReferenceEquals(loaded, found), found.Name(), found.GetGroups().Length,
                     found.Inputs()[0].Name(), calling.DefaultValue(), values.Trim(),
-                    manager.GetMetadata("cl") == null);
+                    manager.GetMetadata("cl") == null, ReferenceEquals(loaded, again), other.Name());
             }
         }
 
@@ -37,7 +40,7 @@ namespace TwineCompile.Tests
             try
             {
                 var probe = (Probe)domain.CreateInstanceAndUnwrap(typeof(Probe).Assembly.FullName, typeof(Probe).FullName);
-                Assert.Equal("True|bcc32|4|Compile|C|C=-pc Pascal=-p Register=-pr Stdcall=-ps|True",
+                Assert.Equal("True|bcc32|4|Compile|C|C=-pc Pascal=-p Register=-pr Stdcall=-ps|True|True|bcc32",
                     probe.Run(Path.Combine(bin, "RalveBex.dll")));
             }
             finally

@@ -78,9 +78,9 @@ namespace TwineCompile.Ref.Common
                     }
                 }
             }
-            // This returns the value found before the loading loop, so a call that had to load
-            // gives null; a later call finds the cached entry.
-            return metadata;
+            // When loading was needed, the cache is looked up again so the loaded entry is
+            // returned.
+            return metadata ?? GetMetadata(toolName);
         }
 
         /// <summary>
@@ -190,8 +190,9 @@ namespace TwineCompile.Ref.Common
                 XmlSerializer serial = new XmlSerializer(typeof(TaskMetadata));
                 metadata = (TaskMetadata)serial.Deserialize(stream);
 
-                // Add to cache
-                AddMetadata(metadata);
+                // Add to cache, or use the entry already cached under this name
+                TaskMetadata cached;
+                if (metadatas.TryGetValue(metadata.Name, out cached)) metadata = cached; else AddMetadata(metadata);
             }
             finally
             {

@@ -58,7 +58,7 @@ namespace TwineCompile.Ref.Common.Metadata
 				System.Reflection.Assembly.LoadFile(assemblyFilename), resourceName);
 
 			//	If valid metadata...
-            if (meta != null)
+            if (meta != null && !metadatas.TryGetValue(meta.Name, out result))
             {
 				//	Build an interop-safe structure:
                 result = new ToolMetadataInterop(meta);
