@@ -164,10 +164,9 @@ namespace BranoMex.Prirara.Cirrus
 				}
 				else
 				{
-					// Here lTheirName is still null, so the field name is only the "fld_" prefix;
-					// a second such member in the same type would ask for the same field name
-					// again.
-					lField = lTarget.AddField("fld_" + lTheirName, (IType)Services.GetType("BranoMex.Prirara.Cirrus.IMethodDefinition"), false);
+					// Here lTheirName is still null, so the field name is built from the member
+					// name and the current field count, keeping it distinct per member.
+					lField = lTarget.AddField("fld_" + aMethod.Name + "_" + lTarget.FieldCount, (IType)Services.GetType("BranoMex.Prirara.Cirrus.IMethodDefinition"), false);
 					lBlock = new ProcValue(lBlock, "Invoke", new ParamValue(0), new FieldValue(new SelfValue(), lField));
 				}
 				// The body builder gets parameter 0, the services, and the stored definition, and
