@@ -140,6 +140,11 @@ namespace BranoMex.Prirara.Cirrus.Tests
             var otherwise = new BreakStatement();
             new CaseStatement(N("x"), otherwise, new CaseItem(new ContinueStatement(), new DataValue(1))).SetOverflowCheckRecursive(true);
             Assert.True(otherwise.OverflowCheck);
+            // Set on a try, it reaches its handlers' bodies past a handler left empty.
+            var handled = new ContinueStatement();
+            new TryStatement(new BreakStatement(), null, new ExceptStatement(new ExceptStatementItem(null, null, "E", Fakes.Type("E")),
+                new ExceptStatementItem(handled, null, null, Fakes.Type("F")))).SetOverflowCheckRecursive(true);
+            Assert.True(handled.OverflowCheck);
         }
 
         [Fact]

@@ -72,13 +72,14 @@ namespace BranoMex.Prirara.Cirrus.Statements
 		}
 
 		/// <summary>
-		/// Unlike statement nodes, this does not call a base method, and each item's Body must be
-		/// non-null.
+		/// Unlike statement nodes, this does not call a base method, and items with a null Body
+		/// are skipped.
 		/// </summary>
 		public void SetOverflowCheckRecursive(bool value)
 		{
 			foreach (var item in this)
-				item.Body.SetOverflowCheckRecursive(value);
+				if (item.Body != null)
+					item.Body.SetOverflowCheckRecursive(value);
 		}
 	}
 }
