@@ -81,7 +81,7 @@ namespace BranoMex.Prirara.CodeModel
 		private void ContinueOnNewLine(char ch)
 		{
 			Output.Write('#');
-			Output.Write(char.GetNumericValue(ch).ToString(NumberFormatInfo.InvariantInfo));
+			Output.Write(((int)ch).ToString(NumberFormatInfo.InvariantInfo));
 		}
 		
 		private string ConvertIdentifierToValid(string identifier)
