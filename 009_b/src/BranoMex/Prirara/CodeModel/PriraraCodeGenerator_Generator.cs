@@ -88,7 +88,7 @@ namespace BranoMex.Prirara.CodeModel
                     Output.Write(", ");
                 }
             }
-            Output.Write(">>");
+            Output.Write(']');
         }
 
         #endregion //ArrayIndexer
@@ -424,7 +424,7 @@ namespace BranoMex.Prirara.CodeModel
                     Output.Write(", ");
                 }
             }
-            Output.Write(">>");
+            Output.Write(']');
         }
         #endregion //Indexer
 
@@ -943,13 +943,15 @@ namespace BranoMex.Prirara.CodeModel
             Output.WriteLine("class constructor Create;");
         }
 
+        private CodeTypeDeclaration currentImplementationType;
+
         protected void GenerateTypeConstructorImplementation(CodeTypeConstructor e)
         {
-            if (!IsCurrentClass && !IsCurrentStruct)
+            if (!IsCurrentClass && !IsCurrentStruct && (currentImplementationType == null || (!currentImplementationType.IsClass && !currentImplementationType.IsStruct)))
                 return;
 
             Output.Write("class constructor ");
-			Output.Write(CurrentTypeName);
+			Output.Write(currentImplementationType != null ? currentImplementationType.Name : CurrentTypeName);
             Output.WriteLine(".Create;");
             Output.WriteLine("begin");
             Indent++;
@@ -963,6 +965,7 @@ namespace BranoMex.Prirara.CodeModel
             if (!type.IsClass && !type.IsStruct)
                 return;
 
+            currentImplementationType = type;
             bool first = true;
             CodeTypeMemberCollection collection1 = type.Members;
 
@@ -1141,6 +1144,8 @@ namespace BranoMex.Prirara.CodeModel
 
         protected void GenerateTypeNamesForSection(CodeTypeDeclaration e, MemberAttributes attributes)
         {
+            if (e.IsEnum)
+                return;
             bool first = true;
             CodeTypeMemberCollection collection1 = e.Members;
 
@@ -1489,6 +1494,8 @@ namespace BranoMex.Prirara.CodeModel
                 inSingleQuote = false;
             }
 
+            if (value.Length == 0)
+                b.Append("''");
             Output.Write(b.ToString());
             return null;
         }
