@@ -268,7 +268,7 @@ namespace a {
             // is removed from each name, and a name already in the list is skipped.
             string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             if (childScopes != null) {
-                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (ڄ.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new b.CompletionItem2(b.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
+                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (!ڄ.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) continue; name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new b.CompletionItem2(b.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
             }
             return true;
         }
