@@ -537,7 +537,7 @@ namespace a
         foreach (string key in ㇶ.Keys)
         {
           AssemblyEntry entry = ㇶ[key];
-          if (entry.Assembly.Name == assemName.Name)
+          if (entry.Assembly != null && entry.Assembly.Name == assemName.Name)
           {
             result = key;
             break;
