@@ -128,9 +128,9 @@ namespace a
 						break;
 					case b.MessageCode.Value169:
 						// A limit of Int32.MaxValue means no cursor node was given; loop variables
-						// are only collected when a cursor limit exists, and the whole walk stops
-						// here.
-						if (end.Line == Int32.MaxValue) return;
+						// are only collected when a cursor limit exists, and the walk moves on to
+						// the next link.
+						if (end.Line == Int32.MaxValue) break;
 						if ((link.Node as b.Statement).HasLoopVariables)
 						{
 							if ((link.Node as b.Statement).LoopVariables != null)
@@ -276,10 +276,10 @@ namespace a
 						}
 						break;
 					case b.MessageCode.Value199:
-						// When the group element has items, or there is none, only the key
-						// selector is passed; an empty element list passes an element selector as
+						// When the group element is empty, or there is none, only the key
+						// selector is passed; an element with items passes an element selector as
 						// well.
-						if ((clause as b.GroupByClause).GroupElement == null || (clause as b.GroupByClause).GroupElement.Items.Count > 0)
+						if ((clause as b.GroupByClause).GroupElement == null || (clause as b.GroupByClause).GroupElement.Items.Count == 0)
 							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression) });
 						else
 							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression), new LambdaValue(range, (clause as b.GroupByClause).GroupElement) });
