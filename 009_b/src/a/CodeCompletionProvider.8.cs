@@ -523,7 +523,7 @@ namespace a
         /// </summary>
         internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, IDEListItemCollection items)
         {
-            if (context.ᅶ == null)
+            if (context.䊸 == null)
             {
                 return;
             }
