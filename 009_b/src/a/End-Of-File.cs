@@ -44,9 +44,10 @@ namespace a {
           b.ParseNode exprs = decl.Arguments.Items[0].Expression;
           if ((exprs.Count > 0) && exprs[0] is b.QualifiedName) {
             String text = exprs[0].GetString(false).Trim();
+            text = text.Substring(text.LastIndexOf('.') + 1).Trim();
             try {
-              // Enum.Parse accepts a dotted qualified name such as "EditorBrowsableState.Never"
-              // only if it matches an enum member. Any text that fails to parse is swallowed, and
+              // Only the last segment of a dotted name such as "EditorBrowsableState.Never" is
+              // parsed as an enum member. Any text that fails to parse is swallowed, and
               // the result stays Always.
               result = (EditorBrowsableState)Enum.Parse(typeof(EditorBrowsableState), text);
             } catch { }

@@ -94,6 +94,7 @@ namespace a
                     if (value.Count > 0 && value[0] is QualifiedName)
                     {
                         string name = value[0].GetString(false).Trim();
+                        name = name.Substring(name.LastIndexOf('.') + 1);
                         try
                         {
                             // An unknown name makes Enum.Parse throw; the exception is swallowed

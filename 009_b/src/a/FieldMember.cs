@@ -31,6 +31,7 @@ namespace a {
           b.ParseNode argument = attribute.Arguments.Items[0].Value;
           if (argument.Count > 0 && argument[0] is b.QualifiedName) {
             string text = argument[0].GetString(false).Trim();
+            text = text.Substring(text.LastIndexOf('.') + 1);
             try {
               state = (EditorBrowsableState)Enum.Parse(typeof(EditorBrowsableState), text);
             }
