@@ -719,6 +719,8 @@ namespace BranoMex.Prirara.CodeModel {
         // and param, be read one after another.
         aXml = "<doc>" + aXml + "</doc>";
         var l_reader = new SimpleXmlReader(aXml);
+        SkipToTag(l_reader, false);
+        SkipToTag(l_reader, true);
         l_doc = new XmlMemberDoc("");
         LoadXMLComment(l_doc, l_reader);
       }
