@@ -501,7 +501,7 @@ namespace a
       ڄ.CompilerDirective result = default(ڄ.CompilerDirective);
       // The name is looked up before building, so an unknown name returns null without creating
       // parameters.
-      int found = node.Header.GenericArgs.IndexOf(name);
+      int found = ((node.Header.GenericArgs != null) ? node.Header.GenericArgs.IndexOf(name) : -1);
       if ((found != -1))
       {
         EnsureGenericParameters();
