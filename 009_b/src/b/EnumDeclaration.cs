@@ -83,7 +83,9 @@ namespace b {
           valueAttributes = this.ParseAttributes();
           valueNode = new EnumValueNode(this.Scanner, valueAttributes);
           // Names are recorded in source order; duplicates are added as they appear.
-          this.valueNames.Add(valueNode.Identifier.ToString());
+          if (valueNode.Identifier != null) {
+            this.valueNames.Add(valueNode.Identifier.ToString());
+          }
           this.AddChild(valueNode);
         }
         this.underlyingType = null;
