@@ -227,14 +227,14 @@ namespace b {
 
         /// <summary>
         /// Text that does not start with a single quote is returned unchanged. A null argument
-        /// throws on StartsWith. The first character is skipped, and a doubled quote inside the
-        /// body is collapsed to one.
+        /// throws on StartsWith. The first and last characters (the quotes) are skipped, and a
+        /// doubled quote inside the body is collapsed to one.
         /// </summary>
         public static string UnquoteString(string text) {
             if (text.StartsWith("'", StringComparison.Ordinal)) {
                 int num = 1;
                 StringBuilder sb = new StringBuilder();
-                while (num < text.Length) {
+                while (num < text.Length - 1) {
                     // The num < Length - 2 check keeps text[num + 1] in range. Because of it, a
                     // quote pair that ends at the very last character is not collapsed. When the
                     // pair is collapsed, the increment skips the first quote and the second one is
