@@ -352,7 +352,7 @@ namespace b
       while (true)
       {
         var lKind = ahParser.CurrentKind();
-        if (lKind == Tokens.Caret) aNode = new DereferenceExpression(ahParser, aNode);
+        if (lKind == Tokens.Caret) { aNode = new DereferenceExpression(ahParser, aNode); continue; }
         if ((lKind == Tokens.Colon && (ahParser.Flags & ParserState.DisableColon) == 0)
           || (lKind == Tokens.OpenGeneric && (ahParser.Flags & ParserState.DisallowGenerics) == 0)
           || lKind == Tokens.Dot
