@@ -204,6 +204,32 @@ namespace Tests009
         Assert.Contains("Collections", Names(lProvider.GetCompletions(lDocument, new SourcePosition(5, 9)))));
     }
 
+    /// <summary>A reference's XML documentation (loaded beside it) is read on the work queue, with no UI culture set, and its summaries are found by id.</summary>
+    [Fact]
+    public void ReferenceDocumentationIsReadInTheBackground()
+    {
+      string lPath = Path.Combine(Path.GetTempPath(), "Doc" + Guid.NewGuid().ToString("N") + ".xml");
+      File.WriteAllText(lPath, "<?xml version=\"1.0\"?>\n<doc>\n  <members>\n    <member name=\"M:Demo.Counter.Add(System.Int32)\">\n      <summary>Adds a value.</summary>\n    </member>\n  </members>\n</doc>\n");
+      var lCache = BranoMex.Prirara.CodeModel.XmlDocCache.GetInstance();
+      try
+      {
+        lCache.PreloadDocs(lPath);
+        var lWatch = System.Diagnostics.Stopwatch.StartNew();
+        string lSummary = "";
+        while (lSummary == "" && lWatch.ElapsedMilliseconds < 10000)
+        {
+          System.Threading.Thread.Sleep(20);
+          lSummary = lCache.GetSummary("M:Demo.Counter.Add(System.Int32)");
+        }
+        Assert.Equal("Adds a value.", lSummary.Trim());
+      }
+      finally
+      {
+        lCache.Clear();
+        File.Delete(lPath);
+      }
+    }
+
     private const string BookSource =
       "namespace Books;\n" +
       "\n" +

@@ -14,7 +14,7 @@ public class Thread
             System.Globalization.CultureInfo x = System.Threading.Thread.CurrentThread.CurrentUICulture;
             // The setting is read when the item runs, not when queued, so changing UICulture
             // affects items still waiting.
-            System.Threading.Thread.CurrentThread.CurrentUICulture = uiCulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = uiCulture ?? x;
             callback(state);
             System.Threading.Thread.CurrentThread.CurrentUICulture = x;
         }, state);
