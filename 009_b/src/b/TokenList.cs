@@ -246,6 +246,13 @@ namespace b
             ((Ⴤ.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
+
+      if (mPendingString != null)
+      {
+        Add(mPendingString);
+        mPendingString.Value = mPendingValue;
+        mPendingString = null;
+      }
     }
 
     public void LoadFrom(LineCollection aLines)
@@ -266,6 +273,13 @@ namespace b
             lLastToken = lToken;
           }
         }
+
+      if (mPendingString != null)
+      {
+        Add(mPendingString);
+        mPendingString.Value = mPendingValue;
+        mPendingString = null;
+      }
     }
 
     #endregion
@@ -277,7 +291,7 @@ namespace b
       if (mPosition == aPosition)
         return;
 
-      if (mPosition < 0 || mPosition >= Count)
+      if (aPosition < 0 || aPosition > Count)
         throw new IndexOutOfRangeException();
 
       mPosition = aPosition;
