@@ -23,7 +23,6 @@ namespace b
             if (aGenericParameters != null)
             {
                 GenericParameters = aGenericParameters;
-                AddChild(aGenericParameters);
                 // The simple name carries the generic arity in the CLR form, for example "TList"
                 // with two type parameters gives "TList`2". The invariant number format keeps the
                 // digits the same under any culture.
@@ -1026,6 +1025,7 @@ namespace a
                     if (value.ChildCount > 0 && value[0] is b.QualifiedName)
                     {
                         string text = value[0].GetString(false).Trim();
+                        text = text.Substring(text.LastIndexOf('.') + 1);
                         try
                         {
                             state = (EditorBrowsableState)Enum.Parse(typeof(EditorBrowsableState), text);
