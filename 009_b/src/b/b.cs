@@ -609,10 +609,9 @@ namespace b {
                   for (int index = 0; index < tokens.Count; index++) {
                       Token token = this[index];
                       if ((token.Context.Category != Tokens.TokenCategory.None)) {
-                          // Only columns from StartColumn up to but not including EndColumn are
-                          // filled, so the EndColumn cell itself stays 0 even though the array is
-                          // sized to hold it.
-                          for (int column = token.StartColumn; column < token.EndColumn; column++)
+                          // Columns from StartColumn up to and including EndColumn are filled,
+                          // since EndColumn is inclusive.
+                          for (int column = token.StartColumn; column <= token.EndColumn; column++)
                               columnKinds[column] = token.Kind;
                       }
                   }
