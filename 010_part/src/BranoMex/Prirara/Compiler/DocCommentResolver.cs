@@ -32,7 +32,7 @@ internal class DocCommentResolver {
     bool first = true;
     int pass = 0;
     bool failed = false;
-    bool docError = true;
+    bool docError = false;
     // Each pass rescans the whole text; an include that expands to non-empty text sets first so
     // the inserted fragment is scanned again. Pass 11 breaks out, so nested includes are expanded
     // at most ten times.
