@@ -218,7 +218,7 @@ namespace BranoMex.Prirara.Compiler
       var call = new CallNode();
       call.Method = slots.SecondarySlot;
       call.DeclaringType = project.MakeGenericType(genericHelper, new TypeReference[]{parameter});
-      call.Arguments.Add(new ArgumentLoad(0), ((OverloadResolver)project).ResolveInstance(call.DeclaringType, (IList<TypeReference>)null, slots.PrimarySlot.GetParameter(0).Type), ParameterMode.Positional);
+      call.Arguments.Add(new ArgumentLoad(0), ((OverloadResolver)project).ResolveInstance(call.DeclaringType, (IList<TypeReference>)null, slots.SecondarySlot.GetParameter(0).Type), ParameterMode.Positional);
       call.ResultType = method.Signature.ResultType;
       exit.Value = call;
       slots.SecondarySlot = method;
@@ -858,7 +858,7 @@ namespace BranoMex.Prirara.Compiler
       callback.Kind = CallKind.Create;
       var reference = new MethodCallNode();
       reference.Method = helperThreadPoolInvoke;
-      reference.Type = genericHelper;
+      reference.Type = helper.SelfType;
       callback.Arguments.Add(new NullExpression(), project.FObjectTypeDef, ParameterMode.Positional);
       callback.Arguments.Add(reference, project.IntPtrType, ParameterMode.Positional);
       candidates.Clear();
@@ -1388,7 +1388,7 @@ namespace BranoMex.Prirara.Compiler
       }
 
       /// <summary>
-      /// The break calls the state's generic signature on the state argument (ArgumentLoad(1)) and
+      /// The break calls the state's generic signature on the state argument (the last argument) and
       /// then returns from the delegate. The block's second child is the exit node, and it takes
       /// the statement's position.
       /// </summary>
@@ -1401,7 +1401,7 @@ namespace BranoMex.Prirara.Compiler
           assign.Value = call;
           call.Position.CopyFrom(assign.Position);
           call.Method = state.GenericSignature;
-          call.Instance = new ArgumentLoad(1);
+          call.Instance = new ArgumentLoad(indexReplacement != null ? 2 : 1);
           call.Kind = CallKind.Direct;
           block.Add(assign);
           block.Add(new ReferenceTemp(block));
