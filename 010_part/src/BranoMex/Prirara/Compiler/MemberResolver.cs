@@ -371,6 +371,7 @@ namespace BranoMex.Prirara.Compiler
       }
 
       var ownerMethod = clause.Owner as MethodDefinition;
+      var declaredOwner = clause.Owner;
       // The implementing method is made virtual and final before binding so it can occupy the
       // interface slot.
       if (ownerMethod != null && ownerMethod.Virtuality == MethodFlags.None) {
@@ -398,7 +399,7 @@ namespace BranoMex.Prirara.Compiler
         }
       }
       if (!(clause.Owner is MethodDefinition)) {
-        project.ReportError(clause, OpCode.ImplementedMemberNotFound, clause.Owner.SourceName);
+        project.ReportError(clause, OpCode.ImplementedMemberNotFound, declaredOwner.SourceName);
         project.HasFatalError = true;
         return true;
       }
@@ -447,13 +448,13 @@ namespace BranoMex.Prirara.Compiler
             clause.Owner.OwnerClass.Implementations.Remove(clause);
             ResolveAccessorBinding(project, clause.Owner.OwnerClass, clause.Next);
             if (clause.Next.Container != null) {
-              return true;
+              return type.Implementations.Contains(clause);
             }
           }
         }
         project.ReportError(clause.Location, OpCode.ImplementedMemberNotFound, SymbolHelpers.GetDisplayTypeName(implementedType) + "." + clause.Target.Name + GetAccessorSuffix(clause.AccessorKind));
         project.HasFatalError = true;
-        return true;
+        return type.Implementations.Contains(clause);
       }
 
       // Candidates whose generic constraints don't fit the implementing method are removed. If
@@ -594,7 +595,7 @@ namespace BranoMex.Prirara.Compiler
           if (hasSameSignature && method.MethodKind == MethodKind2.Method && !method.IsReintroduced && !method.IsStatic) {
             // Special-name accessors are classified by the text before the first underscore. GET
             // and SET mean a property accessor; any other prefix is taken as an event accessor.
-            if (method.HasSpecialName && method.UpperName.IndexOf('_') != 0) {
+            if (method.HasSpecialName && method.UpperName.IndexOf('_') > 0) {
               string prefix = method.UpperName.Substring(0, method.UpperName.IndexOf('_'));
               if (prefix == "GET" || prefix == "SET") {
                 project.ReportIssue(method, ElementType.AccessorHidesInheritedProperty, method.SourceName.Substring(method.SourceName.IndexOf('_') + 1));
