@@ -537,10 +537,9 @@ namespace BranoMex.Prirara.Project
         {
             for (int i = 0; i < store.Count; i++)
             {
-                // Every store is filtered against the project-level flavorProperties rather than
-                // its own contents, so a user or per-config entry is written only if the same GUID
-                // also holds a non-empty project-level value.
-                if (this.flavorProperties[store.Keys[i]] != "")
+                // Each store is filtered against its own contents, so only entries holding a
+                // non-empty value are written.
+                if (store[store.Keys[i]] != "")
                 {
                     XmlElement flavor = document.CreateElement(FlavorPropertiesElement);
                     flavor.SetAttribute(GuidAttribute, store.Keys[i]);
