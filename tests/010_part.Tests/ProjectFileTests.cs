@@ -84,6 +84,19 @@ public class ProjectFileTests
         again.LoadFromFile(saved);
         Assert.Equal("fx", again.Configuration(0).FrameworkFolder);
 
+        // A configuration's remote debug machine (a user setting, read from the project file into the user store) is
+        // what its property reads, before and after a save.
+        var other = new PriraraProject();
+        other.LoadFromFile(Write(dir, "Other.prproj", Sample.Replace("<StartMode>Program</StartMode>", "<StartMode>Program</StartMode>\n    <RemoteDebugMachine>box</RemoteDebugMachine>")));
+        other.SaveToFile(saved);
+        again = new PriraraProject();
+        again.LoadFromFile(saved);
+        foreach (PriraraProject loaded in new[] { other, again })
+        {
+            loaded.SetActiveConfiguration("Debug");
+            Assert.Equal("box", ((PriraraProjectConfiguration)loaded.GetActiveConfiguration()).RemoteDebugMachine);
+        }
+
         // Its PreserveNewest file is copied by the build (before the key check ends it) when newer than the output's copy.
         Directory.CreateDirectory(Path.Combine(dir, "bin", "Debug"));
         File.SetLastWriteTimeUtc(Write(Path.Combine(dir, "bin", "Debug"), "readme.txt", "old"), System.DateTime.UtcNow.AddHours(-1));

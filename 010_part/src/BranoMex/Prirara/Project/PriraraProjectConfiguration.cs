@@ -208,11 +208,11 @@ namespace BranoMex.Prirara.Project {
       AddElement(node, GenerateMdbKey, properties[GenerateMdbKey]);
       AddElement(node, EnableAssertsKey, properties[EnableAssertsKey]);
       AddElement(node, TreatWarningsAsErrorsKey, properties[TreatWarningsAsErrorsKey]);
-      AddElement(node, CaptureConsoleOutputKey, properties[CaptureConsoleOutputKey]);
-      AddElement(node, StartModeKey, properties[StartModeKey]);
-      AddElement(node, StartAppKey, properties[StartAppKey]);
-      AddElement(node, StartAppParamsKey, properties[StartAppParamsKey]);
-      AddElement(node, WorkingDirKey, properties[WorkingDirKey]);
+      AddElement(node, CaptureConsoleOutputKey, userProperties[CaptureConsoleOutputKey]);
+      AddElement(node, StartModeKey, userProperties[StartModeKey]);
+      AddElement(node, StartAppKey, userProperties[StartAppKey]);
+      AddElement(node, StartAppParamsKey, userProperties[StartAppParamsKey]);
+      AddElement(node, WorkingDirKey, userProperties[WorkingDirKey]);
       AddElement(node, RegisterForComInteropKey, properties[RegisterForComInteropKey]);
       AddElement(node, CpuTypeKey, properties[CpuTypeKey]);
       AddElement(node, RuntimeVersionKey, properties[RuntimeVersionKey]);
@@ -227,12 +227,12 @@ namespace BranoMex.Prirara.Project {
         AddElement(node, CodeFlowAnalysisKey, properties[CodeFlowAnalysisKey]);
       }
       AddElement(node, SuppressWarningsKey, properties[SuppressWarningsKey]);
-      AddElement(node, EnableUnmanagedDebuggingKey, properties[EnableUnmanagedDebuggingKey]);
+      AddElement(node, EnableUnmanagedDebuggingKey, userProperties[EnableUnmanagedDebuggingKey]);
       if (WebDebugTarget != WebDebugTargetDefault) {
-        AddElement(node, WebDebugTargetKey, properties[WebDebugTargetKey]);
+        AddElement(node, WebDebugTargetKey, userProperties[WebDebugTargetKey]);
       }
       if (WebLaunchBrowser != WebLaunchBrowserDefault) {
-        AddElement(node, WebLaunchBrowserKey, properties[WebLaunchBrowserKey]);
+        AddElement(node, WebLaunchBrowserKey, userProperties[WebLaunchBrowserKey]);
       }
     }
 
@@ -463,15 +463,15 @@ namespace BranoMex.Prirara.Project {
     }
 
     public string RemoteDebugMachine {
-      get { return properties[RemoteDebugMachineKey]; }
-      set { properties[RemoteDebugMachineKey] = value; }
+      get { return userProperties[RemoteDebugMachineKey]; }
+      set { userProperties[RemoteDebugMachineKey] = value; }
     }
 
     public bool RemoteDebugEnabled {
       // This property has no static default field, so false is used here, matching the default set
       // in the constructor.
-      get { return XmlValueParser.ParseBool(properties[RemoteDebugEnabledKey], false); }
-      set { properties[RemoteDebugEnabledKey] = value.ToString(); }
+      get { return XmlValueParser.ParseBool(userProperties[RemoteDebugEnabledKey], false); }
+      set { userProperties[RemoteDebugEnabledKey] = value.ToString(); }
     }
     #endregion
 
