@@ -149,9 +149,9 @@ public class PriraraProjectFile : IPriraraProjectFile, IComparable
                 else
                     if (extension == ".xaml") // XAML File
                     {
-                        // Only the text is set here; buildAction stays Compile from the earlier
-                        // default, so SaveXml writes Compile while SaveMsBuild would write a
-                        // Compile element too.
+                        // XAML pages have no enum value, so the action is Unknown and the text
+                        // carries the element name that SaveMsBuild writes.
+                        this.buildAction = BuildAction.Unknown;
                         this.buildActionText = "Page";
                     }
                     else
