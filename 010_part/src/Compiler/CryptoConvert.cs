@@ -208,10 +208,10 @@ class MonoStrongNameKeys : IAssemblyResolver
         buffer2[5] = 128;
         buffer2[6] = 0;
         buffer2[7] = 0;
-        buffer2[8] = 148;
-        buffer2[9] = 0;
-        buffer2[10] = 0;
-        buffer2[11] = 0;
+        buffer2[8] = (byte)key.Length;
+        buffer2[9] = (byte)(key.Length >> 8);
+        buffer2[10] = (byte)(key.Length >> 16);
+        buffer2[11] = (byte)(key.Length >> 24);
         return buffer2;
     }
 
