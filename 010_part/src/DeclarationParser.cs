@@ -1245,9 +1245,9 @@ internal static class DeclarationParser
                 if (context.Unit.Tokenizer.ContextToken == TokenKind.Pinned)
                 {
                     context.Unit.Tokenizer.Next();
-                    // pinned is only valid on unmanaged pointers. This dereferences type, so it
-                    // needs a type from a declaration or initializer.
-                    if (!type.IsUnmanagedPtr)
+                    // pinned is only valid on unmanaged pointers. A local with no type from a
+                    // declaration or initializer is reported the same way.
+                    if (type == null || !type.IsUnmanagedPtr)
                     {
                         context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                         context.Host.HasFatalError = true;
@@ -1465,9 +1465,9 @@ internal static class DeclarationParser
             if (context.Unit.Tokenizer.ContextToken == TokenKind.Pinned)
             {
                 context.Unit.Tokenizer.Next();
-                // As in var sections, this needs a non-null type, so a pinned declaration without
-                // a type or initializer dereferences null.
-                if (!type.IsUnmanagedPtr)
+                // As in var sections, a pinned declaration without a type or initializer is
+                // reported as not being a pointer.
+                if (type == null || !type.IsUnmanagedPtr)
                 {
                     context.Host.ReportError(context.Unit, OpCode.PinnedRequiresPointer, "");
                     context.Host.HasFatalError = true;
