@@ -126,7 +126,11 @@ public class ScopeContext: ResolutionContext, TypeScope
         }
         else if (member == null && type != null && type.Session == session && type.Kind == TypeKind.Regular)
         {
-            ((ClassSymbol) type).parentType = new ScopeContext(session.RootScope, session.host, type, null);
+            if (((ClassSymbol) type).parentType == null)
+            {
+                ((ClassSymbol) type).parentType = new ScopeContext(session.RootScope, session.host, type, null);
+            }
+
             return (ScopeContext) ((ClassSymbol) type).parentType;
         }
 
