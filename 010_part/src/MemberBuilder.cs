@@ -207,6 +207,7 @@ internal static class MemberBuilder {
         // Without one, a class-level method locks on the type, and an instance method locks on the
         // implicit instance.
         ExpressionNode lLockTarget = aMethod.Documentation;
+        int lLockSlot = -1;
         if (lLockTarget == null) {
             if (aMethod.IsClassMember) {
                 ParameterExpression lTypeRef = new ParameterExpression();
@@ -227,11 +228,25 @@ internal static class MemberBuilder {
                 aProject.ReportError(lLockTarget, OpCode.EcInvalidCombinationOfModifiers, "");
                 return false;
             }
+            AttributeSpec lLockLocal = new AttributeSpec();
+            lLockLocal.Type = aProject.GetArgumentType(aMethod, lLockTarget);
+            lLockLocal.SetName("@lock", "@LOCK");
+            lLockLocal.Location.CopyFrom(aMethod.Location);
+            lLockLocal.MarkUsed();
+            lLockSlot = aMethod.Locals.Count;
+            aMethod.Locals.Add(lLockLocal);
         }
-        // The same lLockTarget node is the argument to both Enter and Exit. Both calls must
-        // therefore refer to the same object.
+        // An explicit lock expression is evaluated once into a local, which is then the argument
+        // to both Enter and Exit. Both calls must therefore refer to the same object.
         lLockTarget.Location.CopyFrom(aMethod.Location);
         BlockNode2 lOuter = new BlockNode2((ElementBase2)null);
+        if (lLockSlot >= 0) {
+            AssignNode lStore = new AssignNode(lOuter);
+            lStore.Location.CopyFrom(aMethod.Location);
+            lStore.Target = new ConstantHandle(lLockSlot);
+            lStore.Value = lLockTarget;
+            lOuter.Add(lStore);
+        }
         AssignNode lAssign = new AssignNode(lOuter);
         lAssign.Location.CopyFrom(aMethod.Location);
         CallNode lEnter = new CallNode();
@@ -241,7 +256,7 @@ internal static class MemberBuilder {
         LocalVariableExpression lMonitor = new LocalVariableExpression();
         lMonitor.Type = aProject.Resolver.FindType("SYSTEM.THREADING.MONITOR");
         lEnter.Self = lMonitor;
-        lEnter.Arguments.Add().Value = lLockTarget;
+        lEnter.Arguments.Add().Value = lLockSlot >= 0 ? (ExpressionNode)new ConstantHandle(lLockSlot) : lLockTarget;
         lOuter.Add(lAssign);
         // A failed bind of Enter or Exit marks the project fatal, but the wrapping still completes
         // and the method returns true.
@@ -265,7 +280,7 @@ internal static class MemberBuilder {
         lMonitor = new LocalVariableExpression();
         lMonitor.Type = aProject.Resolver.FindType("SYSTEM.THREADING.MONITOR");
         lExit.Self = lMonitor;
-        lExit.Arguments.Add().Value = lLockTarget;
+        lExit.Arguments.Add().Value = lLockSlot >= 0 ? (ExpressionNode)new ConstantHandle(lLockSlot) : lLockTarget;
         ((BlockNode2)lTry.Second).Add(lAssign);
         if (!CallBinder.BindCall(aProject, aContext, lExit))
             aProject.HasFatalError = true;
@@ -1730,8 +1745,8 @@ internal static class MemberBuilder {
             if (lType == null)
                 continue;
             if (lType.Kind == TypeKind.Link)
-                aMethod.Parameters[i].Type = OverloadResolver.UnwrapLink(lType);
-            if (lType.Kind == TypeKind.Unresolved) {
+                aMethod.Parameters[i].Type = lType = OverloadResolver.UnwrapLink(lType);
+            if (lType != null && lType.Kind == TypeKind.Unresolved) {
                 lType = aProject.ResolveTypeReference(aContext, (ForwardTypeSymbol)aMethod.Parameters[i].Type);
                 if (lType == null) {
                     aProject.ReportError((ForwardTypeSymbol)aMethod.Parameters[i].Type, OpCode.UnknownIdentifier, ((ForwardTypeSymbol)aMethod.Parameters[i].Type).DisplayName);
@@ -2143,7 +2158,7 @@ internal static class MemberBuilder {
                 // A nil default is accepted for a reference or nullable parameter. Any other
                 // non-assignable default is an error.
                 if (lParam.Value.TypeCode != 0 || lParam.Type == null || lParam.Type.IsValueType) {
-                    if (!lParam.Type.IsNullable) {
+                    if (lParam.Type == null || !lParam.Type.IsNullable) {
                         aProject.AddDiagnostic(aMethod, ErrorCode.GenTypeMismatchAssign, String.Concat(TypeUtils.GetDisplayTypeName(lParam.Value.Type), "|", TypeUtils.GetDisplayTypeName(lParam.Type)));
                         aProject.HasFatalError = true;
                     }
