@@ -509,6 +509,11 @@ internal static class MemberResolver2
           // count includes the type arguments of the enclosing type, which are placed in front of
           // the written ones.
           TypeSymbol[] candidates = type.GetGenericNestedClass(relation, upperName);
+          if (candidates == null)
+          {
+            context.Host.ReportError(context.Source, OpCode.Value147, "");
+            return ResolveResult.Failed;
+          }
           GenericInstance outerInstance = null;
           if (candidates != null)
             outerInstance = context.Host.FindGenericInstance(type, candidates[0]);

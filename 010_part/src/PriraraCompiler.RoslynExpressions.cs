@@ -301,7 +301,7 @@ internal class MemberResolver3
 				lGenericTypeRef.Position.Assign(aPart.Position);
 				// The candidates are scanned from the end, and the first one whose arity equals
 				// the combined argument count is taken.
-				for (Int32 i = lCandidates.Length - 1; i >= 0; i--) {
+				for (Int32 i = lCandidates == null ? -1 : lCandidates.Length - 1; i >= 0; i--) {
 					if (lCandidates[i].GenericParameterCount == lTypeArguments.Count) {
 						lGenericTypeRef.Type = lCandidates[i];
 						break;
