@@ -2515,7 +2515,7 @@ public partial class OverloadResolver
 
 	/// <summary>
 	/// Parses names such as "A", "A*", "A&amp;", "A[]", "A[][]" and "G[[X],[Y]]". The text is
-	/// consumed through Name, which afterwards holds the remainder up to the next ']', or an empty
+	/// consumed through Name, which afterwards holds the remainder from the next ']', or an empty
 	/// string. Any mismatch in the text, or in the generic argument count, returns null.
 	/// </summary>
 	private TypeReference ParseTypeName(TypeScope parser, SymbolOwner owner, ref string Name)
@@ -2547,7 +2547,7 @@ public partial class OverloadResolver
 				result = ResolveTypeName(parser, owner, baseName);
 			index = Name.IndexOf(']');
 			if (index != -1)
-				Name = Name.Substring(0, index);
+				Name = Name.Substring(index);
 			else
 				Name = string.Empty;
 			return result;
@@ -2598,7 +2598,7 @@ public partial class OverloadResolver
 			return null;
 		index = Name.IndexOf(']');
 		if (index != -1)
-			Name = Name.Substring(0, index);
+			Name = Name.Substring(index);
 		else
 			Name = "";
 		return InstantiateInterface(result, arguments);
@@ -2714,6 +2714,8 @@ public partial class OverloadResolver
 			// non-nullable item turns off nullable wrapping.
 			if (Value.Items[i].Expression.ValueKind != ValueKind.Nil)
 			{
+				if (itemType == null)
+					return null;
 				if (itemType.IsFuture)
 					itemType = itemType.GetGenInstParam(0);
 				if (itemType.IsNullable)
