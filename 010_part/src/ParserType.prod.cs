@@ -1460,7 +1460,7 @@ internal static class TypeParser
                 {
                     context.Unit.Tokenizer.Next();
                     element.Attributes = ExpressionParser.ParseFullExpression(context);
-                    if (element.Children == null)
+                    if (element.Attributes == null)
                     {
                         return null;
                     }
