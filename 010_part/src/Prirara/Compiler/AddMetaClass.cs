@@ -283,7 +283,7 @@ namespace Prirara.Compiler
 					forwardCall.Arguments.GenericArguments = new List<TypeSymbol>();
 					for (var i = 0; i < method.GenericCount; i++)
 					{
-						forwardCall.Arguments.GenericArguments.Add(method.GetGenericArgument(i));
+						forwardCall.Arguments.GenericArguments.Add(stubGenericParameters[i]);
 					}
 				}
 				for (var i = 0; i < stub.Signature.Count; i++)
