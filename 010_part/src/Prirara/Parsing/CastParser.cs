@@ -737,6 +737,7 @@ namespace Prirara.Parsing {
             if (intoKey != null) {
                 state.Key = intoKey;
                 state.Name = intoName;
+                state.IsTransparent = false;
             }
             else {
                 state.IsClosed = true;
@@ -782,6 +783,7 @@ namespace Prirara.Parsing {
                 state.Key = context.Parser.Scanner.IdentifierKey;
                 context.Parser.Scanner.Next();
                 state.IsClosed = false;
+                state.IsTransparent = false;
             }
             else {
                 state.IsClosed = true;
