@@ -84,15 +84,17 @@ public class ProjectFileTests
         again.LoadFromFile(saved);
         Assert.Equal("fx", again.Configuration(0).FrameworkFolder);
 
-        // A configuration's remote debug machine (a user setting, read from the project file into the user store) is
-        // what its property reads, before and after a save.
+        // A hint path with an ampersand comes back as written, and a configuration's remote debug machine (a user
+        // setting, read from the project file into the user store) is what its property reads, before and after a save.
         var other = new PriraraProject();
-        other.LoadFromFile(Write(dir, "Other.prproj", Sample.Replace("<StartMode>Program</StartMode>", "<StartMode>Program</StartMode>\n    <RemoteDebugMachine>box</RemoteDebugMachine>")));
+        other.LoadFromFile(Write(dir, "Other.prproj", Sample.Replace("<Reference Include=\"lib\\Foo.dll\" />", "<Reference Include=\"Foo\"><HintPath>lib\\R&amp;D\\Foo.dll</HintPath></Reference>")
+            .Replace("<StartMode>Program</StartMode>", "<StartMode>Program</StartMode>\n    <RemoteDebugMachine>box</RemoteDebugMachine>")));
         other.SaveToFile(saved);
         again = new PriraraProject();
         again.LoadFromFile(saved);
         foreach (PriraraProject loaded in new[] { other, again })
         {
+            Assert.Equal(@"lib\R&D\Foo.dll", loaded.Reference(1).AssemblyName);
             loaded.SetActiveConfiguration("Debug");
             Assert.Equal("box", ((PriraraProjectConfiguration)loaded.GetActiveConfiguration()).RemoteDebugMachine);
         }

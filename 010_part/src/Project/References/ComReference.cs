@@ -77,7 +77,7 @@ namespace Project.References {
                         case IsolatedElement:
                             isolated = XmlValueParser.ParseBool(child.InnerXml, isolatedDefault); continue;
                         case LastKnownPathElement:
-                            lastKnownPath = child.InnerXml;
+                            lastKnownPath = child.InnerText;
                             break;
 }
                 }

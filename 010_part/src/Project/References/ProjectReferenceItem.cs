@@ -243,17 +243,17 @@ namespace Project.References
                             // A HintPath replaces the assembly name taken from Include and also
                             // replaces the display name. A later Name element can still override
                             // the display name.
-                            _AssemblyName = node2.InnerXml;
+                            _AssemblyName = node2.InnerText;
                             _AliasName = Path.GetFileNameWithoutExtension(_AssemblyName);
                             break;
                         case "Project":
-                            _ProjectReferenceName = node2.InnerXml;
+                            _ProjectReferenceName = node2.InnerText;
                             break;
                         case "Name":
-                            _AliasName = node2.InnerXml;
+                            _AliasName = node2.InnerText;
                             break;
                         case "AssemblyPath":
-                            _AssemblyName = node2.InnerXml;
+                            _AssemblyName = node2.InnerText;
                             break;
                         case AttrCopyLocalFlag:
                         case AttrPrivate:
@@ -272,7 +272,7 @@ namespace Project.References
                             _FriendlyAssembly = XmlValueParser.ParseBool(node2.InnerXml, DefaultFriendlyAssembly);
                             break;
                         case AttrOldProjectRefId:
-                            _OldProjectReferenceName = node2.InnerXml;
+                            _OldProjectReferenceName = node2.InnerText;
                             break;
                     }
                 }
@@ -312,7 +312,7 @@ namespace Project.References
             {
                 XNode = node.OwnerDocument.CreateElement("ProjectReference");
                 XmlElement XProjNameNode = node.OwnerDocument.CreateElement("Project");
-                XProjNameNode.InnerXml = _ProjectReferenceName;
+                XProjNameNode.InnerText = _ProjectReferenceName;
                 XNode.AppendChild(XProjNameNode);
             }
             else
