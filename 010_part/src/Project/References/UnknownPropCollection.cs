@@ -33,7 +33,7 @@ public class ProjectPropertyBag
     public string GetElementName(string name)
     {
         // Unmapped names pass through unchanged. Note that LoadFromXml maps XML names through the
-        // property-to-element table.
+        // element-to-property table.
         string result = this.propertyToElement[name];
         if (result == null)
         {
@@ -65,12 +65,11 @@ public class ProjectPropertyBag
         XmlNode child = node.FirstChild;
         while (child != null)
         {
-            // Comments are skipped. Text and whitespace children would still be stored under their
-            // node name, such as "#text".
-            if (child.NodeType != XmlNodeType.Comment)
+            // Only elements are stored; comments, text and whitespace children are skipped.
+            if (child.NodeType == XmlNodeType.Element)
             {
-                string name = this.GetElementName(child.Name);
-                this.values[name] = child.InnerXml;
+                string name = this.GetPropertyName(child.Name);
+                this.values[name] = child.InnerText;
                 foreach (XmlAttribute attribute in child.Attributes)
                 {
                     if (attribute.Name == "Condition")
@@ -109,7 +108,7 @@ public class ProjectPropertyBag
         foreach (string name in this.Keys)
         {
             string value = this[name];
-            if (value != null && value.Trim() != "")
+            if (value != null && value.Trim() != "" && !this.excludedNames.Contains(name))
             {
                 if (!this.RaiseChanging(name, value))
                 {
