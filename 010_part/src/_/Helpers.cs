@@ -83,6 +83,7 @@ namespace ڄ
 					string remaining = FormatTypeName(((GenericInstance)type).GenInstType);
 
 					StringBuilder result = new StringBuilder();
+					int argBase = 0;
 					// Each backtick-plus-digits arity suffix in the generic definition's name is
 					// replaced by braces holding that many formatted arguments. Example:
 					// "Dictionary`2" with arguments A and B becomes "Dictionary{A,B}". A backtick
@@ -105,9 +106,10 @@ namespace ڄ
 						while (tick < count)
 						{
 							if (tick != 0) result.Append(',');
-							result.Append(FormatTypeName(type.GetGenInstParam(tick)));
+							result.Append(FormatTypeName(type.GetGenInstParam(argBase + tick)));
 							tick++;
 						}
+						argBase += count;
 						result.Append("}");
 					}
 					result.Append(remaining);
