@@ -345,7 +345,7 @@ namespace ᅂ
 				}
 				index = 0;
 				prefix = "@WITH_";
-				while (ownerClass.ᖄ(prefix + index.ToString("x"), null, default(LookupFlags), false) != null)
+				while (displayClass.ᖄ(prefix + index.ToString("x"), null, default(LookupFlags), false) != null)
 				{
 					index++;
 				}
