@@ -133,6 +133,9 @@ public class StatementCompileTests
             "class method Program.Main;\nvar i: System.Int32;\nbegin\n  for each x in new System.Collections.ArrayList do\n    System.Console.Write(x);\n" +
             "  var q := from x in new Int32[1] with n := x;\n  var r := from x in new Int32[1] select x where x > 0;\n  if i = 0 then\n    i := 1;\n  else\n    i := 2;\nend;\nend.",
             typeof(System.Linq.Enumerable).Assembly)));
+        // A case whose selector is missing is skipped to its own end, past a branch's begin ... end block.
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE16) ecSyntaxError" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks(Head +
+            "class method Program.Main;\nvar i: System.Int32;\nbegin\n  i := 0;\n  case of\n    1: begin i := 1; end\n  end\nend;\nend.")));
     }
 
     // A cast node (here the Char a String is joined with, as the resolver wraps it) is emitted.

@@ -757,6 +757,7 @@ namespace ᅂ {
             // A semicolon right after a closing End belongs to that block and is consumed with it.
             if (context.Unit.Tokenizer.Token == TokenKind.Semicolon) context.Unit.Tokenizer.Next();
             if (depth == 0) break;
+            continue;
           }
         } else if (context.Unit.Tokenizer.Token == TokenKind.Semicolon && depth == 0) {
           context.Unit.Tokenizer.Next();
