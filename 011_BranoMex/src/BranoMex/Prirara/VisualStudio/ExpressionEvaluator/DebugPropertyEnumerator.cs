@@ -182,8 +182,11 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
         public int Clone(out IEnumDebugPropertyInfo2 epi)
         {
             IEnumDebugFields idfs = null;
-            // Throws when idfs is null because the this.idfs.Clone call is not guarded.
-            this.idfs.Clone(out idfs);
+            // The field enumerator is cloned only when one exists.
+            if (this.idfs != null)
+            {
+                this.idfs.Clone(out idfs);
+            }
             // The clone reuses the same surrogate and result arrays and restarts their counters at
             // zero.
             epi = new DebugPropertyEnumerator(de, parent, fields, idfs, properties, surrogateDebugProperties, resultsProperties);
