@@ -156,8 +156,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 
         public int Parse2(String pszCode, enum_PARSEFLAGS dwFlags, UInt32 dwRadix, IDebugSymbolProvider provider, IDebugAddress address, out String pbstrError, out UInt32 pichError, out IDebugParsedExpression ppResult)
         {
-            // Parse errors never surface as a failing HRESULT: S_OK always comes back, and failure
-            // shows only as a null result with the exception text and position 1.
+            // Parse errors return E_FAIL with a null result, the exception text and position 1.
             try
             {
                 // The engine object is itself the parsed expression; address and provider may be
@@ -174,6 +173,7 @@ namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
                 ppResult = null;
                 pichError = 1;
                 pbstrError = ex.ToString();
+                return unchecked((int)0x80004005);
             }
 
             return 0;
