@@ -121,6 +121,7 @@ internal class ReadOnlyFieldProperty : ObjectFieldProperty
 internal class ObjectFieldProperty : InternalDebugProperty
 {
     private IDebugObject m_pObject;
+    private IDebugField m_pField;
     private IDebugField m_pFieldBase;
     private IDebugPropertyField m_pProperty;
     private PropertyBase[] m_pPropArguments;
@@ -175,25 +176,29 @@ internal class ObjectFieldProperty : InternalDebugProperty
     public ObjectFieldProperty(ParsedExpression peParent, IDebugField pField, PropertyBase pOwner, IDebugObject pObject, IDebugField pTypeField, IDebugField[] prgGenInfo)
         : base(peParent, pTypeField, pOwner, prgGenInfo)
     {
-        HACK_FIELD_INFO info;
-        ((IHACKDebugField)pField).GetInfo(enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out info);
-        // The static modifier is copied onto both info copies so that the base IsStatic logic
-        // agrees with the member.
-        if ((info.dwModifiers & enum_FIELD_MODIFIERS.FIELD_MOD_STATIC) != 0)
+        if (pField != null)
         {
-            FieldInfoData.dwModifiers |= enum_FIELD_MODIFIERS.FIELD_MOD_STATIC;
-            OverrideInfo.dwModifiers |= enum_FIELD_MODIFIERS.FIELD_MOD_STATIC;
+            HACK_FIELD_INFO info;
+            ((IHACKDebugField)pField).GetInfo(enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out info);
+            // The static modifier is copied onto both info copies so that the base IsStatic logic
+            // agrees with the member.
+            if ((info.dwModifiers & enum_FIELD_MODIFIERS.FIELD_MOD_STATIC) != 0)
+            {
+                FieldInfoData.dwModifiers |= enum_FIELD_MODIFIERS.FIELD_MOD_STATIC;
+                OverrideInfo.dwModifiers |= enum_FIELD_MODIFIERS.FIELD_MOD_STATIC;
+            }
         }
 
         m_pObject = pObject;
+        m_pField = pField;
         m_pFieldBase = pTypeField;
-
-        HACK_FIELD_INFO fieldInfo;
-        ((IHACKDebugField)pField).GetInfo(enum_FIELD_INFO_FIELDS.FIF_NAME | enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out fieldInfo);
-        SetName(fieldInfo.bstrName);
 
         if (pField != null)
         {
+            HACK_FIELD_INFO fieldInfo;
+            ((IHACKDebugField)pField).GetInfo(enum_FIELD_INFO_FIELDS.FIF_NAME | enum_FIELD_INFO_FIELDS.FIF_MODIFIERS, out fieldInfo);
+            SetName(fieldInfo.bstrName);
+
             uint pf;
             pField.GetKind(out pf);
             Kind = (enum_FIELD_KIND)pf;
@@ -216,7 +221,7 @@ internal class ObjectFieldProperty : InternalDebugProperty
     {
         // The clone is rebuilt from the constructor arguments; any later changes to Children,
         // HasChildren, PropertyField or overrides are not carried over.
-        return new ObjectFieldProperty(Context, GetField(), Owner, m_pObject, m_pFieldBase, GenericFields);
+        return new ObjectFieldProperty(Context, m_pField, Owner, m_pObject, m_pFieldBase, GenericFields);
     }
 
     public override IDebugObject GetObject()

@@ -174,6 +174,8 @@ namespace BranoMex.Tests
             Assert.Equal("11", program.ValueOf("(line.Focus as TPoint3D).Z"));
             // The declared type still holds: a TPoint held as an IDrawable is one.
             Assert.Equal("true", program.ValueOf("line.Shape is IDrawable"));
+            // A call's result cast with as is still the call's result: it expands to its members.
+            Assert.Contains("Length=6", StoppedProgram.Children(program.Evaluate("title.ToUpper as System.String"), System.Guid.Empty).Select(c => c.bstrName + "=" + c.bstrValue));
         }
 
         [Fact]
