@@ -26,7 +26,7 @@ namespace App.Interop
 		private const int ACTIVATE_TERMINATE = ((int)-200);
 		
 		[DllImport("user32.dll", EntryPoint="SetWindowLong")]
-		private extern static IntPtr SetWindowLongPtr( int hWnd, int nIndex, long dwNewLong );
+		private extern static IntPtr SetWindowLongPtr( int hWnd, int nIndex, int dwNewLong );
 
         /// <summary>
         /// Convert.ToInt32(true) is 1, the value written to the host window's user data when a save
