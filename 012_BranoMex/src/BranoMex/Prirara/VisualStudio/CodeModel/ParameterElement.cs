@@ -43,8 +43,9 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 
 		private void SetDefaultValue(string value) { external("ParameterElement.SetDefaultValue"); }
 		private string GetDefaultValue() {
-			// Only valid when the parameter has a default value; otherwise DefaultValue is null
-			// and this throws.
+			// When the parameter has no default value, DefaultValue is null
+			// and this returns an empty string.
+			if (parameter.DefaultValue == null) return string.Empty;
 			return parameter.DefaultValue.ToString();
 		}
 
