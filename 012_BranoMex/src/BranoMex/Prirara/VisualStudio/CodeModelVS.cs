@@ -126,15 +126,15 @@ public class MemberCollection : CodeElementCollection
     protected override CodeElement GetItem(int aIndex)
     {
         CodeElement element;
-        // m_Members can be null when the parent reports no members, and this Length access would
-        // then throw.
-        if (aIndex < m_Members.Length)
+        // m_Members can be null when the parent reports no members, so it then counts as empty.
+        int lMemberCount = m_Members != null ? m_Members.Length : 0;
+        if (aIndex < lMemberCount)
         {
             IMemberElement lItem = m_Members[aIndex];
             element = Model.GetCached<CodeElement>(lItem);
             if (element == null)
             {
-                // Member kinds not listed here leave element null, and that null is still added to
+                // Member kinds not listed here leave element null, and that null is not added to
                 // the cache.
                 switch (lItem.Kind)
                 {
@@ -152,14 +152,15 @@ public class MemberCollection : CodeElementCollection
                         element = new CodePropertyElement(Model, Parent, lItem);
                         break;
                 }
-                Model.CachedElements.Add(lItem, (CodeModelItem)element);
+                if (element != null)
+                    Model.CachedElements.Add(lItem, (CodeModelItem)element);
             }
         }
         else
         {
             // Nested classes are indexed after all members, so aIndex is offset by the member
             // count.
-            INamespaceOrPseudoNamespace lItem = m_NestedClasses[aIndex - m_Members.Length];
+            INamespaceOrPseudoNamespace lItem = m_NestedClasses[aIndex - lMemberCount];
             element = CodeTypeElement.CreateElementFor(lItem, Model, m_VBClass, null);
         }
         return element;
