@@ -410,8 +410,12 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 			try {
 				var session = GetHiddenTextSession(aView, lines);
 				var regions = GetHiddenRegions(session, 0);
+				if (regions.Length == 0) {
+					vAction.CloseCompoundAction();
+					return;
+				}
 				uint regionState;
-				// Assumes at least one region exists. If the states are mixed, everything is
+				// With no regions nothing changes. If the states are mixed, everything is
 				// expanded; if they are uniform, the state is toggled.
 				regions[0].GetState(out regionState);
 				int j;
