@@ -433,9 +433,9 @@ namespace App.Interop
     {
       if (fHelpKeyword != "")
       {
-        IKeyValueStore store = (IKeyValueStore)Package.GetGlobalService(typeof(IKeyValueStore));
-        if (store != null)
-          store.Remove(fHelpKeyword);
+        Microsoft.VisualStudio.VSHelp.Help help = Package.GetGlobalService(typeof(Microsoft.VisualStudio.VSHelp.SVsHelp)) as Microsoft.VisualStudio.VSHelp.Help;
+        if (help != null)
+          help.DisplayTopicFromF1Keyword(fHelpKeyword);
       }
       return VSConstants.S_OK;
     }
