@@ -266,8 +266,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 		public void GetInteropAssemblyDetailed(Guid type_GUID, short type_Version_Major, short type_Version_Minor, int type_LCID, string refKind, ProjectInfo pinfo, string refFile, string frameworkDirectory, out string type_name, out string defaultAssembly, out string assemblyName, out bool strongNamed, bool generateAssemblies)
         {
 			// Type library registration key, e.g. TYPELIB\{guid}\1.0. Major and minor are written
-			// in decimal.
-			string typeRefKeyName = string.Format(CultureInfo.InvariantCulture, @"TYPELIB\{0}\{1}.{2}", new object[] { type_GUID.ToString("B"), type_Version_Major, type_Version_Minor });
+			// in hexadecimal.
+			string typeRefKeyName = string.Format(CultureInfo.InvariantCulture, @"TYPELIB\{0}\{1:x}.{2:x}", new object[] { type_GUID.ToString("B"), type_Version_Major, type_Version_Minor });
 
             // initialize the out variables
             assemblyName = "";
@@ -326,7 +326,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
                             {
                                 // ActiveX references produce an AxInterop wrapper, and the
                                 // reported type name gets the "Ax" prefix.
-                                interopAssemblyName = String.Format("AxInterop.{0};.dll", type_name);
+                                interopAssemblyName = String.Format("AxInterop.{0}.dll", type_name);
                                 type_name = "Ax" + type_name;
                                 // With generation off, only the path a wrapper would have is
                                 // computed.
@@ -351,7 +351,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
                             }
                             else
                             {
-                                interopAssemblyName = String.Format("Interop.{0};.dll", type_name);
+                                interopAssemblyName = String.Format("Interop.{0}.dll", type_name);
                                 string interopAssemblyPath = System.IO.Path.Combine(assemblyName, interopAssemblyName);
                                 if (generateAssemblies)
                                 {
