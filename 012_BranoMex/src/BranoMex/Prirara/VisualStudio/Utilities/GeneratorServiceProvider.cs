@@ -68,7 +68,7 @@ namespace App.Levels
             try
             {
                 // Forward to the services provider
-                mvsSP.QueryService(ref guidService, ref riid, out ppvObject);
+                hr = mvsSP.QueryService(ref guidService, ref riid, out ppvObject);
             }
             catch (Exception)
             {
