@@ -88,7 +88,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         /// released, and release may close the project info once its count reaches zero.
         /// </summary>
         public int Close() {
-            m_containedLanguage.Disconnect();
+            BuildNotifier.DocumentHolder.ActionRequested -= new ۍ.StatusCallback(ChangeState);
+            if (m_containedLanguage != null)
+                m_containedLanguage.Disconnect();
             m_containedLanguage = null;
 
             IntellisenseProject.projects.Remove(this);
