@@ -164,6 +164,14 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			// (Strings.resx is there when the custom tool's test ran first.)
 			Assert.Matches(@"parameters file=Class.pas, reference: the project has Orders.pas, Customers.pas(, Strings.resx)?, Invoice.pas\r?\n", printed);
 			Assert.True(File.Exists(Path.Combine(project.Folder, "Invoice.pas")));
+
+			// A template line with two named GUID tags gets a GUID for each, and the text between them stays.
+			string template = Path.Combine(project.Folder, "Ids.template.pas");
+			File.WriteAllText(template, "const A = '%GUID:First%'; B = '%GUIDNB:Second%';");
+			string[] actions;
+			string import, flavor, action;
+			Assert.True(new BranoMex.Prirara.VisualStudio.Utilities.ProjectGenerator().GenerateFile(template, Path.Combine(project.Folder, "Ids.pas"), "Shop", "Shop", false, null, "Project", "Project", out actions, out import, out flavor, out action));
+			Assert.Matches(@"^const A = '\{[0-9a-f-]{36}\}'; B = '[0-9a-f-]{36}';$", File.ReadAllText(Path.Combine(project.Folder, "Ids.pas")));
 		}
 	}
 }

@@ -165,9 +165,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
           template = template.Replace("%GUIDNB%", newGuid.ToString("D"));
         }
 
-        // The ".*" is greedy, so two of these tags on one line merge into one match running to the
-        // last '%' on that line.
-        MatchCollection mx = Regex.Matches(template, "%(?<G>(GUID|GUIDNB)):(?<ID>.*)%", RegexOptions.IgnoreCase);
+        // The ".*?" is lazy, so each tag's ID ends at the first '%' after it, and several tags on
+        // one line stay separate matches.
+        MatchCollection mx = Regex.Matches(template, "%(?<G>(GUID|GUIDNB)):(?<ID>.*?)%", RegexOptions.IgnoreCase);
         if (mx != null)
         {
           NameValueCollection nvc = new NameValueCollection();
