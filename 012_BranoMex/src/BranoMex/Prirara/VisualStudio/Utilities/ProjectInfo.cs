@@ -265,7 +265,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         {
           // Reached only for strong-named references: they are copied locally unless the GAC
           // already holds them.
-          return !IsInGac(aRef);            // copy global strong items to local dist folder unless they're in the GAC
+          return !IsInGac(lInfo.FullName);            // copy global strong items to local dist folder unless they're in the GAC
         }
       }
     }
@@ -1339,6 +1339,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         // Only saves of documents belonging to this project's hierarchy are forwarded.
         if (pHier == mHierarchy && mProjectNode != null)
           mProjectNode.DoAfterFileSave(Id);
+        if (ptr != IntPtr.Zero)
+          Marshal.Release(ptr);
       }
 
       return VSConstants.S_OK;
