@@ -102,10 +102,12 @@ namespace BuildNotifier {
 			if( this.Hierarchy != null )
 				this.Hierarchy.GetCanonicalName( VSConstants.VSITEMID_ROOT, out canonicalName );
 
-			// Project keys are matched in lower case; the indexer throws if the owning project
-			// does not list this file.
+			// Project keys are matched in lower case; if the owning project does not list this
+			// file, the default settings are used.
 			if( canonicalName != null && ProjectInfo.AllProjects.TryGetValue( canonicalName.ToLower(), out projectInfo ) ) {
-				this.projectDocuments = projectInfo.Project.Items[this.FileName];
+				if( !projectInfo.Project.Items.TryGetValue( this.FileName, out this.projectDocuments )
+					&& !SettingsHolder.Default.Items.TryGetValue( this.FileName, out this.projectDocuments ) )
+					this.projectDocuments = SettingsHolder.Default.CreateItem( this.FileName, true );
 			} else {
 				foreach( ProjectInfo info in ProjectInfo.AllProjects.Values ) {
 					// Returns from the whole method on the first project that lists the file, so
@@ -432,8 +434,7 @@ namespace BuildNotifier {
 		#region TextRange findText( string pattern, TextPosition point ) {
 
 		public TextRange findText( string pattern, TextPosition point ) {
-			this.findText( pattern, new TextRange( point, point ) );
-			TextRange result = new TextRange();
+			TextRange result = this.findText( pattern, new TextRange( point, point ) );
 			return result;
 		}
 		#endregion
