@@ -27,11 +27,14 @@ namespace BuildNotifier
 		/// </summary>
 		private void PrepareLines()
 		{
-			var lines = messageText.Split('\r');
+			var lines = messageText.Split(new[] { "\r\n", "\r" }, StringSplitOptions.None);
       lineArray = new ArrayList(lines.Length + 1);
       lineArray.Add(new TopPaddingLine(this));
 			if (lines != null) {
-        foreach(string line in lines) lineArray.Add(GetLine(line));
+        foreach(string line in lines) {
+          var creditsLine = GetLine(line);
+          if (creditsLine != null) lineArray.Add(creditsLine);
+        }
       }
 		}
     #endregion
@@ -162,6 +165,7 @@ namespace BuildNotifier
 				if (ready) StopScrolling();
 			} finally {
 				graphics.Dispose();
+				bitmap.Dispose();
 			}
 	  }
 	  #endregion
@@ -387,7 +391,7 @@ class ImageLine: CreditsLine
 		var stream = GetType().Assembly.GetManifestResourceStream(imagePath);
     try {
       if (stream == null) throw new Exception(string.Format(Resources.strImage_0_not_found,imagePath));
-      this.image = Image.FromStream(stream);
+      using (var loaded = Image.FromStream(stream)) this.image = new Bitmap(loaded);
     } finally {
       if (stream != null) stream.Close();
     }
