@@ -68,7 +68,7 @@ public class DesignerTaskProvider : TaskProviderBase
       foreach (object error in errors)
       {
         CodeDomSerializerException serializerError = error as CodeDomSerializerException;
-        if (serializerError != null)
+        if (serializerError != null && serializerError.LinePragma != null)
         {
           // Serializer errors carry a source position, so the task points at that line; other
           // errors get -1 positions and no file.
