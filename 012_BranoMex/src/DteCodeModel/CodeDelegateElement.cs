@@ -39,7 +39,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
   /// Strips the namespace and its dot from the full name; for namespace "A.B" and full name
   /// "A.B.Handler" this yields "delegate Handler". The index is ignored.
   /// </summary>
-  private string GetPrototype(int index) => "delegate " + this.Symbol.FullName.Substring(this.Symbol.Namespace.Length + 1);
+  private string GetPrototype(int index) => "delegate " + this.Symbol.FullName.Substring(this.Symbol.Namespace.Length == 0 ? 0 : this.Symbol.Namespace.Length + 1);
   public EnvDTE.CodeElements Parameters {get => GetParameters();}
   private ParameterCollection parameters;
   private EnvDTE.CodeElements GetParameters() {
