@@ -95,7 +95,7 @@ public partial class LineTokenizer
         int i;
         // The incremental path needs a valid edited line index; m_LastChange of -1 or past the end
         // forces the full parse below.
-        if (!m_ReparseWholeFile && m_LastChange < m_Lines.Count)
+        if (!m_ReparseWholeFile && m_LastChange >= 0 && m_LastChange < m_Lines.Count)
         {
             LineState changed = m_Lines[m_LastChange];
             int startLine = changed.First.Token.StartLine;
@@ -123,9 +123,9 @@ public partial class LineTokenizer
             if (firstLine > 0)
             {
                 i = firstLine - 1;
-                // The Count test runs before i >= 0, so it is still evaluated at index i after i
-                // has gone negative; the order of the two tests matters here.
-                while (m_Lines[i].Count == 0 && i >= 0)
+                // The i >= 0 test runs before the Count test, so the Count test is never evaluated
+                // at a negative index; the order of the two tests matters here.
+                while (i >= 0 && m_Lines[i].Count == 0)
                     i--;
                 if (i >= 0)
                 {
@@ -138,7 +138,7 @@ public partial class LineTokenizer
                 i = lastFilled + 1;
                 while (m_Lines[i].Count == 0 && i < m_Lines.Count - 1)
                     i++;
-                if (i < m_Lines.Count)
+                if (m_Lines[i].Count > 0)
                 {
                     nextLine = m_Lines[i].First.Token.EndLine;
                     nextColumn = m_Lines[i].First.Token.EndColumn;
