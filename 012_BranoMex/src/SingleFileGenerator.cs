@@ -210,8 +210,9 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         uint receivedResult, receivedFlags;
         // The file must be cleared for editing (for example checked out) first. Any result other
-        // than S_OK stops the write.
-        if (queryEditQuerySave.QueryEditFiles(qef, 1, new string[] { filename }, null, null, out receivedResult, out receivedFlags) != VSConstants.S_OK)
+        // than S_OK, or an edit that is not allowed, stops the write.
+        if (queryEditQuerySave.QueryEditFiles(qef, 1, new string[] { filename }, null, null, out receivedResult, out receivedFlags) != VSConstants.S_OK
+            || receivedResult != (uint)tagVSQueryEditResult.QER_EditOK)
         {
             return;
         }
@@ -224,7 +225,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         IVsHierarchy hierarchy;
         // Locks the document for edit while its buffer is replaced. The unlock below passes
-        // read-lock flags.
+        // edit-lock flags.
         pIVsRunningDocumentTable.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_EditLock, filename, out hierarchy, out itemId, out documentPointer, out documentCookie);
 
         if (documentPointer == IntPtr.Zero)
@@ -233,7 +234,8 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             // request a save into that file
             uint saveResult;
             VSQEQS_FILE_ATTRIBUTE_DATA[] fileAttrs = new VSQEQS_FILE_ATTRIBUTE_DATA[1];
-            if (queryEditQuerySave.QuerySaveFile(filename, 0, fileAttrs, out saveResult) != VSConstants.S_OK)
+            if (queryEditQuerySave.QuerySaveFile(filename, 0, fileAttrs, out saveResult) != VSConstants.S_OK
+                || saveResult != (uint)tagVSQuerySaveResult.QSR_SaveOK)
                 return;
 
             using (StreamWriter sw = new StreamWriter(filename, false, System.Text.Encoding.UTF8))
@@ -271,7 +273,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                     textLines.ReplaceLines(0, 0, lineCount, lengthOfLine, text, str.Length, changes);
                 }
             }
-            pIVsRunningDocumentTable.UnlockDocument((uint)(_VSRDTFLAGS.RDT_ReadLock | _VSRDTFLAGS.RDT_Unlock_NoSave), documentCookie);
+            pIVsRunningDocumentTable.UnlockDocument((uint)(_VSRDTFLAGS.RDT_EditLock | _VSRDTFLAGS.RDT_Unlock_NoSave), documentCookie);
         }
     }
 
