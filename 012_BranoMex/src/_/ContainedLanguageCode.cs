@@ -468,7 +468,7 @@ namespace ۍ {
         public int EnumOriginalCodeBlocks(out IVsEnumCodeBlocks blocks) {
             blocks = null;
             try {
-                if ((codeBlocks.Count == 0))
+                if ((codeBlocks == null) || (codeBlocks.Count == 0))
                     Refresh(1);
 
                 blocks = codeBlocks;
