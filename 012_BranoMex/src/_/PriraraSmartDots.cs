@@ -40,11 +40,8 @@ namespace ۍ
         /// <param name="e">Event information</param>
         private void OnFilterClosed(object sender, EventArgs e)
         {
-            // Only the references are dropped here; event handlers stay hooked until
-            // OnBufferClosed runs.
-            BufferUtil2 = null;
-            textView = null;
-            filter = null;
+            // The handlers are unhooked and the references dropped by OnBufferClosed.
+            OnBufferClosed(sender, e);
         }
         /// <summary>
         /// Private constructor; instances are created through Attach.
@@ -86,8 +83,8 @@ namespace ۍ
         /// <param name="e"></param>
         private void OnBufferClosed(object sender, EventArgs e)
         {
-            // This unhooks in the reverse of the constructor's order; it assumes OnFilterClosed
-            // has not already nulled the buffer and filter, otherwise it throws.
+            // This unhooks in the reverse of the constructor's order, including the Closed handler
+            // of the filter, so it runs only once.
             Detach(this);
             textView = null;
             BufferUtil2.Document.ᇄ -= new ᄅ(OnParseCompleted);
@@ -95,6 +92,7 @@ namespace ۍ
             BufferUtil2 = null;
             filter.CaretMoved -= new FileChangedHandler(OnCaretMoved);
             filter.SessionChanged -= new EventHandler(OnSessionChanged);
+            filter.Closed -= new EventHandler(OnFilterClosed);
             filter = null;
         }
 
