@@ -2,7 +2,7 @@ namespace a {
   using b;
   using ڄ;
 
-  // The state the deferred types of BranoMex.Prirara.CodeModel.Prirara.pas.cs keep, and how
+  // The state the deferred types of DeferredTypes.cs keep, and how
   // they resolve it.
 
   public partial class DeferredOrdinalType {

@@ -140,7 +140,7 @@ namespace b {
     Parse = Value129,
     QualifiedName = Value137,
     // Node kinds the callers name; their numbers among the ValueN members are not known, so they follow the last one.
-    // The query expression and its clauses are Value192-Value203: the query evaluator (a/CodeCompletionProvider.5.cs)
+    // The query expression and its clauses are Value192-Value203: the query evaluator (a/CodeCompletionProvider.Queries.cs)
     // dispatches on those numbers and casts to these node classes.
     AngleBracket = 209,
     AnonymousMethodExpression = 210,
