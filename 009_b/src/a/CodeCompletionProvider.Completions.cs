@@ -3,7 +3,7 @@ global using CodeMethod = a.ICodeElement;
 // A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
 // anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
 global using LambdaSignature = b.AnonymousClass;
-// Compiler2's names for two nodes: a method with a body (its require/ensure sections) and a
+// The Finish handlers' names for two nodes: a method with a body (its require/ensure sections) and a
 // query's join clause.
 global using MethodBodyNode = b.IMethodBody;
 global using JoinClauseNode = b.JoinClause;
@@ -105,7 +105,7 @@ namespace a
     }
 
     /// <summary>
-    /// Completes an expression where the link is (Compiler2's handlers end here when nothing more
+    /// Completes an expression where the link is (the Finish handlers end here when nothing more
     /// particular applies): after "x." the members of x's type, else the symbols in scope
     /// (AddDefaultCompletions).
     /// </summary>

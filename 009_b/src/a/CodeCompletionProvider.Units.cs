@@ -12,7 +12,7 @@ global using SymbolCollection = ڄ.CompositeType;
 global using BoundMember = a.InstantiatedMember;
 // The generic arguments written after a type name.
 global using TypeArgumentList = b.GenericArgumentsNode;
-// A class declaration as Compiler2's class completion reads it (its first children are its name).
+// A class declaration as the Finish handlers' class completion reads it (its first children are its name).
 global using MemberSectionNode = b.Scope;
 // The compiler-only ExportAttribute type (its constructors take a CallingConvention), which the
 // code model registers beside the loaded types.

@@ -1,4 +1,4 @@
-// Compiler2's completion of a "group" query clause names it GroupClauseNode: it is the parsed
+// The Finish handlers' completion of a "group" query clause names it GroupClauseNode: it is the parsed
 // b.GroupByClause ("group E by K" or "group by K select E").
 global using GroupClauseNode = b.GroupByClause;
 // A property declaration node (NodeType PropertyDeclaration; its type is FieldNode's Type).

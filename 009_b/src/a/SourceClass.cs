@@ -1,6 +1,6 @@
 // The files name the type a parsed document declares SourceClass (the provider's pending and
-// nested types), UnitType (a document's items, Compiler2), TypeDefinition (End-Of-File's
-// constants, Compiler2's member list) and SourceTypeElement (MethodElement): one class.
+// nested types), UnitType (a document's items, GetContext), TypeDefinition (End-Of-File's
+// constants, the Finish handlers' member list) and SourceTypeElement (MethodElement): one class.
 global using UnitType = a.SourceClass;
 global using TypeDefinition = a.SourceClass;
 global using SourceTypeElement = a.SourceClass;

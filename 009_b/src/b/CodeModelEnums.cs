@@ -188,7 +188,7 @@ namespace b {
     Expression = 252,
     FromClause = Value194,
     GenericName = 254,
-    // A type name's generic parameter list (b.TypeParameterList, Compiler2's GenericParametersNode).
+    // A type name's generic parameter list (b.TypeParameterList, the Finish handlers' GenericParametersNode).
     GenericParameters = TypeParameterList,
     GenericTypeName = 256,
     Group = 257,

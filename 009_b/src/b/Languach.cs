@@ -1,4 +1,4 @@
-// Compiler2 names a type name's generic parameter list (the TypeParameterList child of a TypeNameNode) GenericParametersNode.
+// The Finish handlers name a type name's generic parameter list (the TypeParameterList child of a TypeNameNode) GenericParametersNode.
 global using GenericParametersNode = b.TypeParameterList;
 namespace b
 {
@@ -84,7 +84,7 @@ namespace b
 			get { return units; }
 		}
 
-		/// <summary>The parameter nodes (Units), as Compiler2 counts a type name's generic parameters.</summary>
+		/// <summary>The parameter nodes (Units), as the Finish handlers count a type name's generic parameters.</summary>
 		public TypeParameterNodeList Parameters {
 			get { return Units; }
 		}
