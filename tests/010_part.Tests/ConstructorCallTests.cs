@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 27, item 5: new, over a framework class and over a class of the unit.</summary>
+/// <summary>new, over a framework class and over a class of the unit.</summary>
 public class ConstructorCallTests
 {
     [Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 27, item 8: generic instances in signatures, calls on them, generic static members and lambdas.</summary>
+/// <summary>Generic instances in signatures, calls on them, generic static members and lambdas.</summary>
 public class GenericCompileTests
 {
     [Fact]

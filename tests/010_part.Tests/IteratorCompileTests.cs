@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 27, item 9: a method declared iterator (its yields bind in its enumerator's MoveNext) and one declared async (run on the thread pool).</summary>
+/// <summary>A method declared iterator (its yields bind in its enumerator's MoveNext) and one declared async (run on the thread pool).</summary>
 public class IteratorCompileTests
 {
     private const string Head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n";

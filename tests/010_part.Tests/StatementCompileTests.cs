@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 27, item 6: case, repeat … until and on E: T do, compiled from source and run.</summary>
+/// <summary>case, repeat … until and on E: T do, compiled from source and run.</summary>
 public class StatementCompileTests
 {
     private const string Head = "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n";

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 27, item 7: instance properties, a record's method, enums and sets, compiled from source and run.</summary>
+/// <summary>Instance properties, a record's method, enums and sets, compiled from source and run.</summary>
 public class TypeCompileTests
 {
     // A class constant read from another class is evaluated first (its type is its value's).
