@@ -48,12 +48,12 @@ namespace CodeModelExample
       Console.WriteLine("== Types and members of {0}", args[0]);
       foreach (b.CompilerMessage message in document.Unit.Messages)
         Console.WriteLine("  line {0}: {1}", message.Element == null ? 0 : message.Element.GetStartPoint().Line + 1, message.Message);
-      foreach (ڄ.TypeReference type in document.Items)
+      foreach (CoreModel.TypeReference type in document.Items)
       {
         Console.WriteLine(type.FullName);
-        ڄ.MemberEntry[] members = null;
+        CoreModel.MemberEntry[] members = null;
         type.GetMembers(ref members);
-        foreach (ڄ.MemberEntry member in members ?? new ڄ.MemberEntry[0])
+        foreach (CoreModel.MemberEntry member in members ?? new CoreModel.MemberEntry[0])
           Console.WriteLine("  {0} {1}", member.MemberType.ToString().ToLowerInvariant(), member.Name);
       }
 

@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 using BranoMex.Prirara.Cirrus;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 
 public class BoundedArray : ArrayType
 {

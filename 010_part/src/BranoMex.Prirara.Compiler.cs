@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 
 public partial class AnonymousType : ClassSymbol {
     private TypeCacheEntry entry;

@@ -1,6 +1,6 @@
 using System;
 
-namespace ڄ;
+namespace CoreModel;
 
 /// <summary>
 /// Holds one constant as a boxed value in data, tagged by the numeric code in kind. Every accessor

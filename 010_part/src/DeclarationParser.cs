@@ -1,22 +1,22 @@
-using ڄ;
+using CoreModel;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
-using BinaryOperator = ڄ.OperatorKind;
+using BinaryOperator = CoreModel.OperatorKind;
 using ConstantNode = CodeModel.ConstantInitializer;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
-using ᅂ;
+using FrontEnd;
 using BranoMex.Prirara.Compiler.Properties;
 using System;
 using System.Collections.Generic;
 using TokenKind = Tokens.TokenKind;
-using ParameterModifier = ڄ.ParameterMode;
-using Formatter = ڄ.Helpers;
-using FieldDefinition = ڄ.FieldSymbol;
-using INamedItem = ڄ.SymbolOwner;
-using Visibility = ڄ.AccessLevel;
+using ParameterModifier = CoreModel.ParameterMode;
+using Formatter = CoreModel.Helpers;
+using FieldDefinition = CoreModel.FieldSymbol;
+using INamedItem = CoreModel.SymbolOwner;
+using Visibility = CoreModel.AccessLevel;
 // The element-type wrappers SubstituteTypeParameters rewrites in place, as the model holds them.
 using SetType = BranoMex.Prirara.Compiler.OrdinalTypeElement;
-using PointerType = ڄ.UnmanagedPointer;
-using WrappedType = ڄ.NullableType;
+using PointerType = CoreModel.UnmanagedPointer;
+using WrappedType = CoreModel.NullableType;
 using Metadata;
 using CodeModel;
 using Core;
@@ -2101,10 +2101,10 @@ internal static class DeclarationParser
 /// <summary>The source text of a parsed expression (DeclarationParser's default precondition message).</summary>
 internal static class ExpressionText
 {
-    internal static string GetExpressionText(ScopeContext context, ڄ.ExpressionNode expression)
+    internal static string GetExpressionText(ScopeContext context, CoreModel.ExpressionNode expression)
     {
         string source = context.Unit.Tokenizer.SourceText;
-        ڄ.SourcePosition span = expression.Position;
+        CoreModel.SourcePosition span = expression.Position;
         if (source == null || span == null || span.StartOffset < 0 || span.EndOffset > source.Length || span.EndOffset <= span.StartOffset)
             return "";
         return source.Substring(span.StartOffset, span.EndOffset - span.StartOffset);

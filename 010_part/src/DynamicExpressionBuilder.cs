@@ -7,8 +7,8 @@ using System.Reflection;
 
 using BranoMex.Prirara;
 using BranoMex.Prirara.Cirrus;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 

@@ -1,8 +1,8 @@
 using Compiler;
 using Core;
 using Metadata;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 
 #region ScopeContext
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 using ParameterExpression = Prirara.Compiler.ParameterExpression;

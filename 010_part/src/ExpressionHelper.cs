@@ -1,7 +1,7 @@
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 

@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 using CodeModel;
 
 /// <summary>
@@ -116,7 +116,7 @@ public abstract class ValueVisitor
       case TypeOfExpression unquote:
         unquote.Expression = VisitValue(unquote.Expression);
         break;
-      case ڄ.BinaryExpression range:
+      case CoreModel.BinaryExpression range:
         range.Left = VisitValue(range.Left);
         range.Right = VisitValue(range.Right);
         break;

@@ -1,16 +1,16 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // This file's operator enum is the model's OperatorKind.
-using UnaryOperator = ڄ.OperatorKind;
-using BinaryOperator = ڄ.OperatorKind;
+using UnaryOperator = CoreModel.OperatorKind;
+using BinaryOperator = CoreModel.OperatorKind;
 // The code model's cast and member-access nodes.
 using CastExpression = Prirara.Compiler.CastExpression;
 using MemberAccessExpression = Prirara.Compiler.MemberAccessExpression;
 // a lowered block's keyword; the member base of a called method
 using StatementKind = Tokens.TokenKind;
-using MemberSymbol = ڄ.MemberDefinition;
+using MemberSymbol = CoreModel.MemberDefinition;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CodeModel;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// Parameter list of a signature. Items keep insertion order, and that order is what Matches

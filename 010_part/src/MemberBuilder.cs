@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using Metadata;
 using CodeModel;
-using ParameterModifier = ڄ.ParameterMode;
-using BinaryOperator = ڄ.OperatorKind;
-using UnaryOperator = ڄ.OperatorKind;
-using Visibility = ڄ.AccessLevel;
+using ParameterModifier = CoreModel.ParameterMode;
+using BinaryOperator = CoreModel.OperatorKind;
+using UnaryOperator = CoreModel.OperatorKind;
+using Visibility = CoreModel.AccessLevel;
 using ConstantNode = CodeModel.ConstantInitializer;
 using MetaClassBuilder = Prirara.Compiler.MetaClassBuilder;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
@@ -15,8 +15,8 @@ using ParameterExpression = Prirara.Compiler.ParameterExpression;
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using EventDefinition = Prirara.Compiler.EventDefinition;
 using ElementBase = Prirara.Compiler.ElementBase;
-using PropertySymbol = ڄ.IProperty;
-using IScopeInfo = ڄ.ResolutionContext;
+using PropertySymbol = CoreModel.IProperty;
+using IScopeInfo = CoreModel.ResolutionContext;
 using FeatureFlags = BranoMex.Prirara.Compiler.FeatureFlags;
 
 internal static class MemberBuilder {

@@ -1,10 +1,10 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 using Core;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
-using TypeSymbol = ڄ.TypeReference;
+using TypeSymbol = CoreModel.TypeReference;
 // A constant's node (the code model's ConstantInitializer) and an event as this file names them.
 using ConstantExpression = CodeModel.ConstantInitializer;
 using EventDefinition = Prirara.Compiler.EventDefinition;

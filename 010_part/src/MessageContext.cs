@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// The hidden class that holds a method's dynamic call sites (ExpressionBuilder.GetSiteContainer):

@@ -6,9 +6,9 @@
 public partial class NamedValue
 {
     private readonly string name;
-    private readonly ڄ.ExpressionNode value;
+    private readonly CoreModel.ExpressionNode value;
 
-    public NamedValue(string name, ڄ.ExpressionNode value)
+    public NamedValue(string name, CoreModel.ExpressionNode value)
     {
         this.name = name;
         this.value = value;
@@ -22,7 +22,7 @@ public partial class NamedValue
         }
     }
 
-    public ڄ.ExpressionNode Value
+    public CoreModel.ExpressionNode Value
     {
         get
         {

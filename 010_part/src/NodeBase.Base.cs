@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using CodeModel;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// Base of the statement nodes NodeBase.cs declares (with, try, while, repeat and for statements):

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 using CodeModel;
 using Core;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-namespace ڄ;
+namespace CoreModel;
 
 // The aspect host's name for the structural type comparison (AspectBinding/CompilerHost.cs keys its
 // wrapper cache by it).

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-namespace ڄ;
+namespace CoreModel;
 
 public partial class OverloadResolver
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-namespace ڄ;
+namespace CoreModel;
 
 // The names the member resolvers and TypeSynthesizer call on the project (project.GetMemberOwnerType,
 // context.Host.SubstituteType).

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 using App.Semantics;
 using CodeModel;
-namespace ڄ;
+namespace CoreModel;
 
 
 public partial class OverloadResolver

@@ -13,7 +13,7 @@ public partial class BlockNode2
 /// <summary>yield Value, as ExpressionParser2's yield statement names it (Yielded).</summary>
 public partial class YieldStatement
 {
-  public ڄ.ExpressionNode Yielded
+  public CoreModel.ExpressionNode Yielded
   {
     get { return Value; }
     set { Value = value; }
@@ -22,13 +22,13 @@ public partial class YieldStatement
 
 public partial class ExprNodeF
 {
-  private readonly ڄ.SourcePosition endLocation = new ڄ.SourcePosition();
+  private readonly CoreModel.SourcePosition endLocation = new CoreModel.SourcePosition();
 
   /// <summary>Whether the labels are values or types (case x type of ...).</summary>
   public Core.Visibility2 CaseMode { get; set; }
 
   /// <summary>Where the case statement's closing end stands.</summary>
-  public ڄ.SourcePosition EndLocation
+  public CoreModel.SourcePosition EndLocation
   {
     get { return endLocation; }
   }
@@ -36,10 +36,10 @@ public partial class ExprNodeF
 
 public partial class LocalDeclaration
 {
-  private readonly ڄ.SourcePosition span = new ڄ.SourcePosition();
+  private readonly CoreModel.SourcePosition span = new CoreModel.SourcePosition();
 
   /// <summary>Where the local is declared (the parser copies the name's location in).</summary>
-  public ڄ.SourcePosition Span
+  public CoreModel.SourcePosition Span
   {
     get { return span; }
   }
@@ -50,7 +50,7 @@ namespace CodeModel
     public partial class ArgumentItem
     {
         /// <summary>The local's declared type, as DeclarationParser's var statements name it (Type).</summary>
-        public ڄ.TypeReference DeclaredType { get { return Type; } set { Type = value; } }
+        public CoreModel.TypeReference DeclaredType { get { return Type; } set { Type = value; } }
 
         /// <summary>The upper-cased name lookups compare (NormalizedName).</summary>
         public string UpperName { get { return NormalizedName; } set { NormalizedName = value; } }
@@ -59,11 +59,11 @@ namespace CodeModel
         public bool IsPinned { get; set; }
 
         /// <summary>A var local's initial value (Value, as a with item's value).</summary>
-        public ڄ.ExpressionNode Initializer { get { return Value; } set { Value = value; } }
+        public CoreModel.ExpressionNode Initializer { get { return Value; } set { Value = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class BlockNode
     {
@@ -82,7 +82,7 @@ namespace Prirara.Compiler
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class AttributeList
     {
@@ -117,7 +117,7 @@ public sealed partial class ItemList
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 
@@ -180,7 +180,7 @@ namespace CodeModel
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// inherited X: the head of a member chain whose lookup starts at the current type's parent
@@ -199,7 +199,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ArgumentList
     {
@@ -234,7 +234,7 @@ public partial class NamedValue
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantValue
     {
@@ -246,7 +246,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     // _/ExpressionParser.cs's names for a named argument's place, a call's named arguments and
     // appending an item to an array literal.
@@ -275,7 +275,7 @@ public sealed partial class ItemList
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class TypeReference
     {
@@ -300,7 +300,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodSymbol
     {

@@ -3,18 +3,18 @@ using System.Collections;
 using System.Collections.Generic;
 using Metadata;
 using Prirara.Compiler;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using ConstantValue = Prirara.Compiler.ConstantValue;
-using LocalVariableExpression = ڄ.LocalVariableExpression;
-using GenericTypeReference = ڄ.LocalVariableExpression; // an open generic named by its arity (List<1>) where a value is expected: a type expression
-using SymbolUtil = ڄ.Helpers;
-using ISymbolRef = ڄ.SymbolOwner;
-using IConstantSymbol = ڄ.ConstantSymbol;
-using Visibility = ڄ.TypeFindMethodsMask;
-using ConstantExpression = CodeModel.ConstantInitializer; // a named constant's value node (its Value a ڄ.ConstantValue)
-using Constant = ڄ.ConstantValue;
-using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver; // the name-lookup helpers (not the model's ڄ.TypeResolver)
+using LocalVariableExpression = CoreModel.LocalVariableExpression;
+using GenericTypeReference = CoreModel.LocalVariableExpression; // an open generic named by its arity (List<1>) where a value is expected: a type expression
+using SymbolUtil = CoreModel.Helpers;
+using ISymbolRef = CoreModel.SymbolOwner;
+using IConstantSymbol = CoreModel.ConstantSymbol;
+using Visibility = CoreModel.TypeFindMethodsMask;
+using ConstantExpression = CodeModel.ConstantInitializer; // a named constant's value node (its Value a CoreModel.ConstantValue)
+using Constant = CoreModel.ConstantValue;
+using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver; // the name-lookup helpers (not the model's CoreModel.TypeResolver)
 
 /// <summary>
 /// Binds one name part at a time against the declaring type chain and builds the bound node that

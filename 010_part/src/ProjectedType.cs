@@ -1,8 +1,8 @@
-using ᅂ;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// A type reference projected from an underlying type.

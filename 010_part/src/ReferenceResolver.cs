@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // The value resolver under this file's name for it (the first commit's CompilerHost calls it
 // Semantics.ValueResolver), and the lookup's method list.
-using ReferenceResolver = ᅂ.ValueResolver;
-using MethodCollection = ڄ.MethodList;
+using ReferenceResolver = FrontEnd.ValueResolver;
+using MethodCollection = CoreModel.MethodList;
 
 internal class ResolutionState
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Windows.Forms;
-using ڄ;
+using CoreModel;
 using CodeModel;
 
 /// <summary>
@@ -169,7 +169,7 @@ public sealed partial class ClassContainer : SourceLocation, ICodeNode, INamedEl
       }
     }
 
-    // ڄ.DisplayContext as the resolvers read the current member, answered by the members above.
+    // CoreModel.DisplayContext as the resolvers read the current member, answered by the members above.
     bool DisplayContext.IsStatic { get { return false; } }
     bool DisplayContext.IsExternal { get { return IsPlaceholder; } }
     TypeReference DisplayContext.SelfType { get { return BaseType; } }

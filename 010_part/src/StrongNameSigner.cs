@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Compiler;
 using Core;
-using ڄ;
+using CoreModel;
 using Metadata;
 
 /// <summary>

@@ -1,24 +1,24 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // This file's operator enum is the model's OperatorKind.
-using UnaryOperator = ڄ.OperatorKind;
-using BinaryOperator = ڄ.OperatorKind;
+using UnaryOperator = CoreModel.OperatorKind;
+using BinaryOperator = CoreModel.OperatorKind;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 // A generated type's or member's access is the model's AccessLevel.
-using Visibility = ڄ.AccessLevel;
+using Visibility = CoreModel.AccessLevel;
 // The forward type reference and a generated property as this file names them.
 using ForwardTypeSymbol = BranoMex.Prirara.Compiler.ForwardTypeSymbol;
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
 // The lookup relation and the static type lookups as this file names them (TypeNames is global).
-using LookupOptions = ڄ.TypeFindMethodsMask;
+using LookupOptions = CoreModel.TypeFindMethodsMask;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 // a delegate signature's parameter
-using SignatureParameter = ڄ.ParameterSymbol;
+using SignatureParameter = CoreModel.ParameterSymbol;
 
 /// <summary>
 /// Synthesizes the compiler generated anonymous types and delegate types.

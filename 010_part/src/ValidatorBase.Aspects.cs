@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Metadata;
 
-namespace ڄ;
+namespace CoreModel;
 
 // What the aspect host (AspectBinding/AttributeApplier.cs) asks of the project it binds aspects for.
 public abstract partial class ValidatorBase

@@ -1,6 +1,6 @@
 using Metadata;
 
-namespace ڄ;
+namespace CoreModel;
 
 // What the parsers (DeclarationParser, ParserType, ExpressionParser2, SpecialFunctions, ParseHelpers)
 // ask of the project under their own names.

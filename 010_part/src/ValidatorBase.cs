@@ -6,10 +6,10 @@ using System.IO;
 using System.Text;
 using Compiler;
 using Metadata;
-using ᅂ;
+using FrontEnd;
 using CodeModel;
 
-namespace ڄ;
+namespace CoreModel;
 
 public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 	protected internal abstract void SetMessageTokPos(CompilerMessage message, SourceLocation location);

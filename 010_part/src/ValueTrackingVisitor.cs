@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 using CodeModel;
 using Prirara.Compiler;
-using ᅂ;
+using FrontEnd;
 using Metadata;
 
 internal class ValueTrackingVisitor : ExpressionRewriter

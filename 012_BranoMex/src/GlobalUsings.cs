@@ -16,22 +16,22 @@ global using BranoMex.Prirara.Everwood;
 // item, a type reference's declaration) and the editor's MetaType (ParentType, Interfaces,
 // HasVar(access, name), what the resolver's FindType returns; the document holder's TypeReference)
 // is the compiler's type:
-global using TypeSymbol = ڄ.TypeReference;
-global using INamespaceOrPseudoNamespace = ڄ.TypeReference;
-global using ITypeDeclaration = ڄ.TypeReference;
-global using MetaType = ڄ.TypeReference;
-global using TypeReference = ڄ.TypeReference;
+global using TypeSymbol = CoreModel.TypeReference;
+global using INamespaceOrPseudoNamespace = CoreModel.TypeReference;
+global using ITypeDeclaration = CoreModel.TypeReference;
+global using MetaType = CoreModel.TypeReference;
+global using TypeReference = CoreModel.TypeReference;
 // A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
 // b.MessageCode, which the editor code names NodeKind:
 global using NodeKind = b.MessageCode;
 // One member of a type as the type lists it (TypeReference.GetMembers(ref ...) fills the array a
-// member collection reads) is ڄ.MemberEntry; a member element keeps it as its MemberInfo:
-global using IMemberElement = ڄ.MemberEntry;
+// member collection reads) is CoreModel.MemberEntry; a member element keeps it as its MemberInfo:
+global using IMemberElement = CoreModel.MemberEntry;
 // A method as the code model's method, event and delegate elements hold it (its key in the
 // element cache, an event's add and remove methods, a delegate's Invoke with its Result) is
-// ڄ.MethodSymbol:
-global using ElementKey = ڄ.MethodSymbol;
+// CoreModel.MethodSymbol:
+global using ElementKey = CoreModel.MethodSymbol;
 // Completion: a list item (EditContext, what IDEListItemCollection holds) is 009's
 // b.CompletionItem, its kind (ჲ) b.Operator, the plain item made from kind, name and info (ჱ)
 // b.CompletionItem2, an item that gives member code (CodeListItem) b.MemberCodeProvider, and one
@@ -57,38 +57,38 @@ global using BraceMatchKind = SyntaxTree.PairKind;
 global using MethodKind = b.MethodKind;
 // The editing code's names for the compiler's members (BufferUtil writes member headers and quick
 // info from them): what a name resolves to (MetaMember: a member, a type, a parameter; its Name)
-// is ڄ.Symbol, an event (MetaEvent) ڄ.IEvent, a field (MetaField) ڄ.FieldSymbol, a parameter
-// (MetaParameter) ڄ.ParameterSymbol
-// and its modifier (ParameterModifier: Var, Out) ڄ.ParameterMode, a member with parameters
-// (MetaParameterized) ڄ.IParameterizedMember; a type's member entry's kind (the code model's
-// MemberKind: Method, Constructor, Event, Field, Property) is ڄ.MemberEntryKind:
-global using MetaMember = ڄ.Symbol;
-global using MetaEvent = ڄ.IEvent;
-global using MetaField = ڄ.FieldSymbol;
-global using MetaParameter = ڄ.ParameterSymbol;
-global using ParameterModifier = ڄ.ParameterMode;
-global using MetaParameterized = ڄ.IParameterizedMember;
-global using MemberKind = ڄ.MemberEntryKind;
+// is CoreModel.Symbol, an event (MetaEvent) CoreModel.IEvent, a field (MetaField) CoreModel.FieldSymbol, a parameter
+// (MetaParameter) CoreModel.ParameterSymbol
+// and its modifier (ParameterModifier: Var, Out) CoreModel.ParameterMode, a member with parameters
+// (MetaParameterized) CoreModel.IParameterizedMember; a type's member entry's kind (the code model's
+// MemberKind: Method, Constructor, Event, Field, Property) is CoreModel.MemberEntryKind:
+global using MetaMember = CoreModel.Symbol;
+global using MetaEvent = CoreModel.IEvent;
+global using MetaField = CoreModel.FieldSymbol;
+global using MetaParameter = CoreModel.ParameterSymbol;
+global using ParameterModifier = CoreModel.ParameterMode;
+global using MetaParameterized = CoreModel.IParameterizedMember;
+global using MemberKind = CoreModel.MemberEntryKind;
 // What one member's code to insert is (completion's ExecutionStep.Kind: Property, Event, Field,
 // Method) is the code model's Configuration.Verbosity:
 global using StepKind = Configuration.Verbosity;
 // The code model's method element reads its method through the names of the compiler's model:
 // a member with a name (INamedElement) or an owner (IOwnedElement: Owner = DeclaringType) is
-// ڄ.MemberDefinition, a method with a result (IBlockElement: ReturnType = Result) ڄ.MethodSymbol,
-// a method list ڄ.MethodList and the lookup mask (AccessibilityKind) ڄ.TypeFindMethodsMask:
-global using INamedElement = ڄ.MemberDefinition;
-global using IOwnedElement = ڄ.MemberDefinition;
-global using IBlockElement = ڄ.MethodSymbol;
-global using MethodList = ڄ.MethodList;
-global using AccessibilityKind = ڄ.TypeFindMethodsMask;
+// CoreModel.MemberDefinition, a method with a result (IBlockElement: ReturnType = Result) CoreModel.MethodSymbol,
+// a method list CoreModel.MethodList and the lookup mask (AccessibilityKind) CoreModel.TypeFindMethodsMask:
+global using INamedElement = CoreModel.MemberDefinition;
+global using IOwnedElement = CoreModel.MemberDefinition;
+global using IBlockElement = CoreModel.MethodSymbol;
+global using MethodList = CoreModel.MethodList;
+global using AccessibilityKind = CoreModel.TypeFindMethodsMask;
 // The input dialog the view filter asks a new class name with (InputBox.Show) is
 // BuildNotifier.GenericInputForm:
 global using InputBox = BuildNotifier.GenericInputForm;
 // The code model's parameter collection reads its method's parameters through the model: a member
-// with parameters (IParametersProvider) is ڄ.IParameterizedMember, a parameter (Parameter, what a
-// parameter element wraps) ڄ.ParameterSymbol:
-global using IParametersProvider = ڄ.IParameterizedMember;
-global using Parameter = ڄ.ParameterSymbol;
+// with parameters (IParametersProvider) is CoreModel.IParameterizedMember, a parameter (Parameter, what a
+// parameter element wraps) CoreModel.ParameterSymbol:
+global using IParametersProvider = CoreModel.IParameterizedMember;
+global using Parameter = CoreModel.ParameterSymbol;
 // ProjectInfo's and the code models' names for the editor's name helpers:
 global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
 global using Names = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;

@@ -8,7 +8,7 @@ internal static class PriraraCodeModelProviderNames
         return provider.GetNamespaceChildren(name);
     }
 
-    public static List<ڄ.TypeReference> GetTypes(this global::a.CodeCompletionProvider provider, string name)
+    public static List<CoreModel.TypeReference> GetTypes(this global::a.CodeCompletionProvider provider, string name)
     {
         return provider.GetTypesInNamespace(name);
     }

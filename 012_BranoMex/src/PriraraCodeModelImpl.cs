@@ -782,7 +782,7 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
         NotImplemented("TypeBaseClass.RemoveMember");
     }
 
-    public ڄ.CustomAttribute GetEntry(int index)
+    public CoreModel.CustomAttribute GetEntry(int index)
     {
         return symbol.GetScope(index);
     }

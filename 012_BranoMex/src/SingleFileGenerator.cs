@@ -378,7 +378,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             if (decl != null)
             {
                 string type = decl.Name;
-                ڄ.TypeReference typeInfo = CompilationEnvironment.Project.FindType(null, null, CompilationEnvironment, type);
+                CoreModel.TypeReference typeInfo = CompilationEnvironment.Project.FindType(null, null, CompilationEnvironment, type);
                 if (typeInfo != null)
                 {
                     string category = typeInfo.DesignableCategory;

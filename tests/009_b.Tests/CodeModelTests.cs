@@ -46,16 +46,16 @@ namespace CodeModel.Tests
       // Where a new type is inserted: the interface's type section, whose last child is TFoo.
       Assert.True(document.Unit.TypeSection != null, "no type section");
 
-      ڄ.TypeReference type = provider.FindType(null, null, document, "TFOO");
+      CoreModel.TypeReference type = provider.FindType(null, null, document, "TFOO");
       Assert.NotNull(type);
       Assert.Equal("Demo.TFoo", type.FullName);
 
-      ڄ.MemberEntry[] members = null;
+      CoreModel.MemberEntry[] members = null;
       type.GetMembers(ref members);
       Assert.Equal(new[] { "fCount", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
       Assert.Equal(System.Reflection.MemberTypes.Property, members[2].MemberType);
 
-      ڄ.MethodSymbol bar = (ڄ.MethodSymbol)members[1].Target;
+      CoreModel.MethodSymbol bar = (CoreModel.MethodSymbol)members[1].Target;
       Assert.Equal(1, bar.ParameterCount);
       b.MethodDeclaration implementation = ((a.ICodeElement)bar).Scope;
       Assert.NotNull(implementation);
@@ -107,7 +107,7 @@ namespace CodeModel.Tests
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
       Assert.Equal(new[] { "fCount", "Changed", "Bar", "Count" }, members.Select(m => m.Name).ToArray());
       Assert.Equal(System.Reflection.MemberTypes.Event, members[1].MemberType);
-      Assert.Equal(ڄ.AccessLevel.Public, members[2].Access);
+      Assert.Equal(CoreModel.AccessLevel.Public, members[2].Access);
 
       // A generic class before it (TG<T> = public class ... end;): no error, it is found by its name and arity with its
       // members, TFoo after it too, and a variable of an instance (lBox: TG<TFoo>) completes with the members.
@@ -185,8 +185,8 @@ namespace CodeModel.Tests
       Assert.True(parse.Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages.Cast<b.CompilerMessage>().Select(m => m.Message + " at line " + (m.Element.GetStartPoint().Line + 1)));
 
-      ڄ.TypeReference circle = provider.FindType(null, null, document, "TCIRCLE");
-      ڄ.MemberEntry[] members = null;
+      CoreModel.TypeReference circle = provider.FindType(null, null, document, "TCIRCLE");
+      CoreModel.MemberEntry[] members = null;
       circle.GetMembers(ref members);
       Assert.Equal(new[] { "Area", "Draw", "Grow", "Nothing" }, members.Select(m => m.Name).ToArray());
       b.MethodNode draw = ((b.Scope)document.Unit.FindSymbol("tcircle")).Members.OfType<b.MethodNode>().ElementAt(1);
@@ -262,7 +262,7 @@ namespace CodeModel.Tests
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
 
-      ڄ.TypeReference foo = provider.FindType(null, null, document, "TFOO");
+      CoreModel.TypeReference foo = provider.FindType(null, null, document, "TFOO");
       Assert.True(foo != null, "TFoo not found");
       a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
       Assert.True(context != null, "no context");
@@ -290,7 +290,7 @@ namespace CodeModel.Tests
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
 
-      ڄ.TypeReference color = provider.FindType(null, null, document, "TCOLOR");
+      CoreModel.TypeReference color = provider.FindType(null, null, document, "TCOLOR");
       Assert.True(color != null, "TColor not found");
       Assert.True(color.IsEnum, "not an enum");
       Assert.True(provider.FindType(null, null, document, "TAFTER") != null, "TAfter not found");

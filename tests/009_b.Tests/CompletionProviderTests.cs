@@ -296,9 +296,9 @@ namespace Tests009
         string[] lNames = Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 40)));
         foreach (string lName in new[] { "a", "b", "result", "self", "T", "fTitle" })
           Assert.Contains(lName, lNames);
-        ڄ.MemberEntry[] lMembers = null;
+        CoreModel.MemberEntry[] lMembers = null;
         lProvider.FindType(null, null, lDocument, "SCALE").GetMembers(ref lMembers);
-        var lHeavier = (ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Heavier<T>").Target;
+        var lHeavier = (CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Heavier<T>").Target;
         Assert.Equal(new[] { "T", "T" }, Enumerable.Range(0, lHeavier.ParameterCount).Select(i => lHeavier.GetParameter(i).Type.Name).ToArray());
       });
       // A generic class's body (Box<T>): its own T types its field, parameters and result, after "aItem." a T's members (Object's).
@@ -306,10 +306,10 @@ namespace Tests009
       WithDocument(lProvider, lBox.Replace("%s", "aItem."), lDocument =>
       {
         Assert.Equal(new[] { "Equals", "GetHashCode", "GetType", "ToString" }, Names(lProvider.GetCompletions(lDocument, new SourcePosition(19, 8))).OrderBy(n => n, StringComparer.Ordinal).ToArray());
-        ڄ.TypeReference lBoxType = lProvider.FindType(null, null, lDocument, "BOX`1");
-        ڄ.MemberEntry[] lMembers = null;
+        CoreModel.TypeReference lBoxType = lProvider.FindType(null, null, lDocument, "BOX`1");
+        CoreModel.MemberEntry[] lMembers = null;
         lBoxType.GetMembers(ref lMembers);
-        ڄ.TypeReference[] lTypes = { ((a.FieldMember)lMembers.Single(m => m.Name == "Item").Target).ResolvedType, ((ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Put").Target).GetParameter(0).Type, ((ڄ.MethodSymbol)lMembers.Single(m => m.Name == "Take").Target).Result.Type };
+        CoreModel.TypeReference[] lTypes = { ((a.FieldMember)lMembers.Single(m => m.Name == "Item").Target).ResolvedType, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Put").Target).GetParameter(0).Type, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Take").Target).Result.Type };
         Assert.All(lTypes, t => Assert.Same(lBoxType.GetGenericParameter(0), t));
         Assert.Equal(new[] { "T", "GenericParameter" }, new[] { lTypes[0].Name, lTypes[0].Kind.ToString() });
       });

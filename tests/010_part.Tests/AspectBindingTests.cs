@@ -2,7 +2,7 @@ using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Statements;
 using BranoMex.Prirara.Cirrus.Values;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// What an aspect asks of the compiler through its host (AspectBinding.CompilerHost): a type by
@@ -12,7 +12,7 @@ using ڄ;
 /// </summary>
 public class AspectBindingTests
 {
-    private static ClassSymbol Box(ᅂ.CompilerProject project)
+    private static ClassSymbol Box(FrontEnd.CompilerProject project)
     {
         Session unit = new Session(project);
         unit.NamespaceKey = "";
@@ -27,8 +27,8 @@ public class AspectBindingTests
     [Fact]
     public void TypeParameterReferencesAndProjectTypesResolve()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         ClassSymbol box = Box(project);
         box.AddGenericParameter().SetNames("TItem", "TITEM");
         box.AddGenericParameter().SetNames("TKey", "TKEY");
@@ -56,8 +56,8 @@ public class AspectBindingTests
     [Fact]
     public void AnAspectsStatementTreeBecomesTheMethodBody()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        FrontEnd.AssemblyImporter importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         ClassSymbol box = Box(project);
@@ -110,7 +110,7 @@ public class AspectBindingTests
             "  i := i + default(System.DateTime).Year - 1 + coalesce(aName:Length, 9) - 1;\n" +
             "  tree := s -> s.Length + new System.Exception(s).Message.Length;\n  exit (i + tree.Compile()(aName) - 2) * 2;\nend;\nclass method Greeter.Copy(aName: String): Integer;\nbegin\nend;\nend.";
         System.Reflection.Assembly core = typeof(System.Linq.Expressions.Expression).Assembly;
-        ᅂ.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core);
+        FrontEnd.CompilerProject aspect = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core), target = CompileJobTests.CompileBehindChecks(source, typeof(Statement).Assembly, core);
         var host = new AspectBinding.CompilerHost(aspect);
         NewValue block = Assert.IsType<NewValue>(((IMethodDefinition)host.WrapMethod(((ClassSymbol)aspect.FindTypeByName("DEMO.GREETER")).GetMethod(0))).MethodBodyToStatementAnonymous());
         Assert.Equal("BranoMex.Prirara.Cirrus.StatementDelegate", block.Type.Fullname);
@@ -193,11 +193,11 @@ public class AspectBindingTests
         Assert.Empty(CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Program = public class\n  public\n" +
             "    class method Hide(m: IMethodDefinition; v: Visibility);\n  end;\nimplementation\nclass method Program.Hide(m: IMethodDefinition; v: Visibility);\nbegin\n  m.Visibility := v;\nend;\nend.",
             typeof(Statement).Assembly)));
-        ᅂ.CompilerProject injecting = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Helper = public class\n  public\n" +
+        FrontEnd.CompilerProject injecting = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\nuses BranoMex.Prirara.Cirrus;\ntype\n  Helper = public class\n  public\n" +
             "    [aspect: AutoInjectIntoTarget] method Hello: Integer;\n  end;\nimplementation\nmethod Helper.Hello: Integer;\nbegin\n  exit 5;\nend;\nend.", typeof(Statement).Assembly);
         Assert.Empty(CompileJobTests.Messages(injecting));
         var helper = (IAutoGenMethodImplementationDecorator)System.Activator.CreateInstance(ModuleEmitterTests.Write(injecting, null, "AspectBindingTests3", true, typeof(Statement).Assembly).GetType("Demo.Helper"));
-        ᅂ.CompilerProject target = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Target = public class\n  end;\nimplementation\nend.", typeof(Statement).Assembly);
+        FrontEnd.CompilerProject target = CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Target = public class\n  end;\nimplementation\nend.", typeof(Statement).Assembly);
         var host = new AspectBinding.CompilerHost(target);
         var type = (ITypeDefinition)host.WrapType(target.FindTypeByName("DEMO.TARGET"));
         helper.AutoGenHandleInterface(host, type);

@@ -1,13 +1,13 @@
 using System;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 public class AssemblyImporterTests
 {
     [Fact]
     public void ImportsAGenericFrameworkTypeWithItsMembers()
     {
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(new OverloadResolver());
+        FrontEnd.AssemblyImporter importer = new FrontEnd.AssemblyImporter(new OverloadResolver());
         Assert.Equal("mscorlib", importer.LoadAssembly(typeof(object).Assembly.Location, false, null).Name);
         Assert.True(importer.IsKnownNamespace("SYSTEM.COLLECTIONS"));
 
@@ -39,13 +39,13 @@ public class AssemblyImporterTests
     public void InternalTypesAreUsableOnlyFromAFriendAssembly()
     {
         string self = typeof(AssemblyImporterTests).Assembly.Location;
-        ᅂ.AssemblyImporter plain = new ᅂ.AssemblyImporter(new OverloadResolver());
+        FrontEnd.AssemblyImporter plain = new FrontEnd.AssemblyImporter(new OverloadResolver());
         plain.LoadAssembly(self, false, null);
         Assert.NotNull(plain.ResolveType("NAMEDTYPE"));
         Assert.Null(plain.FindCanonicalUserType("NAMEDTYPE"));
         Assert.NotNull(plain.FindCanonicalUserType("ASSEMBLYIMPORTERTESTS"));
 
-        ᅂ.AssemblyImporter friend = new ᅂ.AssemblyImporter(new OverloadResolver());
+        FrontEnd.AssemblyImporter friend = new FrontEnd.AssemblyImporter(new OverloadResolver());
         friend.LoadAssembly(self, true, null);
         Assert.NotNull(friend.FindCanonicalUserType("NAMEDTYPE"));
     }

@@ -1,6 +1,6 @@
 using Compiler;
 using Xunit;
-using ڄ;
+using CoreModel;
 using Res = BranoMex.Prirara.Compiler.Properties.Resources;
 
 public class CodeModelTests

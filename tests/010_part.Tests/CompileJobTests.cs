@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using BranoMex.Prirara.Cirrus;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// The compile job behind the key checks, as ProjectCompiler joins it: CompilerProject.Compile
@@ -20,7 +20,7 @@ public class CompileJobTests
     [Fact]
     public void EachSystemTypeSlotIsNamedAfterTheTypeItHolds()
     {
-        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        FrontEnd.CompilerProject project = CompileBehindChecks(Counting);
         var wrong = new List<string>();
         foreach (PropertyInfo slot in typeof(OverloadResolver).GetProperties())
         {
@@ -37,11 +37,11 @@ public class CompileJobTests
     [Fact]
     public void BehindTheChecksTheSystemTypesAndAliasesAreRegisteredToTheEnd()
     {
-        ᅂ.CompilerProject project = CompileBehindChecks(Counting);
+        FrontEnd.CompilerProject project = CompileBehindChecks(Counting);
         Assert.Equal(new[] { "demo.pas(11) : msgStringWarning : (PW5) ewLocalVariableNotUsed w" }, Messages(project));
         Assert.NotNull(project.FindTypeByName(Helpers.PriraraSystemUpper + ".NATIVEUINT"));
         // The same with the project's UseXmlDoc on, which ProjectCompiler hands on as IsCaseSensitive.
-        Assert.Equal(Messages(project), Messages(CompileBehindChecks(new ᅂ.CompilerProject { IsCaseSensitive = true }, new[] { Counting })));
+        Assert.Equal(Messages(project), Messages(CompileBehindChecks(new FrontEnd.CompilerProject { IsCaseSensitive = true }, new[] { Counting })));
     }
 
     // 3. What Generate emits: the unit's ordinary class, which runs.
@@ -96,7 +96,7 @@ public class CompileJobTests
         List<string> made = Messages(CompileBehindChecks(head + "  var d := new System.IDisposable;\n  var m := new System.Math;\nend;\nend."));
         Assert.Contains("demo.pas(14) : msgStringError : (PE187) ecCannotCreateInterface System.IDisposable", made);
         Assert.Contains("demo.pas(15) : msgStringError : (PE164) ecNoConstructor System.Math", made);
-        ᅂ.CompilerProject mismatch = CompileBehindChecks(head + "  x := s;\n  x := 'text';\nend;\nend.");
+        FrontEnd.CompilerProject mismatch = CompileBehindChecks(head + "  x := s;\n  x := 'text';\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(mismatch, null, "CompileJobTests4", false));
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32",
             "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32" }, Messages(mismatch));
@@ -110,21 +110,21 @@ public class CompileJobTests
         Assert.Contains("demo.pas(16) : msgStringError : (PE340) ecNoOverloadedConstructorWithTheseParameters2 System.Exception 3", more);
         Assert.Equal(new[] { "demo.pas(17) : msgStringError : (PE352) ecgTypeMismatch System.Int32 String/Array/ICollection" }, more.FindAll(m => m.StartsWith("demo.pas(17)")));
         // An index on a type with no default property; the back end's: a constant out of its type's range, operands of a value and a reference type, a String compared by reference, a cast it cannot make.
-        ᅂ.CompilerProject back = CompileBehindChecks(head + "  var o: Object := s;\n  var d: Double := 1.5;\n  var b: Byte := 300;\n  if (o = 1) or (s = o) or (o = s) then\n    x := Integer(d);\n  x := o[1];\nend;\nend.");
+        FrontEnd.CompilerProject back = CompileBehindChecks(head + "  var o: Object := s;\n  var d: Double := 1.5;\n  var b: Byte := 300;\n  if (o = 1) or (s = o) or (o = s) then\n    x := Integer(d);\n  x := o[1];\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(back, null, "CompileJobTests5", false));
         Assert.Equal(new[] { "demo.pas(19) : msgStringError : (PE406) ecCannotFindDefaultProperty", "demo.pas(16) : msgStringError : (PE289) ecgOutOfTypeRange 300 0 255",
             "demo.pas(17) : msgStringError : (PE369) ecgTypeMismatchCalc System.Object = System.Int32", "demo.pas(17) : msgStringWarning : (PW38) echRefCompareStringRightSide string",
             "demo.pas(17) : msgStringWarning : (PW37) echRefCompareStringLeftSide string", "demo.pas(18) : msgStringError : (PE359) ecCannotCast System.Double System.Int32" }, Messages(back));
         // The emitter's: an array literal of another length, exit with a value where there is no result (or one of another type), break outside a loop.
-        ᅂ.CompilerProject emitted = CompileBehindChecks(head + "  x := 0;\n  var a: array[0..1] of Integer := [1, 2, 3];\n  exit 5;\n  break;\nend;\nend.");
+        FrontEnd.CompilerProject emitted = CompileBehindChecks(head + "  x := 0;\n  var a: array[0..1] of Integer := [1, 2, 3];\n  exit 5;\n  break;\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(emitted, null, "CompileJobTests6", false));
         Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE365) ecgArrayDimsDoNotMatch 1 3 2", "demo.pas(16) : msgStringError : (PE139) ecMethodDoesNotHaveAResult",
             "demo.pas(17) : msgStringError : (PE361) ecgNotInLoop" }, Messages(emitted));
-        ᅂ.CompilerProject function = CompileBehindChecks(head.Replace("Main;", "Main: Integer;") + "  exit 'text';\nend;\nend.");
+        FrontEnd.CompilerProject function = CompileBehindChecks(head.Replace("Main;", "Main: Integer;") + "  exit 'text';\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(function, null, "CompileJobTests7", false));
         Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.String System.Int32", Messages(function));
         // A case label of another type than its selector: the back end's mismatch at the label's line.
-        ᅂ.CompilerProject label = CompileBehindChecks(head + "  case s of\n    'a': x := 1;\n    5: x := 2;\n  end;\nend;\nend.");
+        FrontEnd.CompilerProject label = CompileBehindChecks(head + "  case s of\n    'a': x := 1;\n    5: x := 2;\n  end;\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(label, null, "CompileJobTests8", false));
         Assert.Contains("demo.pas(16) : msgStringError : (PE369) ecgTypeMismatchCalc System.String = System.Int32", Messages(label));
     }
@@ -134,7 +134,7 @@ public class CompileJobTests
     [Fact]
     public void AnAspectReadsAPropertysAndAnEventsStorage()
     {
-        ᅂ.CompilerProject project = CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    fName: String;\n  public\n" +
+        FrontEnd.CompilerProject project = CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    fName: String;\n  public\n" +
             "    property Count: Integer;\n    property Name: String read fName;\n    event Changed: System.EventHandler;\n    fGrid: array[0..1, 0..2] of Integer;\n    method Take(var x);\n  end;\nimplementation\nend.");
         var box = (ClassSymbol)project.FindTypeByName("DEMO.BOX");
         var host = new AspectBinding.CompilerHost(project);
@@ -164,7 +164,7 @@ public class CompileJobTests
     [Fact]
     public void AProgramOfTwoUnitsUsesTheOthersClassAndInterface()
     {
-        ᅂ.CompilerProject project = CompileBehindChecks(new[] { "namespace Demo.Shapes;\ninterface\ntype\n  IShape = public interface\n    method Area: Integer;\n  end;\n" +
+        FrontEnd.CompilerProject project = CompileBehindChecks(new[] { "namespace Demo.Shapes;\ninterface\ntype\n  IShape = public interface\n    method Area: Integer;\n  end;\n" +
             "  Counter = public class\n  private\n    fCount: Integer;\n  public\n    method Add(n: Integer);\n    property Count: Integer read fCount;\n  end;\n" +
             "implementation\nmethod Counter.Add(n: Integer);\nbegin\n  fCount := fCount + n;\nend;\nend.",
             "namespace Demo.App;\ninterface\nuses Demo.Shapes;\ntype\n  Square = public class(IShape)\n  public\n    Side: Integer;\n    method Area: Integer;\n  end;\n" +
@@ -176,24 +176,24 @@ public class CompileJobTests
     }
 
     /// <summary>Compile's steps, each begun right behind its key check.</summary>
-    internal static ᅂ.CompilerProject CompileBehindChecks(string source, params Assembly[] references)
+    internal static FrontEnd.CompilerProject CompileBehindChecks(string source, params Assembly[] references)
     {
         return CompileBehindChecks(new[] { source }, references);
     }
 
     /// <summary>Several sources, added in order as ProjectCompiler adds a project's files (demo.pas, demo1.pas, ...).</summary>
-    internal static ᅂ.CompilerProject CompileBehindChecks(string[] sources, params Assembly[] references)
+    internal static FrontEnd.CompilerProject CompileBehindChecks(string[] sources, params Assembly[] references)
     {
-        return CompileBehindChecks(new ᅂ.CompilerProject(), sources, references);
+        return CompileBehindChecks(new FrontEnd.CompilerProject(), sources, references);
     }
 
     /// <summary>As above, on a project already given its settings.</summary>
-    internal static ᅂ.CompilerProject CompileBehindChecks(ᅂ.CompilerProject project, string[] sources, params Assembly[] references)
+    internal static FrontEnd.CompilerProject CompileBehindChecks(FrontEnd.CompilerProject project, string[] sources, params Assembly[] references)
     {
         project.TraceEnabled = true; // as ProjectCompiler sets it: the unit's extension-method index
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         project.TraceEnabled = true; // as ProjectCompiler sets them: extension methods are looked up, aspects
-        project.Context = new ڄ.ContextInfo(); // run in the context's domain
+        project.Context = new CoreModel.ContextInfo(); // run in the context's domain
         project.AllowUnsafeCode = true; // as ProjectCompiler sets it
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references) project.Resolver.LoadAssembly(reference.Location, false, null);
@@ -210,7 +210,7 @@ public class CompileJobTests
     }
 
     /// <summary>The project's messages as the build logs them.</summary>
-    internal static List<string> Messages(ᅂ.CompilerProject project)
+    internal static List<string> Messages(FrontEnd.CompilerProject project)
     {
         var result = new List<string>();
         foreach (Compiler.CompilerMessage message in project.Messages)
@@ -219,13 +219,13 @@ public class CompileJobTests
     }
 
     /// <summary>Emits what Generate emits as an exe (referencing the given assemblies beside mscorlib), loads it and runs its entry point; what it printed.</summary>
-    internal static string Run(ᅂ.CompilerProject project, string name, params Assembly[] references)
+    internal static string Run(FrontEnd.CompilerProject project, string name, params Assembly[] references)
     {
         return Run(project, name, null, references);
     }
 
     /// <summary>As Run, handing Main the given arguments (none: a Main without parameters).</summary>
-    internal static string Run(ᅂ.CompilerProject project, string name, string[] args, params Assembly[] references)
+    internal static string Run(FrontEnd.CompilerProject project, string name, string[] args, params Assembly[] references)
     {
         Assembly image = ModuleEmitterTests.Write(project, null, name, false, references);
         var output = new StringWriter();

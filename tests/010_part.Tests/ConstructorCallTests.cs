@@ -90,7 +90,7 @@ public class ConstructorCallTests
     /// <summary>The unit compiled and run as CompileJobTests do, without a message; what it printed.</summary>
     internal static string Run(string source, params System.Reflection.Assembly[] references)
     {
-        ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(source, references);
+        FrontEnd.CompilerProject project = CompileJobTests.CompileBehindChecks(source, references);
         Assert.Empty(CompileJobTests.Messages(project));
         return CompileJobTests.Run(project, "Run" + (uint)source.GetHashCode(), references);
     }

@@ -7,7 +7,7 @@ public class EngineTests
     [Fact]
     public void ConditionalDirectivesChooseTheBranchAndUnclosedIfIsReported()
     {
-        var engine = new ڄ.Engine();
+        var engine = new CoreModel.Engine();
         var events = new List<EngineEventKind>();
         engine.EventRaised += (sender, kind, text) => events.Add(kind);
         engine.Defines = new List<string> { "DEBUG" };
@@ -27,7 +27,7 @@ public class EngineTests
     [Fact]
     public void SymbolsAreDefinedFromTheirDirectiveOnAndPeekDoesNotMoveTheReader()
     {
-        var engine = new ڄ.Engine();
+        var engine = new CoreModel.Engine();
         engine.Source = "a {$DEFINE X} b {$UNDEF X} c";
         engine.Start();
         Assert.Equal(TokenKind.Identifier, engine.Peek());

@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>The unit's index of extension methods (Configuration/ol.cs AttributeIndex), as ParseHelpers fills it and MemberResolver2 asks it.</summary>
 public class ExtensionMethodIndexTests

@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// The iif intrinsic (IntrinsicResolver.ResolveIntrinsicCall → ExpressionBinder.ResolveConditional):
@@ -8,13 +8,13 @@ using ڄ;
 /// </summary>
 public class IifTests
 {
-    private readonly ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-    private readonly ᅂ.AssemblyImporter importer;
+    private readonly FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+    private readonly FrontEnd.AssemblyImporter importer;
     private readonly ScopeContext scope;
 
     public IifTests()
     {
-        importer = new ᅂ.AssemblyImporter(project);
+        importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         project.ResolvePrimitiveTypes();
@@ -38,7 +38,7 @@ public class IifTests
         foreach (ExpressionNode argument in arguments)
             parameters.Parameters.Add(argument, null, ParameterMode.Positional);
         ExpressionNode expression = null;
-        result = ᅂ.IntrinsicResolver.ResolveIntrinsicCall(project, scope, ref expression, "IIF", null, parameters);
+        result = FrontEnd.IntrinsicResolver.ResolveIntrinsicCall(project, scope, ref expression, "IIF", null, parameters);
         return expression;
     }
 
@@ -72,7 +72,7 @@ public class IifTests
     [Fact]
     public void AnIifInABodyIsTypedAndPicksTheOverload()
     {
-        ᅂ.CompilerProject parsed = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+        FrontEnd.CompilerProject parsed = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
             "implementation\nclass method Box.Run;\nbegin\n  System.Console.WriteLine(iif(System.Environment.ProcessorCount > 1, 'many', 'one'));\nend;\nend.");
 
         Assert.Empty(parsed.Messages);

@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// A class invariant (InvariantRewriter.RewriteTypeInvariants) becomes its checking method: a
@@ -11,8 +11,8 @@ public class InvariantRewriterTests
     [Fact]
     public void APrivateInvariantBecomesAGuardedCheckingMethod()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        FrontEnd.AssemblyImporter importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
@@ -38,7 +38,7 @@ public class InvariantRewriterTests
         condition.Right = new CodeModel.ConstantInitializer(count.Type, 0);
         box.PrivateInvariants.Add(condition, null, new SourcePosition());
 
-        Assert.True(ᅂ.InvariantRewriter.RewriteTypeInvariants(project, box));
+        Assert.True(FrontEnd.InvariantRewriter.RewriteTypeInvariants(project, box));
         Assert.False(project.HasFatalError);
         MethodDefinition check = box.PrivateInvariantMethod;
         Assert.Equal("@@PrivateInvariants", check.Name);
@@ -62,8 +62,8 @@ public class InvariantRewriterTests
     [Fact]
     public void APreconditionIsAssertedBeforeTheBody()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        FrontEnd.AssemblyImporter importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         importer.LoadAssembly(typeof(System.Diagnostics.Debug).Assembly.Location, false, null);
@@ -79,7 +79,7 @@ public class InvariantRewriterTests
         MethodDefinition run = box.AddMethod();
         run.SetNames("Run", "RUN");
         run.Visibility = AccessLevel.Public;
-        ᅂ.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
+        FrontEnd.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
         BlockNode2 body = new BlockNode2(null);
         ReferenceTemp exit = new ReferenceTemp(body);
         body.Add(exit);
@@ -93,7 +93,7 @@ public class InvariantRewriterTests
         run.Contract.Requires = new ContractList();
         run.Contract.Requires.Add(positive, new CodeModel.ConstantInitializer(importer.ResolveType("SYSTEM.STRING"), "n > 0"), new SourcePosition());
 
-        Assert.True(ᅂ.InvariantRewriter.RewriteMethodInvariants(project, ScopeContext.Resolve(project, box, run), box, run));
+        Assert.True(FrontEnd.InvariantRewriter.RewriteMethodInvariants(project, ScopeContext.Resolve(project, box, run), box, run));
         Assert.Equal(2, body.Count);
         CallNode assert = Assert.IsType<CallNode>(Assert.IsType<AssignNode>(body[0]).Source);
         Assert.Equal("System.Diagnostics.Debug", assert.Method.DeclaringType.FullName);
@@ -107,7 +107,7 @@ public class InvariantRewriterTests
     [Fact]
     public void ARequireSectionFromSourceIsAssertedAheadOfTheBody()
     {
-        ᅂ.CompilerProject project = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
+        FrontEnd.CompilerProject project = ModuleEmitterTests.Parse("namespace Hello;\ninterface\ntype\n  Box = public class\n  public\n    class method Run;\n  end;\n" +
             "implementation\nclass method Box.Run;\nrequire\n  System.Environment.ProcessorCount > 0;\nbegin\n  System.Console.WriteLine('run');\nend;\nend.", typeof(System.Diagnostics.Debug).Assembly);
         Assert.True(project.RewriteContracts());
 

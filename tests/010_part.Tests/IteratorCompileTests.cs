@@ -8,15 +8,15 @@ public class IteratorCompileTests
     [Fact]
     public void AnIteratorsBodyGoesIntoItsEnumeratorsMoveNextWhichRunsAndYieldOutsideOneIsReported()
     {
-        ᅂ.CompilerProject project = CompileJobTests.CompileBehindChecks(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
+        FrontEnd.CompilerProject project = CompileJobTests.CompileBehindChecks(Head + "    class method Squares(n: Int32): sequence of Int32; iterator;\n  end;\nimplementation\n" +
             "class method Program.Squares(n: Int32): sequence of Int32;\nvar i: Int32;\nbegin\n  for i := 1 to n do\n    yield i * i;\nend;\n" +
             "class method Program.Main;\nbegin\nend;\nend.");
         Assert.Empty(CompileJobTests.Messages(project));
-        var program = (ڄ.ClassSymbol)project.FindTypeByName("DEMO.PROGRAM");
-        ڄ.MethodDefinition squares = null;
+        var program = (CoreModel.ClassSymbol)project.FindTypeByName("DEMO.PROGRAM");
+        CoreModel.MethodDefinition squares = null;
         for (int i = 0; i < program.MethodCount; i++)
             if (program.GetMethod(i).Name == "Squares") squares = program.GetMethod(i);
-        ڄ.MethodDefinition moveNext = squares.IteratorBody;
+        CoreModel.MethodDefinition moveNext = squares.IteratorBody;
         Assert.Equal("MoveNext", moveNext.Name);
         Assert.Contains(moveNext.DeclaringType, program.NestedTypes);
         Assert.Same(squares, moveNext.Iterator.Owner);

@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// An anonymous method given for a delegate (ExpressionResolver.ResolveCall → LambdaRewriter) that
@@ -13,8 +13,8 @@ public class LambdaRewriterTests
     [Fact]
     public void ACapturedParameterMovesIntoADisplayClass()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        ᅂ.AssemblyImporter importer = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        FrontEnd.AssemblyImporter importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         project.ResolvePrimitiveTypes();
@@ -29,7 +29,7 @@ public class LambdaRewriterTests
         MethodDefinition run = box.AddMethod();
         run.SetNames("Run", "RUN");
         run.MethodKind = MethodKind2.Method;
-        ᅂ.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
+        FrontEnd.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
         run.Body = new BlockNode2(null);
 
         // method begin exit n end, given for a Func<Integer>
@@ -44,7 +44,7 @@ public class LambdaRewriterTests
         ScopeContext scope = ScopeContext.Resolve(project, box, run);
 
         Assert.Same(lambda, ExpressionResolver.ResolveCall(project, scope, func, lambda, null, null));
-        ᅂ.LambdaRewriter.CreateClosureMethods(project, scope, box, run);
+        FrontEnd.LambdaRewriter.CreateClosureMethods(project, scope, box, run);
         Assert.False(project.HasFatalError);
 
         ClassSymbol display = Assert.IsType<ClassSymbol>(Assert.Single(box.NestedTypes));

@@ -4,7 +4,7 @@ using System.Reflection;
 using App.Codegen;
 using BranoMex.Prirara.PERWAPI;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>A project's source type handed to the back end by the module emitter's walk, written and run.</summary>
 public class ModuleEmitterTests
@@ -12,8 +12,8 @@ public class ModuleEmitterTests
     [Fact]
     public void ASourceClassWithTwoFunctionsIsWrittenAndRuns()
     {
-        var project = new ᅂ.CompilerProject();
-        var importer = new ᅂ.AssemblyImporter(project);
+        var project = new FrontEnd.CompilerProject();
+        var importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
@@ -71,8 +71,8 @@ public class ModuleEmitterTests
     [Fact]
     public void ARecordAndADelegateAreWrittenSoTheRuntimeLoadsThem()
     {
-        var project = new ᅂ.CompilerProject();
-        var importer = new ᅂ.AssemblyImporter(project);
+        var project = new FrontEnd.CompilerProject();
+        var importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
@@ -123,7 +123,7 @@ public class ModuleEmitterTests
     public void AParsedClassPropertyOverAFieldGetsWorkingAccessors()
     {
         // The property's read and write methods are built by MemberBuilder when the type's bodies are validated.
-        ᅂ.CompilerProject project = Compile(
+        FrontEnd.CompilerProject project = Compile(
             "namespace Demo;\ninterface\ntype\n  Box = public class\n  private\n    class var fValue: System.Int32;\n" +
             "  public\n    class property Value: System.Int32 read fValue write fValue;\n  end;\nimplementation\nend.");
         Assert.Empty(project.Messages);
@@ -137,7 +137,7 @@ public class ModuleEmitterTests
     [Fact]
     public void AParsedFunctionsLocalStartsWithItsInitialValue()
     {
-        ᅂ.CompilerProject project = Compile(
+        FrontEnd.CompilerProject project = Compile(
             "namespace Demo;\ninterface\ntype\n  Calc = public class\n  public\n    class method Run: System.Int32;\n  end;\n" +
             "implementation\nclass method Calc.Run: System.Int32;\nvar x: System.Int32 := 20;\nbegin\n  result := x + 1;\nend;\nend.");
         // var x: Integer := 20 — the initial value is assigned first in the body (MemberBuilder).
@@ -149,9 +149,9 @@ public class ModuleEmitterTests
     /// One unit parsed and resolved as UnitCompileTests does (behind the key checks, which stay in
     /// force).
     /// </summary>
-    internal static ᅂ.CompilerProject Compile(string source)
+    internal static FrontEnd.CompilerProject Compile(string source)
     {
-        ᅂ.CompilerProject project = Parse(source);
+        FrontEnd.CompilerProject project = Parse(source);
         Assert.True(project.ResolveMemberSignatures());
         return project;
     }
@@ -160,10 +160,10 @@ public class ModuleEmitterTests
     /// One unit over mscorlib and the given assemblies, parsed with its types resolved and its member
     /// list read (the member signatures not yet bound).
     /// </summary>
-    internal static ᅂ.CompilerProject Parse(string source, params Assembly[] references)
+    internal static FrontEnd.CompilerProject Parse(string source, params Assembly[] references)
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         foreach (Assembly reference in references)
             project.Resolver.LoadAssembly(reference.Location, false, null);
@@ -173,12 +173,12 @@ public class ModuleEmitterTests
         Assert.True(project.RegisterSystemTypes()); // InitializeSystemTypes behind its check; parses the unit's interface
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseMemberList(unit.RootScope));
         return project;
     }
 
     /// <summary>The types handed to the back end by the walk, written as an image and loaded; null after the back end's errors.</summary>
-    internal static Assembly Write(ᅂ.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true, params Assembly[] more)
+    internal static Assembly Write(FrontEnd.CompilerProject project, List<TypeReference> types, string name = "ModuleEmitterTests", bool library = true, params Assembly[] more)
     {
         var emitter = new ModuleEmitter(project, null);
         emitter.SelectGenerator("DotNet");

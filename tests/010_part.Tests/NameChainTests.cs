@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// A name chain as the parser leaves it, bound when its value is resolved (ValueResolver →
@@ -19,10 +19,10 @@ public class NameChainTests
     }
 
     /// <summary>A project over mscorlib with a class Box (derived from System.Object) registered in it.</summary>
-    private static ClassSymbol Box(out ᅂ.CompilerProject project, out ᅂ.AssemblyImporter importer)
+    private static ClassSymbol Box(out FrontEnd.CompilerProject project, out FrontEnd.AssemblyImporter importer)
     {
-        project = new ᅂ.CompilerProject();
-        importer = new ᅂ.AssemblyImporter(project);
+        project = new FrontEnd.CompilerProject();
+        importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         Session unit = new Session(project);
@@ -38,17 +38,17 @@ public class NameChainTests
     [Fact]
     public void NamesBindToAParameterAndAStaticMethodOfAnImportedType()
     {
-        ᅂ.CompilerProject project;
-        ᅂ.AssemblyImporter importer;
+        FrontEnd.CompilerProject project;
+        FrontEnd.AssemblyImporter importer;
         ClassSymbol box = Box(out project, out importer);
         MethodDefinition run = box.AddMethod();
         run.SetNames("Run", "RUN");
         TypeReference int32 = importer.ResolveType("SYSTEM.INT32");
-        ᅂ.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
+        FrontEnd.CompilerProject.AddParameter(run, "n", "N", int32, ParameterMode.Positional);
         ScopeContext scope = ScopeContext.Resolve(project, box, run);
 
         ExpressionNode n = Name("n");
-        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref n));
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref n));
         Assert.Equal(0, Assert.IsType<ArgumentLoad>(n).Index);
 
         // System.Math.Abs(n)
@@ -60,7 +60,7 @@ public class NameChainTests
         math.Next = abs;
         abs.Next = arguments;
         ExpressionNode call = system;
-        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref call));
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref call));
         CallNode bound = Assert.IsType<CallNode>(call);
         Assert.Equal("System.Math", bound.Method.DeclaringType.FullName);
         Assert.Same(int32, bound.Method.GetParameter(0).Type);
@@ -73,26 +73,26 @@ public class NameChainTests
     [Fact]
     public void APropertyAFieldAndAConstructionBind()
     {
-        ᅂ.CompilerProject project;
-        ᅂ.AssemblyImporter importer;
+        FrontEnd.CompilerProject project;
+        FrontEnd.AssemblyImporter importer;
         ClassSymbol box = Box(out project, out importer);
         FieldSymbol count = box.CreateField();
         count.SetNames("FCount", "FCOUNT");
         count.Type = importer.ResolveType("SYSTEM.INT32");
         MethodDefinition run = box.AddMethod();
         run.SetNames("Run", "RUN");
-        ᅂ.CompilerProject.AddParameter(run, "s", "S", importer.ResolveType("SYSTEM.STRING"), ParameterMode.Positional);
+        FrontEnd.CompilerProject.AddParameter(run, "s", "S", importer.ResolveType("SYSTEM.STRING"), ParameterMode.Positional);
         ScopeContext scope = ScopeContext.Resolve(project, box, run);
 
         Prirara.Compiler.StringExpression s = Name("s");
         s.Next = Name("Length");
         ExpressionNode length = s;
-        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref length));
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref length));
         Assert.Equal("get_Length", Assert.IsType<CallNode>(length).Method.Name);
         Assert.Same(count.Type, project.GetArgumentType(run, length));
 
         ExpressionNode field = Name("FCount");
-        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref field));
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref field));
         Assert.Same(count, Assert.IsType<ParamRefNode>(field).Field);
 
         DelegateReference creation = new DelegateReference();
@@ -104,7 +104,7 @@ public class NameChainTests
         text.Next = builder;
         builder.Next = none;
         ExpressionNode created = creation;
-        Assert.True(ᅂ.ValueResolver.ResolveValueRef(project, scope, ref created));
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref created));
         CallNode constructor = Assert.IsType<CallNode>(created);
         Assert.True(constructor.Method.IsConstructor);
         Assert.Equal("System.Text.StringBuilder", project.GetArgumentType(run, created).FullName);

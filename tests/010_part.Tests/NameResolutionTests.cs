@@ -1,5 +1,5 @@
 using Xunit;
-using ڄ;
+using CoreModel;
 using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 
 /// <summary>
@@ -10,7 +10,7 @@ using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
 /// </summary>
 public class NameResolutionTests
 {
-    private static ClassSymbol Declare(ᅂ.CompilerProject project, Session unit, string name)
+    private static ClassSymbol Declare(FrontEnd.CompilerProject project, Session unit, string name)
     {
         ClassSymbol type = new ClassSymbol(unit, project);
         type.SetNames(name, name.ToUpperInvariant());
@@ -20,8 +20,8 @@ public class NameResolutionTests
     [Fact]
     public void NamesResolveToProjectTypesNestedClassesAndMethodTypeParameters()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         Session unit = new Session(project);
         unit.NamespaceKey = "";
         ClassSymbol outer = Declare(project, unit, "Outer");
@@ -49,8 +49,8 @@ public class NameResolutionTests
     [Fact]
     public void DocCommentCrefsBecomeDocumentationIds()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         project.IsCaseSensitive = true;
         Session unit = new Session(project);
         unit.NamespaceKey = "";
@@ -81,8 +81,8 @@ public class NameResolutionTests
     [Fact]
     public void AnOverrideNeedsAVirtualInheritedMethod()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         Session unit = new Session(project);
         ClassSymbol shape = Declare(project, unit, "Shape");
         ClassSymbol square = Declare(project, unit, "Square");
@@ -107,8 +107,8 @@ public class NameResolutionTests
     [Fact]
     public void AClassMustImplementItsInterfacesMethods()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         Session unit = new Session(project);
         ClassSymbol shape = Declare(project, unit, "IShape");
         shape.IsInterface = true;
@@ -138,14 +138,14 @@ public class NameResolutionTests
     {
         // What InitializeSystemTypes does after the system types: the interface of each added
         // source is parsed.
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
-        ((ᅂ.AssemblyImporter)project.Resolver).LoadAssembly(typeof(object).Assembly.Location, false, null);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
+        ((FrontEnd.AssemblyImporter)project.Resolver).LoadAssembly(typeof(object).Assembly.Location, false, null);
         project.AddDefines("System.Collections");   // the project's default uses (DefaultUses)
         Assert.True(project.AddSource("hello.pas",
             "namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Main;\nbegin\nend;\nend."));
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(project.SourceFiles[0].RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseCompilationUnit(project.SourceFiles[0].RootScope));
         // Each unit uses the default namespaces (not the conditional defines, which its engine
         // keeps apart), and every one of them is known.
         Assert.Contains("System.Collections", project.SourceFiles[0].Namespaces);
@@ -162,18 +162,18 @@ public class NameResolutionTests
     [Fact]
     public void AMethodBodyDeclaresATypedLocal()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         project.ResolvePrimitiveTypes();
         Assert.True(project.RegisterSystemTypes());
         project.AddSource("locals.pas", "namespace Hello;\ninterface\ntype\n  App = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method App.Main;\nbegin\n  var x: System.Int32 := 42;\nend;\nend.");
         Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseMemberList(unit.RootScope));
         Assert.Empty(project.Messages);
     }
 }

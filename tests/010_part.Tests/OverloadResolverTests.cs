@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>A named type for the resolver's rules (the importer that makes real ones is not in yet).</summary>
 sealed class NamedType : TypeReference

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 
 /// <summary>A unit read by the parsers: its interface section (types and their members), then the bodies of its implementation section.</summary>
 public class ParserTests

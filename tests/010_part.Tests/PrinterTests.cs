@@ -1,6 +1,6 @@
 using Compiler.Printing;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 public class PrinterTests
 {

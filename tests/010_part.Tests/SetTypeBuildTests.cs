@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 using Xunit;
 
 /// <summary>
@@ -10,8 +10,8 @@ public class SetTypeBuildTests
     [Fact]
     public void ASetTypeOfTheInterfaceGetsItsWordsAndOperators()
     {
-        ᅂ.CompilerProject project = new ᅂ.CompilerProject();
-        project.Resolver = new ᅂ.AssemblyImporter(project);
+        FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
+        project.Resolver = new FrontEnd.AssemblyImporter(project);
         project.Resolver.LoadAssembly(typeof(object).Assembly.Location, false, null);
         project.ResolvePrimitiveTypes();
         Assert.True(project.RegisterSystemTypes());
@@ -19,10 +19,10 @@ public class SetTypeBuildTests
             "namespace Sets;\ninterface\ntype\n  Flags = public set of 0..31;\nimplementation\nend."));
 
         Session unit = project.SourceFiles[0];
-        Assert.True(ᅂ.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseCompilationUnit(unit.RootScope));
         unit.IsInterfaceSection = false;
         Assert.True(project.ResolveTypes());
-        Assert.True(ᅂ.ParseHelpers.TryParseMemberList(unit.RootScope));
+        Assert.True(FrontEnd.ParseHelpers.TryParseMemberList(unit.RootScope));
         Assert.True(project.ResolveMemberSignatures());
         Assert.Empty(project.Messages);
 

@@ -4,20 +4,20 @@ using App.Codegen;
 using BranoMex.Prirara.PERWAPI;
 using Xunit;
 using ዡ;
-using ڄ;
+using CoreModel;
 using Ӕ;
 using Constant = CodeModel.ConstantInitializer;
 
 /// <summary>Method bodies made of the compiler's model (statements and expressions), emitted by the code generator, written and run.</summary>
 public class StatementEmitterTests
 {
-    private readonly ᅂ.CompilerProject project = new ᅂ.CompilerProject();
+    private readonly FrontEnd.CompilerProject project = new FrontEnd.CompilerProject();
     private readonly TypeReference int32;
     private readonly TypeReference boolean;
 
     public StatementEmitterTests()
     {
-        var importer = new ᅂ.AssemblyImporter(project);
+        var importer = new FrontEnd.AssemblyImporter(project);
         project.Resolver = importer;
         importer.LoadAssembly(typeof(object).Assembly.Location, false, null);
         int32 = importer.ResolveType("SYSTEM.INT32");
@@ -107,7 +107,7 @@ public class StatementEmitterTests
     public void ACallStatementCallsAFrameworkMethod()
     {
         // exit Math.Max(n, 3)
-        TypeReference math = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.MATH");
+        TypeReference math = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.MATH");
         var candidates = new MethodList();
         math.GetMethods(TypeFindMethodsMask.None, "MAX", candidates);
         MethodSymbol max = null;
@@ -128,8 +128,8 @@ public class StatementEmitterTests
     public void AForEachLoopWalksAStringsCharactersWithTheirIndex()
     {
         // r := 0; for each c in 'abcd' index i do r := r + i; exit r
-        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
-        TypeReference character = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.CHAR");
+        TypeReference text = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        TypeReference character = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.CHAR");
         var body = new BlockNode2(null);
         body.Add(new AssignNode(body, Local(0), new Constant(int32, 0)));
         var loop = new NegatedConditional(body) { Guard = new Constant(text, "abcd"), Body = new CodeModel.ArgumentItem { Type = character } };
@@ -147,7 +147,7 @@ public class StatementEmitterTests
     public void AnIntegerCastToObjectAndBackIsBoxedAndUnboxed()
     {
         // exit Integer(Object(n))
-        TypeReference objectType = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.OBJECT");
+        TypeReference objectType = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.OBJECT");
         var boxed = new UnaryNode(new ArgumentLoad(0), objectType, OperatorKind.ExplicitCast);
         var body = new BlockNode2(null);
         body.Add(new ReferenceTemp(body, new UnaryNode(boxed, int32, OperatorKind.ExplicitCast)));
@@ -159,7 +159,7 @@ public class StatementEmitterTests
     public void InstanceCallsTakeAValueTypeReceiversAddressAndAReferenceReceiversValue()
     {
         // exit n.ToString().Length
-        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        TypeReference text = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
         var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
         var length = new CallNode { Method = Find(text, "GET_LENGTH", 0), Kind = CallKind.Normal, Self = toString, ResolvedType = int32, OwnerType = text };
         var body = new BlockNode2(null);
@@ -253,7 +253,7 @@ public class StatementEmitterTests
     /// <summary>new Exception('x')</summary>
     private CallNode NewException()
     {
-        var importer = (ᅂ.AssemblyImporter)project.Resolver;
+        var importer = (FrontEnd.AssemblyImporter)project.Resolver;
         TypeReference exception = importer.ResolveType("SYSTEM.EXCEPTION");
         TypeReference text = importer.ResolveType("SYSTEM.STRING");
         var constructors = new MethodList();
@@ -270,7 +270,7 @@ public class StatementEmitterTests
     public void StringsAreComparedByTheirText()
     {
         // if n.ToString() = '12' then exit 1 else exit 2   (two equal strings, not the same object)
-        TypeReference text = ((ᅂ.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
+        TypeReference text = ((FrontEnd.AssemblyImporter)project.Resolver).ResolveType("SYSTEM.STRING");
         var toString = new CallNode { Method = Find(int32, "TOSTRING", 0), Kind = CallKind.Normal, Self = new ArgumentLoad(0), ResolvedType = text, OwnerType = int32 };
         var body = new BlockNode2(null);
         var ifNode = new ExprNodeC(body) { Condition = new BinaryNode(toString, new Constant(text, "12"), boolean, OperatorKind.Equal) };

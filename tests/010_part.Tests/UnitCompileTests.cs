@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// A source unit compiled behind the key checks (InitializeSystemTypes' and Generate's stay in
@@ -16,7 +16,7 @@ public class UnitCompileTests
         // ModuleEmitterTests.Compile runs InitializeSystemTypes behind its check and what ValidateProject
         // runs on each unit: its interface, then (out of the interface) the types, the implementation's
         // bodies and the member signatures.
-        ᅂ.CompilerProject project = ModuleEmitterTests.Compile("namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
+        FrontEnd.CompilerProject project = ModuleEmitterTests.Compile("namespace Hello;\ninterface\ntype\n  ConsoleApp = public class\n  public\n    class method Twice(n: System.Int32): System.Int32;\n    class method Main;\n  end;\n" +
             "implementation\nclass method ConsoleApp.Twice(n: System.Int32): System.Int32;\nbegin\n  result := n + n;\nend;\n" +
             "class method ConsoleApp.Main;\nbegin\n  if Twice(21) > 40 then\n    System.Console.WriteLine('Hel' + System.String.Empty + 'lo')\n  else\n    System.Console.WriteLine('small');\nend;\nend.");
         Assert.Empty(project.Messages);

@@ -5,7 +5,7 @@ global using AssemblyEntry = BranoMex.Prirara.CodeModel.AssemblyReferenceInfo;
 namespace AssemblyModel
 {
   using System.Collections.Generic;
-  using ڄ;
+  using CoreModel;
 
   // The attributes a document applies to its assembly, as the completion provider resolves them
   // (AddAssemblyAttributes): each one's type, its parse node and the types of its arguments.

@@ -86,7 +86,7 @@ namespace CodeModel {
 
 
         public b.MethodHeaderNode FindMethodHeader(CodeMemberMethod codeMemberMethod) {
-            var name = ڄ.Helpers.ᅰ(codeMemberMethod.Name);
+            var name = CoreModel.Helpers.ᅰ(codeMemberMethod.Name);
             // The UserData flag decides which file's class body is searched. Without the flag, or
             // when it is false, the primary scope is used. If the flag is set and there is no
             // secondary scope, the result is null.
@@ -110,7 +110,7 @@ namespace CodeModel {
                                 var parameter = parameters.GetItem(i);
                                 // A header parameter entry that lists more than one name, as in
                                 // "a, b: Integer", never matches a single CodeDom parameter.
-                                var mismatch = parameter.Names.Count > 1 || parameter.Names[0].Text != ڄ.Helpers.ᅰ(codeMemberMethod.Parameters[i].Name);
+                                var mismatch = parameter.Names.Count > 1 || parameter.Names[0].Text != CoreModel.Helpers.ᅰ(codeMemberMethod.Parameters[i].Name);
                                 if (mismatch) {
                                     matches = false;
                                     break;
@@ -282,8 +282,8 @@ namespace CodeModel {
         private b.FieldNode FindFieldInScope(b.ClassBlockNode scope, ref string name) {
             // First resolve the field through the host's type symbols. If that yields a
             // FieldSymbol, its source node is returned and the syntax scan below is skipped.
-            var type = this.PrimaryDocument.Host.FindType(ڄ.Helpers.ToUpperFast(scope.FullName));
-            object variable = type.GetVar(ڄ.TypeFindMethodsMask.All, ڄ.Helpers.ToUpperFast(name));
+            var type = this.PrimaryDocument.Host.FindType(CoreModel.Helpers.ToUpperFast(scope.FullName));
+            object variable = type.GetVar(CoreModel.TypeFindMethodsMask.All, CoreModel.Helpers.ToUpperFast(name));
             var fieldSymbol = variable as a.FieldMember;
             if (fieldSymbol != null) {
                 return fieldSymbol.Source;
@@ -291,7 +291,7 @@ namespace CodeModel {
 
             // From here the name is in the converted form. The caller sees this value through the
             // ref parameter.
-            name = ڄ.Helpers.ᅰ(name);
+            name = CoreModel.Helpers.ᅰ(name);
             if (scope != null) {
                 foreach (object item in scope) {
                     var field = item as b.FieldNode;

@@ -1,7 +1,7 @@
 namespace CompilerCore
 {
   using System.Collections.Generic;
-  using ڄ;
+  using CoreModel;
 
   // The values the completion provider gives the overload resolver for what only the code model
   // evaluates (its IsAnonymous, GetAnonymousValueType, GetExtendedTypeNo and
@@ -50,7 +50,7 @@ namespace CompilerCore
   public class ImplicitSelectorValue : ExpressionNode
   {
     public override ValueKind ValueKind { get { return ValueKind.ImplicitSelectorExpression; } }
-    public ڄ.MethodSignature Signature { get; set; }
+    public CoreModel.MethodSignature Signature { get; set; }
     public TypeReference AnonymousType { get; set; }
   }
 

@@ -2,22 +2,22 @@ namespace Loading
 {
   using System.Collections.Generic;
   using System.Reflection;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The loader the completion provider makes when its host gives none (IsDefault): the
-  /// compiler's own reader of referenced assemblies (ᅂ.AssemblyImporter) for the provider's
+  /// compiler's own reader of referenced assemblies (FrontEnd.AssemblyImporter) for the provider's
   /// resolver. Clear forgets every assembly by starting a new importer.
   /// </summary>
   public class DefaultAssemblyLoader : AssemblyLoader
   {
     private readonly OverloadResolver resolver;
-    private ᅂ.AssemblyImporter importer;
+    private FrontEnd.AssemblyImporter importer;
 
     public DefaultAssemblyLoader(OverloadResolver resolver)
     {
       this.resolver = resolver;
-      importer = new ᅂ.AssemblyImporter(resolver);
+      importer = new FrontEnd.AssemblyImporter(resolver);
     }
 
     /// <summary>Whether the provider made this loader itself (no host loader was given).</summary>
@@ -25,7 +25,7 @@ namespace Loading
 
     public override void Clear()
     {
-      importer = new ᅂ.AssemblyImporter(resolver);
+      importer = new FrontEnd.AssemblyImporter(resolver);
     }
 
     /// <summary>Loads the assembly at path (not as a friend: only its public types are listed).</summary>

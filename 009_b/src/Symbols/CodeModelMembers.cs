@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
   using System;
   using System.ComponentModel;
@@ -58,7 +58,7 @@ namespace ڄ
 
   /// <summary>
   /// A property of a type as the code model holds it (parsed, or made for a delegate or the
-  /// instance): the compiler's property (ڄ.IProperty: ReadMethod is its ReadAccessor,
+  /// instance): the compiler's property (CoreModel.IProperty: ReadMethod is its ReadAccessor,
   /// ImplementedAccessor its write accessor, ConstAccessor) with what the code model reads on it.
   /// </summary>
   public interface IPropertyElement : IProperty, IParameterOwner

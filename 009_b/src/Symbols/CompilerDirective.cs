@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
   /// <summary>
   /// A generic parameter of a type or method as the code model sees it (from source or from

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
   /// <summary>
   /// The code model's names for the compiler's signature test (Helpers.IsIdenticalSignature): the

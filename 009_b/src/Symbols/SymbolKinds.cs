@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
   // Kinds of the code model's symbol layer that only the code model (009) names; the compiler's
   // own symbol model in this namespace lives in 010.

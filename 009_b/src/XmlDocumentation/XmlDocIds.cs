@@ -1,7 +1,7 @@
 namespace XmlDocumentation
 {
   using a;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The ids the XML documentation files key their entries by ("T:Type", "E:Type.Name",
@@ -28,7 +28,7 @@ namespace XmlDocumentation
       return provider.GetMethodDocId(member);
     }
 
-    public static string GetMemberId(TypeReference declaringType, ڄ.IPropertyElement property, CodeCompletionProvider provider)
+    public static string GetMemberId(TypeReference declaringType, CoreModel.IPropertyElement property, CodeCompletionProvider provider)
     {
       return provider.GetPropertyDocId(property);
     }

@@ -165,7 +165,7 @@ namespace a
             fProvider = provider;
             // Only the property constructor precomputes the hash; for event accessors Index stays
             // 0.
-            fIndex = ڄ.Helpers.GetStringHash(Key);
+            fIndex = CoreModel.Helpers.GetStringHash(Key);
         }
 
         public AccessorMethod(EventDeclaration eventNode, AccessorKind kind, SourceTypeBase owner, CodeCompletionProvider provider)
@@ -207,7 +207,7 @@ namespace a
         public string GetKey()
         {
             if (fKey == null)
-                fKey = ڄ.Helpers.ToUpperFast(Name);
+                fKey = CoreModel.Helpers.ToUpperFast(Name);
 
             return fKey;
         }

@@ -10,16 +10,16 @@ namespace Loading
   /// types to a completion list. A host may pass its own to the provider's constructor; without
   /// one the provider makes a DefaultAssemblyLoader.
   /// </summary>
-  public abstract class AssemblyLoader : ڄ.TypeResolver
+  public abstract class AssemblyLoader : CoreModel.TypeResolver
   {
     /// <summary>Finds a loaded type by its upper-case full name (ResolveType); null when there is none.</summary>
-    public ڄ.TypeReference ទ(string upperName)
+    public CoreModel.TypeReference ទ(string upperName)
     {
       return ResolveType(upperName);
     }
 
     /// <summary>The same as ResolveType, as the provider's name lookup calls it.</summary>
-    public ڄ.TypeReference LookupType(string upperName)
+    public CoreModel.TypeReference LookupType(string upperName)
     {
       return ResolveType(upperName);
     }
@@ -36,14 +36,14 @@ namespace Loading
     /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
     public abstract bool ធ(string upperName);
 
-    // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are ڄ.TypeResolver's.
+    // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are CoreModel.TypeResolver's.
 
     /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
-    public abstract void ឝ(ڄ.ឞ add, string @namespace);
+    public abstract void ឝ(CoreModel.ឞ add, string @namespace);
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
   /// <summary>Takes one type name for a completion list (IDEManager's AddCompletionItem).</summary>
   public delegate void ឞ(string name, string fullName, string suffix, a.CompletionKind kind, TypeReference type, object data);

@@ -1,24 +1,24 @@
 namespace a {
 	using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
-	public partial class CodeCompletionProvider : ڄ.OverloadResolver {
+	public partial class CodeCompletionProvider : CoreModel.OverloadResolver {
 		/// <summary>
 		/// Looks a member up on the type itself first, then on each directly listed interface in
 		/// order. The first Found or Error ends the search, so a member on the type hides one with
 		/// the same name on an interface, and an error on an earlier interface stops later ones
 		/// from being tried.
 		/// </summary>
-		internal ڄ.LookupOutcome LookupWithInterfaces(SymbolContext context, ref ڄ.ExpressionNode result, bool isStatic, ڄ.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
-			ڄ.LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, argumentList);
+		internal CoreModel.LookupOutcome LookupWithInterfaces(SymbolContext context, ref CoreModel.ExpressionNode result, bool isStatic, CoreModel.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+			CoreModel.LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
-				case ڄ.LookupOutcome.Found:
-					return ڄ.LookupOutcome.Found;
-				case ڄ.LookupOutcome.Error:
-					return ڄ.LookupOutcome.Error;
+				case CoreModel.LookupOutcome.Found:
+					return CoreModel.LookupOutcome.Found;
+				case CoreModel.LookupOutcome.Error:
+					return CoreModel.LookupOutcome.Error;
 			}
 			// A null interface list is treated as empty, so a type without interfaces just returns
 			// NotFound after its own lookup.
-			ڄ.TypeReference[] interfaces = type.Interfaces;
+			CoreModel.TypeReference[] interfaces = type.Interfaces;
 			int count;
 			if (interfaces != null) count = interfaces.Length; else {
 				count = 0;
@@ -26,15 +26,15 @@ namespace a {
 			for (int i = 0; i < count; i++) {
 				outcome = DetectType(context, ref result, isStatic, interfaces[i], name, ref node, argumentList);
 				switch (outcome) {
-					case ڄ.LookupOutcome.Found:
-						return ڄ.LookupOutcome.Found;
-					case ڄ.LookupOutcome.Error:
-						return ڄ.LookupOutcome.Error;
+					case CoreModel.LookupOutcome.Found:
+						return CoreModel.LookupOutcome.Found;
+					case CoreModel.LookupOutcome.Error:
+						return CoreModel.LookupOutcome.Error;
 				}
 			}
 			// Only interfaces listed directly on the type are searched here; NotFound means
 			// neither the type nor any of them matched.
-			return ڄ.LookupOutcome.NotFound;
+			return CoreModel.LookupOutcome.NotFound;
 		}
 
 		/// <summary>
@@ -42,14 +42,14 @@ namespace a {
 		/// no intrinsic, Error when arguments fail to resolve or their count is outside the allowed
 		/// range, and Found with the result type and the node after the call otherwise.
 		/// </summary>
-		internal ڄ.LookupOutcome ResolveIntrinsic(SymbolContext context, ref ڄ.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+		internal CoreModel.LookupOutcome ResolveIntrinsic(SymbolContext context, ref CoreModel.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
-			int hash = ڄ.Helpers.GetStringHash(name);
-			ڄ.ExpressionNode[] arguments = null;
+			int hash = CoreModel.Helpers.GetStringHash(name);
+			CoreModel.ExpressionNode[] arguments = null;
 			b.GenericArgumentsNode unitsNode;
 			b.ParameterSignature[] parameterList;
-			if (hash == ᅂ.IntrinsicNames.UnquoteHash && name == ᅂ.IntrinsicNames.Unquote) {
+			if (hash == FrontEnd.IntrinsicNames.UnquoteHash && name == FrontEnd.IntrinsicNames.Unquote) {
 				// For unquote, a units node may follow the name directly, and the argument list
 				// then comes after it rather than next to the name. The argument list is looked up
 				// past the units node only when the caller passed none.
@@ -65,28 +65,28 @@ namespace a {
 				// The argument resolution runs after signatures are collected, so parameter hints
 				// still show even when the call has the wrong number of arguments and Error is
 				// returned.
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				// With exactly one unit, its text is resolved as a type name in the current
 				// member, scope and module; with zero or several units the result carries a null
 				// type.
-				if (unitsNode != null && unitsNode.Units.Count == 1) result = new TypedValue(FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Module, unitsNode.Units[0].Text)); else result = new TypedValue(null);
+				if (unitsNode != null && unitsNode.Units.Count == 1) result = new TypedValue(FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Module, unitsNode.Units[0].Text)); else result = new TypedValue(null);
 				// The node is moved past the argument list so the caller carries on resolving from
 				// whatever follows the call. Every branch that returns Found does the same.
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.DisposeAndNilHash && name == ᅂ.IntrinsicNames.DisposeAndNil) {
+			if (hash == FrontEnd.IntrinsicNames.DisposeAndNilHash && name == FrontEnd.IntrinsicNames.DisposeAndNil) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aVariable", Resources.DisposeAndNilVariableType, Resources.DisposeAndNilVariableHint);
 					context.Signatures.Add(new b.MethodSignature("disposeAndNil", "", Resources.DisposeAndNilHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.AssertHash && name == ᅂ.IntrinsicNames.Assert) {
+			if (hash == FrontEnd.IntrinsicNames.AssertHash && name == FrontEnd.IntrinsicNames.Assert) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aCondition", "Boolean", Resources.AssertConditionHint);
@@ -98,12 +98,12 @@ namespace a {
 				}
 				// Assert accepts one or two arguments, matching the two overloads offered above;
 				// zero or three give Error.
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.IncHash && name == ᅂ.IntrinsicNames.Inc) {
+			if (hash == FrontEnd.IntrinsicNames.IncHash && name == FrontEnd.IntrinsicNames.Inc) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.IncVariableHint);
@@ -115,12 +115,12 @@ namespace a {
 				}
 				// One or two arguments, matching the plain and stepped overloads; the call itself
 				// yields no value, hence the null type below.
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.DecHash && name == ᅂ.IntrinsicNames.Dec) {
+			if (hash == FrontEnd.IntrinsicNames.DecHash && name == FrontEnd.IntrinsicNames.Dec) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.DecVariableHint);
@@ -130,12 +130,12 @@ namespace a {
 					parameterList[1] = new b.ParameterSignature("aDecrement", Resources.StepTypeName, Resources.DecDecrementHint);
 					context.Signatures.Add(new b.MethodSignature("dec", "", Resources.DecByHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.ValueOrDefaultHash && name == ᅂ.IntrinsicNames.ValueOrDefault) {
+			if (hash == FrontEnd.IntrinsicNames.ValueOrDefaultHash && name == FrontEnd.IntrinsicNames.ValueOrDefault) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.NullableTypeName, Resources.ValueHint);
@@ -145,25 +145,25 @@ namespace a {
 					parameterList[1] = new b.ParameterSignature("aDefault", Resources.TypeParameterTypeName, Resources.DefaultValueHint);
 					context.Signatures.Add(new b.MethodSignature("valueOrDefault", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				// Only the first argument decides the result type; the optional default argument
 				// is counted but not inspected.
 				result = arguments[0];
-				ڄ.TypeReference valueType = base.GetArgumentType((ڄ.DisplayContext)null, result);
+				CoreModel.TypeReference valueType = base.GetArgumentType((CoreModel.DisplayContext)null, result);
 				// Any argument whose type is unknown or not nullable is reported as an error value
 				// rather than guessed, so completion does not carry on with a wrong type.
 				if (valueType == null || !valueType.IsNullable) {
 					result = new ErrorValue(Resources.NullableExpectedError);
-					return ڄ.LookupOutcome.Error;
+					return CoreModel.LookupOutcome.Error;
 				}
 				node = argumentList.NextSibling(true);
 				// The cast goes through NullableType to GenericInstance; the nullable check
 				// above is what makes this type hold one type argument, and that first argument is
 				// the underlying value type returned to completion.
-				result = new TypedValue(((ڄ.GenericInstance)((object)valueType as ڄ.NullableType)).TypeArguments[0]);
-				return ڄ.LookupOutcome.Found;
+				result = new TypedValue(((CoreModel.GenericInstance)((object)valueType as CoreModel.NullableType)).TypeArguments[0]);
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.CoalesceHash && name == ᅂ.IntrinsicNames.Coalesce) {
+			if (hash == FrontEnd.IntrinsicNames.CoalesceHash && name == FrontEnd.IntrinsicNames.Coalesce) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("params aValue: array of Object", Resources.ObjectArrayTypeName, Resources.ValueHint);
@@ -171,8 +171,8 @@ namespace a {
 				}
 				// Coalesce needs at least two arguments even though its single hint is a params
 				// array.
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 2) return ڄ.LookupOutcome.Error;
-				ڄ.CompositeValue candidates = new ڄ.CompositeValue();
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 2) return CoreModel.LookupOutcome.Error;
+				CoreModel.CompositeValue candidates = new CoreModel.CompositeValue();
 				int count;
 				if (arguments != null) count = arguments.Length; else {
 					count = 0;
@@ -181,51 +181,51 @@ namespace a {
 				// all of them, for example a common type of an Integer and a nullable Integer
 				// argument.
 				for (int i = 0; i < count; i++) {
-					candidates.Arguments.Add(arguments[i], (ڄ.TypeReference)null, ڄ.ParameterMode.None);
+					candidates.Arguments.Add(arguments[i], (CoreModel.TypeReference)null, CoreModel.ParameterMode.None);
 				}
 				node = argumentList.NextSibling(true);
-				result = new TypedValue(base.ResolveCommonType((ڄ.DisplayContext)null, candidates));
-				return ڄ.LookupOutcome.Found;
+				result = new TypedValue(base.ResolveCommonType((CoreModel.DisplayContext)null, candidates));
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.DefaultHash && name == ᅂ.IntrinsicNames.Default) {
+			if (hash == FrontEnd.IntrinsicNames.DefaultHash && name == FrontEnd.IntrinsicNames.Default) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.DefaultTypeHint);
 					context.Signatures.Add(new b.MethodSignature("default", Resources.AnyTypeName, Resources.DefaultHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = arguments[0];
 				// A type written as the argument becomes a value of that type; any other argument
 				// is passed on unchanged as the result.
 				if (result is TypeValue) result = new TypedValue(((TypeValue)result).Type);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.ChrHash && name == ᅂ.IntrinsicNames.Chr) {
+			if (hash == FrontEnd.IntrinsicNames.ChrHash && name == FrontEnd.IntrinsicNames.Chr) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.OrdinalTypeName, Resources.ChrValueHint);
 					context.Signatures.Add(new b.MethodSignature("chr", Resources.AnyTypeName, Resources.ChrHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				// The result type of chr is left unknown here rather than fixed to a character
 				// type.
 				result = new TypedValue(base.FObjectTypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.OrdHash && name == ᅂ.IntrinsicNames.Ord) {
+			if (hash == FrontEnd.IntrinsicNames.OrdHash && name == FrontEnd.IntrinsicNames.Ord) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", "WideChar", Resources.OrdValueHint);
 					context.Signatures.Add(new b.MethodSignature("ord", Resources.AnyTypeName, Resources.OrdHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.IifHash && name == ᅂ.IntrinsicNames.Iif) {
+			if (hash == FrontEnd.IntrinsicNames.IifHash && name == FrontEnd.IntrinsicNames.Iif) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[3];
 					parameterList[0] = new b.ParameterSignature("aCondition", "Boolean", Resources.IifConditionHint);
@@ -233,93 +233,93 @@ namespace a {
 					parameterList[2] = new b.ParameterSignature("aFalse", Resources.AnyTypeName, Resources.IifFalseHint);
 					context.Signatures.Add(new b.MethodSignature("iif", Resources.AnyTypeName, Resources.IifHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 3) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 3) return CoreModel.LookupOutcome.Error;
 				// The result type of iif is left unknown; the two branch types are not merged as
 				// coalesce does.
 				result = new TypedValue(base.FObjectTypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.AssignedHash && name == ᅂ.IntrinsicNames.Assigned) {
+			if (hash == FrontEnd.IntrinsicNames.AssignedHash && name == FrontEnd.IntrinsicNames.Assigned) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
 					context.Signatures.Add(new b.MethodSignature("assigned", "Boolean", Resources.AssignedHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FBooleanTypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.FutureAssignedHash && name == ᅂ.IntrinsicNames.FutureAssigned) {
+			if (hash == FrontEnd.IntrinsicNames.FutureAssignedHash && name == FrontEnd.IntrinsicNames.FutureAssigned) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
 					context.Signatures.Add(new b.MethodSignature("futureAssigned", "Boolean", Resources.FutureAssignedHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FBooleanTypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.LengthHash && name == ᅂ.IntrinsicNames.Length) {
+			if (hash == FrontEnd.IntrinsicNames.LengthHash && name == FrontEnd.IntrinsicNames.Length) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.LengthValueTypeName, Resources.LengthValueHint);
 					context.Signatures.Add(new b.MethodSignature("length", "Integer", Resources.LengthHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.LowHash && name == ᅂ.IntrinsicNames.Low) {
+			if (hash == FrontEnd.IntrinsicNames.LowHash && name == FrontEnd.IntrinsicNames.Low) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.LowValueHint);
 					context.Signatures.Add(new b.MethodSignature("low", "Integer", Resources.LowHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.HighHash && name == ᅂ.IntrinsicNames.High) {
+			if (hash == FrontEnd.IntrinsicNames.HighHash && name == FrontEnd.IntrinsicNames.High) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.HighValueHint);
 					context.Signatures.Add(new b.MethodSignature("high", "Integer", Resources.HighHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.SizeOfHash && name == ᅂ.IntrinsicNames.SizeOf) {
+			if (hash == FrontEnd.IntrinsicNames.SizeOfHash && name == FrontEnd.IntrinsicNames.SizeOf) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.SizeOfValueHint);
 					context.Signatures.Add(new b.MethodSignature("sizeOf", "Integer", Resources.SizeOfHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
-			if (hash == ᅂ.IntrinsicNames.TypeOfHash && name == ᅂ.IntrinsicNames.TypeOf) {
+			if (hash == FrontEnd.IntrinsicNames.TypeOfHash && name == FrontEnd.IntrinsicNames.TypeOf) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
 					parameterList = new b.ParameterSignature[1];
 					parameterList[0] = new b.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.TypeOfTypeHint);
 					context.Signatures.Add(new b.MethodSignature("typeOf", "System.Type", Resources.TypeOfHint, parameterList));
 				}
-				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return ڄ.LookupOutcome.Error;
+				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.SystemTypeType);
 				node = argumentList.NextSibling(true);
-				return ڄ.LookupOutcome.Found;
+				return CoreModel.LookupOutcome.Found;
 			}
 			// Names that are not intrinsics leave result and node untouched so the caller can try
 			// ordinary lookup.
-			return ڄ.LookupOutcome.NotFound;
+			return CoreModel.LookupOutcome.NotFound;
 		}
 	}
 }

@@ -1,9 +1,9 @@
 // The property an accessor method belongs to, as TypeReference.GetPropertyForMethod gives it.
-global using PropertySymbol = ڄ.IProperty;
+global using PropertySymbol = CoreModel.IProperty;
 
 namespace a
 {
-  using ڄ;
+  using CoreModel;
   using BranoMex.Prirara.CodeModel;
 
   // The names the provider's callers use for helpers it holds under other names.

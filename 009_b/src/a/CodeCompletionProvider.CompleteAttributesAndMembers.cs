@@ -5,7 +5,7 @@ namespace a
   using BranoMex.Prirara.CodeModel;
   using b;
   using Tokens;
-  using ڄ;
+  using CoreModel;
   using TokenType = Tokens.TokenKind;
   using SourcePosition = b.SourcePosition;
 
@@ -36,7 +36,7 @@ namespace a
       {
         // With a previous node present, the name typed so far is upper-cased and used as the
         // lookup prefix, and the flag test below is never reached.
-        string name = ڄ.Helpers.ToUpperFast(GetTypeName(context, context.CursorNode));
+        string name = CoreModel.Helpers.ToUpperFast(GetTypeName(context, context.CursorNode));
         return CollectCompletions(context, name, items);
       }
 
@@ -60,7 +60,7 @@ namespace a
       {
         // The attribute name is looked up first as written and then with the "ATTRIBUTE" suffix,
         // so both "Obsolete" and "ObsoleteAttribute" resolve to the same type.
-        string name = ڄ.Helpers.ToUpperFast((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
+        string name = CoreModel.Helpers.ToUpperFast((context.Current.Node.Parent as AttributeNode).Name.GetString(false));
         TypeReference type = FindType(null, context.Scope, context.Unit, name);
         if (type == null)
           type = FindType(null, context.Scope, context.Unit, name + "ATTRIBUTE");
@@ -74,7 +74,7 @@ namespace a
             for (int i = 0; i < members.Length; i++)
             {
               // Only members visible from the current scope are offered as named arguments.
-              if (!ڄ.Helpers.IsAccessible(members[i].Visibility, access))
+              if (!CoreModel.Helpers.IsAccessible(members[i].Visibility, access))
                 continue;
 
               MemberEntryKind kind = members[i].Kind;
@@ -571,7 +571,7 @@ namespace a
         {
           if (context.CursorNode.NodeType == MessageCode.BuiltinType)
           {
-            string name = ڄ.Helpers.ToUpperFast(context.CursorNode.GetString(false));
+            string name = CoreModel.Helpers.ToUpperFast(context.CursorNode.GetString(false));
             if (name == "ARRAY" || name == "SEQUENCE")
               items.Add(new CompletionItem2(Operator.Keyword, "of", ""), false);
             else if (name == "QUERYABLE" || name == "PARALLEL")

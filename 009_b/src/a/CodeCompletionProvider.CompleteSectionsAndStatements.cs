@@ -1,32 +1,32 @@
 namespace a {
-    public partial class CodeCompletionProvider : ڄ.OverloadResolver {
+    public partial class CodeCompletionProvider : CoreModel.OverloadResolver {
 
 		/// <summary>
 		/// Resolves a possibly generic type name. With arguments, the lookup name gets a backtick
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public ڄ.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.MethodSymbol member, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
+		public CoreModel.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.MethodSymbol member, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
         {
             EnterLock();
             try
             {
                 if (name == null)
                     return null;
-                ڄ.TypeReference result;
+                CoreModel.TypeReference result;
                 int match, i;
                 // The name is cleaned before lookup so that the same cleaning applies with or
                 // without generic arguments.
                 if (genericArguments == null)
-                    result = FindType(member, scope, document, ڄ.StringHelper.Clean(name.GetString(false)));
-                else result = FindType(member, scope, document, ڄ.StringHelper.Clean(name.GetString(false))+"`"+genericArguments.Units.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
+                    result = FindType(member, scope, document, CoreModel.StringHelper.Clean(name.GetString(false)));
+                else result = FindType(member, scope, document, CoreModel.StringHelper.Clean(name.GetString(false))+"`"+genericArguments.Units.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                 if (result != null) {
                     // match stays 0 while no argument has been found, becomes 2 once any argument
                     // resolves in the outer scope, and becomes 1 when an argument resolves only
                     // inside the generic type itself.
                     match = 0;
                     if (genericArguments != null) {
-                        var arguments = new ڄ.TypeReference[genericArguments.Units.Count];
+                        var arguments = new CoreModel.TypeReference[genericArguments.Units.Count];
                         var last = arguments.Length-1;
                         for (i = 0; i<=last; i++) {
                             arguments[i] = FindType(member, scope, document, genericArguments.Units[i].Name);
@@ -59,7 +59,7 @@ namespace a {
 		/// <summary>
 		/// Shorthand for a lookup with no member, scope or document context.
 		/// </summary>
-		public ڄ.TypeReference FindType(string name) {
+		public CoreModel.TypeReference FindType(string name) {
 			return FindType(null, null, null, name);
 		}
 
@@ -67,11 +67,11 @@ namespace a {
 		/// Derives member, scope and document from the cursor position before looking up the
 		/// cleaned name.
 		/// </summary>
-		public ڄ.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
+		public CoreModel.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
 			EnterLock();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
-                return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.StringHelper.Clean(name));
+                return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, CoreModel.StringHelper.Clean(name));
         	}
 			finally {
 				ExitLock();
@@ -81,7 +81,7 @@ namespace a {
         /// <summary>
         /// Starts the base-type walk with the given type as both the start and the current type.
         /// </summary>
-        public void CompleteBaseTypes(SymbolContext context, ڄ.TypeReference baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
+        public void CompleteBaseTypes(SymbolContext context, CoreModel.TypeReference baseType, bool isInterface, BranoMex.Prirara.CodeModel.IDEListItemCollection items, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool includeAll) {
             EnterLock();
             try {
                 CompleteBaseTypes(context, baseType, baseType, isInterface, items, includeAll);
@@ -93,7 +93,7 @@ namespace a {
         /// <summary>
         /// Looks up in MatchContext with no member, and returns no result to the caller.
         /// </summary>
-        public void LookupMatch(string name, ڄ.TypeReference expectedType, ڄ.MethodList use, ڄ.ArgumentList arguments) { FindBestMatch(null, name, MatchContext, expectedType, use, arguments); }
+        public void LookupMatch(string name, CoreModel.TypeReference expectedType, CoreModel.MethodList use, CoreModel.ArgumentList arguments) { FindBestMatch(null, name, MatchContext, expectedType, use, arguments); }
 
         /// <summary>
         /// Renders a type as source text. In order: an integer range as "low .. high", an array as
@@ -101,7 +101,7 @@ namespace a {
         /// nested type as "Outer.Name", and any other type by name. Returns an empty string for
         /// null.
         /// </summary>
-        public string FormatTypeName(b.CodeDocument document, bool implementation,  ڄ.TypeReference type) {
+        public string FormatTypeName(b.CodeDocument document, bool implementation,  CoreModel.TypeReference type) {
         	EnterLock();
 	            string result;
 	            try {
@@ -113,14 +113,14 @@ namespace a {
 	                    result = "array of "+FormatTypeName(document, implementation, type.SubType);
 	                else if (type.IsUnmanagedPtr)
 	                    result = "^"+FormatTypeName(document, implementation, type.SubType);
-	                else if (type is ڄ.GenericInstance) { int i; 
+	                else if (type is CoreModel.GenericInstance) { int i; 
 	                    // The generic type's own name has its backtick suffix removed further
 	                    // down, so "List`1" with one Integer argument renders as "List<Integer>".
-	                    result = FormatTypeName(document, implementation, (type as ڄ.GenericInstance).GenericType)+"<";
-	                    var last = (type as ڄ.GenericInstance).TypeArguments.Count-1;
+	                    result = FormatTypeName(document, implementation, (type as CoreModel.GenericInstance).GenericType)+"<";
+	                    var last = (type as CoreModel.GenericInstance).TypeArguments.Count-1;
 	                    for (i = 0; i<=last; i++) {
 	                        if (i != 0) result+=",";
-	                        result += FormatTypeName(document, implementation, ((type as ڄ.GenericInstance).TypeArguments[i]));
+	                        result += FormatTypeName(document, implementation, ((type as CoreModel.GenericInstance).TypeArguments[i]));
 	                    }
 	                    result += ">";                    
 	                } else if (type.NestedIn != null) {
@@ -132,7 +132,7 @@ namespace a {
 	                    result += type.Name;
 	                } else {                 
 	                    // A type's Name is its upper-case key; the text shows it as declared (FullName), a generic parameter as declared (NameWithCase; its FullName is "!0(owner)").
-	                    string name = type.Kind == ڄ.TypeKind.GenericParameter ? type.NameWithCase : type.FullName, fullName = name;
+	                    string name = type.Kind == CoreModel.TypeKind.GenericParameter ? type.NameWithCase : type.FullName, fullName = name;
 	                    int dot = fullName.LastIndexOf('.');
 	                    // The namespace prefix is dropped only when the document's uses clause for
 	                    // the current section already lists that namespace. The implementation
@@ -164,7 +164,7 @@ namespace a {
         /// <summary>
         /// Uses the context's section to decide which uses list can shorten names.
         /// </summary>
-        public string FormatContextTypeName(SymbolContext context, ڄ.TypeReference type) {
+        public string FormatContextTypeName(SymbolContext context, CoreModel.TypeReference type) {
         	return FormatTypeName(context.Document, context.IsImplementation, type);
         }
 
@@ -175,25 +175,25 @@ namespace a {
         /// If it does not fit, the result stays null. Events use their declared type. Every other
         /// kind asks the base class.
         /// </summary>
-        public ڄ.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] ڄ.TypeReference expectedType) {
-	            ڄ.TypeReference result = default (ڄ.TypeReference);
+        public CoreModel.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference expectedType) {
+	            CoreModel.TypeReference result = default (CoreModel.TypeReference);
 	            EnterLock();
 	            try {
 	                // The context must be parsed before the symbol is resolved.
 	                ParseContext(context);
-	                ڄ.ExpressionNode symbol = ResolveSymbol(context, node);
+	                CoreModel.ExpressionNode symbol = ResolveSymbol(context, node);
 	                if (symbol == null) return result;
 	                switch (symbol.ValueKind) {
-	                    case ڄ.ValueKind.ClassReference:
+	                    case CoreModel.ValueKind.ClassReference:
 	                        if (expectedType != null && expectedType.IsMetaClassFor != null) result = expectedType;
 	                        break;
-	                    case ڄ.ValueKind.Expression:
+	                    case CoreModel.ValueKind.Expression:
 	                        if (expectedType != null && expectedType.IsArray) result = expectedType;
 	                        break;
-	                    case ڄ.ValueKind.Method:
+	                    case CoreModel.ValueKind.Method:
 	                        if (expectedType != null) result = expectedType;
 	                        break;
-	                    case ڄ.ValueKind.Event:
+	                    case CoreModel.ValueKind.Event:
 	                        result = (symbol as TypedSymbol).Type;
 	                        break;
 	                    default:
@@ -211,7 +211,7 @@ namespace a {
         /// Instantiates with no explicit argument list, so only the owner supplies the generic
         /// bindings.
         /// </summary>
-        public ڄ.TypeReference Instantiate(ڄ.TypeReference type, ڄ.TypeReference owner) {
+        public CoreModel.TypeReference Instantiate(CoreModel.TypeReference type, CoreModel.TypeReference owner) {
         	return base.InstantiateGenerics(type, null, owner);
         }
 
@@ -266,9 +266,9 @@ namespace a {
                 throw new Parsing.CompletionUnavailableException("c445d60");
             // Offers the child scopes of other documents that match the typed prefix. The prefix
             // is removed from each name, and a name already in the list is skipped.
-            string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
+            string prefix = CoreModel.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             if (childScopes != null) {
-                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (!ڄ.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) continue; name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new b.CompletionItem2(b.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
+                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (!CoreModel.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) continue; name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new b.CompletionItem2(b.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
             }
             return true;
         }
@@ -429,7 +429,7 @@ namespace a {
                 return result;
             if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
                 throw new Parsing.CompletionUnavailableException("c445d60");
-            string prefix = ڄ.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
+            string prefix = CoreModel.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             // With nothing typed, namespaces under the document's own namespace are offered as
             // well.
             if (string.IsNullOrEmpty(prefix)) {
@@ -508,7 +508,7 @@ namespace a {
             }
             else if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Value137) {
                 items.NonExclusive = true;
-                AddNamespaces(ڄ.StringHelper.Clean(GetNodeName(context, context.Link.Parent.Node)), items);
+                AddNamespaces(CoreModel.StringHelper.Clean(GetNodeName(context, context.Link.Parent.Node)), items);
                 return true;
             }
             else {

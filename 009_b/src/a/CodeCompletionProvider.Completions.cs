@@ -35,13 +35,13 @@ namespace a
           items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
       }
       // "result" and "self" where they evaluate (ProcessSyntaxNode): a method with a result type, a type's code.
-      ڄ.MethodSymbol method = context.Member as ڄ.MethodSymbol;
+      CoreModel.MethodSymbol method = context.Member as CoreModel.MethodSymbol;
       if (method != null && method.Result != null && method.Result.Type != null)
         items.Add(new b.CompletionItem2(b.Operator.Keyword, "result", ""), false);
       if (context.Scope != null)
       {
         items.Add(new b.CompletionItem2(b.Operator.Keyword, "self", ""), false);
-        ڄ.MethodSymbol member = context.Member as ڄ.MethodSymbol;
+        CoreModel.MethodSymbol member = context.Member as CoreModel.MethodSymbol;
         if (member == null || !member.IsStatic)
           AddMembers(context, context.Scope, context.Scope, false, items);
         AddMembers(context, context.Scope, context.Scope, true, items);
@@ -75,31 +75,31 @@ namespace a
     }
 
     /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
-    internal ڄ.TypeReference ResolveTypeNode(ڄ.MethodSymbol member, ڄ.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    internal CoreModel.TypeReference ResolveTypeNode(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
     {
       return ResolveType(member, scope, document, node);
     }
 
     /// <summary>The members of a type and its ancestors that the flags ask for (GetAllMembers).</summary>
-    internal void CollectMembers(ڄ.TypeReference type, ڄ.MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly)
+    internal void CollectMembers(CoreModel.TypeReference type, CoreModel.MethodList result, LookupFlags flags, bool includeInterfaces, bool inheritedOnly)
     {
       GetAllMembers(type, result, flags, includeInterfaces, inheritedOnly);
     }
 
     /// <summary>The overloads a call's arguments can match, as parameter hints (AddMethodHints).</summary>
-    internal void CollectOverloads(ڄ.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, bool isExtension)
+    internal void CollectOverloads(CoreModel.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
     {
       AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
     }
 
     /// <summary>The same as CollectOverloads.</summary>
-    internal void AddOverloadHints(ڄ.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, bool isExtension)
+    internal void AddOverloadHints(CoreModel.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
     {
       AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
     }
 
     /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
-    internal ڄ.TypeReference ResolveTypeReference(ڄ.MethodSymbol member, ڄ.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    internal CoreModel.TypeReference ResolveTypeReference(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
     {
       return ResolveType(member, scope, document, node);
     }
@@ -126,19 +126,19 @@ namespace a
     /// The type an expression node has in a context, with the type expected there (null for none):
     /// a constant's or variable's inferred type (ResolveExpressionType).
     /// </summary>
-    internal ڄ.TypeReference InferType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    internal CoreModel.TypeReference InferType(SymbolContext context, b.ParseNode node, CoreModel.TypeReference expectedType)
     {
       return ResolveExpressionType(context, node, expectedType);
     }
 
     /// <summary>The same as InferType (a for-in loop's collection type).</summary>
-    internal ڄ.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, ڄ.TypeReference expectedType)
+    internal CoreModel.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, CoreModel.TypeReference expectedType)
     {
       return ResolveExpressionType(context, node, expectedType);
     }
 
     /// <summary>A type as it reads in an owner type: its generic parameters instantiated there (InstantiateGenerics).</summary>
-    internal ڄ.TypeReference MapType(ڄ.TypeReference owner, ڄ.TypeReference type)
+    internal CoreModel.TypeReference MapType(CoreModel.TypeReference owner, CoreModel.TypeReference type)
     {
       return InstantiateGenerics(owner, type);
     }
@@ -178,9 +178,9 @@ namespace a
     {
       b.ISymbolReference reference = local as b.ISymbolReference;
       if (reference != null) return reference.RawName;
-      ڄ.IConstant constant = local as ڄ.IConstant;
+      CoreModel.IConstant constant = local as CoreModel.IConstant;
       if (constant != null) return constant.RawName;
-      ڄ.ParameterSymbol parameter = local as ڄ.ParameterSymbol;
+      CoreModel.ParameterSymbol parameter = local as CoreModel.ParameterSymbol;
       return parameter != null ? parameter.Name : null;
     }
 
@@ -192,7 +192,7 @@ namespace a
     internal bool CompleteMemberAccess(SymbolContext context, b.ParseNode designator, b.SyntaxNode dot, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
     {
       ResolveContext(context);
-      ڄ.ExpressionNode value = null;
+      CoreModel.ExpressionNode value = null;
       b.SyntaxNode segment = designator.GetFirstChild();
       while (segment != null && segment != dot)
       {
@@ -210,19 +210,19 @@ namespace a
         }
         b.SyntaxNode before = segment;
         value = ProcessSyntaxNode(context, designator, value, ref segment);
-        if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment == before)
+        if (value == null || value.ValueKind == CoreModel.ValueKind.Error || segment == before)
           break;
       }
-      if (value == null || value.ValueKind == ڄ.ValueKind.Error || segment != dot)
+      if (value == null || value.ValueKind == CoreModel.ValueKind.Error || segment != dot)
       {
         // Names and dots that spell a namespace (System.Collections.) are no value: its types and namespaces are listed.
         string name = "";
         for (segment = designator.GetFirstChild(); segment != dot && (segment is b.NameNode || segment is b.MemberAccessNode); segment = segment.NextSibling(true))
           name += segment.GetString(false);
-        return segment == dot && IsKnownNamespace(ڄ.Helpers.ToUpperFast(name)) && CollectCompletions(context, name + ".", items);
+        return segment == dot && IsKnownNamespace(CoreModel.Helpers.ToUpperFast(name)) && CollectCompletions(context, name + ".", items);
       }
-      ڄ.ClassReference named = value as ڄ.ClassReference;
-      ڄ.TypeReference type = named != null ? named.ReferencedType : GetArgumentType((ڄ.DisplayContext)null, value);
+      CoreModel.ClassReference named = value as CoreModel.ClassReference;
+      CoreModel.TypeReference type = named != null ? named.ReferencedType : GetArgumentType((CoreModel.DisplayContext)null, value);
       if (type == null)
         return false;
       AddMembers(context, type, type, named != null, items);
@@ -236,13 +236,13 @@ namespace a
     }
 
     /// <summary>Inside a constructor call's or attribute's argument list: the "Name := " items for the type's visible properties (AddPropertyAssignments).</summary>
-    internal void AddConstructorCompletions(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    internal void AddConstructorCompletions(SymbolContext context, CoreModel.TypeReference type, CoreModel.TypeFindMethodsMask visibility, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
     {
       AddPropertyAssignments(context, type, visibility, items);
     }
 
     /// <summary>A member's signature as source text, with its name when includeName is set (FormatMemberSignature).</summary>
-    internal string MemberSignatureText(SymbolContext context, ڄ.TypeReference type, ڄ.MethodSymbol member, bool includeName)
+    internal string MemberSignatureText(SymbolContext context, CoreModel.TypeReference type, CoreModel.MethodSymbol member, bool includeName)
     {
       return FormatMemberSignature(context, type, member, includeName);
     }
@@ -254,7 +254,7 @@ namespace a
     }
 
     /// <summary>The same as MemberSignatureText (a delegate's signature is its Invoke's, without the name).</summary>
-    internal string FormatSignature(SymbolContext context, ڄ.TypeReference type, ڄ.MethodSymbol member, bool includeName)
+    internal string FormatSignature(SymbolContext context, CoreModel.TypeReference type, CoreModel.MethodSymbol member, bool includeName)
     {
       return FormatMemberSignature(context, type, member, includeName);
     }

@@ -8,7 +8,7 @@ using Microsoft.Win32;
 
 namespace a
 {
-	public partial class CodeCompletionProvider : ڄ.OverloadResolver
+	public partial class CodeCompletionProvider : CoreModel.OverloadResolver
 	{
 		/// <summary>
 		/// Builds the chain of syntax nodes from the cursor up to the root and records the
@@ -192,7 +192,7 @@ namespace a
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
-								context.Scope = FindType((ڄ.MethodSymbol)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast(fullName)) as UnitType;
+								context.Scope = FindType((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)null, context.Document, CoreModel.Helpers.ToUpperFast(fullName)) as UnitType;
 							}
 						}
 						else
@@ -200,7 +200,7 @@ namespace a
 							b.MethodKind kind = routine.Header.Kind;
 							if ((kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2) && className != null)
 							{
-								context.Scope = FindType((ڄ.MethodSymbol)null, (ڄ.TypeReference)null, context.Document, ڄ.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)null, context.Document, CoreModel.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -213,7 +213,7 @@ namespace a
 					// the unit of the document file when there is no scope.
 					if (context.Member == null && routine.Header.ClassName != null)
 					{
-						ڄ.TypeReference owner;
+						CoreModel.TypeReference owner;
 						if (context.Scope != null)
 						{
 							owner = context.Scope;
@@ -293,14 +293,14 @@ namespace a
 					context.ParameterHints = new b.CustomAttributeCollection();
 					if (attribute != null)
 					{
-						ڄ.TypeReference attributeType = FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)));
+						CoreModel.TypeReference attributeType = FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, CoreModel.Helpers.ToUpperFast(attribute.Name.GetString(false)));
 						if (attributeType == null)
 						{
-							attributeType = FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, ڄ.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
+							attributeType = FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, CoreModel.Helpers.ToUpperFast(attribute.Name.GetString(false)) + "ATTRIBUTE");
 						}
 						if (attributeType != null)
 						{
-							ڄ.MethodList constructors = new ڄ.MethodList();
+							CoreModel.MethodList constructors = new CoreModel.MethodList();
 							attributeType.GetConstructors(SymbolContext.GetAccessLevel(context.Scope, context.Document, attributeType), constructors);
 							AddOverloadHints(attributeType, context, null, null, context.CurrentLink.Next.Node, constructors, false);
 							return context.ParameterHints;
@@ -351,7 +351,7 @@ namespace a
 		/// end the cursor has reached or passed is rejected. On success it clears the previous
 		/// hints.
 		/// </summary>
-		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<ڄ.TypeReference> types, b.SyntaxNode target)
+		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> types, b.SyntaxNode target)
 		{
 			bool result = false;
 			if (context.ParameterHints == null) return result;
@@ -374,9 +374,9 @@ namespace a
 			if (target != null) context.ParameterHints.StartPoint = target.GetStartPoint(); else context.ParameterHints.StartPoint = context.ContextNode.GetStartPoint();
 			return true;
 		}
-		public string GetDelegateSignature(SymbolContext context, ڄ.TypeReference delegateType)
+		public string GetDelegateSignature(SymbolContext context, CoreModel.TypeReference delegateType)
 		{
-			ڄ.MethodList methods = new ڄ.MethodList();
+			CoreModel.MethodList methods = new CoreModel.MethodList();
 			// A delegate's signature is taken from its first INVOKE method. With no INVOKE method
 			// the result is null.
 			delegateType.GetMethods(SymbolContext.GetAccessLevel(context.Scope, context.Document, delegateType), "INVOKE", methods);
@@ -568,9 +568,9 @@ namespace a
 			return text;
 		}
 		public void RefreshFromEvent(object sender, b.CompilationUnitEventArgs e) => AddDocument((b.CodeDocument)sender, e.CompilationUnit, true);
-		public ڄ.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
+		public CoreModel.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
 		{
-			ڄ.Symbol result = null;
+			CoreModel.Symbol result = null;
 			EnterLock();
 			try
 			{
@@ -597,12 +597,12 @@ namespace a
 					}
 					if (parent.Parent.NodeType == b.MessageCode.Value173)
 					{
-						return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
+						return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
 					}
 				}
 				if (node is b.IReturnReference)
 				{
-					return FindType((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
+					return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
 				}
 				ResolveContext(context);
 				context.CurrentLink = context.FirstLink;
@@ -678,7 +678,7 @@ namespace a
 			}
 			return result;
 		}
-		public string BuildSignatureKey(ڄ.MethodSymbol signature)
+		public string BuildSignatureKey(CoreModel.MethodSymbol signature)
 		{
 			EnterLock();
 			try
@@ -686,20 +686,20 @@ namespace a
 				StringBuilder key = new StringBuilder();
 				for (int i = 0; i < signature.ParameterCount; i++)
 				{
-					ڄ.ParameterSymbol parameter = signature.GetParameter(i);
-					ڄ.ParameterMode modifier = parameter.Modifier;
-					if (modifier == ڄ.ParameterMode.Out)
+					CoreModel.ParameterSymbol parameter = signature.GetParameter(i);
+					CoreModel.ParameterMode modifier = parameter.Modifier;
+					if (modifier == CoreModel.ParameterMode.Out)
 					{
 						key.Append('@');
 					}
 					else
 					{
-						if (modifier == ڄ.ParameterMode.Var)
+						if (modifier == CoreModel.ParameterMode.Var)
 						{
 							key.Append('#');
 						}
 					}
-					ڄ.TypeReference parameterType = parameter.Type;
+					CoreModel.TypeReference parameterType = parameter.Type;
 					string typeName;
 					if (parameterType != null)
 					{
@@ -713,7 +713,7 @@ namespace a
 					key.Append('|');
 				}
 				key.Append('$');
-				ڄ.TypeReference resultType = signature.Result.Type;
+				CoreModel.TypeReference resultType = signature.Result.Type;
 				string resultName;
 				if (resultType != null)
 				{
@@ -735,14 +735,14 @@ namespace a
 		/// Checks an explicit interface mapping first, then same-named methods with a matching
 		/// signature and the same static-ness, then the base types.
 		/// </summary>
-		public bool IsImplemented(ڄ.TypeReference context, ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.MethodSymbol member, ڄ.TypeFindMethodsMask access, bool searchAll)
+		public bool IsImplemented(CoreModel.TypeReference context, CoreModel.TypeReference type, CoreModel.TypeReference interfaceType, CoreModel.MethodSymbol member, CoreModel.TypeFindMethodsMask access, bool searchAll)
 		{
 			EnterLock();
 			try
 			{
 				if (type == null) return false;
 				string key = member.Key;
-				ڄ.MethodSymbol implementation = type.GetInterfaceImpl(interfaceType, type, member);
+				CoreModel.MethodSymbol implementation = type.GetInterfaceImpl(interfaceType, type, member);
 				if (implementation != null)
 				{
 					// A mapped member that is not hidden counts only when interfaceType is really
@@ -750,12 +750,12 @@ namespace a
 					if (!implementation.IsHidden && !interfaceType.IsInterface) return false;
 					return true;
 				}
-				ڄ.MethodList methods = new ڄ.MethodList();
+				CoreModel.MethodList methods = new CoreModel.MethodList();
 				type.GetMethods(access, key, methods);
 				for (int i = methods.Count - 1; i >= 0; i--)
 				{
 					implementation = methods.GetMember(i);
-					if (ڄ.SymbolHelper.SignaturesMatch(this, context, implementation, member, true, false) && implementation.IsStatic == member.IsStatic)
+					if (CoreModel.SymbolHelper.SignaturesMatch(this, context, implementation, member, true, false) && implementation.IsStatic == member.IsStatic)
 					{
 						if (!implementation.IsHidden && type.IsExternal) return false;
 						return true;
@@ -763,11 +763,11 @@ namespace a
 				}
 				if (type.ParentType != null)
 				{
-					ڄ.TypeFindMethodsMask parentAccess = access;
+					CoreModel.TypeFindMethodsMask parentAccess = access;
 					// With searchAll, base types are searched at default access instead of the
 					// caller's access level.
 					if (searchAll)
-						parentAccess = ڄ.TypeFindMethodsMask.None;
+						parentAccess = CoreModel.TypeFindMethodsMask.None;
 					return IsImplemented(context, type.ParentType, interfaceType, member, parentAccess, searchAll);
 				}
 				return false;
@@ -777,12 +777,12 @@ namespace a
 				ExitLock();
 			}
 		}
-		public bool IsImplemented(ڄ.TypeReference type, ڄ.TypeReference interfaceType, ڄ.MethodSymbol member)
+		public bool IsImplemented(CoreModel.TypeReference type, CoreModel.TypeReference interfaceType, CoreModel.MethodSymbol member)
 		{
 			// The context is a collection of the interface and the type, used when comparing
 			// signatures.
-			ڄ.TypeReference context = new ڄ.CompositeType(this, new ڄ.TypeReference[] { interfaceType, type });
-			return IsImplemented(context, type, interfaceType, member, ڄ.TypeFindMethodsMask.All, true);
+			CoreModel.TypeReference context = new CoreModel.CompositeType(this, new CoreModel.TypeReference[] { interfaceType, type });
+			return IsImplemented(context, type, interfaceType, member, CoreModel.TypeFindMethodsMask.All, true);
 		}
 		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
 		{
@@ -791,17 +791,17 @@ namespace a
 			try
 			{
 				result = null;
-				ڄ.Symbol symbol = GetSymbolAt(document, node);
-				ڄ.TypeReference type = null;
+				CoreModel.Symbol symbol = GetSymbolAt(document, node);
+				CoreModel.TypeReference type = null;
 				string name = null;
-				if (symbol is ڄ.MemberDefinition)
+				if (symbol is CoreModel.MemberDefinition)
 				{
-					type = ((ڄ.MemberDefinition)symbol).DeclaringType;
+					type = ((CoreModel.MemberDefinition)symbol).DeclaringType;
 					name = symbol.Name;
 				}
-				else if (symbol is ڄ.TypeReference)
+				else if (symbol is CoreModel.TypeReference)
 				{
-					type = symbol as ڄ.TypeReference;
+					type = symbol as CoreModel.TypeReference;
 				}
 				if (type != null)
 				{
@@ -827,13 +827,13 @@ namespace a
 		/// Formats the INVOKE parameters as "(a: T; b: U)". A non-delegate, or a delegate with no
 		/// INVOKE method, gives an empty string.
 		/// </summary>
-		public string GetDelegateParameters(ڄ.TypeReference type)
+		public string GetDelegateParameters(CoreModel.TypeReference type)
 		{
-			ڄ.MethodList methods = new ڄ.MethodList();
+			CoreModel.MethodList methods = new CoreModel.MethodList();
 			EnterLock();
-			ڄ.MethodSymbol invoke;
-			ڄ.ParameterSymbol parameter;
-			ڄ.TypeReference parameterType;
+			CoreModel.MethodSymbol invoke;
+			CoreModel.ParameterSymbol parameter;
+			CoreModel.TypeReference parameterType;
 			string result;
 			try
 			{
@@ -843,19 +843,19 @@ namespace a
 					return result;
 				}
 				result = "";
-				type.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
+				type.GetMethods(CoreModel.TypeFindMethodsMask.None, "INVOKE", methods);
 				if (methods.Count > 0)
 				{
 					invoke = methods.GetMember(0);
 					StringBuilder builder = new StringBuilder();
 					builder.Append('(');
-					for (int i = 0; i < ((ڄ.MethodSymbol)invoke).ParameterCount; i++)
+					for (int i = 0; i < ((CoreModel.MethodSymbol)invoke).ParameterCount; i++)
 					{
 						if (i > 0)
 						{
 							builder.Append("; ");
 						}
-						parameter = ((ڄ.MethodSymbol)invoke).GetParameter(i);
+						parameter = ((CoreModel.MethodSymbol)invoke).GetParameter(i);
 						builder.Append(parameter.Name);
 						builder.Append(": ");
 						parameterType = parameter.Type;
@@ -865,7 +865,7 @@ namespace a
 						}
 						else
 						{
-							builder.Append(ڄ.SymbolHelper.FormatTypeName(base.GetTypeName(type, parameterType)));
+							builder.Append(CoreModel.SymbolHelper.FormatTypeName(base.GetTypeName(type, parameterType)));
 						}
 					}
 					builder.Append(')');
@@ -899,7 +899,7 @@ namespace a
 				for (int i = 0; i < context.Candidates.Count; i++)
 				{
 					OverloadCandidate candidate = context.Candidates[i] as OverloadCandidate;
-					if (candidate != null) context.Overloads.Add((ڄ.MemberDefinition)candidate);
+					if (candidate != null) context.Overloads.Add((CoreModel.MemberDefinition)candidate);
 				}
 			}
 		}
@@ -914,18 +914,18 @@ namespace a
 			try
 			{
 				result = new string[0];
-				ڄ.TypeReference delegateType = LookupType(delegateUnit, delegateTypeName);
+				CoreModel.TypeReference delegateType = LookupType(delegateUnit, delegateTypeName);
 				if (delegateType != null)
 				{
-					ڄ.TypeReference type = FindType(ڄ.Helpers.ToUpperFast(typeName));
-					ڄ.MethodList methods = new ڄ.MethodList();
-					delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", methods);
+					CoreModel.TypeReference type = FindType(CoreModel.Helpers.ToUpperFast(typeName));
+					CoreModel.MethodList methods = new CoreModel.MethodList();
+					delegateType.GetMethods(CoreModel.TypeFindMethodsMask.None, "INVOKE", methods);
 					if (methods.Count > 0)
 					{
 						string signature = BuildSignatureKey(methods.GetMember(0));
 						List<string> names = new List<string>();
 						methods.Clear();
-						type.GetMethods(ڄ.TypeFindMethodsMask.All, "", methods);
+						type.GetMethods(CoreModel.TypeFindMethodsMask.All, "", methods);
 						for (int i = 0; i < methods.Count; i++)
 						{
 							string candidate = BuildSignatureKey(methods.GetMember(i));

@@ -1,7 +1,7 @@
 // An assignment statement as the completion after ':=' reads it (a statement with its target, Left).
 global using AssignmentNode = b.Statement;
 // A member a class body can implement (an inherited virtual or abstract method).
-global using MemberSymbol = ڄ.MethodSymbol;
+global using MemberSymbol = CoreModel.MethodSymbol;
 
 namespace a
 {
@@ -10,7 +10,7 @@ namespace a
   using System.Runtime.InteropServices;
   using System.Text;
   using b;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The platform the project compiles for, as the method modifier completion asks it: Value0
@@ -411,7 +411,7 @@ namespace a
 
 namespace BranoMex.Prirara.CodeModel.Queries
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// What a query expression evaluates to: a value of its result type, with the range its last
@@ -433,7 +433,7 @@ namespace BranoMex.Prirara.CodeModel.Queries
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
   public static partial class SymbolHelper
   {

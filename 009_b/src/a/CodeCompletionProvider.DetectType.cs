@@ -3,7 +3,7 @@ namespace a
 	using System;
 	using System.Collections.Generic;
 	using b;
-	using ڄ;
+	using CoreModel;
 
 	public partial class CodeCompletionProvider : OverloadResolver
 	{
@@ -14,7 +14,7 @@ namespace a
 		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
 		/// so the caller can try other lookups.
 		/// </summary>
-		internal LookupOutcome DetectType(SymbolContext context, ref ڄ.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
+		internal LookupOutcome DetectType(SymbolContext context, ref CoreModel.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
 			// An alias (Integer for Int32) is looked into as its target.
@@ -70,7 +70,7 @@ namespace a
 					// arguments are looked for one node further on, after the property's name.
 					SyntaxNode nextNode = node;
 					if (!(nextNode is IndexerArgumentsNode)) nextNode = node.NextSibling(true);
-					ڄ.ArgumentList args = new ڄ.ArgumentList();
+					CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 					MethodList members = new MethodList();
 					target.GetProperties(access, name, false, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -90,7 +90,7 @@ namespace a
 						{
 							result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 							if (result == null) result = new ErrorValue(indexer.Items[i]);
-							if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
+							if (result.ValueKind == CoreModel.ValueKind.Error) return LookupOutcome.Failed;
 							args.AddArgument().Value = result;
 						}
 					}
@@ -98,7 +98,7 @@ namespace a
 					// FindBestMatch narrows members in place to the overloads that fit args; an
 					// empty list afterwards means no overload matched. Hover data is set again
 					// here so it points at the chosen overload, not the first candidate.
-					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+					FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -133,12 +133,12 @@ namespace a
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
 						if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
-						ڄ.ArgumentList args = new ڄ.ArgumentList();
+						CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 						b.ArgumentList argumentList = node as b.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
+							if (result == null || result.ValueKind == CoreModel.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -147,7 +147,7 @@ namespace a
 						}
 						node = node.NextSibling(true);
 						MatchContext.State = context;
-						FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+						FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 						if (members.Count == 0)
 						{
 							result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -176,7 +176,7 @@ namespace a
 					{
 						context.FoundSymbol = members.MemberAt(0);
 						context.FoundSymbolOwner = target;
-						ڄ.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+						CoreModel.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 						if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 					}
 					target = InstantiateGenerics(target, ((MethodSymbol)members.MemberAt(0)).GetParameter(0).Type);
@@ -188,7 +188,7 @@ namespace a
 				if (target.HasMethod(access, name))
 				{
 					node = node.NextSibling(true);
-					ڄ.ArgumentList args = new ڄ.ArgumentList();
+					CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 					MethodList members = new MethodList();
 					target.GetMethods(access, name, members);
 					if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -202,7 +202,7 @@ namespace a
 					if (node is GenericArgumentsNode)
 					{
 						List<TypeReference> typeArgs = new List<TypeReference>();
-						ڄ.ExpressionNode typeError = null;
+						CoreModel.ExpressionNode typeError = null;
 						GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 						for (int i = 0; i < genericArgs.Units.Count; i++)
 						{
@@ -227,7 +227,7 @@ namespace a
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
+							if (result == null || result.ValueKind == CoreModel.ValueKind.Error)
 							{
 								result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								return LookupOutcome.Failed;
@@ -237,7 +237,7 @@ namespace a
 						node = node.NextSibling(true);
 					}
 					MatchContext.State = context;
-					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+					FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -353,7 +353,7 @@ namespace a
 			{
 				// Skip the "new" keyword so node points at the constructor argument list.
 				if (node is KeywordNode) node = node.NextSibling(true);
-				ڄ.ArgumentList args = new ڄ.ArgumentList();
+				CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 				bool completionHandled = false;
 				MethodList members = new MethodList();
 				target.GetConstructors(access, members);
@@ -386,7 +386,7 @@ namespace a
 						else
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-							if (result == null || result.ValueKind == ڄ.ValueKind.Error)
+							if (result == null || result.ValueKind == CoreModel.ValueKind.Error)
 							{
 								if (result == null) result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 								// When an argument fails to evaluate and the caret is inside the
@@ -414,7 +414,7 @@ namespace a
 					node = node.NextSibling(true);
 				}
 				MatchContext.State = context;
-				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+				FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// startNode may be null here when the constructor was reached through a "."
@@ -482,7 +482,7 @@ namespace a
 			if (target.HasStaticProperty(access, name, ref hasParameters))
 			{
 				SyntaxNode nextNode = node.NextSibling(true);
-				ڄ.ArgumentList args = new ڄ.ArgumentList();
+				CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 				MethodList members = new MethodList();
 				target.GetStaticProperties(access, name, false, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -499,12 +499,12 @@ namespace a
 					{
 						result = ResolveExpressionType(context, indexer.Items[i] as ParseNode);
 						if (result == null) result = new ErrorValue(indexer.Items[i]);
-						if (result.ValueKind == ڄ.ValueKind.Error) return LookupOutcome.Failed;
+						if (result.ValueKind == CoreModel.ValueKind.Error) return LookupOutcome.Failed;
 						args.AddArgument().Value = result;
 					}
 				}
 				MatchContext.State = context;
-				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+				FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					// Unlike the other branches, the error text comes from node, which at this
@@ -534,12 +534,12 @@ namespace a
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
 					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
-					ڄ.ArgumentList args = new ڄ.ArgumentList();
+					CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 					b.ArgumentList argumentList = node as b.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
+						if (result == null || result.ValueKind == CoreModel.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -548,7 +548,7 @@ namespace a
 					}
 					node = node.NextSibling(true);
 					MatchContext.State = context;
-					FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+					FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 					if (members.Count == 0)
 					{
 						result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));
@@ -574,7 +574,7 @@ namespace a
 				{
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
-					ڄ.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
+					CoreModel.IEvent eventSymbol = target.GetEventForMethod(members.MemberAt(0));
 					if (eventSymbol != null) context.FoundSymbol = eventSymbol;
 				}
 				// Static event used as a value: typed by the handler parameter of its add
@@ -588,7 +588,7 @@ namespace a
 			if (target.HasStaticMethod(access, name))
 			{
 				node = node.NextSibling(true);
-				ڄ.ArgumentList args = new ڄ.ArgumentList();
+				CoreModel.ArgumentList args = new CoreModel.ArgumentList();
 				MethodList members = new MethodList();
 				target.GetStaticMethods(access, name, members);
 				if (context.HoverTarget.Node == startNode && members.Count > 0)
@@ -599,7 +599,7 @@ namespace a
 				if (node is GenericArgumentsNode)
 				{
 					List<TypeReference> typeArgs = new List<TypeReference>();
-					ڄ.ExpressionNode typeError = null;
+					CoreModel.ExpressionNode typeError = null;
 					GenericArgumentsNode genericArgs = node as GenericArgumentsNode;
 					for (int i = 0; i < genericArgs.Units.Count; i++)
 					{
@@ -622,7 +622,7 @@ namespace a
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
-						if (result == null || result.ValueKind == ڄ.ValueKind.Error)
+						if (result == null || result.ValueKind == CoreModel.ValueKind.Error)
 						{
 							result = new ErrorValue((SyntaxNode)argumentList.Labels[i].Expression);
 							return LookupOutcome.Failed;
@@ -632,7 +632,7 @@ namespace a
 					node = node.NextSibling(true);
 				}
 				MatchContext.State = context;
-				FindBestMatch((ڄ.SourceLocation)null, name, MatchContext, target, members, args);
+				FindBestMatch((CoreModel.SourceLocation)null, name, MatchContext, target, members, args);
 				if (members.Count == 0)
 				{
 					result = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.NoMatchingOverload(startNode.GetString(false)));

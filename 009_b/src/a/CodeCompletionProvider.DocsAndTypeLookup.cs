@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using b;
 using CompilerCore;
 using XmlDocumentation;
-using LiteralNode = ڄ.LiteralNode;
+using LiteralNode = CoreModel.LiteralNode;
 
 namespace a
 {
@@ -30,17 +30,17 @@ namespace a
 				{
 					AnonymousMethodValue anonymousMethod = new AnonymousMethodValue();
 
-					TypeReference classType = this.FindType(ڄ.StringHelper.Clean(className));
+					TypeReference classType = this.FindType(CoreModel.StringHelper.Clean(className));
 					ResolutionContext context = new ResolutionContext(MatchContext, this, classType, null);
 
 					anonymousMethod.SelfValue = new ExtendedTypeValue(classType);
-					anonymousMethod.MethodName = ڄ.StringHelper.Clean(methodName);
-					anonymousMethod.DisplayName = ڄ.StringHelper.Clean(methodName);
+					anonymousMethod.MethodName = CoreModel.StringHelper.Clean(methodName);
+					anonymousMethod.DisplayName = CoreModel.StringHelper.Clean(methodName);
 
 					CallNode match = this.FindValidDelegateMethod(context, anonymousMethod, null, null, delegateType);
 
 					if (match != null)
-						if (match.Arguments.Count == 2 && match.Arguments[1].Value != null && match.Arguments[1].Value.ValueKind == ڄ.ValueKind.Anonymous)
+						if (match.Arguments.Count == 2 && match.Arguments[1].Value != null && match.Arguments[1].Value.ValueKind == CoreModel.ValueKind.Anonymous)
 						{
 							Member method = (match.Arguments[1].Value as AnonymousMethodValue).Method;
 
@@ -94,14 +94,14 @@ namespace a
 			{
 				TypeReference result = null;
 
-				TypeReference type = this.FindType(ڄ.StringHelper.Clean(typeName));
+				TypeReference type = this.FindType(CoreModel.StringHelper.Clean(typeName));
 
 				if (type != null)
 				{
 					MethodList eventProcs = new MethodList();
 					// Event procedures of every kind are looked up by name (EventProcKind.None),
 					// and only the first match is used.
-					type.GetEventProcs(TypeFindMethodsMask.None, ڄ.StringHelper.Clean(eventName), EventProcKind.None, eventProcs);
+					type.GetEventProcs(TypeFindMethodsMask.None, CoreModel.StringHelper.Clean(eventName), EventProcKind.None, eventProcs);
 
 					if (eventProcs.Count > 0)
 					{
@@ -122,7 +122,7 @@ namespace a
 			}
 		}
 
-		public static String GetDocSummary(ڄ.IEventSymbol member)
+		public static String GetDocSummary(CoreModel.IEventSymbol member)
 		{
 			String result = "";
 
@@ -158,7 +158,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocSummary(ڄ.IPropertyElement member)
+		public static String GetDocSummary(CoreModel.IPropertyElement member)
 		{
 			String result = "";
 
@@ -210,7 +210,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(ڄ.IEventSymbol member)
+		public static String GetDocRemarks(CoreModel.IEventSymbol member)
 		{
 			String result = "";
 
@@ -244,7 +244,7 @@ namespace a
 			return result;
 		}
 
-		public static String GetDocRemarks(ڄ.IPropertyElement member)
+		public static String GetDocRemarks(CoreModel.IPropertyElement member)
 		{
 			String result = "";
 
@@ -378,7 +378,7 @@ namespace a
 
 		protected override Boolean IsAnonymous(ExpressionNode value)
 		{
-			if (value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression)
+			if (value.ValueKind == CoreModel.ValueKind.ImplicitSelectorExpression)
 				return true;
 
 			return base.IsAnonymous(value);
@@ -386,7 +386,7 @@ namespace a
 
 		protected override TypeReference GetAnonymousValueType(ResolutionContext context, ExpressionNode value)
 		{
-			if (value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression)
+			if (value.ValueKind == CoreModel.ValueKind.ImplicitSelectorExpression)
 				return (value as ImplicitSelectorValue).AnonymousType;
 
 			return base.GetAnonymousValueType(context, value);
@@ -394,7 +394,7 @@ namespace a
 
 		protected override TypeReference GetExtendedTypeNo(DisplayContext typeContext, ExpressionNode value)
 		{
-			if (value.ValueKind == ڄ.ValueKind.ExtendedTypeExpression)
+			if (value.ValueKind == CoreModel.ValueKind.ExtendedTypeExpression)
 				return (value as ExtendedTypeValue).Type;
 			// The provider's own values: one known by its type, a type named as a value.
 			if (value is TypedNode)
@@ -403,7 +403,7 @@ namespace a
 				return (value as TypeValue).Type;
 			if (value is ClassReference)
 				return (value as ClassReference).ReferencedType;
-			if (value.ValueKind == ڄ.ValueKind.ConversionExpression)
+			if (value.ValueKind == CoreModel.ValueKind.ConversionExpression)
 				return (value as ConversionValue).TargetType;
 
 			return null;
@@ -427,7 +427,7 @@ namespace a
 				if (paramType == null || argument.Value == null)
 					return false;
 
-				if (argument.Value.ValueKind == ڄ.ValueKind.Anonymous)
+				if (argument.Value.ValueKind == CoreModel.ValueKind.Anonymous)
 				{
 					// An anonymous method fits a plain Delegate or MulticastDelegate parameter
 					// without a signature check.
@@ -442,7 +442,7 @@ namespace a
 
 					return false;
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.AttributeValue)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.AttributeValue)
 				{
 					if (paramType.IsMetaClassFor != null)
 					{
@@ -452,17 +452,17 @@ namespace a
 							return true;
 					}
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.MethodGroup && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.MethodGroup && paramType.IsDelegate)
 				{
 					if (OverloadResolver.GetDelegateArity(paramType) == (argument.Value as MethodGroupValue).Invocation.ParameterCount)
 						return true;
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.ImplicitSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
 					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == (argument.Value as ImplicitSelectorValue).Signature.Parameters.Count)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.ImplicitSelectorExpression && paramType.IsDelegate)
 				{
 					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
@@ -476,12 +476,12 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, parameter.Type, ownerType, argument.Value as ImplicitSelectorValue, genericArgs);
 					}
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.CallableSelectorExpression && ExpressionType != null && ExpressionType.IsCompatibleWith(paramType, null) && paramType is GenericInstance && (paramType as GenericInstance).GenericArguments.Count == 1)
 				{
 					if (OverloadResolver.GetDelegateArity((paramType as GenericInstance).GenericArguments[0]) == 1)
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
-				else if (argument.Value.ValueKind == ڄ.ValueKind.CallableSelectorExpression && paramType.IsDelegate)
+				else if (argument.Value.ValueKind == CoreModel.ValueKind.CallableSelectorExpression && paramType.IsDelegate)
 				{
 					var paramCount = OverloadResolver.GetDelegateArity(paramType);
 
@@ -491,7 +491,7 @@ namespace a
 						return CheckSelectorCompatibility(context.aFile as SymbolContext, paramType, ownerType, argument.Value as CallableSelectorValue, genericArgs);
 				}
 
-				if (argument.Value.ValueKind == ڄ.ValueKind.ConversionExpression)
+				if (argument.Value.ValueKind == CoreModel.ValueKind.ConversionExpression)
 				{
 					// The result of CheckConversion is inverted here, so a conversion counts as
 					// compatible when that check returns false.
@@ -500,13 +500,13 @@ namespace a
 				}
 				else
 				{
-					if (paramType.IsNullable && argument.Value.ValueKind == ڄ.ValueKind.Nil)
+					if (paramType.IsNullable && argument.Value.ValueKind == CoreModel.ValueKind.Nil)
 						return true;
 
 					// Untyped nil and bare inherited are skipped unless the parameter is a value
 					// type other than type codes 15 and 16, because they have no type to test.
 					if ((paramType.IsValueType && paramType.TypeCode != 15 && paramType.TypeCode != 16)
-						|| !((argument.Value.ValueKind == ڄ.ValueKind.Nil && (argument.Value as LiteralNode).LiteralType == null) || (argument.Value.ValueKind == ڄ.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
+						|| !((argument.Value.ValueKind == CoreModel.ValueKind.Nil && (argument.Value as LiteralNode).LiteralType == null) || (argument.Value.ValueKind == CoreModel.ValueKind.InheritedExpression && (argument.Value as InheritedValue).Arguments.Count == 0)))
 					{
 						var argType = context.Provider.GetArgumentType(context.TypeContext, argument.Value);
 
@@ -613,7 +613,7 @@ namespace a
 				// system namespace, which every unit uses without naming it.
 				// The alias stands for its target (Integer is Int32), so a parameter of alias type
 				// matches an argument of the target type.
-				String systemName = ڄ.Helpers.__n98487298a64a135521f82915 + "." + name;
+				String systemName = CoreModel.Helpers.__n98487298a64a135521f82915 + "." + name;
 				if (this.TypeCache.TryGetValue(systemName, out result))
 					return UnwrapLink(result);
 				result = this.Settings.LookupType(systemName);

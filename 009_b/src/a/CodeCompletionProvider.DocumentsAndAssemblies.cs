@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using b;
-using ڄ;
+using CoreModel;
 using AssemblyModel;
 using Utilities;
 
@@ -369,7 +369,7 @@ namespace a
         {
           AttributeNode node = sections[i][j] as AttributeNode;
           if (node == null) continue;
-          string typeName = ڄ.Helpers.ToUpperFast(node.Name.LastIdentifier);
+          string typeName = CoreModel.Helpers.ToUpperFast(node.Name.LastIdentifier);
           TypeReference attributeType = FindType(null, null, document, typeName);
           // If the written name is not found, it is tried again with the ATTRIBUTE suffix. For
           // example "Obsolete" then becomes "OBSOLETEATTRIBUTE". Both forms are normalized names.
@@ -390,7 +390,7 @@ namespace a
                 // If resolving a named argument throws, the argument is kept but its value type
                 // has no RefersTo.
                 CodeAttributeArgument named = attribute.NamedArguments.AddNew();
-                named.SetName(argument.Name.GetString(false), ڄ.Helpers.ToUpperFast(argument.Name.GetString(false)));
+                named.SetName(argument.Name.GetString(false), CoreModel.Helpers.ToUpperFast(argument.Name.GetString(false)));
                 named.ValueType = new CodeTypeReference();
                 try
                 {
@@ -491,13 +491,13 @@ namespace a
     /// </summary>
     public string ExpandPathVariables(string path)
     {
-      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
       if (!String.IsNullOrEmpty(ᇈ))
-        path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
-      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
-      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
-      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
-      path = ڄ.StringHelper.ReplaceIgnoreCase(path, "{mono}", currentFileName);
+        path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "{mono}", currentFileName);
 
       MatchCollection matches = Regex.Matches(path, @"\$\((?<var>.+?)\)");
       // Matches are applied from last to first, so replacing a later match does not shift the

@@ -1,20 +1,20 @@
 // An outdated source type (its declaration changed since it was built) as the type list skips it.
 global using ᄫ = a.SourceTypeBase;
 // A type named as a value (a class reference) and what it was named in.
-global using TypeReferenceValue = ڄ.ClassReference;
-global using ValueSource = ڄ.SymbolOwner;
+global using TypeReferenceValue = CoreModel.ClassReference;
+global using ValueSource = CoreModel.SymbolOwner;
 // What the locals of a request are collected as (the context's Locals hold elements of several kinds).
 global using LocalSymbol = System.Object;
 // What a node resolved to, as GetSymbolInfo tells it apart: a value that could not be evaluated
 // (an ErrorValue), or any other value (its Info gives its kind).
 global using UnresolvedResult = a.ErrorValue;
-global using SymbolResult = ڄ.ExpressionNode;
+global using SymbolResult = CoreModel.ExpressionNode;
 
 namespace a
 {
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>Whether the type list is built for an attribute (䎡: only the document's own types, no keywords).</summary>
   internal enum 䎠
@@ -386,7 +386,7 @@ namespace a
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
   /// <summary>The resolved attributes of a member: each applied attribute's type, node and arguments.</summary>
   public class AttributeSet : AssemblyModel.CodeAttributeCollection

@@ -5,11 +5,11 @@ namespace a
     using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Text;
-    using ڄ;
+    using CoreModel;
     using b;
     using BranoMex.Prirara.Compiler.Properties;
 
-    public partial class CodeCompletionProvider : ڄ.OverloadResolver
+    public partial class CodeCompletionProvider : CoreModel.OverloadResolver
     {
         /// <summary>
         /// Computes the result type of a binary operator for completion. Built-in rules are tried
@@ -17,12 +17,12 @@ namespace a
         /// operand are searched. When no type is found, an error item naming both operands and the
         /// operator is returned instead of null.
         /// </summary>
-        internal ڄ.ExpressionNode GetBinaryOperatorResult(SymbolContext context, ڄ.ExpressionNode left, ڄ.ExpressionNode right, b.BinaryOperator op)
+        internal CoreModel.ExpressionNode GetBinaryOperatorResult(SymbolContext context, CoreModel.ExpressionNode left, CoreModel.ExpressionNode right, b.BinaryOperator op)
         {
-            ڄ.ExpressionNode result;
-            ڄ.TypeReference leftType = base.ᒏ(null, left);
-            ڄ.TypeReference rightType = base.ᒏ(null, right);
-            ڄ.TypeReference resultType = null;
+            CoreModel.ExpressionNode result;
+            CoreModel.TypeReference leftType = base.ᒏ(null, left);
+            CoreModel.TypeReference rightType = base.ᒏ(null, right);
+            CoreModel.TypeReference resultType = null;
             bool nullable = false;
             // Nullable operands are unwrapped to their underlying type so the built-in rules see
             // the plain type. The nullable flag makes the result nullable again at the end.
@@ -38,22 +38,22 @@ namespace a
             }
             // Modifier applications can be nested, so the wrapping is peeled off until the actual
             // type is reached.
-            while ((leftType != null) && (leftType.Kind == ڄ.TypeKind.Modified))
+            while ((leftType != null) && (leftType.Kind == CoreModel.TypeKind.Modified))
             {
                 leftType = leftType.ModActualType;
             }
-            while ((rightType != null) && (rightType.Kind == ڄ.TypeKind.Modified))
+            while ((rightType != null) && (rightType.Kind == CoreModel.TypeKind.Modified))
             {
                 rightType = rightType.ModActualType;
             }
             // A null literal takes the type of the other operand, so an expression like "x = nil"
             // is compared as two values of one type. Only one side is adopted; if both sides are
             // null literals, both types stay null.
-            if (((rightType == null) && (right != null)) && (right.ValueKind == ڄ.ValueKind.tyNull))
+            if (((rightType == null) && (right != null)) && (right.ValueKind == CoreModel.ValueKind.tyNull))
             {
                 rightType = leftType;
             }
-            else if (((leftType == null) && (left != null)) && (left.ValueKind == ڄ.ValueKind.tyNull))
+            else if (((leftType == null) && (left != null)) && (left.ValueKind == CoreModel.ValueKind.tyNull))
             {
                 leftType = rightType;
             }
@@ -67,25 +67,25 @@ namespace a
                     case b.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
-                        if ((leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) || ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)))
+                        if ((leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) || ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)))
                         {
                             resultType = leftType;
                         }
-                        else if (((leftType.TypeCode == 203) && (rightType.TypeCode == 203)) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
+                        else if (((leftType.TypeCode == 203) && (rightType.TypeCode == 203)) && CoreModel.OverloadResolver.Compare(leftType, rightType, false))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             // Two integer operands get the common type chosen by the base class,
                             // rather than the left type.
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
+                        else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode))
                         {
                             // For two numeric operands, the left type wins when it is a floating
                             // type; otherwise the right type is used.
-                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                            if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -102,21 +102,21 @@ namespace a
                         break;
 
                     case b.BinaryOperator.Subtract:
-                        if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
-                        else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
-                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
+                        else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                            if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                             }
@@ -130,15 +130,15 @@ namespace a
                     case b.BinaryOperator.Multiply:
                     case b.BinaryOperator.Divide:
                     case b.BinaryOperator.Modulus:
-                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
                         // This is a separate if, not else-if. Two integers also pass the numeric
                         // test, and its result overwrites the integer one.
-                        if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode))
                         {
-                            if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                            if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             {
                                 resultType = leftType;
                                 break;
@@ -148,7 +148,7 @@ namespace a
                         break;
 
                     case b.BinaryOperator.IntegerDivide:
-                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
@@ -158,7 +158,7 @@ namespace a
                     // count does not affect the result.
                     case b.BinaryOperator.ShiftLeft:
                     case b.BinaryOperator.ShiftRight:
-                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
@@ -167,7 +167,7 @@ namespace a
                     case b.BinaryOperator.And:
                     case b.BinaryOperator.Or:
                     case b.BinaryOperator.Xor:
-                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
                         }
@@ -175,11 +175,11 @@ namespace a
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        else if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((rightType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(leftType.TypeCode))
+                        else if ((rightType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(leftType.TypeCode))
                         {
                             resultType = rightType;
                         }
@@ -193,22 +193,22 @@ namespace a
                     case b.BinaryOperator.Greater:
                     case b.BinaryOperator.LessOrEqual:
                     case b.BinaryOperator.GreaterOrEqual:
-                        if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                        if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when both are unsigned or both
                             // signed, or when their size classes differ.
-                            if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode)))
+                            if ((CoreModel.Helpers.IsIntegerKindCode(leftType.TypeCode) == CoreModel.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (CoreModel.Helpers.GetSizeClass(leftType.TypeCode) != CoreModel.Helpers.GetSizeClass(rightType.TypeCode)))
                             {
                                 resultType = this.FBooleanTypeDef;
                             }
                         }
-                        else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
+                        else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode))
                         {
                             resultType = this.FBooleanTypeDef;
                         }
                         else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203))
                         {
-                            if (ڄ.OverloadResolver.Compare(leftType, rightType, false))
+                            if (CoreModel.OverloadResolver.Compare(leftType, rightType, false))
                             {
                                 resultType = this.FBooleanTypeDef;
                             }
@@ -227,7 +227,7 @@ namespace a
                         // Equality needs either side to be assignable to the other. It is refused
                         // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
-                        if ((base.IsCompatibleWith(rightType, leftType) || base.IsCompatibleWith(leftType, rightType)) && !(((leftType is ڄ.CompilerDirective) || (rightType is ڄ.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
+                        if ((base.IsCompatibleWith(rightType, leftType) || base.IsCompatibleWith(leftType, rightType)) && !(((leftType is CoreModel.CompilerDirective) || (rightType is CoreModel.CompilerDirective)) || ((leftType.IsValueType && rightType.IsValueType) && (leftType.TypeCode == -1))))
                         {
                             resultType = this.FBooleanTypeDef;
                         }
@@ -245,9 +245,9 @@ namespace a
                         }
                         // When the right operand names a type (a class reference), that type is the
                         // result.
-                        if (right.ValueKind == ڄ.ValueKind.ClassReference)
+                        if (right.ValueKind == CoreModel.ValueKind.ClassReference)
                         {
-                            return new TypedValue((right as ڄ.ClassReference).ReferencedType);
+                            return new TypedValue((right as CoreModel.ClassReference).ReferencedType);
                         }
                         return new TypedValue(rightType);
 
@@ -264,7 +264,7 @@ namespace a
             {
                 // Fallback to operator overloads. Both arguments are passed either as plain type
                 // items (when nullable) or as the original operand items.
-                ڄ.ArgumentList arguments = new ڄ.ArgumentList();
+                CoreModel.ArgumentList arguments = new CoreModel.ArgumentList();
                 if (nullable)
                 {
                     arguments.Add().Value = new TypedValue(leftType);
@@ -281,7 +281,7 @@ namespace a
                 {
                     arguments.Add().Value = right;
                 }
-                ڄ.MethodList operators = new ڄ.MethodList();
+                CoreModel.MethodList operators = new CoreModel.MethodList();
                 if ((leftType != null) && (rightType != null))
                 {
                     // The left operand's operators are searched first; the right operand's are
@@ -311,13 +311,13 @@ namespace a
                 {
                     // A nullable result is rebuilt by wrapping the result type with ᏻ, the same
                     // way the operands were unwrapped.
-                    result = new TypedValue(new ڄ.NullableType(this, base.ᏻ, resultType));
+                    result = new TypedValue(new CoreModel.NullableType(this, base.ᏻ, resultType));
                     return result;
                 }
                 result = new TypedValue(resultType);
                 return result;
             }
-            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + ڄ.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.GetTypeName(null, right)));
+            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + CoreModel.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.GetTypeName(null, right)));
             return result;
         }
 
@@ -326,10 +326,10 @@ namespace a
         /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
         /// a meta-type result becomes null.
         /// </summary>
-        internal ڄ.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
+        internal CoreModel.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
         {
-            ڄ.ExpressionNode result = 䀹(context, node);
-            if (((result != null) && (result.ValueKind == ڄ.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
+            CoreModel.ExpressionNode result = 䀹(context, node);
+            if (((result != null) && (result.ValueKind == CoreModel.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
                 ResolveAnonymousMethod(context, context.ExpectedType, null, result as AnonymousMethodResult, null);
                 if (context.䊻 != null) return context.䊻;
@@ -343,7 +343,7 @@ namespace a
                 // A meta-type result (what the anonymous-method resolution above also takes for
                 // no result) is none outside a parameter list; values and types are kept, so a
                 // call's arguments resolve.
-                if ((result != null) && (result.ValueKind == ڄ.ValueKind.tyMetaType))
+                if ((result != null) && (result.ValueKind == CoreModel.ValueKind.tyMetaType))
                 {
                     result = null;
                 }
@@ -356,30 +356,30 @@ namespace a
         /// same as earlier ones. When typeArgs is given, only members with that many generic
         /// parameters are considered.
         /// </summary>
-        internal void AddMethodHints(ڄ.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<ڄ.TypeReference> genericArgs, b.SyntaxNode node, ڄ.MethodList members, [DefaultParameterValue(false)] bool isExtension)
+        internal void AddMethodHints(CoreModel.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, [DefaultParameterValue(false)] bool isExtension)
         {
             if (!䀤(context, typeArgs, genericArgs, node))
             {
                 return;
             }
             StringBuilder sb = new StringBuilder();
-            IList<ڄ.TypeReference> originalArgs = genericArgs;
+            IList<CoreModel.TypeReference> originalArgs = genericArgs;
             for (int i = 0; i < members.Count; i++)
             {
-                ڄ.MethodSymbol member = members.GetItem(i);
+                CoreModel.MethodSymbol member = members.GetItem(i);
                 if ((typeArgs != null) && (member.GenericParameterCount != typeArgs.Units.Count))
                 {
                     continue;
                 }
-                ڄ.TypeReference owner = base.ᑷ(type, (ڄ.ᄐ)member);
+                CoreModel.TypeReference owner = base.ᑷ(type, (CoreModel.ᄐ)member);
                 // An earlier member counts as a duplicate when its parameter count, generic count,
                 // result type, and each parameter's modifier and type all match once instantiated
                 // on the owner. The later one is then dropped, so the first occurrence is the one
                 // kept.
                 for (int k = 0; k < i; k++)
                 {
-                    ڄ.MethodSymbol other = members.GetItem(k);
-                    ڄ.TypeReference otherOwner = base.ᑷ(type, (ڄ.ᄐ)other);
+                    CoreModel.MethodSymbol other = members.GetItem(k);
+                    CoreModel.TypeReference otherOwner = base.ᑷ(type, (CoreModel.ᄐ)other);
                     if (other.ParameterCount != member.ParameterCount)
                     {
                         continue;
@@ -388,13 +388,13 @@ namespace a
                     {
                         continue;
                     }
-                    if (!ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.Result.Type), base.InstantiateGenerics(otherOwner, null, other.Result.Type), true))
+                    if (!CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.Result.Type), base.InstantiateGenerics(otherOwner, null, other.Result.Type), true))
                     {
                         continue;
                     }
                     for (int p = 0; p < member.ParameterCount; p++)
                     {
-                        if ((member.GetParameter(p).Modifier != other.GetParameter(p).Modifier) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
+                        if ((member.GetParameter(p).Modifier != other.GetParameter(p).Modifier) || !CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(owner, null, member.GetParameter(p).Type), base.InstantiateGenerics(otherOwner, null, other.GetParameter(p).Type), true))
                         {
                             other = null;
                             break;
@@ -418,7 +418,7 @@ namespace a
                 // match are skipped.
                 if ((((originalArgs == null) && isExtension) && (type != null)) && (member.ParameterCount > 0))
                 {
-                    genericArgs = new List<ڄ.TypeReference>();
+                    genericArgs = new List<CoreModel.TypeReference>();
                     for (int k = 0; k < member.GenericParameterCount; k++)
                     {
                         genericArgs.Add(null);
@@ -433,7 +433,7 @@ namespace a
                 b.ParameterSignature[] parameters = new b.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
-                    ڄ.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
+                    CoreModel.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
                     sb.Length = 0;
                     if (parameter.IsParams)
                     {
@@ -443,13 +443,13 @@ namespace a
                     {
                         switch (parameter.Modifier)
                         {
-                            case ڄ.ParameterMode.Var:
+                            case CoreModel.ParameterMode.Var:
                                 {
                                     sb.Append("var ");
                                     break;
                                 }
 
-                            case ڄ.ParameterMode.Out:
+                            case CoreModel.ParameterMode.Out:
                                 {
                                     sb.Append("out ");
                                     break;
@@ -459,7 +459,7 @@ namespace a
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
                     sb.Append(FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, parameter.Type)));
-                    ڄ.ConstantValue initializer = parameter.ሎ;
+                    CoreModel.ConstantValue initializer = parameter.ሎ;
                     if (initializer != null)
                     {
                         sb.Append(" := ");
@@ -468,9 +468,9 @@ namespace a
                     parameters[j] = new b.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
                 }
                 string caption = "";
-                if (member.Kind == ڄ.MethodKind2.Constructor)
+                if (member.Kind == CoreModel.MethodKind2.Constructor)
                 {
-                    caption = ڄ.Helpers.գ(type);
+                    caption = CoreModel.Helpers.գ(type);
                 }
                 else if (node.NodeType == b.MessageCode.ntMethodImpl)
                 {
@@ -501,13 +501,13 @@ namespace a
         /// normalised first, and a field is preferred over a property. Returns null when the type
         /// is null or nothing matches; when several properties remain, the first one is used.
         /// </summary>
-        internal ڄ.TypeReference FindNamedMemberType(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, string name)
+        internal CoreModel.TypeReference FindNamedMemberType(SymbolContext context, CoreModel.TypeReference type, CoreModel.TypeFindMethodsMask visibility, string name)
         {
-            ڄ.TypeReference result = default(ڄ.TypeReference);
+            CoreModel.TypeReference result = default(CoreModel.TypeReference);
             if (type == null) return result;
-            name = ڄ.Helpers.ToUpperFast(name);
-            if (type.HasVar(visibility, name)) return ((ڄ.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
-            ڄ.MethodList values = new ڄ.MethodList();
+            name = CoreModel.Helpers.ToUpperFast(name);
+            if (type.HasVar(visibility, name)) return ((CoreModel.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
+            CoreModel.MethodList values = new CoreModel.MethodList();
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
             {
@@ -521,7 +521,7 @@ namespace a
         /// Offers "Name := " items for visible properties, only inside a member-access or
         /// get-message node.
         /// </summary>
-        internal void AddPropertyAssignments(SymbolContext context, ڄ.TypeReference type, ڄ.TypeFindMethodsMask visibility, IDEListItemCollection items)
+        internal void AddPropertyAssignments(SymbolContext context, CoreModel.TypeReference type, CoreModel.TypeFindMethodsMask visibility, IDEListItemCollection items)
         {
             if (context.䊸 == null)
             {
@@ -535,24 +535,24 @@ namespace a
             {
                 return;
             }
-            ڄ.MemberEntry[] members = null;
+            CoreModel.MemberEntry[] members = null;
             type.GetMembers(ref members);
             int count = (members != null) ? members.Length : 0;
             for (int i = 0; i < count; i++)
             {
-                if (!ڄ.Helpers.IsAccessible(members[i].Access, visibility))
+                if (!CoreModel.Helpers.IsAccessible(members[i].Access, visibility))
                 {
                     continue;
                 }
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(name)))
+                if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)))
                 {
                     name = "&" + name;
                 }
                 name = name + " := ";
-                if ((members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == ڄ.ᄏ.Static_Property))
+                if ((members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Static_Property))
                 {
                     items.Add(new b.MemberInfo(type, members[i], type, this, false)
                     {
@@ -568,11 +568,11 @@ namespace a
         /// delegate is not a delegate type, the context is null, or the parameter count differs
         /// from Invoke.
         /// </summary>
-        internal bool ResolveAnonymousMethod(SymbolContext context, ڄ.TypeReference delegateType, ڄ.TypeReference owner, AnonymousMethodResult method, IList<ڄ.TypeReference> genericArgs)
+        internal bool ResolveAnonymousMethod(SymbolContext context, CoreModel.TypeReference delegateType, CoreModel.TypeReference owner, AnonymousMethodResult method, IList<CoreModel.TypeReference> genericArgs)
         {
-            if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is ڄ.GenericInstance))
+            if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is CoreModel.GenericInstance))
             {
-                delegateType = (delegateType as ڄ.GenericInstance).ᔍ[0];
+                delegateType = (delegateType as CoreModel.GenericInstance).ᔍ[0];
             }
             if (!delegateType.IsDelegate)
             {
@@ -582,12 +582,12 @@ namespace a
             {
                 return false;
             }
-            ڄ.MethodSymbol invoke = ڄ.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
+            CoreModel.MethodSymbol invoke = CoreModel.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
             if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;
             }
-            ڄ.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
+            CoreModel.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
             LocalVariable[] locals = new LocalVariable[method.䌦.ᆗ.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
@@ -606,8 +606,8 @@ namespace a
                 node = method.䌦.FindDescendantOfKind(b.MessageCode.ntExpression);
             }
             this.䀬(context, node, true);
-            ڄ.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);
-            if ((bodyResult == null) || (bodyResult.ValueKind == ڄ.ValueKind.tyMetaType))
+            CoreModel.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);
+            if ((bodyResult == null) || (bodyResult.ValueKind == CoreModel.ValueKind.tyMetaType))
             {
                 this.䀬(context, method.䌦.ᅳ, false);
                 for (int j = locals.Length - 1; j >= 0; j--)
@@ -616,8 +616,8 @@ namespace a
                 }
                 return false;
             }
-            ڄ.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
-            ڄ.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
+            CoreModel.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
+            CoreModel.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
             if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in

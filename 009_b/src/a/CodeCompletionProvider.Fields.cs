@@ -6,7 +6,7 @@ namespace a
   using System.Collections.Specialized;
   using AssemblyModel;
   using b;
-  using ڄ;
+  using CoreModel;
 
   // The provider's state its methods read and set that its first files do not declare (some
   // under the obfuscated names the callers use).

@@ -5,7 +5,7 @@ using System.Globalization;
 
 using BranoMex.Prirara.CodeModel;
 using b;
-using ڄ;
+using CoreModel;
 using Tokens;
 
 public partial class CodeCompletionProvider : OverloadResolver
@@ -205,7 +205,7 @@ public partial class CodeCompletionProvider : OverloadResolver
         }
         // An empty name skips the lookup, which leaves type null so no members are listed. The
         // method still returns true, which suppresses any other proposals.
-        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, ڄ.Helpers.ToUpperFast(name)) as TypeDefinition;
+        TypeReference type = name.Length == 0 ? null : FindType(null, null, Context.Source, CoreModel.Helpers.ToUpperFast(name)) as TypeDefinition;
         if (type is TypeDefinition) {
             (type as TypeDefinition).GetMembers(ref members);
             var ParentType = (Context.Link.Node.Parent as MethodHeaderNode).Kind;
@@ -222,7 +222,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     case b.MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
-                        if (item.Kind != MemberEntryKind.Method || ڄ.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
+                        if (item.Kind != MemberEntryKind.Method || CoreModel.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
                     case b.MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods

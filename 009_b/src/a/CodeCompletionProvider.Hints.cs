@@ -2,7 +2,7 @@ namespace a
 {
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   public partial class CodeCompletionProvider
   {

@@ -6,7 +6,7 @@ namespace a
 {
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   public static class IndexerArgumentsNames
   {

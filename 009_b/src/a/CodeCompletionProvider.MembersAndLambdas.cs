@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using b;
-using ڄ;
+using CoreModel;
 using Tokens;
 
 public partial class CodeCompletionProvider : OverloadResolver
@@ -156,7 +156,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                 // Skips empty entries, constructors and special-name methods (accessors, operators).
                 if (member.Kind == MemberEntryKind.None || member.Kind == MemberEntryKind.Constructor || (member.Kind == MemberEntryKind.Method && (member.Entity as Member).IsConstructor)) continue;
                 if (member.Entity is MethodSymbol && ((MethodSymbol)member.Entity).IsSpecialName) continue;
-                if (!ڄ.Helpers.IsAccessible(member.Access, access)) continue;
+                if (!CoreModel.Helpers.IsAccessible(member.Access, access)) continue;
                 if (member.IsStatic == staticOnly)
                 {
                     // Completion items are cached on the entity's Tag, so one entity is always
@@ -178,7 +178,7 @@ public partial class CodeCompletionProvider : OverloadResolver
                     for (int i = 0; i < nestedTypes.Length; i++)
                     {
                         TypeReference nestedType = nestedTypes[i];
-                        if (!ڄ.Helpers.IsAccessible(nestedType.NestedAccess, access)) continue;
+                        if (!CoreModel.Helpers.IsAccessible(nestedType.NestedAccess, access)) continue;
                         int visibilityOffset;
                         // Turns the nested access level into an offset from the public variant of
                         // each Operator kind. Levels 1 and 2 give 1, level 0 gives 3, levels 3 and

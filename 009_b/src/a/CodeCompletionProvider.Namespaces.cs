@@ -10,7 +10,7 @@ namespace a
   using System;
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   // The namespaces the project's own documents declare, beside the ones the assembly loader
   // knows (IsKnownNamespace, AddNamespaceCompletions), and the documentation text the
@@ -103,7 +103,7 @@ namespace a
     extension(CodeDocument document)
     {
       /// <summary>The document's namespace in upper case, the key the namespace lists and the typed reference are compared by.</summary>
-      public string 䃣 { get { return ڄ.Helpers.ToUpperFast(document.Namespace); } }
+      public string 䃣 { get { return CoreModel.Helpers.ToUpperFast(document.Namespace); } }
     }
   }
 }

@@ -3,7 +3,7 @@ namespace a
     using System.Collections.Generic;
     using b;
     using Tokens;
-    using ڄ;
+    using CoreModel;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
     public partial class CodeCompletionProvider : OverloadResolver
@@ -14,9 +14,9 @@ namespace a
         /// in previousResult. The node is passed by ref and comes back just past whatever this call
         /// consumed, so the caller can move on to the next segment.
         /// </summary>
-        internal ڄ.ExpressionNode ProcessSyntaxNode(SymbolContext context, ParseNode expression, ڄ.ExpressionNode previousResult, ref SyntaxNode node)
+        internal CoreModel.ExpressionNode ProcessSyntaxNode(SymbolContext context, ParseNode expression, CoreModel.ExpressionNode previousResult, ref SyntaxNode node)
         {
-            ڄ.ExpressionNode result;
+            CoreModel.ExpressionNode result;
             string identifierText;
             string identifierKey;
             TypeReference type;
@@ -25,7 +25,7 @@ namespace a
             {
                 if (node.NodeType != MessageCode.Identifier && node.NodeType != MessageCode.Name) return new ErrorValue(node);
                 identifierText = node.Token.Text;
-                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
+                identifierKey = CoreModel.Helpers.ToUpperFast(identifierText);
 
                 MethodList members = null;
                 // Locals are scanned from the last entry to the first, so a later declaration
@@ -44,7 +44,7 @@ namespace a
                     }
 
                     var parameter = context.Locals[i] as IParameter;
-                    if (parameter != null && ڄ.Helpers.ToUpperFast(parameter.Name) == identifierKey)
+                    if (parameter != null && CoreModel.Helpers.ToUpperFast(parameter.Name) == identifierKey)
                     {
                         if (parameter.Type == null) result = new ErrorValue(Resources.ParameterHasNoType(parameter.Name));
                         else result = new TypedValue(parameter.Type);
@@ -55,7 +55,7 @@ namespace a
 
                     // A local declared by a "var" statement of the body.
                     var declared = context.Locals[i] as IdentifierSymbol;
-                    if (declared != null && ڄ.Helpers.ToUpperFast(declared.ShortName) == identifierKey)
+                    if (declared != null && CoreModel.Helpers.ToUpperFast(declared.ShortName) == identifierKey)
                     {
                         if (declared.ValueType == null) result = new ErrorValue(Resources.VariableHasNoType(declared.RawName));
                         else result = new TypedValue(declared.ValueType);
@@ -65,7 +65,7 @@ namespace a
 
                     // A loop's or an exception handler's variable.
                     var variable = context.Locals[i] as TypeReferenceSymbol;
-                    if (variable != null && ڄ.Helpers.ToUpperFast(variable.ShortName) == identifierKey)
+                    if (variable != null && CoreModel.Helpers.ToUpperFast(variable.ShortName) == identifierKey)
                     {
                         if (variable.ResolvedType == null) result = new ErrorValue(Resources.VariableHasNoType(variable.RawName));
                         else result = new TypedValue(variable.ResolvedType);
@@ -75,7 +75,7 @@ namespace a
 
                     // A constant of the method's const section.
                     var constant = context.Locals[i] as ConstantReference;
-                    if (constant != null && ڄ.Helpers.ToUpperFast(constant.ShortName) == identifierKey)
+                    if (constant != null && CoreModel.Helpers.ToUpperFast(constant.ShortName) == identifierKey)
                     {
                         if (constant.ResolvedType == null) result = new ErrorValue(Resources.VariableHasNoType(constant.RawName));
                         else result = new TypedValue(constant.ResolvedType);
@@ -104,7 +104,7 @@ namespace a
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
                     if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as b.ArgumentList, members, false);
 
-                    var arguments = new ڄ.ArgumentList();
+                    var arguments = new CoreModel.ArgumentList();
                     var parameters = node as b.ArgumentList;
                     if (parameters != null)
                     {
@@ -113,7 +113,7 @@ namespace a
                             var value = GetValueFromNode(context, parameters.Labels[i].Expression);
                             // If any argument cannot be evaluated, the whole call fails, and the
                             // error is reported at that argument.
-                            if (value == null || value.ValueKind == ڄ.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
+                            if (value == null || value.ValueKind == CoreModel.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                             arguments.AddArgument().Value = value;
                         }
                         node = node.NextSibling(true);
@@ -122,7 +122,7 @@ namespace a
                     MatchContext.Owner = context;
                     // FindBestMatch narrows members in place. Zero members left means no overload
                     // fits, and the first member left is taken as the chosen one.
-                    FindBestMatch((ڄ.SourceLocation)null, "", MatchContext, context.Scope, members, arguments);
+                    FindBestMatch((CoreModel.SourceLocation)null, "", MatchContext, context.Scope, members, arguments);
                     if (members.Count == 0) return new ErrorValue(Resources.NoOverloadMatches(nameNode.GetString(false)));
                     if (context.First.Node == nameNode) context.ResultContext = members.ItemAt(0);
                     return new TypedValue(members.ItemAt(0).Result.Type);
@@ -235,7 +235,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, ڄ.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as b.ArgumentList) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, CoreModel.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as b.ArgumentList) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -265,7 +265,7 @@ namespace a
                         // Nothing matched inside this namespace, so the segment is appended and
                         // the longer path is checked as a namespace on the next pass.
                         identifierText = identifierText + "." + node.Token.Text;
-                        identifierKey = identifierKey + "." + ڄ.Helpers.ToUpperFast(node.Token.Text);
+                        identifierKey = identifierKey + "." + CoreModel.Helpers.ToUpperFast(node.Token.Text);
                     }
                     else
                     {
@@ -350,7 +350,7 @@ namespace a
 
             // From here on, a segment is applied to the previous result. A class reference exposes
             // its referenced type, and any other value exposes its type.
-            var isClassReference = previousResult.ValueKind == ڄ.ValueKind.ClassReference;
+            var isClassReference = previousResult.ValueKind == CoreModel.ValueKind.ClassReference;
             type = !isClassReference ? base.GetTypeOf((DisplayContext)null, previousResult) : (previousResult as ClassReference).ReferencedType;
             // The type is walked up to the root by the ancestor search, so the starting type is
             // kept for the extension method lookup.
@@ -358,7 +358,7 @@ namespace a
             if (node.NodeType == MessageCode.Identifier || node.NodeType == MessageCode.Name)
             {
                 identifierText = node.Token.Text;
-                identifierKey = ڄ.Helpers.ToUpperFast(identifierText);
+                identifierKey = CoreModel.Helpers.ToUpperFast(identifierText);
                 // Interfaces, and types of this kind, are searched through the search lists rather
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
@@ -396,14 +396,14 @@ namespace a
                     var parameters = node.NextSibling(true) as b.ArgumentList;
                     if (members.Count > 0)
                     {
-                        var arguments = new ڄ.ArgumentList();
+                        var arguments = new CoreModel.ArgumentList();
                         // The receiver is passed as the first argument, ahead of the explicit
                         // arguments.
                         arguments.AddArgument().Value = previousResult;
                         if (genericInstance != null)
                         {
                             var genericArguments = new List<TypeReference>();
-                            ڄ.ExpressionNode failure = null;
+                            CoreModel.ExpressionNode failure = null;
                             for (var i = 0; i < genericInstance.Units.Count; i++)
                             {
                                 genericArguments.Add(FindType((Member)context.Member, context.Scope, context.Document, genericInstance.Units[i].TypeNode));
@@ -423,13 +423,13 @@ namespace a
                             for (var i = 0; i < parameters.Labels.Count; i++)
                             {
                                 var value = GetValueFromNode(context, parameters.Labels[i].Expression);
-                                if (value == null || value.ValueKind == ڄ.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
+                                if (value == null || value.ValueKind == CoreModel.ValueKind.Invalid) return new ErrorValue((SyntaxNode)parameters.Labels[i].Expression);
                                 arguments.AddArgument().Value = value;
                             }
                         }
 
                         MatchContext.Owner = context;
-                        FindBestMatch((ڄ.SourceLocation)null, identifierKey, MatchContext, type, members, arguments);
+                        FindBestMatch((CoreModel.SourceLocation)null, identifierKey, MatchContext, type, members, arguments);
                         // Only a unique match succeeds. No match, or an ambiguous one, falls
                         // through to the not-a-member error below.
                         if (members.Count == 1)
@@ -468,7 +468,7 @@ namespace a
 
                 // Applying parentheses to a class reference yields an instance of the referenced
                 // type.
-                if (previousResult.ValueKind == ڄ.ValueKind.ClassReference)
+                if (previousResult.ValueKind == CoreModel.ValueKind.ClassReference)
                 {
                     result = new TypedValue((previousResult as ClassReference).ReferencedType);
                     node = node.NextSibling(true);
@@ -499,7 +499,7 @@ namespace a
                     var typeDefaultProperty = type.GetDefaultPropertyName();
                     if (typeDefaultProperty != null && typeDefaultProperty.Length > 0)
                     {
-                        typeDefaultProperty = ڄ.Helpers.ToUpperFast(typeDefaultProperty);
+                        typeDefaultProperty = CoreModel.Helpers.ToUpperFast(typeDefaultProperty);
                         if (type.IsInterface || type is CompilerDirective)
                         {
                             if (CheckSearchLists(context, ref previousResult, isClassReference, type, typeDefaultProperty, ref node, null) == LookupOutcome.Failed) return new ErrorValue(node);

@@ -2,7 +2,7 @@ namespace a
 {
   using System.Reflection;
   using b;
-  using ڄ;
+  using CoreModel;
 
   // The provider as the Visual Studio integration (012) holds a project's code model: its files,
   // references and framework folder, under the names the project code reads.

@@ -192,12 +192,12 @@ namespace a
 		/// clause, starting from the source range. Returns null if the source does not evaluate,
 		/// and returns ErrorValue for an unknown clause kind.
 		/// </summary>
-		internal ڄ.ExpressionNode EvaluateQuery(SymbolContext context, b.QueryExpression query)
+		internal CoreModel.ExpressionNode EvaluateQuery(SymbolContext context, b.QueryExpression query)
 		{
 			if (query == null) return null;
 			var range = new QueryRange();
 			range.Identifier = query.Modifiers.Text;
-			range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
+			range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 			range.Value = ResolveExpressionType(context, query.Expression);
 			if (range.Value == null) return null;
 			var lastNode = (b.SyntaxNode)null;
@@ -210,7 +210,7 @@ namespace a
 					TypeReference[] typeArguments = new TypeReference[1] { castType };
 					// A typed range variable becomes a Cast call with the range type as its one
 					// generic argument, applied before any clause.
-					range.Value = CallQueryMethod(context, range.Value, "CAST", "Cast", typeArguments, new ڄ.ExpressionNode[0]);
+					range.Value = CallQueryMethod(context, range.Value, "CAST", "Cast", typeArguments, new CoreModel.ExpressionNode[0]);
 					if (range.Value == null)
 						return null;
 				}
@@ -222,36 +222,36 @@ namespace a
 				{
 					case b.MessageCode.Value193:
 						var source = ResolveExpressionType(context, (clause as b.JoinClause).Expression);
-						if (source == null || source.ValueKind == ڄ.ValueKind.Unresolved) { return source; }
+						if (source == null || source.ValueKind == CoreModel.ValueKind.Unresolved) { return source; }
 						var joined = new QueryRange();
 						joined.Value = source;
 						joined.Identifier = (clause as b.JoinClause).Modifiers.Text;
-						joined.Name = ڄ.Helpers.ToUpperFast(joined.Identifier);
+						joined.Name = CoreModel.Helpers.ToUpperFast(joined.Identifier);
 						// A join with an into name maps to GroupJoin, otherwise to Join. Both take
 						// the inner source, the outer and inner key selectors, and a result
 						// selector that names the joined range.
 						if ((clause as b.JoinClause).IntoName != null)
-							range.Value = CallQueryMethod(context, range.Value, "GROUPJOIN", "GroupJoin", null, new ڄ.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+							range.Value = CallQueryMethod(context, range.Value, "GROUPJOIN", "GroupJoin", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
 						else
-							range.Value = CallQueryMethod(context, range.Value, "JOIN", "Join", null, new ڄ.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+							range.Value = CallQueryMethod(context, range.Value, "JOIN", "Join", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
 						// After a join the range carries a composite named value, so a foreach
 						// over it adds no plain range variable.
 						range.IsNamed = true;
 						break;
 					case b.MessageCode.Value194:
-						range.Value = CallQueryMethod(context, range.Value, "SELECTMANY", "SelectMany", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.FromClause).Expression) });
+						range.Value = CallQueryMethod(context, range.Value, "SELECTMANY", "SelectMany", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.FromClause).Expression) });
 						// From starts a new unnamed range under the clause's own identifier.
 						range.IsNamed = false;
 						range.Identifier = (clause as b.FromClause).Modifiers.Text;
-						range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
+						range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 						lastNode = (clause as b.FromClause).Expression;
 						break;
 					case b.MessageCode.Value195:
 						lastNode = (clause as b.WhereClause).InterfaceType;
-						range.Value = CallQueryMethod(context, range.Value, "WHERE", "Where", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.WhereClause).InterfaceType) });
+						range.Value = CallQueryMethod(context, range.Value, "WHERE", "Where", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.WhereClause).InterfaceType) });
 						break;
 					case b.MessageCode.Value196:
-						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.LetClause).Expression) { TypeName = (clause as b.LetClause).Modifiers.Text } });
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.LetClause).Expression) { TypeName = (clause as b.LetClause).Modifiers.Text } });
 						range.IsNamed = true;
 						lastNode = (clause as b.LetClause).Expression;
 						break;
@@ -261,18 +261,18 @@ namespace a
 						{
 							// Each ordering key adds another OrderBy or OrderByDescending call, so
 							// three keys produce three chained calls.
-							range.Value = CallQueryMethod(context, range.Value, (clause as b.OrderByClause).Parameters[index].Descending ? "ORDERBYDESCENDING" : "ORDERBY", (clause as b.OrderByClause).Parameters[index].Descending ? "OrderByDescending" : "OrderBy", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.OrderByClause).Parameters[index].Expression) });
+							range.Value = CallQueryMethod(context, range.Value, (clause as b.OrderByClause).Parameters[index].Descending ? "ORDERBYDESCENDING" : "ORDERBY", (clause as b.OrderByClause).Parameters[index].Descending ? "OrderByDescending" : "OrderBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.OrderByClause).Parameters[index].Expression) });
 							var valueKind = range.Value?.ValueKind;
-							if (valueKind == ڄ.ValueKind.Unresolved) lastNode = (clause as b.OrderByClause).Parameters[index].Expression;
+							if (valueKind == CoreModel.ValueKind.Unresolved) lastNode = (clause as b.OrderByClause).Parameters[index].Expression;
 						}
 						break;
 					case b.MessageCode.Value198:
 						lastNode = (clause as b.SelectClause).ValueType;
-						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.SelectClause).ValueType) });
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.SelectClause).ValueType) });
 						if ((clause as b.SelectClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.SelectClause).IntoName.GetString(false);
-							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
+							range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value199:
@@ -280,28 +280,28 @@ namespace a
 						// selector is passed; an element with items passes an element selector as
 						// well.
 						if ((clause as b.GroupByClause).GroupElement == null || (clause as b.GroupByClause).GroupElement.Items.Count == 0)
-							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression) });
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression) });
 						else
-							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression), new LambdaValue(range, (clause as b.GroupByClause).GroupElement) });
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression), new LambdaValue(range, (clause as b.GroupByClause).GroupElement) });
 						range.IsNamed = false;
 						lastNode = (clause as b.GroupByClause).Expression;
 						if ((clause as b.GroupByClause).IntoName != null)
 						{
 							range.Identifier = (clause as b.GroupByClause).IntoName.Text;
-							range.Name = ڄ.Helpers.ToUpperFast(range.Identifier);
+							range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
 					case b.MessageCode.Value200:
 						lastNode = (clause as b.SkipClause).ValueExpr;
 						// IsConstant picks the predicate form, SkipWhile, over the count form,
 						// Skip; the take clause follows the same rule.
-						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
-						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.SkipClause).ValueExpr) });
+						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
+						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as b.SkipClause).ValueExpr) });
 						break;
 					case b.MessageCode.Value201:
 						lastNode = (clause as b.TakeClause).TypeName;
-						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new ڄ.ExpressionNode[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
-						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new ڄ.ExpressionNode[] { ResolveExpressionType(context, (clause as b.TakeClause).TypeName) });
+						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
+						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as b.TakeClause).TypeName) });
 						break;
 					case b.MessageCode.Value202:
 						range.Value = CallQueryMethod(context, range.Value, "REVERSE", "Reverse", null, null);
@@ -321,7 +321,7 @@ namespace a
 			lastNode = lastNode?.PrevSibling(true);
 			// If the chain is unresolved and the cursor sits at the node recorded for the last
 			// clause, return null so completion does not show an unfinished query type.
-			if (range.Value != null && range.Value.ValueKind == ڄ.ValueKind.Unresolved && lastNode != null && (object)context.CurrentLink.Node == (object)lastNode) return null;
+			if (range.Value != null && range.Value.ValueKind == CoreModel.ValueKind.Unresolved && lastNode != null && (object)context.CurrentLink.Node == (object)lastNode) return null;
 			else
 			{
 				resultType = GetArgumentType(null, range.Value);
@@ -337,11 +337,11 @@ namespace a
 		/// return type with generic arguments substituted. Returns null when the source type is
 		/// unknown, and ErrorValue when no overload matches.
 		/// </summary>
-		internal ڄ.ExpressionNode CallQueryMethod(SymbolContext context, ڄ.ExpressionNode source, string methodName, string displayName, TypeReference[] genericArguments, ڄ.ExpressionNode[] arguments)
+		internal CoreModel.ExpressionNode CallQueryMethod(SymbolContext context, CoreModel.ExpressionNode source, string methodName, string displayName, TypeReference[] genericArguments, CoreModel.ExpressionNode[] arguments)
 		{
 			var sourceType = GetArgumentType(null, source); if (sourceType == null) return null;
 			var methods = new MethodList();
-			var argumentSet = new ڄ.ArgumentList();
+			var argumentSet = new CoreModel.ArgumentList();
 			// A null argument array counts as zero arguments; last becomes -1 and the loop does
 			// not run.
 			for (int index = 0, last = (arguments == null ? 0 : arguments.Length) - 1; index <= last; index++) argumentSet.AddArgument().Value = arguments[index];

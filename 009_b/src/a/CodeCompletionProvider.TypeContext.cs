@@ -1,6 +1,6 @@
 // The code model's names for the member kinds its descriptions (b.MemberInfo) test: a constant
 // is the compiler's ConstantSymbol; a member with its own documentation comment is a SourceMember.
-global using CodeConstant = ڄ.ConstantSymbol;
+global using CodeConstant = CoreModel.ConstantSymbol;
 global using DocumentedEntity = a.SourceMember;
 // An item of a var/using/with statement is a variable declaration.
 global using StatementItem = b.VariableDeclaration;
@@ -9,7 +9,7 @@ namespace a
 {
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   public partial class CodeCompletionProvider
   {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
-using ڄ;
+using CoreModel;
 
 namespace a
 {
@@ -262,7 +262,7 @@ namespace a
       if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(b.MessageCode.ᄲ))
         attributeMode = 䎠.䎡;
       builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == b.MessageCode.Value109;
-      builder.aReferenceSoFar = ڄ.Helpers.ToUpperFast(builder.aReferenceSoFar);
+      builder.aReferenceSoFar = CoreModel.Helpers.ToUpperFast(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
       string parentName = null;
       // With nothing typed and a current namespace set, the children of the current namespace are
@@ -384,7 +384,7 @@ namespace a
       }
       if (attributeMode == default(䎠))
       {
-        this.assemblyLoader.ឝ(new ڄ.ឞ(builder.AddCompletionItem), null);
+        this.assemblyLoader.ឝ(new CoreModel.ឞ(builder.AddCompletionItem), null);
         // The type keywords are offered only when nothing has been typed and the call is not in
         // attribute mode.
         if ((builder.aReferenceSoFar ?? "").Length == 0)
@@ -458,7 +458,7 @@ namespace a
       {
         if (builder.aReferenceSoFar.EndsWith(".", StringComparison.Ordinal))
           builder.aReferenceSoFar = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.Length - 1);
-        current = this.ᆊ((ڄ.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
+        current = this.ᆊ((CoreModel.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
       }
       // Nested types are gathered from the base chain (ParentType) of each outer type, moving
       // outwards through NestedIn.
@@ -473,7 +473,7 @@ namespace a
           {
             foreach (TypeReference nested in nestedTypes)
             {
-              if (ڄ.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
+              if (CoreModel.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
                 // A nested type is listed by its own name (its NameWithCase is its full name).
                 text = ShownName(nested);
@@ -604,7 +604,7 @@ namespace a
     public List<TypeReference> GetTypesInNamespace(string namespaceName)
     {
       List<TypeReference> types;
-      string text = ڄ.Helpers.ToUpperFast(namespaceName);
+      string text = CoreModel.Helpers.ToUpperFast(namespaceName);
       types = new List<TypeReference>();
       // This enumeration takes no lock, so callers must hold it while the registry may change.
       if (this.typesByName != null)
@@ -619,46 +619,46 @@ namespace a
       return types;
     }
 
-    public string FormatMemberSignature(SymbolContext context, TypeReference type, ڄ.MethodSymbol member, bool includeName = false)
+    public string FormatMemberSignature(SymbolContext context, TypeReference type, CoreModel.MethodSymbol member, bool includeName = false)
     {
       StringBuilder builder = new StringBuilder();
       string text;
-      if (includeName && member.ᇪ != ڄ.MemberKind._variable)
+      if (includeName && member.ᇪ != CoreModel.MemberKind._variable)
       {
-        text = ((ڄ.ᄓ) member).__n0f13580e8ceb19f112cc8606;
+        text = ((CoreModel.ᄓ) member).__n0f13580e8ceb19f112cc8606;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
-        if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
+        if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
           text = "&" + text;
         builder.Append(text);
       }
-      if (((ڄ.MethodSymbol) member).ParameterCount > 0)
+      if (((CoreModel.MethodSymbol) member).ParameterCount > 0)
       {
         builder.Append('(');
-        for (int i = 0; i < ((ڄ.MethodSymbol) member).ParameterCount; ++i)
+        for (int i = 0; i < ((CoreModel.MethodSymbol) member).ParameterCount; ++i)
         {
           if (i != 0)
             builder.Append("; ");
-          ڄ.ParameterSymbol parameter = ((ڄ.MethodSymbol) member).GetParameter(i);
-          text = ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
-          if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text)))
+          CoreModel.ParameterSymbol parameter = ((CoreModel.MethodSymbol) member).GetParameter(i);
+          text = ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+          if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
-          while (i + 1 < ((ڄ.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((ڄ.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((ڄ.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((ڄ.MethodSymbol) member).GetParameter(i + 1).IsParams == parameter.IsParams)
+          while (i + 1 < ((CoreModel.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((CoreModel.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).IsParams == parameter.IsParams)
           {
-            parameter = ((ڄ.MethodSymbol) member).GetParameter(++i);
-            if (b.KeywordRegistry.Keywords.ContainsKey(((ڄ.ᄓ) parameter).ᇒ))
-              text += ", &" + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+            parameter = ((CoreModel.MethodSymbol) member).GetParameter(++i);
+            if (b.KeywordRegistry.Keywords.ContainsKey(((CoreModel.ᄓ) parameter).ᇒ))
+              text += ", &" + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
             else
-              text = text + ", " + ((ڄ.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+              text = text + ", " + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
           }
           switch (parameter.Modifier)
           {
-            case ڄ.ParameterMode.Var:
+            case CoreModel.ParameterMode.Var:
               builder.Append("var ");
               break;
-            case ڄ.ParameterMode.Out:
+            case CoreModel.ParameterMode.Out:
               builder.Append("out ");
               break;
             default:
@@ -678,7 +678,7 @@ namespace a
               text2 = text1.Substring(0, text1.IndexOf('.'));
             else
               text2 = text1;
-            if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
+            if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
               text1 = "&" + text1;
             builder.Append(text1);
           }
@@ -686,16 +686,16 @@ namespace a
         builder.Append(')');
       }
       // A return type is appended after the parameter list, even when there are no parameters.
-      if (((ڄ.MethodSymbol) member).Result.Type != null)
+      if (((CoreModel.MethodSymbol) member).Result.Type != null)
       {
         builder.Append(": ");
-        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((ڄ.MethodSymbol) member).Result.Type));
+        string text1 = this.FormatContextTypeName(context, base.InstantiateGenerics(type, ((CoreModel.MethodSymbol) member).Result.Type));
         string text2;
         if (text1.IndexOf('.') >= 0)
           text2 = text1.Substring(0, text1.IndexOf('.'));
         else
           text2 = text1;
-        if (b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(text2)))
+        if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
           text1 = "&" + text1;
         builder.Append(text1);
       }

@@ -3,12 +3,12 @@
 // CheckCalledCtor read it; an overload a call is resolved among.
 global using ImplementationMember = a.MethodElement;
 global using ᄬ = a.SourceClass;
-global using OverloadCandidate = ڄ.MemberDefinition;
+global using OverloadCandidate = CoreModel.MemberDefinition;
 // The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
 global using ValueParams = b.ArrayBounds;
 // An interface paired with the type that implements it, as one generic context (a composite
 // type), and an interface member seen from that context.
-global using SymbolCollection = ڄ.CompositeType;
+global using SymbolCollection = CoreModel.CompositeType;
 global using BoundMember = a.InstantiatedMember;
 // The generic arguments written after a type name.
 global using TypeArgumentList = b.GenericArgumentsNode;
@@ -23,7 +23,7 @@ namespace a
   using System;
   using System.Collections.Generic;
   using b;
-  using ڄ;
+  using CoreModel;
 
   public partial class CodeCompletionProvider
   {
@@ -213,7 +213,7 @@ namespace a
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
   public static partial class SymbolHelper
   {

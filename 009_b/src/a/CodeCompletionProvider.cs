@@ -6,7 +6,7 @@ namespace a {
   using System.Text;
 
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-  public partial class CodeCompletionProvider : ڄ.OverloadResolver {
+  public partial class CodeCompletionProvider : CoreModel.OverloadResolver {
     #region Fields
     private System.DateTime LastFleCacheHScanDate;
     private bool MustScanInTodayCacheMode;
@@ -16,9 +16,9 @@ namespace a {
     private string currentUnitName;
     private string currentFileName;
     private bool IgnoreDefaultPath;
-    private List<ڄ.TypeReference> IgnoreDefaultPath_n;
+    private List<CoreModel.TypeReference> IgnoreDefaultPath_n;
     private System.Collections.Hashtable FileNameContexts;
-    private List<ڄ.TypeReference> _ScannedFileNames;
+    private List<CoreModel.TypeReference> _ScannedFileNames;
     private bool allowUnqualified;
     private bool RefreshingDocumentHierarchy;
     private System.Collections.Specialized.StringCollection ChildFilesToAdd;
@@ -30,12 +30,12 @@ namespace a {
     private bool ignoreCase;
     private bool allowNested;
     private bool stateFlag2;
-    public const ڄ.ValueKind CustomItemKind1 = (ڄ.ValueKind)65536;
-    public const ڄ.ValueKind CustomItemKind2 = (ڄ.ValueKind)65537;
-    public const ڄ.ValueKind CustomItemKind3 = (ڄ.ValueKind)65538;
-    public const ڄ.ValueKind CustomItemKind4 = (ڄ.ValueKind)65539;
-    public const ڄ.ValueKind CustomItemKind5 = (ڄ.ValueKind)65540;
-    public const ڄ.ValueKind CustomItemKind6 = (ڄ.ValueKind)65541;
+    public const CoreModel.ValueKind CustomItemKind1 = (CoreModel.ValueKind)65536;
+    public const CoreModel.ValueKind CustomItemKind2 = (CoreModel.ValueKind)65537;
+    public const CoreModel.ValueKind CustomItemKind3 = (CoreModel.ValueKind)65538;
+    public const CoreModel.ValueKind CustomItemKind4 = (CoreModel.ValueKind)65539;
+    public const CoreModel.ValueKind CustomItemKind5 = (CoreModel.ValueKind)65540;
+    public const CoreModel.ValueKind CustomItemKind6 = (CoreModel.ValueKind)65541;
     #endregion
     /// <summary> Fixes relative include paths. Takes the pth and processes any directive
     ///   to go up in the folder tree (like : C:\test\..\myApp turns to C:\myApp
@@ -83,9 +83,9 @@ namespace a {
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
-      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
+      string compFieldName = CoreModel.Helpers.ToLowerFast(valueName);
+      string compFuncName = CoreModel.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = CoreModel.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -161,9 +161,9 @@ namespace a {
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
       string tpe = p.Type.ᇭ().Trim();
-      string compFieldName = ڄ.Helpers.ToLowerFast(valueName);
-      string compFuncName = ڄ.Helpers.ToLowerFast(funcName);
-      string compFuncNameWoIs = ڄ.Helpers.ToLowerFast(funcNameWoIs);
+      string compFieldName = CoreModel.Helpers.ToLowerFast(valueName);
+      string compFuncName = CoreModel.Helpers.ToLowerFast(funcName);
+      string compFuncNameWoIs = CoreModel.Helpers.ToLowerFast(funcNameWoIs);
       UL2.DefaultItem = null;
       for (int i = 0; i < UL2.Count; i++) {
         if (!hasField && UL2[i].Name.ToLowerInvariant() == compFieldName) {
@@ -231,7 +231,7 @@ namespace a {
       if (!mayBeUI && MustScanInTodayCacheMode)
         RebuildAssemblies();
     }
-    private static string RelativePathToValue(ڄ.ConstantValue s) {
+    private static string RelativePathToValue(CoreModel.ConstantValue s) {
       string Result;
       switch (s.ڎ) {
       case 1:
@@ -323,7 +323,7 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
-      string prefix = ڄ.Helpers.__n98487298a64a135521f82915 + ".";
+      string prefix = CoreModel.Helpers.__n98487298a64a135521f82915 + ".";
       string cirrusPrefix = "BranoMex.Prirara.System.";
       EnterLock();
       try {

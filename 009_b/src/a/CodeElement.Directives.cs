@@ -1,7 +1,7 @@
 namespace a
 {
   using System;
-  using ڄ;
+  using CoreModel;
 
   // What the code model asks of any member for conditional compilation: an instantiated member
   // (a.InstantiatedMember) answers for the member it wraps.

@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The resolution context the provider hands the overload resolver (FindBestMatch,

@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
 
   // The state the deferred types of DeferredTypes.cs keep, and how
   // they resolve it.

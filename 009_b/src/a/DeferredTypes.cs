@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
 
   public partial class DeferredOrdinalType : IntegerSubrangeType {
     /// <summary>

@@ -11,7 +11,7 @@ namespace a {
   /// first request and then cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ConstantReference : ISymbolSource, ڄ.IConstant, ڄ.IEntity {
+  public class ConstantReference : ISymbolSource, CoreModel.IConstant, CoreModel.IEntity {
     private int fNameHash;
     private String fShortName;
     private CodeCompletionProvider fProvider;
@@ -21,7 +21,7 @@ namespace a {
     private TypeReference fResolvedType;
     private SymbolContext fContext;
     private b.CodeDocument fDocument;
-    private ڄ.ExpressionNode fConvertedReference;
+    private CoreModel.ExpressionNode fConvertedReference;
     /// <summary>
     /// One flag guards both ResolvedValue and EnsureResolvedType. Re-entry through a constant that
     /// refers back to itself gets null instead of recursing forever.
@@ -57,7 +57,7 @@ namespace a {
       }
     }
 
-    public ڄ.ExpressionNode ResolvedValue {
+    public CoreModel.ExpressionNode ResolvedValue {
       get {
         // A nested request made while resolution is already under way returns null, and nothing is
         // cached for it.
@@ -112,8 +112,8 @@ namespace a {
       fProvider = aProvider;
       // This runs after fTypedNode is assigned because RawName reads the declaration's name.
       // Moving it earlier would throw.
-      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
-      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
+      fShortName = CoreModel.Helpers.StripGenericSuffix(RawName);
+      fNameHash = CoreModel.Helpers.GetStringHash(fShortName);
       fContext = aContext;
       fDocument = aDocument;
     }
@@ -225,7 +225,7 @@ namespace a {
     Visibility IVariable.Visibility {
       get { return b.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
     }
-    AccessLevel ڄ.IEntity.Visibility {
+    AccessLevel CoreModel.IEntity.Visibility {
       get { return Accessibility; }
     }
     bool IVariable.IsStatic {
@@ -275,7 +275,7 @@ namespace a {
     private TypeReferenceSymbol fReference;
     private String fName;
     private String fText;
-    private ڄ.ExpressionNode fValue;
+    private CoreModel.ExpressionNode fValue;
     private bool fIsNamed = false;
 
     public AnnotationArgument()  {
@@ -297,7 +297,7 @@ namespace a {
       set {fText = value;}
     }
     
-    public ڄ.ExpressionNode Value {
+    public CoreModel.ExpressionNode Value {
       get {return fValue;}
       set {fValue = value;}
     }
@@ -321,7 +321,7 @@ namespace a {
 
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
-      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
+      fShortName = CoreModel.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The type is resolved once, in the constructor. With no explicit type the expression's type
       // is inferred instead.
@@ -333,7 +333,7 @@ namespace a {
     /// </summary>
     public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, String aName, TypeReference aParent) {
       fRawName = aName;
-      fShortName = ڄ.Helpers.StripGenericSuffix(aName);
+      fShortName = CoreModel.Helpers.StripGenericSuffix(aName);
       fParent = aParent;
     }
 
@@ -419,7 +419,7 @@ namespace a {
     /// The hash is recomputed on every call instead of being cached.
     /// </summary>
     public int NameHash {
-      get => ڄ.Helpers.GetStringHash(ShortName);
+      get => CoreModel.Helpers.GetStringHash(ShortName);
     }
     public bool IsEmittable {
       get => true;
@@ -439,7 +439,7 @@ namespace a {
 
     public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
       fRawName = aNode.Names[aIndex].GetString(false);
-      fShortName = ڄ.Helpers.StripGenericSuffix(fRawName);
+      fShortName = CoreModel.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
       // The context's Link is cleared during resolution so the dotted chain does not steer lookup
       // of the node's own type. It is restored afterwards, but not if resolution throws.
@@ -501,7 +501,7 @@ namespace a {
     }
 
     public int NameHash {
-      get => ڄ.Helpers.GetStringHash(ShortName);
+      get => CoreModel.Helpers.GetStringHash(ShortName);
     }
     public TypeReference ValueType {
       get => fParent;

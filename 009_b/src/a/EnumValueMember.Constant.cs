@@ -1,6 +1,6 @@
 namespace a
 {
-  // What an enum value answers as a constant of its document (ڄ.IConstant).
+  // What an enum value answers as a constant of its document (CoreModel.IConstant).
   public partial class EnumValueMember
   {
     /// <summary>The hash of the upper-case name (the one Index gives).</summary>
@@ -17,7 +17,7 @@ namespace a
   }
 }
 
-namespace ڄ
+namespace CoreModel
 {
   public static class ConstantNames
   {

@@ -6,13 +6,13 @@ namespace a {
   /// <summary>
   /// An enum value exposed as a static constant whose type is the enum itself.
   /// </summary>
-  public partial class EnumValueMember : ISourceElement, IIndexedElement, ڄ.IVariable, ڄ.IConstant, SourceMember, ڄ.IEntity {
+  public partial class EnumValueMember : ISourceElement, IIndexedElement, CoreModel.IVariable, CoreModel.IConstant, SourceMember, CoreModel.IEntity {
     private int hash;
     private string upperName;
     private SourceTypeBase declaringType;
     private b.EnumValueNode node;
     private object tag;
-    private ڄ.AttributeCollection cache;
+    private CoreModel.AttributeCollection cache;
 
     public int Index {
       get {
@@ -27,23 +27,23 @@ namespace a {
     /// <summary>
     /// The attribute collection is created on first access and kept for later calls.
     /// </summary>
-    private ڄ.AttributeCollection GetCache() {
+    private CoreModel.AttributeCollection GetCache() {
       if (this.cache != null) {
         return this.cache;
       }
-      this.cache = new ڄ.AttributeCollection();
+      this.cache = new CoreModel.AttributeCollection();
       return this.cache;
     }
 
     public EnumValueMember(b.EnumValueNode valueNode, SourceTypeBase ownerType) {
       this.node = valueNode;
       this.declaringType = ownerType;
-      this.upperName = ڄ.Helpers.ToUpperFast(this.RawName);
-      this.hash = ڄ.Helpers.GetStringHash(this.upperName);
+      this.upperName = CoreModel.Helpers.ToUpperFast(this.RawName);
+      this.hash = CoreModel.Helpers.GetStringHash(this.upperName);
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
@@ -62,13 +62,13 @@ namespace a {
       }
     }
 
-    public ڄ.AttributeCollection Cache {
+    public CoreModel.AttributeCollection Cache {
       get {
         return this.GetCache();
       }
     }
 
-    public ڄ.TypeReference ResolvedType {
+    public CoreModel.TypeReference ResolvedType {
       get {
         return this.declaringType;
       }
@@ -89,9 +89,9 @@ namespace a {
       }
     }
 
-    public ڄ.AccessLevel Visibility {
+    public CoreModel.AccessLevel Visibility {
       get {
-        return ڄ.AccessLevel.Public;
+        return CoreModel.AccessLevel.Public;
       }
     }
 
@@ -119,19 +119,19 @@ namespace a {
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.EnumValue;
+        return CoreModel.Category.EnumValue;
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public CoreModel.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.TypeReference ResolvedTypeAlias {
+    public CoreModel.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }

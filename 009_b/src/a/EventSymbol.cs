@@ -9,7 +9,7 @@ namespace a
     /// Code-completion symbol for an event declared in source; its accessor and invoke members are
     /// built lazily and dropped once the owning type is outdated.
     /// </summary>
-    public class EventSymbol : IOutdatable, IEventSymbol, ڄ.TypedSymbol, SourceMember, ڄ.IEntity
+    public class EventSymbol : IOutdatable, IEventSymbol, CoreModel.TypedSymbol, SourceMember, CoreModel.IEntity
     {
         private string fKey;
         private int fIndex;
@@ -126,8 +126,8 @@ namespace a
             fProvider = provider;
             // Key and hash are fixed at construction from the name; a later rename of the node
             // does not update them.
-            fKey = ڄ.Helpers.ToUpperFast(Name);
-            fIndex = ڄ.Helpers.GetStringHash(fKey);
+            fKey = CoreModel.Helpers.ToUpperFast(Name);
+            fIndex = CoreModel.Helpers.GetStringHash(fKey);
         }
 
         public IAttributeInfo GetAttributeAt(int index)
@@ -147,7 +147,7 @@ namespace a
         }
 
         /// <summary>The access the event is declared with (Accessibility), as a completion entry reads it.</summary>
-        AccessLevel ڄ.IEntity.Visibility
+        AccessLevel CoreModel.IEntity.Visibility
         {
             get { return Accessibility; }
         }
@@ -163,12 +163,12 @@ namespace a
         }
 
         // The event's delegate type and static flag under TypedSymbol's names.
-        TypeReference ڄ.TypedSymbol.Type
+        TypeReference CoreModel.TypedSymbol.Type
         {
             get { return ResolvedType; }
         }
 
-        bool ڄ.TypedSymbol.IsStatic
+        bool CoreModel.TypedSymbol.IsStatic
         {
             get { return IsStaticMember; }
         }

@@ -1,5 +1,5 @@
 namespace a {
-    public interface ICodeElement : INodeElement, IMemberElement, ڄ.ICodeNode {
+    public interface ICodeElement : INodeElement, IMemberElement, CoreModel.ICodeNode {
         bool CanRename();
         bool CanDelete();
         bool CanMove();
@@ -10,9 +10,9 @@ namespace a {
         b.MethodDeclaration Scope { get; }
         // Whether the member is an iterator (the statement completion offers "yield" in one).
         bool IsIterator();
-        // Every code element is a method (ڄ.MethodSymbol), which answers this.
+        // Every code element is a method (CoreModel.MethodSymbol), which answers this.
         int GenericParameterCount { get; }
-        ڄ.GenericParameterSymbol GetGenericParameter(int index);
+        CoreModel.GenericParameterSymbol GetGenericParameter(int index);
     }
 
     public interface INodeElement {
@@ -21,12 +21,12 @@ namespace a {
         string SourceText { get; }
     }
 
-    public interface IFieldElement : ڄ.IVariable {
+    public interface IFieldElement : CoreModel.IVariable {
         int Index { get; }
         b.NamedSymbol Owner { get; }
     }
 
-    public interface IEventElement : ڄ.IEventSymbol {
+    public interface IEventElement : CoreModel.IEventSymbol {
         int Index { get; }
         bool IsReadOnly { get; }
     }

@@ -6,7 +6,7 @@ namespace a {
   /// A single name in a field declaration; a node with several names yields one FieldMember per
   /// name, selected by nameIndex.
   /// </summary>
-  public class FieldMember : ISourceElement, IIndexedElement, ڄ.IVariable, SourceMember, ڄ.IEntity {
+  public class FieldMember : ISourceElement, IIndexedElement, CoreModel.IVariable, SourceMember, CoreModel.IEntity {
     private int hash;
     private string upperName;
     private CodeCompletionProvider provider;
@@ -54,12 +54,12 @@ namespace a {
       this.declaringType = ownerType;
       // Hash and normalized name are fixed at construction; renaming the node later does not
       // update them.
-      this.upperName = ڄ.Helpers.ToUpperFast(this.RawName);
-      this.hash = ڄ.Helpers.GetStringHash(this.upperName);
+      this.upperName = CoreModel.Helpers.ToUpperFast(this.RawName);
+      this.hash = CoreModel.Helpers.GetStringHash(this.upperName);
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
@@ -84,11 +84,11 @@ namespace a {
       }
     }
 
-    public ڄ.TypeReference ResolvedType {
+    public CoreModel.TypeReference ResolvedType {
       get {
         // Resolved without a member context, against the declaring type's document, on every
         // access.
-        return this.provider.ResolveTypeReference((ڄ.MethodSymbol)null, (ڄ.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+        return this.provider.ResolveTypeReference((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
       }
     }
 
@@ -104,7 +104,7 @@ namespace a {
       }
     }
 
-    public ڄ.AccessLevel Visibility {
+    public CoreModel.AccessLevel Visibility {
       get {
         return b.KeywordRegistry.ToVisibility(this.node.VisibilityToken);
       }
@@ -122,13 +122,13 @@ namespace a {
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public CoreModel.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.TypeReference ResolvedTypeAlias {
+    public CoreModel.TypeReference ResolvedTypeAlias {
       get {
         return this.ResolvedType;
       }
@@ -175,9 +175,9 @@ namespace a {
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.Field;
+        return CoreModel.Category.Field;
       }
     }
 

@@ -244,7 +244,7 @@ namespace a {
       return l_builder.ToString();
     }
 
-    internal String GetPropertyDocId(ڄ.IPropertyElement aProperty) {
+    internal String GetPropertyDocId(CoreModel.IPropertyElement aProperty) {
       var l_builder = new StringBuilder();
       l_builder.AppendFormat("P:{0}.{1}", KeywordRegistry.GetNamespaceQualifiedName(aProperty.DeclaringType), aProperty.Name);
       if (aProperty.ParameterCount > 0) {
@@ -262,13 +262,13 @@ namespace a {
       return l_builder.ToString();
     }
 
-    private Boolean EvaluateLabels(CaseElement aElement, ref ڄ.ExpressionNode aError, ref ڄ.ExpressionNode[] aValues, SymbolContext aContext) {
+    private Boolean EvaluateLabels(CaseElement aElement, ref CoreModel.ExpressionNode aError, ref CoreModel.ExpressionNode[] aValues, SymbolContext aContext) {
       if (aElement == null) {
         aError = new ErrorValue(BranoMex.Prirara.Compiler.Properties.Resources.MissingCaseLabels);
         return false;
       }
 
-      aValues = new ڄ.ExpressionNode[aElement.Labels.Count];
+      aValues = new CoreModel.ExpressionNode[aElement.Labels.Count];
       for (var i = 0; i < aElement.Labels.Count; i++) {
         aValues[i] = ResolveExpressionType(aContext, aElement.Labels[i].Expression);
         // Stops at the first label that fails. aError may then be null if Evaluate returned null.

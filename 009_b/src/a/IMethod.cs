@@ -12,6 +12,6 @@ namespace a
     string Name { get; }
     string NormalizedName { get; }
     int GenericParameterCount { get; }
-    ڄ.ParameterSymbol ReturnParameter { get; }
+    CoreModel.ParameterSymbol ReturnParameter { get; }
   }
 }

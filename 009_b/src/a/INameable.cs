@@ -4,7 +4,7 @@ namespace a {
 /// <summary>
 /// Value result that stands for a type reference rather than an instance value.
 /// </summary>
-public class TypeValue : ڄ.ExpressionNode {
+public class TypeValue : CoreModel.ExpressionNode {
     private TypeReference type;
     public TypeValue(TypeReference type)
     {
@@ -23,11 +23,11 @@ public class TypeValue : ڄ.ExpressionNode {
         }
     }
 
-    public override ڄ.ValueKind ValueKind
+    public override CoreModel.ValueKind ValueKind
     {
         get
         {
-            return ڄ.ValueKind.TypeReference;
+            return CoreModel.ValueKind.TypeReference;
         }
     }
 } // endclass TypeValue
@@ -35,7 +35,7 @@ public class TypeValue : ڄ.ExpressionNode {
 /// <summary>
 /// Value result marking an expression that could not be evaluated.
 /// </summary>
-public class ErrorValue : ڄ.ExpressionNode {
+public class ErrorValue : CoreModel.ExpressionNode {
     private string message;
     public ErrorValue(b.SyntaxNode node)
     {
@@ -54,11 +54,11 @@ public class ErrorValue : ڄ.ExpressionNode {
         this.message = message;
     }
 
-    public override ڄ.ValueKind ValueKind
+    public override CoreModel.ValueKind ValueKind
     {
         get
         {
-            return ڄ.ValueKind.Error;
+            return CoreModel.ValueKind.Error;
         }
     }
 

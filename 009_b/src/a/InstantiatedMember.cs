@@ -5,9 +5,9 @@ namespace a {
   /// Wraps a method of a generic type so that its parameter and return types are instantiated for
   /// declaringType; every other query is passed through to the wrapped member.
   /// </summary>
-  class InstantiatedMember : ڄ.MethodSymbol, ICodeElement, ISourceElement {
-    private ڄ.TypeReference declaringType;
-    private ڄ.MethodSymbol member;
+  class InstantiatedMember : CoreModel.MethodSymbol, ICodeElement, ISourceElement {
+    private CoreModel.TypeReference declaringType;
+    private CoreModel.MethodSymbol member;
     private string overrideName;
     private InstantiatedParameter[] parameters;
     private InstantiatedParameter returnParameter;
@@ -15,15 +15,15 @@ namespace a {
     private object tag;
 
     public bool IsOperator() {
-      return this.Kind == ڄ.MethodKind2.Operator;
+      return this.Kind == CoreModel.MethodKind2.Operator;
     }
 
     public bool IsDestructor() {
-      return this.Kind == ڄ.MethodKind2.Finalizer;
+      return this.Kind == CoreModel.MethodKind2.Finalizer;
     }
 
     public bool IsConstructor() {
-      return this.Kind == ڄ.MethodKind2.Constructor;
+      return this.Kind == CoreModel.MethodKind2.Constructor;
     }
 
     /// <summary>An instantiation yields as the member it instantiates does.</summary>
@@ -47,7 +47,7 @@ namespace a {
     /// baseMember must implement IMethod; the casts throw otherwise. Parameters are wrapped once
     /// here, in the same order.
     /// </summary>
-    public InstantiatedMember(ڄ.TypeReference ownerType, ڄ.MethodSymbol baseMember) {
+    public InstantiatedMember(CoreModel.TypeReference ownerType, CoreModel.MethodSymbol baseMember) {
       this.declaringType = ownerType;
       this.member = baseMember;
       this.returnParameter = new InstantiatedParameter(this.declaringType, ((IMethod)this.member).ReturnParameter);
@@ -68,7 +68,7 @@ namespace a {
     /// <summary>
     /// Returns the wrapper, not the original parameter; an out-of-range index throws.
     /// </summary>
-    public override ڄ.ParameterSymbol GetParameter(int index) {
+    public override CoreModel.ParameterSymbol GetParameter(int index) {
       return this.parameters[index];
     }
 
@@ -78,7 +78,7 @@ namespace a {
     /// </summary>
     public string ResolveName() {
       if (this.overrideName != null) {
-        return ڄ.Helpers.ToUpperFast(this.overrideName);
+        return CoreModel.Helpers.ToUpperFast(this.overrideName);
       }
       return this.member.UpperName;
     }
@@ -90,7 +90,7 @@ namespace a {
       return this.member.Name;
     }
 
-    public ڄ.CompilerDirective GetDirective(int index) {
+    public CoreModel.CompilerDirective GetDirective(int index) {
       return this.member.GetDirective(index);
     }
 
@@ -102,8 +102,8 @@ namespace a {
       return result;
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
@@ -177,7 +177,7 @@ namespace a {
 
     public System.ObsoleteAttribute ObsoleteInfo {
       get {
-        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).ObsoleteInfo : null;
+        return this.member is CoreModel.IMemberElement ? ((CoreModel.IMemberElement)this.member).ObsoleteInfo : null;
       }
     }
 
@@ -197,13 +197,13 @@ namespace a {
     }
 
     // The result as the compiler's method reads it (the same as ReturnParameter).
-    public override ڄ.ParameterSymbol Result {
+    public override CoreModel.ParameterSymbol Result {
       get {
         return this.returnParameter;
       }
     }
 
-    public ڄ.ParameterSymbol ReturnParameter {
+    public CoreModel.ParameterSymbol ReturnParameter {
       get {
         return this.returnParameter;
       }
@@ -215,7 +215,7 @@ namespace a {
       }
     }
 
-    public override ڄ.MethodKind2 Kind {
+    public override CoreModel.MethodKind2 Kind {
       get {
         return this.member.Kind;
       }
@@ -257,13 +257,13 @@ namespace a {
       }
     }
 
-    public override ڄ.TypeReference DeclaringType {
+    public override CoreModel.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
     }
 
-    public ڄ.AccessLevel Visibility {
+    public CoreModel.AccessLevel Visibility {
       get {
         return this.member.Visibility;
       }
@@ -277,7 +277,7 @@ namespace a {
 
     public System.ComponentModel.EditorBrowsableState BrowsableState {
       get {
-        return this.member is ڄ.IMemberElement ? ((ڄ.IMemberElement)this.member).BrowsableState : System.ComponentModel.EditorBrowsableState.Always;
+        return this.member is CoreModel.IMemberElement ? ((CoreModel.IMemberElement)this.member).BrowsableState : System.ComponentModel.EditorBrowsableState.Always;
       }
     }
 
@@ -314,9 +314,9 @@ namespace a {
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.Method;
+        return CoreModel.Category.Method;
       }
     }
 
@@ -333,7 +333,7 @@ namespace a {
     /// The return type comes from the instantiated return parameter, not from the wrapped member
     /// directly.
     /// </summary>
-    public ڄ.TypeReference ResolvedType {
+    public CoreModel.TypeReference ResolvedType {
       get {
         return this.ReturnParameter.ResolvedType;
       }

@@ -4,25 +4,25 @@ namespace a {
   /// <summary>
   /// Wraps a parameter so that its type is instantiated against the declaring generic type.
   /// </summary>
-  class InstantiatedParameter : ڄ.ParameterSymbol, ڄ.IParameterElement {
+  class InstantiatedParameter : CoreModel.ParameterSymbol, CoreModel.IParameterElement {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+    public override CoreModel.TypeReference Type { get { return ResolvedType; } }
 
-    private ڄ.TypeReference declaringType;
-    private ڄ.ParameterSymbol parameter;
+    private CoreModel.TypeReference declaringType;
+    private CoreModel.ParameterSymbol parameter;
     private object tag;
 
-    public InstantiatedParameter(ڄ.TypeReference ownerType, ڄ.ParameterSymbol baseParameter) {
+    public InstantiatedParameter(CoreModel.TypeReference ownerType, CoreModel.ParameterSymbol baseParameter) {
       this.declaringType = ownerType;
       this.parameter = baseParameter;
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
-    public ڄ.ICodeNode Symbol {
+    public CoreModel.ICodeNode Symbol {
       get {
         return this.parameter.Owner;
       }
@@ -47,7 +47,7 @@ namespace a {
     /// Instantiated on every access through the owner; e.g. a parameter of type T on a
     /// List&lt;Integer&gt; would resolve to Integer.
     /// </summary>
-    public ڄ.TypeReference ResolvedType {
+    public CoreModel.TypeReference ResolvedType {
       get {
         return this.declaringType.Owner.InstantiateGenerics(this.declaringType, this.parameter.ResolvedType);
       }
@@ -55,25 +55,25 @@ namespace a {
 
     public string FullName {
       get {
-        return ڄ.Helpers.GetDisplayTypeName(this.ResolvedType);
+        return CoreModel.Helpers.GetDisplayTypeName(this.ResolvedType);
       }
     }
 
-    public override ڄ.ParameterMode Modifier {
+    public override CoreModel.ParameterMode Modifier {
       get {
         return this.parameter.Modifier;
       }
     }
 
-    public override ڄ.AttributeCollection Attributes {
+    public override CoreModel.AttributeCollection Attributes {
       get {
         return this.parameter.Attributes;
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.Parameter;
+        return CoreModel.Category.Parameter;
       }
     }
 

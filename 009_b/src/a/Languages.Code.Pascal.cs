@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using BranoMex.Prirara.CodeModel;
 using b;
-using ڄ;
+using CoreModel;
 using Tokens;
 using Loading;
 using Parsing;

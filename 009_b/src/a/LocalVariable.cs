@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A local that a lambda's parameter declares while the lambda's body is resolved (it stands

@@ -6,10 +6,10 @@ namespace a {
   /// </summary>
   class MemberContext {
     private ICodeElement element;
-    private ڄ.TypeReference declaringType;
-    private ڄ.MethodSymbol member;
+    private CoreModel.TypeReference declaringType;
+    private CoreModel.MethodSymbol member;
 
-    public MemberContext(ICodeElement codeElement, ڄ.TypeReference ownerType, ڄ.MethodSymbol contextMember) {
+    public MemberContext(ICodeElement codeElement, CoreModel.TypeReference ownerType, CoreModel.MethodSymbol contextMember) {
       this.element = codeElement;
       this.declaringType = ownerType;
       this.member = contextMember;
@@ -24,7 +24,7 @@ namespace a {
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public CoreModel.TypeReference DeclaringType {
       get {
         return this.declaringType;
       }
@@ -33,7 +33,7 @@ namespace a {
       }
     }
 
-    public ڄ.MethodSymbol Member {
+    public CoreModel.MethodSymbol Member {
       get {
         return this.member;
       }

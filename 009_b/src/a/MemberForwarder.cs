@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A member of one type that stands for a member of another: the metaclass view

@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
   using System;
   using System.ComponentModel;
 
@@ -23,7 +23,7 @@ namespace a {
       this.dummyMetaClass = dummyMetaClass;
       this.provider = provider;
       // Every instance hashes the same ID "GETMETACLASS", so all share one Index.
-      index = ڄ.Helpers.GetStringHash(MemberID);
+      index = CoreModel.Helpers.GetStringHash(MemberID);
     }
     public bool CheckOutdated() {
       return false;
@@ -71,8 +71,8 @@ namespace a {
     public override int ParameterCount {
       get { return 0; }
     }
-    public ڄ.MemberKind DeclarationKind {
-      get { return ڄ.MemberKind.None; }
+    public CoreModel.MemberKind DeclarationKind {
+      get { return CoreModel.MemberKind.None; }
     }
     public override bool IsReadOnly {
       get { return true; }

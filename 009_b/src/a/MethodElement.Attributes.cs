@@ -3,6 +3,6 @@ namespace a
   public partial class MethodElement
   {
     // The method's attributes once resolved (EnsureAttributesResolved); null before.
-    private ڄ.AttributeSet resolvedAttributes;
+    private CoreModel.AttributeSet resolvedAttributes;
   }
 }

@@ -7,14 +7,14 @@ using System.Runtime.InteropServices;
 namespace a
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : ڄ.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember, ISourceElement
+  public partial class MethodElement : CoreModel.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember, ISourceElement
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
     /// parameters, generic parameters, return type, attributes and implementation are built lazily
     /// on first use.
     /// </summary>
-    public MethodElement(b.RoutineNode node, ڄ.TypeReference declaringType, b.CodeDocument document, CodeCompletionProvider provider)
+    public MethodElement(b.RoutineNode node, CoreModel.TypeReference declaringType, b.CodeDocument document, CodeCompletionProvider provider)
     {
       this.node = node;
       this.declaringType = declaringType;
@@ -22,20 +22,20 @@ namespace a
       this.document = document;
       // The key is fixed at construction, so a later rename of the source node does not change
       // NormalizedName or Index.
-      this.nameKey = ڄ.Helpers.ToUpperFast(this.Name);
+      this.nameKey = CoreModel.Helpers.ToUpperFast(this.Name);
       if ((nameKey == null))
       {
         // A method without a name (no header name and not a constructor or finalizer) still gets a
         // non-null key, so Index and NormalizedName never see null.
         this.nameKey = "\0";
       }
-      index = ڄ.Helpers.GetStringHash(nameKey);
+      index = CoreModel.Helpers.GetStringHash(nameKey);
     }
     
     private GenericParameter[] genericParameters;
     private int index;
     private CodeCompletionProvider provider;
-    private ڄ.TypeReference declaringType;
+    private CoreModel.TypeReference declaringType;
     private b.RoutineNode node;
     private object tag;
     private string nameKey;
@@ -44,7 +44,7 @@ namespace a
     private b.CodeDocument document;
     private b.MethodDeclaration implementation;
     
-    public override ڄ.AccessLevel Visibility
+    public override CoreModel.AccessLevel Visibility
     {
       get
       {
@@ -54,7 +54,7 @@ namespace a
         }
         else
         {
-          return ڄ.AccessLevel.Public;
+          return CoreModel.AccessLevel.Public;
         }
       }
     }
@@ -139,7 +139,7 @@ namespace a
       }
     }
     
-    public override ڄ.MethodKind2 Kind
+    public override CoreModel.MethodKind2 Kind
     {
       get
       {
@@ -147,19 +147,19 @@ namespace a
         {
           case b.MethodKind.Value1:
             {
-              return ڄ.MethodKind2.Constructor;
+              return CoreModel.MethodKind2.Constructor;
             }
           case b.MethodKind.Value2:
             {
-              return ڄ.MethodKind2.Finalizer;
+              return CoreModel.MethodKind2.Finalizer;
             }
           case b.MethodKind.Value6:
             {
-              return ڄ.MethodKind2.Operator;
+              return CoreModel.MethodKind2.Operator;
             }
           default:
             {
-              return ڄ.MethodKind2.Normal;
+              return CoreModel.MethodKind2.Normal;
             }
         }
       }
@@ -229,18 +229,18 @@ namespace a
     }
     
     // The result as IMethod names it.
-    ڄ.ParameterSymbol IMethod.ReturnParameter
+    CoreModel.ParameterSymbol IMethod.ReturnParameter
     {
       get { return ReturnType; }
     }
 
     // The result as the compiler's method reads it (the same as ReturnType).
-    public override ڄ.ParameterSymbol Result
+    public override CoreModel.ParameterSymbol Result
     {
       get { return ReturnType; }
     }
 
-    public ڄ.ParameterSymbol ReturnType
+    public CoreModel.ParameterSymbol ReturnType
     {
       get
       {
@@ -290,7 +290,7 @@ namespace a
       if (((node is b.MethodNode) 
             && (((b.MethodNode)(node)).Attributes != null)))
       {
-        resolvedAttributes = new ڄ.AttributeSet();
+        resolvedAttributes = new CoreModel.AttributeSet();
         provider.ResolveAttributes(document, ((b.MethodNode)(node)).Attributes, resolvedAttributes);
       }
     }
@@ -431,7 +431,7 @@ namespace a
           GenericParameter parameter = new GenericParameter(this, declaringType.ModuleContext, i);
           // Relies on GenericArgs being non-null whenever GenericParameterCount is above zero.
           string parameterName = node.Header.GenericArgs.Items[i];
-          ((ڄ.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
+          ((CoreModel.TypeReference)(parameter)).SetName(parameterName, ((string)(null)));
           list.Add(parameter);
         }
         if ((list.Count > 0))
@@ -454,9 +454,9 @@ namespace a
               // "T".
               if (((constraint.IsTypeConstraint == true) 
                     && ((constraint.Type != null) 
-                    && (string.Compare(constraint.ParameterName, ((ڄ.TypeReference)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
+                    && (string.Compare(constraint.ParameterName, ((CoreModel.TypeReference)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
               {
-                ڄ.TypeReference resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
+                CoreModel.TypeReference resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
                 // A constraint that resolves back to the parameter itself is not added, avoiding a
                 // self-reference.
                 if (!object.ReferenceEquals(resolved, parameter))
@@ -472,10 +472,10 @@ namespace a
       }
     }
     
-    public override ڄ.ParameterSymbol GetParameter(int parameterIndex)
+    public override CoreModel.ParameterSymbol GetParameter(int parameterIndex)
     {
       EnsureParameters();
-      ڄ.ParameterSymbol result = default(ڄ.ParameterSymbol);
+      CoreModel.ParameterSymbol result = default(CoreModel.ParameterSymbol);
       if ((parameters != null))
       {
         // No bounds check: an index outside 0..ParameterCount-1 throws, but with no parameters
@@ -485,10 +485,10 @@ namespace a
       return result;
     }
     
-    public override ڄ.GenericParameterSymbol GetGenericParameter(int parameterIndex)
+    public override CoreModel.GenericParameterSymbol GetGenericParameter(int parameterIndex)
     {
       EnsureGenericParameters();
-      ڄ.CompilerDirective result = null;
+      CoreModel.CompilerDirective result = null;
       if ((genericParameters != null))
       {
         result = genericParameters[parameterIndex];
@@ -496,9 +496,9 @@ namespace a
       return result;
     }
     
-    public ڄ.CompilerDirective GetGenericParameter(string name)
+    public CoreModel.CompilerDirective GetGenericParameter(string name)
     {
-      ڄ.CompilerDirective result = default(ڄ.CompilerDirective);
+      CoreModel.CompilerDirective result = default(CoreModel.CompilerDirective);
       // The name is looked up before building, so an unknown name returns null without creating
       // parameters.
       int found = ((node.Header.GenericArgs != null) ? node.Header.GenericArgs.IndexOf(name) : -1);
@@ -573,9 +573,9 @@ namespace a
       return true;
     }
     
-    public ڄ.SignatureInfo GetSignatureInfo(int signatureIndex)
+    public CoreModel.SignatureInfo GetSignatureInfo(int signatureIndex)
     {
-      ڄ.SignatureInfo result = default(ڄ.SignatureInfo);
+      CoreModel.SignatureInfo result = default(CoreModel.SignatureInfo);
       return result;
     }
     
@@ -682,7 +682,7 @@ namespace a
       }
     }
     
-    public override ڄ.TypeReference DeclaringType
+    public override CoreModel.TypeReference DeclaringType
     {
       get { return declaringType; }
     }
@@ -702,7 +702,7 @@ namespace a
       get { return nameKey; }
     }
     
-    public ڄ.TypeReference Target
+    public CoreModel.TypeReference Target
     {
       get { return ReturnType.ResolvedType; }
     }
@@ -746,9 +746,9 @@ namespace a
       get { return GetDocSummary(); }
     }
     
-    public ڄ.Category Category
+    public CoreModel.Category Category
     {
-      get { return ڄ.Category.Method; }
+      get { return CoreModel.Category.Method; }
     }
     
     public int Arity

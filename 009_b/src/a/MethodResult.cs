@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
   using System.ComponentModel;
   using System.Globalization;
 
@@ -10,16 +10,16 @@ namespace a {
   /// </summary>
   public class MethodResult : ParameterSymbol, IOutdatable, IParameterElement {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ParameterType; } }
+    public override CoreModel.TypeReference Type { get { return ParameterType; } }
 
     private TypeReference type;
     private object tag;
-    private ڄ.MethodSymbol owner;
+    private CoreModel.MethodSymbol owner;
 
     bool IOutdatable.CheckOutdated() {
       return false;
     }
-    public MethodResult(TypeReference type, ڄ.MethodSymbol owner) {
+    public MethodResult(TypeReference type, CoreModel.MethodSymbol owner) {
       this.type = type;
       this.owner = owner;
     }
@@ -42,7 +42,7 @@ namespace a {
     }
     public string Text {
       // The two true flags are passed on to the helper's type formatting unchanged.
-      get { return ڄ.Helpers.GetDisplayTypeName(ParameterType, true, true); }
+      get { return CoreModel.Helpers.GetDisplayTypeName(ParameterType, true, true); }
     }
     public override ParameterModifier Modifier {
       get { return ParameterModifier.None; }
@@ -53,7 +53,7 @@ namespace a {
     public EditorBrowsableState BrowsableState {
       get { return EditorBrowsableState.Always; }
     }
-    public ڄ.MethodSymbol Owner {
+    public CoreModel.MethodSymbol Owner {
       get { return owner; }
     }
     public Category MemberKind {

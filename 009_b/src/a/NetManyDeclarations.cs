@@ -1,5 +1,5 @@
 namespace a {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The "Instance" property of a metaclass view (NetMetaClassTypeDeclaration): GetMembers lists

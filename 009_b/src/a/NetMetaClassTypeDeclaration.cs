@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
   using System;
   using System.Collections.Generic;
   using System.Reflection;
@@ -74,7 +74,7 @@ namespace a {
         y++;
       }
     }
-    public override void GetStaticProperties(ڄ.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
+    public override void GetStaticProperties(CoreModel.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
       // Names are compared in upper case, so callers are expected to pass the upper-cased member
       // ID.
       if (Name == "INSTANCE") {
@@ -83,9 +83,9 @@ namespace a {
         if (!exactName) mia.Add(ms.OtherDeclaration);
       }
     }
-    public override void GetProperties(ڄ.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
+    public override void GetProperties(CoreModel.TypeFindMethodsMask mt, string Name, bool exactName, MethodList mia) {
     }
-    public override bool HasStaticProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
+    public override bool HasStaticProperty(CoreModel.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       if (Name == "INSTANCE") {
         ambig = false;
         return true;
@@ -109,7 +109,7 @@ namespace a {
         if (ti.UpperName == Name) mia.Add(ti);
       }
     }
-    public override bool HasMethod(ڄ.TypeFindMethodsMask mt, string Name) {
+    public override bool HasMethod(CoreModel.TypeFindMethodsMask mt, string Name) {
       // Answers true before init runs, so a class with no public constructors still reports a
       // "new" method.
       if (Name == "NEW") return true;
@@ -120,7 +120,7 @@ namespace a {
       }
       return false;
     }
-    public override bool HasProperty(ڄ.TypeFindMethodsMask mt, string Name, ref bool ambig) {
+    public override bool HasProperty(CoreModel.TypeFindMethodsMask mt, string Name, ref bool ambig) {
       return false;
     }
     public override TypeReference GetGenericType(int index) {

@@ -1,6 +1,6 @@
 namespace a {
   using b;
-  using ڄ;
+  using CoreModel;
   using System;
   using System.Collections.Generic;
   using System.ComponentModel;
@@ -60,7 +60,7 @@ namespace a {
       this.owner = owner;
       this.provider = provider;
       // The hash comes from the fixed ID "NEW", so every instance gets the same Index.
-      index = ڄ.Helpers.GetStringHash(MemberID);
+      index = CoreModel.Helpers.GetStringHash(MemberID);
     }
     public override IParameter GetParameter(int parameterIndex) {
       LoadParameters();
@@ -114,8 +114,8 @@ namespace a {
       get { return tag; }
       set { tag = value; }
     }
-    public ڄ.MemberKind DeclarationKind {
-      get { return ڄ.MemberKind.None; }
+    public CoreModel.MemberKind DeclarationKind {
+      get { return CoreModel.MemberKind.None; }
     }
     public override bool IsReadOnly {
       get { return Node.HasModifier(TokenKind.Abstract) || Node.HasModifier(TokenKind.Virtual) || Node.HasModifier(TokenKind.Override); }

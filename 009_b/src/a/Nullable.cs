@@ -9,7 +9,7 @@ namespace a {
   /// Value reference that names an annotation.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeAnnotationReference : ڄ.ExpressionNode {
+  public class CodeAnnotationReference : CoreModel.ExpressionNode {
     private String fAnnotationName;
 
     public CodeAnnotationReference(String aAnnotationName)  {
@@ -21,7 +21,7 @@ namespace a {
       set {fAnnotationName = value;}
     }
 
-    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.AnnotationName; }}
+    public override CoreModel.ValueKind ValueKind { get { return CoreModel.ValueKind.AnnotationName; }}
   }
 
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
@@ -43,7 +43,7 @@ namespace a {
   /// node name and type name stay unset until assigned.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class CodeReferenceForAnnotationOfNodeValue : ڄ.ExpressionNode {
+  public class CodeReferenceForAnnotationOfNodeValue : CoreModel.ExpressionNode {
     private AnnotationArgument fAnnotationReference;
     private b.ParseNode fReferencesParseScope;
     private AnnotationTarget fTarget;
@@ -55,7 +55,7 @@ namespace a {
       fReferencesParseScope = aReferencesParseScope;
     }
 
-    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.AnnotationValue; }}
+    public override CoreModel.ValueKind ValueKind { get { return CoreModel.ValueKind.AnnotationValue; }}
 
     public AnnotationArgument AnnotationReference {
       get {return fAnnotationReference;}
@@ -88,22 +88,22 @@ namespace a {
   /// computed here.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class ExpressionValueReference : ڄ.ExpressionNode {
+  public class ExpressionValueReference : CoreModel.ExpressionNode {
     private TypeReference fResolvedType;
-    private ڄ.ExpressionNode fExpression;
+    private CoreModel.ExpressionNode fExpression;
 
-    public ExpressionValueReference(ڄ.ExpressionNode aExpression) {
+    public ExpressionValueReference(CoreModel.ExpressionNode aExpression) {
       fExpression = aExpression;
     }
 
-    public override ڄ.ValueKind ValueKind { get { return ڄ.ValueKind.ExpressionValue; }}
+    public override CoreModel.ValueKind ValueKind { get { return CoreModel.ValueKind.ExpressionValue; }}
 
     public TypeReference ResolvedType {
       get {return fResolvedType;}
       set {fResolvedType = value;}
     }
 
-    public ڄ.ExpressionNode Expression {
+    public CoreModel.ExpressionNode Expression {
       get {return fExpression;}
       set {fExpression = value;}
     }

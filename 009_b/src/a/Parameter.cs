@@ -189,7 +189,7 @@ namespace a
     public class ResultParameter : ParameterSymbol, IOutdatable, IParameterElement
     {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+    public override CoreModel.TypeReference Type { get { return ResolvedType; } }
 
         private TypeReference fResolvedType;
         private CodeCompletionProvider fProvider;
@@ -284,7 +284,7 @@ namespace a
             get { return EditorBrowsableState.Always; }
         }
 
-        public ڄ.MethodSymbol Owner
+        public CoreModel.MethodSymbol Owner
         {
             get { return fOwnerMethod; }
         }

@@ -10,7 +10,7 @@ using System.ComponentModel;
 /// </summary>
 public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement, ICodeNode {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ParameterType; } }
+    public override CoreModel.TypeReference Type { get { return ParameterType; } }
     // The passing mode (var, out) as the compiler's parameter reads it: Kind.
     public override ParameterModifier Modifier { get { return Kind; } }
 
@@ -111,9 +111,9 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         this.document = document;
     }
 
-    public ڄ.IAttributeInfo GetAttributeAt(int position)
+    public CoreModel.IAttributeInfo GetAttributeAt(int position)
     {
-        return default(ڄ.IAttributeInfo);
+        return default(CoreModel.IAttributeInfo);
     }
 
     public bool IsParamArray
@@ -223,7 +223,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
     {
         get
         {
-            return ڄ.Helpers.GetStringHash(Name);
+            return CoreModel.Helpers.GetStringHash(Name);
         }
     }
 
@@ -235,11 +235,11 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         }
     }
 
-    public ڄ.Category Origin
+    public CoreModel.Category Origin
     {
         get
         {
-            return ڄ.Category.Parameter;
+            return CoreModel.Category.Parameter;
         }
     }
 

@@ -1,5 +1,5 @@
 namespace a {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A named parameter of a synthetic member (the metaclass's "new" entries copy their

@@ -1,7 +1,7 @@
 namespace a
 {
   using b;
-  using ڄ;
+  using CoreModel;
 
   // The fields of a source type as the compiler's lookups (HasVar/GetVar) find them: the type's
   // FieldMember elements, handed out as field symbols standing for them; its enum values and

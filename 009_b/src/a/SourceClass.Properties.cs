@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   // The properties of a source type as the compiler's lookups (HasProperty/GetProperties) find
   // them: each ParsedProperty is handed out through its read accessor, whose result is the

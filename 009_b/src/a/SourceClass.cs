@@ -11,7 +11,7 @@ namespace a
   using System.Collections.Generic;
   using System.Reflection;
   using b;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A type declared in a parsed document (CodeDocument.CollectTypes makes one per type

@@ -4,7 +4,7 @@ namespace a
     public partial class SymbolContext
     {
         /// <summary>The scope outside any type: the document's unit type, which holds its free-standing routines (as GetContext scopes a global routine).</summary>
-        public ڄ.TypeReference GlobalScope
+        public CoreModel.TypeReference GlobalScope
         {
             get { return Provider == null || Document == null ? null : Provider.GetOrAddUnit(Document.FileName, true); }
         }

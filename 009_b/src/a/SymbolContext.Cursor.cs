@@ -1,7 +1,7 @@
 namespace a
 {
   using b;
-  using ڄ;
+  using CoreModel;
 
   public partial class SymbolContext
   {

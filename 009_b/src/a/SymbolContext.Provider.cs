@@ -48,7 +48,7 @@ namespace a
     public bool EvaluateConstants { get; set; }
 
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
-    public ڄ.ExpressionNode 䊻 { get; set; }
+    public CoreModel.ExpressionNode 䊻 { get; set; }
 
     /// <summary>The hints a parameter-hint request collects (ParameterHints).</summary>
     public CustomAttributeCollection 䊿
@@ -150,12 +150,12 @@ namespace a
       }
     }
 
-    extension(ڄ.MethodSymbol member)
+    extension(CoreModel.MethodSymbol member)
     {
       /// <summary>What kind of member the method is as a symbol owner (a method; a field for a variable).</summary>
-      public ڄ.MemberKind ᇪ
+      public CoreModel.MemberKind ᇪ
       {
-        get { return ((ڄ.SymbolOwner)member).Accessibility; }
+        get { return ((CoreModel.SymbolOwner)member).Accessibility; }
       }
     }
   }

@@ -12,7 +12,7 @@ namespace a
     public partial class SymbolContext
     {
         private List<object> fLocals;
-        private List<ڄ.MemberDefinition> fOverloads;
+        private List<CoreModel.MemberDefinition> fOverloads;
         private List<b.MethodSignature> fSignatures;
         private ChainLink fHoverTarget;
         private SyntaxNode fCursorNode;
@@ -128,23 +128,23 @@ namespace a
 
         /// <summary>What a lookup found for the hovered name (a member, field, property or local) and the type it was found in.</summary>
         public object FoundSymbol { get; set; }
-        public ڄ.TypeReference FoundSymbolOwner { get; set; }
+        public CoreModel.TypeReference FoundSymbolOwner { get; set; }
 
         /// <summary>What the evaluated name stands for (a local, parameter or member).</summary>
         public object ResultContext { get; set; }
 
         /// <summary>The symbol at the cursor GetSymbolAt gives: what the lookups recorded for the cursor's name (a member found on a type, else the name's local, parameter or member).</summary>
-        public ڄ.Symbol ResolvedSymbol { get { return (FoundSymbol ?? ResultContext) as ڄ.Symbol; } }
+        public CoreModel.Symbol ResolvedSymbol { get { return (FoundSymbol ?? ResultContext) as CoreModel.Symbol; } }
 
-        public ڄ.TypeReference ResultType { get; set; }
-        public ڄ.TypeReference DeclaredType { get; set; }
-        public ڄ.TypeReference NodeCompletionParentType { get; set; }
+        public CoreModel.TypeReference ResultType { get; set; }
+        public CoreModel.TypeReference DeclaredType { get; set; }
+        public CoreModel.TypeReference NodeCompletionParentType { get; set; }
 
         /// <summary>The hints a parameter-hint request collects (GetParameterHints).</summary>
         public CustomAttributeCollection ParameterHints { get; set; }
 
         /// <summary>The overloads a call resolves among; null when they are not collected.</summary>
-        public List<ڄ.MemberDefinition> Overloads
+        public List<CoreModel.MemberDefinition> Overloads
         {
             get { return fOverloads; }
             set { fOverloads = value; }

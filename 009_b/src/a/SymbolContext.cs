@@ -22,7 +22,7 @@ namespace a
         private ChainLink fHead;
         private ChainLink fCurrent;
         private ChainLink fTail;
-        private List<ڄ.MethodSymbol> fSymbols;
+        private List<CoreModel.MethodSymbol> fSymbols;
         private TypeReference fExpectedType;
         private string fPrefix;
         private CustomAttributeCollection fAttributes;
@@ -54,7 +54,7 @@ namespace a
             if (fromType == null)
                 return TypeFindMethodsMask.None;
             else
-                return ڄ.Helpers.GetTypeRelation(fromType, targetType, true);
+                return CoreModel.Helpers.GetTypeRelation(fromType, targetType, true);
         }
 
         public static bool IsTypeAccessible(TypeReference fromType, CodeDocument document, TypeReference targetType)
@@ -67,7 +67,7 @@ namespace a
             {
                 if (!IsTypeAccessible(fromType, document, nestedIn))
                     return false;
-                if (!ڄ.Helpers.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
+                if (!CoreModel.Helpers.IsAccessible(nestedIn.NestedAccess, GetAccessLevel(fromType, document, targetType)))
                     return false;
                 return true;
             }
@@ -154,7 +154,7 @@ namespace a
             set { fKind = value; }
         }
 
-        public List<ڄ.MethodSymbol> Symbols
+        public List<CoreModel.MethodSymbol> Symbols
         {
             get { return fSymbols; }
             set { fSymbols = value; }

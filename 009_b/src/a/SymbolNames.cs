@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   // The name a member, a parameter or a member entry is shown and inserted under, as the
   // provider's signature and hint builders read it (escaped with "&" where it is a keyword).

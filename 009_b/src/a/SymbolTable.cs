@@ -2,7 +2,7 @@ namespace a
 {
   using System;
   using System.Collections.Generic;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The extension methods a document sees (CodeDocument.GetSymbolTable; the provider keeps one

@@ -1,5 +1,5 @@
 namespace a {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// An element of the code model that belongs to a type (AnnotatedElement is one): the type it

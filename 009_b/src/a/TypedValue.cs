@@ -1,6 +1,6 @@
 namespace a
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A value the provider knows only by its type: an expression evaluated to an instance of Type

@@ -4,13 +4,13 @@ namespace a {
   /// Implicit "value" parameter of a property setter, whose type is taken from the property's
   /// declared type.
   /// </summary>
-  public class ValueParameter : ڄ.ParameterSymbol, ISourceElement, ڄ.IParameterElement {
+  public class ValueParameter : CoreModel.ParameterSymbol, ISourceElement, CoreModel.IParameterElement {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ResolvedType; } }
+    public override CoreModel.TypeReference Type { get { return ResolvedType; } }
 
     private CodeCompletionProvider provider;
     private SourceTypeBase declaringType;
-    private ڄ.MethodSymbol member;
+    private CoreModel.MethodSymbol member;
     private b.DisplayNodeBase propertyNode;
     private b.CodeDocument document;
     private object tag;
@@ -19,7 +19,7 @@ namespace a {
       return false;
     }
 
-    public ValueParameter(SourceTypeBase ownerType, ڄ.MethodSymbol ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+    public ValueParameter(SourceTypeBase ownerType, CoreModel.MethodSymbol ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
       this.document = ownerDocument;
       this.propertyNode = node;
       this.declaringType = ownerType;
@@ -27,8 +27,8 @@ namespace a {
       this.provider = completionProvider;
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
@@ -51,9 +51,9 @@ namespace a {
     /// Resolved again on every access, in the context of the owning member and declaring type, from
     /// the property node's TypeNode.
     /// </summary>
-    public ڄ.TypeReference ResolvedType {
+    public CoreModel.TypeReference ResolvedType {
       get {
-        return this.provider.ResolveTypeReference(this.member, (ڄ.TypeReference)this.declaringType, this.document, this.propertyNode.TypeNode);
+        return this.provider.ResolveTypeReference(this.member, (CoreModel.TypeReference)this.declaringType, this.document, this.propertyNode.TypeNode);
       }
     }
 
@@ -63,13 +63,13 @@ namespace a {
       }
     }
 
-    public override ڄ.ParameterMode Modifier {
+    public override CoreModel.ParameterMode Modifier {
       get {
-        return ڄ.ParameterMode.None;
+        return CoreModel.ParameterMode.None;
       }
     }
 
-    public override ڄ.AttributeCollection Attributes {
+    public override CoreModel.AttributeCollection Attributes {
       get {
         return null;
       }
@@ -81,15 +81,15 @@ namespace a {
       }
     }
 
-    public ڄ.MethodSymbol TypeRef {
+    public CoreModel.MethodSymbol TypeRef {
       get {
         return this.member;
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.Parameter;
+        return CoreModel.Category.Parameter;
       }
     }
 
@@ -135,7 +135,7 @@ namespace a {
     /// </summary>
     public int NameHash {
       get {
-        return ڄ.Helpers.GetStringHash(this.UpperName);
+        return CoreModel.Helpers.GetStringHash(this.UpperName);
       }
     }
 

@@ -5,7 +5,7 @@ namespace b {
   /// Code-model type for an anonymous class; each member becomes a public field-like
   /// AnonymousClassMember, and lookups scan the member array linearly.
   /// </summary>
-  public class AnonymousClass : ڄ.TypeReference, a.ISourceElement {
+  public class AnonymousClass : CoreModel.TypeReference, a.ISourceElement {
     private AnonymousTypeExpression node;
     private AnonymousClassMember[] members;
 
@@ -42,7 +42,7 @@ namespace b {
     /// Builds members from parallel arrays; types must be at least as long as names, since types[i]
     /// is read for every name.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, ڄ.TypeReference[] types)
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, CoreModel.TypeReference[] types)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       AnonymousClass self = this;
@@ -61,7 +61,7 @@ namespace b {
       if (i <= last) {
         last++;
         do  {
-          this.members[i] = new AnonymousClassMember(this, names[i], ڄ.Helpers.ToUpperFast(names[i]), types[i]);
+          this.members[i] = new AnonymousClassMember(this, names[i], CoreModel.Helpers.ToUpperFast(names[i]), types[i]);
           i++;
         } while (i != last);
       }
@@ -72,7 +72,7 @@ namespace b {
     /// Builds a new anonymous class that copies every member of baseClass and appends one more, so
     /// baseClass itself is left unchanged.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, ڄ.TypeReference memberType)
+    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, CoreModel.TypeReference memberType)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       if (baseClass == null) {
@@ -94,7 +94,7 @@ namespace b {
         count = 0;
       }
       // The new member always goes in the last slot, which is index 0 when baseClass is null.
-      target[count - 1] = new AnonymousClassMember(this, memberName, ڄ.Helpers.ToUpperFast(memberName), memberType);
+      target[count - 1] = new AnonymousClassMember(this, memberName, CoreModel.Helpers.ToUpperFast(memberName), memberType);
       return;
     }
 
@@ -102,7 +102,7 @@ namespace b {
       return false;
     }
 
-    public override bool HasVar(ڄ.TypeFindMethodsMask scope, string name) {
+    public override bool HasVar(CoreModel.TypeFindMethodsMask scope, string name) {
       return this.GetVar(scope, name) != null;
     }
 
@@ -110,9 +110,9 @@ namespace b {
     /// Compares the hash first as a cheap filter, then the normalized name; name is compared
     /// against UpperName as passed, so callers should pass it already normalized.
     /// </summary>
-    public override ڄ.FieldSymbol GetVar(ڄ.TypeFindMethodsMask scope, string name) {
-      int nameHash = ڄ.Helpers.GetStringHash(name);
-      ڄ.FieldSymbol result = default(ڄ.FieldSymbol);
+    public override CoreModel.FieldSymbol GetVar(CoreModel.TypeFindMethodsMask scope, string name) {
+      int nameHash = CoreModel.Helpers.GetStringHash(name);
+      CoreModel.FieldSymbol result = default(CoreModel.FieldSymbol);
       int last = this.members.Length - 1;
       int i;
       i = 0;
@@ -131,16 +131,16 @@ namespace b {
     /// <summary>
     /// Replaces the caller's array; every member is reported as a public, visible field.
     /// </summary>
-    public override void GetMembers(ref ڄ.MemberEntry[] entries) {
-      entries = new ڄ.MemberEntry[this.members.Length];
+    public override void GetMembers(ref CoreModel.MemberEntry[] entries) {
+      entries = new CoreModel.MemberEntry[this.members.Length];
       int i;
       int last = this.members.Length - 1;
       i = 0;
       if (i <= last) {
         last++;
         do  {
-          entries[i] = new ڄ.MemberEntry(this.members[i].Label, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, false, this.members[i]);
-          entries[i].Kind = ڄ.MemberEntryKind.Field;
+          entries[i] = new CoreModel.MemberEntry(this.members[i].Label, System.Reflection.MemberTypes.Field, CoreModel.AccessLevel.Public, false, this.members[i]);
+          entries[i].Kind = CoreModel.MemberEntryKind.Field;
           i++;
         } while (i != last);
       }
@@ -182,7 +182,7 @@ namespace b {
       }
     }
 
-    public override ڄ.TypeReference ParentType {
+    public override CoreModel.TypeReference ParentType {
       get {
         bool? isStruct;
         // A missing node counts as not a struct, so the parent falls back to the object type.
@@ -202,9 +202,9 @@ namespace b {
       }
     }
 
-    public override ڄ.TypeKind Kind {
+    public override CoreModel.TypeKind Kind {
       get {
-        return ڄ.TypeKind.Regular;
+        return CoreModel.TypeKind.Regular;
       }
     }
   }

@@ -7,14 +7,14 @@ namespace b {
   /// A single member of an anonymous class, exposed to completion as a public instance field: a
   /// field of the compiler's model, whose name, type and declaring type it sets.
   /// </summary>
-  public class AnonymousClassMember : ڄ.FieldSymbol, a.ISourceElement, a.IIndexedElement, ڄ.IVariable  {
+  public class AnonymousClassMember : CoreModel.FieldSymbol, a.ISourceElement, a.IIndexedElement, CoreModel.IVariable  {
     private AnonymousTypeMember node;
     private string upperName;
     private int hash;
     private string name;
     private object tag;
     private AnonymousClass declaringType;
-    private ڄ.TypeReference memberType;
+    private CoreModel.TypeReference memberType;
 
     /// <summary>
     /// An explicit DeclaredType takes precedence over the type inferred from the value expression.
@@ -22,10 +22,10 @@ namespace b {
     public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousTypeMember memberNode) {
       declaringType = ownerType;
       node = memberNode;
-      ڄ.ExpressionNode valueInfo = provider.InferExpressionType(context, memberNode.Expression);
-      memberType = provider.GetExpressionType((ڄ.DisplayContext)null, valueInfo);
+      CoreModel.ExpressionNode valueInfo = provider.InferExpressionType(context, memberNode.Expression);
+      memberType = provider.GetExpressionType((CoreModel.DisplayContext)null, valueInfo);
       if (memberNode.TypeNode != null) {
-        memberType = provider.ResolveTypeReference((ڄ.MethodSymbol)context.Member, context.Scope, context.Document, memberNode.TypeNode);
+        memberType = provider.ResolveTypeReference((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, memberNode.TypeNode);
       }
       // Without an explicit name, the name comes from the rightmost identifier in the value, so
       // for a.b.c the member is called c.
@@ -54,8 +54,8 @@ namespace b {
         }
       }
       // UpperName and its hash are set once here; GetVar in AnonymousClass matches on both.
-      upperName = ڄ.Helpers.ToUpperFast(name);
-      hash = ڄ.Helpers.GetStringHash(upperName);
+      upperName = CoreModel.Helpers.ToUpperFast(name);
+      hash = CoreModel.Helpers.GetStringHash(upperName);
       SetField();
     }
 
@@ -63,11 +63,11 @@ namespace b {
     /// memberUpperName is stored as given; callers pass NameUtils.NormalizeName of memberName so
     /// that lookups match.
     /// </summary>
-    public AnonymousClassMember(AnonymousClass ownerType, string memberName, string memberUpperName, ڄ.TypeReference type) {
+    public AnonymousClassMember(AnonymousClass ownerType, string memberName, string memberUpperName, CoreModel.TypeReference type) {
       declaringType = ownerType;
       name = memberName;
       upperName = memberUpperName;
-      hash = ڄ.Helpers.GetStringHash(upperName);
+      hash = CoreModel.Helpers.GetStringHash(upperName);
       memberType = type;
       SetField();
     }
@@ -82,8 +82,8 @@ namespace b {
       return false;
     }
 
-    public ڄ.SlotInfo GetMemberSlot(int slot) {
-      ڄ.SlotInfo result = default(ڄ.SlotInfo);
+    public CoreModel.SlotInfo GetMemberSlot(int slot) {
+      CoreModel.SlotInfo result = default(CoreModel.SlotInfo);
       return result;
     }
 
@@ -117,7 +117,7 @@ namespace b {
       }
     }
 
-    public ڄ.TypeReference MemberType {
+    public CoreModel.TypeReference MemberType {
       get {
         return memberType;
       }
@@ -144,13 +144,13 @@ namespace b {
       }
     }
 
-    public ڄ.TypeReference DeclaringType {
+    public CoreModel.TypeReference DeclaringType {
       get {
         return declaringType;
       }
     }
 
-    public ڄ.TypeReference ReturnType {
+    public CoreModel.TypeReference ReturnType {
       get {
         return memberType;
       }
@@ -168,9 +168,9 @@ namespace b {
       }
     }
 
-    public ڄ.AccessLevel Visibility {
+    public CoreModel.AccessLevel Visibility {
       get {
-        return ڄ.AccessLevel.Public;
+        return CoreModel.AccessLevel.Public;
       }
     }
 
@@ -180,9 +180,9 @@ namespace b {
       }
     }
 
-    public ڄ.Category MemberKind {
+    public CoreModel.Category MemberKind {
       get {
-        return ڄ.Category.Field;
+        return CoreModel.Category.Field;
       }
     }
 

@@ -131,7 +131,7 @@ namespace b {
     bool IsValid { get; }
     bool IsEmpty { get; }
     NamedSymbol Scope { get; }
-    ڄ.AccessLevel Info { get; }
+    CoreModel.AccessLevel Info { get; }
     bool HasErrors { get; }
   }
 

@@ -68,7 +68,7 @@ namespace b
         /// <summary>The literal's value: its text without the quotes (Helpers.Unquote).</summary>
         public string GetValue()
         {
-            return ڄ.Helpers.Unquote(GetString(false));
+            return CoreModel.Helpers.Unquote(GetString(false));
         }
 
         public override MessageCode NodeType

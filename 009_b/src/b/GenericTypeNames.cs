@@ -1,7 +1,7 @@
 namespace b
 {
     using System.Text;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The nesting path of a constructed generic type (KeywordRegistry.GetNestedTypeName hands

@@ -1,6 +1,6 @@
 namespace b
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// A namespace-level constant (an enum value, a unit's constant declaration) as the compiler's

@@ -13,7 +13,7 @@ namespace b
     private a.CodeCompletionProvider provider;
 
     private List<a.IMethod> md;
-    private List<ڄ.IConstant> mc;
+    private List<CoreModel.IConstant> mc;
     private List<IPropertyElement> mb;
 
     public GlobalType(string aPriraraNamespace, a.CodeCompletionProvider aProvider)
@@ -24,7 +24,7 @@ namespace b
       SetNames(namespaceName + ".__GLOBAL", namespaceName + ".__GLOBAL");
 
       md = new List<a.IMethod>();
-      mc = new List<ڄ.IConstant>();
+      mc = new List<CoreModel.IConstant>();
       mb = new List<IPropertyElement>();
     }
 
@@ -32,21 +32,21 @@ namespace b
     /// Fills the array in the order methods, variables, constants; each offset advances by the
     /// previous list's count, so with 2 methods and 3 variables the constants start at index 5.
     /// </summary>
-    public override void GetMembers(ref ڄ.MemberEntry[] aMembers)
+    public override void GetMembers(ref CoreModel.MemberEntry[] aMembers)
     {
-      aMembers = new ڄ.MemberEntry[md.Count + mc.Count + mb.Count];
+      aMembers = new CoreModel.MemberEntry[md.Count + mc.Count + mb.Count];
 
       int i0 = 0;
       for (int i = 0; i < md.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(md[i].Name, System.Reflection.MemberTypes.Method, ڄ.AccessLevel.Public, true, md[i]);
+        aMembers[i0 + i] = new CoreModel.MemberEntry(md[i].Name, System.Reflection.MemberTypes.Method, CoreModel.AccessLevel.Public, true, md[i]);
 
       i0 = i0 + md.Count;
       for (int i = 0; i < mb.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(mb[i].Name, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, true, mb[i]);
+        aMembers[i0 + i] = new CoreModel.MemberEntry(mb[i].Name, System.Reflection.MemberTypes.Field, CoreModel.AccessLevel.Public, true, mb[i]);
 
       i0 = i0 + mb.Count;
       for (int i = 0; i < mc.Count; i++)
-        aMembers[i0 + i] = new ڄ.MemberEntry(mc[i].RawName, System.Reflection.MemberTypes.Field, ڄ.AccessLevel.Public, true, mc[i]);
+        aMembers[i0 + i] = new CoreModel.MemberEntry(mc[i].RawName, System.Reflection.MemberTypes.Field, CoreModel.AccessLevel.Public, true, mc[i]);
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ namespace b
       md.Add(aMethod);
     }
 
-    public void AddConstant(ڄ.IConstant aConst)
+    public void AddConstant(CoreModel.IConstant aConst)
     {
       if (string.IsNullOrEmpty(aConst.RawName))
         return;
@@ -101,7 +101,7 @@ namespace b
       a.IMethod method = null;
       MethodList mss = new MethodList();
       // Lookup takes the normalized header name; the header must have a name.
-      GetStaticMethods(ڄ.TypeFindMethodsMask.Instances, ڄ.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
+      GetStaticMethods(CoreModel.TypeFindMethodsMask.Instances, CoreModel.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
       Member m;
 
       if (header.GenericArgs != null)
@@ -159,30 +159,30 @@ namespace b
     }
 
     #region Get stuff
-    public override ڄ.ConstantSymbol GetConst(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override CoreModel.ConstantSymbol GetConst(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
       // The hash is a quick filter; the normalized name is still compared to rule out collisions.
       // Searching backwards returns the most recently added match first.
-      int h = ڄ.Helpers.GetStringHash(aName);
+      int h = CoreModel.Helpers.GetStringHash(aName);
 
       for (int i = mc.Count - 1; i >= 0; i--)
       {
-        ڄ.IConstant cns = mc[i];
+        CoreModel.IConstant cns = mc[i];
         if (cns.NameHash == h && cns.NormalizedName == aName)
           return new GlobalConstant(cns);
       }
       return null;
     }
 
-    public override ڄ.ConstantSymbol[] GetConsts(ڄ.TypeFindMethodsMask aKind)
+    public override CoreModel.ConstantSymbol[] GetConsts(CoreModel.TypeFindMethodsMask aKind)
     {
       // Each constant is handed out as the compiler's symbol standing for it (GlobalConstant).
-      return mc.ConvertAll(c => (ڄ.ConstantSymbol)new GlobalConstant(c)).ToArray();
+      return mc.ConvertAll(c => (CoreModel.ConstantSymbol)new GlobalConstant(c)).ToArray();
     }
 
-    public override void GetStaticMethods(ڄ.TypeFindMethodsMask aKind, string aName, MethodList ls)
+    public override void GetStaticMethods(CoreModel.TypeFindMethodsMask aKind, string aName, MethodList ls)
     {
-      int hash = ڄ.Helpers.GetStringHash(aName);
+      int hash = CoreModel.Helpers.GetStringHash(aName);
 
       for (int i = md.Count - 1; i >= 0; --i)
       {
@@ -193,9 +193,9 @@ namespace b
       }
     }
 
-    public override ڄ.FieldSymbol GetStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override CoreModel.FieldSymbol GetStaticVar(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
-      int h = ڄ.Helpers.GetStringHash(aName);
+      int h = CoreModel.Helpers.GetStringHash(aName);
 
       for (int i = mb.Count - 1; i >= 0; i--)
       {
@@ -206,14 +206,14 @@ namespace b
       return null;
     }
 
-    public override bool HasConst(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override bool HasConst(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
       return GetConst(aKind, aName) != null;
     }
 
-    public override bool HasStaticGenericMethod(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override bool HasStaticGenericMethod(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
-      int h = ڄ.Helpers.GetStringHash(aName);
+      int h = CoreModel.Helpers.GetStringHash(aName);
       for (int i = md.Count - 1; i >= 0; i--)
       {
         a.IMethod m = md[i];
@@ -224,9 +224,9 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticMethod(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override bool HasStaticMethod(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
-      int h = ڄ.Helpers.GetStringHash(aName);
+      int h = CoreModel.Helpers.GetStringHash(aName);
 
       for (int i = md.Count - 1; i >= 0; i--)
       {
@@ -237,7 +237,7 @@ namespace b
       return false;
     }
 
-    public override bool HasStaticVar(ڄ.TypeFindMethodsMask aKind, string aName)
+    public override bool HasStaticVar(CoreModel.TypeFindMethodsMask aKind, string aName)
     {
       return GetStaticVar(aKind, aName) != null;
     }
@@ -254,7 +254,7 @@ namespace b
     public override bool IsPublic { get { return true; } }
     public override bool IsSealed { get { return true; } }
 
-    public override ڄ.TypeKind Kind { get { return ڄ.TypeKind.Regular; } }
+    public override CoreModel.TypeKind Kind { get { return CoreModel.TypeKind.Regular; } }
     public override bool IsStatic { get { return true; } }
 
     /// <summary>A unit's global type is a type of its own, not one declared in a method.</summary>

@@ -72,7 +72,7 @@ namespace b
         /// </summary>
         public string GetKey(a.CodeCompletionProvider provider)
         {
-            return ڄ.Helpers.ToUpperFast(GetString(false));
+            return CoreModel.Helpers.ToUpperFast(GetString(false));
         }
 
         /// <summary>
@@ -81,12 +81,12 @@ namespace b
         /// </summary>
         public string GetResolvedKey(a.CodeCompletionProvider provider)
         {
-            ڄ.TypeReference symbol = provider.ResolveType(this);
+            CoreModel.TypeReference symbol = provider.ResolveType(this);
             if (symbol == null)
                 return GetKey(provider);
-            if (symbol is ڄ.GenericInstance)
+            if (symbol is CoreModel.GenericInstance)
                 symbol = symbol.SelfType;
-            return ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
+            return CoreModel.Helpers.ToUpperFast(CoreModel.OverloadResolver.GetTypeName(symbol));
         }
 
         /// <summary>The type name; null for an array, set or pointer type.</summary>

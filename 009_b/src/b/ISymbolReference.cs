@@ -14,16 +14,16 @@ namespace b
     string RawName { get; }
     string ShortName { get; }
     string SourceText { get; }
-    ڄ.Category Kind { get; }
-    ڄ.AccessLevel Accessibility { get; }
+    CoreModel.Category Kind { get; }
+    CoreModel.AccessLevel Accessibility { get; }
     EditorBrowsableState BrowsableState { get; }
     ObsoleteAttribute ObsoleteInfo { get; }
-    ڄ.TypeReference DeclaringCodeType { get; }
+    CoreModel.TypeReference DeclaringCodeType { get; }
     bool IsAccessible { get; }
     bool IsEmittable { get; }
     bool IsImplicit { get; }
     bool IsStaticMember { get; }
     int GenericArity { get; }
-    ڄ.TypeReference GetTypeArgument(int index);
+    CoreModel.TypeReference GetTypeArgument(int index);
   }
 }

@@ -3,7 +3,7 @@ namespace b {
     using System.Globalization;
     using System.Runtime.InteropServices;
     using System.Text;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Sealed-style holder of static helpers; the only state is the keyword table built once by the
@@ -166,7 +166,7 @@ namespace b {
 
         /// <summary>A string literal's text without its quotes (Helpers.Unquote).</summary>
         public static string Unquote(string text) {
-            return ڄ.Helpers.Unquote(text);
+            return CoreModel.Helpers.Unquote(text);
         }
 
         /// <summary>A string literal's text (Unquote), as a method's conditional symbols are read.</summary>
@@ -253,13 +253,13 @@ namespace b {
         /// not get the nesting walk.
         /// </summary>
         public static string GetNestedTypeName(TypeReference type) {
-            if (type is ڄ.GenericInstance) return GenericTypeNames.GetName(type);
+            if (type is CoreModel.GenericInstance) return GenericTypeNames.GetName(type);
             StringBuilder sb = new StringBuilder();
             while (type != null) {
                 string s = type.Name;
                 // Array names come from their element type plus "[]". The recursion gives the
                 // element type its full nested path, so an array of Inner gives "Outer/Inner[]".
-                if (type is ڄ.ArrayType) s = GetNestedTypeName(((ڄ.ArrayType)type).ElementType) + "[]";
+                if (type is CoreModel.ArrayType) s = GetNestedTypeName(((CoreModel.ArrayType)type).ElementType) + "[]";
                 // Each enclosing type is prepended, so the walk up NestedIn yields the outermost
                 // name at the front.
                 if (sb.Length == 0) sb.Append(s);
@@ -288,7 +288,7 @@ namespace b {
         /// declared generic parameter count.
         /// </summary>
         public static int GetGenericArgumentCount(TypeReference type) {
-            if (type is ڄ.GenericInstance) return (type as ڄ.GenericInstance).TypeArguments.Count;
+            if (type is CoreModel.GenericInstance) return (type as CoreModel.GenericInstance).TypeArguments.Count;
             else return type.GenericParameterCount;
         }
 

@@ -116,9 +116,9 @@ namespace b
 		/// </summary>
 		public int IndexOf(string name) {
 			if (units == null || name == null) return -1;
-			string key = ڄ.Helpers.ToUpperFast(name);
+			string key = CoreModel.Helpers.ToUpperFast(name);
 			for (int index = 0; index < units.Count; index++)
-				if (units[index].Name != null && ڄ.Helpers.ToUpperFast(units[index].Name.GetString(false)) == key) return index;
+				if (units[index].Name != null && CoreModel.Helpers.ToUpperFast(units[index].Name.GetString(false)) == key) return index;
 			return -1;
 		}
 

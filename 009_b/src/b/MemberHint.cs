@@ -3,7 +3,7 @@ using BranoMex.Prirara.CodeModel;
 namespace b {
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public class MemberHint : CompletionItem {
-        private ڄ.MemberEntry member;
+        private CoreModel.MemberEntry member;
         private OverloadResolver provider;
         private string memberId;
         private TypeReference ownerType;
@@ -30,21 +30,21 @@ namespace b {
         private static string GetTypeDisplayName(TypeReference type, [System.Runtime.InteropServices.DefaultParameterValue(true)] bool withGenericParameters) {
             if (type == null) return "<unknown type>";
             if (type is SequenceType) return "sequence of " + GetTypeDisplayName((type as SequenceType).ElementType, true);
-            if (type is ڄ.NullableType) return "nullable " + GetTypeDisplayName((type as ڄ.NullableType).ElementType, true);
+            if (type is CoreModel.NullableType) return "nullable " + GetTypeDisplayName((type as CoreModel.NullableType).ElementType, true);
             if (type is UnspecifiedType) return "<untyped var>";
             if (type is CompilerDirective) return ((TypeReference)(type as CompilerDirective)).Name;
             string name;
-            if (type is ڄ.GenericInstance) {
+            if (type is CoreModel.GenericInstance) {
                 // The generic definition is named without its own parameter list, because the
                 // actual type arguments are added here. This gives "List<String>" and not
                 // "List<T><String>".
-                string result = GetTypeDisplayName((type as ڄ.GenericInstance).GenericType, false) + "<";
-                int index = 0, last = (type as ڄ.GenericInstance).TypeArguments.Count - 1;
+                string result = GetTypeDisplayName((type as CoreModel.GenericInstance).GenericType, false) + "<";
+                int index = 0, last = (type as CoreModel.GenericInstance).TypeArguments.Count - 1;
                 // Guarded do-while: with no type arguments the body is skipped and only "<>" is
                 // produced.
                 if (index <= last) do {
                     if (index != 0) result = result + ",";
-                    result = result + GetTypeDisplayName((type as ڄ.GenericInstance).TypeArguments[index],
+                    result = result + GetTypeDisplayName((type as CoreModel.GenericInstance).TypeArguments[index],
                                     true);
                     index++;
                 } while (index != last + 1);
@@ -117,7 +117,7 @@ namespace b {
             return description;
         }
 
-        public MemberHint(TypeReference ownerType, ڄ.MemberEntry member, string className) {
+        public MemberHint(TypeReference ownerType, CoreModel.MemberEntry member, string className) {
             // memberId and DisplayName start empty, so members whose kind has no case below (for
             // example fields) keep empty text and get no description.
             this.memberId = "";
@@ -128,7 +128,7 @@ namespace b {
             this.member = member;
             this.className = className;
             int count;
-            ڄ.IEventSymbol eventMember;
+            CoreModel.IEventSymbol eventMember;
             Member method;
             System.Text.StringBuilder text;
             int first, index, last;
@@ -136,7 +136,7 @@ namespace b {
             switch (member.MemberType) {
             case System.Reflection.MemberTypes.Event:
                 this.Kind = Operator.Value30;
-                eventMember = (ڄ.IEventSymbol)member.Symbol;
+                eventMember = (CoreModel.IEventSymbol)member.Symbol;
                 // Event ids use the "E:" prefix followed by the owner type name and member name.
                 // The same id is used for the documentation lookup in IntGetDescription.
                 this.memberId = string.Format(System.Globalization.CultureInfo.InvariantCulture,
@@ -177,7 +177,7 @@ namespace b {
                 break;
             case System.Reflection.MemberTypes.Property:
                 this.Kind = Operator.Property;
-                ڄ.IPropertyElement property = (ڄ.IPropertyElement)member.Symbol; text = new System.Text.StringBuilder();
+                CoreModel.IPropertyElement property = (CoreModel.IPropertyElement)member.Symbol; text = new System.Text.StringBuilder();
                 // Property ids take the form "P:Owner.Name", with a "(T1,T2)" list only for
                 // indexed properties. Their types use GetTypeDisplayName, not the display names
                 // shown to the user.
@@ -221,7 +221,7 @@ namespace b {
         /// </summary>
         public Configuration.ParseOptions[] CreateOverrideEntries() {
             int count; string signature = ""; Configuration.ParseOptions[] entries = default;
-            ڄ.IEventSymbol eventMember; string typeName;
+            CoreModel.IEventSymbol eventMember; string typeName;
             object[] args;
             a.FieldMember field;
             Member method;
@@ -229,7 +229,7 @@ namespace b {
             int index, last;
             IParameter parameter;
             switch (member.MemberType) {
-            case System.Reflection.MemberTypes.Event: eventMember = (ڄ.IEventSymbol)member.Symbol;
+            case System.Reflection.MemberTypes.Event: eventMember = (CoreModel.IEventSymbol)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name; entries[0].Verbosity = Configuration.Verbosity.Value1;
                 typeName = Helpers.GetDisplayTypeName(eventMember.MemberType);
@@ -270,7 +270,7 @@ namespace b {
                     typeName = Helpers.GetDisplayTypeName(returnType); declaration.AppendFormat(": {0}", typeName); implementation.AppendFormat(": {0}", typeName);
                     entries[0].ResultType = ToIdTypeName(typeName);
                 } declaration.Append("; override;"); entries[0].Verbosity = Configuration.Verbosity.Method; entries[0].Declaration = declaration.ToString(); entries[0].Signature = signature; implementation.Append(";\r\nbegin\r\nend;"); entries[0].Implementation = implementation.ToString(); break;
-            case System.Reflection.MemberTypes.Property: ڄ.IPropertyElement property = (ڄ.IPropertyElement)member.Symbol;
+            case System.Reflection.MemberTypes.Property: CoreModel.IPropertyElement property = (CoreModel.IPropertyElement)member.Symbol;
                 declaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder getterImplementation = new System.Text.StringBuilder(); System.Text.StringBuilder setterDeclaration = new System.Text.StringBuilder(); System.Text.StringBuilder setterImplementation = new System.Text.StringBuilder(); signatureText = new System.Text.StringBuilder();
                 // If no options are set, reads default to a backing field and writes to a setter
                 // method.
@@ -397,6 +397,6 @@ namespace b {
             } return entries;
         }
 
-        public ڄ.MemberEntry Symbol {get{ return member;}}
+        public CoreModel.MemberEntry Symbol {get{ return member;}}
     }
 }

@@ -1,6 +1,6 @@
 namespace b
 {
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// The declared access a member description reads on a found field or event (MemberInfo's

@@ -3,7 +3,7 @@ using System.Text;
 using a;
 using Comments;
 using Configuration;
-using ڄ;
+using CoreModel;
 using PropertyAccess = BranoMex.Prirara.CodeModel.PropertyAccess;
 
 namespace b
@@ -15,13 +15,13 @@ namespace b
     /// </summary>
     public partial class MemberInfo : MemberCodeProvider
     {
-        private ڄ.MemberEntry entity;
+        private CoreModel.MemberEntry entity;
         private CodeCompletionProvider provider;
         private TypeReference contextType;
         private bool forceStatic;
         private string description;
 
-        public MemberInfo(TypeReference contextType, ڄ.MemberEntry entity, TypeReference ownerType, CodeCompletionProvider provider, bool forceStatic = false)
+        public MemberInfo(TypeReference contextType, CoreModel.MemberEntry entity, TypeReference ownerType, CodeCompletionProvider provider, bool forceStatic = false)
         {
             this.contextType = contextType;
             OwnerType = ownerType;
@@ -81,7 +81,7 @@ namespace b
             }
         }
 
-        public ڄ.MemberEntry Source => entity;
+        public CoreModel.MemberEntry Source => entity;
 
         /// <summary>The type the listed member belongs to; the documentation keys name it.</summary>
         public TypeReference OwnerType { get; private set; }
@@ -195,7 +195,7 @@ namespace b
                     description = sb.ToString();
                     break;
                 case System.Reflection.MemberTypes.Property:
-                    var pv = (ڄ.IPropertyElement)entity.Symbol;
+                    var pv = (CoreModel.IPropertyElement)entity.Symbol;
                     sb = new StringBuilder();
                     var nameinfoSb = new StringBuilder();
                     nameinfoSb.AppendFormat("P:{0}.{1}", OwnerType.Name, entity.Name);
@@ -345,7 +345,7 @@ namespace b
         /// <summary>
         /// Same key format as the method overload but with the "P:" prefix, for indexed properties.
         /// </summary>
-        public static string GetClassName(TypeReference ownerType, ڄ.IPropertyElement pv, OverloadResolver provider)
+        public static string GetClassName(TypeReference ownerType, CoreModel.IPropertyElement pv, OverloadResolver provider)
         {
             var sb = new StringBuilder();
             sb.AppendFormat("P:{0}.{1}", ownerType.Name, pv.Name);
@@ -387,26 +387,26 @@ namespace b
                 return BranoMex.Prirara.Compiler.Properties.Resources.NullPascalName;
             if (t is SequenceType)
                 return "sequence of " + GetElreviaFileName((t as SequenceType).ElementType);
-            if (t is ڄ.NullableType)
-                return "nullable " + GetElreviaFileName((t as ڄ.NullableType).ElementType);
+            if (t is CoreModel.NullableType)
+                return "nullable " + GetElreviaFileName((t as CoreModel.NullableType).ElementType);
             if (t is UnspecifiedType)
                 return BranoMex.Prirara.Compiler.Properties.Resources.AnonymousType;
             if (t is CompilerDirective)
                 return ((TypeReference)(t as CompilerDirective)).Name;
 
-            if (t is ڄ.GenericInstance) {
+            if (t is CoreModel.GenericInstance) {
                 // The generic definition is rendered with showGenerics false so that its own
                 // parameter list is dropped and replaced by the actual arguments, for example
                 // "List<Int32>".
-                var name = GetElreviaFileName(((t as ڄ.GenericInstance).GenericType), false) + "<";
-                var i = (t as ڄ.GenericInstance).GenericArguments.Count - 1;
+                var name = GetElreviaFileName(((t as CoreModel.GenericInstance).GenericType), false) + "<";
+                var i = (t as CoreModel.GenericInstance).GenericArguments.Count - 1;
                 var j = 0;
                 if (j <= i) {
                     i++;
                     do {
                         if (j != 0)
                             name += ",";
-                        name += GetElreviaFileName((t as ڄ.GenericInstance).GenericArguments[j], true);
+                        name += GetElreviaFileName((t as CoreModel.GenericInstance).GenericArguments[j], true);
                         j++;
                     }
                     while (j != i);
@@ -631,7 +631,7 @@ namespace b
                     result[0].Implementation = vName.ToString();
                     break;
                 case System.Reflection.MemberTypes.Property:
-                    var tpv = (ڄ.IPropertyElement)entity.Symbol;
+                    var tpv = (CoreModel.IPropertyElement)entity.Symbol;
                     declText = new StringBuilder();
                     var getName = new StringBuilder();
                     var getVName = new StringBuilder();

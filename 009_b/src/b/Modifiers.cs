@@ -129,8 +129,8 @@ namespace b {
       fProvider = aProvider;
       fDocument = aDocument;
       // RawName reads fTypedNode and fIndex, so both must be assigned before this line.
-      fShortName = ڄ.Helpers.StripGenericSuffix(RawName);
-      fNameHash = ڄ.Helpers.GetStringHash(fShortName);
+      fShortName = CoreModel.Helpers.StripGenericSuffix(RawName);
+      fNameHash = CoreModel.Helpers.GetStringHash(fShortName);
     }
 
     public TypeReference GetTypeArgument(int aIndex) {

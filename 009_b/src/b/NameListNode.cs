@@ -47,7 +47,7 @@ namespace b
         /// </summary>
         public bool ContainsName(string name)
         {
-            return names.Contains(ڄ.Helpers.ToUpperFast(name));
+            return names.Contains(CoreModel.Helpers.ToUpperFast(name));
         }
 
         public NameListNode()

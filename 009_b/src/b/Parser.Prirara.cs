@@ -360,19 +360,19 @@ namespace b
 			if (resolvedKey == null)
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
-				string typeName = ""; ڄ.TypeReference symbol;
+				string typeName = ""; CoreModel.TypeReference symbol;
 				if (typeSpec != null)
 				{
 					symbol = provider.ResolveType(typeSpec);
 					// When the type cannot be resolved, the written type text is used instead. The
 					// same type can then produce different keys depending on whether resolution
 					// succeeds.
-					if (symbol == null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false)); else
+					if (symbol == null) typeName = CoreModel.Helpers.ToUpperFast(typeSpec.GetString(false)); else
 					{
 						// A generic type symbol is replaced by its SelfType before naming, so the
 						// key uses that type's name.
-						if (symbol is ڄ.GenericInstance) symbol = symbol.SelfType;
-						typeName = ڄ.Helpers.ToUpperFast(ڄ.OverloadResolver.GetTypeName(symbol));
+						if (symbol is CoreModel.GenericInstance) symbol = symbol.SelfType;
+						typeName = CoreModel.Helpers.ToUpperFast(CoreModel.OverloadResolver.GetTypeName(symbol));
 					}
 				}
 				int index;
@@ -398,7 +398,7 @@ namespace b
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder("");
 				string typeName = "";
-				if (typeSpec != null) typeName = ڄ.Helpers.ToUpperFast(typeSpec.GetString(false));
+				if (typeSpec != null) typeName = CoreModel.Helpers.ToUpperFast(typeSpec.GetString(false));
 				int index;
 				int last = names.Count - 1;
 				index = 0;
@@ -484,7 +484,7 @@ namespace b
 		/// </summary>
 		public AttributeNode FindAttribute(string name)
 		{
-			name = ڄ.Helpers.ToLowerFast(name); string alternateName;
+			name = CoreModel.Helpers.ToLowerFast(name); string alternateName;
 			// The number 9 is the length of "attribute". The match against that literal relies on
 			// Normalize producing that spelling. A name that is exactly "attribute" yields an
 			// empty alternate name.
@@ -539,7 +539,7 @@ namespace b
 		/// </summary>
 		public AttributeNode[] FindAttributes(string name)
 		{
-			name = ڄ.Helpers.ToLowerFast(name);
+			name = CoreModel.Helpers.ToLowerFast(name);
 			string alternateName;
 			if (name.EndsWith("attribute", System.StringComparison.InvariantCulture)) alternateName = name.Substring(0, name.Length - 9); else alternateName = name + "attribute";
 			string attributeName;

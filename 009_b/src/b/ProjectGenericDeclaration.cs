@@ -1,6 +1,6 @@
 namespace b {
   using a;
-  using ڄ;
+  using CoreModel;
 
   /// <summary>
   /// Placeholder for a method's generic parameter, identified by position; it has no constraints

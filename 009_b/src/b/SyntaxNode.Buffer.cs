@@ -208,16 +208,16 @@ public static class BufferNodeNames
         }
     }
 
-    extension(ڄ.MethodSymbol method)
+    extension(CoreModel.MethodSymbol method)
     {
         /// <summary>A declared override (Flags Override, as MethodDefinition.IsOverride reads it); the code model's own members answer by their IsOverride.</summary>
         public bool IsOverride
         {
-            get { return method.Flags == ڄ.MethodFlags.Override; }
+            get { return method.Flags == CoreModel.MethodFlags.Override; }
         }
     }
 
-    extension(ڄ.ParameterSymbol parameter)
+    extension(CoreModel.ParameterSymbol parameter)
     {
         /// <summary>A 'params' parameter (IsParams).</summary>
         public bool IsParamArray

@@ -5,7 +5,7 @@ namespace b
     /// <summary>
     /// Tokens the parser read where it knows no construct (a skipped span up to a stop token),
     /// kept together as one expression node: SyntaxNode.ParseToken adds each token to the last
-    /// such node, or starts one (ExpressionNode to ParseToken; the compiler's ڄ.ExpressionNode is
+    /// such node, or starts one (ExpressionNode to ParseToken; the compiler's CoreModel.ExpressionNode is
     /// another class).
     /// </summary>
     public sealed class TokenExpressionNode : SyntaxNode

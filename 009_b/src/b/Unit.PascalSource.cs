@@ -179,17 +179,17 @@ namespace a
     /// constructor (kind Method). Parameters and result are worked out from the parsed declaration
     /// on first use.
     /// </summary>
-    public class DelegateMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
+    public class DelegateMethod : CoreModel.MethodSymbol, ICodeElement, IOutdatable
     {
         private CodeCompletionProvider _provider;
-        private ڄ.TypeReference _owner;
+        private CoreModel.TypeReference _owner;
         private object _tag;
         private string _invokeName;
         private int _nameHash;
         private string _upperName;
         private DelegateMethodKind _kind;
         private a.ResultParameter _result;
-        private ڄ.ParameterSymbol[] _parameters;
+        private CoreModel.ParameterSymbol[] _parameters;
         private b.ParsedDelegateType _declaration;
         private b.CodeDocument _document;
 
@@ -203,7 +203,7 @@ namespace a
             }
         }
 
-        public override ڄ.ParameterSymbol Result
+        public override CoreModel.ParameterSymbol Result
         {
             get
             {
@@ -244,7 +244,7 @@ namespace a
                 // appends callback and asyncState and has no declared result.
                 case DelegateMethodKind.Invoke:
                 case DelegateMethodKind.BeginInvoke:
-                    List<ڄ.ParameterSymbol> list = new List<ڄ.ParameterSymbol>();
+                    List<CoreModel.ParameterSymbol> list = new List<CoreModel.ParameterSymbol>();
                     b.ParsedDelegateType declaration = _declaration;
                     b.ParameterList inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
@@ -276,7 +276,7 @@ namespace a
                 // The constructor takes the target object and a native code pointer, in that
                 // order, and has no result.
                 case DelegateMethodKind.Method:
-                    _parameters = new ڄ.ParameterSymbol[]
+                    _parameters = new CoreModel.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "self", _provider.ObjectType),
                         new SyntheticParameter(this, "proc", _provider.IntPtrType)
@@ -286,7 +286,7 @@ namespace a
                 // EndInvoke takes only the async result and returns the same type as Invoke, so
                 // both read the declared Element.
                 case DelegateMethodKind.EndInvoke:
-                    _parameters = new ڄ.ParameterSymbol[]
+                    _parameters = new CoreModel.ParameterSymbol[]
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
@@ -310,13 +310,13 @@ namespace a
         /// The index must lie in 0 to ParameterCount - 1. There is no range check, so an index
         /// outside that range makes the array throw.
         /// </summary>
-        public override ڄ.ParameterSymbol GetParameter(int aIndex)
+        public override CoreModel.ParameterSymbol GetParameter(int aIndex)
         {
             EnsureParameters();
             return _parameters[aIndex];
         }
 
-        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
+        public CoreModel.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
@@ -351,13 +351,13 @@ namespace a
             _declaration = aDeclaration;
             // Index returns this hash of the upper name. It is computed once, after the switch has
             // set _upperName.
-            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
+            _nameHash = CoreModel.Helpers.GetStringHash(_upperName);
             _owner = aOwner;
             _provider = aOwner.Resolver as CodeCompletionProvider;
             _document = aDocument;
         }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public string Documentation { get { return ""; } }
 
@@ -378,11 +378,11 @@ namespace a
         /// <summary>
         /// Null for the constructor, and for any kind that builds no result.
         /// </summary>
-        public ڄ.TypeReference ReturnType
+        public CoreModel.TypeReference ReturnType
         {
             get
             {
-                ڄ.ParameterSymbol result = Result;
+                CoreModel.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -395,15 +395,15 @@ namespace a
 
         public string Conditionals { get { return null; } }
 
-        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
         /// <summary>
         /// Only the constructor kind reports Constructor. Invoke, BeginInvoke and EndInvoke all
         /// report Method.
         /// </summary>
-        public override ڄ.MethodKind2 Kind
+        public override CoreModel.MethodKind2 Kind
         {
-            get { return _kind == DelegateMethodKind.Method ? ڄ.MethodKind2.Constructor : ڄ.MethodKind2.Method; }
+            get { return _kind == DelegateMethodKind.Method ? CoreModel.MethodKind2.Constructor : CoreModel.MethodKind2.Method; }
         }
 
         public b.AttributeSectionCollection Attributes { get { return null; } }
@@ -418,7 +418,7 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
+        public CoreModel.AccessLevel Accessibility { get { return CoreModel.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -432,7 +432,7 @@ namespace a
 
         public b.MethodDeclaration Scope { get { return null; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Method; } }
 
         public override int GenericParameterCount { get { return 0; } }
 
@@ -453,24 +453,24 @@ namespace a
     /// A parameter that no source text declares, such as self, proc, callback, asyncState or
     /// asyncResult. It has no modifier, no default value and no attributes.
     /// </summary>
-    public class SyntheticParameter : ڄ.ParameterSymbol, ڄ.IParameterElement
+    public class SyntheticParameter : CoreModel.ParameterSymbol, CoreModel.IParameterElement
     {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ParameterType; } }
+    public override CoreModel.TypeReference Type { get { return ParameterType; } }
 
-        private ڄ.TypeReference _parameterType;
+        private CoreModel.TypeReference _parameterType;
         private string _name;
         private object _tag;
-        private ڄ.IParameterOwner _owner;
+        private CoreModel.IParameterOwner _owner;
 
-        public SyntheticParameter(ڄ.IParameterOwner aOwner, string aName, ڄ.TypeReference aType)
+        public SyntheticParameter(CoreModel.IParameterOwner aOwner, string aName, CoreModel.TypeReference aType)
         {
             _name = aName;
             _parameterType = aType;
             _owner = aOwner;
         }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public bool IsParams { get { return false; } }
 
@@ -485,15 +485,15 @@ namespace a
         /// </summary>
         public string Text { get { return _parameterType.ToString(); } }
 
-        public ڄ.TypeReference ParameterType { get { return _parameterType; } }
+        public CoreModel.TypeReference ParameterType { get { return _parameterType; } }
 
-        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
+        public override CoreModel.ParameterMode Modifier { get { return CoreModel.ParameterMode.None; } }
 
-        public ڄ.IParameterOwner Owner { get { return _owner; } }
+        public CoreModel.IParameterOwner Owner { get { return _owner; } }
 
-        public ڄ.IConstant ConstantValue { get { return null; } }
+        public CoreModel.IConstant ConstantValue { get { return null; } }
 
-        public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
+        public CoreModel.Category Access { get { return CoreModel.Category.Parameter; } }
 
         public override string Name { get { return _name; } }
 
@@ -501,11 +501,11 @@ namespace a
         /// Normalized again on every call rather than cached, and NameHash hashes that result each
         /// time.
         /// </summary>
-        public string UpperName { get { return ڄ.Helpers.ToUpperFast(_name); } }
+        public string UpperName { get { return CoreModel.Helpers.ToUpperFast(_name); } }
 
-        public int NameHash { get { return ڄ.Helpers.GetStringHash(UpperName); } }
+        public int NameHash { get { return CoreModel.Helpers.GetStringHash(UpperName); } }
 
-        public ڄ.TypeReference DeclaredType { get { return _parameterType; } }
+        public CoreModel.TypeReference DeclaredType { get { return _parameterType; } }
 
         /// <summary>
         /// Always 0. The real order of a synthetic parameter comes from its place in the owner's
@@ -518,7 +518,7 @@ namespace a
     /// The built-in read-only ActualType property. Its type is the provider's system type, and it
     /// is valid only as long as its owner is.
     /// </summary>
-    public class ActualTypeProperty : IOutdatable, ڄ.IPropertyElement
+    public class ActualTypeProperty : IOutdatable, CoreModel.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
@@ -531,11 +531,11 @@ namespace a
         /// Built lazily, and rebuilt if the cached getter reports invalid. PropertyGetter never
         /// reports invalid, so in practice the first getter is kept.
         /// </summary>
-        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
-        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
-        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
+        // The compiler's property contract (CoreModel.IProperty): the read accessor and the write accessor.
+        public CoreModel.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public CoreModel.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
-        public ڄ.MethodSymbol ReadAccessor
+        public CoreModel.MethodSymbol ReadAccessor
         {
             get
             {
@@ -547,7 +547,7 @@ namespace a
             }
         }
 
-        public ڄ.ParameterSymbol Result
+        public CoreModel.ParameterSymbol Result
         {
             get
             {
@@ -567,12 +567,12 @@ namespace a
             _provider = aProvider;
             // UpperName returns a constant, so it can be hashed here before any other field is
             // needed.
-            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
+            _nameHash = CoreModel.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public CoreModel.ParameterSymbol GetParameter(int aIndex) { return null; }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public object Tag
         {
@@ -582,13 +582,13 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
+        public CoreModel.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return false; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
-        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
+        public CoreModel.AccessLevel Accessibility { get { return CoreModel.AccessLevel.Public; } }
 
         public int ParameterCount { get { return 0; } }
 
@@ -605,13 +605,13 @@ namespace a
         /// <summary>
         /// Goes through Result, so reading the type also creates the cached result.
         /// </summary>
-        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
+        public CoreModel.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
         public bool CanRead { get { return true; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -629,14 +629,14 @@ namespace a
     /// The read accessor created for a built-in property, named "get_" plus the property name. It
     /// has no parameters and no source node.
     /// </summary>
-    public class PropertyGetter : ڄ.MethodSymbol, ICodeElement, IOutdatable
+    public class PropertyGetter : CoreModel.MethodSymbol, ICodeElement, IOutdatable
     {
         private int _nameHash;
-        private ڄ.TypeReference _owner;
+        private CoreModel.TypeReference _owner;
         private string _propertyName;
         private bool _isStatic;
         private bool _isAbstract;
-        private ڄ.TypeReference _returnType;
+        private CoreModel.TypeReference _returnType;
         private object _tag;
         private string _upperName;
         private ResultInfo _result;
@@ -649,12 +649,12 @@ namespace a
         {
             get
             {
-                if (_upperName == null) _upperName = ڄ.Helpers.ToUpperFast(AccessorName);
+                if (_upperName == null) _upperName = CoreModel.Helpers.ToUpperFast(AccessorName);
                 return _upperName;
             }
         }
 
-        public override ڄ.ParameterSymbol Result
+        public override CoreModel.ParameterSymbol Result
         {
             get
             {
@@ -666,7 +666,7 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, ڄ.TypeReference aReturnType, ڄ.TypeReference aOwner)
+        public PropertyGetter(string aPropertyName, bool aIsStatic, bool aIsAbstract, CoreModel.TypeReference aReturnType, CoreModel.TypeReference aOwner)
         {
             _propertyName = aPropertyName;
             _isStatic = aIsStatic;
@@ -675,14 +675,14 @@ namespace a
             _owner = aOwner;
             // Must come after _propertyName is set. UpperName builds the accessor name from it,
             // and the result is cached on this first call.
-            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
+            _nameHash = CoreModel.Helpers.GetStringHash(UpperName);
         }
 
         public bool IsExtension() { return false; }
 
-        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public override CoreModel.ParameterSymbol GetParameter(int aIndex) { return null; }
 
-        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
+        public CoreModel.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool IsConstructor() { return false; }
         public bool IsIterator() { return false; }
@@ -693,7 +693,7 @@ namespace a
 
         public bool IsOverride() { return false; }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public b.AttributeSectionCollection Attributes { get { return null; } }
 
@@ -711,7 +711,7 @@ namespace a
 
         public override int ParameterCount { get { return 0; } }
 
-        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
+        public override CoreModel.MethodKind2 Kind { get { return CoreModel.MethodKind2.Method; } }
 
         /// <summary>
         /// Mirrors the abstract flag passed in, so the ActualType getter (abstract) reports true
@@ -729,9 +729,9 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public override ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public override CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
-        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
+        public CoreModel.AccessLevel Accessibility { get { return CoreModel.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -751,7 +751,7 @@ namespace a
 
         public string AccessorName { get { return "get_" + _propertyName; } }
 
-        public ڄ.TypeReference ReturnType { get { return Result.ParameterType; } }
+        public CoreModel.TypeReference ReturnType { get { return Result.ParameterType; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -759,7 +759,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Method; } }
 
         public override int GenericParameterCount { get { return 0; } }
 
@@ -780,18 +780,18 @@ namespace a
     /// Describes a result value as an unnamed parameter: empty name, hash 0, position 0. It is
     /// never invalid.
     /// </summary>
-    public class ResultInfo : ڄ.ParameterSymbol, IOutdatable, ڄ.IParameterElement
+    public class ResultInfo : CoreModel.ParameterSymbol, IOutdatable, CoreModel.IParameterElement
     {
     // The declared type as the compiler's parameter reads it.
-    public override ڄ.TypeReference Type { get { return ValueType; } }
+    public override CoreModel.TypeReference Type { get { return ValueType; } }
 
-        private ڄ.TypeReference _valueType;
+        private CoreModel.TypeReference _valueType;
         private object _tag;
-        private ڄ.IParameterOwner _owner;
+        private CoreModel.IParameterOwner _owner;
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public ResultInfo(ڄ.TypeReference aValueType, ڄ.IParameterOwner aOwner)
+        public ResultInfo(CoreModel.TypeReference aValueType, CoreModel.IParameterOwner aOwner)
         {
             _valueType = aValueType;
             _owner = aOwner;
@@ -806,7 +806,7 @@ namespace a
             return string.Format(CultureInfo.InvariantCulture, "result : {0}", Text);
         }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public bool IsParams { get { return false; } }
 
@@ -816,19 +816,19 @@ namespace a
             set { _tag = value; }
         }
 
-        public ڄ.TypeReference ValueType { get { return _valueType; } }
+        public CoreModel.TypeReference ValueType { get { return _valueType; } }
 
-        public string Text { get { return ڄ.Helpers.GetDisplayTypeName(ValueType, true, true); } }
+        public string Text { get { return CoreModel.Helpers.GetDisplayTypeName(ValueType, true, true); } }
 
-        public override ڄ.ParameterMode Modifier { get { return ڄ.ParameterMode.None; } }
+        public override CoreModel.ParameterMode Modifier { get { return CoreModel.ParameterMode.None; } }
 
-        public ڄ.IConstant ConstantValue { get { return null; } }
+        public CoreModel.IConstant ConstantValue { get { return null; } }
 
         public EditorBrowsableState BrowsableState { get { return EditorBrowsableState.Always; } }
 
-        public ڄ.IParameterOwner Owner { get { return _owner; } }
+        public CoreModel.IParameterOwner Owner { get { return _owner; } }
 
-        public ڄ.Category Access { get { return ڄ.Category.Parameter; } }
+        public CoreModel.Category Access { get { return CoreModel.Category.Parameter; } }
 
         public b.SyntaxNode Node { get { return null; } }
 
@@ -849,16 +849,16 @@ namespace a
     /// The built-in static Instance property. Its type, its getter's return type and its declaring
     /// type are all the owner type itself.
     /// </summary>
-    public class InstanceProperty : IOutdatable, ڄ.IPropertyElement
+    public class InstanceProperty : IOutdatable, CoreModel.IPropertyElement
     {
         private int _nameHash;
         private PropertyGetter _readAccessor;
         private ResultInfo _result;
         private CodeCompletionProvider _provider;
-        private ڄ.TypeReference _owner;
+        private CoreModel.TypeReference _owner;
         private object _tag;
 
-        public ڄ.ParameterSymbol Result
+        public CoreModel.ParameterSymbol Result
         {
             get
             {
@@ -868,11 +868,11 @@ namespace a
             }
         }
 
-        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
-        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
-        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
+        // The compiler's property contract (CoreModel.IProperty): the read accessor and the write accessor.
+        public CoreModel.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public CoreModel.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
-        public ڄ.MethodSymbol ReadAccessor
+        public CoreModel.MethodSymbol ReadAccessor
         {
             get
             {
@@ -886,16 +886,16 @@ namespace a
 
         bool IOutdatable.CheckOutdated() { return false; }
 
-        public InstanceProperty(ڄ.TypeReference aOwner, CodeCompletionProvider aProvider)
+        public InstanceProperty(CoreModel.TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _owner = aOwner;
             _provider = aProvider;
-            _nameHash = ڄ.Helpers.GetStringHash(UpperName);
+            _nameHash = CoreModel.Helpers.GetStringHash(UpperName);
         }
 
-        public ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public CoreModel.ParameterSymbol GetParameter(int aIndex) { return null; }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public object Tag
         {
@@ -905,11 +905,11 @@ namespace a
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
-        public ڄ.MethodSymbol ConstAccessor { get { return null; } }
+        public CoreModel.MethodSymbol ConstAccessor { get { return null; } }
 
         public bool IsStatic { get { return true; } }
 
-        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
+        public CoreModel.AccessLevel Accessibility { get { return CoreModel.AccessLevel.Public; } }
 
         public int ParameterCount { get { return 0; } }
 
@@ -923,9 +923,9 @@ namespace a
 
         public string UpperName { get { return "INSTANCE"; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
-        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
+        public CoreModel.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool CanWrite { get { return false; } }
 
@@ -938,7 +938,7 @@ namespace a
         public string Documentation { get { return ""; } }
         public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
         public int Order { get { return 0; } }
 
@@ -949,7 +949,7 @@ namespace a
     /// A property read from source. Most answers read the parse node live. The upper name and hash
     /// are fixed once in the constructor.
     /// </summary>
-    public class ParsedProperty : IOutdatable, ڄ.IPropertyElement, ڄ.IEntity
+    public class ParsedProperty : IOutdatable, CoreModel.IPropertyElement, CoreModel.IEntity
     {
         private string _upperName;
         private int _nameHash;
@@ -963,7 +963,7 @@ namespace a
         private b.CodeDocument _document;
         private object _tag;
 
-        public ڄ.ParameterSymbol Result
+        public CoreModel.ParameterSymbol Result
         {
             get
             {
@@ -975,11 +975,11 @@ namespace a
             }
         }
 
-        // The compiler's property contract (ڄ.IProperty): the read accessor and the write accessor.
-        public ڄ.MethodSymbol ReadMethod { get { return ReadAccessor; } }
-        public ڄ.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
+        // The compiler's property contract (CoreModel.IProperty): the read accessor and the write accessor.
+        public CoreModel.MethodSymbol ReadMethod { get { return ReadAccessor; } }
+        public CoreModel.MethodSymbol ImplementedAccessor { get { return ConstAccessor; } }
 
-        public ڄ.MethodSymbol ReadAccessor
+        public CoreModel.MethodSymbol ReadAccessor
         {
             get
             {
@@ -992,7 +992,7 @@ namespace a
             }
         }
 
-        public ڄ.MethodSymbol ConstAccessor
+        public CoreModel.MethodSymbol ConstAccessor
         {
             get
             {
@@ -1062,15 +1062,15 @@ namespace a
             _provider = aProvider;
             // Name is read from the node here only. If the node's text changes later, UpperName
             // and Index keep the values computed now.
-            _upperName = ڄ.Helpers.ToUpperFast(Name) ?? "\0";
-            _nameHash = ڄ.Helpers.GetStringHash(_upperName);
+            _upperName = CoreModel.Helpers.ToUpperFast(Name) ?? "\0";
+            _nameHash = CoreModel.Helpers.GetStringHash(_upperName);
         }
 
         /// <summary>
         /// If any cached parameter has become invalid, the whole array is dropped and rebuilt from
         /// the node. The index must be below ParameterCount, or the array throws.
         /// </summary>
-        public ڄ.ParameterSymbol GetParameter(int aIndex)
+        public CoreModel.ParameterSymbol GetParameter(int aIndex)
         {
             if (_parameters != null)
             {
@@ -1087,7 +1087,7 @@ namespace a
             return _parameters[aIndex];
         }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         private b.DisplayNodeBase DisplayNode
         {
@@ -1105,11 +1105,11 @@ namespace a
         public bool IsStatic { get { return DisplayNode.IsClassMember; } }
 
         /// <summary>The access the property is declared with (Accessibility), as a completion entry reads it.</summary>
-        ڄ.AccessLevel ڄ.IEntity.Visibility { get { return Accessibility; } }
+        CoreModel.AccessLevel CoreModel.IEntity.Visibility { get { return Accessibility; } }
 
-        public ڄ.TypeReference DeclaringType { get { return _owner; } }
+        public CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
-        public ڄ.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
+        public CoreModel.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
 
         public int ParameterCount { get { return _node.ParameterCount; } }
 
@@ -1119,7 +1119,7 @@ namespace a
 
         public string UpperName { get { return _upperName; } }
 
-        public ڄ.TypeReference PropertyType { get { return Result.ParameterType; } }
+        public CoreModel.TypeReference PropertyType { get { return Result.ParameterType; } }
 
         public bool IsClassMember { get { return IsStatic; } }
 
@@ -1131,7 +1131,7 @@ namespace a
         /// </summary>
         public bool CanRead { get { return _node.IsEmpty; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Property; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
         public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
@@ -1153,7 +1153,7 @@ namespace a
     /// A shared placeholder method with no name, parameters, result or owner. It can be returned in
     /// place of null.
     /// </summary>
-    public class EmptyMethod : ڄ.MethodSymbol, ICodeElement, IOutdatable
+    public class EmptyMethod : CoreModel.MethodSymbol, ICodeElement, IOutdatable
     {
         public bool IsVirtual() { return false; }
 
@@ -1164,15 +1164,15 @@ namespace a
 
         public bool HasModifier(string aName) { return false; }
 
-        public override ڄ.ParameterSymbol GetParameter(int aIndex) { return null; }
+        public override CoreModel.ParameterSymbol GetParameter(int aIndex) { return null; }
 
         public bool IsExtension() { return false; }
 
-        public ڄ.CompilerDirective GetDirective(int aIndex) { return null; }
+        public CoreModel.CompilerDirective GetDirective(int aIndex) { return null; }
 
         public bool CheckOutdated() { return false; }
 
-        public ڄ.IAttributeInfo GetAttributeAt(int aIndex) { return default(ڄ.IAttributeInfo); }
+        public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
         public EmptyMethod()
         {
@@ -1184,13 +1184,13 @@ namespace a
 
         public override string Name { get { return ""; } }
 
-        public override ڄ.ParameterSymbol Result { get { return null; } }
+        public override CoreModel.ParameterSymbol Result { get { return null; } }
 
-        public ڄ.TypeReference ReturnType
+        public CoreModel.TypeReference ReturnType
         {
             get
             {
-                ڄ.ParameterSymbol result = Result;
+                CoreModel.ParameterSymbol result = Result;
                 return result != null ? result.ParameterType : null;
             }
         }
@@ -1213,9 +1213,9 @@ namespace a
 
         public override int ParameterCount { get { return 0; } }
 
-        public override ڄ.TypeReference DeclaringType { get { return null; } }
+        public override CoreModel.TypeReference DeclaringType { get { return null; } }
 
-        public override ڄ.MethodKind2 Kind { get { return ڄ.MethodKind2.Method; } }
+        public override CoreModel.MethodKind2 Kind { get { return CoreModel.MethodKind2.Method; } }
 
         public bool IsAccessibleOutside { get { return false; } }
 
@@ -1229,9 +1229,9 @@ namespace a
 
         public bool IsExternal { get { return false; } }
 
-        public ڄ.TypeReference ExtendedType { get { return null; } }
+        public CoreModel.TypeReference ExtendedType { get { return null; } }
 
-        public ڄ.AccessLevel Accessibility { get { return ڄ.AccessLevel.Public; } }
+        public CoreModel.AccessLevel Accessibility { get { return CoreModel.AccessLevel.Public; } }
 
         public int DirectiveCount { get { return 0; } }
 
@@ -1249,7 +1249,7 @@ namespace a
 
         public bool IsClassMember { get { return false; } }
 
-        public ڄ.Category SymbolKind { get { return ڄ.Category.Method; } }
+        public CoreModel.Category SymbolKind { get { return CoreModel.Category.Method; } }
 
         public string Documentation { get { return null; } }
 

@@ -5,9 +5,9 @@ namespace b
   /// as the compiler models such a parameter (ModifiedType); SubType is the Object type and Owner
   /// the resolver that made it. Its display name is "&lt;untyped var&gt;".
   /// </summary>
-  public class UnspecifiedType : ڄ.ModifiedType
+  public class UnspecifiedType : CoreModel.ModifiedType
   {
-    public UnspecifiedType(ڄ.OverloadResolver owner, ڄ.TypeReference objectType, ڄ.TypeReference voidType)
+    public UnspecifiedType(CoreModel.OverloadResolver owner, CoreModel.TypeReference objectType, CoreModel.TypeReference voidType)
       : base(owner, objectType)
     {
       ModifierType = voidType;

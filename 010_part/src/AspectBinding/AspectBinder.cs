@@ -8,8 +8,8 @@ namespace AspectBinding
 		using BranoMex.Prirara.Compiler.Properties;
 
 		using Metadata;
-		using ڄ;
-		using ᅂ;
+		using CoreModel;
+		using FrontEnd;
 	#endregion
 	public class AspectBinder
 	{
@@ -172,7 +172,7 @@ namespace AspectBinding
 							}
 							break;
 						case MemberKind.Event :
-							ڄ.IEvent lEvent = (ڄ.IEvent)lMember;
+							CoreModel.IEvent lEvent = (CoreModel.IEvent)lMember;
 							// The else-if chain reports at most one error per required event, even
 							// if several accessors are missing.
 							if (!HasMatchingMethod(lClass, lEvent.AddMethod, lMethods))
@@ -199,7 +199,7 @@ namespace AspectBinding
 							}
 							break;
 						case MemberKind.Property :
-							ڄ.IProperty lProperty = (ڄ.IProperty)lMember;
+							CoreModel.IProperty lProperty = (CoreModel.IProperty)lMember;
 							// A property that lacks both its read and write methods still gets a
 							// single error.
 							if (!HasMatchingMethod(lClass, lProperty.ReadMethod, lMethods))

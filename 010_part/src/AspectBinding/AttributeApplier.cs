@@ -14,7 +14,7 @@ using System.Xml.Serialization;
 
 using Metadata;
 using Prirara.Compiler;
-using ڄ;
+using CoreModel;
 using ModuleScope = Mono.Cecil.ModuleDefinition; // an imported type's module (MetadataTypeReference.Reference.Scope)
 
 namespace AspectBinding
@@ -220,12 +220,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.EventInterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((ڄ.IEvent)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((CoreModel.IEvent)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.EventImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((ڄ.IEvent)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IEventDefinition)OwnerValue.services.WrapEvent((CoreModel.IEvent)Member));
 						}
 						break;
 					}
@@ -235,12 +235,12 @@ namespace AspectBinding
 						{
 							if ((FlagsValue & AttributeFlags.PropertyInterfaceFor) != 0)
 							{
-								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((ڄ.IProperty)Member));
+								OwnerValue.Runner.ProcessInterface(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((CoreModel.IProperty)Member));
 							}
 						}
 						else if ((FlagsValue & AttributeFlags.PropertyImplementationFor) != 0)
 						{
-							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((ڄ.IProperty)Member));
+							OwnerValue.Runner.ProcessImplementation(AttributeLinkedValue, (BranoMex.Prirara.Cirrus.IPropertyDefinition)OwnerValue.services.WrapProperty((CoreModel.IProperty)Member));
 						}
 						break;
 					}

@@ -9,13 +9,13 @@ namespace AspectBinding
 	/// </summary>
 	internal class AttributeWrapper : TypeWrapperBase, BranoMex.Prirara.Cirrus.IAttribute, BranoMex.Prirara.Cirrus.IAttributeDefinition
 	{
-		private ڄ.AspectDeclaration declaration;
+		private CoreModel.AspectDeclaration declaration;
 
 		private CodeModel.ModelElement target;
 
-		private ڄ.DisplayContext displayContext;
+		private CoreModel.DisplayContext displayContext;
 
-		public AttributeWrapper(CompilerHost host, ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.ModelElement target)
+		public AttributeWrapper(CompilerHost host, CoreModel.DisplayContext displayContext, CoreModel.AspectDeclaration declaration, CodeModel.ModelElement target)
 			: base(host)
 		{
 			this.target = target;
@@ -48,19 +48,19 @@ namespace AspectBinding
 		{
 			// A value that cannot be turned into an expression is rejected here, so no null
 			// positional argument is ever appended.
-			ڄ.ExpressionNode expression = Host.BuildValue(displayContext, null, value);
+			CoreModel.ExpressionNode expression = Host.BuildValue(displayContext, null, value);
 			if (expression == null)
 			{
 				throw new System.ArgumentNullException("value");
 			}
-			declaration.Arguments.Add(expression, (ڄ.TypeReference)null, ڄ.ParameterMode.Positional);
+			declaration.Arguments.Add(expression, (CoreModel.TypeReference)null, CoreModel.ParameterMode.Positional);
 		}
 
 		public void ResolveMembers()
 		{
-			ScopeContext scope = Host.GetScope((ڄ.ClassSymbol)null);
+			ScopeContext scope = Host.GetScope((CoreModel.ClassSymbol)null);
 			// Resolution failure does not throw; it only marks the compilation as having errors.
-			if (!Host.Context.ApplyAttribute(scope.aFile as Session, scope, declaration, target as ڄ.SymbolOwner))
+			if (!Host.Context.ApplyAttribute(scope.aFile as Session, scope, declaration, target as CoreModel.SymbolOwner))
 			{
 				Host.Context.HasErrors = true;
 			}
@@ -89,11 +89,11 @@ namespace AspectBinding
 
 		public void AddNamedParameter(string name, BranoMex.Prirara.Cirrus.Values.Value value)
 		{
-			ڄ.NamedArgument argument = declaration.NamedArguments.Add();
+			CoreModel.NamedArgument argument = declaration.NamedArguments.Add();
 			argument.Value = Host.BuildValue(displayContext, null, value);
 			// The argument is added before its name is set, keeping both the raw name and its
 			// normalized form for lookup.
-			argument.SetNames(name, ڄ.Helpers.ToUpperFast(name));
+			argument.SetNames(name, CoreModel.Helpers.ToUpperFast(name));
 		}
 
 		public bool GetNamedParameterIsProperty(int index)

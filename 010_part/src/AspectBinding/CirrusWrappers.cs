@@ -37,22 +37,22 @@ namespace AspectBinding
     /// </summary>
     class TypeAdapter : TypeWrapperBase, IType
     {
-		internal ڄ.TypeReference Symbol;
+		internal CoreModel.TypeReference Symbol;
 
-        public TypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host) {
+        public TypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host) {
         	this.Symbol = type;
         }
 
 		public bool IsAssignableFrom(IType type) {
 			// An argument that does not unwrap to a compiler type is reported as incompatible
 			// rather than raising an error.
-			ڄ.TypeReference ttype = CompilerHost.UnwrapType(type);
+			CoreModel.TypeReference ttype = CompilerHost.UnwrapType(type);
 			if (ttype == null) return false;
 			return this.Symbol.IsCompatibleWith(ttype, null);
 		}
 
 		public bool IsAssignableTo(IType type) {
-			ڄ.TypeReference ttype = CompilerHost.UnwrapType(type);
+			CoreModel.TypeReference ttype = CompilerHost.UnwrapType(type);
 			if (ttype == null) return false;
 			// The roles are swapped relative to IsAssignableFrom: here the argument is checked
 			// against this symbol.
@@ -65,16 +65,16 @@ namespace AspectBinding
             }
         }
 
-        public static string DescribeType(ڄ.TypeReference type) {
+        public static string DescribeType(CoreModel.TypeReference type) {
             // Rename (Local) kinds can be stacked, so unwrap every layer until the underlying type
             // is reached before describing it.
-            for(;type != null && type.Kind == ڄ.TypeKind.Modified;) {
-                type = ((ڄ.ModifiedType)type).ModActualType;
+            for(;type != null && type.Kind == CoreModel.TypeKind.Modified;) {
+                type = ((CoreModel.ModifiedType)type).ModActualType;
             }
             switch (type.Kind) {
-                case ڄ.TypeKind.Regular:
+                case CoreModel.TypeKind.Regular:
                     return type.FullName;
-                case ڄ.TypeKind.GenericInstance: {
+                case CoreModel.TypeKind.GenericInstance: {
                     // These checks run in this order and the first match wins, so the queryable
                     // and parallel wordings take priority over the plain "sequence of" text.
                     if (type.IsQueryableSequence) {
@@ -96,7 +96,7 @@ namespace AspectBinding
                         }
                     }
                     if (type.IsNullable) {
-                        return "nullable " + DescribeType(((ڄ.NullableType)type).UnderlyingType);
+                        return "nullable " + DescribeType(((CoreModel.NullableType)type).UnderlyingType);
                     }
                     // A generic instance is shown as its definition plus arguments. The arity
                     // suffix is cut off first, so "List`1" over Int32 becomes
@@ -114,16 +114,16 @@ namespace AspectBinding
                 }
                 // Generic parameters are described only by owner and position, for example "method
                 // 0" or "type 1", never by their declared name.
-                case ڄ.TypeKind.GenericParameter: 
+                case CoreModel.TypeKind.GenericParameter: 
                     if (type.GenOwnerMethod != null) 
                         return "method " + type.GenParameterNo;
                     else
                         return "type " + type.GenParameterNo;
-                case ڄ.TypeKind.Pointer:
+                case CoreModel.TypeKind.Pointer:
                     return "^" + DescribeType(type.SubType);
                 // Each dimension prints as low..high. A missing high bound leaves the range open,
                 // so lows [0,1] with highs [9] give "array[0..9, 1..] of X".
-                case ڄ.TypeKind.MultiDimArray: {
+                case CoreModel.TypeKind.MultiDimArray: {
                     int[] lows = type.LowBounds;
                     int[] highs = type.HighBounds;
                     string result = "array[";
@@ -136,9 +136,9 @@ namespace AspectBinding
                     result += "] of "+DescribeType(type.SubType);
                     return result;
                 }
-                case ڄ.TypeKind.Array:
+                case CoreModel.TypeKind.Array:
                     return "array of " + DescribeType(type.SubType);
-                case ڄ.TypeKind.ByRef:
+                case CoreModel.TypeKind.ByRef:
                     return "^" + DescribeType(type.SubType);
                 default:
                     // Anonymous types are recognised by a zero kind together with the
@@ -174,25 +174,25 @@ namespace AspectBinding
 		}
 
 		public IMethod[] GetBinaryOperators(BinaryOperator op) {
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			switch(op) {
-				case BinaryOperator.Add: this.Symbol.GetBinOperators(ڄ.OperatorKind.Add, list); break;
-				case BinaryOperator.Subtract: this.Symbol.GetBinOperators(ڄ.OperatorKind.Subtract, list); break;
-				case BinaryOperator.Multiply: this.Symbol.GetBinOperators(ڄ.OperatorKind.Multiply, list); break;
-				case BinaryOperator.Divide: this.Symbol.GetBinOperators(ڄ.OperatorKind.Divide, list); break;
-				case BinaryOperator.Modulus: this.Symbol.GetBinOperators(ڄ.OperatorKind.Modulus, list); break;
-				case BinaryOperator.And: this.Symbol.GetBinOperators(ڄ.OperatorKind.And, list); break;
-				case BinaryOperator.Or: this.Symbol.GetBinOperators(ڄ.OperatorKind.Or, list); break;
-				case BinaryOperator.Xor: this.Symbol.GetBinOperators(ڄ.OperatorKind.Xor, list); break;
-				case BinaryOperator.Equal: this.Symbol.GetBinOperators(ڄ.OperatorKind.Equal, list); break;
-				case BinaryOperator.NotEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.NotEqual, list); break;
-				case BinaryOperator.Greater: this.Symbol.GetBinOperators(ڄ.OperatorKind.Greater, list); break;
-				case BinaryOperator.GreaterOrEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.GreaterOrEqual, list); break;
-				case BinaryOperator.Less: this.Symbol.GetBinOperators(ڄ.OperatorKind.Less, list); break;
-				case BinaryOperator.LessOrEqual: this.Symbol.GetBinOperators(ڄ.OperatorKind.LessOrEqual, list); break;
-				case BinaryOperator.ShiftLeft: this.Symbol.GetBinOperators(ڄ.OperatorKind.ShiftLeft, list); break;
-				case BinaryOperator.ShiftRight: this.Symbol.GetBinOperators(ڄ.OperatorKind.ShiftRight, list); break;
-				default: this.Symbol.GetBinOperators(ڄ.OperatorKind.LogicalAnd, list); break;
+				case BinaryOperator.Add: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Add, list); break;
+				case BinaryOperator.Subtract: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Subtract, list); break;
+				case BinaryOperator.Multiply: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Multiply, list); break;
+				case BinaryOperator.Divide: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Divide, list); break;
+				case BinaryOperator.Modulus: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Modulus, list); break;
+				case BinaryOperator.And: this.Symbol.GetBinOperators(CoreModel.OperatorKind.And, list); break;
+				case BinaryOperator.Or: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Or, list); break;
+				case BinaryOperator.Xor: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Xor, list); break;
+				case BinaryOperator.Equal: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Equal, list); break;
+				case BinaryOperator.NotEqual: this.Symbol.GetBinOperators(CoreModel.OperatorKind.NotEqual, list); break;
+				case BinaryOperator.Greater: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Greater, list); break;
+				case BinaryOperator.GreaterOrEqual: this.Symbol.GetBinOperators(CoreModel.OperatorKind.GreaterOrEqual, list); break;
+				case BinaryOperator.Less: this.Symbol.GetBinOperators(CoreModel.OperatorKind.Less, list); break;
+				case BinaryOperator.LessOrEqual: this.Symbol.GetBinOperators(CoreModel.OperatorKind.LessOrEqual, list); break;
+				case BinaryOperator.ShiftLeft: this.Symbol.GetBinOperators(CoreModel.OperatorKind.ShiftLeft, list); break;
+				case BinaryOperator.ShiftRight: this.Symbol.GetBinOperators(CoreModel.OperatorKind.ShiftRight, list); break;
+				default: this.Symbol.GetBinOperators(CoreModel.OperatorKind.LogicalAnd, list); break;
 			}
 			// The result array is sized to the number of matching operator methods and is empty
 			// when none exist.
@@ -208,12 +208,12 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped field does not implement IConstant.
-			return Host.WrapField(this.Symbol.GetConst(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name))) as IConstant;
+			return Host.WrapField(this.Symbol.GetConst(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name))) as IConstant;
 		}
 
 		public IMethod[] GetConstructors() {
-			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetConstructors(ڄ.TypeFindMethodsMask.None, list);
+			CoreModel.MethodList list = new CoreModel.MethodList();
+			this.Symbol.GetConstructors(CoreModel.TypeFindMethodsMask.None, list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -225,10 +225,10 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			// Every accessor found is mapped back to its owning event. Unlike the property
 			// lookups, no deduplication happens here, so one event may appear once per accessor.
-			this.Symbol.GetEventProcs(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
+			this.Symbol.GetEventProcs(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), CoreModel.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent(this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -240,7 +240,7 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetVar(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name)));
+			return Host.WrapField(this.Symbol.GetVar(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name)));
 		}
 
 		/// <summary>
@@ -257,7 +257,7 @@ namespace AspectBinding
 		}
 
 		public IMember[] GetMembers() {
-			ڄ.MemberEntry[] list = null;
+			CoreModel.MemberEntry[] list = null;
 			this.Symbol.GetMembers(ref list);
 			// The compiler leaves the list null when there are no members, so return an empty
 			// array instead.
@@ -273,8 +273,8 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), list);
+			CoreModel.MethodList list = new CoreModel.MethodList();
+			this.Symbol.GetMethods(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -287,7 +287,7 @@ namespace AspectBinding
 				throw new ArgumentNullException("name");
 			}
 			// The cast yields null when the wrapped result does not implement ITypeReference.
-			return Host.WrapType(this.Symbol.GetNestedClass(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name))) as ITypeReference;
+			return Host.WrapType(this.Symbol.GetNestedClass(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name))) as ITypeReference;
 		}
 
 		public ITypeReference GetNestedClass(int i) {
@@ -296,15 +296,15 @@ namespace AspectBinding
 		}
 
 		public IMethod[] GetOperators(UnaryOperator op) {
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			switch(op) {
-				case UnaryOperator.BitwiseNot: this.Symbol.GetUnOperators(ڄ.OperatorKind.BitwiseNot, list); break;
-				case UnaryOperator.Dereference: this.Symbol.GetUnOperators(ڄ.OperatorKind.Dereference, list); break;
-				case UnaryOperator.Not: this.Symbol.GetUnOperators(ڄ.OperatorKind.Not, list); break;
-				case UnaryOperator.Minus: this.Symbol.GetUnOperators(ڄ.OperatorKind.Minus, list); break;
-				case UnaryOperator.Plus: this.Symbol.GetUnOperators(ڄ.OperatorKind.Plus, list); break;
-				case UnaryOperator.AddressOf: this.Symbol.GetUnOperators(ڄ.OperatorKind.AddressOf, list); break;
-				default: this.Symbol.GetUnOperators(ڄ.OperatorKind.Increment, list); break;
+				case UnaryOperator.BitwiseNot: this.Symbol.GetUnOperators(CoreModel.OperatorKind.BitwiseNot, list); break;
+				case UnaryOperator.Dereference: this.Symbol.GetUnOperators(CoreModel.OperatorKind.Dereference, list); break;
+				case UnaryOperator.Not: this.Symbol.GetUnOperators(CoreModel.OperatorKind.Not, list); break;
+				case UnaryOperator.Minus: this.Symbol.GetUnOperators(CoreModel.OperatorKind.Minus, list); break;
+				case UnaryOperator.Plus: this.Symbol.GetUnOperators(CoreModel.OperatorKind.Plus, list); break;
+				case UnaryOperator.AddressOf: this.Symbol.GetUnOperators(CoreModel.OperatorKind.AddressOf, list); break;
+				default: this.Symbol.GetUnOperators(CoreModel.OperatorKind.Increment, list); break;
 			}
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
@@ -317,12 +317,12 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			// Both passes of the lookup (false, then true) append to the same list. Several
 			// accessor methods can map back to one property, so wrapped results are deduplicated
 			// with List.Contains, which relies on the wrapper's equality.
-			this.Symbol.GetProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), false, list);
-			this.Symbol.GetProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), true, list);
+			this.Symbol.GetProperties(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetProperties(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));
@@ -335,9 +335,9 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			// Same accessor-to-event mapping as GetEvents, for static events.
-			this.Symbol.GetStaticEventProcs(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), ڄ.EventProcKind.Unknown, list);
+			this.Symbol.GetStaticEventProcs(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), CoreModel.EventProcKind.Unknown, list);
 			IEvent[] result = new IEvent[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapEvent( this.Symbol.GetEventForMethod(list.GetItem(i)));
@@ -349,15 +349,15 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			return Host.WrapField(this.Symbol.GetStaticVar(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name)));
+			return Host.WrapField(this.Symbol.GetStaticVar(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name)));
 		}
 
 		public IMethod[] GetStaticMethods(string name) {
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
-			this.Symbol.GetStaticMethods(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), list);
+			CoreModel.MethodList list = new CoreModel.MethodList();
+			this.Symbol.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), list);
 			IMethod[] result = new IMethod[list.Count];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = Host.WrapMethod(list.GetItem(i));
@@ -369,10 +369,10 @@ namespace AspectBinding
 			if (name == null) {
 				throw new ArgumentNullException("name");
 			}
-			ڄ.MethodList list = new ڄ.MethodList();
+			CoreModel.MethodList list = new CoreModel.MethodList();
 			// Same two-pass lookup and deduplication as GetProperties, for static members.
-			this.Symbol.GetStaticProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), false, list);
-			this.Symbol.GetStaticProperties(ڄ.TypeFindMethodsMask.None, ڄ.Helpers.ToUpperFast(name), true, list);
+			this.Symbol.GetStaticProperties(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), false, list);
+			this.Symbol.GetStaticProperties(CoreModel.TypeFindMethodsMask.None, CoreModel.Helpers.ToUpperFast(name), true, list);
 			System.Collections.Generic.List<IProperty> res = new List<IProperty>();
 			for (int i = 0; i < list.Count; i++) {
 				IProperty potential = Host.WrapProperty(this.Symbol.GetPropertyForMethod(list.GetItem(i)));
@@ -392,22 +392,22 @@ namespace AspectBinding
 			get { 
 				// Compiler kinds not listed below are all reported as Unresolved.
 				switch (this.Symbol.Kind) {
-                    case ڄ.TypeKind.Regular:
-						return this.Symbol is ڄ.ClassSymbol ? TypeKind.TypeDefinition : TypeKind.TypeReference;
-                    case ڄ.TypeKind.GenericInstance:
+                    case CoreModel.TypeKind.Regular:
+						return this.Symbol is CoreModel.ClassSymbol ? TypeKind.TypeDefinition : TypeKind.TypeReference;
+                    case CoreModel.TypeKind.GenericInstance:
 						return TypeKind.GenericInstance; 
-                    case ڄ.TypeKind.GenericParameter:
-                    case ڄ.TypeKind.GenericFreeParameter:
+                    case CoreModel.TypeKind.GenericParameter:
+                    case CoreModel.TypeKind.GenericFreeParameter:
 						return TypeKind.GenericParameter;
-					case ڄ.TypeKind.ByRef:
+					case CoreModel.TypeKind.ByRef:
 						return TypeKind.ManagedReference;
-                    case ڄ.TypeKind.MultiDimArray:
+                    case CoreModel.TypeKind.MultiDimArray:
                         return TypeKind.MultiDimArray;
-                    case ڄ.TypeKind.Pointer:
+                    case CoreModel.TypeKind.Pointer:
 						return TypeKind.Pointer;
-                    case ڄ.TypeKind.Array:
+                    case CoreModel.TypeKind.Array:
 						return TypeKind.SimpleArray;
-                    case ڄ.TypeKind.Modified:
+                    case CoreModel.TypeKind.Modified:
                         return TypeKind.TypeModifier;
 					default:
 						return TypeKind.Unresolved;
@@ -417,7 +417,7 @@ namespace AspectBinding
 
 		public int NestedClassCount {
 			get {
-				ڄ.TypeReference[] nests = this.Symbol.GetNestedClasses();
+				CoreModel.TypeReference[] nests = this.Symbol.GetNestedClasses();
 				// A null nested-class array counts as zero.
 				if (nests != null) return nests.Length;
 				return 0;
@@ -436,37 +436,37 @@ namespace AspectBinding
 	/// <summary>Maps the model's access levels onto the plug-in visibilities.</summary>
 	static class CirrusVisibility
 	{
-		public static Visibility FromAccess(ڄ.AccessLevel access) {
+		public static Visibility FromAccess(CoreModel.AccessLevel access) {
 			switch (access) {
-				case ڄ.AccessLevel.Private: return Visibility.Private;
-				case ڄ.AccessLevel.Protected: return Visibility.Protected;
-				case ڄ.AccessLevel.Assembly: return Visibility.Assembly;
-				case ڄ.AccessLevel.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
-				case ڄ.AccessLevel.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
+				case CoreModel.AccessLevel.Private: return Visibility.Private;
+				case CoreModel.AccessLevel.Protected: return Visibility.Protected;
+				case CoreModel.AccessLevel.Assembly: return Visibility.Assembly;
+				case CoreModel.AccessLevel.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
+				case CoreModel.AccessLevel.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
 				default: return Visibility.Public;
 			}
 		}
 
 		/// <summary>The model's access level for a plug-in visibility (the setters of the definition adapters).</summary>
-		public static ڄ.AccessLevel ToAccess(Visibility visibility) {
+		public static CoreModel.AccessLevel ToAccess(Visibility visibility) {
 			switch (visibility) {
-				case Visibility.Private: return ڄ.AccessLevel.Private;
-				case Visibility.Protected: return ڄ.AccessLevel.Protected;
-				case Visibility.Assembly: return ڄ.AccessLevel.Assembly;
-				case Visibility.AssemblyOrProtected: return ڄ.AccessLevel.AssemblyOrProtected;
-				case Visibility.AssemblyAndProtected: return ڄ.AccessLevel.AssemblyAndProtected;
-				default: return ڄ.AccessLevel.Public;
+				case Visibility.Private: return CoreModel.AccessLevel.Private;
+				case Visibility.Protected: return CoreModel.AccessLevel.Protected;
+				case Visibility.Assembly: return CoreModel.AccessLevel.Assembly;
+				case Visibility.AssemblyOrProtected: return CoreModel.AccessLevel.AssemblyOrProtected;
+				case Visibility.AssemblyAndProtected: return CoreModel.AccessLevel.AssemblyAndProtected;
+				default: return CoreModel.AccessLevel.Public;
 			}
 		}
 
 		/// <summary>A field's visibility (FieldSymbol.Visibility).</summary>
-		public static Visibility FromAccess(ڄ.MemberVisibility access) {
+		public static Visibility FromAccess(CoreModel.MemberVisibility access) {
 			switch (access) {
-				case ڄ.MemberVisibility.Private: return Visibility.Private;
-				case ڄ.MemberVisibility.Protected: return Visibility.Protected;
-				case ڄ.MemberVisibility.Assembly: return Visibility.Assembly;
-				case ڄ.MemberVisibility.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
-				case ڄ.MemberVisibility.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
+				case CoreModel.MemberVisibility.Private: return Visibility.Private;
+				case CoreModel.MemberVisibility.Protected: return Visibility.Protected;
+				case CoreModel.MemberVisibility.Assembly: return Visibility.Assembly;
+				case CoreModel.MemberVisibility.AssemblyOrProtected: return Visibility.AssemblyOrProtected;
+				case CoreModel.MemberVisibility.AssemblyAndProtected: return Visibility.AssemblyAndProtected;
 				default: return Visibility.Public;
 			}
 		}
@@ -478,22 +478,22 @@ namespace AspectBinding
 	/// </summary>
 	class ElementBase : TypeAdapter, ITypeReference
 	{
-		public ElementBase(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public ElementBase(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 
 		/// <summary>The element the attributes of this type are kept on.</summary>
 		internal CodeModel.ModelElement Element { get { return Symbol; } }
 
 		/// <summary>The class constructor (a static constructor, .cctor; GetConstructors gives the instance ones) of a type read from metadata; null when it has none.</summary>
 		public virtual IMethod GetClassConstructor() {
-			ڄ.ClassSymbol type = (Symbol is ڄ.GenericInstance ? ((ڄ.GenericInstance)Symbol).GenericType : Symbol) as ڄ.ClassSymbol;
-			return type == null ? null : Host.WrapMethod(type.FindMember(".cctor", null, CodeModel.LookupFlags.DeclaredOnly, true) as ڄ.MethodSymbol);
+			CoreModel.ClassSymbol type = (Symbol is CoreModel.GenericInstance ? ((CoreModel.GenericInstance)Symbol).GenericType : Symbol) as CoreModel.ClassSymbol;
+			return type == null ? null : Host.WrapMethod(type.FindMember(".cctor", null, CodeModel.LookupFlags.DeclaredOnly, true) as CoreModel.MethodSymbol);
 		}
 
 		/// <summary>The type of an enum's value__ field; null for any other type.</summary>
 		public IType EnumUnderlyingType {
 			get {
 				if (!Symbol.IsEnum) return null;
-				ڄ.FieldSymbol valueField = Symbol.GetVar(ڄ.TypeFindMethodsMask.All, "VALUE__");
+				CoreModel.FieldSymbol valueField = Symbol.GetVar(CoreModel.TypeFindMethodsMask.All, "VALUE__");
 				return valueField == null ? null : Host.WrapType(valueField.FieldType);
 			}
 		}
@@ -524,7 +524,7 @@ namespace AspectBinding
 		public virtual int AttributeCount { get { return Symbol.CustomAttributeCount; } }
 
 		public IAttribute GetAttribute(int index) {
-			return Host.WrapAttributeDefinition(null, (ڄ.AspectDeclaration)Symbol.GetScope(index), Element);
+			return Host.WrapAttributeDefinition(null, (CoreModel.AspectDeclaration)Symbol.GetScope(index), Element);
 		}
 
 		public IGenericParameterType GetGenericParameter(int index) {
@@ -538,7 +538,7 @@ namespace AspectBinding
 	/// <summary>A generic type with its type arguments put in.</summary>
 	class GenericInstanceAdapter : TypeAdapter, IGenericInstantiationType
 	{
-		public GenericInstanceAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public GenericInstanceAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType GetParameter(int index) { return Host.WrapType(Symbol.GetGenInstParam(index)); }
 		public IType GenericType { get { return Host.WrapType(Symbol.GenInstType); } }
 		public int ParameterCount { get { return Symbol.GenInstParamCount; } }
@@ -547,13 +547,13 @@ namespace AspectBinding
 	/// <summary>A generic parameter of a type or method read from metadata.</summary>
 	class TypeParameterAdapter : TypeAdapter, IGenericParameterType
 	{
-		public TypeParameterAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public TypeParameterAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 
 		public GenericParameterVariance Variance {
 			get {
 				switch (Symbol.GenParameterVariance) {
-					case ڄ.GenericVariance.Covariant: return GenericParameterVariance.Out;
-					case ڄ.GenericVariance.Contravariant: return GenericParameterVariance.In;
+					case CoreModel.GenericVariance.Covariant: return GenericParameterVariance.Out;
+					case CoreModel.GenericVariance.Contravariant: return GenericParameterVariance.In;
 					default: return GenericParameterVariance.None;
 				}
 			}
@@ -581,14 +581,14 @@ namespace AspectBinding
 	/// <summary>array of T.</summary>
 	class ArrayTypeAdapter : TypeAdapter, ISimpleArrayType
 	{
-		public ArrayTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public ArrayTypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
 	}
 
 	/// <summary>array[low..high, ...] of T: one low bound per dimension, a high bound where one is given.</summary>
 	class MultiDimArrayTypeAdapter : TypeAdapter, IMultiDimArrayType
 	{
-		public MultiDimArrayTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public MultiDimArrayTypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
 		public int GetHigh(int dimension) { return Symbol.HighBounds[dimension]; }
 		public int GetLow(int dimension) { return Symbol.LowBounds[dimension]; }
@@ -599,21 +599,21 @@ namespace AspectBinding
 	/// <summary>^T.</summary>
 	class PointerTypeAdapter : TypeAdapter, IPointerType
 	{
-		public PointerTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public PointerTypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
 	}
 
 	/// <summary>A by-reference type (a var or out parameter's type).</summary>
 	class ReferenceTypeAdapter : TypeAdapter, IManagedReferenceType
 	{
-		public ReferenceTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public ReferenceTypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType SubType { get { return Host.WrapType(Symbol.SubType); } }
 	}
 
 	/// <summary>A type with a custom modifier.</summary>
 	class ModifiedTypeAdapter : TypeAdapter, IModifiedType
 	{
-		public ModifiedTypeAdapter(CompilerHost host, ڄ.TypeReference type) : base(host, type) { }
+		public ModifiedTypeAdapter(CompilerHost host, CoreModel.TypeReference type) : base(host, type) { }
 		public IType ModifiedType { get { return Host.WrapType(Symbol.ModActualType); } }
 		public IType ModifierType { get { return Host.WrapType(Symbol.ModModifierType); } }
 	}
@@ -624,8 +624,8 @@ namespace AspectBinding
 	/// </summary>
 	class MemberBase : TypeWrapperBase, IMember, IField
 	{
-		internal ڄ.FieldSymbol field;
-		public MemberBase(CompilerHost host, ڄ.FieldSymbol field) : base(host) { this.field = field; }
+		internal CoreModel.FieldSymbol field;
+		public MemberBase(CompilerHost host, CoreModel.FieldSymbol field) : base(host) { this.field = field; }
 		public string Name { get { return this.field.Name; } }
 		IType IMember.Owner { get { return Host.WrapType(this.field.DeclaringType); } }
 		public bool Static { get { return this.field.IsStatic; } }
@@ -638,8 +638,8 @@ namespace AspectBinding
 	/// <summary>A parameter of a method or indexed property. ParameterDefinition derives from it for source parameters.</summary>
 	class ParameterReference : TypeWrapperBase, IParameter
 	{
-		internal ڄ.ParameterSymbol Symbol;
-		public ParameterReference(CompilerHost host, ڄ.ParameterSymbol symbol) : base(host) { Symbol = symbol; }
+		internal CoreModel.ParameterSymbol Symbol;
+		public ParameterReference(CompilerHost host, CoreModel.ParameterSymbol symbol) : base(host) { Symbol = symbol; }
 
 		/// <summary>The default's constant value; null when the parameter has no constant default.</summary>
 		public object Default {
@@ -655,8 +655,8 @@ namespace AspectBinding
 			get {
 				if (Symbol.IsParams) return ParameterModifier.Params;
 				switch (Symbol.Modifier) {
-					case ڄ.ParameterMode.Var: return ParameterModifier.Ref;
-					case ڄ.ParameterMode.Out: return ParameterModifier.Out;
+					case CoreModel.ParameterMode.Var: return ParameterModifier.Ref;
+					case CoreModel.ParameterMode.Out: return ParameterModifier.Out;
 					default: return Symbol.IsReadOnly || Symbol is CodeModel.SymbolDefinition { IsLocked: true } ? ParameterModifier.Const : ParameterModifier.In;
 				}
 			}
@@ -675,8 +675,8 @@ namespace AspectBinding
 	/// <summary>A method of a type read from metadata; MethodDefinitionAdapter derives from it for source methods.</summary>
 	class MethodAdapter : TypeWrapperBase, IMethod
 	{
-		internal ڄ.MethodSymbol Method;
-		public MethodAdapter(CompilerHost host, ڄ.MethodSymbol method) : base(host) { Method = method; }
+		internal CoreModel.MethodSymbol Method;
+		public MethodAdapter(CompilerHost host, CoreModel.MethodSymbol method) : base(host) { Method = method; }
 		public string Name { get { return Method.Name; } }
 		public IType Owner { get { return Host.WrapType(Method.DeclaringType); } }
 		public bool Static { get { return Method.IsStatic; } }
@@ -690,9 +690,9 @@ namespace AspectBinding
 		public VirtualMode Virtual {
 			get {
 				switch (Method.Flags) {
-					case ڄ.MethodFlags.Virtual: return VirtualMode.Virtual;
-					case ڄ.MethodFlags.Abstract: return VirtualMode.Abstract;
-					case ڄ.MethodFlags.Override: return VirtualMode.Override;
+					case CoreModel.MethodFlags.Virtual: return VirtualMode.Virtual;
+					case CoreModel.MethodFlags.Abstract: return VirtualMode.Abstract;
+					case CoreModel.MethodFlags.Override: return VirtualMode.Override;
 					default: return Method.IsAbstract ? VirtualMode.Abstract : VirtualMode.None;
 				}
 			}
@@ -706,9 +706,9 @@ namespace AspectBinding
 	/// <summary>A property read from metadata, through its accessors.</summary>
 	class PropertySymbolAdapter : TypeWrapperBase, IProperty
 	{
-		internal ڄ.IProperty property;
-		public PropertySymbolAdapter(CompilerHost host, ڄ.IProperty property) : base(host) { this.property = property; }
-		ڄ.MemberDefinition Member { get { return (ڄ.MemberDefinition)property; } }
+		internal CoreModel.IProperty property;
+		public PropertySymbolAdapter(CompilerHost host, CoreModel.IProperty property) : base(host) { this.property = property; }
+		CoreModel.MemberDefinition Member { get { return (CoreModel.MemberDefinition)property; } }
 		public string Name { get { return Member.Name; } }
 		public IType Owner { get { return Host.WrapType(Member.DeclaringType); } }
 		public bool Static { get { return Member.IsStatic; } }
@@ -725,9 +725,9 @@ namespace AspectBinding
 	/// <summary>An event read from metadata, through its accessors.</summary>
 	class EventSymbolAdapter : TypeWrapperBase, IEvent
 	{
-		internal ڄ.IEvent @event;
-		public EventSymbolAdapter(CompilerHost host, ڄ.IEvent @event) : base(host) { this.@event = @event; }
-		ڄ.MemberDefinition Member { get { return (ڄ.MemberDefinition)@event; } }
+		internal CoreModel.IEvent @event;
+		public EventSymbolAdapter(CompilerHost host, CoreModel.IEvent @event) : base(host) { this.@event = @event; }
+		CoreModel.MemberDefinition Member { get { return (CoreModel.MemberDefinition)@event; } }
 		public string Name { get { return Member.Name; } }
 		public IType Owner { get { return Host.WrapType(Member.DeclaringType); } }
 		public bool Static { get { return Member.IsStatic; } }
@@ -748,21 +748,21 @@ namespace AspectBinding
 	/// <summary>The attribute list and place of a member declared in source, shared by the three adapters.</summary>
 	static class MemberDefinitionParts
 	{
-		static ڄ.AttributeList List(ڄ.MemberDefinition member) {
+		static CoreModel.AttributeList List(CoreModel.MemberDefinition member) {
 			// Created on first use, as FieldDefinition does.
-			if (member.CustomAttributes == null) member.CustomAttributes = new ڄ.AttributeList();
+			if (member.CustomAttributes == null) member.CustomAttributes = new CoreModel.AttributeList();
 			return member.CustomAttributes;
 		}
 
-		public static IAttributeDefinition GetAttribute(CompilerHost host, ڄ.MemberDefinition member, int index) {
+		public static IAttributeDefinition GetAttribute(CompilerHost host, CoreModel.MemberDefinition member, int index) {
 			return host.WrapAttributeDefinition(null, List(member)[index], member);
 		}
 
-		public static IAttributeDefinition AddAttribute(CompilerHost host, ڄ.MemberDefinition member) {
+		public static IAttributeDefinition AddAttribute(CompilerHost host, CoreModel.MemberDefinition member) {
 			return host.WrapAttributeDefinition(null, List(member).Add(), member);
 		}
 
-		public static IAttributeDefinition AddAttribute(CompilerHost host, ڄ.MemberDefinition member, IType type, Value[] values) {
+		public static IAttributeDefinition AddAttribute(CompilerHost host, CoreModel.MemberDefinition member, IType type, Value[] values) {
 			IAttributeDefinition attribute = AddAttribute(host, member);
 			attribute.Type = type;
 			if (values != null)
@@ -770,15 +770,15 @@ namespace AspectBinding
 			return attribute;
 		}
 
-		public static void ClearAttributes(ڄ.MemberDefinition member) { List(member).Clear(); }
-		public static void RemoveAttribute(ڄ.MemberDefinition member, int index) { List(member).RemoveAt(index); }
-		public static int AttributeCount(ڄ.MemberDefinition member) { return member.CustomAttributes == null ? 0 : member.CustomAttributes.Count; }
+		public static void ClearAttributes(CoreModel.MemberDefinition member) { List(member).Clear(); }
+		public static void RemoveAttribute(CoreModel.MemberDefinition member, int index) { List(member).RemoveAt(index); }
+		public static int AttributeCount(CoreModel.MemberDefinition member) { return member.CustomAttributes == null ? 0 : member.CustomAttributes.Count; }
 
-		public static void SetName(ڄ.MemberDefinition member, string name) { member.SetName(name, ڄ.Helpers.ToUpperFast(name)); }
+		public static void SetName(CoreModel.MemberDefinition member, string name) { member.SetName(name, CoreModel.Helpers.ToUpperFast(name)); }
 
 		/// <summary>Adds a parameter to a source parameter list and gives it the plug-in's mode (ParameterDefinition.Mode).</summary>
 		public static IParameterDefinition AddParameter(CompilerHost host, ItemList parameters, string name, ParameterModifier mode, IType type) {
-			CodeModel.SymbolDefinition parameter = parameters.AddItem(name, ڄ.Helpers.ToUpperFast(name), CompilerHost.UnwrapType(type), ڄ.ParameterMode.Positional);
+			CodeModel.SymbolDefinition parameter = parameters.AddItem(name, CoreModel.Helpers.ToUpperFast(name), CompilerHost.UnwrapType(type), CoreModel.ParameterMode.Positional);
 			IParameterDefinition result = host.WrapParameter(parameter) as IParameterDefinition;
 			result.Mode = mode;
 			return result;
@@ -791,7 +791,7 @@ namespace AspectBinding
 			return -1;
 		}
 
-		public static ITypeDefinition Owner(CompilerHost host, ڄ.MemberDefinition member) {
+		public static ITypeDefinition Owner(CompilerHost host, CoreModel.MemberDefinition member) {
 			return host.WrapType(member.DeclaringType) as ITypeDefinition;
 		}
 	}
@@ -799,14 +799,14 @@ namespace AspectBinding
 	/// <summary>A method declared in source (or made by an aspect through TypeDefinitionAdapter.AddMethod).</summary>
 	class MethodDefinitionAdapter : MethodAdapter, IMethodDefinition
 	{
-		internal ڄ.MethodDefinition methodDefinition;
+		internal CoreModel.MethodDefinition methodDefinition;
 
-		public MethodDefinitionAdapter(CompilerHost host, ڄ.MethodDefinition method) : base(host, method) { methodDefinition = method; }
+		public MethodDefinitionAdapter(CompilerHost host, CoreModel.MethodDefinition method) : base(host, method) { methodDefinition = method; }
 
 		public ElementKind ElementKind { get { return ElementKind.Method; } }
 
-		public IType GetContextType(string typeName) { return Host.GetType(methodDefinition.DeclaringType as ڄ.ClassSymbol, methodDefinition, typeName); }
-		public IType FindContextType(string typeName) { return Host.ResolveTypeName(methodDefinition.DeclaringType as ڄ.ClassSymbol, methodDefinition, typeName); }
+		public IType GetContextType(string typeName) { return Host.GetType(methodDefinition.DeclaringType as CoreModel.ClassSymbol, methodDefinition, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(methodDefinition.DeclaringType as CoreModel.ClassSymbol, methodDefinition, typeName); }
 		public string GetOwnerTypeName() { return methodDefinition.DeclaringType.FullName; }
 
 		public new string Name { get { return methodDefinition.Name; } set { MemberDefinitionParts.SetName(methodDefinition, value); } }
@@ -824,10 +824,10 @@ namespace AspectBinding
 			get { return base.Virtual; }
 			set {
 				switch (value) {
-					case VirtualMode.Virtual: methodDefinition.Flags = ڄ.MethodFlags.Virtual; break;
-					case VirtualMode.Abstract: methodDefinition.Flags = ڄ.MethodFlags.Abstract; break;
-					case VirtualMode.Override: methodDefinition.Flags = ڄ.MethodFlags.Override; break;
-					default: methodDefinition.Flags = ڄ.MethodFlags.None; break;
+					case VirtualMode.Virtual: methodDefinition.Flags = CoreModel.MethodFlags.Virtual; break;
+					case VirtualMode.Abstract: methodDefinition.Flags = CoreModel.MethodFlags.Abstract; break;
+					case VirtualMode.Override: methodDefinition.Flags = CoreModel.MethodFlags.Override; break;
+					default: methodDefinition.Flags = CoreModel.MethodFlags.None; break;
 				}
 				methodDefinition.IsAbstract = value == VirtualMode.Abstract;
 			}
@@ -857,7 +857,7 @@ namespace AspectBinding
 		public Value GetLocal(string aName, IType aType) {
 			int index = MemberDefinitionParts.IndexOf(methodDefinition.Locals, aName);
 			if (index < 0) {
-				methodDefinition.Locals.AddItem(aName, ڄ.Helpers.ToUpperFast(aName), CompilerHost.UnwrapType(aType), ڄ.ParameterMode.Positional);
+				methodDefinition.Locals.AddItem(aName, CoreModel.Helpers.ToUpperFast(aName), CompilerHost.UnwrapType(aType), CoreModel.ParameterMode.Positional);
 				index = methodDefinition.Locals.Count - 1;
 			}
 			return new LocalValue(index);
@@ -883,12 +883,12 @@ namespace AspectBinding
 		public Value GetResult(IType aType) { return new UnaryValue(new ResultValue(), UnaryOperator.Cast, aType); }
 
 		public void ReplaceMethodBody(Statement Code) {
-			if (methodDefinition.Kind != ڄ.MethodKind2.Constructor || Code == null) { methodDefinition.Body = Host.BuildStatement(null, methodDefinition, Code, null); return; }
+			if (methodDefinition.Kind != CoreModel.MethodKind2.Constructor || Code == null) { methodDefinition.Body = Host.BuildStatement(null, methodDefinition, Code, null); return; }
 			// a constructor's body is a parsed one's block, as one declared without inherited: the parent's constructor, the fields' initializers (TypeValidator), then the code
 			global::ScopeBlock2 block = new global::ScopeBlock2(null);
 			block.Add(Host.BuildStatement(block, methodDefinition, Code, null));
 			methodDefinition.Body = block;
-			if (!methodDefinition.IsStatic) global::ExpressionVerifier.CheckObjectCreation(Host.Context, block, (ڄ.ClassSymbol)methodDefinition.DeclaringType, methodDefinition);
+			if (!methodDefinition.IsStatic) global::ExpressionVerifier.CheckObjectCreation(Host.Context, block, (CoreModel.ClassSymbol)methodDefinition.DeclaringType, methodDefinition);
 		}
 
 		/// <summary>
@@ -950,8 +950,8 @@ namespace AspectBinding
 		public PropertyAdapter(CompilerHost host, Prirara.Compiler.PropertyDefinition property) : base(host) { propertyDefinition = property; }
 
 		public ElementKind ElementKind { get { return ElementKind.Property; } }
-		public IType GetContextType(string typeName) { return Host.GetType(propertyDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
-		public IType FindContextType(string typeName) { return Host.ResolveTypeName(propertyDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public IType GetContextType(string typeName) { return Host.GetType(propertyDefinition.DeclaringType as CoreModel.ClassSymbol, null, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(propertyDefinition.DeclaringType as CoreModel.ClassSymbol, null, typeName); }
 		public string GetOwnerTypeName() { return propertyDefinition.DeclaringType.FullName; }
 
 		public string Name { get { return propertyDefinition.Name; } set { MemberDefinitionParts.SetName(propertyDefinition, value); } }
@@ -1000,7 +1000,7 @@ namespace AspectBinding
 			get { return GetImplicitField() != null || propertyDefinition.DeclaringScope == null && propertyDefinition.ImplementedScope == null; }
 			set { if (value) { propertyDefinition.DeclaringScope = null; propertyDefinition.ImplementedScope = null; } }
 		}
-		public IFieldDefinition GetImplicitField() { return Host.WrapField(propertyDefinition.DeclaringType.GetVar(ڄ.TypeFindMethodsMask.All, "@P_" + propertyDefinition.UpperName)) as IFieldDefinition; }
+		public IFieldDefinition GetImplicitField() { return Host.WrapField(propertyDefinition.DeclaringType.GetVar(CoreModel.TypeFindMethodsMask.All, "@P_" + propertyDefinition.UpperName)) as IFieldDefinition; }
 		Value Expression(Prirara.Compiler.ElementBase clause) { return clause is ValueHolderNode ? Host.ToCirrusValue(((ValueHolderNode)clause).Value) : null; }
 		ValueHolderNode Holder(Value value) {
 			if (value == null) return null;
@@ -1032,8 +1032,8 @@ namespace AspectBinding
 		public EventAdapter(CompilerHost host, Prirara.Compiler.EventDefinition @event) : base(host) { eventDefinition = @event; }
 
 		public ElementKind ElementKind { get { return ElementKind.Event; } }
-		public IType GetContextType(string typeName) { return Host.GetType(eventDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
-		public IType FindContextType(string typeName) { return Host.ResolveTypeName(eventDefinition.DeclaringType as ڄ.ClassSymbol, null, typeName); }
+		public IType GetContextType(string typeName) { return Host.GetType(eventDefinition.DeclaringType as CoreModel.ClassSymbol, null, typeName); }
+		public IType FindContextType(string typeName) { return Host.ResolveTypeName(eventDefinition.DeclaringType as CoreModel.ClassSymbol, null, typeName); }
 		public string GetOwnerTypeName() { return eventDefinition.DeclaringType.FullName; }
 
 		public string Name { get { return eventDefinition.Name; } set { MemberDefinitionParts.SetName(eventDefinition, value); } }
@@ -1067,7 +1067,7 @@ namespace AspectBinding
 		// gets the implicit field @e_<name> from MemberBuilder; a field named as its storage is a
 		// NamedTypedNode, whose Flag asks for a raise method.
 		public bool ImplicitField { get { return GetImplicitField() != null || eventDefinition.EventBody == null || eventDefinition.EventBody is KindedNode; } }
-		public IFieldDefinition GetImplicitField() { return Host.WrapField(eventDefinition.DeclaringType.GetVar(ڄ.TypeFindMethodsMask.All, "@E_" + eventDefinition.UpperName)) as IFieldDefinition; }
+		public IFieldDefinition GetImplicitField() { return Host.WrapField(eventDefinition.DeclaringType.GetVar(CoreModel.TypeFindMethodsMask.All, "@E_" + eventDefinition.UpperName)) as IFieldDefinition; }
 		public void SetMember(IFieldDefinition field, bool aRaise) {
 			NamedTypedNode storage = new NamedTypedNode();
 			storage.Target = ((MemberBase)field).field;

@@ -14,17 +14,17 @@ namespace AspectBinding
         ///////////////////////////////////////////////////////////////////////
         // Fields
 
-        internal ᅂ.CompilerProject Context;
+        internal FrontEnd.CompilerProject Context;
         private AttributeApplier scope;
         private Dictionary<CodeModel.ModelElement, TypeWrapperBase> wrappers; // element mapping
         private ScopeContext currentScope;
-        private ڄ.SourceLocation currentPosition;
-        private ڄ.Engine typeParser;
+        private CoreModel.SourceLocation currentPosition;
+        private CoreModel.Engine typeParser;
 
         ///////////////////////////////////////////////////////////////////////
         // ctor
 
-        public CompilerHost(ᅂ.CompilerProject project)
+        public CompilerHost(FrontEnd.CompilerProject project)
         {
             Context = project;
 
@@ -54,8 +54,8 @@ namespace AspectBinding
 
             // Types compare structurally, so two separately built instances of the same generic or
             // array type map to one key. Every other kind of element compares by reference.
-            if (x.ElementKind == ڄ.MemberKind.Type && y.ElementKind == ڄ.MemberKind.Type)
-                return ڄ.OverloadResolver.TypesEqual(x as ڄ.TypeReference, y as ڄ.TypeReference, false, null, false);
+            if (x.ElementKind == CoreModel.MemberKind.Type && y.ElementKind == CoreModel.MemberKind.Type)
+                return CoreModel.OverloadResolver.TypesEqual(x as CoreModel.TypeReference, y as CoreModel.TypeReference, false, null, false);
             else
                 return x == y;
         }
@@ -71,22 +71,22 @@ namespace AspectBinding
 
             switch (element.ElementKind)
             {
-                case ڄ.MemberKind.Type:
+                case CoreModel.MemberKind.Type:
                     // Structurally equal types are expected to produce the same display name, so
                     // they land in the same bucket.
-                    return ڄ.Helpers.GetDisplayTypeName((ڄ.TypeReference)element).GetHashCode();
-                case ڄ.MemberKind.Parameter:
-                    ڄ.ParameterSymbol parameter = element as ڄ.ParameterSymbol;
+                    return CoreModel.Helpers.GetDisplayTypeName((CoreModel.TypeReference)element).GetHashCode();
+                case CoreModel.MemberKind.Parameter:
+                    CoreModel.ParameterSymbol parameter = element as CoreModel.ParameterSymbol;
                     // A parameter's hash combines its name with its declaring member's hash.
                     // Parameters of different members with the same name then spread out, and a
                     // null name contributes 0.
                     return (parameter.Name != null ? parameter.Name.GetHashCode() : 0) ^ GetHashCode(parameter.DeclaringMember);
-                case ڄ.MemberKind.Field:
-                case ڄ.MemberKind.Constant:
-                case ڄ.MemberKind.Event:
-                case ڄ.MemberKind.Property:
-                case ڄ.MemberKind.Method:
-                    ڄ.MemberDefinition member = element as ڄ.MemberDefinition;
+                case CoreModel.MemberKind.Field:
+                case CoreModel.MemberKind.Constant:
+                case CoreModel.MemberKind.Event:
+                case CoreModel.MemberKind.Property:
+                case CoreModel.MemberKind.Method:
+                    CoreModel.MemberDefinition member = element as CoreModel.MemberDefinition;
                     // A member-kind element that is not a MemberSymbol falls back to its own hash,
                     // XORed with a fixed constant.
                     if (member == null)
@@ -95,15 +95,15 @@ namespace AspectBinding
                     // therefore collide in one bucket and are told apart only by reference
                     // equality in Equals.
                     return member.DeclaringType.FullName.GetHashCode() ^ (member.Name != null ? member.Name.GetHashCode() : 0);
-                case ڄ.MemberKind.Attribute:
+                case CoreModel.MemberKind.Attribute:
                     // Attribute declarations hash by their index, offset by a constant. For
                     // example, index 3 gives 87657.
-                    return 87654 + ((ڄ.AspectDeclaration)element).Index;
-                case ڄ.MemberKind.AttributeList:
+                    return 87654 + ((CoreModel.AspectDeclaration)element).Index;
+                case CoreModel.MemberKind.AttributeList:
                     // Attribute lists hash by their element count, so lists with equal counts
                     // collide and reference equality separates them.
-                    return 12345678 + ((ڄ.AttributeList)element).Count;
-                case ڄ.MemberKind.Implements:
+                    return 12345678 + ((CoreModel.AttributeList)element).Count;
+                case CoreModel.MemberKind.Implements:
                     Prirara.Compiler.ConstantExpression implements = (Prirara.Compiler.ConstantExpression)element;
                     // The implements clause hash mixes its modifiers with the hashes of its
                     // container, value type and owner.
@@ -120,7 +120,7 @@ namespace AspectBinding
         /// rely on getting the same adapter instance for structurally equal types, and null maps to
         /// null.
         /// </summary>
-        public TypeAdapter WrapType(ڄ.TypeReference type)
+        public TypeAdapter WrapType(CoreModel.TypeReference type)
         {
             if (type == null)
                 return null;
@@ -130,19 +130,19 @@ namespace AspectBinding
             {
                 switch (type.Kind)
                 {
-                    case ڄ.TypeKind.Regular:
+                    case CoreModel.TypeKind.Regular:
                         // A class declared in source gets the definition adapter, any other named
                         // type the plain one.
-                        if (type is ڄ.ClassSymbol)
-                            wrapper = new TypeDefinitionAdapter(this, (ڄ.ClassSymbol)type);
+                        if (type is CoreModel.ClassSymbol)
+                            wrapper = new TypeDefinitionAdapter(this, (CoreModel.ClassSymbol)type);
                         else
                             wrapper = new ElementBase(this, type);
                         break;
-                    case ڄ.TypeKind.GenericInstance:
+                    case CoreModel.TypeKind.GenericInstance:
                         wrapper = new GenericInstanceAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.GenericParameter:
-                    case ڄ.TypeKind.GenericFreeParameter:
+                    case CoreModel.TypeKind.GenericParameter:
+                    case CoreModel.TypeKind.GenericFreeParameter:
                         // Generic parameter kinds get a richer adapter only when the symbol is an
                         // actual GenericParam. Otherwise the plain parameter adapter is used.
                         if (type is BranoMex.Prirara.Compiler.GenericParam)
@@ -150,19 +150,19 @@ namespace AspectBinding
                         else
                             wrapper = new TypeParameterAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.Array:
+                    case CoreModel.TypeKind.Array:
                         wrapper = new ArrayTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.MultiDimArray:
+                    case CoreModel.TypeKind.MultiDimArray:
                         wrapper = new MultiDimArrayTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.Pointer:
+                    case CoreModel.TypeKind.Pointer:
                         wrapper = new PointerTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.ByRef:
+                    case CoreModel.TypeKind.ByRef:
                         wrapper = new ReferenceTypeAdapter(this, type);
                         break;
-                    case ڄ.TypeKind.Modified:
+                    case CoreModel.TypeKind.Modified:
                         wrapper = new ModifiedTypeAdapter(this, type);
                         break;
                     default:
@@ -181,7 +181,7 @@ namespace AspectBinding
         /// The same caching scheme as WrapType. Method definitions get the definition adapter, and
         /// other method symbols get the plain one.
         /// </summary>
-        internal IMethod WrapMethod(ڄ.MethodSymbol method)
+        internal IMethod WrapMethod(CoreModel.MethodSymbol method)
         {
             if (method == null)
                 return null;
@@ -189,8 +189,8 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(method, out wrapper))
             {
-                if (method is ڄ.MethodDefinition)
-                    wrapper = new MethodDefinitionAdapter(this, (ڄ.MethodDefinition)method);
+                if (method is CoreModel.MethodDefinition)
+                    wrapper = new MethodDefinitionAdapter(this, (CoreModel.MethodDefinition)method);
                 else
                     wrapper = new MethodAdapter(this, method);
                 wrappers.Add(method, wrapper);
@@ -202,7 +202,7 @@ namespace AspectBinding
         /// Item records, constants and other field symbols each get their own adapter. The cache
         /// keeps one adapter per field.
         /// </summary>
-        internal IField WrapField(ڄ.FieldSymbol field)
+        internal IField WrapField(CoreModel.FieldSymbol field)
         {
             if (field == null)
                 return null;
@@ -210,9 +210,9 @@ namespace AspectBinding
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(field, out wrapper))
             {
-                if (field is ڄ.FieldSymbol)
-                    wrapper = new FieldDefinition(this, (ڄ.FieldSymbol)field);
-                else if (field.ElementKind == ڄ.MemberKind.Constant)
+                if (field is CoreModel.FieldSymbol)
+                    wrapper = new FieldDefinition(this, (CoreModel.FieldSymbol)field);
+                else if (field.ElementKind == CoreModel.MemberKind.Constant)
                     wrapper = new ConstantDefinition(this, field);
                 else
                     wrapper = new MemberBase(this, field);
@@ -221,7 +221,7 @@ namespace AspectBinding
             return (IField)wrapper;
         }
 
-        internal IEvent WrapEvent(ڄ.IEvent @event)
+        internal IEvent WrapEvent(CoreModel.IEvent @event)
         {
             if (@event == null)
                 return null;
@@ -242,22 +242,22 @@ namespace AspectBinding
         /// Dispatches on element kind to the matching Wrap method. Kinds that are not field,
         /// constant, event, method or property yield null.
         /// </summary>
-        internal IMember WrapMember(ڄ.MemberDefinition member)
+        internal IMember WrapMember(CoreModel.MemberDefinition member)
         {
             if (member == null)
                 return null;
 
             switch (member.ElementKind)
             {
-                case ڄ.MemberKind.Field:
-                case ڄ.MemberKind.Constant:
-                    return WrapField((ڄ.FieldSymbol)member);
-                case ڄ.MemberKind.Event:
-                    return WrapEvent((ڄ.IEvent)member);
-                case ڄ.MemberKind.Method:
-                    return WrapMethod((ڄ.MethodSymbol)member);
-                case ڄ.MemberKind.Property:
-                    return WrapProperty((ڄ.IProperty)member);
+                case CoreModel.MemberKind.Field:
+                case CoreModel.MemberKind.Constant:
+                    return WrapField((CoreModel.FieldSymbol)member);
+                case CoreModel.MemberKind.Event:
+                    return WrapEvent((CoreModel.IEvent)member);
+                case CoreModel.MemberKind.Method:
+                    return WrapMethod((CoreModel.MethodSymbol)member);
+                case CoreModel.MemberKind.Property:
+                    return WrapProperty((CoreModel.IProperty)member);
                 default:
                     return null;
             }
@@ -267,7 +267,7 @@ namespace AspectBinding
         /// Unlike the wrappers above there is no null check here, so callers must pass a non-null
         /// property.
         /// </summary>
-        internal IProperty WrapProperty(ڄ.IProperty property)
+        internal IProperty WrapProperty(CoreModel.IProperty property)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue((CodeModel.ModelElement)property, out wrapper))
@@ -284,7 +284,7 @@ namespace AspectBinding
         /// <summary>
         /// A non-null parameter is required. The Parameter branch of GetHashCode dereferences it.
         /// </summary>
-        internal IParameter WrapParameter(ڄ.ParameterSymbol parameter)
+        internal IParameter WrapParameter(CoreModel.ParameterSymbol parameter)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(parameter, out wrapper))
@@ -313,7 +313,7 @@ namespace AspectBinding
         /// The display context and owner are used only when the adapter is first created. Later
         /// calls for the same declaration return the cached adapter unchanged.
         /// </summary>
-        internal IAttributeDefinition WrapAttributeDefinition(ڄ.DisplayContext displayContext, ڄ.AspectDeclaration declaration, CodeModel.ModelElement owner)
+        internal IAttributeDefinition WrapAttributeDefinition(CoreModel.DisplayContext displayContext, CoreModel.AspectDeclaration declaration, CodeModel.ModelElement owner)
         {
             TypeWrapperBase wrapper;
             if (!wrappers.TryGetValue(declaration, out wrapper))
@@ -329,108 +329,108 @@ namespace AspectBinding
         /// into every subexpression. Null maps to null. An unsupported kind reports an error, marks
         /// the build fatal and returns an UndefinedValue placeholder instead of throwing.
         /// </summary>
-        internal Value ToCirrusValue(ڄ.ExpressionNode expression)
+        internal Value ToCirrusValue(CoreModel.ExpressionNode expression)
         {
             if (expression == null)
                 return null;
 
             switch (expression.ValueKind)
             {
-                case ڄ.ValueKind.Return:
+                case CoreModel.ValueKind.Return:
                     return new SizeOfValue(WrapType(((Prirara.Compiler.ReturnExpression)expression).Type));
 
-                case ڄ.ValueKind.Binary:
+                case CoreModel.ValueKind.Binary:
                     // Any binary operator not listed below falls through to Xor.
-                    switch (((ڄ.BinaryNode)expression).Operator)
+                    switch (((CoreModel.BinaryNode)expression).Operator)
                     {
-                        case ڄ.OperatorKind.Add:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Add);
-                        case ڄ.OperatorKind.And:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.And);
-                        case ڄ.OperatorKind.As:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.As);
+                        case CoreModel.OperatorKind.Add:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Add);
+                        case CoreModel.OperatorKind.And:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.And);
+                        case CoreModel.OperatorKind.As:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.As);
                         // Both integer division and ordinary division map to the single Div
                         // operator, so the distinction is not carried across.
-                        case ڄ.OperatorKind.IntegerDivide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
-                        case ڄ.OperatorKind.Equal:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Equal);
-                        case ڄ.OperatorKind.Greater:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Greater);
-                        case ڄ.OperatorKind.GreaterOrEqual:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.GreaterOrEqual);
-                        case ڄ.OperatorKind.IsNot:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.IsNot);
-                        case ڄ.OperatorKind.Implies:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Implies);
-                        case ڄ.OperatorKind.Divide:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Divide);
-                        case ڄ.OperatorKind.NotIn:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotIn);
-                        case ڄ.OperatorKind.Is:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Is);
-                        case ڄ.OperatorKind.Less:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Less);
-                        case ڄ.OperatorKind.LessOrEqual:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
-                        case ڄ.OperatorKind.Modulo:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Modulus);
-                        case ڄ.OperatorKind.Multiply:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Multiply);
-                        case ڄ.OperatorKind.NotEqual:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.NotEqual);
-                        case ڄ.OperatorKind.In:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.In);
-                        case ڄ.OperatorKind.Or:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Or);
-                        case ڄ.OperatorKind.Subtract:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Subtract);
-                        case ڄ.OperatorKind.ShiftLeft:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftLeft);
-                        case ڄ.OperatorKind.ShiftRight:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.ShiftRight);
+                        case CoreModel.OperatorKind.IntegerDivide:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Divide);
+                        case CoreModel.OperatorKind.Equal:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Equal);
+                        case CoreModel.OperatorKind.Greater:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Greater);
+                        case CoreModel.OperatorKind.GreaterOrEqual:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.GreaterOrEqual);
+                        case CoreModel.OperatorKind.IsNot:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.IsNot);
+                        case CoreModel.OperatorKind.Implies:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Implies);
+                        case CoreModel.OperatorKind.Divide:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Divide);
+                        case CoreModel.OperatorKind.NotIn:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.NotIn);
+                        case CoreModel.OperatorKind.Is:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Is);
+                        case CoreModel.OperatorKind.Less:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Less);
+                        case CoreModel.OperatorKind.LessOrEqual:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.LessOrEqual);
+                        case CoreModel.OperatorKind.Modulo:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Modulus);
+                        case CoreModel.OperatorKind.Multiply:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Multiply);
+                        case CoreModel.OperatorKind.NotEqual:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.NotEqual);
+                        case CoreModel.OperatorKind.In:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.In);
+                        case CoreModel.OperatorKind.Or:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Or);
+                        case CoreModel.OperatorKind.Subtract:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Subtract);
+                        case CoreModel.OperatorKind.ShiftLeft:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.ShiftLeft);
+                        case CoreModel.OperatorKind.ShiftRight:
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.ShiftRight);
                         default:
-                            return new BinaryValue(ToCirrusValue(((ڄ.BinaryNode)expression).Left), ToCirrusValue(((ڄ.BinaryNode)expression).Right), BinaryOperator.Xor);
+                            return new BinaryValue(ToCirrusValue(((CoreModel.BinaryNode)expression).Left), ToCirrusValue(((CoreModel.BinaryNode)expression).Right), BinaryOperator.Xor);
                     }
 
-                case ڄ.ValueKind.Unary:
+                case CoreModel.ValueKind.Unary:
                     // Any unary operator not listed is treated as a cast to the node's type.
-                    switch (((ڄ.UnaryNode)expression).Operator)
+                    switch (((CoreModel.UnaryNode)expression).Operator)
                     {
-                        case ڄ.OperatorKind.Minus:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Minus, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.Plus:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Plus, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.BitwiseNot:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.BitwiseNot, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.Not:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Not, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.Dereference:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.AddressOf:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((ڄ.UnaryNode)expression).Type));
-                        case ڄ.OperatorKind.Assigned: // assigned(x) is x <> nil (the resolver makes a nullable's <> nil this check)
-                            return new BinaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), new NilValue(), BinaryOperator.NotEqual);
+                        case CoreModel.OperatorKind.Minus:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.Minus, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.Plus:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.Plus, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.BitwiseNot:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.BitwiseNot, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.Not:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.Not, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.Dereference:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.Dereference, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.AddressOf:
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.AddressOf, WrapType(((CoreModel.UnaryNode)expression).Type));
+                        case CoreModel.OperatorKind.Assigned: // assigned(x) is x <> nil (the resolver makes a nullable's <> nil this check)
+                            return new BinaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), new NilValue(), BinaryOperator.NotEqual);
                         default:
-                            return new UnaryValue(ToCirrusValue(((ڄ.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((ڄ.UnaryNode)expression).Type));
+                            return new UnaryValue(ToCirrusValue(((CoreModel.UnaryNode)expression).Operand), UnaryOperator.Cast, WrapType(((CoreModel.UnaryNode)expression).Type));
                     }
 
                 // A between expression carries two comparison operators, one for each bound. Any
                 // operator other than the four comparisons falls back to Less.
-                case ڄ.ValueKind.Between:
+                case CoreModel.ValueKind.Between:
                     BinaryOperator left;
                     switch (((Prirara.Compiler.ConditionalExpression2)expression).TrueType)
                     {
-                        case ڄ.OperatorKind.Less:
+                        case CoreModel.OperatorKind.Less:
                             left = BinaryOperator.Less;
                             break;
-                        case ڄ.OperatorKind.LessOrEqual:
+                        case CoreModel.OperatorKind.LessOrEqual:
                             left = BinaryOperator.LessOrEqual;
                             break;
-                        case ڄ.OperatorKind.Greater:
+                        case CoreModel.OperatorKind.Greater:
                             left = BinaryOperator.Greater;
                             break;
-                        case ڄ.OperatorKind.GreaterOrEqual:
+                        case CoreModel.OperatorKind.GreaterOrEqual:
                             left = BinaryOperator.GreaterOrEqual;
                             break;
                         default:
@@ -441,16 +441,16 @@ namespace AspectBinding
                     BinaryOperator right;
                     switch (((Prirara.Compiler.ConditionalExpression2)expression).FalseType)
                     {
-                        case ڄ.OperatorKind.Less:
+                        case CoreModel.OperatorKind.Less:
                             right = BinaryOperator.Less;
                             break;
-                        case ڄ.OperatorKind.LessOrEqual:
+                        case CoreModel.OperatorKind.LessOrEqual:
                             right = BinaryOperator.LessOrEqual;
                             break;
-                        case ڄ.OperatorKind.Greater:
+                        case CoreModel.OperatorKind.Greater:
                             right = BinaryOperator.Greater;
                             break;
-                        case ڄ.OperatorKind.GreaterOrEqual:
+                        case CoreModel.OperatorKind.GreaterOrEqual:
                             right = BinaryOperator.GreaterOrEqual;
                             break;
                         default:
@@ -459,68 +459,68 @@ namespace AspectBinding
                     }
                     return new BetweenValue(ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).Condition), ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).WhenTrue), ToCirrusValue(((Prirara.Compiler.ConditionalExpression2)expression).WhenFalse), left, right);
 
-                case ڄ.ValueKind.Range:
-                    return new RangeValue(ToCirrusValue(((ڄ.BinaryExpression)expression).Left), ToCirrusValue(((ڄ.BinaryExpression)expression).Right));
+                case CoreModel.ValueKind.Range:
+                    return new RangeValue(ToCirrusValue(((CoreModel.BinaryExpression)expression).Left), ToCirrusValue(((CoreModel.BinaryExpression)expression).Right));
 
-                case ڄ.ValueKind.InlineArray:
+                case CoreModel.ValueKind.InlineArray:
                     ArrayValue val = new ArrayValue();
                     int count = 0;
                     // The loop runs Count times while count walks upward from 0, so elements are
                     // added in their original order.
-                    for (int i = ((ڄ.ArrayExpression)expression).Count - 1; i >= 0; i--)
+                    for (int i = ((CoreModel.ArrayExpression)expression).Count - 1; i >= 0; i--)
                     {
-                        val.Add(ToCirrusValue(((ڄ.ArrayExpression)expression)[count]));
+                        val.Add(ToCirrusValue(((CoreModel.ArrayExpression)expression)[count]));
                         count++;
                     }
                     return val;
 
-                case ڄ.ValueKind.NewArray:
-                    ArrayCtorCallValue arrayCtorCallValue = new ArrayCtorCallValue(WrapType(((ڄ.ArrayAccessNode)expression).ArrayType) as IArrayType, new Value[0]);
+                case CoreModel.ValueKind.NewArray:
+                    ArrayCtorCallValue arrayCtorCallValue = new ArrayCtorCallValue(WrapType(((CoreModel.ArrayAccessNode)expression).ArrayType) as IArrayType, new Value[0]);
                     count = 0;
                     // As with array literals, arguments are appended in source order.
-                    for (int i = ((ڄ.ArrayAccessNode)expression).Arguments.Count - 1; i >= 0; i--)
+                    for (int i = ((CoreModel.ArrayAccessNode)expression).Arguments.Count - 1; i >= 0; i--)
                     {
-                        arrayCtorCallValue.Parameters.Add(ToCirrusValue(((ڄ.ArrayAccessNode)expression).Arguments[count].Value));
+                        arrayCtorCallValue.Parameters.Add(ToCirrusValue(((CoreModel.ArrayAccessNode)expression).Arguments[count].Value));
                         count++;
                     }
                     return arrayCtorCallValue;
 
-                case ڄ.ValueKind.Constant:
+                case CoreModel.ValueKind.Constant:
                     return new DataValue(WrapType(((CodeModel.ConstantInitializer)expression).Value.DeclaredType), ((CodeModel.ConstantInitializer)expression).Value.Value);
 
-                case ڄ.ValueKind.Nil:
+                case CoreModel.ValueKind.Nil:
                     return new NilValue();
 
-                case ڄ.ValueKind.NullableValue:
-                    return new DefaultValue(WrapType(((ڄ.NullableExpr)expression).Type));
+                case CoreModel.ValueKind.NullableValue:
+                    return new DefaultValue(WrapType(((CoreModel.NullableExpr)expression).Type));
 
-                case ڄ.ValueKind.Argument:
-                    return new ParamValue(((ڄ.ArgumentLoad)expression).ParameterIndex);
+                case CoreModel.ValueKind.Argument:
+                    return new ParamValue(((CoreModel.ArgumentLoad)expression).ParameterIndex);
 
-                case ڄ.ValueKind.Local:
-                    return new LocalValue(((ڄ.ConstantHandle)expression).LocalIndex);
+                case CoreModel.ValueKind.Local:
+                    return new LocalValue(((CoreModel.ConstantHandle)expression).LocalIndex);
 
-                case ڄ.ValueKind.OutArgument:
+                case CoreModel.ValueKind.OutArgument:
                     // By-ref wrappers have no counterpart in the value model, so only the inner
                     // expression is converted.
-                    return ToCirrusValue(((ڄ.ByRefArgument)expression).Inner);
+                    return ToCirrusValue(((CoreModel.ByRefArgument)expression).Inner);
 
-                case ڄ.ValueKind.TypeReference:
-                    return new TypeValue(WrapType(((ڄ.LocalVariableExpression)expression).Type));
+                case CoreModel.ValueKind.TypeReference:
+                    return new TypeValue(WrapType(((CoreModel.LocalVariableExpression)expression).Type));
 
-                case ڄ.ValueKind.Parameter: // typeOf(T), as BuildValue makes it
+                case CoreModel.ValueKind.Parameter: // typeOf(T), as BuildValue makes it
                     return new TypeOfValue(WrapType(((Prirara.Compiler.ParameterExpression)expression).Type));
 
-                case ڄ.ValueKind.Conditional:
-                    return new IIfValue(ToCirrusValue(((ڄ.ConditionalExpression)expression).Condition), ToCirrusValue(((ڄ.ConditionalExpression)expression).FirstValue), ToCirrusValue(((ڄ.ConditionalExpression)expression).SecondValue));
+                case CoreModel.ValueKind.Conditional:
+                    return new IIfValue(ToCirrusValue(((CoreModel.ConditionalExpression)expression).Condition), ToCirrusValue(((CoreModel.ConditionalExpression)expression).FirstValue), ToCirrusValue(((CoreModel.ConditionalExpression)expression).SecondValue));
 
-                case ڄ.ValueKind.Result:
+                case CoreModel.ValueKind.Result:
                     return new ResultValue();
 
-                case ڄ.ValueKind.Self:
+                case CoreModel.ValueKind.Self:
                     return new SelfValue();
 
-                case ڄ.ValueKind.MethodOf:
+                case CoreModel.ValueKind.MethodOf:
                     List<IType> genericTypes = null;
                     // A null argument list stays null, letting MethodOfValue tell a non-generic
                     // reference apart from one with an empty type list.
@@ -535,40 +535,40 @@ namespace AspectBinding
 
                     return new MethodOfValue(WrapMethod(((Prirara.Compiler.CallExpression)expression).Callee), WrapType(((Prirara.Compiler.CallExpression)expression).Receiver), genericTypes);
 
-                case ڄ.ValueKind.FieldOf:
+                case CoreModel.ValueKind.FieldOf:
                     return new FieldOfValue(WrapField(((Prirara.Compiler.AssignmentExpression)expression).Value), WrapType(((Prirara.Compiler.AssignmentExpression)expression).Target));
 
-                case ڄ.ValueKind.Index:
+                case CoreModel.ValueKind.Index:
                     return new ConstructorOfValue(WrapMethod(((Prirara.Compiler.IndexExpression)expression).Target), WrapType(((Prirara.Compiler.IndexExpression)expression).Index));
 
-                case ڄ.ValueKind.FieldAccess:
-                    return new StaticValue(WrapType(((ڄ.FieldAccessExpression)expression).Type), WrapField(((ڄ.FieldAccessExpression)expression).Field));
+                case CoreModel.ValueKind.FieldAccess:
+                    return new StaticValue(WrapType(((CoreModel.FieldAccessExpression)expression).Type), WrapField(((CoreModel.FieldAccessExpression)expression).Field));
 
-                case ڄ.ValueKind.MemberAccess:
-                    return new FieldValue(ToCirrusValue(((ڄ.ParamRefNode)expression).Instance), WrapField(((ڄ.ParamRefNode)expression).Field));
+                case CoreModel.ValueKind.MemberAccess:
+                    return new FieldValue(ToCirrusValue(((CoreModel.ParamRefNode)expression).Instance), WrapField(((CoreModel.ParamRefNode)expression).Field));
 
-                case ڄ.ValueKind.Cast:
+                case CoreModel.ValueKind.Cast:
                     return new LengthValue(ToCirrusValue(((Prirara.Compiler.CastExpression)expression).Operand));
 
-                case ڄ.ValueKind.MethodAddress:
+                case CoreModel.ValueKind.MethodAddress:
                     // A proc pointer with no instance, or a nil instance, is bound to its type
                     // instead. That gives a static method pointer over the wrapped SelfType.
-                    if (((ڄ.MethodCallNode)expression).Self == null || ((ڄ.MethodCallNode)expression).Self.ValueKind == ڄ.ValueKind.Nil)
-                        return new ProcPtrValue(new TypeValue(WrapType(((ڄ.MethodCallNode)expression).SelfType)), WrapMethod(((ڄ.MethodCallNode)expression).Method));
-                    return new ProcPtrValue(ToCirrusValue(((ڄ.MethodCallNode)expression).Self), WrapMethod(((ڄ.MethodCallNode)expression).Method));
+                    if (((CoreModel.MethodCallNode)expression).Self == null || ((CoreModel.MethodCallNode)expression).Self.ValueKind == CoreModel.ValueKind.Nil)
+                        return new ProcPtrValue(new TypeValue(WrapType(((CoreModel.MethodCallNode)expression).SelfType)), WrapMethod(((CoreModel.MethodCallNode)expression).Method));
+                    return new ProcPtrValue(ToCirrusValue(((CoreModel.MethodCallNode)expression).Self), WrapMethod(((CoreModel.MethodCallNode)expression).Method));
 
-                case ڄ.ValueKind.Assignment:
-                    return new NotNilValue(ToCirrusValue(((ڄ.AssignmentTarget)expression).Operand));
+                case CoreModel.ValueKind.Assignment:
+                    return new NotNilValue(ToCirrusValue(((CoreModel.AssignmentTarget)expression).Operand));
 
-                case ڄ.ValueKind.Call:
-                    ڄ.CallNode call = (ڄ.CallNode)expression;
+                case CoreModel.ValueKind.Call:
+                    CoreModel.CallNode call = (CoreModel.CallNode)expression;
                     Value[] parameters = new Value[call.Parameters.Count];
                     IType[] genericParameters = new IType[call.Parameters.GenericArguments == null ? 0 : call.Parameters.GenericArguments.Count];
                     for (int i = 0; i < call.Parameters.Count; i++) parameters[i] = ToCirrusValue(call.Parameters[i].Value);
                     if (call.Parameters.GenericArguments != null) for (int i = 0; i < call.Parameters.GenericArguments.Count; i++) genericParameters[i] = WrapType(call.Parameters.GenericArguments[i]);
                     // Object initializer calls and delegate creations become NewValue. Every other call becomes a
                     // ProcValue with its receiver, method, generic arguments and inherited flag.
-                    if (call.CallKind == ڄ.CallKind.ObjectInitializer || call.CallKind == ڄ.CallKind.DelegateConstruction)
+                    if (call.CallKind == CoreModel.CallKind.ObjectInitializer || call.CallKind == CoreModel.CallKind.DelegateConstruction)
                     {
                         // Delegate construction arrives as two arguments: the target object and a
                         // proc pointer. They are folded into one ProcPtrValue whose Self is the
@@ -585,8 +585,8 @@ namespace AspectBinding
                         IType parentType;
                         if (call.SelfType != null)
                             parentType = WrapType(call.SelfType);
-                        else if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeReference)
-                            parentType = WrapType(((ڄ.LocalVariableExpression)call.Self).Type);
+                        else if (call.Self != null && call.Self.ValueKind == CoreModel.ValueKind.TypeReference)
+                            parentType = WrapType(((CoreModel.LocalVariableExpression)call.Self).Type);
                         else
                             parentType = WrapType(call.Method.DeclaringType);
                         return new NewValue(parentType, parameters);
@@ -594,24 +594,24 @@ namespace AspectBinding
                     // A static call keeps its type in SelfType (BuildValue clears Self), as a proc pointer does.
                     return new ProcValue(call.Self == null ? new TypeValue(WrapType(call.SelfType)) : ToCirrusValue(call.Self), WrapMethod(call.Method), genericParameters, call.IsInherited, parameters);
 
-                case ڄ.ValueKind.CollectionLiteral:
-                    ڄ.CompositeValue coalesce = (ڄ.CompositeValue)expression;
+                case CoreModel.ValueKind.CollectionLiteral:
+                    CoreModel.CompositeValue coalesce = (CoreModel.CompositeValue)expression;
                     Value[] coalesceParameters = new Value[coalesce.Arguments.Count];
                     for (int i = 0; i < coalesce.Arguments.Count; i++)
                         coalesceParameters[i] = ToCirrusValue(coalesce.Arguments[i].Value);
 
                     return new CoalesceValue(coalesceParameters);
 
-                case ڄ.ValueKind.ArrayIndex:
-                    ڄ.ArgumentsNode slice = (ڄ.ArgumentsNode)expression;
+                case CoreModel.ValueKind.ArrayIndex:
+                    CoreModel.ArgumentsNode slice = (CoreModel.ArgumentsNode)expression;
                     Value[] sliceParameters = new Value[slice.Count];
                     for (int i = 0; i < slice.Count; i++)
                         sliceParameters[i] = ToCirrusValue(slice[i]);
                     return new SubArrayValue(ToCirrusValue(slice.Target), sliceParameters);
 
-                case ڄ.ValueKind.Wrapped when ((ڄ.ExpressionWrapper)expression).Target != null && ((ڄ.ExpressionWrapper)expression).Target.Name != null:
+                case CoreModel.ValueKind.Wrapped when ((CoreModel.ExpressionWrapper)expression).Target != null && ((CoreModel.ExpressionWrapper)expression).Target.Name != null:
                     // a variable a statement declares, by its name (BuildValue finds a NamedLocalValue among the statements around it)
-                    return new NamedLocalValue(((ڄ.ExpressionWrapper)expression).Target.Name);
+                    return new NamedLocalValue(((CoreModel.ExpressionWrapper)expression).Target.Name);
 
                 default:
                     Context.ReportError(expression, Metadata.OpCode.ValueNotSupportedInAspect, "");
@@ -700,8 +700,8 @@ namespace AspectBinding
             return new BeginStatement();
         }
 
-        private ڄ.ExpressionNode quoted; // the expression QuoteValue turns, where a value it cannot turn is reported
-        private Value Quote(ڄ.ExpressionNode expression, Value services, ItemList locals) { quoted = expression; return expression == null ? null : QuoteValue(ToCirrusValue(expression), services, locals); }
+        private CoreModel.ExpressionNode quoted; // the expression QuoteValue turns, where a value it cannot turn is reported
+        private Value Quote(CoreModel.ExpressionNode expression, Value services, ItemList locals) { quoted = expression; return expression == null ? null : QuoteValue(ToCirrusValue(expression), services, locals); }
 
         /// <summary>
         /// A value as the code that makes it (a new of its own class), types looked up by name through
@@ -798,7 +798,7 @@ namespace AspectBinding
         /// Returns the compiler symbol behind an adapter. Any IType not implemented by TypeAdapter
         /// yields null.
         /// </summary>
-        internal static ڄ.TypeReference UnwrapType(IType type) { return (type is TypeAdapter ? ((TypeAdapter)type).Symbol : null); }
+        internal static CoreModel.TypeReference UnwrapType(IType type) { return (type is TypeAdapter ? ((TypeAdapter)type).Symbol : null); }
 
         /// <summary>
         /// Converts an aspect value back into a compiler expression. The element is the statement
@@ -806,16 +806,16 @@ namespace AspectBinding
         /// up its parents. Most kinds are resolved or checked right away. Null is returned when
         /// checking fails, and CirrusException is thrown for values that cannot be placed here.
         /// </summary>
-        internal ڄ.ExpressionNode BuildValue(ڄ.DisplayContext displayContext, CodeModel.ElementBase2 element, Value value)
+        internal CoreModel.ExpressionNode BuildValue(CoreModel.DisplayContext displayContext, CodeModel.ElementBase2 element, Value value)
         {
             if (value == null)
                 return null;
 
-            ڄ.ExpressionNode result;
+            CoreModel.ExpressionNode result;
             switch (value.Kind)
             {
                 case ValueKind.NamedLocalValue:
-                    string name1 = ڄ.Helpers.NormalizeTypeName(((NamedLocalValue)value).Name);
+                    string name1 = CoreModel.Helpers.NormalizeTypeName(((NamedLocalValue)value).Name);
                     // The search goes from the innermost enclosing node outward, so an inner
                     // declaration shadows an outer one with the same normalized name.
                     for (CodeModel.ElementBase2 currItem0 = element; currItem0 != null; currItem0 = currItem0.Parent)
@@ -836,7 +836,7 @@ namespace AspectBinding
                                 StatementBlock currWithItem = (StatementBlock)currItem0;
                                 for (int i = 0; i < currWithItem.Count; i++)
                                     if (currWithItem[i].NormalizedName == name1)
-                                        return new ڄ.ExpressionWrapper(currWithItem[i]);
+                                        return new CoreModel.ExpressionWrapper(currWithItem[i]);
                                 break;
                             case CodeModel.NodeKind2.For:
                                 ConditionalNode currForItem = (ConditionalNode)currItem0;
@@ -859,51 +859,51 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource05(((NamedLocalValue)value).Name));
 
                 case ValueKind.Statement:
-                    ڄ.BlockNode stmtValue = new ڄ.BlockNode();
+                    CoreModel.BlockNode stmtValue = new CoreModel.BlockNode();
                     stmtValue.PushValue = BuildValue(displayContext, element, ((StatementValue)value).PushValue);
                     stmtValue.Statement = BuildStatement(element, displayContext, ((StatementValue)value).Statement, null);
                     result = stmtValue;
                     break;
 
                 case ValueKind.Nil:
-                    result = new ڄ.LiteralNode();
+                    result = new CoreModel.LiteralNode();
                     break;
 
                 case ValueKind.Default:
-                    result = new ڄ.NullableExpr(UnwrapType(((DefaultValue)value).Type));
+                    result = new CoreModel.NullableExpr(UnwrapType(((DefaultValue)value).Type));
                     break;
 
                 case ValueKind.NotNil:
-                    ڄ.ExpressionNode term0 = BuildValue(displayContext, element, ((NotNilValue)value).SubValue);
-                    ڄ.TypeReference type0 = Context.GetArgumentType(displayContext, term0);
+                    CoreModel.ExpressionNode term0 = BuildValue(displayContext, element, ((NotNilValue)value).SubValue);
+                    CoreModel.TypeReference type0 = Context.GetArgumentType(displayContext, term0);
                     // For a nullable operand the result type is the underlying type, the first
                     // generic argument.
                     if (type0 != null && type0.IsNullable) type0 = type0.GetGenInstParam(0);
-                    result = new ڄ.AssignmentTarget(term0, type0);
+                    result = new CoreModel.AssignmentTarget(term0, type0);
                     break;
 
                 case ValueKind.Self:
                     // Self exists only inside an instance method. Static methods and non-method
                     // contexts are rejected.
-                    if (!(displayContext is ڄ.MethodDefinition) || ((ڄ.MethodDefinition)displayContext).IsStatic)
+                    if (!(displayContext is CoreModel.MethodDefinition) || ((CoreModel.MethodDefinition)displayContext).IsStatic)
                         throw new CirrusException(Resources.MsgAspectSelfNotAvailableHere);
                     result = new Prirara.Compiler.NullExpression();
                     break;
 
                 case ValueKind.Type:
-                    result = new ڄ.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
+                    result = new CoreModel.LocalVariableExpression(null, UnwrapType(((TypeValue)value).Type));
                     break;
 
                 case ValueKind.LocalVar:
                     // The local index has to fall within the method's local list. For example,
                     // with 3 locals only 0 to 2 are accepted.
-                    if (!(displayContext is ڄ.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((ڄ.MethodDefinition)displayContext).Locals.Count)
+                    if (!(displayContext is CoreModel.MethodDefinition) || ((LocalValue)value).LocalNo < 0 || ((LocalValue)value).LocalNo >= ((CoreModel.MethodDefinition)displayContext).Locals.Count)
                         throw new CirrusException(Resources.FormatResource06(((LocalValue)value).LocalNo.ToString()));
-                    result = new ڄ.ConstantHandle(((LocalValue)value).LocalNo);
+                    result = new CoreModel.ConstantHandle(((LocalValue)value).LocalNo);
                     break;
 
                 case ValueKind.BeginLocalVar:
-                    ڄ.ExpressionNode beginItemValue = null;
+                    CoreModel.ExpressionNode beginItemValue = null;
                     for (CodeModel.ElementBase2 value0 = element; value0 != null; value0 = value0.Parent)
                         if (value0.Data is BeginStatement)
                         {
@@ -923,7 +923,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ExceptLocalVar:
-                    ڄ.ExpressionNode exceptItemValue = null;
+                    CoreModel.ExpressionNode exceptItemValue = null;
                     for (CodeModel.ElementBase2 value1 = element; value1 != null; value1 = value1.Parent)
                         if (value1.Data == ((ExceptLocalValue)value).Statement)
                         {
@@ -936,13 +936,13 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.UsingLocalVar:
-                    ڄ.ExpressionNode usingItemValue = null;
+                    CoreModel.ExpressionNode usingItemValue = null;
                     for (CodeModel.ElementBase2 value2 = element; value2 != null; value2 = value2.Parent)
                         if (value2.Data == ((UsingLocalValue)value).Statement)
                         {
                             // A using or locking block holds its single resource variable at index
                             // 0.
-                            usingItemValue = new ڄ.ExpressionWrapper(((StatementBlock)value2)[0]);
+                            usingItemValue = new CoreModel.ExpressionWrapper(((StatementBlock)value2)[0]);
                             break;
                         }
                     if (usingItemValue == null)
@@ -951,11 +951,11 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.LockingLocalVar:
-                    ڄ.ExpressionNode lockingItemValue = null;
+                    CoreModel.ExpressionNode lockingItemValue = null;
                     for (CodeModel.ElementBase2 value3 = element; value3 != null; value3 = value3.Parent)
                         if (value3.Data == ((LockingLocalValue)value).Statement)
                         {
-                            lockingItemValue = new ڄ.ExpressionWrapper(((StatementBlock)value3)[0]);
+                            lockingItemValue = new CoreModel.ExpressionWrapper(((StatementBlock)value3)[0]);
                             break;
                         }
                     if (lockingItemValue == null)
@@ -970,7 +970,7 @@ namespace AspectBinding
                             StatementBlock currWithItem = (StatementBlock)value4;
                             for (int i = 0; i < currWithItem.Count; i++)
                                 if (currWithItem[i].Data == ((WithLocalValue)value).Item)
-                                    return new ڄ.ExpressionWrapper(currWithItem[i]);
+                                    return new CoreModel.ExpressionWrapper(currWithItem[i]);
                             // Only the innermost with block is searched. The break stops the walk
                             // there, even if the item was not found.
                             break;
@@ -978,7 +978,7 @@ namespace AspectBinding
                     throw new CirrusException(Resources.FormatResource05(((WithLocalValue)value).Item.Name));
 
                 case ValueKind.ForLocalVar:
-                    ڄ.ExpressionNode forItemValue = null;
+                    CoreModel.ExpressionNode forItemValue = null;
                     for (CodeModel.ElementBase2 value5 = element; value5 != null; value5 = value5.Parent)
                         if (value5.Data == ((ForLocalValue)value).Statement)
                         {
@@ -991,7 +991,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ForInLocalVar:
-                    ڄ.ExpressionNode forInItemValue = null;
+                    CoreModel.ExpressionNode forInItemValue = null;
                     for (CodeModel.ElementBase2 value6 = element; value6 != null; value6 = value6.Parent)
                         if (value6.Data == ((ForInLocalValue)value).Statement)
                         {
@@ -1008,52 +1008,52 @@ namespace AspectBinding
                 case ValueKind.ParamVar:
                     // The parameter number must fall inside the context's signature. With no
                     // context at all, any parameter number is rejected.
-                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= ((ڄ.IParameterizedMember)displayContext).ParameterCount)
+                    if (displayContext == null || ((ParamValue)value).ParamNo < 0 || ((ParamValue)value).ParamNo >= ((CoreModel.IParameterizedMember)displayContext).ParameterCount)
                         throw new CirrusException(Resources.FormatResource07(((ParamValue)value).ParamNo.ToString()));
-                    result = new ڄ.ArgumentLoad(((ParamValue)value).ParamNo);
+                    result = new CoreModel.ArgumentLoad(((ParamValue)value).ParamNo);
                     break;
 
                 case ValueKind.Result:
-                    result = new ڄ.DefaultValueNode();
+                    result = new CoreModel.DefaultValueNode();
                     break;
 
                 case ValueKind.Range:
-                    result = new ڄ.BinaryExpression(BuildValue(displayContext, element, ((RangeValue)value).Left), BuildValue(displayContext, element, ((RangeValue)value).Right));
+                    result = new CoreModel.BinaryExpression(BuildValue(displayContext, element, ((RangeValue)value).Left), BuildValue(displayContext, element, ((RangeValue)value).Right));
                     break;
 
                 case ValueKind.Between:
-                    ڄ.OperatorKind op1;
+                    CoreModel.OperatorKind op1;
                     switch (((BetweenValue)value).LeftOp)
                     {
                         case BinaryOperator.Greater:
-                            op1 = ڄ.OperatorKind.Greater;
+                            op1 = CoreModel.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op1 = ڄ.OperatorKind.GreaterOrEqual;
+                            op1 = CoreModel.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Less:
-                            op1 = ڄ.OperatorKind.Less;
+                            op1 = CoreModel.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op1 = ڄ.OperatorKind.LessOrEqual;
+                            op1 = CoreModel.OperatorKind.LessOrEqual;
                             break;
                         default:
                             throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).LeftOp.ToString(), value));
                     }
-                    ڄ.OperatorKind op2;
+                    CoreModel.OperatorKind op2;
                     switch (((BetweenValue)value).RightOp)
                     {
                         case BinaryOperator.Greater:
-                            op2 = ڄ.OperatorKind.Greater;
+                            op2 = CoreModel.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op2 = ڄ.OperatorKind.GreaterOrEqual;
+                            op2 = CoreModel.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Less:
-                            op2 = ڄ.OperatorKind.Less;
+                            op2 = CoreModel.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op2 = ڄ.OperatorKind.LessOrEqual;
+                            op2 = CoreModel.OperatorKind.LessOrEqual;
                             break;
                         default:
                             throw new CirrusException(Resources.FormatTwoArgMessage121(((BetweenValue)value).RightOp.ToString(), value));
@@ -1069,15 +1069,15 @@ namespace AspectBinding
                     // use themselves.
                     if (typeOf1.Type == null)
                     {
-                        if (displayContext is ڄ.MethodDefinition)
+                        if (displayContext is CoreModel.MethodDefinition)
                         {
-                            if (!((ڄ.MethodDefinition)displayContext).IsStatic)
-                                result = ᅂ.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
+                            if (!((CoreModel.MethodDefinition)displayContext).IsStatic)
+                                result = FrontEnd.SpecialFunctions.ResolveTypeOfOperand(GetScope(displayContext), new Prirara.Compiler.NullExpression());
                             else
-                                typeOf1.Type = ((ڄ.MethodDefinition)displayContext).OwnerType;
+                                typeOf1.Type = ((CoreModel.MethodDefinition)displayContext).OwnerType;
                         }
                         else
-                            typeOf1.Type = displayContext as ڄ.TypeReference;
+                            typeOf1.Type = displayContext as CoreModel.TypeReference;
                     }
                     break;
 
@@ -1091,7 +1091,7 @@ namespace AspectBinding
                     methodOfValue.Receiver = UnwrapType(((MethodOfValue)value).Type);
                     if (((MethodOfValue)value).GenericParameters != null && ((MethodOfValue)value).GenericParameters.Count != 0)
                     {
-                        methodOfValue.Arguments = new List<ڄ.TypeReference>();
+                        methodOfValue.Arguments = new List<CoreModel.TypeReference>();
                         for (int i = 0; i < ((MethodOfValue)value).GenericParameters.Count; i++)
                         {
                             methodOfValue.Arguments.Add(UnwrapType(((MethodOfValue)value).GenericParameters[i]));
@@ -1105,12 +1105,12 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Length:
-                    ڄ.ExpressionNode length0 = BuildValue(displayContext, element, ((LengthValue)value).SubValue);
-                    ڄ.TypeReference type1 = Context.GetArgumentType(displayContext, length0);
+                    CoreModel.ExpressionNode length0 = BuildValue(displayContext, element, ((LengthValue)value).SubValue);
+                    CoreModel.TypeReference type1 = Context.GetArgumentType(displayContext, length0);
                     Prirara.Compiler.CastExpression result0 = new Prirara.Compiler.CastExpression(length0, type1);
                     // Length values are checked right away. A failed check yields null instead of
                     // an exception.
-                    if (!ᅂ.CallBinder.Check(Context, GetScope(displayContext), result0))
+                    if (!FrontEnd.CallBinder.Check(Context, GetScope(displayContext), result0))
                         return null;
                     result = result0;
                     break;
@@ -1120,18 +1120,18 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.StaticVar:
-                    result = new ڄ.FieldAccessExpression(((MemberBase)((StaticValue)value).Field).field, UnwrapType(((StaticValue)value).Type));
+                    result = new CoreModel.FieldAccessExpression(((MemberBase)((StaticValue)value).Field).field, UnwrapType(((StaticValue)value).Type));
                     break;
 
                 case ValueKind.FieldVar:
-                    result = new ڄ.ParamRefNode(((MemberBase)((FieldValue)value).Field).field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
+                    result = new CoreModel.ParamRefNode(((MemberBase)((FieldValue)value).Field).field, BuildValue(displayContext, element, ((FieldValue)value).Instance));
                     break;
 
                 case ValueKind.IIf:
-                    ڄ.ConditionalExpression result1 = new ڄ.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
+                    CoreModel.ConditionalExpression result1 = new CoreModel.ConditionalExpression(BuildValue(displayContext, element, ((IIfValue)value).Condition), BuildValue(displayContext, element, ((IIfValue)value).False), BuildValue(displayContext, element, ((IIfValue)value).True), null);
                     // The conditional is checked in a scope resolved for the current context.
                     currentScope = ScopeContext.Resolve(currentScope, (displayContext != null) ? displayContext.Scope : null, displayContext);
-                    ᅂ.CallBinder.Check(Context, currentScope, result1);
+                    FrontEnd.CallBinder.Check(Context, currentScope, result1);
                     result = result1;
                     break;
 
@@ -1140,7 +1140,7 @@ namespace AspectBinding
                     try
                     {
                         result2 = new CodeModel.ConstantInitializer();
-                        result2.Value = new ڄ.ConstantValue();
+                        result2.Value = new CoreModel.ConstantValue();
                         // A typed constant takes the given type. An untyped one derives its
                         // primitive type from the stored value after the value is assigned, so
                         // these two assignments must stay in this order.
@@ -1155,7 +1155,7 @@ namespace AspectBinding
                             result2.Value.DeclaredType = Context.GetPrimitiveType((byte)result2.Value.Kind);
                         }
                     }
-                    catch (ڄ.EvaluationException)
+                    catch (CoreModel.EvaluationException)
                     {
                         EmitError(Resources.ConstantExpected);
                         Context.HasFatalError = true;
@@ -1165,84 +1165,84 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.BinValueOp:
-                    ڄ.OperatorKind op;
+                    CoreModel.OperatorKind op;
                     switch (((BinaryValue)value).Operator)
                     {
                         case BinaryOperator.Add:
-                            op = ڄ.OperatorKind.Add;
+                            op = CoreModel.OperatorKind.Add;
                             break;
                         case BinaryOperator.And:
-                            op = ڄ.OperatorKind.And;
+                            op = CoreModel.OperatorKind.And;
                             break;
                         // Divide is the language's /, as BinaryValue prints it (on two integers it
                         // divides as integers); the reverse mapping does not restore a div.
                         case BinaryOperator.Divide:
-                            op = ڄ.OperatorKind.Divide;
+                            op = CoreModel.OperatorKind.Divide;
                             break;
                         case BinaryOperator.Equal:
-                            op = ڄ.OperatorKind.Equal;
+                            op = CoreModel.OperatorKind.Equal;
                             break;
                         case BinaryOperator.Greater:
-                            op = ڄ.OperatorKind.Greater;
+                            op = CoreModel.OperatorKind.Greater;
                             break;
                         case BinaryOperator.GreaterOrEqual:
-                            op = ڄ.OperatorKind.GreaterOrEqual;
+                            op = CoreModel.OperatorKind.GreaterOrEqual;
                             break;
                         case BinaryOperator.Implies:
-                            op = ڄ.OperatorKind.Implies;
+                            op = CoreModel.OperatorKind.Implies;
                             break;
                         case BinaryOperator.Less:
-                            op = ڄ.OperatorKind.Less;
+                            op = CoreModel.OperatorKind.Less;
                             break;
                         case BinaryOperator.LessOrEqual:
-                            op = ڄ.OperatorKind.LessOrEqual;
+                            op = CoreModel.OperatorKind.LessOrEqual;
                             break;
                         case BinaryOperator.Modulus:
-                            op = ڄ.OperatorKind.Modulo;
+                            op = CoreModel.OperatorKind.Modulo;
                             break;
                         case BinaryOperator.Multiply:
-                            op = ڄ.OperatorKind.Multiply;
+                            op = CoreModel.OperatorKind.Multiply;
                             break;
                         case BinaryOperator.NotEqual:
-                            op = ڄ.OperatorKind.NotEqual;
+                            op = CoreModel.OperatorKind.NotEqual;
                             break;
                         case BinaryOperator.Or:
-                            op = ڄ.OperatorKind.Or;
+                            op = CoreModel.OperatorKind.Or;
                             break;
                         case BinaryOperator.ShiftLeft:
-                            op = ڄ.OperatorKind.ShiftLeft;
+                            op = CoreModel.OperatorKind.ShiftLeft;
                             break;
                         case BinaryOperator.ShiftRight:
-                            op = ڄ.OperatorKind.ShiftRight;
+                            op = CoreModel.OperatorKind.ShiftRight;
                             break;
                         case BinaryOperator.Subtract:
-                            op = ڄ.OperatorKind.Subtract;
+                            op = CoreModel.OperatorKind.Subtract;
                             break;
                         case BinaryOperator.In:
-                            op = ڄ.OperatorKind.In;
+                            op = CoreModel.OperatorKind.In;
                             break;
                         case BinaryOperator.NotIn:
-                            op = ڄ.OperatorKind.NotIn;
+                            op = CoreModel.OperatorKind.NotIn;
                             break;
                         case BinaryOperator.Is:
-                            op = ڄ.OperatorKind.Is;
+                            op = CoreModel.OperatorKind.Is;
                             break;
                         case BinaryOperator.IsNot:
-                            op = ڄ.OperatorKind.IsNot;
+                            op = CoreModel.OperatorKind.IsNot;
                             break;
                         case BinaryOperator.As:
-                            op = ڄ.OperatorKind.As;
+                            op = CoreModel.OperatorKind.As;
                             break;
                         default:
-                            op = ڄ.OperatorKind.Xor;
+                            op = CoreModel.OperatorKind.Xor;
                             break;
                     }
-                    ڄ.ExpressionNode binResult = new ڄ.BinaryNode(BuildValue(displayContext, element, ((BinaryValue)value).Left), BuildValue(displayContext, element, ((BinaryValue)value).Right), UnwrapType(((BinaryValue)value).Type), op);
+                    CoreModel.ExpressionNode binResult = new CoreModel.BinaryNode(BuildValue(displayContext, element, ((BinaryValue)value).Left), BuildValue(displayContext, element, ((BinaryValue)value).Right), UnwrapType(((BinaryValue)value).Type), op);
                     if (((BinaryValue)value).Left == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     if (((BinaryValue)value).Right == null) throw new CirrusException(Resources.FormatResource03("nil", value.ToString()));
                     // Resolution may replace the node through the ref argument, for example with
                     // an operator call. Failure is fatal for the build.
-                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
+                    if (!FrontEnd.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref binResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1251,35 +1251,35 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.UnValueOp:
-                    ڄ.OperatorKind opk;
+                    CoreModel.OperatorKind opk;
                     switch (((UnaryValue)value).Operator)
                     {
                         case UnaryOperator.Minus:
-                            opk = ڄ.OperatorKind.Minus;
+                            opk = CoreModel.OperatorKind.Minus;
                             break;
                         case UnaryOperator.BitwiseNot:
-                            opk = ڄ.OperatorKind.Not;
+                            opk = CoreModel.OperatorKind.Not;
                             break;
                         case UnaryOperator.Plus:
-                            opk = ڄ.OperatorKind.Plus;
+                            opk = CoreModel.OperatorKind.Plus;
                             break;
                         case UnaryOperator.Not:
-                            opk = ڄ.OperatorKind.Not;
+                            opk = CoreModel.OperatorKind.Not;
                             break;
                         case UnaryOperator.Dereference:
-                            opk = ڄ.OperatorKind.Dereference;
+                            opk = CoreModel.OperatorKind.Dereference;
                             break;
                         case UnaryOperator.AddressOf:
-                            opk = ڄ.OperatorKind.AddressOf;
+                            opk = CoreModel.OperatorKind.AddressOf;
                             break;
                         default:
-                            opk = ڄ.OperatorKind.Cast;
+                            opk = CoreModel.OperatorKind.Cast;
                             break;
                     }
                     if (((UnaryValue)value).SubValue == null) throw new CirrusException(Resources.FormatResource03("null", "null"));
 
-                    ڄ.ExpressionNode unResult = new ڄ.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
-                    if (!ᅂ.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
+                    CoreModel.ExpressionNode unResult = new CoreModel.UnaryNode(BuildValue(displayContext, element, ((UnaryValue)value).SubValue), UnwrapType(((UnaryValue)value).Type), opk);
+                    if (!FrontEnd.ExpressionResolver2.ResolveExpression(Context, GetScope(displayContext), ref unResult, null))
                     {
                         Context.HasFatalError = true;
                         return null;
@@ -1288,7 +1288,7 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Array:
-                    ڄ.ArrayExpression arrayValue = new ڄ.ArrayExpression();
+                    CoreModel.ArrayExpression arrayValue = new CoreModel.ArrayExpression();
                     for (int i = 0; i < ((ArrayValue)value).Count; i++)
                     {
                         arrayValue.Add(BuildValue(displayContext, element, ((ArrayValue)value)[i]));
@@ -1297,36 +1297,36 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.ProcPtr:
-                    ڄ.MethodCallNode procPointer = new ڄ.MethodCallNode();
+                    CoreModel.MethodCallNode procPointer = new CoreModel.MethodCallNode();
                     if (((ProcPtrValue)value).Method != null)
                         procPointer.Method = ((MethodAdapter)((ProcPtrValue)value).Method).Method;
                     else
-                        procPointer.SetName(((ProcPtrValue)value).Name, ڄ.Helpers.NormalizeTypeName(((ProcPtrValue)value).Name));
+                        procPointer.SetName(((ProcPtrValue)value).Name, CoreModel.Helpers.NormalizeTypeName(((ProcPtrValue)value).Name));
                     procPointer.Self = BuildValue(displayContext, element, ((ProcPtrValue)value).Self);
                     // A nil receiver is dropped so that the pointer is treated as unbound.
-                    if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.Nil)
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == CoreModel.ValueKind.Nil)
                         procPointer.Self = null;
                     // A type receiver supplies the type directly. Any other receiver's static type
                     // is computed from the expression.
-                    if (procPointer.Self != null && procPointer.Self.ValueKind == ڄ.ValueKind.TypeReference)
-                        procPointer.SelfType = ((ڄ.LocalVariableExpression)procPointer.Self).Type;
+                    if (procPointer.Self != null && procPointer.Self.ValueKind == CoreModel.ValueKind.TypeReference)
+                        procPointer.SelfType = ((CoreModel.LocalVariableExpression)procPointer.Self).Type;
                     else
                         procPointer.SelfType = Context.GetArgumentType(displayContext, procPointer.Self);
                     result = procPointer;
                     break;
 
                 case ValueKind.ArrayCtorCall:
-                    ڄ.ArrayAccessNode newWithType = new ڄ.ArrayAccessNode();
+                    CoreModel.ArrayAccessNode newWithType = new CoreModel.ArrayAccessNode();
                     newWithType.ArrayType = UnwrapType(((ArrayCtorCallValue)value).Array);
                     for (int i = 0; i < ((ArrayCtorCallValue)value).Parameters.Count; i++)
                     {
-                        newWithType.Arguments.Add(BuildValue(displayContext, element, ((ArrayCtorCallValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
+                        newWithType.Arguments.Add(BuildValue(displayContext, element, ((ArrayCtorCallValue)value).Parameters[i]), null, CoreModel.ParameterMode.Positional);
                     }
                     result = newWithType;
                     break;
 
                 case ValueKind.SubArray:
-                    ڄ.ArgumentsNode slice = new ڄ.ArgumentsNode();
+                    CoreModel.ArgumentsNode slice = new CoreModel.ArgumentsNode();
                     slice.Target = BuildValue(displayContext, element, ((SubArrayValue)value).Self);
                     for (int i = 0; i < ((SubArrayValue)value).Parameters.Count; i++)
                     {
@@ -1336,10 +1336,10 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.Coalesce:
-                    ڄ.CompositeValue coalesceValue = new ڄ.CompositeValue();
+                    CoreModel.CompositeValue coalesceValue = new CoreModel.CompositeValue();
                     for (int i = 0; i < ((CoalesceValue)value).Parameters.Count; i++)
                     {
-                        coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
+                        coalesceValue.Arguments.Add(BuildValue(displayContext, element, ((CoalesceValue)value).Parameters[i]), null, CoreModel.ParameterMode.Positional);
                     }
                     if (!Context.ResolveCoalesce(GetScope(displayContext), coalesceValue))
                         return null;
@@ -1347,22 +1347,22 @@ namespace AspectBinding
                     break;
 
                 case ValueKind.New:
-                    ڄ.CallNode newProcCtorResult = new ڄ.CallNode();
-                    newProcCtorResult.CallKind = ڄ.CallKind.ObjectInitializer;
-                    ڄ.TypeReference type2 = UnwrapType(((NewValue)value).Type);
-                    newProcCtorResult.Self = new ڄ.LocalVariableExpression(null, type2);
+                    CoreModel.CallNode newProcCtorResult = new CoreModel.CallNode();
+                    newProcCtorResult.CallKind = CoreModel.CallKind.ObjectInitializer;
+                    CoreModel.TypeReference type2 = UnwrapType(((NewValue)value).Type);
+                    newProcCtorResult.Self = new CoreModel.LocalVariableExpression(null, type2);
                     for (int i = 0; i < ((NewValue)value).Parameters.Count; i++)
                     {
-                        newProcCtorResult.Parameters.Add(BuildValue(displayContext, element, ((NewValue)value).Parameters[i]), null, ڄ.ParameterMode.Positional);
+                        newProcCtorResult.Parameters.Add(BuildValue(displayContext, element, ((NewValue)value).Parameters[i]), null, CoreModel.ParameterMode.Positional);
                     }
                     // Named arguments are copied only when present. Otherwise NamedArguments stays
                     // unset.
                     if (((NewValue)value).NamedArguments != null && ((NewValue)value).NamedArguments.Length > 0)
                     {
-                        newProcCtorResult.NamedArguments = new ڄ.NamedArgumentList();
+                        newProcCtorResult.NamedArguments = new CoreModel.NamedArgumentList();
                         for (int i = 0; i < ((NewValue)value).NamedArguments.Length; i++)
                         {
-                            ڄ.NamedArgument argument = newProcCtorResult.NamedArguments.Add();
+                            CoreModel.NamedArgument argument = newProcCtorResult.NamedArguments.Add();
                             argument.Initialize(((NewValue)value).NamedArguments[i].Key, null);
                             argument.Value = BuildValue(displayContext, element, ((NewValue)value).NamedArguments[i].Value);
                         }
@@ -1371,30 +1371,30 @@ namespace AspectBinding
                     // overload checking.
                     if (type2 != null && type2.IsDelegate)
                     {
-                        if (!ᅂ.CallBinder.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
+                        if (!FrontEnd.CallBinder.CheckDelegateCreation(Context, GetScope(displayContext), newProcCtorResult))
                             return null;
                     }
-                    else if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
+                    else if (!FrontEnd.CallBinder.CheckCall(Context, GetScope(displayContext), newProcCtorResult))
                         return null;
                     result = newProcCtorResult;
                     break;
 
                 case ValueKind.Proc:
-                    ڄ.CallNode procResult = new ڄ.CallNode();
-                    procResult.CallKind = ڄ.CallKind.Procedure;
+                    CoreModel.CallNode procResult = new CoreModel.CallNode();
+                    procResult.CallKind = CoreModel.CallKind.Procedure;
                     procResult.Self = BuildValue(displayContext, element, ((ProcValue)value).Self);
                     procResult.SetName(((ProcValue)value).Name, null);
                     if (((ProcValue)value).Method != null)
                         procResult.Method = ((MethodAdapter)((ProcValue)value).Method).Method;
                     for (int i = 0; i < ((ProcValue)value).Parameters.Count; i++)
                     {
-                        ڄ.ExpressionNode param = BuildValue(displayContext, element, ((ProcValue)value).Parameters[i]);
+                        CoreModel.ExpressionNode param = BuildValue(displayContext, element, ((ProcValue)value).Parameters[i]);
                         // A parameter that builds to null is passed as a nil literal, so the
                         // argument count stays aligned with the method's parameters.
-                        if (param == null) param = new ڄ.LiteralNode();
-                        if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref param))
+                        if (param == null) param = new CoreModel.LiteralNode();
+                        if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref param))
                             return null;
-                        procResult.Parameters.Add(param, null, ڄ.ParameterMode.Positional);
+                        procResult.Parameters.Add(param, null, CoreModel.ParameterMode.Positional);
                     }
                     // When the method is already fixed, the argument count must match exactly. No
                     // overload search is done for a different count.
@@ -1402,7 +1402,7 @@ namespace AspectBinding
                         throw new CirrusException(Resources.EcNoOverloadedWithTheseParameters1);
                     if (((ProcValue)value).GenericParameters != null && ((ProcValue)value).GenericParameters.Length > 0)
                     {
-                        procResult.Parameters.GenericArguments = new List<ڄ.TypeReference>();
+                        procResult.Parameters.GenericArguments = new List<CoreModel.TypeReference>();
                         for (int i = 0; i < ((ProcValue)value).GenericParameters.Length; i++)
                         {
                             procResult.Parameters.GenericArguments.Add(UnwrapType(((ProcValue)value).GenericParameters[i]));
@@ -1411,7 +1411,7 @@ namespace AspectBinding
                     if (procResult.Method != null)
                     {
                         if (procResult.Self != null)
-                            procResult.SelfType = procResult.Self.ValueKind == ڄ.ValueKind.TypeReference ? ((ڄ.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                            procResult.SelfType = procResult.Self.ValueKind == CoreModel.ValueKind.TypeReference ? ((CoreModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
                         // SelfType is captured first so that static calls still know their type
                         // after Self is cleared.
                         if (procResult.Method.IsStatic)
@@ -1426,7 +1426,7 @@ namespace AspectBinding
                         // receiver's type. This assumes a receiver is present.
                         if (procResult.Method == null)
                         {
-                            procResult.SelfType = (procResult.Self.ValueKind == ڄ.ValueKind.TypeReference) ? ((ڄ.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
+                            procResult.SelfType = (procResult.Self.ValueKind == CoreModel.ValueKind.TypeReference) ? ((CoreModel.LocalVariableExpression)procResult.Self).Type : Context.GetArgumentType(displayContext, procResult.Self);
                             if (procResult.SelfType != null)
                                 procResult.SelfType = procResult.SelfType.ParentType;
                         }
@@ -1435,18 +1435,18 @@ namespace AspectBinding
                         if (procResult.Method != null)
                         {
                             // if self is used, look the method up in the parent type
-                            ڄ.TypeReference parentType = procResult.Method.DeclaringType.ParentType;
+                            CoreModel.TypeReference parentType = procResult.Method.DeclaringType.ParentType;
                             // For a call through self, the method is looked up again on the parent
                             // type. Class parents include non-public members. The first candidate
                             // that fits the type arguments replaces the method, and the original
                             // is kept if there is none.
-                            if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == ڄ.ValueKind.Self)
+                            if (parentType != null && procResult.Self != null && procResult.Self.ValueKind == CoreModel.ValueKind.Self)
                             {
-                                ڄ.MethodList candidates = new ڄ.MethodList();
-                                ڄ.TypeFindMethodsMask filter = ڄ.TypeFindMethodsMask.Inherited;
-                                if (parentType.Kind == ڄ.TypeKind.Class)
-                                    filter |= ڄ.TypeFindMethodsMask.NonPublic;
-                                if (procResult.Method.MethodKind == ڄ.MethodKind2.Constructor)
+                                CoreModel.MethodList candidates = new CoreModel.MethodList();
+                                CoreModel.TypeFindMethodsMask filter = CoreModel.TypeFindMethodsMask.Inherited;
+                                if (parentType.Kind == CoreModel.TypeKind.Class)
+                                    filter |= CoreModel.TypeFindMethodsMask.NonPublic;
+                                if (procResult.Method.MethodKind == CoreModel.MethodKind2.Constructor)
                                     parentType.GetConstructors(filter, candidates);
                                 else
                                     parentType.GetMethods(filter, procResult.Method.UpperName, candidates);
@@ -1456,11 +1456,11 @@ namespace AspectBinding
                             }
                         }
                     }
-                    if (!ᅂ.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
+                    if (!FrontEnd.CallBinder.CheckCall(Context, GetScope(displayContext), procResult))
                         return null;
                     // Taken on a nil-safe receiver (x:M), a value type's result is nullable, as the parser types it.
-                    if (procResult.Self is ڄ.AssignmentTarget && procResult.ResultType != null && procResult.ResultType.IsValueType && !procResult.ResultType.IsNullable)
-                        ((ڄ.AssignmentTarget)procResult.Self).NullableResultType = new ڄ.NullableType(Context, Context.NullableTypeMarker, procResult.ResultType);
+                    if (procResult.Self is CoreModel.AssignmentTarget && procResult.ResultType != null && procResult.ResultType.IsValueType && !procResult.ResultType.IsNullable)
+                        ((CoreModel.AssignmentTarget)procResult.Self).NullableResultType = new CoreModel.NullableType(Context, Context.NullableTypeMarker, procResult.ResultType);
                     result = procResult;
                     break;
 
@@ -1478,7 +1478,7 @@ namespace AspectBinding
         /// by the supplied placeholder node, which is how aspect code wraps the original body. Null
         /// maps to null.
         /// </summary>
-        internal CodeModel.ElementBase2 BuildStatement(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, Statement statement, CodeModel.ElementBase2 placeholder)
+        internal CodeModel.ElementBase2 BuildStatement(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, Statement statement, CodeModel.ElementBase2 placeholder)
         {
             if (statement == null)
                 return null;
@@ -1546,7 +1546,7 @@ namespace AspectBinding
             return element;
         }
 
-        private CodeModel.ElementBase2 BuildForIn(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ForInStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildForIn(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, ForInStatement statement, CodeModel.ElementBase2 placeholder)
         {
             NegatedConditional fiiItem = new NegatedConditional(parent);
             // Data links the node back to its aspect statement. BuildValue uses that link to
@@ -1557,23 +1557,23 @@ namespace AspectBinding
             cbIn1.Position.Assign(currentPosition);
             cbIn1.Type = UnwrapType(statement.Type);
             cbIn1.Name = statement.Name;
-            cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
+            cbIn1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(statement.Name);
             fiiItem.Body = cbIn1;
 
             fiiItem.IsNegated = statement.Matching;
 
             // The source is built with the loop node as parent, so it can already see locals of
             // enclosing statements.
-            ڄ.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
+            CoreModel.ExpressionNode in1 = BuildValue(displayContext, fiiItem, statement.Source);   // list or enumerator
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, in1))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, in1))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
 
             fiiItem.Guard = in1;
             // The iterator is exposed through Right and the index through Alternative. BuildValue
             // looks locals up under those names.
-            fiiItem.Right = new ڄ.ExpressionWrapper(cbIn1);
+            fiiItem.Right = new CoreModel.ExpressionWrapper(cbIn1);
 
             if (statement.IndexName != null)
             {
@@ -1581,16 +1581,16 @@ namespace AspectBinding
                 cbIn1.Position.Assign(currentPosition);
                 cbIn1.Type = UnwrapType(statement.IndexType);
                 cbIn1.Name = statement.IndexName;
-                cbIn1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.IndexName);
+                cbIn1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(statement.IndexName);
                 fiiItem.Tail = cbIn1;
 
-                fiiItem.Alternative = new ڄ.ExpressionWrapper(cbIn1); // loop-local index variable
+                fiiItem.Alternative = new CoreModel.ExpressionWrapper(cbIn1); // loop-local index variable
             }
             fiiItem.Code = BuildStatement(fiiItem, displayContext, statement.Body, placeholder);
             return fiiItem;
         }
 
-        private CodeModel.ElementBase2 BuildFor(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ForStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildFor(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, ForStatement statement, CodeModel.ElementBase2 placeholder)
         {
             ConditionalNode forItem = new ConditionalNode(parent);
             forItem.Data = statement;
@@ -1599,28 +1599,28 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
+            cb1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(statement.Name);
             forItem.Body = cb1;
-            forItem.Right = new ڄ.ExpressionWrapper(cb1); // loop-local iterator variable
+            forItem.Right = new CoreModel.ExpressionWrapper(cb1); // loop-local iterator variable
 
-            ڄ.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
+            CoreModel.ExpressionNode start = BuildValue(displayContext, forItem, statement.Start);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, start))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, start))
                 throw new CirrusException(Resources.FormatResource04(statement.Start));
             forItem.Condition = start;
-            ڄ.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
+            CoreModel.ExpressionNode end = BuildValue(displayContext, forItem, statement.End);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, end))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, end))
                 throw new CirrusException(Resources.FormatResource04(statement.End));
             forItem.Left = end;
             if (statement.Step != null)
             {
-                ڄ.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
-                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
+                CoreModel.ExpressionNode step = BuildValue(displayContext, forItem, statement.Step);
+                if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
-                if (!ᅂ.CallBinder.Check(Context, currentScope, step))
+                if (!FrontEnd.CallBinder.Check(Context, currentScope, step))
                     throw new CirrusException(Resources.FormatResource04(statement.Step));
                 forItem.Result = step;
             }
@@ -1630,7 +1630,7 @@ namespace AspectBinding
             return forItem;
         }
 
-        private CodeModel.ElementBase2 BuildWith(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, WithStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildWith(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, WithStatement statement, CodeModel.ElementBase2 placeholder)
         {
             StatementBlock withItem = new StatementBlock(parent);
             withItem.Data = statement;
@@ -1642,12 +1642,12 @@ namespace AspectBinding
                 cb1.Position.Assign(currentPosition);
                 cb1.Type = UnwrapType(item.Type);
                 cb1.Name = item.Name;
-                cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(item.Name);
+                cb1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(item.Name);
                 cb1.Data = item;
-                ڄ.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
-                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+                CoreModel.ExpressionNode val = BuildValue(displayContext, withItem, item.Value);
+                if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
-                if (!ᅂ.CallBinder.Check(Context, currentScope, val))
+                if (!FrontEnd.CallBinder.Check(Context, currentScope, val))
                     throw new CirrusException(Resources.FormatResource04(item.Value));
                 cb1.Value = val;
                 withItem.Add(cb1);
@@ -1661,14 +1661,14 @@ namespace AspectBinding
             return withItem;
         }
 
-        private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildCase(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, CaseStatement statement, CodeModel.ElementBase2 placeholder)
         {
             global::ExprNodeF caseItem = new global::ExprNodeF(parent);
             caseItem.Data = statement;
-            ڄ.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+            CoreModel.ExpressionNode what = BuildValue(displayContext, caseItem, statement.What);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, what))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, what))
                 throw new CirrusException(Resources.FormatResource04(statement.What));
             caseItem.Selector = what;
             caseItem.CaseMode = Core.Visibility2.Both;
@@ -1684,14 +1684,14 @@ namespace AspectBinding
                 {
                     global::CaseClause literal = item.Add();
                     what = BuildValue(displayContext, caseItem, ci.Values[j]);
-                    if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
+                    if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (!ᅂ.CallBinder.Check(Context, currentScope, what))
+                    if (!FrontEnd.CallBinder.Check(Context, currentScope, what))
                         throw new CirrusException(Resources.FormatResource04(ci.Values[j]));
-                    if (what != null && what.ValueKind == ڄ.ValueKind.Range)
+                    if (what != null && what.ValueKind == CoreModel.ValueKind.Range)
                     {
-                        literal.Low = ((ڄ.BinaryExpression)what).Left;
-                        literal.High = ((ڄ.BinaryExpression)what).Right;
+                        literal.Low = ((CoreModel.BinaryExpression)what).Left;
+                        literal.High = ((CoreModel.BinaryExpression)what).Right;
                     }
                     else
                         literal.Low = what;
@@ -1700,7 +1700,7 @@ namespace AspectBinding
             return caseItem;
         }
 
-        private CodeModel.ElementBase2 BuildUsing(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, UsingStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildUsing(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, UsingStatement statement, CodeModel.ElementBase2 placeholder)
         {
             StatementBlock usingItem = new StatementBlock(parent);
             usingItem.Data = statement;
@@ -1708,11 +1708,11 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
-            ڄ.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            cb1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(statement.Name);
+            CoreModel.ExpressionNode val = BuildValue(displayContext, usingItem, statement.Value);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, val))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             usingItem.Add(cb1);
@@ -1722,7 +1722,7 @@ namespace AspectBinding
             return usingItem;
         }
 
-        private CodeModel.ElementBase2 BuildLocking(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, LockingStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildLocking(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, LockingStatement statement, CodeModel.ElementBase2 placeholder)
         {
             StatementBlock lockingItem = new StatementBlock(parent);
             lockingItem.Data = statement;
@@ -1730,11 +1730,11 @@ namespace AspectBinding
             cb1.Position.Assign(currentPosition);
             cb1.Type = UnwrapType(statement.Type);
             cb1.Name = statement.Name;
-            cb1.NormalizedName = ڄ.Helpers.NormalizeTypeName(statement.Name);
-            ڄ.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
+            cb1.NormalizedName = CoreModel.Helpers.NormalizeTypeName(statement.Name);
+            CoreModel.ExpressionNode val = BuildValue(displayContext, lockingItem, statement.Value);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, val))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, val))
                 throw new CirrusException(Resources.FormatResource04(statement.Value));
             cb1.Value = val;
             lockingItem.Add(cb1);
@@ -1744,7 +1744,7 @@ namespace AspectBinding
             return lockingItem;
         }
 
-        private CodeModel.ElementBase2 BuildTry(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, TryStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildTry(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, TryStatement statement, CodeModel.ElementBase2 placeholder)
         {
             PairNode tryItem = new PairNode(parent);
             tryItem.Data = statement;
@@ -1763,10 +1763,10 @@ namespace AspectBinding
                 {
                     global::ExceptItem exceptItem = tryItem.Symbol.Add();
                     exceptItem.Data = statement.Except[i];
-                    ڄ.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
-                    if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+                    CoreModel.ExpressionNode condition = BuildValue(displayContext, exceptItem, statement.Except[i].Condition);
+                    if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
-                    if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
+                    if (!FrontEnd.CallBinder.Check(Context, currentScope, condition))
                         throw new CirrusException(Resources.FormatResource04(statement.Except[i].Condition));
                     exceptItem.Condition = condition;
                     exceptItem.ExceptionType = UnwrapType(statement.Except[i].Type);
@@ -1775,9 +1775,9 @@ namespace AspectBinding
                         CodeModel.ArgumentItem name = new CodeModel.ArgumentItem();
                         // The exception variable takes the handler's exception type and is visible
                         // to the handler body through ExceptionVariable.
-                        exceptItem.ExceptionVariable = new ڄ.ExpressionWrapper(name);
+                        exceptItem.ExceptionVariable = new CoreModel.ExpressionWrapper(name);
                         name.Name = statement.Except[i].Name;
-                        name.NormalizedName = ڄ.Helpers.NormalizeTypeName(name.Name);
+                        name.NormalizedName = CoreModel.Helpers.NormalizeTypeName(name.Name);
                         name.Type = exceptItem.ExceptionType;
                     }
                     exceptItem.Code = BuildStatement(exceptItem, displayContext, statement.Except[i].Body, placeholder);
@@ -1788,14 +1788,14 @@ namespace AspectBinding
             return tryItem;
         }
 
-        private CodeModel.ElementBase2 BuildWhile(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, WhileStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildWhile(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, WhileStatement statement, CodeModel.ElementBase2 placeholder)
         {
             WrappedOperand whileItem = new WrappedOperand(parent);
             whileItem.Data = statement;
-            ڄ.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            CoreModel.ExpressionNode condition = BuildValue(displayContext, whileItem, statement.Condition);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             whileItem.Value = condition;
             whileItem.Code = BuildStatement(whileItem, displayContext, statement.Body, placeholder);
@@ -1805,28 +1805,28 @@ namespace AspectBinding
             return whileItem;
         }
 
-        private CodeModel.ElementBase2 BuildRepeat(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RepeatStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildRepeat(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, RepeatStatement statement, CodeModel.ElementBase2 placeholder)
         {
             StateExpression repeatItem = new StateExpression(parent);
             repeatItem.Data = statement;
-            ڄ.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            CoreModel.ExpressionNode condition = BuildValue(displayContext, repeatItem, statement.Condition);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             repeatItem.Value = condition;
             repeatItem.Code = BuildStatement(repeatItem, displayContext, statement.Body, placeholder);
             return repeatItem;
         }
 
-        private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildIf(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, IfStatement statement, CodeModel.ElementBase2 placeholder)
         {
             global::ExprNodeC ifItem = new global::ExprNodeC(parent);
             ifItem.Data = statement;
-            ڄ.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
+            CoreModel.ExpressionNode condition = BuildValue(displayContext, ifItem, statement.Condition);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, condition))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, condition))
                 throw new CirrusException(Resources.FormatResource04(statement.Condition));
             ifItem.Condition = condition;
             ifItem.TrueCode = BuildStatement(ifItem, displayContext, statement.TrueCode, placeholder);
@@ -1834,18 +1834,18 @@ namespace AspectBinding
             return ifItem;
         }
 
-        private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, RaiseStatement statement)
+        private CodeModel.ElementBase2 BuildRaise(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, RaiseStatement statement)
         {
             global::ExprNodeD raiseItem = new global::ExprNodeD(parent);
             raiseItem.Data = statement;
             // A scope is resolved first, in case no earlier step has set one.
             if (currentScope == null) currentScope = GetScope(displayContext);
-            ڄ.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
+            CoreModel.ExpressionNode exception = BuildValue(displayContext, raiseItem, statement.RaiseValue);
             if (exception != null)
             {
-                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
-                if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
+                if (!FrontEnd.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.RaiseValue));
                 // The raised value is coerced to the signature's result type.
                 if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
@@ -1855,22 +1855,22 @@ namespace AspectBinding
             return raiseItem;
         }
 
-        private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, AssignmentStatement statement)
+        private CodeModel.ElementBase2 BuildAssignment(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, AssignmentStatement statement)
         {
             global::AssignNode assItem = new global::AssignNode(parent);
             assItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
-            ڄ.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            CoreModel.ExpressionNode source = BuildValue(displayContext, assItem, statement.Dest);
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, source))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Dest));
             assItem.Target = source;
 
             source = BuildValue(displayContext, assItem, statement.Source);
-            if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
+            if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
-            if (!ᅂ.CallBinder.Check(Context, currentScope, source))
+            if (!FrontEnd.CallBinder.Check(Context, currentScope, source))
                 throw new CirrusException(Resources.FormatResource04(statement.Source));
             // The source is coerced to the target's type before it is stored, and a failed
             // coercion aborts the build.
@@ -1882,17 +1882,17 @@ namespace AspectBinding
             return assItem;
         }
 
-        private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, ExitStatement statement)
+        private CodeModel.ElementBase2 BuildExit(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, ExitStatement statement)
         {
             global::ReferenceTemp exitItem = new global::ReferenceTemp(parent);
             exitItem.Data = statement;
             if (currentScope == null) currentScope = GetScope(displayContext);
             if (statement.ExitValue != null)
             {
-                ڄ.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
-                if (!ᅂ.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
+                CoreModel.ExpressionNode exception = BuildValue(displayContext, exitItem, statement.ExitValue);
+                if (!FrontEnd.ValueResolver.ResolveValueRef(Context, GetScope(displayContext), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
-                if (!ᅂ.CallBinder.Check(Context, currentScope, exception))
+                if (!FrontEnd.CallBinder.Check(Context, currentScope, exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
                 if (!Context.CoerceExpression(currentScope, displayContext.GetResultType(), ref exception))
                     throw new CirrusException(Resources.FormatResource04(statement.ExitValue));
@@ -1901,7 +1901,7 @@ namespace AspectBinding
             return exitItem;
         }
 
-        private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, ڄ.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
+        private CodeModel.ElementBase2 BuildBegin(CodeModel.ElementBase2 parent, CoreModel.DisplayContext displayContext, BeginStatement statement, CodeModel.ElementBase2 placeholder)
         {
             global::BlockNode2 beginItem = new global::BlockNode2(parent);
             beginItem.Data = statement;
@@ -1914,11 +1914,11 @@ namespace AspectBinding
                     global::LocalDeclaration beginItemValue = beginItem.Locals.Add();
                     beginItemValue.Name = statement.Locals[i].Name;
                     beginItemValue.DeclaredType = UnwrapType(statement.Locals[i].Type);
-                    beginItemValue.Declaration = new ڄ.ExpressionWrapper();
+                    beginItemValue.Declaration = new CoreModel.ExpressionWrapper();
                     beginItemValue.Declaration.Variable = new CodeModel.ArgumentItem();
                     beginItemValue.Declaration.Variable.Type = beginItemValue.DeclaredType;
                     beginItemValue.Declaration.Variable.Name = beginItemValue.Name;
-                    beginItemValue.Declaration.Variable.NormalizedName = ڄ.Helpers.NormalizeTypeName(beginItemValue.Name);
+                    beginItemValue.Declaration.Variable.NormalizedName = CoreModel.Helpers.NormalizeTypeName(beginItemValue.Name);
                 }
             }
             for (int i = 0; i < statement.Count; i++)
@@ -1943,13 +1943,13 @@ namespace AspectBinding
         /// Both overloads store the resolved scope in currentScope as a side effect. Later checks
         /// rely on that field.
         /// </summary>
-        internal ScopeContext GetScope(ڄ.ClassSymbol type)
+        internal ScopeContext GetScope(CoreModel.ClassSymbol type)
         {
             currentScope = ScopeContext.Resolve(Context, type, null);
             return currentScope;
         }
 
-        private ScopeContext GetScope(ڄ.DisplayContext displayContext)
+        private ScopeContext GetScope(CoreModel.DisplayContext displayContext)
         {
             currentScope = ScopeContext.Resolve(Context, displayContext.Scope, displayContext);
             return currentScope;
@@ -1958,7 +1958,7 @@ namespace AspectBinding
         ///////////////////////////////////////////////////////////////////////
         // IServices interface impl
 
-        public ڄ.SourceLocation CurrentPosition
+        public CoreModel.SourceLocation CurrentPosition
         {
             get
             {
@@ -1992,7 +1992,7 @@ namespace AspectBinding
         public void EmitError(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            ڄ.SourcePosition position = new ڄ.SourcePosition();
+            CoreModel.SourcePosition position = new CoreModel.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -2010,7 +2010,7 @@ namespace AspectBinding
         public void EmitWarning(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            ڄ.SourcePosition position = new ڄ.SourcePosition();
+            CoreModel.SourcePosition position = new CoreModel.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -2027,7 +2027,7 @@ namespace AspectBinding
         public void EmitHint(IPosition location, string message)
         {
             if (message == null) throw new ArgumentNullException("Message");
-            ڄ.SourcePosition position = new ڄ.SourcePosition();
+            CoreModel.SourcePosition position = new CoreModel.SourcePosition();
             if (location != null)
             {
                 position.File = location.File;
@@ -2046,11 +2046,11 @@ namespace AspectBinding
             if (@namespace == null) throw new ArgumentNullException("namespace");
             if (name == null) throw new ArgumentNullException("name");
 
-            ڄ.ClassSymbol base0;
+            CoreModel.ClassSymbol base0;
             object presentation = null;
             // A new type is attached to the source file of the current position when it is known,
             // and to the first project source file otherwise.
-            ڄ.SourcePosition currentSpan = new ڄ.SourcePosition();
+            CoreModel.SourcePosition currentSpan = new CoreModel.SourcePosition();
             if (currentPosition != null) currentSpan.Assign(currentPosition);
             if (currentPosition != null && currentSpan.File != null)
             {
@@ -2062,15 +2062,15 @@ namespace AspectBinding
                 presentation = Context.SourceFiles[0];
 
             if (kind == TypeDefKind.Enum)
-                base0 = new ڄ.EnumTypeElement(presentation, Context);
+                base0 = new CoreModel.EnumTypeElement(presentation, Context);
             else
-                base0 = new ڄ.ClassSymbol(presentation, Context);
+                base0 = new CoreModel.ClassSymbol(presentation, Context);
 
             // An empty namespace gives a bare name. Otherwise the namespace is registered with the
             // project so that later lookups recognise it.
             if (!"".Equals(@namespace))
             {
-                string normalizedNamespace = ڄ.Helpers.NormalizeTypeName(@namespace);
+                string normalizedNamespace = CoreModel.Helpers.NormalizeTypeName(@namespace);
                 if (!Context.ProjectsByNamespace.ContainsKey(normalizedNamespace))
                     Context.ProjectsByNamespace.Add(normalizedNamespace, Context);
                 base0.SetNames(@namespace + "." + name, null);
@@ -2114,7 +2114,7 @@ namespace AspectBinding
             return WrapType(base0) as ITypeDefinition;
         }
 
-        private void RegisterDeferredType(ڄ.TypeReference type)
+        private void RegisterDeferredType(CoreModel.TypeReference type)
         {
             if (Context.DeferredTypes == null)
                 throw new CirrusException(Resources.MsgAspectCannotCreateNewTypesHere);
@@ -2127,11 +2127,11 @@ namespace AspectBinding
             if (nestedIn == null) throw new ArgumentNullException("nestedin");
             if (name == null) throw new ArgumentNullException("name");
 
-            ڄ.ClassSymbol nested;
+            CoreModel.ClassSymbol nested;
             if (kind == TypeDefKind.Enum)
-                nested = new ڄ.EnumTypeElement(null, Context);
+                nested = new CoreModel.EnumTypeElement(null, Context);
             else
-                nested = new ڄ.ClassSymbol(null, Context);
+                nested = new CoreModel.ClassSymbol(null, Context);
 
             nested.SetNames(name, null);
             // A nested type is not registered as deferred. It is reached through its enclosing
@@ -2177,7 +2177,7 @@ namespace AspectBinding
             if (lowBounds == null) throw new ArgumentNullException("lowbounds");
             if (highBounds == null) throw new ArgumentNullException("highbounds");
 
-            ڄ.ArrayType array = new ڄ.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
+            CoreModel.ArrayType array = new CoreModel.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
             array.LowBounds = lowBounds;
             array.HighBounds = highBounds;
             RegisterDeferredType(array);
@@ -2192,7 +2192,7 @@ namespace AspectBinding
             // once the types are resolved (a body rebuilt in the implementation pass), the element
             // type's own array, as the binder takes it for "array of T" in a body (ParseTypeName)
             if (Context.DeferredTypes == null) return WrapType(UnwrapType(subType).GetAsSimpleArray()) as ISimpleArrayType;
-            ڄ.TypeReference array = new ڄ.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
+            CoreModel.TypeReference array = new CoreModel.ArrayType(null, Context, Context.FTArrayTypeDef, UnwrapType(subType));
             RegisterDeferredType(array);
             return WrapType(array) as ISimpleArrayType;
         }
@@ -2203,13 +2203,13 @@ namespace AspectBinding
             if (genericType == null) throw new ArgumentNullException("generictype");
             if (parameters == null) throw new ArgumentNullException("parameters");
 
-            ڄ.TypeReference generic = UnwrapType(genericType);
+            CoreModel.TypeReference generic = UnwrapType(genericType);
             // The number of arguments must equal the generic parameter count. For example, a type
             // with 2 parameters needs exactly 2.
             if (generic == null || generic.GenericParameterCount != parameters.Length)
-                throw new CirrusException(Resources.FormatThreeArgMessage117(ڄ.Helpers.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
+                throw new CirrusException(Resources.FormatThreeArgMessage117(CoreModel.Helpers.GetDisplayTypeName(generic), parameters.Length, generic.GenericParameterCount));
 
-            List<ڄ.TypeReference> arguments = new List<ڄ.TypeReference>();
+            List<CoreModel.TypeReference> arguments = new List<CoreModel.TypeReference>();
             for (int i = 0; i < parameters.Length; i++)
                 arguments.Add(UnwrapType(parameters[i]));
             return WrapType(Context.InstantiateGeneric(generic, arguments)) as IGenericInstantiationType;
@@ -2220,7 +2220,7 @@ namespace AspectBinding
             if (modified == null) throw new ArgumentNullException("modified");
             if (modifier == null) throw new ArgumentNullException("modifier");
 
-            ڄ.ModifiedType modifiedType = new ڄ.ModifiedType(Context, UnwrapType(modified));
+            CoreModel.ModifiedType modifiedType = new CoreModel.ModifiedType(Context, UnwrapType(modified));
             modifiedType.Modifier = UnwrapType(modifier);
             RegisterDeferredType(modifiedType);
             return WrapType(modifiedType) as IModifiedType;
@@ -2230,7 +2230,7 @@ namespace AspectBinding
         {
             if (subType == null) throw new ArgumentNullException("subtype");
 
-            ڄ.UnmanagedPointer pointer = new ڄ.UnmanagedPointer(UnwrapType(subType), null, Context);
+            CoreModel.UnmanagedPointer pointer = new CoreModel.UnmanagedPointer(UnwrapType(subType), null, Context);
             RegisterDeferredType(pointer);
             return WrapType(pointer) as IPointerType;
         }
@@ -2239,7 +2239,7 @@ namespace AspectBinding
         {
             if (subType == null) throw new ArgumentNullException("subtype");
 
-            ڄ.ManagedPointer reference = new ڄ.ManagedPointer(null, Context, UnwrapType(subType));
+            CoreModel.ManagedPointer reference = new CoreModel.ManagedPointer(null, Context, UnwrapType(subType));
             RegisterDeferredType(reference);
             return WrapType(reference) as IManagedReferenceType;
         }
@@ -2258,14 +2258,14 @@ namespace AspectBinding
 
             // Lookups use normalized names. The project's own types are checked before the
             // resolver's referenced types.
-            fullName = ڄ.Helpers.NormalizeTypeName(fullName);
-            ڄ.TypeReference type;
+            fullName = CoreModel.Helpers.NormalizeTypeName(fullName);
+            CoreModel.TypeReference type;
             if (!Context.typesByName.TryGetValue(fullName, out type))
                 type = Context.Resolver.FindType(fullName);
             return WrapType(type) as ITypeReference;
         }
 
-        public IType GetType(ڄ.ClassSymbol type, ڄ.MethodDefinition method, string typeName)
+        public IType GetType(CoreModel.ClassSymbol type, CoreModel.MethodDefinition method, string typeName)
         {
             IType result = this.ResolveTypeName(type, method, typeName);
             if (result == null)
@@ -2277,11 +2277,11 @@ namespace AspectBinding
         /// The tokenizer is created once and reused. Each call sets new source text and resets it,
         /// so calls must not overlap.
         /// </summary>
-        public IType ResolveTypeName(ڄ.ClassSymbol type, ڄ.MethodDefinition method, string typeName)
+        public IType ResolveTypeName(CoreModel.ClassSymbol type, CoreModel.MethodDefinition method, string typeName)
         {
             if (this.typeParser == null)
             {
-                this.typeParser = new ڄ.Engine();
+                this.typeParser = new CoreModel.Engine();
                 this.typeParser.ParseDirectives = false;
                 this.typeParser.ReportErrors = false;
                 this.typeParser.AllowUnicode = false;
@@ -2293,7 +2293,7 @@ namespace AspectBinding
             return WrapType(ParseTypeName(type, method));
         }
 
-        private ڄ.TypeReference ParseTypeName(ڄ.ClassSymbol type, ڄ.MethodDefinition method)
+        private CoreModel.TypeReference ParseTypeName(CoreModel.ClassSymbol type, CoreModel.MethodDefinition method)
         {
             switch (typeParser.Token)
             {
@@ -2321,14 +2321,14 @@ namespace AspectBinding
                     return method.GetGenericParameter(id - 1);
                 case Tokens.TokenKind.Caret:
                     typeParser.Next();
-                    ڄ.TypeReference pointee = ParseTypeName(type, method);
+                    CoreModel.TypeReference pointee = ParseTypeName(type, method);
                     return pointee.GetAsUnmanagedPointer();
                 case Tokens.TokenKind.Nullable:
                     typeParser.Next();
-                    ڄ.TypeReference underlying = ParseTypeName(type, method);
+                    CoreModel.TypeReference underlying = ParseTypeName(type, method);
                     if (Context.NullableTypeMarker == null)
                         throw new CirrusException(Resources.FormatOneArgMessage065("System.Nullable<T>"));
-                    return new ڄ.NullableType(Context, Context.NullableTypeMarker, underlying);
+                    return new CoreModel.NullableType(Context, Context.NullableTypeMarker, underlying);
                 case Tokens.TokenKind.Identifier:
                     // Array of, sequence of and parallel or queryable sequence of are recognised
                     // only with a following of. Otherwise the identifier is read as an ordinary
@@ -2347,7 +2347,7 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.FLinqEnumerableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Collections.Generic.IEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.FLinqEnumerableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqEnumerableClass, new CoreModel.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.SoftToken == Tokens.TokenKind.Parallel)
                         if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
@@ -2360,7 +2360,7 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.FLinqParallelEnumerableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Parallel.IParallelEnumerable<T>"));
-                            return Context.InstantiateGeneric(Context.FLinqParallelEnumerableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqParallelEnumerableClass, new CoreModel.TypeReference[] { ParseTypeName(type, method) });
                         }
                     if (typeParser.SoftToken == Tokens.TokenKind.Queryable)
                         if (typeParser.Peek(Tokens.TokenKind.Sequence, Tokens.TokenKind.Of))
@@ -2373,11 +2373,11 @@ namespace AspectBinding
                             typeParser.Next();
                             if (Context.FLinqQueryableClass == null)
                                 throw new CirrusException(Resources.FormatOneArgMessage065("System.Linq.IQueryable<T>"));
-                            return Context.InstantiateGeneric(Context.FLinqQueryableClass, new ڄ.TypeReference[] { ParseTypeName(type, method) });
+                            return Context.InstantiateGeneric(Context.FLinqQueryableClass, new CoreModel.TypeReference[] { ParseTypeName(type, method) });
                         }
                     string fullName = "";
                     string displayName = "";
-                    ڄ.TypeReference result;
+                    CoreModel.TypeReference result;
                     while (true)
                     {
                         string part = typeParser.Key;
@@ -2396,10 +2396,10 @@ namespace AspectBinding
                         if (!Context.Resolver.IsKnownNamespace(fullName) && !Context.ProjectsByNamespace.ContainsKey(fullName))
                         {
                             typeParser.Next();
-                            List<ڄ.TypeReference> genericArguments = null;
+                            List<CoreModel.TypeReference> genericArguments = null;
                             if (typeParser.Token == Tokens.TokenKind.LessThan)
                             {
-                                genericArguments = new List<ڄ.TypeReference>();
+                                genericArguments = new List<CoreModel.TypeReference>();
                                 typeParser.Next();
                                 while (true)
                                 {
@@ -2448,10 +2448,10 @@ namespace AspectBinding
                         fullName = typeParser.Key;
                         displayName = typeParser.Key;
                         typeParser.Next();
-                        List<ڄ.TypeReference> nestedArguments = null;
+                        List<CoreModel.TypeReference> nestedArguments = null;
                         if (typeParser.Token == Tokens.TokenKind.LessThan)
                         {
-                            nestedArguments = new List<ڄ.TypeReference>();
+                            nestedArguments = new List<CoreModel.TypeReference>();
                             typeParser.Next();
                             while (true)
                             {
@@ -2469,16 +2469,16 @@ namespace AspectBinding
                             }
                             fullName = fullName + "`" + nestedArguments.Count.ToString();
                         }
-                        ڄ.TypeReference nested = result.GetNestedClass(ڄ.TypeFindMethodsMask.All, fullName);
+                        CoreModel.TypeReference nested = result.GetNestedClass(CoreModel.TypeFindMethodsMask.All, fullName);
                         if (nested == null)
                             throw new CirrusException(Resources.FormatOneArgMessage065(displayName));
-                        if (result.Kind == ڄ.TypeKind.GenericInstance)
+                        if (result.Kind == CoreModel.TypeKind.GenericInstance)
                         {
                             if (nestedArguments == null)
-                                nestedArguments = new List<ڄ.TypeReference>();
+                                nestedArguments = new List<CoreModel.TypeReference>();
                             // A nested type of a generic instance inherits the outer type's
                             // arguments, placed ahead of its own.
-                            nestedArguments.InsertRange(0, ((ڄ.GenericInstance)result).GenericArguments);
+                            nestedArguments.InsertRange(0, ((CoreModel.GenericInstance)result).GenericArguments);
                         }
                         if (nestedArguments != null)
                             result = Context.InstantiateGeneric(nested, nestedArguments);

@@ -4,7 +4,7 @@ namespace AspectBinding
 
     class ConstantDefinition : MemberBase, IMember, IField, IConstant
     {
-        public ConstantDefinition(CompilerHost host, ڄ.FieldSymbol constant)
+        public ConstantDefinition(CompilerHost host, CoreModel.FieldSymbol constant)
             : base(host, constant)
         {
         }
@@ -13,8 +13,8 @@ namespace AspectBinding
         {
             get
             {
-                // Uses a soft cast, so a symbol that is not a ڄ.ConstantSymbol ends in NullReferenceException.
-                var pc = (base.field as ڄ.ConstantSymbol).Value;
+                // Uses a soft cast, so a symbol that is not a CoreModel.ConstantSymbol ends in NullReferenceException.
+                var pc = (base.field as CoreModel.ConstantSymbol).Value;
                 return pc.Value;
             }
         }

@@ -11,7 +11,7 @@ namespace AspectBinding
     /// </summary>
     class FieldDefinition : MemberBase, IMember, IElementDefinition, IPosition, IMemberDefinition, IAttributeDefinitionProvider, IAttributesProvider, IField, IFieldDefinition, IConstant
     {
-        public FieldDefinition(CompilerHost host, ڄ.FieldSymbol item)
+        public FieldDefinition(CompilerHost host, CoreModel.FieldSymbol item)
             : base(host, item)
         {
         }
@@ -27,12 +27,12 @@ namespace AspectBinding
         public IType GetContextType(string typeName)
         {
             // No method is passed, so the name is looked up without any method scope.
-            return Host.GetType((base.field.DeclaringType as ڄ.ClassSymbol), (ڄ.MethodDefinition)null, typeName);
+            return Host.GetType((base.field.DeclaringType as CoreModel.ClassSymbol), (CoreModel.MethodDefinition)null, typeName);
         }
 
         public IType FindContextType(string typeName)
         {
-            return Host.ResolveTypeName((base.field.DeclaringType as ڄ.ClassSymbol), null, typeName);
+            return Host.ResolveTypeName((base.field.DeclaringType as CoreModel.ClassSymbol), null, typeName);
         }
 
         public string GetOwnerTypeName()
@@ -78,13 +78,13 @@ namespace AspectBinding
                 // The value is built, resolved in the owning class's scope, then checked. It is
                 // stored only if both steps succeed, so a rejected value leaves the previous
                 // initial value in place.
-                ڄ.ExpressionNode resolved = Host.BuildValue(null, null, value);
-                // The owner is cast directly, so an owner that is not a ڄ.ClassSymbol throws
+                CoreModel.ExpressionNode resolved = Host.BuildValue(null, null, value);
+                // The owner is cast directly, so an owner that is not a CoreModel.ClassSymbol throws
                 // InvalidCastException here.
-                if (!ᅂ.ValueResolver.ResolveValueRef(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), ref resolved)) {
+                if (!FrontEnd.ValueResolver.ResolveValueRef(Host.Context, Host.GetScope((CoreModel.ClassSymbol)base.field.DeclaringType), ref resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
-                if (!ᅂ.CallBinder.Check(Host.Context, Host.GetScope((ڄ.ClassSymbol)base.field.DeclaringType), resolved)) {
+                if (!FrontEnd.CallBinder.Check(Host.Context, Host.GetScope((CoreModel.ClassSymbol)base.field.DeclaringType), resolved)) {
                     throw new CirrusException(Resources.FormatResource04(value));
                 }
                 base.field.InitialValue = resolved;
@@ -161,26 +161,26 @@ namespace AspectBinding
                 switch (value)
                 {
                     case Visibility.Public:
-                        base.field.Visibility = ڄ.MemberVisibility.Public;
+                        base.field.Visibility = CoreModel.MemberVisibility.Public;
                         return;
 
                     case Visibility.Assembly:
-                        base.field.Visibility = ڄ.MemberVisibility.Assembly;
+                        base.field.Visibility = CoreModel.MemberVisibility.Assembly;
                         return;
 
                     case Visibility.Protected:
-                        base.field.Visibility = ڄ.MemberVisibility.Protected;
+                        base.field.Visibility = CoreModel.MemberVisibility.Protected;
                         return;
 
                     case Visibility.Private:
-                        base.field.Visibility = ڄ.MemberVisibility.Private;
+                        base.field.Visibility = CoreModel.MemberVisibility.Private;
                         return;
 
                     case Visibility.AssemblyOrProtected:
-                        base.field.Visibility = ڄ.MemberVisibility.AssemblyOrProtected;
+                        base.field.Visibility = CoreModel.MemberVisibility.AssemblyOrProtected;
                         return;
                 }
-                base.field.Visibility = ڄ.MemberVisibility.AssemblyAndProtected;
+                base.field.Visibility = CoreModel.MemberVisibility.AssemblyAndProtected;
             }
         }
 
@@ -226,8 +226,8 @@ namespace AspectBinding
         }
 
         public object Value {
-            // A direct cast, so a symbol that is not a ڄ.ᅒ throws InvalidCastException.
-            get { return ((ڄ.ConstantSymbol)base.field).Value.Value; }
+            // A direct cast, so a symbol that is not a CoreModel.ᅒ throws InvalidCastException.
+            get { return ((CoreModel.ConstantSymbol)base.field).Value.Value; }
         }
 
         public IAttributeDefinition GetAttribute(int value)
@@ -236,7 +236,7 @@ namespace AspectBinding
             // removing never run on a null list.
             if (base.field.CustomAttributes == null)
             {
-                base.field.CustomAttributes = new ڄ.AttributeList();
+                base.field.CustomAttributes = new CoreModel.AttributeList();
             }
             return Host.WrapAttributeDefinition(null, base.field.CustomAttributes[value], base.field);
         }
@@ -245,7 +245,7 @@ namespace AspectBinding
         {
             if (base.field.CustomAttributes == null)
             {
-                base.field.CustomAttributes = new ڄ.AttributeList();
+                base.field.CustomAttributes = new CoreModel.AttributeList();
             }
             return Host.WrapAttributeDefinition(null, base.field.CustomAttributes.Add(), base.field);
         }
@@ -270,7 +270,7 @@ namespace AspectBinding
         {
             if (base.field.CustomAttributes == null)
             {
-                base.field.CustomAttributes = new ڄ.AttributeList();
+                base.field.CustomAttributes = new CoreModel.AttributeList();
             }
             base.field.CustomAttributes.Clear();
         }
@@ -279,7 +279,7 @@ namespace AspectBinding
         {
             if (base.field.CustomAttributes == null)
             {
-                base.field.CustomAttributes = new ڄ.AttributeList();
+                base.field.CustomAttributes = new CoreModel.AttributeList();
             }
             base.field.CustomAttributes.RemoveAt(value);
         }

@@ -16,6 +16,6 @@ namespace AspectBinding {
 		/// Owner may not be a MethodDefinition. In that case the cast yields null and null is
 		/// passed to WrapMethod.
 		/// </summary>
-		public IMethod Method { get { return Host.WrapMethod(implementation.Owner as ڄ.MethodDefinition); } }
+		public IMethod Method { get { return Host.WrapMethod(implementation.Owner as CoreModel.MethodDefinition); } }
 	}
 }

@@ -21,7 +21,7 @@ namespace AspectBinding {
         // A new constant initializer is built on every set, so assigning null stores a null
         // default rather than removing it. Use RemoveDefault to clear.
         var initializer = new CodeModel.ConstantInitializer();
-        initializer.Value = new ڄ.ConstantValue();
+        initializer.Value = new CoreModel.ConstantValue();
         initializer.Value.ReplaceOnAssign = true;
         initializer.Value.Value = value;
         ((CodeModel.SymbolDefinition)(Symbol)).Initializer = initializer;
@@ -36,24 +36,24 @@ namespace AspectBinding {
         // Every branch sets IsLocked, so leaving Const for another mode never keeps the lock.
         switch (value) {
           case BranoMex.Prirara.Cirrus.ParameterModifier.Const : {
-            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = CoreModel.ParameterMode.Positional;
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = true;
             break;
           }
           case BranoMex.Prirara.Cirrus.ParameterModifier.In : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Positional;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = CoreModel.ParameterMode.Positional;
             break;
           }
           case BranoMex.Prirara.Cirrus.ParameterModifier.Out : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Out;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = CoreModel.ParameterMode.Out;
             break;
           }
           // Any modifier not listed above, including reference ones, becomes by-reference passing.
           default : {
             ((CodeModel.SymbolDefinition)(Symbol)).IsLocked = false;
-            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = ڄ.ParameterMode.Var;
+            ((CodeModel.SymbolDefinition)(Symbol)).Modifier = CoreModel.ParameterMode.Var;
             break;
           }
         }
@@ -70,7 +70,7 @@ namespace AspectBinding {
         if (value == null) {
           throw new System.ArgumentNullException("value");
         }
-        ((CodeModel.SymbolDefinition)(Symbol)).Initialize(value, ڄ.Helpers.ToUpperFast(value));
+        ((CodeModel.SymbolDefinition)(Symbol)).Initialize(value, CoreModel.Helpers.ToUpperFast(value));
       }
     }
     

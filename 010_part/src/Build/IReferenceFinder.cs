@@ -1,10 +1,10 @@
 namespace Build
 {
   /// <summary>
-  /// The build's name for ڄ.ValidationOptions (what CompilerProject.Options asks of the build that
+  /// The build's name for CoreModel.ValidationOptions (what CompilerProject.Options asks of the build that
   /// runs it); ProjectCompiler implements it.
   /// </summary>
-  public interface IReferenceFinder : ڄ.ValidationOptions
+  public interface IReferenceFinder : CoreModel.ValidationOptions
   {
   }
 }

@@ -21,8 +21,8 @@ namespace Build {
   using CompilerStrings = BranoMex.Prirara.Compiler.Properties.Resources;
   using Compilation;
   using Compiler;
-  using ڄ;
-  using ᅂ;
+  using CoreModel;
+  using FrontEnd;
   using Metadata;
   using BranoMex.Prirara.Compiler;
   using AbstractOutput = BranoMex.Prirara.Output.AbstractOutput;

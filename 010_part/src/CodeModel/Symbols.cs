@@ -1,6 +1,6 @@
 namespace CodeModel
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>A symbol with the name it was written under and its resolved (upper-case) name.</summary>
     public interface INamedSymbol
@@ -143,7 +143,7 @@ public interface IItemContainer : CodeModel.IScope
 }
 
 /// <summary>A parameter list as a signature.</summary>
-public interface ISignature : ڄ.IParameterInfo
+public interface ISignature : CoreModel.IParameterInfo
 {
 }
 
@@ -154,7 +154,7 @@ public interface ParentItem
 
 namespace CodeModel
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// A local declared by a statement (a loop's iterator variable, a with item) or a temporary an

@@ -1,4 +1,4 @@
-using ڄ;
+using CoreModel;
 using DeclarationInfo = Prirara.Compiler.DeclarationInfo;
 namespace Compilation {
     public class MessageList : System.Collections.CollectionBase {

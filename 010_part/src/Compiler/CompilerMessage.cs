@@ -12,7 +12,7 @@ public abstract class CompilerMessage
 
     protected internal string text;
     protected internal SourceInfo sourceInfo;
-    private readonly ڄ.SourcePosition position = new ڄ.SourcePosition();
+    private readonly CoreModel.SourcePosition position = new CoreModel.SourcePosition();
 
     // internal use only
     protected CompilerMessage()
@@ -79,7 +79,7 @@ public abstract class CompilerMessage
     /// The place the compiler reports the message at (CompilerProject.SetMessageTokPos sets it);
     /// once it names a file, SourceInfo shows it.
     /// </summary>
-    public ڄ.SourcePosition Position
+    public CoreModel.SourcePosition Position
     {
         get
         {

@@ -2,7 +2,7 @@ namespace Compiler;
 
 using System;
 using Core;
-using ڄ;
+using CoreModel;
 using global::Metadata;
 using System.Reflection;
 

@@ -110,14 +110,14 @@ public class Entry
 		bool isEnabled;
 		bool isVisible;
 
-		ڄ.SourcePosition categoryCode;
+		CoreModel.SourcePosition categoryCode;
 
 
 		public Entry(bool isEnabled, bool isVisible)
 		{
 			this.isEnabled = isEnabled;
 			this.isVisible = isVisible;
-			categoryCode = new ڄ.SourcePosition();
+			categoryCode = new CoreModel.SourcePosition();
 		}
 
 		public bool IsEnabled
@@ -144,7 +144,7 @@ public class Entry
 
 		}
 
-		public ڄ.SourcePosition Source
+		public CoreModel.SourcePosition Source
 		{
 			get
 			{
@@ -271,7 +271,7 @@ public class Entry
 	}
 
 }
-namespace ڄ
+namespace CoreModel
 {
 	public class AttributeIndex
 	{

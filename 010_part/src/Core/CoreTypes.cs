@@ -3,7 +3,7 @@ namespace Core;
 #region Import Directives
 
 using System;
-using ڄ;
+using CoreModel;
 #endregion
 
 /// <summary>

@@ -1,7 +1,7 @@
 namespace Metadata
 {
     using System.Collections.Generic;
-    using ڄ;
+    using CoreModel;
 
     public partial class MetadataParameter
     {

@@ -1,24 +1,24 @@
 namespace Metadata
 {
     using System;
-    using ڄ;
+    using CoreModel;
     using Cecil = Mono.Cecil;
 
     /// <summary>
-    /// A type read from a referenced assembly (ᅂ.AssemblyImporter makes them; the aspect binder
+    /// A type read from a referenced assembly (FrontEnd.AssemblyImporter makes them; the aspect binder
     /// casts an external type to it to reach its metadata). Its header (parent, interfaces,
     /// generic parameters) and members are filled in by the importer right after it is made;
     /// the custom attributes are read on first use.
     /// </summary>
     public partial class MetadataTypeReference : ClassSymbol
     {
-        private readonly ᅂ.AssemblyImporter importer;
+        private readonly FrontEnd.AssemblyImporter importer;
         private readonly Cecil.TypeDefinition definition;
         private readonly bool friend;
         private bool attributesRead;
         private bool? isFlags;
 
-        public MetadataTypeReference(ᅂ.AssemblyImporter importer, Cecil.TypeDefinition definition, bool friend, OverloadResolver resolver)
+        public MetadataTypeReference(FrontEnd.AssemblyImporter importer, Cecil.TypeDefinition definition, bool friend, OverloadResolver resolver)
             : base(definition, resolver)
         {
             this.importer = importer;
@@ -163,7 +163,7 @@ namespace Metadata
     /// </summary>
     public partial class MetadataParameter : ParameterSymbol
     {
-        private readonly ᅂ.AssemblyImporter importer;
+        private readonly FrontEnd.AssemblyImporter importer;
         private readonly Cecil.TypeReference signatureType;
         private readonly TypeReference ownerType;
         private readonly MethodSymbol ownerMethod;
@@ -172,7 +172,7 @@ namespace Metadata
         private ExpressionNode defaultValue;
         private bool converted, defaultRead;
 
-        public MetadataParameter(ᅂ.AssemblyImporter importer, Cecil.TypeReference signatureType, Cecil.ParameterDefinition definition, TypeReference ownerType, MethodSymbol ownerMethod)
+        public MetadataParameter(FrontEnd.AssemblyImporter importer, Cecil.TypeReference signatureType, Cecil.ParameterDefinition definition, TypeReference ownerType, MethodSymbol ownerMethod)
         {
             this.importer = importer;
             this.signatureType = signatureType;
@@ -259,11 +259,11 @@ namespace Metadata
     /// <summary>An event of an imported type: its add, remove and raise methods.</summary>
     public partial class MetadataEvent : IMemberRef, IEvent
     {
-        private readonly ᅂ.AssemblyImporter importer;
+        private readonly FrontEnd.AssemblyImporter importer;
         private readonly Cecil.EventDefinition definition;
         private readonly TypeReference ownerType;
 
-        public MetadataEvent(ᅂ.AssemblyImporter importer, Cecil.EventDefinition definition, TypeReference ownerType, MethodSymbol add, MethodSymbol remove, MethodSymbol raise)
+        public MetadataEvent(FrontEnd.AssemblyImporter importer, Cecil.EventDefinition definition, TypeReference ownerType, MethodSymbol add, MethodSymbol remove, MethodSymbol raise)
             : base(ownerType as ClassSymbol)
         {
             this.importer = importer;

@@ -4,7 +4,7 @@ namespace Metadata;
 /// path and version are ref, so the handler can overwrite the caller's values; the bool result
 /// reports the outcome.
 /// </summary>
-public delegate bool ResolveTypeHandler(ᅂ.CompilerProject project, string name, ref string path, ref string version);
+public delegate bool ResolveTypeHandler(FrontEnd.CompilerProject project, string name, ref string path, ref string version);
 
 
 

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // AspectBinding's (CompilerHost's) names for what the model and the engine hold.
 

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// An attribute applied in source as the aspect binder and the aspect host read and edit it

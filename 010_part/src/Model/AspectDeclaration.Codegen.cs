@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// An attribute applied in source is the custom attribute of its element: the model's

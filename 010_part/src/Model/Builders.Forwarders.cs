@@ -2,10 +2,10 @@
 // MetaClassBuilder) read the model under; each forwards to the member named or holds the builders' state.
 
 // MetaClassBuilder's name for the type-name helpers.
-global using TypeNames = ڄ.Helpers;
+global using TypeNames = CoreModel.Helpers;
 namespace Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     public sealed partial class PropertyDefinition
     {
@@ -18,7 +18,7 @@ namespace Prirara.Compiler
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ClassSymbol
     {
@@ -116,7 +116,7 @@ public partial class ExprNodeC
     public CodeModel.ElementBase2 Body { get { return ThenStatement; } set { ThenStatement = value; } }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ClassSymbol
     {
@@ -132,7 +132,7 @@ namespace ڄ
 
 namespace BranoMex.Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>SetTypeEmitter's names for a set type's entries and build state.</summary>
     public partial class OrdinalTypeElement
@@ -169,7 +169,7 @@ namespace BranoMex.Prirara.Compiler
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class TypeReference
     {
@@ -240,7 +240,7 @@ public sealed class SourceDocument
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class TypeReference
     {
@@ -267,7 +267,7 @@ namespace ڄ
 
 namespace Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     public partial class EventDefinition
     {
@@ -285,13 +285,13 @@ public static class ElementBaseNames
 {
     extension(Prirara.Compiler.ElementBase element)
     {
-        public ڄ.SourcePosition Location { get { return element.Span; } }
-        public ڄ.SourcePosition Position { get { return element.Span; } }
+        public CoreModel.SourcePosition Location { get { return element.Span; } }
+        public CoreModel.SourcePosition Position { get { return element.Span; } }
     }
 
     extension(Prirara.Compiler.ElementBaseWithMembers element)
     {
-        public ڄ.SourcePosition Location { get { return element.Span; } }
+        public CoreModel.SourcePosition Location { get { return element.Span; } }
     }
 }
 
@@ -300,11 +300,11 @@ public static class CompilerMessageNames
 {
     extension(Compiler.CompilerMessage message)
     {
-        public ڄ.SourcePosition Location { get { return message.Position; } }
+        public CoreModel.SourcePosition Location { get { return message.Position; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ArgumentList
     {
@@ -318,11 +318,11 @@ public static class CaseClauseNames
 {
     extension(CaseClause clause)
     {
-        public ڄ.ExpressionNode Value { get { return clause.Low; } set { clause.Low = value; } }
+        public CoreModel.ExpressionNode Value { get { return clause.Low; } set { clause.Low = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantValue
     {
@@ -331,7 +331,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ArgumentsNode
     {
@@ -346,7 +346,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class SourcePosition
     {
@@ -355,7 +355,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class CallNode
     {

@@ -5,11 +5,11 @@ namespace CodeModel
     public abstract partial class ElementBase2
     {
         /// <summary>The statement's place in the source (the same as Position).</summary>
-        public ڄ.SourcePosition Location { get { return Position; } }
+        public CoreModel.SourcePosition Location { get { return Position; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodList
     {
@@ -29,7 +29,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class FieldSymbol
     {
@@ -48,7 +48,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ClassSymbol
     {
@@ -69,7 +69,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodSymbol
     {
@@ -84,7 +84,7 @@ namespace ڄ
 
 namespace BranoMex.Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>SetTypeEmitter's names for a set type's bounds and element type.</summary>
     public partial class OrdinalTypeElement
@@ -104,7 +104,7 @@ namespace BranoMex.Prirara.Compiler
 public sealed partial class ItemList
 {
     /// <summary>FutureBridgeBuilder's name for AddItem(name, upperName, type, mode): a new local or parameter.</summary>
-    public CodeModel.SymbolDefinition Declare(string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode mode)
+    public CodeModel.SymbolDefinition Declare(string name, string upperName, CoreModel.TypeReference type, CoreModel.ParameterMode mode)
     {
         return AddItem(name, upperName, type, mode);
     }
@@ -119,7 +119,7 @@ public sealed partial class ItemList
 
 namespace CodeModel
 {
-    using ڄ;
+    using CoreModel;
 
     public sealed partial class SymbolDefinition
     {
@@ -135,7 +135,7 @@ namespace CodeModel
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodDefinition
     {
@@ -151,7 +151,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class TypeReference
     {
@@ -160,7 +160,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class CallNode
     {
@@ -175,7 +175,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConditionalExpression
     {
@@ -184,7 +184,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodCallNode
     {
@@ -198,7 +198,7 @@ namespace ڄ
 
 namespace Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>MemberBuilder's names for a property's access and class (static) flag.</summary>
     public sealed partial class PropertyDefinition

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
     using System.Text;

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A class named as a value (ValueKind.ClassReference): a type name before a member access, or

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// What the type parser records on a declared type for the binder (TypeValidator): the
@@ -29,7 +29,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class IntegerSubrangeType
     {
@@ -40,7 +40,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 
@@ -59,7 +59,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>The generic parameters a "where" clause constrained (MemberParser.ParseTypeParameters).</summary>
     public class GenericParameterList : System.Collections.Generic.List<GenericParameterSymbol>

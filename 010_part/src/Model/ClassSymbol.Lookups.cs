@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System;
     using System.Collections.Generic;
@@ -239,7 +239,7 @@ namespace ڄ
                 MethodSymbol method = member as MethodSymbol;
                 OperatorKind named;
                 if (method == null || !method.IsStatic || !(method.MethodKind == MethodKind2.Operator && method.OperatorKind == op
-                    || ᅂ.AssemblyImporter.Operators.TryGetValue(method.Name, out named) && named == op))
+                    || FrontEnd.AssemblyImporter.Operators.TryGetValue(method.Name, out named) && named == op))
                     continue;
                 if (!methods.ContainsSignature(method)) methods.Add(method);
             }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>A class, record or interface that holds its own members: declared in source, made by an aspect or the back end, or read from an assembly (Metadata.MetadataTypeReference); callers also read it as a member's DeclaringType.</summary>
     public partial class ClassSymbol : TypeReference

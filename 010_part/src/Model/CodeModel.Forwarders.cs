@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>An attribute applied to a symbol, as the code model (009) hands it out (GetAttributeAt).</summary>
     public interface IAttributeInfo

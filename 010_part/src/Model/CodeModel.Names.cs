@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The code model's (009) names for what a type and its resolver hold.
     public partial class TypeReference
@@ -26,7 +26,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ParameterSymbol
     {

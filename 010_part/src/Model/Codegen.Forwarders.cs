@@ -1,7 +1,7 @@
 // The names the code generator (App/Codegen/*) reads the model under, each forwarding to the
 // member that holds it.
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class ValidatorBase
     {

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A named symbol as the code model's signature builder reads it (a method or a parameter):
@@ -54,7 +54,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A member as the code model's hint and lookup code reads it (a method, field, property or
@@ -96,7 +96,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public sealed partial class Helpers
     {
@@ -120,7 +120,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A named thing a completion list can show (a member, a local): the access it is declared
@@ -190,7 +190,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class OverloadResolver
     {
@@ -207,7 +207,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class OverloadResolver
     {

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The code model's names for a constant's value by kind (its constant-to-text switch reads them
     // by the kind codes 3-6 and 11; ExpressionParser.Names.cs holds the others).

@@ -1,4 +1,4 @@
-namespace ڄ;
+namespace CoreModel;
 
 /// <summary>The code generator's names for a constant's kind and value (each the constant's own member).</summary>
 public partial class ConstantValue

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>How a constructor that no declaration holds was made (GenericParameterSymbol's new() constructor: None).</summary>
     [System.Flags]

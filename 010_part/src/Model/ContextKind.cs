@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// What a scope (ScopeContext.Kind / Context) is parsing or resolving: the parsers set it as they

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 
@@ -30,7 +30,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The named arguments of a custom attribute (fields and properties set by name), read by the

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The form designer's (009 CodeModel/DesignerClassInfo.cs) names for the identifier helpers.
     public sealed partial class Helpers

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The names DocCommentResolver reads: a method's parameters and result, and the "documented"

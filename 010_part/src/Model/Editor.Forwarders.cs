@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names the Visual Studio integration's buffer editor (012's BufferUtil: quick info, member
     // headers) reads the compiler's members by.
@@ -22,35 +22,35 @@ namespace ڄ
     }
 }
 
-/// <summary>The buffer editor's names for a member's result, a symbol's key and a node's declaring type (it reads them without importing ڄ).</summary>
+/// <summary>The buffer editor's names for a member's result, a symbol's key and a node's declaring type (it reads them without importing CoreModel).</summary>
 public static class EditorMemberNames
 {
-    extension(ڄ.IParameterizedMember member)
+    extension(CoreModel.IParameterizedMember member)
     {
         /// <summary>The member's result (Result; its Type is null for a procedure).</summary>
-        public ڄ.ParameterSymbol ReturnValue
+        public CoreModel.ParameterSymbol ReturnValue
         {
             get { return member.Result; }
         }
     }
 
-    extension(ڄ.Symbol symbol)
+    extension(CoreModel.Symbol symbol)
     {
         /// <summary>The name as the lookups key it (upper case: an accessor's is "GET_" or "SET_" and the property's name).</summary>
         public string RawName
         {
-            get { return ڄ.Helpers.ToUpperFast(symbol.Name); }
+            get { return CoreModel.Helpers.ToUpperFast(symbol.Name); }
         }
     }
 
-    extension(ڄ.ICodeNode node)
+    extension(CoreModel.ICodeNode node)
     {
         /// <summary>The type that declares the node when it is a member (a parameter's owning method); null otherwise.</summary>
-        public ڄ.TypeReference DeclaringType
+        public CoreModel.TypeReference DeclaringType
         {
             get
             {
-                ڄ.MemberDefinition member = node as ڄ.MemberDefinition;
+                CoreModel.MemberDefinition member = node as CoreModel.MemberDefinition;
                 return member == null ? null : member.DeclaringType;
             }
         }

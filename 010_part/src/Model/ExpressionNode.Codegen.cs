@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names the code generator (App/Codegen/*) reads the nodes' types under; each is the
     // node's own member.
@@ -49,7 +49,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ArrayExpression
     {
@@ -64,7 +64,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class CompositeValue
     {
@@ -113,7 +113,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodSymbol
     {
@@ -122,7 +122,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A wrapped receiver (x?.) as the code generator emits it (MainCode's Begin/EndConditionalAssignment):
@@ -142,7 +142,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ByRefArgument
     {
@@ -157,7 +157,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class BitSetBuilder
     {

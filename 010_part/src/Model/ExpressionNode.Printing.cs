@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 
@@ -78,7 +78,7 @@ namespace ڄ
 
 namespace Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     public abstract partial class TypedExpression
     {

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // ExpressionPumper's (App/Codegen) names for members the model holds under its own names;
     // each forwards to that member (the callers show which: the receiver a field is read from,
@@ -59,7 +59,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ArgumentsNode
     {
@@ -72,7 +72,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class TypeReference
     {
@@ -93,7 +93,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class FieldSymbol
     {
@@ -102,7 +102,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     // The code generator's readable names for Helpers' kind tests and a few node members.
     public sealed partial class Helpers
@@ -166,7 +166,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class NullableExpr
     {
@@ -175,7 +175,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstNode
     {
@@ -190,7 +190,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ExpressionWrapper
     {
@@ -204,17 +204,17 @@ namespace CodeModel
     public partial class ArgumentItem
     {
         /// <summary>How the value is produced (the same as MethodKind).</summary>
-        public ڄ.MethodKind jis { get { return MethodKind; } set { MethodKind = value; } }
+        public CoreModel.MethodKind jis { get { return MethodKind; } set { MethodKind = value; } }
 
         /// <summary>The variable's type (the same as Type).</summary>
-        public ڄ.TypeReference ৼ { get { return Type; } set { Type = value; } }
+        public CoreModel.TypeReference ৼ { get { return Type; } set { Type = value; } }
 
         /// <summary>The value's expression (the same as Value).</summary>
-        public ڄ.ExpressionNode ጀ { get { return Value; } set { Value = value; } }
+        public CoreModel.ExpressionNode ጀ { get { return Value; } set { Value = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class ExpressionRef
     {
@@ -226,7 +226,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class BlockNode
     {
@@ -247,7 +247,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class AnonymousFieldValue
     {
@@ -261,11 +261,11 @@ namespace CodeModel
     public partial class ScopeItem
     {
         /// <summary>The entry's value (the same as Value).</summary>
-        public ڄ.ExpressionNode ඨ { get { return Value; } set { Value = value; } }
+        public CoreModel.ExpressionNode ඨ { get { return Value; } set { Value = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodCallNode
     {
@@ -280,7 +280,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantNode
     {
@@ -289,7 +289,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstNode
     {
@@ -313,7 +313,7 @@ namespace CodeModel
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class CallNode
     {
@@ -338,8 +338,8 @@ namespace CodeModel
         /// (Member, the item's Value) is evaluated once into Temp, and IsBound tells the references
         /// inside the comparison's Result to read Temp.
         /// </summary>
-        public ڄ.ExpressionNode Member { get { return Value; } set { Value = value; } }
+        public CoreModel.ExpressionNode Member { get { return Value; } set { Value = value; } }
         public bool IsBound { get; set; }
-        public ڄ.ExpressionNode Temp { get; set; }
+        public CoreModel.ExpressionNode Temp { get; set; }
     }
 }

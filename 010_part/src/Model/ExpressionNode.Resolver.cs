@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>What a nil literal stands for once it is typed or used by the code generator.</summary>
     public enum LiteralKind
@@ -72,7 +72,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class SourcePosition
     {
@@ -84,7 +84,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// unquote&lt;T&gt;(expression): the expression tree spliced in (Expression; the converter names
@@ -108,7 +108,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 

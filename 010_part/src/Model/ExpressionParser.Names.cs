@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names _/ExpressionParser.cs (and LambdaRewriter) read the model under; each forwards to
     // the member the other files name.
@@ -86,14 +86,14 @@ namespace Prirara.Compiler
     public abstract partial class TypedExpression
     {
         /// <summary>The next part of the chain (Next).</summary>
-        public ڄ.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
+        public CoreModel.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
 
         /// <summary>The next part of the chain (Next: ExpressionParser.____'s name).</summary>
-        public ڄ.ExpressionNode NextLink { get { return Next; } set { Next = value; } }
+        public CoreModel.ExpressionNode NextLink { get { return Next; } set { Next = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantValue
     {

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A generic instance's members are its definition's: the lookups go to GenericType, and the

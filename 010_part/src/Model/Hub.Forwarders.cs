@@ -1,6 +1,6 @@
 // The names the hub's resolvers (TypeResolver, MemberResolver, MemberResolver2,
 // DocCommentResolver) read on the model, forwarding to the members that hold them.
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodDefinition
     {
@@ -113,10 +113,10 @@ namespace ڄ
 internal static class MetaClassHelper
 {
     /// <summary>The class's parameterless GetMetaClass, which answers an instance's metaclass singleton; null when it has none.</summary>
-    public static ڄ.MethodSymbol GetInstanceGetter(ڄ.TypeReference type)
+    public static CoreModel.MethodSymbol GetInstanceGetter(CoreModel.TypeReference type)
     {
-        ڄ.MethodList methods = new ڄ.MethodList();
-        type.GetMethods(ڄ.TypeFindMethodsMask.All, "GETMETACLASS", methods);
+        CoreModel.MethodList methods = new CoreModel.MethodList();
+        type.GetMethods(CoreModel.TypeFindMethodsMask.All, "GETMETACLASS", methods);
         for (int i = 0; i < methods.Count; i++)
         {
             if (methods.GetItem(i).ParameterCount == 0) return methods.GetItem(i);
@@ -132,7 +132,7 @@ public sealed partial class ClassContainer
     public System.Collections.Specialized.StringCollection ParameterNames { get { return Names; } }
 
     /// <summary>The class whose member the parameters belong to (Parent).</summary>
-    public ڄ.TypeReference DeclaringType { get { return Parent; } }
+    public CoreModel.TypeReference DeclaringType { get { return Parent; } }
 }
 
 namespace Prirara.Compiler
@@ -140,7 +140,7 @@ namespace Prirara.Compiler
     public sealed partial class PropertyDefinition
     {
         /// <summary>The property's type as a signature's result.</summary>
-        ڄ.ParameterSymbol ڄ.IParameterizedMember.Result { get { return new ڄ.ParameterSymbol(null, ReturnType); } }
+        CoreModel.ParameterSymbol CoreModel.IParameterizedMember.Result { get { return new CoreModel.ParameterSymbol(null, ReturnType); } }
     }
 }
 
@@ -149,7 +149,7 @@ namespace CodeModel
     /// <summary>An anonymous method as a delegate's signature: its result (b6's TypeBuilders.Forwarders.cs gives its parameters).</summary>
     public sealed partial class TypeSymbol
     {
-        public ڄ.ParameterSymbol Result { get { return new ڄ.ParameterSymbol(null, MemberList.ResultType); } }
+        public CoreModel.ParameterSymbol Result { get { return new CoreModel.ParameterSymbol(null, MemberList.ResultType); } }
     }
 }
 

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A named entry of the compiler's tables as Class.cs (TypeReference) implements it: the

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // Where a node or member stands, under the name the resolvers (MemberResolver, MemberResolver2,
     // TypeSynthesizer, ExpressionVerifier) read it: the same object as Position.
@@ -91,7 +91,7 @@ namespace CodeModel
     public partial class ArgumentItem
     {
         /// <summary>The variable's type (the same as Type).</summary>
-        public ڄ.TypeReference ResolvedType { get { return Type; } set { Type = value; } }
+        public CoreModel.TypeReference ResolvedType { get { return Type; } set { Type = value; } }
     }
 }
 
@@ -100,9 +100,9 @@ namespace Prirara.Compiler
     public partial class ConstantExpression
     {
         /// <summary>For a property's or event's mapping: which accessor the mapped method is (None for a method).</summary>
-        public ڄ.AccessorKind AccessorKind { get; set; }
+        public CoreModel.AccessorKind AccessorKind { get; set; }
 
         /// <summary>Where the entry stands (the same as Span).</summary>
-        public ڄ.SourcePosition Location { get { return Span; } }
+        public CoreModel.SourcePosition Location { get { return Span; } }
     }
 }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names MemberBuilder (and the other builders: AddMetaClass, SetTypeEmitter) read the model
     // under; each forwards to the member the other files name.

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names 012's code model elements read a member by (IOwnedElement.Owner, INamedElement.ShortName,
     // IBlockElement.ReturnType).
@@ -36,7 +36,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     // The names 012's code model reads a type's member entry by.
     public partial struct MemberEntry

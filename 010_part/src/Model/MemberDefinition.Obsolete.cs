@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A member's [Obsolete] mark as the member resolvers read it (MemberResolver2, MemberResolver3:

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The names the member resolvers (BranoMex/Prirara/Compiler/MemberResolver.cs, MemberResolver2)
@@ -83,7 +83,7 @@ namespace BranoMex.Prirara.Compiler
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class SourcePosition
     {

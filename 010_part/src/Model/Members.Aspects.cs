@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>The binding and sealing of a method, as the aspect host reads and writes them (AspectBinding/CirrusWrappers.cs, TypeDefinitionAdapter).</summary>
     public partial class MethodSymbol
@@ -17,7 +17,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class FieldSymbol
     {

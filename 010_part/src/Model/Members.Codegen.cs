@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>What the back end keeps on a member.</summary>
     public partial class MemberDefinition

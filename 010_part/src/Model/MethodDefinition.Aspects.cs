@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>What an aspect sets on a source method (AspectBinding's MethodDefinitionAdapter: External, Empty).</summary>
     public partial class MethodDefinition
@@ -16,6 +16,6 @@ namespace Prirara.Compiler
     /// <summary>The access an event is declared with (MemberBuilder gives it to the generated add/remove accessors).</summary>
     public partial class EventDefinition
     {
-        public ڄ.AccessLevel Visibility { get; set; }
+        public CoreModel.AccessLevel Visibility { get; set; }
     }
 }

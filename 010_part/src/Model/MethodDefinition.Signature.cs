@@ -1,7 +1,7 @@
 using CodeModel;
-using ڄ;
+using CoreModel;
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A source method's signature as the builders and parsers read it (method.Signature: the

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // 009's provider replaces an inherited member by the one that hides it, in place (GetAllMembers).
     public partial class MethodList

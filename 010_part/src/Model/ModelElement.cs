@@ -6,11 +6,11 @@ namespace CodeModel
     /// </summary>
     public interface ModelElement
     {
-        ڄ.MemberKind ElementKind { get; }
+        CoreModel.MemberKind ElementKind { get; }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class TypeReference : CodeModel.ModelElement
     {
@@ -68,6 +68,6 @@ namespace Prirara.Compiler
     /// <summary>An interface mapping (Container: the interface method, ValueType: the interface, Owner: the implementing member).</summary>
     public partial class ConstantExpression : CodeModel.ModelElement
     {
-        ڄ.MemberKind CodeModel.ModelElement.ElementKind { get { return ڄ.MemberKind.Implements; } }
+        CoreModel.MemberKind CodeModel.ModelElement.ElementKind { get { return CoreModel.MemberKind.Implements; } }
     }
 }

@@ -19,7 +19,7 @@ namespace CodeModel
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     // The names the aspect host (AspectBinding/CompilerHost.cs: ToCirrusValue, BuildValue) reads and
     // writes on the expression nodes, forwarding to the model's members.
@@ -148,6 +148,6 @@ namespace Prirara.Compiler
     public partial class ConstantExpression
     {
         /// <summary>The mapping's modifier (Modifier), as the aspect host hashes it.</summary>
-        public ڄ.AccessorKind Modifiers { get { return Modifier; } }
+        public CoreModel.AccessorKind Modifiers { get { return Modifier; } }
     }
 }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // names the IDE code model (009) gives to resolver members held here under other names.
     public partial class OverloadResolver

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// What the code model (009) reads on a parameter under its own names; its parameter elements

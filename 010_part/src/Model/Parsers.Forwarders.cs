@@ -1,6 +1,6 @@
 // Names the parsers (DeclarationParser, ExpressionParser2, ExpressionParser.____) call on the core
 // model, forwarding to the members that hold the same thing.
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class TypeReference
     {
@@ -75,11 +75,11 @@ namespace CodeModel
     public partial class ArgumentItem
     {
         /// <summary>How the argument's value is passed (the same as MethodKind; Copy for a copied value type).</summary>
-        public ڄ.MethodKind CopyKind { get { return MethodKind; } set { MethodKind = value; } }
+        public CoreModel.MethodKind CopyKind { get { return MethodKind; } set { MethodKind = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class ValidatorBase
     {
@@ -116,13 +116,13 @@ namespace ڄ
 }
 
 /// <summary>A parameter list owns the attributes of its method's result (ValidateAttributes' member).</summary>
-public sealed partial class ItemList : ڄ.SymbolOwner
+public sealed partial class ItemList : CoreModel.SymbolOwner
 {
-    ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return Kind; } }
-    string ڄ.SymbolOwner.NameWithCase { get { return Text; } }
+    CoreModel.MemberKind CoreModel.SymbolOwner.Accessibility { get { return Kind; } }
+    string CoreModel.SymbolOwner.NameWithCase { get { return Text; } }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// new X...: the head of a creation chain (Next holds the created type's name parts, Expression
@@ -135,7 +135,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class MethodDefinition
     {
@@ -274,8 +274,8 @@ namespace CodeModel
         /// </summary>
         public bool IsByReference
         {
-            get { return MethodKind == ڄ.MethodKind.Copy; }
-            set { MethodKind = value ? ڄ.MethodKind.Copy : ڄ.MethodKind.Synchronous; }
+            get { return MethodKind == CoreModel.MethodKind.Copy; }
+            set { MethodKind = value ? CoreModel.MethodKind.Copy : CoreModel.MethodKind.Synchronous; }
         }
 
         /// <summary>Names are looked up on the value itself (IsByReference).</summary>
@@ -286,11 +286,11 @@ namespace CodeModel
 /// <summary>The element type of a sequence result (an iterator's: the result's first type argument; null for none).</summary>
 public sealed partial class ItemList
 {
-    public ڄ.TypeReference ElementType
+    public CoreModel.TypeReference ElementType
     {
         get
         {
-            ڄ.GenericInstance result = ResultType as ڄ.GenericInstance;
+            CoreModel.GenericInstance result = ResultType as CoreModel.GenericInstance;
             return result == null || result.TypeArguments.Count == 0 ? null : result.TypeArguments[0];
         }
     }
@@ -302,14 +302,14 @@ public sealed partial class ItemList
 /// </summary>
 public static class DisplayContextParsers
 {
-    extension(ڄ.DisplayContext context)
+    extension(CoreModel.DisplayContext context)
     {
         /// <summary>The member's parameter list: a method's or property's Parameters, a type-parameter list's Declaration, a container's Scope.</summary>
         public global::ItemList Parameters
         {
             get
             {
-                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                CoreModel.MethodDefinition method = context as CoreModel.MethodDefinition;
                 if (method != null) return method.Parameters;
                 Prirara.Compiler.PropertyDefinition property = context as Prirara.Compiler.PropertyDefinition;
                 if (property != null) return property.Parameters;
@@ -331,7 +331,7 @@ public static class DisplayContextParsers
         {
             get
             {
-                ڄ.MethodDefinition method = context as ڄ.MethodDefinition;
+                CoreModel.MethodDefinition method = context as CoreModel.MethodDefinition;
                 return method != null && method.IsUnsafe;
             }
         }
@@ -340,11 +340,11 @@ public static class DisplayContextParsers
         public bool AllowsUnsafe { get { return context.IsUnsafe; } }
 
         /// <summary>What kind of member it is (Kind).</summary>
-        public ڄ.MemberKind Accessibility { get { return context.Kind; } }
+        public CoreModel.MemberKind Accessibility { get { return context.Kind; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     // The element types DeclarationParser.SubstituteTypeParameters rewrites in place (its
     // SetType, PointerType and WrappedType): the element a pointer, a set or a nullable wraps.
@@ -364,6 +364,6 @@ namespace BranoMex.Prirara.Compiler
     public partial class OrdinalTypeElement
     {
         /// <summary>The set's element type (DeclaredType).</summary>
-        public ڄ.TypeReference TargetType { get { return DeclaredType; } set { DeclaredType = value; } }
+        public CoreModel.TypeReference TargetType { get { return DeclaredType; } set { DeclaredType = value; } }
     }
 }

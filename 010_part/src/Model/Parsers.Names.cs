@@ -1,11 +1,11 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names the parsers (DeclarationParser, ParserType, ExpressionParser2, ExpressionParser.____,
     // ParseHelpers, SpecialFunctions) read the model under; each forwards to the member the other
     // files name.
     public abstract partial class TypeReference
     {
-        /// <summary>The unit (ᅂ's Session) the type is declared in (Session).</summary>
+        /// <summary>The unit (FrontEnd's Session) the type is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
 
         /// <summary>Declared with the public modifier (type X = public class ...); a public type must be declared in the interface section.</summary>
@@ -28,7 +28,7 @@ namespace ڄ
 
     public abstract partial class MemberDefinition
     {
-        /// <summary>The unit (ᅂ's Session) the member is declared in (Session).</summary>
+        /// <summary>The unit (FrontEnd's Session) the member is declared in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
     }
 
@@ -172,7 +172,7 @@ namespace ڄ
         /// <summary>The attribute's place in the source (Position).</summary>
         public SourcePosition Location { get { return Position; } }
 
-        /// <summary>The unit (ᅂ's Session) the attribute is written in (Session).</summary>
+        /// <summary>The unit (FrontEnd's Session) the attribute is written in (Session).</summary>
         public object Unit { get { return Session; } set { Session = value; } }
     }
 
@@ -205,10 +205,10 @@ namespace CodeModel
     public abstract partial class ElementBase2
     {
         /// <summary>The statement's place in the source (Position).</summary>
-        public ڄ.SourcePosition Span { get { return Position; } }
+        public CoreModel.SourcePosition Span { get { return Position; } }
 
         /// <summary>The statement's start (the start of Position).</summary>
-        public ڄ.SourcePosition StartPosition { get { return Position; } set { Position.CopyStartFrom(value); } }
+        public CoreModel.SourcePosition StartPosition { get { return Position; } set { Position.CopyStartFrom(value); } }
 
         /// <summary>The comments that precede the statement (the engine's TakeComments).</summary>
         public System.Collections.Generic.List<string> Comments { get; set; }
@@ -221,13 +221,13 @@ namespace CodeModel
     }
 
     // A parameter carries attributes as a type or member does (CompilerProject.ValidateAttributes' owner).
-    public sealed partial class SymbolDefinition : ڄ.SymbolOwner
+    public sealed partial class SymbolDefinition : CoreModel.SymbolOwner
     {
         /// <summary>The name as declared (SourceName).</summary>
         public string NameWithCase { get { return SourceName; } }
 
         /// <summary>The declaration's place (Position).</summary>
-        public ڄ.SourcePosition Span { get { return Position; } }
+        public CoreModel.SourcePosition Span { get { return Position; } }
 
         /// <summary>A local or parameter the parsers declare (no owning member yet).</summary>
         public SymbolDefinition() : this(null)
@@ -238,7 +238,7 @@ namespace CodeModel
         public void SetName(string name, string upperName) { Initialize(name, upperName); }
 
         /// <summary>The variable's declared type (Type).</summary>
-        public ڄ.TypeReference VariableType { get { return Type; } set { Type = value; } }
+        public CoreModel.TypeReference VariableType { get { return Type; } set { Type = value; } }
 
         /// <summary>The variable is read somewhere (IsReferenced).</summary>
         public bool IsUsed { get { return IsReferenced; } set { IsReferenced = value; } }
@@ -265,11 +265,11 @@ namespace Prirara.Compiler
     public sealed partial class StringExpression
     {
         /// <summary>The argument list a query operator's call carries (CastParser: the lambda of Select, Where, OrderBy...), the next part of its chain as a written call's.</summary>
-        public ڄ.ExpressionNode Argument { get { return Next; } set { Next = value; } }
+        public CoreModel.ExpressionNode Argument { get { return Next; } set { Next = value; } }
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantValue
     {
@@ -281,7 +281,7 @@ namespace ڄ
 public sealed partial class ItemList
 {
     /// <summary>A signature's result type (ResultType).</summary>
-    public ڄ.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
+    public CoreModel.TypeReference ReturnType { get { return ResultType; } set { ResultType = value; } }
 }
 
 namespace BranoMex.Prirara.Compiler
@@ -295,18 +295,18 @@ namespace BranoMex.Prirara.Compiler
     public partial class OrdinalTypeElement
     {
         /// <summary>A set type's bounds as written (StartLocation, EndLocation: the low and high expressions).</summary>
-        public ڄ.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
-        public ڄ.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
+        public CoreModel.ExpressionNode LowExpression { get { return StartLocation; } set { StartLocation = value; } }
+        public CoreModel.ExpressionNode HighExpression { get { return EndLocation; } set { EndLocation = value; } }
     }
 
     public partial class ForwardTypeSymbol
     {
         /// <summary>The type the forward name is nested in (Parent) and the scope it was named in (Compiler).</summary>
-        public ڄ.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
-        public ڄ.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
+        public CoreModel.TypeReference OuterType { get { return Parent; } set { Parent = value; } }
+        public CoreModel.ResolutionContext Container { get { return Compiler; } set { Compiler = value; } }
 
         /// <summary>The forward name's place (Position) and the scope it was named in (Compiler).</summary>
-        public ڄ.SourcePosition Location { get { return Position; } }
-        public ڄ.ResolutionContext Context { get { return Compiler; } set { Compiler = value; } }
+        public CoreModel.SourcePosition Location { get { return Position; } }
+        public CoreModel.ResolutionContext Context { get { return Compiler; } set { Compiler = value; } }
     }
 }

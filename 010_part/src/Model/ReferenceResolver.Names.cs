@@ -1,5 +1,5 @@
 using CodeModel;
-using ڄ;
+using CoreModel;
 
 /// <summary>A block's locals as ReferenceResolver reads them (node.Declarations: the same list as Locals).</summary>
 public partial class BlockNode2

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A scope as the parsers read it: the member being parsed (ContextReference) under their names

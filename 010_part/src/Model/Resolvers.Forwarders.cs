@@ -1,6 +1,6 @@
 // the names ExpressionVerifier and the hub's resolvers read, forwarding to the
 // model's members.
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
 

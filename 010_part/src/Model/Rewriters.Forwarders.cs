@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
     using Metadata;
@@ -6,7 +6,7 @@ namespace ڄ
     // The rewriters' and resolvers' names (ValueTrackingVisitor, LambdaRewriter, InvariantRewriter,
     // ExpressionResolver2, IntrinsicResolver) for members the model holds under other names.
 
-    /// <summary>ڄ.ErrorCode.X as ExpressionResolver2 and IntrinsicResolver write it: the message codes (Metadata.OpCode).</summary>
+    /// <summary>CoreModel.ErrorCode.X as ExpressionResolver2 and IntrinsicResolver write it: the message codes (Metadata.OpCode).</summary>
     public static class ErrorCode
     {
         public const OpCode TypeMismatch = OpCode.TypeMismatch;
@@ -114,7 +114,7 @@ namespace BranoMex.Prirara.Compiler
         public void acq(string name, string upperName) { SetNames(name, upperName); }
         public void ᖡ(bool value) { SetEmptyPublicCtors(value); }
         public void ᖠ(bool value) { SetIsReference(value); }
-        public void ᖤ(ڄ.TypeReference constraint) { AddConstraint(constraint); }
+        public void ᖤ(CoreModel.TypeReference constraint) { AddConstraint(constraint); }
         public void ᒙ() { Complete(); }
     }
 }
@@ -125,7 +125,7 @@ public partial class AnonymousType
     public TypeCacheEntry Definition { get { return Origin; } }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public abstract partial class ValidatorBase
     {
@@ -167,7 +167,7 @@ public sealed partial class ItemList : System.Collections.Generic.IEnumerable<Co
 }
 
 // The expression-tree converter's (PriraraCompiler.RoslynExpressions.cs) names.
-namespace ڄ
+namespace CoreModel
 {
     public partial class ConstantValue
     {
@@ -203,26 +203,26 @@ namespace CodeModel
         public int Hash { get { return NameHash; } }
 
         /// <summary>The symbol as the name-case check reads its declared name.</summary>
-        public ڄ.SymbolOwner Symbol { get { return this; } }
+        public CoreModel.SymbolOwner Symbol { get { return this; } }
     }
 
     /// <summary>A statement's variable, as the name-case check reads its declared name.</summary>
-    public partial class ArgumentItem : ڄ.SymbolOwner
+    public partial class ArgumentItem : CoreModel.SymbolOwner
     {
-        ڄ.MemberKind ڄ.SymbolOwner.Accessibility { get { return ڄ.MemberKind.None; } }
+        CoreModel.MemberKind CoreModel.SymbolOwner.Accessibility { get { return CoreModel.MemberKind.None; } }
         public string NameWithCase { get { return Name; } }
-        public ڄ.SymbolOwner Symbol { get { return this; } }
+        public CoreModel.SymbolOwner Symbol { get { return this; } }
     }
 }
 
 public partial class AnonymousType
 {
     /// <summary>The generated fields that hold the type's members.</summary>
-    public System.Collections.Generic.List<ڄ.FieldSymbol> Fields
+    public System.Collections.Generic.List<CoreModel.FieldSymbol> Fields
     {
         get
         {
-            System.Collections.Generic.List<ڄ.FieldSymbol> fields = new System.Collections.Generic.List<ڄ.FieldSymbol>();
+            System.Collections.Generic.List<CoreModel.FieldSymbol> fields = new System.Collections.Generic.List<CoreModel.FieldSymbol>();
             for (int i = 0; i < FieldCount; i++)
                 fields.Add(GetField(i));
             return fields;
@@ -230,7 +230,7 @@ public partial class AnonymousType
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class OverloadResolver
     {
@@ -247,7 +247,7 @@ namespace ڄ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     public partial class OverloadResolver
     {

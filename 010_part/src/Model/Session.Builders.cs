@@ -8,9 +8,9 @@ public static class SessionDocumentNames
         public SourceDocument Document { get { return new SourceDocument(session.engine == null ? null : session.engine.SourceText); } }
 
         /// <summary>The unit's engine, as MetaClassBuilder asks it which symbols are defined at an offset (IsDefined).</summary>
-        public ڄ.Engine Conditionals { get { return session.engine; } }
+        public CoreModel.Engine Conditionals { get { return session.engine; } }
 
         /// <summary>The current token's place (Position), as MemberResolver2 places a node at it.</summary>
-        public ڄ.SourcePosition Location { get { return session.Position; } }
+        public CoreModel.SourcePosition Location { get { return session.Position; } }
     }
 }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>How a method declared in source is bound: plain, virtual, abstract, override or runtime-implemented.</summary>
     public enum MethodFlags

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The end of a place that covers a stretch of source (a declaration with its initializer, a

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names the type builders (MetaClassBuilder in AddMetaClass{,.rodl}.cs, SetTypeEmitter,
     // FutureBridgeBuilder, TypeSynthesizer) and ValueTrackingVisitor read the model under; each
@@ -131,10 +131,10 @@ namespace ڄ
 namespace CodeModel
 {
     /// <summary>An anonymous method's parameters (MemberList), read as a signature when a delegate type is made for it.</summary>
-    public sealed partial class TypeSymbol : ڄ.IParameterizedMember
+    public sealed partial class TypeSymbol : CoreModel.IParameterizedMember
     {
         public int ParameterCount { get { return MemberList.Count; } }
-        public ڄ.ParameterSymbol GetParameter(int index) { return MemberList[index]; }
+        public CoreModel.ParameterSymbol GetParameter(int index) { return MemberList[index]; }
     }
 }
 
@@ -162,5 +162,5 @@ public partial class BlockNode2
 public sealed partial class ItemList
 {
     /// <summary>The list's owner/result type (the field ResultType and OwnerType read); null for a signature with no result.</summary>
-    public ڄ.TypeReference ParentMethod { get { return declaration; } }
+    public CoreModel.TypeReference ParentMethod { get { return declaration; } }
 }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>What the back end keeps on a type.</summary>
     public partial class TypeReference

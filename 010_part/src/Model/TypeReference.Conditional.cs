@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// An attribute class's [Conditional] symbols as CompilerProject reads them (attributeType.ጄ):

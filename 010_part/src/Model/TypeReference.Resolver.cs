@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     // The names BranoMex/Prirara/Compiler/TypeResolver.cs (the type-name lookup) reads the model
     // by; each is the model's member of the same meaning.

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System.Collections.Generic;
     using System.Reflection;
@@ -6,7 +6,7 @@ namespace ڄ
     /// <summary>
     /// What the compiler asks of the resolver of referenced assemblies (ValidatorBase.Resolver):
     /// loading references, the namespaces and types they declare, and their identities.
-    /// ᅂ.AssemblyImporter answers it over the assemblies' metadata.
+    /// FrontEnd.AssemblyImporter answers it over the assemblies' metadata.
     /// </summary>
     public abstract partial class TypeResolver : TypeScope
     {

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>The names TypeSynthesizer sets on the calls and methods it generates.</summary>
     public partial class CallNode

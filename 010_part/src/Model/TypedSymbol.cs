@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A member with a type of its own, as the code model's lookups read a found member: a field or

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A unary operation (or conversion) of Operand, typed Type; IsLifted when it applies to the

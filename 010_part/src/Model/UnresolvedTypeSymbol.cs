@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// A type named by an imported signature (a custom modifier) whose assembly is not referenced:

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// What CompilerProject asks the engine about a place in the source (session.Tokenizer.ehp /

@@ -1,6 +1,6 @@
 using Tokens;
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The engine as the parsers read it (context.Unit.Tokenizer / context.Source.Tokenizer): the

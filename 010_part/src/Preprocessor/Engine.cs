@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Scanning;
 using Tokens;
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The preprocessor engine: the unit's tokenizer (Session.Tokenizer). It reads tokens from

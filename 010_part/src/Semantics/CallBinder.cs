@@ -1,7 +1,7 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using Metadata;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Checks a resolved expression before it is used (the hub, the rewriters and the aspect host

@@ -1,8 +1,8 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using System.Collections.Generic;
     using Metadata;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Binds generic types and the types built from them: instances of a generic definition with

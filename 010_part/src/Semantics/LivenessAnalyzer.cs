@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// The code-flow analysis a project carries while HasExtension is on (the build's
@@ -15,7 +15,7 @@ namespace ڄ
             this.project = project;
         }
 
-        /// <summary>The project (a ᅂ.CompilerProject) the analysis belongs to.</summary>
+        /// <summary>The project (a FrontEnd.CompilerProject) the analysis belongs to.</summary>
         public ValidatorBase Project { get { return project; } }
 
         /// <summary>Whether the analysis reports what it finds as the project's diagnostics.</summary>

@@ -1,8 +1,8 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using System.Collections.Generic;
     using Metadata;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The checks a declared type goes through between parsing and code generation, in the order

@@ -1,7 +1,7 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using Metadata;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Turns a parsed expression into the value it stands for, before CallBinder checks it: an
@@ -309,12 +309,12 @@ namespace ᅂ
     }
 }
 
-namespace ᅂ
+namespace FrontEnd
 {
     /// <summary>The intrinsics' (IntrinsicResolver) name for ValueResolver.</summary>
     internal static class ExpressionBinder
     {
-        internal static bool ResolveValueRef(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression) { return ValueResolver.ResolveValueRef(project, scope, ref expression); }
+        internal static bool ResolveValueRef(CompilerProject project, ScopeContext scope, ref CoreModel.ExpressionNode expression) { return ValueResolver.ResolveValueRef(project, scope, ref expression); }
 
         /// <summary>
         /// Resolves a conditional value (iif) in place: the condition, which must be boolean, and
@@ -322,14 +322,14 @@ namespace ᅂ
         /// parsed iif gives it). The value takes the type the branches share (FindCommonSuperType).
         /// Answers false after a reported error. flags is the caller's resolve mode (none is read).
         /// </summary>
-        internal static bool ResolveConditional(CompilerProject project, ScopeContext scope, int flags, ref ڄ.ExpressionNode expression)
+        internal static bool ResolveConditional(CompilerProject project, ScopeContext scope, int flags, ref CoreModel.ExpressionNode expression)
         {
-            ڄ.ConditionalExpression conditional = (ڄ.ConditionalExpression)expression;
-            ڄ.ExpressionNode part = conditional.Condition;
+            CoreModel.ConditionalExpression conditional = (CoreModel.ConditionalExpression)expression;
+            CoreModel.ExpressionNode part = conditional.Condition;
             if (!ValueResolver.ResolveValueRef(project, scope, ref part))
                 return false;
             conditional.Condition = part;
-            ڄ.TypeReference conditionType = project.GetArgumentType(scope.ContextReference, part);
+            CoreModel.TypeReference conditionType = project.GetArgumentType(scope.ContextReference, part);
             if (conditionType == null || conditionType.TypeCode != 1)
             {
                 project.ReportError(part, Metadata.OpCode.GenTypeMismatchAssign, project.GetExpressionTypeName(scope.ContextReference, part) + "|Boolean");
@@ -339,10 +339,10 @@ namespace ᅂ
             if (!ValueResolver.ResolveValueRef(project, scope, ref part))
                 return false;
             conditional.WhenTrue = part;
-            ڄ.TypeReference type = project.GetArgumentType(scope.ContextReference, part);
+            CoreModel.TypeReference type = project.GetArgumentType(scope.ContextReference, part);
             if (conditional.WhenFalse == null)
             {
-                conditional.WhenFalse = new ڄ.NullableExpr(type);
+                conditional.WhenFalse = new CoreModel.NullableExpr(type);
                 conditional.WhenFalse.Position.Assign(conditional.Position);
             }
             else
@@ -351,8 +351,8 @@ namespace ᅂ
                 if (!ValueResolver.ResolveValueRef(project, scope, ref part))
                     return false;
                 conditional.WhenFalse = part;
-                ڄ.TypeReference falseType = project.GetArgumentType(scope.ContextReference, part);
-                if (!ڄ.OverloadResolver.Compare(type, falseType, false))
+                CoreModel.TypeReference falseType = project.GetArgumentType(scope.ContextReference, part);
+                if (!CoreModel.OverloadResolver.Compare(type, falseType, false))
                     type = project.FindCommonSuperType(type, falseType);
                 if (type == null)
                 {
@@ -369,5 +369,5 @@ namespace ᅂ
 /// <summary>InvariantRewriter's name for ValueResolver.ResolveValueRef.</summary>
 internal partial class ExpressionResolver
 {
-    internal static bool ResolveValueRef(ᅂ.CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression) { return ᅂ.ValueResolver.ResolveValueRef(project, scope, ref expression); }
+    internal static bool ResolveValueRef(FrontEnd.CompilerProject project, ScopeContext scope, ref CoreModel.ExpressionNode expression) { return FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref expression); }
 }

@@ -2,7 +2,7 @@ namespace Ӕ
 {
     using System;
     using System.Reflection;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The app domain in which the permission sets of declarative security attributes are built

@@ -5,7 +5,7 @@ namespace Ӕ
     using App.Codegen;
     using BranoMex.Prirara.PERWAPI;
     using ዡ;
-    using ڄ;
+    using CoreModel;
 
     // The handles AssemblyGenerator gives out for the elements of the file it writes; each wraps
     // the PERWAPI element and answers the back-end interfaces of App/Codegen/Builders.cs.
@@ -536,7 +536,7 @@ namespace Ӕ
     using App.Codegen;
     using BranoMex.Prirara.PERWAPI;
     using ዡ;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>A field of another assembly (or of a generic instance).</summary>
     internal class FieldReferenceHandle : IMemberReference, IResolvedNode
@@ -741,7 +741,7 @@ namespace Ӕ
 namespace Ӕ
 {
     using System.Runtime.InteropServices;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The compiler-only attribute that exports a static method from the DLL's export table:
@@ -787,7 +787,7 @@ namespace Ӕ
     using System.Collections.Generic;
     using System.IO;
     using System.Text;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// An attribute type the compiler itself defines and consumes (the back end's

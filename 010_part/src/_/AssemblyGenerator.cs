@@ -12,9 +12,9 @@ namespace Ӕ
     using System.Runtime.InteropServices;
     using System.Security.Permissions;
     using System.Text;
-    using ڄ;
+    using CoreModel;
     using Metadata;
-    using ModifiedType = ڄ.ModifiedType;
+    using ModifiedType = CoreModel.ModifiedType;
     using StrongNameKeys = Compiler.StrongNameKeys;
     using App.Codegen;
     using ዡ;

@@ -1,10 +1,10 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Reflection;
-    using ڄ;
+    using CoreModel;
     using global::Metadata;
     using Cecil = Mono.Cecil;
 

@@ -1,8 +1,8 @@
-namespace ᅂ {
+namespace FrontEnd {
     // CompilerProject's members under the names TypeSynthesizer and the resolvers call them by.
     public partial class CompilerProject {
         /// <summary>The same as CreateMethod: a new method of owner with the given names, kind, static flag and access.</summary>
-        internal static ڄ.MethodDefinition AddMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool isStatic, ڄ.AccessLevel visibility) {
+        internal static CoreModel.MethodDefinition AddMethod(CoreModel.ClassSymbol owner, string name, string upperName, CoreModel.MethodKind2 kind, bool isStatic, CoreModel.AccessLevel visibility) {
             return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
         }
     
@@ -16,12 +16,12 @@ namespace ᅂ {
         }
 
         /// <summary>LambdaRewriter's name for CreateMethod.</summary>
-        internal static ڄ.MethodDefinition ݞ(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool isStatic, ڄ.AccessLevel visibility) {
+        internal static CoreModel.MethodDefinition ݞ(CoreModel.ClassSymbol owner, string name, string upperName, CoreModel.MethodKind2 kind, bool isStatic, CoreModel.AccessLevel visibility) {
             return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
         }
 
         /// <summary>The routine assert calls (GetEntryMethod: AssertClassName.AssertMethodName).</summary>
-        internal ڄ.MethodSymbol GetAssertMethod() {
+        internal CoreModel.MethodSymbol GetAssertMethod() {
             return GetEntryMethod();
         }
 
@@ -29,7 +29,7 @@ namespace ᅂ {
         /// coalesce(a, b, ...): each operand resolved in order, then checked as one initializer
         /// (ValidateInitializerItems), as the aspect side's coalesce does.
         /// </summary>
-        internal bool ResolveCoalesce(ScopeContext scope, ڄ.CompositeValue coalesce) {
+        internal bool ResolveCoalesce(ScopeContext scope, CoreModel.CompositeValue coalesce) {
             for (int i = 0; i < coalesce.Items.Count; i++) {
                 if (!CallBinder.ResolveExpression(this, scope, coalesce.Items[i].Value))
                     return false;
@@ -46,7 +46,7 @@ namespace AspectBinding {
     /// method to that delegate type (ExpressionResolver.ResolveCall).
     /// </summary>
     internal static class sn {
-        internal static ڄ.ExpressionNode fty(ᅂ.CompilerProject project, ScopeContext scope, CodeModel.TypeSymbol anonymousMethod, bool quoted) {
+        internal static CoreModel.ExpressionNode fty(FrontEnd.CompilerProject project, ScopeContext scope, CodeModel.TypeSymbol anonymousMethod, bool quoted) {
             return global::ExpressionResolver.ResolveCall(project, scope, project.StatementDelegateType, anonymousMethod, null, null);
         }
     }

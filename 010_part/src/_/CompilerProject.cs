@@ -5,8 +5,8 @@ using Metadata;
 using BranoMex.Prirara.Compiler;
 using Prirara.Compiler;
 
-namespace ᅂ {
-    public partial class CompilerProject : ڄ.ValidatorBase {
+namespace FrontEnd {
+    public partial class CompilerProject : CoreModel.ValidatorBase {
         internal const int MaxDepth = 300;
         internal bool IsLoaded;
         internal System.Collections.Generic.Dictionary<string, ScopeContext> ScopesByName = new System.Collections.Generic.Dictionary<string, ScopeContext>();
@@ -14,21 +14,21 @@ namespace ᅂ {
         internal System.Collections.Generic.List<Session> SourceFiles = new System.Collections.Generic.List<Session>();
         internal System.Collections.Generic.Dictionary<string, Session> SourceFilesByName = new System.Collections.Generic.Dictionary<string, Session>();
         internal System.Collections.Generic.Dictionary<string, CompilerProject> ProjectsByNamespace = new System.Collections.Generic.Dictionary<string, CompilerProject>();
-        internal ڄ.LivenessAnalyzer extensionHost;
-        internal System.Collections.Generic.List<ڄ.TypeReference> PendingTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
-        internal System.Collections.Generic.List<ڄ.TypeReference> UnresolvedTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
-        internal System.Collections.Generic.List<ڄ.TypeReference> TypesToEmit = new System.Collections.Generic.List<ڄ.TypeReference>();
-        internal ڄ.SourceLocation MainFile;
+        internal CoreModel.LivenessAnalyzer extensionHost;
+        internal System.Collections.Generic.List<CoreModel.TypeReference> PendingTypes = new System.Collections.Generic.List<CoreModel.TypeReference>();
+        internal System.Collections.Generic.List<CoreModel.TypeReference> UnresolvedTypes = new System.Collections.Generic.List<CoreModel.TypeReference>();
+        internal System.Collections.Generic.List<CoreModel.TypeReference> TypesToEmit = new System.Collections.Generic.List<CoreModel.TypeReference>();
+        internal CoreModel.SourceLocation MainFile;
         internal AspectBinding.AspectBinder AspectWeaver;
-        internal ڄ.TypeReference StatementType;
-        internal ڄ.TypeReference CirrusValueType;
-        internal ڄ.TypeReference StatementDelegateType;
-        internal ڄ.TypeReference MethodDefinitionType;
-        internal ڄ.TypeReference ImplementationServicesType;
-        internal ڄ.TypeReference AspectsType;
+        internal CoreModel.TypeReference StatementType;
+        internal CoreModel.TypeReference CirrusValueType;
+        internal CoreModel.TypeReference StatementDelegateType;
+        internal CoreModel.TypeReference MethodDefinitionType;
+        internal CoreModel.TypeReference ImplementationServicesType;
+        internal CoreModel.TypeReference AspectsType;
         internal ExpressionBuilder DynamicResolver;
         // System.Reflection.MemberInfo, registered with the framework types (nothing reads it under this name yet).
-        internal ڄ.TypeReference ᄏ;
+        internal CoreModel.TypeReference ᄏ;
         private string targetTypeName;
         private bool showWarnings;
         private bool checkOverflow;
@@ -42,21 +42,21 @@ namespace ᅂ {
         private bool showGenericDetails;
         internal bool showHints = true;
         internal bool showNotices = true;
-        internal ڄ.TypeReference ScriptBaseType;
-        internal ڄ.TypeReference ScriptAttributeType;
+        internal CoreModel.TypeReference ScriptBaseType;
+        internal CoreModel.TypeReference ScriptAttributeType;
         private bool useExtensionHost;
         internal bool reportMissingTypes = true;
         internal System.Collections.Generic.List<string> BuiltinDefines = new System.Collections.Generic.List<string>();
         private ResolveTypeHandler resolveReference;
         internal System.Collections.Generic.List<string> UserDefines = new System.Collections.Generic.List<string>();
         private System.Collections.Specialized.NameValueCollection settings;
-        private ڄ.TypeReference comImportAttribute;
-        private ڄ.TypeReference structLayoutAttribute;
+        private CoreModel.TypeReference comImportAttribute;
+        private CoreModel.TypeReference structLayoutAttribute;
         internal DispatchSlots AsyncAdapter;
         internal ResolutionState ParallelForInfo;
-        internal System.Collections.Generic.List<ڄ.TypeReference> DeferredTypes;
+        internal System.Collections.Generic.List<CoreModel.TypeReference> DeferredTypes;
         private bool entryMethodResolved;
-        private ڄ.MethodSymbol entryMethod;
+        private CoreModel.MethodSymbol entryMethod;
 
 #region Properties
 
@@ -189,7 +189,7 @@ namespace ᅂ {
             set {
                 if ((extensionHost != null) != value) {
                     if (value)
-                        extensionHost = new ڄ.LivenessAnalyzer(this);
+                        extensionHost = new CoreModel.LivenessAnalyzer(this);
                     else extensionHost = null;
                 }
             }
@@ -243,13 +243,13 @@ namespace ᅂ {
             }
         }
 
-        internal ڄ.TypeReference ComImportAttribute {
+        internal CoreModel.TypeReference ComImportAttribute {
             get {
                 return comImportAttribute;
             }
         }
 
-        internal ڄ.TypeReference StructLayoutAttribute {
+        internal CoreModel.TypeReference StructLayoutAttribute {
             get {
                 return structLayoutAttribute;
             }
@@ -275,17 +275,17 @@ namespace ᅂ {
             }
         }
 
-        internal static ڄ.ExpressionNode BuildRangeExpression(CompilerProject project, ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode middle, ڄ.ExpressionNode right, ڄ.OperatorKind leftOperator, ڄ.OperatorKind rightOperator, ڄ.SourceLocation location) {
+        internal static CoreModel.ExpressionNode BuildRangeExpression(CompilerProject project, ScopeContext scope, CoreModel.ExpressionNode left, CoreModel.ExpressionNode middle, CoreModel.ExpressionNode right, CoreModel.OperatorKind leftOperator, CoreModel.OperatorKind rightOperator, CoreModel.SourceLocation location) {
             // Its operands are resolved first, as an operator's are: a bound such as -1 is an operator node, with no type till then.
             if (!ValueResolver.ResolveValueRef(project, scope, ref left) || !ValueResolver.ResolveValueRef(project, scope, ref middle) || !ValueResolver.ResolveValueRef(project, scope, ref right))
                 return null;
-            ڄ.TypeReference leftType = project.GetArgumentType(scope.ContextReference, left);
-            ڄ.TypeReference middleType = project.GetArgumentType(scope.ContextReference, middle);
-            ڄ.TypeReference rightType = project.GetArgumentType(scope.ContextReference, right);
+            CoreModel.TypeReference leftType = project.GetArgumentType(scope.ContextReference, left);
+            CoreModel.TypeReference middleType = project.GetArgumentType(scope.ContextReference, middle);
+            CoreModel.TypeReference rightType = project.GetArgumentType(scope.ContextReference, right);
             if ((leftType == null) || (middleType == null) || (rightType == null))
                 return null;
             Prirara.Compiler.ConditionalExpression2 expression;
-            if ((ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(middleType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && ڄ.OverloadResolver.Compare(leftType, middleType, true) && ڄ.OverloadResolver.Compare(leftType, rightType, true))) {
+            if ((CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(middleType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) || ((leftType.TypeCode == 2) && (middleType.TypeCode == 2) && (rightType.TypeCode == 2)) || (leftType.IsEnum && CoreModel.OverloadResolver.Compare(leftType, middleType, true) && CoreModel.OverloadResolver.Compare(leftType, rightType, true))) {
                 expression = new Prirara.Compiler.ConditionalExpression2();
                 expression.Position.Assign(location);
                 expression.Condition = left;
@@ -310,34 +310,34 @@ namespace ᅂ {
             expression = new Prirara.Compiler.ConditionalExpression2();
             expression.Position.Assign(location);
             expression.Location = shared;
-            ڄ.ConditionalExpression combined = new ڄ.ConditionalExpression();
+            CoreModel.ConditionalExpression combined = new CoreModel.ConditionalExpression();
             combined.Position.Assign(location);
-            ڄ.ExpressionNode bound = null;
-            switch (project.BindBinaryOperator(scope, left, new ڄ.ExpressionWrapper(shared), ref bound, leftOperator)) {
-                case ڄ.ResolveResult.Error:
+            CoreModel.ExpressionNode bound = null;
+            switch (project.BindBinaryOperator(scope, left, new CoreModel.ExpressionWrapper(shared), ref bound, leftOperator)) {
+                case CoreModel.ResolveResult.Error:
                     project.HasFatalError = true;
                     return null;
-                case ڄ.ResolveResult.None:
+                case CoreModel.ResolveResult.None:
                     return null;
                 default:
                     combined.Condition = bound;
                     leftType = project.GetArgumentType(scope.ContextReference, bound);
                     if (leftType.TypeCode != 1) {
-                        project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
+                        project.AddDiagnostic(left, OpCode.ᢥ, CoreModel.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                         project.HasFatalError = true;
                         return null;
                     }
-                    switch (project.BindBinaryOperator(scope, new ڄ.ExpressionWrapper(shared), right, ref bound, rightOperator)) {
-                        case ڄ.ResolveResult.Error:
+                    switch (project.BindBinaryOperator(scope, new CoreModel.ExpressionWrapper(shared), right, ref bound, rightOperator)) {
+                        case CoreModel.ResolveResult.Error:
                             project.HasFatalError = true;
                             return null;
-                        case ڄ.ResolveResult.None:
+                        case CoreModel.ResolveResult.None:
                             return null;
                         default:
                             combined.WhenTrue = bound;
                             leftType = project.GetArgumentType(scope.ContextReference, bound);
                             if (leftType.TypeCode != 1) {
-                                project.AddDiagnostic(left, OpCode.ᢥ, ڄ.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
+                                project.AddDiagnostic(left, OpCode.ᢥ, CoreModel.Helpers.GetDisplayTypeName(leftType) + "|Boolean");
                                 project.HasFatalError = true;
                                 return null;
                             }
@@ -349,9 +349,9 @@ namespace ᅂ {
             }
         }
 
-        internal void CollectTopLevelTypes(System.Collections.Generic.IList<string> namespaces, System.Collections.Generic.IList<ڄ.TypeReference> result) {
+        internal void CollectTopLevelTypes(System.Collections.Generic.IList<string> namespaces, System.Collections.Generic.IList<CoreModel.TypeReference> result) {
             for (int i = 0; i < TypesToEmit.Count; i++) {
-                ڄ.ClassSymbol type = TypesToEmit[i] as ڄ.ClassSymbol;
+                CoreModel.ClassSymbol type = TypesToEmit[i] as CoreModel.ClassSymbol;
                 if (type == null)
                     continue;
                 if (type.NestedIn != null)
@@ -448,15 +448,15 @@ namespace ᅂ {
                     );
             if (ParallelForInfo.ContainerType == null)
                 ParallelForInfo.IsResolved = false;
-            ڄ.MethodList methods = new ڄ.MethodList();
+            CoreModel.MethodList methods = new CoreModel.MethodList();
             if (ParallelForInfo.IsResolved) {
-                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "FOR"
+                ParallelForInfo.ReturnType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "FOR"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 4) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(2).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(3).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(2).Type, FInt32TypeDef, false)) {
-                        ڄ.TypeReference bodyType = method.GetParameter(3).Type;
-                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 4) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(1).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(2).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(3).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type, FInt32TypeDef, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(1).Type, FInt32TypeDef, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(2).Type, FInt32TypeDef, false)) {
+                        CoreModel.TypeReference bodyType = method.GetParameter(3).Type;
+                        if (CoreModel.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ElementType, false) && (bodyType.GenInstParamCount == 2) && CoreModel.OverloadResolver.Compare(bodyType.GetGenInstParam(0), FInt32TypeDef, false) && CoreModel.OverloadResolver.Compare(bodyType.GetGenInstParam(1), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.MethodSignature = method;
                             break;
                         }
@@ -465,13 +465,13 @@ namespace ᅂ {
                 if (ParallelForInfo.MethodSignature == null)
                     ParallelForInfo.IsResolved = false;
                 methods.Clear();
-                ParallelForInfo.ReturnType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "FOREACH"
+                ParallelForInfo.ReturnType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "FOREACH"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && (method.ParameterCount == 2) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), true)) {
-                        ڄ.TypeReference bodyType = method.GetParameter(1).Type;
-                        if (ڄ.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.GetGenericParameter(0), false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(1), FInt32TypeDef, false) && ڄ.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && (method.ParameterCount == 2) && (method.Result.Type == null) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(1).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, SequenceType, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), true)) {
+                        CoreModel.TypeReference bodyType = method.GetParameter(1).Type;
+                        if (CoreModel.OverloadResolver.Compare(bodyType.GenInstType, ParallelForInfo.ParameterType, false) && (bodyType.GenInstParamCount == 3) && CoreModel.OverloadResolver.Compare(bodyType.GetGenInstParam(0), method.GetGenericParameter(0), false) && CoreModel.OverloadResolver.Compare(bodyType.GetGenInstParam(1), FInt32TypeDef, false) && CoreModel.OverloadResolver.Compare(bodyType.GetGenInstParam(2), ParallelForInfo.ContainerType, false)) {
                             ParallelForInfo.ImplementationSignature = method;
                             break;
                         }
@@ -479,10 +479,10 @@ namespace ᅂ {
                 }
                 if (ParallelForInfo.ImplementationSignature == null)
                     ParallelForInfo.IsResolved = false;
-                ParallelForInfo.ContainerType.GetMethods(ڄ.TypeFindMethodsMask.None, "STOP"
+                ParallelForInfo.ContainerType.GetMethods(CoreModel.TypeFindMethodsMask.None, "STOP"
                     , methods);
                 for (int i = 0; i < methods.Count; i++) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
                     if ((method.GenericParameterCount == 0) && (method.ParameterCount == 0) && (method.Result.Type == null)) {
                         ParallelForInfo.GenericSignature = method;
                     }
@@ -493,7 +493,7 @@ namespace ᅂ {
             return ParallelForInfo;
         }
 
-        internal DispatchSlots GetAsyncAdapter(ڄ.SourceLocation location, Session session) {
+        internal DispatchSlots GetAsyncAdapter(CoreModel.SourceLocation location, Session session) {
             if (AsyncAdapter != null)
                 return AsyncAdapter;
             AsyncAdapter = new DispatchSlots();
@@ -509,100 +509,100 @@ namespace ᅂ {
                 return null;
             }
             if ((targetTypeName != null) && (targetTypeName.Length > 0)) {
-                string upperName = ڄ.Helpers.ToUpperFast(targetTypeName);
-                ڄ.TypeReference targetType = Resolver.ResolveType(upperName);
+                string upperName = CoreModel.Helpers.ToUpperFast(targetTypeName);
+                CoreModel.TypeReference targetType = Resolver.ResolveType(upperName);
                 if (targetType == null)
                     targetType = FindTypeByName(upperName);
                 if (targetType == null) {
                     ReportError(location, OpCode.TypeNotFound, TargetTypeName);
                     return null;
                 }
-                ڄ.MethodList methods = new ڄ.MethodList();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "ISDONE"
+                CoreModel.MethodList methods = new CoreModel.MethodList();
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "ISDONE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone<T>"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|IsDone<T>"
                         );
                     return null;
                 }
                 AsyncAdapter.PrimarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTE"
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "EXECUTE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 1) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute<T>"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|Execute<T>"
                         );
                     return null;
                 }
                 AsyncAdapter.SecondarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTEASYNC"
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "EXECUTEASYNC"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Type == FBooleanTypeDef))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.GenericParameterCount == 2) && method.GetGenericParameter(0).IsUnconstrained() && (method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GenInstType, FFuncGenDelegateTypeDef, false) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type.GetGenInstParam(0), method.GetGenericParameter(0), false) && (method.GetParameter(1).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(1).Type == FBooleanTypeDef))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
                 AsyncAdapter.TertiarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "ISDONE"
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "ISDONE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 1) && (method.Result.Type == FBooleanTypeDef) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|IsDone"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|IsDone"
                         );
                     return null;
                 }
                 AsyncAdapter.QuaternarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTE"
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "EXECUTE"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 1) && ڄ.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 1) && CoreModel.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|Execute"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|Execute"
                         );
                     return null;
                 }
                 AsyncAdapter.QuinarySlot = methods.GetItem(0);
                 methods.Clear();
-                targetType.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "EXECUTEASYNC"
+                targetType.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "EXECUTEASYNC"
                     , methods);
                 for (int i = methods.Count - 1; i >= 0; i--) {
-                    ڄ.MethodSymbol method = methods.GetItem(i);
-                    if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FBooleanTypeDef, true))
+                    CoreModel.MethodSymbol method = methods.GetItem(i);
+                    if ((method.ParameterCount == 2) && CoreModel.OverloadResolver.Compare(method.Result.Type, FActionDelegateTypeDef, true) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type, FActionDelegateTypeDef, true) && (method.GetParameter(1).Modifier == CoreModel.ParameterMode.Positional) && CoreModel.OverloadResolver.Compare(method.GetParameter(1).Type, FBooleanTypeDef, true))
                         continue;
                     methods.RemoveAt(i);
                 }
                 if (methods.Count == 0) {
-                    ReportError(location, OpCode.ᠾ, ڄ.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
+                    ReportError(location, OpCode.ᠾ, CoreModel.Helpers.GetDisplayTypeName(targetType) + "|ExecuteAsync"
                         );
                     return null;
                 }
@@ -618,13 +618,13 @@ namespace ᅂ {
 
         [System.Diagnostics.Conditional("PRIRARA30"
             )]
-        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, ڄ.SymbolOwner member) {
+        public void CheckFileNameCase(CoreModel.SourceLocation location, string fileName, CoreModel.SymbolOwner member) {
             CheckFileNameCase(location, fileName, member.NameWithCase);
         }
 
         [System.Diagnostics.Conditional("PRIRARA30"
             )]
-        public void CheckFileNameCase(ڄ.SourceLocation location, string fileName, string typeName) {
+        public void CheckFileNameCase(CoreModel.SourceLocation location, string fileName, string typeName) {
             if ((typeName == null) || (fileName == null))
                 return;
             int tick = typeName.IndexOf('`'
@@ -642,21 +642,21 @@ namespace ᅂ {
             }
         }
 
-        protected override void FindBestMatchError(ڄ.SourceLocation location, ڄ.OverloadResolver.MatchErrorKind kind, string text) {
+        protected override void FindBestMatchError(CoreModel.SourceLocation location, CoreModel.OverloadResolver.MatchErrorKind kind, string text) {
             switch (kind) {
-                case ڄ.OverloadResolver.MatchErrorKind.NoMatch:
+                case CoreModel.OverloadResolver.MatchErrorKind.NoMatch:
                     ReportError(location, OpCode.NoOverloadedWithTheseParameters, text);
                     return;
-                case ڄ.OverloadResolver.MatchErrorKind.Ambiguous:
+                case CoreModel.OverloadResolver.MatchErrorKind.Ambiguous:
                     ReportError(location, OpCode.NoAccessibleMember, text);
                     break;
-                case ڄ.OverloadResolver.MatchErrorKind.NotFound:
+                case CoreModel.OverloadResolver.MatchErrorKind.NotFound:
                     ReportError(location, OpCode.MethodNotFound, text);
                     break;
             }
         }
 
-        protected internal override void SetMessageTokPos(CompilerMessage message, ڄ.SourceLocation location) {
+        protected internal override void SetMessageTokPos(CompilerMessage message, CoreModel.SourceLocation location) {
             if (Messages.Count > 1000) {
                 int errorCount = 0;
                 for (int i = 0; i < Messages.Count; i++) {
@@ -685,7 +685,7 @@ namespace ᅂ {
                 base.AddMessage(message);
         }
 
-        public ErrorMessage ReportError(ڄ.SourceLocation location, OpCode code, string text) {
+        public ErrorMessage ReportError(CoreModel.SourceLocation location, OpCode code, string text) {
             ErrorMessage message = new ErrorMessage();
             message.ErrorCode = code;
             this.SetMessageTokPos(message, location);
@@ -694,7 +694,7 @@ namespace ᅂ {
             return message;
         }
 
-        public HintMessage ReportNotice(ڄ.SourceLocation location, SignatureFlags kind, string text) {
+        public HintMessage ReportNotice(CoreModel.SourceLocation location, SignatureFlags kind, string text) {
             HintMessage message = new HintMessage();
             message.Kind = kind;
             this.SetMessageTokPos(message, location);
@@ -703,7 +703,7 @@ namespace ᅂ {
             return message;
         }
 
-        public CompilerWarning ReportIssue(ڄ.SourceLocation location, ElementType kind, string text) {
+        public CompilerWarning ReportIssue(CoreModel.SourceLocation location, ElementType kind, string text) {
             CompilerWarning message = new CompilerWarning();
             message.WarningKind = kind;
             this.SetMessageTokPos(message, location);
@@ -716,9 +716,9 @@ namespace ᅂ {
             return message;
         }
 
-        internal ڄ.ExpressionNode ResolveValueChain(ref ڄ.MethodDefinition method, ڄ.ExpressionNode value) {
-            while (value.ValueKind == ڄ.ValueKind.Argument) {
-                CodeModel.SymbolDefinition parameter = method.Parameters[((ڄ.ArgumentLoad)value).Index];
+        internal CoreModel.ExpressionNode ResolveValueChain(ref CoreModel.MethodDefinition method, CoreModel.ExpressionNode value) {
+            while (value.ValueKind == CoreModel.ValueKind.Argument) {
+                CodeModel.SymbolDefinition parameter = method.Parameters[((CoreModel.ArgumentLoad)value).Index];
                 if (parameter.Resolution == null)
                     return value;
                 value = parameter.Resolution.Target;
@@ -727,7 +727,7 @@ namespace ᅂ {
             return value;
         }
 
-        internal static void AppendIndex(ڄ.ArgumentList arguments, int index) {
+        internal static void AppendIndex(CoreModel.ArgumentList arguments, int index) {
             int[] indexes;
             if (arguments.Order == null)
                 indexes = new int[1] {index
@@ -740,7 +740,7 @@ namespace ᅂ {
             arguments.Order = indexes;
         }
 
-        static int GetLastExplicitIndex(ڄ.MethodDefinition method, ڄ.ArgumentList arguments) {
+        static int GetLastExplicitIndex(CoreModel.MethodDefinition method, CoreModel.ArgumentList arguments) {
             int last = -1;
             for (int i = method.Parameters.Count - 1; i >= 0; i--) {
                 if (method.Parameters[i].Value != null) {
@@ -754,38 +754,38 @@ namespace ᅂ {
             return last;
         }
 
-        internal ڄ.ResolveResult ProcessMemberChanges(Prirara.Compiler.ResolvedReference reference) {
-            ڄ.MethodDefinition method = (ڄ.MethodDefinition)reference.Declaration.Method;
-            ڄ.ResolveResult result = ڄ.ResolveResult.None;
+        internal CoreModel.ResolveResult ProcessMemberChanges(Prirara.Compiler.ResolvedReference reference) {
+            CoreModel.MethodDefinition method = (CoreModel.MethodDefinition)reference.Declaration.Method;
+            CoreModel.ResolveResult result = CoreModel.ResolveResult.None;
             int index;
             for (index = 0; index < reference.Declaration.Arguments.Count; index++) {
                 // the slot of an outer variable (after the declared ones), by its parameter's index
                 int parameter = reference.Declaration.Arguments.Order == null ? index : reference.Declaration.Arguments.Order[index];
-                ڄ.ArgumentSlot slot = reference.Declaration.Arguments[index];
+                CoreModel.ArgumentSlot slot = reference.Declaration.Arguments[index];
                 if (parameter >= method.ParameterCount && slot.Mode != method.Parameters[parameter].Modifier) {
                     ExpandReference(reference.Owner, reference.Owner, slot.Value, true);
                     slot.Mode = method.Parameters[parameter].Modifier;
-                    result = ڄ.ResolveResult.Resolved;
+                    result = CoreModel.ResolveResult.Resolved;
                 }
             }
             int first = GetLastExplicitIndex(method, reference.Declaration.Arguments) + 1;
             for (int i = first; i < method.Parameters.Count; i++) {
-                ڄ.MethodDefinition owner = method.Parent;
-                ڄ.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.Target);
-                value = ExpandReference(reference.Owner, owner, value, (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional));
+                CoreModel.MethodDefinition owner = method.Parent;
+                CoreModel.ExpressionNode value = ResolveValueChain(ref owner, method.Parameters[i].Resolution.Target);
+                value = ExpandReference(reference.Owner, owner, value, (method.Parameters[i].Modifier != CoreModel.ParameterMode.Positional));
                 if (value == null) {
                     AddDiagnostic(reference.Declaration.Position, OpCode.InternalError, "C01"
                         );
-                    return ڄ.ResolveResult.Error;
+                    return CoreModel.ResolveResult.Error;
                 }
-                if (method.Parameters[i].Modifier != ڄ.ParameterMode.Positional)
+                if (method.Parameters[i].Modifier != CoreModel.ParameterMode.Positional)
                     RequiresValidation(reference.Owner, value, true);
-                ڄ.ArgumentSlot slot = reference.Declaration.Arguments.Add();
+                CoreModel.ArgumentSlot slot = reference.Declaration.Arguments.Add();
                 AppendIndex(reference.Declaration.Arguments, i);
                 slot.Value = value;
                 slot.Type = method.Parameters[i].Type;
                 slot.Mode = method.Parameters[i].Modifier;
-                result = ڄ.ResolveResult.Resolved;
+                result = CoreModel.ResolveResult.Resolved;
             }
             return result;
         }
@@ -843,8 +843,8 @@ namespace ᅂ {
             session.tokenList.Clear();
             for (int i = 0; i < session.Names.Count; i++) {
                 string name = session.Names[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-                if ((IsKnownNamespace(name) == false) && (name != ڄ.Helpers.PriraraSystemUpper) && (name != ڄ.Helpers.ChromeSystemUpper)) {
-                    ڄ.SourcePosition position = session.indexTable[session.Names[i]] as ڄ.SourcePosition;
+                if ((IsKnownNamespace(name) == false) && (name != CoreModel.Helpers.PriraraSystemUpper) && (name != CoreModel.Helpers.ChromeSystemUpper)) {
+                    CoreModel.SourcePosition position = session.indexTable[session.Names[i]] as CoreModel.SourcePosition;
                     if (position == null)
                         position = session.bucket;
                     ReportError(position, OpCode.UnknownNamespace, session.Names[i]);
@@ -870,12 +870,12 @@ namespace ᅂ {
             return true;
         }
 
-        internal void ApplyGenericConstraints(ڄ.ClassSymbol type, ڄ.GenericInstance instance) {
+        internal void ApplyGenericConstraints(CoreModel.ClassSymbol type, CoreModel.GenericInstance instance) {
             for (int count = type.GenericParameterCount, i = 0; i < count; i++) {
                 BranoMex.Prirara.Compiler.GenericParam parameter = (BranoMex.Prirara.Compiler.GenericParam)type.GetGenericParameter(i);
-                ڄ.GenericParameterSymbol source = null;
+                CoreModel.GenericParameterSymbol source = null;
                 for (int j = instance.TypeArguments.Count - 1; j >= 0; j--) {
-                    if (ڄ.OverloadResolver.Compare(instance.TypeArguments[j], parameter, false)) {
+                    if (CoreModel.OverloadResolver.Compare(instance.TypeArguments[j], parameter, false)) {
                         source = instance.GenInstType.GetGenericParameter(j);
                         break;
                     }
@@ -886,14 +886,14 @@ namespace ᅂ {
                     if (source.IsReference)
                         parameter.SetIsReference(true);
                     for (int c = source.ConstraintCount - 1; c >= 0; c--) {
-                        ڄ.TypeReference constraint = source.GetConstraint(c);
-                        constraint = ڄ.OverloadResolver.UnwrapLink(constraint);
+                        CoreModel.TypeReference constraint = source.GetConstraint(c);
+                        constraint = CoreModel.OverloadResolver.UnwrapLink(constraint);
                         constraint = base.InstantiateGenerics(type, constraint);
                         bool present = false;
                         for (int k = parameter.ConstraintCount - 1; k >= 0; k--) {
-                            ڄ.TypeReference existing = parameter.GetConstraint(k);
+                            CoreModel.TypeReference existing = parameter.GetConstraint(k);
                             if (constraint.IsInterface) {
-                                if (!ڄ.OverloadResolver.IsDerivedFrom(existing, constraint))
+                                if (!CoreModel.OverloadResolver.IsDerivedFrom(existing, constraint))
                                     continue;
                                 present = true;
                                 break;
@@ -924,13 +924,13 @@ namespace ᅂ {
             }
         }
 
-        internal static ڄ.ClassSymbol AsTypeDefinition(ڄ.SymbolOwner member) {
+        internal static CoreModel.ClassSymbol AsTypeDefinition(CoreModel.SymbolOwner member) {
             if (member == null)
                 return null;
-            if (member.Accessibility == ڄ.MemberKind.Type)
-                return (ڄ.ClassSymbol)member;
-            else if (member.Accessibility == ڄ.MemberKind.Method)
-                return ((ڄ.MethodDefinition)member).Scope;
+            if (member.Accessibility == CoreModel.MemberKind.Type)
+                return (CoreModel.ClassSymbol)member;
+            else if (member.Accessibility == CoreModel.MemberKind.Method)
+                return ((CoreModel.MethodDefinition)member).Scope;
             else return null;
         }
 
@@ -943,15 +943,15 @@ namespace ᅂ {
                 progress = false;
                 pending = false;
                 for (int i = 0; i < PendingTypes.Count; i++) {
-                    ڄ.ClassSymbol pendingType = (ڄ.ClassSymbol)PendingTypes[i];
+                    CoreModel.ClassSymbol pendingType = (CoreModel.ClassSymbol)PendingTypes[i];
                     if (pendingType != null) {
                         switch (TypeValidator.ResolveNestedTarget(this, scope, pendingType, false)) {
-                            case ڄ.ResolveResult.Error:
+                            case CoreModel.ResolveResult.Error:
                                 HasFatalError = true;
                                 PendingTypes[i] = null;
                                 progress = true;
                                 continue;
-                            case ڄ.ResolveResult.Resolved:
+                            case CoreModel.ResolveResult.Resolved:
                                 PendingTypes[i] = null;
                                 progress = true;
                                 continue;
@@ -962,51 +962,51 @@ namespace ᅂ {
             } while (progress && pending);
             if (pending) {
                 for (int i = 0; i < PendingTypes.Count; i++) {
-                    ڄ.ClassSymbol pendingType = (ڄ.ClassSymbol)PendingTypes[i];
-                    if ((pendingType != null) && (TypeValidator.ResolveNestedTarget(this, scope, pendingType, true) == ڄ.ResolveResult.Error))
+                    CoreModel.ClassSymbol pendingType = (CoreModel.ClassSymbol)PendingTypes[i];
+                    if ((pendingType != null) && (TypeValidator.ResolveNestedTarget(this, scope, pendingType, true) == CoreModel.ResolveResult.Error))
                         HasFatalError = true;
                 }
             }
-            DeferredTypes = new System.Collections.Generic.List<ڄ.TypeReference>();
+            DeferredTypes = new System.Collections.Generic.List<CoreModel.TypeReference>();
             // binding a class to an imported parent (StringWriter) can register the types its members name, so the walk reads a copy
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
             if (DeferredTypes.Count > 0) {
                 for (int i = 0; i < DeferredTypes.Count; i++) {
-                    ڄ.TypeReference type = DeferredTypes[i];
+                    CoreModel.TypeReference type = DeferredTypes[i];
                     RegisterType(type);
-                    if (type.Kind == ڄ.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
+                    if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
                         HasFatalError = true;
                 }
                 DeferredTypes.Clear();
             }
             for (int i = UnresolvedTypes.Count - 1; i >= 0; i--) {
-                ڄ.ClassSymbol type = (ڄ.ClassSymbol)UnresolvedTypes[i];
+                CoreModel.ClassSymbol type = (CoreModel.ClassSymbol)UnresolvedTypes[i];
                 if (!GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.Regular && type.Session != null && !GenericBinder.Ⱚ(this, scope, type))
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind != CoreModel.TypeKind.Regular && type.Session != null && !GenericBinder.Ⱚ(this, scope, type))
                     HasFatalError = true;
             }
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if ((type.Kind == ڄ.TypeKind.TypeLink) && (type is global::ProjectedType)) {
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if ((type.Kind == CoreModel.TypeKind.TypeLink) && (type is global::ProjectedType)) {
                     global::ProjectedType projected = (global::ProjectedType)type;
                     if (projected.IsComplete)
                         continue;
-                    if (!GenericBinder.CheckConstraints((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as ڄ.GenericInstance, projected.UnderlyingType, projected.Members))
+                    if (!GenericBinder.CheckConstraints((Session)type.Session, type, (projected.Container ?? scope) as ScopeContext, projected.Container != null ? projected.Container.CurrentType : null, projected.LinkTypeNo as CoreModel.GenericInstance, projected.UnderlyingType, projected.Members))
                         HasFatalError = true;
-                } else if ((type.Kind == ڄ.TypeKind.Modified) && type.IsIntegerRange) {
-                    if (!GenericBinder.BindSubrange(this, scope, (ڄ.IntegerSubrangeType)type))
+                } else if ((type.Kind == CoreModel.TypeKind.Modified) && type.IsIntegerRange) {
+                    if (!GenericBinder.BindSubrange(this, scope, (CoreModel.IntegerSubrangeType)type))
                         HasFatalError = true;
                 }
-                if (type.Session != null && type.Kind == ڄ.TypeKind.Regular) {
-                    ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                if (type.Session != null && type.Kind == CoreModel.TypeKind.Regular) {
+                    CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
                     if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                         HasFatalError = true;
                     if ((FExtensionAttributeDef != null) && ResolveTypeAttributes(scope, classType, classType.CustomAttributes))
@@ -1014,11 +1014,11 @@ namespace ᅂ {
                 }
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.TypeReference type = DeferredTypes[i];
+                CoreModel.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
+                if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
-                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
@@ -1031,17 +1031,17 @@ namespace ᅂ {
             // the interface sections left as forward references are resolved first.
             DeclarationParser.ResolveDeclaredTypes(scope);
             // as can the checks reading an imported parent's members: the walk reads a copy
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (ڄ.ClassSymbol)type))
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind == CoreModel.TypeKind.Regular && type.Session != null && !TypeValidator.ValidateTypeSemantics(this, (CoreModel.ClassSymbol)type))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.TypeReference type = DeferredTypes[i];
+                CoreModel.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
+                if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
-                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
@@ -1052,48 +1052,48 @@ namespace ᅂ {
                     HasFatalError = true;
             }
             DeferredTypes.Clear();
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.Regular)
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 if (type.IsDelegate)
                     continue;
                 if (type.IsInterface)
                     continue;
-                MemberResolver.ResolveAccessorBindings(this, (ڄ.ClassSymbol)type);
+                MemberResolver.ResolveAccessorBindings(this, (CoreModel.ClassSymbol)type);
             }
-            ڄ.MethodList members = new ڄ.MethodList();
+            CoreModel.MethodList members = new CoreModel.MethodList();
             // a type's member signatures can register new array types, so the walk reads a copy
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.Regular)
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 if (type.IsDelegate)
                     continue;
                 if (type.IsInterface)
                     continue;
-                MemberResolver.EnsureTypeMembersResolved(this, (ڄ.ClassSymbol)type, members);
+                MemberResolver.EnsureTypeMembersResolved(this, (CoreModel.ClassSymbol)type, members);
                 members.Clear();
             }
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName))
-                BuildMetaClasses(entry.Value as ڄ.ClassSymbol);
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName))
+                BuildMetaClasses(entry.Value as CoreModel.ClassSymbol);
             if (!ValidateAttributes(Target, scope, System.AttributeTargets.Module, null, false) || !ValidateAttributes(Source, scope, System.AttributeTargets.Assembly, null, false))
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.Regular)
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 if (type.Session == null)
                     continue;
-                if (!GenericBinder.ValidateGenericClass(this, scope, (ڄ.ClassSymbol)type, false))
+                if (!GenericBinder.ValidateGenericClass(this, scope, (CoreModel.ClassSymbol)type, false))
                     HasFatalError = true;
             }
             for (int i = 0; i < DeferredTypes.Count; i++) {
-                ڄ.TypeReference type = DeferredTypes[i];
+                CoreModel.TypeReference type = DeferredTypes[i];
                 RegisterType(type);
-                if (type.Session == null || type.Kind != ڄ.TypeKind.Regular)
+                if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
-                ڄ.ClassSymbol classType = (ڄ.ClassSymbol)type;
+                CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
                 if (!GenericBinder.Ⱚ(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
@@ -1107,7 +1107,7 @@ namespace ᅂ {
             }
             // a set type of the interface section gets its members before the bodies use them; the
             // walk reads a copy, as building one can register types
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
                 if (entry.Value.Session != null && entry.Value is BranoMex.Prirara.Compiler.OrdinalTypeElement && !BranoMex.Prirara.Compiler.SetTypeEmitter.BuildSetType(this, (BranoMex.Prirara.Compiler.OrdinalTypeElement)entry.Value))
                     HasFatalError = true;
             }
@@ -1117,30 +1117,30 @@ namespace ᅂ {
 
         // A class with a virtual (abstract, override) class method, which a static method cannot be, one a class of names (its metaclass added, EnsureMetaClass),
         // and a descendant of one with a metaclass get their metaclass built (MetaClassBuilder), their ancestors' first.
-        private void BuildMetaClasses(ڄ.ClassSymbol type) {
-            if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular || type.IsInterface || type.IsValueType || type.IsDelegate)
+        private void BuildMetaClasses(CoreModel.ClassSymbol type) {
+            if (type == null || type.Session == null || type.Kind != CoreModel.TypeKind.Regular || type.IsInterface || type.IsValueType || type.IsDelegate)
                 return;
-            ڄ.TypeReference parent = ڄ.OverloadResolver.UnwrapLink(type.ParentType);
-            BuildMetaClasses(parent as ڄ.ClassSymbol);
+            CoreModel.TypeReference parent = CoreModel.OverloadResolver.UnwrapLink(type.ParentType);
+            BuildMetaClasses(parent as CoreModel.ClassSymbol);
             bool build = type.MetaClassSymbol != null || (parent != null && parent.MetaClass != null);
             for (int i = 0; i < type.MethodCount && !build; i++)
-                build = type.GetMethod(i).IsStatic && type.GetMethod(i).Flags != ڄ.MethodFlags.None;
+                build = type.GetMethod(i).IsStatic && type.GetMethod(i).Flags != CoreModel.MethodFlags.None;
             if (build)
                 MetaClassBuilder.BuildMetaClassMembers(this, ScopeContext.Resolve(this, type, null), type);
         }
 
-        internal bool ResolveTypeAttributes(ScopeContext scope, ڄ.ClassSymbol type, ڄ.AttributeList attributes) {
+        internal bool ResolveTypeAttributes(ScopeContext scope, CoreModel.ClassSymbol type, CoreModel.AttributeList attributes) {
             if (attributes == null)
                 return false;
             scope = ScopeContext.Resolve(type.Session == null ? scope.Session : type.Session as Session, scope, type, null);
             for (int i = 0; i < attributes.Count; i++) {
-                ڄ.AspectDeclaration attribute = attributes[i];
-                if (attribute.Type != null && attribute.Type.Kind == ڄ.TypeKind.Reference) {
+                CoreModel.AspectDeclaration attribute = attributes[i];
+                if (attribute.Type != null && attribute.Type.Kind == CoreModel.TypeKind.Reference) {
                     BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
                     string name = reference.Name;
                     string upperName = reference.UniqueName;
                     reference.SetNames(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
-                    ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
+                    CoreModel.TypeReference resolved = ResolveTypeReference(scope, reference);
                     if (resolved == null) {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
@@ -1179,7 +1179,7 @@ namespace ᅂ {
                                     }
                                 }
                                 if (type.CustomAttributes == null)
-                                    type.CustomAttributes = new ڄ.AttributeList();
+                                    type.CustomAttributes = new CoreModel.AttributeList();
                                 attributes.RemoveAt(i);
                                 i--;
                                 attribute = type.CustomAttributes.Add();
@@ -1191,7 +1191,7 @@ namespace ᅂ {
                                         );
                                     return false;
                                 }
-                                attribute.Arguments.Add(first, null, ڄ.ParameterMode.Positional);
+                                attribute.Arguments.Add(first, null, CoreModel.ParameterMode.Positional);
                                 continue;
                             }
                             ReportError(reference.Position, OpCode.UnknownIdentifier, name);
@@ -1213,13 +1213,13 @@ namespace ᅂ {
 
         internal bool ResolveMemberSignatures() {
             System.Collections.Generic.List<Prirara.Compiler.ResolvedReference> references = new System.Collections.Generic.List<Prirara.Compiler.ResolvedReference>();
-            System.Collections.Generic.List<ڄ.ClassSymbol> types = new System.Collections.Generic.List<ڄ.ClassSymbol>();
+            System.Collections.Generic.List<CoreModel.ClassSymbol> types = new System.Collections.Generic.List<CoreModel.ClassSymbol>();
             HasFatalError = false;
             ScopeContext scope = ScopeContext.Create(this);
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind == ڄ.TypeKind.Regular)
-                    types.Add((ڄ.ClassSymbol)type);
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind == CoreModel.TypeKind.Regular)
+                    types.Add((CoreModel.ClassSymbol)type);
             }
             for (int i = 0; i < types.Count; i++) {
                 if (!TypeValidator.ValidateTypeBodies(this, references, scope, types[i]))
@@ -1230,10 +1230,10 @@ namespace ᅂ {
                 changed = false;
                 for (int i = 0; i < references.Count; i++) {
                     switch (ProcessMemberChanges(references[i])) {
-                        case ڄ.ResolveResult.Error:
+                        case CoreModel.ResolveResult.Error:
                             HasFatalError = true;
                             break;
-                        case ڄ.ResolveResult.Resolved:
+                        case CoreModel.ResolveResult.Resolved:
                             changed = true;
                             break;
                     }
@@ -1242,29 +1242,29 @@ namespace ᅂ {
             return true;
         }
 
-        internal bool IsArrayLike(ڄ.TypeReference type) {
+        internal bool IsArrayLike(CoreModel.TypeReference type) {
             if (type == null)
                 return false;
             switch (type.Kind) {
-                case ڄ.TypeKind.MultiDimArray:
+                case CoreModel.TypeKind.MultiDimArray:
                     if (type is global::BoundedArray)
                         return true;
                     else return IsArrayLike(type.SubType);
-                case ڄ.TypeKind.ByRef:
-                case ڄ.TypeKind.Array:
+                case CoreModel.TypeKind.ByRef:
+                case CoreModel.TypeKind.Array:
                     return IsArrayLike(type.SubType);
-                case ڄ.TypeKind.Pointer:
+                case CoreModel.TypeKind.Pointer:
                     return true;
             }
             return false;
         }
 
-        internal ڄ.MethodSymbol GetEntryMethod() {
+        internal CoreModel.MethodSymbol GetEntryMethod() {
             if (entryMethodResolved)
                 return entryMethod;
             entryMethodResolved = true;
-            string upperName = ڄ.Helpers.ToUpperFast(AssertClassName);
-            ڄ.TypeReference type = Resolver.ResolveType(upperName);
+            string upperName = CoreModel.Helpers.ToUpperFast(AssertClassName);
+            CoreModel.TypeReference type = Resolver.ResolveType(upperName);
             if (type == null)
                 typesByName.TryGetValue(upperName, out type);
             if (type == null) {
@@ -1272,11 +1272,11 @@ namespace ᅂ {
                 HasFatalError = true;
                 return null;
             }
-            ڄ.MethodList methods = new ڄ.MethodList();
-            type.GetStaticMethods(ڄ.Helpers.BuildRelationFlags(false, (type.Kind == ڄ.TypeKind.ᓰ)), ڄ.Helpers.ToUpperFast(AssertMethodName), methods);
+            CoreModel.MethodList methods = new CoreModel.MethodList();
+            type.GetStaticMethods(CoreModel.Helpers.BuildRelationFlags(false, (type.Kind == CoreModel.TypeKind.ᓰ)), CoreModel.Helpers.ToUpperFast(AssertMethodName), methods);
             for (int i = methods.Count - 1; i >= 0; i--) {
-                ڄ.MethodSymbol method = methods.GetItem(i);
-                if ((method.ParameterCount == 2) && ڄ.OverloadResolver.Compare(method.GetParameter(0).Type, FBooleanTypeDef, true) && ڄ.OverloadResolver.Compare(method.GetParameter(1).Type, FStringTypeDef, true) && (method.GetParameter(0).Modifier == ڄ.ParameterMode.Positional) && (method.GetParameter(1).Modifier == ڄ.ParameterMode.Positional))
+                CoreModel.MethodSymbol method = methods.GetItem(i);
+                if ((method.ParameterCount == 2) && CoreModel.OverloadResolver.Compare(method.GetParameter(0).Type, FBooleanTypeDef, true) && CoreModel.OverloadResolver.Compare(method.GetParameter(1).Type, FStringTypeDef, true) && (method.GetParameter(0).Modifier == CoreModel.ParameterMode.Positional) && (method.GetParameter(1).Modifier == CoreModel.ParameterMode.Positional))
                     continue;
                 methods.RemoveAt(i);
             }
@@ -1299,8 +1299,8 @@ namespace ᅂ {
             return result;
         }
 
-        internal static ڄ.MethodDefinition CreateMethod(ڄ.ClassSymbol owner, string name, string upperName, ڄ.MethodKind2 kind, bool flag, ڄ.AccessLevel visibility) {
-            ڄ.MethodDefinition method = owner.CreateMethod();
+        internal static CoreModel.MethodDefinition CreateMethod(CoreModel.ClassSymbol owner, string name, string upperName, CoreModel.MethodKind2 kind, bool flag, CoreModel.AccessLevel visibility) {
+            CoreModel.MethodDefinition method = owner.CreateMethod();
             method.SetNames(name, upperName);
             method.Position.Assign(owner.Position);
             method.MethodKind = kind;
@@ -1309,7 +1309,7 @@ namespace ᅂ {
             return method;
         }
 
-        internal static void AddParameter(ڄ.MethodDefinition method, string name, string upperName, ڄ.TypeReference type, ڄ.ParameterMode modifier) {
+        internal static void AddParameter(CoreModel.MethodDefinition method, string name, string upperName, CoreModel.TypeReference type, CoreModel.ParameterMode modifier) {
             CodeModel.SymbolDefinition parameter = method.Parameters.AddItem();
             parameter.Initialize(name, upperName);
             parameter.Position.Assign(method.Position);
@@ -1317,17 +1317,17 @@ namespace ᅂ {
             parameter.Modifier = modifier;
         }
 
-        internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference) {
+        internal CoreModel.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference) {
             return ResolveTypeReference(scope, reference, 0);
         }
 
-        internal ڄ.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference, int depth) {
+        internal CoreModel.TypeReference ResolveTypeReference(ScopeContext scope, BranoMex.Prirara.Compiler.ForwardTypeSymbol reference, int depth) {
             ScopeContext ownScope = reference.Compiler as ScopeContext;
             if (ownScope != null)
                 scope = ownScope;
             if (reference.Parent != null) {
-                if (reference.Parent.Kind == ڄ.TypeKind.Reference) {
-                    ڄ.TypeReference outer = ResolveTypeReference(scope, reference.Parent as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
+                if (reference.Parent.Kind == CoreModel.TypeKind.Reference) {
+                    CoreModel.TypeReference outer = ResolveTypeReference(scope, reference.Parent as BranoMex.Prirara.Compiler.ForwardTypeSymbol);
                     if (outer == null) {
                         ReportError(reference.Parent.Position, OpCode.UnknownIdentifier, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)reference.Parent).Name);
                         HasFatalError = true;
@@ -1335,29 +1335,29 @@ namespace ᅂ {
                     reference.Parent = outer;
                 } else if (!GenericBinder.Ⱚ(this, scope, reference.Parent))
                     return null;
-                else reference.Parent = ڄ.OverloadResolver.UnwrapLink(reference.Parent);
+                else reference.Parent = CoreModel.OverloadResolver.UnwrapLink(reference.Parent);
             }
             if (depth > 15)
                 return null;
             if (scope == null)
                 return null;
             if ((reference.Compiler != null) && (reference.Compiler.CurrentType != null)) {
-                TypeValidator.ValidateTypeDefinition(this, reference.Compiler.CurrentType as ڄ.ClassSymbol);
+                TypeValidator.ValidateTypeDefinition(this, reference.Compiler.CurrentType as CoreModel.ClassSymbol);
             }
-            ڄ.TypeReference found;
+            CoreModel.TypeReference found;
             if (reference.Parent != null) {
-                found = reference.Parent.GetNestedClass(ڄ.Helpers.GetTypeRelation(reference.Compiler, reference.Parent, true), reference.UniqueName);
-                if ((found != null) && (reference.Parent != null) && (reference.Parent.Kind == ڄ.TypeKind.GenericInstance) && (found.Kind != ڄ.TypeKind.GenericInstance)) {
-                    ڄ.GenericInstance instance = new ڄ.GenericInstance(scope.aFile, this, found);
-                    instance.TypeArguments.AddRange(((ڄ.GenericInstance)reference.Parent).TypeArguments);
+                found = reference.Parent.GetNestedClass(CoreModel.Helpers.GetTypeRelation(reference.Compiler, reference.Parent, true), reference.UniqueName);
+                if ((found != null) && (reference.Parent != null) && (reference.Parent.Kind == CoreModel.TypeKind.GenericInstance) && (found.Kind != CoreModel.TypeKind.GenericInstance)) {
+                    CoreModel.GenericInstance instance = new CoreModel.GenericInstance(scope.aFile, this, found);
+                    instance.TypeArguments.AddRange(((CoreModel.GenericInstance)reference.Parent).TypeArguments);
                     found = instance;
                 }
             } else {
                 found = TypeResolver.LookupTypeByName(scope, reference.Name, reference.UniqueName, ((reference.Position.File != null) ? reference : null));
             }
-            if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink) && (found.LinkIsClassRef)) {
-                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == ڄ.TypeKind.Reference)) {
-                    ((ڄ.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)found.LinkTarget, depth + 1);
+            if ((found != null) && (found.Kind == CoreModel.TypeKind.TypeLink) && (found.LinkIsClassRef)) {
+                if ((found.LinkTarget != null) && (found.LinkTarget.Kind == CoreModel.TypeKind.Reference)) {
+                    ((CoreModel.TypeLinkDefinition)found).LinkTypeNo = ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)found.LinkTarget, depth + 1);
                 }
                 if ((found.LinkTarget == null))
                     return null;
@@ -1367,20 +1367,20 @@ namespace ᅂ {
                 if (found == null)
                     return null;
                 return found;
-            } else if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink)) {
+            } else if ((found != null) && (found.Kind == CoreModel.TypeKind.TypeLink)) {
                 GenericBinder.Ⱚ(this, scope, found);
-                found = ڄ.OverloadResolver.UnwrapLink(found);
-                if ((found != null) && (found.Kind == ڄ.TypeKind.TypeLink))
+                found = CoreModel.OverloadResolver.UnwrapLink(found);
+                if ((found != null) && (found.Kind == CoreModel.TypeKind.TypeLink))
                     return null;
-            } else if ((found != null) && (found.Kind == ڄ.TypeKind.Reference)) {
+            } else if ((found != null) && (found.Kind == CoreModel.TypeKind.Reference)) {
                 System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
-                while ((found != null) && (found.Kind == ڄ.TypeKind.Reference)) {
+                while ((found != null) && (found.Kind == CoreModel.TypeKind.Reference)) {
                     if (found.Name == "") {
                         if (visited.IndexOf(found.UniqueName) != -1)
                             return null;
                         visited.Add(found.UniqueName);
                     }
-                    ڄ.TypeReference previous = found;
+                    CoreModel.TypeReference previous = found;
                     found = TypeResolver.LookupTypeByName(scope, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).Name, ((BranoMex.Prirara.Compiler.ForwardTypeSymbol)found).UniqueName, found);
                     if ((found == null) || found == previous)
                         return null;
@@ -1400,8 +1400,8 @@ namespace ᅂ {
 
         /// <summary>The aliases RegisterAliasTypes registers before its key check.</summary>
         protected internal void RegisterPrimitiveAliases() {
-            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
-            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
+            string upperPrefix = CoreModel.Helpers.PriraraSystemUpper + ".";
+            string prefix = CoreModel.Helpers.PriraraSystemNamespace + ".";
             RegisterTypeAlias(upperPrefix + "BYTE"
                 , prefix + "Byte", "SYSTEM.BYTE"
                 );
@@ -1442,8 +1442,8 @@ namespace ᅂ {
 
         /// <summary>The rest of RegisterAliasTypes, behind its key check.</summary>
         protected internal void RegisterOtherAliases() {
-            string upperPrefix = ڄ.Helpers.PriraraSystemUpper + ".";
-            string prefix = ڄ.Helpers.PriraraSystemNamespace + ".";
+            string upperPrefix = CoreModel.Helpers.PriraraSystemUpper + ".";
+            string prefix = CoreModel.Helpers.PriraraSystemNamespace + ".";
             RegisterTypeAlias(upperPrefix + "LONGWORD"
                 , prefix + "LongWord", "SYSTEM.UINT32"
                 );
@@ -1471,7 +1471,7 @@ namespace ᅂ {
             RegisterTypeAlias(upperPrefix + "REAL"
                 , prefix + "Real", "SYSTEM.DOUBLE"
                 );
-            ڄ.TypeReference pointer = FindTypeByName("SYSTEM.VOID"
+            CoreModel.TypeReference pointer = FindTypeByName("SYSTEM.VOID"
                 );
             if (pointer != null) {
                 pointer = pointer.GetAsUnmanagedPointer();
@@ -1481,38 +1481,38 @@ namespace ᅂ {
             }
         }
 
-        protected internal override bool AnonIsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) {
-                if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
-                    ڄ.MethodList methods = new ڄ.MethodList();
-                    ڄ.TypeReference ownerType;
-                    ڄ.MethodCallNode call = (ڄ.MethodCallNode)argument.Value;
-                    if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeName) {
-                        ownerType = ((ڄ.LocalVariableExpression)call.Self).Type;
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+        protected internal override bool AnonIsCompatibleParameter(CoreModel.ResolutionContext scope, CoreModel.TypeReference genericType, System.Collections.Generic.IList<CoreModel.TypeReference> genericArguments, CoreModel.ArgumentSlot argument, CoreModel.ParameterSymbol parameter, CoreModel.TypeReference targetType) {
+            if (argument.Value.ValueKind == CoreModel.ValueKind.MethodAddress) {
+                if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
+                    CoreModel.MethodList methods = new CoreModel.MethodList();
+                    CoreModel.TypeReference ownerType;
+                    CoreModel.MethodCallNode call = (CoreModel.MethodCallNode)argument.Value;
+                    if (call.Self != null && call.Self.ValueKind == CoreModel.ValueKind.TypeName) {
+                        ownerType = ((CoreModel.LocalVariableExpression)call.Self).Type;
+                        ownerType.GetStaticMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                     } else {
                         ownerType = GetArgumentType(scope.ContextReference, call.Self);
-                        ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
-                        ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                        ownerType.GetMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                        ownerType.GetStaticMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                     }
                     if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0)
                         return false;
                     ownerType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, methods.GetItem(0), argument.Value.Position);
                     {
-                        ڄ.CallNode creation = new ڄ.CallNode();
+                        CoreModel.CallNode creation = new CoreModel.CallNode();
                         creation.Position.Assign(argument.Value.Position);
-                        creation.Self = new ڄ.LocalVariableExpression(null, ownerType);
-                        creation.Kind = ڄ.CallKind.Constructor;
+                        creation.Self = new CoreModel.LocalVariableExpression(null, ownerType);
+                        creation.Kind = CoreModel.CallKind.Constructor;
                         creation.ResolvedType = ownerType;
                         creation.OwnerType = ownerType;
-                        creation.Arguments.Add(argument.Value, FDelegateTypeDef, ڄ.ParameterMode.Positional);
+                        creation.Arguments.Add(argument.Value, FDelegateTypeDef, CoreModel.ParameterMode.Positional);
                         argument.Value = creation;
                         if (!CallBinder.CheckDelegateCreation((CompilerProject)scope.Resolver, (ScopeContext)scope, creation))
                             return false;
                     }
                 } else {
                     if ((targetType != null) && targetType.IsDelegate) {
-                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.Value, genericType, ((ڄ.MethodCallNode)argument.Value).GenericArguments != null ? ((ڄ.MethodCallNode)argument.Value).GenericArguments : genericArguments, targetType);
+                        CoreModel.ExpressionNode method = FindValidDelegateMethod(scope, (CoreModel.MethodCallNode)argument.Value, genericType, ((CoreModel.MethodCallNode)argument.Value).GenericArguments != null ? ((CoreModel.MethodCallNode)argument.Value).GenericArguments : genericArguments, targetType);
                         if (method != null) {
                             argument.Value = method;
                             return true;
@@ -1526,34 +1526,34 @@ namespace ᅂ {
                     }
                     return false;
                 }
-            } else if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
-                if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false)) {
-                    ڄ.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.Resolver, (ScopeContext)scope, (CodeModel.TypeSymbol)argument.Value, false);
+            } else if (argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod) {
+                if ((StatementDelegateType != null) && CoreModel.OverloadResolver.Compare(targetType, StatementDelegateType, false)) {
+                    CoreModel.ExpressionNode statement = AspectBinding.sn.fty((CompilerProject)scope.Resolver, (ScopeContext)scope, (CodeModel.TypeSymbol)argument.Value, false);
                     if (statement == null)
                         return false;
                     argument.Value = statement;
                     return true;
-                } else if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, (ڄ.IParameterizedMember)argument.Value, argument.Value.Position);
+                } else if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false)) {
+                    CoreModel.TypeReference delegateType = TypeSynthesizer.CreateDelegateType((CompilerProject)scope.Resolver, (ScopeContext)scope, scope.CurrentType, (CoreModel.IParameterizedMember)argument.Value, argument.Value.Position);
                     if (delegateType != null) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
+                        CoreModel.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, delegateType, (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
                         return true;
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
+                    if ((CoreModel.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
+                        CoreModel.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
                         return true;
                     }
-                } else if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
-                    ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                    if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
+                } else if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == CoreModel.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                    CoreModel.TypeReference innerType = targetType.GetGenInstParam(0);
+                    if ((CoreModel.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) {
+                        CoreModel.ExpressionNode call = ExpressionResolver.ResolveCall((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && !targetType.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), (CodeModel.TypeSymbol)argument.Value, genericType, genericArguments);
                         if (call == null)
                             return false;
                         argument.Value = call;
@@ -1561,13 +1561,13 @@ namespace ᅂ {
                     }
                 } else return false;
             } else {
-                ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
+                CoreModel.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                 if (parameter.IsParams && targetType.IsArray && !IsCompatibleWith(targetType, argumentType)) targetType = targetType.SubType;
                 if ((argumentType != null) && (targetType != null) && targetType.IsFuture && !argumentType.IsDelegate) {
                     argument.Value = ExpressionResolver.ResolveExpression((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType);
                     if (argument.Value == null)
                         return false;
-                    argument.Value = ValueResolver.CreateProcCallValue((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType as ڄ.FutureType, false, true);
+                    argument.Value = ValueResolver.CreateProcCallValue((CompilerProject)scope.Resolver, (ScopeContext)scope, argument.Value, targetType as CoreModel.FutureType, false, true);
                     if (argument.Value == null)
                         return false;
                 } else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate) {
@@ -1577,41 +1577,41 @@ namespace ᅂ {
             return true;
         }
 
-        protected internal override bool AnonValidateLambda(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
+        protected internal override bool AnonValidateLambda(CoreModel.ResolutionContext scope, CoreModel.TypeReference genericType, System.Collections.Generic.IList<CoreModel.TypeReference> genericArguments, CoreModel.ArgumentSlot argument, CoreModel.ParameterSymbol parameter, CoreModel.TypeReference targetType) {
+            if (argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod) {
                 CodeModel.TypeSymbol lambda = (CodeModel.TypeSymbol)argument.Value;
-                if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.Count) || lambda.IsAbstract) {
+                if ((FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == CoreModel.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                    if ((CoreModel.OverloadResolver.GetDelegateArity(targetType.GetGenInstParam(0)) == lambda.MemberList.Count) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
                 } else if ((targetType != null) && targetType.IsDelegate) {
-                    if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.Count) || lambda.IsAbstract) {
+                    if ((CoreModel.OverloadResolver.GetDelegateArity(targetType) == lambda.MemberList.Count) || lambda.IsAbstract) {
                         return ExpressionResolver.TryBindInvoke((CompilerProject)scope.Resolver, (ScopeContext)scope, ((parameter.Type.IsArray && parameter.IsParams) ? parameter.Type.SubType : parameter.Type), lambda, genericType, genericArguments);
                     }
-                } else if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false, null, false))
+                } else if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false, null, false))
                     return true;
                 return false;
             }
             return true;
         }
 
-        protected internal override bool IsCompatibleParameter(ڄ.ResolutionContext scope, ڄ.TypeReference genericType, System.Collections.Generic.IList<ڄ.TypeReference> genericArguments, ڄ.ArgumentSlot argument, ڄ.ParameterSymbol parameter, ڄ.TypeReference targetType) {
-            if (parameter.Modifier != ڄ.ParameterMode.Positional) {
-                if (scope.aFile is Session && targetType != null && targetType.Kind == ڄ.TypeKind.Modified && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
+        protected internal override bool IsCompatibleParameter(CoreModel.ResolutionContext scope, CoreModel.TypeReference genericType, System.Collections.Generic.IList<CoreModel.TypeReference> genericArguments, CoreModel.ArgumentSlot argument, CoreModel.ParameterSymbol parameter, CoreModel.TypeReference targetType) {
+            if (parameter.Modifier != CoreModel.ParameterMode.Positional) {
+                if (scope.aFile is Session && targetType != null && targetType.Kind == CoreModel.TypeKind.Modified && targetType.ModModifierType == ((Session)scope.aFile).host.VoidType)
                     return true;
-                if (ڄ.OverloadResolver.AreDefinitelyDifferent(scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value), targetType, genericArguments))
+                if (CoreModel.OverloadResolver.AreDefinitelyDifferent(scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value), targetType, genericArguments))
                     return false;
             } else {
                 if (targetType == null)
                     return false;
-                if ((argument.Value.ValueKind == ڄ.ValueKind.TypeName) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
-                    ڄ.TypeReference classType = ((ڄ.LocalVariableExpression)argument.Value).Type;
+                if ((argument.Value.ValueKind == CoreModel.ValueKind.TypeName) && (targetType != null) && (targetType.IsMetaClassFor != null)) {
+                    CoreModel.TypeReference classType = ((CoreModel.LocalVariableExpression)argument.Value).Type;
                     if (classType != null) {
                         if ((classType.MetaClass != null) && targetType.IsCompatibleWith(classType.MetaClass, null)) {
-                            ڄ.FieldSymbol instanceField = classType.MetaClass.GetVar(ڄ.TypeFindMethodsMask.None, "INSTANCE"
+                            CoreModel.FieldSymbol instanceField = classType.MetaClass.GetVar(CoreModel.TypeFindMethodsMask.None, "INSTANCE"
                                 );
                             if (instanceField != null) {
-                                ڄ.FieldAccessExpression access = new ڄ.FieldAccessExpression();
+                                CoreModel.FieldAccessExpression access = new CoreModel.FieldAccessExpression();
                                 access.Type = classType.MetaClass;
                                 access.Field = instanceField;
                                 access.Type = instanceField.FieldType;
@@ -1619,12 +1619,12 @@ namespace ᅂ {
                                 argument.Value = access;
                                 return true;
                             }
-                            ڄ.CallNode call = new ڄ.CallNode();
-                            call.Kind = ڄ.CallKind.Static;
+                            CoreModel.CallNode call = new CoreModel.CallNode();
+                            call.Kind = CoreModel.CallKind.Static;
                             call.OwnerType = classType.MetaClass;
                             call.ResolvedType = classType.MetaClass;
-                            ڄ.MethodList getters = new ڄ.MethodList();
-                            classType.MetaClass.GetStaticMethods(ڄ.TypeFindMethodsMask.None, "GET_INSTANCE"
+                            CoreModel.MethodList getters = new CoreModel.MethodList();
+                            classType.MetaClass.GetStaticMethods(CoreModel.TypeFindMethodsMask.None, "GET_INSTANCE"
                                 , getters);
                             if (getters.Count == 0)
                                 return false;
@@ -1634,22 +1634,22 @@ namespace ᅂ {
                         }
                     }
                 } else {
-                    if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == ڄ.ValueKind.MethodAddress))
+                    if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == CoreModel.ValueKind.MethodAddress))
                         return true;
-                    if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod))
+                    if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod))
                         return true;
-                    if ((StatementDelegateType != null) && ڄ.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod)) {
+                    if ((StatementDelegateType != null) && CoreModel.OverloadResolver.Compare(targetType, StatementDelegateType, false) && (argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod)) {
                         if (((CodeModel.TypeSymbol)argument.Value).MemberList.Count != 0 || ((CodeModel.TypeSymbol)argument.Value).MemberList.ResultType != null)
                             return false;
                         return true;
-                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == ڄ.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
-                        ڄ.TypeReference innerType = targetType.GetGenInstParam(0);
-                        if ((ڄ.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) return true;
-                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null) && targetType.IsDelegate) {
-                        if ((ڄ.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract)
+                    } else if ((argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod) && (FExpressionTypeDef != null) && FExpressionTypeDef.IsCompatibleWith(targetType, null) && (targetType != null) && (targetType.Kind == CoreModel.TypeKind.GenericInstance) && (targetType.GenInstParamCount == 1)) {
+                        CoreModel.TypeReference innerType = targetType.GetGenInstParam(0);
+                        if ((CoreModel.OverloadResolver.GetDelegateArity(innerType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract) return true;
+                    } else if ((argument.Value.ValueKind == CoreModel.ValueKind.AnonymousMethod) && (targetType != null) && targetType.IsDelegate) {
+                        if ((CoreModel.OverloadResolver.GetDelegateArity(targetType) == ((CodeModel.TypeSymbol)argument.Value).MemberList.Count) || ((CodeModel.TypeSymbol)argument.Value).IsAbstract)
                             return true;
-                    } else if ((argument.Value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
-                        ڄ.ExpressionNode method = FindValidDelegateMethod(scope, (ڄ.MethodCallNode)argument.Value, genericType, genericArguments, targetType);
+                    } else if ((argument.Value.ValueKind == CoreModel.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
+                        CoreModel.ExpressionNode method = FindValidDelegateMethod(scope, (CoreModel.MethodCallNode)argument.Value, genericType, genericArguments, targetType);
                         if (method != null) {
                             argument.Value = method;
                             return true;
@@ -1657,24 +1657,24 @@ namespace ᅂ {
                         return false;
                     }
                 }
-                if (argument.Value.ValueKind == ڄ.ValueKind.InlineArray) {
-                    if (!CanPassArguments(scope.ContextReference, (ڄ.ArrayExpression)argument.Value, targetType, genericArguments))
+                if (argument.Value.ValueKind == CoreModel.ValueKind.InlineArray) {
+                    if (!CanPassArguments(scope.ContextReference, (CoreModel.ArrayExpression)argument.Value, targetType, genericArguments))
                         return false;
                 } else {
-                    if (targetType.IsNullable && (argument.Value.ValueKind == ڄ.ValueKind.Nil))
+                    if (targetType.IsNullable && (argument.Value.ValueKind == CoreModel.ValueKind.Nil))
                         return true;
-                    if (scope.Kind == ڄ.ContextKind.AttributeArgument) {
-                        if (((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0))) {
+                    if (scope.Kind == CoreModel.ContextKind.AttributeArgument) {
+                        if (((argument.Value.ValueKind == CoreModel.ValueKind.Nil) && (((CoreModel.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == CoreModel.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0))) {
                             return !targetType.IsValueType && targetType != FObjectTypeDef;
                         }
                     }
-                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == ڄ.ValueKind.Nil) && (((ڄ.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == ڄ.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0)))) {
-                        ڄ.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
+                    if ((targetType.IsValueType && targetType.TypeCode != 15 && targetType.TypeCode != 16) || !(((argument.Value.ValueKind == CoreModel.ValueKind.Nil) && (((CoreModel.LiteralNode)argument.Value).LiteralType == null)) || ((argument.Value.ValueKind == CoreModel.ValueKind.Constant) && (((CodeModel.ConstantInitializer)argument.Value).Value.Kind == 0)))) {
+                        CoreModel.TypeReference argumentType = scope.Resolver.GetArgumentType(scope.ContextReference, argument.Value);
                         if ((argumentType != null) && targetType.IsFuture && !argumentType.IsDelegate)
                             targetType = targetType.GetGenInstParam(0);
                         else if ((argumentType != null) && argumentType.IsFuture && !targetType.IsDelegate)
                             argumentType = argumentType.GetGenInstParam(0);
-                        if (((scope.Flags & ڄ.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
+                        if (((scope.Flags & CoreModel.ModifierFlags.LiftedNullable) != 0) && (argumentType != null) && argumentType.IsNullable) {
                             argumentType = argumentType.GetGenInstParam(0);
                         }
                         if (!scope.Resolver.IsCompatibleWith(targetType, argumentType, genericArguments))
@@ -1685,7 +1685,7 @@ namespace ᅂ {
             return true;
         }
 
-        protected override bool ValidateProcGenericParameters(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
+        protected override bool ValidateProcGenericParameters(CoreModel.ResolutionContext scope, CoreModel.SourceLocation location, CoreModel.ArgumentList arguments, CoreModel.MethodSymbol method) {
             if (method == null)
                 return true;
             bool failed = false;
@@ -1704,10 +1704,10 @@ namespace ᅂ {
             if (failed)
                 return false;
             for (int i = 0; i < arguments.Count; i++) {
-                ڄ.ParameterMode given = arguments[i].Mode;
-                ڄ.ParameterMode expected = method.GetParameter(arguments.Order[i]).Modifier;
+                CoreModel.ParameterMode given = arguments[i].Mode;
+                CoreModel.ParameterMode expected = method.GetParameter(arguments.Order[i]).Modifier;
                 if (given != expected) {
-                    if ((given != ڄ.ParameterMode.Positional) || showGenericDetails) {
+                    if ((given != CoreModel.ParameterMode.Positional) || showGenericDetails) {
                         ReportError(location, OpCode.ParameterModifierMismatchForParameter, (i + 1) + "|" + GetParameterModifierText(given) + "|" + GetParameterModifierText(expected));
                         HasFatalError = true;
                     }
@@ -1716,36 +1716,36 @@ namespace ᅂ {
             return true;
         }
 
-        bool HasMissingType(ڄ.TypeReference type) {
+        bool HasMissingType(CoreModel.TypeReference type) {
             if (type == null)
                 return true;
             switch (type.Kind) {
-                case ڄ.TypeKind.GenericInstance:
+                case CoreModel.TypeKind.GenericInstance:
                     for (int i = 0; i < type.GenInstParamCount; i++) {
                         if (HasMissingType(type.GetGenInstParam(i)))
                             return true;
                     }
                     return false;
-                case ڄ.TypeKind.Pointer:
-                case ڄ.TypeKind.Array:
-                case ڄ.TypeKind.MultiDimArray:
+                case CoreModel.TypeKind.Pointer:
+                case CoreModel.TypeKind.Array:
+                case CoreModel.TypeKind.MultiDimArray:
                     return HasMissingType(type.SubType);
-                case ڄ.TypeKind.Modified:
+                case CoreModel.TypeKind.Modified:
                     return (HasMissingType(type.ModActualType) || HasMissingType(type.ModModifierType));
                 default:
                     return false;
             }
         }
 
-        protected override bool ValidateProcVarParameters(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.ArgumentList arguments, ڄ.MethodSymbol method) {
-            ڄ.ParameterSymbol paramsParameter = null;
+        protected override bool ValidateProcVarParameters(CoreModel.ResolutionContext scope, CoreModel.SourceLocation location, CoreModel.ArgumentList arguments, CoreModel.MethodSymbol method) {
+            CoreModel.ParameterSymbol paramsParameter = null;
             int paramsCount = 0;
             bool passedAsArray = false;
             for (int i = 0; i < arguments.Count; i++) {
-                ڄ.ParameterSymbol parameter = method.GetParameter(arguments.Order[i]);
-                ڄ.ExpressionNode value = arguments[i].Value;
-                if (parameter.Modifier != ڄ.ParameterMode.Positional) {
-                    if (!RequiresValidation(scope.ContextReference as ڄ.MethodDefinition, value, true) || ((value.ValueKind == ڄ.ValueKind.Local) && (((ڄ.MethodDefinition)scope.ContextReference).Locals[((ڄ.ConstantHandle)value).LocalIndex].IsReadOnly))) {
+                CoreModel.ParameterSymbol parameter = method.GetParameter(arguments.Order[i]);
+                CoreModel.ExpressionNode value = arguments[i].Value;
+                if (parameter.Modifier != CoreModel.ParameterMode.Positional) {
+                    if (!RequiresValidation(scope.ContextReference as CoreModel.MethodDefinition, value, true) || ((value.ValueKind == CoreModel.ValueKind.Local) && (((CoreModel.MethodDefinition)scope.ContextReference).Locals[((CoreModel.ConstantHandle)value).LocalIndex].IsReadOnly))) {
                         ReportError(value.Position, OpCode.ᥗ, (i + 1).ToString());
                         HasFatalError = true;
                         return false;
@@ -1755,15 +1755,15 @@ namespace ᅂ {
                     paramsCount++;
                     if (paramsCount == 1) {
                         paramsParameter = parameter;
-                        ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
-                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == ڄ.ValueKind.InlineArray) || (value.ValueKind == ڄ.ValueKind.Nil)))
+                        CoreModel.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
+                        if (((valueType != null) && valueType.IsArray) || ((value.ValueKind == CoreModel.ValueKind.InlineArray) || (value.ValueKind == CoreModel.ValueKind.Nil)))
                             passedAsArray = true;
                     } else
                         passedAsArray = false;
                 }
             }
             if ((paramsParameter != null) && !passedAsArray) {
-                ڄ.ArrayExpression array = new ڄ.ArrayExpression();
+                CoreModel.ArrayExpression array = new CoreModel.ArrayExpression();
                 array.Type = paramsParameter.Type;
                 int lastIndex = (method.ParameterCount - 1);
                 for (int i = 0; i < arguments.Count; i++) {
@@ -1776,9 +1776,9 @@ namespace ᅂ {
                     }
                 }
                 {
-                    ڄ.ArgumentSlot slot = arguments.Add();
+                    CoreModel.ArgumentSlot slot = arguments.Add();
                     slot.Value = array;
-                    slot.Mode = ڄ.ParameterMode.Positional;
+                    slot.Mode = CoreModel.ParameterMode.Positional;
                     slot.Type = array.Type;
                 }
                 {
@@ -1792,11 +1792,11 @@ namespace ᅂ {
             } else if (!passedAsArray && (method.ParameterCount > 0) && (method.GetParameter((method.ParameterCount - 1)).IsParams)) {
                 paramsParameter = method.GetParameter(method.ParameterCount - 1);
                 if (paramsParameter.DefaultValue == null) {
-                    ڄ.ArrayExpression array = new ڄ.ArrayExpression();
+                    CoreModel.ArrayExpression array = new CoreModel.ArrayExpression();
                     array.Type = paramsParameter.Type;
-                    ڄ.ArgumentSlot slot = arguments.Add();
+                    CoreModel.ArgumentSlot slot = arguments.Add();
                     slot.Value = array;
-                    slot.Mode = ڄ.ParameterMode.Positional;
+                    slot.Mode = CoreModel.ParameterMode.Positional;
                     slot.Type = array.Type;
                     int[] indexes = new int[arguments.Count];
                     for (int i = 0; i < indexes.Length - 1; i++) {
@@ -1809,19 +1809,19 @@ namespace ᅂ {
             return true;
         }
 
-        public static string GetParameterModifierText(ڄ.ParameterMode modifier) {
-            if (modifier == ڄ.ParameterMode.Out)
+        public static string GetParameterModifierText(CoreModel.ParameterMode modifier) {
+            if (modifier == CoreModel.ParameterMode.Out)
                 return "out";
-            if (modifier == ڄ.ParameterMode.Var)
+            if (modifier == CoreModel.ParameterMode.Var)
                 return "var";
             return ("[in]");
         }
 
-        protected override void ShowBestMatchingHint(ڄ.ResolutionContext scope, ڄ.SourceLocation location, ڄ.TypeReference genericType, ڄ.ArgumentList arguments, ڄ.MethodList candidates) {
+        protected override void ShowBestMatchingHint(CoreModel.ResolutionContext scope, CoreModel.SourceLocation location, CoreModel.TypeReference genericType, CoreModel.ArgumentList arguments, CoreModel.MethodList candidates) {
             int[] costs = new int[candidates.Count];
             bool anyMatch = false;
             for (int i = candidates.Count - 1; i >= 0; i--) {
-                ڄ.MethodSymbol candidate = candidates.GetItem(i);
+                CoreModel.MethodSymbol candidate = candidates.GetItem(i);
                 if (candidate.ParameterCount != arguments.Count) {
                     costs[i] = int.MaxValue;
                     continue;
@@ -1829,7 +1829,7 @@ namespace ᅂ {
                 anyMatch = true;
                 int cost = 0;
                 for (int j = candidate.ParameterCount - 1; j >= 0; j--) {
-                    ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].Value);
+                    CoreModel.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[j].Value);
                     if (!IsCompatibleWith(candidate.GetParameter(j).Type, argumentType))
                         cost += 2000;
                     else cost += GetConversionCost(candidate.GetParameter(j).Type, argumentType, arguments.GenericArguments);
@@ -1846,24 +1846,24 @@ namespace ᅂ {
                     best = i;
                 }
             }
-            ڄ.MethodSymbol bestMatch = candidates.GetItem(best);
+            CoreModel.MethodSymbol bestMatch = candidates.GetItem(best);
             for (int i = 0; i < bestMatch.ParameterCount; i++) {
-                ڄ.ParameterSymbol parameter = bestMatch.GetParameter(i);
-                ڄ.TypeReference parameterType = parameter.Type;
+                CoreModel.ParameterSymbol parameter = bestMatch.GetParameter(i);
+                CoreModel.TypeReference parameterType = parameter.Type;
                 if ((genericType != null) || (arguments.GenericArguments != null))
                     parameterType = InstantiateGenerics(genericType, arguments.GenericArguments, parameterType);
                 if (IsCompatibleParameter(scope, genericType, arguments.GenericArguments, arguments[i], parameter, parameterType))
                     continue;
                 if (parameter.IsParams && parameterType.IsArray && IsCompatibleParameter(scope, genericType, arguments.GenericArguments, arguments[i], parameter, parameterType.SubType))
                     continue;
-                ڄ.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[i].Value);
-                string methodText = ڄ.Helpers.FormatMethod(genericType, bestMatch, arguments.GenericArguments, true);
+                CoreModel.TypeReference argumentType = GetArgumentType(scope.ContextReference, arguments[i].Value);
+                string methodText = CoreModel.Helpers.FormatMethod(genericType, bestMatch, arguments.GenericArguments, true);
                 string actualText;
                 if (argumentType == null)
                     actualText = GetTypeName(scope.ContextReference, arguments[i].Value);
                 else
-                    actualText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, argumentType));
-                string expectedText = ڄ.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, bestMatch.GetParameter(i).Type));
+                    actualText = CoreModel.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, argumentType));
+                string expectedText = CoreModel.Helpers.GetDisplayTypeName(InstantiateGenerics(genericType, bestMatch.GetParameter(i).Type));
                 ReportNotice(location, SignatureFlags.ParameterMismatch, methodText + "|" + (i + 1) + "|" + actualText + "|" + expectedText);
             }
         }
@@ -1908,34 +1908,34 @@ namespace ᅂ {
             AddBuiltinDefines(BuiltinDefines);
         }
 
-        internal CodeModel.ConstantInitializer CreateBooleanConstant(ڄ.SourcePosition position, bool value) {
+        internal CodeModel.ConstantInitializer CreateBooleanConstant(CoreModel.SourcePosition position, bool value) {
             CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
             constant.Position.Assign(position);
-            constant.Value = new ڄ.ConstantValue(FBooleanTypeDef);
+            constant.Value = new CoreModel.ConstantValue(FBooleanTypeDef);
             constant.Value.AsBoolean = value;
             return constant;
         }
 
-        protected internal ڄ.TypeReference ResolveBinaryOperatorType(ScopeContext scope, ڄ.ExpressionNode left, ڄ.ExpressionNode right, ڄ.OperatorKind op) {
-            ڄ.TypeReference leftType = GetArgumentType(scope.ContextReference, left);
-            ڄ.TypeReference rightType = GetArgumentType(scope.ContextReference, right);
+        protected internal CoreModel.TypeReference ResolveBinaryOperatorType(ScopeContext scope, CoreModel.ExpressionNode left, CoreModel.ExpressionNode right, CoreModel.OperatorKind op) {
+            CoreModel.TypeReference leftType = GetArgumentType(scope.ContextReference, left);
+            CoreModel.TypeReference rightType = GetArgumentType(scope.ContextReference, right);
             bool lifted = false;
-            while (leftType != null && leftType.Kind == ڄ.TypeKind.Modified) leftType = leftType.ModActualType;
-            while (rightType != null && rightType.Kind == ڄ.TypeKind.Modified) rightType = rightType.ModActualType;
+            while (leftType != null && leftType.Kind == CoreModel.TypeKind.Modified) leftType = leftType.ModActualType;
+            while (rightType != null && rightType.Kind == CoreModel.TypeKind.Modified) rightType = rightType.ModActualType;
             if ((leftType != null) && (rightType != null) && (leftType.IsDynamic || rightType.IsDynamic)) {
                 switch (op) {
-                    case ڄ.OperatorKind.Is:
-                    case ڄ.OperatorKind.IsNot:
-                    case ڄ.OperatorKind.As:
-                    case ڄ.OperatorKind.In:
-                    case ڄ.OperatorKind.NotIn:
+                    case CoreModel.OperatorKind.Is:
+                    case CoreModel.OperatorKind.IsNot:
+                    case CoreModel.OperatorKind.As:
+                    case CoreModel.OperatorKind.In:
+                    case CoreModel.OperatorKind.NotIn:
                         break;
-                    case ڄ.OperatorKind.Less:
-                    case ڄ.OperatorKind.LessOrEqual:
-                    case ڄ.OperatorKind.Greater:
-                    case ڄ.OperatorKind.GreaterOrEqual:
-                    case ڄ.OperatorKind.Equal:
-                    case ڄ.OperatorKind.NotEqual:
+                    case CoreModel.OperatorKind.Less:
+                    case CoreModel.OperatorKind.LessOrEqual:
+                    case CoreModel.OperatorKind.Greater:
+                    case CoreModel.OperatorKind.GreaterOrEqual:
+                    case CoreModel.OperatorKind.Equal:
+                    case CoreModel.OperatorKind.NotEqual:
                         return scope.Host.FBooleanTypeDef;
                     default:
                         return scope.Host.ConstraintMarkerType;
@@ -1949,93 +1949,93 @@ namespace ᅂ {
                 rightType = rightType.GetGenInstParam(0);
                 lifted = true;
             }
-            if ((right != null) && (right.ValueKind == ڄ.ValueKind.Nil) && (leftType != null)) {
-                if (leftType.IsValueType && ((leftType.Kind != ڄ.TypeKind.GenericParameter) || !leftType.HasIsReferenceConstraint))
+            if ((right != null) && (right.ValueKind == CoreModel.ValueKind.Nil) && (leftType != null)) {
+                if (leftType.IsValueType && ((leftType.Kind != CoreModel.TypeKind.GenericParameter) || !leftType.HasIsReferenceConstraint))
                     rightType = FObjectTypeDef;
                 else rightType = leftType;
             }
-            if ((left.ValueKind == ڄ.ValueKind.Nil) && (rightType != null)) {
-                if (rightType.IsValueType && ((rightType.Kind != ڄ.TypeKind.GenericParameter) || !rightType.HasIsReferenceConstraint))
+            if ((left.ValueKind == CoreModel.ValueKind.Nil) && (rightType != null)) {
+                if (rightType.IsValueType && ((rightType.Kind != CoreModel.TypeKind.GenericParameter) || !rightType.HasIsReferenceConstraint))
                     leftType = FTArrayTypeDef;
                 else leftType = rightType;
             }
-            if ((leftType != null) && (right.ValueKind == ڄ.ValueKind.InlineArray) && (((ڄ.ArrayExpression)right).Type == null) && (op == ڄ.OperatorKind.In)) {
-                ((ڄ.ArrayExpression)right).Type = FObjectTypeDef.GetAsSimpleArray();
+            if ((leftType != null) && (right.ValueKind == CoreModel.ValueKind.InlineArray) && (((CoreModel.ArrayExpression)right).Type == null) && (op == CoreModel.OperatorKind.In)) {
+                ((CoreModel.ArrayExpression)right).Type = FObjectTypeDef.GetAsSimpleArray();
                 return FBooleanTypeDef;
             }
             if ((leftType == null) || (rightType == null))
-                if ((leftType == null) || (rightType != null) || ((op != ڄ.OperatorKind.IsNot) && (op != ڄ.OperatorKind.Is) && (op != ڄ.OperatorKind.As)))
+                if ((leftType == null) || (rightType != null) || ((op != CoreModel.OperatorKind.IsNot) && (op != CoreModel.OperatorKind.Is) && (op != CoreModel.OperatorKind.As)))
                     return null;
-            ڄ.TypeReference result;
+            CoreModel.TypeReference result;
             switch (op) {
-                case ڄ.OperatorKind.Coalesce:
+                case CoreModel.OperatorKind.Coalesce:
                     return leftType;
-                case ڄ.OperatorKind.Add:
-                    if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                case CoreModel.OperatorKind.Add:
+                    if (leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                    else if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
+                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && CoreModel.OverloadResolver.Compare(leftType, rightType, false))
                         result = leftType;
-                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                    else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                    else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2))
                         result = FStringTypeDef;
                     else result = null;
                     break;
-                case ڄ.OperatorKind.Subtract:
-                    if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                case CoreModel.OperatorKind.Subtract:
+                    if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
+                    else if (leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode) && (op == CoreModel.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                    else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                    else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else result = null;
                     break;
-                case ڄ.OperatorKind.Multiply:
-                case ڄ.OperatorKind.Divide:
-                case ڄ.OperatorKind.Modulus:
-                    if (leftType.IsUnmanagedPtr && ڄ.Helpers.IsIntegerKind(rightType.TypeCode) && (op == ڄ.OperatorKind.Subtract))
+                case CoreModel.OperatorKind.Multiply:
+                case CoreModel.OperatorKind.Divide:
+                case CoreModel.OperatorKind.Modulus:
+                    if (leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode) && (op == CoreModel.OperatorKind.Subtract))
                         result = leftType;
-                    else if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                    else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
-                    else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode)) {
-                        if (ڄ.Helpers.IsFloatKind(leftType.TypeCode))
+                    else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) {
+                        if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
                     } else return null;
                     break;
-                case ڄ.OperatorKind.And:
-                case ڄ.OperatorKind.Or:
-                case ڄ.OperatorKind.Xor:
-                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                case CoreModel.OperatorKind.And:
+                case CoreModel.OperatorKind.Or:
+                case CoreModel.OperatorKind.Xor:
+                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
                     else if ((rightType == leftType) && (leftType.TypeCode == 203))
                         result = leftType;
-                    else if ((leftType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                    else if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
-                    else if ((rightType.TypeCode == 203) && ڄ.Helpers.IsIntegerKind(leftType.TypeCode))
+                    else if ((rightType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(leftType.TypeCode))
                         result = rightType;
                     else if ((leftType == FBooleanTypeDef) && (rightType == leftType)) {
-                        if ((left.ValueKind == ڄ.ValueKind.Constant) || (right.ValueKind == ڄ.ValueKind.Constant)) {
-                            if (op == ڄ.OperatorKind.And) {
-                                if (left.ValueKind == ڄ.ValueKind.Constant) {
+                        if ((left.ValueKind == CoreModel.ValueKind.Constant) || (right.ValueKind == CoreModel.ValueKind.Constant)) {
+                            if (op == CoreModel.OperatorKind.And) {
+                                if (left.ValueKind == CoreModel.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.AsByte != 0)
                                         ReportIssue(left, ElementType.ᦖ, "true and").Position.Assign(left.Position);
                                     else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(left.Position);
                                 } else if (((CodeModel.ConstantInitializer)right).Value.AsByte != 0)
                                     ReportIssue(left, ElementType.ᦖ, "and true").Position.Assign(right.Position);
                                 else ReportIssue(left, ElementType.ᦉ, "false").Position.Assign(right.Position);
-                            } else if (op == ڄ.OperatorKind.Or) {
-                                if (left.ValueKind == ڄ.ValueKind.Constant) {
+                            } else if (op == CoreModel.OperatorKind.Or) {
+                                if (left.ValueKind == CoreModel.ValueKind.Constant) {
                                     if (((CodeModel.ConstantInitializer)left).Value.AsByte != 0)
                                         ReportIssue(left, ElementType.ᦉ, "true").Position.Assign(left.Position);
                                     else ReportIssue(left, ElementType.ᦖ, "false or").Position.Assign(left.Position);
@@ -2047,40 +2047,40 @@ namespace ᅂ {
                         result = leftType;
                     } else result = null;
                     break;
-                case ڄ.OperatorKind.IntegerDivide:
-                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                case CoreModel.OperatorKind.IntegerDivide:
+                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = GetCommonIntegerType(leftType, rightType);
                     else result = null;
                     break;
-                case ڄ.OperatorKind.ShiftLeft:
-                case ڄ.OperatorKind.ShiftRight:
-                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode))
+                case CoreModel.OperatorKind.ShiftLeft:
+                case CoreModel.OperatorKind.ShiftRight:
+                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         result = leftType;
                     else result = null;
                     break;
-                case ڄ.OperatorKind.Less:
-                case ڄ.OperatorKind.LessOrEqual:
-                case ڄ.OperatorKind.Greater:
-                case ڄ.OperatorKind.GreaterOrEqual:
-                    if (ڄ.Helpers.IsIntegerKind(leftType.TypeCode) && ڄ.Helpers.IsIntegerKind(rightType.TypeCode)) {
-                        if ((ڄ.Helpers.IsIntegerKindCode(leftType.TypeCode) == ڄ.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (ڄ.Helpers.GetSizeClass(leftType.TypeCode) != ڄ.Helpers.GetSizeClass(rightType.TypeCode))) {
+                case CoreModel.OperatorKind.Less:
+                case CoreModel.OperatorKind.LessOrEqual:
+                case CoreModel.OperatorKind.Greater:
+                case CoreModel.OperatorKind.GreaterOrEqual:
+                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) {
+                        if ((CoreModel.Helpers.IsIntegerKindCode(leftType.TypeCode) == CoreModel.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (CoreModel.Helpers.GetSizeClass(leftType.TypeCode) != CoreModel.Helpers.GetSizeClass(rightType.TypeCode))) {
                             result = FBooleanTypeDef;
                         } else result = null;
-                    } else if (ڄ.Helpers.IsNumericCode(leftType.TypeCode) && ڄ.Helpers.IsNumericCode(rightType.TypeCode))
+                    } else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode))
                         result = FBooleanTypeDef;
-                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false))
+                    else if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && CoreModel.OverloadResolver.Compare(leftType, rightType, false))
                         result = FBooleanTypeDef;
                     else if ((leftType.TypeCode == 13 || leftType.TypeCode == 2) && (rightType.TypeCode == 13 || rightType.TypeCode == 2)) result = FBooleanTypeDef; else result = null;
                     break;
-                case ڄ.OperatorKind.Equal:
-                case ڄ.OperatorKind.NotEqual:
+                case CoreModel.OperatorKind.Equal:
+                case CoreModel.OperatorKind.NotEqual:
                     if (IsCompatibleWith(rightType, leftType) || IsCompatibleWith(leftType, rightType)) {
-                        if ((leftType != null) && (leftType.Kind == ڄ.TypeKind.GenericParameter)) {
-                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == ڄ.TypeKind.GenericParameter) || (right.ValueKind == ڄ.ValueKind.Nil)) {
+                        if ((leftType != null) && (leftType.Kind == CoreModel.TypeKind.GenericParameter)) {
+                            if ((leftType.HasIsReferenceConstraint && rightType != null && rightType.Kind == CoreModel.TypeKind.GenericParameter) || (right.ValueKind == CoreModel.ValueKind.Nil)) {
                                 result = FBooleanTypeDef;
                             } else result = null;
-                        } else if ((rightType != null) && (rightType.Kind == ڄ.TypeKind.GenericParameter)) {
-                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == ڄ.TypeKind.GenericParameter) || (left.ValueKind == ڄ.ValueKind.Nil)) {
+                        } else if ((rightType != null) && (rightType.Kind == CoreModel.TypeKind.GenericParameter)) {
+                            if ((rightType.HasIsReferenceConstraint && leftType != null && leftType.Kind == CoreModel.TypeKind.GenericParameter) || (left.ValueKind == CoreModel.ValueKind.Nil)) {
                                 result = FBooleanTypeDef;
                             } else result = null;
                         } else if (leftType.IsValueType && rightType.IsValueType && (leftType.TypeCode == -1)) {
@@ -2088,11 +2088,11 @@ namespace ᅂ {
                         } else result = FBooleanTypeDef;
                     } else result = null;
                     if ((result == null) && lifted) {
-                        ڄ.MethodList operators = new ڄ.MethodList();
+                        CoreModel.MethodList operators = new CoreModel.MethodList();
                         leftType.GetBinOperators(op, operators);
                         for (int i = operators.Count - 1; i >= 0; i--) {
-                            ڄ.MethodSymbol candidate = operators.GetItem(i);
-                            if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
+                            CoreModel.MethodSymbol candidate = operators.GetItem(i);
+                            if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != CoreModel.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != CoreModel.ParameterMode.Positional) || !CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
                                 operators.RemoveAt(i);
                         }
                         if (operators.Count > 0) {
@@ -2100,8 +2100,8 @@ namespace ᅂ {
                         } else {
                             rightType.GetBinOperators(op, operators);
                             for (int i = operators.Count - 1; i >= 0; i--) {
-                                ڄ.MethodSymbol candidate = operators.GetItem(i);
-                                if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != ڄ.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != ڄ.ParameterMode.Positional) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !ڄ.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
+                                CoreModel.MethodSymbol candidate = operators.GetItem(i);
+                                if ((candidate.ParameterCount != 2) || (candidate.GetParameter(0).Modifier != CoreModel.ParameterMode.Positional) || (candidate.GetParameter(1).Modifier != CoreModel.ParameterMode.Positional) || !CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(0).Type), leftType, false) || !CoreModel.OverloadResolver.Compare(base.InstantiateGenerics(leftType, null, candidate.GetParameter(1).Type), rightType, false))
                                     operators.RemoveAt(i);
                             }
                             if (operators.Count > 0) {
@@ -2111,27 +2111,27 @@ namespace ᅂ {
                     }
                     lifted = false;
                     break;
-                case ڄ.OperatorKind.In:
-                    if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && ڄ.OverloadResolver.Compare(leftType, rightType, false) && leftType.IsEnumFlags) result = FBooleanTypeDef;
+                case CoreModel.OperatorKind.In:
+                    if ((leftType.TypeCode == 203) && (rightType.TypeCode == 203) && CoreModel.OverloadResolver.Compare(leftType, rightType, false) && leftType.IsEnumFlags) result = FBooleanTypeDef;
                     else result = null;
                     break;
-                case ڄ.OperatorKind.Is:
-                case ڄ.OperatorKind.IsNot:
+                case CoreModel.OperatorKind.Is:
+                case CoreModel.OperatorKind.IsNot:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = FBooleanTypeDef;
+                    if (right.ValueKind == CoreModel.ValueKind.TypeName) result = FBooleanTypeDef;
                     else result = null;
                     break;
-                case ڄ.OperatorKind.As:
+                case CoreModel.OperatorKind.As:
                     lifted = false;
-                    if (right.ValueKind == ڄ.ValueKind.TypeName) result = ((ڄ.LocalVariableExpression)right).Type;
+                    if (right.ValueKind == CoreModel.ValueKind.TypeName) result = ((CoreModel.LocalVariableExpression)right).Type;
                     else result = null;
                     break;
                 default:
                     result = null;
                     break;
             }
-            if ((result != null) && lifted && result.IsValueType && ((result.Kind != ڄ.TypeKind.GenericParameter) || result.HasIsValueTypeConstraint)) {
-                result = new ڄ.NullableType(this, NullableTypeMarker, result);
+            if ((result != null) && lifted && result.IsValueType && ((result.Kind != CoreModel.TypeKind.GenericParameter) || result.HasIsValueTypeConstraint)) {
+                result = new CoreModel.NullableType(this, NullableTypeMarker, result);
             }
             return result;
         }
@@ -2435,7 +2435,7 @@ namespace ᅂ {
                 DynamicAttributeType = FindType("SYSTEM.RUNTIME.COMPILERSERVICES.DYNAMICATTRIBUTE"
                     );
                 if (enableDynamicTypes)
-                    ConstraintMarkerType = new ڄ.DynamicType(this);
+                    ConstraintMarkerType = new CoreModel.DynamicType(this);
             } catch  {
                 ReportError(null, OpCode.MscorlibMissing, ""
                     );
@@ -2448,20 +2448,20 @@ namespace ᅂ {
             return true;
         }
 
-        internal void AddCompilerGeneratedAttribute(ڄ.ClassSymbol type) {
+        internal void AddCompilerGeneratedAttribute(CoreModel.ClassSymbol type) {
             if (FCompilerGeneratedAttributeDef == null)
                 return;
             if (type.CustomAttributes == null)
-                type.CustomAttributes = new ڄ.AttributeList();
-            ڄ.MethodList constructors = new ڄ.MethodList();
-            FCompilerGeneratedAttributeDef.GetConstructors(ڄ.TypeFindMethodsMask.None, constructors);
+                type.CustomAttributes = new CoreModel.AttributeList();
+            CoreModel.MethodList constructors = new CoreModel.MethodList();
+            FCompilerGeneratedAttributeDef.GetConstructors(CoreModel.TypeFindMethodsMask.None, constructors);
             for (int i = constructors.Count - 1; i >= 0; i--) {
                 if (constructors.GetItem(i).ParameterCount != 0)
                     constructors.RemoveAt(i);
             }
             if (constructors.Count == 0)
                 return;
-            ڄ.AspectDeclaration attribute = type.CustomAttributes.Add();
+            CoreModel.AspectDeclaration attribute = type.CustomAttributes.Add();
             attribute.Constructor = constructors.GetItem(0);
             attribute.Session = type.Session;
             attribute.Position.Assign(type.Position);
@@ -2480,11 +2480,11 @@ namespace ᅂ {
         /// A class that declares no constructor has the parameterless one (calling the inherited one)
         /// before the bodies use it; so has each class nested in it (not among typesByName).
         /// </summary>
-        private void AddImplicitConstructor(ڄ.TypeReference type) {
-            if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(ڄ.TypeFindMethodsMask.All))
-                ((ڄ.ClassSymbol)type).ᕼ(0);
-            foreach (ڄ.TypeReference nested in type.NestedTypes)
-                if (nested.Kind == ڄ.TypeKind.Regular)
+        private void AddImplicitConstructor(CoreModel.TypeReference type) {
+            if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(CoreModel.TypeFindMethodsMask.All))
+                ((CoreModel.ClassSymbol)type).ᕼ(0);
+            foreach (CoreModel.TypeReference nested in type.NestedTypes)
+                if (nested.Kind == CoreModel.TypeKind.Regular)
                     AddImplicitConstructor(nested);
         }
 
@@ -2497,17 +2497,17 @@ namespace ᅂ {
             if (!ExpandSourceNamespaces())
                 HasFatalError = true;
             if (MainFile != null) {
-                GetAsyncAdapter(MainFile, SourceFilesByName[((ڄ.SourcePosition)MainFile).File]);
+                GetAsyncAdapter(MainFile, SourceFilesByName[((CoreModel.SourcePosition)MainFile).File]);
             }
             if (!ResolveTypes())
                 HasFatalError = true;
             ApplyAspects(true); // before the implicit constructors: an aspect's own parameterless one takes their place
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in typesByName) {
-                ڄ.TypeReference type = entry.Value;
-                if (type.Kind != ڄ.TypeKind.Regular)
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
+                CoreModel.TypeReference type = entry.Value;
+                if (type.Kind != CoreModel.TypeKind.Regular)
                     continue;
-                if (((ڄ.ClassSymbol)type).ForwardState != Core.RoutineState.Value0) {
-                    ((ڄ.ClassSymbol)type).ForwardState = Core.RoutineState.Value0;
+                if (((CoreModel.ClassSymbol)type).ForwardState != Core.RoutineState.Value0) {
+                    ((CoreModel.ClassSymbol)type).ForwardState = Core.RoutineState.Value0;
                     ReportError(type.Position, OpCode.IncompleteType, type.Name);
                     HasFatalError = true;
                 }
@@ -2523,8 +2523,8 @@ namespace ᅂ {
             ApplyAspects(false);
             if (!RewriteContracts())
                 HasFatalError = true;
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.NamespaceDocumentation> entry in ResultCache) {
-                for (ڄ.NamespaceDocumentation comment = entry.Value; comment != null; comment = comment.Next) {
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.NamespaceDocumentation> entry in ResultCache) {
+                for (CoreModel.NamespaceDocumentation comment = entry.Value; comment != null; comment = comment.Next) {
                     Session session = SourceFilesByName[comment.Location.File];
                     string text = comment.Text;
                     DocCommentResolver.ResolveDocComment(session.RootScope, ref text, null, comment.Location);
@@ -2542,9 +2542,9 @@ namespace ᅂ {
         /// all: their constructors, which the emitter writes) and the aspects take their implementation pass.
         /// </summary>
         internal void ApplyAspects(bool interfacePass) {
-            foreach (System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, ڄ.TypeReference>>(typesByName)) {
-                ڄ.ClassSymbol type = entry.Value as ڄ.ClassSymbol;
-                if (type == null || type.Session == null || type.Kind != ڄ.TypeKind.Regular)
+            foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
+                CoreModel.ClassSymbol type = entry.Value as CoreModel.ClassSymbol;
+                if (type == null || type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 ScopeContext scope = ScopeContext.Resolve(this, type, null);
                 if (!ValidateAttributes(type.CustomAttributes, scope, type.IsInterface ? System.AttributeTargets.Interface : type.IsValueType ? System.AttributeTargets.Struct : System.AttributeTargets.Class, type, interfacePass))
@@ -2561,8 +2561,8 @@ namespace ᅂ {
             }
         }
 
-        private void ApplyAspects(ڄ.ClassSymbol type, ڄ.MemberDefinition member, ScopeContext scope, System.AttributeTargets target, bool interfacePass) {
-            if (!ValidateAttributes(member.CustomAttributes, scope, target, (ڄ.SymbolOwner)member, interfacePass))
+        private void ApplyAspects(CoreModel.ClassSymbol type, CoreModel.MemberDefinition member, ScopeContext scope, System.AttributeTargets target, bool interfacePass) {
+            if (!ValidateAttributes(member.CustomAttributes, scope, target, (CoreModel.SymbolOwner)member, interfacePass))
                 HasFatalError = true;
             // the type's aspects that decorate members: the Flags ValidateAttributes handed on
             if ((member.CustomAttributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)
@@ -2573,22 +2573,22 @@ namespace ᅂ {
             AssociateAspects(member.CustomAttributes, member, interfacePass);
         }
 
-        private static void AssociateAspects(ڄ.AttributeList attributes, CodeModel.ModelElement member, bool interfacePass) {
+        private static void AssociateAspects(CoreModel.AttributeList attributes, CodeModel.ModelElement member, bool interfacePass) {
             if (attributes != null)
-                foreach (ڄ.AspectDeclaration aspect in attributes.Aspects)
+                foreach (CoreModel.AspectDeclaration aspect in attributes.Aspects)
                     if (aspect.Aspect != null)
                         aspect.Aspect.AssociateWith(member, interfacePass);
         }
 
-        protected internal bool ApplyAttribute(Session session, ScopeContext scope, ڄ.AspectDeclaration attribute, ڄ.SymbolOwner member) {
+        protected internal bool ApplyAttribute(Session session, ScopeContext scope, CoreModel.AspectDeclaration attribute, CoreModel.SymbolOwner member) {
             if (attribute.Type == null)
                 return true;
-            if (attribute.Type.Kind == ڄ.TypeKind.Reference) {
+            if (attribute.Type.Kind == CoreModel.TypeKind.Reference) {
                 BranoMex.Prirara.Compiler.ForwardTypeSymbol reference = (BranoMex.Prirara.Compiler.ForwardTypeSymbol)attribute.Type;
                 string name = reference.Name;
                 string upperName = reference.UniqueName;
                 reference.SetNames(reference.Name + "Attribute", reference.UniqueName + "ATTRIBUTE");
-                ڄ.TypeReference resolved = ResolveTypeReference(scope, reference);
+                CoreModel.TypeReference resolved = ResolveTypeReference(scope, reference);
                 if (resolved == null) {
                     reference.SetNames(name, upperName);
                     resolved = ResolveTypeReference(scope, reference);
@@ -2611,33 +2611,33 @@ namespace ᅂ {
                 return false;
             }
             for (int i = 0; i < attribute.Arguments.Count; i++) {
-                ڄ.ExpressionNode value = attribute.Arguments[i].Value;
+                CoreModel.ExpressionNode value = attribute.Arguments[i].Value;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
                 attribute.Arguments[i].Value = value;
             }
             for (int i = 0; i < attribute.NamedArguments.Count; i++) {
-                ڄ.ExpressionNode value = attribute.NamedArguments[i].Value;
+                CoreModel.ExpressionNode value = attribute.NamedArguments[i].Value;
                 if (!MemberBuilder.EnsureResolvedTypeRef(this, scope, ref value, false, false))
                     return false;
                 attribute.NamedArguments[i].Value = value;
             }
             {
-                ڄ.MethodList candidates = new ڄ.MethodList();
-                attribute.Type.GetConstructors(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), candidates);
+                CoreModel.MethodList candidates = new CoreModel.MethodList();
+                attribute.Type.GetConstructors(CoreModel.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == CoreModel.TypeKind.ᓰ))), candidates);
                 if (candidates.Count == 0) {
-                    ReportError(attribute.Position, OpCode.NoAccessibleMember, ڄ.Helpers.GetDisplayTypeName(attribute.Type));
+                    ReportError(attribute.Position, OpCode.NoAccessibleMember, CoreModel.Helpers.GetDisplayTypeName(attribute.Type));
                 }
-                ڄ.ContextKind previousContext = scope.Kind;
-                scope.Kind = ڄ.ContextKind.AttributeArgument;
+                CoreModel.ContextKind previousContext = scope.Kind;
+                scope.Kind = CoreModel.ContextKind.AttributeArgument;
                 FindBestMatch(attribute.Position, ".ctor", scope, attribute.Type, candidates, attribute.Arguments);
                 scope.Kind = previousContext;
                 if (candidates.Count == 0)
                     return false;
                 attribute.Constructor = candidates.GetItem(0);
                 for (int i = 0; i < attribute.NamedArguments.Count; i++) {
-                    candidates = new ڄ.MethodList();
-                    attribute.Type.GetProperties(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName, true, candidates);
+                    candidates = new CoreModel.MethodList();
+                    attribute.Type.GetProperties(CoreModel.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == CoreModel.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName, true, candidates);
                     bool hasProperty = (candidates.Count > 0);
                     for (int j = candidates.Count - 1; j >= 0; j--) {
                         if (candidates.GetItem(j).ParameterCount != 1) {
@@ -2648,7 +2648,7 @@ namespace ᅂ {
                             candidates.RemoveAt(j);
                     }
                     if (candidates.Count == 0) {
-                        ڄ.FieldSymbol field = attribute.Type.GetVar(ڄ.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == ڄ.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName);
+                        CoreModel.FieldSymbol field = attribute.Type.GetVar(CoreModel.Helpers.BuildRelationFlags(false, (attribute.Type != null && (attribute.Type.Kind == CoreModel.TypeKind.ᓰ))), attribute.NamedArguments[i].UpperName);
                         if (field == null) {
                             if (hasProperty)
                                 ReportError(attribute.NamedArguments[i].Value.Position, OpCode.MethodNotFound, "set_" + attribute.NamedArguments[i].Name);
@@ -2658,7 +2658,7 @@ namespace ᅂ {
                         attribute.NamedArguments[i].SetNames(field.Name, attribute.NamedArguments[i].UpperName);
                         attribute.NamedArguments[i].IsField = true;
                         try {
-                            ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, field.FieldType);
+                            ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = CoreModel.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, field.FieldType);
                             if (attribute.NamedArguments[i].Value == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2668,7 +2668,7 @@ namespace ᅂ {
                     } else {
                         try {
                             if (candidates.GetItem(0).GetParameter(0).Type.TypeCode != 18)
-                                ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = ڄ.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, candidates.GetItem(0).GetParameter(0).Type);
+                                ((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value = CoreModel.ConstantValue.CloneAs(((CodeModel.ConstantInitializer)attribute.NamedArguments[i].Value).Value, candidates.GetItem(0).GetParameter(0).Type);
                             if (attribute.NamedArguments[i].Value == null)
                                 throw new System.Exception();
                         } catch  {
@@ -2687,34 +2687,34 @@ namespace ᅂ {
             return true;
         }
 
-        protected internal bool ValidateAttributes(ڄ.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, ڄ.SymbolOwner member, bool aspectsOnly) {
+        protected internal bool ValidateAttributes(CoreModel.AttributeList attributes, ScopeContext scope, System.AttributeTargets targets, CoreModel.SymbolOwner member, bool aspectsOnly) {
             if (attributes != null) {
                 for (int i = 0; i < attributes.Count; i++) {
-                    ڄ.AspectDeclaration attribute = attributes[i];
+                    CoreModel.AspectDeclaration attribute = attributes[i];
                     if (!attribute.IsAspect() && aspectsOnly)
                         continue;
                     if (!ApplyAttribute((Session)attribute.Session, scope, attribute, member)) {
                         return false;
                     }
                     {
-                        ڄ.TypeReference attributeType = ڄ.Helpers.ResolveOwnerType(attribute);
+                        CoreModel.TypeReference attributeType = CoreModel.Helpers.ResolveOwnerType(attribute);
                         if (attributeType == null)
                             return false;
-                        if (attributeType.Kind == ڄ.TypeKind.Regular && attributeType.Session != null && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (ڄ.ClassSymbol)attributeType, aspectsOnly))
+                        if (attributeType.Kind == CoreModel.TypeKind.Regular && attributeType.Session != null && !GenericBinder.ValidateGenericClass(this, ((Session)attributeType.Session).RootScope, (CoreModel.ClassSymbol)attributeType, aspectsOnly))
                             HasFatalError = true;
                         {
                             System.AttributeUsageAttribute usage = attributeType.AttributeUsage;
                             if (usage != null) {
                                 if ((usage.ValidOn & targets) == 0) {
-                                    ReportError(attribute.Position, OpCode.CannotApplyAttribute, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                    ReportError(attribute.Position, OpCode.CannotApplyAttribute, CoreModel.Helpers.GetDisplayTypeName(attributeType));
                                     attribute.Constructor = null;
                                     attribute.Type = null;
                                     return false;
                                 }
                                 if (!usage.AllowMultiple) {
                                     for (int j = 0; j < i; j++) {
-                                        if (ڄ.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
-                                            ReportError(attribute.Position, OpCode.AttributesCanOnlyBeSpecifiedOnce, ڄ.Helpers.GetDisplayTypeName(attributeType));
+                                        if (CoreModel.Helpers.ResolveOwnerType(attributes[j]) == attributeType) {
+                                            ReportError(attribute.Position, OpCode.AttributesCanOnlyBeSpecifiedOnce, CoreModel.Helpers.GetDisplayTypeName(attributeType));
                                             attribute.Constructor = null;
                                             attribute.Type = null;
                                             return false;
@@ -2723,15 +2723,15 @@ namespace ᅂ {
                                 }
                             }
                         }
-                        if (attributeType != null && attributeType == FConditionalTypeDef && member.Accessibility == ڄ.MemberKind.Method) {
-                            ڄ.MethodDefinition method = (ڄ.MethodDefinition)member;
+                        if (attributeType != null && attributeType == FConditionalTypeDef && member.Accessibility == CoreModel.MemberKind.Method) {
+                            CoreModel.MethodDefinition method = (CoreModel.MethodDefinition)member;
                             if (method.Result.Type != null) {
                                 ReportError(method, OpCode.ConditionalMethodCannotHaveResultType, "");
                                 HasFatalError = true;
                             }
                             {
                                 for (int j = 0; j < method.Parameters.Count; j++) {
-                                    if (method.Parameters[j].Modifier == ڄ.ParameterMode.Out) {
+                                    if (method.Parameters[j].Modifier == CoreModel.ParameterMode.Out) {
                                         ReportError(method, OpCode.ConditionalMethodCannotHaveOutParameters, "");
                                         HasFatalError = true;
                                     }
@@ -2769,19 +2769,19 @@ namespace ᅂ {
                 }
             }
             if (aspectsOnly) {
-                if (member is ڄ.MemberDefinition) {
-                    ڄ.ClassSymbol owner = ((ڄ.MemberDefinition)member).DeclaringType as ڄ.ClassSymbol;
+                if (member is CoreModel.MemberDefinition) {
+                    CoreModel.ClassSymbol owner = ((CoreModel.MemberDefinition)member).DeclaringType as CoreModel.ClassSymbol;
                     if ((owner != null) && (owner.CustomAttributes != null) && ((owner.CustomAttributes.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                         if (attributes == null) {
-                            attributes = new ڄ.AttributeList();
-                            ((ڄ.IMemberRef)member).CustomAttributes = attributes;
+                            attributes = new CoreModel.AttributeList();
+                            ((CoreModel.IMemberRef)member).CustomAttributes = attributes;
                         }
                         attributes.Flags |= owner.CustomAttributes.Flags;
                     }
-                } else if ((member.Accessibility == ڄ.MemberKind.Type) && (Source != null) && ((Source.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
+                } else if ((member.Accessibility == CoreModel.MemberKind.Type) && (Source != null) && ((Source.Flags & AspectBinding.AttributeFlags.InterfaceFor) != 0)) {
                     if (attributes == null) {
-                        attributes = new ڄ.AttributeList();
-                        ((ڄ.ClassSymbol)member).CustomAttributes = attributes;
+                        attributes = new CoreModel.AttributeList();
+                        ((CoreModel.ClassSymbol)member).CustomAttributes = attributes;
                     }
                     attributes.Flags |= Source.Flags;
                 }
@@ -2789,14 +2789,14 @@ namespace ᅂ {
             return true;
         }
 
-        public bool CoerceExpression(ScopeContext scope, ڄ.TypeReference targetType, ref ڄ.ExpressionNode value) {
+        public bool CoerceExpression(ScopeContext scope, CoreModel.TypeReference targetType, ref CoreModel.ExpressionNode value) {
             if (!ValueResolver.ⱴ(this, scope, targetType, ref value))
                 return false;
-            if ((value != null) && (value.ValueKind == ڄ.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
-                ڄ.CallNode creation = new ڄ.CallNode();
-                creation.Kind = ڄ.CallKind.Constructor;
-                creation.Self = new ڄ.LocalVariableExpression(value.Position, targetType);
-                creation.Arguments.Add(value, null, ڄ.ParameterMode.Positional);
+            if ((value != null) && (value.ValueKind == CoreModel.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
+                CoreModel.CallNode creation = new CoreModel.CallNode();
+                creation.Kind = CoreModel.CallKind.Constructor;
+                creation.Self = new CoreModel.LocalVariableExpression(value.Position, targetType);
+                creation.Arguments.Add(value, null, CoreModel.ParameterMode.Positional);
                 creation.OwnerType = targetType;
                 creation.ResolvedType = targetType;
                 creation.Position.Assign(value.Position);
@@ -2805,42 +2805,42 @@ namespace ᅂ {
                 value = creation;
                 return true;
             }
-            if ((value == null || ((value.ValueKind != ڄ.ValueKind.NewArray) && (value.ValueKind != ڄ.ValueKind.InlineArray) && !CallBinder.Check(this, scope, value))))
+            if ((value == null || ((value.ValueKind != CoreModel.ValueKind.NewArray) && (value.ValueKind != CoreModel.ValueKind.InlineArray) && !CallBinder.Check(this, scope, value))))
                 return false;
-            if ((ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (value.ValueKind == ڄ.ValueKind.MethodAddress))) {
-                ڄ.MethodList methods = new ڄ.MethodList();
-                ڄ.MethodCallNode call = (ڄ.MethodCallNode)value;
-                if (call.Self != null && call.Self.ValueKind == ڄ.ValueKind.TypeName) {
-                    ڄ.TypeReference ownerType = ((ڄ.LocalVariableExpression)call.Self).Type;
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+            if ((CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) && (value.ValueKind == CoreModel.ValueKind.MethodAddress))) {
+                CoreModel.MethodList methods = new CoreModel.MethodList();
+                CoreModel.MethodCallNode call = (CoreModel.MethodCallNode)value;
+                if (call.Self != null && call.Self.ValueKind == CoreModel.ValueKind.TypeName) {
+                    CoreModel.TypeReference ownerType = ((CoreModel.LocalVariableExpression)call.Self).Type;
+                    ownerType.GetStaticMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                 } else {
-                    ڄ.TypeReference ownerType = GetArgumentType(scope.ContextReference, call.Self);
-                    ownerType.GetMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
-                    ownerType.GetStaticMethods(ڄ.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                    CoreModel.TypeReference ownerType = GetArgumentType(scope.ContextReference, call.Self);
+                    ownerType.GetMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
+                    ownerType.GetStaticMethods(CoreModel.Helpers.GetTypeRelation(scope.ContextReference, ownerType, false), call.MethodName, methods);
                 }
                 if (methods.Count != 1 || methods.GetItem(0).GenericParameterCount != 0) {
                     return false;
                 }
                 {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, methods.GetItem(0), value.Position);
-                    ڄ.CallNode creation = new ڄ.CallNode();
+                    CoreModel.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, methods.GetItem(0), value.Position);
+                    CoreModel.CallNode creation = new CoreModel.CallNode();
                     creation.Position.Assign(value.Position);
-                    creation.Self = new ڄ.LocalVariableExpression(null, delegateType);
-                    creation.Kind = ڄ.CallKind.Constructor;
+                    creation.Self = new CoreModel.LocalVariableExpression(null, delegateType);
+                    creation.Kind = CoreModel.CallKind.Constructor;
                     creation.ResolvedType = delegateType;
                     creation.OwnerType = delegateType;
-                    creation.Arguments.Add(value, FDelegateTypeDef, ڄ.ParameterMode.Positional);
+                    creation.Arguments.Add(value, FDelegateTypeDef, CoreModel.ParameterMode.Positional);
                     value = creation;
                     if (!CallBinder.CheckDelegateCreation(this, scope, creation))
                         return false;
                 }
                 return true;
             }
-            if (ڄ.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) || (targetType == null)) {
-                if (value.ValueKind == ڄ.ValueKind.AnonymousMethod) {
-                    ڄ.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (ڄ.IParameterizedMember)value, value.Position);
+            if (CoreModel.OverloadResolver.Compare(targetType, FDelegateTypeDef, false) || (targetType == null)) {
+                if (value.ValueKind == CoreModel.ValueKind.AnonymousMethod) {
+                    CoreModel.TypeReference delegateType = TypeSynthesizer.CreateDelegateType(this, scope, scope.CurrentType, (CoreModel.IParameterizedMember)value, value.Position);
                     if (delegateType != null) {
-                        ڄ.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (CodeModel.TypeSymbol)value, null, null);
+                        CoreModel.ExpressionNode call = ExpressionResolver.ResolveCall(this, scope, delegateType, (CodeModel.TypeSymbol)value, null, null);
                         if (call == null)
                             return false;
                         value = call;
@@ -2848,19 +2848,19 @@ namespace ᅂ {
                     }
                 }
             }
-            if ((value.ValueKind == ڄ.ValueKind.AnonymousMethod) && (targetType != null)) {
+            if ((value.ValueKind == CoreModel.ValueKind.AnonymousMethod) && (targetType != null)) {
                 value = ExpressionResolver.ResolveCall(this, scope, targetType, (CodeModel.TypeSymbol)value, null, null);
                 if (value == null)
                     return false;
                 return true;
             }
-            if ((value != null) && (value.ValueKind == ڄ.ValueKind.Nil) && (targetType != null)) {
+            if ((value != null) && (value.ValueKind == CoreModel.ValueKind.Nil) && (targetType != null)) {
                 if (targetType.IsNullable || !targetType.IsValueType) {
-                    ((ڄ.LiteralNode)value).LiteralType = targetType;
+                    ((CoreModel.LiteralNode)value).LiteralType = targetType;
                     return true;
                 }
             }
-            ڄ.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
+            CoreModel.TypeReference valueType = GetArgumentType(scope.ContextReference, value);
             if ((valueType != null) && valueType.IsDynamic && (targetType != null) && !targetType.IsDynamic && !valueType.IsErrorDynamic) {
                 ExpressionBuilder builder = scope.Host.GetDynamicResolver();
                 if (builder == null)
@@ -2873,19 +2873,19 @@ namespace ᅂ {
                     value = ExpressionResolver.ResolveExpression(this, scope, value, targetType);
                     if (value == null)
                         return false;
-                    value = ValueResolver.CreateProcCallValue(this, scope, value, targetType as ڄ.FutureType, false, true);
+                    value = ValueResolver.CreateProcCallValue(this, scope, value, targetType as CoreModel.FutureType, false, true);
                     if (value == null)
                         return false;
                 }
             }
             if ((value != null) && (targetType != null) && targetType.IsSequence && (targetType.GenInstType == SequenceType) && (valueType != null) && valueType.IsQueryableSequence) {
-                ReportIssue(value, ElementType.ᦢ, ڄ.Helpers.GetDisplayTypeName(valueType.GetGenInstParam(0)));
+                ReportIssue(value, ElementType.ᦢ, CoreModel.Helpers.GetDisplayTypeName(valueType.GetGenInstParam(0)));
             }
             return true;
         }
 
-        internal override bool TryBindValue(ڄ.MethodDefinition method, ref ڄ.ExpressionNode value, ڄ.TypeReference elementType) {
-            ڄ.TypeReference queryType;
+        internal override bool TryBindValue(CoreModel.MethodDefinition method, ref CoreModel.ExpressionNode value, CoreModel.TypeReference elementType) {
+            CoreModel.TypeReference queryType;
             if (!typesByName.TryGetValue("SYSTEM.LINQ.PARALLELQUERY"
                 , out queryType))
                 queryType = Resolver.ResolveType("SYSTEM.LINQ.PARALLELQUERY"
@@ -2895,13 +2895,13 @@ namespace ᅂ {
                     );
                 return false;
             }
-            ڄ.MethodList methods = new ڄ.MethodList();
-            queryType.GetStaticMethods(ڄ.TypeFindMethodsMask.All, "ASPARALLEL"
+            CoreModel.MethodList methods = new CoreModel.MethodList();
+            queryType.GetStaticMethods(CoreModel.TypeFindMethodsMask.All, "ASPARALLEL"
                 , methods);
-            ڄ.MethodSymbol asParallel = null;
+            CoreModel.MethodSymbol asParallel = null;
             for (int i = 0; i < methods.Count; i++) {
                 asParallel = methods.GetItem(i);
-                if ((asParallel.ParameterCount == 1) && (asParallel.GenericParameterCount == 1) && (asParallel.GetParameter(0).Type.Kind == ڄ.TypeKind.GenericInstance) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GenInstType, SequenceType, false) && ڄ.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GetGenInstParam(0), asParallel.GetGenericParameter(0), false))
+                if ((asParallel.ParameterCount == 1) && (asParallel.GenericParameterCount == 1) && (asParallel.GetParameter(0).Type.Kind == CoreModel.TypeKind.GenericInstance) && CoreModel.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GenInstType, SequenceType, false) && CoreModel.OverloadResolver.Compare(asParallel.GetParameter(0).Type.GetGenInstParam(0), asParallel.GetGenericParameter(0), false))
                     break;
                 asParallel = null;
             }
@@ -2910,20 +2910,20 @@ namespace ᅂ {
                     );
                 return false;
             }
-            ڄ.CallNode call = new ڄ.CallNode();
+            CoreModel.CallNode call = new CoreModel.CallNode();
             call.Method = asParallel;
-            call.Kind = ڄ.CallKind.Static;
-            call.Arguments.Add(value, InstantiateInterface(SequenceType, new ڄ.TypeReference[] {elementType
-            }), ڄ.ParameterMode.Positional);
-            call.Arguments.GenericArguments = new System.Collections.Generic.List<ڄ.TypeReference>();
+            call.Kind = CoreModel.CallKind.Static;
+            call.Arguments.Add(value, InstantiateInterface(SequenceType, new CoreModel.TypeReference[] {elementType
+            }), CoreModel.ParameterMode.Positional);
+            call.Arguments.GenericArguments = new System.Collections.Generic.List<CoreModel.TypeReference>();
             call.Arguments.GenericArguments.Add(elementType);
-            call.ResolvedType = InstantiateInterface(ParallelEnumerableType, new ڄ.TypeReference[] {elementType
+            call.ResolvedType = InstantiateInterface(ParallelEnumerableType, new CoreModel.TypeReference[] {elementType
             });
             value = call;
             return true;
         }
 
-        internal bool ValidateInitializerItems(ScopeContext scope, ڄ.CompositeValue composite) {
+        internal bool ValidateInitializerItems(ScopeContext scope, CoreModel.CompositeValue composite) {
             composite.Type = InferArrayElementType(scope.ContextReference, composite);
             if (composite.Type == null) {
                 AddDiagnostic(composite.Items[0].Value, OpCode.ᢤ, ""
@@ -2931,9 +2931,9 @@ namespace ᅂ {
                 return false;
             }
             for (int i = 0; i < composite.Items.Count; i++) {
-                ڄ.ExpressionNode item = composite.Items[i].Value;
-                ڄ.TypeReference itemType = GetArgumentType(scope.ContextReference, item);
-                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != ڄ.TypeKind.GenericParameter) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == ڄ.ValueKind.Constant) || ((item.ValueKind == ڄ.ValueKind.Call) && (((ڄ.CallNode)item).Kind == ڄ.CallKind.Constructor))))) {
+                CoreModel.ExpressionNode item = composite.Items[i].Value;
+                CoreModel.TypeReference itemType = GetArgumentType(scope.ContextReference, item);
+                if (((itemType.IsValueType && !itemType.IsNullable && ((itemType.Kind != CoreModel.TypeKind.GenericParameter) || itemType.HasIsValueTypeConstraint)) || ((item.ValueKind == CoreModel.ValueKind.Constant) || ((item.ValueKind == CoreModel.ValueKind.Call) && (((CoreModel.CallNode)item).Kind == CoreModel.CallKind.Constructor))))) {
                     if (i + 1 < composite.Items.Count) {
                         ReportNotice(composite.Items[i + 1].Value, SignatureFlags.IgnoredItems, ""
                             );
@@ -2943,8 +2943,8 @@ namespace ᅂ {
                         break;
                     }
                 }
-                if (i == composite.Items.Count - 1 && !ڄ.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
-                    item = new ڄ.UnaryNode(item, composite.Type, ڄ.OperatorKind.Cast);
+                if (i == composite.Items.Count - 1 && !CoreModel.OverloadResolver.Compare(itemType, composite.Type, false, null, false)) {
+                    item = new CoreModel.UnaryNode(item, composite.Type, CoreModel.OperatorKind.Cast);
                     item.Position.Assign(item);
                     composite.Items[i].Value = item;
                     if (!CallBinder.Check(this, scope, item))
@@ -2954,45 +2954,45 @@ namespace ᅂ {
             return true;
         }
 
-        public override string ValueToString(ڄ.ExpressionNode value) {
+        public override string ValueToString(CoreModel.ExpressionNode value) {
             return global::Compiler.Printing.Printer.Format(null, value);
         }
 
-        public static bool IsPureValue(ScopeContext scope, ڄ.ExpressionNode value) {
-            if (value.ValueKind == ڄ.ValueKind.Statement) {
-                value = ((ڄ.BlockNode)value).ResultExpression;
+        public static bool IsPureValue(ScopeContext scope, CoreModel.ExpressionNode value) {
+            if (value.ValueKind == CoreModel.ValueKind.Statement) {
+                value = ((CoreModel.BlockNode)value).ResultExpression;
                 if (value == null)
                     return false;
             }
-            if (value.ValueKind == ڄ.ValueKind.ᘣ) return true;
-            if (value.ValueKind == ڄ.ValueKind.Call) return (((ڄ.CallNode)value).Expression == null) || IsPureValue(scope, ((ڄ.CallNode)value).Expression);
-            if (value.ValueKind == ڄ.ValueKind.OutArgument) return IsPureValue(scope, ((ڄ.ByRefArgument)value).Inner);
+            if (value.ValueKind == CoreModel.ValueKind.ᘣ) return true;
+            if (value.ValueKind == CoreModel.ValueKind.Call) return (((CoreModel.CallNode)value).Expression == null) || IsPureValue(scope, ((CoreModel.CallNode)value).Expression);
+            if (value.ValueKind == CoreModel.ValueKind.OutArgument) return IsPureValue(scope, ((CoreModel.ByRefArgument)value).Inner);
             return false;
         }
 
-        public static ڄ.ExpressionNode CreateDelegateInvoke(ScopeContext scope, ڄ.TypeReference delegateType, ڄ.ExpressionNode target) {
-            ڄ.MethodList methods = new ڄ.MethodList();
-            delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE"
+        public static CoreModel.ExpressionNode CreateDelegateInvoke(ScopeContext scope, CoreModel.TypeReference delegateType, CoreModel.ExpressionNode target) {
+            CoreModel.MethodList methods = new CoreModel.MethodList();
+            delegateType.GetMethods(CoreModel.TypeFindMethodsMask.None, "INVOKE"
                 , methods);
             if (methods.Count == 0)
                 return null;
-            ڄ.MethodSymbol invoke = methods.GetItem(0);
+            CoreModel.MethodSymbol invoke = methods.GetItem(0);
             if (invoke.GenericParameterCount != 0 || invoke.ParameterCount != 0)
                 return null;
             {
-                ڄ.CallNode call = new ڄ.CallNode();
+                CoreModel.CallNode call = new CoreModel.CallNode();
                 call.Position.Assign(target);
                 call.Self = target;
                 call.Method = invoke;
-                call.Kind = ڄ.CallKind.Instance;
+                call.Kind = CoreModel.CallKind.Instance;
                 call.ResolvedType = invoke.Result.Type;
                 call.OwnerType = delegateType;
                 return call;
             }
         }
 
-        public static bool CoerceExpression(ScopeContext scope, ڄ.ExpressionNode source, ref ڄ.ExpressionNode value) {
-            ڄ.TypeReference targetType = scope.Host.GetArgumentType(scope.ContextReference, source);
+        public static bool CoerceExpression(ScopeContext scope, CoreModel.ExpressionNode source, ref CoreModel.ExpressionNode value) {
+            CoreModel.TypeReference targetType = scope.Host.GetArgumentType(scope.ContextReference, source);
             return scope.Host.CoerceExpression(scope, targetType, ref value);
         }
 
@@ -3010,20 +3010,20 @@ namespace ᅂ {
             return string.Join(".", parts);
         }
 
-        internal ڄ.ClassSymbol GetPrivateImplementationDetails(Session session) {
-            ڄ.TypeReference existing;
-            ڄ.ClassSymbol type = null;
+        internal CoreModel.ClassSymbol GetPrivateImplementationDetails(Session session) {
+            CoreModel.TypeReference existing;
+            CoreModel.ClassSymbol type = null;
             if (typesByName.TryGetValue("<PRIVATEIMPLEMENTATIONDETAILS>"
                 , out existing))
-                type = existing as ڄ.ClassSymbol;
+                type = existing as CoreModel.ClassSymbol;
             if (type == null) {
-                type = new ڄ.ClassSymbol(session, this);
+                type = new CoreModel.ClassSymbol(session, this);
                 type.ParentType = FObjectTypeDef;
                 type.IsSealed = true;
                 type.IsPublic = false;
                 type.SetNames("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
                 RegisterType(type);
-                ڄ.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", ڄ.MethodKind2.Constructor, false, ڄ.AccessLevel.Private);
+                CoreModel.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", CoreModel.MethodKind2.Constructor, false, CoreModel.AccessLevel.Private);
                 constructor.ᛒ = true;
                 constructor.Body = new ScopeBlock2(null);
                 ExpressionVerifier.CheckObjectCreation(this, constructor.Body as BlockNode2, type, constructor);
@@ -3032,10 +3032,10 @@ namespace ᅂ {
             return type;
         }
 
-        internal static void CopyGenericParameters(ScopeContext scope, ڄ.ClassSymbol type) {
-            for (int i = 0; i < ((ڄ.MethodDefinition)scope.ContextReference).GenericParameterCount; i++) {
+        internal static void CopyGenericParameters(ScopeContext scope, CoreModel.ClassSymbol type) {
+            for (int i = 0; i < ((CoreModel.MethodDefinition)scope.ContextReference).GenericParameterCount; i++) {
                 BranoMex.Prirara.Compiler.GenericParam parameter = type.AddGenericParameter();
-                ڄ.GenericParameterSymbol source = ((ڄ.MethodDefinition)scope.ContextReference).GetGenericParameter(i);
+                CoreModel.GenericParameterSymbol source = ((CoreModel.MethodDefinition)scope.ContextReference).GetGenericParameter(i);
                 parameter.SetNames(source.Name, source.UniqueName);
                 parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
                 parameter.SetIsReference(source.IsReference);
@@ -3050,7 +3050,7 @@ namespace ᅂ {
 
         internal static string FinalizerName = "FINALIZE";
 
-        internal static int FinalizerNameId = ڄ.Helpers.GetStringHash(FinalizerName);
+        internal static int FinalizerNameId = CoreModel.Helpers.GetStringHash(FinalizerName);
 
         public class TooManyMessagesException : System.Exception {
         }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
 	/// <summary>
 	/// Ordered list of element types shown as a bracketed, comma-separated name list; never

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 using CodeModel;
 using Metadata;
-using MemberSymbol = ڄ.MemberDefinition;
+using MemberSymbol = CoreModel.MemberDefinition;
 
-namespace ᅂ {
+namespace FrontEnd {
     /// <summary>
     /// Converts a lambda that targets an expression tree into static calls on the factory type held
     /// in scope.Host.FExpressionTypeDef. Every converter returns null once a diagnostic has been

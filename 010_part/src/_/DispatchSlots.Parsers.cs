@@ -1,4 +1,4 @@
-namespace ᅂ
+namespace FrontEnd
 {
     /// <summary>
     /// The async adapter's methods under the names ExpressionParser2 tests a call against: the
@@ -10,10 +10,10 @@ namespace ᅂ
         extension(DispatchSlots slots)
         {
             /// <summary>ExecuteAsync&lt;T&gt;(future, wait) (TertiarySlot).</summary>
-            public ڄ.MethodSymbol WaitMethod { get { return slots.TertiarySlot; } }
+            public CoreModel.MethodSymbol WaitMethod { get { return slots.TertiarySlot; } }
 
             /// <summary>ExecuteAsync(action, wait) (SenarySlot).</summary>
-            public ڄ.MethodSymbol WaitAnyMethod { get { return slots.SenarySlot; } }
+            public CoreModel.MethodSymbol WaitAnyMethod { get { return slots.SenarySlot; } }
         }
     }
 }

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
   public partial class EnumTypeElement : ClassSymbol
   {

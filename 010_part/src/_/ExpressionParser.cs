@@ -1,8 +1,8 @@
-namespace ᅂ
+namespace FrontEnd
 {
   using System;
   using System.Collections.Generic;
-  using ڄ;
+  using CoreModel;
   using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using Metadata;
   using Tokens;
@@ -81,7 +81,7 @@ namespace ᅂ
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is ڄ.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is CoreModel.ThisReference))
         {
           var nc = new Prirara.Compiler.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
@@ -201,7 +201,7 @@ namespace ᅂ
             }
           }
 
-          on2 = new ڄ.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
+          on2 = new CoreModel.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
           on2.ด.ጷ(Result.ด);
           if (!scope.ݩ.edd)
           {
@@ -220,52 +220,52 @@ namespace ᅂ
         }
         else
         {
-          ڄ.OperatorKind connectType;
+          CoreModel.OperatorKind connectType;
           switch (opType)
           {
             case TokenKind.GreaterOrEqual:
-              connectType = ڄ.OperatorKind.GreaterOrEqual;
+              connectType = CoreModel.OperatorKind.GreaterOrEqual;
               break;
             case TokenKind.LessOrEqual:
-              connectType = ڄ.OperatorKind.LessOrEqual;
+              connectType = CoreModel.OperatorKind.LessOrEqual;
               break;
             case TokenKind.GreaterThan:
-              connectType = ڄ.OperatorKind.Greater;
+              connectType = CoreModel.OperatorKind.Greater;
               break;
             case TokenKind.LessThan:
-              connectType = ڄ.OperatorKind.Less;
+              connectType = CoreModel.OperatorKind.Less;
               break;
             case TokenKind.Equal:
-              connectType = ڄ.OperatorKind.Equal;
+              connectType = CoreModel.OperatorKind.Equal;
               break;
             case TokenKind.NotEqual:
-              connectType = ڄ.OperatorKind.NotEqual;
+              connectType = CoreModel.OperatorKind.NotEqual;
               break;
             case TokenKind.In:
-              connectType = ڄ.OperatorKind.In;
+              connectType = CoreModel.OperatorKind.In;
               break;
             case TokenKind.Is:
               if (optionalOpType)
               {
-                connectType = ڄ.OperatorKind.IsNot;
+                connectType = CoreModel.OperatorKind.IsNot;
               }
               else
               {
-                connectType = ڄ.OperatorKind.Is;
+                connectType = CoreModel.OperatorKind.Is;
               }
 
               break;
             default:
-              connectType = ڄ.OperatorKind.Add;
+              connectType = CoreModel.OperatorKind.Add;
               break;
           }
 
           // A comparison chained after another comparison, such as a < b < c, is first offered to
           // BuildRangeExpression with the earlier operands; a null result falls back to an
           // ordinary nested binary node.
-          if (ڄ.Helpers.IsRelationalOperator(connectType) && (Result is ڄ.BinaryNode) && ڄ.Helpers.IsRelationalOperator(((ڄ.BinaryNode)Result).jje))
+          if (CoreModel.Helpers.IsRelationalOperator(connectType) && (Result is CoreModel.BinaryNode) && CoreModel.Helpers.IsRelationalOperator(((CoreModel.BinaryNode)Result).jje))
           {
-            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((ڄ.BinaryNode)Result).jjf, ((ڄ.BinaryNode)Result).jjg, on2, ((ڄ.BinaryNode)Result).jje, connectType, scope.ݩ);
+            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((CoreModel.BinaryNode)Result).jjf, ((CoreModel.BinaryNode)Result).jjg, on2, ((CoreModel.BinaryNode)Result).jje, connectType, scope.ݩ);
             if (grouped != null)
             {
               Result = grouped;
@@ -273,7 +273,7 @@ namespace ᅂ
             }
           }
 
-          var newOp = new ڄ.BinaryNode();
+          var newOp = new CoreModel.BinaryNode();
           scope.ݩ.ӱ.ehw(newOp.ด);
           newOp.ด.ጹ(Result.ด);
           newOp.jjf = Result;
@@ -283,14 +283,14 @@ namespace ᅂ
 
           // For the negated form of operator 53 the new binary node is wrapped in a negation unary
           // node.
-          if (connectType == ڄ.OperatorKind.In)
+          if (connectType == CoreModel.OperatorKind.In)
           {
             if (optionalOpType)
             {
-              var lnot = new ڄ.UnaryNode();
-              scope.ݩ.ӱ.ehu((ڄ.SourceLocation)lnot.ด);
+              var lnot = new CoreModel.UnaryNode();
+              scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)lnot.ด);
               lnot.jjc = Result;
-              lnot.jjb = ڄ.OperatorKind.Not;
+              lnot.jjb = CoreModel.OperatorKind.Not;
               Result = lnot;
             }
           }
@@ -324,25 +324,25 @@ namespace ᅂ
           return null;
         }
 
-        ڄ.OperatorKind connectType;
+        CoreModel.OperatorKind connectType;
         string msg;
-        ڄ.BinaryNode newOp;
+        CoreModel.BinaryNode newOp;
         switch (opType)
         {
           case TokenKind.Plus:
-            connectType = ڄ.OperatorKind.Add;
+            connectType = CoreModel.OperatorKind.Add;
             break;
           case TokenKind.Minus:
-            connectType = ڄ.OperatorKind.Subtract;
+            connectType = CoreModel.OperatorKind.Subtract;
             break;
           case TokenKind.Or:
-            connectType = ڄ.OperatorKind.Or;
+            connectType = CoreModel.OperatorKind.Or;
             break;
           case TokenKind.Xor:
-            connectType = ڄ.OperatorKind.Xor;
+            connectType = CoreModel.OperatorKind.Xor;
             break;
           default:
-            connectType = ڄ.OperatorKind.Add;
+            connectType = CoreModel.OperatorKind.Add;
             break;
         }
 
@@ -350,7 +350,7 @@ namespace ᅂ
         // constants, the right text is joined onto the left constant and no node is built. For
         // example, a constant "ab" followed by a constant "c" becomes one constant "abc". A left
         // character constant is retyped to the common type so that it can hold the joined text.
-        if ((connectType == ڄ.OperatorKind.Add) && (Result.ValueKind == ڄ.ValueKind.Constant) && (on.ValueKind == ڄ.ValueKind.Constant))
+        if ((connectType == CoreModel.OperatorKind.Add) && (Result.ValueKind == CoreModel.ValueKind.Constant) && (on.ValueKind == CoreModel.ValueKind.Constant))
         {
           if (((CodeModel.ConstantInitializer)Result).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)Result).Value.ڎ == 2)
           {
@@ -368,7 +368,7 @@ namespace ᅂ
           }
         }
 
-        newOp = new ڄ.BinaryNode();
+        newOp = new CoreModel.BinaryNode();
         scope.ݩ.ӱ.ehw(newOp.ด);
         newOp.ด.ጹ(Result.ด);
         newOp.jjf = Result;
@@ -413,39 +413,39 @@ namespace ᅂ
           return null;
         }
 
-        ڄ.OperatorKind connectType;
+        CoreModel.OperatorKind connectType;
         switch (opType)
         {
           case TokenKind.Asterisk:
-            connectType = ڄ.OperatorKind.Multiply;
+            connectType = CoreModel.OperatorKind.Multiply;
             break;
           case TokenKind.Slash:
-            connectType = ڄ.OperatorKind.Divide;
+            connectType = CoreModel.OperatorKind.Divide;
             break;
           case TokenKind.And:
-            connectType = ڄ.OperatorKind.And;
+            connectType = CoreModel.OperatorKind.And;
             break;
           case TokenKind.Div:
-            connectType = ڄ.OperatorKind.IntDivide;
+            connectType = CoreModel.OperatorKind.IntDivide;
             break;
           case TokenKind.Mod:
-            connectType = ڄ.OperatorKind.Modulo;
+            connectType = CoreModel.OperatorKind.Modulo;
             break;
           case TokenKind.Shl:
-            connectType = ڄ.OperatorKind.ShiftLeft;
+            connectType = CoreModel.OperatorKind.ShiftLeft;
             break;
           case TokenKind.Shr:
-            connectType = ڄ.OperatorKind.ShiftRight;
+            connectType = CoreModel.OperatorKind.ShiftRight;
             break;
           case TokenKind.As:
-            connectType = ڄ.OperatorKind.As;
+            connectType = CoreModel.OperatorKind.As;
             break;
           default:
-            connectType = ڄ.OperatorKind.Add;
+            connectType = CoreModel.OperatorKind.Add;
             break;
         }
 
-        var newOp = new ڄ.BinaryNode();
+        var newOp = new CoreModel.BinaryNode();
         scope.ݩ.ӱ.ehw(newOp.ด);
         newOp.ด.ጹ(Result.ด);
         newOp.jjf = Result;
@@ -461,15 +461,15 @@ namespace ᅂ
     {
       // Context 14 lasts only while the expression begins with an identifier; any other first
       // token switches the context to 3 before parsing goes on.
-      if (scope.ᓞ == (ڄ.ContextKind)14)
+      if (scope.ᓞ == (CoreModel.ContextKind)14)
       {
         if (scope.ݩ.ӱ.ڌ != TokenKind.Identifier)
         {
-          scope.ᓞ = (ڄ.ContextKind)3;
+          scope.ᓞ = (CoreModel.ContextKind)3;
         }
       }
       ExpressionNode Result;
-      ڄ.UnaryNode newOp;
+      CoreModel.UnaryNode newOp;
       // new, true, false and from are soft keywords (identifiers to the scanner with the keyword kind).
       switch (scope.ݩ.ӱ.jnt == TokenKind.New || scope.ݩ.ӱ.jnt == TokenKind.True || scope.ݩ.ӱ.jnt == TokenKind.False || scope.ݩ.ӱ.jnt == TokenKind.From ? scope.ݩ.ӱ.jnt : scope.ݩ.ӱ.ڌ)
       {
@@ -525,9 +525,9 @@ namespace ᅂ
               return null;
             }
 
-            newOp = new ڄ.UnaryNode();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = ڄ.OperatorKind.Not;
+            newOp = new CoreModel.UnaryNode();
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            newOp.jjb = CoreModel.OperatorKind.Not;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -541,9 +541,9 @@ namespace ᅂ
               return null;
             }
 
-            newOp = new ڄ.UnaryNode();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = ڄ.OperatorKind.Minus;
+            newOp = new CoreModel.UnaryNode();
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            newOp.jjb = CoreModel.OperatorKind.Minus;
             newOp.jjc = Result;
             Result = newOp;
             break;
@@ -555,16 +555,16 @@ namespace ᅂ
               return null;
             }
 
-            newOp = new ڄ.UnaryNode();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)newOp.ด);
-            newOp.jjb = ڄ.OperatorKind.Plus;
+            newOp = new CoreModel.UnaryNode();
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            newOp.jjb = CoreModel.OperatorKind.Plus;
             newOp.jjc = Result;
             Result = newOp;
             break;
         case TokenKind.Nil:
             scope.ݩ.ӱ.ڍ();
-            Result = new ڄ.LiteralNode();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            Result = new CoreModel.LiteralNode();
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
             break;
         case TokenKind.At:
             scope.ݩ.ӱ.ڍ();
@@ -589,14 +589,14 @@ namespace ᅂ
             Result = null;
             switch (ResolutionRules.ParseRecordInitializer(scope, ref Result))
             {
-              case (ڄ.ResolveResult)2:
+              case (CoreModel.ResolveResult)2:
                 return null;
-              case (ڄ.ResolveResult)0:
+              case (CoreModel.ResolveResult)0:
                 scope.ݩ.ӱ.ڍ();
                 // The flag bit that limits member access is cleared only for the parenthesised
                 // inner expression and is restored afterwards, even when the expression fails.
                 var oldNextOper = scope.ᙔ;
-                scope.ᙔ = scope.ᙔ & ~(ڄ.ModifierFlags)1;
+                scope.ᙔ = scope.ᙔ & ~(CoreModel.ModifierFlags)1;
                 Result = ParseBinaryExpression(scope);
                 scope.ᙔ = oldNextOper;
                 if (Result == null)
@@ -618,20 +618,20 @@ namespace ᅂ
         case TokenKind.StringLiteral:
         case TokenKind.CharLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
         case TokenKind.Number:
         case TokenKind.HexLiteral:
         case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
         case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
             scope.ݩ.ӱ.ڍ();
             break;
@@ -647,15 +647,15 @@ namespace ᅂ
         case TokenKind.True:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.FBooleanTypeDef);
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case TokenKind.False:
             scope.ݩ.ӱ.ڍ();
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = new ڄ.ConstantValue(scope.Host.FBooleanTypeDef);
+            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
@@ -709,7 +709,7 @@ namespace ᅂ
 
       // Only valid in context 9 with a current method; the cache list is created lazily on the
       // method.
-      if (scope.ᓞ != (ڄ.ContextKind)9 || scope.ᒆ == null)
+      if (scope.ᓞ != (CoreModel.ContextKind)9 || scope.ᒆ == null)
       {
         scope.Host.ReportError(scope.ݩ,OpCode.ᤐ,"");
         return null;
@@ -720,52 +720,52 @@ namespace ᅂ
         return null;
       }
 
-      if (((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj == null)
+      if (((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj == null)
       {
-        ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj = new List<ڄ.ConstantCacheEntry>();
+        ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj = new List<CoreModel.ConstantCacheEntry>();
       }
 
       int i;
       // Only two value kinds are deduplicated against earlier entries; every other value always
       // gets a fresh slot.
-      if ((value.ValueKind == ڄ.ValueKind.Argument) || (value.ValueKind == ڄ.ValueKind.Local))
+      if ((value.ValueKind == CoreModel.ValueKind.Argument) || (value.ValueKind == CoreModel.ValueKind.Local))
       {
-        for (i = 0; i < ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
+        for (i = 0; i < ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
         {
-          var cached = ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj[i];
-          if (ڄ.ExpressionNode.ᗶ(cached.jtm, value))
+          var cached = ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj[i];
+          if (CoreModel.ExpressionNode.ᗶ(cached.jtm, value))
           {
             return cached.ᜥ;
           }
         }
       }
 
-      var entry = new ڄ.ConstantCacheEntry();
+      var entry = new CoreModel.ConstantCacheEntry();
       entry.jtm = value;
-      entry.ᜥ = new ڄ.ConstantHandle(((ڄ.MethodDefinition)scope.ᒆ).ᜁ(scope.Host.GetArgumentType(scope.ᒆ,value)));
+      entry.ᜥ = new CoreModel.ConstantHandle(((CoreModel.MethodDefinition)scope.ᒆ).ᜁ(scope.Host.GetArgumentType(scope.ᒆ,value)));
       var nameAlt = global::Compiler.Printing.Printer.Format(scope,value);
 
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
-      if (entry.ᜥ.ValueKind == ڄ.ValueKind.Local)
+      if (entry.ᜥ.ValueKind == CoreModel.ValueKind.Local)
       {
-        ((ڄ.MethodDefinition)scope.ᒆ).ᛐ[((ڄ.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+ڄ.Helpers.ToUpperSimple(nameAlt));
+        ((CoreModel.MethodDefinition)scope.ᒆ).ᛐ[((CoreModel.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+CoreModel.Helpers.ToUpperSimple(nameAlt));
       }
 
       entry.ᜥ.ด.ጷ(scope.ᒆ.ด);
-      ((ڄ.MethodDefinition)scope.ᒆ).ᛆ.jtj.Add(entry);
+      ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj.Add(entry);
 
       return entry.ᜥ;
     }
 
     internal static ExpressionNode ParseNewExpression(ScopeContext scope)
     {
-      ڄ.ThisReference Result;
+      CoreModel.ThisReference Result;
       // In this mode the construct becomes a this-reference followed by the rest of the
       // expression, without further checks.
       if (scope.ݩ.edd)
       {
-        Result = new ڄ.ThisReference();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result.ด);
+        Result = new CoreModel.ThisReference();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
         if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
@@ -795,33 +795,33 @@ namespace ᅂ
       ExpressionNode target;
       if (scope.ᒆ.ላ)
       {
-        target = new ڄ.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
-        ((ڄ.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
+        target = new CoreModel.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
+        ((CoreModel.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
       }
       else
       {
         target = new Prirara.Compiler.NullExpression();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
       }
 
       // An identifier or a constructor keyword calls an inherited member; the keyword forms are
       // looked up under the reserved name that starts with the NUL character.
       if ((scope.ݩ.ӱ.ڌ == TokenKind.Identifier) || (scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == ڄ.ValueKind.TypeName),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
         {
-          case (ڄ.ResolveResult)2:
+          case (CoreModel.ResolveResult)2:
             return null;
-          case (ڄ.ResolveResult)0:
+          case (CoreModel.ResolveResult)0:
             scope.Host.ReportError(scope.ݩ,(OpCode)9,scope.ݩ.ӱ.ڡ);
             return null;
           default:
-            if (target.ValueKind == ڄ.ValueKind.Call)
+            if (target.ValueKind == CoreModel.ValueKind.Call)
             {
-              ((ڄ.CallNode)target).jjk = true;
-              ((ڄ.CallNode)target).jjj = true;
-              ((ڄ.CallNode)target).jji = scope.ᒆ.irh.SelfType;
+              ((CoreModel.CallNode)target).jjk = true;
+              ((CoreModel.CallNode)target).jjj = true;
+              ((CoreModel.CallNode)target).jji = scope.ᒆ.irh.SelfType;
             }
             else
             {
@@ -836,23 +836,23 @@ namespace ᅂ
         // The bare form forwards every parameter of the current method, in order and with its
         // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
         // this.
-        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.ClassConstructor)
+        if (((CoreModel.MethodDefinition)scope.ᒆ).ᇪ == CoreModel.MethodKind2.ClassConstructor)
         {
           scope.Host.ReportError(scope.ݩ,OpCode.CallExpected,"");
           return null;
         }
 
-        var call = new ڄ.CallNode();
-        if (((ڄ.MethodDefinition)scope.ᒆ).ᇪ == ڄ.MethodKind2.Constructor)
+        var call = new CoreModel.CallNode();
+        if (((CoreModel.MethodDefinition)scope.ᒆ).ᇪ == CoreModel.MethodKind2.Constructor)
         {
-          call.jjl = (ڄ.CallKind)2;
+          call.jjl = (CoreModel.CallKind)2;
         }
         else
         {
-          call.jjl = (ڄ.CallKind)0;
+          call.jjl = (CoreModel.CallKind)0;
         }
 
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
         call.dno(scope.ᒆ.ጘ, scope.ᒆ.irj);
         call.jji = scope.ᒆ.irh.SelfType;
         call.jjk = true;
@@ -860,9 +860,9 @@ namespace ᅂ
         call.ᜨ = target;
         for (var i = 0; i < scope.ᒆ.iri.ሏ; i++)
         {
-          target = new ڄ.ArgumentLoad();
-          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)target.ด);
-          ((ڄ.ArgumentLoad)target).ᙹ = i;
+          target = new CoreModel.ArgumentLoad();
+          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
+          ((CoreModel.ArgumentLoad)target).ᙹ = i;
           var slot = call.jjn.ݯ();
           slot.ո = target;
           slot.ᗲ = scope.ᒆ.iri[i].ᇣ;
@@ -871,9 +871,9 @@ namespace ᅂ
         target = call;
       }
 
-      if (target.ValueKind == ڄ.ValueKind.Call)
+      if (target.ValueKind == CoreModel.ValueKind.Call)
       {
-        ((ڄ.CallNode)target).jjk = true;
+        ((CoreModel.CallNode)target).jjk = true;
       }
 
       if (!CallBinder.Check(scope.Host,scope,target))
@@ -884,7 +884,7 @@ namespace ᅂ
       return target;
     }
 
-    internal static ڄ.ConstantValue ParseStringLiteral(ScopeContext scope)
+    internal static CoreModel.ConstantValue ParseStringLiteral(ScopeContext scope)
     {
       // Adjacent string and character-code tokens join into one literal (a token may itself be a
       // run, 'a'#13'b': Helpers.UnquoteRun); two string tokens in a row insert a single quote
@@ -909,7 +909,7 @@ namespace ᅂ
             quoted = true;
           }
 
-          part = ڄ.Helpers.UnquoteRun(part);
+          part = CoreModel.Helpers.UnquoteRun(part);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
@@ -927,7 +927,7 @@ namespace ᅂ
         else
         {
           lastWasString = false;
-          part = ڄ.Helpers.UnquoteRun(scope.ݩ.ӱ.ڞ);
+          part = CoreModel.Helpers.UnquoteRun(scope.ݩ.ӱ.ڞ);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
@@ -939,49 +939,49 @@ namespace ᅂ
         }
       }
 
-      ڄ.ConstantValue Result;
+      CoreModel.ConstantValue Result;
       // Text of exactly one character that never came from a double-quoted token is typed as a
       // character; everything else, including empty text, is typed as a string.
       if (text.Length == 1 && !quoted)
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(2));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(2));
         Result.ڑ = text[0];
       }
       else
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(13));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(13));
         Result.ژ = text;
       }
 
       return Result;
     }
 
-    internal static ڄ.ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
+    internal static CoreModel.ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
     {
       bool isUnsigned;
-      var value = ڄ.Helpers.ڢ(text, out isUnsigned);
-      ڄ.ConstantValue Result;
+      var value = CoreModel.Helpers.ڢ(text, out isUnsigned);
+      CoreModel.ConstantValue Result;
       // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
       // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000
       // gets the unsigned 32-bit type.
       if (!isUnsigned && (value >= int.MinValue) && (value <= int.MaxValue))
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(7));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(7));
         Result.ڔ = (int)value;
       }
       else if ((value <= uint.MaxValue) && (value >= 0))
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(8));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(8));
         Result.ښ = (uint)value;
       }
       else if (isUnsigned && (value < 0))
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(10));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(10));
         Result.ڛ = (ulong)value;
       }
       else
       {
-        Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(9));
+        Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(9));
         Result.ڕ = value;
       }
 
@@ -997,8 +997,8 @@ namespace ᅂ
     internal static bool ParseArgumentList(ScopeContext scope,ref ExpressionNode result)
     {
       scope.ݩ.ӱ.ڍ();
-      result = new ڄ.ArrayExpression();
-      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)result.ด);
+      result = new CoreModel.ArrayExpression();
+      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)result.ด);
       if (scope.ݩ.ӱ.ڌ != TokenKind.CloseBracket)
       {
         while (true)
@@ -1013,14 +1013,14 @@ namespace ᅂ
           if (scope.ݩ.ӱ.ڌ == TokenKind.DotDot)
           {
             scope.ݩ.ӱ.ڍ();
-            item = new ڄ.BinaryExpression(item, ParseBinaryExpression(scope));
-            if (((ڄ.BinaryExpression)item).Right == null)
+            item = new CoreModel.BinaryExpression(item, ParseBinaryExpression(scope));
+            if (((CoreModel.BinaryExpression)item).Right == null)
             {
               return false;
             }
-            ((ڄ.ArrayExpression)result).ጮ = true;
+            ((CoreModel.ArrayExpression)result).ጮ = true;
           }
-          ((ڄ.ArrayExpression)result).ݯ(item);
+          ((CoreModel.ArrayExpression)result).ݯ(item);
           if (scope.ݩ.ӱ.ڌ == TokenKind.CloseBracket)
           {
             break;
@@ -1039,9 +1039,9 @@ namespace ᅂ
       return true;
     }
 
-    internal static ڄ.ConstantValue ParseDoubleLiteral(ScopeContext scope,string text)
+    internal static CoreModel.ConstantValue ParseDoubleLiteral(ScopeContext scope,string text)
     {
-      var Result = new ڄ.ConstantValue(scope.Host.GetPrimitiveType(12));
+      var Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(12));
       // A text that fails to parse leaves the default value with no error reported.
       try
       {
@@ -1060,7 +1060,7 @@ namespace ᅂ
       // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
       // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
       // type-argument token is taken only when a type-argument list can be skipped from here.
-      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == TokenKind.Colon) && ((scope.ᙔ & (ڄ.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen) || ((scope.ݩ.ӱ.ڌ == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
+      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == TokenKind.Colon) && ((scope.ᙔ & (CoreModel.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen) || ((scope.ݩ.ӱ.ڌ == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
       {
         if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
@@ -1121,9 +1121,9 @@ namespace ᅂ
             Result = indexer;
           }
 
-          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)indexer.ด);
+          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)indexer.ด);
           indexer.IsAsync = true;
-          indexer.Parameters = new ڄ.ArgumentList();
+          indexer.Parameters = new CoreModel.ArgumentList();
           if (!ParseDelimitedExpressionList(scope,true,indexer.Parameters))
           {
             return null;
@@ -1146,10 +1146,10 @@ namespace ᅂ
             Result = call;
           }
 
-          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
           call.IsAsync = false;
-          ڄ.NamedArgumentList namedArguments = null;
-          call.Parameters = new ڄ.ArgumentList();
+          CoreModel.NamedArgumentList namedArguments = null;
+          call.Parameters = new CoreModel.ArgumentList();
           if (!ParseNamedArgumentList(scope,call.Parameters,ref namedArguments))
           {
             return null;
@@ -1166,9 +1166,9 @@ namespace ᅂ
             // restarts from the new head without consuming a token here.
             switch (ResolutionRules.ParseQualifiedName(scope,ref head))
             {
-              case (ڄ.ResolveResult)2:
+              case (CoreModel.ResolveResult)2:
                 return null;
-              case (ڄ.ResolveResult)1:
+              case (CoreModel.ResolveResult)1:
                 Result = head;
                 continue;
             }
@@ -1209,11 +1209,11 @@ namespace ᅂ
         return null;
       }
       scope.ݩ.ӱ.ڍ();
-      var site = new ڄ.CallSite(null);
+      var site = new CoreModel.CallSite(null);
       site.jos = isAsync;
       for (;;)
       {
-        var clause = new ڄ.LambdaClause();
+        var clause = new CoreModel.LambdaClause();
         site.joq.Add(clause);
         if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
         {
@@ -1276,9 +1276,9 @@ namespace ᅂ
 
       if (scope.ݩ.edd)
       {
-        var Result2 = new ڄ.LambdaBlock();
+        var Result2 = new CoreModel.LambdaBlock();
         Result2.jop = site;
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)Result2.ด);
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result2.ด);
 
         return Result2;
       }
@@ -1288,7 +1288,7 @@ namespace ᅂ
 
     internal static ExpressionNode ParseTypeReferenceOrDelegate(ScopeContext scope)
     {
-      ڄ.TypeReference type;
+      CoreModel.TypeReference type;
       // These keywords start an anonymous object initializer, but only inside a method; outside
       // one they fall through to type parsing.
       if ((scope.ݩ.ӱ.ڌ == TokenKind.Class) || (scope.ݩ.ӱ.ڌ == TokenKind.Record))
@@ -1310,7 +1310,7 @@ namespace ᅂ
           return null;
         }
 
-        var reference = new ڄ.DelegateReference();
+        var reference = new CoreModel.DelegateReference();
         reference.ด.ጷ(Result.ด);
         if (!(Result is Prirara.Compiler.TypedExpression))
         {
@@ -1339,8 +1339,8 @@ namespace ᅂ
           return null;
         }
 
-        var location = new ڄ.SourcePosition();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)location);
+        var location = new CoreModel.SourcePosition();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)location);
         var names = ParseHelpers.ParseQualifiedName(scope,false);
         if (names == null)
         {
@@ -1349,9 +1349,9 @@ namespace ᅂ
 
         if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
         {
-          if (scope.ᓞ == (ڄ.ContextKind)14)
+          if (scope.ᓞ == (CoreModel.ContextKind)14)
           {
-            scope.ᓞ = (ڄ.ContextKind)4;
+            scope.ᓞ = (CoreModel.ContextKind)4;
           }
           var typeArgs = ParseHelpers.ParseTypeNameList(scope);
           if (typeArgs == null)
@@ -1375,7 +1375,7 @@ namespace ᅂ
             return null;
           }
 
-          if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as ڄ.GenericInstance,type,typeArgs))
+          if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as CoreModel.GenericInstance,type,typeArgs))
           {
             return null;
           }
@@ -1393,7 +1393,7 @@ namespace ᅂ
           return null;
         }
 
-        type = ڄ.OverloadResolver.UnwrapLink(type);
+        type = CoreModel.OverloadResolver.UnwrapLink(type);
         while (scope.ݩ.ӱ.ڌ == TokenKind.Dot)
         {
           scope.ݩ.ӱ.ڍ();
@@ -1405,13 +1405,13 @@ namespace ᅂ
           names[0] = scope.ݩ.ӱ.ڞ;
           names[1] = scope.ݩ.ӱ.ڡ;
 
-          if ((type.GetNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]) == null))
+          if ((type.GetNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null))
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.UnknownType,ڄ.Helpers.GetDisplayTypeName(type)+"."+names[1]);
+            scope.Host.ReportError(scope.ݩ,OpCode.UnknownType,CoreModel.Helpers.GetDisplayTypeName(type)+"."+names[1]);
             return null;
           }
           scope.ݩ.ӱ.ڍ();
-          List<ڄ.TypeReference> nestedArgs = null;
+          List<CoreModel.TypeReference> nestedArgs = null;
           if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
           {
             nestedArgs = ParseHelpers.ParseTypeNameList(scope);
@@ -1420,7 +1420,7 @@ namespace ᅂ
               return null;
             }
 
-            var genericOuter = type as ڄ.GenericInstance;
+            var genericOuter = type as CoreModel.GenericInstance;
             if (genericOuter != null)
             {
               // A nested generic type takes the outer type's arguments in front of its own, and
@@ -1434,12 +1434,12 @@ namespace ᅂ
             {
               for (var i = 0; i < type.ᆸ; i++)
               {
-                nestedArgs.Insert(i,(ڄ.TypeReference)type.ᆹ(i));
+                nestedArgs.Insert(i,(CoreModel.TypeReference)type.ᆹ(i));
               }
             }
 
-            var candidates = type.GetGenericNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]);
-            ڄ.TypeReference nested = null;
+            var candidates = type.GetGenericNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]);
+            CoreModel.TypeReference nested = null;
             if (candidates != null)
             {
               for (var j = candidates.Length - 1; j >= 0; j--)
@@ -1464,7 +1464,7 @@ namespace ᅂ
               return null;
             }
 
-            if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,(ڄ.GenericInstance)nested,((ڄ.GenericInstance)nested).ᇳ,((ڄ.GenericInstance)nested).ᔍ))
+            if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).ᔍ))
             {
               return null;
             }
@@ -1473,7 +1473,7 @@ namespace ᅂ
           }
           else
           {
-            var nestedType = type.GetNestedClass(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,false),names[0]);
+            var nestedType = type.GetNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]);
             if (nestedType == null)
             {
               scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
@@ -1481,12 +1481,12 @@ namespace ᅂ
             }
             // A non-generic nested type inside a generic or instantiated outer type is closed over
             // the outer type's arguments.
-            if ((type.ᆸ != 0) || (type.Kind == ڄ.TypeKind.ᓷ))
+            if ((type.ᆸ != 0) || (type.Kind == CoreModel.TypeKind.ᓷ))
             {
-              ڄ.TypeReference[] outerArgs;
-              if (type.Kind == ڄ.TypeKind.ᓷ)
+              CoreModel.TypeReference[] outerArgs;
+              if (type.Kind == CoreModel.TypeKind.ᓷ)
               {
-                outerArgs = new ڄ.TypeReference[type.GenInstParamCount];
+                outerArgs = new CoreModel.TypeReference[type.GenInstParamCount];
                 for (var k = 0; k < outerArgs.Length; k++)
                 {
                   outerArgs[k] = type.GetGenInstParam(k);
@@ -1494,7 +1494,7 @@ namespace ᅂ
               }
               else
               {
-                outerArgs = new ڄ.TypeReference[type.ᆸ];
+                outerArgs = new CoreModel.TypeReference[type.ᆸ];
                 for (var k = 0; k < outerArgs.Length; k++)
                 {
                   outerArgs[k] = type.ᆹ(k);
@@ -1509,8 +1509,8 @@ namespace ᅂ
 
       if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
       {
-        var arrayAccess = new ڄ.ArrayAccessNode();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)arrayAccess.ด);
+        var arrayAccess = new CoreModel.ArrayAccessNode();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)arrayAccess.ด);
         arrayAccess.ৼ = type.GetAsSimpleArray();
         if (!ParseDelimitedExpressionList(scope,true,arrayAccess.ሄ))
         {
@@ -1528,10 +1528,10 @@ namespace ᅂ
         return arrayAccess;
       }
 
-      var call = new ڄ.CallNode();
-      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ด);
+      var call = new CoreModel.CallNode();
+      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
       call.jji = type;
-      ڄ.NamedArgumentList namedArguments = null;
+      CoreModel.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
       {
         if (scope.ݩ.ӱ.ڌ != TokenKind.OpenParen)
@@ -1544,7 +1544,7 @@ namespace ᅂ
         var oldContext = scope.ᓞ;
         // The delegate target is parsed in a special context depending on the method flag, and the
         // previous context is restored before any failure returns.
-        scope.ᓞ = (ڄ.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
+        scope.ᓞ = (CoreModel.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
         ExpressionNode target;
         if ((scope.ݩ.ӱ.ڌ == TokenKind.Self) || (scope.ݩ.ӱ.ڌ == TokenKind.Result) || (scope.ݩ.ӱ.ڌ == TokenKind.Identifier))
         {
@@ -1569,10 +1569,10 @@ namespace ᅂ
         }
 
         scope.ݩ.ӱ.ڍ();
-        call.ᜨ = new ڄ.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
-        ((ڄ.LocalVariableExpression)call.ᜨ).ԛ = type;
-        call.jjl = (ڄ.CallKind)2;
+        call.ᜨ = new CoreModel.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+        ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
         call.ᒜ = type;
         if (!CallBinder.CheckCall(scope.Host,scope,call))
@@ -1600,10 +1600,10 @@ namespace ᅂ
 
         // A value type with no arguments and no parameterless constructor becomes a default-value
         // expression instead of a constructor call.
-        if (type.IsValueType && (type.Kind != ڄ.TypeKind.ᓶ) && (call.jjn.ا == 0))
+        if (type.IsValueType && (type.Kind != CoreModel.TypeKind.ᓶ) && (call.jjn.ا == 0))
         {
-          var constructors = new ڄ.MethodList();
-          type.GetConstructors(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,true),constructors);
+          var constructors = new CoreModel.MethodList();
+          type.GetConstructors(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,true),constructors);
           for (var i = constructors.Count - 1; i >= 0; i--)
           {
             if (constructors.ᇑ(i).ᇠ != 0)
@@ -1614,25 +1614,25 @@ namespace ᅂ
 
           if (constructors.Count == 0)
           {
-            var defaultValue = new ڄ.NullableExpr(type);
+            var defaultValue = new CoreModel.NullableExpr(type);
             defaultValue.ด.ጷ(call.ด);
             return defaultValue;
           }
         }
 
-        if (!type.HasConstructor(ڄ.Helpers.GetTypeRelation((ڄ.ResolutionContext)scope,type,true)))
+        if (!type.HasConstructor(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,true)))
         {
           if (type.IsInterface)
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value190,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value190,CoreModel.Helpers.GetDisplayTypeName(type));
           }
-          else if (type is ڄ.GenericParameterSymbol)
+          else if (type is CoreModel.GenericParameterSymbol)
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value166,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value166,CoreModel.Helpers.GetDisplayTypeName(type));
           }
           else
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value167,ڄ.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.ݩ,OpCode.Value167,CoreModel.Helpers.GetDisplayTypeName(type));
           }
 
           scope.Host.HasFatalError = true;
@@ -1643,18 +1643,18 @@ namespace ᅂ
         // type it stands for.
         if (type.IsMetaClassFor != null)
         {
-          call.ᜨ = new ڄ.CallNode();
-          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
-          ((ڄ.CallNode)call.ᜨ).jji = type;
-          ((ڄ.CallNode)call.ᜨ).dno("Instance","INSTANCE");
-          ((ڄ.CallNode)call.ᜨ).jjl = (ڄ.CallKind)6;
-          ((ڄ.CallNode)call.ᜨ).ᒜ = type;
-          if (!CallBinder.CheckCall(scope.Host,scope,(ڄ.CallNode)call.ᜨ))
+          call.ᜨ = new CoreModel.CallNode();
+          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+          ((CoreModel.CallNode)call.ᜨ).jji = type;
+          ((CoreModel.CallNode)call.ᜨ).dno("Instance","INSTANCE");
+          ((CoreModel.CallNode)call.ᜨ).jjl = (CoreModel.CallKind)6;
+          ((CoreModel.CallNode)call.ᜨ).ᒜ = type;
+          if (!CallBinder.CheckCall(scope.Host,scope,(CoreModel.CallNode)call.ᜨ))
           {
             return null;
           }
 
-          call.jjl = (ڄ.CallKind)0;
+          call.jjl = (CoreModel.CallKind)0;
           call.dno("New","NEW");
           call.ᒜ = scope.Host.FObjectTypeDef;
           if (!CallBinder.CheckCall(scope.Host,scope,call))
@@ -1662,18 +1662,18 @@ namespace ᅂ
             return null;
           }
 
-          var metaCast = new ڄ.UnaryNode();
-          scope.ݩ.ӱ.ehu((ڄ.SourceLocation)metaCast.ด);
+          var metaCast = new CoreModel.UnaryNode();
+          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)metaCast.ด);
           metaCast.ԛ = type.IsMetaClassFor;
-          metaCast.jjb = ڄ.OperatorKind.Cast;
+          metaCast.jjb = CoreModel.OperatorKind.Cast;
           metaCast.jjc = call;
           return metaCast;
         }
 
-        call.ᜨ = new ڄ.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((ڄ.SourceLocation)call.ᜨ.ด);
-        ((ڄ.LocalVariableExpression)call.ᜨ).ԛ = type;
-        call.jjl = (ڄ.CallKind)2;
+        call.ᜨ = new CoreModel.LocalVariableExpression();
+        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+        ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
         call.ᒜ = type;
         call.jji = type;
@@ -1681,7 +1681,7 @@ namespace ᅂ
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {
-            var cast = new ڄ.UnaryNode((ڄ.ExpressionNode)call,requestedType,ڄ.OperatorKind.Cast);
+            var cast = new CoreModel.UnaryNode((CoreModel.ExpressionNode)call,requestedType,CoreModel.OperatorKind.Cast);
             cast.ด.ጷ(call.ด);
             return cast;
           }
@@ -1694,7 +1694,7 @@ namespace ᅂ
       return null;
     }
 
-    internal static bool ParseDelimitedExpressionList(ScopeContext scope,bool brackets,ڄ.ArgumentList arguments)
+    internal static bool ParseDelimitedExpressionList(ScopeContext scope,bool brackets,CoreModel.ArgumentList arguments)
     {
       TokenKind openToken, closeToken;
       if (brackets)
@@ -1725,18 +1725,18 @@ namespace ᅂ
       // The member-access restriction is lifted inside the delimiters, and the saved flags are put
       // back on every exit path.
       var oldFlags = scope.ᙔ;
-      scope.ᙔ = scope.ᙔ & ~(ڄ.ModifierFlags)1;
+      scope.ᙔ = scope.ᙔ & ~(CoreModel.ModifierFlags)1;
       for (;;)
       {
         var slot = arguments.ݯ();
         if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
-          slot.ᗲ = ڄ.ParameterMode.Out;
+          slot.ᗲ = CoreModel.ParameterMode.Out;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
-          slot.ᗲ = ڄ.ParameterMode.Var;
+          slot.ᗲ = CoreModel.ParameterMode.Var;
           scope.ݩ.ӱ.ڍ();
         }
 
@@ -1775,7 +1775,7 @@ namespace ᅂ
       return true;
     }
 
-    internal static bool ParseNamedArgumentList(ScopeContext scope,ڄ.ArgumentList arguments,ref ڄ.NamedArgumentList namedArguments)
+    internal static bool ParseNamedArgumentList(ScopeContext scope,CoreModel.ArgumentList arguments,ref CoreModel.NamedArgumentList namedArguments)
     {
       if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
       {
@@ -1794,17 +1794,17 @@ namespace ᅂ
       var hasNamedArguments = false;
       for (;;)
       {
-        ڄ.ArgumentSlot slot = null;
+        CoreModel.ArgumentSlot slot = null;
         if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ParameterMode.Out;
+          slot.ᗲ = CoreModel.ParameterMode.Out;
           scope.ݩ.ӱ.ڍ();
         }
         else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = ڄ.ParameterMode.Var;
+          slot.ᗲ = CoreModel.ParameterMode.Var;
           scope.ݩ.ӱ.ڍ();
         }
         else
@@ -1825,12 +1825,12 @@ namespace ᅂ
             {
               if (namedArguments == null)
               {
-                namedArguments = new ڄ.NamedArgumentList();
+                namedArguments = new CoreModel.NamedArgumentList();
               }
 
               hasNamedArguments = true;
               var named = namedArguments.ݯ();
-              scope.ݩ.ӱ.ehu((ڄ.SourceLocation)named.ด);
+              scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)named.ด);
               scope.ݩ.ӱ.ڍ();
               named.Initialize(name,text);
               named.Value = ParseFullExpression(scope);
@@ -1893,7 +1893,7 @@ namespace ᅂ
       return true;
     }
 
-    internal static ڄ.LocalVariableExpression ParseNativeTypeReference(ScopeContext scope)
+    internal static CoreModel.LocalVariableExpression ParseNativeTypeReference(ScopeContext scope)
     {
       var typeRef = TypeParser.ParseTypeReference(scope,null,"","");
       if (typeRef == null)
@@ -1907,8 +1907,8 @@ namespace ᅂ
         return null;
       }
 
-      var nk = new ڄ.LocalVariableExpression();
-      scope.ݩ.ӱ.ehu((ڄ.SourceLocation)nk.ด);
+      var nk = new CoreModel.LocalVariableExpression();
+      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)nk.ด);
       nk.ԛ = typeRef;
 
       return nk;

@@ -1,14 +1,14 @@
-namespace ᅂ
+namespace FrontEnd
 {
-    using ڄ;
+    using CoreModel;
     using ConstantNode = CodeModel.ConstantInitializer;
-    using UnaryOperator = ڄ.OperatorKind;
+    using UnaryOperator = CoreModel.OperatorKind;
     // The statement nodes under the names this file gives them (NodeBase.Base.cs).
     using ArrayCreationNode = global::BreakStatement;
     using YieldNode = global::YieldStatement;
     using CatchClauseNode = global::ExceptItem;
     using AccessMode = global::StatementBlock.AccessMode;
-    using ScopeTable = ڄ.MethodContracts;
+    using ScopeTable = CoreModel.MethodContracts;
     using System.Collections.Generic;
     using Tokens;
     using CodeModel;

@@ -1,4 +1,4 @@
-namespace ᅂ {
+namespace FrontEnd {
   using System;
   using Metadata;
   using System.Diagnostics;
@@ -13,29 +13,29 @@ namespace ᅂ {
     /// rewritten tree or a runtime-built node. It returns false on a reported error, and a null
     /// expression counts as success.
     /// </summary>
-    internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ref ڄ.ExpressionNode expression, ڄ.TypeReference expectedType) {
+    internal static bool ResolveExpression(CompilerProject project, ScopeContext scope, ref CoreModel.ExpressionNode expression, CoreModel.TypeReference expectedType) {
       if (expression == null) {
         return true;
       }
-      ڄ.ExpressionNode current;
-      ڄ.TypeReference type;
-      ڄ.ConstantValue constant;
+      CoreModel.ExpressionNode current;
+      CoreModel.TypeReference type;
+      CoreModel.ConstantValue constant;
       int memberCount, i, elementCount, j;
-      ڄ.UnaryNode unary;
+      CoreModel.UnaryNode unary;
       ExpressionBuilder builder, unaryBuilder;
       bool lifted;
-      ڄ.BinaryNode binary;
-      ڄ.TypeReference rightType;
-      ڄ.BinaryNode flagsTest;
-      ڄ.UnaryNode check;
-      ڄ.TypeReference leftOperandType, rightOperandType;
-      ڄ.ExpressionNode leftInvoke;
+      CoreModel.BinaryNode binary;
+      CoreModel.TypeReference rightType;
+      CoreModel.BinaryNode flagsTest;
+      CoreModel.UnaryNode check;
+      CoreModel.TypeReference leftOperandType, rightOperandType;
+      CoreModel.ExpressionNode leftInvoke;
       bool isDynamic;
-      ڄ.ExpressionNode rightInvoke;
+      CoreModel.ExpressionNode rightInvoke;
       ExpressionBuilder convertBuilder;
       ExpressionBuilder binaryBuilder;
       switch (expression.ValueKind) {
-        case ڄ.ValueKind.In:
+        case CoreModel.ValueKind.In:
           // Sub-expressions that fail set HasFatalError but do not stop the loop, so later members
           // still get resolved and reported.
           for (memberCount = ((Prirara.Compiler.MemberAccessExpression)expression).Member.Count, i = 0; i < memberCount; i++) {
@@ -47,43 +47,43 @@ namespace ᅂ {
             }
           }
           break;
-        case ڄ.ValueKind.Range:
-          current = ((ڄ.BinaryExpression)expression).Left;
+        case CoreModel.ValueKind.Range:
+          current = ((CoreModel.BinaryExpression)expression).Left;
           if (current != null && !ResolveExpression(project, scope, ref current, expectedType)) {
             project.HasFatalError = true;
           } else {
-            ((ڄ.BinaryExpression)expression).Left = current;
+            ((CoreModel.BinaryExpression)expression).Left = current;
           }
-          current = ((ڄ.BinaryExpression)expression).Right;
+          current = ((CoreModel.BinaryExpression)expression).Right;
           if (current != null && !ResolveExpression(project, scope, ref current, expectedType)) {
             project.HasFatalError = true;
           } else {
-            ((ڄ.BinaryExpression)expression).Right = current;
+            ((CoreModel.BinaryExpression)expression).Right = current;
           }
           break;
-        case ڄ.ValueKind.Assignment:
-          current = ((ڄ.AssignmentTarget)expression).Expression;
+        case CoreModel.ValueKind.Assignment:
+          current = ((CoreModel.AssignmentTarget)expression).Expression;
           // The assigned expression is resolved with no expected type, and a failure here returns
           // at once.
           if (!ResolveExpression(project, scope, ref current, null)) {
             return false;
           }
-          ((ڄ.AssignmentTarget)expression).Expression = current;
+          ((CoreModel.AssignmentTarget)expression).Expression = current;
           break;
-        case ڄ.ValueKind.InlineArray:
-          for (elementCount = ((ڄ.ArrayExpression)expression).Count, j = 0; j < elementCount; j++) {
-            current = ((ڄ.ArrayExpression)expression)[j];
+        case CoreModel.ValueKind.InlineArray:
+          for (elementCount = ((CoreModel.ArrayExpression)expression).Count, j = 0; j < elementCount; j++) {
+            current = ((CoreModel.ArrayExpression)expression)[j];
             // Array elements are resolved against the array's element type, not the outer
             // expectedType.
-            if (ResolveExpression(project, scope, ref current, ((ڄ.ArrayExpression)expression).ElementType)) {
-              ((ڄ.ArrayExpression)expression)[j] = current;
+            if (ResolveExpression(project, scope, ref current, ((CoreModel.ArrayExpression)expression).ElementType)) {
+              ((CoreModel.ArrayExpression)expression)[j] = current;
             } else {
               project.HasFatalError = true;
             }
           }
           break;
-        case ڄ.ValueKind.Unary:
-          unary = (ڄ.UnaryNode)expression;
+        case CoreModel.ValueKind.Unary:
+          unary = (CoreModel.UnaryNode)expression;
           current = unary.Operand;
           if (!ResolveExpression(project, scope, ref current, null)) {
             return false;
@@ -99,19 +99,19 @@ namespace ᅂ {
               return true;
             }
             switch (unary.Operator) {
-              case ڄ.OperatorKind.Assigned:
+              case CoreModel.OperatorKind.Assigned:
                 break;
-              case ڄ.OperatorKind.AddressOf:
+              case CoreModel.OperatorKind.AddressOf:
                 break;
-              case ڄ.OperatorKind.Cast:
-              case ڄ.OperatorKind.As:
+              case CoreModel.OperatorKind.Cast:
+              case CoreModel.OperatorKind.As:
                 builder = project.GetDynamicResolver();
                 if (builder == null) {
                   return false;
                 }
                 // The last argument is true only for As, which marks a conversion that does not
                 // throw.
-                expression = builder.BuildConvertExpression(scope, unary.Operand, unary.Type, unary.Operator == ڄ.OperatorKind.As);
+                expression = builder.BuildConvertExpression(scope, unary.Operand, unary.Type, unary.Operator == CoreModel.OperatorKind.As);
                 return !(expression == null);
               default:
                 unaryBuilder = project.GetDynamicResolver();
@@ -125,23 +125,23 @@ namespace ᅂ {
           // Unary operators go to the binder first. The hand-written handling below runs only when
           // no operator is found.
           switch (project.BindUnaryOperator(scope, unary.Type, unary.Operand, ref current, unary.Operator)) {
-            case ڄ.ResolveResult.Resolved: // Operator found, all good
+            case CoreModel.ResolveResult.Resolved: // Operator found, all good
               expression = current;
               break;
-            case ڄ.ResolveResult.Failed: // operator found, but there was compile error.
+            case CoreModel.ResolveResult.Failed: // operator found, but there was compile error.
               return false;
-            case ڄ.ResolveResult.Unresolved: // manual resolve
+            case CoreModel.ResolveResult.Unresolved: // manual resolve
               lifted = false;
               // A nullable operand lifts the operation: the operator works on the underlying type,
               // and the result is made nullable again after the switch. Assigned and AddressOf are
               // not lifted.
-              if (type != null && type.IsNullable && unary.Operator != ڄ.OperatorKind.Assigned && unary.Operator != ڄ.OperatorKind.AddressOf) {
+              if (type != null && type.IsNullable && unary.Operator != CoreModel.OperatorKind.Assigned && unary.Operator != CoreModel.OperatorKind.AddressOf) {
                 lifted = true;
                 unary.IsLifted = true;
                 type = type.GetGenInstParam(0);
               }
               switch (unary.Operator) {
-                case ڄ.OperatorKind.Plus:
+                case CoreModel.OperatorKind.Plus:
                   if (type != null) {
                     switch (type.TypeCode) {
                       case 3:
@@ -152,7 +152,7 @@ namespace ᅂ {
                       case 12:
                         // A constant operand replaces the unary node. It keeps the node in
                         // Expression so it can re-evaluate itself later.
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
                         }
@@ -160,32 +160,32 @@ namespace ᅂ {
                         unary.IsLifted = lifted;
                         break;
                       default:
-                        project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(type) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
+                        project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(type) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
                         return false;
                     }
                   } else {
-                    project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
+                    project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
                     return false;
                   }
                   break;
-                case ڄ.OperatorKind.Assigned:
+                case CoreModel.OperatorKind.Assigned:
                   // Assigned always yields FBooleanTypeDef, and the Not built for nil comparisons uses
                   // FBooleanTypeDef too. An operand with no type is reported against Object.
                   if (type != null) {
                     unary.Type = project.FBooleanTypeDef;
                   } else {
-                    project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Object");
+                    project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Object");
                     return false;
                   }
                   break;
-                case ڄ.OperatorKind.Negate:
+                case CoreModel.OperatorKind.Negate:
                   if (type != null) {
                     switch (type.TypeCode) {
                       // Before negating a constant of kind 4, its value is widened: to Int16 when
                       // it fits kind 3, otherwise to Int64. The negated value then has room in its
                       // new type.
                       case 4:
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(3)) {
                             TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FSByteTypeDef);
@@ -199,7 +199,7 @@ namespace ᅂ {
                       // The same widening for kind 6: Int64 when it fits kind 5, otherwise
                       // FInt32TypeDef.
                       case 6:
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                           if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(5)) {
                             TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt16TypeDef);
@@ -213,7 +213,7 @@ namespace ᅂ {
                       // Kind 8 is only folded when the operand is not lifted. It is widened to
                       // FInt32TypeDef when it fits kind 7, otherwise to UInt64.
                       case 8:
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           if (!lifted) {
                             ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                             if (((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(7)) {
@@ -230,11 +230,11 @@ namespace ᅂ {
                       // mismatch and flags a fatal error, but negation still runs so resolution
                       // can go on.
                       case 10:
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           if (!lifted) {
                             ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                             if (!TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, project.FInt64TypeDef)) {
-                              project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Number");
+                              project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|Number");
                               project.HasFatalError = true;
                             }
                             ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
@@ -250,7 +250,7 @@ namespace ᅂ {
                       case 9:
                       case 11:
                       case 12:
-                        if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                        if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                           if (!lifted) {
                             ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                             ((CodeModel.ConstantInitializer)unary.Operand).Value.Negate(((CodeModel.ConstantInitializer)unary.Operand).Value);
@@ -260,15 +260,15 @@ namespace ᅂ {
                         unary.Type = type;
                         break;
                       default:
-                        project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
+                        project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
                         return false;
                     }
                   } else {
-                    project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
+                    project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONumber);
                     return false;
                   }
                   break;
-                case ڄ.OperatorKind.Cast:
+                case CoreModel.OperatorKind.Cast:
                   // A forward type reference in a cast is resolved first. An unknown name reports
                   // EcUnknownType.
                   if (unary.Type is BranoMex.Prirara.Compiler.ForwardTypeSymbol) {
@@ -281,62 +281,62 @@ namespace ᅂ {
                   } else if (type == null) {
                     // An untyped operand is allowed only for array literals, anonymous methods and
                     // nil. Any other untyped operand is reported as void and fails.
-                    if (unary.Operand.ValueKind == ڄ.ValueKind.InlineArray) {
+                    if (unary.Operand.ValueKind == CoreModel.ValueKind.InlineArray) {
                       // An array literal cast to a non-set must target a one-dimensional array
                       // that can take the literal's elements. The literal then takes the cast type
                       // as its element type and replaces the cast.
                       if (unary.Type.IsSet <= 0) {
                         //it's not a set, so it must be an array
                         if (!unary.Type.IsArray) {
-                          project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COOpenArrayNonArrayType);
+                          project.AddDiagnostic(unary, CoreModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COOpenArrayNonArrayType);
                           return false;
                         } else if (unary.Type.ArrayDim != 1) {
-                          project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatch, "");
+                          project.AddDiagnostic(unary, CoreModel.ErrorCode.GenTypeMismatch, "");
                           return false;
-                        } else if (!project.CanPassArguments(scope.CallContext, (ڄ.ArrayExpression)unary.Operand, unary.Type, null)) {
-                          project.AddDiagnostic(unary, ڄ.ErrorCode.GenTypeMismatch, "");
+                        } else if (!project.CanPassArguments(scope.CallContext, (CoreModel.ArrayExpression)unary.Operand, unary.Type, null)) {
+                          project.AddDiagnostic(unary, CoreModel.ErrorCode.GenTypeMismatch, "");
                           return false;
                         }
                       }
-                      ((ڄ.ArrayExpression)unary.Operand).ElementType = unary.Type;
+                      ((CoreModel.ArrayExpression)unary.Operand).ElementType = unary.Type;
                       expression = unary.Operand;
                       return true;
-                    } else if (unary.Operand.ValueKind == ڄ.ValueKind.AnonymousMethod) {
+                    } else if (unary.Operand.ValueKind == CoreModel.ValueKind.AnonymousMethod) {
                       expression = unary.Operand;
                       if (!ExpressionHelper.ConvertAnonymousMethod(project, scope, unary.Type, ref expression)) {
                         return false;
                       }
-                      if (expression.ValueKind != ڄ.ValueKind.MethodAddress) {
-                        project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COAnyType);
+                      if (expression.ValueKind != CoreModel.ValueKind.MethodAddress) {
+                        project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COAnyType);
                         return false;
                       }
-                    } else if (unary.Operand.ValueKind == ڄ.ValueKind.Nil) {
+                    } else if (unary.Operand.ValueKind == CoreModel.ValueKind.Nil) {
                       // A cast nil becomes a typed nil literal. A non-nullable value type is
                       // rejected, except kinds 15 and 16; generic parameters are skipped.
-                      if (!(unary.Type is ڄ.GenericParameterSymbol)) {
+                      if (!(unary.Type is CoreModel.GenericParameterSymbol)) {
                         expression = unary.Operand;
-                        ((ڄ.LiteralNode)expression).Kind = ڄ.LiteralKind.Typed;
-                        ((ڄ.LiteralNode)expression).LiteralType = unary.Type;
+                        ((CoreModel.LiteralNode)expression).Kind = CoreModel.LiteralKind.Typed;
+                        ((CoreModel.LiteralNode)expression).LiteralType = unary.Type;
                         if (unary.Type == null) {
-                          project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.Type));
+                          project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, "nil|" + CoreModel.Helpers.GetDisplayTypeName(unary.Type));
                           return false;
                         }
                         if (unary.Type.TypeCode != 15 && unary.Type.TypeCode != 16) {
                           if (unary.Type.IsValueType && !unary.Type.IsNullable) {
-                            project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, "nil|" + ڄ.Helpers.GetDisplayTypeName(unary.Type));
+                            project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, "nil|" + CoreModel.Helpers.GetDisplayTypeName(unary.Type));
                             return false;
                           }
                         }
                       }
                     } else {
-                      project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COAnyType);
+                      project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, BranoMex.Prirara.Compiler.Properties.Resources.COVoid + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COAnyType);
                       return false;
                     }
                   }
                   // A constant cast folds when TryConvertConstant succeeds. If it fails, the cast
                   // is still accepted for an integral constant cast to kind 15 or 16, or for a
                   // cast to kind 18; anything else reports an invalid cast.
-                  if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                  if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                     if (TryConvertConstant(((CodeModel.ConstantInitializer)unary.Operand).Value, unary.Type)) {
                       ((CodeModel.ConstantInitializer)unary.Operand).Expression = expression;
                       expression = unary.Operand; // sneaky sneaky! asking the CV node to re-evaluate itself when the ancestors are known.
@@ -351,15 +351,15 @@ namespace ᅂ {
                     }
                   }
                   break;
-                case ڄ.OperatorKind.Not:
+                case CoreModel.OperatorKind.Not:
                   if (type != null) {
-                    if (ڄ.Helpers.IsIntegerKind(type.TypeCode) || type.TypeCode == 1 || type.IsEnum) {
-                      if (unary.Operand.ValueKind == ڄ.ValueKind.Constant) {
+                    if (CoreModel.Helpers.IsIntegerKind(type.TypeCode) || type.TypeCode == 1 || type.IsEnum) {
+                      if (unary.Operand.ValueKind == CoreModel.ValueKind.Constant) {
                         // Before complementing an integral constant that is not an integer kind
                         // code, it moves to the type of the next kind code when its value fits
                         // there. The result is then typed by that wider kind, not the original
                         // one.
-                        if (ڄ.Helpers.IsIntegerKind(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && !ڄ.Helpers.IsIntegerKindCode(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && ((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1)) {
+                        if (CoreModel.Helpers.IsIntegerKind(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && !CoreModel.Helpers.IsIntegerKindCode(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode) && ((CodeModel.ConstantInitializer)unary.Operand).Value.CanConvertTo(((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1)) {
                           switch (((CodeModel.ConstantInitializer)unary.Operand).Value.DeclaredType.TypeCode + 1) {
                             case 4: type = project.FByteTypeDef; break;
                             case 6: type = project.UInt16Type; break;
@@ -373,7 +373,7 @@ namespace ᅂ {
                             case 9:
                               break;
                           }
-                          constant = new ڄ.ConstantValue(type);
+                          constant = new CoreModel.ConstantValue(type);
                           constant.AssignValue(((CodeModel.ConstantInitializer)unary.Operand).Value);
                           ((CodeModel.ConstantInitializer)unary.Operand).Value = constant;
                         }
@@ -388,18 +388,18 @@ namespace ᅂ {
                     }
                   }
                   // invalid type
-                  project.AddDiagnostic(unary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType);
+                  project.AddDiagnostic(unary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, unary.Operand) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COOrdinalType);
                   return false;
               }
               // A lifted result of a non-nullable value type is wrapped back into a nullable type.
               if (unary.IsLifted && unary.Type != null && !unary.Type.IsNullable && unary.Type.IsValueType) {
-                unary.Type = new ڄ.NullableType(project, project.NullableTypeMarker, unary.Type);
+                unary.Type = new CoreModel.NullableType(project, project.NullableTypeMarker, unary.Type);
               }
               break;
           }
           break;
-        case ڄ.ValueKind.Binary:
-          binary = (ڄ.BinaryNode)expression;
+        case CoreModel.ValueKind.Binary:
+          binary = (CoreModel.BinaryNode)expression;
           current = binary.Left;
           if (!ResolveExpression(project, scope, ref current, null)) {
             return false;
@@ -415,21 +415,21 @@ namespace ᅂ {
           // operands on either side, and Divide wraps an integral left operand in a cast to
           // Double.
           if (type != null && project.CheckOverflow) {
-            if (binary.Operator == ڄ.OperatorKind.IntDivide || binary.Operator == ڄ.OperatorKind.Divide) {
-              if (binary.Operator == ڄ.OperatorKind.IntDivide) {
-                if (ڄ.Helpers.IsFloatKind(type.TypeCode)) {
-                  project.AddDiagnostic(binary.Left, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(type) + "|Integer");
+            if (binary.Operator == CoreModel.OperatorKind.IntDivide || binary.Operator == CoreModel.OperatorKind.Divide) {
+              if (binary.Operator == CoreModel.OperatorKind.IntDivide) {
+                if (CoreModel.Helpers.IsFloatKind(type.TypeCode)) {
+                  project.AddDiagnostic(binary.Left, CoreModel.ErrorCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(type) + "|Integer");
                   project.HasFatalError = true;
                 }
                 rightType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (rightType != null && ڄ.Helpers.IsFloatKind(rightType.TypeCode)) {
-                  project.AddDiagnostic(binary.Right, ڄ.ErrorCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(rightType) + "|Integer");
+                if (rightType != null && CoreModel.Helpers.IsFloatKind(rightType.TypeCode)) {
+                  project.AddDiagnostic(binary.Right, CoreModel.ErrorCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(rightType) + "|Integer");
                   project.HasFatalError = true;
                 }
               } else {
-                if (ڄ.Helpers.IsIntegerKind(type.TypeCode)) {
-                  binary.Left = new ڄ.UnaryNode(binary.Left, project.DoubleType, ڄ.OperatorKind.Cast);
-                  binary.Left.Position.CopyFrom(((ڄ.UnaryNode)binary.Left).Operand);
+                if (CoreModel.Helpers.IsIntegerKind(type.TypeCode)) {
+                  binary.Left = new CoreModel.UnaryNode(binary.Left, project.DoubleType, CoreModel.OperatorKind.Cast);
+                  binary.Left.Position.CopyFrom(((CoreModel.UnaryNode)binary.Left).Operand);
                 }
               }
             }
@@ -437,16 +437,16 @@ namespace ᅂ {
           // An enum-flags "in" test is rewritten as "(left and right) <> 0": the operator is
           // changed to And in place, wrapped in a NotEqual node against a zero constant of the
           // same enum type, and the new tree is handed to CallBinder for resolution.
-          if (type != null && type.TypeCode == 203 && binary.Operator == ڄ.OperatorKind.In && type.IsEnumFlags) {
-            binary.Operator = ڄ.OperatorKind.And;
-            flagsTest = new ڄ.BinaryNode();
-            flagsTest.Operator = ڄ.OperatorKind.NotEqual;
+          if (type != null && type.TypeCode == 203 && binary.Operator == CoreModel.OperatorKind.In && type.IsEnumFlags) {
+            binary.Operator = CoreModel.OperatorKind.And;
+            flagsTest = new CoreModel.BinaryNode();
+            flagsTest.Operator = CoreModel.OperatorKind.NotEqual;
             flagsTest.Left = binary;
             flagsTest.Position.CopyFrom(binary.Position);
             flagsTest.Right = new CodeModel.ConstantInitializer();
             flagsTest.Type = project.FBooleanTypeDef;
             binary.Type = type;
-            ((CodeModel.ConstantInitializer)flagsTest.Right).Value = new ڄ.ConstantValue(type);
+            ((CodeModel.ConstantInitializer)flagsTest.Right).Value = new CoreModel.ConstantValue(type);
             ((CodeModel.ConstantInitializer)flagsTest.Right).Position.CopyFrom(binary.Position);
             ((CodeModel.ConstantInitializer)flagsTest.Right).Value.AsInt64 = 0L;
             expression = flagsTest;
@@ -454,18 +454,18 @@ namespace ᅂ {
           }
           // Comparing a nullable with nil becomes an Assigned check, and "= nil" also gets a Not
           // on top. The result returns early because it needs no operator binding.
-          if (type != null && type.IsNullable && binary.Right.ValueKind == ڄ.ValueKind.Nil) {
-            if (binary.Operator == ڄ.OperatorKind.Equal || binary.Operator == ڄ.OperatorKind.NotEqual) {
-              check = new ڄ.UnaryNode();
+          if (type != null && type.IsNullable && binary.Right.ValueKind == CoreModel.ValueKind.Nil) {
+            if (binary.Operator == CoreModel.OperatorKind.Equal || binary.Operator == CoreModel.OperatorKind.NotEqual) {
+              check = new CoreModel.UnaryNode();
               check.Type = project.FBooleanTypeDef;
-              check.Operator = ڄ.OperatorKind.Assigned;
+              check.Operator = CoreModel.OperatorKind.Assigned;
               check.Operand = binary.Left;
               check.Position.CopyFrom(binary.Position);
               expression = check;
-              if (binary.Operator != ڄ.OperatorKind.NotEqual) {
-                check = new ڄ.UnaryNode();
+              if (binary.Operator != CoreModel.OperatorKind.NotEqual) {
+                check = new CoreModel.UnaryNode();
                 check.Type = project.FBooleanTypeDef;
-                check.Operator = ڄ.OperatorKind.Not;
+                check.Operator = CoreModel.OperatorKind.Not;
                 check.Operand = expression;
                 check.Position.CopyFrom(binary.Position);
                 expression = check;
@@ -475,20 +475,20 @@ namespace ᅂ {
           }
           // Constant operands are coerced to a shared type before binding. Or, Xor, And, the
           // shifts and every operator ordered after Is are left alone.
-          if (binary.Left.ValueKind == ڄ.ValueKind.Constant || binary.Right.ValueKind == ڄ.ValueKind.Constant) {
-            if (binary.Operator != ڄ.OperatorKind.Or
-              && binary.Operator != ڄ.OperatorKind.Xor
-              && binary.Operator != ڄ.OperatorKind.And
-              && binary.Operator != ڄ.OperatorKind.ShiftLeft
-              && binary.Operator != ڄ.OperatorKind.ShiftRight
-              && binary.Operator <= ڄ.OperatorKind.Is
+          if (binary.Left.ValueKind == CoreModel.ValueKind.Constant || binary.Right.ValueKind == CoreModel.ValueKind.Constant) {
+            if (binary.Operator != CoreModel.OperatorKind.Or
+              && binary.Operator != CoreModel.OperatorKind.Xor
+              && binary.Operator != CoreModel.OperatorKind.And
+              && binary.Operator != CoreModel.OperatorKind.ShiftLeft
+              && binary.Operator != CoreModel.OperatorKind.ShiftRight
+              && binary.Operator <= CoreModel.OperatorKind.Is
               ) {
-              if (binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
+              if (binary.Left.ValueKind == CoreModel.ValueKind.Constant && binary.Right.ValueKind == CoreModel.ValueKind.Constant) {
                 // When both sides are constant, the common type is tried first. If a non-integer
                 // common type cannot hold both values, the next kind code up is used instead,
                 // provided either value fits there.
                 type = project.GetCommonType(((CodeModel.ConstantInitializer)binary.Left).Value.DeclaredType, ((CodeModel.ConstantInitializer)binary.Right).Value.DeclaredType);
-                if (type != null && !ڄ.Helpers.IsIntegerKindCode(type.TypeCode)) {
+                if (type != null && !CoreModel.Helpers.IsIntegerKindCode(type.TypeCode)) {
                   if (!(((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode) && ((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode))) {
                     if (((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode + 1) || ((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode + 1)) {
                       type = project.GetPrimitiveType((byte)(type.TypeCode + 1));
@@ -500,32 +500,32 @@ namespace ᅂ {
                 // operator symbol.
                 if (type != null && ((CodeModel.ConstantInitializer)binary.Left).Value.DeclaredType != type) {
                   if (!((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode)) {
-                    project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
+                    project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + CoreModel.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
                     return false;
                   }
-                  constant = new ڄ.ConstantValue(type);
+                  constant = new CoreModel.ConstantValue(type);
                   constant.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
                   ((CodeModel.ConstantInitializer)binary.Left).Value = constant;
                 }
                 if (type != null && ((CodeModel.ConstantInitializer)binary.Right).Value.DeclaredType != type) {
                   if (!((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode)) {
-                    project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
+                    project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + CoreModel.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
                     return false;
                   }
-                  constant = new ڄ.ConstantValue(type);
+                  constant = new CoreModel.ConstantValue(type);
                   constant.AssignValue(((CodeModel.ConstantInitializer)binary.Right).Value);
                   ((CodeModel.ConstantInitializer)binary.Right).Value = constant;
                 }
-              } else if (binary.Left.ValueKind == ڄ.ValueKind.Constant) {
+              } else if (binary.Left.ValueKind == CoreModel.ValueKind.Constant) {
                 type = project.GetArgumentType(scope.CallContext, binary.Right);
                 leftOperandType = project.GetArgumentType(scope.CallContext, binary.Left);
                 // Only one side is constant here. The constant is narrowed to the other side's
                 // integral type, and only when its own kind code is lower and the value fits;
                 // otherwise it is left unchanged.
-                if (type != null && ڄ.Helpers.IsIntegerKind(type.TypeCode) && leftOperandType != null && ڄ.Helpers.IsIntegerKind(leftOperandType.TypeCode) && leftOperandType.TypeCode < type.TypeCode) {
+                if (type != null && CoreModel.Helpers.IsIntegerKind(type.TypeCode) && leftOperandType != null && CoreModel.Helpers.IsIntegerKind(leftOperandType.TypeCode) && leftOperandType.TypeCode < type.TypeCode) {
                   //try narrowing down first argument to coerce its type.
                   if (((CodeModel.ConstantInitializer)binary.Left).Value.CanConvertTo(type.TypeCode)) {
-                    constant = new ڄ.ConstantValue(type);
+                    constant = new CoreModel.ConstantValue(type);
                     constant.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
                     ((CodeModel.ConstantInitializer)binary.Left).Value = constant;
                   }
@@ -533,10 +533,10 @@ namespace ᅂ {
               } else {
                 type = project.GetArgumentType(scope.CallContext, binary.Left);
                 rightOperandType = project.GetArgumentType(scope.CallContext, binary.Right);
-                if (type != null && ڄ.Helpers.IsIntegerKind(type.TypeCode) && rightOperandType != null && ڄ.Helpers.IsIntegerKind(rightOperandType.TypeCode) && rightOperandType.TypeCode < type.TypeCode) {
+                if (type != null && CoreModel.Helpers.IsIntegerKind(type.TypeCode) && rightOperandType != null && CoreModel.Helpers.IsIntegerKind(rightOperandType.TypeCode) && rightOperandType.TypeCode < type.TypeCode) {
                   //try narrowing down second argument to coerce its type.
                   if (((CodeModel.ConstantInitializer)binary.Right).Value.CanConvertTo(type.TypeCode)) {
-                    constant = new ڄ.ConstantValue(type);
+                    constant = new CoreModel.ConstantValue(type);
                     constant.AssignValue(((CodeModel.ConstantInitializer)binary.Right).Value);
                     ((CodeModel.ConstantInitializer)binary.Right).Value = constant;
                   }
@@ -586,19 +586,19 @@ namespace ᅂ {
           // operation. A missing dynamic resolver fails the expression.
           if (isDynamic) {
             switch (binary.Operator) {
-              case ڄ.OperatorKind.Is:
-              case ڄ.OperatorKind.In:
-              case ڄ.OperatorKind.IsNot:
-              case ڄ.OperatorKind.NotIn:
+              case CoreModel.OperatorKind.Is:
+              case CoreModel.OperatorKind.In:
+              case CoreModel.OperatorKind.IsNot:
+              case CoreModel.OperatorKind.NotIn:
                 break;
-              case ڄ.OperatorKind.As:
+              case CoreModel.OperatorKind.As:
                 convertBuilder = project.GetDynamicResolver();
                 if (convertBuilder == null) {
                   return false;
                 }
                 // The As target type is taken from the right operand, which must be a
                 // LocalVariableExpression here, or the cast throws.
-                expression = convertBuilder.BuildConvertExpression(scope, binary.Left, ((ڄ.LocalVariableExpression)binary.Right).Type, false);
+                expression = convertBuilder.BuildConvertExpression(scope, binary.Left, ((CoreModel.LocalVariableExpression)binary.Right).Type, false);
                 return !(expression == null);
               default:
                 binaryBuilder = project.GetDynamicResolver();
@@ -611,24 +611,24 @@ namespace ᅂ {
           }
           type = project.ResolveBinaryOperatorType(scope, binary.Left, binary.Right, binary.Operator);
           // x in [a, b..c] (a list with no type of its own) is the In node, which the back end tests as a chain of comparisons.
-          if (type != null && binary.Operator == ڄ.OperatorKind.In && binary.Right.ValueKind == ڄ.ValueKind.InlineArray) {
-            expression = new Prirara.Compiler.MemberAccessExpression { Target = binary.Left, Member = (ڄ.ArrayExpression)binary.Right };
+          if (type != null && binary.Operator == CoreModel.OperatorKind.In && binary.Right.ValueKind == CoreModel.ValueKind.InlineArray) {
+            expression = new Prirara.Compiler.MemberAccessExpression { Target = binary.Left, Member = (CoreModel.ArrayExpression)binary.Right };
             expression.Position.CopyFrom(binary.Position);
             return true;
           }
           // When the resolved result type is kind 13 and an operand is kind 2, that operand is
           // wrapped in a cast to FStringTypeDef. The cast is resolved again, so a constant
           // operand is converted by the Cast branch.
-          if (binary.Operator == ڄ.OperatorKind.Add) {
+          if (binary.Operator == CoreModel.OperatorKind.Add) {
             if (type != null) {
               if (type.TypeCode == 13) {
                 if (project.GetArgumentType(scope.CallContext, binary.Left).TypeCode == 2) {
                   //adjust for fails in original operator resolution
-                  current = new ڄ.UnaryNode();
+                  current = new CoreModel.UnaryNode();
                   current.Position.CopyFrom(binary.Left.Position);
-                  ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
-                  ((ڄ.UnaryNode)current).Type = project.FStringTypeDef;
-                  ((ڄ.UnaryNode)current).Operand = binary.Left;
+                  ((CoreModel.UnaryNode)current).Operator = CoreModel.OperatorKind.Cast;
+                  ((CoreModel.UnaryNode)current).Type = project.FStringTypeDef;
+                  ((CoreModel.UnaryNode)current).Operand = binary.Left;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
                   }
@@ -636,11 +636,11 @@ namespace ᅂ {
                 }
                 if (project.GetArgumentType(scope.CallContext, binary.Right).TypeCode == 2) {
                   //adjust for fails in original operator resolution
-                  current = new ڄ.UnaryNode();
+                  current = new CoreModel.UnaryNode();
                   current.Position.CopyFrom(binary.Right.Position);
-                  ((ڄ.UnaryNode)current).Operator = ڄ.OperatorKind.Cast;
-                  ((ڄ.UnaryNode)current).Type = project.FStringTypeDef;
-                  ((ڄ.UnaryNode)current).Operand = binary.Right;
+                  ((CoreModel.UnaryNode)current).Operator = CoreModel.OperatorKind.Cast;
+                  ((CoreModel.UnaryNode)current).Type = project.FStringTypeDef;
+                  ((CoreModel.UnaryNode)current).Operand = binary.Right;
                   if (!ResolveExpression(project, scope, ref current, null)) {
                     return false;
                   }
@@ -652,10 +652,10 @@ namespace ᅂ {
           current = binary;
           // Adding two constants of kind 13 is folded here, before operator binding runs. The left
           // value is copied into a fresh constant and then the right value is added to it.
-          if (binary.Operator == ڄ.OperatorKind.Add && type != null && type.TypeCode == 13 && binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
+          if (binary.Operator == CoreModel.OperatorKind.Add && type != null && type.TypeCode == 13 && binary.Left.ValueKind == CoreModel.ValueKind.Constant && binary.Right.ValueKind == CoreModel.ValueKind.Constant) {
             current = new CodeModel.ConstantInitializer();
             current.Position.CopyFrom(binary.Position);
-            ((CodeModel.ConstantInitializer)current).Value = new ڄ.ConstantValue();
+            ((CodeModel.ConstantInitializer)current).Value = new CoreModel.ConstantValue();
             ((CodeModel.ConstantInitializer)current).Value.DeclaredType = type;
             expression = current;
             ((CodeModel.ConstantInitializer)current).Value.CopyFrom(((CodeModel.ConstantInitializer)binary.Left).Value);
@@ -664,103 +664,103 @@ namespace ᅂ {
             // A Resolved result replaces the node and returns at once. Only Unresolved goes on to
             // fold constants or type the node by hand, and any other result is treated as success.
             switch (project.BindBinaryOperator(scope, binary.Left, binary.Right, ref current, binary.Operator)) {
-              case ڄ.ResolveResult.Failed:
+              case CoreModel.ResolveResult.Failed:
                 return false;
 
-              case ڄ.ResolveResult.Resolved:
+              case CoreModel.ResolveResult.Resolved:
                 expression = current;
                 return true;
 
-              case ڄ.ResolveResult.Unresolved:
+              case CoreModel.ResolveResult.Unresolved:
                 break;
 
               default:
                 return true;
             }
             if (type == null) {
-              project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + ڄ.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
+              project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenTypeMismatchAssign, project.GetDisplayTypeName(scope.CallContext, binary.Left) + '|' + CoreModel.ConstantValue.OperatorSymbol(binary.Operator) + '|' + project.GetDisplayTypeName(scope.CallContext, binary.Right));
               return false;
             }
             binary.Type = type;
-            if (binary.Left.ValueKind == ڄ.ValueKind.Constant && binary.Right.ValueKind == ڄ.ValueKind.Constant) {
+            if (binary.Left.ValueKind == CoreModel.ValueKind.Constant && binary.Right.ValueKind == CoreModel.ValueKind.Constant) {
               current = new CodeModel.ConstantInitializer();
               current.Position.CopyFrom(binary.Position);
-              ((CodeModel.ConstantInitializer)current).Value = new ڄ.ConstantValue();
+              ((CodeModel.ConstantInitializer)current).Value = new CoreModel.ConstantValue();
               ((CodeModel.ConstantInitializer)current).Value.DeclaredType = type;
               ((CodeModel.ConstantInitializer)current).Expression = expression;
               expression = current;
               // Arithmetic and bitwise operators ordered before Equal start from a copy of the left
               // value and combine the right value into it. Comparisons only set BoolValue.
-              if (binary.Operator < ڄ.OperatorKind.Equal) {
+              if (binary.Operator < CoreModel.OperatorKind.Equal) {
                 ((CodeModel.ConstantInitializer)current).Value.AssignValue(((CodeModel.ConstantInitializer)binary.Left).Value);
               }
               // Folding errors become diagnostics. An OverflowException reports a math overflow,
               // and any other exception reports a general math error; both fail the expression.
               try {
                 switch (binary.Operator) {
-                  case ڄ.OperatorKind.Add:
+                  case CoreModel.OperatorKind.Add:
                     ((CodeModel.ConstantInitializer)current).Value.Add(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Subtract:
+                  case CoreModel.OperatorKind.Subtract:
                     ((CodeModel.ConstantInitializer)current).Value.Subtract(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Multiply:
+                  case CoreModel.OperatorKind.Multiply:
                     ((CodeModel.ConstantInitializer)current).Value.Multiply(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.IntDivide:
+                  case CoreModel.OperatorKind.IntDivide:
                     ((CodeModel.ConstantInitializer)current).Value.IntDivide(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Divide:
+                  case CoreModel.OperatorKind.Divide:
                     ((CodeModel.ConstantInitializer)current).Value.Divide(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Modulo:
+                  case CoreModel.OperatorKind.Modulo:
                     ((CodeModel.ConstantInitializer)current).Value.Modulo(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.ShiftLeft:
+                  case CoreModel.OperatorKind.ShiftLeft:
                     ((CodeModel.ConstantInitializer)current).Value.ShiftLeft(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.ShiftRight:
+                  case CoreModel.OperatorKind.ShiftRight:
                     ((CodeModel.ConstantInitializer)current).Value.ShiftRight(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.And:
+                  case CoreModel.OperatorKind.And:
                     ((CodeModel.ConstantInitializer)current).Value.And(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Or:
+                  case CoreModel.OperatorKind.Or:
                     ((CodeModel.ConstantInitializer)current).Value.Or(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Xor:
+                  case CoreModel.OperatorKind.Xor:
                     ((CodeModel.ConstantInitializer)current).Value.Xor(((CodeModel.ConstantInitializer)binary.Right).Value, ((CodeModel.ConstantInitializer)current).Value);
                     break;
-                  case ڄ.OperatorKind.Less:
+                  case CoreModel.OperatorKind.Less:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsLess(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.OperatorKind.Greater:
+                  case CoreModel.OperatorKind.Greater:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsGreater(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.OperatorKind.Equal:
+                  case CoreModel.OperatorKind.Equal:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.OperatorKind.NotEqual:
+                  case CoreModel.OperatorKind.NotEqual:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsNotEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.OperatorKind.GreaterOrEqual:
+                  case CoreModel.OperatorKind.GreaterOrEqual:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsGreaterOrEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
-                  case ڄ.OperatorKind.LessOrEqual:
+                  case CoreModel.OperatorKind.LessOrEqual:
                     ((CodeModel.ConstantInitializer)current).Value.AsBoolean = ((CodeModel.ConstantInitializer)binary.Left).Value.IsLessOrEqual(((CodeModel.ConstantInitializer)binary.Right).Value);
                     break;
                   default:
-                    project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenTypeMismatch, "");
+                    project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenTypeMismatch, "");
                     return false;
                 }
               }
               catch (System.OverflowException) {
-                project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenMathOverflowError, "");
+                project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenMathOverflowError, "");
                 return false;
               }
 
               catch {
-                project.AddDiagnostic(binary.Position, ڄ.ErrorCode.GenMathError, "");
+                project.AddDiagnostic(binary.Position, CoreModel.ErrorCode.GenMathError, "");
                 return false;
               }
             } else {
@@ -768,18 +768,18 @@ namespace ᅂ {
               // Boolean And and Or with identical operand types become conditionals: "a and b" is
               // "if a then b else false", and "a or b" is "if a then true else b". The right side
               // is then evaluated only when needed. The original node is kept on the conditional.
-              if (binary.Operator == ڄ.OperatorKind.And || binary.Operator == ڄ.OperatorKind.Or) {
+              if (binary.Operator == CoreModel.OperatorKind.And || binary.Operator == CoreModel.OperatorKind.Or) {
                 // type is not null-checked before KindCode is read, so a null left type throws
                 // here.
                 if (type.TypeCode == 1 && project.GetArgumentType(scope.CallContext, binary.Right) == type) {
-                  if (binary.Operator == ڄ.OperatorKind.And) {
-                    current = new ڄ.ConditionalExpression(binary.Left, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, false), binary.Right, project.FBooleanTypeDef);
+                  if (binary.Operator == CoreModel.OperatorKind.And) {
+                    current = new CoreModel.ConditionalExpression(binary.Left, (CoreModel.ExpressionNode)project.CreateBooleanConstant(binary.Position, false), binary.Right, project.FBooleanTypeDef);
                     current.Position.CopyFrom(binary.Position);
-                    ((ڄ.ConditionalExpression)current).OriginalExpression = binary;
+                    ((CoreModel.ConditionalExpression)current).OriginalExpression = binary;
                   } else {
-                    current = new ڄ.ConditionalExpression(binary.Left, binary.Right, (ڄ.ExpressionNode)project.CreateBooleanConstant(binary.Position, true), project.FBooleanTypeDef);
+                    current = new CoreModel.ConditionalExpression(binary.Left, binary.Right, (CoreModel.ExpressionNode)project.CreateBooleanConstant(binary.Position, true), project.FBooleanTypeDef);
                     current.Position.CopyFrom(binary.Position);
-                    ((ڄ.ConditionalExpression)current).OriginalExpression = binary;
+                    ((CoreModel.ConditionalExpression)current).OriginalExpression = binary;
                   }
                   expression = current;
                 }
@@ -788,10 +788,10 @@ namespace ᅂ {
             ExpressionHelper.FinishBinaryExpression(project, scope, ref expression);
           }
           break;
-        case ڄ.ValueKind.Conditional:
+        case CoreModel.ValueKind.Conditional:
           // A conditional the parser made (iif) has no type yet: its parts are resolved and it
           // takes the type its branches share; one made here (and/or) is typed already.
-          if (((ڄ.ConditionalExpression)expression).Type == null)
+          if (((CoreModel.ConditionalExpression)expression).Type == null)
             return ExpressionBinder.ResolveConditional(project, scope, 0, ref expression);
           break;
 
@@ -808,13 +808,13 @@ namespace ᅂ {
     /// so writing the new field cannot corrupt the source. Returns false when no rule applies, and
     /// in that case value is left as it was.
     /// </summary>
-    internal static bool TryConvertConstant(ڄ.ConstantValue value, ڄ.TypeReference targetType) {
-      ڄ.ConstantValue original = new ڄ.ConstantValue();
+    internal static bool TryConvertConstant(CoreModel.ConstantValue value, CoreModel.TypeReference targetType) {
+      CoreModel.ConstantValue original = new CoreModel.ConstantValue();
       original.CopyFrom(value);
 
       // Integral, kind 203 and kind 1 sources move between these kinds by reading the field for
       // the target kind from the snapshot. Targets with no case keep only the new ActualType.
-      if (ڄ.Helpers.IsIntegerKind(targetType.TypeCode) || targetType.TypeCode == 203 || targetType.TypeCode == 1) {
+      if (CoreModel.Helpers.IsIntegerKind(targetType.TypeCode) || targetType.TypeCode == 203 || targetType.TypeCode == 1) {
         if (value.IsIntegral || value.Kind == 203 || value.Kind == 1) {
           value.DeclaredType = targetType;
           switch (targetType.TypeCode) {
@@ -851,7 +851,7 @@ namespace ᅂ {
       }
       // Any numeric source converts to a float kind: kind 12 reads DoubleValue and kind 11 reads
       // SingleValue.
-      if (ڄ.Helpers.IsFloatKind(targetType.TypeCode) && ڄ.Helpers.IsNumericKind(value.Kind)) {
+      if (CoreModel.Helpers.IsFloatKind(targetType.TypeCode) && CoreModel.Helpers.IsNumericKind(value.Kind)) {
         value.DeclaredType = targetType;
         switch (targetType.TypeCode) {
           case 12:
@@ -867,7 +867,7 @@ namespace ᅂ {
       if (targetType.TypeCode == value.Kind) {
         return true;
       }
-      if (targetType.IsEnum || ڄ.Helpers.IsIntegerKind(targetType.TypeCode)) {
+      if (targetType.IsEnum || CoreModel.Helpers.IsIntegerKind(targetType.TypeCode)) {
         // A kind 2 source converts to an enum or integral target by casting CharValue to the
         // target's field type.
         if (value.Kind == 2) {
@@ -903,7 +903,7 @@ namespace ᅂ {
       }
       // Integral or enum values become kind 2 through their Int32Value.
       if (targetType.TypeCode == 2) {
-        if (ڄ.Helpers.IsIntegerKind(value.Kind) || value.DeclaredType != null && value.DeclaredType.IsEnum) {
+        if (CoreModel.Helpers.IsIntegerKind(value.Kind) || value.DeclaredType != null && value.DeclaredType.IsEnum) {
           value.DeclaredType = targetType;
           value.AsChar = (char)original.AsInt32;
           return true;

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
 	// What the IDE code model (009) asks of the helpers beyond the compiler's own use.
 	public sealed partial class Helpers

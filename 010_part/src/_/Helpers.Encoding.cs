@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace ڄ
+namespace CoreModel
 {
 	// The kind codes, the kind of a type by its name, the name hash and upper-casing of resolved
 	// names, and the custom-attribute blob writers the validator uses.

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
 	// The resolvers' name for a name's lookup key (MemberResolver2: call.SetName(name, NormalizeName(name))).
 	public sealed partial class Helpers

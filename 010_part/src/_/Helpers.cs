@@ -1,6 +1,6 @@
 #pragma warning disable 162
 #pragma warning disable 219
-using ڄ;
+using CoreModel;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using System.Text;
 using System.Globalization;
 
 
-namespace ڄ
+namespace CoreModel
 {
 	/// <summary>Helper class for user by the core compiler only</summary>
 	public sealed partial class Helpers

@@ -1,9 +1,9 @@
 using System;
-using ڄ;
+using CoreModel;
 using Compiler;
 using Metadata;
 
-namespace ᅂ
+namespace FrontEnd
 {
   /// <summary>
   /// Defines a specialized <see cref="CompilerMessage"/> for hints.

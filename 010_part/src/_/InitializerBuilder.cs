@@ -1,4 +1,4 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using CodeModel;
 
@@ -25,7 +25,7 @@ namespace ᅂ
         internal static ElementBase2 ParseBlock(ElementBase2 parent, ScopeContext scope)
         {
             ScopeContext block = scope.Derive();
-            block.Context = ڄ.ContextKind.Block;
+            block.Context = CoreModel.ContextKind.Block;
             return ExpressionParser2.ParseExpressionList(parent, block);
         }
     }

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 using CodeModel;
 using Metadata;
-using Visibility = ڄ.AccessLevel;
+using Visibility = CoreModel.AccessLevel;
 
-namespace ᅂ
+namespace FrontEnd
 {
   /// <summary>
   /// Turns class invariant clauses into generated checking methods and weaves precondition,

@@ -1,6 +1,6 @@
-using ڄ;
+using CoreModel;
 
-namespace ᅂ
+namespace FrontEnd
 {
 	/// <summary>
 	/// LambdaRewriter's remapper: moves an anonymous method's body into its closure method. The types
@@ -43,7 +43,7 @@ namespace ᅂ
 	}
 }
 
-namespace ᅂ
+namespace FrontEnd
 {
 	/// <summary>LambdaRewriter's name for a display class's constructor.</summary>
 	internal static class DisplayClassMembers

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ڄ;
+using CoreModel;
 using CodeModel;
 using Metadata;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 
-namespace ᅂ
+namespace FrontEnd
 {
 	internal class LambdaRewriter
 	{

@@ -1,4 +1,4 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using System;
     using System.CodeDom;
@@ -6,7 +6,7 @@ namespace ᅂ
     using System.Collections.Generic;
     using System.Linq;
     using System.Runtime.CompilerServices;
-    using ڄ;
+    using CoreModel;
 
     internal class IntrinsicResolver
     {
@@ -14,15 +14,15 @@ namespace ᅂ
         {
         }
 
-        internal static ڄ.ExpressionNode BuildTypeCast(ScopeContext context, ڄ.ExpressionNode expression)
+        internal static CoreModel.ExpressionNode BuildTypeCast(ScopeContext context, CoreModel.ExpressionNode expression)
         {
             // Future-typed arguments are first bound through a delegate invoke, so the assigned
             // test checks the produced value rather than the future itself; a null bind makes the
             // whole call fail.
-            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            CoreModel.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             if ((type != null) && type.IsFuture)
             {
-                ڄ.ExpressionNode invoked = context.Host.BindDelegateInvoke(context.Method, expression, type);
+                CoreModel.ExpressionNode invoked = context.Host.BindDelegateInvoke(context.Method, expression, type);
                 if (invoked == null)
                 {
                     return null;
@@ -32,31 +32,31 @@ namespace ᅂ
             // A non-nullable value type can never be unassigned, so the test is reported as always
             // true. Generic parameters only count when they are constrained to value types, and
             // nodes without a valid source position get no warning.
-            if ((((type != null) && type.IsValueType) && !type.IsNullable) && (((type.Kind != ڄ.TypeKind.GenericParameter) || type.HasIsValueTypeConstraint) && expression.Position.IsValid))
+            if ((((type != null) && type.IsValueType) && !type.IsNullable) && (((type.Kind != CoreModel.TypeKind.GenericParameter) || type.HasIsValueTypeConstraint) && expression.Position.IsValid))
             {
                 context.Host.AddWarning(expression, NodeKind.BooleanCalculationWillAlwaysEvaluateTo, "true");
             }
-            ڄ.UnaryNode unary = new ڄ.UnaryNode();
+            CoreModel.UnaryNode unary = new CoreModel.UnaryNode();
             unary.Position.Assign(expression.Position);
-            unary.Operator = ڄ.OperatorKind.IsAssigned;
+            unary.Operator = CoreModel.OperatorKind.IsAssigned;
             unary.Operand = expression;
             unary.Type = context.Host.FBooleanTypeDef;
             return unary;
         }
 
-        internal static ڄ.ExpressionNode BuildFutureCheck(ScopeContext context, ڄ.ExpressionNode expression)
+        internal static CoreModel.ExpressionNode BuildFutureCheck(ScopeContext context, CoreModel.ExpressionNode expression)
         {
-            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            CoreModel.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // This intrinsic accepts only future types; anything else, including an unresolved
             // null type, is reported as a type mismatch with "future" as the expected type.
             if ((type == null) || !type.IsFuture)
             {
-                context.Host.AddDiagnostic(expression, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(type) + "|future");
+                context.Host.AddDiagnostic(expression, CoreModel.ErrorCode.TypeMismatch, CoreModel.Helpers.GetDisplayTypeName(type) + "|future");
                 return null;
             }
-            ڄ.UnaryNode unary = new ڄ.UnaryNode();
+            CoreModel.UnaryNode unary = new CoreModel.UnaryNode();
             unary.Position.Assign(expression.Position);
-            unary.Operator = ڄ.OperatorKind.IsAssigned;
+            unary.Operator = CoreModel.OperatorKind.IsAssigned;
             unary.Operand = expression;
             unary.Type = context.Host.FBooleanTypeDef;
             return unary;
@@ -66,18 +66,18 @@ namespace ᅂ
         /// Builds "source assigned ? expression : 0", so a missing source yields zero instead of
         /// evaluating the expression.
         /// </summary>
-        internal static ڄ.ExpressionNode BuildCopyCall(ScopeContext context, ڄ.ExpressionNode expression, ڄ.ExpressionNode source)
+        internal static CoreModel.ExpressionNode BuildCopyCall(ScopeContext context, CoreModel.ExpressionNode expression, CoreModel.ExpressionNode source)
         {
-            ڄ.ConditionalExpression result = new ڄ.ConditionalExpression();
+            CoreModel.ConditionalExpression result = new CoreModel.ConditionalExpression();
             result.WhenTrue = expression;
             result.WhenFalse = new CodeModel.ConstantInitializer();
-            ((CodeModel.ConstantInitializer) result.WhenFalse).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+            ((CodeModel.ConstantInitializer) result.WhenFalse).Value = new CoreModel.ConstantValue(context.Host.GetPrimitiveType(7));
             ((CodeModel.ConstantInitializer) result.WhenFalse).Value.AsInt32 = 0;
             result.Type = context.Host.FInt32TypeDef;
-            result.Condition = new ڄ.UnaryNode();
-            ((ڄ.UnaryNode) result.Condition).Operand = source;
-            ((ڄ.UnaryNode) result.Condition).Operator = ڄ.OperatorKind.IsAssigned;
-            ((ڄ.UnaryNode) result.Condition).Type = context.Host.GetPrimitiveType(1);
+            result.Condition = new CoreModel.UnaryNode();
+            ((CoreModel.UnaryNode) result.Condition).Operand = source;
+            ((CoreModel.UnaryNode) result.Condition).Operator = CoreModel.OperatorKind.IsAssigned;
+            ((CoreModel.UnaryNode) result.Condition).Type = context.Host.GetPrimitiveType(1);
             // The condition and the false constant are created without positions, so they all take
             // the expression's position so that diagnostics point at the call.
             result.Position.Assign(expression.Position);
@@ -86,10 +86,10 @@ namespace ᅂ
             return result;
         }
 
-        internal static ڄ.ExpressionNode BuildCollectionSource(ScopeContext context, ڄ.ExpressionNode expression)
+        internal static CoreModel.ExpressionNode BuildCollectionSource(ScopeContext context, CoreModel.ExpressionNode expression)
         {
             Prirara.Compiler.CastExpression cast;
-            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            CoreModel.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // Values with primitive code 13 are accepted directly; other values must be arrays,
             // subtypes of the anonymous object type, or compatible with the lazy value type or a
             // generic instance of the task base type.
@@ -101,13 +101,13 @@ namespace ᅂ
             }
             else
             {
-                bool isArrayLike = (type != null) && (type.IsArray || ڄ.OverloadResolver.IsSubtypeOf(type, context.Host.FTArrayTypeDef, false));
+                bool isArrayLike = (type != null) && (type.IsArray || CoreModel.OverloadResolver.IsSubtypeOf(type, context.Host.FTArrayTypeDef, false));
                 // When the host has no lazy value type, the collection check is never true, so
                 // only array-like values pass.
                 bool isCollection = (type != null) && (context.Host.ICollectionType != null) && (context.Host.ICollectionType.IsCompatibleWith(type, null) || ((context.Host.FICollectionOfTypeDef != null) && (context.Host.FindGenericInstance(context.Host.FICollectionOfTypeDef, type) != null)));
                 if (!isArrayLike && !isCollection)
                 {
-                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|String/Array/ICollection");
+                    context.Host.AddDiagnostic(expression.Position, CoreModel.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|String/Array/ICollection");
                     return null;
                 }
                 cast = new Prirara.Compiler.CastExpression();
@@ -123,17 +123,17 @@ namespace ᅂ
             return cast;
         }
 
-        internal static ڄ.ExpressionNode BuildLowBound(ScopeContext context, ڄ.ExpressionNode expression)
+        internal static CoreModel.ExpressionNode BuildLowBound(ScopeContext context, CoreModel.ExpressionNode expression)
         {
             long low;
-            ڄ.TypeReference valueType;
+            CoreModel.TypeReference valueType;
             CodeModel.ConstantInitializer result = null;
-            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            CoreModel.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
             // When the argument names a type rather than a value, the bound comes from that type
             // itself instead of from the value's type.
-            if (expression.ValueKind == ڄ.ValueKind.Type)
+            if (expression.ValueKind == CoreModel.ValueKind.Type)
             {
-                type = ((ڄ.LocalVariableExpression) expression).Type;
+                type = ((CoreModel.LocalVariableExpression) expression).Type;
             }
             low = 0L;
             valueType = null;
@@ -142,9 +142,9 @@ namespace ᅂ
             if ((type != null) && type.IsIntegerRange)
             {
                 low = type.Low;
-                valueType = ((ڄ.IntegerSubrangeType) type).OrdinalType;
+                valueType = ((CoreModel.IntegerSubrangeType) type).OrdinalType;
             }
-            else if ((type != null) && ڄ.Helpers.IsIntegerKind(type.TypeCode))
+            else if ((type != null) && CoreModel.Helpers.IsIntegerKind(type.TypeCode))
             {
                 valueType = type;
                 // Each integer primitive code maps to the minimum of that integer type; codes that
@@ -193,10 +193,10 @@ namespace ᅂ
             {
                 if ((type == null) || !type.IsArray)
                 {
-                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
+                    context.Host.AddDiagnostic(expression.Position, CoreModel.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
                     return null;
                 }
-                if (type.Kind == ڄ.TypeKind.DynamicArray)
+                if (type.Kind == CoreModel.TypeKind.DynamicArray)
                 {
                     low = 0L;
                 }
@@ -211,7 +211,7 @@ namespace ᅂ
                     }
                     else if (lowBounds.Length > 1)
                     {
-                        context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
+                        context.Host.AddDiagnostic(expression.Position, CoreModel.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COSimpleType + "/Array");
                         return null;
                     }
                     else
@@ -225,11 +225,11 @@ namespace ᅂ
             // primitive code 7.
             if (valueType != null)
             {
-                result.Value = new ڄ.ConstantValue(valueType);
+                result.Value = new CoreModel.ConstantValue(valueType);
             }
             else
             {
-                result.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                result.Value = new CoreModel.ConstantValue(context.Host.GetPrimitiveType(7));
             }
             // The bound is always written through the 64-bit slot, whatever the constant's type
             // is.
@@ -238,28 +238,28 @@ namespace ᅂ
             return result;
         }
 
-        internal static ڄ.ExpressionNode BuildHighBound(ScopeContext context, ڄ.ExpressionNode expression)
+        internal static CoreModel.ExpressionNode BuildHighBound(ScopeContext context, CoreModel.ExpressionNode expression)
         {
             int lowBound;
-            ڄ.ExpressionNode result = null;
-            ڄ.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
-            if (expression.ValueKind == ڄ.ValueKind.Type)
+            CoreModel.ExpressionNode result = null;
+            CoreModel.TypeReference type = context.Host.GetArgumentType(context.Method, expression);
+            if (expression.ValueKind == CoreModel.ValueKind.Type)
             {
-                type = ((ڄ.LocalVariableExpression) expression).Type;
+                type = ((CoreModel.LocalVariableExpression) expression).Type;
             }
             if ((type != null) && type.IsIntegerRange)
             {
                 // A subrange without a base type falls back to the 32-bit value type for its
                 // constant.
                 result = new CodeModel.ConstantInitializer();
-                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue((((ڄ.IntegerSubrangeType) type).OrdinalType != null) ? ((ڄ.IntegerSubrangeType) type).OrdinalType : context.Host.FInt32TypeDef);
+                ((CodeModel.ConstantInitializer) result).Value = new CoreModel.ConstantValue((((CoreModel.IntegerSubrangeType) type).OrdinalType != null) ? ((CoreModel.IntegerSubrangeType) type).OrdinalType : context.Host.FInt32TypeDef);
                 ((CodeModel.ConstantInitializer) result).Value.AsInt64 = type.High;
                 ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
             }
-            else if ((type != null) && ڄ.Helpers.IsIntegerKind(type.TypeCode))
+            else if ((type != null) && CoreModel.Helpers.IsIntegerKind(type.TypeCode))
             {
                 result = new CodeModel.ConstantInitializer();
-                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(type);
+                ((CodeModel.ConstantInitializer) result).Value = new CoreModel.ConstantValue(type);
                 ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
                 // Each code writes its maximum through the slot of matching width; codes that are
                 // not listed leave the constant with its default value.
@@ -301,7 +301,7 @@ namespace ᅂ
             else if ((type != null) && (type.TypeCode == 203))
             {
                 result = new CodeModel.ConstantInitializer();
-                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(type);
+                ((CodeModel.ConstantInitializer) result).Value = new CoreModel.ConstantValue(type);
                 ((CodeModel.ConstantInitializer) result).Value.AsInt64 = type.High;
                 ((CodeModel.ConstantInitializer) result).Position.Assign(expression.Position);
             }
@@ -309,29 +309,29 @@ namespace ᅂ
             {
                 if ((type == null) || !type.IsArray)
                 {
-                    context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
+                    context.Host.AddDiagnostic(expression.Position, CoreModel.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
                     return null;
                 }
                 // The high bound of an array is computed from its length, so the operand is first
                 // turned into the same node that the length intrinsic produces; a null result
                 // means a diagnostic was already added.
-                expression = ᅂ.IntrinsicResolver.BuildCollectionSource(context, expression);
+                expression = FrontEnd.IntrinsicResolver.BuildCollectionSource(context, expression);
                 if (expression == null)
                 {
                     return null;
                 }
                 // The subtraction node is built before the low bound is known and is patched
                 // below, once the array's bounds have been inspected.
-                result = new ڄ.BinaryNode();
-                ((ڄ.BinaryNode) result).Left = expression;
-                ((ڄ.BinaryNode) result).Position.Assign(expression.Position);
-                ((ڄ.BinaryNode) result).Operator = ڄ.OperatorKind.Subtract;
-                ((ڄ.BinaryNode) result).Right = new CodeModel.ConstantInitializer();
-                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
-                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value.AsInt32 = 1;
+                result = new CoreModel.BinaryNode();
+                ((CoreModel.BinaryNode) result).Left = expression;
+                ((CoreModel.BinaryNode) result).Position.Assign(expression.Position);
+                ((CoreModel.BinaryNode) result).Operator = CoreModel.OperatorKind.Subtract;
+                ((CoreModel.BinaryNode) result).Right = new CodeModel.ConstantInitializer();
+                ((CodeModel.ConstantInitializer) ((CoreModel.BinaryNode) result).Right).Value = new CoreModel.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((CodeModel.ConstantInitializer) ((CoreModel.BinaryNode) result).Right).Value.AsInt32 = 1;
                 // Dynamic arrays always start at index 0, so their declared bounds are not
                 // consulted.
-                if (type.Kind == ڄ.TypeKind.DynamicArray)
+                if (type.Kind == CoreModel.TypeKind.DynamicArray)
                 {
                     lowBound = 0;
                 }
@@ -345,7 +345,7 @@ namespace ᅂ
                     }
                     else if (lowBounds.Length > 1)
                     {
-                        context.Host.AddDiagnostic(expression.Position, ڄ.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
+                        context.Host.AddDiagnostic(expression.Position, CoreModel.ErrorCode.TypeMismatch, context.Host.GetExpressionTypeName(context.Method, expression) + "|Simple Type/Array");
                         return null;
                     }
                     else
@@ -353,10 +353,10 @@ namespace ᅂ
                         lowBound = lowBounds[0];
                     }
                 }
-                ((CodeModel.ConstantInitializer) ((ڄ.BinaryNode) result).Right).Value.AsInt32 -= lowBound;
+                ((CodeModel.ConstantInitializer) ((CoreModel.BinaryNode) result).Right).Value.AsInt32 -= lowBound;
                 // Resolution may replace the node, so it is passed by ref and the returned result
                 // is whatever it leaves behind.
-                if (!ᅂ.ExpressionBinder.ResolveValueRef(context.Host, context, ref result))
+                if (!FrontEnd.ExpressionBinder.ResolveValueRef(context.Host, context, ref result))
                 {
                     return null;
                 }
@@ -369,10 +369,10 @@ namespace ᅂ
         /// holding their byte size. For example, codes 9 and 10 give 8 and code 0 gives 0. Every
         /// other type becomes a node that carries the type for later resolution.
         /// </summary>
-        internal static ڄ.ExpressionNode BuildDefaultValue(ScopeContext context, ڄ.TypeReference type, ڄ.SourcePosition position)
+        internal static CoreModel.ExpressionNode BuildDefaultValue(ScopeContext context, CoreModel.TypeReference type, CoreModel.SourcePosition position)
         {
             int size;
-            ڄ.ExpressionNode result;
+            CoreModel.ExpressionNode result;
             size = -1;
             switch (type.TypeCode)
             {
@@ -414,7 +414,7 @@ namespace ᅂ
             {
                 result = new CodeModel.ConstantInitializer();
                 result.Position.Assign(position);
-                ((CodeModel.ConstantInitializer) result).Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(7));
+                ((CodeModel.ConstantInitializer) result).Value = new CoreModel.ConstantValue(context.Host.GetPrimitiveType(7));
                 ((CodeModel.ConstantInitializer) result).Value.AsInt32 = size;
                 return result;
             }
@@ -424,21 +424,21 @@ namespace ᅂ
             return result;
         }
 
-        internal static ڄ.ResolveResult ResolveIntrinsicCall(CompilerProject project, ScopeContext context, ref ڄ.ExpressionNode expression, string name, Prirara.Compiler.ArrayExpression2 genericArguments, Prirara.Compiler.LambdaExpression parameters)
+        internal static CoreModel.ResolveResult ResolveIntrinsicCall(CompilerProject project, ScopeContext context, ref CoreModel.ExpressionNode expression, string name, Prirara.Compiler.ArrayExpression2 genericArguments, Prirara.Compiler.LambdaExpression parameters)
         {
             int id;
             // The hash is compared first as a cheap filter; each branch below also compares the
             // full name, so two names that share a hash never select the wrong intrinsic.
-            id = ڄ.Helpers.GetStringHash(name);
+            id = CoreModel.Helpers.GetStringHash(name);
             // Generic arguments and parameters are resolved before any name is checked, so a
             // failure here returns Failed even for names that turn out not to be intrinsics.
             if (!CallBinder.ResolveGenericArguments(project, context, genericArguments))
             {
-                return ڄ.ResolveResult.Failed;
+                return CoreModel.ResolveResult.Failed;
             }
             if (!CallBinder.ResolveParameters(project, context, parameters, false))
             {
-                return ڄ.ResolveResult.Failed;
+                return CoreModel.ResolveResult.Failed;
             }
             if ((id == SpecialFunctions.UnquoteId) && (name == SpecialFunctions.UnquoteName))
             {
@@ -447,88 +447,88 @@ namespace ᅂ
                 if ((genericArguments != null) && (genericArguments.Elements.Count != 1))
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = new ڄ.TypeOfExpression(parameters.Parameters[0].Value, (genericArguments != null) ? ((ڄ.TypeReference) genericArguments.Elements[0]) : null);
-                ((ڄ.TypeOfExpression) expression).Position.Assign(parameters.Position);
-                return ڄ.ResolveResult.Handled;
+                expression = new CoreModel.TypeOfExpression(parameters.Parameters[0].Value, (genericArguments != null) ? ((CoreModel.TypeReference) genericArguments.Elements[0]) : null);
+                ((CoreModel.TypeOfExpression) expression).Position.Assign(parameters.Position);
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.CoalesceId) && (name == SpecialFunctions.CoalesceName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // An empty list and a single argument are reported separately: the first as a
                 // missing identifier, the second as needing "2+" parameters.
                 if ((parameters == null) || (parameters.Parameters.Count == 0))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.IdentifierExpected, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if (parameters.Parameters.Count < 2)
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.InvalidNumberOfParameters, "2+");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                ڄ.CompositeValue composite;
-                composite = new ڄ.CompositeValue();
+                CoreModel.CompositeValue composite;
+                composite = new CoreModel.CompositeValue();
                 composite.Position.Assign(parameters.Position);
                 // Items are resolved in source order, and resolution stops at the first one that
                 // fails, before any initializer validation runs.
                 for (int index = 0; index < parameters.Parameters.Count; index++)
                 {
-                    ڄ.ExpressionNode item;
+                    CoreModel.ExpressionNode item;
                     item = parameters.Parameters[index].Value;
                     if (!CallBinder.ResolveExpression(project, context, item))
                     {
-                        return ڄ.ResolveResult.Failed;
+                        return CoreModel.ResolveResult.Failed;
                     }
-                    composite.Arguments.Add(item, null, ڄ.ParameterMode.Positional);
+                    composite.Arguments.Add(item, null, CoreModel.ParameterMode.Positional);
                 }
                 // The combined items are checked as one initializer, which is where their types
                 // must agree.
                 if (!project.ValidateInitializerItems(context, composite))
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 expression = composite;
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.TypeOfId) && (name == SpecialFunctions.TypeOfName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count == 0))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.IdentifierExpected, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if (parameters.Parameters.Count > 1)
                 {
                     project.ReportError(parameters.Parameters[1].Value.Position, Metadata.OpCode.IdentifierExpected, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // A type name yields that referenced type. Self yields the declaring type of the
                 // current method, or the current type outside a method. A type-valued expression
                 // yields its type. Anything else is an error.
-                if ((parameters.Parameters[0].Value != null) && (ڄ.ValueKind.TypeName == parameters.Parameters[0].Value.ValueKind))
+                if ((parameters.Parameters[0].Value != null) && (CoreModel.ValueKind.TypeName == parameters.Parameters[0].Value.ValueKind))
                 {
                     expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
-                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
-                    return ڄ.ResolveResult.Handled;
+                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type;
+                    return CoreModel.ResolveResult.Handled;
                 }
-                if (ڄ.ValueKind.Self == parameters.Parameters[0].Value.ValueKind)
+                if (CoreModel.ValueKind.Self == parameters.Parameters[0].Value.ValueKind)
                 {
                     expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
@@ -540,31 +540,31 @@ namespace ᅂ
                     {
                         ((Prirara.Compiler.ParameterExpression) expression).Type = context.CurrentType;
                     }
-                    return ڄ.ResolveResult.Handled;
+                    return CoreModel.ResolveResult.Handled;
                 }
-                if (ڄ.ValueKind.Type == parameters.Parameters[0].Value.ValueKind)
+                if (CoreModel.ValueKind.Type == parameters.Parameters[0].Value.ValueKind)
                 {
                     expression = new Prirara.Compiler.ParameterExpression();
                     expression.Position.Assign(parameters.Position);
-                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type;
-                    return ڄ.ResolveResult.Handled;
+                    ((Prirara.Compiler.ParameterExpression) expression).Type = ((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type;
+                    return CoreModel.ResolveResult.Handled;
                 }
                 project.ReportError(parameters.Parameters[0].Value.Position, Metadata.OpCode.TypeOrExpressionExpected, "");
-                return ڄ.ResolveResult.Failed;
+                return CoreModel.ResolveResult.Failed;
             }
             if ((id == SpecialFunctions.ValueOrDefaultId) && (name == SpecialFunctions.ValueOrDefaultName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || ((parameters.Parameters.Count != 1) && (parameters.Parameters.Count != 2)))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                ڄ.ExpressionNode defaultValue;
+                CoreModel.ExpressionNode defaultValue;
                 defaultValue = null;
                 // The default argument is resolved before the value, so its errors are reported
                 // first.
@@ -573,158 +573,158 @@ namespace ᅂ
                     defaultValue = parameters.Parameters[1].Value;
                     if (!CallBinder.ResolveExpression(project, context, defaultValue))
                     {
-                        return ڄ.ResolveResult.Failed;
+                        return CoreModel.ResolveResult.Failed;
                     }
                 }
                 if (!CallBinder.ResolveExpression(project, context, parameters.Parameters[0].Value))
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                ڄ.TypeReference nullableType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
+                CoreModel.TypeReference nullableType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
                 // Only nullable types have an underlying value, and the default must be assignable
                 // to that first generic argument.
                 if ((nullableType == null) || !nullableType.IsNullable)
                 {
-                    project.AddDiagnostic(parameters.Parameters[0].Value, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|Nullable type");
-                    return ڄ.ResolveResult.Failed;
+                    project.AddDiagnostic(parameters.Parameters[0].Value, CoreModel.ErrorCode.TypeMismatch, CoreModel.Helpers.GetDisplayTypeName(nullableType) + "|Nullable type");
+                    return CoreModel.ResolveResult.Failed;
                 }
-                if ((defaultValue != null) && !project.IsAssignable(((ڄ.NullableType) nullableType).TypeArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
+                if ((defaultValue != null) && !project.IsAssignable(((CoreModel.NullableType) nullableType).TypeArguments[0], context.Host.GetArgumentType(context.Method, defaultValue)))
                 {
-                    project.AddDiagnostic(defaultValue, ڄ.ErrorCode.TypeMismatch, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType) nullableType).TypeArguments[0]));
-                    return ڄ.ResolveResult.Failed;
+                    project.AddDiagnostic(defaultValue, CoreModel.ErrorCode.TypeMismatch, CoreModel.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.Method, defaultValue)) + "|" + CoreModel.Helpers.GetDisplayTypeName(((CoreModel.NullableType) nullableType).TypeArguments[0]));
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // The call is built as an instance call on the nullable value, with both the
                 // upper-case and the original name set, and then bound like any ordinary method
                 // call.
-                expression = new ڄ.CallNode();
+                expression = new CoreModel.CallNode();
                 expression.Position.Assign(parameters.Parameters[0].Value.Position);
-                ((ڄ.CallNode) expression).Kind = ڄ.CallKind.Instance;
-                ((ڄ.CallNode) expression).UpperName = "GETVALUEORDEFAULT";
-                ((ڄ.CallNode) expression).TargetType = nullableType;
-                ((ڄ.CallNode) expression).Name = "GetValueOrDefault";
+                ((CoreModel.CallNode) expression).Kind = CoreModel.CallKind.Instance;
+                ((CoreModel.CallNode) expression).UpperName = "GETVALUEORDEFAULT";
+                ((CoreModel.CallNode) expression).TargetType = nullableType;
+                ((CoreModel.CallNode) expression).Name = "GetValueOrDefault";
                 if (defaultValue != null)
                 {
-                    ((ڄ.CallNode) expression).Arguments.Add().Value = defaultValue;
+                    ((CoreModel.CallNode) expression).Arguments.Add().Value = defaultValue;
                 }
-                ((ڄ.CallNode) expression).Instance = parameters.Parameters[0].Value;
-                if (!CallBinder.ResolveCall(project, context, (ڄ.CallNode) expression))
+                ((CoreModel.CallNode) expression).Instance = parameters.Parameters[0].Value;
+                if (!CallBinder.ResolveCall(project, context, (CoreModel.CallNode) expression))
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.OrdId) && (name == SpecialFunctions.OrdName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = new ڄ.UnaryNode();
+                expression = new CoreModel.UnaryNode();
                 expression.Position.Assign(parameters.Position);
-                ((ڄ.UnaryNode) expression).Operator = ڄ.OperatorKind.Convert;
-                ڄ.TypeReference operandType;
+                ((CoreModel.UnaryNode) expression).Operator = CoreModel.OperatorKind.Convert;
+                CoreModel.TypeReference operandType;
                 operandType = context.Host.GetArgumentType(context.Method, parameters.Parameters[0].Value);
                 // Enums convert to their underlying type, or to the 32-bit value type when none is
                 // recorded. Code 2 converts to the 64-bit type, and every other operand converts
                 // to primitive code 8.
                 if ((operandType != null) && operandType.IsEnum)
                 {
-                    ((ڄ.UnaryNode) expression).Type = operandType.UnderlyingType;
-                    if (((ڄ.UnaryNode) expression).Type == null)
+                    ((CoreModel.UnaryNode) expression).Type = operandType.UnderlyingType;
+                    if (((CoreModel.UnaryNode) expression).Type == null)
                     {
-                        ((ڄ.UnaryNode) expression).Type = project.FInt32TypeDef;
+                        ((CoreModel.UnaryNode) expression).Type = project.FInt32TypeDef;
                     }
                 }
                 else
                 {
                     if ((operandType != null) && (operandType.TypeCode == 2))
                     {
-                        ((ڄ.UnaryNode) expression).Type = project.FInt16TypeDef;
+                        ((CoreModel.UnaryNode) expression).Type = project.FInt16TypeDef;
                     }
                     else
                     {
-                        ((ڄ.UnaryNode) expression).Type = project.GetPrimitiveType(8);
+                        ((CoreModel.UnaryNode) expression).Type = project.GetPrimitiveType(8);
                     }
                 }
-                ((ڄ.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
-                return ڄ.ResolveResult.Handled;
+                ((CoreModel.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.SizeOfId) && (name == SpecialFunctions.SizeOfName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // Size-of accepts only a type, not a value. For non-value types, an error is
                 // raised unless the method is unsafe or there is no current method, and that error
                 // also marks the project as fatally failed.
-                if (ڄ.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
+                if (CoreModel.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
                 {
-                    project.AddDiagnostic(parameters.Position, ڄ.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
-                    return ڄ.ResolveResult.Failed;
+                    project.AddDiagnostic(parameters.Position, CoreModel.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
+                    return CoreModel.ResolveResult.Failed;
                 }
-                if (!((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType && ((context.Method != null) && !context.Method.IsUnsafe))
+                if (!((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType && ((context.Method != null) && !context.Method.IsUnsafe))
                 {
                     project.ReportError(parameters, Metadata.OpCode.UnsafeCodeRequired, "");
                     project.HasFatalError = true;
                 }
                 // The node is still built after the unsafe error, so resolution reports Handled
                 // and does not go on to fail a second time.
-                expression = ᅂ.IntrinsicResolver.BuildDefaultValue(context, ((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type, parameters.Position);
-                return ڄ.ResolveResult.Handled;
+                expression = FrontEnd.IntrinsicResolver.BuildDefaultValue(context, ((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type, parameters.Position);
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.ChrId) && (name == SpecialFunctions.ChrName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = new ڄ.UnaryNode();
+                expression = new CoreModel.UnaryNode();
                 expression.Position.Assign(parameters.Position);
-                ((ڄ.UnaryNode) expression).Operator = ڄ.OperatorKind.Convert;
-                ((ڄ.UnaryNode) expression).Type = project.GetPrimitiveType(2);
-                ((ڄ.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
-                return ڄ.ResolveResult.Handled;
+                ((CoreModel.UnaryNode) expression).Operator = CoreModel.OperatorKind.Convert;
+                ((CoreModel.UnaryNode) expression).Type = project.GetPrimitiveType(2);
+                ((CoreModel.UnaryNode) expression).Operand = parameters.Parameters[0].Value;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.DefaultId) && (name == SpecialFunctions.DefaultName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                if (ڄ.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
+                if (CoreModel.ValueKind.Type != parameters.Parameters[0].Value.ValueKind)
                 {
-                    project.AddDiagnostic(parameters.Position, ڄ.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
-                    return ڄ.ResolveResult.Failed;
+                    project.AddDiagnostic(parameters.Position, CoreModel.ErrorCode.TypeMismatch, BranoMex.Prirara.Compiler.Properties.Resources.COValue + "|" + BranoMex.Prirara.Compiler.Properties.Resources.COType);
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // The listed primitive codes get a typed constant holding the type's default.
                 // Other value types get a nullable-style default node, and reference types get a
                 // literal node.
-                switch (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.TypeCode)
+                switch (((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type.TypeCode)
                 {
                     case 1:
                     case 2:
@@ -741,153 +741,153 @@ namespace ᅂ
                     case 15:
                     case 0x10:
                         expression = new CodeModel.ConstantInitializer();
-                        ((CodeModel.ConstantInitializer) expression).Value = new ڄ.ConstantValue(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
+                        ((CodeModel.ConstantInitializer) expression).Value = new CoreModel.ConstantValue(((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type);
                         break;
 
                     case 13:
                     case 14:
                     default:
-                        if (((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType)
+                        if (((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type.IsValueType)
                         {
-                            expression = new ڄ.NullableExpr(((ڄ.LocalVariableExpression) parameters.Parameters[0].Value).Type);
+                            expression = new CoreModel.NullableExpr(((CoreModel.LocalVariableExpression) parameters.Parameters[0].Value).Type);
                         }
                         else
                         {
-                            expression = new ڄ.LiteralNode();
+                            expression = new CoreModel.LiteralNode();
                         }
                         break;
                 }
                 expression.Position.Assign(parameters.Position);
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.IifId) && (name == SpecialFunctions.IifName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // The false branch is optional; with only two parameters it is left unset for the
                 // conditional resolver to handle.
                 if ((parameters == null) || ((parameters.Parameters.Count != 2) && (parameters.Parameters.Count != 3)))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = new ڄ.ConditionalExpression();
-                ((ڄ.ConditionalExpression) expression).Condition = parameters.Parameters[0].Value;
-                ((ڄ.ConditionalExpression) expression).WhenTrue = parameters.Parameters[1].Value;
+                expression = new CoreModel.ConditionalExpression();
+                ((CoreModel.ConditionalExpression) expression).Condition = parameters.Parameters[0].Value;
+                ((CoreModel.ConditionalExpression) expression).WhenTrue = parameters.Parameters[1].Value;
                 if (parameters.Parameters.Count > 2)
                 {
-                    ((ڄ.ConditionalExpression) expression).WhenFalse = parameters.Parameters[2].Value;
+                    ((CoreModel.ConditionalExpression) expression).WhenFalse = parameters.Parameters[2].Value;
                 }
                 // The resolver may replace the conditional node, so it is passed by ref.
-                if (!ᅂ.ExpressionBinder.ResolveConditional(project, context, 0, ref expression))
+                if (!FrontEnd.ExpressionBinder.ResolveConditional(project, context, 0, ref expression))
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.AssignedId) && (name == SpecialFunctions.AssignedName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = ᅂ.IntrinsicResolver.BuildTypeCast(context, parameters.Parameters[0].Value);
+                expression = FrontEnd.IntrinsicResolver.BuildTypeCast(context, parameters.Parameters[0].Value);
                 if (expression == null)
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.FutureAssignedId) && (name == SpecialFunctions.FutureAssignedName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = ᅂ.IntrinsicResolver.BuildFutureCheck(context, parameters.Parameters[0].Value);
+                expression = FrontEnd.IntrinsicResolver.BuildFutureCheck(context, parameters.Parameters[0].Value);
                 if (expression == null)
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.LengthId) && (name == SpecialFunctions.LengthName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 // Length is exactly the cast node built for collection sources, already resolved.
-                expression = ᅂ.IntrinsicResolver.BuildCollectionSource(context, parameters.Parameters[0].Value);
+                expression = FrontEnd.IntrinsicResolver.BuildCollectionSource(context, parameters.Parameters[0].Value);
                 if (expression == null)
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.LowId) && (name == SpecialFunctions.LowName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = ᅂ.IntrinsicResolver.BuildLowBound(context, parameters.Parameters[0].Value);
+                expression = FrontEnd.IntrinsicResolver.BuildLowBound(context, parameters.Parameters[0].Value);
                 if (expression == null)
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             if ((id == SpecialFunctions.HighId) && (name == SpecialFunctions.HighName))
             {
                 if (genericArguments != null)
                 {
                     project.ReportError(genericArguments.Position, Metadata.OpCode.NoOverloadWithTheseGenericParameters, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
                 if ((parameters == null) || (parameters.Parameters.Count != 1))
                 {
                     project.ReportError(parameters.Position, Metadata.OpCode.ParameterCountMismatch, "");
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                expression = ᅂ.IntrinsicResolver.BuildHighBound(context, parameters.Parameters[0].Value);
+                expression = FrontEnd.IntrinsicResolver.BuildHighBound(context, parameters.Parameters[0].Value);
                 if (expression == null)
                 {
-                    return ڄ.ResolveResult.Failed;
+                    return CoreModel.ResolveResult.Failed;
                 }
-                return ڄ.ResolveResult.Handled;
+                return CoreModel.ResolveResult.Handled;
             }
             // NotHandled tells the caller the name is not one of these intrinsics, so it goes on
             // with ordinary call resolution; Failed means it was one and an error was already
             // reported.
-            return ڄ.ResolveResult.NotHandled;
+            return CoreModel.ResolveResult.NotHandled;
         }
     }
 }

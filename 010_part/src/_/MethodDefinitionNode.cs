@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using App.Codegen;
 using PER = BranoMex.Prirara.PERWAPI;
 using Meta = ዡ;
-using Sym = ڄ;
+using Sym = CoreModel;
 
 namespace Ӕ {
     /// <summary>

@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
 	/// <summary>
 	/// Generic instance whose single type argument is kept in step with UnderlyingType.

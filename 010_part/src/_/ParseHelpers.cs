@@ -1,10 +1,10 @@
-namespace ᅂ {
+namespace FrontEnd {
 
   using System;
   using System.Collections.Generic;
   using System.Collections.Specialized;
   using AspectBinding;
-  using ڄ;
+  using CoreModel;
   using TypeResolver = BranoMex.Prirara.Compiler.TypeResolver;
   using AttributeSpec = CodeModel.SymbolDefinition;
   using TokenKind = Tokens.TokenKind;

@@ -1,7 +1,7 @@
 using System.Linq;
 
 
-namespace ڄ
+namespace CoreModel
 {
     public class PointerTypeElement : SequenceType
     {

@@ -1,4 +1,4 @@
-namespace ᅂ
+namespace FrontEnd
 {
   using Metadata;
   public static class SpecialFunctions
@@ -9,15 +9,15 @@ namespace ᅂ
     /// null, and Handled with the built node stored in result. In every Handled case the lexer has
     /// been advanced past the closing bracket.
     /// </summary>
-    internal static ڄ.ResolveResult ResolveSpecialCall(ScopeContext context, ref ڄ.ExpressionNode result, object qualifiedName)
+    internal static CoreModel.ResolveResult ResolveSpecialCall(ScopeContext context, ref CoreModel.ExpressionNode result, object qualifiedName)
     {
       // Outline parses skip intrinsics entirely, and so does a call where result already holds an
       // expression, so an intrinsic name is only recognized at the start of a primary expression.
       if (context.Source.IsOutlineParse || result != null)
       {
-        return ڄ.ResolveResult.NotHandled;
+        return CoreModel.ResolveResult.NotHandled;
       }
-      ڄ.ExpressionNode operand;
+      CoreModel.ExpressionNode operand;
       string name;
       // A string qualified name carries the system-namespace prefix plus one separator character,
       // and both are stripped. For example, if PriraraSystemUpper were four characters long,
@@ -25,178 +25,178 @@ namespace ᅂ
       // is used, and the lexer still sits on it.
       if (qualifiedName != null && qualifiedName is string)
       {
-        name = ((string)qualifiedName).Substring(ڄ.Helpers.PriraraSystemUpper.Length + 1);
+        name = ((string)qualifiedName).Substring(CoreModel.Helpers.PriraraSystemUpper.Length + 1);
       }
       else
       {
         if (context.Source.Lexer.Token != Tokens.TokenKind.Identifier)
         {
-          return ڄ.ResolveResult.NotHandled;
+          return CoreModel.ResolveResult.NotHandled;
         }
         name = context.Source.Lexer.TokenUpper;
       }
       // Each branch compares the cheap hash first and then confirms with an exact, case-sensitive
       // match against the upper-case names. The hash alone is never trusted, because two names
       // could collide.
-      int hash = ڄ.Helpers.GetStringHash(name);
+      int hash = CoreModel.Helpers.GetStringHash(name);
       if (hash == UnquoteId && name == UnquoteName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "unquote");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "unquote");
         }
         // Both constructor arguments start null. TypeArgument is set only if an explicit <T>
         // follows, and the operand is set after the brackets are parsed.
-        ڄ.TypeOfExpression unquote = new ڄ.TypeOfExpression(null, null);
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)unquote);
+        CoreModel.TypeOfExpression unquote = new CoreModel.TypeOfExpression(null, null);
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)unquote);
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token == Tokens.TokenKind.LessThan)
         {
-          System.Collections.Generic.List<ڄ.TypeReference> typeArguments = ParseHelpers.ParseTypeNameList(context);
+          System.Collections.Generic.List<CoreModel.TypeReference> typeArguments = ParseHelpers.ParseTypeNameList(context);
           if (typeArguments == null)
           {
-            return ڄ.ResolveResult.Failed;
+            return CoreModel.ResolveResult.Failed;
           }
           // Exactly one type argument is accepted. An empty list or two or more arguments both
           // report the generic-overload error.
           if (typeArguments.Count != 1)
           {
             context.Host.AddError(context.Source, OpCode.NoOverloadWithTheseGenericParameters, "");
-            return ڄ.ResolveResult.Failed;
+            return CoreModel.ResolveResult.Failed;
           }
           unquote.TypeArgument = typeArguments[0];
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
         unquote.Operand = ExpressionParser.ParseFullExpression(context);
         if (unquote.Operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
         result = unquote;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == CoalesceId && name == CoalesceName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "coalesce");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "coalesce");
         }
-        ڄ.CompositeValue coalesce = new ڄ.CompositeValue();
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)coalesce);
+        CoreModel.CompositeValue coalesce = new CoreModel.CompositeValue();
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)coalesce);
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (!ExpressionParser.ParseDelimitedExpressionList(context, false, coalesce.Arguments))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // Coalesce needs at least two operands. A single operand is rejected even though the
         // delimited list itself parsed.
         if (coalesce.Items.Count < 2)
         {
           context.Host.AddError(context.Source, OpCode.InvalidNumberOfParameters, "2+");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // result is assigned before ResolveCoalesce runs, so on Failed the caller still receives
         // the partly built node.
         result = coalesce;
         if (!context.Host.ResolveCoalesce(context, coalesce))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == ValueOrDefaultId && name == ValueOrDefaultName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "valueOrDefault");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "valueOrDefault");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
         // The Statement modifier is cleared only while the operand is parsed, so the operand is
         // treated as an expression rather than a statement. It is restored right after, whether or
         // not the parse succeeded.
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseBinaryExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (!ValueResolver.ResolveValueRef(context.Host, context, ref operand))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (!CallBinder.ResolveExpression(context.Host, context, operand))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
-        ڄ.ExpressionNode defaultValue = null;
+        CoreModel.ExpressionNode defaultValue = null;
         if (context.Source.Lexer.Token == Tokens.TokenKind.Comma)
         {
           context.Source.Lexer.Next();
           defaultValue = ExpressionParser.ParseBinaryExpression(context);
           if (defaultValue == null)
           {
-            return ڄ.ResolveResult.Failed;
+            return CoreModel.ResolveResult.Failed;
           }
           if (!ValueResolver.ResolveValueRef(context.Host, context, ref defaultValue))
           {
-            return ڄ.ResolveResult.Failed;
+            return CoreModel.ResolveResult.Failed;
           }
           if (!CallBinder.ResolveExpression(context.Host, context, defaultValue))
           {
-            return ڄ.ResolveResult.Failed;
+            return CoreModel.ResolveResult.Failed;
           }
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // The operand must be a nullable type: either one flagged IsNullable, or a generic
         // instance of the host's nullable marker. A null type fails here as well.
-        ڄ.TypeReference nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
-        if (nullableType == null || !nullableType.IsNullable && (nullableType.Kind != ڄ.TypeKind.GenericInstance || !ڄ.OverloadResolver.IsSameType(nullableType.GenInstType, context.Host.NullableTypeMarker, false)))
+        CoreModel.TypeReference nullableType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        if (nullableType == null || !nullableType.IsNullable && (nullableType.Kind != CoreModel.TypeKind.GenericInstance || !CoreModel.OverloadResolver.IsSameType(nullableType.GenInstType, context.Host.NullableTypeMarker, false)))
         {
-          context.Host.AddDiagnostic(operand, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
-          return ڄ.ResolveResult.Failed;
+          context.Host.AddDiagnostic(operand, OpCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(nullableType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          return CoreModel.ResolveResult.Failed;
         }
         // The cast to NullableType assumes the check above succeeded through IsNullable. The
         // optional default must be assignable to the nullable's single type argument.
-        if (defaultValue != null && !context.Host.IsAssignable(((ڄ.NullableType)nullableType).GenericParameters[0], context.Host.GetArgumentType(context.CurrentMember, defaultValue)))
+        if (defaultValue != null && !context.Host.IsAssignable(((CoreModel.NullableType)nullableType).GenericParameters[0], context.Host.GetArgumentType(context.CurrentMember, defaultValue)))
         {
-          context.Host.AddDiagnostic(defaultValue, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + ڄ.Helpers.GetDisplayTypeName(((ڄ.NullableType)nullableType).GenericParameters[0]));
-          return ڄ.ResolveResult.Failed;
+          context.Host.AddDiagnostic(defaultValue, OpCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(context.Host.GetArgumentType(context.CurrentMember, defaultValue)) + "|" + CoreModel.Helpers.GetDisplayTypeName(((CoreModel.NullableType)nullableType).GenericParameters[0]));
+          return CoreModel.ResolveResult.Failed;
         }
         // The closing bracket is consumed only after both type checks pass. On any failure the
         // lexer is left on ')'.
         context.Source.Lexer.Next();
-        ڄ.CallNode valueCall = new ڄ.CallNode();
+        CoreModel.CallNode valueCall = new CoreModel.CallNode();
         result = valueCall;
         valueCall.Position.CopyFrom(operand.Position);
-        valueCall.Kind = ڄ.CallKind.Named;
+        valueCall.Kind = CoreModel.CallKind.Named;
         // NameUpper and Name must stay in step, because binding looks the method up by the
         // upper-case form.
         valueCall.NameUpper = "GETVALUEORDEFAULT";
@@ -210,57 +210,57 @@ namespace ᅂ
         valueCall.Instance = operand;
         if (!CallBinder.BindCall(context.Host, context, valueCall))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == DisposeAndNilId && name == DisposeAndNilName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "disposeNil");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "disposeNil");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseBinaryExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (!ValueResolver.ResolveValueRef(context.Host, context, ref operand))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (!CallBinder.ResolveExpression(context.Host, context, operand))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
-        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        CoreModel.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // Value types are rejected because the expansion assigns nil to the operand.
         if (operandType == null || operandType.IsValueType)
         {
-          context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, ڄ.Helpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
-          return ڄ.ResolveResult.Failed;
+          context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, CoreModel.Helpers.GetDisplayTypeName(operandType) + "|" + BranoMex.Prirara.Compiler.Properties.Resources.CONullableType);
+          return CoreModel.ResolveResult.Failed;
         }
         // The operand must be an assignable location such as a variable, since the expansion
         // writes back into it.
-        if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, operand, true))
+        if (!context.Host.RequiresValidation(context.CurrentMember as CoreModel.MethodDefinition, operand, true))
         {
           context.Host.AddError(context.Source, OpCode.VariableExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // The expansion is built before the ')' is consumed. BuildDisposeAndNil extends the
         // operand's range up to the current source location.
@@ -268,9 +268,9 @@ namespace ᅂ
         context.Source.Lexer.Next();
         if (result != null)
         {
-          return ڄ.ResolveResult.Handled;
+          return CoreModel.ResolveResult.Handled;
         }
-        return ڄ.ResolveResult.Failed;
+        return CoreModel.ResolveResult.Failed;
       }
       if (hash == IncId && name == IncName || hash == DecId && name == DecName)
       {
@@ -278,11 +278,11 @@ namespace ᅂ
         {
           if (hash == IncId)
           {
-            context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "inc");
+            context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "inc");
           }
           else
           {
-            context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "dec");
+            context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "dec");
           }
         }
         // The hash and name are re-checked here because this branch serves both inc and dec. False
@@ -290,47 +290,47 @@ namespace ᅂ
         result = ResolveIncDec(context, hash == IncId && name == IncName);
         if (result == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == OrdId && name == OrdName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "ord");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "ord");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseBinaryExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // Unlike valueOrDefault, ord calls ResolveExpression without ResolveValueRef first.
         if (!CallBinder.ResolveExpression(context.Host, context, operand))
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.UnaryNode ordNode = new ڄ.UnaryNode();
+        CoreModel.UnaryNode ordNode = new CoreModel.UnaryNode();
         result = ordNode;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)ordNode.Position);
-        ordNode.Operator = ڄ.OperatorKind.Convert;
-        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)ordNode.Position);
+        ordNode.Operator = CoreModel.OperatorKind.Convert;
+        CoreModel.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         // An enum converts to its base type, falling back to Int32 when none is recorded. TypeCode
         // 2 widens to Int64, and every other operand converts to primitive type 8.
         if (operandType != null && operandType.IsEnum)
@@ -350,30 +350,30 @@ namespace ᅂ
           ordNode.Type = context.Host.GetPrimitiveType(8);
         }
         ordNode.Operand = operand;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == SizeOfId && name == SizeOfName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "sizeOf");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "sizeOf");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.TypeReference sizeType = TypeParser.ParseTypeReference(context, null, "", "");
+        CoreModel.TypeReference sizeType = TypeParser.ParseTypeReference(context, null, "", "");
         if (sizeType == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
         // Taking the size of a non-value type outside an unsafe member reports an error and also
@@ -386,302 +386,302 @@ namespace ᅂ
         // The node is built by BuildDefaultValue over the parsed type, spanning the current source
         // range.
         result = IntrinsicResolver.BuildDefaultValue(context, sizeType, context.Source.Lines);
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == ChrId && name == ChrName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "chr");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "chr");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseBinaryExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.UnaryNode chrNode = new ڄ.UnaryNode();
+        CoreModel.UnaryNode chrNode = new CoreModel.UnaryNode();
         result = chrNode;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)chrNode.Position);
-        chrNode.Operator = ڄ.OperatorKind.Convert;
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)chrNode.Position);
+        chrNode.Operator = CoreModel.OperatorKind.Convert;
         // chr converts its operand to primitive type 2, with no type check on the operand.
         chrNode.Type = context.Host.GetPrimitiveType(2);
         chrNode.Operand = operand;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == DefaultId && name == DefaultName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "default");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "default");
         }
         context.Source.Lexer.Next();
         operand = ResolveDefault(context);
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = operand;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == AssertId && name == AssertName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assert");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assert");
         }
         context.Source.Lexer.Next();
         operand = ResolveAssert(context);
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = operand;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == IifId && name == IifName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "iif");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "iif");
         }
         context.Source.Lexer.Next();
         operand = ResolveIif(context);
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = operand;
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == FutureAssignedId && name == FutureAssignedName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "futureAssigned");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "futureAssigned");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseFullExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildFutureCheck(context, operand);
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == AssignedId && name == AssignedName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assigned");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "assigned");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseFullExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // assigned() is built through BuildTypeCast, and length() through BuildCollectionSource.
         // Each receives the unresolved operand.
         result = IntrinsicResolver.BuildTypeCast(context, operand);
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == LengthId && name == LengthName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "length");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "length");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseFullExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildCollectionSource(context, operand);
         context.Source.Lexer.Next();
-        return result != null ? ڄ.ResolveResult.Handled : ڄ.ResolveResult.Failed; // null after its diagnostic, as dispose's and inc's
+        return result != null ? CoreModel.ResolveResult.Handled : CoreModel.ResolveResult.Failed; // null after its diagnostic, as dispose's and inc's
       }
       if (hash == LowId && name == LowName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "low");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "low");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseFullExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildLowBound(context, operand);
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == HighId && name == HighName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "high");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "high");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        ڄ.ModifierFlags savedModifiers = context.Modifiers;
-        context.Modifiers = context.Modifiers & ~ڄ.ModifierFlags.Statement;
+        CoreModel.ModifierFlags savedModifiers = context.Modifiers;
+        context.Modifiers = context.Modifiers & ~CoreModel.ModifierFlags.Statement;
         operand = ExpressionParser.ParseFullExpression(context);
         context.Modifiers = savedModifiers;
         if (operand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         result = IntrinsicResolver.BuildHighBound(context, operand);
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
       if (hash == TypeOfId && name == TypeOfName)
       {
         if (context.Host.IsIdeMode)
         {
-          context.Host.AddIntrinsicUsage((ڄ.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "typeOf");
+          context.Host.AddIntrinsicUsage((CoreModel.SourceLocation)context.Source, context.Source.Lexer.TokenRange, "typeOf");
         }
         context.Source.Lexer.Next();
         if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
         {
           context.Host.AddError(context.Source, OpCode.OpenRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
         // The operand is parsed in a derived context marked TypeOf, so a bare type name can be
         // parsed as a type reference rather than a value.
         ScopeContext typeOfContext = context.Derive();
-        typeOfContext.Kind = ڄ.ContextKind.TypeOf;
-        ڄ.ExpressionNode typeOfOperand;
+        typeOfContext.Kind = CoreModel.ContextKind.TypeOf;
+        CoreModel.ExpressionNode typeOfOperand;
         // In a static member, self becomes a type reference to the declaring type, because no
         // instance exists there.
         if (context.Source.Lexer.Token == Tokens.TokenKind.Self && context.CurrentMember.IsStatic)
         {
-          typeOfOperand = new ڄ.LocalVariableExpression((ڄ.SourcePosition)null, (ڄ.TypeReference)context.CurrentMember.DeclaringType);
+          typeOfOperand = new CoreModel.LocalVariableExpression((CoreModel.SourcePosition)null, (CoreModel.TypeReference)context.CurrentMember.DeclaringType);
           context.Source.Lexer.Next();
         }
         else
         {
-          ڄ.ModifierFlags savedModifiers = typeOfContext.Modifiers;
-          typeOfContext.Modifiers = typeOfContext.Modifiers & ~ڄ.ModifierFlags.Statement;
+          CoreModel.ModifierFlags savedModifiers = typeOfContext.Modifiers;
+          typeOfContext.Modifiers = typeOfContext.Modifiers & ~CoreModel.ModifierFlags.Statement;
           typeOfOperand = ExpressionParser.ParseFullExpression(typeOfContext);
           typeOfContext.Modifiers = savedModifiers;
         }
         if (typeOfOperand == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         if (context.Source.Lexer.Token != Tokens.TokenKind.CloseRound)
         {
           context.Host.AddError(context.Source, OpCode.CloseRoundExpected, "");
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         // The closing bracket is consumed only after the operand resolves. On null the lexer stays
         // on ')'.
         result = ResolveTypeOfOperand(context, typeOfOperand);
         if (result == null)
         {
-          return ڄ.ResolveResult.Failed;
+          return CoreModel.ResolveResult.Failed;
         }
         context.Source.Lexer.Next();
-        return ڄ.ResolveResult.Handled;
+        return CoreModel.ResolveResult.Handled;
       }
-      return ڄ.ResolveResult.NotHandled;
+      return CoreModel.ResolveResult.NotHandled;
     }
     /// <summary>
     /// Builds the intrinsic assert call. With one argument, a message is added containing the
     /// formatted source text of the condition. Any count other than 1 or 2 is an error.
     /// </summary>
-    internal static ڄ.ExpressionNode ResolveAssert(ScopeContext context)
+    internal static CoreModel.ExpressionNode ResolveAssert(ScopeContext context)
     {
-      ڄ.CallNode call = new ڄ.CallNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Position);
+      CoreModel.CallNode call = new CoreModel.CallNode();
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)call.Position);
       // The delimited list parser starts at '(' and consumes the whole bracketed list.
       if (!ExpressionParser.ParseDelimitedExpressionList(context, false, call.Arguments))
       {
@@ -693,7 +693,7 @@ namespace ᅂ
         message.Position.CopyFrom(call.Position);
         // The message constant uses type code 13, the code the second-argument check below
         // requires.
-        message.Value = new ڄ.ConstantValue(context.Host.GetPrimitiveType(13));
+        message.Value = new CoreModel.ConstantValue(context.Host.GetPrimitiveType(13));
         message.Value.StringValue = global::Compiler.Printing.Printer.Format(context, call.Arguments[0].Value);
         call.Arguments.Add().Value = message;
       }
@@ -735,8 +735,8 @@ namespace ᅂ
       {
         return null;
       }
-      call.Kind = ڄ.CallKind.Intrinsic;
-      ڄ.ValidatorBase.ApplyArgumentConversions(context.Host, context, call.TargetType, call.Arguments.InnerList, call);
+      call.Kind = CoreModel.CallKind.Intrinsic;
+      CoreModel.ValidatorBase.ApplyArgumentConversions(context.Host, context, call.TargetType, call.Arguments.InnerList, call);
       return call;
     }
     /// <summary>
@@ -744,14 +744,14 @@ namespace ᅂ
     /// value. For codes 13, 14 and all others, a value type yields NullableExpr and a reference
     /// type yields a nil literal.
     /// </summary>
-    internal static ڄ.ExpressionNode ResolveDefault(ScopeContext context)
+    internal static CoreModel.ExpressionNode ResolveDefault(ScopeContext context)
     {
       if (!context.Host.CheckUnitFeature(context.Source, Tokens.TokenKind.OpenRound, OpCode.OpenRoundExpected))
       {
         return null;
       }
       context.Source.Lexer.Next();
-      ڄ.TypeReference type = TypeParser.ParseTypeReference(context, null, "", "");
+      CoreModel.TypeReference type = TypeParser.ParseTypeReference(context, null, "", "");
       if (type == null)
       {
         return null;
@@ -761,7 +761,7 @@ namespace ᅂ
         return null;
       }
       context.Source.Lexer.Next();
-      ڄ.ExpressionNode value;
+      CoreModel.ExpressionNode value;
       // Codes 13 and 14 fall through to default on purpose, so they are treated like any other
       // non-primitive type.
       switch (type.TypeCode)
@@ -781,7 +781,7 @@ namespace ᅂ
       case 15:
       case 16:
         CodeModel.ConstantInitializer constant = new CodeModel.ConstantInitializer();
-        constant.Value = new ڄ.ConstantValue(type);
+        constant.Value = new CoreModel.ConstantValue(type);
         value = constant;
         break;
       case 13:
@@ -789,15 +789,15 @@ namespace ᅂ
       default:
         if (type.IsValueType)
         {
-          value = new ڄ.NullableExpr(type);
+          value = new CoreModel.NullableExpr(type);
         }
         else
         {
-          value = new ڄ.LiteralNode();
+          value = new CoreModel.LiteralNode();
         }
         break;
       }
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)value.Position);
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)value.Position);
       return value;
     }
     /// <summary>
@@ -806,7 +806,7 @@ namespace ᅂ
     /// check passes. The same value node is shared by the check, the cast and the assignment
     /// target.
     /// </summary>
-    internal static ڄ.ExpressionNode BuildDisposeAndNil(ScopeContext context, ڄ.ExpressionNode value, ڄ.SourceLocation location)
+    internal static CoreModel.ExpressionNode BuildDisposeAndNil(ScopeContext context, CoreModel.ExpressionNode value, CoreModel.SourceLocation location)
     {
       global::BlockNode2 block = new global::BlockNode2((CodeModel.ElementBase2)null);
       block.Position.CopyFrom(value.Position);
@@ -816,34 +816,34 @@ namespace ᅂ
       // narrower range.
       value.Position.ExtendTo(location);
       block.Add(disposeCheck);
-      ڄ.BinaryNode isDisposable = new ڄ.BinaryNode();
+      CoreModel.BinaryNode isDisposable = new CoreModel.BinaryNode();
       disposeCheck.Condition = isDisposable;
       isDisposable.Type = context.Host.FBooleanTypeDef;
       isDisposable.Position.CopyFrom(value.Position);
       isDisposable.Left = value;
-      isDisposable.Right = new ڄ.LocalVariableExpression(value.Position, context.Host.FIDisposableTypeDef);
-      isDisposable.Operator = ڄ.OperatorKind.Is;
+      isDisposable.Right = new CoreModel.LocalVariableExpression(value.Position, context.Host.FIDisposableTypeDef);
+      isDisposable.Operator = CoreModel.OperatorKind.Is;
       global::AssignNode disposeStatement = new global::AssignNode((CodeModel.ElementBase2)disposeCheck);
       disposeCheck.ThenStatement = disposeStatement;
-      ڄ.CallNode disposeCall = new ڄ.CallNode();
-      disposeCall.TargetType = ((ڄ.LocalVariableExpression)isDisposable.Right).Type;
-      ڄ.UnaryNode castNode = new ڄ.UnaryNode();
+      CoreModel.CallNode disposeCall = new CoreModel.CallNode();
+      disposeCall.TargetType = ((CoreModel.LocalVariableExpression)isDisposable.Right).Type;
+      CoreModel.UnaryNode castNode = new CoreModel.UnaryNode();
       disposeCall.Instance = castNode;
       castNode.Type = disposeCall.TargetType;
-      castNode.Operator = ڄ.OperatorKind.Convert;
+      castNode.Operator = CoreModel.OperatorKind.Convert;
       castNode.Operand = value;
-      ڄ.MethodList methods = new ڄ.MethodList();
-      disposeCall.TargetType.GetMethods(ڄ.TypeFindMethodsMask.Instance, "DISPOSE", methods);
+      CoreModel.MethodList methods = new CoreModel.MethodList();
+      disposeCall.TargetType.GetMethods(CoreModel.TypeFindMethodsMask.Instance, "DISPOSE", methods);
       // The first DISPOSE instance method found is taken. Get(0) assumes at least one exists on
       // FIDisposableTypeDef.
       disposeCall.Method = methods.Get(0);
-      disposeCall.Kind = ڄ.CallKind.Resolved;
+      disposeCall.Kind = CoreModel.CallKind.Resolved;
       disposeStatement.Value = disposeCall;
       global::AssignNode nilAssignment = new global::AssignNode((CodeModel.ElementBase2)block);
-      nilAssignment.Value = new ڄ.LiteralNode();
+      nilAssignment.Value = new CoreModel.LiteralNode();
       nilAssignment.Target = value;
       block.Add(nilAssignment);
-      ڄ.BlockNode wrapper = new ڄ.BlockNode();
+      CoreModel.BlockNode wrapper = new CoreModel.BlockNode();
       wrapper.Body = block;
       wrapper.Position.CopyFrom(value.Position);
       return wrapper;
@@ -852,9 +852,9 @@ namespace ᅂ
     /// Builds iif(cond, a[, b]). A nullable condition is unwrapped through its Value method. A
     /// missing third argument becomes NullableExpr of the true branch's type.
     /// </summary>
-    internal static ڄ.ExpressionNode ResolveIif(ScopeContext context)
+    internal static CoreModel.ExpressionNode ResolveIif(ScopeContext context)
     {
-      ڄ.ArgumentList arguments = new ڄ.ArgumentList();
+      CoreModel.ArgumentList arguments = new CoreModel.ArgumentList();
       if (!ExpressionParser.ParseDelimitedExpressionList(context, false, arguments))
       {
         return null;
@@ -864,25 +864,25 @@ namespace ᅂ
         context.Host.AddError(context.Source, OpCode.InvalidNumberOfParameters, "2/3");
         return null;
       }
-      ڄ.ConditionalExpression conditional = new ڄ.ConditionalExpression();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)conditional.Position);
+      CoreModel.ConditionalExpression conditional = new CoreModel.ConditionalExpression();
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)conditional.Position);
       // The condition is resolved before its type is read, as the true value is below.
-      ڄ.ExpressionNode condition = arguments[0].Value;
+      CoreModel.ExpressionNode condition = arguments[0].Value;
       if (!ValueResolver.ResolveValueRef(context.Host, context, ref condition))
       {
         context.Host.HasFatalError = true;
       }
       arguments[0].Value = condition;
-      ڄ.TypeReference type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
+      CoreModel.TypeReference type = context.Host.GetArgumentType(context.CurrentMember, arguments[0].Value);
       if (type != null && type.IsNullable)
       {
-        ڄ.CallNode valueCall = new ڄ.CallNode();
+        CoreModel.CallNode valueCall = new CoreModel.CallNode();
         valueCall.Position.CopyFrom(arguments[0].Value.Position);
         valueCall.Instance = arguments[0].Value;
         valueCall.TargetType = type;
-        valueCall.Method = ((ڄ.NullableType)type).GetValueMethod();
-        valueCall.Kind = ڄ.CallKind.Resolved;
-        valueCall.ResultType = ((ڄ.NullableType)type).GenericParameters[0];
+        valueCall.Method = ((CoreModel.NullableType)type).GetValueMethod();
+        valueCall.Kind = CoreModel.CallKind.Resolved;
+        valueCall.ResultType = ((CoreModel.NullableType)type).GenericParameters[0];
         arguments[0].Value = valueCall;
         type = valueCall.ResultType;
       }
@@ -893,7 +893,7 @@ namespace ᅂ
         context.Host.AddDiagnostic(arguments[0].Value, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, arguments[0].Value) + "|Boolean");
         context.Host.HasFatalError = true;
       }
-      ڄ.ExpressionNode trueValue = arguments[1].Value;
+      CoreModel.ExpressionNode trueValue = arguments[1].Value;
       if (!ValueResolver.ResolveValueRef(context.Host, context, ref trueValue))
       {
         context.Host.HasFatalError = true;
@@ -909,7 +909,7 @@ namespace ᅂ
       }
       else
       {
-        conditional.FalseValue = new ڄ.NullableExpr(type);
+        conditional.FalseValue = new CoreModel.NullableExpr(type);
       }
       return conditional;
     }
@@ -918,16 +918,16 @@ namespace ᅂ
     /// class reference is further wrapped in its DeclaringType property when the metaclass is
     /// known.
     /// </summary>
-    internal static ڄ.ExpressionNode ResolveTypeOfOperand(ScopeContext context, ڄ.ExpressionNode operand)
+    internal static CoreModel.ExpressionNode ResolveTypeOfOperand(ScopeContext context, CoreModel.ExpressionNode operand)
     {
-      ڄ.ExpressionNode typeExpression;
-      if (operand.ValueKind == ڄ.ValueKind.Type)
+      CoreModel.ExpressionNode typeExpression;
+      if (operand.ValueKind == CoreModel.ValueKind.Type)
       {
         Prirara.Compiler.ParameterExpression typeReference = new Prirara.Compiler.ParameterExpression();
         typeExpression = typeReference;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeReference.Position);
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)typeReference.Position);
         // The cast assumes a Type-kind operand is always a LocalVariableExpression.
-        typeReference.Type = ((ڄ.LocalVariableExpression)operand).Type;
+        typeReference.Type = ((CoreModel.LocalVariableExpression)operand).Type;
       }
       else
       {
@@ -935,14 +935,14 @@ namespace ᅂ
         {
           return null;
         }
-        ڄ.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
+        CoreModel.TypeReference operandType = context.Host.GetArgumentType(context.CurrentMember, operand);
         if (operandType == null)
         {
           context.Host.AddDiagnostic(operand.Position, OpCode.GenTypeMismatch, "");
           return null;
         }
-        ڄ.MethodList methods = new ڄ.MethodList();
-        context.Host.FObjectTypeDef.GetMethods(ڄ.TypeFindMethodsMask.Instance, "GETTYPE", methods);
+        CoreModel.MethodList methods = new CoreModel.MethodList();
+        context.Host.FObjectTypeDef.GetMethods(CoreModel.TypeFindMethodsMask.Instance, "GETTYPE", methods);
         int index;
         // The filtering walks from the end so that removals don't shift indices still to be
         // visited. It is meant to leave only the parameterless GETTYPE overloads.
@@ -958,23 +958,23 @@ namespace ᅂ
           context.Host.AddDiagnostic(operand.Position, OpCode.GenTypeMismatch, "");
           return null;
         }
-        ڄ.CallNode call;
-        typeExpression = call = new ڄ.CallNode();
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)typeExpression.Position);
-        if (operand.ValueKind == ڄ.ValueKind.ClassReference)
+        CoreModel.CallNode call;
+        typeExpression = call = new CoreModel.CallNode();
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)typeExpression.Position);
+        if (operand.ValueKind == CoreModel.ValueKind.ClassReference)
         {
           call.Expression = new Prirara.Compiler.ParameterExpression();
         }
         call.Method = methods.Get(0);
         call.ResultType = context.Host.FTypeTypeDef;
         call.Instance = operand;
-        if (operand.ValueKind == ڄ.ValueKind.ClassReference && operandType.IsMetaClassFor != null)
+        if (operand.ValueKind == CoreModel.ValueKind.ClassReference && operandType.IsMetaClassFor != null)
         {
-          call = new ڄ.CallNode();
-          context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)call.Position);
+          call = new CoreModel.CallNode();
+          context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)call.Position);
           call.Instance = typeExpression;
           call.SetName("DeclaringType", "DECLARINGTYPE");
-          call.Kind = ڄ.CallKind.Property;
+          call.Kind = CoreModel.CallKind.Property;
           if (!CallBinder.BindCall(context.Host, context, call))
           {
             context.Host.HasFatalError = true;
@@ -989,7 +989,7 @@ namespace ᅂ
     /// amount must be an integer, and the target may be an integer, an unmanaged pointer, or one of
     /// type codes 203, 15, 16 or 2. A nullable target is checked against its underlying type.
     /// </summary>
-    internal static ڄ.BlockNode ResolveIncDec(ScopeContext context, bool increment)
+    internal static CoreModel.BlockNode ResolveIncDec(ScopeContext context, bool increment)
     {
       context.Source.Lexer.Next();
       if (context.Source.Lexer.Token != Tokens.TokenKind.OpenRound)
@@ -1000,15 +1000,15 @@ namespace ᅂ
       global::AssignNode assignment = new global::AssignNode((CodeModel.ElementBase2)null);
       // Start position is captured on '(' so the assignment's range begins at the bracket.
       assignment.StartPosition = context.Source.Lexer.GetPosition();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)assignment.Position);
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)assignment.Position);
       context.Source.Lexer.Next();
-      ڄ.ExpressionNode target = ExpressionParser.ParseFullExpression(context);
+      CoreModel.ExpressionNode target = ExpressionParser.ParseFullExpression(context);
       if (target == null)
       {
         return null;
       }
-      ڄ.ExpressionNode amount;
-      ڄ.TypeReference type;
+      CoreModel.ExpressionNode amount;
+      CoreModel.TypeReference type;
       if (context.Source.Lexer.Token == Tokens.TokenKind.Comma)
       {
         context.Source.Lexer.Next();
@@ -1018,7 +1018,7 @@ namespace ᅂ
           return null;
         }
         type = context.Host.GetArgumentType(context.CurrentMember, amount);
-        if (type == null || !ڄ.Helpers.IsIntegerKind(type.TypeCode))
+        if (type == null || !CoreModel.Helpers.IsIntegerKind(type.TypeCode))
         {
           context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, amount) + "|Integer");
           return null;
@@ -1035,12 +1035,12 @@ namespace ᅂ
       }
       // A tracked value cannot be modified. The error message names the target's formatted source
       // text.
-      if (ڄ.ValidatorBase.IsTrackedValue(context.CurrentMember as ڄ.MethodDefinition, target))
+      if (CoreModel.ValidatorBase.IsTrackedValue(context.CurrentMember as CoreModel.MethodDefinition, target))
       {
         context.Host.AddError(context.Source, OpCode.EcCannotModifyTrackedValue, global::Compiler.Printing.Printer.Format(context, target));
         return null;
       }
-      if (!context.Host.RequiresValidation(context.CurrentMember as ڄ.MethodDefinition, target, true))
+      if (!context.Host.RequiresValidation(context.CurrentMember as CoreModel.MethodDefinition, target, true))
       {
         context.Host.AddError(context.Source, OpCode.VariableExpected, "");
         return null;
@@ -1050,7 +1050,7 @@ namespace ᅂ
       {
         type = type.GetGenInstParam(0);
       }
-      if (type == null || !ڄ.Helpers.IsIntegerKind(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
+      if (type == null || !CoreModel.Helpers.IsIntegerKind(type.TypeCode) && !type.IsUnmanagedPtr && type.TypeCode != 203 && type.TypeCode != 15 && type.TypeCode != 16 && type.TypeCode != 2)
       {
         context.Host.AddDiagnostic(context.Source, OpCode.GenTypeMismatchAssign, context.Host.GetExpressionTypeName(context.CurrentMember, target) + "|Integer");
         return null;
@@ -1063,14 +1063,14 @@ namespace ᅂ
         // so no conversion is needed.
         if (type.IsUnmanagedPtr)
         {
-          one.Value = new ڄ.ConstantValue(context.Host.FInt32TypeDef);
+          one.Value = new CoreModel.ConstantValue(context.Host.FInt32TypeDef);
         }
         else
         {
-          one.Value = new ڄ.ConstantValue(type);
+          one.Value = new CoreModel.ConstantValue(type);
         }
         one.Value.IntValue = 1;
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)one.Position);
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)one.Position);
         amount = one;
       }
       // Pointer steps are scaled by BuildDefaultValue of the pointee type. For example, inc(p, 3)
@@ -1078,12 +1078,12 @@ namespace ᅂ
       // type code 0.
       if (type.IsUnmanagedPtr && type.SubType.TypeCode != 0)
       {
-        ڄ.BinaryNode scaled = new ڄ.BinaryNode();
-        context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)scaled.Position);
+        CoreModel.BinaryNode scaled = new CoreModel.BinaryNode();
+        context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)scaled.Position);
         scaled.Left = amount;
         scaled.Right = IntrinsicResolver.BuildDefaultValue(context, type.SubType, context.Source.Lines);
         scaled.Type = context.Host.GetArgumentType(context.CurrentMember, scaled.Right);
-        scaled.Operator = ڄ.OperatorKind.Multiply;
+        scaled.Operator = CoreModel.OperatorKind.Multiply;
         amount = scaled;
         if (!ValueResolver.ResolveValueRef(context.Host, context, ref amount))
         {
@@ -1091,28 +1091,28 @@ namespace ᅂ
         }
       }
       assignment.Target = target;
-      ڄ.BinaryNode operation = new ڄ.BinaryNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)operation.Position);
+      CoreModel.BinaryNode operation = new CoreModel.BinaryNode();
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)operation.Position);
       operation.Left = assignment.Target;
       operation.Right = amount;
       if (increment)
       {
-        operation.Operator = ڄ.OperatorKind.Add;
+        operation.Operator = CoreModel.OperatorKind.Add;
       }
       else
       {
-        operation.Operator = ڄ.OperatorKind.Subtract;
+        operation.Operator = CoreModel.OperatorKind.Subtract;
       }
       operation.Type = type;
-      ڄ.ExpressionNode operationValue = operation;
+      CoreModel.ExpressionNode operationValue = operation;
       // Type code 2 skips ResolveValueRef on the operation.
       if (type.TypeCode != 2 && !ValueResolver.ResolveValueRef(context.Host, context, ref operationValue))
       {
         return null;
       }
       assignment.Value = operationValue;
-      ڄ.BlockNode block = new ڄ.BlockNode();
-      context.Source.Lexer.ApplyPosition((ڄ.SourceLocation)block.Position);
+      CoreModel.BlockNode block = new CoreModel.BlockNode();
+      context.Source.Lexer.ApplyPosition((CoreModel.SourceLocation)block.Position);
       block.Body = assignment;
       return block;
     }
@@ -1141,23 +1141,23 @@ namespace ᅂ
     /// The hashes are computed once from the names at type initialization, so they must be declared
     /// after the name fields they read.
     /// </summary>
-    public static int DefaultId = ڄ.Helpers.GetStringHash(DefaultName);
-    public static int ChrId = ڄ.Helpers.GetStringHash(ChrName);
-    public static int OrdId = ڄ.Helpers.GetStringHash(OrdName);
-    public static int IncId = ڄ.Helpers.GetStringHash(IncName);
-    public static int DecId = ڄ.Helpers.GetStringHash(DecName);
-    public static int AssertId = ڄ.Helpers.GetStringHash(AssertName);
-    public static int IifId = ڄ.Helpers.GetStringHash(IifName);
-    public static int AssignedId = ڄ.Helpers.GetStringHash(AssignedName);
-    public static int FutureAssignedId = ڄ.Helpers.GetStringHash(FutureAssignedName);
-    public static int LengthId = ڄ.Helpers.GetStringHash(LengthName);
-    public static int LowId = ڄ.Helpers.GetStringHash(LowName);
-    public static int HighId = ڄ.Helpers.GetStringHash(HighName);
-    public static int TypeOfId = ڄ.Helpers.GetStringHash(TypeOfName);
-    public static int SizeOfId = ڄ.Helpers.GetStringHash(SizeOfName);
-    public static int DisposeAndNilId = ڄ.Helpers.GetStringHash(DisposeAndNilName);
-    public static int ValueOrDefaultId = ڄ.Helpers.GetStringHash(ValueOrDefaultName);
-    public static int CoalesceId = ڄ.Helpers.GetStringHash(CoalesceName);
-    public static int UnquoteId = ڄ.Helpers.GetStringHash(UnquoteName);
+    public static int DefaultId = CoreModel.Helpers.GetStringHash(DefaultName);
+    public static int ChrId = CoreModel.Helpers.GetStringHash(ChrName);
+    public static int OrdId = CoreModel.Helpers.GetStringHash(OrdName);
+    public static int IncId = CoreModel.Helpers.GetStringHash(IncName);
+    public static int DecId = CoreModel.Helpers.GetStringHash(DecName);
+    public static int AssertId = CoreModel.Helpers.GetStringHash(AssertName);
+    public static int IifId = CoreModel.Helpers.GetStringHash(IifName);
+    public static int AssignedId = CoreModel.Helpers.GetStringHash(AssignedName);
+    public static int FutureAssignedId = CoreModel.Helpers.GetStringHash(FutureAssignedName);
+    public static int LengthId = CoreModel.Helpers.GetStringHash(LengthName);
+    public static int LowId = CoreModel.Helpers.GetStringHash(LowName);
+    public static int HighId = CoreModel.Helpers.GetStringHash(HighName);
+    public static int TypeOfId = CoreModel.Helpers.GetStringHash(TypeOfName);
+    public static int SizeOfId = CoreModel.Helpers.GetStringHash(SizeOfName);
+    public static int DisposeAndNilId = CoreModel.Helpers.GetStringHash(DisposeAndNilName);
+    public static int ValueOrDefaultId = CoreModel.Helpers.GetStringHash(ValueOrDefaultName);
+    public static int CoalesceId = CoreModel.Helpers.GetStringHash(CoalesceName);
+    public static int UnquoteId = CoreModel.Helpers.GetStringHash(UnquoteName);
   }
 }

@@ -1,4 +1,4 @@
-namespace ڄ {
+namespace CoreModel {
     // What the IDE code model (009) sets on a type link: whether its target is known (a link
     // made over an expression is linked at once).
     public partial class TypeLinkDefinition {

@@ -1,4 +1,4 @@
-namespace ڄ {
+namespace CoreModel {
     public partial class TypeLinkDefinition : TypeReference {
         private bool isPublic;
 
@@ -63,4 +63,4 @@ namespace ڄ {
 
         public AttributeList LinkRecord { get { return linkRecord; } set { linkRecord = value; } }
     }
-} // namespace ڄ
+} // namespace CoreModel

@@ -1,9 +1,9 @@
-using ڄ;
+using CoreModel;
 using Metadata;
 using ConstantExpression = Prirara.Compiler.ConstantExpression;
 using GenericParam = BranoMex.Prirara.Compiler.GenericParam;
 
-namespace ᅂ
+namespace FrontEnd
 {
     internal class IteratorRewriter
     {
@@ -480,7 +480,7 @@ namespace ᅂ
     }
 }
 
-namespace ڄ
+namespace CoreModel
 {
     /// <summary>
     /// This type differs from DynamicType only by reporting IsErrorDynamic.
@@ -535,7 +535,7 @@ namespace ڄ
     }
 }
 
-namespace ᅂ
+namespace FrontEnd
 {
     internal class DispatchSlots
     {

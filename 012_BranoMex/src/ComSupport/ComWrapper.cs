@@ -6,7 +6,7 @@ global using ComSupport;
 
 namespace ComSupport
 {
-    public class ComWrapper : ڄ.Symbol
+    public class ComWrapper : CoreModel.Symbol
     {
         private readonly object target;
 
@@ -25,7 +25,7 @@ namespace ComSupport
         {
             get
             {
-                ڄ.Symbol symbol = target as ڄ.Symbol;
+                CoreModel.Symbol symbol = target as CoreModel.Symbol;
                 return symbol != null ? symbol.Name : null;
             }
         }

@@ -13,7 +13,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
     return default;
   }
 
-  public CodeDelegateElement(ICodeModelBase codeModel, object element, ڄ.TypeReference scope) : base(codeModel, element, scope) {
+  public CodeDelegateElement(ICodeModelBase codeModel, object element, CoreModel.TypeReference scope) : base(codeModel, element, scope) {
   }
 
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementDelegate;
@@ -21,15 +21,15 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
   private bool GetIsGeneric() => Symbol.GenericParameterCount > 0;
   public EnvDTE.CodeTypeRef Type {get => GetType(); set => SetType(value);}
   private void SetType(EnvDTE.CodeTypeRef value) => NotImplemented("DelegateElement.SetType");
-  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((ڄ.IParameterizedMember)FindInvokeMethod()).Result.Type);
+  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((CoreModel.IParameterizedMember)FindInvokeMethod()).Result.Type);
   /// <summary>
   /// Takes the first Invoke method found; GetAt(0) on an empty list is not guarded, so a delegate
   /// without Invoke will fail here.
   /// </summary>
-  private ڄ.MethodSymbol FindInvokeMethod() {
-    ڄ.MethodSymbol result;
-    ڄ.MethodList temp = new ڄ.MethodList();
-    this.Symbol.GetMethods(ڄ.TypeFindMethodsMask.Instances, "INVOKE", temp);
+  private CoreModel.MethodSymbol FindInvokeMethod() {
+    CoreModel.MethodSymbol result;
+    CoreModel.MethodList temp = new CoreModel.MethodList();
+    this.Symbol.GetMethods(CoreModel.TypeFindMethodsMask.Instances, "INVOKE", temp);
     result = temp.GetAt(0);
     return result;
   }
@@ -54,7 +54,7 @@ public class CodeDelegateElement : CodeTypeElement, EnvDTE.CodeDelegate, EnvDTE8
     EnvDTE.CodeElement temp;
     // ParentType is reported as the base class; the cast to CodeClass assumes the created element
     // implements it.
-    ڄ.TypeReference base_type = this.Symbol.ParentType;
+    CoreModel.TypeReference base_type = this.Symbol.ParentType;
     if (base_type != null) {
       temp = CodeTypeElement.CreateElementFor(base_type, Model, false, null);
       result = (EnvDTE.CodeClass)temp;

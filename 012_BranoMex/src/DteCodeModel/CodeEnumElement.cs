@@ -11,7 +11,7 @@ public class CodeEnumElement : CodeTypeElement, EnvDTE.CodeEnum {
     return default;
   }
 
-  public CodeEnumElement(ICodeModelBase codeModel, object element, ڄ.TypeReference scope) : base(codeModel, element, scope) {
+  public CodeEnumElement(ICodeModelBase codeModel, object element, CoreModel.TypeReference scope) : base(codeModel, element, scope) {
   }
 
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementEnum;

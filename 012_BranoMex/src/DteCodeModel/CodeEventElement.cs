@@ -8,8 +8,8 @@ namespace DteCodeModel;
 /// so members that read eventMember rely on it having run first.
 /// </summary>
 public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.CodeEvent {
-  private ڄ.IEvent eventMember;
-  protected override void Initialize() => eventMember = (ڄ.IEvent)MemberInfo.Member;
+  private CoreModel.IEvent eventMember;
+  protected override void Initialize() => eventMember = (CoreModel.IEvent)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     NotImplemented("EventCodeElement.AddAttribute");
     return default;
@@ -19,15 +19,15 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Forwards to the indexed member, so this cast assumes every event here also implements
   /// IIndexedMember.
   /// </summary>
-  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)eventMember).GetScope(index);
-  public int Length => ((ڄ.MemberDefinition)eventMember).AttributeCount;
+  public CoreModel.CustomAttribute GetEntry(int index) => ((CoreModel.MemberDefinition)eventMember).GetScope(index);
+  public int Length => ((CoreModel.MemberDefinition)eventMember).AttributeCount;
   public CodeEventElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
   public CodeEventElement(ICodeModelBase codeModel, object element, IMemberElement kind) : base(codeModel, element, kind) {
   }
 
-  public override bool IsExternal => ((ڄ.MemberDefinition)eventMember).DeclaringType.IsExternal;
+  public override bool IsExternal => ((CoreModel.MemberDefinition)eventMember).DeclaringType.IsExternal;
   public EnvDTE.CodeFunction Adder {get => GetAdder(); set => SetAdder(value);}
   private void SetAdder(EnvDTE.CodeFunction value) => NotImplemented("EventCodeElement.SetAdder");
   /// <summary>
@@ -35,7 +35,7 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// same object; a new one is stored in Model.Elements only on a miss.
   /// </summary>
   private EnvDTE.CodeFunction GetAdder() {
-    ڄ.MethodSymbol key = eventMember.AddMethod;
+    CoreModel.MethodSymbol key = eventMember.AddMethod;
     EnvDTE.CodeFunction result = Model.Find<EnvDTE.CodeFunction>(key);
     if (result == null) {
       result = new CodeMethodElement(Model, this, key);
@@ -62,7 +62,7 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Same lookup-or-create pattern as GetAdder, keyed by the remove method.
   /// </summary>
   private EnvDTE.CodeFunction GetRemover() {
-    ڄ.MethodSymbol key = eventMember.RemoveMethod;
+    CoreModel.MethodSymbol key = eventMember.RemoveMethod;
     EnvDTE.CodeFunction result = Model.Find<EnvDTE.CodeFunction>(key);
     if (result == null) {
       result = new CodeMethodElement(Model, this, key);
@@ -86,8 +86,8 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
   /// Reads the type from MemberInfo.Member rather than the cached field, so it works even before
   /// Initialize.
   /// </summary>
-  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((ڄ.MemberDefinition)MemberInfo.Member).MemberType);
-  public int NativeId => ((ڄ.MemberDefinition)eventMember).NativeId;
+  private EnvDTE.CodeTypeRef GetType() => new TypeReferenceElement(Model, this, ((CoreModel.MemberDefinition)MemberInfo.Member).MemberType);
+  public int NativeId => ((CoreModel.MemberDefinition)eventMember).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Only source-declared events have a syntax node; for any other event both points stay null.

@@ -21,7 +21,7 @@ public class CodeInterfaceElement : CodeContainerBase, EnvDTE.CodeInterface, Env
     return default;
   }
 
-  public CodeInterfaceElement(ICodeModelBase codeModel, object element, ڄ.TypeReference scope, bool secondary) : base(codeModel, element, scope, secondary) {
+  public CodeInterfaceElement(ICodeModelBase codeModel, object element, CoreModel.TypeReference scope, bool secondary) : base(codeModel, element, scope, secondary) {
   }
 
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementInterface;

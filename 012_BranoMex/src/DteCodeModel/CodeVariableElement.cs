@@ -7,8 +7,8 @@ namespace DteCodeModel;
 /// while ConstKind reads the field's Constant flag.
 /// </summary>
 internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeVariable, EnvDTE80.CodeVariable2 {
-  private ڄ.FieldSymbol self;
-  protected override void Initialize() => self = (ڄ.FieldSymbol)MemberInfo.Member;
+  private CoreModel.FieldSymbol self;
+  protected override void Initialize() => self = (CoreModel.FieldSymbol)MemberInfo.Member;
   /// <summary>
   /// Attribute and parameter editing is unsupported; these return null or do nothing.
   /// </summary>
@@ -17,8 +17,8 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)self).GetScope(index);
-  public int Length => ((ڄ.MemberDefinition)self).AttributeCount;
+  public CoreModel.CustomAttribute GetEntry(int index) => ((CoreModel.MemberDefinition)self).GetScope(index);
+  public int Length => ((CoreModel.MemberDefinition)self).AttributeCount;
   public CodeVariableElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
@@ -45,7 +45,7 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
     else return EnvDTE80.vsCMConstKind.vsCMConstKindNone;
   }
 
-  public int NativeId => ((ڄ.MemberDefinition)self).NativeId;
+  public int NativeId => ((CoreModel.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Fields not declared in source have no node, leaving the text points null.

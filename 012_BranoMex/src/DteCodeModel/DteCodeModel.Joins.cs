@@ -3,25 +3,25 @@ namespace DteCodeModel
 {
     public static class DteCodeModelJoins
     {
-        extension(ڄ.IEvent @event)
+        extension(CoreModel.IEvent @event)
         {
             /// <summary>The event's remove accessor (SetMethod, as the hub's Remover reads it).</summary>
-            public ڄ.MethodSymbol RemoveMethod { get { return @event.SetMethod; } }
+            public CoreModel.MethodSymbol RemoveMethod { get { return @event.SetMethod; } }
         }
 
-        extension(ڄ.IProperty property)
+        extension(CoreModel.IProperty property)
         {
             /// <summary>The property's read accessor (ReadMethod).</summary>
-            public ڄ.MethodSymbol Getter { get { return property.ReadMethod; } }
+            public CoreModel.MethodSymbol Getter { get { return property.ReadMethod; } }
 
             /// <summary>The property's write accessor (ImplementedAccessor, the hub's WriteMethod).</summary>
-            public ڄ.MethodSymbol Setter { get { return property.ImplementedAccessor; } }
+            public CoreModel.MethodSymbol Setter { get { return property.ImplementedAccessor; } }
         }
 
-        extension(ڄ.FieldSymbol symbol)
+        extension(CoreModel.FieldSymbol symbol)
         {
             /// <summary>Whether the field is a constant (a ConstantSymbol).</summary>
-            public bool Constant { get { return symbol is ڄ.ConstantSymbol; } }
+            public bool Constant { get { return symbol is CoreModel.ConstantSymbol; } }
         }
     }
 }

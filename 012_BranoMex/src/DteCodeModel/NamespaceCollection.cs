@@ -11,8 +11,8 @@ public class NamespaceCollection : CodeElements {
   private global::System.Collections.Generic.Dictionary<string, NamespaceElement> cache;
   public NamespaceCollection(ICodeModelBase codeModel, object element) : base(codeModel, element) {
     cache = new global::System.Collections.Generic.Dictionary<string, NamespaceElement>(global::System.StringComparer.InvariantCultureIgnoreCase);
-    global::System.Collections.Generic.List<ڄ.TypeReference> types = ((DocumentCodeModel)codeModel).DocData.Types;
-    if (types != null) foreach (ڄ.TypeReference type in types) {
+    global::System.Collections.Generic.List<CoreModel.TypeReference> types = ((DocumentCodeModel)codeModel).DocData.Types;
+    if (types != null) foreach (CoreModel.TypeReference type in types) {
         if (!cache.ContainsKey(type.Namespace)) cache.Add(type.Namespace, new NamespaceElement(codeModel, element, type.Namespace, false));
       }
   }

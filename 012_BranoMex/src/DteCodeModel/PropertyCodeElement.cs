@@ -10,8 +10,8 @@ namespace DteCodeModel;
 /// </summary>
 internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.CodeProperty, EnvDTE80.CodeProperty2 {
   private ParameterCollection2 parameterCollection;
-  private ڄ.IProperty self;
-  protected override void Initialize() => self = (ڄ.IProperty)MemberInfo.Member;
+  private CoreModel.IProperty self;
+  protected override void Initialize() => self = (CoreModel.IProperty)MemberInfo.Member;
   public EnvDTE.CodeAttribute AddAttribute(string name, string value, object position) {
     return default;
   }
@@ -23,15 +23,15 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public void RemoveParameter(object element) {
   }
 
-  public ڄ.CustomAttribute GetEntry(int index) => ((ڄ.MemberDefinition)self).GetScope(index);
-  public int Length => ((ڄ.MemberDefinition)self).AttributeCount;
+  public CoreModel.CustomAttribute GetEntry(int index) => ((CoreModel.MemberDefinition)self).GetScope(index);
+  public int Length => ((CoreModel.MemberDefinition)self).AttributeCount;
   public CodePropertyElement(ICodeModelBase codeModel, object element) : base(codeModel, element) {
   }
 
   public CodePropertyElement(ICodeModelBase codeModel, object element, IMemberElement kind) : base(codeModel, element, kind) {
   }
 
-  public override bool IsExternal => ((ڄ.MemberDefinition)self).DeclaringType.IsExternal;
+  public override bool IsExternal => ((CoreModel.MemberDefinition)self).DeclaringType.IsExternal;
   public EnvDTE.CodeElements Attributes => GetAttributes();
   private EnvDTE.CodeElements GetAttributes() => new AttributeCollection(this.Model, this, this);
   public EnvDTE.vsCMFunction FunctionKind => EnvDTE.vsCMFunction.vsCMFunctionFunction;
@@ -70,9 +70,9 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   /// True when the declaring type's default property name equals this name, compared
   /// case-sensitively with ==.
   /// </summary>
-  private bool GetIsDefault() => ((ڄ.MemberDefinition)this.self).DeclaringType.GetDefaultPropertyName() == ((ڄ.MemberDefinition)this.self).Name;
+  private bool GetIsDefault() => ((CoreModel.MemberDefinition)this.self).DeclaringType.GetDefaultPropertyName() == ((CoreModel.MemberDefinition)this.self).Name;
   public override EnvDTE.vsCMElement Kind => EnvDTE.vsCMElement.vsCMElementProperty;
-  public int NativeId => ((ڄ.MemberDefinition)self).NativeId;
+  public int NativeId => ((CoreModel.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     if (this.self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)this.self).Node).GetEndPoint(true));
@@ -95,11 +95,11 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
 /// each parameter maps to one element.
 /// </summary>
 public class ParameterCollection2 : CodeElements {
-  private ڄ.IProperty property;
-  public ParameterCollection2(ICodeModelBase codeModel, object parent, ڄ.IProperty property) : base(codeModel, parent) => this.property = property;
+  private CoreModel.IProperty property;
+  public ParameterCollection2(ICodeModelBase codeModel, object parent, CoreModel.IProperty property) : base(codeModel, parent) => this.property = property;
   protected override EnvDTE.CodeElement GetItem(int index) {
     EnvDTE.CodeElement result;
-    ڄ.ParameterSymbol parameter = ((ڄ.IParameterizedMember)this.property).GetParameter(index);
+    CoreModel.ParameterSymbol parameter = ((CoreModel.IParameterizedMember)this.property).GetParameter(index);
     result = Model.Find<EnvDTE.CodeElement>(parameter);
     if (result == null) {
       result = new ParameterElement(this.Model, this.Parent, parameter);
@@ -112,5 +112,5 @@ public class ParameterCollection2 : CodeElements {
   /// <summary>
   /// Count comes from the property itself, so it tracks the current semantic model.
   /// </summary>
-  public override int Count => ((ڄ.IParameterizedMember)this.property).ParameterCount;
+  public override int Count => ((CoreModel.IParameterizedMember)this.property).ParameterCount;
 }

@@ -1,6 +1,6 @@
 // What AddParentConstraintAction reads through TOM (BranoMex.Prirara.Compiler.Tom): an ancestor's loaded type
-// (Expectation, over 010's ڄ.TypeReference), a generic definition's parameters (ExpectationGenericParam, over
-// ڄ.GenericParameterSymbol), and the hovered declaration's ancestor list (sourceInherits) and base class.
+// (Expectation, over 010's CoreModel.TypeReference), a generic definition's parameters (ExpectationGenericParam, over
+// CoreModel.GenericParameterSymbol), and the hovered declaration's ancestor list (sourceInherits) and base class.
 namespace BranoMex.Prirara.Compiler.Tom
 {
     using System.Collections.Generic;
@@ -14,22 +14,22 @@ namespace BranoMex.Prirara.Compiler.Tom
     /// <summary>A loaded type.</summary>
     public class Expectation
     {
-        private readonly ڄ.TypeReference type;
+        private readonly CoreModel.TypeReference type;
 
-        public Expectation(ڄ.TypeReference type)
+        public Expectation(CoreModel.TypeReference type)
         {
             this.type = type;
         }
 
-        public static implicit operator Expectation(ڄ.TypeReference type)
+        public static implicit operator Expectation(CoreModel.TypeReference type)
         {
             return type == null ? null : new Expectation(type);
         }
 
-        public ڄ.TypeReference Type { get { return type; } }
-        public ExpectationKind Kind { get { return type.Kind == ڄ.TypeKind.GenericInstance ? ExpectationKind.GenericParam : ExpectationKind.Type; } }
+        public CoreModel.TypeReference Type { get { return type; } }
+        public ExpectationKind Kind { get { return type.Kind == CoreModel.TypeKind.GenericInstance ? ExpectationKind.GenericParam : ExpectationKind.Type; } }
         /// <summary>The generic definition an instance was made from.</summary>
-        public Expectation GenInstType { get { ڄ.GenericInstance instance = type as ڄ.GenericInstance; return instance == null ? null : instance.GenericType; } }
+        public Expectation GenInstType { get { CoreModel.GenericInstance instance = type as CoreModel.GenericInstance; return instance == null ? null : instance.GenericType; } }
         public int GenParamCount { get { return type.GenericParamCount; } }
         public ExpectationGenericParam GetGenParam(int index) { return new ExpectationGenericParam(type.GetGenericParam(index)); }
         /// <summary>The name without its generic arity ("List`1" gives "List").</summary>
@@ -40,9 +40,9 @@ namespace BranoMex.Prirara.Compiler.Tom
     /// <summary>A generic definition's parameter and its constraints.</summary>
     public class ExpectationGenericParam
     {
-        private readonly ڄ.GenericParameterSymbol parameter;
+        private readonly CoreModel.GenericParameterSymbol parameter;
 
-        public ExpectationGenericParam(ڄ.GenericParameterSymbol parameter)
+        public ExpectationGenericParam(CoreModel.GenericParameterSymbol parameter)
         {
             this.parameter = parameter;
         }
@@ -104,10 +104,10 @@ namespace SmartTags
             {
                 if (baseclass == null)
                     return null;
-                ڄ.GenericInstance instance = baseclass.Type as ڄ.GenericInstance;
+                CoreModel.GenericInstance instance = baseclass.Type as CoreModel.GenericInstance;
                 if (instance != null)
                 {
-                    ڄ.TypeReference definition = instance.GenericType;
+                    CoreModel.TypeReference definition = instance.GenericType;
                     for (int i = 0; i < definition.GenericParamCount && i < instance.TypeArguments.Count; i++)
                         if (definition.GetGenericParam(i).Name == param.Name)
                             return instance.TypeArguments[i];

@@ -19,9 +19,9 @@ namespace SmartTags
         }
 
         /// <summary>The type the reference names; ByRefParamException when the provider finds none (the smart tags then skip that ancestor).</summary>
-        public ڄ.TypeReference LoadExpectation(b.IReturnReference reference)
+        public CoreModel.TypeReference LoadExpectation(b.IReturnReference reference)
         {
-            ڄ.TypeReference type = reference == null || document.Host == null ? null : document.Host.FindType(null, null, document, reference.Name);
+            CoreModel.TypeReference type = reference == null || document.Host == null ? null : document.Host.FindType(null, null, document, reference.Name);
             if (type == null)
                 throw new ByRefParamException(reference == null ? "" : reference.GetString(false));
             return type;
@@ -56,14 +56,14 @@ namespace SmartTags
             return ancestors[index];
         }
 
-        extension(ڄ.TypeReference type)
+        extension(CoreModel.TypeReference type)
         {
             /// <summary>Whether the type has abstract members a class deriving from it could implement.</summary>
             public bool HasImplementableParentMembers
             {
                 get
                 {
-                    ڄ.MethodList methods = new ڄ.MethodList();
+                    CoreModel.MethodList methods = new CoreModel.MethodList();
                     type.GetAbstractMethods(methods);
                     return methods.Count > 0;
                 }

@@ -1,28 +1,28 @@
 // The model's names as ContainedLanguage (an event handler's argument type) reads them, the same
 // mapping 010 uses: ᄖ MethodList, ᄔ TypeFindMethodsMask, ᅓ EventProcKind, ᄢ IParameterizedMember,
 // ᄠ ParameterSymbol, ڇ Helpers.
-global using ᄖ = ڄ.MethodList;
-global using ᄔ = ڄ.TypeFindMethodsMask;
-global using ᅓ = ڄ.EventProcKind;
-global using ᄢ = ڄ.IParameterizedMember;
-global using ᄠ = ڄ.ParameterSymbol;
-global using ڇ = ڄ.Helpers;
+global using ᄖ = CoreModel.MethodList;
+global using ᄔ = CoreModel.TypeFindMethodsMask;
+global using ᅓ = CoreModel.EventProcKind;
+global using ᄢ = CoreModel.IParameterizedMember;
+global using ᄠ = CoreModel.ParameterSymbol;
+global using ڇ = CoreModel.Helpers;
 
 namespace ۍ
 {
     /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast, ለ IsLoaded, ቑ HasChanged, ቒ the Text setter).</summary>
     public static class ContainedLanguageJoins
     {
-        extension(ڄ.IParameterizedMember member)
+        extension(CoreModel.IParameterizedMember member)
         {
             /// <summary>The parameter at index (GetParameter).</summary>
-            public ڄ.ParameterSymbol ᇡ(int index) { return member.GetParameter(index); }
+            public CoreModel.ParameterSymbol ᇡ(int index) { return member.GetParameter(index); }
         }
 
-        extension(ڄ.Helpers)
+        extension(CoreModel.Helpers)
         {
             /// <summary>The name upper-cased as lookups key it (ToUpperFast).</summary>
-            public static string ڣ(string value) { return ڄ.Helpers.ToUpperFast(value); }
+            public static string ڣ(string value) { return CoreModel.Helpers.ToUpperFast(value); }
         }
 
         extension(b.CodeDocument document)
@@ -37,10 +37,10 @@ namespace ۍ
             public void ቒ(string text) { document.Text = text; }
         }
 
-        extension(ڄ.ParameterSymbol parameter)
+        extension(CoreModel.ParameterSymbol parameter)
         {
             /// <summary>The declared type (Type).</summary>
-            public ڄ.TypeReference ৼ { get { return parameter.Type; } }
+            public CoreModel.TypeReference ৼ { get { return parameter.Type; } }
         }
     }
 }

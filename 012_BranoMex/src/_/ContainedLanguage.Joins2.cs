@@ -22,7 +22,7 @@ namespace ۍ
             }
 
             /// <summary>The event's delegate type (GetEventDelegateType).</summary>
-            public ڄ.TypeReference ݙ(string typeName, string eventName)
+            public CoreModel.TypeReference ݙ(string typeName, string eventName)
             {
                 return provider.GetEventDelegateType(typeName, eventName);
             }
@@ -34,16 +34,16 @@ namespace ۍ
             public string[] ݘ(string className, string typeName, string eventName)
             {
                 System.Collections.Generic.List<string> handlers = new System.Collections.Generic.List<string>();
-                ڄ.TypeReference classType = provider.FindType(ڄ.StringHelper.Clean(className));
+                CoreModel.TypeReference classType = provider.FindType(CoreModel.StringHelper.Clean(className));
                 if (classType == null)
                     return handlers.ToArray();
-                ڄ.MemberEntry[] entries = null;
+                CoreModel.MemberEntry[] entries = null;
                 classType.GetMembers(ref entries);
                 if (entries == null)
                     return handlers.ToArray();
-                foreach (ڄ.MemberEntry entry in entries)
+                foreach (CoreModel.MemberEntry entry in entries)
                 {
-                    ڄ.MethodSymbol method = entry.Symbol as ڄ.MethodSymbol;
+                    CoreModel.MethodSymbol method = entry.Symbol as CoreModel.MethodSymbol;
                     if (method == null || method.IsConstructor || handlers.Contains(method.Name))
                         continue;
                     b.SourcePosition position;
@@ -57,28 +57,28 @@ namespace ۍ
             /// The delegate's Invoke parameters as a handler method declares them, e.g.
             /// "(sender: System.Object; e: System.EventArgs)"; empty for no delegate or no parameters.
             /// </summary>
-            public string ݜ(ڄ.TypeReference delegateType)
+            public string ݜ(CoreModel.TypeReference delegateType)
             {
                 if (delegateType == null)
                     return "";
-                ڄ.MethodList invokes = new ڄ.MethodList();
-                delegateType.GetMethods(ڄ.TypeFindMethodsMask.None, "INVOKE", invokes);
+                CoreModel.MethodList invokes = new CoreModel.MethodList();
+                delegateType.GetMethods(CoreModel.TypeFindMethodsMask.None, "INVOKE", invokes);
                 if (invokes.Count == 0)
                     return "";
-                ڄ.IParameterizedMember invoke = (ڄ.IParameterizedMember)invokes.GetItem(0);
+                CoreModel.IParameterizedMember invoke = (CoreModel.IParameterizedMember)invokes.GetItem(0);
                 if (invoke.ParameterCount == 0)
                     return "";
                 StringBuilder text = new StringBuilder("(");
                 for (int i = 0; i < invoke.ParameterCount; i++)
                 {
-                    ڄ.ParameterSymbol parameter = invoke.GetParameter(i);
+                    CoreModel.ParameterSymbol parameter = invoke.GetParameter(i);
                     if (i > 0)
                         text.Append("; ");
                     if (parameter.IsParams)
                         text.Append("params ");
-                    else if (parameter.Modifier == ڄ.ParameterMode.Var)
+                    else if (parameter.Modifier == CoreModel.ParameterMode.Var)
                         text.Append("var ");
-                    else if (parameter.Modifier == ڄ.ParameterMode.Out)
+                    else if (parameter.Modifier == CoreModel.ParameterMode.Out)
                         text.Append("out ");
                     text.Append(parameter.Name);
                     text.Append(": ");

@@ -5,7 +5,7 @@ namespace ۍ {
     using BranoMex.Prirara.VisualStudio.Utilities;
     using System;
     using System.Runtime.InteropServices;
-    using ڄ;
+    using CoreModel;
     using Microsoft.VisualStudio.Shell.Interop;
     using System.Windows.Forms;
     using LanguageService;
@@ -41,9 +41,9 @@ namespace ۍ {
             codeBlocks = new CodeBlockEnumerator(tree);
         }
 
-        private ڄ.TypeReference GetEventArgumentType(string className, string eventName) {
+        private CoreModel.TypeReference GetEventArgumentType(string className, string eventName) {
             eventName = ڇ.ڣ(eventName);
-            ڄ.TypeReference classElement = owner.Session.Services.ᆊ(ڇ.ڣ(className));
+            CoreModel.TypeReference classElement = owner.Session.Services.ᆊ(ڇ.ڣ(className));
 
             if (classElement != null) {
                 ᄖ handlers = new ᄖ();
@@ -278,7 +278,7 @@ namespace ۍ {
                     return 0;
                 }
 
-                ڄ.TypeReference eventType = owner.Session.Services.ݙ(objectTypeName, eventName);
+                CoreModel.TypeReference eventType = owner.Session.Services.ݙ(objectTypeName, eventName);
                 string shortClassName = className;
                 int dot = shortClassName.LastIndexOf('.');
                 // Keeps only the text after the last dot, so A.B.Form1 becomes Form1.

@@ -63,15 +63,15 @@ public interface IReference {
 }
 
 public interface ITypeScope {
-  IReference ResolveType(ڄ.MethodSymbol symbol);
-  IMemberReference ResolveMember(ڄ.MemberDefinition symbol);
+  IReference ResolveType(CoreModel.MethodSymbol symbol);
+  IMemberReference ResolveMember(CoreModel.MemberDefinition symbol);
   int GetTypeCode();
   bool IsValueType();
   ITypeScope GetUnderlyingType();
 }
 
 public interface ITypeBuilder : ITypeScope {
-  void SetLocation(ڄ.SourcePosition span);
+  void SetLocation(CoreModel.SourcePosition span);
   IFieldBuilder AddField(string name, bool isStatic);
   IMethodBuilder DefineMethod(string name, bool isStatic);
   IEnumMemberBuilder DefineEnumMember(string name);
@@ -84,7 +84,7 @@ public interface ITypeBuilder : ITypeScope {
   /// defined.
   /// </summary>
   IGenericParamBuilder GetGenericParameter(int index);
-  void SetVisibility(ڄ.MemberVisibility visibility, bool nested);
+  void SetVisibility(CoreModel.MemberVisibility visibility, bool nested);
   void SetSealed(bool value);
   void SetCategory(TypeCategory category);
   void SetLayout(TypeLayout layout);
@@ -104,7 +104,7 @@ public interface ITypeBuilder : ITypeScope {
 }
 
 public interface IFieldBuilder : IMemberReference {
-  void SetVisibility(ڄ.MemberVisibility visibility);
+  void SetVisibility(CoreModel.MemberVisibility visibility);
   void SetStatic(bool value);
   void SetSpecialName(bool value);
   void SetLiteral(bool value);
@@ -120,12 +120,12 @@ public interface IFieldBuilder : IMemberReference {
 /// once the body has started.
 /// </summary>
 public interface IMethodBuilder : IReference, IStackBuilder {
-  void SetVisibility(ڄ.MemberVisibility visibility);
+  void SetVisibility(CoreModel.MemberVisibility visibility);
   void MarkSpecialName(bool value);
   void MarkRTSpecialName(bool value);
   void MarkFinal(bool value);
   void SetSpecialName(SpecialMethodType kind);
-  void SetMethodFlags(ڄ.MethodFlags flags);
+  void SetMethodFlags(CoreModel.MethodFlags flags);
   /// <summary>
   /// Sets how many parameters the method has; GetParameter indexes are expected to be below this
   /// count.
@@ -210,8 +210,8 @@ public interface IStackBuilder {
   void EmitLoadStaticField(IMemberReference field, bool address);
   void EmitStoreField(IMemberReference field);
   void EmitStoreStaticField(IMemberReference field);
-  void EmitGenericHelperCall(ڄ.TypeReference type);
-  void EmitFixedBufferAddress(ڄ.TypeReference type);
+  void EmitGenericHelperCall(CoreModel.TypeReference type);
+  void EmitFixedBufferAddress(CoreModel.TypeReference type);
   void EmitArgList(object[] args);
   void OpenScope();
   /// <summary>

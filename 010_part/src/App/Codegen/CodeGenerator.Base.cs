@@ -9,7 +9,7 @@ namespace App.Codegen
     using BranoMex.Prirara.Output.DotNet;
     using BranoMex.Prirara.PERWAPI;
     using BranoMex.Prirara.Project;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The back end a ModuleEmitter drives (Ӕ.AssemblyGenerator writes .NET assemblies): the

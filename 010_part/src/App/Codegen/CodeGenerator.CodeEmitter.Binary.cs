@@ -4,10 +4,10 @@ using BranoMex.Prirara.Compiler.Properties;
 
 namespace App.Codegen
 {
-    using ڄ;
+    using CoreModel;
     using OpCode = Metadata.OpCode;
     using ConstantExpression = CodeModel.ConstantInitializer;
-    using LookupFlags = ڄ.TypeFindMethodsMask;
+    using LookupFlags = CoreModel.TypeFindMethodsMask;
     internal partial class CodeGenerator
     {
         internal static bool EmitBinaryOperation(EmitContext self, BinaryNode node)

@@ -1,7 +1,7 @@
 namespace App.Codegen
 {
     using System;
-    using ڄ;
+    using CoreModel;
 
     // The operand steps the emitters call before they emit a value into a place of a known type
     // (ExpressionEmitter's assignments and conditionals, the binary emitter's operands).

@@ -1,6 +1,6 @@
 namespace App.Codegen
 {
-    using ڄ;
+    using CoreModel;
 
     // What the expression emitters ask of the back end and of the emitted method under their own
     // names: the target platform's capabilities, the Result variable and the labels statements jump to.

@@ -1,10 +1,10 @@
 namespace App.Codegen
 {
-    using ڄ;
+    using CoreModel;
     using OpCode = Metadata.OpCode;
     using ConstantExpression = CodeModel.ConstantInitializer;
     using MemberReference = App.Codegen.IReference;
-    using TypeKind = ڄ.TypeKind;
+    using TypeKind = CoreModel.TypeKind;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

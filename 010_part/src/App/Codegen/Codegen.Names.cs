@@ -15,21 +15,21 @@ global using NumericKind = App.Codegen.ConversionTarget;
 global using ConversionKind = App.Codegen.ConversionTarget;
 global using ヵ = App.Codegen.ConversionTarget;
 
-// The type-kind tests and display names (ڄ.Helpers).
-global using TypeCodes = ڄ.Helpers;
-global using TypeFormatter = ڄ.Helpers;
+// The type-kind tests and display names (CoreModel.Helpers).
+global using TypeCodes = CoreModel.Helpers;
+global using TypeFormatter = CoreModel.Helpers;
 
 // An operator's symbol for messages (ConstantValue.OperatorSymbol).
-global using OperatorNames = ڄ.ConstantValue;
+global using OperatorNames = CoreModel.ConstantValue;
 
 // The unary operators are the model's one operator enum (GlobalUsings.cs has UnaryKind, and
 // MemberFilter = TypeFindMethodsMask).
-global using UnaryOperatorKind = ڄ.OperatorKind;
+global using UnaryOperatorKind = CoreModel.OperatorKind;
 
 // The model's helper routines (as GlobalUsings' SymbolHelpers/CodeHelpers) and its method list.
-global using SymbolHelper = ڄ.Helpers;
-global using ڇ = ڄ.Helpers;
-global using MemberList = ڄ.MethodList;
+global using SymbolHelper = CoreModel.Helpers;
+global using ڇ = CoreModel.Helpers;
+global using MemberList = CoreModel.MethodList;
 
 // The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
 global using NodeKind = Metadata.ElementType;
@@ -39,17 +39,17 @@ global using NodeKind = Metadata.ElementType;
 global using AttributeSpec = CodeModel.SymbolDefinition;
 
 // How an argument is passed (ArgumentList.Add's mode).
-global using ArgumentMode = ڄ.ParameterMode;
+global using ArgumentMode = CoreModel.ParameterMode;
 
 // The type kinds (010a: ᄙ = TypeKind).
-global using ᄙ = ڄ.TypeKind;
+global using ᄙ = CoreModel.TypeKind;
 
 // ExpressionPumper's names for the back end's method and field handles.
 global using っ = App.Codegen.IReference;
 global using と = App.Codegen.IMemberReference;
 
 // The type tests and comparisons of ExpressionEmitter (AreSameConstant, GetTypeRelation).
-global using TypeUtils = ڄ.Helpers;
+global using TypeUtils = CoreModel.Helpers;
 
 // A parameter's passing mode (010c: ᄣ = ParameterMode).
-global using ᄣ = ڄ.ParameterMode;
+global using ᄣ = CoreModel.ParameterMode;

@@ -8,16 +8,16 @@ public partial class EmitContext {
   public IStackBuilder Builder { get; set; }
 
   /// <summary>The project the method belongs to: its validator answers types, conversions and messages.</summary>
-  public ڄ.ValidatorBase Resolver { get; set; }
+  public CoreModel.ValidatorBase Resolver { get; set; }
 
   /// <summary>The module's emitter: the back end's handles of types, methods and fields.</summary>
   internal ModuleEmitter Module { get; set; }
 
   /// <summary>The method whose body is emitted (its locals and temporaries).</summary>
-  public ڄ.MethodDefinition Scope { get; set; }
+  public CoreModel.MethodDefinition Scope { get; set; }
 
   /// <summary>The method emitted, as the scope its locals and expression types are read in (the same as Scope).</summary>
-  public ڄ.MethodDefinition Locals { get { return Scope; } }
+  public CoreModel.MethodDefinition Locals { get { return Scope; } }
 
   /// <summary>A branch has been emitted into the body.</summary>
   public bool HasBranches { get; set; }

@@ -1,6 +1,6 @@
 namespace App.Codegen
 {
-    using ڄ;
+    using CoreModel;
     using OpCode = Metadata.OpCode;
     using ConstantNode = CodeModel.ConstantInitializer;
     using App.Semantics;

@@ -1,12 +1,12 @@
 namespace App.Codegen;
-using ڄ;
+using CoreModel;
 using OpCode = Metadata.OpCode;
 using ConstantNode = CodeModel.ConstantInitializer;
-using ParameterModifier = ڄ.ParameterMode;
+using ParameterModifier = CoreModel.ParameterMode;
 
 using System;
 using Sem = App.Semantics;
-using Visibility = ڄ.TypeFindMethodsMask;
+using Visibility = CoreModel.TypeFindMethodsMask;
 
 internal partial class CodeGenerator
 {

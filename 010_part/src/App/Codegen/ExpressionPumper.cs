@@ -4,7 +4,7 @@ namespace App.Codegen
     using System.Linq;
     using BranoMex.Prirara.Cirrus;
     using BranoMex.Prirara.Compiler.Properties;
-    using ڄ;
+    using CoreModel;
     using Prirara.Compiler;
     using OpCode = Metadata.OpCode;
     using ᅀ = CodeModel.ConstantInitializer;
@@ -1512,7 +1512,7 @@ namespace App.Codegen
             var variable = new AttributeSpec();
             variable.SetName("@temp", "@TEMP");
             variable.VariableType = type;
-            ᅂ.IteratorRewriter.AddHoistedField((ᅂ.CompilerProject)context.Resolver, method, variable);
+            FrontEnd.IteratorRewriter.AddHoistedField((FrontEnd.CompilerProject)context.Resolver, method, variable);
             var field = method.ClosureClass.GetField(method.ClosureClass.FieldCount - 1);
             context.Module.DefineField((ITypeBuilder)method.ClosureClass.Payload, field);
             return new ParamRefNode(field, new NullExpression());
@@ -1810,7 +1810,7 @@ namespace App.Codegen
                         kept = value = Temp(context, context.Resolver.GetArgumentType(context.Scope, item.Value));
                         skip = context.Builder.GetCodeGen();
                         result = CodeGenerator.EmitImplicitConversion(context, item.Value, value)
-                            && EmitCondition(context, CodeGenerator.NodeFactory.CreateBinary(context, value, new ڄ.LocalVariableExpression { Type = item.Type }, OperatorKind.Is, true), skip);
+                            && EmitCondition(context, CodeGenerator.NodeFactory.CreateBinary(context, value, new CoreModel.LocalVariableExpression { Type = item.Type }, OperatorKind.Is, true), skip);
                     }
                     result = result && CodeGenerator.EmitImplicitConversion(context, value, temps[i]);
                     item.Value = temps[i];

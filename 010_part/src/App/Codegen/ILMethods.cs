@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using App.Semantics;
-using ڄ;
+using CoreModel;
 using OpCode = Metadata.OpCode;
 using FieldRef = App.Codegen.IMemberReference;
 namespace App.Codegen

@@ -1,7 +1,7 @@
 using System;
 
 namespace App.Codegen {
-    using ڄ;using OpCode = Metadata.OpCode;using LookupFlags = ڄ.TypeFindMethodsMask;using ConstantValueNode = CodeModel.ConstantInitializer;internal partial class CodeGenerator{
+    using CoreModel;using OpCode = Metadata.OpCode;using LookupFlags = CoreModel.TypeFindMethodsMask;using ConstantValueNode = CodeModel.ConstantInitializer;internal partial class CodeGenerator{
 		/// <summary>
 		/// Sets up the labels for one conditional assignment. It links a chained target to the one
 		/// before it, then attaches a ConversionInfo to the target unless it already has one. It

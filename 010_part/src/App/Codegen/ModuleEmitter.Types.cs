@@ -1,7 +1,7 @@
 namespace App.Codegen
 {
     using System.Collections.Generic;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// The walk that hands the compiled project's source types to the back end: each type (nested

@@ -1,7 +1,7 @@
 namespace App.Codegen
 {
     using System;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Drives one back end for a compiled project: the build selects the back end by name, passes

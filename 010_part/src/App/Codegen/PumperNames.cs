@@ -1,6 +1,6 @@
 namespace App.Codegen;
 
-using ڄ;
+using CoreModel;
 using Prirara.Compiler;
 
 /// <summary>

@@ -92,7 +92,7 @@ internal static class StackBuilderNames2 {
   public static void チ(this IStackBuilder builder, ITypeScope type) { builder.EmitSizeOf(type); }
 
   /// <summary>A bounded array's storage as a pointer to its first element (the fixed buffer's address).</summary>
-  public static void EmitArrayStart(this IStackBuilder builder, ڄ.TypeReference array) { builder.EmitFixedBufferAddress(array); }
+  public static void EmitArrayStart(this IStackBuilder builder, CoreModel.TypeReference array) { builder.EmitFixedBufferAddress(array); }
 
   /// <summary>
   /// The message argument of the range-check error's constructor: nil, so the exception keeps its

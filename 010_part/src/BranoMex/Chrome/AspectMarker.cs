@@ -2,7 +2,7 @@ namespace BranoMex.Chrome {
   using System;
   using AspectBinding;
 
-  public class AspectMarker : ڄ.AspectDeclaration {
+  public class AspectMarker : CoreModel.AspectDeclaration {
     private AttributeApplier _aspect;
 
     public override AttributeApplier Aspect {

@@ -1,7 +1,7 @@
 namespace Compiler.Printing {
   using System;
   using System.Text;
-  using ڄ;
+  using CoreModel;
   using CodeModel;
   using BranoMex.Prirara.Compiler.Properties;
 
@@ -59,7 +59,7 @@ namespace Compiler.Printing {
         // Wrapper kinds print only their inner value, with no marker of their own.
         case ValueKind.Assignment: return Format(context, ((AssignmentTarget)value).Expression);
 
-        case ValueKind.TypeName: return FormatTypeName(context, (ڄ.LocalVariableExpression)value);
+        case ValueKind.TypeName: return FormatTypeName(context, (CoreModel.LocalVariableExpression)value);
 
         case ValueKind.Parameter: return FormatTypeOf(context, (Prirara.Compiler.ParameterExpression)value);
 
@@ -77,7 +77,7 @@ namespace Compiler.Printing {
 
         case ValueKind.Return: return "sizeOf(" + Helpers.GetDisplayTypeName(((Prirara.Compiler.ReturnExpression)value).Type) + ")";
 
-        case ValueKind.Range: return FormatRange(context, (ڄ.BinaryExpression)value);
+        case ValueKind.Range: return FormatRange(context, (CoreModel.BinaryExpression)value);
 
         case ValueKind.NullableValue: return "default(" + Helpers.GetDisplayTypeName(((NullableExpr)value).Type) + ")";
 
@@ -178,7 +178,7 @@ namespace Compiler.Printing {
       return Format(context, node.Target) + "[" + Format(context, node.Value) + "]";
     }
 
-    private static String FormatRange(ResolutionContext context, ڄ.BinaryExpression node) {
+    private static String FormatRange(ResolutionContext context, CoreModel.BinaryExpression node) {
       return Format(context, node.Left) + " .. " + Format(context, node.Right);
     }
 
@@ -565,7 +565,7 @@ namespace Compiler.Printing {
       
       return lResult;
     }
-    public static String FormatTypeName(ResolutionContext context, ڄ.LocalVariableExpression node) {
+    public static String FormatTypeName(ResolutionContext context, CoreModel.LocalVariableExpression node) {
       return Helpers.GetDisplayTypeName(node.Type);
     }
     public static string FormatTypeOf(ResolutionContext context, Prirara.Compiler.ParameterExpression node) {

@@ -3,7 +3,7 @@
 // ScopeBlock2 without naming a namespace, and a namespace Prirara.CodeModel would hide CodeModel
 // from every file in namespace Prirara.
 using CodeModel;
-using ڄ;
+using CoreModel;
 
 /// <summary>
 /// A block that also records the element that owns it.

@@ -2,12 +2,12 @@ namespace Prirara.Compiler
 {
 	using System;
 	using System.Collections.Generic;
-	using ڄ;
-	using ᅂ;
+	using CoreModel;
+	using FrontEnd;
 	using Metadata;
-	using Visibility = ڄ.AccessLevel;
-	using TypeSymbol = ڄ.TypeReference;
-	using StringConstant = ڄ.ConstantValue;
+	using Visibility = CoreModel.AccessLevel;
+	using TypeSymbol = CoreModel.TypeReference;
+	using StringConstant = CoreModel.ConstantValue;
 
 	internal static partial class MetaClassBuilder
 	{
@@ -84,7 +84,7 @@ namespace Prirara.Compiler
 					exceptionCall.Position.Assign(method.Position);
 					raise.Exception = exceptionCall;
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
-					exceptionCall.Self = new ڄ.LocalVariableExpression(method.Position, exceptionCall.TargetType);
+					exceptionCall.Self = new CoreModel.LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{
@@ -314,7 +314,7 @@ namespace Prirara.Compiler
 					exceptionCall.Position.Assign(method.Position);
 					raise.Exception = exceptionCall;
 					exceptionCall.TargetType = project.Resolver.FindType("SYSTEM.EXCEPTION");
-					exceptionCall.Self = new ڄ.LocalVariableExpression(method.Position, exceptionCall.TargetType);
+					exceptionCall.Self = new CoreModel.LocalVariableExpression(method.Position, exceptionCall.TargetType);
 					var message = exceptionCall.Arguments.Add();
 					message.Value = new CodeModel.ConstantInitializer
 					{

@@ -2,13 +2,13 @@ namespace Prirara.Compiler
 {
 using System;
 using System.Collections.Generic;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using Metadata;
-using Visibility = ڄ.AccessLevel;
-using TypeSymbol = ڄ.TypeReference;
-using LookupScope = ڄ.TypeFindMethodsMask;
-using ArgumentKind = ڄ.ParameterMode;
+using Visibility = CoreModel.AccessLevel;
+using TypeSymbol = CoreModel.TypeReference;
+using LookupScope = CoreModel.TypeFindMethodsMask;
+using ArgumentKind = CoreModel.ParameterMode;
 partial class MetaClassBuilder
 {
 

@@ -13,10 +13,10 @@ using System.Xml.Serialization;
 
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Implementation;
-using ڄ;
+using CoreModel;
 using CodeModel;
-using IProperty = ڄ.IProperty;
-using IEvent = ڄ.IEvent;
+using IProperty = CoreModel.IProperty;
+using IEvent = CoreModel.IEvent;
 
 namespace Prirara.Compiler
 {

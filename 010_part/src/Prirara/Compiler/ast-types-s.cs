@@ -15,7 +15,7 @@ using System.Xml.Serialization;
 
 using BranoMex.Prirara.Cirrus;
 using BranoMex.Prirara.Cirrus.Implementation;
-using ڄ;
+using CoreModel;
 using CodeModel;
 
 namespace Prirara.Compiler

@@ -1,10 +1,10 @@
 namespace Prirara.Parsing {
     using System;
     using System.Collections.Generic;
-    using ڄ;
+    using CoreModel;
     using Tokens;
     using Metadata;
-    using ᅂ;
+    using FrontEnd;
     using Prirara.Compiler;
     using CodeModel;
 

@@ -1,9 +1,9 @@
-namespace ᅂ
+namespace FrontEnd
 {
     using System.Collections.Generic;
     using Metadata;
     using Tokens;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// Parses the member declarations of a type or of a unit (whose members go to the unit's

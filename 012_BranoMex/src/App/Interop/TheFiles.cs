@@ -161,7 +161,7 @@ namespace App.Lookup {
 	}
 
 	public interface IIndexedLookup {
-		ڄ.CustomAttribute GetEntry(int index);
+		CoreModel.CustomAttribute GetEntry(int index);
 
 		int Length {
 			get;

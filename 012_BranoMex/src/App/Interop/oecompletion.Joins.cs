@@ -45,13 +45,13 @@ namespace App.Interop
             }
 
             /// <summary>The type a name stands for where member, scope and document are (FindType; 009's ᆊ of these is internal).</summary>
-            public global::ڄ.TypeReference ᆊ(global::ڄ.MethodSymbol member, global::ڄ.TypeReference scope, global::b.CodeDocument document, string name)
+            public global::CoreModel.TypeReference ᆊ(global::CoreModel.MethodSymbol member, global::CoreModel.TypeReference scope, global::b.CodeDocument document, string name)
             {
                 return provider.FindType(member, scope, document, name);
             }
 
             /// <summary>A type's name as it is written at the context, shortened by the uses in force there (FindOriginalText).</summary>
-            public string __n3b0b16952f489e41933588ce(global::a.SymbolContext context, global::ڄ.TypeReference type)
+            public string __n3b0b16952f489e41933588ce(global::a.SymbolContext context, global::CoreModel.TypeReference type)
             {
                 return provider.FindOriginalText(context, type);
             }
@@ -124,7 +124,7 @@ namespace App.Interop
             public object __n789a75461601d9b1eedb35eb { get { return context.Member; } }
 
             /// <summary>The type the cursor is in (Scope).</summary>
-            public global::ڄ.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
+            public global::CoreModel.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
         }
 
         extension(global::b.CodeDocument document)
@@ -157,7 +157,7 @@ namespace App.Interop
             public string ޚ { get { return token.Text; } }
         }
 
-        extension(global::ڄ.TypeReference type)
+        extension(global::CoreModel.TypeReference type)
         {
             /// <summary>The type's full name, its namespace included (FullName).</summary>
             public string ᆷ { get { return type.FullName; } }
@@ -166,7 +166,7 @@ namespace App.Interop
             public int ᆸ { get { return type.GenericParameterCount; } }
 
             /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
-            public global::ڄ.GenericParameterSymbol ᆹ(int index)
+            public global::CoreModel.GenericParameterSymbol ᆹ(int index)
             {
                 return type.GetGenericParameter(index);
             }

@@ -757,26 +757,26 @@ namespace App.Interop
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.ࢫ;
-                                    ڄ.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(ڄ.Helpers.ToUpperFast(listItem.ᆶ));
+                                    CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
                                     // gives "Foo".
                                     string overloadContext = item.ᆷ.Substring(fullNameSpace.Length + 1);
-                                    ڄ.TypeReference item1 = item;
+                                    CoreModel.TypeReference item1 = item;
                                     
                                     // Generic types first collect all of their type parameters, so
                                     // that the inserted text is built from the closed form.
                                     if (item.ᆸ != 0)
                                     {
-                                        List<ڄ.TypeReference> allParams = new List<ڄ.TypeReference>();
+                                        List<CoreModel.TypeReference> allParams = new List<CoreModel.TypeReference>();
                                         for (int r = 0; r < item.ᆸ; r++)
-                                            allParams.Add((ڄ.TypeReference)item.ᆹ(r));
-                                        item1 = ((ڄ.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
+                                            allParams.Add((CoreModel.TypeReference)item.ᆹ(r));
+                                        item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
                                     }
                                 
                                     a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    ڄ.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((ڄ.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, ڄ.Helpers.ToUpperFast(overloadContext));
+                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -799,11 +799,11 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.ݩ.ᆻ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
-                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ᆻ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.ݩ.ᆼ.Add(ڄ.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);

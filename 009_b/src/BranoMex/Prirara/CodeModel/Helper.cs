@@ -11,7 +11,7 @@ namespace BranoMex.Prirara.CodeModel
     {
       if (string.IsNullOrEmpty(name) || name[0] == '&')
         return name;
-      return b.KeywordRegistry.Keywords.ContainsKey(ڄ.Helpers.ToUpperFast(name)) ? "&" + name : name;
+      return b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)) ? "&" + name : name;
     }
   }
 }

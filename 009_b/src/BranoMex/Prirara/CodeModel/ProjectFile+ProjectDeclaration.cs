@@ -51,7 +51,7 @@ namespace BranoMex.Prirara.CodeModel {
 
 namespace b {
   using a;
-  using ڄ;
+  using CoreModel;
   using BranoMex.Prirara.CodeModel;
   using System.Collections.Generic;
   using System.Globalization;

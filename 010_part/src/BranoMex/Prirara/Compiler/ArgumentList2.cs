@@ -2,7 +2,7 @@ namespace BranoMex.Prirara.Compiler
 {
     using System;
     using System.Collections.Generic;
-    using ڄ;
+    using CoreModel;
 
     public class ArgumentList2 : List<ParameterSymbol>
     {

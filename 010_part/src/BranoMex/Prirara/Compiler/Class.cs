@@ -1,4 +1,4 @@
-namespace ڄ
+namespace CoreModel
 {
     using System;
     using System.Collections;

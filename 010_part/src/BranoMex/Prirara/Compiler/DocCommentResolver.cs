@@ -1,15 +1,15 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // This file's lookups name the relation they ask with MemberVisibility (the model's TypeFindMethodsMask).
-using MemberVisibility = ڄ.TypeFindMethodsMask;
+using MemberVisibility = CoreModel.TypeFindMethodsMask;
 // A documented method is the model's MethodDefinition; the comment reader's node kinds are Core's.
-using Method = ڄ.MethodDefinition;
+using Method = CoreModel.MethodDefinition;
 // the event accessors a lookup collects
-using MethodImplementationFlags = ڄ.EventProcKind;
+using MethodImplementationFlags = CoreModel.EventProcKind;
 // a documented member's name
-using IBaseClass = ڄ.MemberDefinition;
+using IBaseClass = CoreModel.MemberDefinition;
 using Core;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 namespace BranoMex.Prirara.Compiler {
 	using System.Windows.Forms;
-	using ڄ;
+	using CoreModel;
 
 	public partial class ForwardTypeSymbol : TypeReference {
 		private IStatementElement __Target;

@@ -1,17 +1,17 @@
 using System.Collections.Generic;
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using Metadata;
 using CodeModel;
 
 namespace BranoMex.Prirara.Compiler
 {
   using ConstantExpression = CodeModel.ConstantInitializer;
-  using Expression = ڄ.ExpressionNode;
-  using MemberCollection = ڄ.MethodList;
-  using MemberVisibility = ڄ.TypeFindMethodsMask;
-  using BinaryOperator = ڄ.OperatorKind;
-  using UnaryOperator = ڄ.OperatorKind;
+  using Expression = CoreModel.ExpressionNode;
+  using MemberCollection = CoreModel.MethodList;
+  using MemberVisibility = CoreModel.TypeFindMethodsMask;
+  using BinaryOperator = CoreModel.OperatorKind;
+  using UnaryOperator = CoreModel.OperatorKind;
   internal class FutureBridgeBuilder {
 
     private Session session;
@@ -342,7 +342,7 @@ namespace BranoMex.Prirara.Compiler
         field.Static = true;
         field.Final = true;
         field.SetName("fAsyncResult", "fASYNCRESULT");
-        field.Visibility = ڄ.MemberVisibility.Private;
+        field.Visibility = CoreModel.MemberVisibility.Private;
         field.Sig = project.Resolver.FindType("SYSTEM.IASYNCRESULT");
         asyncResultField = new ParamRefNode(field, new NullExpression());
       }
@@ -350,14 +350,14 @@ namespace BranoMex.Prirara.Compiler
       field.Static = true;
       field.Final = true;
       field.SetName("fMethod", "FMETHOD");
-      field.Visibility = ڄ.MemberVisibility.Private;
+      field.Visibility = CoreModel.MemberVisibility.Private;
       field.Sig = futureType;
       methodField = new ParamRefNode(field, new NullExpression());
       field = genericHelper.AddField();
       field.Static = true;
       field.Final = true;
       field.SetName("fValue", "FVALUE");
-      field.Visibility = ڄ.MemberVisibility.Private;
+      field.Visibility = CoreModel.MemberVisibility.Private;
       field.Sig = typeParameter;
       valueField = new ParamRefNode(field, new NullExpression());
     }
@@ -774,7 +774,7 @@ namespace BranoMex.Prirara.Compiler
         field.Static = true;
         field.Final = true;
         field.SetName("fAsyncResult", "fASYNCRESULT");
-        field.Visibility = ڄ.MemberVisibility.Private;
+        field.Visibility = CoreModel.MemberVisibility.Private;
         field.Sig = project.Resolver.FindType("SYSTEM.IASYNCRESULT");
         helperAsyncResultField = new ParamRefNode(field, new NullExpression());
       }
@@ -782,7 +782,7 @@ namespace BranoMex.Prirara.Compiler
       field.Static = true;
       field.Final = true;
       field.SetName("fMethod", "FMETHOD");
-      field.Visibility = ڄ.MemberVisibility.Private;
+      field.Visibility = CoreModel.MemberVisibility.Private;
       field.Sig = project.FActionDelegateTypeDef;
       helperMethodField = new ParamRefNode(field, new NullExpression());
     }

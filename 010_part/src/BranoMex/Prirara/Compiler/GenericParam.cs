@@ -1,6 +1,6 @@
 namespace BranoMex.Prirara.Compiler
 {
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// A generic parameter whose owner is either a type or a method. Constraints are kept in the

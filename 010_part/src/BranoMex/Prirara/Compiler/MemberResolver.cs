@@ -1,27 +1,27 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // This file's operator enum is the model's OperatorKind.
-using UnaryOperator = ڄ.OperatorKind;
+using UnaryOperator = CoreModel.OperatorKind;
 // This file's TypeSymbol is the model's type (not CodeModel.TypeSymbol).
-using TypeSymbol = ڄ.TypeReference;
+using TypeSymbol = CoreModel.TypeReference;
 // A method's and an implements clause's visibility is the model's AccessLevel.
-using MemberVisibility = ڄ.AccessLevel;
+using MemberVisibility = CoreModel.AccessLevel;
 // An event accessor a lookup asks for, a parameter's passing mode.
-using EventAccessor = ڄ.EventProcKind;
-using ParameterModifier = ڄ.ParameterMode;
+using EventAccessor = CoreModel.EventProcKind;
+using ParameterModifier = CoreModel.ParameterMode;
 namespace BranoMex.Prirara.Compiler
 {
   using System.Collections.Generic;
   using global::Prirara.Compiler;
   // An implements clause's operand; the printer that names a value in a message.
-  using ValueNode = ڄ.ExpressionNode;
+  using ValueNode = CoreModel.ExpressionNode;
   using ValueFormatter = global::Compiler.Printing.Printer;
   // the member an interface is delegated to (a method, a property or a field)
-  using IMemberRef = ڄ.MemberDefinition;
+  using IMemberRef = CoreModel.MemberDefinition;
   // a property or an event an interface's accessor belongs to
-  using IMemberSymbol = ڄ.ITypeMember;
+  using IMemberSymbol = CoreModel.ITypeMember;
 
   internal class MemberResolver
   {

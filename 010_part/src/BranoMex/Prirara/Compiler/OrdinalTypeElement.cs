@@ -1,6 +1,6 @@
 namespace BranoMex.Prirara.Compiler {
 	using System;
-	using ڄ;
+	using CoreModel;
 
 	public partial class OrdinalTypeElement : ClassSymbol {
 		private TypeReference __DeclaredType;

@@ -1,7 +1,7 @@
-namespace ڄ
+namespace CoreModel
 {
     using System;
-    using ڄ;
+    using CoreModel;
 
     /// <summary>
     /// One parameter entry: its names, its resolved type, and its by-reference and optional flags.

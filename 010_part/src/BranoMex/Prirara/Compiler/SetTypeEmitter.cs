@@ -1,19 +1,19 @@
 namespace BranoMex.Prirara.Compiler
 {
     using System;
-    using ڄ;
-    using ᅂ;
+    using CoreModel;
+    using FrontEnd;
     using Metadata;
-    using TypeSymbol = ڄ.TypeReference;
+    using TypeSymbol = CoreModel.TypeReference;
     using ConstantNode = CodeModel.ConstantInitializer;
     using ElementBase2 = CodeModel.ElementBase2;
-    using Visibility = ڄ.AccessLevel;
-    using BinaryOperator = ڄ.OperatorKind;
-    using UnaryOperator = ڄ.OperatorKind;
+    using Visibility = CoreModel.AccessLevel;
+    using BinaryOperator = CoreModel.OperatorKind;
+    using UnaryOperator = CoreModel.OperatorKind;
     using SymbolDefinition = CodeModel.SymbolDefinition;
-    using MemberScope = ڄ.TypeFindMethodsMask;
-    using ConstantInfo = ڄ.ConstantSymbol;
-    using Annotation = ڄ.SourceLocation;
+    using MemberScope = CoreModel.TypeFindMethodsMask;
+    using ConstantInfo = CoreModel.ConstantSymbol;
+    using Annotation = CoreModel.SourceLocation;
 
     internal class SetTypeEmitter
     {

@@ -1,10 +1,10 @@
-using ڄ;
-using ᅂ;
+using CoreModel;
+using FrontEnd;
 using CodeModel;
 using Metadata;
 // This file's MemberVisibility is the lookup relation, its MemberAccess a member's access.
-using MemberVisibility = ڄ.TypeFindMethodsMask;
-using MemberAccess = ڄ.AccessLevel;
+using MemberVisibility = CoreModel.TypeFindMethodsMask;
+using MemberAccess = CoreModel.AccessLevel;
 // A property as this file names it.
 using PropertyDefinition = Prirara.Compiler.PropertyDefinition;
 using System;

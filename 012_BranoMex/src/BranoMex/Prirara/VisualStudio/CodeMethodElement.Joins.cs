@@ -36,7 +36,7 @@ namespace BranoMex.Prirara.VisualStudio
         extension(a.CodeCompletionProvider)
         {
             /// <summary>The documentation text written before a source method; empty for one read from an assembly, as GetDocumentation gives a field's.</summary>
-            public static string GetDocForCodeElement(ڄ.MethodSymbol method)
+            public static string GetDocForCodeElement(CoreModel.MethodSymbol method)
             {
                 return method is a.SourceMember ? ((a.SourceMember)method).DocText : "";
             }

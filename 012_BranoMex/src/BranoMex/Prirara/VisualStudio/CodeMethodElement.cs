@@ -256,7 +256,7 @@ internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFuncti
     /// <summary>
     /// Forwards the lookup to the method's own attributes.
     /// </summary>
-    public ڄ.CustomAttribute GetEntry(int aIndex)
+    public CoreModel.CustomAttribute GetEntry(int aIndex)
     {
         return m_Method.GetScope(aIndex);
     }

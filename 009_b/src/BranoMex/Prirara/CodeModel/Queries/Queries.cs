@@ -6,7 +6,7 @@ global using LambdaKind = BranoMex.Prirara.CodeModel.Queries.LambdaMode;
 
 namespace BranoMex.Prirara.CodeModel.Queries
 {
-  using ڄ;
+  using CoreModel;
 
   // What the completion provider evaluates a query expression with (EvaluateQuery): each clause
   // becomes a call of the sequence method of its name on the range so far, its expressions

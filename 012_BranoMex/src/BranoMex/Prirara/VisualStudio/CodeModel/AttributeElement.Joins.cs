@@ -8,10 +8,10 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
         /// whose name is the attribute type's (with or without the "Attribute" suffix, any qualifier);
         /// null for an attribute read from metadata.
         /// </summary>
-        public static b.AttributeNode SourceNode(CodeObject element, ڄ.CustomAttribute attribute)
+        public static b.AttributeNode SourceNode(CodeObject element, CoreModel.CustomAttribute attribute)
         {
             EnvDTE.CodeType owner = element.Parent as EnvDTE.CodeType;
-            ڄ.TypeReference attributeType = attribute.GetAttributeType();
+            CoreModel.TypeReference attributeType = attribute.GetAttributeType();
             a.SourceClass source = owner == null || attributeType == null ? null : element.Model.MetadataModel.FindType(CodeHelper.ParseName(owner.FullName)) as a.SourceClass;
             if (source == null)
                 return null;

@@ -3,7 +3,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
     /// <summary>An attribute argument's source text, as AttributeElement prints it (the compiler's Printer.Format).</summary>
     internal static class CodeDOMPrinter
     {
-        public static string PrintExpression(ڄ.ResolutionContext context, ڄ.ExpressionNode expression)
+        public static string PrintExpression(CoreModel.ResolutionContext context, CoreModel.ExpressionNode expression)
         {
             return global::Compiler.Printing.Printer.Format(context, expression);
         }

@@ -16,7 +16,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 	/// and from the attribute type when there is not.
 	/// </summary>
 	public class AttributeElement  : CodeElementItem, DTE.CodeAttribute {
-		ڄ.CustomAttribute theAttribute;
+		CoreModel.CustomAttribute theAttribute;
 
 		void SetTarget( string value ) { external( "set_Target" ); }
 		/// <summary>
@@ -84,7 +84,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		protected override void SetName( string value ) { external( "set_Name" ); }
 		protected override string GetFullName() { return TypeUtil.GetFullName( theAttribute.GetAttributeType() ); }
 
-		public AttributeElement( ProjectNode pp, object p, ڄ.CustomAttribute aAttribute ) : base( pp, p ) { theAttribute = aAttribute; }
+		public AttributeElement( ProjectNode pp, object p, CoreModel.CustomAttribute aAttribute ) : base( pp, p ) { theAttribute = aAttribute; }
 
 		public void Delete() { external( "Delete" ); }
 		#region CodeAttribute Members

@@ -12,7 +12,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
             public b.SyntaxNode Range { get { return parameter.Node; } }
         }
 
-        extension(ڄ.ParameterSymbol parameter)
+        extension(CoreModel.ParameterSymbol parameter)
         {
             /// <summary>
             /// How the parameter is passed. A source parameter answers from its declaration's
@@ -26,17 +26,17 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
                     var declaration = source == null ? null : source.Node as b.Parameter;
                     if (declaration != null && declaration.Modifier != null && declaration.Modifier.Token.Kind == Tokens.TokenKind.Const) return ParameterFlags.Const;
                     var mode = source != null ? source.Kind : parameter.Modifier;
-                    if (mode == ڄ.ParameterMode.Var) return ParameterFlags.Var;
-                    if (mode == ڄ.ParameterMode.Out) return ParameterFlags.Out;
+                    if (mode == CoreModel.ParameterMode.Var) return ParameterFlags.Var;
+                    if (mode == CoreModel.ParameterMode.Out) return ParameterFlags.Out;
                     return parameter.IsReadOnly ? ParameterFlags.Const : ParameterFlags.None;
                 }
             }
         }
 
-        extension(ڄ.ICodeNode owner)
+        extension(CoreModel.ICodeNode owner)
         {
             /// <summary>The type declaring the member a parameter belongs to (a code-model member's DeclaringType); null for any other owner.</summary>
-            public ڄ.TypeReference Parent { get { var member = owner as ڄ.IMemberElement; return member == null ? null : member.DeclaringType; } }
+            public CoreModel.TypeReference Parent { get { var member = owner as CoreModel.IMemberElement; return member == null ? null : member.DeclaringType; } }
         }
     }
 }

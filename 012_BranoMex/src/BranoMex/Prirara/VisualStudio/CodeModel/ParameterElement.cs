@@ -73,7 +73,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		/// Assumes the parameter is a ParameterDefinition; any other Parameter throws an
 		/// InvalidCastException here and in ParameterIndex.
 		/// </summary>
-		public ڄ.CustomAttribute GetEntry(int index) { return ((ParameterDefinition)parameter).GetEntry(index); }
+		public CoreModel.CustomAttribute GetEntry(int index) { return ((ParameterDefinition)parameter).GetEntry(index); }
 		public int Length { get { return ((ParameterDefinition)parameter).Length; } }
 
 		public override bool IsExternal {

@@ -2,7 +2,7 @@ namespace BranoMex.Prirara.CodeModel
 {
     /// <summary>
     /// A type's built-in kind as the DTE code model (TypeReferenceElement) names it: the values are
-    /// the compiler's type codes (ڄ.TypeReference.TypeCode: Void 0 ... String 13, Object 18).
+    /// the compiler's type codes (CoreModel.TypeReference.TypeCode: Void 0 ... String 13, Object 18).
     /// </summary>
     public enum ElementType
     {
@@ -23,17 +23,17 @@ namespace BranoMex.Prirara.CodeModel
         ElementType_object = 18,
     }
 
-    /// <summary>What TypeReferenceElement and ClassElement read of a type (ITypeDeclaration is ڄ.TypeReference).</summary>
+    /// <summary>What TypeReferenceElement and ClassElement read of a type (ITypeDeclaration is CoreModel.TypeReference).</summary>
     public static class TypeDeclarationKinds
     {
-        extension(ڄ.TypeReference type)
+        extension(CoreModel.TypeReference type)
         {
             /// <summary>The class is declared abstract (ClassSymbol.IsAbstract); a type of another kind is not.</summary>
             public bool WAbstract
             {
                 get
                 {
-                    ڄ.ClassSymbol symbol = type as ڄ.ClassSymbol;
+                    CoreModel.ClassSymbol symbol = type as CoreModel.ClassSymbol;
                     return symbol != null && symbol.IsAbstract;
                 }
             }
@@ -47,7 +47,7 @@ namespace BranoMex.Prirara.CodeModel
                 get
                 {
                     int count = 0;
-                    for (ڄ.TypeReference outer = type.NestedIn; outer != null; outer = outer.NestedIn)
+                    for (CoreModel.TypeReference outer = type.NestedIn; outer != null; outer = outer.NestedIn)
                     {
                         if (outer.GenericParameterCount > 0 || outer.GenInstParamCount > 0)
                             count++;

@@ -7,10 +7,10 @@ global using ContainerNode = b.NamedSymbol;
 global using MarkerItem = b.Scope;
 global using ContainerKind = b.ContainerKind;
 // A member with a declaring type and a type of its own (MetaTypedMember: field, method, property,
-// event; DeclaringType, MemberType) is ڄ.MemberDefinition; a property (MetaProperty: ReadMethod,
-// WriteMethod) ڄ.IProperty.
-global using MetaTypedMember = ڄ.MemberDefinition;
-global using MetaProperty = ڄ.IProperty;
+// event; DeclaringType, MemberType) is CoreModel.MemberDefinition; a property (MetaProperty: ReadMethod,
+// WriteMethod) CoreModel.IProperty.
+global using MetaTypedMember = CoreModel.MemberDefinition;
+global using MetaProperty = CoreModel.IProperty;
 // Parse-tree nodes by the code model's class names: a node that is no code (TriviaNode: a comment,
 // a directive block, skipped or list text; IsCodeNode false) is b.TokenGroupNode, a comment
 // (CommentNode) b.CommentNode, an identifier (IdentifierNode) b.Identifier, a one-token node
@@ -47,10 +47,10 @@ global using SourceTypeInfo = a.SourceTypeBase;
 // (ExpressionNode, what the resolver types) b.ParseNode.
 global using Argument = b.Argument;
 global using ExpressionNode = b.ParseNode;
-// A list of members the resolver collects (MemberList: GetItem, Count, Clear) is ڄ.MethodList, and
-// a type's field lookup mask (VarFlags: All) ڄ.TypeFindMethodsMask.
-global using MemberList = ڄ.MethodList;
-global using VarFlags = ڄ.TypeFindMethodsMask;
+// A list of members the resolver collects (MemberList: GetItem, Count, Clear) is CoreModel.MethodList, and
+// a type's field lookup mask (VarFlags: All) CoreModel.TypeFindMethodsMask.
+global using MemberList = CoreModel.MethodList;
+global using VarFlags = CoreModel.TypeFindMethodsMask;
 // A uses clause (UsesClauseNode) is b.NameListNode, and a type's generic parameter list
 // (GenericParameterList, NamedSymbol.GenericParameters) b.ParameterList.
 global using UsesClauseNode = b.NameListNode;

@@ -18,14 +18,14 @@ public class MemberRef
 	}
 
 	/// <summary>The kind number of an entry of the code model (0 for constructors and empty entries).</summary>
-	public static int KindOf(ڄ.MemberEntryKind kind)
+	public static int KindOf(CoreModel.MemberEntryKind kind)
 	{
 		switch (kind)
 		{
-			case ڄ.MemberEntryKind.Method: return 1;
-			case ڄ.MemberEntryKind.Property: return 2;
-			case ڄ.MemberEntryKind.Event: return 3;
-			case ڄ.MemberEntryKind.Field: return 4;
+			case CoreModel.MemberEntryKind.Method: return 1;
+			case CoreModel.MemberEntryKind.Property: return 2;
+			case CoreModel.MemberEntryKind.Event: return 3;
+			case CoreModel.MemberEntryKind.Field: return 4;
 			default: return 0;
 		}
 	}
@@ -36,7 +36,7 @@ public class MemberListItem : b.MemberInfo
 {
 	public readonly MemberRef Member;
 
-	public MemberListItem(MetaType contextType, ڄ.MemberEntry entry, MetaType declaringType, a.CodeCompletionProvider resolver)
+	public MemberListItem(MetaType contextType, CoreModel.MemberEntry entry, MetaType declaringType, a.CodeCompletionProvider resolver)
 		: base(contextType, entry, declaringType, resolver)
 	{
 		Member = new MemberRef(MemberRef.KindOf(entry.Kind), entry.Entity);
@@ -71,11 +71,11 @@ public static class BufferInterfaceMembers
 	{
 		if (type == null || !seen.Add(type))
 			return;
-		ڄ.MemberEntry[] members = null;
+		CoreModel.MemberEntry[] members = null;
 		type.GetMembers(ref members);
 		if (members != null)
 		{
-			foreach (ڄ.MemberEntry member in members)
+			foreach (CoreModel.MemberEntry member in members)
 			{
 				if (MemberRef.KindOf(member.Kind) == 0 || member.IsStatic != staticOnly)
 					continue;

@@ -24,10 +24,10 @@ public static class BufferStepNames
 		}
 	}
 
-	extension(ڄ.IProperty property)
+	extension(CoreModel.IProperty property)
 	{
 		/// <summary>The property's write accessor (ImplementedAccessor).</summary>
-		public ڄ.MethodSymbol WriteMethod
+		public CoreModel.MethodSymbol WriteMethod
 		{
 			get { return property.ImplementedAccessor; }
 		}
@@ -60,7 +60,7 @@ public static class BufferStepNames
 		}
 
 		/// <summary>What the name at a node of the document stands for: a member, a type or a parameter (the provider's GetSymbolAt).</summary>
-		public ڄ.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
+		public CoreModel.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
 		{
 			return provider.GetSymbolAt(document, node);
 		}
@@ -68,28 +68,28 @@ public static class BufferStepNames
 		/// <summary>The F1 help keyword of the name at a node: a type's full name, a member's as its declaring type's full name and its own; else the node's text.</summary>
 		public string GetHelpKeyword(b.CodeDocument document, b.SyntaxNode node)
 		{
-			ڄ.Symbol symbol = provider.GetSymbolAt(document, node);
-			if (symbol is ڄ.TypeReference type)
+			CoreModel.Symbol symbol = provider.GetSymbolAt(document, node);
+			if (symbol is CoreModel.TypeReference type)
 				return type.FullName;
-			if (symbol is ڄ.MemberDefinition member && member.DeclaringType != null)
+			if (symbol is CoreModel.MemberDefinition member && member.DeclaringType != null)
 				return member.DeclaringType.FullName + "." + member.Name;
 			return node.Token.Text;
 		}
 
 		/// <summary>The type an expression evaluates to at the context (ResolveExpressionType), given the type it is expected to have, if any.</summary>
-		public ڄ.TypeReference ResolveType(a.SymbolContext context, b.ParseNode expression, ڄ.TypeReference expectedType)
+		public CoreModel.TypeReference ResolveType(a.SymbolContext context, b.ParseNode expression, CoreModel.TypeReference expectedType)
 		{
 			return provider.ResolveExpressionType(context, expression, expectedType);
 		}
 
 		/// <summary>The members a type still has to implement (GetAllMembers with its interfaces): the abstract ones no descendant overrides and its interfaces' unimplemented ones, filtered as GetAllMembers filters.</summary>
-		public void CollectAbstractMembers(ڄ.TypeReference type, ڄ.MethodList members, a.LookupFlags filter, bool includeInterfaces, bool inheritedOnly)
+		public void CollectAbstractMembers(CoreModel.TypeReference type, CoreModel.MethodList members, a.LookupFlags filter, bool includeInterfaces, bool inheritedOnly)
 		{
 			provider.GetAllMembers(type, members, filter, includeInterfaces, inheritedOnly);
 		}
 
 		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>
-		public string TypeToString(a.SymbolContext context, ڄ.TypeReference type)
+		public string TypeToString(a.SymbolContext context, CoreModel.TypeReference type)
 		{
 			return provider.FormatContextTypeName(context, type);
 		}
@@ -98,13 +98,13 @@ public static class BufferStepNames
 	extension(a.CodeCompletionProvider)
 	{
 		/// <summary>The documentation summary of a method (GetDocSummary: a source member's own text, else the XML documentation's).</summary>
-		public static string GetDocumentation(ڄ.MethodSymbol method)
+		public static string GetDocumentation(CoreModel.MethodSymbol method)
 		{
 			return a.CodeCompletionProvider.GetDocSummary(method);
 		}
 
 		/// <summary>The documentation summary of a type (GetDocSummary).</summary>
-		public static string GetDocumentation(ڄ.TypeReference type)
+		public static string GetDocumentation(CoreModel.TypeReference type)
 		{
 			return a.CodeCompletionProvider.GetDocSummary(type);
 		}

@@ -9,7 +9,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities;
 public class MissingMethodItem : b.MemberInfo
 {
 	public MissingMethodItem(MetaType baseType, ElementKey method, MonoPathProvider resolver)
-		: base(baseType, new ڄ.MemberEntry(method), baseType, resolver)
+		: base(baseType, new CoreModel.MemberEntry(method), baseType, resolver)
 	{
 	}
 }
@@ -44,9 +44,9 @@ public class MissingPropertyItem : b.MemberCodeProvider
 	{
 		ElementKey accessor = Getter ?? Setter;
 		MetaType type = accessor == null ? null : accessor.DeclaringType;
-		ڄ.MemberDefinition property = type == null ? null : type.GetPropertyForMethod(accessor) as ڄ.MemberDefinition;
-		if (!(property is ڄ.IPropertyElement))
+		CoreModel.MemberDefinition property = type == null ? null : type.GetPropertyForMethod(accessor) as CoreModel.MemberDefinition;
+		if (!(property is CoreModel.IPropertyElement))
 			return null;
-		return new b.MemberInfo(type, new ڄ.MemberEntry(property), type, null).GetMemberCode(name);
+		return new b.MemberInfo(type, new CoreModel.MemberEntry(property), type, null).GetMemberCode(name);
 	}
 }

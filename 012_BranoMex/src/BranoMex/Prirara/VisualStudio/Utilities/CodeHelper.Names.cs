@@ -5,7 +5,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
     /// <summary>A dotted name as the code model keys it (upper case, no blanks or escapes), for FindType/GetTypes/GetSubNamespaces.</summary>
     public static string ParseName(string name)
     {
-      return ڄ.StringHelper.Clean(name);
+      return CoreModel.StringHelper.Clean(name);
     }
   }
 }

@@ -18,9 +18,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
       return Normalize(name);
     }
 
-    public static string DisplayName(ڄ.TypeReference type)
+    public static string DisplayName(CoreModel.TypeReference type)
     {
-      return ڄ.Helpers.GetDisplayTypeName(type);
+      return CoreModel.Helpers.GetDisplayTypeName(type);
     }
   }
 }

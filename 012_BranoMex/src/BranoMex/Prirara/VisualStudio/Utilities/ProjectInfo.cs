@@ -24,14 +24,14 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
   using BuildNotifier;
   using App.Interop;
   // The code model's names this file reads a type's members under (010's model, 009's source elements).
-  using TypeEntry = ڄ.TypeReference;
-  using ElementList = ڄ.MethodList;
-  using MemberVisibility = ڄ.TypeFindMethodsMask;
-  using MethodEntry = ڄ.MethodSymbol;
-  using PropertyEntry = ڄ.IProperty;
-  using VariableEntry = ڄ.FieldSymbol;
-  using ConstantEntry = ڄ.ConstantSymbol;
-  using EventAccessorKind = ڄ.EventProcKind;
+  using TypeEntry = CoreModel.TypeReference;
+  using ElementList = CoreModel.MethodList;
+  using MemberVisibility = CoreModel.TypeFindMethodsMask;
+  using MethodEntry = CoreModel.MethodSymbol;
+  using PropertyEntry = CoreModel.IProperty;
+  using VariableEntry = CoreModel.FieldSymbol;
+  using ConstantEntry = CoreModel.ConstantSymbol;
+  using EventAccessorKind = CoreModel.EventProcKind;
   using MetadataMember = a.ISourceElement;
   using MetadataType = a.SourceTypeBase;
   

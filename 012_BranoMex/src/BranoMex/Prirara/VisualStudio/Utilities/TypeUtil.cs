@@ -7,9 +7,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
   /// </summary>
   public static class TypeUtil
   {
-    public static string GetFullName(ڄ.TypeReference type)
+    public static string GetFullName(CoreModel.TypeReference type)
     {
-      return ڄ.Helpers.GetDisplayTypeName(type);
+      return CoreModel.Helpers.GetDisplayTypeName(type);
     }
 
     public static string GetNameText(string name)
