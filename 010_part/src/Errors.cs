@@ -186,11 +186,10 @@ public class ScopeContext: ResolutionContext, TypeScope
     }
 
 
-    // The session as the parsers name it (context.Unit, context.Source, context.Parser, scope.ݩ).
+    // The session as the parsers name it (context.Unit, context.Source, context.Parser, scope.Session).
     public Session Unit { get { return session; } }
     public Session Source { get { return session; } }
     public Session Parser { get { return session; } }
-    public Session ݩ { get { return session; } }
 
 
     public override object
@@ -486,13 +485,12 @@ public class Session : SourceLocation, IBuildInfo
     }
 
 
-    // The unit's engine as the parsers name it. DeferResolve (ݩ.edd) is isBuilt: while the
+    // The unit's engine as the parsers name it. DeferResolve (Session.edd) is isBuilt: while the
     // interface section is read (or an enum's values, a lambda's body whose parameters have no
     // types yet, a query), names are resolved once the whole expression stands.
     public Engine Tokenizer { get { return engine; } }
     public Engine Lexer { get { return engine; } }
     public Engine Scanner { get { return engine; } }
-    public Engine ӱ { get { return engine; } }
     public bool DeferResolve { get { return isBuilt; } set { isBuilt = value; } }
     public bool edd { get { return DeferResolve; } set { DeferResolve = value; } }
     // The unit as the parsers name it (context.Unit / context.Source): its fields under their names.

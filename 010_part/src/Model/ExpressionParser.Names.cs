@@ -85,8 +85,6 @@ namespace Prirara.Compiler
 {
     public abstract partial class TypedExpression
     {
-        /// <summary>The next part of the chain (Next).</summary>
-        public CoreModel.ExpressionNode ڍ { get { return Next; } set { Next = value; } }
 
         /// <summary>The next part of the chain (Next: ExpressionParser.____'s name).</summary>
         public CoreModel.ExpressionNode NextLink { get { return Next; } set { Next = value; } }

@@ -228,15 +228,10 @@ namespace CoreModel
             return taken;
         }
 
-        // The names _/ExpressionParser.cs reads the engine under (scope.ݩ.ӱ.X).
-        public TokenKind ڌ { get { return Token; } }
+        // The names _/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
         public TokenKind jnt { get { return KeywordToken; } }
-        public string ڡ { get { return Text; } }
         // An identifier's key (Key); any other token's text as written (a string or number literal).
         public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
-        public void ڍ() { Next(); }
-        public void ں() { SavePosition(); }
-        public void ڻ() { RestorePosition(); }
         public TokenKind ehx() { return Peek(); }
         public bool ehx(params TokenKind[] kinds) { return Peek(kinds); }
         public void ehw(SourcePosition position) { MarkStart(position); }

@@ -13,7 +13,7 @@ namespace FrontEnd
     internal static ExpressionNode ParseFullExpression(ScopeContext scope)
     {
       var Result = ParseBinaryExpression(scope);
-      if (!scope.ݩ.edd)
+      if (!scope.Session.edd)
       {
         if (!CallBinder.Check(scope.Host,scope,Result) || !ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
         {
@@ -36,7 +36,7 @@ namespace FrontEnd
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == TokenKind.GreaterOrEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.LessOrEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.GreaterThan) || (scope.ݩ.ӱ.ڌ == TokenKind.LessThan) || (scope.ݩ.ӱ.ڌ == TokenKind.Equal) || (scope.ݩ.ӱ.ڌ == TokenKind.NotEqual) || (scope.ݩ.ӱ.ڌ == TokenKind.In) || (scope.ݩ.ӱ.ڌ == TokenKind.Not) || (scope.ݩ.ӱ.ڌ == TokenKind.Is) || (scope.ݩ.ӱ.jnt == TokenKind.Implies))
+      while ((scope.Session.Tokenizer.Token == TokenKind.GreaterOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.LessOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.GreaterThan) || (scope.Session.Tokenizer.Token == TokenKind.LessThan) || (scope.Session.Tokenizer.Token == TokenKind.Equal) || (scope.Session.Tokenizer.Token == TokenKind.NotEqual) || (scope.Session.Tokenizer.Token == TokenKind.In) || (scope.Session.Tokenizer.Token == TokenKind.Not) || (scope.Session.Tokenizer.Token == TokenKind.Is) || (scope.Session.Tokenizer.jnt == TokenKind.Implies))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -45,35 +45,35 @@ namespace FrontEnd
 
         // Token 154 is tested on the secondary kind, so it takes precedence over whatever the
         // primary kind holds.
-        var opType = scope.ݩ.ӱ.jnt == TokenKind.Implies ? TokenKind.Implies : scope.ݩ.ӱ.ڌ;
+        var opType = scope.Session.Tokenizer.jnt == TokenKind.Implies ? TokenKind.Implies : scope.Session.Tokenizer.Token;
         var optionalOpType = false;
         // This token counts as a negation prefix only when the next token is the matching
         // operator; the position is saved first so that anything else rewinds and leaves the loop,
         // leaving the token for the caller.
         if (opType == TokenKind.Not)
         {
-          scope.ݩ.ӱ.ں();
-          scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == TokenKind.In)
+          scope.Session.Tokenizer.SavePosition();
+          scope.Session.Tokenizer.Next();
+          if (scope.Session.Tokenizer.Token == TokenKind.In)
           {
-            opType = scope.ݩ.ӱ.ڌ;
+            opType = scope.Session.Tokenizer.Token;
             optionalOpType = true;
           }
           else
           {
-            scope.ݩ.ӱ.ڻ();
+            scope.Session.Tokenizer.RestorePosition();
             break;
           }
         }
 
-        scope.ݩ.ӱ.ڍ();         // continue with the next token.
+        scope.Session.Tokenizer.Next();         // continue with the next token.
 
         // The same negation token after operator 83 switches that operator to its alternative node
         // kind instead of adding a unary node.
-        if ((opType == TokenKind.Is) && (scope.ݩ.ӱ.ڌ == TokenKind.Not))
+        if ((opType == TokenKind.Is) && (scope.Session.Tokenizer.Token == TokenKind.Not))
         {
           optionalOpType = true;
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
 
         ExpressionNode on2;
@@ -81,47 +81,47 @@ namespace FrontEnd
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == TokenKind.LessThan) && scope.ݩ.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is CoreModel.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.Session.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is CoreModel.ThisReference))
         {
           var nc = new Prirara.Compiler.ArrayExpression2();
-          GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = nc;
-          scope.ݩ.ӱ.ehw(nc.ด);
+          GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = nc;
+          scope.Session.Tokenizer.ehw(nc.ด);
           // The loop runs at least once because the element list starts empty, and after that only
           // while a comma follows the last element.
-          while (scope.ݩ.ӱ.ڌ == TokenKind.Comma || nc.Elements.Count == 0)
+          while (scope.Session.Tokenizer.Token == TokenKind.Comma || nc.Elements.Count == 0)
           {
             if (nc.Elements.Count != 0)
             {
-              scope.ݩ.ӱ.ڍ();
+              scope.Session.Tokenizer.Next();
             }
 
             // Lookahead over an identifier followed by dotted identifiers: if a closing or
             // separating token follows, the element is a simple type name and is parsed at
             // additive level so the closing token is not taken as a comparison; otherwise the full
             // binary level is used. The position is always rewound before parsing.
-            if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
+            if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
             {
-              scope.ݩ.ӱ.ں();
-              scope.ݩ.ӱ.ڍ();
-              while (scope.ݩ.ӱ.ڌ == TokenKind.Dot)
+              scope.Session.Tokenizer.SavePosition();
+              scope.Session.Tokenizer.Next();
+              while (scope.Session.Tokenizer.Token == TokenKind.Dot)
               {
-                scope.ݩ.ӱ.ڍ();
-                if (scope.ݩ.ӱ.ڌ != TokenKind.Identifier)
+                scope.Session.Tokenizer.Next();
+                if (scope.Session.Tokenizer.Token != TokenKind.Identifier)
                 {
                   break;
                 }
 
-                scope.ݩ.ӱ.ڍ();
+                scope.Session.Tokenizer.Next();
               }
 
-              if ((scope.ݩ.ӱ.ڌ == TokenKind.GreaterThan) || (scope.ݩ.ӱ.ڌ == TokenKind.Comma))
+              if ((scope.Session.Tokenizer.Token == TokenKind.GreaterThan) || (scope.Session.Tokenizer.Token == TokenKind.Comma))
               {
-                scope.ݩ.ӱ.ڻ();
+                scope.Session.Tokenizer.RestorePosition();
                 on2 = ParseAdditiveExpression(scope);
               }
               else
               {
-                scope.ݩ.ӱ.ڻ();
+                scope.Session.Tokenizer.RestorePosition();
                 on2 = ParseBinaryExpression(scope);
               }
             }
@@ -140,14 +140,14 @@ namespace FrontEnd
 
           // A type-argument list must end with its closing token, otherwise parsing stops with a
           // fatal error.
-          if (scope.ݩ.ӱ.ڌ != TokenKind.GreaterThan)
+          if (scope.Session.Tokenizer.Token != TokenKind.GreaterThan)
           {
-            scope.Host.ReportError(scope.ݩ, OpCode.ᢝ, "");
+            scope.Host.ReportError(scope.Session, OpCode.ᢝ, "");
             scope.Host.HasFatalError = true;
             return null;
           }
 
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           return Result;
         }
 
@@ -175,7 +175,7 @@ namespace FrontEnd
         // the mode that skips resolution.
         if (opType == TokenKind.Implies)
         {
-          if (!scope.ݩ.edd)
+          if (!scope.Session.edd)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
             {
@@ -188,7 +188,7 @@ namespace FrontEnd
             }
           }
 
-          if (!scope.ݩ.edd)
+          if (!scope.Session.edd)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
@@ -203,7 +203,7 @@ namespace FrontEnd
 
           on2 = new CoreModel.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
           on2.ด.ጷ(Result.ด);
-          if (!scope.ݩ.edd)
+          if (!scope.Session.edd)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
@@ -265,7 +265,7 @@ namespace FrontEnd
           // ordinary nested binary node.
           if (CoreModel.Helpers.IsRelationalOperator(connectType) && (Result is CoreModel.BinaryNode) && CoreModel.Helpers.IsRelationalOperator(((CoreModel.BinaryNode)Result).jje))
           {
-            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((CoreModel.BinaryNode)Result).jjf, ((CoreModel.BinaryNode)Result).jjg, on2, ((CoreModel.BinaryNode)Result).jje, connectType, scope.ݩ);
+            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((CoreModel.BinaryNode)Result).jjf, ((CoreModel.BinaryNode)Result).jjg, on2, ((CoreModel.BinaryNode)Result).jje, connectType, scope.Session);
             if (grouped != null)
             {
               Result = grouped;
@@ -274,7 +274,7 @@ namespace FrontEnd
           }
 
           var newOp = new CoreModel.BinaryNode();
-          scope.ݩ.ӱ.ehw(newOp.ด);
+          scope.Session.Tokenizer.ehw(newOp.ด);
           newOp.ด.ጹ(Result.ด);
           newOp.jjf = Result;
           newOp.jjg = on2;
@@ -288,7 +288,7 @@ namespace FrontEnd
             if (optionalOpType)
             {
               var lnot = new CoreModel.UnaryNode();
-              scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)lnot.ด);
+              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)lnot.ด);
               lnot.jjc = Result;
               lnot.jjb = CoreModel.OperatorKind.Not;
               Result = lnot;
@@ -308,15 +308,15 @@ namespace FrontEnd
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == TokenKind.Plus) || (scope.ݩ.ӱ.ڌ == TokenKind.Minus) || (scope.ݩ.ӱ.ڌ == TokenKind.Or) || (scope.ݩ.ӱ.ڌ == TokenKind.Xor))
+      while ((scope.Session.Tokenizer.Token == TokenKind.Plus) || (scope.Session.Tokenizer.Token == TokenKind.Minus) || (scope.Session.Tokenizer.Token == TokenKind.Or) || (scope.Session.Tokenizer.Token == TokenKind.Xor))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
 
-        var opType = scope.ݩ.ӱ.ڌ;
-        scope.ݩ.ӱ.ڍ();
+        var opType = scope.Session.Tokenizer.Token;
+        scope.Session.Tokenizer.Next();
         var on = ParseMultiplicativeExpression(scope);
 
         if (on == null)
@@ -369,7 +369,7 @@ namespace FrontEnd
         }
 
         newOp = new CoreModel.BinaryNode();
-        scope.ݩ.ӱ.ehw(newOp.ด);
+        scope.Session.Tokenizer.ehw(newOp.ด);
         newOp.ด.ጹ(Result.ด);
         newOp.jjf = Result;
         newOp.jjg = on;
@@ -388,15 +388,15 @@ namespace FrontEnd
         return null;
       }
 
-      while ((scope.ݩ.ӱ.ڌ == TokenKind.Slash) || (scope.ݩ.ӱ.ڌ == TokenKind.Asterisk) || (scope.ݩ.ӱ.ڌ == TokenKind.Div) || (scope.ݩ.ӱ.ڌ == TokenKind.Mod) || (scope.ݩ.ӱ.ڌ == TokenKind.And) || (scope.ݩ.ӱ.ڌ == TokenKind.Shl) || (scope.ݩ.ӱ.ڌ == TokenKind.Shr) || (scope.ݩ.ӱ.ڌ == TokenKind.As))
+      while ((scope.Session.Tokenizer.Token == TokenKind.Slash) || (scope.Session.Tokenizer.Token == TokenKind.Asterisk) || (scope.Session.Tokenizer.Token == TokenKind.Div) || (scope.Session.Tokenizer.Token == TokenKind.Mod) || (scope.Session.Tokenizer.Token == TokenKind.And) || (scope.Session.Tokenizer.Token == TokenKind.Shl) || (scope.Session.Tokenizer.Token == TokenKind.Shr) || (scope.Session.Tokenizer.Token == TokenKind.As))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
           return null;
         }
 
-        var opType = scope.ݩ.ӱ.ڌ;
-        scope.ݩ.ӱ.ڍ();
+        var opType = scope.Session.Tokenizer.Token;
+        scope.Session.Tokenizer.Next();
         ExpressionNode on;
         // The right side of operator 82 is a type reference, not a value.
         if (opType == TokenKind.As)
@@ -446,7 +446,7 @@ namespace FrontEnd
         }
 
         var newOp = new CoreModel.BinaryNode();
-        scope.ݩ.ӱ.ehw(newOp.ด);
+        scope.Session.Tokenizer.ehw(newOp.ด);
         newOp.ด.ጹ(Result.ด);
         newOp.jjf = Result;
         newOp.jjg = on;
@@ -463,7 +463,7 @@ namespace FrontEnd
       // token switches the context to 3 before parsing goes on.
       if (scope.ᓞ == (CoreModel.ContextKind)14)
       {
-        if (scope.ݩ.ӱ.ڌ != TokenKind.Identifier)
+        if (scope.Session.Tokenizer.Token != TokenKind.Identifier)
         {
           scope.ᓞ = (CoreModel.ContextKind)3;
         }
@@ -471,7 +471,7 @@ namespace FrontEnd
       ExpressionNode Result;
       CoreModel.UnaryNode newOp;
       // new, true, false and from are soft keywords (identifiers to the scanner with the keyword kind).
-      switch (scope.ݩ.ӱ.jnt == TokenKind.New || scope.ݩ.ӱ.jnt == TokenKind.True || scope.ݩ.ӱ.jnt == TokenKind.False || scope.ݩ.ӱ.jnt == TokenKind.From ? scope.ݩ.ӱ.jnt : scope.ݩ.ӱ.ڌ)
+      switch (scope.Session.Tokenizer.jnt == TokenKind.New || scope.Session.Tokenizer.jnt == TokenKind.True || scope.Session.Tokenizer.jnt == TokenKind.False || scope.Session.Tokenizer.jnt == TokenKind.From ? scope.Session.Tokenizer.jnt : scope.Session.Tokenizer.Token)
       {
         case TokenKind.Identifier:
         case TokenKind.Typeof:
@@ -496,12 +496,12 @@ namespace FrontEnd
             Result = CastParser.ParseQuery(scope);
             break;
         case TokenKind.Old:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             // The operand is parsed first and then turned into a per-method cached constant slot.
             Result = ResolveConstantEntry(scope, ParseUnaryExpression(scope));
             break;
         case TokenKind.Inherited:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = ParseNewExpression(scope);
             if (Result == null)
             {
@@ -518,7 +518,7 @@ namespace FrontEnd
 
             break;
         case TokenKind.Not:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = ParseUnaryExpression(scope);
             if (Result == null)
             {
@@ -526,13 +526,13 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
             newOp.jjb = CoreModel.OperatorKind.Not;
             newOp.jjc = Result;
             Result = newOp;
             break;
         case TokenKind.Minus:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             // The prefix operators 26 and 25 take a whole multiplicative operand, not just a unary
             // one.
             Result = ParseMultiplicativeExpression(scope);
@@ -542,13 +542,13 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
             newOp.jjb = CoreModel.OperatorKind.Minus;
             newOp.jjc = Result;
             Result = newOp;
             break;
         case TokenKind.Plus:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = ParseMultiplicativeExpression(scope);
             if (Result == null)
             {
@@ -556,25 +556,25 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
             newOp.jjb = CoreModel.OperatorKind.Plus;
             newOp.jjc = Result;
             Result = newOp;
             break;
         case TokenKind.Nil:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = new CoreModel.LiteralNode();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
             break;
         case TokenKind.At:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = ParseBinaryExpression(scope);
             if (Result == null)
             {
               return null;
             }
 
-            if (!scope.ݩ.edd)
+            if (!scope.Session.edd)
             {
               Result = CallBinder.ⲗ(scope.Host,scope,Result);
             }
@@ -592,7 +592,7 @@ namespace FrontEnd
               case (CoreModel.ResolveResult)2:
                 return null;
               case (CoreModel.ResolveResult)0:
-                scope.ݩ.ӱ.ڍ();
+                scope.Session.Tokenizer.Next();
                 // The flag bit that limits member access is cleared only for the parenthesised
                 // inner expression and is restored afterwards, even when the expression fails.
                 var oldNextOper = scope.ᙔ;
@@ -604,13 +604,13 @@ namespace FrontEnd
                   return null;
                 }
 
-                if (scope.ݩ.ӱ.ڌ != TokenKind.CloseParen)
+                if (scope.Session.Tokenizer.Token != TokenKind.CloseParen)
                 {
-                  scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+                  scope.Host.ReportError(scope.Session,(OpCode)10,"");
                   return null;
                 }
 
-                scope.ݩ.ӱ.ڍ();
+                scope.Session.Tokenizer.Next();
                 break;
             }
 
@@ -618,25 +618,25 @@ namespace FrontEnd
         case TokenKind.StringLiteral:
         case TokenKind.CharLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
         case TokenKind.Number:
         case TokenKind.HexLiteral:
         case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.ݩ.ӱ.ڞ);
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.Session.Tokenizer.ڞ);
+            scope.Session.Tokenizer.Next();
             break;
         case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
-            ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.ݩ.ӱ.ڞ);
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.Session.Tokenizer.ڞ);
+            scope.Session.Tokenizer.Next();
             break;
         case TokenKind.New:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = ParseTypeReferenceOrDelegate(scope);
             if (Result == null)
             {
@@ -645,21 +645,21 @@ namespace FrontEnd
 
             break;
         case TokenKind.True:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
             break;
         case TokenKind.False:
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
             break;
         default:
-            if (((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async, TokenKind.Of)) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || ((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of, TokenKind.OpenBracket)))
+            if (((scope.Session.Tokenizer.jnt == TokenKind.Async) && (scope.Session.Tokenizer.ehx() == TokenKind.Of)) || ((scope.Session.Tokenizer.jnt == TokenKind.Parallel) && (scope.Session.Tokenizer.ehx() == TokenKind.Async)) || ((scope.Session.Tokenizer.jnt == TokenKind.Future) && scope.Session.Tokenizer.ehx(TokenKind.Async, TokenKind.Of)) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || ((scope.Session.Tokenizer.jnt == TokenKind.Array) && scope.Session.Tokenizer.ehx(TokenKind.Of, TokenKind.OpenBracket)))
             {
               Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
               if (Result == null)
@@ -669,7 +669,7 @@ namespace FrontEnd
             }
             else
             {
-              scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+              scope.Host.ReportError(scope.Session,(OpCode)16,"");
               return null;
             }
 
@@ -678,11 +678,11 @@ namespace FrontEnd
 
       // In the mode that skips resolution, postfix operators are kept as raw syntax; otherwise a
       // following member access, indexer or dot is bound and resolved at once.
-      if (scope.ݩ.edd)
+      if (scope.Session.edd)
       {
         Result = ParsePostfixOperators(scope,Result);
       }
-      else if ((scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.Colon))
+      else if ((scope.Session.Tokenizer.Token == TokenKind.Dot) || (scope.Session.Tokenizer.Token == TokenKind.OpenBracket) || (scope.Session.Tokenizer.Token == TokenKind.Colon))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -711,7 +711,7 @@ namespace FrontEnd
       // method.
       if (scope.ᓞ != (CoreModel.ContextKind)9 || scope.ᒆ == null)
       {
-        scope.Host.ReportError(scope.ݩ,OpCode.ᤐ,"");
+        scope.Host.ReportError(scope.Session,OpCode.ᤐ,"");
         return null;
       }
 
@@ -762,17 +762,17 @@ namespace FrontEnd
       CoreModel.ThisReference Result;
       // In this mode the construct becomes a this-reference followed by the rest of the
       // expression, without further checks.
-      if (scope.ݩ.edd)
+      if (scope.Session.edd)
       {
         Result = new CoreModel.ThisReference();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result.ด);
-        if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+        if (!scope.Host.CheckUnitFeature(scope.Session,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
         }
 
-        Result.ڍ = ParseFullExpression(scope);
-        if (Result.ڍ == null)
+        Result.Next = ParseFullExpression(scope);
+        if (Result.Next == null)
         {
           return null;
         }
@@ -782,13 +782,13 @@ namespace FrontEnd
 
       if (scope.ᒆ == null)
       {
-        scope.Host.ReportError(scope.ݩ,OpCode.ᢾ,"");
+        scope.Host.ReportError(scope.Session,OpCode.ᢾ,"");
         return null;
       }
 
       if (scope.ᒆ.irh.ParentType == null)
       {
-        scope.Host.ReportError(scope.ݩ,(OpCode)26,"");
+        scope.Host.ReportError(scope.Session,(OpCode)26,"");
         return null;
       }
 
@@ -796,25 +796,25 @@ namespace FrontEnd
       if (scope.ᒆ.ላ)
       {
         target = new CoreModel.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
         ((CoreModel.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
       }
       else
       {
         target = new Prirara.Compiler.NullExpression();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
       }
 
       // An identifier or a constructor keyword calls an inherited member; the keyword forms are
       // looked up under the reserved name that starts with the NUL character.
-      if ((scope.ݩ.ӱ.ڌ == TokenKind.Identifier) || (scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor))
+      if ((scope.Session.Tokenizer.Token == TokenKind.Identifier) || (scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0Create" : scope.ݩ.ӱ.ڡ),((scope.ݩ.ӱ.ڌ == TokenKind.Create) || (scope.ݩ.ӱ.ڌ == TokenKind.Constructor) ? "\0CREATE" : scope.ݩ.ӱ.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0Create" : scope.Session.Tokenizer.Text),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0CREATE" : scope.Session.Tokenizer.ڞ),scope.ᒆ.irh.ParentType,ref target))
         {
           case (CoreModel.ResolveResult)2:
             return null;
           case (CoreModel.ResolveResult)0:
-            scope.Host.ReportError(scope.ݩ,(OpCode)9,scope.ݩ.ӱ.ڡ);
+            scope.Host.ReportError(scope.Session,(OpCode)9,scope.Session.Tokenizer.Text);
             return null;
           default:
             if (target.ValueKind == CoreModel.ValueKind.Call)
@@ -825,7 +825,7 @@ namespace FrontEnd
             }
             else
             {
-              scope.Host.ReportError(scope.ݩ,OpCode.CallExpected,"");
+              scope.Host.ReportError(scope.Session,OpCode.CallExpected,"");
               return null;
             }
             break;
@@ -838,7 +838,7 @@ namespace FrontEnd
         // this.
         if (((CoreModel.MethodDefinition)scope.ᒆ).ᇪ == CoreModel.MethodKind2.ClassConstructor)
         {
-          scope.Host.ReportError(scope.ݩ,OpCode.CallExpected,"");
+          scope.Host.ReportError(scope.Session,OpCode.CallExpected,"");
           return null;
         }
 
@@ -852,7 +852,7 @@ namespace FrontEnd
           call.jjl = (CoreModel.CallKind)0;
         }
 
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
         call.dno(scope.ᒆ.ጘ, scope.ᒆ.irj);
         call.jji = scope.ᒆ.irh.SelfType;
         call.jjk = true;
@@ -861,7 +861,7 @@ namespace FrontEnd
         for (var i = 0; i < scope.ᒆ.iri.ሏ; i++)
         {
           target = new CoreModel.ArgumentLoad();
-          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)target.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
           ((CoreModel.ArgumentLoad)target).ᙹ = i;
           var slot = call.jjn.ݯ();
           slot.ո = target;
@@ -893,9 +893,9 @@ namespace FrontEnd
       var quoted = false;
       var lastWasString = false;
       string part;
-      while ((scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral) || (scope.ݩ.ӱ.ڌ == TokenKind.CharLiteral))
+      while ((scope.Session.Tokenizer.Token == TokenKind.StringLiteral) || (scope.Session.Tokenizer.Token == TokenKind.CharLiteral))
       {
-        if (scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral)
+        if (scope.Session.Tokenizer.Token == TokenKind.StringLiteral)
         {
           if (lastWasString)
           {
@@ -903,7 +903,7 @@ namespace FrontEnd
           }
 
           lastWasString = true;
-          part = scope.ݩ.ӱ.ڞ;
+          part = scope.Session.Tokenizer.ڞ;
           if (part.Length > 0 && part[0] == '"')
           {
             quoted = true;
@@ -913,13 +913,13 @@ namespace FrontEnd
           if (part == null)
           {
             scope.Host.HasFatalError = true;
-            scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+            scope.Host.ReportError(scope.Session,(OpCode)16,"");
             return null;
           }
 
           text += part;
-          scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == TokenKind.StringLiteral)
+          scope.Session.Tokenizer.Next();
+          if (scope.Session.Tokenizer.Token == TokenKind.StringLiteral)
           {
             text += "'";
           }
@@ -927,15 +927,15 @@ namespace FrontEnd
         else
         {
           lastWasString = false;
-          part = CoreModel.Helpers.UnquoteRun(scope.ݩ.ӱ.ڞ);
+          part = CoreModel.Helpers.UnquoteRun(scope.Session.Tokenizer.ڞ);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
-            scope.Host.ReportError(scope.ݩ,(OpCode)16,"");
+            scope.Host.ReportError(scope.Session,(OpCode)16,"");
           }
           text += part;
 
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
       }
 
@@ -996,10 +996,10 @@ namespace FrontEnd
 
     internal static bool ParseArgumentList(ScopeContext scope,ref ExpressionNode result)
     {
-      scope.ݩ.ӱ.ڍ();
+      scope.Session.Tokenizer.Next();
       result = new CoreModel.ArrayExpression();
-      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)result.ด);
-      if (scope.ݩ.ӱ.ڌ != TokenKind.CloseBracket)
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)result.ด);
+      if (scope.Session.Tokenizer.Token != TokenKind.CloseBracket)
       {
         while (true)
         {
@@ -1010,9 +1010,9 @@ namespace FrontEnd
           }
           // '..' between two expressions forms a range, and the list records that it holds
           // ranges.
-          if (scope.ݩ.ӱ.ڌ == TokenKind.DotDot)
+          if (scope.Session.Tokenizer.Token == TokenKind.DotDot)
           {
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             item = new CoreModel.BinaryExpression(item, ParseBinaryExpression(scope));
             if (((CoreModel.BinaryExpression)item).Right == null)
             {
@@ -1021,20 +1021,20 @@ namespace FrontEnd
             ((CoreModel.ArrayExpression)result).ጮ = true;
           }
           ((CoreModel.ArrayExpression)result).ݯ(item);
-          if (scope.ݩ.ӱ.ڌ == TokenKind.CloseBracket)
+          if (scope.Session.Tokenizer.Token == TokenKind.CloseBracket)
           {
             break;
           }
 
-          if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
+          if (scope.Session.Tokenizer.Token != TokenKind.Comma)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)13,"");
+            scope.Host.ReportError(scope.Session,(OpCode)13,"");
             return false;
           }
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
       }
-      scope.ݩ.ӱ.ڍ();
+      scope.Session.Tokenizer.Next();
 
       return true;
     }
@@ -1060,17 +1060,17 @@ namespace FrontEnd
       // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
       // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
       // type-argument token is taken only when a type-argument list can be skipped from here.
-      while ((Result != null) && (((scope.ݩ.ӱ.ڌ == TokenKind.Colon) && ((scope.ᙔ & (CoreModel.ModifierFlags)1) == 0)) || (scope.ݩ.ӱ.ڌ == TokenKind.Dot) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket) || (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen) || ((scope.ݩ.ӱ.ڌ == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
+      while ((Result != null) && (((scope.Session.Tokenizer.Token == TokenKind.Colon) && ((scope.ᙔ & (CoreModel.ModifierFlags)1) == 0)) || (scope.Session.Tokenizer.Token == TokenKind.Dot) || (scope.Session.Tokenizer.Token == TokenKind.OpenBracket) || (scope.Session.Tokenizer.Token == TokenKind.OpenParen) || ((scope.Session.Tokenizer.Token == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
       {
-        if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
+        if (scope.Session.Tokenizer.Token == TokenKind.LessThan)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           var elements = new Prirara.Compiler.ArrayExpression2();
           // A typed expression gets the new node appended at the end of its chain; any other node
           // becomes the inner expression of the new node, which then becomes the head.
           if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = elements;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = elements;
             Result = elements;
           }
           else
@@ -1080,12 +1080,12 @@ namespace FrontEnd
             Result = elements;
           }
 
-          scope.ݩ.ӱ.ehw(elements.ด);
-          while ((scope.ݩ.ӱ.ڌ == TokenKind.Comma) || (elements.Elements.Count == 0))
+          scope.Session.Tokenizer.ehw(elements.ด);
+          while ((scope.Session.Tokenizer.Token == TokenKind.Comma) || (elements.Elements.Count == 0))
           {
             if (elements.Elements.Count != 0)
             {
-              scope.ݩ.ӱ.ڍ();
+              scope.Session.Tokenizer.Next();
             }
 
             var on2 = ParseAdditiveExpression(scope);
@@ -1097,21 +1097,21 @@ namespace FrontEnd
             elements.Elements.Add(on2);
           }
 
-          if (scope.ݩ.ӱ.ڌ != TokenKind.GreaterThan)
+          if (scope.Session.Tokenizer.Token != TokenKind.GreaterThan)
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.ᢝ,"");
+            scope.Host.ReportError(scope.Session,OpCode.ᢝ,"");
             scope.Host.HasFatalError = true;
             return null;
           }
 
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
-        else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
+        else if (scope.Session.Tokenizer.Token == TokenKind.OpenBracket)
         {
           var indexer = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = indexer;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = indexer;
             Result = indexer;
           }
           else
@@ -1121,7 +1121,7 @@ namespace FrontEnd
             Result = indexer;
           }
 
-          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)indexer.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)indexer.ด);
           indexer.IsAsync = true;
           indexer.Parameters = new CoreModel.ArgumentList();
           if (!ParseDelimitedExpressionList(scope,true,indexer.Parameters))
@@ -1129,14 +1129,14 @@ namespace FrontEnd
             return null;
           }
 
-          scope.ݩ.ӱ.ehw(indexer.ด);
+          scope.Session.Tokenizer.ehw(indexer.ด);
         }
-        else if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
+        else if (scope.Session.Tokenizer.Token == TokenKind.OpenParen)
         {
           var call = new Prirara.Compiler.LambdaExpression();
           if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = call;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = call;
             Result = call;
           }
           else
@@ -1146,7 +1146,7 @@ namespace FrontEnd
             Result = call;
           }
 
-          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
           call.IsAsync = false;
           CoreModel.NamedArgumentList namedArguments = null;
           call.Parameters = new CoreModel.ArgumentList();
@@ -1156,11 +1156,11 @@ namespace FrontEnd
           }
 
           call.Body = namedArguments;
-          scope.ݩ.ӱ.ehw(call.ด);
+          scope.Session.Tokenizer.ehw(call.ด);
         }
         else
         {
-          if (scope.ݩ.ӱ.ڌ == TokenKind.Colon)
+          if (scope.Session.Tokenizer.Token == TokenKind.Colon)
           {
             // A qualified-name resolution that succeeds replaces the head itself, so the loop
             // restarts from the new head without consuming a token here.
@@ -1174,7 +1174,7 @@ namespace FrontEnd
             }
           }
 
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           var member = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
           if (member == null)
           {
@@ -1183,7 +1183,7 @@ namespace FrontEnd
 
           if (Result is Prirara.Compiler.TypedExpression)
           {
-            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).ڍ = member;
+            GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = member;
             Result = member;
           }
           else
@@ -1202,28 +1202,28 @@ namespace FrontEnd
 
     internal static ExpressionNode ParseObjectInitializer(ScopeContext scope,bool isAsync)
     {
-      if (scope.ݩ.ӱ.ڌ != TokenKind.OpenParen)
+      if (scope.Session.Tokenizer.Token != TokenKind.OpenParen)
       {
-        scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
+        scope.Host.ReportError(scope.Session,OpCode.ᤕ,"");
         scope.Host.HasFatalError = true;
         return null;
       }
-      scope.ݩ.ӱ.ڍ();
+      scope.Session.Tokenizer.Next();
       var site = new CoreModel.CallSite(null);
       site.jos = isAsync;
       for (;;)
       {
         var clause = new CoreModel.LambdaClause();
         site.joq.Add(clause);
-        if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
+        if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
         {
-          scope.ݩ.ӱ.ں();
-          clause.jov = scope.ݩ.ӱ.ڞ;
-          clause.ጘ = scope.ݩ.ӱ.ڡ;
-          scope.ݩ.ӱ.ڍ();
-          if (scope.ݩ.ӱ.ڌ == TokenKind.Colon)
+          scope.Session.Tokenizer.SavePosition();
+          clause.jov = scope.Session.Tokenizer.ڞ;
+          clause.ጘ = scope.Session.Tokenizer.Text;
+          scope.Session.Tokenizer.Next();
+          if (scope.Session.Tokenizer.Token == TokenKind.Colon)
           {
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
             clause.ৼ = TypeParser.ParseTypeReference(scope,null,"","");
             if (clause.ৼ == null)
             {
@@ -1231,21 +1231,21 @@ namespace FrontEnd
               return null;
             }
 
-            if (scope.ݩ.ӱ.ڌ != TokenKind.Assign)
+            if (scope.Session.Tokenizer.Token != TokenKind.Assign)
             {
-              scope.Host.ReportError(scope.ݩ,OpCode.AssignmentExpected,"");
+              scope.Host.ReportError(scope.Session,OpCode.AssignmentExpected,"");
               scope.Host.HasFatalError = true;
               return null;
             }
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
           }
-          else if (scope.ݩ.ӱ.ڌ == TokenKind.Assign)
+          else if (scope.Session.Tokenizer.Token == TokenKind.Assign)
           {
-            scope.ݩ.ӱ.ڍ();
+            scope.Session.Tokenizer.Next();
           }
           else
           {
-            scope.ݩ.ӱ.ڻ();
+            scope.Session.Tokenizer.RestorePosition();
             clause.jov = null;
             clause.ጘ = null;
           }
@@ -1258,32 +1258,32 @@ namespace FrontEnd
         }
 
         clause.jow = Result;
-        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
+        if (scope.Session.Tokenizer.Token == TokenKind.CloseParen)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
+        if (scope.Session.Tokenizer.Token != TokenKind.Comma)
         {
-          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          scope.Host.ReportError(scope.Session,(OpCode)10,"");
           scope.Host.HasFatalError = true;
           return null;
         }
 
-        scope.ݩ.ӱ.ڍ();
+        scope.Session.Tokenizer.Next();
       }
 
-      if (scope.ݩ.edd)
+      if (scope.Session.edd)
       {
         var Result2 = new CoreModel.LambdaBlock();
         Result2.jop = site;
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)Result2.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result2.ด);
 
         return Result2;
       }
 
-      return TypeSynthesizer.CreateAnonymousType(scope, site, scope.ݩ.ด);
+      return TypeSynthesizer.CreateAnonymousType(scope, site, scope.Session.ด);
     }
 
     internal static ExpressionNode ParseTypeReferenceOrDelegate(ScopeContext scope)
@@ -1291,18 +1291,18 @@ namespace FrontEnd
       CoreModel.TypeReference type;
       // These keywords start an anonymous object initializer, but only inside a method; outside
       // one they fall through to type parsing.
-      if ((scope.ݩ.ӱ.ڌ == TokenKind.Class) || (scope.ݩ.ӱ.ڌ == TokenKind.Record))
+      if ((scope.Session.Tokenizer.Token == TokenKind.Class) || (scope.Session.Tokenizer.Token == TokenKind.Record))
       {
         if (scope.ᒆ != null)
         {
-          var isAsync = scope.ݩ.ӱ.ڌ == TokenKind.Record;
-          scope.ݩ.ӱ.ڍ();
+          var isAsync = scope.Session.Tokenizer.Token == TokenKind.Record;
+          scope.Session.Tokenizer.Next();
 
           return ParseObjectInitializer(scope,isAsync);
         }
       }
 
-      if (scope.ݩ.edd)
+      if (scope.Session.edd)
       {
         var Result = ParseFullExpression(scope);
         if (Result == null)
@@ -1318,13 +1318,13 @@ namespace FrontEnd
         }
         else
         {
-          reference.ڍ = Result;
+          reference.Next = Result;
         }
 
         return reference;
       }
 
-      if (((scope.ݩ.ӱ.jnt == TokenKind.Array) && scope.ݩ.ӱ.ehx(TokenKind.Of,TokenKind.OpenBracket)) || (scope.ݩ.ӱ.ڌ == TokenKind.String) || (scope.ݩ.ӱ.ڌ == TokenKind.Caret) || (scope.ݩ.ӱ.ڌ == TokenKind.Object) || ((scope.ݩ.ӱ.jnt == TokenKind.Parallel) && (scope.ݩ.ӱ.ehx() == TokenKind.Async)) || ((scope.ݩ.ӱ.jnt == TokenKind.Future) && scope.ݩ.ӱ.ehx(TokenKind.Async,TokenKind.Of)) || ((scope.ݩ.ӱ.jnt == TokenKind.Async) && (scope.ݩ.ӱ.ehx() == TokenKind.Of)))
+      if (((scope.Session.Tokenizer.jnt == TokenKind.Array) && scope.Session.Tokenizer.ehx(TokenKind.Of,TokenKind.OpenBracket)) || (scope.Session.Tokenizer.Token == TokenKind.String) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || (scope.Session.Tokenizer.Token == TokenKind.Object) || ((scope.Session.Tokenizer.jnt == TokenKind.Parallel) && (scope.Session.Tokenizer.ehx() == TokenKind.Async)) || ((scope.Session.Tokenizer.jnt == TokenKind.Future) && scope.Session.Tokenizer.ehx(TokenKind.Async,TokenKind.Of)) || ((scope.Session.Tokenizer.jnt == TokenKind.Async) && (scope.Session.Tokenizer.ehx() == TokenKind.Of)))
       {
         type = TypeParser.ParseTypeReference(scope,null,"","");
         if (type == null)
@@ -1334,20 +1334,20 @@ namespace FrontEnd
       }
       else
       {
-        if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
+        if (!scope.Host.CheckUnitFeature(scope.Session,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
         }
 
         var location = new CoreModel.SourcePosition();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)location);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)location);
         var names = ParseHelpers.ParseQualifiedName(scope,false);
         if (names == null)
         {
           return null;
         }
 
-        if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
+        if (scope.Session.Tokenizer.Token == TokenKind.LessThan)
         {
           if (scope.ᓞ == (CoreModel.ContextKind)14)
           {
@@ -1362,20 +1362,20 @@ namespace FrontEnd
 
           // Generic lookup uses the name with a backtick and the argument count in invariant
           // digits; for example, the name List with 1 argument is looked up as "List`1".
-          type = TypeResolver.LookupTypeByName(scope,names[0] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),names[1] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),scope.ݩ);
+          type = TypeResolver.LookupTypeByName(scope,names[0] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),names[1] + "`" + typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo),scope.Session);
           if (type == null)
           {
             scope.Host.ReportError(location,(OpCode)9,names[0]+"<"+typeArgs.Count.ToString(System.Globalization.NumberFormatInfo.InvariantInfo)+">");
             return null;
           }
 
-          var generic = GenericBinder.Instantiate(scope.ݩ,scope.ݩ,type,typeArgs);
+          var generic = GenericBinder.Instantiate(scope.Session,scope.Session,type,typeArgs);
           if (generic == null)
           {
             return null;
           }
 
-          if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,generic as CoreModel.GenericInstance,type,typeArgs))
+          if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.ᙓ,generic as CoreModel.GenericInstance,type,typeArgs))
           {
             return null;
           }
@@ -1394,25 +1394,25 @@ namespace FrontEnd
         }
 
         type = CoreModel.OverloadResolver.UnwrapLink(type);
-        while (scope.ݩ.ӱ.ڌ == TokenKind.Dot)
+        while (scope.Session.Tokenizer.Token == TokenKind.Dot)
         {
-          scope.ݩ.ӱ.ڍ();
-          if (!scope.Host.CheckUnitFeature(scope.ݩ,TokenKind.Identifier,OpCode.ᢾ))
+          scope.Session.Tokenizer.Next();
+          if (!scope.Host.CheckUnitFeature(scope.Session,TokenKind.Identifier,OpCode.ᢾ))
           {
             return null;
           }
 
-          names[0] = scope.ݩ.ӱ.ڞ;
-          names[1] = scope.ݩ.ӱ.ڡ;
+          names[0] = scope.Session.Tokenizer.ڞ;
+          names[1] = scope.Session.Tokenizer.Text;
 
           if ((type.GetNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null))
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.UnknownType,CoreModel.Helpers.GetDisplayTypeName(type)+"."+names[1]);
+            scope.Host.ReportError(scope.Session,OpCode.UnknownType,CoreModel.Helpers.GetDisplayTypeName(type)+"."+names[1]);
             return null;
           }
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           List<CoreModel.TypeReference> nestedArgs = null;
-          if (scope.ݩ.ӱ.ڌ == TokenKind.LessThan)
+          if (scope.Session.Tokenizer.Token == TokenKind.LessThan)
           {
             nestedArgs = ParseHelpers.ParseTypeNameList(scope);
             if (nestedArgs == null)
@@ -1454,17 +1454,17 @@ namespace FrontEnd
 
             if (nested == null)
             {
-              scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
+              scope.Host.ReportError(scope.Session,OpCode.ᤌ,"");
               return null;
             }
 
-            nested = GenericBinder.Instantiate(scope.ݩ,scope.ݩ,nested,nestedArgs.ToArray());
+            nested = GenericBinder.Instantiate(scope.Session,scope.Session,nested,nestedArgs.ToArray());
             if (nested == null)
             {
               return null;
             }
 
-            if (!GenericBinder.CheckConstraints(scope.ݩ,scope.ݩ,null,scope.ᙓ,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).ᔍ))
+            if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.ᙓ,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).ᔍ))
             {
               return null;
             }
@@ -1476,7 +1476,7 @@ namespace FrontEnd
             var nestedType = type.GetNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]);
             if (nestedType == null)
             {
-              scope.Host.ReportError(scope.ݩ,OpCode.ᤌ,"");
+              scope.Host.ReportError(scope.Session,OpCode.ᤌ,"");
               return null;
             }
             // A non-generic nested type inside a generic or instantiated outer type is closed over
@@ -1507,10 +1507,10 @@ namespace FrontEnd
         }
       }
 
-      if (scope.ݩ.ӱ.ڌ == TokenKind.OpenBracket)
+      if (scope.Session.Tokenizer.Token == TokenKind.OpenBracket)
       {
         var arrayAccess = new CoreModel.ArrayAccessNode();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)arrayAccess.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)arrayAccess.ด);
         arrayAccess.ৼ = type.GetAsSimpleArray();
         if (!ParseDelimitedExpressionList(scope,true,arrayAccess.ሄ))
         {
@@ -1521,7 +1521,7 @@ namespace FrontEnd
         // the node is still returned.
         if (arrayAccess.ሄ.ا != 1)
         {
-          scope.Host.ReportError(scope.ݩ,OpCode.ᣟ,"1");
+          scope.Host.ReportError(scope.Session,OpCode.ᣟ,"1");
           scope.Host.HasFatalError = true;
         }
 
@@ -1529,24 +1529,24 @@ namespace FrontEnd
       }
 
       var call = new CoreModel.CallNode();
-      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ด);
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
       call.jji = type;
       CoreModel.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
       {
-        if (scope.ݩ.ӱ.ڌ != TokenKind.OpenParen)
+        if (scope.Session.Tokenizer.Token != TokenKind.OpenParen)
         {
-          scope.Host.ReportError(scope.ݩ,OpCode.ᤕ,"");
+          scope.Host.ReportError(scope.Session,OpCode.ᤕ,"");
           return null;
         }
 
-        scope.ݩ.ӱ.ڍ();
+        scope.Session.Tokenizer.Next();
         var oldContext = scope.ᓞ;
         // The delegate target is parsed in a special context depending on the method flag, and the
         // previous context is restored before any failure returns.
         scope.ᓞ = (CoreModel.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
         ExpressionNode target;
-        if ((scope.ݩ.ӱ.ڌ == TokenKind.Self) || (scope.ݩ.ӱ.ڌ == TokenKind.Result) || (scope.ݩ.ӱ.ڌ == TokenKind.Identifier))
+        if ((scope.Session.Tokenizer.Token == TokenKind.Self) || (scope.Session.Tokenizer.Token == TokenKind.Result) || (scope.Session.Tokenizer.Token == TokenKind.Identifier))
         {
           target = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)2);
         }
@@ -1562,15 +1562,15 @@ namespace FrontEnd
         }
 
         call.jjn.ݯ().ո = target;
-        if (scope.ݩ.ӱ.ڌ != TokenKind.CloseParen)
+        if (scope.Session.Tokenizer.Token != TokenKind.CloseParen)
         {
-          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          scope.Host.ReportError(scope.Session,(OpCode)10,"");
           return null;
         }
 
-        scope.ݩ.ӱ.ڍ();
+        scope.Session.Tokenizer.Next();
         call.ᜨ = new CoreModel.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
         ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
         call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
@@ -1624,15 +1624,15 @@ namespace FrontEnd
         {
           if (type.IsInterface)
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value190,CoreModel.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.Session,OpCode.Value190,CoreModel.Helpers.GetDisplayTypeName(type));
           }
           else if (type is CoreModel.GenericParameterSymbol)
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value166,CoreModel.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.Session,OpCode.Value166,CoreModel.Helpers.GetDisplayTypeName(type));
           }
           else
           {
-            scope.Host.ReportError(scope.ݩ,OpCode.Value167,CoreModel.Helpers.GetDisplayTypeName(type));
+            scope.Host.ReportError(scope.Session,OpCode.Value167,CoreModel.Helpers.GetDisplayTypeName(type));
           }
 
           scope.Host.HasFatalError = true;
@@ -1644,7 +1644,7 @@ namespace FrontEnd
         if (type.IsMetaClassFor != null)
         {
           call.ᜨ = new CoreModel.CallNode();
-          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
           ((CoreModel.CallNode)call.ᜨ).jji = type;
           ((CoreModel.CallNode)call.ᜨ).dno("Instance","INSTANCE");
           ((CoreModel.CallNode)call.ᜨ).jjl = (CoreModel.CallKind)6;
@@ -1663,7 +1663,7 @@ namespace FrontEnd
           }
 
           var metaCast = new CoreModel.UnaryNode();
-          scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)metaCast.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)metaCast.ด);
           metaCast.ԛ = type.IsMetaClassFor;
           metaCast.jjb = CoreModel.OperatorKind.Cast;
           metaCast.jjc = call;
@@ -1671,7 +1671,7 @@ namespace FrontEnd
         }
 
         call.ᜨ = new CoreModel.LocalVariableExpression();
-        scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
         ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
         call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
@@ -1708,12 +1708,12 @@ namespace FrontEnd
         closeToken = TokenKind.CloseParen;
       }
 
-      if (scope.ݩ.ӱ.ڌ == openToken)
+      if (scope.Session.Tokenizer.Token == openToken)
       {
-        scope.ݩ.ӱ.ڍ();
-        if (scope.ݩ.ӱ.ڌ == closeToken)
+        scope.Session.Tokenizer.Next();
+        if (scope.Session.Tokenizer.Token == closeToken)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           return true;
         }
       }
@@ -1729,15 +1729,15 @@ namespace FrontEnd
       for (;;)
       {
         var slot = arguments.ݯ();
-        if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
+        if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
           slot.ᗲ = CoreModel.ParameterMode.Out;
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
-        else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
+        else if (scope.Session.Tokenizer.Token == TokenKind.Var)
         {
           slot.ᗲ = CoreModel.ParameterMode.Var;
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
 
         slot.ո = ParseFullExpression(scope);
@@ -1747,28 +1747,28 @@ namespace FrontEnd
           return false;
         }
 
-        if (scope.ݩ.ӱ.ڌ == closeToken)
+        if (scope.Session.Tokenizer.Token == closeToken)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
+        if (scope.Session.Tokenizer.Token != TokenKind.Comma)
         {
           if (brackets)
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)13,"");
+            scope.Host.ReportError(scope.Session,(OpCode)13,"");
           }
           else
           {
-            scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+            scope.Host.ReportError(scope.Session,(OpCode)10,"");
           }
 
           scope.ᙔ = oldFlags;
           return false;
         }
 
-        scope.ݩ.ӱ.ڍ();
+        scope.Session.Tokenizer.Next();
       }
 
       scope.ᙔ = oldFlags;
@@ -1777,12 +1777,12 @@ namespace FrontEnd
 
     internal static bool ParseNamedArgumentList(ScopeContext scope,CoreModel.ArgumentList arguments,ref CoreModel.NamedArgumentList namedArguments)
     {
-      if (scope.ݩ.ӱ.ڌ == TokenKind.OpenParen)
+      if (scope.Session.Tokenizer.Token == TokenKind.OpenParen)
       {
-        scope.ݩ.ӱ.ڍ();
-        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
+        scope.Session.Tokenizer.Next();
+        if (scope.Session.Tokenizer.Token == TokenKind.CloseParen)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           return true;
         }
       }
@@ -1795,31 +1795,31 @@ namespace FrontEnd
       for (;;)
       {
         CoreModel.ArgumentSlot slot = null;
-        if (scope.ݩ.ӱ.ڌ == TokenKind.Out)
+        if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
           slot = arguments.ݯ();
           slot.ᗲ = CoreModel.ParameterMode.Out;
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
-        else if (scope.ݩ.ӱ.ڌ == TokenKind.Var)
+        else if (scope.Session.Tokenizer.Token == TokenKind.Var)
         {
           slot = arguments.ݯ();
           slot.ᗲ = CoreModel.ParameterMode.Var;
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
         }
         else
         {
           // Lookahead for a name followed by a colon-like token; if none is found, the position is
           // rewound and the item is read as a positional argument.
-          scope.ݩ.ӱ.ں();
-          if (scope.ݩ.ӱ.ڌ == TokenKind.Identifier)
+          scope.Session.Tokenizer.SavePosition();
+          if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
           {
-            var name = scope.ݩ.ӱ.ڡ;
-            var text = scope.ݩ.ӱ.ڞ;
-            scope.ݩ.ӱ.ڍ();
-            if (scope.ݩ.ӱ.ڌ != TokenKind.Assign)
+            var name = scope.Session.Tokenizer.Text;
+            var text = scope.Session.Tokenizer.ڞ;
+            scope.Session.Tokenizer.Next();
+            if (scope.Session.Tokenizer.Token != TokenKind.Assign)
             {
-              scope.ݩ.ӱ.ڻ();
+              scope.Session.Tokenizer.RestorePosition();
             }
             else
             {
@@ -1830,8 +1830,8 @@ namespace FrontEnd
 
               hasNamedArguments = true;
               var named = namedArguments.ݯ();
-              scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)named.ด);
-              scope.ݩ.ӱ.ڍ();
+              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)named.ด);
+              scope.Session.Tokenizer.Next();
               named.Initialize(name,text);
               named.Value = ParseFullExpression(scope);
               if (named.Value == null)
@@ -1839,19 +1839,19 @@ namespace FrontEnd
                 return false;
               }
 
-              if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
+              if (scope.Session.Tokenizer.Token == TokenKind.CloseParen)
               {
-                scope.ݩ.ӱ.ڍ();
+                scope.Session.Tokenizer.Next();
                 break;
               }
 
-              if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
+              if (scope.Session.Tokenizer.Token != TokenKind.Comma)
               {
-                scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+                scope.Host.ReportError(scope.Session,(OpCode)10,"");
                 return false;
               }
 
-              scope.ݩ.ӱ.ڍ();
+              scope.Session.Tokenizer.Next();
               continue;
             }
           }
@@ -1865,7 +1865,7 @@ namespace FrontEnd
         // A positional argument after named ones is reported as fatal, but parsing goes on.
         if (hasNamedArguments)
         {
-          scope.Host.ReportError(scope.ݩ,(OpCode)203,"");
+          scope.Host.ReportError(scope.Session,(OpCode)203,"");
           scope.Host.HasFatalError = true;
         }
 
@@ -1875,19 +1875,19 @@ namespace FrontEnd
           return false;
         }
 
-        if (scope.ݩ.ӱ.ڌ == TokenKind.CloseParen)
+        if (scope.Session.Tokenizer.Token == TokenKind.CloseParen)
         {
-          scope.ݩ.ӱ.ڍ();
+          scope.Session.Tokenizer.Next();
           break;
         }
 
-        if (scope.ݩ.ӱ.ڌ != TokenKind.Comma)
+        if (scope.Session.Tokenizer.Token != TokenKind.Comma)
         {
-          scope.Host.ReportError(scope.ݩ,(OpCode)10,"");
+          scope.Host.ReportError(scope.Session,(OpCode)10,"");
           return false;
         }
 
-        scope.ݩ.ӱ.ڍ();
+        scope.Session.Tokenizer.Next();
       }
 
       return true;
@@ -1903,12 +1903,12 @@ namespace FrontEnd
 
       if (typeRef.IsUnmanagedPtr)
       { 
-        scope.Host.ReportError(scope.ݩ,OpCode.ᣣ,"");
+        scope.Host.ReportError(scope.Session,OpCode.ᣣ,"");
         return null;
       }
 
       var nk = new CoreModel.LocalVariableExpression();
-      scope.ݩ.ӱ.ehu((CoreModel.SourceLocation)nk.ด);
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)nk.ด);
       nk.ԛ = typeRef;
 
       return nk;
@@ -1923,7 +1923,7 @@ namespace FrontEnd
       Prirara.Compiler.TypedExpression next;
       do
       { 
-        next = td.ڍ as Prirara.Compiler.TypedExpression;
+        next = td.Next as Prirara.Compiler.TypedExpression;
         if (next != null)
         {
           td = next;
