@@ -508,7 +508,6 @@ public class Session : SourceLocation, IBuildInfo
     public AttributeIndex AttributeIndex { get { return sink; } set { sink = value; } }
     public bool SystemNamespacesAdded { get { return isBuilt; } set { isBuilt = value; } }
     public SourcePosition Position { get { return engine.GetCursor(); } }
-    public SourcePosition ด { get { return Position; } }
     public SourcePosition UsesLocation { get; } = new SourcePosition();
     // isBuilt is set when the compilation unit's interface is parsed (TryParseCompilationUnit) and
     // cleared by ValidateProject before the types resolve: while it is set, type names stay forward

@@ -123,7 +123,7 @@ namespace CoreModel
 
     /// <summary>
     /// An old(x) value of a postcondition: the expression (Value, the parser's jtm) saved at the
-    /// method's entry into a local (Target, ᜥ). The rewriter assigns each one first in the body
+    /// method's entry into a local (Target, Target). The rewriter assigns each one first in the body
     /// (MethodContracts.OldValues).
     /// </summary>
     public class ConstantCacheEntry : AssignNode
@@ -133,7 +133,6 @@ namespace CoreModel
         }
 
         public ExpressionNode jtm { get { return Value; } set { Value = value; } }
-        public ExpressionNode ᜥ { get { return Target; } set { Target = value; } }
     }
 
     public partial class MethodContracts
@@ -144,11 +143,6 @@ namespace CoreModel
 
     public partial class MethodDefinition
     {
-        /// <summary>The method's contract (Contract), its locals (Locals) and place (Position), as _/ExpressionParser.cs names them.</summary>
-        public MethodContracts ᛆ { get { return Contract; } set { Contract = value; } }
-        public ItemList ᛐ { get { return Locals; } }
-        public SourcePosition ด { get { return Position; } }
-
 
         /// <summary>The body reads the method's result variable (ExpressionParser.____ marks it where Result is used).</summary>
         public bool UsesResult { get; set; }
@@ -252,7 +246,6 @@ namespace CoreModel
     // appending an item to an array literal.
     public partial class NamedArgument
     {
-        public SourcePosition ด { get { return Position; } }
     }
 
     public partial class CallNode

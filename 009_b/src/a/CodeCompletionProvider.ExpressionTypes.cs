@@ -20,8 +20,8 @@ namespace a
         internal CoreModel.ExpressionNode GetBinaryOperatorResult(SymbolContext context, CoreModel.ExpressionNode left, CoreModel.ExpressionNode right, b.BinaryOperator op)
         {
             CoreModel.ExpressionNode result;
-            CoreModel.TypeReference leftType = base.ᒏ(null, left);
-            CoreModel.TypeReference rightType = base.ᒏ(null, right);
+            CoreModel.TypeReference leftType = base.GetArgumentType(null, left);
+            CoreModel.TypeReference rightType = base.GetArgumentType(null, right);
             CoreModel.TypeReference resultType = null;
             bool nullable = false;
             // Nullable operands are unwrapped to their underlying type so the built-in rules see
@@ -291,7 +291,7 @@ namespace a
                     base.FindBestMatch(null, null, MatchContext, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
-                        resultType = base.InstantiateGenerics(leftType, arguments.ᗩ, operators.GetItem(0).Result.Type);
+                        resultType = base.InstantiateGenerics(leftType, arguments.GenericArguments, operators.GetItem(0).Result.Type);
                     }
                     else
                     {
@@ -300,7 +300,7 @@ namespace a
                         base.FindBestMatch(null, null, MatchContext, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {
-                            resultType = base.InstantiateGenerics(rightType, arguments.ᗩ, operators.GetItem(0).Result.Type);
+                            resultType = base.InstantiateGenerics(rightType, arguments.GenericArguments, operators.GetItem(0).Result.Type);
                         }
                     }
                 }
@@ -309,9 +309,9 @@ namespace a
             {
                 if (nullable)
                 {
-                    // A nullable result is rebuilt by wrapping the result type with ᏻ, the same
+                    // A nullable result is rebuilt by wrapping the result type with NullableTypeMarker, the same
                     // way the operands were unwrapped.
-                    result = new TypedValue(new CoreModel.NullableType(this, base.ᏻ, resultType));
+                    result = new TypedValue(new CoreModel.NullableType(this, base.NullableTypeMarker, resultType));
                     return result;
                 }
                 result = new TypedValue(resultType);
@@ -511,7 +511,7 @@ namespace a
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
             {
-                if (values.GetItem(i).ParameterCount != 1) values.ᓬ(i);
+                if (values.GetItem(i).ParameterCount != 1) values.RemoveAt(i);
             }
             if (values.Count == 0) return null;
             return values.GetItem(0).GetParameter(0).Type;
@@ -572,7 +572,7 @@ namespace a
         {
             if (((TargetType != null) && TargetType.IsCompatibleWith(delegateType, null)) && (delegateType is CoreModel.GenericInstance))
             {
-                delegateType = (delegateType as CoreModel.GenericInstance).ᔍ[0];
+                delegateType = (delegateType as CoreModel.GenericInstance).TypeArguments[0];
             }
             if (!delegateType.IsDelegate)
             {

@@ -132,7 +132,7 @@ namespace a {
           sb.Append('(');
           for (int i = 0; i < p.䈟; i++) {
             if (i > 0) sb.Append("; ");
-            sb.Append(p.䈫(i).ᇭ().Trim());
+            sb.Append(p.GetParameter(i).ᇭ().Trim());
           }
           sb.Append(')');
           sF = sb.ToString();
@@ -210,7 +210,7 @@ namespace a {
           sb.Append('(');
           for (int i = 0; i < p.䈟; i++) {
             if (i > 0) sb.Append("; ");
-            sb.Append(p.䈫(i).ᇭ().Trim());
+            sb.Append(p.GetParameter(i).ᇭ().Trim());
           }
           sb.AppendFormat("; value: {0})", tpe);
           sF = sb.ToString();
@@ -233,9 +233,9 @@ namespace a {
     }
     private static string RelativePathToValue(CoreModel.ConstantValue s) {
       string Result;
-      switch (s.ڎ) {
+      switch (s.Kind) {
       case 1:
-        Result = s.ڏ ? "true" : "false";
+        Result = s.AsBoolean ? "true" : "false";
         break;
       case 2:
         char charValue = s.AsChar;
@@ -260,27 +260,27 @@ namespace a {
         Result = s.ڙ.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 7:
-        Result = s.ڔ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsInt32.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 8:
-        Result = s.ښ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsUInt32.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 9:
-        Result = s.ڕ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsInt64.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 10:
-        Result = s.ڛ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsUInt64.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 11:
         Result = s.ڗ.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 12:
-        Result = s.ڒ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsDouble.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 13: // String
         StringBuilder sb = new StringBuilder();
         bool fQuote = false;
-        string v = s.ژ;
+        string v = s.AsString;
         if (v == null) return "nil";
         if (v.Length == 0) return "''";
         for (int i = 0; i < v.Length; i++) {
@@ -311,10 +311,10 @@ namespace a {
         Result = "nil";
         break;
       case 201: // external
-        Result = s.ژ;
+        Result = s.AsString;
         break;
       case 203:
-        Result = s.ڕ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsInt64.ToString(NumberFormatInfo.InvariantInfo);
         break;
       default:
         Result = "{ unknown }";

@@ -469,9 +469,6 @@ namespace b
 		/// <summary>The parameter count (ParameterCount).</summary>
 		public int 䈟 { get { return m_parameters.Count; } }
 
-		/// <summary>The parameter at the index (GetParameter).</summary>
-		public Parameter 䈫(int index) { return GetParameter(index); }
-
 		/// <summary>The type after the colon.</summary>
 		public IReturnReference ReturnType { get { return DataType as IReturnReference; } }
 

@@ -43,14 +43,10 @@ namespace CoreModel
             return methods.Count == 1 ? methods.GetItem(0) : null;
         }
 
-        /// <summary>The generic Nullable type a nullable result is made of (the same as NullableTypeMarker).</summary>
-        public TypeReference ᏻ { get { return NullableTypeMarker; } }
     }
 
     public partial class ArgumentList
     {
-        /// <summary>The generic arguments the resolution bound (the same as GenericArguments), as MethodCallNode.ᗩ.</summary>
-        public System.Collections.Generic.List<TypeReference> ᗩ { get { return GenericArguments; } set { GenericArguments = value; } }
     }
 }
 

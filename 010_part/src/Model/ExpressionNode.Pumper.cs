@@ -12,8 +12,6 @@ namespace CoreModel
 
     public partial class MethodSymbol
     {
-        /// <summary>Called virtually (the same as IsVirtual).</summary>
-        public bool ሗ { get { return IsVirtual; } }
     }
 
     public partial class ParamRefNode
@@ -39,8 +37,6 @@ namespace CoreModel
 
     public partial class ArgumentLoad
     {
-        /// <summary>The parameter's index (the same as Index).</summary>
-        public int ᙹ { get { return Index; } set { Index = value; } }
     }
 
     public partial class MethodCallNode
@@ -67,8 +63,6 @@ namespace CoreModel
         public ExpressionNode jiw { get { return ArrayOperand; } set { ArrayOperand = value; } }
         public ExpressionNode Target { get { return ArrayOperand; } set { ArrayOperand = value; } }
 
-        /// <summary>The number of indexes (the same as Count).</summary>
-        public int ا { get { return Count; } }
     }
 }
 
@@ -76,15 +70,10 @@ namespace CoreModel
 {
     public partial class TypeReference
     {
-        /// <summary>The type's kind code (the same as TypeCode).</summary>
-        public int ል { get { return TypeCode; } }
     }
 
     public sealed partial class Helpers
     {
-        /// <summary>An integer kind (the same as IsIntegerKind): ExpressionPumper's ordinal-index check.</summary>
-        public static bool ڤ(int kind) { return IsIntegerKind(kind); }
-
         /// <summary>An ordinal kind: an integer kind, Boolean (1) or Char (2) (the binary emitter's pointer-plus-ordinal test).</summary>
         public static bool IsOrdinalCode(int kind) { return IsIntegerKind(kind) || kind == 1 || kind == 2; }
 
@@ -97,8 +86,6 @@ namespace CoreModel
 {
     public partial class FieldSymbol
     {
-        /// <summary>A volatile field, read and written with the volatile prefix (the same as IsVolatile).</summary>
-        public bool ᖱ { get { return IsVolatile; } }
     }
 }
 
@@ -123,7 +110,6 @@ namespace CoreModel
         /// <summary>ExpressionPumper's names for Dimensions, Storage and Count.</summary>
         public int[] jiv { get { return Dimensions; } set { Dimensions = value; } }
         public object ጀ { get { return Storage; } set { Storage = value; } }
-        public int ا { get { return Count; } }
     }
 
     public partial class ArrayAccessNode
@@ -140,8 +126,6 @@ namespace CoreModel
 
     public partial class AssignOpNode
     {
-        /// <summary>ExpressionPumper's names for the address arithmetic's operands (Target, Value).</summary>
-        public ExpressionNode ភ { get { return Target; } set { Target = value; } }
         public ExpressionNode jih { get { return Value; } set { Value = value; } }
     }
 
@@ -269,8 +253,6 @@ namespace CoreModel
 {
     public partial class MethodCallNode
     {
-        /// <summary>The method's explicit type arguments (the same as GenericArguments).</summary>
-        public System.Collections.Generic.List<TypeReference> ᗩ { get { return GenericArguments; } set { GenericArguments = value; } }
     }
 
     public partial class MethodDefinition
@@ -284,8 +266,6 @@ namespace CoreModel
 {
     public partial class ConstantNode
     {
-        /// <summary>The parameter's index, -1 for the result (the same as ParameterIndex).</summary>
-        public int ᛃ { get { return ParameterIndex; } }
     }
 }
 

@@ -4,23 +4,12 @@ namespace CoreModel
     // the member the other files name.
     public partial class ResolutionContext
     {
-        /// <summary>The scope's kind (Kind).</summary>
-        public ContextKind ᓞ { get { return Kind; } set { Kind = value; } }
-
-        /// <summary>The scope's flags (Flags).</summary>
-        public ModifierFlags ᙔ { get { return Flags; } set { Flags = value; } }
-
-        /// <summary>The type the scope is in (CurrentType).</summary>
-        public TypeReference ᙓ { get { return CurrentType; } }
-
         /// <summary>The method the scope is in (Method), null outside one.</summary>
         public MethodDefinition ᒆ { get { return Method; } }
     }
 
     public partial class ExpressionNode
     {
-        /// <summary>The node's place in the source (Position).</summary>
-        public SourcePosition ด { get { return Position; } }
     }
 
     public partial class MethodSymbol
@@ -34,17 +23,11 @@ namespace CoreModel
 
     public partial class CallNode
     {
-        /// <summary>The receiver (Self).</summary>
-        public ExpressionNode ᜨ { get { return Self; } set { Self = value; } }
-
         /// <summary>How the method is called (Kind).</summary>
         public CallKind jjl { get { return Kind; } set { Kind = value; } }
 
         /// <summary>The type the method is looked up in (OwnerType).</summary>
         public TypeReference jji { get { return OwnerType; } set { OwnerType = value; } }
-
-        /// <summary>The call's result type (ResolvedType).</summary>
-        public TypeReference ᒜ { get { return ResolvedType; } set { ResolvedType = value; } }
 
         /// <summary>The positional arguments (Arguments).</summary>
         public ArgumentList jjn { get { return Arguments; } }
@@ -85,7 +68,6 @@ namespace Prirara.Compiler
 {
     public abstract partial class TypedExpression
     {
-
         /// <summary>The next part of the chain (Next: ExpressionParser.____'s name).</summary>
         public CoreModel.ExpressionNode NextLink { get { return Next; } set { Next = value; } }
     }
@@ -95,22 +77,8 @@ namespace CoreModel
 {
     public partial class ConstantValue
     {
-        /// <summary>The value's kind code (Kind: 13 a string, 2 a char, ...).</summary>
-        public int ڎ { get { return Kind; } }
-
-        /// <summary>The value as a string (AsString).</summary>
-        public string ژ { get { return AsString; } set { AsString = value; } }
-
-        /// <summary>The value as a Boolean (AsBoolean).</summary>
-        public bool ڏ { get { return AsBoolean; } set { AsBoolean = value; } }
-
         // The literal parsers' setters (ParseStringLiteral, ParseIntegerLiteral, ParseDoubleLiteral).
         public char ڑ { get { return AsChar; } set { AsChar = value; } }
-        public int ڔ { get { return AsInt32; } set { AsInt32 = value; } }
-        public uint ښ { get { return AsUInt32; } set { AsUInt32 = value; } }
-        public ulong ڛ { get { return AsUInt64; } set { AsUInt64 = value; } }
-        public long ڕ { get { return AsInt64; } set { AsInt64 = value; } }
-        public double ڒ { get { return AsDouble; } set { AsDouble = value; } }
 
         /// <summary>The constant's type (DeclaredType).</summary>
         public TypeReference ԛ { get { return DeclaredType; } set { DeclaredType = value; } }
@@ -131,8 +99,6 @@ namespace CoreModel
         public string ጘ { get { return Name; } }
         public string irj { get { return UpperName; } }
 
-        /// <summary>The number of parameters (ParameterCount).</summary>
-        public int ᇠ { get { return ParameterCount; } }
     }
 
     public partial class MethodDefinition
@@ -146,14 +112,10 @@ namespace CoreModel
 
     public partial class ParameterSymbol
     {
-        /// <summary>How the parameter is passed (Modifier).</summary>
-        public ParameterMode ᇣ { get { return Modifier; } set { Modifier = value; } }
     }
 
     public partial class ArgumentList
     {
-        /// <summary>The number of arguments (Count).</summary>
-        public int ا { get { return Count; } }
     }
 
     public sealed partial class Helpers
@@ -177,16 +139,12 @@ namespace CoreModel
 
     public partial class MethodList
     {
-        /// <summary>The method at index (Get) and its removal (RemoveAt).</summary>
-        public MethodSymbol ᇑ(int index) { return Get(index); }
-        public void ᓬ(int index) { RemoveAt(index); }
     }
 
     public partial class GenericInstance
     {
         /// <summary>The generic type (GenericType) and its arguments (TypeArguments).</summary>
         public TypeReference ᇳ { get { return GenericType; } }
-        public System.Collections.Generic.List<TypeReference> ᔍ { get { return TypeArguments; } }
     }
 
     public partial class NamedArgumentList

@@ -85,9 +85,8 @@ namespace CoreModel
         /// <summary>A method the compiler generates with its body already bound (TypeSynthesizer's members, the iterator rewriter's).</summary>
         public bool IsSynthetic { get; set; }
 
-        // The iterator rewriter's (_/_.cs) names: ᛒ is IsSynthetic; ᛖ is copied from the iterator
+        // The iterator rewriter's (_/_.cs) names: IsSynthetic is IsSynthetic; ᛖ is copied from the iterator
         // method to its public replacement and read nowhere.
-        public bool ᛒ { get { return IsSynthetic; } set { IsSynthetic = value; } }
         public object ᛖ { get; set; }
     }
 

@@ -6,7 +6,7 @@ namespace CoreModel
     /// The temporaries the code generator declares while it emits a method body: a temporary is a
     /// local of the method (so the back end declares it with the others) that is handed back when the
     /// expression needing it is done, and handed out again for a later one of the same type.
-    /// The codegen files name the pair AllocateTemp/ReleaseTemp, AddLocal/ReleaseLocal and ᜁ/ᜂ.
+    /// The codegen files name the pair AllocateTemp/ReleaseTemp, AddLocal/ReleaseLocal and AllocateTemp/ReleaseTemp.
     /// </summary>
     public partial class MethodDefinition
     {
@@ -43,14 +43,12 @@ namespace CoreModel
 
         public int AddLocal(TypeReference type) { return AllocateTemp(type); }
         public void ReleaseLocal(int index) { ReleaseTemp(index); }
-        public int ᜁ(TypeReference type) { return AllocateTemp(type); }
         public int AllocTemp(TypeReference type) { return AllocateTemp(type); }
         public int Allocate(TypeReference type) { return AllocateTemp(type); }
         public void FreeTemp(int index) { ReleaseTemp(index); }
         /// <summary>ILMethods' name for the list the temporaries are declared in (Locals).</summary>
         public ItemList Temps { get { return Locals; } }
 
-        public void ᜂ(int index) { ReleaseTemp(index); }
     }
 
     public partial class ConstantHandle

@@ -30,7 +30,5 @@ namespace CoreModel
         /// <summary>The type of an expression's value (GetArgumentType).</summary>
         public TypeReference GetTypeOf(DisplayContext context, ExpressionNode value) { return GetArgumentType(context, value); }
 
-        /// <summary>The same as GetTypeOf, as the provider's operator typing reads an operand's type.</summary>
-        public TypeReference ᒏ(DisplayContext context, ExpressionNode value) { return GetArgumentType(context, value); }
     }
 }

@@ -187,9 +187,6 @@ namespace CoreModel
         /// <summary>The argument's value (Value).</summary>
         public ExpressionNode ո { get { return Value; } set { Value = value; } }
 
-        /// <summary>How the argument is passed (Mode).</summary>
-        public ParameterMode ᗲ { get { return Mode; } set { Mode = value; } }
-
         /// <summary>The type the argument is bound to (Type).</summary>
         public TypeReference ExpectedType { get { return Type; } set { Type = value; } }
     }

@@ -30,7 +30,6 @@ namespace CoreModel
         /// <summary>The closure scopes directly inside the method (the anonymous methods' scope data): the list MemberBuilder hands to LambdaRewriter.CreateClosureMethods (AnonymousMethods).</summary>
         public CodeModel.ScopeList ChildScopes { get { return AnonymousMethods; } set { AnonymousMethods = value; } }
 
-        public CodeModel.ScopeList ᙜ { get { return ChildScopes; } set { ChildScopes = value; } }
     }
 
     public abstract partial class ValidatorBase
@@ -43,9 +42,6 @@ namespace CoreModel
 
     public partial class OverloadResolver
     {
-        /// <summary>A generic type instantiated with the given arguments (MakeGenericInstance).</summary>
-        public GenericInstance ᆺ(TypeReference genericType, IList<TypeReference> arguments) { return MakeGenericInstance(genericType, arguments); }
-
         /// <summary>The expression-tree converter's name for the type comparison (Compare).</summary>
         public static bool AreSameType(TypeReference left, TypeReference right, bool couldBeConstraint) { return Compare(left, right, couldBeConstraint); }
     }
@@ -59,15 +55,11 @@ namespace CoreModel
         public FieldSymbol NewField() { return CreateField(); }
         public FieldSymbol ࢅ() { return CreateField(); }
 
-        /// <summary>The member of that name (FindMember), as LambdaRewriter looks up a free name.</summary>
-        public MemberDefinition ᖄ(string name, TypeReference context, CodeModel.LookupFlags flags, bool declaredOnly) { return FindMember(name, context, flags, declaredOnly); }
-
         public AccessLevel ᔩ { get { return Visibility; } set { Visibility = value; } }
         public TypeReference ᔬ { get { return DeclaringType; } set { DeclaringType = value; } }
         public TypeReference ᕂ { get { return BaseType; } set { BaseType = value; } }
         public System.Collections.Generic.List<TypeReference> ᔪ { get { return NestedTypes; } }
         public void acq(string name, string upperName) { SetName(name, upperName); }
-        public BranoMex.Prirara.Compiler.GenericParam ᕷ() { return AddGenericParameter(); }
     }
 
     public partial class MethodDefinition
@@ -75,7 +67,6 @@ namespace CoreModel
         /// <summary>The place of the body's end (EndLocation), where the invariant calls go.</summary>
         public SourcePosition EndPosition { get { return EndLocation; } }
         public string ᇒ { get { return UpperName; } }
-        public BranoMex.Prirara.Compiler.GenericParam ᕷ() { return AddGenericParameter(); }
     }
 
     public abstract partial class GenericParameterSymbol
@@ -112,10 +103,6 @@ namespace BranoMex.Prirara.Compiler
     public partial class GenericParam
     {
         public void acq(string name, string upperName) { SetNames(name, upperName); }
-        public void ᖡ(bool value) { SetEmptyPublicCtors(value); }
-        public void ᖠ(bool value) { SetIsReference(value); }
-        public void ᖤ(CoreModel.TypeReference constraint) { AddConstraint(constraint); }
-        public void ᒙ() { Complete(); }
     }
 }
 

@@ -1,7 +1,7 @@
 namespace CoreModel
 {
     /// <summary>
-    /// An attribute class's [Conditional] symbols as CompilerProject reads them (attributeType.ጄ):
+    /// An attribute class's [Conditional] symbols as CompilerProject reads them (attributeType.ConditionalSymbols):
     /// an attribute of that class is dropped where none of the symbols is defined.
     /// </summary>
     public abstract partial class TypeReference
@@ -11,7 +11,6 @@ namespace CoreModel
         {
             get { return JoinConditionalSymbols(CustomAttributeCount, GetScope); }
         }
-        public string ጄ { get { return ConditionalSymbols; } }
 
         /// <summary>The symbols of the ConditionalAttribute marks among count attributes, upper-case, each after a '|'.</summary>
         internal static string JoinConditionalSymbols(int count, System.Func<int, CustomAttribute> getAttribute)

@@ -259,7 +259,7 @@ namespace CoreModel
     }
 
     /// <summary>
-    /// A type of the compiler's model: the one class behind the names IType, ڎ, TypeNode and
+    /// A type of the compiler's model: the one class behind the names IType, Kind, TypeNode and
     /// TypeReference that the files use; its first-commit body is BranoMex/Prirara/Compiler/Class.cs.
     /// Members that do not apply to a kind answer null, 0 or false, and the kinds override what
     /// they hold (ClassSymbol the lookups over its declared members).

@@ -2738,7 +2738,7 @@ namespace FrontEnd {
                                 }
                             }
                         }
-                        string conditions = attributeType.ጄ;
+                        string conditions = attributeType.ConditionalSymbols;
                         if (((conditions != null) && (conditions != "") && (attribute.Session is Session))) {
                             string[] parts = conditions.Split('|');
                             bool defined = false;
@@ -3024,7 +3024,7 @@ namespace FrontEnd {
                 type.SetNames("<PrivateImplementationDetails>","<PRIVATEIMPLEMENTATIONDETAILS>");
                 RegisterType(type);
                 CoreModel.MethodDefinition constructor = CreateMethod(type, ".ctor", ".CTOR", CoreModel.MethodKind2.Constructor, false, CoreModel.AccessLevel.Private);
-                constructor.ᛒ = true;
+                constructor.IsSynthetic = true;
                 constructor.Body = new ScopeBlock2(null);
                 ExpressionVerifier.CheckObjectCreation(this, constructor.Body as BlockNode2, type, constructor);
                 AddCompilerGeneratedAttribute(type);

@@ -85,7 +85,7 @@ namespace FrontEnd
         {
           var nc = new Prirara.Compiler.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = nc;
-          scope.Session.Tokenizer.ehw(nc.ด);
+          scope.Session.Tokenizer.ehw(nc.Position);
           // The loop runs at least once because the element list starts empty, and after that only
           // while a comma follows the last element.
           while (scope.Session.Tokenizer.Token == TokenKind.Comma || nc.Elements.Count == 0)
@@ -202,7 +202,7 @@ namespace FrontEnd
           }
 
           on2 = new CoreModel.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
-          on2.ด.ጷ(Result.ด);
+          on2.Position.Assign(Result.Position);
           if (!scope.Session.edd)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
@@ -274,8 +274,8 @@ namespace FrontEnd
           }
 
           var newOp = new CoreModel.BinaryNode();
-          scope.Session.Tokenizer.ehw(newOp.ด);
-          newOp.ด.ጹ(Result.ด);
+          scope.Session.Tokenizer.ehw(newOp.Position);
+          newOp.Position.CopyStartFrom(Result.Position);
           newOp.jjf = Result;
           newOp.jjg = on2;
           newOp.jje = connectType;
@@ -288,7 +288,7 @@ namespace FrontEnd
             if (optionalOpType)
             {
               var lnot = new CoreModel.UnaryNode();
-              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)lnot.ด);
+              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)lnot.Position);
               lnot.jjc = Result;
               lnot.jjb = CoreModel.OperatorKind.Not;
               Result = lnot;
@@ -352,25 +352,25 @@ namespace FrontEnd
         // character constant is retyped to the common type so that it can hold the joined text.
         if ((connectType == CoreModel.OperatorKind.Add) && (Result.ValueKind == CoreModel.ValueKind.Constant) && (on.ValueKind == CoreModel.ValueKind.Constant))
         {
-          if (((CodeModel.ConstantInitializer)Result).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)Result).Value.ڎ == 2)
+          if (((CodeModel.ConstantInitializer)Result).Value.Kind == 13 || ((CodeModel.ConstantInitializer)Result).Value.Kind == 2)
           {
-            if (((CodeModel.ConstantInitializer)on).Value.ڎ == 13 || ((CodeModel.ConstantInitializer)on).Value.ڎ == 2)
+            if (((CodeModel.ConstantInitializer)on).Value.Kind == 13 || ((CodeModel.ConstantInitializer)on).Value.Kind == 2)
             {
-              msg = ((CodeModel.ConstantInitializer)Result).Value.ژ + ((CodeModel.ConstantInitializer)on).Value.ژ;
-              if (((CodeModel.ConstantInitializer)Result).Value.ڎ != 13)
+              msg = ((CodeModel.ConstantInitializer)Result).Value.AsString + ((CodeModel.ConstantInitializer)on).Value.AsString;
+              if (((CodeModel.ConstantInitializer)Result).Value.Kind != 13)
               {
                 ((CodeModel.ConstantInitializer)Result).Value.ԛ = scope.Host.FStringTypeDef;
               }
 
-              ((CodeModel.ConstantInitializer)Result).Value.ژ = msg;
+              ((CodeModel.ConstantInitializer)Result).Value.AsString = msg;
               continue;
             }
           }
         }
 
         newOp = new CoreModel.BinaryNode();
-        scope.Session.Tokenizer.ehw(newOp.ด);
-        newOp.ด.ጹ(Result.ด);
+        scope.Session.Tokenizer.ehw(newOp.Position);
+        newOp.Position.CopyStartFrom(Result.Position);
         newOp.jjf = Result;
         newOp.jjg = on;
         newOp.jje = connectType;
@@ -446,8 +446,8 @@ namespace FrontEnd
         }
 
         var newOp = new CoreModel.BinaryNode();
-        scope.Session.Tokenizer.ehw(newOp.ด);
-        newOp.ด.ጹ(Result.ด);
+        scope.Session.Tokenizer.ehw(newOp.Position);
+        newOp.Position.CopyStartFrom(Result.Position);
         newOp.jjf = Result;
         newOp.jjg = on;
         newOp.jje = connectType;
@@ -461,11 +461,11 @@ namespace FrontEnd
     {
       // Context 14 lasts only while the expression begins with an identifier; any other first
       // token switches the context to 3 before parsing goes on.
-      if (scope.ᓞ == (CoreModel.ContextKind)14)
+      if (scope.Kind == (CoreModel.ContextKind)14)
       {
         if (scope.Session.Tokenizer.Token != TokenKind.Identifier)
         {
-          scope.ᓞ = (CoreModel.ContextKind)3;
+          scope.Kind = (CoreModel.ContextKind)3;
         }
       }
       ExpressionNode Result;
@@ -526,7 +526,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
             newOp.jjb = CoreModel.OperatorKind.Not;
             newOp.jjc = Result;
             Result = newOp;
@@ -542,7 +542,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
             newOp.jjb = CoreModel.OperatorKind.Minus;
             newOp.jjc = Result;
             Result = newOp;
@@ -556,7 +556,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
             newOp.jjb = CoreModel.OperatorKind.Plus;
             newOp.jjc = Result;
             Result = newOp;
@@ -564,7 +564,7 @@ namespace FrontEnd
         case TokenKind.Nil:
             scope.Session.Tokenizer.Next();
             Result = new CoreModel.LiteralNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             break;
         case TokenKind.At:
             scope.Session.Tokenizer.Next();
@@ -595,10 +595,10 @@ namespace FrontEnd
                 scope.Session.Tokenizer.Next();
                 // The flag bit that limits member access is cleared only for the parenthesised
                 // inner expression and is restored afterwards, even when the expression fails.
-                var oldNextOper = scope.ᙔ;
-                scope.ᙔ = scope.ᙔ & ~(CoreModel.ModifierFlags)1;
+                var oldNextOper = scope.Flags;
+                scope.Flags = scope.Flags & ~(CoreModel.ModifierFlags)1;
                 Result = ParseBinaryExpression(scope);
-                scope.ᙔ = oldNextOper;
+                scope.Flags = oldNextOper;
                 if (Result == null)
                 {
                   return null;
@@ -618,20 +618,20 @@ namespace FrontEnd
         case TokenKind.StringLiteral:
         case TokenKind.CharLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
         case TokenKind.Number:
         case TokenKind.HexLiteral:
         case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.Session.Tokenizer.ڞ);
             scope.Session.Tokenizer.Next();
             break;
         case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.Session.Tokenizer.ڞ);
             scope.Session.Tokenizer.Next();
             break;
@@ -647,16 +647,16 @@ namespace FrontEnd
         case TokenKind.True:
             scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
-            ((CodeModel.ConstantInitializer)Result).Value.ڏ = true;
+            ((CodeModel.ConstantInitializer)Result).Value.AsBoolean = true;
             break;
         case TokenKind.False:
             scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
-            ((CodeModel.ConstantInitializer)Result).Value.ڏ = false;
+            ((CodeModel.ConstantInitializer)Result).Value.AsBoolean = false;
             break;
         default:
             if (((scope.Session.Tokenizer.jnt == TokenKind.Async) && (scope.Session.Tokenizer.ehx() == TokenKind.Of)) || ((scope.Session.Tokenizer.jnt == TokenKind.Parallel) && (scope.Session.Tokenizer.ehx() == TokenKind.Async)) || ((scope.Session.Tokenizer.jnt == TokenKind.Future) && scope.Session.Tokenizer.ehx(TokenKind.Async, TokenKind.Of)) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || ((scope.Session.Tokenizer.jnt == TokenKind.Array) && scope.Session.Tokenizer.ehx(TokenKind.Of, TokenKind.OpenBracket)))
@@ -709,7 +709,7 @@ namespace FrontEnd
 
       // Only valid in context 9 with a current method; the cache list is created lazily on the
       // method.
-      if (scope.ᓞ != (CoreModel.ContextKind)9 || scope.ᒆ == null)
+      if (scope.Kind != (CoreModel.ContextKind)9 || scope.ᒆ == null)
       {
         scope.Host.ReportError(scope.Session,OpCode.ᤐ,"");
         return null;
@@ -720,9 +720,9 @@ namespace FrontEnd
         return null;
       }
 
-      if (((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj == null)
+      if (((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj == null)
       {
-        ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj = new List<CoreModel.ConstantCacheEntry>();
+        ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj = new List<CoreModel.ConstantCacheEntry>();
       }
 
       int i;
@@ -730,31 +730,31 @@ namespace FrontEnd
       // gets a fresh slot.
       if ((value.ValueKind == CoreModel.ValueKind.Argument) || (value.ValueKind == CoreModel.ValueKind.Local))
       {
-        for (i = 0; i < ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj.Count; i++)
+        for (i = 0; i < ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj.Count; i++)
         {
-          var cached = ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj[i];
+          var cached = ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj[i];
           if (CoreModel.ExpressionNode.ᗶ(cached.jtm, value))
           {
-            return cached.ᜥ;
+            return cached.Target;
           }
         }
       }
 
       var entry = new CoreModel.ConstantCacheEntry();
       entry.jtm = value;
-      entry.ᜥ = new CoreModel.ConstantHandle(((CoreModel.MethodDefinition)scope.ᒆ).ᜁ(scope.Host.GetArgumentType(scope.ᒆ,value)));
+      entry.Target = new CoreModel.ConstantHandle(((CoreModel.MethodDefinition)scope.ᒆ).AllocateTemp(scope.Host.GetArgumentType(scope.ᒆ,value)));
       var nameAlt = global::Compiler.Printing.Printer.Format(scope,value);
 
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
-      if (entry.ᜥ.ValueKind == CoreModel.ValueKind.Local)
+      if (entry.Target.ValueKind == CoreModel.ValueKind.Local)
       {
-        ((CoreModel.MethodDefinition)scope.ᒆ).ᛐ[((CoreModel.ConstantHandle)entry.ᜥ).jhw].gcc("old_"+nameAlt, "OLD_"+CoreModel.Helpers.ToUpperSimple(nameAlt));
+        ((CoreModel.MethodDefinition)scope.ᒆ).Locals[((CoreModel.ConstantHandle)entry.Target).jhw].gcc("old_"+nameAlt, "OLD_"+CoreModel.Helpers.ToUpperSimple(nameAlt));
       }
 
-      entry.ᜥ.ด.ጷ(scope.ᒆ.ด);
-      ((CoreModel.MethodDefinition)scope.ᒆ).ᛆ.jtj.Add(entry);
+      entry.Target.Position.Assign(scope.ᒆ.Position);
+      ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj.Add(entry);
 
-      return entry.ᜥ;
+      return entry.Target;
     }
 
     internal static ExpressionNode ParseNewExpression(ScopeContext scope)
@@ -765,7 +765,7 @@ namespace FrontEnd
       if (scope.Session.edd)
       {
         Result = new CoreModel.ThisReference();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
         if (!scope.Host.CheckUnitFeature(scope.Session,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
@@ -796,13 +796,13 @@ namespace FrontEnd
       if (scope.ᒆ.ላ)
       {
         target = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
         ((CoreModel.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
       }
       else
       {
         target = new Prirara.Compiler.NullExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
       }
 
       // An identifier or a constructor keyword calls an inherited member; the keyword forms are
@@ -852,20 +852,20 @@ namespace FrontEnd
           call.jjl = (CoreModel.CallKind)0;
         }
 
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
         call.dno(scope.ᒆ.ጘ, scope.ᒆ.irj);
         call.jji = scope.ᒆ.irh.SelfType;
         call.jjk = true;
         call.jjj = true;
-        call.ᜨ = target;
+        call.Self = target;
         for (var i = 0; i < scope.ᒆ.iri.ሏ; i++)
         {
           target = new CoreModel.ArgumentLoad();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.ด);
-          ((CoreModel.ArgumentLoad)target).ᙹ = i;
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
+          ((CoreModel.ArgumentLoad)target).Index = i;
           var slot = call.jjn.ݯ();
           slot.ո = target;
-          slot.ᗲ = scope.ᒆ.iri[i].ᇣ;
+          slot.Mode = scope.ᒆ.iri[i].Modifier;
         }
 
         target = call;
@@ -950,7 +950,7 @@ namespace FrontEnd
       else
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(13));
-        Result.ژ = text;
+        Result.AsString = text;
       }
 
       return Result;
@@ -967,22 +967,22 @@ namespace FrontEnd
       if (!isUnsigned && (value >= int.MinValue) && (value <= int.MaxValue))
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(7));
-        Result.ڔ = (int)value;
+        Result.AsInt32 = (int)value;
       }
       else if ((value <= uint.MaxValue) && (value >= 0))
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(8));
-        Result.ښ = (uint)value;
+        Result.AsUInt32 = (uint)value;
       }
       else if (isUnsigned && (value < 0))
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(10));
-        Result.ڛ = (ulong)value;
+        Result.AsUInt64 = (ulong)value;
       }
       else
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(9));
-        Result.ڕ = value;
+        Result.AsInt64 = value;
       }
 
       // Literals written with a '$' or '%' prefix are marked frozen.
@@ -998,7 +998,7 @@ namespace FrontEnd
     {
       scope.Session.Tokenizer.Next();
       result = new CoreModel.ArrayExpression();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)result.ด);
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)result.Position);
       if (scope.Session.Tokenizer.Token != TokenKind.CloseBracket)
       {
         while (true)
@@ -1045,7 +1045,7 @@ namespace FrontEnd
       // A text that fails to parse leaves the default value with no error reported.
       try
       {
-        Result.ڒ = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+        Result.AsDouble = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
       }
       catch
       {
@@ -1060,7 +1060,7 @@ namespace FrontEnd
       // Postfix loop: a member-access token is taken only while flag bit 1 of the modifier flags
       // is clear, so callers that clear that bit keep trailing tokens for postfix parsing, and a
       // type-argument token is taken only when a type-argument list can be skipped from here.
-      while ((Result != null) && (((scope.Session.Tokenizer.Token == TokenKind.Colon) && ((scope.ᙔ & (CoreModel.ModifierFlags)1) == 0)) || (scope.Session.Tokenizer.Token == TokenKind.Dot) || (scope.Session.Tokenizer.Token == TokenKind.OpenBracket) || (scope.Session.Tokenizer.Token == TokenKind.OpenParen) || ((scope.Session.Tokenizer.Token == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
+      while ((Result != null) && (((scope.Session.Tokenizer.Token == TokenKind.Colon) && ((scope.Flags & (CoreModel.ModifierFlags)1) == 0)) || (scope.Session.Tokenizer.Token == TokenKind.Dot) || (scope.Session.Tokenizer.Token == TokenKind.OpenBracket) || (scope.Session.Tokenizer.Token == TokenKind.OpenParen) || ((scope.Session.Tokenizer.Token == TokenKind.LessThan) && ParseHelpers.SkipTypeArgumentList(scope,0))))
       {
         if (scope.Session.Tokenizer.Token == TokenKind.LessThan)
         {
@@ -1080,7 +1080,7 @@ namespace FrontEnd
             Result = elements;
           }
 
-          scope.Session.Tokenizer.ehw(elements.ด);
+          scope.Session.Tokenizer.ehw(elements.Position);
           while ((scope.Session.Tokenizer.Token == TokenKind.Comma) || (elements.Elements.Count == 0))
           {
             if (elements.Elements.Count != 0)
@@ -1121,7 +1121,7 @@ namespace FrontEnd
             Result = indexer;
           }
 
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)indexer.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)indexer.Position);
           indexer.IsAsync = true;
           indexer.Parameters = new CoreModel.ArgumentList();
           if (!ParseDelimitedExpressionList(scope,true,indexer.Parameters))
@@ -1129,7 +1129,7 @@ namespace FrontEnd
             return null;
           }
 
-          scope.Session.Tokenizer.ehw(indexer.ด);
+          scope.Session.Tokenizer.ehw(indexer.Position);
         }
         else if (scope.Session.Tokenizer.Token == TokenKind.OpenParen)
         {
@@ -1146,7 +1146,7 @@ namespace FrontEnd
             Result = call;
           }
 
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
           call.IsAsync = false;
           CoreModel.NamedArgumentList namedArguments = null;
           call.Parameters = new CoreModel.ArgumentList();
@@ -1156,7 +1156,7 @@ namespace FrontEnd
           }
 
           call.Body = namedArguments;
-          scope.Session.Tokenizer.ehw(call.ด);
+          scope.Session.Tokenizer.ehw(call.Position);
         }
         else
         {
@@ -1278,12 +1278,12 @@ namespace FrontEnd
       {
         var Result2 = new CoreModel.LambdaBlock();
         Result2.jop = site;
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result2.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result2.Position);
 
         return Result2;
       }
 
-      return TypeSynthesizer.CreateAnonymousType(scope, site, scope.Session.ด);
+      return TypeSynthesizer.CreateAnonymousType(scope, site, scope.Session.Position);
     }
 
     internal static ExpressionNode ParseTypeReferenceOrDelegate(ScopeContext scope)
@@ -1311,7 +1311,7 @@ namespace FrontEnd
         }
 
         var reference = new CoreModel.DelegateReference();
-        reference.ด.ጷ(Result.ด);
+        reference.Position.Assign(Result.Position);
         if (!(Result is Prirara.Compiler.TypedExpression))
         {
           reference.Expression = Result;
@@ -1349,9 +1349,9 @@ namespace FrontEnd
 
         if (scope.Session.Tokenizer.Token == TokenKind.LessThan)
         {
-          if (scope.ᓞ == (CoreModel.ContextKind)14)
+          if (scope.Kind == (CoreModel.ContextKind)14)
           {
-            scope.ᓞ = (CoreModel.ContextKind)4;
+            scope.Kind = (CoreModel.ContextKind)4;
           }
           var typeArgs = ParseHelpers.ParseTypeNameList(scope);
           if (typeArgs == null)
@@ -1375,7 +1375,7 @@ namespace FrontEnd
             return null;
           }
 
-          if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.ᙓ,generic as CoreModel.GenericInstance,type,typeArgs))
+          if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.CurrentType,generic as CoreModel.GenericInstance,type,typeArgs))
           {
             return null;
           }
@@ -1464,7 +1464,7 @@ namespace FrontEnd
               return null;
             }
 
-            if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.ᙓ,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).ᔍ))
+            if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.CurrentType,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).TypeArguments))
             {
               return null;
             }
@@ -1501,7 +1501,7 @@ namespace FrontEnd
                 }
               }
 
-              type = scope.Host.ᆺ(nestedType,outerArgs);
+              type = scope.Host.MakeGenericInstance(nestedType,outerArgs);
             }
           }
         }
@@ -1510,7 +1510,7 @@ namespace FrontEnd
       if (scope.Session.Tokenizer.Token == TokenKind.OpenBracket)
       {
         var arrayAccess = new CoreModel.ArrayAccessNode();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)arrayAccess.ด);
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)arrayAccess.Position);
         arrayAccess.ৼ = type.GetAsSimpleArray();
         if (!ParseDelimitedExpressionList(scope,true,arrayAccess.ሄ))
         {
@@ -1519,7 +1519,7 @@ namespace FrontEnd
 
         // Creating an array must give exactly one dimension; any other count is a fatal error, but
         // the node is still returned.
-        if (arrayAccess.ሄ.ا != 1)
+        if (arrayAccess.ሄ.Count != 1)
         {
           scope.Host.ReportError(scope.Session,OpCode.ᣟ,"1");
           scope.Host.HasFatalError = true;
@@ -1529,7 +1529,7 @@ namespace FrontEnd
       }
 
       var call = new CoreModel.CallNode();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ด);
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
       call.jji = type;
       CoreModel.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
@@ -1541,10 +1541,10 @@ namespace FrontEnd
         }
 
         scope.Session.Tokenizer.Next();
-        var oldContext = scope.ᓞ;
+        var oldContext = scope.Kind;
         // The delegate target is parsed in a special context depending on the method flag, and the
         // previous context is restored before any failure returns.
-        scope.ᓞ = (CoreModel.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
+        scope.Kind = (CoreModel.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
         ExpressionNode target;
         if ((scope.Session.Tokenizer.Token == TokenKind.Self) || (scope.Session.Tokenizer.Token == TokenKind.Result) || (scope.Session.Tokenizer.Token == TokenKind.Identifier))
         {
@@ -1555,7 +1555,7 @@ namespace FrontEnd
           target = ParseFullExpression(scope);
         }
 
-        scope.ᓞ = oldContext;
+        scope.Kind = oldContext;
         if (target == null)
         {
           return null;
@@ -1569,12 +1569,12 @@ namespace FrontEnd
         }
 
         scope.Session.Tokenizer.Next();
-        call.ᜨ = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
-        ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.Self = new CoreModel.LocalVariableExpression();
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+        ((CoreModel.LocalVariableExpression)call.Self).ԛ = type;
         call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
-        call.ᒜ = type;
+        call.ResolvedType = type;
         if (!CallBinder.CheckCall(scope.Host,scope,call))
         {
           return null;
@@ -1600,22 +1600,22 @@ namespace FrontEnd
 
         // A value type with no arguments and no parameterless constructor becomes a default-value
         // expression instead of a constructor call.
-        if (type.IsValueType && (type.Kind != CoreModel.TypeKind.ᓶ) && (call.jjn.ا == 0))
+        if (type.IsValueType && (type.Kind != CoreModel.TypeKind.ᓶ) && (call.jjn.Count == 0))
         {
           var constructors = new CoreModel.MethodList();
           type.GetConstructors(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,true),constructors);
           for (var i = constructors.Count - 1; i >= 0; i--)
           {
-            if (constructors.ᇑ(i).ᇠ != 0)
+            if (constructors.Get(i).ParameterCount != 0)
             {
-              constructors.ᓬ(i);
+              constructors.RemoveAt(i);
             }
           }
 
           if (constructors.Count == 0)
           {
             var defaultValue = new CoreModel.NullableExpr(type);
-            defaultValue.ด.ጷ(call.ด);
+            defaultValue.Position.Assign(call.Position);
             return defaultValue;
           }
         }
@@ -1643,46 +1643,46 @@ namespace FrontEnd
         // type it stands for.
         if (type.IsMetaClassFor != null)
         {
-          call.ᜨ = new CoreModel.CallNode();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
-          ((CoreModel.CallNode)call.ᜨ).jji = type;
-          ((CoreModel.CallNode)call.ᜨ).dno("Instance","INSTANCE");
-          ((CoreModel.CallNode)call.ᜨ).jjl = (CoreModel.CallKind)6;
-          ((CoreModel.CallNode)call.ᜨ).ᒜ = type;
-          if (!CallBinder.CheckCall(scope.Host,scope,(CoreModel.CallNode)call.ᜨ))
+          call.Self = new CoreModel.CallNode();
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+          ((CoreModel.CallNode)call.Self).jji = type;
+          ((CoreModel.CallNode)call.Self).dno("Instance","INSTANCE");
+          ((CoreModel.CallNode)call.Self).jjl = (CoreModel.CallKind)6;
+          ((CoreModel.CallNode)call.Self).ResolvedType = type;
+          if (!CallBinder.CheckCall(scope.Host,scope,(CoreModel.CallNode)call.Self))
           {
             return null;
           }
 
           call.jjl = (CoreModel.CallKind)0;
           call.dno("New","NEW");
-          call.ᒜ = scope.Host.FObjectTypeDef;
+          call.ResolvedType = scope.Host.FObjectTypeDef;
           if (!CallBinder.CheckCall(scope.Host,scope,call))
           {
             return null;
           }
 
           var metaCast = new CoreModel.UnaryNode();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)metaCast.ด);
+          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)metaCast.Position);
           metaCast.ԛ = type.IsMetaClassFor;
           metaCast.jjb = CoreModel.OperatorKind.Cast;
           metaCast.jjc = call;
           return metaCast;
         }
 
-        call.ᜨ = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.ᜨ.ด);
-        ((CoreModel.LocalVariableExpression)call.ᜨ).ԛ = type;
+        call.Self = new CoreModel.LocalVariableExpression();
+        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+        ((CoreModel.LocalVariableExpression)call.Self).ԛ = type;
         call.jjl = (CoreModel.CallKind)2;
         call.dno("","");
-        call.ᒜ = type;
+        call.ResolvedType = type;
         call.jji = type;
         if (CallBinder.CheckCall(scope.Host,scope,call))
         {
           if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
           {
             var cast = new CoreModel.UnaryNode((CoreModel.ExpressionNode)call,requestedType,CoreModel.OperatorKind.Cast);
-            cast.ด.ጷ(call.ด);
+            cast.Position.Assign(call.Position);
             return cast;
           }
 
@@ -1724,26 +1724,26 @@ namespace FrontEnd
 
       // The member-access restriction is lifted inside the delimiters, and the saved flags are put
       // back on every exit path.
-      var oldFlags = scope.ᙔ;
-      scope.ᙔ = scope.ᙔ & ~(CoreModel.ModifierFlags)1;
+      var oldFlags = scope.Flags;
+      scope.Flags = scope.Flags & ~(CoreModel.ModifierFlags)1;
       for (;;)
       {
         var slot = arguments.ݯ();
         if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
-          slot.ᗲ = CoreModel.ParameterMode.Out;
+          slot.Mode = CoreModel.ParameterMode.Out;
           scope.Session.Tokenizer.Next();
         }
         else if (scope.Session.Tokenizer.Token == TokenKind.Var)
         {
-          slot.ᗲ = CoreModel.ParameterMode.Var;
+          slot.Mode = CoreModel.ParameterMode.Var;
           scope.Session.Tokenizer.Next();
         }
 
         slot.ո = ParseFullExpression(scope);
         if (slot.ո == null)
         {
-          scope.ᙔ = oldFlags;
+          scope.Flags = oldFlags;
           return false;
         }
 
@@ -1764,14 +1764,14 @@ namespace FrontEnd
             scope.Host.ReportError(scope.Session,(OpCode)10,"");
           }
 
-          scope.ᙔ = oldFlags;
+          scope.Flags = oldFlags;
           return false;
         }
 
         scope.Session.Tokenizer.Next();
       }
 
-      scope.ᙔ = oldFlags;
+      scope.Flags = oldFlags;
       return true;
     }
 
@@ -1798,13 +1798,13 @@ namespace FrontEnd
         if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = CoreModel.ParameterMode.Out;
+          slot.Mode = CoreModel.ParameterMode.Out;
           scope.Session.Tokenizer.Next();
         }
         else if (scope.Session.Tokenizer.Token == TokenKind.Var)
         {
           slot = arguments.ݯ();
-          slot.ᗲ = CoreModel.ParameterMode.Var;
+          slot.Mode = CoreModel.ParameterMode.Var;
           scope.Session.Tokenizer.Next();
         }
         else
@@ -1830,7 +1830,7 @@ namespace FrontEnd
 
               hasNamedArguments = true;
               var named = namedArguments.ݯ();
-              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)named.ด);
+              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)named.Position);
               scope.Session.Tokenizer.Next();
               named.Initialize(name,text);
               named.Value = ParseFullExpression(scope);
@@ -1908,7 +1908,7 @@ namespace FrontEnd
       }
 
       var nk = new CoreModel.LocalVariableExpression();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)nk.ด);
+      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)nk.Position);
       nk.ԛ = typeRef;
 
       return nk;

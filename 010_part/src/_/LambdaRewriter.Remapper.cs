@@ -64,7 +64,7 @@ namespace FrontEnd
 			constructor.Body = new ScopeBlock2(null);
 			constructor.Body.Position.CopyFrom(type.Position); // where a missing inherited constructor is reported
 			ExpressionVerifier.CheckObjectCreation(project, (BlockNode2)constructor.Body, type, constructor);
-			constructor.ᛒ = true;
+			constructor.IsSynthetic = true;
 			return constructor;
 		}
 	}

@@ -13,7 +13,7 @@ namespace FrontEnd
 		{
 			// The owner class comes from the current member's declaring class when there is a
 			// member, otherwise from the context class; no current member is reported as an error.
-			ClassSymbol owner = (ClassSymbol)(context.ᒆ != null ? context.ᒆ.irh : context.ᙓ);
+			ClassSymbol owner = (ClassSymbol)(context.ᒆ != null ? context.ᒆ.irh : context.CurrentType);
 			if (owner == null || context.ᒆ == null)
 			{
 				project.AddDiagnostic(lambda, ErrorCode.ᢤ, "");
@@ -45,13 +45,13 @@ namespace FrontEnd
 			}
 			else
 			{
-				if (context.ᒆ.ᙜ == null)
+				if (context.ᒆ.ChildScopes == null)
 				{
-					context.ᒆ.ᙜ = new ScopeList();
+					context.ᒆ.ChildScopes = new ScopeList();
 				}
-				if (!context.ᒆ.ᙜ.Contains(lambda.ScopeData))
+				if (!context.ᒆ.ChildScopes.Contains(lambda.ScopeData))
 				{
-					context.ᒆ.ᙜ.Add(lambda.ScopeData);
+					context.ᒆ.ChildScopes.Add(lambda.ScopeData);
 				}
 			}
 			TypeSymbol enclosing = context.RuleSet;
@@ -252,17 +252,17 @@ namespace FrontEnd
 			{
 				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
-					parameter = displayClass.ᕷ();
+					parameter = displayClass.AddGenericParameter();
 					parameter.SetParameterNo(displayClass.GenericParameterCount - 1);
 					source = method.GetGenericParameter(i);
 					parameter.acq(source.ᆷ, source.iwf);
-					parameter.ᖡ(source.EmptyPublicCtors);
-					parameter.ᖠ(source.IsReference);
+					parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
+					parameter.SetIsReference(source.IsReference);
 					for (int j = 0; j < source.ConstraintCount; j++)
 					{
-						parameter.ᖤ(source.GetConstraint(j));
+						parameter.AddConstraint(source.GetConstraint(j));
 					}
-					parameter.ᒙ();
+					parameter.Complete();
 				}
 			}
 			CallNode constructorCall = new CallNode();
@@ -272,15 +272,15 @@ namespace FrontEnd
 				// Type arguments are the enclosing type's parameters followed by the method's,
 				// matching the order in which generic parameters were declared on the display
 				// class.
-				for (int i = 0; i < context.ᙓ.GenericParameterCount; i++)
+				for (int i = 0; i < context.CurrentType.GenericParameterCount; i++)
 				{
-					typeArguments.Add((TypeReference)context.ᙓ.GetGenericParameter(i));
+					typeArguments.Add((TypeReference)context.CurrentType.GetGenericParameter(i));
 				}
 				for (int i = 0; i < ((context.ᒆ is MethodDefinition) ? ((MethodDefinition)context.ᒆ).GenericParameterCount : 0); i++)
 				{
 					typeArguments.Add((TypeReference)((MethodDefinition)context.ᒆ).GetGenericParameter(i));
 				}
-				constructorCall.InstantiatedType = project.ᆺ(displayClass, typeArguments);
+				constructorCall.InstantiatedType = project.MakeGenericInstance(displayClass, typeArguments);
 			}
 			else
 			{
@@ -324,7 +324,7 @@ namespace FrontEnd
 				case ValueKind.Wrapped:
 					// A with-value keeps its own name only if the owner class has no member of
 					// that name already; otherwise it falls back to a generated name.
-					if (((ExpressionWrapper)member.Target).Variable.jit != null && ownerClass.ᖄ(((ExpressionWrapper)member.Target).Variable.ᇒ, null, default(LookupFlags), false) == null)
+					if (((ExpressionWrapper)member.Target).Variable.jit != null && ownerClass.FindMember(((ExpressionWrapper)member.Target).Variable.ᇒ, null, default(LookupFlags), false) == null)
 					{
 						field.apo(((ExpressionWrapper)member.Target).Variable.jit, ((ExpressionWrapper)member.Target).Variable.ᇒ);
 						continue;
@@ -345,7 +345,7 @@ namespace FrontEnd
 				}
 				index = 0;
 				prefix = "@WITH_";
-				while (displayClass.ᖄ(prefix + index.ToString("x"), null, default(LookupFlags), false) != null)
+				while (displayClass.FindMember(prefix + index.ToString("x"), null, default(LookupFlags), false) != null)
 				{
 					index++;
 				}
@@ -362,18 +362,18 @@ namespace FrontEnd
 				ClassSymbol displayClass = ownerClass;
 				// A display class is built only when something is captured; otherwise the closure
 				// methods are placed directly on the owner class.
-				if (method.ᙜ.Members != null && method.ᙜ.Members.Count > 0 && !CreateDisplayClass(project, context, ownerClass, method, method.ᙜ, out displayClass))
+				if (method.ChildScopes.Members != null && method.ChildScopes.Members.Count > 0 && !CreateDisplayClass(project, context, ownerClass, method, method.ChildScopes, out displayClass))
 				{
 					project.HasFatalError = true;
 					return;
 				}
-				for (int i = 0; i < method.ᙜ.Count; i++)
+				for (int i = 0; i < method.ChildScopes.Count; i++)
 				{
-					CreateClosureMethod(project, context, ownerClass, method, method.ᙜ[i], displayClass);
+					CreateClosureMethod(project, context, ownerClass, method, method.ChildScopes[i], displayClass);
 				}
 				// The scopes are cleared once handled so a later pass over the same method does
 				// not generate its closure methods twice.
-				method.ᙜ.Clear();
+				method.ChildScopes.Clear();
 			}
 		}
 
@@ -383,10 +383,10 @@ namespace FrontEnd
 			string prefix = "<" + context.ᒆ.ᇒ + ">B__";
 			// The closure binds to itself when the method has that flag set or the scope is
 			// inactive, and only when no separate display class was created.
-			bool bindToSelf = (method.ላ || !scope.IsActive) && (object)displayClass == (object)context.ᙓ;
+			bool bindToSelf = (method.ላ || !scope.IsActive) && (object)displayClass == (object)context.CurrentType;
 			// Closure method names are numbered in hex from 0, skipping names already used in the
 			// host class.
-			while (displayClass.ᖄ(prefix + index.ToString("x"), null, default(LookupFlags), bindToSelf) != null)
+			while (displayClass.FindMember(prefix + index.ToString("x"), null, default(LookupFlags), bindToSelf) != null)
 			{
 				index++;
 			}
@@ -404,7 +404,7 @@ namespace FrontEnd
 				{
 					typeArguments.Add((TypeReference)method.GetGenericParameter(i));
 				}
-				closureType = project.ᆺ(closureMethod.jan, typeArguments);
+				closureType = project.MakeGenericInstance(closureMethod.jan, typeArguments);
 			}
 			else
 			{
@@ -412,20 +412,20 @@ namespace FrontEnd
 			}
 			// When the closure is hosted on the enclosing class itself, it must carry the method's
 			// own generic parameters because no display class carries them.
-			if ((object)displayClass == (object)context.ᙓ)
+			if ((object)displayClass == (object)context.CurrentType)
 			{
 				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
-					GenericParam parameter = closureMethod.ᕷ();
+					GenericParam parameter = closureMethod.AddGenericParameter();
 					GenericParameterSymbol source = ((MethodDefinition)context.ᒆ).GetGenericParameter(i);
 					parameter.acq(source.ᆷ, source.iwf);
-					parameter.ᖡ(source.EmptyPublicCtors);
-					parameter.ᖠ(source.IsReference);
+					parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
+					parameter.SetIsReference(source.IsReference);
 					for (int j = 0; j < source.ConstraintCount; j++)
 					{
-						parameter.ᖤ(source.GetConstraint(j));
+						parameter.AddConstraint(source.GetConstraint(j));
 					}
-					parameter.ᒙ();
+					parameter.Complete();
 				}
 			}
 			for (int i = 0; i < scope.Symbol.MemberList.Count; i++)
@@ -449,19 +449,19 @@ namespace FrontEnd
 				int offset = context.ᒆ.irh.GenericParameterCount;
 				for (int i = 0; i < closureMethod.ParameterCount; i++)
 				{
-					closureMethod.Parameters[i].Type = project.ApplyGenericOffset(offset, scope.Symbol.MemberList[i].Type, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
+					closureMethod.Parameters[i].Type = project.ApplyGenericOffset(offset, scope.Symbol.MemberList[i].Type, displayClass, (object)displayClass == (object)context.CurrentType ? closureMethod : null);
 					scope.Symbol.MemberList[i].Type = closureMethod.Parameters[i].Type;
 				}
-				closureMethod.Parameters.ResultType = project.ApplyGenericOffset(offset, scope.Symbol.MemberList.ResultType, displayClass, (object)displayClass == (object)context.ᙓ ? closureMethod : null);
+				closureMethod.Parameters.ResultType = project.ApplyGenericOffset(offset, scope.Symbol.MemberList.ResultType, displayClass, (object)displayClass == (object)context.CurrentType ? closureMethod : null);
 				scope.Symbol.MemberList.ResultType = closureMethod.Parameters.ResultType;
 			}
 			closureMethod.Body = scope.Symbol.Origin;
-			closureMethod.ᙜ = scope.ChildScopes;
-			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.ᙓ ? closureMethod.jan : displayClass, context.ᒆ.irh.GenericParameterCount);
+			closureMethod.ChildScopes = scope.ChildScopes;
+			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.CurrentType ? closureMethod.jan : displayClass, context.ᒆ.irh.GenericParameterCount);
 			closureMethod.Body = remapper.Visit(closureMethod.Body);
 			// Nested anonymous methods are processed after this body is remapped, using this
 			// closure's host class as their owner.
-			if (closureMethod.ᙜ != null)
+			if (closureMethod.ChildScopes != null)
 			{
 				CreateClosureMethods(project, context, displayClass, closureMethod);
 			}
@@ -486,7 +486,7 @@ namespace FrontEnd
 			}
 			else
 			{
-				constructorCall.Arguments.Add(method.ᙜ.Container, project.FObjectTypeDef, ParameterMode.Positional);
+				constructorCall.Arguments.Add(method.ChildScopes.Container, project.FObjectTypeDef, ParameterMode.Positional);
 			}
 			MethodCallNode methodReference = new MethodCallNode();
 			methodReference.Method = closureMethod;
@@ -530,7 +530,7 @@ namespace FrontEnd
 			ScopeEntry current = ((scope.Symbol.Parent != null) ? scope.Symbol.Parent.ScopeData : null);
 			while (true)
 			{
-				ScopeList scopes = ((current == null) ? context.ᒆ.ᙜ : current.ChildScopes);
+				ScopeList scopes = ((current == null) ? context.ᒆ.ChildScopes : current.ChildScopes);
 				if (scopes != null && scopes.Members != null)
 				{
 					if (value.ValueKind != ValueKind.Self || !scopes.IsGeneric)

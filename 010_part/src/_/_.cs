@@ -115,7 +115,7 @@ namespace FrontEnd
             original.Flags = method.Flags;
             original.ᛖ = method.ᛖ;
             original.Session = method.Session;
-            original.ᛒ = true;
+            original.IsSynthetic = true;
             // Each generic parameter is copied with its position, constructor and reference flags,
             // name and every constraint. Only then are the source's parameters dropped, because
             // the copy reads from them.
@@ -200,7 +200,7 @@ namespace FrontEnd
             {
                 CompilerProject.AddParameter(constructor, "Self", "SELF", selfType, ParameterMode.Positional);
             }
-            constructor.ᛒ = true;
+            constructor.IsSynthetic = true;
             if (selfField != null)
             {
                 AssignNode selfAssignment = new AssignNode(constructor.Body);
@@ -229,7 +229,7 @@ namespace FrontEnd
             original.Visibility = method.Visibility;
             original.Body = new BlockNode2(null);
             original.Body.Position.Assign(original.Position);
-            original.ᛒ = true;
+            original.IsSynthetic = true;
             original.CustomAttributes = method.CustomAttributes;
             method.CustomAttributes = null;
             method.Flags = (MethodFlags)1;
@@ -304,7 +304,7 @@ namespace FrontEnd
             MethodDefinition getCurrent = CompilerProject.CreateMethod(method.ClosureClass, "get_Current", "GET_CURRENT", MethodKind2.Normal, false, AccessLevel.Public);
             getCurrent.Flags = (MethodFlags)1;
             getCurrent.IsFinal = true;
-            getCurrent.ᛒ = true;
+            getCurrent.IsSynthetic = true;
             getCurrent.Virtual = true;
             getCurrent.Body = new BlockNode2(null);
             getCurrent.Parameters.ResultType = project.FObjectTypeDef;
@@ -328,7 +328,7 @@ namespace FrontEnd
                 MethodDefinition getCurrentGeneric = CompilerProject.CreateMethod(method.ClosureClass, "get_CurrentGeneric", "GET_CURRENTGENERIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getCurrentGeneric.Flags = (MethodFlags)1;
                 getCurrentGeneric.IsFinal = true;
-                getCurrentGeneric.ᛒ = true;
+                getCurrentGeneric.IsSynthetic = true;
                 getCurrentGeneric.Body = new BlockNode2(null);
                 getCurrentGeneric.Parameters.ResultType = project.InstantiateGenerics(selfType, elementType);
                 // The generic getter reuses the same body object as get_Current, so both return
@@ -352,7 +352,7 @@ namespace FrontEnd
             MethodDefinition reset = CompilerProject.CreateMethod(method.ClosureClass, "Reset", "RESET", MethodKind2.Normal, false, AccessLevel.Public);
             reset.Flags = (MethodFlags)1;
             reset.IsFinal = true;
-            reset.ᛒ = true;
+            reset.IsSynthetic = true;
             reset.Body = new BlockNode2(null);
             reset.Visibility = AccessLevel.Public;
             // Reset's body is a single expression that calls a constructor of
@@ -368,7 +368,7 @@ namespace FrontEnd
             MethodDefinition getEnumerator = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumerator", "GETENUMERATOR", MethodKind2.Normal, false, AccessLevel.Public);
             getEnumerator.Flags = (MethodFlags)1;
             getEnumerator.IsFinal = true;
-            getEnumerator.ᛒ = true;
+            getEnumerator.IsSynthetic = true;
             getEnumerator.Virtual = true;
             getEnumerator.Visibility = AccessLevel.Public;
             getEnumerator.Body = new BlockNode2(null);
@@ -421,7 +421,7 @@ namespace FrontEnd
                 MethodDefinition getEnumeratorGeneric = CompilerProject.CreateMethod(method.ClosureClass, "GetEnumeratorGeneric", "GETENUMERATORGEneRIC", MethodKind2.Normal, false, AccessLevel.Public);
                 getEnumeratorGeneric.Flags = (MethodFlags)1;
                 getEnumeratorGeneric.IsFinal = true;
-                getEnumeratorGeneric.ᛒ = true;
+                getEnumeratorGeneric.IsSynthetic = true;
                 getEnumeratorGeneric.Virtual = true;
                 getEnumeratorGeneric.Visibility = AccessLevel.Public;
                 getEnumeratorGeneric.Parameters.ResultType = genericEnumeratorType;

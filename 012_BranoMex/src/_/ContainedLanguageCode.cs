@@ -50,7 +50,7 @@ namespace ۍ {
                 classElement.GetEventProcs(default(ᄔ), eventName, default(ᅓ), handlers);
 
                 if (handlers.Count > 0) {
-                    ElementKey handler = handlers.ᇑ(0);
+                    ElementKey handler = handlers.Get(0);
                     ᄠ parameter = ((ᄢ)(handler)).ᇡ(0);
 
                     return parameter.ৼ;

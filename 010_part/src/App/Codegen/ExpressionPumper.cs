@@ -46,14 +46,14 @@ namespace App.Codegen
                     return false;
                 }
                 local = new ConstantHandle();
-                local.jhw = context.Scope.ᜁ(type);
+                local.jhw = context.Scope.AllocateTemp(type);
                 // If the conversion fails, the temporary is not released on this path.
                 if (!EmitImplicitConversion(context, node, local))
                     return false;
                 // The temporary is released immediately after its address is loaded. The slot may
                 // therefore be reused by later code while that address is still on the stack.
                 context.Builder.ゟ(local.jhw, true);
-                context.Scope.ᜂ(local.jhw);
+                context.Scope.ReleaseTemp(local.jhw);
                 // This one push accounts for the address loaded just above.
                 context.AdjustStack(1);
                 return true;
@@ -113,7 +113,7 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
                                 return false;
 
-                            context.Builder.ゲ(context.Module.ա(type));
+                            context.Builder.ゲ(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -126,7 +126,7 @@ namespace App.Codegen
                                 // For a store, the address and the value are both taken off the
                                 // stack, so the depth drops by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.ա(type));
+                                context.Builder.サ(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -139,19 +139,19 @@ namespace App.Codegen
                             // The ㆺ pre-pass runs on both operands before either is emitted. The
                             // second operand is then pushed before the first, so the order of the
                             // two EmitNode calls matters.
-                            if (!ㆺ(context, ((AssignOpNode)node).ភ, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).ភ, EmitMode.get_value))
+                            if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                 return false;
 
                             // The two operands are combined into one address. The depth drops by 1
                             // because two stack entries become one.
                             context.Builder.Ԧ(ベ.ݯ);
                             context.AdjustStack(-1);
-                            context.Builder.ゲ(context.Module.ա(type));
+                            context.Builder.ゲ(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
                             {
-                                if (!ㆺ(context, ((AssignOpNode)node).ភ, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).ភ, EmitMode.get_value))
+                                if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
                                 context.Builder.Ԧ(ベ.ݯ);
@@ -162,7 +162,7 @@ namespace App.Codegen
                                 // A store consumes the address and the value, so the depth drops
                                 // by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.ա(type));
+                                context.Builder.サ(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -177,15 +177,15 @@ namespace App.Codegen
                         // The temporary gets the node's type and is loaded by address. The
                         // instruction emitted through ザ works on that address. The temporary is
                         // then loaded as a value and released.
-                        index = context.Scope.ᜁ(((NullableExpr)node).ո);
+                        index = context.Scope.AllocateTemp(((NullableExpr)node).ո);
                         // The +1 and -1 record the address pushed and then consumed. The value
                         // pushed afterwards is counted in the shared update after the switch.
                         context.AdjustStack(1);
                         context.Builder.ゟ(index, true);
-                        context.Builder.ザ(context.Module.ա(((NullableExpr)node).ո));
+                        context.Builder.ザ(context.Module.GetTypeRef(((NullableExpr)node).ո));
                         context.AdjustStack(-1);
                         context.Builder.ゟ(index, false);
-                        context.Scope.ᜂ(index);
+                        context.Scope.ReleaseTemp(index);
                         break;
                     }
 
@@ -226,14 +226,14 @@ namespace App.Codegen
                             }
                             else
                             {
-                                ((IStackBuilder)context.Builder).ィ(arrayExpr.ا);
+                                ((IStackBuilder)context.Builder).ィ(arrayExpr.Count);
                                 context.AdjustStack(1);
-                                context.Builder.シ(context.Module.ա(arrayExpr.ৼ.SubType));
+                                context.Builder.シ(context.Module.GetTypeRef(arrayExpr.ৼ.SubType));
                             }
                             // The following ズ call presumably consumes the array and leaves the
                             // result, so this +1 is paired with that use.
                             context.AdjustStack(1);
-                            context.Builder.ズ(context.Module.ա(arrayExpr.ৼ), arrayExpr.ጀ);
+                            context.Builder.ズ(context.Module.GetTypeRef(arrayExpr.ৼ), arrayExpr.ጀ);
                         }
                         else
                         {
@@ -241,7 +241,7 @@ namespace App.Codegen
                             // local. The local is then released, and ጀ is cleared so that a second
                             // emission cannot reuse the released slot.
                             context.Builder.ゟ((Int32)arrayExpr.ጀ, false);
-                            context.Scope.ᜂ((Int32)arrayExpr.ጀ);
+                            context.Scope.ReleaseTemp((Int32)arrayExpr.ጀ);
                             arrayExpr.ጀ = null;
                         }
 
@@ -259,9 +259,9 @@ namespace App.Codegen
                         if (operandType != null && operandType.IsValueType)
                         {
                             if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.ᇞ) != operandType)
-                                context.Builder.EmitLoadType(context.Module.ա(operandType));
+                                context.Builder.EmitLoadType(context.Module.GetTypeRef(operandType));
 
-                            context.Builder.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                         }
                         else
                         {
@@ -278,7 +278,7 @@ namespace App.Codegen
                             context.Builder.キ(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
                             context.ㄕ = true;
-                            context.Builder.オ(((CastExpression)node).TargetType.ሗ ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
                             context.Builder.キ(ScopeKind.キ, endLabel);
@@ -299,13 +299,13 @@ namespace App.Codegen
                             // element type. The inner expression is then stored in set_value mode.
                             if (mode == EmitMode.set_indirect)
                             {
-                                context.Builder.ゴ(context.Module.ա(call.ո.ৼ));
+                                context.Builder.ゴ(context.Module.GetTypeRef(call.ո.ৼ));
                                 if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value))
                                     return false;
                             }
                             else
                                 if (mode == EmitMode.set_value)
-                                    context.Builder.サ(context.Module.ա(call.ո.ৼ));
+                                    context.Builder.サ(context.Module.GetTypeRef(call.ո.ৼ));
                                 else
                                 {
                                     if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value))
@@ -313,9 +313,9 @@ namespace App.Codegen
 
                                     // Get modes load through the element type. Only value modes
                                     // also dereference, and address mode keeps the reference.
-                                    context.Builder.コ(context.Module.ա(call.ո.ৼ));
+                                    context.Builder.コ(context.Module.GetTypeRef(call.ո.ৼ));
                                     if (mode != EmitMode.get_or_address)
-                                        context.Builder.ゲ(context.Module.ա(call.ո.ৼ));
+                                        context.Builder.ゲ(context.Module.GetTypeRef(call.ո.ৼ));
                                 }
                         }
                         else
@@ -327,7 +327,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘏ:{
                         if (mode == EmitMode.get_value)
-                            context.Builder.セ(context.Module.ա(((ParameterExpression)node).ԛ));
+                            context.Builder.セ(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
                         else
                         {
                             context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
@@ -361,7 +361,7 @@ namespace App.Codegen
                             context.AdjustStack(-2);
                             // When no owning generic instance is found, the callee's own declaring
                             // type is used.
-                            context.Builder.ゼ(context.Module.ա(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
+                            context.Builder.ゼ(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
                         }
                         else
                         {
@@ -388,7 +388,7 @@ namespace App.Codegen
                                 return false;
                             }
 
-                            context.Builder.ゾ(context.Module.ա(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
+                            context.Builder.ゾ(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
                         }
                         else
                         {
@@ -412,7 +412,7 @@ namespace App.Codegen
 
                             // When no explicit index type is given, the target's declaring type is
                             // used.
-                            context.Builder.ソ(context.Module.ա(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
+                            context.Builder.ソ(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
                             // This +1 and -1 pair leaves the depth unchanged.
                             context.AdjustStack(1);
                             context.AdjustStack(-1);
@@ -438,7 +438,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘁ:{
                         // Only single-index access is supported here.
-                        if (((ArrayAccessNode)node).ሄ.ا != 1)
+                        if (((ArrayAccessNode)node).ሄ.Count != 1)
                         {
                             context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
@@ -463,7 +463,7 @@ namespace App.Codegen
                             // The index is consumed here. The result replaces the base value, and
                             // that result is counted by the shared +1.
                             context.AdjustStack(-1);
-                            context.Builder.シ(context.Module.ա(((ArrayAccessNode)node).ৼ.SubType));
+                            context.Builder.シ(context.Module.GetTypeRef(((ArrayAccessNode)node).ৼ.SubType));
                         }
                         else
                         {
@@ -493,12 +493,12 @@ namespace App.Codegen
                                 return false;
                             }
 
-                            if (((MethodCallNode)node).ᗩ != null && ((MethodCallNode)node).ᗩ.Count > 0)
-                                method = context.Module.た(method, ((MethodCallNode)node).ᗩ);
+                            if (((MethodCallNode)node).GenericArguments != null && ((MethodCallNode)node).GenericArguments.Count > 0)
+                                method = context.Module.た(method, ((MethodCallNode)node).GenericArguments);
 
-                            // The second argument is true only when the target method has the ሗ
+                            // The second argument is true only when the target method has the IsVirtual
                             // flag.
-                            context.Builder.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.ሗ);
+                            context.Builder.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.IsVirtual);
                         }
                         else
                         {
@@ -516,7 +516,7 @@ namespace App.Codegen
                             // modes dereference it and address mode keeps it as is.
                             context.Builder.EmitLoadArgument(0, false);
                             if (context.Scope.jan.IsValueType)
-                                context.Builder.ゲ(context.Module.ա(context.Scope.jan.SelfType));
+                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.jan.SelfType));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -528,7 +528,7 @@ namespace App.Codegen
                                     // The store goes through the address, and the shared -1 covers
                                     // the second stack entry.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.ա(context.Scope.jan.SelfType));
+                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.jan.SelfType));
                                 }
                                 else
                                 {
@@ -550,7 +550,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        context.Builder.チ(context.Module.ա(((ReturnExpression)node).ԛ));
+                        context.Builder.チ(context.Module.GetTypeRef(((ReturnExpression)node).ԛ));
                         break;
                     }
 
@@ -630,7 +630,7 @@ namespace App.Codegen
                 case ValueKind.ᘋ:{
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
-                        if (((FieldAccessExpression)node).jja.ᖱ)
+                        if (((FieldAccessExpression)node).jja.IsVolatile)
                             context.Builder.Ԧ(ベ.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
@@ -638,8 +638,8 @@ namespace App.Codegen
                         と field = context.Module.ᕻ(((FieldAccessExpression)node).ৼ, ((FieldAccessExpression)node).jja);
                         if (field == null)
                         {
-                            // The diagnostic is reported at node.ด rather than at the node.
-                            context.Resolver.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
+                            // The diagnostic is reported at node.Position rather than at the node.
+                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
                             return false;
                         }
 
@@ -675,7 +675,7 @@ namespace App.Codegen
                                 if (!EmitNode(context, member.jtr, EmitMode.get_value))
                                     return false;
 
-                                context.Builder.EmitLoadType(context.Module.ա(targetType));
+                                context.Builder.EmitLoadType(context.Module.GetTypeRef(targetType));
                             }
                             else
                                 if (targetType != null && targetType.IsValueType)
@@ -694,13 +694,13 @@ namespace App.Codegen
                         と target = context.Module.ᕻ(targetType, member.jtq);
                         if (target == null)
                         {
-                            context.Resolver.ggm(node.ด, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
+                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
                             return false;
                         }
 
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
-                        if (member.jtq.ᖱ)
+                        if (member.jtq.IsVolatile)
                             context.Builder.Ԧ(ベ.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
@@ -733,7 +733,7 @@ namespace App.Codegen
                                 // A store into a bounded-array element consumes the address and
                                 // the value.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.ա(context.Resolver.GetArgumentType(context.Scope, node)));
+                                context.Builder.サ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
                             else
                             {
@@ -741,7 +741,7 @@ namespace App.Codegen
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
-                                    context.Builder.ゲ(context.Module.ա(context.Resolver.GetArgumentType(context.Scope, node)));
+                                    context.Builder.ゲ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
 
                             return true;
@@ -759,7 +759,7 @@ namespace App.Codegen
                                 boundsExpr = ((ArrayType)type).LowBounds;
                                 // The number of indices must equal the array's rank. The
                                 // diagnostic reports the expected count.
-                                if (boundsExpr.Length != arrayAccess.ا)
+                                if (boundsExpr.Length != arrayAccess.Count)
                                 {
                                     context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
                                     return false;
@@ -769,12 +769,12 @@ namespace App.Codegen
                                     return false;
 
                                 index = 0;
-                                for (; index < arrayAccess.ا; index++)
+                                for (; index < arrayAccess.Count; index++)
                                 {
                                     indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
                                     // Each index must be ordinal: an integer kind, an enum, or a
                                     // kind whose code is 1 or 2.
-                                    if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 2 && !indexType.IsEnum && indexType.ል != 1)
+                                    if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
                                     {
                                         context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
@@ -785,7 +785,7 @@ namespace App.Codegen
 
                                     // Indices whose kind code is not 7 are converted with ォ before
                                     // use.
-                                    if (indexType.ል != 7)
+                                    if (indexType.TypeCode != 7)
                                         context.Builder.ォ(ヵ.ヶ);
 
                                     // Non-zero low bounds are subtracted, so the index is
@@ -808,20 +808,20 @@ namespace App.Codegen
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
-                                    context.AdjustStack(-(arrayAccess.ا + 1));
+                                    context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
                                     context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgh));
-                                    context.AdjustStack(-(arrayAccess.ا + 1));
+                                    context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
                                     context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgi));
-                                    context.AdjustStack(-(arrayAccess.ا + 1));
+                                    context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
@@ -834,7 +834,7 @@ namespace App.Codegen
                             if (mode != EmitMode.set_value)
                             {
                                 // Single-dimension access requires exactly one index.
-                                if (arrayAccess.ا != 1)
+                                if (arrayAccess.Count != 1)
                                 {
                                     context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
                                     return false;
@@ -845,7 +845,7 @@ namespace App.Codegen
 
                                 bounds = type.LowBounds;
                                 type = context.Resolver.GetArgumentType(context.Scope, arrayAccess[0]);
-                                if (type == null || !ڇ.ڤ(type.ል) && type.ል != 1 && !type.IsEnum && type.ል != 2)
+                                if (type == null || !ڇ.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
                                 {
                                     context.Resolver.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
@@ -856,7 +856,7 @@ namespace App.Codegen
                                 // bound of 5 pushes 2.
                                 if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
                                 {
-                                    ((IStackBuilder)context.Builder).ィ(((ᅀ)arrayAccess[0]).Value.ڔ - bounds[0]);
+                                    ((IStackBuilder)context.Builder).ィ(((ᅀ)arrayAccess[0]).Value.AsInt32 - bounds[0]);
                                     context.AdjustStack(1);
                                 }
                                 else
@@ -864,7 +864,7 @@ namespace App.Codegen
                                     if (!EmitNode(context, arrayAccess[0], EmitMode.get_value))
                                         return false;
 
-                                    if (type.ል != 7)
+                                    if (type.TypeCode != 7)
                                         context.Builder.ォ(ヵ.ヶ);
 
                                     if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
@@ -891,12 +891,12 @@ namespace App.Codegen
                             // -1.
                             context.AdjustStack(-2);
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ジ(context.Module.ա(type.SubType), true);
+                                context.Builder.ジ(context.Module.GetTypeRef(type.SubType), true);
                             else
                                 if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                                    context.Builder.ジ(context.Module.ա(type.SubType), false);
+                                    context.Builder.ジ(context.Module.GetTypeRef(type.SubType), false);
                                 else
-                                    context.Builder.ス(context.Module.ա(type.SubType));
+                                    context.Builder.ス(context.Module.GetTypeRef(type.SubType));
                         }
 
                         break;
@@ -922,8 +922,8 @@ namespace App.Codegen
                             local = null;
                         else
                         {
-                            local = new ConstantHandle(context.Scope.ᜁ(type));
-                            local.ด.ጷ(node.ด);
+                            local = new ConstantHandle(context.Scope.AllocateTemp(type));
+                            local.Position.Assign(node.Position);
                             // The result of the conversion is not checked here.
                             EmitImplicitConversion(context, ((MemberAccessExpression)node).Target, local);
                         }
@@ -939,7 +939,7 @@ namespace App.Codegen
                         // The temporary is released only after the element has been emitted,
                         // because stmt refers to it.
                         if (local != null)
-                            context.Scope.ᜂ(local.jhw);
+                            context.Scope.ReleaseTemp(local.jhw);
 
                         return true;
                     }
@@ -961,7 +961,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘇ:{
-                        index = ((ArgumentLoad)node).ᙹ;
+                        index = ((ArgumentLoad)node).Index;
                         // When ላ is false, the index is shifted by one because slot 0 is taken by
                         // self.
                         if (!context.Scope.ላ)
@@ -969,13 +969,13 @@ namespace App.Codegen
 
                         // Non-positional parameters hold an address, so get modes dereference it
                         // and stores go through it.
-                        var outerParameter = !(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional);
+                        var outerParameter = !(context.Scope.jsy[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional);
                         if (outerParameter)
                         {
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
                                 context.Builder.EmitLoadArgument(index, false);
-                                context.Builder.ゲ(context.Module.ա(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.jsy[((ArgumentLoad)node).Index].ԛ));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
@@ -985,7 +985,7 @@ namespace App.Codegen
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.ա(context.Scope.jsy[((ArgumentLoad)node).ᙹ].ԛ));
+                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.jsy[((ArgumentLoad)node).Index].ԛ));
                                 }
                         }
                         else
@@ -1006,15 +1006,15 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘚ:{
-                        // A ᛃ value of -1 stands for no result slot, so a default value is emitted
+                        // A ParameterIndex value of -1 stands for no result slot, so a default value is emitted
                         // instead.
-                        if (((ConstantNode)node).ᛃ == -1)
+                        if (((ConstantNode)node).ParameterIndex == -1)
                             return EmitNode(context, new DefaultValueNode(), mode);
 
-                        var resultParameter = new ArgumentLoad(((ConstantNode)node).ᛃ);
+                        var resultParameter = new ArgumentLoad(((ConstantNode)node).ParameterIndex);
                         // The new node copies the source position so that diagnostics point at the
                         // original node.
-                        resultParameter.ด.ጷ(node.ด);
+                        resultParameter.Position.Assign(node.Position);
                         return EmitNode(context, resultParameter, mode);
                     }
 
@@ -1096,7 +1096,7 @@ namespace App.Codegen
                 case ValueKind.ᘇ:
                     // A var or out parameter is stored through the address it holds (EmitNode's set
                     // path), pushed as its address is read.
-                    return context.Scope.jsy[((ArgumentLoad)node).ᙹ].ᇣ == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
+                    return context.Scope.jsy[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
@@ -1138,7 +1138,7 @@ namespace App.Codegen
                         // pushes them; set_value then calls the array's setter or stores the element.
                         int[] bounds = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
                         int count = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
-                        if (arrayAccess.ا != count)
+                        if (arrayAccess.Count != count)
                         {
                             context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
                             return false;
@@ -1150,7 +1150,7 @@ namespace App.Codegen
                         for (int index = 0; index < count; index++)
                         {
                             TypeReference indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
-                            if (indexType == null || !ڇ.ڤ(indexType.ል) && indexType.ል != 1 && indexType.ል != 2 && !indexType.IsEnum)
+                            if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
                             {
                                 context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                 return false;
@@ -1159,7 +1159,7 @@ namespace App.Codegen
                             if (!EmitNode(context, arrayAccess[index], EmitMode.get_value))
                                 return false;
 
-                            if (indexType.ል != 7)
+                            if (indexType.TypeCode != 7)
                                 context.Builder.ォ(ヵ.ヶ);
 
                             if (bounds != null && index < bounds.Length && bounds[index] != 0)
@@ -1175,7 +1175,7 @@ namespace App.Codegen
                         TypeReference element = count == 1 ? type.SubType : null;
                         if (element != null && element.IsValueType && !element.IsEnum && !(element.TypeCode >= 1 && element.TypeCode <= 12 || element.TypeCode == 15 || element.TypeCode == 16))
                         {
-                            context.Builder.ジ(context.Module.ա(element), true);
+                            context.Builder.ジ(context.Module.GetTypeRef(element), true);
                             context.AdjustStack(-1);
                         }
                         return true;

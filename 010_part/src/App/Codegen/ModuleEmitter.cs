@@ -168,7 +168,6 @@ namespace App.Codegen
         }
 
         // The codegen files' names for the three lookups.
-        public ITypeScope ա(TypeReference type) { return this.GetTypeRef(type); }
         public ITypeScope GetTypeToken(TypeReference type) { return this.GetTypeRef(type); }
         public IReference ᕼ(MethodSymbol method) { return this.GetMethodRef(method); }
         public IReference ᕼ(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }

@@ -772,7 +772,7 @@ namespace App.Interop
                                         List<CoreModel.TypeReference> allParams = new List<CoreModel.TypeReference>();
                                         for (int r = 0; r < item.ᆸ; r++)
                                             allParams.Add((CoreModel.TypeReference)item.ᆹ(r));
-                                        item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).ᆺ(item, allParams);
+                                        item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).MakeGenericInstance(item, allParams);
                                     }
                                 
                                     a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
