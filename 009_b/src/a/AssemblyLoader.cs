@@ -12,12 +12,6 @@ namespace Loading
   /// </summary>
   public abstract class AssemblyLoader : CoreModel.TypeResolver
   {
-    /// <summary>Finds a loaded type by its upper-case full name (ResolveType); null when there is none.</summary>
-    public CoreModel.TypeReference ទ(string upperName)
-    {
-      return ResolveType(upperName);
-    }
-
     /// <summary>The same as ResolveType, as the provider's name lookup calls it.</summary>
     public CoreModel.TypeReference LookupType(string upperName)
     {

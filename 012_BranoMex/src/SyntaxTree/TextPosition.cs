@@ -3,7 +3,7 @@ namespace SyntaxTree
 	/// <summary>
 	/// A line and column in a text buffer, zero-based as the editor counts them. The files name
 	/// the two numbers several ways: x and y are the fields (the caret position is read into them
-	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and ݖ/ݓ are the same two
+	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and Line/Column are the same two
 	/// numbers. Positions compare by line, then column.
 	/// </summary>
 	public partial struct TextPosition
@@ -21,8 +21,6 @@ namespace SyntaxTree
 		public int Column { get { return y; } set { y = value; } }
 		public int line { get { return x; } set { x = value; } }
 		public int column { get { return y; } set { y = value; } }
-		public int ݖ { get { return x; } set { x = value; } }
-		public int ݓ { get { return y; } set { y = value; } }
 		public int LinePos { get { return y; } set { y = value; } }
 		public int lnCharIndex { get { return y; } set { y = value; } }
 

@@ -14,7 +14,7 @@ namespace ۍ {
         /// moves that level and all inner ones by the same count.
         /// </summary>
         private void ShiftFromStart(int count) {
-            startPosition.ݖ = startPosition.ݖ + count;
+            startPosition.Line = startPosition.Line + count;
             ShiftFromInner(count);
         }
 
@@ -22,12 +22,12 @@ namespace ۍ {
         }
 
         private void ShiftFromOuter(int count) {
-            outerPosition.ݖ = outerPosition.ݖ + count;
+            outerPosition.Line = outerPosition.Line + count;
             ShiftFromStart(count);
         }
 
         private void ShiftFromInner(int count) {
-            innerPosition.ݖ = innerPosition.ݖ + count;
+            innerPosition.Line = innerPosition.Line + count;
             ShiftTail(count);
         }
 
@@ -49,14 +49,14 @@ namespace ۍ {
         /// right.
         /// </summary>
         public void ShiftPositions(int column, int delta) {
-            if (endPosition.ݖ >= column)
-                endPosition.ݖ = endPosition.ݖ + delta;
-            if (outerPosition.ݖ >= column)
-                outerPosition.ݖ = outerPosition.ݖ + delta;
-            if (startPosition.ݖ >= column)
-                startPosition.ݖ = startPosition.ݖ + delta;
-            if (innerPosition.ݖ >= column)
-                innerPosition.ݖ = innerPosition.ݖ + delta;
+            if (endPosition.Line >= column)
+                endPosition.Line = endPosition.Line + delta;
+            if (outerPosition.Line >= column)
+                outerPosition.Line = outerPosition.Line + delta;
+            if (startPosition.Line >= column)
+                startPosition.Line = startPosition.Line + delta;
+            if (innerPosition.Line >= column)
+                innerPosition.Line = innerPosition.Line + delta;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace ۍ {
                     int length = 1;
                     if (terminated)
                         length++;
-                    endPosition.ݖ = endPosition.ݖ + length;
+                    endPosition.Line = endPosition.Line + length;
                     pending = false;
                 }
                 ShiftFromOuter(delta);
@@ -79,11 +79,11 @@ namespace ۍ {
                     int length = 1;
                     if (terminated)
                         length++;
-                    endPosition.ݖ = endPosition.ݖ + length;
+                    endPosition.Line = endPosition.Line + length;
                     // Inner edits also move the end by the editor setting in the other coordinate
                     // and the outer position by the same length.
-                    endPosition.ݓ = endPosition.ݓ + EditorOptions.ݔ;
-                    outerPosition.ݖ = outerPosition.ݖ + length;
+                    endPosition.Column = endPosition.Column + EditorOptions.ݔ;
+                    outerPosition.Line = outerPosition.Line + length;
                     pending = false;
                 }
                 ShiftFromStart(delta);
@@ -100,9 +100,9 @@ namespace ۍ {
                     int length = 1;
                     if (terminated)
                         length++;
-                    endPosition.ݖ = endPosition.ݖ + length;
-                    outerPosition.ݖ = outerPosition.ݖ + length;
-                    startPosition.ݖ = startPosition.ݖ + length;
+                    endPosition.Line = endPosition.Line + length;
+                    outerPosition.Line = outerPosition.Line + length;
+                    startPosition.Line = startPosition.Line + length;
                     pending = false;
                 }
                 ShiftFromInner(delta);
@@ -111,10 +111,10 @@ namespace ۍ {
                     int length = 1;
                     if (terminated)
                         length++;
-                    endPosition.ݖ = endPosition.ݖ + length;
-                    outerPosition.ݖ = outerPosition.ݖ + length;
-                    startPosition.ݖ = startPosition.ݖ + length;
-                    innerPosition.ݖ = innerPosition.ݖ + length;
+                    endPosition.Line = endPosition.Line + length;
+                    outerPosition.Line = outerPosition.Line + length;
+                    startPosition.Line = startPosition.Line + length;
+                    innerPosition.Line = innerPosition.Line + length;
                     pending = false;
                 }
                 ShiftTail(delta);

@@ -271,10 +271,10 @@ namespace ۍ {
                 if (owner.Session.Services.ݑ(className, objectTypeName, eventName, handlerName, out afq)) {
                     // -5000 is replaced by the editor indent; other negative columns become an
                     // offset past it. With an indent of 2, a column of -3 becomes 5.
-                    if ((afq.ݓ == -5000))
-                        afq.ݓ = EditorOptions.ݔ;
-                    else if ((afq.ݓ < 0))
-                        afq.ݓ = (-afq.ݓ + EditorOptions.ݔ);
+                    if ((afq.Column == -5000))
+                        afq.Column = EditorOptions.ݔ;
+                    else if ((afq.Column < 0))
+                        afq.Column = (-afq.Column + EditorOptions.ݔ);
                     return 0;
                 }
 
@@ -362,15 +362,15 @@ namespace ۍ {
         public int GetMemberNavigationPoint
             (string className, string uniqueMemberId,
             TextSpan[] navigationSpan, out uint navigationItemId) {
-            if ((afq.ݓ == 0)) {
-                afq.ݖ = (afq.ݖ - 1);
-                afq.ݓ = EditorOptions.TabSize;
+            if ((afq.Column == 0)) {
+                afq.Line = (afq.Line - 1);
+                afq.Column = EditorOptions.TabSize;
             }
 
-            navigationSpan[0].iStartIndex = afq.ݓ;
-            navigationSpan[0].iStartLine = afq.ݖ;
-            navigationSpan[0].iEndIndex = afq.ݓ;
-            navigationSpan[0].iEndLine = afq.ݖ;
+            navigationSpan[0].iStartIndex = afq.Column;
+            navigationSpan[0].iStartLine = afq.Line;
+            navigationSpan[0].iEndIndex = afq.Column;
+            navigationSpan[0].iEndLine = afq.Line;
             navigationItemId = handlerItemId;
 
             return 0;
@@ -510,10 +510,10 @@ namespace ۍ {
             bool result = false;
 
             TextSpan primarySpan;
-            primarySpan.iStartLine = position.ݖ;
-            primarySpan.iStartIndex = position.ݓ;
-            primarySpan.iEndLine = position.ݖ;
-            primarySpan.iEndIndex = position.ݓ;
+            primarySpan.iStartLine = position.Line;
+            primarySpan.iStartIndex = position.Column;
+            primarySpan.iEndLine = position.Line;
+            primarySpan.iEndIndex = position.Column;
 
             TextSpan[] secondarySpans = new TextSpan[1];
 

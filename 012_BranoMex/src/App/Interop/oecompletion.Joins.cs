@@ -180,8 +180,6 @@ namespace App.Interop
 
         extension(global::b.SourcePosition position)
         {
-            /// <summary>The column (Column), as the editor's TextPosition names it.</summary>
-            public int ݓ { get { return position.Column; } }
         }
 
         extension(global::Editing.LineTokenizer tokenizer)

@@ -79,8 +79,8 @@ namespace App.Interop
         private string getLineTo(TextPosition aPoint)
         {
             string lResult = "";
-            if (aPoint.ݓ > 0)
-                lResult = BufferUtil2.Host.GetNameOf(new ۍ.TextRange(aPoint.ݖ, 0, aPoint.ݖ, aPoint.ݓ));
+            if (aPoint.Column > 0)
+                lResult = BufferUtil2.Host.GetNameOf(new ۍ.TextRange(aPoint.Line, 0, aPoint.Line, aPoint.Column));
             return lResult;
         }
 
@@ -138,7 +138,7 @@ namespace App.Interop
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
-                TokenItem lToken = lTokenizer.ڞ(lClickPoint.ݖ, lClickPoint.ݓ);
+                TokenItem lToken = lTokenizer.ڞ(lClickPoint.Line, lClickPoint.Column);
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
@@ -174,7 +174,7 @@ namespace App.Interop
                     // If the cursor is not at the start column of the attribute group, it sits
                     // past the attribute name, among its arguments. It is then treated as "left"
                     // of an attribute rather than on its name.
-                    if (loGroup != null && loGroup.GetStartPoint().ݓ != lClickPoint.ݓ)
+                    if (loGroup != null && loGroup.GetStartPoint().Column != lClickPoint.Column)
                     {
                         leftAttribute = true;
                         inAttribute = false;
@@ -932,9 +932,9 @@ namespace App.Interop
             try
             {
                 TextPosition p = BufferUtil2.Cursor.ࢫ;
-                pStart = p.ݖ;
-                length = p.ݓ;
-                lineHeight = p.ݓ;
+                pStart = p.Line;
+                length = p.Column;
+                lineHeight = p.Column;
             }
             catch (Exception)
             {
