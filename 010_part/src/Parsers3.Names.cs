@@ -143,7 +143,6 @@ namespace CoreModel
 
     public partial class MethodDefinition
     {
-
         /// <summary>The body reads the method's result variable (ExpressionParser.____ marks it where Result is used).</summary>
         public bool UsesResult { get; set; }
 
@@ -242,12 +241,8 @@ namespace CoreModel
 
 namespace CoreModel
 {
-    // _/ExpressionParser.cs's names for a named argument's place, a call's named arguments and
-    // appending an item to an array literal.
-    public partial class NamedArgument
-    {
-    }
-
+    // _/ExpressionParser.cs's names for a call's named arguments and appending an item to an
+    // array literal.
     public partial class CallNode
     {
         public NamedArgumentList jjh { get { return NamedArguments; } set { NamedArguments = value; } }

@@ -42,12 +42,8 @@ namespace CoreModel
             delegateType.GetMethods(TypeFindMethodsMask.All, "INVOKE", methods);
             return methods.Count == 1 ? methods.GetItem(0) : null;
         }
-
     }
 
-    public partial class ArgumentList
-    {
-    }
 }
 
 namespace CoreModel

@@ -10,10 +10,6 @@ namespace CoreModel
         public TypeReference ᇞ { get { return DeclaringType; } }
     }
 
-    public partial class MethodSymbol
-    {
-    }
-
     public partial class ParamRefNode
     {
         /// <summary>The receiver the field is read from (the same as Instance).</summary>
@@ -33,10 +29,6 @@ namespace CoreModel
     {
         /// <summary>The node's type (the same as Type).</summary>
         public TypeReference ৼ { get { return Type; } set { Type = value; } }
-    }
-
-    public partial class ArgumentLoad
-    {
     }
 
     public partial class MethodCallNode
@@ -62,16 +54,11 @@ namespace CoreModel
         /// <summary>The array indexed (the same as ArrayOperand; the code generator also calls it Target).</summary>
         public ExpressionNode jiw { get { return ArrayOperand; } set { ArrayOperand = value; } }
         public ExpressionNode Target { get { return ArrayOperand; } set { ArrayOperand = value; } }
-
     }
 }
 
 namespace CoreModel
 {
-    public partial class TypeReference
-    {
-    }
-
     public sealed partial class Helpers
     {
         /// <summary>An ordinal kind: an integer kind, Boolean (1) or Char (2) (the binary emitter's pointer-plus-ordinal test).</summary>
@@ -79,13 +66,6 @@ namespace CoreModel
 
         /// <summary>The unsigned integer kinds (IsIntegerKindCode's set): the binary emitter's unsigned instruction variants.</summary>
         public static bool IsUnsignedCode(int kind) { return IsIntegerKindCode(kind); }
-    }
-}
-
-namespace CoreModel
-{
-    public partial class FieldSymbol
-    {
     }
 }
 
@@ -251,21 +231,10 @@ namespace CodeModel
 
 namespace CoreModel
 {
-    public partial class MethodCallNode
-    {
-    }
-
     public partial class MethodDefinition
     {
         /// <summary>The method's parameters (the same as Parameters).</summary>
         public ItemList jsy { get { return Parameters; } }
-    }
-}
-
-namespace CoreModel
-{
-    public partial class ConstantNode
-    {
     }
 }
 

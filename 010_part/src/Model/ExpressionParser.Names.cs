@@ -8,10 +8,6 @@ namespace CoreModel
         public MethodDefinition ᒆ { get { return Method; } }
     }
 
-    public partial class ExpressionNode
-    {
-    }
-
     public partial class MethodSymbol
     {
         /// <summary>The type that declares the method (DeclaringType).</summary>
@@ -98,7 +94,6 @@ namespace CoreModel
         /// <summary>The method's name (Name) and its key (UpperName).</summary>
         public string ጘ { get { return Name; } }
         public string irj { get { return UpperName; } }
-
     }
 
     public partial class MethodDefinition
@@ -108,14 +103,6 @@ namespace CoreModel
 
         /// <summary>The method's parameters (Parameters).</summary>
         public ItemList iri { get { return Parameters; } }
-    }
-
-    public partial class ParameterSymbol
-    {
-    }
-
-    public partial class ArgumentList
-    {
     }
 
     public sealed partial class Helpers
@@ -135,10 +122,6 @@ namespace CoreModel
         /// <summary>The array type created (Type) and the lengths given (Dimensions).</summary>
         public TypeReference ৼ { get { return Type; } set { Type = value; } }
         public ArgumentList ሄ { get { return Dimensions; } }
-    }
-
-    public partial class MethodList
-    {
     }
 
     public partial class GenericInstance

@@ -3,8 +3,8 @@ namespace SyntaxTree
 	/// <summary>
 	/// A line and column in a text buffer, zero-based as the editor counts them. The files name
 	/// the two numbers several ways: x and y are the fields (the caret position is read into them
-	/// by reference); Line/Column (LinePos, lnCharIndex), line/column and Line/Column are the same two
-	/// numbers. Positions compare by line, then column.
+	/// by reference); Line/Column (LinePos, lnCharIndex) and line/column are the same two numbers.
+	/// Positions compare by line, then column.
 	/// </summary>
 	public partial struct TextPosition
 	{

@@ -178,10 +178,6 @@ namespace App.Interop
             public string ᆌ { get { return symbol.TypeName; } }
         }
 
-        extension(global::b.SourcePosition position)
-        {
-        }
-
         extension(global::Editing.LineTokenizer tokenizer)
         {
             /// <summary>The token at the line and column (PositionToToken).</summary>
