@@ -3,6 +3,6 @@
 /// </summary>
 internal class AssemblyGeneratorFactory : App.Codegen.CodeGeneratorFactory {
     public override App.Codegen.CodeGenerator NewInstance() {
-        return new Ӕ.AssemblyGenerator();
+        return new BackEnd.AssemblyGenerator();
     }
 }

@@ -1,2 +1,2 @@
-// The tests drive the back end's own classes (Ӕ.MethodDefinitionNode, Ӕ.AssemblyGenerator), which are internal.
+// The tests drive the back end's own classes (BackEnd.MethodDefinitionNode, BackEnd.AssemblyGenerator), which are internal.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("010_part.Tests")]

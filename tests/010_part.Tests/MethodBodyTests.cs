@@ -5,7 +5,7 @@ using App.Codegen;
 using BranoMex.Prirara.PERWAPI;
 using Xunit;
 using ዡ;
-using Ӕ;
+using BackEnd;
 
 /// <summary>A method body emitted through the back end (MethodDefinitionNode over the PE writer), written and run.</summary>
 public class MethodBodyTests

@@ -5,7 +5,7 @@ using BranoMex.Prirara.PERWAPI;
 using Xunit;
 using ዡ;
 using CoreModel;
-using Ӕ;
+using BackEnd;
 using Constant = CodeModel.ConstantInitializer;
 
 /// <summary>Method bodies made of the compiler's model (statements and expressions), emitted by the code generator, written and run.</summary>

@@ -16,7 +16,7 @@ global using TypeArgumentList = b.GenericArgumentsNode;
 global using MemberSectionNode = b.Scope;
 // The compiler-only ExportAttribute type (its constructors take a CallingConvention), which the
 // code model registers beside the loaded types.
-global using EnumTypeSymbol = Ӕ.ExportAttributeType;
+global using EnumTypeSymbol = BackEnd.ExportAttributeType;
 
 namespace a
 {

@@ -428,7 +428,7 @@ public enum OpCode : int {
   UnsafeNotAllowed = 311,
   InvalidSetting = 312,
   UnknownEvent = 313,
-  // What the back end (Ӕ.AssemblyGenerator) reports while it writes the output.
+  // What the back end (BackEnd.AssemblyGenerator) reports while it writes the output.
   CannotCreateOutputFile = 314,
   CannotDeleteSymbolFile = 315,
   DllImportRequiresExternal = 316,

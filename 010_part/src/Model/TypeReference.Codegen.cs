@@ -121,6 +121,6 @@ namespace CoreModel
     public partial class ContextInfo
     {
         /// <summary>The app domain the permission sets of security attributes are built in (made on first use).</summary>
-        public Ӕ.AppDomainHolder SecurityDomain { get; set; }
+        public BackEnd.AppDomainHolder SecurityDomain { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-namespace Ӕ
+namespace BackEnd
 {
     using System;
     using System.Collections.Generic;
@@ -530,7 +530,7 @@ namespace Ӕ
     }
 }
 
-namespace Ӕ
+namespace BackEnd
 {
     using System;
     using App.Codegen;
@@ -738,7 +738,7 @@ namespace Ӕ
     }
 }
 
-namespace Ӕ
+namespace BackEnd
 {
     using System.Runtime.InteropServices;
     using CoreModel;
@@ -782,7 +782,7 @@ namespace Ӕ
     }
 }
 
-namespace Ӕ
+namespace BackEnd
 {
     using System.Collections.Generic;
     using System.IO;

@@ -1,4 +1,4 @@
-namespace Ӕ
+namespace BackEnd
 {
     using System.Collections.Generic;
 

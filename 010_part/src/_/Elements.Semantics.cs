@@ -1,4 +1,4 @@
-namespace Ӕ
+namespace BackEnd
 {
   /// <summary>
   /// Supplies a resolution on request and does not say when it is computed.

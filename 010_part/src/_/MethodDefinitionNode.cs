@@ -7,7 +7,7 @@ using PER = BranoMex.Prirara.PERWAPI;
 using Meta = ዡ;
 using Sym = CoreModel;
 
-namespace Ӕ {
+namespace BackEnd {
     /// <summary>
     /// Writes the signature, attributes and IL body of one method. It also folds a comparison
     /// emitted just before a conditional branch into a single compare-and-branch instruction.

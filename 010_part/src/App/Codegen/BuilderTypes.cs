@@ -2,7 +2,7 @@ namespace App.Codegen;
 
 using System;
 
-// The back end's kinds and node contracts that Builders.cs and Ӕ.MethodDefinitionNode name but
+// The back end's kinds and node contracts that Builders.cs and BackEnd.MethodDefinitionNode name but
 // nothing declared. MethodDefinitionNode's IAstType/ITypeRef are ITypeScope, IMethodNode is
 // IReference, IFieldNode is IMemberReference, IGenericParameterNode is IGenericParamBuilder,
 // ILocalNode is ILocalBuilder, IParameterNode is IParameterBuilder, IMethodDefinitionNode is

@@ -12,7 +12,7 @@ namespace App.Codegen
     using CoreModel;
 
     /// <summary>
-    /// The back end a ModuleEmitter drives (Ӕ.AssemblyGenerator writes .NET assemblies): the
+    /// The back end a ModuleEmitter drives (BackEnd.AssemblyGenerator writes .NET assemblies): the
     /// emitter selects one by name through a CodeGeneratorFactory, hands it the build's
     /// compilation parameters, then Begin, the type and member requests, and Generate.
     /// </summary>
