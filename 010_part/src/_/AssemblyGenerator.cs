@@ -1,6 +1,5 @@
 namespace BackEnd
 {
-    using e;
     using System;
     using System.Collections;
     using System.Collections.Generic;

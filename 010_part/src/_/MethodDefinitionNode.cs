@@ -431,7 +431,7 @@ namespace BackEnd {
                             // Assigned writes four instructions in the Full strong-name form
                             // (ldnull, ceq, push 0, ceq) and two otherwise (ldnull, cgt.un). The
                             // step-back must follow the same StrongName test.
-                            if (mNodes.StrongName == e.StrongNameKind.Full) {
+                            if (mNodes.StrongName == StrongNameKind.Full) {
                                 mCilWriter.Position -= 4;
                             } else {
                                 mCilWriter.Position -= 2;
@@ -498,7 +498,7 @@ namespace BackEnd {
                     // each comparison keeps its own sense: Less becomes blt.
                     switch (mLastOp) {
                         case Operation.Assigned:
-                            if (mNodes.StrongName == e.StrongNameKind.Full) {
+                            if (mNodes.StrongName == StrongNameKind.Full) {
                                 mCilWriter.Position -= 4;
                             } else {
                                 mCilWriter.Position -= 2;
@@ -860,7 +860,7 @@ namespace BackEnd {
                 // 2) must match the step-back in EmitBranch. The paired AdjustStack calls record
                 // the one-slot peak from ldnull.
                 case Operation.Assigned:
-                    if (mNodes.StrongName == e.StrongNameKind.Full) {
+                    if (mNodes.StrongName == StrongNameKind.Full) {
                         mContext.AdjustStack(1);
                         mContext.AdjustStack(-1);
                         mCilWriter.Inst(Meta.ILCode.ldnull);

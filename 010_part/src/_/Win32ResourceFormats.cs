@@ -1,4 +1,4 @@
-namespace e
+namespace BackEnd
 {
     using System;
     using System.Collections.Generic;

@@ -62,7 +62,7 @@ namespace App.Codegen
         public IList<CompileReference> References { get; set; } = new List<CompileReference>();
         /// <summary>Resources with a language go to satellite assemblies.</summary>
         public bool GenerateSatellites { get; set; }
-        public e.StrongNameKind StrongName { get; set; }
+        public BackEnd.StrongNameKind StrongName { get; set; }
 
         /// <summary>The identity of the written assembly, once Generate has computed it.</summary>
         public byte[] OutputPublicKeyToken { get; private set; }
@@ -249,7 +249,7 @@ namespace App.Codegen
     }
 }
 
-namespace e
+namespace BackEnd
 {
     /// <summary>
     /// How the output is strong-named; under Full, the "assigned" test is written as
