@@ -1,6 +1,6 @@
-using Ỗ;
+using SignatureNodes;
 
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Node for a body; visitors receive it through VisitBody.

@@ -1,4 +1,4 @@
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Literal with a Level; dispatches to VisitBlock rather than VisitLiteral.

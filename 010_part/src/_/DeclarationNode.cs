@@ -1,4 +1,4 @@
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Shared declaration data for nodes; it does not implement Accept.

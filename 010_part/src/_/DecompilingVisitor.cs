@@ -1,4 +1,4 @@
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Empty default for every node visit, so subclasses override only the node kinds they need.

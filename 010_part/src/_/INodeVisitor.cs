@@ -1,4 +1,4 @@
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Visitor of the signature nodes: each node's Accept calls the one method for its kind

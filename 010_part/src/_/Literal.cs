@@ -1,4 +1,4 @@
-namespace Ỗ
+namespace SignatureNodes
 {
 	internal class Literal : DeclarationNode
 	{

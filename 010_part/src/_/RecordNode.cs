@@ -1,7 +1,7 @@
-using Ỗ;
+using SignatureNodes;
 using Binary;
 
-namespace Ỗ
+namespace SignatureNodes
 {
 	/// <summary>
 	/// Node holding a table of rows; visitors receive it through VisitRecord.

@@ -1,7 +1,7 @@
-using Ỗ;
+using SignatureNodes;
 using Binary;
 
-namespace Ỗ
+namespace SignatureNodes
 {
 	internal sealed class Resolution : ResolutionBase
 	{

@@ -1,5 +1,5 @@
 // Moved out of Elements.Common.Interface.cs (which does not compile yet): the method signature nodes
-// of namespace Ỗ (DeclarationNode.Visibility) read it.
+// of namespace SignatureNodes (DeclarationNode.Visibility) read it.
 namespace Compiler.Metadata
 {
   /// <summary>
