@@ -1,7 +1,6 @@
 using System;
 using BranoMex.Prirara.PERWAPI;
 using TypeReference = BranoMex.Prirara.PERWAPI.NestedClassRef;
-using AttributeConstructorRef = ዡ.AttributeConstructorRef;
 
 /// <summary>
 /// Answers symbol-writer queries about names and tokens from the PE file being emitted.

@@ -10,7 +10,7 @@ using System.Reflection;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>
     /// A branch target. It points at the instruction written next after MarkLabel.

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using ዡ;
 
 namespace BranoMex.Prirara.PERWAPI
 {
@@ -91,7 +90,7 @@ namespace BranoMex.Prirara.PERWAPI
         }
     }
 
-    public partial class PropertyDefBuilder : ዡ.MetaDataMember
+    public partial class PropertyDefBuilder : MetaDataMember
     {
         internal readonly PropertyDefinition Definition;
 
@@ -107,7 +106,7 @@ namespace BranoMex.Prirara.PERWAPI
         public override uint GetToken() { return this.Definition.MetadataToken.ToUInt32(); }
     }
 
-    public partial class EventDefBuilder : ዡ.MetaDataMember
+    public partial class EventDefBuilder : MetaDataMember
     {
         internal readonly EventDefinition Definition;
 
@@ -234,7 +233,7 @@ namespace BranoMex.Prirara.PERWAPI
     }
 }
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>The In, Out and Optional attributes of a parameter (ECMA-335 II.23.1.13).</summary>
     [Flags]

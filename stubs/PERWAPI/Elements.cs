@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using Mono.Cecil;
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     /// <summary>
     /// A type as it appears in a signature. Resolve gives the Cecil type for the module written.
@@ -315,7 +315,7 @@ namespace BranoMex.Prirara.PERWAPI
         /// <summary>
         /// blob is the attribute's value blob (ECMA-335 II.23.3), prolog included.
         /// </summary>
-        public virtual void AddCustomAttribute(ዡ.AttributeConstructorRef constructor, byte[] blob)
+        public virtual void AddCustomAttribute(AttributeConstructorRef constructor, byte[] blob)
         {
             if (this.AttributeOwner == null)
             {
@@ -327,7 +327,7 @@ namespace BranoMex.Prirara.PERWAPI
         /// <summary>
         /// Attaches a permission set (its serialized blob) with its security action.
         /// </summary>
-        internal static void AddSecurity(ISecurityDeclarationProvider owner, ዡ.ConstantKind action, byte[] blob)
+        internal static void AddSecurity(ISecurityDeclarationProvider owner, ConstantKind action, byte[] blob)
         {
             owner.SecurityDeclarations.Add(new SecurityDeclaration((SecurityAction) action, blob));
         }
@@ -336,7 +336,7 @@ namespace BranoMex.Prirara.PERWAPI
     /// <summary>
     /// A named class (defined here or referenced from another assembly).
     /// </summary>
-    public abstract partial class MetaDataItem : ዡ.TypeSignature
+    public abstract partial class MetaDataItem : TypeSignature
     {
         public string NameSpace;
         public string Name;

@@ -4,7 +4,6 @@
 // marshalling info (ECMA-335 II.23.4).
 using System.Collections.Generic;
 using Mono.Cecil;
-using ዡ;
 
 namespace BranoMex.Prirara.PERWAPI
 {

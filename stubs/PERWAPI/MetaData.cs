@@ -4,7 +4,6 @@
 // kinds of element those answers tell apart (nested class references and definitions, arrays,
 // generic parameters). Compiled into 010_part. Tokens are Cecil's, final once the file is written.
 using System.Collections.Generic;
-using ዡ;
 
 namespace BranoMex.Prirara.PERWAPI
 {
@@ -148,7 +147,7 @@ namespace BranoMex.Prirara.PERWAPI
     }
 }
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     public partial class VectorSignature : BranoMex.Prirara.PERWAPI.ArrayBaseType
     {
@@ -221,7 +220,7 @@ namespace BranoMex.Prirara.PERWAPI
     }
 }
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     public partial class GenericParam
     {

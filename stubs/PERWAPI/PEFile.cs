@@ -1,7 +1,7 @@
 // Stand-in for the file, assembly, class and method builders of BranoMex.Prirara.PERWAPI, the
 // PE-writer library 010's output side is written against (outside code no registry serves).
 // Compiled into 010_part, because the library's members take enums 010 declares itself
-// (ዡ.StringKind, the ECMA attribute enums TypeDefFlags, MethodDefFlags, FieldDefFlags, MethodImplFlags
+// (StringKind, the ECMA attribute enums TypeDefFlags, MethodDefFlags, FieldDefFlags, MethodImplFlags
 // in _/MetadataEnums.cs). Only the members 010 calls. The image
 // is built and written by Mono.Cecil.
 using System;
@@ -10,7 +10,6 @@ using System.IO;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using Mono.Cecil.Rocks;
-using ዡ;
 
 namespace BranoMex.Prirara.PERWAPI
 {

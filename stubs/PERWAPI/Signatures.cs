@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using Mono.Cecil;
 
-namespace ዡ
+namespace BranoMex.Prirara.PERWAPI
 {
     public enum ModifierKind
     {
@@ -194,7 +194,6 @@ namespace ዡ
 
 namespace BranoMex.Prirara.PERWAPI
 {
-    using ዡ;
 
     public abstract partial class MetaDataItem
     {

@@ -4,7 +4,6 @@ using System.Reflection;
 using App.Codegen;
 using BranoMex.Prirara.PERWAPI;
 using Xunit;
-using ዡ;
 using BackEnd;
 
 /// <summary>A method body emitted through the back end (MethodDefinitionNode over the PE writer), written and run.</summary>

@@ -3,7 +3,6 @@ using System.Reflection;
 using App.Codegen;
 using BranoMex.Prirara.PERWAPI;
 using Xunit;
-using ዡ;
 using CoreModel;
 using BackEnd;
 using Constant = CodeModel.ConstantInitializer;

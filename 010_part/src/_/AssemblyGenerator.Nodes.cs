@@ -4,7 +4,6 @@ namespace BackEnd
     using System.Collections.Generic;
     using App.Codegen;
     using BranoMex.Prirara.PERWAPI;
-    using ዡ;
     using CoreModel;
 
     // The handles AssemblyGenerator gives out for the elements of the file it writes; each wraps
@@ -535,7 +534,6 @@ namespace BackEnd
     using System;
     using App.Codegen;
     using BranoMex.Prirara.PERWAPI;
-    using ዡ;
     using CoreModel;
 
     /// <summary>A field of another assembly (or of a generic instance).</summary>
@@ -565,9 +563,9 @@ namespace BackEnd
         public override IReference GetMethodRef(MethodSymbol method)
         {
             TypeSignature owner = this.ResolveType(method.DeclaringType, false);
-            if (owner is ዡ.ModifiedType)
+            if (owner is BranoMex.Prirara.PERWAPI.ModifiedType)
             {
-                owner = ((ዡ.ModifiedType) owner).GetUnmodifiedType(); // an array's Get, Set, Address or constructor: on the array, not its bounds' marker
+                owner = ((BranoMex.Prirara.PERWAPI.ModifiedType) owner).GetUnmodifiedType(); // an array's Get, Set, Address or constructor: on the array, not its bounds' marker
             }
             if (owner == null)
             {

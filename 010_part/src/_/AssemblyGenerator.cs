@@ -16,7 +16,6 @@ namespace BackEnd
     using ModifiedType = CoreModel.ModifiedType;
     using StrongNameKeys = Compiler.StrongNameKeys;
     using App.Codegen;
-    using ዡ;
     using BranoMex.Prirara.PERWAPI;
     using BranoMex.Prirara.Project;
 
@@ -685,7 +684,7 @@ namespace BackEnd
                 }
                 if (conventionType != null)
                 {
-                    ((MethodDef) target).SetReturnType(new ዡ.ModifiedType(((MethodDef) target).GetReturnType(), ModifierKind.Optional, conventionType));
+                    ((MethodDef) target).SetReturnType(new BranoMex.Prirara.PERWAPI.ModifiedType(((MethodDef) target).GetReturnType(), ModifierKind.Optional, conventionType));
                 }
                 // The export attribute is consumed here and never written as a custom attribute.
                 attribute = null;
@@ -1343,13 +1342,13 @@ namespace BackEnd
                         // An integer subrange is emitted as its base type with an optional
                         // modifier that points to the range marker class. This keeps the signature
                         // compatible with the plain base type.
-                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
+                        signature = new BranoMex.Prirara.PERWAPI.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), ModifierKind.Optional, this.GetRangeMarkerClass(type.Low, type.High));
                     }
                     else
                     {
-                        signature = new ዡ.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
+                        signature = new BranoMex.Prirara.PERWAPI.ModifiedType(this.ResolveType(((ModifiedType) type).ModActualType, false), (((ModifiedType) type).IsOptional ? ModifierKind.Optional : ModifierKind.Required), this.ResolveType(((ModifiedType) type).ModifierType, false) as MetaDataItem);
                     }
-                    if ((((ዡ.ModifiedType) signature).GetModifierClass() == null) && (((ModifiedType) type).ModifierType is UnresolvedTypeSymbol))
+                    if ((((BranoMex.Prirara.PERWAPI.ModifiedType) signature).GetModifierClass() == null) && (((ModifiedType) type).ModifierType is UnresolvedTypeSymbol))
                     {
                         UnresolvedTypeSymbol unresolved = (UnresolvedTypeSymbol) ((ModifiedType) type).ModifierType;
                         assemblyRef = this.externalAssemblyRefs[unresolved.Module] as AssemblyRefBuilder;
@@ -1387,11 +1386,11 @@ namespace BackEnd
                         // modifiers are added as classes.
                         ValueTypeBuilder classRef = unresolved.IsOpenGeneric ? assemblyRef.AddValueClass(nameSpace, name) : assemblyRef.AddClass(nameSpace, name);
                         type.Payload = classRef;
-                        ((ዡ.ModifiedType) signature).SetModifierClass(classRef);
+                        ((BranoMex.Prirara.PERWAPI.ModifiedType) signature).SetModifierClass(classRef);
                     }
                     // If the modifier class still cannot be resolved, the type gets no reference
                     // and an error is reported.
-                    if (((ዡ.ModifiedType) signature).GetModifierClass() == null)
+                    if (((BranoMex.Prirara.PERWAPI.ModifiedType) signature).GetModifierClass() == null)
                     {
                         this.Validator.AddDiagnostic(type, OpCode.InvalidAttributeArgument, "");
                         this.Emitter.HasErrors = true;
@@ -1451,7 +1450,7 @@ namespace BackEnd
                             {
                                 return this.GetTypeRef(((FutureType) type).ElementType);
                             }
-                            signature = new ዡ.ModifiedType(this.ResolveType(type.GenInstType, true), ModifierKind.Optional, this.GetMarkerClass("future$", true));
+                            signature = new BranoMex.Prirara.PERWAPI.ModifiedType(this.ResolveType(type.GenInstType, true), ModifierKind.Optional, this.GetMarkerClass("future$", true));
                             result = new TypeReferenceHandle(this, signature, type);
                             type.Payload = result;
                             return result;
@@ -1493,7 +1492,7 @@ namespace BackEnd
                         {
                             return this.GetTypeRef(((FutureType) type).ElementType);
                         }
-                        signature = new ዡ.ModifiedType(signature, ModifierKind.Optional, this.GetMarkerClass("future$", true));
+                        signature = new BranoMex.Prirara.PERWAPI.ModifiedType(signature, ModifierKind.Optional, this.GetMarkerClass("future$", true));
                         result = new TypeReferenceHandle(this, signature, type);
                     }
                     else
@@ -1537,7 +1536,7 @@ namespace BackEnd
                         }
                         // A single-dimension array type is emitted as a plain vector tagged with
                         // an optional marker class that records its rank and bounds.
-                        signature = new ዡ.ModifiedType(new VectorSignature(this.ResolveType(type.SubType, true)), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
+                        signature = new BranoMex.Prirara.PERWAPI.ModifiedType(new VectorSignature(this.ResolveType(type.SubType, true)), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
                         result = new TypeReferenceHandle(this, signature, type);
                         type.Payload = result;
                         return result;
@@ -1552,7 +1551,7 @@ namespace BackEnd
                         // For arrays with non-zero or explicit bounds, the signature carries zero
                         // low bounds and no sizes. The real bounds are kept only in the marker
                         // class name.
-                        signature = new ዡ.ModifiedType(new BoundArraySignature(this.ResolveType(type.SubType, true), (uint) type.ArrayDim, lowBounds, new int[0]), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
+                        signature = new BranoMex.Prirara.PERWAPI.ModifiedType(new BoundArraySignature(this.ResolveType(type.SubType, true), (uint) type.ArrayDim, lowBounds, new int[0]), ModifierKind.Optional, this.GetArrayMarkerClass((uint) type.ArrayDim, type.LowBounds, type.HighBounds));
                         result = new TypeReferenceHandle(this, signature, type);
                         type.Payload = result;
                         return result;

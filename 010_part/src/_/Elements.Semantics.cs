@@ -5,6 +5,6 @@ namespace BackEnd
   /// </summary>
   internal interface IResolutionProvider
   {
-    ዡ.MetaDataMember GetResolution();
+    BranoMex.Prirara.PERWAPI.MetaDataMember GetResolution();
   }
 }

@@ -1,4 +1,4 @@
-namespace ዡ;
+namespace BranoMex.Prirara.PERWAPI;
 
 /// <summary>
 /// The codes fall into two bands: single values up to 224, and values from 65024 up. Those above

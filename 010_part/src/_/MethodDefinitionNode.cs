@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using App.Codegen;
 using PER = BranoMex.Prirara.PERWAPI;
-using Meta = ዡ;
+using Meta = BranoMex.Prirara.PERWAPI;
 using Sym = CoreModel;
 
 namespace BackEnd {

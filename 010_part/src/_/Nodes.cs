@@ -1,4 +1,4 @@
-namespace ዡ {
+namespace BranoMex.Prirara.PERWAPI {
   public class PrimaryRecord : StatementBlockNode {
     public PrimaryRecord(NodeType pBlockType, NodeType pStatementType) : base(pBlockType, pStatementType) {}
 

@@ -58,9 +58,9 @@ namespace SignatureNodes
 	
 	internal class OriginInfo
 	{
-		public ዡ.ElementTypeCode Source;
+		public BranoMex.Prirara.PERWAPI.ElementTypeCode Source;
 		
-		public OriginInfo(ዡ.ElementTypeCode source)
+		public OriginInfo(BranoMex.Prirara.PERWAPI.ElementTypeCode source)
 		{
 			Source = source;
 		}
