@@ -6,7 +6,7 @@ using TokenKind = Tokens.TokenKind;
 
 namespace b
 {
-  public class TokenList : List<BranoMex.Prirara.TokenWrapper.TokenItem>, Ⴤ.ITokenSink
+  public class TokenList : List<BranoMex.Prirara.TokenWrapper.TokenItem>, BranoMex.Prirara.TokenWrapper.ITokenSink
   {
     private const String cEndExternalSource = "{#ENDEXTERNALSOURCE}";
 
@@ -167,7 +167,7 @@ namespace b
 
     #region Loading
 
-    void Ⴤ.ITokenSink.Add(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
+    void BranoMex.Prirara.TokenWrapper.ITokenSink.Add(BranoMex.Prirara.TokenWrapper.TokenItem aToken)
     {
       BranoMex.Prirara.TokenWrapper.TokenItem lTrailingDirective = null;
 
@@ -243,7 +243,7 @@ namespace b
         foreach (BranoMex.Prirara.TokenWrapper.TokenItem lToken in aTokens)
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Ⴤ.ITokenSink)this).Add(lToken);
+            ((BranoMex.Prirara.TokenWrapper.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
 
@@ -269,7 +269,7 @@ namespace b
 
           if (lToken != lLastToken && lToken.Kind != TokenKind.None)
           {
-            ((Ⴤ.ITokenSink)this).Add(lToken);
+            ((BranoMex.Prirara.TokenWrapper.ITokenSink)this).Add(lToken);
             lLastToken = lToken;
           }
         }

@@ -1,6 +1,4 @@
-namespace Ⴤ;
-
-using BranoMex.Prirara.TokenWrapper;
+namespace BranoMex.Prirara.TokenWrapper;
 
 public interface ITokenSink {
   /// <summary>
