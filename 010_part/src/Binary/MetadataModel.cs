@@ -1,4 +1,4 @@
-namespace ḍ
+namespace Binary
 {
     /// <summary>
     /// The image a metadata root belongs to.

@@ -4,7 +4,7 @@ namespace Binary
 	{
 		private MetadataRoot.MetadataHeader header;
 		
-		private ḍ.Image owner;
+		private Image owner;
 		
 		private StreamTable streams;
 		
@@ -32,12 +32,12 @@ namespace Binary
 			}
 		}
 		
-		internal MetadataRoot(ḍ.Image owner)
+		internal MetadataRoot(Image owner)
 		{
 			this.owner = owner;
 		}
 		
-		public ḍ.Image GetOwner()
+		public Image GetOwner()
 		{
 			return owner;
 		}
@@ -54,7 +54,7 @@ namespace Binary
 			visitor.EndVisit(this);
 		}
 		
-		public sealed class MetadataHeader : MetadataElement, ḍ.IPart
+		public sealed class MetadataHeader : MetadataElement, IPart
 		{
 			public const uint Signature = 1112167234u;
 			
