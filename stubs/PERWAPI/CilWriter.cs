@@ -1,7 +1,7 @@
 // Stand-in for the instruction buffer of BranoMex.Prirara.PERWAPI, the PE-writer library 010's
 // output side is written against (outside code no registry serves). Compiled into 010_part. Only
 // the members 010 calls; the instruction codes are 010's own ILCode, ILBranchCode... enums
-// (_/MetadataEnums.cs), whose values are the ECMA-335 opcodes. Instructions are kept in order until
+// (BranoMex/Prirara/PERWAPI/MetadataEnums.cs), whose values are the ECMA-335 opcodes. Instructions are kept in order until
 // the method is completed, then turned into a Mono.Cecil method body (labels, exception blocks,
 // argument and local slots resolved there).
 using System;

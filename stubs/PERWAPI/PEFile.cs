@@ -2,7 +2,7 @@
 // PE-writer library 010's output side is written against (outside code no registry serves).
 // Compiled into 010_part, because the library's members take enums 010 declares itself
 // (StringKind, the ECMA attribute enums TypeDefFlags, MethodDefFlags, FieldDefFlags, MethodImplFlags
-// in _/MetadataEnums.cs). Only the members 010 calls. The image
+// in BranoMex/Prirara/PERWAPI/MetadataEnums.cs). Only the members 010 calls. The image
 // is built and written by Mono.Cecil.
 using System;
 using System.Collections.Generic;

@@ -51,7 +51,7 @@ namespace FrontEnd
 		/// <summary>
 		/// The class's constructor at index; a class without one (a display class just made) gets
 		/// its parameterless public constructor first, whose body calls the inherited one, as the
-		/// iterator's closure class gets it (_/_.cs).
+		/// iterator's closure class gets it (FrontEnd/IteratorRewriter.cs).
 		/// </summary>
 		internal static MethodDefinition ᕼ(this ClassSymbol type, int index)
 		{

@@ -26,7 +26,7 @@ namespace CoreModel
 
         public Prirara.Compiler.PropertyDefinition Property { get; set; }
 
-        // The expression parser's (_/ExpressionParser.cs) names for the members above.
+        // The expression parser's (FrontEnd/ExpressionParser.cs) names for the members above.
         public string jov { get { return UpperName; } set { UpperName = value; } }
         public string ጘ { get { return Name; } set { Name = value; } }
         public TypeReference ৼ { get { return Type; } set { Type = value; } }

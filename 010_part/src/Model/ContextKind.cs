@@ -4,7 +4,7 @@ namespace CoreModel
     /// What a scope (ScopeContext.Kind / Context) is parsing or resolving: the parsers set it as they
     /// enter a body, block or clause, and the resolvers test it to decide what a name may mean
     /// there. The names are the callers'; AttributeArgument is CompilerProject's name for the
-    /// parser's AttributeArguments. The parser in _/ExpressionParser.cs sets and tests some kinds by
+    /// parser's AttributeArguments. The parser in FrontEnd/ExpressionParser.cs sets and tests some kinds by
     /// number (Expression 4, Postcondition 9, MethodReference 11, StaticMethodReference 12,
     /// Statement 14, and 3 for a statement that does not begin with a name), so those keep them.
     /// </summary>

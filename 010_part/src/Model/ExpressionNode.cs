@@ -82,7 +82,7 @@ namespace CoreModel
         ᘣ = TypeOf, ᘙ = AnonymousMethod, Computed = Call,
     }
 
-    // _/ExpressionParser.cs and _/_.cs set some kinds by number: Normal 0, Constructor 2, PropertyGetter 6
+    // FrontEnd/ExpressionParser.cs and FrontEnd/IteratorRewriter.cs set some kinds by number: Normal 0, Constructor 2, PropertyGetter 6
     public enum CallKind
     {
         Normal,

@@ -85,7 +85,7 @@ namespace CoreModel
         /// <summary>A method the compiler generates with its body already bound (TypeSynthesizer's members, the iterator rewriter's).</summary>
         public bool IsSynthetic { get; set; }
 
-        // The iterator rewriter's (_/_.cs) names: IsSynthetic is IsSynthetic; ᛖ is copied from the iterator
+        // The iterator rewriter's (FrontEnd/IteratorRewriter.cs) names: IsSynthetic is IsSynthetic; ᛖ is copied from the iterator
         // method to its public replacement and read nowhere.
         public object ᛖ { get; set; }
     }

@@ -344,7 +344,7 @@ namespace CoreModel
     }
 
     /// <summary>
-    /// How an expression is being resolved. Bit 1 (_/ExpressionParser.cs tests it by number) makes a
+    /// How an expression is being resolved. Bit 1 (FrontEnd/ExpressionParser.cs tests it by number) makes a
     /// colon end the expression instead of starting member access: case labels set it, and it is
     /// cleared inside parentheses; Statement, CaseLabel and NoColonAccess are its callers' names.
     /// </summary>

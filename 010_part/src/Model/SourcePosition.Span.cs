@@ -41,7 +41,7 @@ namespace CoreModel
             EndOffset = other.EndOffset;
         }
 
-        // _/ExpressionParser.cs's names: Assign copies a whole place (Assign), CopyStartFrom its start (CopyStartFrom).
+        // FrontEnd/ExpressionParser.cs's names: Assign copies a whole place (Assign), CopyStartFrom its start (CopyStartFrom).
 
         /// <summary>Takes the start of a node's, type's or member's place (ExpressionParser.____).</summary>
         public void AssignStart(SourceLocation location)

@@ -42,7 +42,7 @@ namespace CoreModel
         // the code generator's: an array with declared bounds (ArrayType's LowBounds/HighBounds),
         // an array of open length (ArrayTypeBase's ElementType)
         StaticArray = MultiDimArray, DynamicArray = Array,
-        // _/ExpressionParser.cs's: an instantiated generic type
+        // FrontEnd/ExpressionParser.cs's: an instantiated generic type
         ᓷ = GenericInstance,
 
         /// <summary>

@@ -228,7 +228,7 @@ namespace CoreModel
             return taken;
         }
 
-        // The names _/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
+        // The names FrontEnd/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
         public TokenKind jnt { get { return KeywordToken; } }
         // An identifier's key (Key); any other token's text as written (a string or number literal).
         public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
