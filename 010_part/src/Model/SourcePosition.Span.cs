@@ -43,7 +43,7 @@ namespace CoreModel
 
         // FrontEnd/ExpressionParser.cs's names: Assign copies a whole place (Assign), CopyStartFrom its start (CopyStartFrom).
 
-        /// <summary>Takes the start of a node's, type's or member's place (ExpressionParser.____).</summary>
+        /// <summary>Takes the start of a node's, type's or member's place (ResolutionRules.cs).</summary>
         public void AssignStart(SourceLocation location)
         {
             SourcePosition place = new SourcePosition();
