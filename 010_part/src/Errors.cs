@@ -485,14 +485,13 @@ public class Session : SourceLocation, IBuildInfo
     }
 
 
-    // The unit's engine as the parsers name it. DeferResolve (Session.edd) is isBuilt: while the
+    // The unit's engine as the parsers name it. DeferResolve is isBuilt: while the
     // interface section is read (or an enum's values, a lambda's body whose parameters have no
     // types yet, a query), names are resolved once the whole expression stands.
     public Engine Tokenizer { get { return engine; } }
     public Engine Lexer { get { return engine; } }
     public Engine Scanner { get { return engine; } }
     public bool DeferResolve { get { return isBuilt; } set { isBuilt = value; } }
-    public bool edd { get { return DeferResolve; } set { DeferResolve = value; } }
     // The unit as the parsers name it (context.Unit / context.Source): its fields under their names.
     public CompilerProject Project { get { return host; } }
     public string FileName { get { return name; } }

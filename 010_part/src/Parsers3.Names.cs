@@ -122,7 +122,7 @@ namespace CoreModel
     using System.Collections.Generic;
 
     /// <summary>
-    /// An old(x) value of a postcondition: the expression (Value, the parser's jtm) saved at the
+    /// An old(x) value of a postcondition: the expression (Value) saved at the
     /// method's entry into a local (Target, Target). The rewriter assigns each one first in the body
     /// (MethodContracts.OldValues).
     /// </summary>
@@ -131,14 +131,6 @@ namespace CoreModel
         public ConstantCacheEntry() : base(null)
         {
         }
-
-        public ExpressionNode jtm { get { return Value; } set { Value = value; } }
-    }
-
-    public partial class MethodContracts
-    {
-        /// <summary>The old values (OldValues), as _/ExpressionParser.cs names them.</summary>
-        public List<ConstantCacheEntry> jtj { get { return OldValues; } set { OldValues = value; } }
     }
 
     public partial class MethodDefinition
@@ -156,21 +148,6 @@ namespace CoreModel
         /// </summary>
         public List<Prirara.Compiler.ResolvedReference> References { get; set; }
     }
-
-    public partial class ExpressionNode
-    {
-        /// <summary>Both nodes name the same variable (AreEqual).</summary>
-        public static bool ᗶ(ExpressionNode left, ExpressionNode right) { return AreEqual(left, right); }
-    }
-}
-
-namespace CodeModel
-{
-    public sealed partial class SymbolDefinition
-    {
-        /// <summary>Names the symbol (SetName), as _/ExpressionParser.cs's old-value locals do.</summary>
-        public void gcc(string name, string upperName) { SetName(name, upperName); }
-    }
 }
 
 namespace CoreModel
@@ -182,13 +159,6 @@ namespace CoreModel
     public sealed class ThisReference : Prirara.Compiler.TypedExpression
     {
         public override ValueKind ValueKind { get { return ValueKind.Inherited; } }
-    }
-
-    public partial class CallNode
-    {
-        /// <summary>An inherited call (IsInherited) written out (IsExplicitCall), as _/ExpressionParser.cs names them.</summary>
-        public bool jjk { get { return IsInherited; } set { IsInherited = value; } }
-        public bool jjj { get { return IsExplicitCall; } set { IsExplicitCall = value; } }
     }
 }
 
@@ -241,25 +211,10 @@ namespace CoreModel
 
 namespace CoreModel
 {
-    // _/ExpressionParser.cs's names for a call's named arguments and appending an item to an
-    // array literal.
-    public partial class CallNode
-    {
-        public NamedArgumentList jjh { get { return NamedArguments; } set { NamedArguments = value; } }
-    }
-
+    // _/ExpressionParser.cs's name for appending an item to an array literal.
     public partial class ArrayExpression
     {
         public void ݯ(ExpressionNode item) { Items.Add(item); }
-    }
-}
-
-public sealed partial class ItemList
-{
-    /// <summary>The number of items (Count), as _/ExpressionParser.cs names it.</summary>
-    public int ሏ
-    {
-        get { return Count; }
     }
 }
 

@@ -613,7 +613,7 @@ namespace a
 				// system namespace, which every unit uses without naming it.
 				// The alias stands for its target (Integer is Int32), so a parameter of alias type
 				// matches an argument of the target type.
-				String systemName = CoreModel.Helpers.__n98487298a64a135521f82915 + "." + name;
+				String systemName = CoreModel.Helpers.PriraraSystemUpper + "." + name;
 				if (this.TypeCache.TryGetValue(systemName, out result))
 					return UnwrapLink(result);
 				result = this.Settings.LookupType(systemName);

@@ -248,16 +248,16 @@ namespace a {
         else Result = "#" + ((int)s.AsChar).ToString();
         break;
       case 3:
-        Result = s.ږ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsSByte.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 4:
-        Result = s.ڐ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsByte.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 5:
-        Result = s.ړ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsInt16.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 6:
-        Result = s.ڙ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsUInt16.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 7:
         Result = s.AsInt32.ToString(NumberFormatInfo.InvariantInfo);
@@ -272,7 +272,7 @@ namespace a {
         Result = s.AsUInt64.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 11:
-        Result = s.ڗ.ToString(NumberFormatInfo.InvariantInfo);
+        Result = s.AsSingle.ToString(NumberFormatInfo.InvariantInfo);
         break;
       case 12:
         Result = s.AsDouble.ToString(NumberFormatInfo.InvariantInfo);
@@ -323,7 +323,7 @@ namespace a {
       return Result;
     }
     protected void LoadSystemTypes() {
-      string prefix = CoreModel.Helpers.__n98487298a64a135521f82915 + ".";
+      string prefix = CoreModel.Helpers.PriraraSystemUpper + ".";
       string cirrusPrefix = "BranoMex.Prirara.System.";
       EnterLock();
       try {

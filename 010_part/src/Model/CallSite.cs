@@ -25,12 +25,6 @@ namespace CoreModel
         public bool IsTransparent { get; set; }
 
         public Prirara.Compiler.PropertyDefinition Property { get; set; }
-
-        // The expression parser's (_/ExpressionParser.cs) names for the members above.
-        public string jov { get { return UpperName; } set { UpperName = value; } }
-        public string ጘ { get { return Name; } set { Name = value; } }
-        public TypeReference ৼ { get { return Type; } set { Type = value; } }
-        public ExpressionNode jow { get { return Value; } set { Value = value; } }
     }
 
     /// <summary>
@@ -60,10 +54,6 @@ namespace CoreModel
 
         /// <summary>Set when the generated type is a value type (a "record" initializer).</summary>
         public bool IsValueType { get; set; }
-
-        // The expression parser's names for IsValueType and Clauses.
-        public bool jos { get { return IsValueType; } set { IsValueType = value; } }
-        public List<LambdaClause> joq { get { return clauses; } }
 
         /// <summary>
         /// Sets Key from the shape: each member's name and type, the generic parameters in scope and
@@ -99,9 +89,6 @@ namespace CoreModel
         public override ValueKind ValueKind { get { return ValueKind.Anonymous; } }
 
         public CallSite Site { get; set; }
-
-        /// <summary>The expression parser's name for Site.</summary>
-        public CallSite jop { get { return Site; } set { Site = value; } }
     }
 
     /// <summary>

@@ -34,12 +34,6 @@ namespace CoreModel
         }
     }
 
-    public partial class BlockNode
-    {
-        /// <summary>ExpressionPumper's name for Prelude (the statements run before the value).</summary>
-        public CodeModel.ElementBase2 ᘊ { get { return Prelude; } set { Prelude = value; } }
-    }
-
     public partial class ArrayExpression
     {
         /// <summary>

@@ -92,9 +92,6 @@ namespace CoreModel
 {
     public sealed partial class Helpers
     {
-        /// <summary>The language's system namespace, upper-cased (PriraraSystemUpper): the key its type aliases are registered under.</summary>
-        public static string __n98487298a64a135521f82915 { get { return PriraraSystemUpper; } }
-
         /// <summary>A type's name as a constructor's hint caption shows it (OverloadResolver.GetTypeName).</summary>
         public static string գ(TypeReference type)
         {

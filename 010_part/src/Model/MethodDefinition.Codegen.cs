@@ -58,8 +58,5 @@ namespace CoreModel
         {
             LocalIndex = index;
         }
-
-        /// <summary>ExpressionPumper's name for LocalIndex.</summary>
-        public int jhw { get { return LocalIndex; } set { LocalIndex = value; } }
     }
 }

@@ -88,12 +88,6 @@ namespace CoreModel
         {
             return IsCompatibleWith(target, source);
         }
-
-        /// <summary>_/ExpressionParser.cs's name for IsCompatibleWith(target, source, tags, allowWidening).</summary>
-        public bool س(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool allowWidening)
-        {
-            return IsCompatibleWith(target, source, tags, allowWidening);
-        }
     }
 
     public partial class ArrayExpression

@@ -176,17 +176,8 @@ namespace CoreModel
         public object Unit { get { return Session; } set { Session = value; } }
     }
 
-    public partial class ArgumentList
-    {
-        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
-        public ArgumentSlot ݯ() { return Add(); }
-    }
-
     public partial class ArgumentSlot
     {
-        /// <summary>The argument's value (Value).</summary>
-        public ExpressionNode ո { get { return Value; } set { Value = value; } }
-
         /// <summary>The type the argument is bound to (Type).</summary>
         public TypeReference ExpectedType { get { return Type; } set { Type = value; } }
     }

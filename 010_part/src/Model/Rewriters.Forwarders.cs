@@ -53,56 +53,17 @@ namespace CoreModel
 
         /// <summary>A new field of the class (CreateField).</summary>
         public FieldSymbol NewField() { return CreateField(); }
-        public FieldSymbol ࢅ() { return CreateField(); }
-
-        public AccessLevel ᔩ { get { return Visibility; } set { Visibility = value; } }
-        public TypeReference ᔬ { get { return DeclaringType; } set { DeclaringType = value; } }
-        public TypeReference ᕂ { get { return BaseType; } set { BaseType = value; } }
-        public System.Collections.Generic.List<TypeReference> ᔪ { get { return NestedTypes; } }
-        public void acq(string name, string upperName) { SetName(name, upperName); }
     }
 
     public partial class MethodDefinition
     {
         /// <summary>The place of the body's end (EndLocation), where the invariant calls go.</summary>
         public SourcePosition EndPosition { get { return EndLocation; } }
-        public string ᇒ { get { return UpperName; } }
-    }
-
-    public abstract partial class GenericParameterSymbol
-    {
-        public string ᆷ { get { return Name; } }
-        public string iwf { get { return UpperName; } }
     }
 
     public partial class FieldSymbol
     {
-        public void apo(string name, string upperName) { SetName(name, upperName); }
         public string DisplayName { get { return Name; } }
-    }
-}
-
-namespace CodeModel
-{
-    public partial class ArgumentItem
-    {
-        public string jit { get { return Name; } }
-        public string ᇒ { get { return UpperName; } }
-    }
-
-    public sealed partial class SymbolDefinition
-    {
-        public string jtb { get { return UpperName; } }
-        public string jru { get { return UpperName; } }
-    }
-}
-
-namespace BranoMex.Prirara.Compiler
-{
-    // LambdaRewriter's names for copying a method's type parameter onto its display class.
-    public partial class GenericParam
-    {
-        public void acq(string name, string upperName) { SetNames(name, upperName); }
     }
 }
 
@@ -110,18 +71,6 @@ namespace BranoMex.Prirara.Compiler
 public partial class AnonymousType
 {
     public TypeCacheEntry Definition { get { return Origin; } }
-}
-
-namespace CoreModel
-{
-    public abstract partial class ValidatorBase
-    {
-        /// <summary>LambdaRewriter's inference step: whether source fits target, filling tags with the type arguments it settles (IsCompatibleWith).</summary>
-        public bool س(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags)
-        {
-            return IsCompatibleWith(target, source, tags);
-        }
-    }
 }
 
 namespace CodeModel
@@ -136,8 +85,6 @@ namespace CodeModel
     public sealed partial class SymbolDefinition
     {
         public bool ଡ଼ { get { return IsIgnored; } set { IsIgnored = value; } }
-        public bool ᜌ { get { return IsReferenced; } set { IsReferenced = value; } }
-        public void gcd() { MarkUsed(); }
     }
 }
 

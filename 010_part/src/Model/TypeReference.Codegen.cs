@@ -36,11 +36,6 @@ namespace CoreModel
         public MethodSymbol SetMethod { get { return setter ?? (setter = MakeAccessor("Set", null, ParameterMode.Value, true)); } }
         public MethodSymbol AddressMethod { get { return addresser ?? (addresser = MakeAccessor("Address", SubType, ParameterMode.Var, false)); } }
 
-        /// <summary>ExpressionPumper's names for GetMethod, AddressMethod and SetMethod.</summary>
-        public MethodSymbol jgh { get { return GetMethod; } }
-        public MethodSymbol jgi { get { return AddressMethod; } }
-        public MethodSymbol jgj { get { return SetMethod; } }
-
         /// <summary>
         /// The constructor new arrays of this type are made with: one length per dimension, or none
         /// when the bounds are declared (the lengths are the type's own; MemberBuilder creates such

@@ -1,8 +1,8 @@
 namespace CoreModel
 {
     /// <summary>
-    /// What CompilerProject asks the engine about a place in the source (session.Tokenizer.ehp /
-    /// eic): whether a message is shown there, and whether the Delphi-compatible syntax holds there.
+    /// What CompilerProject asks the engine about a place in the source (IsMessageShown /
+    /// IsDelphiCompatibleAt): whether a message is shown there, and whether the Delphi-compatible syntax holds there.
     /// </summary>
     public partial class Engine
     {
@@ -11,13 +11,11 @@ namespace CoreModel
         /// that hides a message for a stretch of source, so every message is shown.
         /// </summary>
         public bool IsMessageShown(int offset, string code) { return true; }
-        public bool ehp(int offset, string code) { return IsMessageShown(offset, code); }
 
         /// <summary>
         /// Whether the Delphi-compatible syntax holds at that offset (an interface's ['{GUID}'] read
         /// as a Guid attribute). The mode is set for the whole file.
         /// </summary>
         public bool IsDelphiCompatibleAt(int offset) { return DelphiCompatible; }
-        public bool eic(int offset) { return IsDelphiCompatibleAt(offset); }
     }
 }

@@ -229,12 +229,8 @@ namespace CoreModel
         }
 
         // The names _/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
-        public TokenKind jnt { get { return KeywordToken; } }
         // An identifier's key (Key); any other token's text as written (a string or number literal).
         public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
-        public TokenKind ehx() { return Peek(); }
-        public bool ehx(params TokenKind[] kinds) { return Peek(kinds); }
-        public void ehw(SourcePosition position) { MarkStart(position); }
 
         /// <summary>Sets a node's place to the current token (ehu).</summary>
         public void MarkStart(SourceLocation place) { ehu(place); }

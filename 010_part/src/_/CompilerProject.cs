@@ -681,7 +681,7 @@ namespace FrontEnd {
             }
             Session session;
             SourceFilesByName.TryGetValue(message.Position.File, out session);
-            if ((session == null) || session.Tokenizer.ehp(message.Position.StartOffset, message.Code()))
+            if ((session == null) || session.Tokenizer.IsMessageShown(message.Position.StartOffset, message.Code()))
                 base.AddMessage(message);
         }
 
@@ -1145,7 +1145,7 @@ namespace FrontEnd {
                         reference.SetNames(name, upperName);
                         resolved = ResolveTypeReference(scope, reference);
                         if (resolved == null) {
-                            if (((type != null) && type.IsInterface) && scope.Session.Tokenizer.eic(reference.Position.StartOffset) && (attribute.Arguments.Count == 0)) {
+                            if (((type != null) && type.IsInterface) && scope.Session.Tokenizer.IsDelphiCompatibleAt(reference.Position.StartOffset) && (attribute.Arguments.Count == 0)) {
                                 Prirara.Compiler.StringExpression first = null;
                                 Prirara.Compiler.StringExpression last = null;
                                 while (name.Contains("."

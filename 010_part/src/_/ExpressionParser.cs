@@ -13,7 +13,7 @@ namespace FrontEnd
     internal static ExpressionNode ParseFullExpression(ScopeContext scope)
     {
       var Result = ParseBinaryExpression(scope);
-      if (!scope.Session.edd)
+      if (!scope.Session.DeferResolve)
       {
         if (!CallBinder.Check(scope.Host,scope,Result) || !ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
         {
@@ -36,7 +36,7 @@ namespace FrontEnd
         return null;
       }
 
-      while ((scope.Session.Tokenizer.Token == TokenKind.GreaterOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.LessOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.GreaterThan) || (scope.Session.Tokenizer.Token == TokenKind.LessThan) || (scope.Session.Tokenizer.Token == TokenKind.Equal) || (scope.Session.Tokenizer.Token == TokenKind.NotEqual) || (scope.Session.Tokenizer.Token == TokenKind.In) || (scope.Session.Tokenizer.Token == TokenKind.Not) || (scope.Session.Tokenizer.Token == TokenKind.Is) || (scope.Session.Tokenizer.jnt == TokenKind.Implies))
+      while ((scope.Session.Tokenizer.Token == TokenKind.GreaterOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.LessOrEqual) || (scope.Session.Tokenizer.Token == TokenKind.GreaterThan) || (scope.Session.Tokenizer.Token == TokenKind.LessThan) || (scope.Session.Tokenizer.Token == TokenKind.Equal) || (scope.Session.Tokenizer.Token == TokenKind.NotEqual) || (scope.Session.Tokenizer.Token == TokenKind.In) || (scope.Session.Tokenizer.Token == TokenKind.Not) || (scope.Session.Tokenizer.Token == TokenKind.Is) || (scope.Session.Tokenizer.KeywordToken == TokenKind.Implies))
       {
         if (!CallBinder.Check(scope.Host,scope,Result))
         {
@@ -45,7 +45,7 @@ namespace FrontEnd
 
         // Token 154 is tested on the secondary kind, so it takes precedence over whatever the
         // primary kind holds.
-        var opType = scope.Session.Tokenizer.jnt == TokenKind.Implies ? TokenKind.Implies : scope.Session.Tokenizer.Token;
+        var opType = scope.Session.Tokenizer.KeywordToken == TokenKind.Implies ? TokenKind.Implies : scope.Session.Tokenizer.Token;
         var optionalOpType = false;
         // This token counts as a negation prefix only when the next token is the matching
         // operator; the position is saved first so that anything else rewinds and leaves the loop,
@@ -81,11 +81,11 @@ namespace FrontEnd
         // In this mode a comparison token that opens a skippable type-argument list after a typed
         // expression is read as a generic argument list, not as a less-than comparison; array,
         // this and other nodes are excluded from this path.
-        if ((opType == TokenKind.LessThan) && scope.Session.edd && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is CoreModel.ThisReference))
+        if ((opType == TokenKind.LessThan) && scope.Session.DeferResolve && ParseHelpers.SkipTypeArgumentList(scope, 1) && (Result is Prirara.Compiler.TypedExpression) && !(Result is Prirara.Compiler.ArrayExpression2) && !(Result is CoreModel.ThisReference))
         {
           var nc = new Prirara.Compiler.ArrayExpression2();
           GetLastChainLink((Prirara.Compiler.TypedExpression)Result).Next = nc;
-          scope.Session.Tokenizer.ehw(nc.Position);
+          scope.Session.Tokenizer.MarkStart(nc.Position);
           // The loop runs at least once because the element list starts empty, and after that only
           // while a comma follows the last element.
           while (scope.Session.Tokenizer.Token == TokenKind.Comma || nc.Elements.Count == 0)
@@ -175,7 +175,7 @@ namespace FrontEnd
         // the mode that skips resolution.
         if (opType == TokenKind.Implies)
         {
-          if (!scope.Session.edd)
+          if (!scope.Session.DeferResolve)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref Result))
             {
@@ -188,7 +188,7 @@ namespace FrontEnd
             }
           }
 
-          if (!scope.Session.edd)
+          if (!scope.Session.DeferResolve)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
@@ -203,7 +203,7 @@ namespace FrontEnd
 
           on2 = new CoreModel.ConditionalExpression(Result, new CodeModel.ConstantInitializer(scope.Host.FBooleanTypeDef, true), on2, null);
           on2.Position.Assign(Result.Position);
-          if (!scope.Session.edd)
+          if (!scope.Session.DeferResolve)
           {
             if (!ValueResolver.ResolveValueRef(scope.Host,scope,ref on2))
             {
@@ -263,9 +263,9 @@ namespace FrontEnd
           // A comparison chained after another comparison, such as a < b < c, is first offered to
           // BuildRangeExpression with the earlier operands; a null result falls back to an
           // ordinary nested binary node.
-          if (CoreModel.Helpers.IsRelationalOperator(connectType) && (Result is CoreModel.BinaryNode) && CoreModel.Helpers.IsRelationalOperator(((CoreModel.BinaryNode)Result).jje))
+          if (CoreModel.Helpers.IsRelationalOperator(connectType) && (Result is CoreModel.BinaryNode) && CoreModel.Helpers.IsRelationalOperator(((CoreModel.BinaryNode)Result).Operator))
           {
-            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((CoreModel.BinaryNode)Result).jjf, ((CoreModel.BinaryNode)Result).jjg, on2, ((CoreModel.BinaryNode)Result).jje, connectType, scope.Session);
+            var grouped = CompilerProject.BuildRangeExpression(scope.Host, scope, ((CoreModel.BinaryNode)Result).Left, ((CoreModel.BinaryNode)Result).Right, on2, ((CoreModel.BinaryNode)Result).Operator, connectType, scope.Session);
             if (grouped != null)
             {
               Result = grouped;
@@ -274,11 +274,11 @@ namespace FrontEnd
           }
 
           var newOp = new CoreModel.BinaryNode();
-          scope.Session.Tokenizer.ehw(newOp.Position);
+          scope.Session.Tokenizer.MarkStart(newOp.Position);
           newOp.Position.CopyStartFrom(Result.Position);
-          newOp.jjf = Result;
-          newOp.jjg = on2;
-          newOp.jje = connectType;
+          newOp.Left = Result;
+          newOp.Right = on2;
+          newOp.Operator = connectType;
           Result = newOp;
 
           // For the negated form of operator 53 the new binary node is wrapped in a negation unary
@@ -289,8 +289,8 @@ namespace FrontEnd
             {
               var lnot = new CoreModel.UnaryNode();
               scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)lnot.Position);
-              lnot.jjc = Result;
-              lnot.jjb = CoreModel.OperatorKind.Not;
+              lnot.Operand = Result;
+              lnot.Operator = CoreModel.OperatorKind.Not;
               Result = lnot;
             }
           }
@@ -359,7 +359,7 @@ namespace FrontEnd
               msg = ((CodeModel.ConstantInitializer)Result).Value.AsString + ((CodeModel.ConstantInitializer)on).Value.AsString;
               if (((CodeModel.ConstantInitializer)Result).Value.Kind != 13)
               {
-                ((CodeModel.ConstantInitializer)Result).Value.ԛ = scope.Host.FStringTypeDef;
+                ((CodeModel.ConstantInitializer)Result).Value.DeclaredType = scope.Host.FStringTypeDef;
               }
 
               ((CodeModel.ConstantInitializer)Result).Value.AsString = msg;
@@ -369,11 +369,11 @@ namespace FrontEnd
         }
 
         newOp = new CoreModel.BinaryNode();
-        scope.Session.Tokenizer.ehw(newOp.Position);
+        scope.Session.Tokenizer.MarkStart(newOp.Position);
         newOp.Position.CopyStartFrom(Result.Position);
-        newOp.jjf = Result;
-        newOp.jjg = on;
-        newOp.jje = connectType;
+        newOp.Left = Result;
+        newOp.Right = on;
+        newOp.Operator = connectType;
         Result = newOp;
       }
 
@@ -446,11 +446,11 @@ namespace FrontEnd
         }
 
         var newOp = new CoreModel.BinaryNode();
-        scope.Session.Tokenizer.ehw(newOp.Position);
+        scope.Session.Tokenizer.MarkStart(newOp.Position);
         newOp.Position.CopyStartFrom(Result.Position);
-        newOp.jjf = Result;
-        newOp.jjg = on;
-        newOp.jje = connectType;
+        newOp.Left = Result;
+        newOp.Right = on;
+        newOp.Operator = connectType;
         Result = newOp;
       }
 
@@ -471,7 +471,7 @@ namespace FrontEnd
       ExpressionNode Result;
       CoreModel.UnaryNode newOp;
       // new, true, false and from are soft keywords (identifiers to the scanner with the keyword kind).
-      switch (scope.Session.Tokenizer.jnt == TokenKind.New || scope.Session.Tokenizer.jnt == TokenKind.True || scope.Session.Tokenizer.jnt == TokenKind.False || scope.Session.Tokenizer.jnt == TokenKind.From ? scope.Session.Tokenizer.jnt : scope.Session.Tokenizer.Token)
+      switch (scope.Session.Tokenizer.KeywordToken == TokenKind.New || scope.Session.Tokenizer.KeywordToken == TokenKind.True || scope.Session.Tokenizer.KeywordToken == TokenKind.False || scope.Session.Tokenizer.KeywordToken == TokenKind.From ? scope.Session.Tokenizer.KeywordToken : scope.Session.Tokenizer.Token)
       {
         case TokenKind.Identifier:
         case TokenKind.Typeof:
@@ -527,8 +527,8 @@ namespace FrontEnd
 
             newOp = new CoreModel.UnaryNode();
             scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
-            newOp.jjb = CoreModel.OperatorKind.Not;
-            newOp.jjc = Result;
+            newOp.Operator = CoreModel.OperatorKind.Not;
+            newOp.Operand = Result;
             Result = newOp;
             break;
         case TokenKind.Minus:
@@ -543,8 +543,8 @@ namespace FrontEnd
 
             newOp = new CoreModel.UnaryNode();
             scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
-            newOp.jjb = CoreModel.OperatorKind.Minus;
-            newOp.jjc = Result;
+            newOp.Operator = CoreModel.OperatorKind.Minus;
+            newOp.Operand = Result;
             Result = newOp;
             break;
         case TokenKind.Plus:
@@ -557,8 +557,8 @@ namespace FrontEnd
 
             newOp = new CoreModel.UnaryNode();
             scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
-            newOp.jjb = CoreModel.OperatorKind.Plus;
-            newOp.jjc = Result;
+            newOp.Operator = CoreModel.OperatorKind.Plus;
+            newOp.Operand = Result;
             Result = newOp;
             break;
         case TokenKind.Nil:
@@ -574,7 +574,7 @@ namespace FrontEnd
               return null;
             }
 
-            if (!scope.Session.edd)
+            if (!scope.Session.DeferResolve)
             {
               Result = CallBinder.ⲗ(scope.Host,scope,Result);
             }
@@ -659,7 +659,7 @@ namespace FrontEnd
             ((CodeModel.ConstantInitializer)Result).Value.AsBoolean = false;
             break;
         default:
-            if (((scope.Session.Tokenizer.jnt == TokenKind.Async) && (scope.Session.Tokenizer.ehx() == TokenKind.Of)) || ((scope.Session.Tokenizer.jnt == TokenKind.Parallel) && (scope.Session.Tokenizer.ehx() == TokenKind.Async)) || ((scope.Session.Tokenizer.jnt == TokenKind.Future) && scope.Session.Tokenizer.ehx(TokenKind.Async, TokenKind.Of)) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || ((scope.Session.Tokenizer.jnt == TokenKind.Array) && scope.Session.Tokenizer.ehx(TokenKind.Of, TokenKind.OpenBracket)))
+            if (((scope.Session.Tokenizer.KeywordToken == TokenKind.Async) && (scope.Session.Tokenizer.Peek() == TokenKind.Of)) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Parallel) && (scope.Session.Tokenizer.Peek() == TokenKind.Async)) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Future) && scope.Session.Tokenizer.Peek(TokenKind.Async, TokenKind.Of)) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Array) && scope.Session.Tokenizer.Peek(TokenKind.Of, TokenKind.OpenBracket)))
             {
               Result = ResolutionRules.ResolveExpression(scope,null,(Core.InferenceMode)0);
               if (Result == null)
@@ -678,7 +678,7 @@ namespace FrontEnd
 
       // In the mode that skips resolution, postfix operators are kept as raw syntax; otherwise a
       // following member access, indexer or dot is bound and resolved at once.
-      if (scope.Session.edd)
+      if (scope.Session.DeferResolve)
       {
         Result = ParsePostfixOperators(scope,Result);
       }
@@ -709,7 +709,7 @@ namespace FrontEnd
 
       // Only valid in context 9 with a current method; the cache list is created lazily on the
       // method.
-      if (scope.Kind != (CoreModel.ContextKind)9 || scope.ᒆ == null)
+      if (scope.Kind != (CoreModel.ContextKind)9 || scope.Method == null)
       {
         scope.Host.ReportError(scope.Session,OpCode.ᤐ,"");
         return null;
@@ -720,9 +720,9 @@ namespace FrontEnd
         return null;
       }
 
-      if (((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj == null)
+      if (((CoreModel.MethodDefinition)scope.Method).Contract.OldValues == null)
       {
-        ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj = new List<CoreModel.ConstantCacheEntry>();
+        ((CoreModel.MethodDefinition)scope.Method).Contract.OldValues = new List<CoreModel.ConstantCacheEntry>();
       }
 
       int i;
@@ -730,10 +730,10 @@ namespace FrontEnd
       // gets a fresh slot.
       if ((value.ValueKind == CoreModel.ValueKind.Argument) || (value.ValueKind == CoreModel.ValueKind.Local))
       {
-        for (i = 0; i < ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj.Count; i++)
+        for (i = 0; i < ((CoreModel.MethodDefinition)scope.Method).Contract.OldValues.Count; i++)
         {
-          var cached = ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj[i];
-          if (CoreModel.ExpressionNode.ᗶ(cached.jtm, value))
+          var cached = ((CoreModel.MethodDefinition)scope.Method).Contract.OldValues[i];
+          if (CoreModel.ExpressionNode.AreEqual(cached.Value, value))
           {
             return cached.Target;
           }
@@ -741,18 +741,18 @@ namespace FrontEnd
       }
 
       var entry = new CoreModel.ConstantCacheEntry();
-      entry.jtm = value;
-      entry.Target = new CoreModel.ConstantHandle(((CoreModel.MethodDefinition)scope.ᒆ).AllocateTemp(scope.Host.GetArgumentType(scope.ᒆ,value)));
+      entry.Value = value;
+      entry.Target = new CoreModel.ConstantHandle(((CoreModel.MethodDefinition)scope.Method).AllocateTemp(scope.Host.GetArgumentType(scope.Method,value)));
       var nameAlt = global::Compiler.Printing.Printer.Format(scope,value);
 
       // Slots of that kind get paired lowercase and uppercase "old_" names taken from the value.
       if (entry.Target.ValueKind == CoreModel.ValueKind.Local)
       {
-        ((CoreModel.MethodDefinition)scope.ᒆ).Locals[((CoreModel.ConstantHandle)entry.Target).jhw].gcc("old_"+nameAlt, "OLD_"+CoreModel.Helpers.ToUpperSimple(nameAlt));
+        ((CoreModel.MethodDefinition)scope.Method).Locals[((CoreModel.ConstantHandle)entry.Target).LocalIndex].SetName("old_"+nameAlt, "OLD_"+CoreModel.Helpers.ToUpperSimple(nameAlt));
       }
 
-      entry.Target.Position.Assign(scope.ᒆ.Position);
-      ((CoreModel.MethodDefinition)scope.ᒆ).Contract.jtj.Add(entry);
+      entry.Target.Position.Assign(scope.Method.Position);
+      ((CoreModel.MethodDefinition)scope.Method).Contract.OldValues.Add(entry);
 
       return entry.Target;
     }
@@ -762,7 +762,7 @@ namespace FrontEnd
       CoreModel.ThisReference Result;
       // In this mode the construct becomes a this-reference followed by the rest of the
       // expression, without further checks.
-      if (scope.Session.edd)
+      if (scope.Session.DeferResolve)
       {
         Result = new CoreModel.ThisReference();
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
@@ -780,24 +780,24 @@ namespace FrontEnd
         return Result;
       }
 
-      if (scope.ᒆ == null)
+      if (scope.Method == null)
       {
         scope.Host.ReportError(scope.Session,OpCode.ᢾ,"");
         return null;
       }
 
-      if (scope.ᒆ.irh.ParentType == null)
+      if (scope.Method.DeclaringType.ParentType == null)
       {
         scope.Host.ReportError(scope.Session,(OpCode)26,"");
         return null;
       }
 
       ExpressionNode target;
-      if (scope.ᒆ.ላ)
+      if (scope.Method.IsStatic)
       {
         target = new CoreModel.LocalVariableExpression();
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
-        ((CoreModel.LocalVariableExpression)target).ԛ = scope.ᒆ.irh.ParentType;
+        ((CoreModel.LocalVariableExpression)target).Type = scope.Method.DeclaringType.ParentType;
       }
       else
       {
@@ -809,7 +809,7 @@ namespace FrontEnd
       // looked up under the reserved name that starts with the NUL character.
       if ((scope.Session.Tokenizer.Token == TokenKind.Identifier) || (scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0Create" : scope.Session.Tokenizer.Text),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0CREATE" : scope.Session.Tokenizer.ڞ),scope.ᒆ.irh.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0Create" : scope.Session.Tokenizer.Text),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0CREATE" : scope.Session.Tokenizer.ڞ),scope.Method.DeclaringType.ParentType,ref target))
         {
           case (CoreModel.ResolveResult)2:
             return null;
@@ -819,9 +819,9 @@ namespace FrontEnd
           default:
             if (target.ValueKind == CoreModel.ValueKind.Call)
             {
-              ((CoreModel.CallNode)target).jjk = true;
-              ((CoreModel.CallNode)target).jjj = true;
-              ((CoreModel.CallNode)target).jji = scope.ᒆ.irh.SelfType;
+              ((CoreModel.CallNode)target).IsInherited = true;
+              ((CoreModel.CallNode)target).IsExplicitCall = true;
+              ((CoreModel.CallNode)target).OwnerType = scope.Method.DeclaringType.SelfType;
             }
             else
             {
@@ -836,36 +836,36 @@ namespace FrontEnd
         // The bare form forwards every parameter of the current method, in order and with its
         // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
         // this.
-        if (((CoreModel.MethodDefinition)scope.ᒆ).ᇪ == CoreModel.MethodKind2.ClassConstructor)
+        if (((CoreModel.MethodDefinition)scope.Method).Kind == CoreModel.MethodKind2.ClassConstructor)
         {
           scope.Host.ReportError(scope.Session,OpCode.CallExpected,"");
           return null;
         }
 
         var call = new CoreModel.CallNode();
-        if (((CoreModel.MethodDefinition)scope.ᒆ).ᇪ == CoreModel.MethodKind2.Constructor)
+        if (((CoreModel.MethodDefinition)scope.Method).Kind == CoreModel.MethodKind2.Constructor)
         {
-          call.jjl = (CoreModel.CallKind)2;
+          call.Kind = (CoreModel.CallKind)2;
         }
         else
         {
-          call.jjl = (CoreModel.CallKind)0;
+          call.Kind = (CoreModel.CallKind)0;
         }
 
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
-        call.dno(scope.ᒆ.ጘ, scope.ᒆ.irj);
-        call.jji = scope.ᒆ.irh.SelfType;
-        call.jjk = true;
-        call.jjj = true;
+        call.SetMethodName(scope.Method.Name, scope.Method.UpperName);
+        call.OwnerType = scope.Method.DeclaringType.SelfType;
+        call.IsInherited = true;
+        call.IsExplicitCall = true;
         call.Self = target;
-        for (var i = 0; i < scope.ᒆ.iri.ሏ; i++)
+        for (var i = 0; i < scope.Method.Parameters.Count; i++)
         {
           target = new CoreModel.ArgumentLoad();
           scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
           ((CoreModel.ArgumentLoad)target).Index = i;
-          var slot = call.jjn.ݯ();
-          slot.ո = target;
-          slot.Mode = scope.ᒆ.iri[i].Modifier;
+          var slot = call.Arguments.Add();
+          slot.Value = target;
+          slot.Mode = scope.Method.Parameters[i].Modifier;
         }
 
         target = call;
@@ -873,7 +873,7 @@ namespace FrontEnd
 
       if (target.ValueKind == CoreModel.ValueKind.Call)
       {
-        ((CoreModel.CallNode)target).jjk = true;
+        ((CoreModel.CallNode)target).IsInherited = true;
       }
 
       if (!CallBinder.Check(scope.Host,scope,target))
@@ -945,7 +945,7 @@ namespace FrontEnd
       if (text.Length == 1 && !quoted)
       {
         Result = new CoreModel.ConstantValue(scope.Host.GetPrimitiveType(2));
-        Result.ڑ = text[0];
+        Result.AsChar = text[0];
       }
       else
       {
@@ -1080,7 +1080,7 @@ namespace FrontEnd
             Result = elements;
           }
 
-          scope.Session.Tokenizer.ehw(elements.Position);
+          scope.Session.Tokenizer.MarkStart(elements.Position);
           while ((scope.Session.Tokenizer.Token == TokenKind.Comma) || (elements.Elements.Count == 0))
           {
             if (elements.Elements.Count != 0)
@@ -1129,7 +1129,7 @@ namespace FrontEnd
             return null;
           }
 
-          scope.Session.Tokenizer.ehw(indexer.Position);
+          scope.Session.Tokenizer.MarkStart(indexer.Position);
         }
         else if (scope.Session.Tokenizer.Token == TokenKind.OpenParen)
         {
@@ -1156,7 +1156,7 @@ namespace FrontEnd
           }
 
           call.Body = namedArguments;
-          scope.Session.Tokenizer.ehw(call.Position);
+          scope.Session.Tokenizer.MarkStart(call.Position);
         }
         else
         {
@@ -1210,22 +1210,22 @@ namespace FrontEnd
       }
       scope.Session.Tokenizer.Next();
       var site = new CoreModel.CallSite(null);
-      site.jos = isAsync;
+      site.IsValueType = isAsync;
       for (;;)
       {
         var clause = new CoreModel.LambdaClause();
-        site.joq.Add(clause);
+        site.Clauses.Add(clause);
         if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
         {
           scope.Session.Tokenizer.SavePosition();
-          clause.jov = scope.Session.Tokenizer.ڞ;
-          clause.ጘ = scope.Session.Tokenizer.Text;
+          clause.UpperName = scope.Session.Tokenizer.ڞ;
+          clause.Name = scope.Session.Tokenizer.Text;
           scope.Session.Tokenizer.Next();
           if (scope.Session.Tokenizer.Token == TokenKind.Colon)
           {
             scope.Session.Tokenizer.Next();
-            clause.ৼ = TypeParser.ParseTypeReference(scope,null,"","");
-            if (clause.ৼ == null)
+            clause.Type = TypeParser.ParseTypeReference(scope,null,"","");
+            if (clause.Type == null)
             {
               scope.Host.HasFatalError = true;
               return null;
@@ -1246,8 +1246,8 @@ namespace FrontEnd
           else
           {
             scope.Session.Tokenizer.RestorePosition();
-            clause.jov = null;
-            clause.ጘ = null;
+            clause.UpperName = null;
+            clause.Name = null;
           }
         }
         var Result = ParseFullExpression(scope);
@@ -1257,7 +1257,7 @@ namespace FrontEnd
           return null;
         }
 
-        clause.jow = Result;
+        clause.Value = Result;
         if (scope.Session.Tokenizer.Token == TokenKind.CloseParen)
         {
           scope.Session.Tokenizer.Next();
@@ -1274,10 +1274,10 @@ namespace FrontEnd
         scope.Session.Tokenizer.Next();
       }
 
-      if (scope.Session.edd)
+      if (scope.Session.DeferResolve)
       {
         var Result2 = new CoreModel.LambdaBlock();
-        Result2.jop = site;
+        Result2.Site = site;
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result2.Position);
 
         return Result2;
@@ -1293,7 +1293,7 @@ namespace FrontEnd
       // one they fall through to type parsing.
       if ((scope.Session.Tokenizer.Token == TokenKind.Class) || (scope.Session.Tokenizer.Token == TokenKind.Record))
       {
-        if (scope.ᒆ != null)
+        if (scope.Method != null)
         {
           var isAsync = scope.Session.Tokenizer.Token == TokenKind.Record;
           scope.Session.Tokenizer.Next();
@@ -1302,7 +1302,7 @@ namespace FrontEnd
         }
       }
 
-      if (scope.Session.edd)
+      if (scope.Session.DeferResolve)
       {
         var Result = ParseFullExpression(scope);
         if (Result == null)
@@ -1324,7 +1324,7 @@ namespace FrontEnd
         return reference;
       }
 
-      if (((scope.Session.Tokenizer.jnt == TokenKind.Array) && scope.Session.Tokenizer.ehx(TokenKind.Of,TokenKind.OpenBracket)) || (scope.Session.Tokenizer.Token == TokenKind.String) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || (scope.Session.Tokenizer.Token == TokenKind.Object) || ((scope.Session.Tokenizer.jnt == TokenKind.Parallel) && (scope.Session.Tokenizer.ehx() == TokenKind.Async)) || ((scope.Session.Tokenizer.jnt == TokenKind.Future) && scope.Session.Tokenizer.ehx(TokenKind.Async,TokenKind.Of)) || ((scope.Session.Tokenizer.jnt == TokenKind.Async) && (scope.Session.Tokenizer.ehx() == TokenKind.Of)))
+      if (((scope.Session.Tokenizer.KeywordToken == TokenKind.Array) && scope.Session.Tokenizer.Peek(TokenKind.Of,TokenKind.OpenBracket)) || (scope.Session.Tokenizer.Token == TokenKind.String) || (scope.Session.Tokenizer.Token == TokenKind.Caret) || (scope.Session.Tokenizer.Token == TokenKind.Object) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Parallel) && (scope.Session.Tokenizer.Peek() == TokenKind.Async)) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Future) && scope.Session.Tokenizer.Peek(TokenKind.Async,TokenKind.Of)) || ((scope.Session.Tokenizer.KeywordToken == TokenKind.Async) && (scope.Session.Tokenizer.Peek() == TokenKind.Of)))
       {
         type = TypeParser.ParseTypeReference(scope,null,"","");
         if (type == null)
@@ -1432,9 +1432,9 @@ namespace FrontEnd
             }
             else
             {
-              for (var i = 0; i < type.ᆸ; i++)
+              for (var i = 0; i < type.GenericParameterCount; i++)
               {
-                nestedArgs.Insert(i,(CoreModel.TypeReference)type.ᆹ(i));
+                nestedArgs.Insert(i,(CoreModel.TypeReference)type.GetGenericParameter(i));
               }
             }
 
@@ -1444,7 +1444,7 @@ namespace FrontEnd
             {
               for (var j = candidates.Length - 1; j >= 0; j--)
               {
-                if (candidates[j].ᆸ == nestedArgs.Count)
+                if (candidates[j].GenericParameterCount == nestedArgs.Count)
                 {
                   nested = candidates[j];
                   break;
@@ -1464,7 +1464,7 @@ namespace FrontEnd
               return null;
             }
 
-            if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.CurrentType,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).ᇳ,((CoreModel.GenericInstance)nested).TypeArguments))
+            if (!GenericBinder.CheckConstraints(scope.Session,scope.Session,null,scope.CurrentType,(CoreModel.GenericInstance)nested,((CoreModel.GenericInstance)nested).GenericType,((CoreModel.GenericInstance)nested).TypeArguments))
             {
               return null;
             }
@@ -1481,7 +1481,7 @@ namespace FrontEnd
             }
             // A non-generic nested type inside a generic or instantiated outer type is closed over
             // the outer type's arguments.
-            if ((type.ᆸ != 0) || (type.Kind == CoreModel.TypeKind.ᓷ))
+            if ((type.GenericParameterCount != 0) || (type.Kind == CoreModel.TypeKind.ᓷ))
             {
               CoreModel.TypeReference[] outerArgs;
               if (type.Kind == CoreModel.TypeKind.ᓷ)
@@ -1494,10 +1494,10 @@ namespace FrontEnd
               }
               else
               {
-                outerArgs = new CoreModel.TypeReference[type.ᆸ];
+                outerArgs = new CoreModel.TypeReference[type.GenericParameterCount];
                 for (var k = 0; k < outerArgs.Length; k++)
                 {
-                  outerArgs[k] = type.ᆹ(k);
+                  outerArgs[k] = type.GetGenericParameter(k);
                 }
               }
 
@@ -1511,15 +1511,15 @@ namespace FrontEnd
       {
         var arrayAccess = new CoreModel.ArrayAccessNode();
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)arrayAccess.Position);
-        arrayAccess.ৼ = type.GetAsSimpleArray();
-        if (!ParseDelimitedExpressionList(scope,true,arrayAccess.ሄ))
+        arrayAccess.Type = type.GetAsSimpleArray();
+        if (!ParseDelimitedExpressionList(scope,true,arrayAccess.Dimensions))
         {
           return null;
         }
 
         // Creating an array must give exactly one dimension; any other count is a fatal error, but
         // the node is still returned.
-        if (arrayAccess.ሄ.Count != 1)
+        if (arrayAccess.Dimensions.Count != 1)
         {
           scope.Host.ReportError(scope.Session,OpCode.ᣟ,"1");
           scope.Host.HasFatalError = true;
@@ -1530,7 +1530,7 @@ namespace FrontEnd
 
       var call = new CoreModel.CallNode();
       scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
-      call.jji = type;
+      call.OwnerType = type;
       CoreModel.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
       {
@@ -1544,7 +1544,7 @@ namespace FrontEnd
         var oldContext = scope.Kind;
         // The delegate target is parsed in a special context depending on the method flag, and the
         // previous context is restored before any failure returns.
-        scope.Kind = (CoreModel.ContextKind)(scope.ᒆ.ላ ? 12 : 11);
+        scope.Kind = (CoreModel.ContextKind)(scope.Method.IsStatic ? 12 : 11);
         ExpressionNode target;
         if ((scope.Session.Tokenizer.Token == TokenKind.Self) || (scope.Session.Tokenizer.Token == TokenKind.Result) || (scope.Session.Tokenizer.Token == TokenKind.Identifier))
         {
@@ -1561,7 +1561,7 @@ namespace FrontEnd
           return null;
         }
 
-        call.jjn.ݯ().ո = target;
+        call.Arguments.Add().Value = target;
         if (scope.Session.Tokenizer.Token != TokenKind.CloseParen)
         {
           scope.Host.ReportError(scope.Session,(OpCode)10,"");
@@ -1571,9 +1571,9 @@ namespace FrontEnd
         scope.Session.Tokenizer.Next();
         call.Self = new CoreModel.LocalVariableExpression();
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
-        ((CoreModel.LocalVariableExpression)call.Self).ԛ = type;
-        call.jjl = (CoreModel.CallKind)2;
-        call.dno("","");
+        ((CoreModel.LocalVariableExpression)call.Self).Type = type;
+        call.Kind = (CoreModel.CallKind)2;
+        call.SetMethodName("","");
         call.ResolvedType = type;
         if (!CallBinder.CheckCall(scope.Host,scope,call))
         {
@@ -1583,9 +1583,9 @@ namespace FrontEnd
         return call;
       }
 
-      if (ParseNamedArgumentList(scope,call.jjn,ref namedArguments))
+      if (ParseNamedArgumentList(scope,call.Arguments,ref namedArguments))
       {
-        call.jjh = namedArguments;
+        call.NamedArguments = namedArguments;
         var requestedType = type;
         // An interface with a coclass is created through that class and then cast back to the
         // interface when the two types are not compatible.
@@ -1600,7 +1600,7 @@ namespace FrontEnd
 
         // A value type with no arguments and no parameterless constructor becomes a default-value
         // expression instead of a constructor call.
-        if (type.IsValueType && (type.Kind != CoreModel.TypeKind.ᓶ) && (call.jjn.Count == 0))
+        if (type.IsValueType && (type.Kind != CoreModel.TypeKind.ᓶ) && (call.Arguments.Count == 0))
         {
           var constructors = new CoreModel.MethodList();
           type.GetConstructors(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,true),constructors);
@@ -1645,17 +1645,17 @@ namespace FrontEnd
         {
           call.Self = new CoreModel.CallNode();
           scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
-          ((CoreModel.CallNode)call.Self).jji = type;
-          ((CoreModel.CallNode)call.Self).dno("Instance","INSTANCE");
-          ((CoreModel.CallNode)call.Self).jjl = (CoreModel.CallKind)6;
+          ((CoreModel.CallNode)call.Self).OwnerType = type;
+          ((CoreModel.CallNode)call.Self).SetMethodName("Instance","INSTANCE");
+          ((CoreModel.CallNode)call.Self).Kind = (CoreModel.CallKind)6;
           ((CoreModel.CallNode)call.Self).ResolvedType = type;
           if (!CallBinder.CheckCall(scope.Host,scope,(CoreModel.CallNode)call.Self))
           {
             return null;
           }
 
-          call.jjl = (CoreModel.CallKind)0;
-          call.dno("New","NEW");
+          call.Kind = (CoreModel.CallKind)0;
+          call.SetMethodName("New","NEW");
           call.ResolvedType = scope.Host.FObjectTypeDef;
           if (!CallBinder.CheckCall(scope.Host,scope,call))
           {
@@ -1664,22 +1664,22 @@ namespace FrontEnd
 
           var metaCast = new CoreModel.UnaryNode();
           scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)metaCast.Position);
-          metaCast.ԛ = type.IsMetaClassFor;
-          metaCast.jjb = CoreModel.OperatorKind.Cast;
-          metaCast.jjc = call;
+          metaCast.Type = type.IsMetaClassFor;
+          metaCast.Operator = CoreModel.OperatorKind.Cast;
+          metaCast.Operand = call;
           return metaCast;
         }
 
         call.Self = new CoreModel.LocalVariableExpression();
         scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
-        ((CoreModel.LocalVariableExpression)call.Self).ԛ = type;
-        call.jjl = (CoreModel.CallKind)2;
-        call.dno("","");
+        ((CoreModel.LocalVariableExpression)call.Self).Type = type;
+        call.Kind = (CoreModel.CallKind)2;
+        call.SetMethodName("","");
         call.ResolvedType = type;
-        call.jji = type;
+        call.OwnerType = type;
         if (CallBinder.CheckCall(scope.Host,scope,call))
         {
-          if (((object)requestedType != (object)type) && !scope.Host.س(requestedType,type,null,false))
+          if (((object)requestedType != (object)type) && !scope.Host.IsCompatibleWith(requestedType,type,null,false))
           {
             var cast = new CoreModel.UnaryNode((CoreModel.ExpressionNode)call,requestedType,CoreModel.OperatorKind.Cast);
             cast.Position.Assign(call.Position);
@@ -1728,7 +1728,7 @@ namespace FrontEnd
       scope.Flags = scope.Flags & ~(CoreModel.ModifierFlags)1;
       for (;;)
       {
-        var slot = arguments.ݯ();
+        var slot = arguments.Add();
         if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
           slot.Mode = CoreModel.ParameterMode.Out;
@@ -1740,8 +1740,8 @@ namespace FrontEnd
           scope.Session.Tokenizer.Next();
         }
 
-        slot.ո = ParseFullExpression(scope);
-        if (slot.ո == null)
+        slot.Value = ParseFullExpression(scope);
+        if (slot.Value == null)
         {
           scope.Flags = oldFlags;
           return false;
@@ -1797,13 +1797,13 @@ namespace FrontEnd
         CoreModel.ArgumentSlot slot = null;
         if (scope.Session.Tokenizer.Token == TokenKind.Out)
         {
-          slot = arguments.ݯ();
+          slot = arguments.Add();
           slot.Mode = CoreModel.ParameterMode.Out;
           scope.Session.Tokenizer.Next();
         }
         else if (scope.Session.Tokenizer.Token == TokenKind.Var)
         {
-          slot = arguments.ݯ();
+          slot = arguments.Add();
           slot.Mode = CoreModel.ParameterMode.Var;
           scope.Session.Tokenizer.Next();
         }
@@ -1829,7 +1829,7 @@ namespace FrontEnd
               }
 
               hasNamedArguments = true;
-              var named = namedArguments.ݯ();
+              var named = namedArguments.Add();
               scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)named.Position);
               scope.Session.Tokenizer.Next();
               named.Initialize(name,text);
@@ -1859,7 +1859,7 @@ namespace FrontEnd
 
         if (slot == null)
         {
-          slot = arguments.ݯ();
+          slot = arguments.Add();
         }
 
         // A positional argument after named ones is reported as fatal, but parsing goes on.
@@ -1869,8 +1869,8 @@ namespace FrontEnd
           scope.Host.HasFatalError = true;
         }
 
-        slot.ո = ParseFullExpression(scope);
-        if (slot.ո == null)
+        slot.Value = ParseFullExpression(scope);
+        if (slot.Value == null)
         {
           return false;
         }
@@ -1909,7 +1909,7 @@ namespace FrontEnd
 
       var nk = new CoreModel.LocalVariableExpression();
       scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)nk.Position);
-      nk.ԛ = typeRef;
+      nk.Type = typeRef;
 
       return nk;
     }

@@ -13,8 +13,8 @@ namespace FrontEnd
 		{
 			// The owner class comes from the current member's declaring class when there is a
 			// member, otherwise from the context class; no current member is reported as an error.
-			ClassSymbol owner = (ClassSymbol)(context.ᒆ != null ? context.ᒆ.irh : context.CurrentType);
-			if (owner == null || context.ᒆ == null)
+			ClassSymbol owner = (ClassSymbol)(context.Method != null ? context.Method.DeclaringType : context.CurrentType);
+			if (owner == null || context.Method == null)
 			{
 				project.AddDiagnostic(lambda, ErrorCode.ᢤ, "");
 				return null;
@@ -45,13 +45,13 @@ namespace FrontEnd
 			}
 			else
 			{
-				if (context.ᒆ.ChildScopes == null)
+				if (context.Method.ChildScopes == null)
 				{
-					context.ᒆ.ChildScopes = new ScopeList();
+					context.Method.ChildScopes = new ScopeList();
 				}
-				if (!context.ᒆ.ChildScopes.Contains(lambda.ScopeData))
+				if (!context.Method.ChildScopes.Contains(lambda.ScopeData))
 				{
-					context.ᒆ.ChildScopes.Add(lambda.ScopeData);
+					context.Method.ChildScopes.Add(lambda.ScopeData);
 				}
 			}
 			TypeSymbol enclosing = context.RuleSet;
@@ -90,7 +90,7 @@ namespace FrontEnd
 						((ReferenceTemp)lambda.Origin).Value = body;
 					}
 				}
-				argumentType = project.GetArgumentType(lambdaContext.ᒆ, body);
+				argumentType = project.GetArgumentType(lambdaContext.Method, body);
 			}
 			ExpressionNode coerced;
 			if (invokeMethod.Result.Type != null && lambda.IsPublic)
@@ -98,7 +98,7 @@ namespace FrontEnd
 				// The result type is computed, then recomputed after inference runs so it reflects
 				// any types that inference settled.
 				lambda.MemberList.ResultType = ((OverloadResolver)project).InstantiateType(delegateType, (IList<TypeReference>)null, invokeMethod.Result.Type);
-				project.س(lambda.MemberList.ResultType, argumentType, currentClosures);
+				project.IsCompatibleWith(lambda.MemberList.ResultType, argumentType, currentClosures);
 				lambda.MemberList.ResultType = ((OverloadResolver)project).InstantiateType(delegateType, (IList<TypeReference>)null, invokeMethod.Result.Type);
 				if (lambda.Origin != null && lambda.Origin.Kind == NodeKind2.Return && ((ReferenceTemp)lambda.Origin).Value != null)
 				{
@@ -110,13 +110,13 @@ namespace FrontEnd
 					if ((object)coerced != (object)((ReferenceTemp)lambda.Origin).Value)
 					{
 						((ReferenceTemp)lambda.Origin).Value = coerced;
-						argumentType = project.GetArgumentType(lambdaContext.ᒆ, coerced);
+						argumentType = project.GetArgumentType(lambdaContext.Method, coerced);
 					}
 				}
 			}
 			if (argumentType != null && argumentType.IsFuture && (lambda.MemberList.ResultType == null || !lambda.MemberList.ResultType.IsDelegate) && lambda.Origin != null && lambda.Origin.Kind == NodeKind2.Return && ((ReferenceTemp)lambda.Origin).Value != null)
 			{
-				((ReferenceTemp)lambda.Origin).Value = project.BindDelegateInvoke(lambdaContext.ᒆ, ((ReferenceTemp)lambda.Origin).Value, argumentType);
+				((ReferenceTemp)lambda.Origin).Value = project.BindDelegateInvoke(lambdaContext.Method, ((ReferenceTemp)lambda.Origin).Value, argumentType);
 			}
 			ValueTrackingVisitor tracker = new ValueTrackingVisitor(lambda, project, lambdaContext);
 			tracker.Visit(lambda.Origin);
@@ -146,8 +146,8 @@ namespace FrontEnd
 			SymbolDefinition local = new SymbolDefinition("@AnonymousLocals", "@ANONYMOUSLOCALS", constructorCall.InstantiatedType);
 			local.Position.Assign(method.Position);
 			local.ଡ଼ = true;
-			local.ᜌ = true;
-			local.gcd();
+			local.IsReferenced = true;
+			local.MarkUsed();
 			method.Locals.Add(local);
 			assignment.Target = new ConstantHandle(method.Locals.Count - 1);
 			assignment.Target.Position.Assign(method.Position);
@@ -214,7 +214,7 @@ namespace FrontEnd
 		internal static bool CreateDisplayClass(CompilerProject project, ScopeContext context, ClassSymbol ownerClass, MethodDefinition method, ScopeList scopes, out ClassSymbol displayClass)
 		{
 			displayClass = new ClassSymbol(context.aFile, project);
-			displayClass.ᔬ = ownerClass;
+			displayClass.DeclaringType = ownerClass;
 			int index = 1;
 			string prefix = "<>C__DISPLAYCLASS";
 			string suffix = "";
@@ -231,12 +231,12 @@ namespace FrontEnd
 			{
 				index++;
 			}
-			displayClass.acq("<>c__DisplayClass" + index.ToString("x") + suffix, prefix + index.ToString("x") + suffix);
-			displayClass.ᔩ = AccessLevel.ፄ;
-			displayClass.ᔬ = ownerClass;
+			displayClass.SetName("<>c__DisplayClass" + index.ToString("x") + suffix, prefix + index.ToString("x") + suffix);
+			displayClass.Visibility = AccessLevel.ፄ;
+			displayClass.DeclaringType = ownerClass;
 			project.AddCompilerGeneratedAttribute(displayClass);
-			displayClass.ᕂ = project.FObjectTypeDef;
-			ownerClass.ᔪ.Add((TypeReference)displayClass);
+			displayClass.BaseType = project.FObjectTypeDef;
+			ownerClass.NestedTypes.Add((TypeReference)displayClass);
 			displayClass.IsSealed = true;
 			if (!TypeValidator.ValidateTypeDefinition(project, displayClass) || !TypeValidator.ValidateTypeHierarchy(project, displayClass) || !TypeValidator.ValidateTypeSemantics(project, displayClass))
 			{
@@ -255,7 +255,7 @@ namespace FrontEnd
 					parameter = displayClass.AddGenericParameter();
 					parameter.SetParameterNo(displayClass.GenericParameterCount - 1);
 					source = method.GetGenericParameter(i);
-					parameter.acq(source.ᆷ, source.iwf);
+					parameter.SetNames(source.Name, source.UpperName);
 					parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
 					parameter.SetIsReference(source.IsReference);
 					for (int j = 0; j < source.ConstraintCount; j++)
@@ -276,9 +276,9 @@ namespace FrontEnd
 				{
 					typeArguments.Add((TypeReference)context.CurrentType.GetGenericParameter(i));
 				}
-				for (int i = 0; i < ((context.ᒆ is MethodDefinition) ? ((MethodDefinition)context.ᒆ).GenericParameterCount : 0); i++)
+				for (int i = 0; i < ((context.Method is MethodDefinition) ? ((MethodDefinition)context.Method).GenericParameterCount : 0); i++)
 				{
-					typeArguments.Add((TypeReference)((MethodDefinition)context.ᒆ).GetGenericParameter(i));
+					typeArguments.Add((TypeReference)((MethodDefinition)context.Method).GetGenericParameter(i));
 				}
 				constructorCall.InstantiatedType = project.MakeGenericInstance(displayClass, typeArguments);
 			}
@@ -303,13 +303,13 @@ namespace FrontEnd
 			for (int i = 0; i < scopes.Members.Count; i++)
 			{
 				Prirara.Compiler.DeclarationInfo member = scopes.Members[i];
-				TypeReference fieldType = project.ApplyGenericOffset(genericOffset, member.Target.ValueKind == ValueKind.Self ? ownerClass.SelfType : project.GetArgumentType(context.ᒆ, member.Target), displayClass, null);
+				TypeReference fieldType = project.ApplyGenericOffset(genericOffset, member.Target.ValueKind == ValueKind.Self ? ownerClass.SelfType : project.GetArgumentType(context.Method, member.Target), displayClass, null);
 				if (fieldType == null)
 				{
 					project.AddDiagnostic(member.Target, ErrorCode.ᢤ, "");
 					return false;
 				}
-				FieldSymbol field = displayClass.ࢅ();
+				FieldSymbol field = displayClass.CreateField();
 				field.Visibility = MemberVisibility.Public;
 				field.Final = true;
 				field.Static = true;
@@ -324,23 +324,23 @@ namespace FrontEnd
 				case ValueKind.Wrapped:
 					// A with-value keeps its own name only if the owner class has no member of
 					// that name already; otherwise it falls back to a generated name.
-					if (((ExpressionWrapper)member.Target).Variable.jit != null && ownerClass.FindMember(((ExpressionWrapper)member.Target).Variable.ᇒ, null, default(LookupFlags), false) == null)
+					if (((ExpressionWrapper)member.Target).Variable.Name != null && ownerClass.FindMember(((ExpressionWrapper)member.Target).Variable.UpperName, null, default(LookupFlags), false) == null)
 					{
-						field.apo(((ExpressionWrapper)member.Target).Variable.jit, ((ExpressionWrapper)member.Target).Variable.ᇒ);
+						field.SetName(((ExpressionWrapper)member.Target).Variable.Name, ((ExpressionWrapper)member.Target).Variable.UpperName);
 						continue;
 					}
 					break;
 				case ValueKind.Local:
-					field.apo(((MethodDefinition)context.ᒆ).Locals[((ConstantHandle)member.Target).LocalIndex].Name, ((MethodDefinition)context.ᒆ).Locals[((ConstantHandle)member.Target).LocalIndex].jtb);
+					field.SetName(((MethodDefinition)context.Method).Locals[((ConstantHandle)member.Target).LocalIndex].Name, ((MethodDefinition)context.Method).Locals[((ConstantHandle)member.Target).LocalIndex].UpperName);
 					continue;
 				case ValueKind.Argument:
-					field.apo(context.ᒆ.iri[((ArgumentLoad)member.Target).Index].Name, context.ᒆ.iri[((ArgumentLoad)member.Target).Index].jru);
+					field.SetName(context.Method.Parameters[((ArgumentLoad)member.Target).Index].Name, context.Method.Parameters[((ArgumentLoad)member.Target).Index].UpperName);
 					continue;
 				case ValueKind.Result:
-					field.apo("@RESULT", "@Result");
+					field.SetName("@RESULT", "@Result");
 					continue;
 				case ValueKind.Self:
-					field.apo("@SELF", "@Self");
+					field.SetName("@SELF", "@Self");
 					continue;
 				}
 				index = 0;
@@ -349,7 +349,7 @@ namespace FrontEnd
 				{
 					index++;
 				}
-				field.apo("@With_" + index.ToString("x"), prefix + index.ToString("x"));
+				field.SetName("@With_" + index.ToString("x"), prefix + index.ToString("x"));
 			}
 			EmitDisplayClassInstance(project, displayClass, context, method, scopes, constructorCall);
 			return true;
@@ -380,20 +380,20 @@ namespace FrontEnd
 		private static void CreateClosureMethod(CompilerProject project, ScopeContext context, ClassSymbol ownerClass, MethodDefinition method, ScopeEntry scope, ClassSymbol displayClass)
 		{
 			int index = 0;
-			string prefix = "<" + context.ᒆ.ᇒ + ">B__";
+			string prefix = "<" + context.Method.UpperName + ">B__";
 			// The closure binds to itself when the method has that flag set or the scope is
 			// inactive, and only when no separate display class was created.
-			bool bindToSelf = (method.ላ || !scope.IsActive) && (object)displayClass == (object)context.CurrentType;
+			bool bindToSelf = (method.IsStatic || !scope.IsActive) && (object)displayClass == (object)context.CurrentType;
 			// Closure method names are numbered in hex from 0, skipping names already used in the
 			// host class.
 			while (displayClass.FindMember(prefix + index.ToString("x"), null, default(LookupFlags), bindToSelf) != null)
 			{
 				index++;
 			}
-			MethodDefinition closureMethod = CompilerProject.CreateMethod(displayClass, "<" + context.ᒆ.Name + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, AccessLevel.ፉ);
+			MethodDefinition closureMethod = CompilerProject.CreateMethod(displayClass, "<" + context.Method.Name + ">b__" + index.ToString("x"), prefix + index.ToString("x"), MethodKind2.Ꮥ, bindToSelf, AccessLevel.ፉ);
 			closureMethod.Position.Assign(scope.Symbol.Position);
 			TypeReference closureType;
-			if (closureMethod.jan.GenericParameterCount > 0)
+			if (closureMethod.SelfType.GenericParameterCount > 0)
 			{
 				IList<TypeReference> typeArguments = new List<TypeReference>();
 				for (int i = 0; i < ownerClass.GenericParameterCount; i++)
@@ -404,11 +404,11 @@ namespace FrontEnd
 				{
 					typeArguments.Add((TypeReference)method.GetGenericParameter(i));
 				}
-				closureType = project.MakeGenericInstance(closureMethod.jan, typeArguments);
+				closureType = project.MakeGenericInstance(closureMethod.SelfType, typeArguments);
 			}
 			else
 			{
-				closureType = closureMethod.jan.SelfType;
+				closureType = closureMethod.SelfType.SelfType;
 			}
 			// When the closure is hosted on the enclosing class itself, it must carry the method's
 			// own generic parameters because no display class carries them.
@@ -417,8 +417,8 @@ namespace FrontEnd
 				for (int i = 0; i < method.GenericParameterCount; i++)
 				{
 					GenericParam parameter = closureMethod.AddGenericParameter();
-					GenericParameterSymbol source = ((MethodDefinition)context.ᒆ).GetGenericParameter(i);
-					parameter.acq(source.ᆷ, source.iwf);
+					GenericParameterSymbol source = ((MethodDefinition)context.Method).GetGenericParameter(i);
+					parameter.SetNames(source.Name, source.UpperName);
 					parameter.SetEmptyPublicCtors(source.EmptyPublicCtors);
 					parameter.SetIsReference(source.IsReference);
 					for (int j = 0; j < source.ConstraintCount; j++)
@@ -434,19 +434,19 @@ namespace FrontEnd
 				// closure method; all others keep their kind.
 				if (scope.Symbol.MemberList[i].Modifier == ParameterMode.Default || scope.Symbol.MemberList[i].Modifier == ParameterMode.Transparent)
 				{
-					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
+					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].UpperName, scope.Symbol.MemberList[i].Type, ParameterMode.Positional);
 				}
 				else
 				{
-					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].jru, scope.Symbol.MemberList[i].Type, scope.Symbol.MemberList[i].Modifier);
+					closureMethod.Parameters.AddItem(scope.Symbol.MemberList[i].Name, scope.Symbol.MemberList[i].UpperName, scope.Symbol.MemberList[i].Type, scope.Symbol.MemberList[i].Modifier);
 				}
 			}
 			closureMethod.Parameters.ResultType = scope.Symbol.MemberList.ResultType;
 			// Parameter and result types are shifted by the owner's generic parameter count and
 			// written back to the anonymous method, so both signatures keep agreeing.
-			if (context.ᒆ is MethodDefinition && ((MethodDefinition)context.ᒆ).GenericParameterCount > 0 || (object)context.ᒆ.irh != (object)closureMethod.jan)
+			if (context.Method is MethodDefinition && ((MethodDefinition)context.Method).GenericParameterCount > 0 || (object)context.Method.DeclaringType != (object)closureMethod.SelfType)
 			{
-				int offset = context.ᒆ.irh.GenericParameterCount;
+				int offset = context.Method.DeclaringType.GenericParameterCount;
 				for (int i = 0; i < closureMethod.ParameterCount; i++)
 				{
 					closureMethod.Parameters[i].Type = project.ApplyGenericOffset(offset, scope.Symbol.MemberList[i].Type, displayClass, (object)displayClass == (object)context.CurrentType ? closureMethod : null);
@@ -457,7 +457,7 @@ namespace FrontEnd
 			}
 			closureMethod.Body = scope.Symbol.Origin;
 			closureMethod.ChildScopes = scope.ChildScopes;
-			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.CurrentType ? closureMethod.jan : displayClass, context.ᒆ.irh.GenericParameterCount);
+			sg remapper = new sg(project, (object)displayClass != (object)ownerClass ? null : closureMethod, (object)displayClass == (object)context.CurrentType ? closureMethod.SelfType : displayClass, context.Method.DeclaringType.GenericParameterCount);
 			closureMethod.Body = remapper.Visit(closureMethod.Body);
 			// Nested anonymous methods are processed after this body is remapped, using this
 			// closure's host class as their owner.
@@ -530,7 +530,7 @@ namespace FrontEnd
 			ScopeEntry current = ((scope.Symbol.Parent != null) ? scope.Symbol.Parent.ScopeData : null);
 			while (true)
 			{
-				ScopeList scopes = ((current == null) ? context.ᒆ.ChildScopes : current.ChildScopes);
+				ScopeList scopes = ((current == null) ? context.Method.ChildScopes : current.ChildScopes);
 				if (scopes != null && scopes.Members != null)
 				{
 					if (value.ValueKind != ValueKind.Self || !scopes.IsGeneric)

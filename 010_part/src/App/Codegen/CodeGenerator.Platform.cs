@@ -35,9 +35,6 @@ namespace App.Codegen
         /// </summary>
         public ExpressionNode ResultNode { get; set; }
 
-        /// <summary>ExpressionPumper's name for ResultNode.</summary>
-        public ExpressionNode ㄜ { get { return ResultNode; } set { ResultNode = value; } }
-
         /// <summary>Where exit jumps to (the body's end, which returns Result); null: exit returns at once.</summary>
         public object ExitLabel { get; set; }
 

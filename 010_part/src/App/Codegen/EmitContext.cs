@@ -25,8 +25,6 @@ public partial class EmitContext {
   public bool HasPendingBranch { get { return HasBranches; } set { HasBranches = value; } }
   /// <summary>ILMethods' name for HasBranches.</summary>
   public bool NeedsLabels { get { return HasBranches; } set { HasBranches = value; } }
-  /// <summary>ExpressionPumper's name for HasBranches.</summary>
-  public bool ㄕ { get { return HasBranches; } set { HasBranches = value; } }
 
   /// <summary>Range checks are emitted ({$R+}).</summary>
   public bool CheckRanges { get; set; }

@@ -46,14 +46,14 @@ namespace App.Codegen
                     return false;
                 }
                 local = new ConstantHandle();
-                local.jhw = context.Scope.AllocateTemp(type);
+                local.LocalIndex = context.Scope.AllocateTemp(type);
                 // If the conversion fails, the temporary is not released on this path.
                 if (!EmitImplicitConversion(context, node, local))
                     return false;
                 // The temporary is released immediately after its address is loaded. The slot may
                 // therefore be reused by later code while that address is still on the stack.
-                context.Builder.ゟ(local.jhw, true);
-                context.Scope.ReleaseTemp(local.jhw);
+                context.Builder.ゟ(local.LocalIndex, true);
+                context.Scope.ReleaseTemp(local.LocalIndex);
                 // This one push accounts for the address loaded just above.
                 context.AdjustStack(1);
                 return true;
@@ -71,8 +71,8 @@ namespace App.Codegen
                         }
                         // The block's statements are emitted first, and its result expression is
                         // then loaded as a value.
-                        ㅐ.ㅑ(((BlockNode)node).ᘊ, context);
-                        return EmitNode(context, ((BlockNode)node).ᚚ, EmitMode.get_value);
+                        ㅐ.ㅑ(((BlockNode)node).Prelude, context);
+                        return EmitNode(context, ((BlockNode)node).ResultExpression, EmitMode.get_value);
                     }
 
                 case ValueKind.ᗾ:{
@@ -87,7 +87,7 @@ namespace App.Codegen
                 case ValueKind.ᘑ:{
                         // A node with this flag is rejected because its address would have to be
                         // pinned first.
-                        if (((ConstNode)node).jip)
+                        if (((ConstNode)node).RequiresPin)
                         {
                             context.Resolver.ggm(node, OpCode.GenAddressOfMustBePinned, "");
                             return false;
@@ -100,7 +100,7 @@ namespace App.Codegen
                         // The inner operand is emitted in address mode. If it cannot give an
                         // address in place, the temporary path at the top of this method supplies
                         // one.
-                        return EmitNode(context, ((ConstNode)node).jio, EmitMode.get_or_address);
+                        return EmitNode(context, ((ConstNode)node).Operand, EmitMode.get_or_address);
                     }
 
                 case ValueKind.ᘒ:{
@@ -110,7 +110,7 @@ namespace App.Codegen
                             // In get modes the operand is emitted as a value and then dereferenced
                             // with the node's type. In address mode the operand is itself the
                             // address.
-                            if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
+                            if (!EmitNode(context, ((AddressOfExpression)node).Operand, EmitMode.get_value))
                                 return false;
 
                             context.Builder.ゲ(context.Module.GetTypeRef(type));
@@ -118,7 +118,7 @@ namespace App.Codegen
                         else
                             if (mode == EmitMode.get_or_address)
                             {
-                                if (!EmitNode(context, ((AddressOfExpression)node).jiq, EmitMode.get_value))
+                                if (!EmitNode(context, ((AddressOfExpression)node).Operand, EmitMode.get_value))
                                     return false;
                             }
                             else
@@ -139,7 +139,7 @@ namespace App.Codegen
                             // The ㆺ pre-pass runs on both operands before either is emitted. The
                             // second operand is then pushed before the first, so the order of the
                             // two EmitNode calls matters.
-                            if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                            if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                 return false;
 
                             // The two operands are combined into one address. The depth drops by 1
@@ -151,7 +151,7 @@ namespace App.Codegen
                         else
                             if (mode == EmitMode.get_or_address)
                             {
-                                if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).jih, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                                if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
                                 context.Builder.Ԧ(ベ.ݯ);
@@ -177,12 +177,12 @@ namespace App.Codegen
                         // The temporary gets the node's type and is loaded by address. The
                         // instruction emitted through ザ works on that address. The temporary is
                         // then loaded as a value and released.
-                        index = context.Scope.AllocateTemp(((NullableExpr)node).ո);
+                        index = context.Scope.AllocateTemp(((NullableExpr)node).Type);
                         // The +1 and -1 record the address pushed and then consumed. The value
                         // pushed afterwards is counted in the shared update after the switch.
                         context.AdjustStack(1);
                         context.Builder.ゟ(index, true);
-                        context.Builder.ザ(context.Module.GetTypeRef(((NullableExpr)node).ո));
+                        context.Builder.ザ(context.Module.GetTypeRef(((NullableExpr)node).Type));
                         context.AdjustStack(-1);
                         context.Builder.ゟ(index, false);
                         context.Scope.ReleaseTemp(index);
@@ -191,10 +191,10 @@ namespace App.Codegen
 
                 case ValueKind.ᘀ:{
                         var arrayExpr = (ArrayExpression)node;
-                        // ጀ holds either an element descriptor still to be emitted or an Int32
+                        // Storage holds either an element descriptor still to be emitted or an Int32
                         // local index from an earlier pass. Null means neither is available, which
                         // is reported as an internal error.
-                        if (arrayExpr.ጀ == null)
+                        if (arrayExpr.Storage == null)
                         {
                             context.Resolver.ggm(node, OpCode.GenInternalError, "A01");
                             return false;
@@ -204,45 +204,45 @@ namespace App.Codegen
                             context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
-                        if (! (arrayExpr.ጀ is Int32))
+                        if (! (arrayExpr.Storage is Int32))
                         {
                             // Multi-dimensional arrays that need nested construction are created
                             // through a constructor that takes every dimension length. Other
                             // arrays use a single-length creation instruction.
-                            if (arrayExpr.ৼ.Kind == ᄙ.ᓵ && NeedsNestedArray(arrayExpr.ৼ))
+                            if (arrayExpr.Type.Kind == ᄙ.ᓵ && NeedsNestedArray(arrayExpr.Type))
                             {
                                 // Every dimension length is pushed, so the depth rises by the
                                 // rank.
-                                context.AdjustStack(arrayExpr.jiv.Length);
+                                context.AdjustStack(arrayExpr.Dimensions.Length);
                                 index = 0;
-                                for (; index < arrayExpr.jiv.Length; index++)
-                                    ((IStackBuilder)context.Builder).ィ(arrayExpr.jiv[index]);
+                                for (; index < arrayExpr.Dimensions.Length; index++)
+                                    ((IStackBuilder)context.Builder).ィ(arrayExpr.Dimensions[index]);
 
-                                context.Builder.オ(RefKind.NewObject, context.Module.ᕼ(((ArrayType)arrayExpr.ৼ).ᘁ));
+                                context.Builder.オ(RefKind.NewObject, context.Module.ᕼ(((ArrayType)arrayExpr.Type).Constructor));
                                 // The constructor pops all the lengths and pushes one array, a net
                                 // change of 1 - rank. For example, with rank 3 the depth rises by
                                 // 3 and then falls by 2.
-                                context.AdjustStack(1 - arrayExpr.jiv.Length);
+                                context.AdjustStack(1 - arrayExpr.Dimensions.Length);
                             }
                             else
                             {
                                 ((IStackBuilder)context.Builder).ィ(arrayExpr.Count);
                                 context.AdjustStack(1);
-                                context.Builder.シ(context.Module.GetTypeRef(arrayExpr.ৼ.SubType));
+                                context.Builder.シ(context.Module.GetTypeRef(arrayExpr.Type.SubType));
                             }
                             // The following ズ call presumably consumes the array and leaves the
                             // result, so this +1 is paired with that use.
                             context.AdjustStack(1);
-                            context.Builder.ズ(context.Module.GetTypeRef(arrayExpr.ৼ), arrayExpr.ጀ);
+                            context.Builder.ズ(context.Module.GetTypeRef(arrayExpr.Type), arrayExpr.Storage);
                         }
                         else
                         {
-                            // ጀ already holds a local index here, so the value is loaded from that
-                            // local. The local is then released, and ጀ is cleared so that a second
+                            // Storage already holds a local index here, so the value is loaded from that
+                            // local. The local is then released, and Storage is cleared so that a second
                             // emission cannot reuse the released slot.
-                            context.Builder.ゟ((Int32)arrayExpr.ጀ, false);
-                            context.Scope.ReleaseTemp((Int32)arrayExpr.ጀ);
-                            arrayExpr.ጀ = null;
+                            context.Builder.ゟ((Int32)arrayExpr.Storage, false);
+                            context.Scope.ReleaseTemp((Int32)arrayExpr.Storage);
+                            arrayExpr.Storage = null;
                         }
 
                         break;
@@ -258,7 +258,7 @@ namespace App.Codegen
                         // type is loaded only when it differs from the cast's declared type.
                         if (operandType != null && operandType.IsValueType)
                         {
-                            if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.ᇞ) != operandType)
+                            if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.DeclaringType) != operandType)
                                 context.Builder.EmitLoadType(context.Module.GetTypeRef(operandType));
 
                             context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
@@ -277,7 +277,7 @@ namespace App.Codegen
                             // 0 is pushed, so the cast call is skipped for null.
                             context.Builder.キ(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
-                            context.ㄕ = true;
+                            context.HasBranches = true;
                             context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
@@ -293,33 +293,33 @@ namespace App.Codegen
 
                 case ValueKind.ᗼ:{
                         var call = (ExpressionWrapper)node;
-                        if (call.ո.jis == MethodKind.ᐒ)
+                        if (call.Target.MethodKind == MethodKind.ᐒ)
                         {
                             // For an indirect store, the first call is emitted through ゴ with the
                             // element type. The inner expression is then stored in set_value mode.
                             if (mode == EmitMode.set_indirect)
                             {
-                                context.Builder.ゴ(context.Module.GetTypeRef(call.ո.ৼ));
-                                if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value))
+                                context.Builder.ゴ(context.Module.GetTypeRef(call.Target.Type));
+                                if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.set_value))
                                     return false;
                             }
                             else
                                 if (mode == EmitMode.set_value)
-                                    context.Builder.サ(context.Module.GetTypeRef(call.ո.ৼ));
+                                    context.Builder.サ(context.Module.GetTypeRef(call.Target.Type));
                                 else
                                 {
-                                    if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value))
+                                    if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.get_value))
                                         return false;
 
                                     // Get modes load through the element type. Only value modes
                                     // also dereference, and address mode keeps the reference.
-                                    context.Builder.コ(context.Module.GetTypeRef(call.ո.ৼ));
+                                    context.Builder.コ(context.Module.GetTypeRef(call.Target.Type));
                                     if (mode != EmitMode.get_or_address)
-                                        context.Builder.ゲ(context.Module.GetTypeRef(call.ո.ৼ));
+                                        context.Builder.ゲ(context.Module.GetTypeRef(call.Target.Type));
                                 }
                         }
                         else
-                            if (!EmitNode(context, (ExpressionNode)call.ո.ጀ, mode))
+                            if (!EmitNode(context, (ExpressionNode)call.Target.Value, mode))
                                 return false;
 
                         return true;
@@ -361,7 +361,7 @@ namespace App.Codegen
                             context.AdjustStack(-2);
                             // When no owning generic instance is found, the callee's own declaring
                             // type is used.
-                            context.Builder.ゼ(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.ᇞ : owner), method);
+                            context.Builder.ゼ(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.DeclaringType : owner), method);
                         }
                         else
                         {
@@ -388,7 +388,7 @@ namespace App.Codegen
                                 return false;
                             }
 
-                            context.Builder.ゾ(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.ᇞ : owner), field);
+                            context.Builder.ゾ(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.DeclaringType : owner), field);
                         }
                         else
                         {
@@ -412,7 +412,7 @@ namespace App.Codegen
 
                             // When no explicit index type is given, the target's declaring type is
                             // used.
-                            context.Builder.ソ(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.ᇞ : ((IndexExpression)node).Index), method);
+                            context.Builder.ソ(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.DeclaringType : ((IndexExpression)node).Index), method);
                             // This +1 and -1 pair leaves the depth unchanged.
                             context.AdjustStack(1);
                             context.AdjustStack(-1);
@@ -438,7 +438,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘁ:{
                         // Only single-index access is supported here.
-                        if (((ArrayAccessNode)node).ሄ.Count != 1)
+                        if (((ArrayAccessNode)node).Dimensions.Count != 1)
                         {
                             context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                             return false;
@@ -446,24 +446,24 @@ namespace App.Codegen
 
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
-                            if (!EmitNode(context, ((ArrayAccessNode)node).ሄ[0].ո, EmitMode.get_value))
+                            if (!EmitNode(context, ((ArrayAccessNode)node).Dimensions[0].Value, EmitMode.get_value))
                                 return false;
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)))
+                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո)) + "|Integer");
+                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;
                             }
 
-                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).ሄ[0].ո), context.Resolver.FInt32TypeDef, false))
+                            if (!EmitTypeConversion(context, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value), context.Resolver.FInt32TypeDef, false))
                                 return false;
 
                             // The index is consumed here. The result replaces the base value, and
                             // that result is counted by the shared +1.
                             context.AdjustStack(-1);
-                            context.Builder.シ(context.Module.GetTypeRef(((ArrayAccessNode)node).ৼ.SubType));
+                            context.Builder.シ(context.Module.GetTypeRef(((ArrayAccessNode)node).Type.SubType));
                         }
                         else
                         {
@@ -480,16 +480,16 @@ namespace App.Codegen
                         {
                             // A node without a target method cannot be loaded, so it is reported
                             // as a type mismatch.
-                            if (((MethodCallNode)node).jil == null)
+                            if (((MethodCallNode)node).Method == null)
                             {
                                 context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
 
-                            method = context.Module.ᕼ(((MethodCallNode)node).jii as GenericInstance, ((MethodCallNode)node).jil);
+                            method = context.Module.ᕼ(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).jil.ToString());
+                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
                                 return false;
                             }
 
@@ -498,7 +498,7 @@ namespace App.Codegen
 
                             // The second argument is true only when the target method has the IsVirtual
                             // flag.
-                            context.Builder.タ(method, ((MethodCallNode)node).jil != null && ((MethodCallNode)node).jil.IsVirtual);
+                            context.Builder.タ(method, ((MethodCallNode)node).Method != null && ((MethodCallNode)node).Method.IsVirtual);
                         }
                         else
                         {
@@ -515,20 +515,20 @@ namespace App.Codegen
                             // Argument 0 is self. For a value type it holds an address, so get
                             // modes dereference it and address mode keeps it as is.
                             context.Builder.EmitLoadArgument(0, false);
-                            if (context.Scope.jan.IsValueType)
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.jan.SelfType));
+                            if (context.Scope.SelfType.IsValueType)
+                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
                                 context.Builder.EmitLoadArgument(0, false);
                             else
-                                if (context.Scope.jan.IsValueType)
+                                if (context.Scope.SelfType.IsValueType)
                                 {
                                     // A store to self is allowed only when self is a value type.
                                     // The store goes through the address, and the shared -1 covers
                                     // the second stack entry.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.jan.SelfType));
+                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                                 }
                                 else
                                 {
@@ -540,7 +540,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘉ:{
-                        return EmitNode(context, ((ByRefArgument)node).jjq, mode);
+                        return EmitNode(context, ((ByRefArgument)node).Inner, mode);
                     }
 
                 case ValueKind.ᗻ:{
@@ -562,7 +562,7 @@ namespace App.Codegen
                         }
 
                         // A pointer literal is pushed as the integer 0 and then converted with ォ.
-                        if (((LiteralNode)node).ৼ == LiteralKind.Pointer)
+                        if (((LiteralNode)node).Kind == LiteralKind.Pointer)
                         {
                             ((IStackBuilder)context.Builder).ィ(0);
                             context.Builder.ォ(ヵ.ヾ);
@@ -630,16 +630,16 @@ namespace App.Codegen
                 case ValueKind.ᘋ:{
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
-                        if (((FieldAccessExpression)node).jja.IsVolatile)
+                        if (((FieldAccessExpression)node).Field.IsVolatile)
                             context.Builder.Ԧ(ベ.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
-                        と field = context.Module.ᕻ(((FieldAccessExpression)node).ৼ, ((FieldAccessExpression)node).jja);
+                        と field = context.Module.ᕻ(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
                         if (field == null)
                         {
                             // The diagnostic is reported at node.Position rather than at the node.
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).jja.ToString());
+                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).Field.ToString());
                             return false;
                         }
 
@@ -656,7 +656,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
-                        var targetType = context.Resolver.GetArgumentType(context.Scope, member.jtr);
+                        var targetType = context.Resolver.GetArgumentType(context.Scope, member.Instance);
                         // A store expects the receiver to be on the stack already. In get modes
                         // the receiver is emitted here.
                         if (mode != EmitMode.set_value)
@@ -672,7 +672,7 @@ namespace App.Codegen
                             // as a value.
                             if (targetType != null && targetType.Kind == ᄙ.ᓶ)
                             {
-                                if (!EmitNode(context, member.jtr, EmitMode.get_value))
+                                if (!EmitNode(context, member.Instance, EmitMode.get_value))
                                     return false;
 
                                 context.Builder.EmitLoadType(context.Module.GetTypeRef(targetType));
@@ -680,32 +680,32 @@ namespace App.Codegen
                             else
                                 if (targetType != null && targetType.IsValueType)
                                 {
-                                    if (!EmitNode(context, member.jtr, EmitMode.get_or_address))
+                                    if (!EmitNode(context, member.Instance, EmitMode.get_or_address))
                                         return false;
                                 }
                                 else
-                                    if (!EmitNode(context, member.jtr, EmitMode.get_value))
+                                    if (!EmitNode(context, member.Instance, EmitMode.get_value))
                                         return false;
                         }
 
                         // The +1 here is offset by the -2 after the access, together with the
                         // shared update at the end.
                         context.AdjustStack(1);
-                        と target = context.Module.ᕻ(targetType, member.jtq);
+                        と target = context.Module.ᕻ(targetType, member.Member);
                         if (target == null)
                         {
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.jtq.ToString());
+                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
                             return false;
                         }
 
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
-                        if (member.jtq.IsVolatile)
+                        if (member.Member.IsVolatile)
                             context.Builder.Ԧ(ベ.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
                         // as a value regardless of mode.
-                        if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Փ != null && ((ExpressionRef)node).Փ.ValueKind == ValueKind.ᘟ)
+                        if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Parent != null && ((ExpressionRef)node).Parent.ValueKind == ValueKind.ᘟ)
                             context.Builder.ヂ(target, false);
                         else
                             if (mode == EmitMode.get_or_address)
@@ -723,7 +723,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘌ:{
                         var arrayAccess = (ArgumentsNode)node;
-                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
+                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.ArrayOperand);
                         // Bounded arrays compute the element address through a separate helper.
                         // Get-value modes then dereference it.
                         if (type is BoundedArray)
@@ -737,7 +737,7 @@ namespace App.Codegen
                             }
                             else
                             {
-                                if (!ㆺ(context, arrayAccess.jiw, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.jiw, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
+                                if (!ㆺ(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
@@ -765,7 +765,7 @@ namespace App.Codegen
                                     return false;
                                 }
 
-                                if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                                if (!EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_value))
                                     return false;
 
                                 index = 0;
@@ -804,7 +804,7 @@ namespace App.Codegen
                             switch (mode)
                             {
                                 case EmitMode.set_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgj));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).SetMethod));
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
@@ -814,13 +814,13 @@ namespace App.Codegen
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgh));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).GetMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).jgi));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).AddressMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
@@ -840,7 +840,7 @@ namespace App.Codegen
                                     return false;
                                 }
 
-                                if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                                if (!EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_value))
                                     return false;
 
                                 bounds = type.LowBounds;
@@ -879,7 +879,7 @@ namespace App.Codegen
 
                             // The array type is read again because the type variable was
                             // overwritten with the index type above.
-                            type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
+                            type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.ArrayOperand);
                             if (type == null)
                             {
                                 context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
@@ -918,7 +918,7 @@ namespace App.Codegen
 
                         // A target that is already a constant handle, or wraps one, is addressed
                         // directly. Any other target is first copied into a temporary.
-                        if (((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᘄ || ((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᗼ && ((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ is ExpressionNode && ((ExpressionNode)((ExpressionWrapper)((MemberAccessExpression)node).Target).ո.ጀ).ValueKind == ValueKind.ᘄ)
+                        if (((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᘄ || ((MemberAccessExpression)node).Target.ValueKind == ValueKind.ᗼ && ((ExpressionWrapper)((MemberAccessExpression)node).Target).Target.Value is ExpressionNode && ((ExpressionNode)((ExpressionWrapper)((MemberAccessExpression)node).Target).Target.Value).ValueKind == ValueKind.ᘄ)
                             local = null;
                         else
                         {
@@ -934,48 +934,48 @@ namespace App.Codegen
 
                         // A failure here only sets a flag on jtn. The case still returns true.
                         if (!EmitNode(context, stmt, EmitMode.get_value))
-                            context.Module.〤 = true;
+                            context.Module.HasErrors = true;
 
                         // The temporary is released only after the element has been emitted,
                         // because stmt refers to it.
                         if (local != null)
-                            context.Scope.ReleaseTemp(local.jhw);
+                            context.Scope.ReleaseTemp(local.LocalIndex);
 
                         return true;
                     }
 
                 case ValueKind.ᇥ:{
-                        return EmitNode(context, context.ㄜ, mode);
+                        return EmitNode(context, context.ResultNode, mode);
                     }
 
                 case ValueKind.ᘄ:{
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.Builder.ゟ(((ConstantHandle)node).jhw, false);
+                            context.Builder.ゟ(((ConstantHandle)node).LocalIndex, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ゟ(((ConstantHandle)node).jhw, true);
+                                context.Builder.ゟ(((ConstantHandle)node).LocalIndex, true);
                             else
-                                context.Builder.EmitLdcI4(((ConstantHandle)node).jhw);
+                                context.Builder.EmitLdcI4(((ConstantHandle)node).LocalIndex);
 
                         break;
                     }
 
                 case ValueKind.ᘇ:{
                         index = ((ArgumentLoad)node).Index;
-                        // When ላ is false, the index is shifted by one because slot 0 is taken by
+                        // When IsStatic is false, the index is shifted by one because slot 0 is taken by
                         // self.
-                        if (!context.Scope.ላ)
+                        if (!context.Scope.IsStatic)
                             index++;
 
                         // Non-positional parameters hold an address, so get modes dereference it
                         // and stores go through it.
-                        var outerParameter = !(context.Scope.jsy[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional);
+                        var outerParameter = !(context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional);
                         if (outerParameter)
                         {
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
                                 context.Builder.EmitLoadArgument(index, false);
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.jsy[((ArgumentLoad)node).Index].ԛ));
+                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
@@ -985,7 +985,7 @@ namespace App.Codegen
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.jsy[((ArgumentLoad)node).Index].ԛ));
+                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
                                 }
                         }
                         else
@@ -1023,9 +1023,9 @@ namespace App.Codegen
                         {
                             // These lookups are made only for their effect on the type
                             // information. Their results are not used.
-                            context.Resolver.GetArgumentType(context.Scope, ((AssignmentTarget)node).jid);
+                            context.Resolver.GetArgumentType(context.Scope, ((AssignmentTarget)node).Source);
                             context.Resolver.GetArgumentType(context.Scope, node);
-                            if (!EmitNode(context, ((AssignmentTarget)node).jid, mode))
+                            if (!EmitNode(context, ((AssignmentTarget)node).Source, mode))
                                 return false;
 
                             if (!ㅾ(context, (AssignmentTarget)node))
@@ -1053,7 +1053,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘔ:{
-                        return EmitNode(context, ((AnonymousFieldValue)node).jig.ඨ, mode);
+                        return EmitNode(context, ((AnonymousFieldValue)node).Field.Value, mode);
                     }
 
                 default:
@@ -1096,37 +1096,37 @@ namespace App.Codegen
                 case ValueKind.ᘇ:
                     // A var or out parameter is stored through the address it holds (EmitNode's set
                     // path), pushed as its address is read.
-                    return context.Scope.jsy[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
+                    return context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
-                        type = context.Resolver.GetArgumentType(context.Scope, member.jtr);
+                        type = context.Resolver.GetArgumentType(context.Scope, member.Instance);
                         // A value-type receiver is addressed, so that the field is stored in place.
-                        return EmitNode(context, member.jtr, type != null && type.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
+                        return EmitNode(context, member.Instance, type != null && type.IsValueType ? EmitMode.get_or_address : EmitMode.get_value);
                     }
 
                 case ValueKind.ᘔ:
                     // A captured value, inside its anonymous method, is stored as the value its entry holds (EmitNode's case).
-                    return PrepareNode(context, ((AnonymousFieldValue)node).jig.ඨ, mode);
+                    return PrepareNode(context, ((AnonymousFieldValue)node).Field.Value, mode);
 
                 case ValueKind.ᗼ:{
                         var call = (ExpressionWrapper)node;
-                        if (call.ո.jis != MethodKind.ᐒ)
-                            return PrepareNode(context, (ExpressionNode)call.ո.ጀ, mode);
+                        if (call.Target.MethodKind != MethodKind.ᐒ)
+                            return PrepareNode(context, (ExpressionNode)call.Target.Value, mode);
 
                         // An indirect store (mkrefany) then stores into the inner expression; a
                         // plain store (stobj) takes the pointer.
                         if (mode == EmitMode.set_indirect)
-                            return PrepareNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.set_value);
+                            return PrepareNode(context, (ExpressionNode)call.Target.Value, EmitMode.set_value);
 
-                        return EmitNode(context, (ExpressionNode)call.ո.ጀ, EmitMode.get_value);
+                        return EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.get_value);
                     }
 
                 case ValueKind.ᘌ:{
                         var arrayAccess = (ArgumentsNode)node;
-                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.jiw);
+                        type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.ArrayOperand);
                         if (type is BoundedArray)
-                            return EmitNode(context, arrayAccess.jiw, EmitMode.get_or_address) && EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess);
+                            return EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) && EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess);
 
                         if (type == null)
                         {
@@ -1144,7 +1144,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        if (!EmitNode(context, arrayAccess.jiw, EmitMode.get_value))
+                        if (!EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_value))
                             return false;
 
                         for (int index = 0; index < count; index++)

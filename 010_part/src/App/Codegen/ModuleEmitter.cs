@@ -27,8 +27,6 @@ namespace App.Codegen
         public string OutputName { get; set; }
         /// <summary>Set by the back end when something it reported stops the output.</summary>
         public bool HasErrors { get; set; }
-        /// <summary>ExpressionPumper's name for HasErrors.</summary>
-        public bool 〤 { get { return HasErrors; } set { HasErrors = value; } }
 
         /// <summary>Selects the back end registered under the name ("DotNet").</summary>
         public void SelectGenerator(string name)

@@ -767,11 +767,11 @@ namespace App.Interop
                                     
                                     // Generic types first collect all of their type parameters, so
                                     // that the inserted text is built from the closed form.
-                                    if (item.ᆸ != 0)
+                                    if (item.GenericParameterCount != 0)
                                     {
                                         List<CoreModel.TypeReference> allParams = new List<CoreModel.TypeReference>();
-                                        for (int r = 0; r < item.ᆸ; r++)
-                                            allParams.Add((CoreModel.TypeReference)item.ᆹ(r));
+                                        for (int r = 0; r < item.GenericParameterCount; r++)
+                                            allParams.Add((CoreModel.TypeReference)item.GetGenericParameter(r));
                                         item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).MakeGenericInstance(item, allParams);
                                     }
                                 
