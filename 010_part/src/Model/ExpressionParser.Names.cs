@@ -7,12 +7,3 @@ namespace Prirara.Compiler
     }
 }
 
-namespace CoreModel
-{
-    public sealed partial class Helpers
-    {
-        /// <summary>An integer literal's value (ParseIntegerLiteral).</summary>
-        public static long ڢ(string value, out bool exceedsInt32) { return ParseIntegerLiteral(value, out exceedsInt32); }
-    }
-}
-

@@ -80,12 +80,6 @@ namespace CodeModel
         /// <summary>The source document a generated statement stands in (InvariantRewriter's checks).</summary>
         public SourceDocument Document { get; set; }
     }
-
-    // LambdaRewriter's names for a generated local: not reported when unused (IsIgnored), read (IsReferenced).
-    public sealed partial class SymbolDefinition
-    {
-        public bool ଡ଼ { get { return IsIgnored; } set { IsIgnored = value; } }
-    }
 }
 
 /// <summary>A method's locals as LambdaRewriter walks them while hoisting captured ones into the display class.</summary>

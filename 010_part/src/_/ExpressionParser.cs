@@ -959,7 +959,7 @@ namespace FrontEnd
     internal static CoreModel.ConstantValue ParseIntegerLiteral(ScopeContext scope,string text)
     {
       bool isUnsigned;
-      var value = CoreModel.Helpers.ڢ(text, out isUnsigned);
+      var value = CoreModel.Helpers.ParseIntegerLiteral(text, out isUnsigned);
       CoreModel.ConstantValue Result;
       // The narrowest type is chosen: signed 32-bit, then unsigned 32-bit, then unsigned 64-bit
       // for an unsigned value stored as negative, otherwise signed 64-bit. For example, 3000000000

@@ -145,7 +145,7 @@ namespace FrontEnd
 			// slot is the last index at the time of the append.
 			SymbolDefinition local = new SymbolDefinition("@AnonymousLocals", "@ANONYMOUSLOCALS", constructorCall.InstantiatedType);
 			local.Position.Assign(method.Position);
-			local.ଡ଼ = true;
+			local.IsIgnored = true;
 			local.IsReferenced = true;
 			local.MarkUsed();
 			method.Locals.Add(local);
