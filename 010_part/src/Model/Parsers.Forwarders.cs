@@ -1,4 +1,4 @@
-// Names the parsers (DeclarationParser, ExpressionParser2, ExpressionParser.____) call on the core
+// Names the parsers (DeclarationParser, ExpressionParser2, ResolutionRules) call on the core
 // model, forwarding to the members that hold the same thing.
 namespace CoreModel
 {
@@ -88,17 +88,11 @@ namespace CoreModel
         {
             return IsCompatibleWith(target, source);
         }
-
-        /// <summary>_/ExpressionParser.cs's name for IsCompatibleWith(target, source, tags, allowWidening).</summary>
-        public bool س(TypeReference target, TypeReference source, System.Collections.Generic.IList<TypeReference> tags, bool allowWidening)
-        {
-            return IsCompatibleWith(target, source, tags, allowWidening);
-        }
     }
 
     public partial class ArrayExpression
     {
-        /// <summary>The list holds ranges (a..b), as _/ExpressionParser.cs marks it.</summary>
+        /// <summary>The list holds ranges (a..b), as FrontEnd/ExpressionParser.cs marks it.</summary>
         public bool ጮ { get; set; }
     }
 

@@ -1,6 +1,6 @@
 namespace CoreModel
 {
-    // The names the parsers (DeclarationParser, ParserType, ExpressionParser2, ExpressionParser.____,
+    // The names the parsers (DeclarationParser, ParserType, ExpressionParser2, ResolutionRules,
     // ParseHelpers, SpecialFunctions) read the model under; each forwards to the member the other
     // files name.
     public abstract partial class TypeReference
@@ -176,17 +176,8 @@ namespace CoreModel
         public object Unit { get { return Session; } set { Session = value; } }
     }
 
-    public partial class ArgumentList
-    {
-        /// <summary>_/ExpressionParser.cs's name for Add().</summary>
-        public ArgumentSlot ݯ() { return Add(); }
-    }
-
     public partial class ArgumentSlot
     {
-        /// <summary>The argument's value (Value).</summary>
-        public ExpressionNode ո { get { return Value; } set { Value = value; } }
-
         /// <summary>The type the argument is bound to (Type).</summary>
         public TypeReference ExpectedType { get { return Type; } set { Type = value; } }
     }
