@@ -1,7 +1,7 @@
 // Example: the code model's three jobs as an editor or designer uses them.
 //   mono CodeModelExample.exe <unit.pas> <line>:<column>
 // 1. builds a CodeDom unit and writes it as source through PriraraCodeProvider;
-// 2. parses the given unit with b.CodeDocument and lists its types and their members;
+// 2. parses the given unit with ParseTree.CodeDocument and lists its types and their members;
 // 3. lists the completions at the caret (line and column counted from 1, as an editor shows them).
 using System;
 using System.CodeDom;
@@ -39,14 +39,14 @@ namespace CodeModelExample
       Console.WriteLine("== A CodeDom unit written as source");
       new PriraraCodeProvider().GenerateCodeFromCompileUnit(CounterUnit(), Console.Out, new CodeGeneratorOptions { IndentString = "  " });
 
-      var provider = new a.CodeCompletionProvider("Prirara", null);
+      var provider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       provider.RebuildAssemblies();   // the framework's types, for the unit's "uses System"
-      b.CodeDocument document = provider.AddDocument(Path.GetFullPath(args[0]), false);
+      ParseTree.CodeDocument document = provider.AddDocument(Path.GetFullPath(args[0]), false);
       document.ReadSource(0);
       document.Update();
       document.Close();
       Console.WriteLine("== Types and members of {0}", args[0]);
-      foreach (b.CompilerMessage message in document.Unit.Messages)
+      foreach (ParseTree.CompilerMessage message in document.Unit.Messages)
         Console.WriteLine("  line {0}: {1}", message.Element == null ? 0 : message.Element.GetStartPoint().Line + 1, message.Message);
       foreach (CoreModel.TypeReference type in document.Items)
       {
@@ -61,7 +61,7 @@ namespace CodeModelExample
       BranoMex.Prirara.CodeModel.IDEListItemCollection items;
       try
       {
-        items = provider.GetCompletions(document, new b.SourcePosition(line - 1, column - 1));
+        items = provider.GetCompletions(document, new ParseTree.SourcePosition(line - 1, column - 1));
       }
       catch (Exception e) when (e is Parsing.CompletionUnavailableException || e is Parsing.InvalidContextException)
       {

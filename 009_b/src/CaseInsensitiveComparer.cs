@@ -9,7 +9,7 @@ internal class CaseInsensitiveComparer : System.Collections.IComparer, System.Co
     }
 
     /// <summary>
-    /// Compares a.XmlMemberDoc ids or plain strings without regard to case. Anything else, or a null id,
+    /// Compares CodeCompletion.XmlMemberDoc ids or plain strings without regard to case. Anything else, or a null id,
     /// gives -1, so such a pair never compares as equal.
     /// </summary>
     public int Compare(object x, object y) {

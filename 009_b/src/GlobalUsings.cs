@@ -1,6 +1,6 @@
-// The code model's files name the parse tree (b) and the compiler's symbol model (CoreModel) without
+// The code model's files name the parse tree (ParseTree) and the compiler's symbol model (CoreModel) without
 // their own using lines; both namespaces are imported for every file.
-global using b;
+global using ParseTree;
 global using CoreModel;
 // A member of a type as the completion code holds it is the compiler's method (what MethodList,
 // ᄖ, hands out); the code model's method elements derive from it.
@@ -12,7 +12,7 @@ global using CGParameterKind = CoreModel.ParameterMode;
 global using ParamMode = CoreModel.ParameterMode;
 // A method header's kind (constructor, finalizer, method, function, procedure, operator) is the
 // parse tree's; 010's CoreModel.MethodKind (how a wrapped value is produced) is another thing.
-global using MethodKind = b.MethodKind;
+global using MethodKind = ParseTree.MethodKind;
 // The methods the completion code casts its members to are the compiler's (it casts a member to
 // each of these to read its name, declaring type or parameters).
 global using MethodMember = CoreModel.MethodSymbol;

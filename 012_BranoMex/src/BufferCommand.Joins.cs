@@ -1,7 +1,7 @@
 // The buffer command's names for what 009's parse tree holds (BufferCommand's smart begin).
 public static class BufferCommandJoins
 {
-    extension(b.ParseNode node)
+    extension(ParseTree.ParseNode node)
     {
         /// <summary>
         /// The operator that joins the node's parts: for a designator ("a.b"), the token of its
@@ -11,9 +11,9 @@ public static class BufferCommandJoins
         {
             get
             {
-                if (node is b.Designator)
-                    foreach (b.SyntaxNode part in node)
-                        if (part.NodeType == b.MessageCode.MemberAccess) return part.Token.Kind;
+                if (node is ParseTree.Designator)
+                    foreach (ParseTree.SyntaxNode part in node)
+                        if (part.NodeType == ParseTree.MessageCode.MemberAccess) return part.Token.Kind;
                 return default(Tokens.TokenKind);
             }
         }

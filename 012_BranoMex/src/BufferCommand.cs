@@ -52,13 +52,13 @@ public abstract class BufferCommand {
         if (SettingsStore.UseSmartBegin) {
             int insertLine=-1;
             bool inCaseBranch=false;
-            global::b.SyntaxNode node=((global::b.SyntaxNode) buffer.Tree).Find(position, true);
+            global::ParseTree.SyntaxNode node=((global::ParseTree.SyntaxNode) buffer.Tree).Find(position, true);
             // An identifier whose grandparent is a local name takes its indentation from the start
             // of that expression, not from the caret line.
-            if (node.Token.Kind==TokenCode.Identifier && node.Parent.Parent.NodeType==global::b.MessageCode._LocalName) {
+            if (node.Token.Kind==TokenCode.Identifier && node.Parent.Parent.NodeType==global::ParseTree.MessageCode._LocalName) {
                 SyntaxTree.TextPosition startPoint;
-                if (((global::b.ParseNode) node.Parent.Parent).Operator==TokenCode.Dot) {
-                    global::b.SyntaxNode previous=node.Parent.PrevSibling(true);
+                if (((global::ParseTree.ParseNode) node.Parent.Parent).Operator==TokenCode.Dot) {
+                    global::ParseTree.SyntaxNode previous=node.Parent.PrevSibling(true);
                     // After a colon or semicolon, a dotted name is treated as a case branch label.
                     // Indentation then starts from that separator.
                     switch(previous.Token.Kind) {
@@ -75,7 +75,7 @@ public abstract class BufferCommand {
                 else {
                     startPoint=node.Parent.Parent.GetStartPoint();
                 }
-                global::b.SyntaxNode firstNode=((global::b.SyntaxNode) buffer.Tree).FindNodeAtLine(position.Line, false);
+                global::ParseTree.SyntaxNode firstNode=((global::ParseTree.SyntaxNode) buffer.Tree).FindNodeAtLine(position.Line, false);
                 // Indentation is taken from the start line only when the expression began on an
                 // earlier line. The node must also not be, or sit under, the first node of the
                 // caret line.
@@ -106,7 +106,7 @@ public abstract class BufferCommand {
             int firstStatementLine=-1;
             ToggleMode mode=ToggleMode.Disabled;
             int stopLine=-1;
-            global::b.SyntaxNode lineNode=null;
+            global::ParseTree.SyntaxNode lineNode=null;
             // This scans forward from the line below the caret. It collects statements at or left
             // of the target indent, and stops at the first non-statement line whose indent is at
             // or below it.
@@ -115,7 +115,7 @@ public abstract class BufferCommand {
                 // unless that line was a statement, so only a run of statements is tracked.
                 if (lineText.Trim()!="") {
                     lastLine=-1;
-                    if (lineNode==null || lineNode.NodeType!=global::b.MessageCode._Statement) {
+                    if (lineNode==null || lineNode.NodeType!=global::ParseTree.MessageCode._Statement) {
                         firstStatementLine=-1;
                     }
                 }
@@ -123,16 +123,16 @@ public abstract class BufferCommand {
 
                 lineNode=null;
                 if (lineText.Trim()!="") {
-                    lineNode=((global::b.SyntaxNode) buffer.Tree).FindNodeAtLine(i, true);
+                    lineNode=((global::ParseTree.SyntaxNode) buffer.Tree).FindNodeAtLine(i, true);
                 }
                 int lineIndent=buffer.GetIndent(i);
-                if (lineNode!=null && lineNode.NodeType==global::b.MessageCode._Statement && lineIndent<=indent) {
+                if (lineNode!=null && lineNode.NodeType==global::ParseTree.MessageCode._Statement && lineIndent<=indent) {
                     if (firstStatementLine==-1) {
                         firstStatementLine=i;
                     }
                     lastLine=i;
                 }
-                else if (lineText.Trim()=="" || (lineNode!=null && lineNode.NodeType==global::b.MessageCode._Statement)) {
+                else if (lineText.Trim()=="" || (lineNode!=null && lineNode.NodeType==global::ParseTree.MessageCode._Statement)) {
                     lastLine=i;
                 }
                 else {

@@ -5,16 +5,16 @@ public static class CaseLabelStateNames
 	extension(BranoMex.Prirara.VisualStudio.Utilities.BufferUtil buffer)
 	{
 		/// <summary>The root of the buffer's parsed unit (the document's Root), where a position's node is found.</summary>
-		public b.CompilationUnit globalIdCollection
+		public ParseTree.CompilationUnit globalIdCollection
 		{
 			get { return buffer.Document == null ? null : buffer.Document.Root; }
 		}
 	}
 
-	extension(b.LocalDeclaration declaration)
+	extension(ParseTree.LocalDeclaration declaration)
 	{
 		/// <summary>The declared type's node (Type); null when the declaration only infers its type.</summary>
-		public b.IReturnReference TypeReference
+		public ParseTree.IReturnReference TypeReference
 		{
 			get { return declaration.Type; }
 		}

@@ -21,10 +21,10 @@ global using INamespaceOrPseudoNamespace = CoreModel.TypeReference;
 global using ITypeDeclaration = CoreModel.TypeReference;
 global using MetaType = CoreModel.TypeReference;
 global using TypeReference = CoreModel.TypeReference;
-// A node of the parse tree is 009's b.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
+// A node of the parse tree is 009's ParseTree.SyntaxNode (Find(position, beforeCaret), PrevSibling(codeOnly),
 // GetStartPoint/GetEndPoint(codeOnly), enumerable over its children); its NodeType is a
-// b.MessageCode, which the editor code names NodeKind:
-global using NodeKind = b.MessageCode;
+// ParseTree.MessageCode, which the editor code names NodeKind:
+global using NodeKind = ParseTree.MessageCode;
 // One member of a type as the type lists it (TypeReference.GetMembers(ref ...) fills the array a
 // member collection reads) is CoreModel.MemberEntry; a member element keeps it as its MemberInfo:
 global using IMemberElement = CoreModel.MemberEntry;
@@ -33,12 +33,12 @@ global using IMemberElement = CoreModel.MemberEntry;
 // CoreModel.MethodSymbol:
 global using ElementKey = CoreModel.MethodSymbol;
 // Completion: a list item (EditContext, what IDEListItemCollection holds) is 009's
-// b.CompletionItem, its kind (ჲ) b.Operator, the plain item made from kind, name and info (ჱ)
-// b.CompletionItem2, an item that gives member code (CodeListItem) b.MemberCodeProvider, and one
+// ParseTree.CompletionItem, its kind (ჲ) ParseTree.Operator, the plain item made from kind, name and info (ჱ)
+// ParseTree.CompletionItem2, an item that gives member code (CodeListItem) ParseTree.MemberCodeProvider, and one
 // member's code to insert (ExecutionStep, what GetMemberCode returns) Configuration.ParseOptions:
-global using EditContext = b.CompletionItem;
-global using ჲ = b.Operator;
-global using ჱ = b.CompletionItem2;
+global using EditContext = ParseTree.CompletionItem;
+global using ჲ = ParseTree.Operator;
+global using ჱ = ParseTree.CompletionItem2;
 // A token's kind (a token item's Kind, which the editor code also reads as Code and Keyword; the
 // kind a buffer command or keyword rule reacts to) is the scanner's Tokens.TokenKind:
 global using TokenId = Tokens.TokenKind;
@@ -53,8 +53,8 @@ global using NavigationTarget = SyntaxTree.TextSelection;
 // What a matching-pair highlight stands on (the code window manager's BraceMatchKind):
 global using BraceMatchKind = SyntaxTree.PairKind;
 // A method header's kind (constructor, finalizer, method, function, ...; BufferUtil reads it) is
-// the code model's b.MethodKind:
-global using MethodKind = b.MethodKind;
+// the code model's ParseTree.MethodKind:
+global using MethodKind = ParseTree.MethodKind;
 // The editing code's names for the compiler's members (BufferUtil writes member headers and quick
 // info from them): what a name resolves to (MetaMember: a member, a type, a parameter; its Name)
 // is CoreModel.Symbol, an event (MetaEvent) CoreModel.IEvent, a field (MetaField) CoreModel.FieldSymbol, a parameter
@@ -92,5 +92,5 @@ global using Parameter = CoreModel.ParameterSymbol;
 // ProjectInfo's and the code models' names for the editor's name helpers:
 global using NameUtils = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
 global using Names = BranoMex.Prirara.VisualStudio.Utilities.NameUtil;
-// A source file of the code model that a project item (Item.Kind) holds is 009's b.CodeDocument:
-global using ItemKind = b.CodeDocument;
+// A source file of the code model that a project item (Item.Kind) holds is 009's ParseTree.CodeDocument:
+global using ItemKind = ParseTree.CodeDocument;

@@ -55,7 +55,7 @@ public partial class CodeModelImpl: ICodeContainer {
         }
     }
 
-    internal virtual global::a.CodeCompletionProvider MetadataModel {
+    internal virtual global::CodeCompletion.CodeCompletionProvider MetadataModel {
         get {
             return null;
         }
@@ -709,24 +709,24 @@ public abstract class CodeTypeElement : CodeElementItem, IIndexedLookup, CodeTyp
     }
 
     protected override string GetXmlDoc() {
-        return global::a.CodeCompletionProvider.GetDocumentation(symbol);
+        return global::CodeCompletion.CodeCompletionProvider.GetDocumentation(symbol);
     }
 
     protected ContainerNode GetNodeRange()
     {
-        global::b.CompilationUnit tree=((FileCodeModelImpl) Model).DocData.Tree;
+        global::ParseTree.CompilationUnit tree=((FileCodeModelImpl) Model).DocData.Tree;
         // Source positions come from the first declaration of the type. This only works on a file
         // model with a TypeDefinition symbol, and other cases throw on the cast.
-        return ((global::a.SourceClass) Symbol).Declarations[0];
+        return ((global::CodeCompletion.SourceClass) Symbol).Declarations[0];
     }
 
     protected override TextPoint GetEndPoint()
     {
-        return ToTextPoint(((global::b.SyntaxNode) GetNodeRange()).GetEndPoint(true));
+        return ToTextPoint(((global::ParseTree.SyntaxNode) GetNodeRange()).GetEndPoint(true));
     }
 
     protected override TextPoint GetStartPoint() {
-        return ToTextPoint(((global::b.SyntaxNode) GetNodeRange()).GetStartPoint());
+        return ToTextPoint(((global::ParseTree.SyntaxNode) GetNodeRange()).GetStartPoint());
     }
 
     /// <summary>

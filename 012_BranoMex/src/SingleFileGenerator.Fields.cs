@@ -7,6 +7,6 @@ using BranoMex.Prirara.VisualStudio.Language;
 /// </summary>
 public partial class SingleFileGenerator
 {
-    private global::b.CodeDocument CompilationEnvironment;
+    private global::ParseTree.CodeDocument CompilationEnvironment;
     private FileDocData m_fileDocData;
 }

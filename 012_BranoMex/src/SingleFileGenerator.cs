@@ -34,7 +34,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
     #region Properties
 
-    protected global::b.CodeDocument Hierarchy
+    protected global::ParseTree.CodeDocument Hierarchy
     {
         get { return CompilationEnvironment; }
     }
@@ -71,7 +71,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// SetNodeInterface(null) undoes both, so every instance must eventually be detached that way
     /// or the environment keeps a reference to it.
     /// </summary>
-    public SingleFileGenerator( ProjectInfo projinfo, string fn, global::b.CodeDocument ce)
+    public SingleFileGenerator( ProjectInfo projinfo, string fn, global::ParseTree.CodeDocument ce)
     {
         m_filename = fn;
         m_projectInfo = projinfo;
@@ -324,7 +324,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
     /// </summary>
     private void DoFireCodeModelChangeAssemblyInfo(CompilationResult result)
     {
-        global::b.CompilationUnit cmodel = result.File;
+        global::ParseTree.CompilationUnit cmodel = result.File;
         if ((cmodel != null) && (cmodel.TopNode != null))
         {
             IPriraraProjectNode projectNode = m_projectInfo.ProjectNode;
@@ -333,17 +333,17 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
                 return;
             foreach (object node in cmodel.TopNode)
             {
-                if (node is global::b.NamespaceDeclaration)
+                if (node is global::ParseTree.NamespaceDeclaration)
                 {
-                    global::b.NamespaceDeclaration nsp = (global::b.NamespaceDeclaration)node;
+                    global::ParseTree.NamespaceDeclaration nsp = (global::ParseTree.NamespaceDeclaration)node;
                     foreach (object cn in nsp)
                     {
-                        if (cn is global::b.AttributeNode)
+                        if (cn is global::ParseTree.AttributeNode)
                         {
-                            if ((((global::b.AttributeNode)cn).Arguments != null) && (((global::b.AttributeNode)cn).Arguments.Items.Count == 1))
+                            if ((((global::ParseTree.AttributeNode)cn).Arguments != null) && (((global::ParseTree.AttributeNode)cn).Arguments.Items.Count == 1))
                             {
-                                string type = ((global::b.AttributeNode)cn).Name.GetString(false);
-                                string data = ((global::b.SyntaxNode)((global::b.AttributeNode)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
+                                string type = ((global::ParseTree.AttributeNode)cn).Name.GetString(false);
+                                string data = ((global::ParseTree.SyntaxNode)((global::ParseTree.AttributeNode)cn).Arguments.Items[0].Value).GetString(false).Replace("'", "");
                                 if (type.ToLower()== "assemblyversion")
                                     prj.Properties.Item("AssemblyVersion").Value = data;
                             }
@@ -371,7 +371,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
 
         try
         {
-            global::b.Scope decl = (global::b.Scope)result.FindDescendant(global::b.MessageCode.TypeDeclaration);
+            global::ParseTree.Scope decl = (global::ParseTree.Scope)result.FindDescendant(global::ParseTree.MessageCode.TypeDeclaration);
 
             var subType = FileSubType.Code;
 
@@ -710,7 +710,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
         if (this.CompilationEnvironment == null)
             provider = new BranoMex.Prirara.CodeDom.PriraraCodeProvider();
         else
-            provider = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (info as SingleFileGenerator).Hierarchy, (global::b.IBuildSource)CreateSiteProvider(), (global::b.IBuildSource)(info as SingleFileGenerator).CreateSiteProvider());
+            provider = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (info as SingleFileGenerator).Hierarchy, (global::ParseTree.IBuildSource)CreateSiteProvider(), (global::ParseTree.IBuildSource)(info as SingleFileGenerator).CreateSiteProvider());
 
         return new App.Levels.CodeDomProviderWrapper(provider);
     }
@@ -721,7 +721,7 @@ public partial class SingleFileGenerator : EditorBase, IPriraraFileInfo
             return new App.Levels.CodeDomProviderWrapper(new BranoMex.Prirara.CodeDom.PriraraCodeProvider());
         else
         {
-            global::DesignTime.DesignTimeCodeProvider cpp = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (global::b.IBuildSource)CreateSiteProvider());
+            global::DesignTime.DesignTimeCodeProvider cpp = new global::DesignTime.DesignTimeCodeProvider(CompilationEnvironment, (global::ParseTree.IBuildSource)CreateSiteProvider());
             return new App.Levels.CodeDomProviderWrapper(cpp);
         }
     }

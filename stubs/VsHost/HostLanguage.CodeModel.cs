@@ -43,7 +43,7 @@ namespace VsHost
 
         /// <summary>
         /// The form designer's code provider for the first file: its parse of the file's class,
-        /// then a field written back through the provider's unit builder (b.IUnitBuilder).
+        /// then a field written back through the provider's unit builder (ParseTree.IUnitBuilder).
         /// </summary>
         public static void Designer(LanguageSession session)
         {
@@ -56,9 +56,9 @@ namespace VsHost
                 foreach (CodeTypeDeclaration type in space.Types)
                     session.Out.WriteLine("designer parse: {0}.{1}: {2}", space.Name, type.Name,
                         string.Join(", ", type.Members.Cast<CodeTypeMember>().Select(m => m.GetType().Name.Replace("CodeMember", "").ToLower() + " " + m.Name)));
-            b.IUnitBuilder builder = provider.Updater;
+            ParseTree.IUnitBuilder builder = provider.Updater;
             builder.Reset();
-            builder.AddProperty("button1: System.Windows.Forms.Button;", false, b.ScopeKind.Private, true);
+            builder.AddProperty("button1: System.Windows.Forms.Button;", false, ParseTree.ScopeKind.Private, true);
             builder.Complete(true);
             session.Out.WriteLine("designer wrote button1 through {0}; the buffer now reads:", builder.GetType().Name);
             PrintBuffer(session, file);

@@ -32,7 +32,7 @@ namespace VsHost
                 intellisense.IsCompilableFile("Orders.pas") == 0 ? "yes" : "no");
 
             // The page parser's background file: the page's code as the language's document.
-            b.CodeDocument background = project.Info.GetFileModel(page + ".$$background$$.pas", false);
+            ParseTree.CodeDocument background = project.Info.GetFileModel(page + ".$$background$$.pas", false);
             IVsContainedLanguage language;
             intellisense.GetLanguage(web.Hierarchy, 1, null, out language);
             background.Text = PageCode;

@@ -26,8 +26,8 @@ namespace VsHost
                 projects[session] = project = new HostLanguageProject(session.Dte, Path.Combine(Path.GetDirectoryName(files[0]), "Project.prproj"), files);
                 // The project's parse of each file runs on the parse queue, which drops the file once the
                 // parse is taken into the code model (its unit is set before its types are collected).
-                foreach (b.CodeDocument document in project.Info.Project.Files.Values)
-                    for (int wait = 0; wait < 600 && (!document.IsInitialized || b.UpdateQueue.Contains(document)); wait++)
+                foreach (ParseTree.CodeDocument document in project.Info.Project.Files.Values)
+                    for (int wait = 0; wait < 600 && (!document.IsInitialized || ParseTree.UpdateQueue.Contains(document)); wait++)
                         System.Threading.Thread.Sleep(50);
             }
             return project;
@@ -44,7 +44,7 @@ namespace VsHost
             output.WriteLine("project {0}: {1} files, framework folder \"{2}\"", Path.GetFileName(project.FileName), project.Info.Project.Files.Count, project.Info.GetFrameworkFolder());
             foreach (string file in project.Files.Keys)
             {
-                b.CodeDocument document = project.Info.Project.Files[file];
+                ParseTree.CodeDocument document = project.Info.Project.Files[file];
                 output.WriteLine("    {0}: namespace {1}, types {2}", Path.GetFileName(file), document.Namespace, string.Join(", ", document.Items.Select(t => t.FullName)));
             }
             IVSPriraraCompiler compiler = new VSPriraraCompilerFactory().GetCompiler();

@@ -86,8 +86,8 @@ namespace VsHost
         public static void Tips(LanguageSession session)
         {
             HostEditor editor = session.Editors.Last();
-            b.MethodNode method = Nodes(editor.Document.Root).OfType<b.MethodNode>().FirstOrDefault(m => m.Header != null
-                && new[] { b.MethodKind.Method, b.MethodKind.Function, b.MethodKind.Procedure }.Contains(m.Header.Kind)
+            ParseTree.MethodNode method = Nodes(editor.Document.Root).OfType<ParseTree.MethodNode>().FirstOrDefault(m => m.Header != null
+                && new[] { ParseTree.MethodKind.Method, ParseTree.MethodKind.Function, ParseTree.MethodKind.Procedure }.Contains(m.Header.Kind)
                 && m.Header.Parameters != null && m.Header.Parameters.GetCount() > 0);
             if (method == null)
             {
@@ -191,21 +191,21 @@ namespace VsHost
         /// <summary>The first field of the unit's first class, from the opened unit's parse; null (said so) when there is none.</summary>
         static string FirstField(LanguageSession session, HostEditor editor)
         {
-            b.Scope type = Nodes(editor.Document.Root).OfType<b.Scope>().FirstOrDefault(t => t.NodeType == b.MessageCode.ClassDeclaration && t.Members != null);
-            b.VariableField field = type == null ? null : type.Members.SelectMany(m => m is b.FieldListNode ? ((b.FieldListNode)m).Fields.Cast<b.SyntaxNode>() : new[] { m })
-                .OfType<b.VariableField>().FirstOrDefault();
+            ParseTree.Scope type = Nodes(editor.Document.Root).OfType<ParseTree.Scope>().FirstOrDefault(t => t.NodeType == ParseTree.MessageCode.ClassDeclaration && t.Members != null);
+            ParseTree.VariableField field = type == null ? null : type.Members.SelectMany(m => m is ParseTree.FieldListNode ? ((ParseTree.FieldListNode)m).Fields.Cast<ParseTree.SyntaxNode>() : new[] { m })
+                .OfType<ParseTree.VariableField>().FirstOrDefault();
             if (field == null)
                 session.Out.WriteLine("no field in the unit's first class");
             return field == null ? null : field.GetName(0).GetString(false).Trim();
         }
 
         /// <summary>The nodes of the parse under node, in the order of the text.</summary>
-        static IEnumerable<b.SyntaxNode> Nodes(b.SyntaxNode node)
+        static IEnumerable<ParseTree.SyntaxNode> Nodes(ParseTree.SyntaxNode node)
         {
-            foreach (b.SyntaxNode child in node == null ? new List<b.SyntaxNode>() : node.Children.Where(c => c != null))
+            foreach (ParseTree.SyntaxNode child in node == null ? new List<ParseTree.SyntaxNode>() : node.Children.Where(c => c != null))
             {
                 yield return child;
-                foreach (b.SyntaxNode inner in Nodes(child))
+                foreach (ParseTree.SyntaxNode inner in Nodes(child))
                     yield return inner;
             }
         }
@@ -243,7 +243,7 @@ namespace VsHost
             }))
             {
                 // The first statement of the last method body that has one (an empty body holds only its end); with none, nothing is selected.
-                b.SyntaxNode statement = Nodes(editor.Document.Root).OfType<b.MethodDeclaration>().Where(m => m.Body != null && m.Body.LastMember != null).Select(m => m.Body.FirstMember).LastOrDefault();
+                ParseTree.SyntaxNode statement = Nodes(editor.Document.Root).OfType<ParseTree.MethodDeclaration>().Where(m => m.Body != null && m.Body.LastMember != null).Select(m => m.Body.FirstMember).LastOrDefault();
                 int line = statement == null ? 0 : statement.GetStartPoint().Line, last = statement == null ? 0 : statement.GetEndPoint().Line;
                 editor.View.SetSelection(line, 0, last, statement == null ? 0 : editor.Buffer.Lines[last].Length);
                 bool extracted = Command(session, editor, "extract method", 273) > 0;

@@ -118,7 +118,7 @@ namespace VsHost
         {
             Stopwatch time = Stopwatch.StartNew();
             // (A parse whose notification threw keeps the document marked as updating: only the queue is watched.)
-            while (time.ElapsedMilliseconds < 60000 && (!editor.Document.IsInitialized || b.UpdateQueue.Count > 0))
+            while (time.ElapsedMilliseconds < 60000 && (!editor.Document.IsInitialized || ParseTree.UpdateQueue.Count > 0))
                 System.Threading.Thread.Sleep(20);
             // The shell's idle loop runs again and again while the user waits.
             Services.Idle();
@@ -179,7 +179,7 @@ namespace VsHost
         }
 
         /// <summary>The file's code document (the parse the editor reads).</summary>
-        public b.CodeDocument Document
+        public ParseTree.CodeDocument Document
         {
             get { return SyntaxTree.SettingsHolder.Default.Items[Buffer.FileName]; }
         }

@@ -35,8 +35,8 @@ namespace CodeModel.Tests
     [Fact]
     public void ParsedClassIsFoundByNameWithItsMembersAndImplementation()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = Source;
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
@@ -57,7 +57,7 @@ namespace CodeModel.Tests
 
       CoreModel.MethodSymbol bar = (CoreModel.MethodSymbol)members[1].Target;
       Assert.Equal(1, bar.ParameterCount);
-      b.MethodDeclaration implementation = ((a.ICodeElement)bar).Scope;
+      ParseTree.MethodDeclaration implementation = ((CodeCompletion.ICodeElement)bar).Scope;
       Assert.NotNull(implementation);
       Assert.Equal("TFoo.Bar", implementation.Header.Name.GetString(false));
 
@@ -120,23 +120,23 @@ namespace CodeModel.Tests
       Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
       document.Text = generic.Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo>;\nbegin\n  lBox.");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
-      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
+      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new ParseTree.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
 
       // Its method's implementation before TFoo's (method TG<T>.Put(aItem: T);): no error, and TFoo.Bar's is still found.
       document.Text = generic.Replace("implementation\n", "implementation\n\nmethod TG<T>.Put(aItem: T);\nbegin\nend;\n");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
       provider.FindType(null, null, document, "TFOO").GetMembers(ref members);
-      Assert.Equal("TFoo.Bar", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
+      Assert.Equal("TFoo.Bar", ((CodeCompletion.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
       // and the generic class's method finds its own, whose class is written with its type parameters.
       provider.FindType(null, null, document, "TG`1").GetMembers(ref members);
-      Assert.Equal("TG<T>.Put", ((a.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
+      Assert.Equal("TG<T>.Put", ((CodeCompletion.ICodeElement)members[1].Target).Scope.Header.Name.GetString(false));
 
       // Two type parameters (TG<K, V>): known by its arity 2, so a variable of TG<TFoo, TFoo> completes with its members.
       document.Text = generic.Replace("TG<T>", "TG<K, V>").Replace("begin\n  result := 'a';", "var\n  lBox: TG<TFoo, TFoo>;\nbegin\n  lBox.");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       Assert.NotNull(provider.FindType(null, null, document, "TG`2"));
-      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new b.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
+      Assert.Equal(new[] { "Item", "Put" }, provider.GetCompletions(document, new ParseTree.SourcePosition(24, 7)).ToArray().Select(i => i.Name).ToArray());
 
       // An indexed property of two indexes in one group (Cells[x, y: Integer]): after "Cells[0, 0]." its type's members
       // (the framework's types give the indexes' type).
@@ -144,7 +144,7 @@ namespace CodeModel.Tests
       document.Text = Source.Replace("    property Count", "    method GetCell(x, y: Integer): TFoo;\n    property Cells[x, y: Integer]: TFoo read GetCell;\n    property Count")
         .Replace("  result := 'a';", "  Cells[0, 0].");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
-      Assert.Equal(new[] { "Bar", "Cells", "Count", "fCount", "GetCell" }, provider.GetCompletions(document, new b.SourcePosition(19, 14)).ToArray().Select(i => i.Name).ToArray());
+      Assert.Equal(new[] { "Bar", "Cells", "Count", "fCount", "GetCell" }, provider.GetCompletions(document, new ParseTree.SourcePosition(19, 14)).ToArray().Select(i => i.Name).ToArray());
     }
 
     // A class whose methods carry directives (as 010's compiler reads them after a routine's
@@ -178,26 +178,26 @@ namespace CodeModel.Tests
     [Fact]
     public void ClassWithMethodDirectivesParsesAndItsMethodsAreFound()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = DirectiveSource;
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
-      Assert.Empty(document.Unit.Messages.Cast<b.CompilerMessage>().Select(m => m.Message + " at line " + (m.Element.GetStartPoint().Line + 1)));
+      Assert.Empty(document.Unit.Messages.Cast<ParseTree.CompilerMessage>().Select(m => m.Message + " at line " + (m.Element.GetStartPoint().Line + 1)));
 
       CoreModel.TypeReference circle = provider.FindType(null, null, document, "TCIRCLE");
       CoreModel.MemberEntry[] members = null;
       circle.GetMembers(ref members);
       Assert.Equal(new[] { "Area", "Draw", "Grow", "Nothing" }, members.Select(m => m.Name).ToArray());
-      b.MethodNode draw = ((b.Scope)document.Unit.FindSymbol("tcircle")).Members.OfType<b.MethodNode>().ElementAt(1);
+      ParseTree.MethodNode draw = ((ParseTree.Scope)document.Unit.FindSymbol("tcircle")).Members.OfType<ParseTree.MethodNode>().ElementAt(1);
       Assert.True(draw.HasModifier(Tokens.TokenKind.Override) && draw.HasModifier(Tokens.TokenKind.Final), "Draw's directives");
 
-      a.SymbolContext context = provider.GetContext(document, new b.SourcePosition(19, 3), true, true);
+      CodeCompletion.SymbolContext context = provider.GetContext(document, new ParseTree.SourcePosition(19, 3), true, true);
       Assert.Same(members[2].Target, context.Member);
       // A virtual or overriding method is listed like any other.
       var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
       provider.GetMembersOf(context, circle, false, items, false);
-      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      var names = items.Cast<ParseTree.CompletionItem>().Select(i => i.Name).ToList();
       Assert.True(names.Contains("Area") && names.Contains("Draw"), "listed: " + string.Join(",", names));
     }
 
@@ -219,8 +219,8 @@ namespace CodeModel.Tests
       string source =
         "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n    method Sum(a, b: Integer): Integer;\n  end;\n" +
         "implementation\nmethod TFoo.Sum(a, b: Integer): Integer;\nbegin\n  " + statement + "\nend;\nend.\n";
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
@@ -239,11 +239,11 @@ namespace CodeModel.Tests
       string source =
         "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n    method Sum(a, b: Integer): Integer;\n  end;\n" +
         "implementation\nmethod TFoo.Sum(a, b: Integer): Integer;\nbegin\n  " + statement;
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
-      Assert.DoesNotContain(document.Unit.Messages.Cast<b.CompilerMessage>(), m => m.InnerException != null);
+      Assert.DoesNotContain(document.Unit.Messages.Cast<ParseTree.CompilerMessage>(), m => m.InnerException != null);
     }
 
     // The case-label state's chain (012 CaseLabelState) on a class: the resolver's context in a
@@ -256,20 +256,20 @@ namespace CodeModel.Tests
         "namespace Demo;\ninterface\ntype\n  TFoo = public class\n  public\n" +
         "    class method Make: TFoo;\n    method Bar: Integer;\n  end;\n" +
         "implementation\nend.\n";
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
 
       CoreModel.TypeReference foo = provider.FindType(null, null, document, "TFOO");
       Assert.True(foo != null, "TFoo not found");
-      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      CodeCompletion.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
       Assert.True(context != null, "no context");
 
       var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
       provider.GetMembersOf(context, foo, true, items, false);
-      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      var names = items.Cast<ParseTree.CompletionItem>().Select(i => i.Name).ToList();
       Assert.Contains("Make", names);
       Assert.DoesNotContain("Bar", names);
       // The unit's own namespace is no used namespace, so the name stays qualified (and reads in
@@ -284,8 +284,8 @@ namespace CodeModel.Tests
     public void EnumValuesAreListedForCaseLabels(string definition)
     {
       string source = "namespace Demo;\ninterface\ntype\n  TColor = " + definition + ";\n  TAfter = public class\n  end;\nimplementation\nend.\n";
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       document.Text = source;
       var parse = System.Threading.Tasks.Task.Run(() => document.Update());
       Assert.True(parse.Wait(20000), "the parse did not end");
@@ -294,10 +294,10 @@ namespace CodeModel.Tests
       Assert.True(color != null, "TColor not found");
       Assert.True(color.IsEnum, "not an enum");
       Assert.True(provider.FindType(null, null, document, "TAFTER") != null, "TAfter not found");
-      a.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
+      CodeCompletion.SymbolContext context = provider.GetCodeModel(document, document.Unit, false, false);
       var items = new BranoMex.Prirara.CodeModel.IDEListItemCollection();
       provider.GetMembersOf(context, color, true, items, false);
-      var names = items.Cast<b.CompletionItem>().Select(i => i.Name).ToList();
+      var names = items.Cast<ParseTree.CompletionItem>().Select(i => i.Name).ToList();
       Assert.True(names.Contains("Red") && names.Contains("Blue"), "values: " + string.Join(",", names));
     }
   }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using b;
+using ParseTree;
 using BranoMex.Prirara.CodeModel;
 using Xunit;
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using b;
+using ParseTree;
 using Xunit;
 
 namespace Tests009
@@ -37,7 +37,7 @@ namespace Tests009
     }
 
     /// <summary>The source as a document of the provider (read from a file, its model updated), handed to check.</summary>
-    private static void WithDocument(a.CodeCompletionProvider aProvider, string aSource, Action<CodeDocument> aCheck)
+    private static void WithDocument(CodeCompletion.CodeCompletionProvider aProvider, string aSource, Action<CodeDocument> aCheck)
     {
       string lPath = Path.Combine(Path.GetTempPath(), "Demo" + Guid.NewGuid().ToString("N") + ".pas");
       File.WriteAllText(lPath, aSource);
@@ -58,7 +58,7 @@ namespace Tests009
     [Fact]
     public void CompletionListsTypesAndMembers()
     {
-      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lProvider, Source, lDocument =>
       {
         // Positions are zero-based. Right after "Demo." on a field's type, the namespace's types
@@ -78,7 +78,7 @@ namespace Tests009
       // A body still being written, its "end;" not yet typed (the unit's "end." follows): the
       // body's missing ";" is reported on the body, every message has a place, and the class is
       // still there for the list after "fNext.".
-      var lUnfinished = new a.CodeCompletionProvider("Prirara", null);
+      var lUnfinished = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lUnfinished, Source.Replace("  fNext.\nend;\n", "  fNext.\n\n"), lDocument =>
       {
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
@@ -87,7 +87,7 @@ namespace Tests009
 
       // A property without its type (the ":" is missing): reported on the property, with a place,
       // and the class is still there for the list after "Demo.".
-      var lNoType = new a.CodeCompletionProvider("Prirara", null);
+      var lNoType = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lNoType, Source.Replace("    method Add", "    property Last read fLast;\n    method Add"), lDocument =>
       {
         Assert.All(lDocument.Unit.Messages.Cast<CompilerMessage>(), m => m.Element.GetStartPoint());
@@ -98,9 +98,9 @@ namespace Tests009
       // the caret there gets the list the same text gets with the unit's "end." after it.
       string lCut = Source.Substring(0, Source.IndexOf("method Counter.Add")) + "constructor";
       string[] lMidFile = null;
-      var lMid = new a.CodeCompletionProvider("Prirara", null);
+      var lMid = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lMid, lCut + "\n\nend.\n", lDocument => lMidFile = Names(lMid.GetCompletions(lDocument, new SourcePosition(14, 11))));
-      var lAtEnd = new a.CodeCompletionProvider("Prirara", null);
+      var lAtEnd = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lAtEnd, lCut, lDocument => Assert.Equal(lMidFile, Names(lAtEnd.GetCompletions(lDocument, new SourcePosition(14, 11)))));
     }
 
@@ -145,14 +145,14 @@ namespace Tests009
     [Fact]
     public void ParameterHintsAfterTheOpeningParenthesisOfACall()
     {
-      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lProvider, Source.Replace("  a;\n", "  Add(\n"), lDocument =>
       {
         var lHints = lProvider.GetParameterHints(lDocument, new SourcePosition(16, 6));
         Assert.Equal(1, lHints.Count);
       });
       // A var parameter of a source method: its hint says so.
-      var lVar = new a.CodeCompletionProvider("Prirara", null);
+      var lVar = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       WithDocument(lVar, Source.Replace("aValue: Integer", "var aValue: Integer").Replace("  a;\n", "  Add(\n"), lDocument =>
         Assert.StartsWith("var aValue: ", lVar.GetParameterHints(lDocument, new SourcePosition(16, 6)).Cast<MethodSignature>().Single().Parameters[0].Text));
       // A call that is the value of a local whose type it gives ("var n := fTitle.Substring("): each overload once.
@@ -166,7 +166,7 @@ namespace Tests009
     [Fact]
     public void CompletionListsMembersOfAnImportedType()
     {
-      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       // Loads the framework's types (mscorlib), so String is found through "uses System".
       lProvider.RebuildAssemblies();
       WithDocument(lProvider, StringSource, lDocument =>
@@ -259,7 +259,7 @@ namespace Tests009
     [Fact]
     public void CompletionInAnExpressionListsWhatIsInScope()
     {
-      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       lProvider.RebuildAssemblies();
       foreach (string lLine in new[] { "result := aPrefix + fTitle;", "result := " })
         WithDocument(lProvider, BookSource.Replace("%s", lLine), lDocument =>
@@ -309,7 +309,7 @@ namespace Tests009
         CoreModel.TypeReference lBoxType = lProvider.FindType(null, null, lDocument, "BOX`1");
         CoreModel.MemberEntry[] lMembers = null;
         lBoxType.GetMembers(ref lMembers);
-        CoreModel.TypeReference[] lTypes = { ((a.FieldMember)lMembers.Single(m => m.Name == "Item").Target).ResolvedType, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Put").Target).GetParameter(0).Type, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Take").Target).Result.Type };
+        CoreModel.TypeReference[] lTypes = { ((CodeCompletion.FieldMember)lMembers.Single(m => m.Name == "Item").Target).ResolvedType, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Put").Target).GetParameter(0).Type, ((CoreModel.MethodSymbol)lMembers.Single(m => m.Name == "Take").Target).Result.Type };
         Assert.All(lTypes, t => Assert.Same(lBoxType.GetGenericParameter(0), t));
         Assert.Equal(new[] { "T", "GenericParameter" }, new[] { lTypes[0].Name, lTypes[0].Kind.ToString() });
       });
@@ -388,7 +388,7 @@ namespace Tests009
     [InlineData("Shape(self).", "Name")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
-      var lProvider = new a.CodeCompletionProvider("Prirara", null);
+      var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);
       lProvider.RebuildAssemblies();
       WithDocument(lProvider, ChainSource.Replace("%s", aLine), lDocument =>
       {

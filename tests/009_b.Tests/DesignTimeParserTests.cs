@@ -22,8 +22,8 @@ namespace DesignTime.Tests
     [Fact]
     public void ParserGivesTheFormClassWithItsFieldsAndMethods()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Form1.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Form1.pas", false);
       document.Text = Source;
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
 

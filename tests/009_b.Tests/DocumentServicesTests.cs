@@ -10,8 +10,8 @@ namespace CodeModel.Tests
     [Fact]
     public void ServicesAreRegisteredReadAndCleared()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
       object generator = new object();
       document.SetService("cfinfo", generator);
       Assert.Same(generator, document.GetProperty("cfinfo"));
@@ -34,12 +34,12 @@ namespace CodeModel.Tests
     [Fact]
     public void DefaultUsesComeBeforeTheDocumentsOwn()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
       provider.DefaultUses = "System.Text; System.IO";
       Assert.Equal(new[] { "System.Text", " System.IO" }, provider.DefaultUsesList);
       provider.DefaultUses = "System.Text;System.IO";
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
-      b.UpdateQueue.Start();
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      ParseTree.UpdateQueue.Start();
       try
       {
         document.Text = "namespace Demo;\ninterface\nuses System.Xml, System.Linq;\nimplementation\nend.\n";
@@ -49,7 +49,7 @@ namespace CodeModel.Tests
       }
       finally
       {
-        b.UpdateQueue.Stop();
+        ParseTree.UpdateQueue.Stop();
       }
       Assert.Equal(new[] { "System.Text", "System.IO", "System.Xml", "System.Linq" }, document.Usings);
     }
@@ -59,9 +59,9 @@ namespace CodeModel.Tests
     [Fact]
     public void ABatchEditHoldsTheParseUntilItEnds()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
-      b.UpdateQueue.Start();
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      ParseTree.UpdateQueue.Start();
       try
       {
         document.IsUpdating = true;
@@ -76,7 +76,7 @@ namespace CodeModel.Tests
       }
       finally
       {
-        b.UpdateQueue.Stop();
+        ParseTree.UpdateQueue.Stop();
       }
     }
   }

@@ -11,9 +11,9 @@ namespace CodeModel.Tests
     [Fact]
     public void TheCaretSelectsItsTypeAndMember()
     {
-      var provider = new a.CodeCompletionProvider("Pascal", null);
-      b.CodeDocument document = provider.AddDocument("Demo.pas", false);
-      b.UpdateQueue.Start();
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      ParseTree.UpdateQueue.Start();
       try
       {
         document.Text =
@@ -38,7 +38,7 @@ namespace CodeModel.Tests
       }
       finally
       {
-        b.UpdateQueue.Stop();
+        ParseTree.UpdateQueue.Stop();
       }
 
       Assert.True(document.NeedsDropdownRefresh);
@@ -47,16 +47,16 @@ namespace CodeModel.Tests
       Assert.Single(document.FTypesList);
       Assert.Contains("TFoo", document.FTypesList[0].Text);
 
-      document.UpdateDropdowns(new b.SourcePosition(7, 10));   // in Bar (lines from 0, as the editor counts them)
+      document.UpdateDropdowns(new ParseTree.SourcePosition(7, 10));   // in Bar (lines from 0, as the editor counts them)
       Assert.Equal(0, document.TypeIndex);
       Assert.Equal(2, document.FMembersList.Count);
       Assert.Equal(1, document.MemberIndex);
       Assert.Contains("Bar", document.FMembersList[1].Text);
 
       // In Bar's body in the implementation section: Bar's declaration and its type.
-      document.UpdateDropdowns(new b.SourcePosition(4, 0));
+      document.UpdateDropdowns(new ParseTree.SourcePosition(4, 0));
       Assert.Equal(-1, document.MemberIndex);
-      document.UpdateDropdowns(new b.SourcePosition(12, 4));
+      document.UpdateDropdowns(new ParseTree.SourcePosition(12, 4));
       Assert.Equal(0, document.TypeIndex);
       Assert.Equal(1, document.MemberIndex);
 
@@ -64,7 +64,7 @@ namespace CodeModel.Tests
       document.Text = document.Text.Replace("public class", "public record");
       Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
       document.CreateDropdownData();
-      document.UpdateDropdowns(new b.SourcePosition(12, 4));
+      document.UpdateDropdowns(new ParseTree.SourcePosition(12, 4));
       Assert.Equal(1, document.MemberIndex);
     }
   }

@@ -139,7 +139,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
                 editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
                 editor.Document.Host.ResolvePendingTypes();
                 var set = new CompletionSet(new Utilities.BufferUtil(new DocumentHolder(editor.Buffer.Proxy), new TextViewNavigator(editor.View.Proxy)));
-                var list = editor.Document.Host.GetCompletions(editor.Document, new b.SourcePosition(editor.View.CaretLine, editor.View.CaretColumn - 1));
+                var list = editor.Document.Host.GetCompletions(editor.Document, new ParseTree.SourcePosition(editor.View.CaretLine, editor.View.CaretColumn - 1));
                 typeof(CompletionSet).GetField("list", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(set, list);
                 string inserted;
                 Assert.Equal(0, ((Microsoft.VisualStudio.TextManager.Interop.IVsCompletionSet)set).OnCommit(commit[1], list.IndexOf(list.Find(commit.Last())), 1, '\t', out inserted));

@@ -31,10 +31,10 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			public IVsTextLines TextLines => throw new NotSupportedException();
 			public object ࢍ => throw new NotSupportedException();
 			public string TextBuffer => Title;
-			public b.CodeDocument Item => throw new NotSupportedException();
-			public b.CodeDocument ali => throw new NotSupportedException();
-			public b.CodeDocument ParsedDocument => throw new NotSupportedException();
-			public b.CodeDocument Editor => throw new NotSupportedException();
+			public ParseTree.CodeDocument Item => throw new NotSupportedException();
+			public ParseTree.CodeDocument ali => throw new NotSupportedException();
+			public ParseTree.CodeDocument ParsedDocument => throw new NotSupportedException();
+			public ParseTree.CodeDocument Editor => throw new NotSupportedException();
 			public string GetName() => throw new NotSupportedException();
 			public string GetNameAt(int line) => throw new NotSupportedException();
 			public TextRange Insert(string text, TextRange range) => throw new NotSupportedException();

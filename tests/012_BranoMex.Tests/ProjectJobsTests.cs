@@ -92,7 +92,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 				Assert.Equal("amount", add.Parameters.Cast<EnvDTE.CodeElement>().Single().Name);
 				// In a generic class (Box<T>) the nested class names it as written, not by its compiled name (Box`1); the buffer is then put back.
 				HostTextBuffer buffer = session.Editors[0].Buffer;
-				b.CodeDocument document = languageProject.Info.Project.Files[file];
+				ParseTree.CodeDocument document = languageProject.Info.Project.Files[file];
 				string text = buffer.Text;
 				buffer.Replace(5, 0, 5, 0, "  Box<T> = public class\n  end;\n");
 				document.Text = buffer.Text;

@@ -22,7 +22,7 @@ namespace AssemblyModel
     private readonly CodeAttributeValueList<CodeAttributeArgument> namedArguments = new CodeAttributeValueList<CodeAttributeArgument>();
 
     public TypeReference AttributeType { get; set; }
-    public b.AttributeNode Data { get; set; }
+    public ParseTree.AttributeNode Data { get; set; }
     public CodeAttributeValueList<CodeAttributeValue> PositionalArguments { get { return positionalArguments; } }
     public CodeAttributeValueList<CodeAttributeArgument> NamedArguments { get { return namedArguments; } }
   }

@@ -6,12 +6,12 @@ namespace CodeModel {
 
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     internal class DesignerClassInfo {
-        internal b.CodeDocument PrimaryDocument;
-        internal b.CodeDocument SecondaryDocument;
-        private b.ClassBlockNode classScope;
-        private b.ClassBlockNode secondaryClassScope;
-        private b.MethodNode method;
-        private b.MethodDeclaration methodDeclaration;
+        internal ParseTree.CodeDocument PrimaryDocument;
+        internal ParseTree.CodeDocument SecondaryDocument;
+        private ParseTree.ClassBlockNode classScope;
+        private ParseTree.ClassBlockNode secondaryClassScope;
+        private ParseTree.MethodNode method;
+        private ParseTree.MethodDeclaration methodDeclaration;
         private string className;
         private CodeTypeDeclaration codeType;
         private CodeMemberMethod codeMethod;
@@ -21,22 +21,22 @@ namespace CodeModel {
         public DesignerClassInfo() {
         }
 
-        public b.ClassBlockNode ClassScope {
+        public ParseTree.ClassBlockNode ClassScope {
             get { return this.classScope; }
             set { this.classScope = value; }
         }
 
-        public b.ClassBlockNode SecondaryClassScope {
+        public ParseTree.ClassBlockNode SecondaryClassScope {
             get { return this.secondaryClassScope; }
             set { this.secondaryClassScope = value; }
         }
 
-        public b.MethodNode Method {
+        public ParseTree.MethodNode Method {
             get { return this.method; }
             set { this.method = value; }
         }
 
-        public b.MethodDeclaration MethodDeclaration {
+        public ParseTree.MethodDeclaration MethodDeclaration {
             get { return this.methodDeclaration; }
             set { this.methodDeclaration = value; }
         }
@@ -72,7 +72,7 @@ namespace CodeModel {
         }
 
 
-        public b.FieldNode FindField(string name) {
+        public ParseTree.FieldNode FindField(string name) {
             // name is passed by ref because FindFieldInScope may rewrite it. If the primary lookup
             // fails, the secondary lookup gets the rewritten name, not the caller's original.
             var field = this.FindFieldInScope(this.classScope, ref name);
@@ -85,7 +85,7 @@ namespace CodeModel {
         }
 
 
-        public b.MethodHeaderNode FindMethodHeader(CodeMemberMethod codeMemberMethod) {
+        public ParseTree.MethodHeaderNode FindMethodHeader(CodeMemberMethod codeMemberMethod) {
             var name = CoreModel.Helpers.ᅰ(codeMemberMethod.Name);
             // The UserData flag decides which file's class body is searched. Without the flag, or
             // when it is false, the primary scope is used. If the flag is set and there is no
@@ -93,7 +93,7 @@ namespace CodeModel {
             var scope = !DesignTime.CodeDomHelpers.ToBoolean(codeMemberMethod.UserData["Prirara_FromSecondaryFile"]) ? this.classScope : this.secondaryClassScope;
             if (scope != null) {
                 foreach (object item in scope) {
-                    var methodNode = item as b.MethodNode;
+                    var methodNode = item as ParseTree.MethodNode;
                     if (methodNode == null) {
                         continue;
                     }
@@ -131,7 +131,7 @@ namespace CodeModel {
 
         public void Refresh() {
             var unit = this.PrimaryDocument.Unit;
-            b.CompilationUnit secondaryUnit = null;
+            ParseTree.CompilationUnit secondaryUnit = null;
             bool found;
             if (this.SecondaryDocument != null) {
                 secondaryUnit = this.SecondaryDocument.Unit;
@@ -166,7 +166,7 @@ namespace CodeModel {
                 foreach (var section in sections) {
                     if (section != null) {
                         foreach (object item in section) {
-                            var candidate = item as b.ClassBlockNode;
+                            var candidate = item as ParseTree.ClassBlockNode;
                             if (candidate != null && candidate.Name == this.className) {
                                 this.classScope = candidate;
                                 found = true;
@@ -195,7 +195,7 @@ namespace CodeModel {
                     foreach (var section in secondarySections) {
                         if (section != null) {
                             foreach (object item in section) {
-                                var candidate = item as b.ClassBlockNode;
+                                var candidate = item as ParseTree.ClassBlockNode;
                                 if (candidate != null && candidate.Name == this.className) {
                                     this.secondaryClassScope = candidate;
                                     found = true;
@@ -219,7 +219,7 @@ namespace CodeModel {
                 found = false;
                 if (this.classScope != null) {
                     foreach (object item in this.classScope) {
-                        var candidate = item as b.MethodNode;
+                        var candidate = item as ParseTree.MethodNode;
                         if (candidate != null && this.method.Header.IsEqual(candidate.Header, this.PrimaryDocument.Host)) {
                             this.method = candidate;
                             found = true;
@@ -230,7 +230,7 @@ namespace CodeModel {
 
                 if (!found && this.secondaryClassScope != null) {
                     foreach (object item in this.secondaryClassScope) {
-                        var candidate = item as b.MethodNode;
+                        var candidate = item as ParseTree.MethodNode;
                         if (candidate != null && this.method.Header.IsEqual(candidate.Header, this.PrimaryDocument.Host)) {
                             this.method = candidate;
                             found = true;
@@ -267,7 +267,7 @@ namespace CodeModel {
         /// <summary>
         /// A single field node can declare several names, so every name in it is compared.
         /// </summary>
-        private bool ContainsName(string name, b.FieldNode field) {
+        private bool ContainsName(string name, ParseTree.FieldNode field) {
             var num = field.Count - 1;
             for (var i = 0; i <= num; i++) {
                 if (field[i].Text == name) {
@@ -279,12 +279,12 @@ namespace CodeModel {
         }
 
 
-        private b.FieldNode FindFieldInScope(b.ClassBlockNode scope, ref string name) {
+        private ParseTree.FieldNode FindFieldInScope(ParseTree.ClassBlockNode scope, ref string name) {
             // First resolve the field through the host's type symbols. If that yields a
             // FieldSymbol, its source node is returned and the syntax scan below is skipped.
             var type = this.PrimaryDocument.Host.FindType(CoreModel.Helpers.ToUpperFast(scope.FullName));
             object variable = type.GetVar(CoreModel.TypeFindMethodsMask.All, CoreModel.Helpers.ToUpperFast(name));
-            var fieldSymbol = variable as a.FieldMember;
+            var fieldSymbol = variable as CodeCompletion.FieldMember;
             if (fieldSymbol != null) {
                 return fieldSymbol.Source;
             }
@@ -294,17 +294,17 @@ namespace CodeModel {
             name = CoreModel.Helpers.ᅰ(name);
             if (scope != null) {
                 foreach (object item in scope) {
-                    var field = item as b.FieldNode;
+                    var field = item as ParseTree.FieldNode;
                     if (field != null) {
                         if (this.ContainsName(name, field)) {
                             return field;
                         }
                     }
                     else {
-                        var fieldList = item as b.FieldListNode;
+                        var fieldList = item as ParseTree.FieldListNode;
                         if (fieldList != null) {
                             foreach (object listItem in fieldList) {
-                                var listField = listItem as b.FieldNode;
+                                var listField = listItem as ParseTree.FieldNode;
                                 if (listField != null && this.ContainsName(name, listField)) {
                                     return listField;
                                 }

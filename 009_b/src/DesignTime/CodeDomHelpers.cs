@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using System.Globalization;
-using b;
+using ParseTree;
 using BranoMex.Prirara.CMCD;
 using BranoMex.Prirara.Compiler.Properties;
 using TokenKind = Tokens.TokenKind;
@@ -31,7 +31,7 @@ namespace DesignTime
       return aText;
     }
 
-    internal static CodePrimitiveExpression CreatePrimitive(b.LiteralNode aNode)
+    internal static CodePrimitiveExpression CreatePrimitive(ParseTree.LiteralNode aNode)
     {
       CodePrimitiveExpression lResult;
       long lValue;

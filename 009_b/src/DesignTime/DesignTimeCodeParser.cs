@@ -4,7 +4,7 @@ namespace DesignTime
     using System.CodeDom;
     using System.CodeDom.Compiler;
     using System.IO;
-    using b;
+    using ParseTree;
 
     /// <summary>
     /// The design-time provider's parser (DesignTimeCodeProvider.CreateParser): gives the form

@@ -1,6 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
-using b;
+using ParseTree;
 using BranoMex.Prirara.CodeDom;
 
 namespace DesignTime

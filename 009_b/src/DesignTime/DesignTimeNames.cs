@@ -6,4 +6,4 @@
 global using DesignTimeCodeGenerator = FormDesigner.FirstPassViewSetUpdater;
 global using FileCodeGenerator = DesignTime.DesignTimeCodeProvider;
 // The form designer names the conditional-directive kinds KeywordToken (KeywordToken.Ifdef).
-global using KeywordToken = b.ElementKind;
+global using KeywordToken = ParseTree.ElementKind;

@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom;
 using System.ComponentModel.Design.Serialization;
-using b;
+using ParseTree;
 
 namespace DesignTime
 {

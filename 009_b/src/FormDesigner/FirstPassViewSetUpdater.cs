@@ -6,7 +6,7 @@ using System.Collections;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using b;
+using ParseTree;
 using Compilation;
 using Tokens;
 

@@ -1,7 +1,7 @@
 namespace FormDesigner
 {
     using System.CodeDom;
-    using b;
+    using ParseTree;
     using CodeModel;
 
     /// <summary>

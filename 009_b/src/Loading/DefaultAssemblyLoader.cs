@@ -54,7 +54,7 @@ namespace Loading
       importer.CollectReferencedTypes(namespaces, types);
       foreach (TypeReference type in types)
       {
-        a.CompletionKind kind = type.IsInterface ? a.CompletionKind.Interface : type.IsEnum ? a.CompletionKind.Enumeration : type.IsValueType ? a.CompletionKind.Record : a.CompletionKind.Class;
+        CodeCompletion.CompletionKind kind = type.IsInterface ? CodeCompletion.CompletionKind.Interface : type.IsEnum ? CodeCompletion.CompletionKind.Enumeration : type.IsValueType ? CodeCompletion.CompletionKind.Record : CodeCompletion.CompletionKind.Class;
         add(type.FullName, Helpers.ToUpperFast(type.FullName), "", kind, type, null);
       }
     }

@@ -1,6 +1,6 @@
-namespace b {
+namespace ParseTree {
     using BranoMex.Prirara.Compiler;
-    using a;
+    using CodeCompletion;
 
 /// <summary>
 /// Parse node for a keyword-led construction: the leading keyword, a type identifier, then an

@@ -1,6 +1,6 @@
-namespace b {
+namespace ParseTree {
     using BranoMex.Prirara.Compiler;
-    using a;
+    using CodeCompletion;
 /// <summary>
 /// Parenthesised expression; the two parenthesis delimiters are linked to each other as children.
 /// </summary>

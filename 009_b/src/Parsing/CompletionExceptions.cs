@@ -1,13 +1,13 @@
 namespace Parsing
 {
   // What the completion provider throws when it cannot answer at the cursor (the code model's
-  // errors, b.CGOSException).
+  // errors, ParseTree.CGOSException).
 
   /// <summary>
   /// No completion context can be found at the cursor (the code model also names it
   /// CompletionException).
   /// </summary>
-  public class InvalidContextException : b.CGOSException
+  public class InvalidContextException : ParseTree.CGOSException
   {
     public InvalidContextException(string message) : base(message)
     {
@@ -18,7 +18,7 @@ namespace Parsing
   /// The cursor is in a place that gets no completion list, such as a string or a comment (the
   /// code model also names it UnsupportedCompletionException).
   /// </summary>
-  public class CompletionUnavailableException : b.CGOSException
+  public class CompletionUnavailableException : ParseTree.CGOSException
   {
     public CompletionUnavailableException(string message) : base(message)
     {

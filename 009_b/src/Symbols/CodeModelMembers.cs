@@ -4,7 +4,7 @@ namespace CoreModel
   using System.ComponentModel;
 
   // The code model's member contracts: the members their implementing elements share. They name
-  // the parse tree (b), so they stay with it.
+  // the parse tree (ParseTree), so they stay with it.
 
   /// <summary>What parameters belong to: a member or a property.</summary>
   public interface IParameterOwner
@@ -14,7 +14,7 @@ namespace CoreModel
   }
 
   /// <summary>
-  /// What the code model's method elements (a.ICodeElement) tell beyond the compiler's method
+  /// What the code model's method elements (CodeCompletion.ICodeElement) tell beyond the compiler's method
   /// (MethodSymbol, which the first commit's code names Member: every element is one).
   /// </summary>
   public interface IMemberElement : IParameterOwner
@@ -22,7 +22,7 @@ namespace CoreModel
     object Tag { get; }
     EditorBrowsableState BrowsableState { get; }
     TypeReference DeclaringType { get; }
-    b.CodeDocument Document { get; }
+    ParseTree.CodeDocument Document { get; }
     ObsoleteAttribute ObsoleteInfo { get; }
     int ParameterCount { get; }
     IParameter GetParameter(int index);
@@ -53,7 +53,7 @@ namespace CoreModel
     /// <summary>The hash of the upper-case name, which the global constants are searched by first.</summary>
     int NameHash { get; }
     /// <summary>The document the constant is declared in.</summary>
-    b.CodeDocument Document { get; }
+    ParseTree.CodeDocument Document { get; }
   }
 
   /// <summary>
@@ -85,8 +85,8 @@ namespace CoreModel
     ObsoleteAttribute ObsoleteInfo { get; }
     int ParameterCount { get; }
     IParameter GetParameter(int index);
-    b.SyntaxNode Node { get; }
-    b.CodeDocument Document { get; }
+    ParseTree.SyntaxNode Node { get; }
+    ParseTree.CodeDocument Document { get; }
   }
 
   /// <summary>The names the global type and the member descriptions read on a property.</summary>
@@ -94,8 +94,8 @@ namespace CoreModel
   {
     extension(MethodList list)
     {
-      /// <summary>Adds a code model method (every a.IMethod is a MethodSymbol), as GlobalType's lookups fill a list.</summary>
-      public void Add(a.IMethod method) { list.Add((MethodSymbol)method); }
+      /// <summary>Adds a code model method (every CodeCompletion.IMethod is a MethodSymbol), as GlobalType's lookups fill a list.</summary>
+      public void Add(CodeCompletion.IMethod method) { list.Add((MethodSymbol)method); }
     }
 
     extension(IPropertyElement property)

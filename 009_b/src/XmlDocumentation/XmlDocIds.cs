@@ -1,6 +1,6 @@
 namespace XmlDocumentation
 {
-  using a;
+  using CodeCompletion;
   using CoreModel;
 
   /// <summary>

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// Which accessor of a property, indexer or event an AccessorMethod stands for: Active the read

@@ -1,10 +1,10 @@
-namespace a
+namespace CodeCompletion
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Text;
-    using b;
+    using ParseTree;
     using Tokens;
     using Compiler;
 
@@ -365,7 +365,7 @@ namespace a
             get { return false; }
         }
 
-        public b.MethodDeclaration Scope
+        public ParseTree.MethodDeclaration Scope
         {
             get { return null; }
         }
@@ -426,14 +426,14 @@ namespace a
             get { return 0; }
         }
 
-        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
         bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
         bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
         bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
-        b.SyntaxNode INodeElement.Node { get { return SourceNode; } }
+        ParseTree.SyntaxNode INodeElement.Node { get { return SourceNode; } }
     }
 }

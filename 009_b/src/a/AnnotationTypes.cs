@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// Base of the completion references that carry a code-model item as they are (as

@@ -40,5 +40,5 @@ namespace Loading
 namespace CoreModel
 {
   /// <summary>Takes one type name for a completion list (IDEManager's AddCompletionItem).</summary>
-  public delegate void ឞ(string name, string fullName, string suffix, a.CompletionKind kind, TypeReference type, object data);
+  public delegate void ឞ(string name, string fullName, string suffix, CodeCompletion.CompletionKind kind, TypeReference type, object data);
 }

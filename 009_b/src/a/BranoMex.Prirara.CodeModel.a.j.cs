@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
 	using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
 	public partial class CodeCompletionProvider : CoreModel.OverloadResolver {
@@ -8,7 +8,7 @@ namespace a {
 		/// the same name on an interface, and an error on an earlier interface stops later ones
 		/// from being tried.
 		/// </summary>
-		internal CoreModel.LookupOutcome LookupWithInterfaces(SymbolContext context, ref CoreModel.ExpressionNode result, bool isStatic, CoreModel.TypeReference type, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+		internal CoreModel.LookupOutcome LookupWithInterfaces(SymbolContext context, ref CoreModel.ExpressionNode result, bool isStatic, CoreModel.TypeReference type, string name, ref ParseTree.SyntaxNode node, ParseTree.ArgumentList argumentList) {
 			CoreModel.LookupOutcome outcome = DetectType(context, ref result, isStatic, type, name, ref node, argumentList);
 			switch (outcome) {
 				case CoreModel.LookupOutcome.Found:
@@ -42,25 +42,25 @@ namespace a {
 		/// no intrinsic, Error when arguments fail to resolve or their count is outside the allowed
 		/// range, and Found with the result type and the node after the call otherwise.
 		/// </summary>
-		internal CoreModel.LookupOutcome ResolveIntrinsic(SymbolContext context, ref CoreModel.ExpressionNode result, string name, ref b.SyntaxNode node, b.ArgumentList argumentList) {
+		internal CoreModel.LookupOutcome ResolveIntrinsic(SymbolContext context, ref CoreModel.ExpressionNode result, string name, ref ParseTree.SyntaxNode node, ParseTree.ArgumentList argumentList) {
 			// The hash is compared before the string so most names are rejected with an integer
 			// test; both must match, so a hash collision alone never selects an intrinsic.
 			int hash = CoreModel.Helpers.GetStringHash(name);
 			CoreModel.ExpressionNode[] arguments = null;
-			b.GenericArgumentsNode unitsNode;
-			b.ParameterSignature[] parameterList;
+			ParseTree.GenericArgumentsNode unitsNode;
+			ParseTree.ParameterSignature[] parameterList;
 			if (hash == FrontEnd.IntrinsicNames.UnquoteHash && name == FrontEnd.IntrinsicNames.Unquote) {
 				// For unquote, a units node may follow the name directly, and the argument list
 				// then comes after it rather than next to the name. The argument list is looked up
 				// past the units node only when the caller passed none.
-				unitsNode = node.NextSibling(true) as b.GenericArgumentsNode;
-				if (argumentList == null && unitsNode != null) argumentList = unitsNode.NextSibling(true) as b.ArgumentList;
+				unitsNode = node.NextSibling(true) as ParseTree.GenericArgumentsNode;
+				if (argumentList == null && unitsNode != null) argumentList = unitsNode.NextSibling(true) as ParseTree.ArgumentList;
 				// Signatures are only gathered when the caller asks for them for this argument
 				// list; resolution of the result type happens either way.
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.UnquoteValueType, Resources.UnquoteValueHint);
-					context.Signatures.Add(new b.MethodSignature("unquote", "", Resources.UnquoteHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.UnquoteValueType, Resources.UnquoteValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("unquote", "", Resources.UnquoteHint, parameterList));
 				}
 				// The argument resolution runs after signatures are collected, so parameter hints
 				// still show even when the call has the wrong number of arguments and Error is
@@ -77,9 +77,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.DisposeAndNilHash && name == FrontEnd.IntrinsicNames.DisposeAndNil) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aVariable", Resources.DisposeAndNilVariableType, Resources.DisposeAndNilVariableHint);
-					context.Signatures.Add(new b.MethodSignature("disposeAndNil", "", Resources.DisposeAndNilHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aVariable", Resources.DisposeAndNilVariableType, Resources.DisposeAndNilVariableHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("disposeAndNil", "", Resources.DisposeAndNilHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
@@ -88,13 +88,13 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.AssertHash && name == FrontEnd.IntrinsicNames.Assert) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aCondition", "Boolean", Resources.AssertConditionHint);
-					context.Signatures.Add(new b.MethodSignature("assert", "", Resources.AssertHint, parameterList));
-					parameterList = new b.ParameterSignature[2];
-					parameterList[0] = new b.ParameterSignature("aCondition", "Boolean", Resources.AssertConditionHint);
-					parameterList[1] = new b.ParameterSignature("aMessage", "String", Resources.AssertMessageHint);
-					context.Signatures.Add(new b.MethodSignature("assert", "", Resources.AssertWithMessageHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aCondition", "Boolean", Resources.AssertConditionHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("assert", "", Resources.AssertHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[2];
+					parameterList[0] = new ParseTree.ParameterSignature("aCondition", "Boolean", Resources.AssertConditionHint);
+					parameterList[1] = new ParseTree.ParameterSignature("aMessage", "String", Resources.AssertMessageHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("assert", "", Resources.AssertWithMessageHint, parameterList));
 				}
 				// Assert accepts one or two arguments, matching the two overloads offered above;
 				// zero or three give Error.
@@ -105,13 +105,13 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.IncHash && name == FrontEnd.IntrinsicNames.Inc) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.IncVariableHint);
-					context.Signatures.Add(new b.MethodSignature("inc", "", Resources.IncHint, parameterList));
-					parameterList = new b.ParameterSignature[2];
-					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.IncVariableHint);
-					parameterList[1] = new b.ParameterSignature("aIncrement", Resources.StepTypeName, Resources.IncIncrementHint);
-					context.Signatures.Add(new b.MethodSignature("inc", "", Resources.IncByHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.IncVariableHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("inc", "", Resources.IncHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[2];
+					parameterList[0] = new ParseTree.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.IncVariableHint);
+					parameterList[1] = new ParseTree.ParameterSignature("aIncrement", Resources.StepTypeName, Resources.IncIncrementHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("inc", "", Resources.IncByHint, parameterList));
 				}
 				// One or two arguments, matching the plain and stepped overloads; the call itself
 				// yields no value, hence the null type below.
@@ -122,13 +122,13 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.DecHash && name == FrontEnd.IntrinsicNames.Dec) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.DecVariableHint);
-					context.Signatures.Add(new b.MethodSignature("dec", "", Resources.DecHint, parameterList));
-					parameterList = new b.ParameterSignature[2];
-					parameterList[0] = new b.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.DecVariableHint);
-					parameterList[1] = new b.ParameterSignature("aDecrement", Resources.StepTypeName, Resources.DecDecrementHint);
-					context.Signatures.Add(new b.MethodSignature("dec", "", Resources.DecByHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.DecVariableHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("dec", "", Resources.DecHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[2];
+					parameterList[0] = new ParseTree.ParameterSignature("aVariable", Resources.OrdinalTypeName, Resources.DecVariableHint);
+					parameterList[1] = new ParseTree.ParameterSignature("aDecrement", Resources.StepTypeName, Resources.DecDecrementHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("dec", "", Resources.DecByHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(null);
@@ -137,13 +137,13 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.ValueOrDefaultHash && name == FrontEnd.IntrinsicNames.ValueOrDefault) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.NullableTypeName, Resources.ValueHint);
-					context.Signatures.Add(new b.MethodSignature("valueOrDefault", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
-					parameterList = new b.ParameterSignature[2];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.NullableTypeName, Resources.ValueHint);
-					parameterList[1] = new b.ParameterSignature("aDefault", Resources.TypeParameterTypeName, Resources.DefaultValueHint);
-					context.Signatures.Add(new b.MethodSignature("valueOrDefault", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.NullableTypeName, Resources.ValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("valueOrDefault", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[2];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.NullableTypeName, Resources.ValueHint);
+					parameterList[1] = new ParseTree.ParameterSignature("aDefault", Resources.TypeParameterTypeName, Resources.DefaultValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("valueOrDefault", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length < 1 || arguments.Length > 2) return CoreModel.LookupOutcome.Error;
 				// Only the first argument decides the result type; the optional default argument
@@ -165,9 +165,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.CoalesceHash && name == FrontEnd.IntrinsicNames.Coalesce) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("params aValue: array of Object", Resources.ObjectArrayTypeName, Resources.ValueHint);
-					context.Signatures.Add(new b.MethodSignature("coalesce", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("params aValue: array of Object", Resources.ObjectArrayTypeName, Resources.ValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("coalesce", Resources.AnyTypeName, Resources.ValueOrDefaultHint, parameterList));
 				}
 				// Coalesce needs at least two arguments even though its single hint is a params
 				// array.
@@ -189,9 +189,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.DefaultHash && name == FrontEnd.IntrinsicNames.Default) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.DefaultTypeHint);
-					context.Signatures.Add(new b.MethodSignature("default", Resources.AnyTypeName, Resources.DefaultHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.DefaultTypeHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("default", Resources.AnyTypeName, Resources.DefaultHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = arguments[0];
@@ -203,9 +203,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.ChrHash && name == FrontEnd.IntrinsicNames.Chr) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.OrdinalTypeName, Resources.ChrValueHint);
-					context.Signatures.Add(new b.MethodSignature("chr", Resources.AnyTypeName, Resources.ChrHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.OrdinalTypeName, Resources.ChrValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("chr", Resources.AnyTypeName, Resources.ChrHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				// The result type of chr is left unknown here rather than fixed to a character
@@ -216,9 +216,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.OrdHash && name == FrontEnd.IntrinsicNames.Ord) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", "WideChar", Resources.OrdValueHint);
-					context.Signatures.Add(new b.MethodSignature("ord", Resources.AnyTypeName, Resources.OrdHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", "WideChar", Resources.OrdValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("ord", Resources.AnyTypeName, Resources.OrdHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
@@ -227,11 +227,11 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.IifHash && name == FrontEnd.IntrinsicNames.Iif) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[3];
-					parameterList[0] = new b.ParameterSignature("aCondition", "Boolean", Resources.IifConditionHint);
-					parameterList[1] = new b.ParameterSignature("aTrue", Resources.AnyTypeName, Resources.IifTrueHint);
-					parameterList[2] = new b.ParameterSignature("aFalse", Resources.AnyTypeName, Resources.IifFalseHint);
-					context.Signatures.Add(new b.MethodSignature("iif", Resources.AnyTypeName, Resources.IifHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[3];
+					parameterList[0] = new ParseTree.ParameterSignature("aCondition", "Boolean", Resources.IifConditionHint);
+					parameterList[1] = new ParseTree.ParameterSignature("aTrue", Resources.AnyTypeName, Resources.IifTrueHint);
+					parameterList[2] = new ParseTree.ParameterSignature("aFalse", Resources.AnyTypeName, Resources.IifFalseHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("iif", Resources.AnyTypeName, Resources.IifHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 3) return CoreModel.LookupOutcome.Error;
 				// The result type of iif is left unknown; the two branch types are not merged as
@@ -242,9 +242,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.AssignedHash && name == FrontEnd.IntrinsicNames.Assigned) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
-					context.Signatures.Add(new b.MethodSignature("assigned", "Boolean", Resources.AssignedHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("assigned", "Boolean", Resources.AssignedHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FBooleanTypeDef);
@@ -253,9 +253,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.FutureAssignedHash && name == FrontEnd.IntrinsicNames.FutureAssigned) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
-					context.Signatures.Add(new b.MethodSignature("futureAssigned", "Boolean", Resources.FutureAssignedHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.AnyTypeName, Resources.AssignedValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("futureAssigned", "Boolean", Resources.FutureAssignedHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FBooleanTypeDef);
@@ -264,9 +264,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.LengthHash && name == FrontEnd.IntrinsicNames.Length) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.LengthValueTypeName, Resources.LengthValueHint);
-					context.Signatures.Add(new b.MethodSignature("length", "Integer", Resources.LengthHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.LengthValueTypeName, Resources.LengthValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("length", "Integer", Resources.LengthHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
@@ -275,9 +275,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.LowHash && name == FrontEnd.IntrinsicNames.Low) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.LowValueHint);
-					context.Signatures.Add(new b.MethodSignature("low", "Integer", Resources.LowHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.LowValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("low", "Integer", Resources.LowHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
@@ -286,9 +286,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.HighHash && name == FrontEnd.IntrinsicNames.High) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.HighValueHint);
-					context.Signatures.Add(new b.MethodSignature("high", "Integer", Resources.HighHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.ArrayTypeName, Resources.HighValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("high", "Integer", Resources.HighHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
@@ -297,9 +297,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.SizeOfHash && name == FrontEnd.IntrinsicNames.SizeOf) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aValue", Resources.AnyTypeName, Resources.SizeOfValueHint);
-					context.Signatures.Add(new b.MethodSignature("sizeOf", "Integer", Resources.SizeOfHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aValue", Resources.AnyTypeName, Resources.SizeOfValueHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("sizeOf", "Integer", Resources.SizeOfHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.FInt32TypeDef);
@@ -308,9 +308,9 @@ namespace a {
 			}
 			if (hash == FrontEnd.IntrinsicNames.TypeOfHash && name == FrontEnd.IntrinsicNames.TypeOf) {
 				if (ShouldCollectSignatures(context, null, null, argumentList)) {
-					parameterList = new b.ParameterSignature[1];
-					parameterList[0] = new b.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.TypeOfTypeHint);
-					context.Signatures.Add(new b.MethodSignature("typeOf", "System.Type", Resources.TypeOfHint, parameterList));
+					parameterList = new ParseTree.ParameterSignature[1];
+					parameterList[0] = new ParseTree.ParameterSignature("aType", Resources.TypeParameterTypeName, Resources.TypeOfTypeHint);
+					context.Signatures.Add(new ParseTree.MethodSignature("typeOf", "System.Type", Resources.TypeOfHint, parameterList));
 				}
 				if (!TryResolveArguments(argumentList, ref result, ref arguments, context) || arguments.Length != 1) return CoreModel.LookupOutcome.Error;
 				result = new TypedValue(base.SystemTypeType);

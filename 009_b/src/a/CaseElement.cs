@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
 
@@ -16,11 +16,11 @@ namespace a
   /// <summary>One label of a case branch: the expression it is written as.</summary>
   public class CaseLabel
   {
-    public CaseLabel(b.ParseNode expression)
+    public CaseLabel(ParseTree.ParseNode expression)
     {
       Expression = expression;
     }
 
-    public b.ParseNode Expression { get; private set; }
+    public ParseTree.ParseNode Expression { get; private set; }
   }
 }

@@ -1,7 +1,7 @@
 // The property an accessor method belongs to, as TypeReference.GetPropertyForMethod gives it.
 global using PropertySymbol = CoreModel.IProperty;
 
-namespace a
+namespace CodeCompletion
 {
   using CoreModel;
   using BranoMex.Prirara.CodeModel;
@@ -10,10 +10,10 @@ namespace a
   public partial class CodeCompletionProvider
   {
     /// <summary>An indexer's read clause: the fields and indexed properties it can read (addGetter).</summary>
-    private void AddReadCompletions(b.IndexerDeclaration indexer, IDEListItemCollection items) { addGetter(indexer, items); }
+    private void AddReadCompletions(ParseTree.IndexerDeclaration indexer, IDEListItemCollection items) { addGetter(indexer, items); }
 
     /// <summary>An indexer's write clause: the fields and indexed properties it can write (addSetter).</summary>
-    private void AddWriteCompletions(b.IndexerDeclaration indexer, IDEListItemCollection items) { addSetter(indexer, items); }
+    private void AddWriteCompletions(ParseTree.IndexerDeclaration indexer, IDEListItemCollection items) { addSetter(indexer, items); }
 
     /// <summary>IsImplemented with the members of the given visibility reachable in the type.</summary>
     internal bool IsMemberImplemented(TypeReference context, TypeReference type, TypeReference interfaceType, MethodSymbol member, AccessLevel access, bool searchAll)
@@ -45,14 +45,14 @@ namespace a
     }
 
     /// <summary>The type a qualified name names in a member's scope, without generic arguments (the same as ResolveType).</summary>
-    public TypeReference FindType(MethodSymbol member, TypeReference scope, b.CodeDocument document, b.QualifiedName name)
+    public TypeReference FindType(MethodSymbol member, TypeReference scope, ParseTree.CodeDocument document, ParseTree.QualifiedName name)
     {
       return FindType(member, scope, document, name, null);
     }
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   /// <summary>Raised when the base aspects' equivalences could not be registered (LoadSystemTypes).</summary>
   public class EBaseAspectLoadFailed : System.Exception

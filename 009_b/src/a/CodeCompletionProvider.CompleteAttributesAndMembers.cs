@@ -1,13 +1,13 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections.Generic;
   using BranoMex.Prirara.CodeModel;
-  using b;
+  using ParseTree;
   using Tokens;
   using CoreModel;
   using TokenType = Tokens.TokenKind;
-  using SourcePosition = b.SourcePosition;
+  using SourcePosition = ParseTree.SourcePosition;
 
   public partial class CodeCompletionProvider : OverloadResolver
   {

@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
     public partial class CodeCompletionProvider : CoreModel.OverloadResolver {
 
 		/// <summary>
@@ -6,7 +6,7 @@ namespace a {
 		/// and the argument count, so "List" with one argument is looked up as "List`1". Returns
 		/// null when the name is null, the type is not found, or any argument cannot be resolved.
 		/// </summary>
-		public CoreModel.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.MethodSymbol member, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] b.CodeDocument document, b.QualifiedName name, b.GenericArgumentsNode genericArguments)
+		public CoreModel.TypeReference FindType([System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.MethodSymbol member, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference scope, [System.Runtime.InteropServices.DefaultParameterValue(null)] ParseTree.CodeDocument document, ParseTree.QualifiedName name, ParseTree.GenericArgumentsNode genericArguments)
         {
             EnterLock();
             try
@@ -67,7 +67,7 @@ namespace a {
 		/// Derives member, scope and document from the cursor position before looking up the
 		/// cleaned name.
 		/// </summary>
-		public CoreModel.TypeReference FindType(b.CodeDocument document, b.SourcePosition position, string name) {
+		public CoreModel.TypeReference FindType(ParseTree.CodeDocument document, ParseTree.SourcePosition position, string name) {
 			EnterLock();
 			try {
                 SymbolContext context = GetContext(document, position, false, true);
@@ -101,7 +101,7 @@ namespace a {
         /// nested type as "Outer.Name", and any other type by name. Returns an empty string for
         /// null.
         /// </summary>
-        public string FormatTypeName(b.CodeDocument document, bool implementation,  CoreModel.TypeReference type) {
+        public string FormatTypeName(ParseTree.CodeDocument document, bool implementation,  CoreModel.TypeReference type) {
         	EnterLock();
 	            string result;
 	            try {
@@ -127,7 +127,7 @@ namespace a {
 	                    result = FormatTypeName(document, implementation, type.NestedIn)+".";
 	                    // A name that collides with a language keyword is written with a leading
 	                    // "&" so that it still reads as an identifier.
-	                    if (b.KeywordRegistry.Keywords.ContainsKey(type.FullName))
+	                    if (ParseTree.KeywordRegistry.Keywords.ContainsKey(type.FullName))
 	                        result += "&";
 	                    result += type.Name;
 	                } else {                 
@@ -148,7 +148,7 @@ namespace a {
 	                    }
 	                    // The keyword check uses the name after the namespace prefix is dropped,
 	                    // because only a bare name can collide with a keyword.
-	                    if (b.KeywordRegistry.Keywords.ContainsKey(fullName)) result = "&"; else result = "";
+	                    if (ParseTree.KeywordRegistry.Keywords.ContainsKey(fullName)) result = "&"; else result = "";
 	                    // The backtick arity suffix is removed, so "Dictionary`2" becomes
 	                    // "Dictionary".
 	                    if (name.IndexOf('`') != -1) name = name.Substring(0, name.IndexOf('`'));
@@ -175,7 +175,7 @@ namespace a {
         /// If it does not fit, the result stays null. Events use their declared type. Every other
         /// kind asks the base class.
         /// </summary>
-        public CoreModel.TypeReference ResolveExpressionType(SymbolContext context, b.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference expectedType) {
+        public CoreModel.TypeReference ResolveExpressionType(SymbolContext context, ParseTree.ParseNode node, [System.Runtime.InteropServices.DefaultParameterValue(null)] CoreModel.TypeReference expectedType) {
 	            CoreModel.TypeReference result = default (CoreModel.TypeReference);
 	            EnterLock();
 	            try {
@@ -226,21 +226,21 @@ namespace a {
             for(;;) {
                 // A link whose parent is a group is skipped first, so the checks below see the
                 // group itself.
-                if (link.ParentNodeType == b.MessageCode.Group)
+                if (link.ParentNodeType == ParseTree.MessageCode.Group)
                     link = link.Parent;
-                if (link.NodeType != b.MessageCode.Group) 
+                if (link.NodeType != ParseTree.MessageCode.Group) 
                     return result;
-                if (link.ParentNodeType == b.MessageCode.Token) {
-                    if ((link.Parent.Node as b.TokenNode).Token.Kind != Tokens.TokenKind.Value55)
+                if (link.ParentNodeType == ParseTree.MessageCode.Token) {
+                    if ((link.Parent.Node as ParseTree.TokenNode).Token.Kind != Tokens.TokenKind.Value55)
                         return false;
                     link = link.Parent;
-                    if (link.NodeType != b.MessageCode.Group)
+                    if (link.NodeType != ParseTree.MessageCode.Group)
                         return result;
                 }
                 link = link.Parent;
                 if (link == null)
                     return result;
-                if (link.NodeType == b.MessageCode.Group)
+                if (link.NodeType == ParseTree.MessageCode.Group)
                     continue;
                 // A node with no children never counts as completed. A node with children counts
                 // only when it ends before the current token ends.
@@ -251,24 +251,24 @@ namespace a {
         }
 
         internal bool CompleteFileStart(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "namespace", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "namespace", ""), false);
             return true;
         }
 
         internal bool CompleteNamespace(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             // With nothing typed after the namespace name, only the keyword that must follow is
             // offered.
-            if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "interface", ""), false);
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Empty) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "interface", ""), false);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.Value137)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Value137)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             // Offers the child scopes of other documents that match the typed prefix. The prefix
             // is removed from each name, and a name already in the list is skipped.
             string prefix = CoreModel.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             if (childScopes != null) {
-                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (!CoreModel.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) continue; name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new b.CompletionItem2(b.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
+                foreach (var pair in childScopes) if (pair.Value != context.Document) { var name = pair.Value.SourceText; if (!CoreModel.StringHelper.Clean(name).StartsWith(prefix, System.StringComparison.InvariantCulture)) continue; name = name.Substring(prefix.Length); for (int i = 0, last = items.Count-1; i<=last; i++) {if (items[i].Text == name) {name = null; break;}}; if (name != null) items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Namespace, name, GetNamespaceDescription(name)), false); }
             }
             return true;
         }
@@ -276,119 +276,119 @@ namespace a {
         internal bool CompleteInterfaceSection(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             // "uses" is offered only while the section has no uses clause, since a section takes
             // at most one.
-            if ((context.Link.Node as b.DeclarationSection).Uses == null)
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "uses", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "type", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "const", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "var", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "method", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "procedure", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "function", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "implementation", ""), false);
+            if ((context.Link.Node as ParseTree.DeclarationSection).Uses == null)
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "uses", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "type", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "const", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "var", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "method", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "procedure", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "function", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "implementation", ""), false);
             return true;
         }
 
         internal bool CompleteImplementationSection(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             // Completion at the section's name node is aborted rather than filled with section
             // keywords.
-            if (context.CurrentNode == (context.Link.Node as b.DeclarationSectionNode).NameNode)
+            if (context.CurrentNode == (context.Link.Node as ParseTree.DeclarationSectionNode).NameNode)
                 throw new Parsing.CompletionUnavailableException("c445d60");
-            if ((context.Link.Node as b.DeclarationSectionNode).Uses == null)
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "uses", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "const", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "type", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "var", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "method", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "procedure", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "constructor", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "finalizer", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "operator", ""), false);
-            items.Add(new b.CompletionItem2(b.Operator.Keyword, "end.", ""), false);
+            if ((context.Link.Node as ParseTree.DeclarationSectionNode).Uses == null)
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "uses", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "const", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "type", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "var", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "class", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "method", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "procedure", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "constructor", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "finalizer", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "operator", ""), false);
+            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "end.", ""), false);
             return true;
         }
 
         internal bool CompleteTypeDeclaration(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             bool result = default (bool);
-            b.SyntaxNode modifiers = context.Link.Node;
+            ParseTree.SyntaxNode modifiers = context.Link.Node;
             // An empty modifier list aborts completion.
             if (modifiers.Count == 0)
                 throw new Parsing.CompletionUnavailableException("c445d60");
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Type)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Type)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             // Returning false leaves the choice to the caller's generic completion.
-            if (context.CurrentNode.NodeType == b.MessageCode.Empty) {
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Empty) {
                 return false;
             }
             // After the type's name, only "nested in" can follow.
-            if (context.CurrentNode.NodeType == b.MessageCode.Value137 || context.CurrentNode.NodeType == b.MessageCode.Identifier || context.CurrentNode.NodeType == b.MessageCode.GenericName) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "nested in", ""), false);
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Value137 || context.CurrentNode.NodeType == ParseTree.MessageCode.Identifier || context.CurrentNode.NodeType == ParseTree.MessageCode.GenericName) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "nested in", ""), false);
                 return true;
             }
             // Right after "=", every modifier and every kind of type declaration is offered.
-            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentNode.Token.Kind == Tokens.TokenKind.Equal) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "public", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "assembly", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "abstract", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "sealed", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "static", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "partial", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "unsafe", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "interface", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "flags", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "enum", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "sequence of", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "parallel sequence of", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "queryable sequence of", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "queryable", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "parallel", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "sequence", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "nullable", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "future", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "array", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "set of", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "delegate", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "method", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "procedure", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "function", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "record", ""), false);
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Token && context.CurrentNode.Token.Kind == Tokens.TokenKind.Equal) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "public", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "assembly", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "abstract", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sealed", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "static", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "partial", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "unsafe", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "interface", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "class", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "flags", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "enum", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sequence of", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "parallel sequence of", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "queryable sequence of", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "queryable", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "parallel", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sequence", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "nullable", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "future", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "array", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "set of", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "delegate", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "method", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "procedure", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "function", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "record", ""), false);
                 return true;
             }
             // After modifiers, each modifier is offered only if it is not already present. Kinds
             // that the present modifiers exclude are left out, so enums and sequences need no
             // modifier at all, and delegates and methods allow only unsafe.
-            if (context.CurrentNode.NodeType == b.MessageCode.Modifiers || context.CurrentNode.Previous.NodeType == b.MessageCode.Modifiers || (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode.Token.Kind == Tokens.TokenKind.Sealed || context.CurrentNode.Token.Kind == Tokens.TokenKind.Partial || context.CurrentNode.Token.Kind == Tokens.TokenKind.Unsafe || context.CurrentNode.Token.Kind == Tokens.TokenKind.Static))) {
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Modifiers || context.CurrentNode.Previous.NodeType == ParseTree.MessageCode.Modifiers || (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && (context.CurrentNode.Token.Kind == Tokens.TokenKind.Sealed || context.CurrentNode.Token.Kind == Tokens.TokenKind.Partial || context.CurrentNode.Token.Kind == Tokens.TokenKind.Unsafe || context.CurrentNode.Token.Kind == Tokens.TokenKind.Static))) {
                 bool hasSealed = false, hasStatic = false, hasPartial = false, hasUnsafe = false;
                 int last = modifiers.Count-1;
-                for (int i = 0; i<=last; i++) {if (modifiers[i].NodeType == b.MessageCode.Keyword) {switch(modifiers[i].Token.Kind) {
+                for (int i = 0; i<=last; i++) {if (modifiers[i].NodeType == ParseTree.MessageCode.Keyword) {switch(modifiers[i].Token.Kind) {
                     case Tokens.TokenKind.Sealed : hasSealed = true; break;
                     case Tokens.TokenKind.Partial : hasPartial = true; break;
                     case Tokens.TokenKind.Unsafe : hasUnsafe = true; break;
                     case Tokens.TokenKind.Static : hasStatic = true; break;
-                }}}; if (!hasSealed) items.Add(new b.CompletionItem2(b.Operator.Keyword, "sealed", ""), false); if (!hasStatic) items.Add(new b.CompletionItem2(b.Operator.Keyword, "static", ""), false); if (!hasPartial) items.Add(new b.CompletionItem2(b.Operator.Keyword, "partial", ""), false); if (!hasUnsafe) items.Add(new b.CompletionItem2(b.Operator.Keyword, "unsafe", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "interface", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "record", ""), false);
+                }}}; if (!hasSealed) items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sealed", ""), false); if (!hasStatic) items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "static", ""), false); if (!hasPartial) items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "partial", ""), false); if (!hasUnsafe) items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "unsafe", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "interface", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "class", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "record", ""), false);
                 if (!((hasPartial || hasSealed || hasStatic || hasUnsafe))) {
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "flags", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "enum", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "sequence of", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "parallel sequence of", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "queryable sequence of", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "queryable", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "parallel", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "sequence", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "nullable", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "future", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "array of", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "set of", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "flags", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "enum", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sequence of", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "parallel sequence of", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "queryable sequence of", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "queryable", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "parallel", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "sequence", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "nullable", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "future", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "array of", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "set of", ""), false);
                 }
                 if (!((hasPartial || hasSealed || hasStatic))) {
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "delegate", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "method", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "procedure", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "function", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "delegate", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "method", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "procedure", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "function", ""), false);
                 }
                 return true;
             }
@@ -396,28 +396,28 @@ namespace a {
         }
 
         internal bool CompleteExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Var)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Var)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             items.NonExclusive = true;
             return false;
         }
 
         internal bool CompleteForLoop(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.For) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "in", ""), false);
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && (context.CurrentNode as ParseTree.KeywordNode).Token.Kind == Tokens.TokenKind.For) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "in", ""), false);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && (context.CurrentNode as b.KeywordNode).Token.Kind == Tokens.TokenKind.In) {
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && (context.CurrentNode as ParseTree.KeywordNode).Token.Kind == Tokens.TokenKind.In) {
                 // After this keyword the scan starts from an empty prefix, so every visible symbol
                 // is offered.
                 CollectCompletions(context, "", items);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.DottedName) {
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.DottedName) {
                 CollectCompletions(context, GetQualifiedName(context, context.CurrentNode, true), items);
                 return true;
             }
-            if (context.CurrentNode.NodeType == b.MessageCode.Value137 || context.CurrentNode.NodeType == b.MessageCode.Identifier)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Value137 || context.CurrentNode.NodeType == ParseTree.MessageCode.Identifier)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             bool result = default (bool);
             return result;
@@ -425,9 +425,9 @@ namespace a {
 
         internal bool CompleteUses(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             bool result = default (bool);
-            if (context.CurrentNode.NodeType == b.MessageCode.Empty)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Empty)
                 return result;
-            if (context.CurrentNode.NodeType == b.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Token && context.CurrentToken.Token.Kind == Tokens.TokenKind.Value28)
                 throw new Parsing.CompletionUnavailableException("c445d60");
             string prefix = CoreModel.StringHelper.Clean(GetNodeName(context, context.CurrentNode));
             // With nothing typed, namespaces under the document's own namespace are offered as
@@ -441,7 +441,7 @@ namespace a {
             // "*" is offered only after a prefix, so that a whole namespace subtree can be
             // imported.
             if (!(string.IsNullOrEmpty(prefix)))
-                items.Add(new b.CompletionItem2(b.Operator.Namespace, "*", BranoMex.Prirara.Compiler.Properties.Resources.__na21d2473193f49519b18278b), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Namespace, "*", BranoMex.Prirara.Compiler.Properties.Resources.__na21d2473193f49519b18278b), false);
             return true;
         }
 
@@ -452,28 +452,28 @@ namespace a {
         internal bool CompleteVariableDeclaration(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             bool result = default (bool);
             if (context.Link.Parent != null) {switch (context.Link.Parent.Node.NodeType) { 
-                case b.MessageCode.Value4: 
-                case b.MessageCode.Value173:
+                case ParseTree.MessageCode.Value4: 
+                case ParseTree.MessageCode.Value173:
                     return CollectCompletions(context, GetQualifiedName(context, context.Link.Parent.Node, true), items);
-                case b.MessageCode.Value8:
+                case ParseTree.MessageCode.Value8:
                     context.Link = context.Link.Parent;
                     return CompleteInContext(context, items);
-                case b.MessageCode.Value5:
-                case b.MessageCode.Value6:
-                case b.MessageCode.Value137:
+                case ParseTree.MessageCode.Value5:
+                case ParseTree.MessageCode.Value6:
+                case ParseTree.MessageCode.Value137:
                     throw new Parsing.CompletionUnavailableException("c445d60");
-                case b.MessageCode.Value129:
+                case ParseTree.MessageCode.Value129:
                     return true;
-                case b.MessageCode.Value10: 
+                case ParseTree.MessageCode.Value10: 
                     // The storage modifiers depend on the declaration kind. Returning false then
                     // lets the caller add its ordinary completions.
-                    if (context.Link.Node.NodeType != b.MessageCode.Value118) 
-                        if (context.Link.Node.NodeType == b.MessageCode.Value113) {
-                            items.Add(new b.CompletionItem2(b.Operator.Keyword, "readonly", ""), false);
-                            items.Add(new b.CompletionItem2(b.Operator.Keyword, "volatile", ""), false);
+                    if (context.Link.Node.NodeType != ParseTree.MessageCode.Value118) 
+                        if (context.Link.Node.NodeType == ParseTree.MessageCode.Value113) {
+                            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "readonly", ""), false);
+                            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "volatile", ""), false);
                         }
                         else {
-                            items.Add(new b.CompletionItem2(b.Operator.Keyword, "pinned", ""), false);
+                            items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "pinned", ""), false);
                         }
                     return false;
                 default:
@@ -484,7 +484,7 @@ namespace a {
         }
 
         internal bool CompleteCall(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.CurrentNode.NodeType == b.MessageCode.Call && context.CurrentNode.Token.Kind == Tokens.TokenKind.CloseParen) {
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Call && context.CurrentNode.Token.Kind == Tokens.TokenKind.CloseParen) {
                 return false;
             }
             bool result = default (bool);
@@ -498,35 +498,35 @@ namespace a {
 
         internal bool CompleteClassBody(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
             // A parent token means the cursor follows an operator, and that path takes over.
-            if (context.Link.Parent != null && context.Link.ParentNodeType == b.MessageCode.Token)
+            if (context.Link.Parent != null && context.Link.ParentNodeType == ParseTree.MessageCode.Token)
                 return CompleteAfterOperator(context, items);
-            else if (context.Link.Node.NodeType == b.MessageCode.Value112 && (context.Link.Node as b.Scope).IsForward) {
+            else if (context.Link.Node.NodeType == ParseTree.MessageCode.Value112 && (context.Link.Node as ParseTree.Scope).IsForward) {
                 return false;
             }
-            else if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Empty) {
+            else if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Empty) {
                 return false;
             }
-            else if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Value137) {
+            else if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Value137) {
                 items.NonExclusive = true;
                 AddNamespaces(CoreModel.StringHelper.Clean(GetNodeName(context, context.Link.Parent.Node)), items);
                 return true;
             }
             else {
-                b.NamedSymbol symbol = context.Link.Node as b.NamedSymbol;
-                switch (symbol.NodeType) { case b.MessageCode.Value112: case b.MessageCode.Record: 
-                    if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Modifiers) {
+                ParseTree.NamedSymbol symbol = context.Link.Node as ParseTree.NamedSymbol;
+                switch (symbol.NodeType) { case ParseTree.MessageCode.Value112: case ParseTree.MessageCode.Record: 
+                    if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Modifiers) {
                         // This relies on a modifiers parent always having a parent that holds the
                         // visibility keyword. After "strict" or "unit", only "protected" is
                         // offered and the other member keywords are skipped.
-                        b.SyntaxNode modifier = context.Link.Parent.Parent.Node;
+                        ParseTree.SyntaxNode modifier = context.Link.Parent.Parent.Node;
                         switch (modifier.Token.Kind) {
                             case Tokens.TokenKind.Strict: 
                             case Tokens.TokenKind.Unit:
-                                items.Add(new b.CompletionItem2(b.Operator.Keyword, "protected", ""), false);
+                                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "protected", ""), false);
                                 return true;
                             case Tokens.TokenKind.Assembly: {
-                                items.Add(new b.CompletionItem2(b.Operator.Keyword, "and protected", ""), false);
-                                items.Add(new b.CompletionItem2(b.Operator.Keyword, "or protected", ""), false);
+                                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "and protected", ""), false);
+                                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "or protected", ""), false);
                                 break;
                             }
                             default: break;
@@ -536,55 +536,55 @@ namespace a {
                 }
                 // "where" is offered only in the type body or its type parameter list, and only
                 // when the symbol has members.
-                if (context.Link.Parent != null && ((context.Link.Parent.Node.NodeType == b.MessageCode.TypeBody || (symbol is b.NodeLocator && context.Link.Parent.Node == (symbol as b.NodeLocator).TypeParameters))) && (symbol.Members != null))
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "where", ""), false);
+                if (context.Link.Parent != null && ((context.Link.Parent.Node.NodeType == ParseTree.MessageCode.TypeBody || (symbol is ParseTree.NodeLocator && context.Link.Parent.Node == (symbol as ParseTree.NodeLocator).TypeParameters))) && (symbol.Members != null))
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "where", ""), false);
                 items.NonExclusive = true;
                 // A parent that starts before the type parameters lies in the header, so
                 // completion follows the operator path there.
-                if (context.Link.Parent != null && (context.Link.Node is b.NodeLocator) && context.Link.Parent.Node.GetStartPoint() < (context.Link.Node as b.NodeLocator).TypeParameters.GetStartPoint()) {
+                if (context.Link.Parent != null && (context.Link.Node is ParseTree.NodeLocator) && context.Link.Parent.Node.GetStartPoint() < (context.Link.Node as ParseTree.NodeLocator).TypeParameters.GetStartPoint()) {
                     return CompleteAfterOperator(context, items);
                 }
                 // Interfaces cannot hold fields, constructors, visibility sections or finalizers,
                 // so only member declarations are offered for them.
-                if (symbol.NodeType != b.MessageCode.Interface) {
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "const", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "var", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "operator", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "constructor", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "assembly", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "public", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "private", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "protected", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "invariants", ""), false);
-                    items.Add(new b.CompletionItem2(b.Operator.Keyword, "finalizer", ""), false);
+                if (symbol.NodeType != ParseTree.MessageCode.Interface) {
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "const", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "var", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "operator", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "class", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "constructor", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "assembly", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "public", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "private", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "protected", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "invariants", ""), false);
+                    items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "finalizer", ""), false);
                 }
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "method", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "procedure", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "function", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "event", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "property", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "end", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "method", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "procedure", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "function", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "event", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "property", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "end", ""), false);
                 return true;
             }
         }
 
         internal bool CompleteTypeReference(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.ParentNodeType == b.MessageCode.Token)
+            if (context.Link.Parent != null && context.Link.ParentNodeType == ParseTree.MessageCode.Token)
                 return CompleteAfterOperator(context, items);
             bool result = default(bool);
-            if (context.CurrentNode.NodeType == b.MessageCode.Empty)
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Empty)
                 return false;
-            if (context.CurrentNode.NodeType == b.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Array) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "of", ""), false);
+            if (context.CurrentNode.NodeType == ParseTree.MessageCode.Keyword && context.CurrentNode.Token.Kind == Tokens.TokenKind.Array) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "of", ""), false);
                 return true;
             }
             // This assumes Link.Parent is non-null here. Literal, call and index parents abort
             // completion.
             switch (context.Link.Parent.Node.NodeType) {
-                case b.MessageCode.Literal: 
-                case b.MessageCode.Call: 
-                case b.MessageCode.ArrayIndex:
+                case ParseTree.MessageCode.Literal: 
+                case ParseTree.MessageCode.Call: 
+                case ParseTree.MessageCode.ArrayIndex:
                     throw new Parsing.CompletionUnavailableException("c445d60");
             }
             result = CollectCompletions(context, GetNodeName(context, context.CurrentNode), items);
@@ -592,7 +592,7 @@ namespace a {
         }
 
         internal bool CompleteAfterToken(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.ParentNodeType == b.MessageCode.Token)
+            if (context.Link.Parent != null && context.Link.ParentNodeType == ParseTree.MessageCode.Token)
                 return CompleteAfterOperator(context, items);
             bool result = default(bool);
             return result;
@@ -602,14 +602,14 @@ namespace a {
         /// Allowed only inside a statement of one token kind. Every other place aborts completion.
         /// </summary>
         internal bool CheckStatement(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
+            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
             throw new Parsing.CompletionUnavailableException("c445d60");
         }
 
         internal bool CompleteStatementExpression(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == b.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
+            if (context.Link.Parent != null && context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Statement && context.Link.Parent.Node.Token.Kind == Tokens.TokenKind.Value21) {
                 return false;
             }
             return CollectCompletions(context, GetQualifiedName(context, context.CurrentNode, true), items);
@@ -620,14 +620,14 @@ namespace a {
         /// The parent's own items are then added to the same list.
         /// </summary>
         internal bool CompleteMemberEnd(SymbolContext context, BranoMex.Prirara.CodeModel.IDEListItemCollection items) {
-            if (context.Link.Parent.Node.NodeType == b.MessageCode.Keyword || context.Link.Parent.Node.NodeType == b.MessageCode.Value129 || context.Link.Parent.Node.NodeType == b.MessageCode.Empty) {
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "private", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "protected", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "class", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "invariants", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "assembly", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "public", ""), false);
-                items.Add(new b.CompletionItem2(b.Operator.Keyword, "end", ""), false);
+            if (context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Keyword || context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Value129 || context.Link.Parent.Node.NodeType == ParseTree.MessageCode.Empty) {
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "private", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "protected", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "class", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "invariants", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "assembly", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "public", ""), false);
+                items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "end", ""), false);
             }
             context.Link = context.Link.Parent;
             return CompleteInContext(context, items);

@@ -1,17 +1,17 @@
 // A method of the code model with a body scope (the anonymous methods' too) is a code element.
-global using CodeMethod = a.ICodeElement;
+global using CodeMethod = CodeCompletion.ICodeElement;
 // A lambda's signature (its parameters' names and types, or the parameters plus a result) is an
-// anonymous class made over the names and types (b.AnonymousClass(context, provider, names, types)).
-global using LambdaSignature = b.AnonymousClass;
+// anonymous class made over the names and types (ParseTree.AnonymousClass(context, provider, names, types)).
+global using LambdaSignature = ParseTree.AnonymousClass;
 // The Finish handlers' names for two nodes: a method with a body (its require/ensure sections) and a
 // query's join clause.
-global using MethodBodyNode = b.IMethodBody;
-global using JoinClauseNode = b.JoinClause;
+global using MethodBodyNode = ParseTree.IMethodBody;
+global using JoinClauseNode = ParseTree.JoinClause;
 // An event's Invoke method is the delegate's Invoke wrapped in the event's owner under the event's
 // name (an instantiated member with its EventName, = OverrideName).
-global using DelegateInvokeMethod = a.InstantiatedMember;
+global using DelegateInvokeMethod = CodeCompletion.InstantiatedMember;
 
-namespace a
+namespace CodeCompletion
 {
   using BranoMex.Prirara.CodeModel;
 
@@ -32,15 +32,15 @@ namespace a
       {
         string name = LocalName(local);
         if (!string.IsNullOrEmpty(name))
-          items.Add(new b.CompletionItem2(b.Operator.Value102, name, ""), true);
+          items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Value102, name, ""), true);
       }
       // "result" and "self" where they evaluate (ProcessSyntaxNode): a method with a result type, a type's code.
       CoreModel.MethodSymbol method = context.Member as CoreModel.MethodSymbol;
       if (method != null && method.Result != null && method.Result.Type != null)
-        items.Add(new b.CompletionItem2(b.Operator.Keyword, "result", ""), false);
+        items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "result", ""), false);
       if (context.Scope != null)
       {
-        items.Add(new b.CompletionItem2(b.Operator.Keyword, "self", ""), false);
+        items.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Keyword, "self", ""), false);
         CoreModel.MethodSymbol member = context.Member as CoreModel.MethodSymbol;
         if (member == null || !member.IsStatic)
           AddMembers(context, context.Scope, context.Scope, false, items);
@@ -50,32 +50,32 @@ namespace a
     }
 
     /// <summary>The name typed so far at a node, which completion narrows the list by (GetQualifiedName).</summary>
-    internal string GetExpressionText(SymbolContext context, b.SyntaxNode node, bool searchUp)
+    internal string GetExpressionText(SymbolContext context, ParseTree.SyntaxNode node, bool searchUp)
     {
       return GetQualifiedName(context, node, searchUp);
     }
 
     /// <summary>The same as GetExpressionText.</summary>
-    internal string GetNodeText(SymbolContext context, b.SyntaxNode node, bool searchUp)
+    internal string GetNodeText(SymbolContext context, ParseTree.SyntaxNode node, bool searchUp)
     {
       return GetQualifiedName(context, node, searchUp);
     }
 
     /// <summary>The qualifier typed before a node (GetQualifiedName without the name the caret is on, which the editor matches).</summary>
-    internal string GetNodeName(SymbolContext context, b.SyntaxNode node)
+    internal string GetNodeName(SymbolContext context, ParseTree.SyntaxNode node)
     {
       string name = GetQualifiedName(context, node);
-      return node != null && node.NodeType == b.MessageCode.Identifier && name.EndsWith(node.Token.Text, System.StringComparison.Ordinal) ? name.Substring(0, name.Length - node.Token.Text.Length) : name;
+      return node != null && node.NodeType == ParseTree.MessageCode.Identifier && name.EndsWith(node.Token.Text, System.StringComparison.Ordinal) ? name.Substring(0, name.Length - node.Token.Text.Length) : name;
     }
 
     /// <summary>The context at a position of a document (GetSymbolContext).</summary>
-    internal SymbolContext BuildContext(b.CodeDocument document, b.SourcePosition position, bool includeMembers, bool resolveTypes)
+    internal SymbolContext BuildContext(ParseTree.CodeDocument document, ParseTree.SourcePosition position, bool includeMembers, bool resolveTypes)
     {
       return GetSymbolContext(document, position, includeMembers, resolveTypes);
     }
 
     /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
-    internal CoreModel.TypeReference ResolveTypeNode(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    internal CoreModel.TypeReference ResolveTypeNode(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, ParseTree.CodeDocument document, ParseTree.IReturnReference node)
     {
       return ResolveType(member, scope, document, node);
     }
@@ -87,19 +87,19 @@ namespace a
     }
 
     /// <summary>The overloads a call's arguments can match, as parameter hints (AddMethodHints).</summary>
-    internal void CollectOverloads(CoreModel.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
+    internal void CollectOverloads(CoreModel.TypeReference type, SymbolContext context, ParseTree.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, ParseTree.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
     {
       AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
     }
 
     /// <summary>The same as CollectOverloads.</summary>
-    internal void AddOverloadHints(CoreModel.TypeReference type, SymbolContext context, b.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
+    internal void AddOverloadHints(CoreModel.TypeReference type, SymbolContext context, ParseTree.GenericArgumentsNode typeArgs, System.Collections.Generic.IList<CoreModel.TypeReference> genericArgs, ParseTree.SyntaxNode node, CoreModel.MethodList members, bool isExtension)
     {
       AddMethodHints(type, context, typeArgs, genericArgs, node, members, isExtension);
     }
 
     /// <summary>The type a type reference node names in a member's scope (ResolveType).</summary>
-    internal CoreModel.TypeReference ResolveTypeReference(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, b.CodeDocument document, b.IReturnReference node)
+    internal CoreModel.TypeReference ResolveTypeReference(CoreModel.MethodSymbol member, CoreModel.TypeReference scope, ParseTree.CodeDocument document, ParseTree.IReturnReference node)
     {
       return ResolveType(member, scope, document, node);
     }
@@ -112,11 +112,11 @@ namespace a
     internal bool FinishExpr(SymbolContext context, IDEListItemCollection items)
     {
       // After "x." (or on the name typed after it) the members of x's type are the answer.
-      b.SyntaxNode dot = context.CurrentNode;
-      if (dot != null && !(dot is b.MemberAccessNode))
-        dot = dot.PrevSibling(true) as b.MemberAccessNode;
-      if (dot != null && dot.Parent is b.ParseNode)
-        return CompleteMemberAccess(context, (b.ParseNode)dot.Parent, dot, items);
+      ParseTree.SyntaxNode dot = context.CurrentNode;
+      if (dot != null && !(dot is ParseTree.MemberAccessNode))
+        dot = dot.PrevSibling(true) as ParseTree.MemberAccessNode;
+      if (dot != null && dot.Parent is ParseTree.ParseNode)
+        return CompleteMemberAccess(context, (ParseTree.ParseNode)dot.Parent, dot, items);
       items.NonExclusive = true;
       AddDefaultCompletions(context, items);
       return true;
@@ -126,13 +126,13 @@ namespace a
     /// The type an expression node has in a context, with the type expected there (null for none):
     /// a constant's or variable's inferred type (ResolveExpressionType).
     /// </summary>
-    internal CoreModel.TypeReference InferType(SymbolContext context, b.ParseNode node, CoreModel.TypeReference expectedType)
+    internal CoreModel.TypeReference InferType(SymbolContext context, ParseTree.ParseNode node, CoreModel.TypeReference expectedType)
     {
       return ResolveExpressionType(context, node, expectedType);
     }
 
     /// <summary>The same as InferType (a for-in loop's collection type).</summary>
-    internal CoreModel.TypeReference GetExpressionType(SymbolContext context, b.ParseNode node, CoreModel.TypeReference expectedType)
+    internal CoreModel.TypeReference GetExpressionType(SymbolContext context, ParseTree.ParseNode node, CoreModel.TypeReference expectedType)
     {
       return ResolveExpressionType(context, node, expectedType);
     }
@@ -144,39 +144,39 @@ namespace a
     }
 
     /// <summary>The node GetContext climbs to past a node that carries no context of its own: its parent.</summary>
-    internal b.SyntaxNode SkipNode(b.SyntaxNode node)
+    internal ParseTree.SyntaxNode SkipNode(ParseTree.SyntaxNode node)
     {
       return node == null ? null : node.Parent;
     }
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   public partial class CodeCompletionProvider
   {
     /// <summary>The context at a position of a document (GetSymbolContext: the node there, then GetContext).</summary>
-    public SymbolContext GetContext(b.CodeDocument document, b.SourcePosition position, bool ignoreInvalid, bool skipToParent)
+    public SymbolContext GetContext(ParseTree.CodeDocument document, ParseTree.SourcePosition position, bool ignoreInvalid, bool skipToParent)
     {
       return GetSymbolContext(document, position, ignoreInvalid, skipToParent);
     }
 
     /// <summary>The context at a node of a document (GetContext), as GetSymbolContext finds it for a position.</summary>
-    public SymbolContext GetSymbolContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+    public SymbolContext GetSymbolContext(ParseTree.CodeDocument document, ParseTree.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
     {
       return GetContext(document, node, ignoreInvalid, skipToParent);
     }
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   public partial class CodeCompletionProvider
   {
     /// <summary>The name a local of the request is written with (a parameter's, a variable's or a constant's); null for another element.</summary>
     private static string LocalName(object local)
     {
-      b.ISymbolReference reference = local as b.ISymbolReference;
+      ParseTree.ISymbolReference reference = local as ParseTree.ISymbolReference;
       if (reference != null) return reference.RawName;
       CoreModel.IConstant constant = local as CoreModel.IConstant;
       if (constant != null) return constant.RawName;
@@ -189,26 +189,26 @@ namespace a
     /// a type named there, else the instance ones of the value's type. False when that part does
     /// not evaluate.
     /// </summary>
-    internal bool CompleteMemberAccess(SymbolContext context, b.ParseNode designator, b.SyntaxNode dot, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
+    internal bool CompleteMemberAccess(SymbolContext context, ParseTree.ParseNode designator, ParseTree.SyntaxNode dot, BranoMex.Prirara.CodeModel.IDEListItemCollection items)
     {
       ResolveContext(context);
       CoreModel.ExpressionNode value = null;
-      b.SyntaxNode segment = designator.GetFirstChild();
+      ParseTree.SyntaxNode segment = designator.GetFirstChild();
       while (segment != null && segment != dot)
       {
         // The "." between two names of the chain is stepped over.
-        if (value != null && segment.NodeType == b.MessageCode.MemberAccess)
+        if (value != null && segment.NodeType == ParseTree.MessageCode.MemberAccess)
         {
           segment = segment.NextSibling(true);
           continue;
         }
         // A literal starts the chain with a value of its type, as the evaluator (䀹) reads one.
-        if (value == null && (segment is b.LiteralNode || segment is b.StringNode) && (value = LiteralValue((b.TokenNode)segment)) != null)
+        if (value == null && (segment is ParseTree.LiteralNode || segment is ParseTree.StringNode) && (value = LiteralValue((ParseTree.TokenNode)segment)) != null)
         {
           segment = segment.NextSibling(true);
           continue;
         }
-        b.SyntaxNode before = segment;
+        ParseTree.SyntaxNode before = segment;
         value = ProcessSyntaxNode(context, designator, value, ref segment);
         if (value == null || value.ValueKind == CoreModel.ValueKind.Error || segment == before)
           break;
@@ -217,7 +217,7 @@ namespace a
       {
         // Names and dots that spell a namespace (System.Collections.) are no value: its types and namespaces are listed.
         string name = "";
-        for (segment = designator.GetFirstChild(); segment != dot && (segment is b.NameNode || segment is b.MemberAccessNode); segment = segment.NextSibling(true))
+        for (segment = designator.GetFirstChild(); segment != dot && (segment is ParseTree.NameNode || segment is ParseTree.MemberAccessNode); segment = segment.NextSibling(true))
           name += segment.GetString(false);
         return segment == dot && IsKnownNamespace(CoreModel.Helpers.ToUpperFast(name)) && CollectCompletions(context, name + ".", items);
       }
@@ -260,7 +260,7 @@ namespace a
     }
 
     /// <summary>Whether the node lies inside a loop statement, where break and continue are offered (IsInsideSpecialStatement).</summary>
-    internal bool IsInLoop(b.SyntaxNode node)
+    internal bool IsInLoop(ParseTree.SyntaxNode node)
     {
       return IsInsideSpecialStatement(node);
     }
@@ -272,7 +272,7 @@ namespace a
     private void FindCallLink(SymbolContext context, out ChainLink callLink)
     {
       for (callLink = context.Start; callLink != null && callLink.Next != null; callLink = callLink.Next)
-        if (callLink.NodeType == b.MessageCode.MethodCall && callLink.Next.Node is b.ParseNode)
+        if (callLink.NodeType == ParseTree.MessageCode.MethodCall && callLink.Next.Node is ParseTree.ParseNode)
         {
           callLink = callLink.Next;
           return;

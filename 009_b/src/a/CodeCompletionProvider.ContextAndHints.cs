@@ -6,7 +6,7 @@ using System.Text;
 
 using Microsoft.Win32;
 
-namespace a
+namespace CodeCompletion
 {
 	public partial class CodeCompletionProvider : CoreModel.OverloadResolver
 	{
@@ -15,7 +15,7 @@ namespace a
 		/// enclosing type, routine and scope. Runs under the provider lock; the lock is released in
 		/// the finally even when an exception is thrown.
 		/// </summary>
-		public SymbolContext GetContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
+		public SymbolContext GetContext(ParseTree.CodeDocument document, ParseTree.SyntaxNode node, bool ignoreInvalid, [DefaultParameterValue(true)] bool skipToParent)
 		{
 			SymbolContext context = new SymbolContext();
 			EnterLock();
@@ -30,15 +30,15 @@ namespace a
 				context.OriginalNode = node;
 				// Unless ignoreInvalid is set, a cursor inside a string or char literal (or a
 				// Value117 node) yields no completion at all.
-				if (!ignoreInvalid && node.NodeType == b.MessageCode.Value117)
+				if (!ignoreInvalid && node.NodeType == ParseTree.MessageCode.Value117)
 				{
 					throw new Parsing.CompletionUnavailableException("");
 				}
-				if (!ignoreInvalid && node.NodeType == b.MessageCode.StringLiteral)
+				if (!ignoreInvalid && node.NodeType == ParseTree.MessageCode.StringLiteral)
 				{
 					throw new Parsing.CompletionUnavailableException("");
 				}
-				if (!ignoreInvalid && node.NodeType == b.MessageCode.CharLiteral)
+				if (!ignoreInvalid && node.NodeType == ParseTree.MessageCode.CharLiteral)
 				{
 					throw new Parsing.CompletionUnavailableException("");
 				}
@@ -47,13 +47,13 @@ namespace a
 				// name lookups still see them.
 				if (node.Parent != null && node.Parent.ChildCount == 1 && skipToParent)
 				{
-					b.MessageCode kind = node.NodeType;
-					if (!(kind == b.MessageCode.OpenParenthesis || kind == b.MessageCode.Identifier || kind == b.MessageCode.ArgumentSeparator || kind == b.MessageCode.QualifiedName))
+					ParseTree.MessageCode kind = node.NodeType;
+					if (!(kind == ParseTree.MessageCode.OpenParenthesis || kind == ParseTree.MessageCode.Identifier || kind == ParseTree.MessageCode.ArgumentSeparator || kind == ParseTree.MessageCode.QualifiedName))
 					{
 						node = node.Parent;
 					}
 				}
-				if (node != null && node.NodeType == b.MessageCode.MemberAccess)
+				if (node != null && node.NodeType == ParseTree.MessageCode.MemberAccess)
 				{
 					// Value9 tokens make the walk climb past the member access, and a keyword
 					// container above it as well. Any other token just moves to the parent.
@@ -71,19 +71,19 @@ namespace a
 					}
 					// Nested Value129 nodes are collapsed by one level so the chain starts at the
 					// outer one.
-					if (node.NodeType == b.MessageCode.Value129 && node.Parent.NodeType == b.MessageCode.Value129)
+					if (node.NodeType == ParseTree.MessageCode.Value129 && node.Parent.NodeType == ParseTree.MessageCode.Value129)
 					{
 						node = SkipNode(node);
 					}
 				}
-				else if (node.NodeType == b.MessageCode.QualifiedName && skipToParent)
+				else if (node.NodeType == ParseTree.MessageCode.QualifiedName && skipToParent)
 				{
 					node = SkipNode(node);
 				}
-				else if (node.NodeType == b.MessageCode.Value137
-					|| node.NodeType == b.MessageCode.GenericName
-					|| (node.NodeType == b.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.And)
-					|| node.NodeType == b.MessageCode.Value157)
+				else if (node.NodeType == ParseTree.MessageCode.Value137
+					|| node.NodeType == ParseTree.MessageCode.GenericName
+					|| (node.NodeType == ParseTree.MessageCode.Identifier && node.Token.Kind >= Tokens.TokenKind.And)
+					|| node.NodeType == ParseTree.MessageCode.Value157)
 				{
 					node = SkipNode(node);
 					if (node != null && node.IsKeywordContainer)
@@ -95,13 +95,13 @@ namespace a
 				{
 					// A hidden node (whitespace, a comment) before an expression of its parent (after
 					// "result := ") stands in that expression's place; else the parent is the context.
-					b.SyntaxNode next = node.NextSibling(true);
-					node = next != null && next.NodeType == b.MessageCode.Value129 ? next : SkipNode(node);
+					ParseTree.SyntaxNode next = node.NextSibling(true);
+					node = next != null && next.NodeType == ParseTree.MessageCode.Value129 ? next : SkipNode(node);
 				}
 				context.ContextNode = node;
 				ChainLink previous = null;
-				b.NamedSymbol namedSymbol = null;
-				b.RoutineNode routine = null;
+				ParseTree.NamedSymbol namedSymbol = null;
+				ParseTree.RoutineNode routine = null;
 				// Links are built from the innermost node outward, so FirstLink is the node at the
 				// cursor and LastLink is the root.
 				while (node != null)
@@ -111,41 +111,41 @@ namespace a
 						// The innermost declaration of each kind does not win here. Later matches
 						// overwrite earlier ones, so namedSymbol and routine end up holding the
 						// outermost match.
-						case b.MessageCode.Value165:
+						case ParseTree.MessageCode.Value165:
 						{
-							context.Declaration = (b.IndexerDeclaration)node;
+							context.Declaration = (ParseTree.IndexerDeclaration)node;
 							break;
 						}
-						case b.MessageCode.Value166:
-						case b.MessageCode.Value168:
-						case b.MessageCode.Value112:
-						case b.MessageCode.RecordDeclaration:
-						case b.MessageCode.InterfaceDeclaration:
-						case b.MessageCode.EnumDeclaration:
-						case b.MessageCode.DelegateDeclaration:
-						case b.MessageCode.ModuleDeclaration:
+						case ParseTree.MessageCode.Value166:
+						case ParseTree.MessageCode.Value168:
+						case ParseTree.MessageCode.Value112:
+						case ParseTree.MessageCode.RecordDeclaration:
+						case ParseTree.MessageCode.InterfaceDeclaration:
+						case ParseTree.MessageCode.EnumDeclaration:
+						case ParseTree.MessageCode.DelegateDeclaration:
+						case ParseTree.MessageCode.ModuleDeclaration:
 						{
-							namedSymbol = node as b.NamedSymbol;
+							namedSymbol = node as ParseTree.NamedSymbol;
 							break;
 						}
-						case b.MessageCode.Value145:
+						case ParseTree.MessageCode.Value145:
 						{
 							context.InImplementation = false;
 							break;
 						}
-						case b.MessageCode.Value138:
+						case ParseTree.MessageCode.Value138:
 						{
 							context.InImplementation = true;
 							break;
 						}
-						case b.MessageCode.Value158:
+						case ParseTree.MessageCode.Value158:
 						{
-							routine = (b.MethodDeclaration)node;
+							routine = (ParseTree.MethodDeclaration)node;
 							break;
 						}
-						case b.MessageCode.ConstructorDeclaration:
+						case ParseTree.MessageCode.ConstructorDeclaration:
 						{
-							routine = (b.RoutineNode)node;
+							routine = (ParseTree.RoutineNode)node;
 							break;
 						}
 					}
@@ -181,14 +181,14 @@ namespace a
 					// For a routine outside any type declaration, the scope comes from the class
 					// name in its header. A prefixed name is looked up by its full name; an
 					// unprefixed one only when the method kind is Value1 or Value2.
-					if (namedSymbol == null && routine is b.MethodDeclaration)
+					if (namedSymbol == null && routine is ParseTree.MethodDeclaration)
 					{
-						b.TypeNameNode className = routine.Header.ClassName;
+						ParseTree.TypeNameNode className = routine.Header.ClassName;
 						string prefix = className != null ? className.Prefix : null;
 						int prefixLength = prefix != null ? prefix.Length : 0;
 						if (prefixLength != 0)
 						{
-							b.TypeNameNode typeName = (routine as b.MethodDeclaration).Header.ClassName;
+							ParseTree.TypeNameNode typeName = (routine as ParseTree.MethodDeclaration).Header.ClassName;
 							string fullName = typeName != null ? typeName.GetFullName() : null;
 							if (fullName != null)
 							{
@@ -197,10 +197,10 @@ namespace a
 						}
 						else
 						{
-							b.MethodKind kind = routine.Header.Kind;
-							if ((kind == b.MethodKind.Value1 || kind == b.MethodKind.Value2) && className != null)
+							ParseTree.MethodKind kind = routine.Header.Kind;
+							if ((kind == ParseTree.MethodKind.Value1 || kind == ParseTree.MethodKind.Value2) && className != null)
 							{
-								context.Scope = FindType((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)null, context.Document, CoreModel.Helpers.ToUpperFast((routine as b.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
+								context.Scope = FindType((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)null, context.Document, CoreModel.Helpers.ToUpperFast((routine as ParseTree.MethodDeclaration).Header.ClassName.GetName())) as UnitType;
 							}
 						}
 					}
@@ -222,7 +222,7 @@ namespace a
 						{
 							owner = GetOrAddUnit(context.Document.FileName, true);
 						}
-						context.Member = new ImplementationMember(routine as b.MethodDeclaration, owner, context.Document, this);
+						context.Member = new ImplementationMember(routine as ParseTree.MethodDeclaration, owner, context.Document, this);
 						if (context.Scope == null)
 						{
 							context.Scope = GetOrAddUnit(context.Document.FileName, true);
@@ -231,7 +231,7 @@ namespace a
 				}
 				// The outermost node must be Value115. A chain that ends anywhere else, or is
 				// empty, is rejected even after all the work above.
-				if (previous == null || previous.Node.NodeType != b.MessageCode.Value115)
+				if (previous == null || previous.Node.NodeType != ParseTree.MessageCode.Value115)
 				{
 					throw new Parsing.InvalidContextException("Invalid context");
 				}
@@ -247,23 +247,23 @@ namespace a
 		/// Returns the overload hints for the call or attribute around the position. The nested
 		/// GetContext also takes the lock, so the lock must allow re-entry.
 		/// </summary>
-		public b.CustomAttributeCollection GetParameterHints(b.CodeDocument document, b.SourcePosition position)
+		public ParseTree.CustomAttributeCollection GetParameterHints(ParseTree.CodeDocument document, ParseTree.SourcePosition position)
 		{
 			EnterLock();
-			b.CustomAttributeCollection result;
+			ParseTree.CustomAttributeCollection result;
 			try
 			{
 				SymbolContext context = GetContext(document, position, true, true);
 				ChainLink callLink;
 				FindCallLink(context, out callLink);
 				context.CurrentLink = context.FirstLink;
-				b.MessageCode kind = context.CurrentLink.NodeType;
+				ParseTree.MessageCode kind = context.CurrentLink.NodeType;
 				// When the cursor is on "(" or ",", the walk starts from the enclosing call,
 				// new-expression or inherited call instead.
-				if (kind == b.MessageCode.OpenParenthesis || kind == b.MessageCode.ArgumentSeparator)
+				if (kind == ParseTree.MessageCode.OpenParenthesis || kind == ParseTree.MessageCode.ArgumentSeparator)
 				{
 					kind = context.CurrentLink.Next.NodeType;
-					if (kind == b.MessageCode.MethodCall || kind == b.MessageCode.NewExpression || kind == b.MessageCode.InheritedCall)
+					if (kind == ParseTree.MessageCode.MethodCall || kind == ParseTree.MessageCode.NewExpression || kind == ParseTree.MessageCode.InheritedCall)
 					{
 						context.CurrentLink = context.CurrentLink.Next;
 					}
@@ -272,25 +272,25 @@ namespace a
 				// bounds the expression being hinted.
 				while (context.CurrentLink != null && context.CurrentLink.Next != null)
 				{
-					if (context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
+					if (context.CurrentLink.Next.NodeType == ParseTree.MessageCode.AttributeArguments)
 					{
 						break;
 					}
-					if (context.CurrentLink.NodeType == b.MessageCode.Value129)
+					if (context.CurrentLink.NodeType == ParseTree.MessageCode.Value129)
 					{
 						break;
 					}
 					context.CurrentLink = context.CurrentLink.Next;
 				}
-				context.ParameterHints = new b.CustomAttributeCollection();
+				context.ParameterHints = new ParseTree.CustomAttributeCollection();
 				ResolveContext(context);
-				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == b.MessageCode.AttributeArguments)
+				if (context.CurrentLink.Next != null && context.CurrentLink.Next.NodeType == ParseTree.MessageCode.AttributeArguments)
 				{
 					// The attribute type is looked up first by its written name and then with
 					// ATTRIBUTE appended, which lets a short attribute name resolve. The return
 					// inside the try still runs ExitLock through the finally.
-					b.AttributeNode attribute = context.CurrentLink.Next.Next.Node as b.AttributeNode;
-					context.ParameterHints = new b.CustomAttributeCollection();
+					ParseTree.AttributeNode attribute = context.CurrentLink.Next.Next.Node as ParseTree.AttributeNode;
+					context.ParameterHints = new ParseTree.CustomAttributeCollection();
 					if (attribute != null)
 					{
 						CoreModel.TypeReference attributeType = FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, CoreModel.Helpers.ToUpperFast(attribute.Name.GetString(false)));
@@ -313,7 +313,7 @@ namespace a
 					if (context.CurrentLink.Next != null)
 					{
 						kind = context.CurrentLink.Next.NodeType;
-						isCall = kind == b.MessageCode.MethodCall || kind == b.MessageCode.NewExpression || kind == b.MessageCode.InheritedCall;
+						isCall = kind == ParseTree.MessageCode.MethodCall || kind == ParseTree.MessageCode.NewExpression || kind == ParseTree.MessageCode.InheritedCall;
 					}
 					else
 					{
@@ -324,7 +324,7 @@ namespace a
 						context.CurrentLink = context.CurrentLink.Next;
 						while (context.CurrentLink != null && context.CurrentLink.Next != null)
 						{
-							if (context.CurrentLink.NodeType == b.MessageCode.Value129)
+							if (context.CurrentLink.NodeType == ParseTree.MessageCode.Value129)
 							{
 								break;
 							}
@@ -334,9 +334,9 @@ namespace a
 				}
 				// The locals resolved above may have collected this call's hints already (a var,
 				// for or with statement's value holding the call): they are collected once, here.
-				context.ParameterHints = new b.CustomAttributeCollection();
+				context.ParameterHints = new ParseTree.CustomAttributeCollection();
 				// callLink is filled by FindCallLink and assumed non-null here.
-				ResolveExpressionType(context, callLink.Node as b.ParseNode);
+				ResolveExpressionType(context, callLink.Node as ParseTree.ParseNode);
 				result = context.ParameterHints;
 			}
 			finally
@@ -351,7 +351,7 @@ namespace a
 		/// end the cursor has reached or passed is rejected. On success it clears the previous
 		/// hints.
 		/// </summary>
-		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] b.SyntaxNode startNode, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> types, b.SyntaxNode target)
+		public bool SetHintTarget(SymbolContext context, [DefaultParameterValue(null)] ParseTree.SyntaxNode startNode, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> types, ParseTree.SyntaxNode target)
 		{
 			bool result = false;
 			if (context.ParameterHints == null) return result;
@@ -387,12 +387,12 @@ namespace a
 		/// Keeps, per scope string, up to 10 recently chosen names with the most recent first.
 		/// Keywords, snippets and templates are not recorded.
 		/// </summary>
-		public void RecordSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, b.CompletionItem item)
+		public void RecordSelection(BranoMex.Prirara.CodeModel.IDEListItemCollection items, ParseTree.CompletionItem item)
 		{
 			if (items.ScopeString == (string)null || item == null) return;
 			RecentItems recent;
-			b.Operator kind = item.Kind;
-			if (kind == b.Operator.Keyword || kind == b.Operator.Snippet || kind == b.Operator.Template) return;
+			ParseTree.Operator kind = item.Kind;
+			if (kind == ParseTree.Operator.Keyword || kind == ParseTree.Operator.Snippet || kind == ParseTree.Operator.Template) return;
 			Dictionary<string, RecentItems> dictionary = 㿩;
 			System.Threading.Monitor.Enter(dictionary);
 			try
@@ -567,8 +567,8 @@ namespace a
 			}
 			return text;
 		}
-		public void RefreshFromEvent(object sender, b.CompilationUnitEventArgs e) => AddDocument((b.CodeDocument)sender, e.CompilationUnit, true);
-		public CoreModel.Symbol GetSymbolAt(b.CodeDocument document, b.SyntaxNode node)
+		public void RefreshFromEvent(object sender, ParseTree.CompilationUnitEventArgs e) => AddDocument((ParseTree.CodeDocument)sender, e.CompilationUnit, true);
+		public CoreModel.Symbol GetSymbolAt(ParseTree.CodeDocument document, ParseTree.SyntaxNode node)
 		{
 			CoreModel.Symbol result = null;
 			EnterLock();
@@ -576,8 +576,8 @@ namespace a
 			{
 				SymbolContext context = GetContext(document, node, false, false);
 				node = context.ContextNode;
-				b.SyntaxNode current;
-				b.MessageCode kind;
+				ParseTree.SyntaxNode current;
+				ParseTree.MessageCode kind;
 				bool inReference;
 				// A code node under a Value137, new-expression or Value180 node whose grandparent
 				// (skipping a new-expression) is Value173 resolves directly to that type
@@ -585,24 +585,24 @@ namespace a
 				if (node.IsCodeNode)
 				{
 					kind = node.Parent.NodeType;
-					inReference = kind == b.MessageCode.Value137 || kind == b.MessageCode.NewExpression || kind == b.MessageCode.Value180;
+					inReference = kind == ParseTree.MessageCode.Value137 || kind == ParseTree.MessageCode.NewExpression || kind == ParseTree.MessageCode.Value180;
 				}
 				else inReference = false;
 				if (inReference)
 				{
-					b.SyntaxNode parent = node.Parent;
-					if (parent.NodeType == b.MessageCode.NewExpression)
+					ParseTree.SyntaxNode parent = node.Parent;
+					if (parent.NodeType == ParseTree.MessageCode.NewExpression)
 					{
 						parent = parent.Parent;
 					}
-					if (parent.Parent.NodeType == b.MessageCode.Value173)
+					if (parent.Parent.NodeType == ParseTree.MessageCode.Value173)
 					{
-						return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)parent.Parent);
+						return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (ParseTree.IReturnReference)parent.Parent);
 					}
 				}
-				if (node is b.IReturnReference)
+				if (node is ParseTree.IReturnReference)
 				{
-					return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (b.IReturnReference)node);
+					return FindType((CoreModel.MethodSymbol)context.Member, context.Scope, context.Document, (ParseTree.IReturnReference)node);
 				}
 				ResolveContext(context);
 				context.CurrentLink = context.FirstLink;
@@ -613,11 +613,11 @@ namespace a
 				while (current != null)
 				{
 					kind = current.NodeType;
-					if (kind == b.MessageCode.Value173 || kind == b.MessageCode.Value129)
+					if (kind == ParseTree.MessageCode.Value173 || kind == ParseTree.MessageCode.Value129)
 					{
 						break;
 					}
-					if (kind == b.MessageCode.Value169 || kind == b.MessageCode.Value145 || kind == b.MessageCode.Value138 || kind == b.MessageCode.Value112)
+					if (kind == ParseTree.MessageCode.Value169 || kind == ParseTree.MessageCode.Value145 || kind == ParseTree.MessageCode.Value138 || kind == ParseTree.MessageCode.Value112)
 					{
 						return result;
 					}
@@ -634,26 +634,26 @@ namespace a
 				{
 					switch (current.Parent.NodeType)
 					{
-						case b.MessageCode.Value104:
-						case b.MessageCode.Value105:
-						case b.MessageCode.Value106:
-						case b.MessageCode.Value108:
-						case b.MessageCode.Value183:
-						case b.MessageCode.Value184:
-						case b.MessageCode.Value186:
-						case b.MessageCode.Value187:
-						case b.MessageCode.Value188:
-						case b.MessageCode.Value189:
-						case b.MessageCode.Value190:
-						case b.MessageCode.Value191:
-						case b.MessageCode.ArrayAccess:
-						case b.MessageCode.TypeCast:
-						case b.MessageCode.ParenthesizedExpression:
-						case b.MessageCode.Value129:
-						case b.MessageCode.UnaryExpression:
-						case b.MessageCode.BinaryExpression:
-						case b.MessageCode.ConditionalExpression:
-						case b.MessageCode.Value180:
+						case ParseTree.MessageCode.Value104:
+						case ParseTree.MessageCode.Value105:
+						case ParseTree.MessageCode.Value106:
+						case ParseTree.MessageCode.Value108:
+						case ParseTree.MessageCode.Value183:
+						case ParseTree.MessageCode.Value184:
+						case ParseTree.MessageCode.Value186:
+						case ParseTree.MessageCode.Value187:
+						case ParseTree.MessageCode.Value188:
+						case ParseTree.MessageCode.Value189:
+						case ParseTree.MessageCode.Value190:
+						case ParseTree.MessageCode.Value191:
+						case ParseTree.MessageCode.ArrayAccess:
+						case ParseTree.MessageCode.TypeCast:
+						case ParseTree.MessageCode.ParenthesizedExpression:
+						case ParseTree.MessageCode.Value129:
+						case ParseTree.MessageCode.UnaryExpression:
+						case ParseTree.MessageCode.BinaryExpression:
+						case ParseTree.MessageCode.ConditionalExpression:
+						case ParseTree.MessageCode.Value180:
 						{
 							current = current.Parent;
 							break;
@@ -665,11 +665,11 @@ namespace a
 						}
 					}
 				}
-				if (!(current is b.ParseNode))
+				if (!(current is ParseTree.ParseNode))
 				{
 					return result;
 				}
-				ResolveExpressionType(context, current as b.ParseNode);
+				ResolveExpressionType(context, current as ParseTree.ParseNode);
 				result = context.ResolvedSymbol;
 			}
 			finally
@@ -784,7 +784,7 @@ namespace a
 			CoreModel.TypeReference context = new CoreModel.CompositeType(this, new CoreModel.TypeReference[] { interfaceType, type });
 			return IsImplemented(context, type, interfaceType, member, CoreModel.TypeFindMethodsMask.All, true);
 		}
-		public string GetQualifiedNameAt(b.CodeDocument document, b.SyntaxNode node)
+		public string GetQualifiedNameAt(ParseTree.CodeDocument document, ParseTree.SyntaxNode node)
 		{
 			EnterLock();
 			string result;
@@ -878,7 +878,7 @@ namespace a
 			}
 			return result;
 		}
-		public void UpdateOverloads(SymbolContext context, b.SyntaxNode node, bool compareStart)
+		public void UpdateOverloads(SymbolContext context, ParseTree.SyntaxNode node, bool compareStart)
 		{
 			if (context.Overloads == null) return;
 			if (node == null) return;

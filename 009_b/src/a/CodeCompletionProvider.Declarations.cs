@@ -1,15 +1,15 @@
 // An assignment statement as the completion after ':=' reads it (a statement with its target, Left).
-global using AssignmentNode = b.Statement;
+global using AssignmentNode = ParseTree.Statement;
 // A member a class body can implement (an inherited virtual or abstract method).
 global using MemberSymbol = CoreModel.MethodSymbol;
 
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.IO;
   using System.Runtime.InteropServices;
   using System.Text;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   /// <summary>
@@ -293,9 +293,9 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
 
   public static class AssignmentNodeNames
   {
@@ -383,7 +383,7 @@ namespace a
       }
     }
 
-    extension(b.Parameter parameter)
+    extension(ParseTree.Parameter parameter)
     {
       /// <summary>The names the parameter declaration declares ("a, b: T"), in order.</summary>
       public System.Collections.Generic.List<QualifiedName> Names
@@ -417,7 +417,7 @@ namespace BranoMex.Prirara.CodeModel.Queries
   /// What a query expression evaluates to: a value of its result type, with the range its last
   /// clause left (a foreach over it names the range's identifier when the query did not).
   /// </summary>
-  public class QueryValue : a.TypedValue
+  public class QueryValue : CodeCompletion.TypedValue
   {
     public QueryValue(TypeReference resultType) : base(resultType)
     {

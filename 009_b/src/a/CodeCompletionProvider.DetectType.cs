@@ -1,8 +1,8 @@
-namespace a
+namespace CodeCompletion
 {
 	using System;
 	using System.Collections.Generic;
-	using b;
+	using ParseTree;
 	using CoreModel;
 
 	public partial class CodeCompletionProvider : OverloadResolver
@@ -14,7 +14,7 @@ namespace a
 		/// argument lists; on Failed, result holds an ErrorValue; NotFound leaves result untouched
 		/// so the caller can try other lookups.
 		/// </summary>
-		internal LookupOutcome DetectType(SymbolContext context, ref CoreModel.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, b.ArgumentList arguments)
+		internal LookupOutcome DetectType(SymbolContext context, ref CoreModel.ExpressionNode result, bool staticOnly, TypeReference target, string name, ref SyntaxNode node, ParseTree.ArgumentList arguments)
 		{
 			if (target == null) return LookupOutcome.NotFound;
 			// An alias (Integer for Int32) is looked into as its target.
@@ -132,9 +132,9 @@ namespace a
 					{
 						node = node.NextSibling(true);
 						target.GetEventProcs(access, name, EventProcKind.Raise, members);
-						if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as ParseTree.ArgumentList, members, false);
 						CoreModel.ArgumentList args = new CoreModel.ArgumentList();
-						b.ArgumentList argumentList = node as b.ArgumentList;
+						ParseTree.ArgumentList argumentList = node as ParseTree.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
@@ -214,16 +214,16 @@ namespace a
 							result = typeError;
 							return LookupOutcome.Failed;
 						}
-						if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+						if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as ParseTree.ArgumentList, members, false);
 						args.GenericArguments = typeArgs;
 						node = node.NextSibling(true);
 					}
-					else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
+					else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as ParseTree.ArgumentList, members, false);
 					// A method without an argument list is still matched, with an empty argument
 					// set, so parameterless overloads resolve.
-					if (node is b.ArgumentList)
+					if (node is ParseTree.ArgumentList)
 					{
-						b.ArgumentList argumentList = node as b.ArgumentList;
+						ParseTree.ArgumentList argumentList = node as ParseTree.ArgumentList;
 						for (int i = 0; i < argumentList.Labels.Count; i++)
 						{
 							result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
@@ -362,11 +362,11 @@ namespace a
 					context.FoundSymbol = members.MemberAt(0);
 					context.FoundSymbolOwner = target;
 				}
-				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
-				if (node is b.ArgumentList)
+				if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as ParseTree.ArgumentList, members, false);
+				if (node is ParseTree.ArgumentList)
 				{
 					bool hasError = false;
-					b.ArgumentList argumentList = node as b.ArgumentList;
+					ParseTree.ArgumentList argumentList = node as ParseTree.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						// A label with a Value is a named argument: its name part must be a
@@ -533,9 +533,9 @@ namespace a
 				{
 					node = node.NextSibling(true);
 					target.GetStaticEventProcs(access, name, EventProcKind.Raise, members);
-					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as ParseTree.ArgumentList, members, false);
 					CoreModel.ArgumentList args = new CoreModel.ArgumentList();
-					b.ArgumentList argumentList = node as b.ArgumentList;
+					ParseTree.ArgumentList argumentList = node as ParseTree.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);
@@ -611,14 +611,14 @@ namespace a
 						result = typeError;
 						return LookupOutcome.Failed;
 					}
-					if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as b.ArgumentList, members, false);
+					if (context.ParameterInfo != null) AddMethodHints(target, context, genericArgs, typeArgs, node.NextSibling(true) as ParseTree.ArgumentList, members, false);
 					args.GenericArguments = typeArgs;
 					node = node.NextSibling(true);
 				}
-				else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as b.ArgumentList, members, false);
-				if (node is b.ArgumentList)
+				else if (context.ParameterInfo != null) AddMethodHints(target, context, null, null, node as ParseTree.ArgumentList, members, false);
+				if (node is ParseTree.ArgumentList)
 				{
-					b.ArgumentList argumentList = node as b.ArgumentList;
+					ParseTree.ArgumentList argumentList = node as ParseTree.ArgumentList;
 					for (int i = 0; i < argumentList.Labels.Count; i++)
 					{
 						result = ResolveExpressionType(context, argumentList.Labels[i].Expression);

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using b;
+using ParseTree;
 using CompilerCore;
 using XmlDocumentation;
 using LiteralNode = CoreModel.LiteralNode;
 
-namespace a
+namespace CodeCompletion
 {
 	public partial class CodeCompletionProvider : OverloadResolver
 	{

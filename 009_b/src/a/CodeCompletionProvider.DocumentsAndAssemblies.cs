@@ -5,12 +5,12 @@ using System.Reflection;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using b;
+using ParseTree;
 using CoreModel;
 using AssemblyModel;
 using Utilities;
 
-namespace a
+namespace CodeCompletion
 {
   public partial class CodeCompletionProvider : OverloadResolver
   {

@@ -1,5 +1,5 @@
 // An outdated source type (its declaration changed since it was built) as the type list skips it.
-global using ᄫ = a.SourceTypeBase;
+global using ᄫ = CodeCompletion.SourceTypeBase;
 // A type named as a value (a class reference) and what it was named in.
 global using TypeReferenceValue = CoreModel.ClassReference;
 global using ValueSource = CoreModel.SymbolOwner;
@@ -7,13 +7,13 @@ global using ValueSource = CoreModel.SymbolOwner;
 global using LocalSymbol = System.Object;
 // What a node resolved to, as GetSymbolInfo tells it apart: a value that could not be evaluated
 // (an ErrorValue), or any other value (its Info gives its kind).
-global using UnresolvedResult = a.ErrorValue;
+global using UnresolvedResult = CodeCompletion.ErrorValue;
 global using SymbolResult = CoreModel.ExpressionNode;
 
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   /// <summary>Whether the type list is built for an attribute (䎡: only the document's own types, no keywords).</summary>
@@ -84,7 +84,7 @@ namespace a
       if (node == null) return null;
       AnonymousMethodExpression anonymousMethod = node as AnonymousMethodExpression;
       if (anonymousMethod != null) return new AnonymousMethodResult(anonymousMethod);
-      b.BinaryExpression binary = node as b.BinaryExpression;
+      ParseTree.BinaryExpression binary = node as ParseTree.BinaryExpression;
       if (binary != null)
       {
         ExpressionNode left = 䀹(context, binary.Left);
@@ -103,9 +103,9 @@ namespace a
       {
         // A literal starts a chain with a value of its type; the "." between two names is
         // stepped over (the next name is applied to the value so far).
-        if (result == null && (segment is b.LiteralNode || segment is b.StringNode))
+        if (result == null && (segment is ParseTree.LiteralNode || segment is ParseTree.StringNode))
         {
-          result = LiteralValue((b.TokenNode)segment);
+          result = LiteralValue((ParseTree.TokenNode)segment);
           if (result == null) break;
           segment = segment.NextSibling(true);
           continue;
@@ -123,7 +123,7 @@ namespace a
     }
 
     /// <summary>A literal's value: one of the type its token writes (integer, real, character, string, boolean); null for nil or an unknown type.</summary>
-    internal ExpressionNode LiteralValue(b.TokenNode literal)
+    internal ExpressionNode LiteralValue(ParseTree.TokenNode literal)
     {
       if (literal.Token == null) return null;
       string typeName;
@@ -289,7 +289,7 @@ namespace a
           if (node.Variables == null) return result;
           foreach (SyntaxNode parameter in node.Variables.Children)
           {
-            if (!(parameter is b.Parameter)) continue;
+            if (!(parameter is ParseTree.Parameter)) continue;
             foreach (SyntaxNode name in parameter.Children)
               if (name is QualifiedName) result.Add((QualifiedName)name);
           }
@@ -307,7 +307,7 @@ namespace a
     extension(ConstantValue)
     {
       /// <summary>An operator's spelling in messages (ConstantValue.OperatorSymbol of its kind).</summary>
-      public static string __nb3f89edde108fa1399c19cb8(b.BinaryOperator op)
+      public static string __nb3f89edde108fa1399c19cb8(ParseTree.BinaryOperator op)
       {
         return ConstantValue.OperatorSymbol((OperatorKind)op);
       }
@@ -333,7 +333,7 @@ namespace a
       }
     }
 
-    extension(b.MemberInfo item)
+    extension(ParseTree.MemberInfo item)
     {
       /// <summary>The text the item inserts (InsertText).</summary>
       public string ᆶ

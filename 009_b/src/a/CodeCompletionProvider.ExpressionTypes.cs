@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
     using BranoMex.Prirara.CodeModel;
     using System.Collections.Generic;
@@ -6,7 +6,7 @@ namespace a
     using System.Runtime.InteropServices;
     using System.Text;
     using CoreModel;
-    using b;
+    using ParseTree;
     using BranoMex.Prirara.Compiler.Properties;
 
     public partial class CodeCompletionProvider : CoreModel.OverloadResolver
@@ -17,7 +17,7 @@ namespace a
         /// operand are searched. When no type is found, an error item naming both operands and the
         /// operator is returned instead of null.
         /// </summary>
-        internal CoreModel.ExpressionNode GetBinaryOperatorResult(SymbolContext context, CoreModel.ExpressionNode left, CoreModel.ExpressionNode right, b.BinaryOperator op)
+        internal CoreModel.ExpressionNode GetBinaryOperatorResult(SymbolContext context, CoreModel.ExpressionNode left, CoreModel.ExpressionNode right, ParseTree.BinaryOperator op)
         {
             CoreModel.ExpressionNode result;
             CoreModel.TypeReference leftType = base.GetArgumentType(null, left);
@@ -60,11 +60,11 @@ namespace a
             // Normally both types must be known. Is, IsNot and As are the exception and may
             // proceed without a right type, so every case below that reads rightType must be one
             // that both types reach.
-            if (((leftType != null) && (rightType != null)) || (((leftType != null) && (rightType == null)) && (((op == b.BinaryOperator.IsNot) || (op == b.BinaryOperator.Is)) || (op == b.BinaryOperator.As))))
+            if (((leftType != null) && (rightType != null)) || (((leftType != null) && (rightType == null)) && (((op == ParseTree.BinaryOperator.IsNot) || (op == ParseTree.BinaryOperator.Is)) || (op == ParseTree.BinaryOperator.As))))
             {
                 switch (op)
                 {
-                    case b.BinaryOperator.Add:
+                    case ParseTree.BinaryOperator.Add:
                         // Adding an integer to an unmanaged pointer, or to a type of kind 203,
                         // keeps the left type. Pointer arithmetic does not widen to an integer.
                         if ((leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) || ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)))
@@ -101,12 +101,12 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.Subtract:
+                    case ParseTree.BinaryOperator.Subtract:
                         if ((leftType.TypeCode == 203) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
-                        else if ((leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) && (op == b.BinaryOperator.Subtract))
+                        else if ((leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) && (op == ParseTree.BinaryOperator.Subtract))
                         {
                             resultType = leftType;
                         }
@@ -127,9 +127,9 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.Multiply:
-                    case b.BinaryOperator.Divide:
-                    case b.BinaryOperator.Modulus:
+                    case ParseTree.BinaryOperator.Multiply:
+                    case ParseTree.BinaryOperator.Divide:
+                    case ParseTree.BinaryOperator.Modulus:
                         if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
@@ -147,7 +147,7 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.IntegerDivide:
+                    case ParseTree.BinaryOperator.IntegerDivide:
                         if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
@@ -156,17 +156,17 @@ namespace a
 
                     // A shift keeps the type of the value being shifted; the width of the shift
                     // count does not affect the result.
-                    case b.BinaryOperator.ShiftLeft:
-                    case b.BinaryOperator.ShiftRight:
+                    case ParseTree.BinaryOperator.ShiftLeft:
+                    case ParseTree.BinaryOperator.ShiftRight:
                         if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = leftType;
                         }
                         break;
 
-                    case b.BinaryOperator.And:
-                    case b.BinaryOperator.Or:
-                    case b.BinaryOperator.Xor:
+                    case ParseTree.BinaryOperator.And:
+                    case ParseTree.BinaryOperator.Or:
+                    case ParseTree.BinaryOperator.Xor:
                         if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             resultType = base.GetCommonIntegerType(leftType, rightType);
@@ -189,10 +189,10 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.Less:
-                    case b.BinaryOperator.Greater:
-                    case b.BinaryOperator.LessOrEqual:
-                    case b.BinaryOperator.GreaterOrEqual:
+                    case ParseTree.BinaryOperator.Less:
+                    case ParseTree.BinaryOperator.Greater:
+                    case ParseTree.BinaryOperator.LessOrEqual:
+                    case ParseTree.BinaryOperator.GreaterOrEqual:
                         if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
                         {
                             // Ordering between integers is accepted when both are unsigned or both
@@ -222,8 +222,8 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.Equal:
-                    case b.BinaryOperator.NotEqual:
+                    case ParseTree.BinaryOperator.Equal:
+                    case ParseTree.BinaryOperator.NotEqual:
                         // Equality needs either side to be assignable to the other. It is refused
                         // when either side is a CompilerDirective, and for two value types whose TypeCode
                         // is -1.
@@ -233,11 +233,11 @@ namespace a
                         }
                         break;
 
-                    case b.BinaryOperator.Is:
-                    case b.BinaryOperator.IsNot:
+                    case ParseTree.BinaryOperator.Is:
+                    case ParseTree.BinaryOperator.IsNot:
                         return new TypedValue(this.FBooleanTypeDef);
 
-                    case b.BinaryOperator.As:
+                    case ParseTree.BinaryOperator.As:
                         // An As with no right operand gives an error item instead of a type.
                         if (right == null)
                         {
@@ -251,12 +251,12 @@ namespace a
                         }
                         return new TypedValue(rightType);
 
-                    case b.BinaryOperator.In:
+                    case ParseTree.BinaryOperator.In:
                         return new TypedValue(this.FBooleanTypeDef);
 
                     // Coalesce gives back the left operand unchanged, including any nullable
                     // wrapper that was removed earlier.
-                    case b.BinaryOperator.Coalesce:
+                    case ParseTree.BinaryOperator.Coalesce:
                         return left;
                 }
             }
@@ -326,7 +326,7 @@ namespace a
         /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
         /// a meta-type result becomes null.
         /// </summary>
-        internal CoreModel.ExpressionNode ResolveExpressionType(SymbolContext context, b.ParseNode node)
+        internal CoreModel.ExpressionNode ResolveExpressionType(SymbolContext context, ParseTree.ParseNode node)
         {
             CoreModel.ExpressionNode result = 䀹(context, node);
             if (((result != null) && (result.ValueKind == CoreModel.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
@@ -338,7 +338,7 @@ namespace a
             {
                 result = context.䊻;
             }
-            else if ((context.䊷 == null) || (context.䊷.NodeType != b.MessageCode.ntParameters))
+            else if ((context.䊷 == null) || (context.䊷.NodeType != ParseTree.MessageCode.ntParameters))
             {
                 // A meta-type result (what the anonymous-method resolution above also takes for
                 // no result) is none outside a parameter list; values and types are kept, so a
@@ -356,7 +356,7 @@ namespace a
         /// same as earlier ones. When typeArgs is given, only members with that many generic
         /// parameters are considered.
         /// </summary>
-        internal void AddMethodHints(CoreModel.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] b.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> genericArgs, b.SyntaxNode node, CoreModel.MethodList members, [DefaultParameterValue(false)] bool isExtension)
+        internal void AddMethodHints(CoreModel.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] ParseTree.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> genericArgs, ParseTree.SyntaxNode node, CoreModel.MethodList members, [DefaultParameterValue(false)] bool isExtension)
         {
             if (!䀤(context, typeArgs, genericArgs, node))
             {
@@ -430,7 +430,7 @@ namespace a
                 }
                 // The extension receiver is hidden from the hint, so parameters are shifted by
                 // one. For example, a three-parameter extension shows two.
-                b.ParameterSignature[] parameters = new b.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
+                ParseTree.ParameterSignature[] parameters = new ParseTree.ParameterSignature[member.ParameterCount - (isExtension ? 1 : 0)];
                 for (int j = 0; j < parameters.Length; j++)
                 {
                     CoreModel.ParameterSymbol parameter = member.GetParameter(j + (isExtension ? 1 : 0));
@@ -465,14 +465,14 @@ namespace a
                         sb.Append(" := ");
                         sb.Append(this.䀃(initializer));
                     }
-                    parameters[j] = new b.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
+                    parameters[j] = new ParseTree.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
                 }
                 string caption = "";
                 if (member.Kind == CoreModel.MethodKind2.Constructor)
                 {
                     caption = CoreModel.Helpers.գ(type);
                 }
-                else if (node.NodeType == b.MessageCode.ntMethodImpl)
+                else if (node.NodeType == ParseTree.MessageCode.ntMethodImpl)
                 {
                     context.䊿.ᇂ = true;
                     // In a method implementation, the first four characters of the member name are
@@ -483,13 +483,13 @@ namespace a
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                b.MethodSignature item = new b.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
+                ParseTree.MethodSignature item = new ParseTree.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
                 if (member.GenericParameterCount > 0)
                 {
-                    item.GenericParameters = new List<b.GenericParameterSignature>();
+                    item.GenericParameters = new List<ParseTree.GenericParameterSignature>();
                     for (int k = 0; k < member.GenericParameterCount; k++)
                     {
-                        item.GenericParameters.Add(new b.GenericParameterSignature(member.GetGenericParameter(k).Name, this.䀒(member.GetGenericParameter(k))));
+                        item.GenericParameters.Add(new ParseTree.GenericParameterSignature(member.GetGenericParameter(k).Name, this.䀒(member.GetGenericParameter(k))));
                     }
                 }
                 context.䊿.ݯ(item);
@@ -527,7 +527,7 @@ namespace a
             {
                 return;
             }
-            if ((context.䊸.NodeType != b.MessageCode.ntMemberAccess) && (context.䊸.NodeType != b.MessageCode.ntGetMessage))
+            if ((context.䊸.NodeType != ParseTree.MessageCode.ntMemberAccess) && (context.䊸.NodeType != ParseTree.MessageCode.ntGetMessage))
             {
                 return;
             }
@@ -547,14 +547,14 @@ namespace a
                 string name = members[i].__n0f13580e8ceb19f112cc8606;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
-                if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)))
+                if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)))
                 {
                     name = "&" + name;
                 }
                 name = name + " := ";
                 if ((members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Static_Property))
                 {
-                    items.Add(new b.MemberInfo(type, members[i], type, this, false)
+                    items.Add(new ParseTree.MemberInfo(type, members[i], type, this, false)
                     {
                         ᆶ = name
                     }, false);
@@ -596,14 +596,14 @@ namespace a
                 locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.Locals.Add(locals[i]);
             }
-            b.SyntaxNode node = null;
+            ParseTree.SyntaxNode node = null;
             if (method.䌦.ᆗ.Count > 0)
             {
                 node = method.䌦.ᆗ[method.䌦.ᆗ.Count - 1];
             }
             else
             {
-                node = method.䌦.FindDescendantOfKind(b.MessageCode.ntExpression);
+                node = method.䌦.FindDescendantOfKind(ParseTree.MessageCode.ntExpression);
             }
             this.䀬(context, node, true);
             CoreModel.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);

@@ -1,11 +1,11 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections;
   using System.Collections.Generic;
   using System.Collections.Specialized;
   using AssemblyModel;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   // The provider's state its methods read and set that its first files do not declare (some

@@ -1,10 +1,10 @@
-namespace a;
+namespace CodeCompletion;
 
 using System;
 using System.Globalization;
 
 using BranoMex.Prirara.CodeModel;
-using b;
+using ParseTree;
 using CoreModel;
 using Tokens;
 
@@ -25,7 +25,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             if (Context.Link.Inner.Node.NodeType == MessageCode.Token && Context.Link.InnerToken == TokenKind.Event) {
                 // External declarations and declarations with no resolved scope cannot list
                 // inherited members, so completion is aborted instead of showing an empty list.
-                if ((Context.Link.Node as b.DisplayNodeBase).IsExternal || Context.Scope == null) throw new Parsing.InvalidContextException("");
+                if ((Context.Link.Node as ParseTree.DisplayNodeBase).IsExternal || Context.Scope == null) throw new Parsing.InvalidContextException("");
                 MethodList members = new MethodList();
                 // Members are gathered with LookupFlags.Inherited so base-type and interface
                 // members appear as candidates.
@@ -60,7 +60,7 @@ public partial class CodeCompletionProvider : OverloadResolver
 
             // Completing inside the declaration's own name makes no sense, so completion is
             // aborted.
-            if (Context.Link.Inner.Node == (Context.Link.Node as b.DisplayNodeBase).Name) throw new Parsing.InvalidContextException("");
+            if (Context.Link.Inner.Node == (Context.Link.Node as ParseTree.DisplayNodeBase).Name) throw new Parsing.InvalidContextException("");
             // A Name child is completed as a symbol reference using the text already typed.
             if (Context.Link.Inner.Node.NodeType == MessageCode.Name) return CollectCompletions(Context, GetNodeText(Context, Context.Link.Inner.Node, true), Proposals);
             // From this point the list is non-exclusive, so the caller may merge in more
@@ -97,7 +97,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             // In a modifier position, each modifier is offered only if it is not already present
             // and does not conflict with one that is.
             if (Context.Link.Inner.Kind == MessageCode.Modifier || Context.Link.Inner.Kind == MessageCode.ModifierList) {
-                b.DisplayNodeBase TD = Context.Link.Node as b.DisplayNodeBase;
+                ParseTree.DisplayNodeBase TD = Context.Link.Node as ParseTree.DisplayNodeBase;
                 if (!TD.HasModifier(TokenKind.Reintroduce)) Proposals.Add(new CompletionItem2(Operator.Keyword, "reintroduce", ""), false);
                 if (!TD.HasModifier(TokenKind.Implements)) Proposals.Add(new CompletionItem2(Operator.Keyword, "implements", ""), false);
                 // The virtual, override and abstract modifiers exclude each other and also exclude
@@ -216,23 +216,23 @@ public partial class CodeCompletionProvider : OverloadResolver
                 if (item.IsStatic != IsStatic) continue;
                 switch (ParentType)
                 {
-                    case b.MethodKind.Constructor:
+                    case ParseTree.MethodKind.Constructor:
                         if (item.Kind != MemberEntryKind.Constructor) continue;
                         break;
-                    case b.MethodKind.Finalizer:
+                    case ParseTree.MethodKind.Finalizer:
                         // A finalizer header matches only a method named FINALIZER, compared in
                         // normalized form.
                         if (item.Kind != MemberEntryKind.Method || CoreModel.Helpers.ToUpperFast(item.Name) != "FINALIZER") continue;
                         break;
-                    case b.MethodKind.Procedure:
+                    case ParseTree.MethodKind.Procedure:
                         // Procedures are methods with no return type and functions are methods
                         // with a return type, so the two kinds never match each other's members.
                         if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Result.Type != null) continue;
                         break;
-                    case b.MethodKind.Function:
+                    case ParseTree.MethodKind.Function:
                         if (item.Kind != MemberEntryKind.Method || ((MethodMember)(item.Symbol as Member)).Result.Type == null) continue;
                         break;
-                    case b.MethodKind.Method:
+                    case ParseTree.MethodKind.Method:
                         if (item.Kind != MemberEntryKind.Method) continue;
                         break;
                 }

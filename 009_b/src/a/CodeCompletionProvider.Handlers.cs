@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   using BranoMex.Prirara.CodeModel;
 
@@ -6,13 +6,13 @@ namespace a
   // handlers the provider holds under other names.
   public partial class CodeCompletionProvider
   {
-    /// <summary>A method declaration's node (b.MethodNode's kind is Value154): its modifiers (CompleteMethodModifiers).</summary>
+    /// <summary>A method declaration's node (ParseTree.MethodNode's kind is Value154): its modifiers (CompleteMethodModifiers).</summary>
     internal bool CompleteValue154(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteMethodModifiers(context, items);
     }
 
-    /// <summary>Node kind Value115, the unit (b.CompilationUnit's kind): the file's first keyword (CompleteFileStart).</summary>
+    /// <summary>Node kind Value115, the unit (ParseTree.CompilationUnit's kind): the file's first keyword (CompleteFileStart).</summary>
     internal bool CompleteValue115(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteFileStart(context, items);
@@ -24,13 +24,13 @@ namespace a
       return CompleteNamespace(context, items);
     }
 
-    /// <summary>Node kind Value145, the interface section (b.DeclarationSection, which the handler reads) (CompleteInterfaceSection).</summary>
+    /// <summary>Node kind Value145, the interface section (ParseTree.DeclarationSection, which the handler reads) (CompleteInterfaceSection).</summary>
     internal bool CompleteValue145(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteInterfaceSection(context, items);
     }
 
-    /// <summary>Node kind Value138, the implementation section (b.DeclarationSectionNode, which the handler reads) (CompleteImplementationSection).</summary>
+    /// <summary>Node kind Value138, the implementation section (ParseTree.DeclarationSectionNode, which the handler reads) (CompleteImplementationSection).</summary>
     internal bool CompleteValue138(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteImplementationSection(context, items);
@@ -42,19 +42,19 @@ namespace a
       return CompleteClassBody(context, items);
     }
 
-    /// <summary>Node kind Value113, a field or constant declaration (b.VariableField; also 118 b.ConstDeclaration, 177; the handler tells 113 from 118) (CompleteVariableDeclaration).</summary>
+    /// <summary>Node kind Value113, a field or constant declaration (ParseTree.VariableField; also 118 ParseTree.ConstDeclaration, 177; the handler tells 113 from 118) (CompleteVariableDeclaration).</summary>
     internal bool CompleteValue113(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteVariableDeclaration(context, items);
     }
 
-    /// <summary>Node kind Value176, the uses clause (b.NameListNode) (CompleteUses).</summary>
+    /// <summary>Node kind Value176, the uses clause (ParseTree.NameListNode) (CompleteUses).</summary>
     internal bool CompleteValue176(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteUses(context, items);
     }
 
-    /// <summary>Node kind Value157, the qualified name of an implementation's header (b.TypeNameNode under a MethodHeaderNode, which the handler reads) (FinishClassOfMemberDecl).</summary>
+    /// <summary>Node kind Value157, the qualified name of an implementation's header (ParseTree.TypeNameNode under a MethodHeaderNode, which the handler reads) (FinishClassOfMemberDecl).</summary>
     internal bool CompleteValue157(SymbolContext context, IDEListItemCollection items)
     {
       return FinishClassOfMemberDecl(context, items);
@@ -78,13 +78,13 @@ namespace a
       return CompleteAttributeArguments(context, items);
     }
 
-    /// <summary>Node kind Value114, a class's var section (b.FieldListNode; also 178): visibility keywords and "end", then the enclosing link (CompleteMemberEnd).</summary>
+    /// <summary>Node kind Value114, a class's var section (ParseTree.FieldListNode; also 178): visibility keywords and "end", then the enclosing link (CompleteMemberEnd).</summary>
     internal bool CompleteValue114(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteMemberEnd(context, items);
     }
 
-    /// <summary>Node kind Value142, a method body (also 158, b.MethodDeclaration, the b.IMethodBody the handler reads) (FinishDispatchBlockRequire).</summary>
+    /// <summary>Node kind Value142, a method body (also 158, ParseTree.MethodDeclaration, the ParseTree.IMethodBody the handler reads) (FinishDispatchBlockRequire).</summary>
     internal bool CompleteValue142(SymbolContext context, IDEListItemCollection items)
     {
       return FinishDispatchBlockRequire(context, items);
@@ -96,67 +96,67 @@ namespace a
       return FinishQueryExpressionFrom(context, items);
     }
 
-    /// <summary>Node kind Value193, a join clause (b.JoinClause, as the query evaluator in a/.5 reads Value193) (FinishQueryExpressionJoin).</summary>
+    /// <summary>Node kind Value193, a join clause (ParseTree.JoinClause, as the query evaluator in a/.5 reads Value193) (FinishQueryExpressionJoin).</summary>
     internal bool CompleteValue193(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionJoin(context, items);
     }
 
-    /// <summary>Node kind Value194, a further from clause (b.FromClause, a/.5's Value194) (FinishQueryExpressionWhere).</summary>
+    /// <summary>Node kind Value194, a further from clause (ParseTree.FromClause, a/.5's Value194) (FinishQueryExpressionWhere).</summary>
     internal bool CompleteValue194(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionWhere(context, items);
     }
 
-    /// <summary>Node kind Value195, a where clause (b.WhereClause, a/.5's Value195): an expression after the keyword (FinishQueryExpressionSkip).</summary>
+    /// <summary>Node kind Value195, a where clause (ParseTree.WhereClause, a/.5's Value195): an expression after the keyword (FinishQueryExpressionSkip).</summary>
     internal bool CompleteValue195(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionSkip(context, items);
     }
 
-    /// <summary>Node kind Value196, a with clause (b.LetClause, a/.5's Value196: name := expression) (FinishQueryExpressionWith).</summary>
+    /// <summary>Node kind Value196, a with clause (ParseTree.LetClause, a/.5's Value196: name := expression) (FinishQueryExpressionWith).</summary>
     internal bool CompleteValue196(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionWith(context, items);
     }
 
-    /// <summary>Node kind Value197, an order by clause (b.OrderByClause, a/.5's Value197) (FinishQueryExpressionOrderBy).</summary>
+    /// <summary>Node kind Value197, an order by clause (ParseTree.OrderByClause, a/.5's Value197) (FinishQueryExpressionOrderBy).</summary>
     internal bool CompleteValue197(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionOrderBy(context, items);
     }
 
-    /// <summary>Node kind Value198, a select clause (b.SelectClause, a/.5's Value198: select ... into) (FinishQueryExpressionOrderInto).</summary>
+    /// <summary>Node kind Value198, a select clause (ParseTree.SelectClause, a/.5's Value198: select ... into) (FinishQueryExpressionOrderInto).</summary>
     internal bool CompleteValue198(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionOrderInto(context, items);
     }
 
-    /// <summary>Node kind Value199, a group by clause (b.GroupByClause, a/.5's Value199) (FinishQueryExpressionSelectBy).</summary>
+    /// <summary>Node kind Value199, a group by clause (ParseTree.GroupByClause, a/.5's Value199) (FinishQueryExpressionSelectBy).</summary>
     internal bool CompleteValue199(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionSelectBy(context, items);
     }
 
-    /// <summary>Node kind Value200, a skip clause (b.SkipClause, a/.5's Value200) (FinishQueryExpressionTake).</summary>
+    /// <summary>Node kind Value200, a skip clause (ParseTree.SkipClause, a/.5's Value200) (FinishQueryExpressionTake).</summary>
     internal bool CompleteValue200(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionTake(context, items);
     }
 
-    /// <summary>Node kind Value201, a take clause (b.TakeClause, a/.5's Value201) (FinishQueryExpressionDistinct).</summary>
+    /// <summary>Node kind Value201, a take clause (ParseTree.TakeClause, a/.5's Value201) (FinishQueryExpressionDistinct).</summary>
     internal bool CompleteValue201(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionDistinct(context, items);
     }
 
-    /// <summary>Node kind Value202, a reverse clause (b.ReverseClause, a/.5's Value202) (FinishQueryExpressionInEnd).</summary>
+    /// <summary>Node kind Value202, a reverse clause (ParseTree.ReverseClause, a/.5's Value202) (FinishQueryExpressionInEnd).</summary>
     internal bool CompleteValue202(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionInEnd(context, items);
     }
 
-    /// <summary>Node kind Value203, a distinct clause (b.DistinctClause, a/.5's Value203) (FinishQueryExpressionReverse).</summary>
+    /// <summary>Node kind Value203, a distinct clause (ParseTree.DistinctClause, a/.5's Value203) (FinishQueryExpressionReverse).</summary>
     internal bool CompleteValue203(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionReverse(context, items);
@@ -294,7 +294,7 @@ namespace a
       return CompleteNothing(context, items);
     }
 
-    /// <summary>Node kind Value173, a type reference (b.IReturnReference) (CompleteTypeReference).</summary>
+    /// <summary>Node kind Value173, a type reference (ParseTree.IReturnReference) (CompleteTypeReference).</summary>
     internal bool CompleteValue173(SymbolContext context, IDEListItemCollection items)
     {
       return CompleteTypeReference(context, items);
@@ -311,7 +311,7 @@ namespace a
     }
 
     /// <summary>
-    /// Node kind Value156, a method header (b.MethodHeaderNode): none of the provider's named
+    /// Node kind Value156, a method header (ParseTree.MethodHeaderNode): none of the provider's named
     /// handlers is the header's own (its parts, the name and the type parameters, have theirs),
     /// so it declines like the entries above.
     /// </summary>

@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   public partial class CodeCompletionProvider
@@ -86,7 +86,7 @@ namespace a
     /// an argument that does not evaluate leaves its error (or an ErrorValue for its node) in
     /// result and gives false.
     /// </summary>
-    internal bool TryResolveArguments(b.ArgumentList argumentList, ref ExpressionNode result, ref ExpressionNode[] arguments, SymbolContext context)
+    internal bool TryResolveArguments(ParseTree.ArgumentList argumentList, ref ExpressionNode result, ref ExpressionNode[] arguments, SymbolContext context)
     {
       if (argumentList == null) return false;
       arguments = new ExpressionNode[argumentList.Labels.Count];

@@ -1,11 +1,11 @@
-// The index brackets after a name ("[i, j]") are b.ArrayBounds nodes, as the designator and
+// The index brackets after a name ("[i, j]") are ParseTree.ArrayBounds nodes, as the designator and
 // member-access parsers make them; the provider names them IndexerArgumentsNode.
-global using IndexerArgumentsNode = b.ArrayBounds;
+global using IndexerArgumentsNode = ParseTree.ArrayBounds;
 
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   public static class IndexerArgumentsNames

@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
-  using b;
+  using ParseTree;
 
   // The IDE manager's state behind its Enabled, CurrentFolder and HasErrors properties
   // (a/IDEManager.cs).

@@ -1,9 +1,9 @@
-namespace a;
+namespace CodeCompletion;
 
 using System;
 using System.Collections.Generic;
 
-using b;
+using ParseTree;
 using CoreModel;
 using Tokens;
 
@@ -161,10 +161,10 @@ public partial class CodeCompletionProvider : OverloadResolver
                 {
                     // Completion items are cached on the entity's Tag, so one entity is always
                     // listed through the same item.
-                    b.MemberInfo item = ((IEntity)member.Entity).Tag as b.MemberInfo;
+                    ParseTree.MemberInfo item = ((IEntity)member.Entity).Tag as ParseTree.MemberInfo;
                     if (item == null)
                     {
-                        item = new b.MemberInfo(ownerType, member, type, this, false);
+                        item = new ParseTree.MemberInfo(ownerType, member, type, this, false);
                         ((IEntity)member.Entity).Tag = item;
                     }
                     items.Add(item, sorted);
@@ -220,10 +220,10 @@ public partial class CodeCompletionProvider : OverloadResolver
                             }
                             name += ">";
                         }
-                        if (nestedType.IsEnum) items.Add(new b.TyperefMessage((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsValueType) items.Add(new b.TyperefMessage((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
-                        else if (nestedType.IsInterface) items.Add(new b.TyperefMessage((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
-                        else items.Add(new b.TyperefMessage((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
+                        if (nestedType.IsEnum) items.Add(new ParseTree.TyperefMessage((Operator)((int)Operator.EnumPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsValueType) items.Add(new ParseTree.TyperefMessage((Operator)((int)Operator.RecordPublic + visibilityOffset), name, this, nestedType), false);
+                        else if (nestedType.IsInterface) items.Add(new ParseTree.TyperefMessage((Operator)((int)Operator.InterfacePublic + visibilityOffset), name, this, nestedType), false);
+                        else items.Add(new ParseTree.TyperefMessage((Operator)((int)Operator.ClassPublic + visibilityOffset), name, this, nestedType), false);
                     }
                 }
                 // An enum's parent types are not walked in static mode.
@@ -345,7 +345,7 @@ public partial class CodeCompletionProvider : OverloadResolver
             {
                 Member member = members.GetMember(i);
                 MemberEntry entry = new MemberEntry(((IEntity)member).Visibility, MemberEntryKind.Method, ((IMemberEntity)member).IsStatic, false, (IMemberEntity)member);
-                CompletionItem item = new b.MemberInfo(type, entry, type, this, true);
+                CompletionItem item = new ParseTree.MemberInfo(type, entry, type, this, true);
                 CompletionItem existing = items.BinSearch(item);
                 if (existing == null) items.Add(item, true);
             }

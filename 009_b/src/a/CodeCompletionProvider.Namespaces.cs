@@ -1,15 +1,15 @@
-// The XML documentation files are read on the code model's work queue (b.Thread: pool threads
+// The XML documentation files are read on the code model's work queue (ParseTree.Thread: pool threads
 // that run with the code model's UI culture).
-global using WorkQueue = b.Thread;
-// The culture the code model's work runs under (b.Thread.UICulture), which the provider sets
+global using WorkQueue = ParseTree.Thread;
+// The culture the code model's work runs under (ParseTree.Thread.UICulture), which the provider sets
 // from the thread that makes it.
-global using Localization = b.Thread;
+global using Localization = ParseTree.Thread;
 
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   // The namespaces the project's own documents declare, beside the ones the assembly loader
@@ -94,9 +94,9 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
 
   public static class DocumentNamespaceNames
   {
@@ -108,7 +108,7 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   public partial class CodeCompletionProvider
   {
@@ -120,17 +120,17 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   public static class LocalizationNames
   {
-    extension(b.Thread)
+    extension(ParseTree.Thread)
     {
       /// <summary>The UI culture the queued work runs under (UICulture).</summary>
       public static System.Globalization.CultureInfo Culture
       {
-        get { return b.Thread.UICulture; }
-        set { b.Thread.UICulture = value; }
+        get { return ParseTree.Thread.UICulture; }
+        set { ParseTree.Thread.UICulture = value; }
       }
     }
   }

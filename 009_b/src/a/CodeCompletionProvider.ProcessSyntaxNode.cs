@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
     using System.Collections.Generic;
-    using b;
+    using ParseTree;
     using Tokens;
     using CoreModel;
     using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
@@ -102,10 +102,10 @@ namespace a
                     // Records the first candidate up front. After overload matching, this is
                     // replaced by the candidate that won.
                     if (context.First.Node == nameNode && members.Count > 0) context.ResultContext = members.ItemAt(0);
-                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as b.ArgumentList, members, false);
+                    if (context.Overloads != null) CollectOverloads(context.Scope, context, null, null, node as ParseTree.ArgumentList, members, false);
 
                     var arguments = new CoreModel.ArgumentList();
-                    var parameters = node as b.ArgumentList;
+                    var parameters = node as ParseTree.ArgumentList;
                     if (parameters != null)
                     {
                         for (var i = 0; i < parameters.Labels.Count; i++)
@@ -158,7 +158,7 @@ namespace a
                 SyntaxNode nameNode0 = node;
                 while (type != null)
                 {
-                    switch (LookupWithInterfaces(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                    switch (LookupWithInterfaces(context, ref previousResult, context.Member != null && ((TypedSymbol)context.Member).IsStatic, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                     {
                         case LookupOutcome.Failed: return previousResult is ErrorValue ? previousResult : new ErrorValue(nameNode0);
                         case LookupOutcome.Found: return previousResult;
@@ -177,7 +177,7 @@ namespace a
                     type = GetOrAddUnit(list[i], false);
                     if (type != null)
                     {
-                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -189,7 +189,7 @@ namespace a
                     type = FindType(list[i] + ".__GLOBAL");
                     if (type != null)
                     {
-                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                        switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -235,7 +235,7 @@ namespace a
                             if (identifierKey == "BRANOMEX.PRIRARA.SYSTEM")
                             {
                                 nextNode = node.NextSibling(true);
-                                if (ResolveIntrinsic(context, ref previousResult, CoreModel.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as b.ArgumentList) == LookupOutcome.Found) return previousResult;
+                                if (ResolveIntrinsic(context, ref previousResult, CoreModel.Helpers.ToUpperFast(node.Token.Text), ref node, nextNode as ParseTree.ArgumentList) == LookupOutcome.Found) return previousResult;
                                 if (previousResult is ErrorValue) return previousResult;
                                 return new ErrorValue(node);
                             }
@@ -245,7 +245,7 @@ namespace a
                         type = GetOrAddUnit(identifierKey, false);
                         if (type != null)
                         {
-                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
@@ -255,7 +255,7 @@ namespace a
                         type = FindType(identifierKey + ".__GLOBAL");
                         if (type != null)
                         {
-                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                            switch (LookupWithInterfaces(context, ref previousResult, true, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                             {
                                 case LookupOutcome.Failed: return new ErrorValue(node);
                                 case LookupOutcome.Found: return previousResult;
@@ -271,7 +271,7 @@ namespace a
                     {
                         // When the name is not a namespace, it may be a type, possibly a generic
                         // type with type arguments following it.
-                        var genericInstance = nextNode as b.GenericArgumentsNode;
+                        var genericInstance = nextNode as ParseTree.GenericArgumentsNode;
                         if (genericInstance != null)
                         {
                             if (genericInstance.Keyword != null)
@@ -332,7 +332,7 @@ namespace a
                             return result;
                         }
 
-                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as b.ArgumentList))
+                        switch (ResolveIntrinsic(context, ref previousResult, identifierKey, ref node, nextNode as ParseTree.ArgumentList))
                         {
                             case LookupOutcome.Failed:
                                 // An ErrorValue already produced by the intrinsic lookup carries a
@@ -363,7 +363,7 @@ namespace a
                 // than through the ParentType chain.
                 if (type != null && (type.IsInterface || type is CompilerDirective))
                 {
-                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                    switch (CheckSearchLists(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                     {
                         case LookupOutcome.Failed: return new ErrorValue(node);
                         case LookupOutcome.Found: return previousResult;
@@ -373,7 +373,7 @@ namespace a
                 {
                     while (type != null)
                     {
-                        switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as b.ArgumentList))
+                        switch (LookupWithInterfaces(context, ref previousResult, isClassReference, type, identifierKey, ref node, node.NextSibling(true) as ParseTree.ArgumentList))
                         {
                             case LookupOutcome.Failed: return new ErrorValue(node);
                             case LookupOutcome.Found: return previousResult;
@@ -389,11 +389,11 @@ namespace a
                     // Extension methods are tried only after no real member matched, and they are
                     // matched on the starting type.
                     context.Document.GetSymbolTable(true).FindExtensionMethods(originalType, identifierKey, members);
-                    var genericInstance = node.NextSibling(true) as b.GenericArgumentsNode;
+                    var genericInstance = node.NextSibling(true) as ParseTree.GenericArgumentsNode;
                     // Explicit type arguments come between the method name and its argument list,
                     // so the node steps over them first.
                     if (genericInstance != null) node = genericInstance;
-                    var parameters = node.NextSibling(true) as b.ArgumentList;
+                    var parameters = node.NextSibling(true) as ParseTree.ArgumentList;
                     if (members.Count > 0)
                     {
                         var arguments = new CoreModel.ArgumentList();
@@ -449,9 +449,9 @@ namespace a
             {
                 // The arguments are evaluated but their values are not used. This call only
                 // depends on the type of the callee.
-                for (var i = 0; i < (node as b.ArgumentList).Labels.Count; i++)
+                for (var i = 0; i < (node as ParseTree.ArgumentList).Labels.Count; i++)
                 {
-                    GetValueFromNode(context, (node as b.ArgumentList).Labels[i].Expression);
+                    GetValueFromNode(context, (node as ParseTree.ArgumentList).Labels[i].Expression);
                 }
 
                 if (type != null && type.IsDelegate)

@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
   using System.Reflection;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   // The provider as the Visual Studio integration (012) holds a project's code model: its files,

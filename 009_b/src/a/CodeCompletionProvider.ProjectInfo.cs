@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   using System.Reflection;
 
@@ -79,14 +79,14 @@ namespace a
     /// <summary>Something outside the files changed (a build, the references): every file is parsed again soon.</summary>
     public void OccurrencesChanged()
     {
-      foreach (b.CodeDocument document in ChildScopes.Values)
+      foreach (ParseTree.CodeDocument document in ChildScopes.Values)
         document.ScheduleLoad(1000);
     }
 
     /// <summary>Drops every file of the project with the types it declared (RemoveDocument).</summary>
     public void ClearFileList()
     {
-      foreach (b.CodeDocument document in new System.Collections.Generic.List<b.CodeDocument>(ChildScopes.Values))
+      foreach (ParseTree.CodeDocument document in new System.Collections.Generic.List<ParseTree.CodeDocument>(ChildScopes.Values))
         RemoveDocument(document);
     }
 

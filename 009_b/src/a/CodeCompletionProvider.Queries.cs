@@ -3,7 +3,7 @@ using BranoMex.Prirara.CodeModel.Queries;
 using System.Collections.Generic;
 using System;
 
-namespace a
+namespace CodeCompletion
 {
     public partial class CodeCompletionProvider : OverloadResolver
     {
@@ -14,7 +14,7 @@ namespace a
 		/// </summary>
 		internal void CollectLocalItems(SymbolContext context, ChainLink limit)
 		{
-			b.SourcePosition end = default(b.SourcePosition);
+			ParseTree.SourcePosition end = default(ParseTree.SourcePosition);
 			ChainLink link = context.FirstLink;
 			// Setting only Line to the maximum is enough for end to compare greater than any real
 			// position.
@@ -22,53 +22,53 @@ namespace a
 			else end = limit.Node.GetEndPoint();
 			while (link != null)
 			{
-				b.MessageCode kind = link.NodeKind;
+				ParseTree.MessageCode kind = link.NodeKind;
 				int i, last, nameIndex, nameLast;
-				b.Parameter declaration;
-				b.LocalVarStatement statement;
+				ParseTree.Parameter declaration;
+				ParseTree.LocalVarStatement statement;
 				switch (kind)
 				{
-					case b.MessageCode.Value165:
-						if ((link.Node as b.IndexerDeclaration).HasParameters)
+					case ParseTree.MessageCode.Value165:
+						if ((link.Node as ParseTree.IndexerDeclaration).HasParameters)
 						{
-							for (i = 0, last = (link.Node as b.IndexerDeclaration).ParameterCount - 1; i <= last; i++)
+							for (i = 0, last = (link.Node as ParseTree.IndexerDeclaration).ParameterCount - 1; i <= last; i++)
 							{
-								declaration = (link.Node as b.IndexerDeclaration).GetParameter(i);
+								declaration = (link.Node as ParseTree.IndexerDeclaration).GetParameter(i);
 								context.Items.Add(new ParameterElement(declaration, context.Document, i, context.Member, context.Scope, this));
 							}
 						}
 						break;
-					case b.MessageCode.AnonymousMethodExpression:
-						if ((link.Node as b.AnonymousMethodExpression).Variables != null)
+					case ParseTree.MessageCode.AnonymousMethodExpression:
+						if ((link.Node as ParseTree.AnonymousMethodExpression).Variables != null)
 						{
-							for (i = 0, last = (link.Node as b.AnonymousMethodExpression).Variables.GetCount() - 1; i <= last; i++)
+							for (i = 0, last = (link.Node as ParseTree.AnonymousMethodExpression).Variables.GetCount() - 1; i <= last; i++)
 							{
-								declaration = (link.Node as b.AnonymousMethodExpression).Variables.GetItem(i);
+								declaration = (link.Node as ParseTree.AnonymousMethodExpression).Variables.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
 									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 								// DeclaredType is overwritten for every declaration, so after the
 								// loop it holds the type from the last one processed.
-								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as b.AnonymousMethodExpression).TypeSpec);
+								context.DeclaredType = ResolveType((Member)context.Member, context.Scope, context.Document, (link.Node as ParseTree.AnonymousMethodExpression).TypeSpec);
 							}
 						}
 						break;
-					case b.MessageCode.Value158:
-						if ((link.Node as b.MethodDeclaration).Signature.Parameters != null)
+					case ParseTree.MessageCode.Value158:
+						if ((link.Node as ParseTree.MethodDeclaration).Signature.Parameters != null)
 						{
-							for (i = 0, last = (link.Node as b.MethodDeclaration).Signature.Parameters.GetCount() - 1; i <= last; i++)
+							for (i = 0, last = (link.Node as ParseTree.MethodDeclaration).Signature.Parameters.GetCount() - 1; i <= last; i++)
 							{
-								declaration = (link.Node as b.MethodDeclaration).Signature.Parameters.GetItem(i);
+								declaration = (link.Node as ParseTree.MethodDeclaration).Signature.Parameters.GetItem(i);
 								for (nameIndex = 0, nameLast = declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
 									context.Items.Add(new ParameterElement(declaration, context.Document, nameIndex, context.Member, context.Scope, this));
 							}
 						}
-						if ((link.Node as b.MethodDeclaration).VarSections != null)
+						if ((link.Node as ParseTree.MethodDeclaration).VarSections != null)
 						{
-							foreach (b.VariableSection section in (link.Node as b.MethodDeclaration).VarSections)
+							foreach (ParseTree.VariableSection section in (link.Node as ParseTree.MethodDeclaration).VarSections)
 							{
 								for (i = 0, last = section.Count - 1; i <= last; i++)
 								{
-									b.LocalDeclaration local = section[i] as b.LocalDeclaration;
+									ParseTree.LocalDeclaration local = section[i] as ParseTree.LocalDeclaration;
 									if (local == null) continue;
 									// Declarations are in source order, so the first one ending
 									// after the cursor ends this section; later ones cannot be
@@ -79,12 +79,12 @@ namespace a
 								}
 							}
 						}
-						if ((link.Node as b.MethodDeclaration).ConstSections != null)
+						if ((link.Node as ParseTree.MethodDeclaration).ConstSections != null)
 						{
-							foreach (b.Clause clause in (link.Node as b.MethodDeclaration).ConstSections)
+							foreach (ParseTree.Clause clause in (link.Node as ParseTree.MethodDeclaration).ConstSections)
 							{
 								if (clause.Constants == null) continue;
-								foreach (b.ConstDeclaration constant in clause.Constants)
+								foreach (ParseTree.ConstDeclaration constant in clause.Constants)
 								{
 									if (constant.GetEndPoint(true) > end) break;
 									context.Items.Add(new ConstantReference(constant, null, this, context, context.Document));
@@ -93,60 +93,60 @@ namespace a
 						}
 						// Nested methods are added only when there is a scope to resolve them
 						// against.
-						if (context.Scope != null && (link.Node as b.MethodDeclaration).NestedMethods != null)
+						if (context.Scope != null && (link.Node as ParseTree.MethodDeclaration).NestedMethods != null)
 						{
-							foreach (b.MethodDeclaration method in (link.Node as b.MethodDeclaration).NestedMethods)
+							foreach (ParseTree.MethodDeclaration method in (link.Node as ParseTree.MethodDeclaration).NestedMethods)
 							{
 								if (method.GetStartPoint() > end) break;
 								context.Items.Add(new MethodElement(method, context.Scope, context.Document, this));
 							}
 						}
 						break;
-					case b.MessageCode.Value151:
+					case ParseTree.MessageCode.Value151:
 						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
 						{
-							statement = link.Node[i] as b.LocalVarStatement;
+							statement = link.Node[i] as ParseTree.LocalVarStatement;
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
 								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
-					case b.MessageCode.Block: case b.MessageCode.TryBlock: case b.MessageCode.ExceptBlock:
+					case ParseTree.MessageCode.Block: case ParseTree.MessageCode.TryBlock: case ParseTree.MessageCode.ExceptBlock:
 						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
 						{
-							statement = link.Node[i] as b.LocalVarStatement;
+							statement = link.Node[i] as ParseTree.LocalVarStatement;
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
 								context.Items.Add(new IdentifierSymbol(this, context, statement.Declaration, nameIndex));
 						}
 						break;
-					case b.MessageCode.ExceptionHandler:
-						if ((link.Node as b.ExceptionHandler).Identifier != null)
-							context.Items.Add(new TypeReferenceSymbol(this, context, new b.VariableDeclaration { TypeRef = (link.Node as b.ExceptionHandler).Identifier, DeclaredType = (link.Node as b.ExceptionHandler).FirstItem }));
+					case ParseTree.MessageCode.ExceptionHandler:
+						if ((link.Node as ParseTree.ExceptionHandler).Identifier != null)
+							context.Items.Add(new TypeReferenceSymbol(this, context, new ParseTree.VariableDeclaration { TypeRef = (link.Node as ParseTree.ExceptionHandler).Identifier, DeclaredType = (link.Node as ParseTree.ExceptionHandler).FirstItem }));
 						break;
-					case b.MessageCode.Value169:
+					case ParseTree.MessageCode.Value169:
 						// A limit of Int32.MaxValue means no cursor node was given; loop variables
 						// are only collected when a cursor limit exists, and the walk moves on to
 						// the next link.
 						if (end.Line == Int32.MaxValue) break;
-						if ((link.Node as b.Statement).HasLoopVariables)
+						if ((link.Node as ParseTree.Statement).HasLoopVariables)
 						{
-							if ((link.Node as b.Statement).LoopVariables != null)
+							if ((link.Node as ParseTree.Statement).LoopVariables != null)
 							{
-								foreach (b.VariableDeclaration variable in (link.Node as b.Statement).LoopVariables)
+								foreach (ParseTree.VariableDeclaration variable in (link.Node as ParseTree.Statement).LoopVariables)
 								{
 									if (variable.IndexName != null && variable.IndexName.GetEndPoint(true) > end) break;
 									if (variable.DeclaredType != null && variable.DeclaredType.GetEndPoint(true) > end) break;
-									if ((link.Node as b.Statement).Collection != null && variable.DeclaredType == null)
+									if ((link.Node as ParseTree.Statement).Collection != null && variable.DeclaredType == null)
 									{
 										// With two loop variables, the second is typed as Int32
 										// whenever no type is declared.
-										if ((link.Node as b.Statement).LoopVariables.Count == 2 && variable == (link.Node as b.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = FInt32TypeDef });
+										if ((link.Node as ParseTree.Statement).LoopVariables.Count == 2 && variable == (link.Node as ParseTree.Statement).LoopVariables[1]) context.Items.Add(new TypeReferenceSymbol(this, context, variable) { ResolvedType = FInt32TypeDef });
 										else
 										{
-											TypeReference elementType = GetExpressionType(context, (link.Node as b.Statement).Collection, null);
+											TypeReference elementType = GetExpressionType(context, (link.Node as ParseTree.Statement).Collection, null);
 											if (elementType != null)
 											{
 												// The element type comes from the generic enumerable
@@ -164,18 +164,18 @@ namespace a
 								}
 							}
 						}
-						else if ((link.Node as b.Statement).Collection != null)
+						else if ((link.Node as ParseTree.Statement).Collection != null)
 						{
 							// Without explicit loop variables, a foreach over a query whose range
 							// is not named exposes that range identifier as a variable of the
 							// query's result type.
-							var query = ResolveExpressionType(context, (link.Node as b.Statement).Collection) as QueryValue;
+							var query = ResolveExpressionType(context, (link.Node as ParseTree.Statement).Collection) as QueryValue;
 							if (query != null && !query.Range.IsNamed)
 								context.Items.Add(new TypeReferenceSymbol(this, context, query.Range.Identifier, query.ResultType));
 						}
 						for (i = 0, last = link.Node.Count - 1; i <= last; i++)
 						{
-							statement = link.Node[i] as b.LocalVarStatement;
+							statement = link.Node[i] as ParseTree.LocalVarStatement;
 							if (statement == null) continue;
 							if (statement.GetEndPoint(true) > end) break;
 							for (nameIndex = 0, nameLast = statement.Declaration.Names.Count - 1; nameIndex <= nameLast; nameIndex++)
@@ -192,7 +192,7 @@ namespace a
 		/// clause, starting from the source range. Returns null if the source does not evaluate,
 		/// and returns ErrorValue for an unknown clause kind.
 		/// </summary>
-		internal CoreModel.ExpressionNode EvaluateQuery(SymbolContext context, b.QueryExpression query)
+		internal CoreModel.ExpressionNode EvaluateQuery(SymbolContext context, ParseTree.QueryExpression query)
 		{
 			if (query == null) return null;
 			var range = new QueryRange();
@@ -200,7 +200,7 @@ namespace a
 			range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 			range.Value = ResolveExpressionType(context, query.Expression);
 			if (range.Value == null) return null;
-			var lastNode = (b.SyntaxNode)null;
+			var lastNode = (ParseTree.SyntaxNode)null;
 			TypeReference resultType, castType;
 			if (query.Name != null)
 			{
@@ -218,99 +218,99 @@ namespace a
 
 			for (var clause = query.FirstClause; clause != null; clause = clause.Next)
 			{
-				switch (((b.ParseNode)clause).NodeType)
+				switch (((ParseTree.ParseNode)clause).NodeType)
 				{
-					case b.MessageCode.Value193:
-						var source = ResolveExpressionType(context, (clause as b.JoinClause).Expression);
+					case ParseTree.MessageCode.Value193:
+						var source = ResolveExpressionType(context, (clause as ParseTree.JoinClause).Expression);
 						if (source == null || source.ValueKind == CoreModel.ValueKind.Unresolved) { return source; }
 						var joined = new QueryRange();
 						joined.Value = source;
-						joined.Identifier = (clause as b.JoinClause).Modifiers.Text;
+						joined.Identifier = (clause as ParseTree.JoinClause).Modifiers.Text;
 						joined.Name = CoreModel.Helpers.ToUpperFast(joined.Identifier);
 						// A join with an into name maps to GroupJoin, otherwise to Join. Both take
 						// the inner source, the outer and inner key selectors, and a result
 						// selector that names the joined range.
-						if ((clause as b.JoinClause).IntoName != null)
-							range.Value = CallQueryMethod(context, range.Value, "GROUPJOIN", "GroupJoin", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+						if ((clause as ParseTree.JoinClause).IntoName != null)
+							range.Value = CallQueryMethod(context, range.Value, "GROUPJOIN", "GroupJoin", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as ParseTree.JoinClause).OuterKey), new LambdaValue(joined, (clause as ParseTree.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
 						else
-							range.Value = CallQueryMethod(context, range.Value, "JOIN", "Join", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as b.JoinClause).OuterKey), new LambdaValue(joined, (clause as b.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
+							range.Value = CallQueryMethod(context, range.Value, "JOIN", "Join", null, new CoreModel.ExpressionNode[] { source, new LambdaValue(range, (clause as ParseTree.JoinClause).OuterKey), new LambdaValue(joined, (clause as ParseTree.JoinClause).InnerKey), new LambdaValue(range, null) { Mode = LambdaMode.ResultSelector, ResultName = joined.Identifier } });
 						// After a join the range carries a composite named value, so a foreach
 						// over it adds no plain range variable.
 						range.IsNamed = true;
 						break;
-					case b.MessageCode.Value194:
-						range.Value = CallQueryMethod(context, range.Value, "SELECTMANY", "SelectMany", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.FromClause).Expression) });
+					case ParseTree.MessageCode.Value194:
+						range.Value = CallQueryMethod(context, range.Value, "SELECTMANY", "SelectMany", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.FromClause).Expression) });
 						// From starts a new unnamed range under the clause's own identifier.
 						range.IsNamed = false;
-						range.Identifier = (clause as b.FromClause).Modifiers.Text;
+						range.Identifier = (clause as ParseTree.FromClause).Modifiers.Text;
 						range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
-						lastNode = (clause as b.FromClause).Expression;
+						lastNode = (clause as ParseTree.FromClause).Expression;
 						break;
-					case b.MessageCode.Value195:
-						lastNode = (clause as b.WhereClause).InterfaceType;
-						range.Value = CallQueryMethod(context, range.Value, "WHERE", "Where", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.WhereClause).InterfaceType) });
+					case ParseTree.MessageCode.Value195:
+						lastNode = (clause as ParseTree.WhereClause).InterfaceType;
+						range.Value = CallQueryMethod(context, range.Value, "WHERE", "Where", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.WhereClause).InterfaceType) });
 						break;
-					case b.MessageCode.Value196:
-						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.LetClause).Expression) { TypeName = (clause as b.LetClause).Modifiers.Text } });
+					case ParseTree.MessageCode.Value196:
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.LetClause).Expression) { TypeName = (clause as ParseTree.LetClause).Modifiers.Text } });
 						range.IsNamed = true;
-						lastNode = (clause as b.LetClause).Expression;
+						lastNode = (clause as ParseTree.LetClause).Expression;
 						break;
-					case b.MessageCode.Value197:
+					case ParseTree.MessageCode.Value197:
 						int index, lastIndex;
-						for (index = 0, lastIndex = (clause as b.OrderByClause).Parameters.Count - 1; index <= lastIndex; index++)
+						for (index = 0, lastIndex = (clause as ParseTree.OrderByClause).Parameters.Count - 1; index <= lastIndex; index++)
 						{
 							// Each ordering key adds another OrderBy or OrderByDescending call, so
 							// three keys produce three chained calls.
-							range.Value = CallQueryMethod(context, range.Value, (clause as b.OrderByClause).Parameters[index].Descending ? "ORDERBYDESCENDING" : "ORDERBY", (clause as b.OrderByClause).Parameters[index].Descending ? "OrderByDescending" : "OrderBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.OrderByClause).Parameters[index].Expression) });
+							range.Value = CallQueryMethod(context, range.Value, (clause as ParseTree.OrderByClause).Parameters[index].Descending ? "ORDERBYDESCENDING" : "ORDERBY", (clause as ParseTree.OrderByClause).Parameters[index].Descending ? "OrderByDescending" : "OrderBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.OrderByClause).Parameters[index].Expression) });
 							var valueKind = range.Value?.ValueKind;
-							if (valueKind == CoreModel.ValueKind.Unresolved) lastNode = (clause as b.OrderByClause).Parameters[index].Expression;
+							if (valueKind == CoreModel.ValueKind.Unresolved) lastNode = (clause as ParseTree.OrderByClause).Parameters[index].Expression;
 						}
 						break;
-					case b.MessageCode.Value198:
-						lastNode = (clause as b.SelectClause).ValueType;
-						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.SelectClause).ValueType) });
-						if ((clause as b.SelectClause).IntoName != null)
+					case ParseTree.MessageCode.Value198:
+						lastNode = (clause as ParseTree.SelectClause).ValueType;
+						range.Value = CallQueryMethod(context, range.Value, "SELECT", "Select", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.SelectClause).ValueType) });
+						if ((clause as ParseTree.SelectClause).IntoName != null)
 						{
-							range.Identifier = (clause as b.SelectClause).IntoName.GetString(false);
+							range.Identifier = (clause as ParseTree.SelectClause).IntoName.GetString(false);
 							range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
-					case b.MessageCode.Value199:
+					case ParseTree.MessageCode.Value199:
 						// When the group element is empty, or there is none, only the key
 						// selector is passed; an element with items passes an element selector as
 						// well.
-						if ((clause as b.GroupByClause).GroupElement == null || (clause as b.GroupByClause).GroupElement.Items.Count == 0)
-							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression) });
+						if ((clause as ParseTree.GroupByClause).GroupElement == null || (clause as ParseTree.GroupByClause).GroupElement.Items.Count == 0)
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.GroupByClause).Expression) });
 						else
-							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.GroupByClause).Expression), new LambdaValue(range, (clause as b.GroupByClause).GroupElement) });
+							range.Value = CallQueryMethod(context, range.Value, "GROUPBY", "GroupBy", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.GroupByClause).Expression), new LambdaValue(range, (clause as ParseTree.GroupByClause).GroupElement) });
 						range.IsNamed = false;
-						lastNode = (clause as b.GroupByClause).Expression;
-						if ((clause as b.GroupByClause).IntoName != null)
+						lastNode = (clause as ParseTree.GroupByClause).Expression;
+						if ((clause as ParseTree.GroupByClause).IntoName != null)
 						{
-							range.Identifier = (clause as b.GroupByClause).IntoName.Text;
+							range.Identifier = (clause as ParseTree.GroupByClause).IntoName.Text;
 							range.Name = CoreModel.Helpers.ToUpperFast(range.Identifier);
 						}
 						break;
-					case b.MessageCode.Value200:
-						lastNode = (clause as b.SkipClause).ValueExpr;
+					case ParseTree.MessageCode.Value200:
+						lastNode = (clause as ParseTree.SkipClause).ValueExpr;
 						// IsConstant picks the predicate form, SkipWhile, over the count form,
 						// Skip; the take clause follows the same rule.
-						if ((clause as b.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.SkipClause).ValueExpr) });
-						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as b.SkipClause).ValueExpr) });
+						if ((clause as ParseTree.SkipClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "SKIPWHILE", "SkipWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.SkipClause).ValueExpr) });
+						else range.Value = CallQueryMethod(context, range.Value, "SKIP", "Skip", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as ParseTree.SkipClause).ValueExpr) });
 						break;
-					case b.MessageCode.Value201:
-						lastNode = (clause as b.TakeClause).TypeName;
-						if ((clause as b.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as b.TakeClause).TypeName) });
-						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as b.TakeClause).TypeName) });
+					case ParseTree.MessageCode.Value201:
+						lastNode = (clause as ParseTree.TakeClause).TypeName;
+						if ((clause as ParseTree.TakeClause).IsConstant) range.Value = CallQueryMethod(context, range.Value, "TAKEWHILE", "TakeWhile", null, new CoreModel.ExpressionNode[] { new LambdaValue(range, (clause as ParseTree.TakeClause).TypeName) });
+						else range.Value = CallQueryMethod(context, range.Value, "TAKE", "Take", null, new CoreModel.ExpressionNode[] { ResolveExpressionType(context, (clause as ParseTree.TakeClause).TypeName) });
 						break;
-					case b.MessageCode.Value202:
+					case ParseTree.MessageCode.Value202:
 						range.Value = CallQueryMethod(context, range.Value, "REVERSE", "Reverse", null, null);
 						break;
-					case b.MessageCode.Value203:
+					case ParseTree.MessageCode.Value203:
 						range.Value = CallQueryMethod(context, range.Value, "DISTINCT", "Distinct", null, null);
 						break;
 					default:
-						return new ErrorValue((b.SyntaxNode)clause);
+						return new ErrorValue((ParseTree.SyntaxNode)clause);
 				}
 				// Once a clause fails, the rest of the query is not evaluated and the null or
 				// error value is what the query returns.

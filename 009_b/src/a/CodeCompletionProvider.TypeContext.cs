@@ -1,14 +1,14 @@
-// The code model's names for the member kinds its descriptions (b.MemberInfo) test: a constant
+// The code model's names for the member kinds its descriptions (ParseTree.MemberInfo) test: a constant
 // is the compiler's ConstantSymbol; a member with its own documentation comment is a SourceMember.
 global using CodeConstant = CoreModel.ConstantSymbol;
-global using DocumentedEntity = a.SourceMember;
+global using DocumentedEntity = CodeCompletion.SourceMember;
 // An item of a var/using/with statement is a variable declaration.
-global using StatementItem = b.VariableDeclaration;
+global using StatementItem = ParseTree.VariableDeclaration;
 
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   public partial class CodeCompletionProvider
@@ -26,7 +26,7 @@ namespace a
     }
 
     /// <summary>
-    /// The description of a type's completion entry (b.TyperefMessage): the type's name and, when
+    /// The description of a type's completion entry (ParseTree.TyperefMessage): the type's name and, when
     /// the XML documentation has one, its summary (T: id, as GetMethodDocId makes M: ids). A
     /// namespace entry (no value) has none.
     /// </summary>
@@ -73,7 +73,7 @@ namespace a
     /// <summary>
     /// A member's type as seen from contextType (a generic instance's arguments put in for its
     /// parameters): OverloadResolver.InstantiateGenerics under the name the member descriptions
-    /// (b.MemberInfo) use.
+    /// (ParseTree.MemberInfo) use.
     /// </summary>
     internal TypeReference ResolveType(TypeReference contextType, TypeReference type)
     {
@@ -100,7 +100,7 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
   public static class SourceMemberNames
   {

@@ -5,7 +5,7 @@ using System.Text;
 
 using CoreModel;
 
-namespace a
+namespace CodeCompletion
 {
   public partial class CodeCompletionProvider : OverloadResolver
   {
@@ -61,12 +61,12 @@ namespace a
       }
     }
 
-    internal string GetReferenceBefore(SymbolContext context, b.SyntaxNode node)
+    internal string GetReferenceBefore(SymbolContext context, ParseTree.SyntaxNode node)
     {
       string text = "";
       // When the node is the container kind itself, the walk starts from its last child so the
       // reference is read backwards from its end.
-      if (node != null && node.NodeType == b.MessageCode.Value137 && node.ChildCount > 0)
+      if (node != null && node.NodeType == ParseTree.MessageCode.Value137 && node.ChildCount > 0)
         node = node[node.ChildCount - 1];
       for (; node != null; node = node.PrevSibling(true))
       {
@@ -82,12 +82,12 @@ namespace a
           break;
         switch (node.NodeType)
         {
-          case b.MessageCode.㽵:
+          case ParseTree.MessageCode.㽵:
             // Pieces are prepended because the walk runs backwards. Dots and identifier tokens
             // rebuild the dotted reference, and the first other code node ends it.
             text = "." + text;
             break;
-          case b.MessageCode.ᄭ:
+          case ParseTree.MessageCode.ᄭ:
             text = node.Token.Text + text;
             break;
           default:
@@ -99,15 +99,15 @@ namespace a
       return text;
     }
 
-    internal string GetQualifiedName(SymbolContext context, b.SyntaxNode node, bool searchUp = true)
+    internal string GetQualifiedName(SymbolContext context, ParseTree.SyntaxNode node, bool searchUp = true)
     {
-      b.SyntaxNode start = node;
+      ParseTree.SyntaxNode start = node;
       if (searchUp)
       {
         // Climbs to the nearest enclosing declaration-like node, and returns "" if there is none.
         for (; node != null; node = node.Parent)
         {
-          if (node.NodeType == b.MessageCode.Value173 || node.NodeType == b.MessageCode.ᄲ || node.NodeType == b.MessageCode.㽼 || node.NodeType == b.MessageCode.㽽)
+          if (node.NodeType == ParseTree.MessageCode.Value173 || node.NodeType == ParseTree.MessageCode.ᄲ || node.NodeType == ParseTree.MessageCode.㽼 || node.NodeType == ParseTree.MessageCode.㽽)
             break;
         }
       }
@@ -116,18 +116,18 @@ namespace a
       string text = "";
       for (int i = 0; i < node.ChildCount; ++i)
       {
-        b.SyntaxNode child = node[i];
+        ParseTree.SyntaxNode child = node[i];
         switch (child.NodeType)
         {
-          case b.MessageCode.Value137:
+          case ParseTree.MessageCode.Value137:
             for (int k = 0; k < child.ChildCount; ++k)
             {
               switch (child[k].NodeType)
               {
-                case b.MessageCode.ᄭ:
+                case ParseTree.MessageCode.ᄭ:
                   text += child[k].Token.Text;
                   break;
-                case b.MessageCode.㽵:
+                case ParseTree.MessageCode.㽵:
                   text = text + ".";
                   break;
               }
@@ -137,19 +137,19 @@ namespace a
                 return text;
             }
             break;
-          case b.MessageCode.ᄭ:
-            text += ((b.Identifier) child).Token.Text;
+          case ParseTree.MessageCode.ᄭ:
+            text += ((ParseTree.Identifier) child).Token.Text;
             break;
-          case b.MessageCode.㽵:
+          case ParseTree.MessageCode.㽵:
             text = text + ".";
             break;
-          case b.MessageCode.㽽:
+          case ParseTree.MessageCode.㽽:
             // A generic parameter list adds a backtick arity suffix. Two units give "`2". The
             // invariant format keeps the digits culture-independent.
-            int count = ((b.GenericArgumentsNode) child).Units.Count;
+            int count = ((ParseTree.GenericArgumentsNode) child).Units.Count;
             text = text + "`" + count.ToString(NumberFormatInfo.InvariantInfo);
             break;
-          case b.MessageCode.ᄝ:
+          case ParseTree.MessageCode.ᄝ:
             break;
           default:
             if (child.IsCodeNode)
@@ -246,7 +246,7 @@ namespace a
       // Names already present are skipped above, so each namespace is added once, even when the
       // loader and the local list both supply it.
       for (int i = 0; i < names.Count; ++i)
-        result.Add(new b.CompletionItem2(b.Operator.Value90, names[i], this.䀒(names[i])), false);
+        result.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Value90, names[i], this.䀒(names[i])), false);
     }
 
     internal bool CollectCompletions(SymbolContext context, string referenceSoFar, BranoMex.Prirara.CodeModel.IDEListItemCollection result)
@@ -259,9 +259,9 @@ namespace a
       builder.owner = this;
       // Inside the attribute-related construct, only types from the same ݩ are offered, and
       // assembly types and keywords are skipped further down.
-      if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(b.MessageCode.ᄲ))
+      if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(ParseTree.MessageCode.ᄲ))
         attributeMode = 䎠.䎡;
-      builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == b.MessageCode.Value109;
+      builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == ParseTree.MessageCode.Value109;
       builder.aReferenceSoFar = CoreModel.Helpers.ToUpperFast(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
       string parentName = null;
@@ -290,7 +290,7 @@ namespace a
       this.AddNamespaceCompletions(builder.aReferenceSoFar, builder.aResult);
       string text;
       TypeReference type;
-      b.CompletionItem item;
+      ParseTree.CompletionItem item;
       if (this.typesByName != null)
       {
         foreach (KeyValuePair<string, TypeReference> keyValuePair in this.typesByName)
@@ -357,13 +357,13 @@ namespace a
           if (candidate != null && candidate.䉝())
             continue;
           if (type.IsEnum)
-            item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
+            item = new ParseTree.TyperefMessage(ParseTree.Operator.Value18, text, this, type);
           else if (type.IsValueType)
-            item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
+            item = new ParseTree.TyperefMessage(ParseTree.Operator.Value108, text, this, type);
           else if (type.IsInterface)
-            item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
+            item = new ParseTree.TyperefMessage(ParseTree.Operator.Value48, text, this, type);
           else
-            item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
+            item = new ParseTree.TyperefMessage(ParseTree.Operator.Value0, text, this, type);
           // The expected type becomes the default item at most once, and it is cleared so that it
           // is not added again after the loop.
           if (builder.aContext.ExpectedType != null && type == builder.aContext.ExpectedType)
@@ -389,16 +389,16 @@ namespace a
         // attribute mode.
         if ((builder.aReferenceSoFar ?? "").Length == 0)
         {
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "array of", BranoMex.Prirara.Compiler.Properties.Resources.__n0914e813ce02d1bdd74b69e2), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "array[", BranoMex.Prirara.Compiler.Properties.Resources.ᧉ), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "sequence", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "parallel", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "queryable", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "nullable", BranoMex.Prirara.Compiler.Properties.Resources.__nbe954ed05e3c139dffdfd868), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "future", BranoMex.Prirara.Compiler.Properties.Resources.ᧈ), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "parallel sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
-          builder.aResult.Add(new b.CompletionItem2(b.Operator.㻔, "queryable sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "array of", BranoMex.Prirara.Compiler.Properties.Resources.__n0914e813ce02d1bdd74b69e2), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "array[", BranoMex.Prirara.Compiler.Properties.Resources.ᧉ), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "sequence", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "parallel", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "queryable", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "nullable", BranoMex.Prirara.Compiler.Properties.Resources.__nbe954ed05e3c139dffdfd868), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "future", BranoMex.Prirara.Compiler.Properties.Resources.ᧈ), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n81b4e79f44288b0cdecc9b91), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "parallel sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__ndf38b468a83e4ac67206bb8e), false);
+          builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.㻔, "queryable sequence of", BranoMex.Prirara.Compiler.Properties.Resources.__n7fa1233f4f84f10caebaa277), false);
         }
       }
       // Here the expected type was not met in the registry loop, so it is added explicitly and
@@ -408,13 +408,13 @@ namespace a
         type = builder.aContext.ExpectedType;
         text = this.FormatContextTypeName(builder.aContext, type);
         if (type.IsEnum)
-          item = new b.TyperefMessage(b.Operator.Value18, text, this, type);
+          item = new ParseTree.TyperefMessage(ParseTree.Operator.Value18, text, this, type);
         else if (type.IsValueType)
-          item = new b.TyperefMessage(b.Operator.Value108, text, this, type);
+          item = new ParseTree.TyperefMessage(ParseTree.Operator.Value108, text, this, type);
         else if (type.IsInterface)
-          item = new b.TyperefMessage(b.Operator.Value48, text, this, type);
+          item = new ParseTree.TyperefMessage(ParseTree.Operator.Value48, text, this, type);
         else
-          item = new b.TyperefMessage(b.Operator.Value0, text, this, type);
+          item = new ParseTree.TyperefMessage(ParseTree.Operator.Value0, text, this, type);
         builder.aResult.Add(item, false);
         item.Symbol = type;
         if (builder.aResult.DefaultItem == null)
@@ -431,7 +431,7 @@ namespace a
           for (int i = 0; i < builder.aContext.Scope.GenericParameterCount; ++i)
           {
             type = builder.aContext.Scope.GetGenericParameter(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, ShownName(type), this, type), false);
+            builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.ᵾ, ShownName(type), this, type), false);
           }
         }
         if (builder.aContext.Member != null && builder.aContext.Member.GenericParameterCount > 0)
@@ -439,18 +439,18 @@ namespace a
           for (int i = 0; i < builder.aContext.Member.GenericParameterCount; ++i)
           {
             type = builder.aContext.Member.GetGenericParameter(i);
-            builder.aResult.Add(new b.TyperefMessage(b.Operator.ᵾ, ShownName(type), this, type), false);
+            builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.ᵾ, ShownName(type), this, type), false);
           }
         }
         else
         {
-          b.MethodNode method = builder.aContext.䊷.ᅲ(b.MessageCode.Value154) as b.MethodNode;
-          b.MethodHeaderNode header = method == null ? null : method.ᅹ;
-          b.TypeParameterList genericArgs = header == null ? null : header.GenericArgs;
+          ParseTree.MethodNode method = builder.aContext.䊷.ᅲ(ParseTree.MessageCode.Value154) as ParseTree.MethodNode;
+          ParseTree.MethodHeaderNode header = method == null ? null : method.ᅹ;
+          ParseTree.TypeParameterList genericArgs = header == null ? null : header.GenericArgs;
           if (genericArgs != null)
           {
             for (int i = 0; i < genericArgs.ሄ.Count; ++i)
-              builder.aResult.Add(new b.CompletionItem2(b.Operator.ᵾ, genericArgs.ሄ[i], ""), false);
+              builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.ᵾ, genericArgs.ሄ[i], ""), false);
           }
         }
       }
@@ -493,13 +493,13 @@ namespace a
                   text += ">";
                 }
                 if (nested.IsEnum)
-                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value18, text, this, nested), false);
+                  builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.Value18, text, this, nested), false);
                 else if (nested.IsValueType)
-                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value108, text, this, nested), false);
+                  builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.Value108, text, this, nested), false);
                 else if (nested.IsInterface)
-                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value48, text, this, nested), false);
+                  builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.Value48, text, this, nested), false);
                 else
-                  builder.aResult.Add(new b.TyperefMessage(b.Operator.Value0, text, this, nested), false);
+                  builder.aResult.Add(new ParseTree.TyperefMessage(ParseTree.Operator.Value0, text, this, nested), false);
               }
             }
           }
@@ -510,16 +510,16 @@ namespace a
       return builder.aResult.Count != 0;
     }
 
-    internal bool IsInsideSpecialStatement(b.SyntaxNode node)
+    internal bool IsInsideSpecialStatement(ParseTree.SyntaxNode node)
     {
       while (node != null)
       {
         switch (node.NodeType)
         {
-          case b.MessageCode.Value169:
+          case ParseTree.MessageCode.Value169:
             // The four loop statements count. Reaching either of the two boundary node
             // kinds stops the upward search with false.
-            switch (((b.Statement) node).ᅮ)
+            switch (((ParseTree.Statement) node).ᅮ)
             {
               case Tokens.TokenKind.For:
               case Tokens.TokenKind.While:
@@ -530,8 +530,8 @@ namespace a
                 break;
             }
             break;
-          case b.MessageCode.Value151:
-          case b.MessageCode.Value158:
+          case ParseTree.MessageCode.Value151:
+          case ParseTree.MessageCode.Value158:
             return false;
         }
         node = node.Parent;
@@ -628,7 +628,7 @@ namespace a
         text = ((CoreModel.ᄓ) member).__n0f13580e8ceb19f112cc8606;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
-        if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
+        if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
           text = "&" + text;
         builder.Append(text);
       }
@@ -641,14 +641,14 @@ namespace a
             builder.Append("; ");
           CoreModel.ParameterSymbol parameter = ((CoreModel.MethodSymbol) member).GetParameter(i);
           text = ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
-          if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
+          if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
           // group, for example "a, b: Integer".
           while (i + 1 < ((CoreModel.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((CoreModel.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).IsParams == parameter.IsParams)
           {
             parameter = ((CoreModel.MethodSymbol) member).GetParameter(++i);
-            if (b.KeywordRegistry.Keywords.ContainsKey(((CoreModel.ᄓ) parameter).ᇒ))
+            if (ParseTree.KeywordRegistry.Keywords.ContainsKey(((CoreModel.ᄓ) parameter).ᇒ))
               text += ", &" + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
             else
               text = text + ", " + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
@@ -678,7 +678,7 @@ namespace a
               text2 = text1.Substring(0, text1.IndexOf('.'));
             else
               text2 = text1;
-            if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
+            if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
               text1 = "&" + text1;
             builder.Append(text1);
           }
@@ -695,7 +695,7 @@ namespace a
           text2 = text1.Substring(0, text1.IndexOf('.'));
         else
           text2 = text1;
-        if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
+        if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text2)))
           text1 = "&" + text1;
         builder.Append(text1);
       }

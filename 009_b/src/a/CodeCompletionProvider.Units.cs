@@ -1,28 +1,28 @@
 // A method implemented outside any type the document declares (a routine whose class is not
 // found) is a method element of its own; a source type over its declarations, as GetContext and
 // CheckCalledCtor read it; an overload a call is resolved among.
-global using ImplementationMember = a.MethodElement;
-global using ᄬ = a.SourceClass;
+global using ImplementationMember = CodeCompletion.MethodElement;
+global using ᄬ = CodeCompletion.SourceClass;
 global using OverloadCandidate = CoreModel.MemberDefinition;
 // The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
-global using ValueParams = b.ArrayBounds;
+global using ValueParams = ParseTree.ArrayBounds;
 // An interface paired with the type that implements it, as one generic context (a composite
 // type), and an interface member seen from that context.
 global using SymbolCollection = CoreModel.CompositeType;
-global using BoundMember = a.InstantiatedMember;
+global using BoundMember = CodeCompletion.InstantiatedMember;
 // The generic arguments written after a type name.
-global using TypeArgumentList = b.GenericArgumentsNode;
+global using TypeArgumentList = ParseTree.GenericArgumentsNode;
 // A class declaration as the Finish handlers' class completion reads it (its first children are its name).
-global using MemberSectionNode = b.Scope;
+global using MemberSectionNode = ParseTree.Scope;
 // The compiler-only ExportAttribute type (its constructors take a CallingConvention), which the
 // code model registers beside the loaded types.
 global using EnumTypeSymbol = Ӕ.ExportAttributeType;
 
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   public partial class CodeCompletionProvider
@@ -73,12 +73,12 @@ namespace a
     /// then through the interfaces it lists (depth first, each once); a generic parameter also
     /// through its constraint's base type. The first Found, Failed or Error ends the search.
     /// </summary>
-    internal LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments)
+    internal LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, ParseTree.ArgumentList arguments)
     {
       return CheckSearchLists(context, ref result, isStatic, type, name, ref node, arguments, new List<TypeReference>());
     }
 
-    private LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, b.ArgumentList arguments, List<TypeReference> visited)
+    private LookupOutcome CheckSearchLists(SymbolContext context, ref ExpressionNode result, bool isStatic, TypeReference type, string name, ref SyntaxNode node, ParseTree.ArgumentList arguments, List<TypeReference> visited)
     {
       if (type == null || visited.Contains(type)) return LookupOutcome.NotFound;
       visited.Add(type);
@@ -226,7 +226,7 @@ namespace CoreModel
       if (string.IsNullOrEmpty(name)) return name;
       int dot = name.IndexOf('.');
       string first = dot >= 0 ? name.Substring(0, dot) : name;
-      if (b.KeywordRegistry.Keywords.ContainsKey(Helpers.ToUpperFast(first))) return "&" + name;
+      if (ParseTree.KeywordRegistry.Keywords.ContainsKey(Helpers.ToUpperFast(first))) return "&" + name;
       return name;
     }
   }

@@ -1,5 +1,5 @@
-namespace a {
-  using b;
+namespace CodeCompletion {
+  using ParseTree;
   using System.Collections.Generic;
   using System.Globalization;
   using System.IO;
@@ -70,12 +70,12 @@ namespace a {
       }
       return false;
     }
-    private void addGetter(b.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
+    private void addGetter(ParseTree.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
       bool hasField = false,
         hasIndexed = false;
       StringBuilder sb = new StringBuilder();
       string fieldName, valueName, funcName, funcNameWoIs;
-      b.CompletionItem fld, m = null, m2;
+      ParseTree.CompletionItem fld, m = null, m2;
       NamedSymbol p1;
       string sF, intfT = "", cl = "";
       fieldName = p.Name.GetString(false);
@@ -102,30 +102,30 @@ namespace a {
         }
       }
 
-      p1 = p.ᅲ(b.MessageCode.㾝, b.MessageCode.إ);
-      if (p1 is b.Scope && (p1 as b.Scope).ᆒ == null)
+      p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
+      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).ᆒ == null)
         return;
-      if (p1 is b.㾝 && (p1 as b.㾝).ᆒ == null)
+      if (p1 is ParseTree.㾝 && (p1 as ParseTree.㾝).ᆒ == null)
         return;
-      if (p1 != null) if (p1.NodeType == b.MessageCode.إ)
-          cl = ((b.Scope)p1).ᆌ;
+      if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
+          cl = ((ParseTree.Scope)p1).ᆌ;
         else
           cl = p1.ᇸ;
       if (!hasField && !p.ᇂ) {
-        fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
+        fld = new ParseTree.CompletionItem2(ParseTree.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).Symbol = p1;
+        (fld as ParseTree.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
         if (UL2.DefaultItem == null) UL2.DefaultItem = fld;
       }
       if (!hasIndexed) {
-        m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m as b.CompletionItem).Symbol = p1;
-        m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
-        (m2 as b.CompletionItem).Symbol = p1;
+        m = new ParseTree.CompletionItem2(ParseTree.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
+        (m as ParseTree.CompletionItem).Symbol = p1;
+        m2 = new ParseTree.CompletionItem2(ParseTree.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.Indexer);
+        (m2 as ParseTree.CompletionItem).Symbol = p1;
         if (p.IsClassMember)
           intfT = "class ";
         if (p.ᇂ) {
@@ -148,12 +148,12 @@ namespace a {
       }
       if (UL2.DefaultItem == null) UL2.DefaultItem = m;
     }
-    private void addSetter(b.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
+    private void addSetter(ParseTree.IndexerDeclaration p, BranoMex.Prirara.CodeModel.IDEListItemCollection UL2) {
       bool hasField = false,
         HandleDefault = false;
       StringBuilder sb = new StringBuilder();
       string fieldName, valueName, funcName, funcNameWoIs;
-      b.CompletionItem fld = null, m = null, m2;
+      ParseTree.CompletionItem fld = null, m = null, m2;
       NamedSymbol p1;
       string sF, intfT = "", cl = "";
       fieldName = p.Name.GetString(false);
@@ -180,30 +180,30 @@ namespace a {
         }
       }
       
-      p1 = p.ᅲ(b.MessageCode.㾝, b.MessageCode.إ);
-      if (p1 is b.Scope && (p1 as b.Scope).ᆒ == null)
+      p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
+      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).ᆒ == null)
         return;
-      if (p1 is b.㾝 && (p1 as b.㾝).ᆒ == null)
+      if (p1 is ParseTree.㾝 && (p1 as ParseTree.㾝).ᆒ == null)
         return;
-      if (p1 != null) if (p1.NodeType == b.MessageCode.إ)
-          cl = ((b.Scope)p1).ᆌ;
+      if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
+          cl = ((ParseTree.Scope)p1).ᆌ;
         else
           cl = p1.ᇸ;
 
       if (!hasField && !p.ᇂ) {
-        fld = new b.CompletionItem2(b.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
+        fld = new ParseTree.CompletionItem2(ParseTree.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
         else
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}: {1};", valueName, tpe);
-        (fld as b.CompletionItem).Symbol = p1;
+        (fld as ParseTree.CompletionItem).Symbol = p1;
         UL2.Add(fld, false);
       }
       if (!HandleDefault) {
-        m = new b.CompletionItem2(b.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m as b.CompletionItem).Symbol = p1;
-        m2 = new b.CompletionItem2(b.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
-        (m2 as b.CompletionItem).Symbol = p1;
+        m = new ParseTree.CompletionItem2(ParseTree.Operator.㻓, funcName, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
+        (m as ParseTree.CompletionItem).Symbol = p1;
+        m2 = new ParseTree.CompletionItem2(ParseTree.Operator.㻓, funcNameWoIs, BranoMex.Prirara.Compiler.Properties.Resources.IndexerSetter);
+        (m2 as ParseTree.CompletionItem).Symbol = p1;
         if (p.IsClassMember)
           intfT = "class ";
         if (p.ᇂ) {
@@ -491,8 +491,8 @@ namespace a {
       }
       return null;
     }
-    internal static b.SyntaxNode GoToFirstNonCommentChild(b.SyntaxNode Node) {
-      b.SyntaxNode child;
+    internal static ParseTree.SyntaxNode GoToFirstNonCommentChild(ParseTree.SyntaxNode Node) {
+      ParseTree.SyntaxNode child;
       do {
         child = Node.PrevSibling(true);
         if (child == null) Node = Node.Parent;
@@ -505,7 +505,7 @@ namespace a {
           }
           break;
         }
-        if (Node != null && Node.NodeType == b.MessageCode.Unit) break;
+        if (Node != null && Node.NodeType == ParseTree.MessageCode.Unit) break;
       } while (Node != null);
       return child;
     }

@@ -1,10 +1,10 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
   using CoreModel;
 
   // What the code model asks of any member for conditional compilation: an instantiated member
-  // (a.InstantiatedMember) answers for the member it wraps.
+  // (CodeCompletion.InstantiatedMember) answers for the member it wraps.
   internal static class CodeElementDirectives
   {
     extension(ICodeElement element)
@@ -17,7 +17,7 @@ namespace a
       {
         if (element is InstantiatedMember)
           return ((InstantiatedMember)element).IsSymbolDefined(name);
-        b.CodeDocument document = element.Document;
+        ParseTree.CodeDocument document = element.Document;
         if (document == null || document.Host == null || name == null)
           return false;
         foreach (string define in document.Host.ConditionalDefines)

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
 
@@ -25,12 +25,12 @@ namespace a
     }
 
     /// <summary>The type declaration the element's node stands in.</summary>
-    public static b.NamedSymbol GetOwner(ICodeElement element)
+    public static ParseTree.NamedSymbol GetOwner(ICodeElement element)
     {
       return element.Node?.FindName();
     }
 
-    public static string GetSourceText(b.SyntaxNode node)
+    public static string GetSourceText(ParseTree.SyntaxNode node)
     {
       return node?.GetSourceText();
     }

@@ -1,6 +1,6 @@
-namespace a
+namespace CodeCompletion
 {
-  // Kinds the completion side (a) names for its own elements.
+  // Kinds the completion side (CodeCompletion) names for its own elements.
 
   /// <summary>
   /// Which member of a delegate type a DelegateMethod stands for: the constructor (Method),

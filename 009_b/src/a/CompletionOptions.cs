@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// How a completion request is made; SymbolContext.Options carries them. Qualified: the name

@@ -1,5 +1,5 @@
-namespace a {
-  using b;
+namespace CodeCompletion {
+  using ParseTree;
   using CoreModel;
 
   // The state the deferred types of DeferredTypes.cs keep, and how

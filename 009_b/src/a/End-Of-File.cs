@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 using BranoMex.Prirara.CodeModel;
 
-namespace a {
+namespace CodeCompletion {
 
   /// <summary>
   /// Constant symbol built over a const declaration; its value and type are resolved lazily on
@@ -16,11 +16,11 @@ namespace a {
     private String fShortName;
     private CodeCompletionProvider fProvider;
     private TypeReference fParent;
-    private b.ConstDeclaration fTypedNode;
+    private ParseTree.ConstDeclaration fTypedNode;
     private object fTag;
     private TypeReference fResolvedType;
     private SymbolContext fContext;
-    private b.CodeDocument fDocument;
+    private ParseTree.CodeDocument fDocument;
     private CoreModel.ExpressionNode fConvertedReference;
     /// <summary>
     /// One flag guards both ResolvedValue and EnsureResolvedType. Re-entry through a constant that
@@ -39,10 +39,10 @@ namespace a {
         EditorBrowsableState result = EditorBrowsableState.Always;
         // With no EditorBrowsable attribute the constant stays Always. Only a first argument
         // written as a qualified name is read.
-        b.AttributeNode decl = fTypedNode.Environment.FindAttribute("System.ComponentModel.EditorBrowsable");
+        ParseTree.AttributeNode decl = fTypedNode.Environment.FindAttribute("System.ComponentModel.EditorBrowsable");
         if ((decl != null) && (decl.Arguments.Items.Count >= 1)) {
-          b.ParseNode exprs = decl.Arguments.Items[0].Expression;
-          if ((exprs.Count > 0) && exprs[0] is b.QualifiedName) {
+          ParseTree.ParseNode exprs = decl.Arguments.Items[0].Expression;
+          if ((exprs.Count > 0) && exprs[0] is ParseTree.QualifiedName) {
             String text = exprs[0].GetString(false).Trim();
             text = text.Substring(text.LastIndexOf('.') + 1).Trim();
             try {
@@ -97,7 +97,7 @@ namespace a {
           if (fContext == null) {
             fContext = new SymbolContext();
             fContext.Scope = fParent as TypeDefinition;
-            fContext.Document = fParent.Document as b.CodeDocument;
+            fContext.Document = fParent.Document as ParseTree.CodeDocument;
           }
           fResolvedType = fProvider.InferType(fContext, fTypedNode.Value, null);
         }
@@ -106,7 +106,7 @@ namespace a {
       }
     }
 
-    public ConstantReference(b.ConstDeclaration aDeclaration, TypeReference aParent, CodeCompletionProvider aProvider, [DefaultParameterValue (null)] SymbolContext aContext, b.CodeDocument aDocument) {
+    public ConstantReference(ParseTree.ConstDeclaration aDeclaration, TypeReference aParent, CodeCompletionProvider aProvider, [DefaultParameterValue (null)] SymbolContext aContext, ParseTree.CodeDocument aDocument) {
       fTypedNode = aDeclaration;
       fParent = aParent;
       fProvider = aProvider;
@@ -122,11 +122,11 @@ namespace a {
       return default(TypeReference);
     }
 
-    public b.CodeDocument Document {
+    public ParseTree.CodeDocument Document {
       get { return fDocument; }
     }
 
-    public b.AttributeSectionCollection Environment {
+    public ParseTree.AttributeSectionCollection Environment {
       get => fTypedNode.Environment;
     }
 
@@ -152,7 +152,7 @@ namespace a {
     }
 
     public AccessLevel Accessibility {
-      get => b.KeywordRegistry.ToAccessibility(fTypedNode.Visibility);
+      get => ParseTree.KeywordRegistry.ToAccessibility(fTypedNode.Visibility);
     }
 
     public int NameHash {
@@ -181,10 +181,10 @@ namespace a {
       get { return true; }
     }
 
-    public b.SyntaxNode SourceNode {
+    public ParseTree.SyntaxNode SourceNode {
       get {
         // Null-checked here, although other members dereference fTypedNode without a check.
-        b.ConstDeclaration crap = fTypedNode;
+        ParseTree.ConstDeclaration crap = fTypedNode;
         if (crap != null) return crap.Name; else return null;
       }
     }
@@ -223,7 +223,7 @@ namespace a {
       get { return Kind; }
     }
     Visibility IVariable.Visibility {
-      get { return b.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
+      get { return ParseTree.KeywordRegistry.ToVisibility(fTypedNode.Visibility); }
     }
     AccessLevel CoreModel.IEntity.Visibility {
       get { return Accessibility; }
@@ -314,12 +314,12 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class TypeReferenceSymbol : ISymbolSource, ISymbolReference {
-    private b.VariableDeclaration fTypedNode;
+    private ParseTree.VariableDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.VariableDeclaration aNode) {
+    public TypeReferenceSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, ParseTree.VariableDeclaration aNode) {
       fRawName = aNode.TypeRef.GetString(false);
       fShortName = CoreModel.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
@@ -346,9 +346,9 @@ namespace a {
       get {return fParent;}
       set {fParent = value;}
     }
-    public b.SyntaxNode SourceNode {
+    public ParseTree.SyntaxNode SourceNode {
       get {
-        b.VariableDeclaration crap = fTypedNode;
+        ParseTree.VariableDeclaration crap = fTypedNode;
         if (crap != null) return crap.TypeRef; else return null;
       }
     }
@@ -432,12 +432,12 @@ namespace a {
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class IdentifierSymbol : ISymbolSource, ISymbolReference {
-    private b.LocalDeclaration fTypedNode;
+    private ParseTree.LocalDeclaration fTypedNode;
     private TypeReference fParent;
     private String fRawName;
     private String fShortName;
 
-    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, b.LocalDeclaration aNode, int aIndex) {
+    public IdentifierSymbol(CodeCompletionProvider aProvider, SymbolContext aContext, ParseTree.LocalDeclaration aNode, int aIndex) {
       fRawName = aNode.Names[aIndex].GetString(false);
       fShortName = CoreModel.Helpers.StripGenericSuffix(fRawName);
       fTypedNode = aNode;
@@ -455,7 +455,7 @@ namespace a {
       return default(TypeReference);
     }
 
-    public b.SyntaxNode SourceNode {
+    public ParseTree.SyntaxNode SourceNode {
       get {return fTypedNode;}
     }
 

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   // What an enum value answers as a constant of its document (CoreModel.IConstant).
   public partial class EnumValueMember
@@ -10,7 +10,7 @@ namespace a
     }
 
     /// <summary>The document of the enum the value belongs to.</summary>
-    public b.CodeDocument Document
+    public ParseTree.CodeDocument Document
     {
       get { return declaringType.Document; }
     }

@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
   using System;
   using System.ComponentModel;
   using System.Text;
@@ -10,7 +10,7 @@ namespace a {
     private int hash;
     private string upperName;
     private SourceTypeBase declaringType;
-    private b.EnumValueNode node;
+    private ParseTree.EnumValueNode node;
     private object tag;
     private CoreModel.AttributeCollection cache;
 
@@ -35,7 +35,7 @@ namespace a {
       return this.cache;
     }
 
-    public EnumValueMember(b.EnumValueNode valueNode, SourceTypeBase ownerType) {
+    public EnumValueMember(ParseTree.EnumValueNode valueNode, SourceTypeBase ownerType) {
       this.node = valueNode;
       this.declaringType = ownerType;
       this.upperName = CoreModel.Helpers.ToUpperFast(this.RawName);
@@ -101,7 +101,7 @@ namespace a {
       }
     }
 
-    public b.AttributeSectionCollection Attributes {
+    public ParseTree.AttributeSectionCollection Attributes {
       get {
         return null;
       }
@@ -150,7 +150,7 @@ namespace a {
       }
     }
 
-    public b.SyntaxNode Node {
+    public ParseTree.SyntaxNode Node {
       get {
         return this.node;
       }

@@ -1,8 +1,8 @@
-namespace a
+namespace CodeCompletion
 {
     using System;
     using System.ComponentModel;
-    using b;
+    using ParseTree;
     using Compiler;
 
     /// <summary>

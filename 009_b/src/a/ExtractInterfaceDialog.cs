@@ -1,13 +1,13 @@
-namespace a {
+namespace CodeCompletion {
     public interface ICodeElement : INodeElement, IMemberElement, CoreModel.ICodeNode {
         bool CanRename();
         bool CanDelete();
         bool CanMove();
         bool CanRenameTo(string name);
         bool CanExtract();
-        b.NamedSymbol Owner { get; }
+        ParseTree.NamedSymbol Owner { get; }
         int Index { get; }
-        b.MethodDeclaration Scope { get; }
+        ParseTree.MethodDeclaration Scope { get; }
         // Whether the member is an iterator (the statement completion offers "yield" in one).
         bool IsIterator();
         // Every code element is a method (CoreModel.MethodSymbol), which answers this.
@@ -17,13 +17,13 @@ namespace a {
 
     public interface INodeElement {
         bool IsValid();
-        b.SyntaxNode Node { get; }
+        ParseTree.SyntaxNode Node { get; }
         string SourceText { get; }
     }
 
     public interface IFieldElement : CoreModel.IVariable {
         int Index { get; }
-        b.NamedSymbol Owner { get; }
+        ParseTree.NamedSymbol Owner { get; }
     }
 
     public interface IEventElement : CoreModel.IEventSymbol {

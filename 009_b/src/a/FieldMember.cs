@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
   using System;
   using System.ComponentModel;
 
@@ -12,7 +12,7 @@ namespace a {
     private CodeCompletionProvider provider;
     private SourceTypeBase declaringType;
     private int nameIndex;
-    private b.FieldNode node;
+    private ParseTree.FieldNode node;
     private object tag;
 
     public int Index {
@@ -26,10 +26,10 @@ namespace a {
         EditorBrowsableState state = EditorBrowsableState.Always;
         // Reads the first argument of EditorBrowsable only when it is a qualified name; text that
         // does not parse to a state falls back to Always.
-        b.AttributeNode attribute = (this.node.Attributes.FindAttribute("System.ComponentModel.EditorBrowsable") as b.AttributeNode);
+        ParseTree.AttributeNode attribute = (this.node.Attributes.FindAttribute("System.ComponentModel.EditorBrowsable") as ParseTree.AttributeNode);
         if (attribute != null && attribute.Arguments.Items.Count > 0) {
-          b.ParseNode argument = attribute.Arguments.Items[0].Value;
-          if (argument.Count > 0 && argument[0] is b.QualifiedName) {
+          ParseTree.ParseNode argument = attribute.Arguments.Items[0].Value;
+          if (argument.Count > 0 && argument[0] is ParseTree.QualifiedName) {
             string text = argument[0].GetString(false).Trim();
             text = text.Substring(text.LastIndexOf('.') + 1);
             try {
@@ -47,7 +47,7 @@ namespace a {
       return this.declaringType.External;
     }
 
-    public FieldMember(b.FieldNode fieldNode, int index, SourceTypeBase ownerType, CodeCompletionProvider completionProvider) {
+    public FieldMember(ParseTree.FieldNode fieldNode, int index, SourceTypeBase ownerType, CodeCompletionProvider completionProvider) {
       this.provider = completionProvider;
       this.node = fieldNode;
       this.nameIndex = index;
@@ -78,7 +78,7 @@ namespace a {
       }
     }
 
-    public b.AttributeSectionCollection Document {
+    public ParseTree.AttributeSectionCollection Document {
       get {
         return this.node.Attributes;
       }
@@ -88,7 +88,7 @@ namespace a {
       get {
         // Resolved without a member context, against the declaring type's document, on every
         // access.
-        return this.provider.ResolveTypeReference((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)this.declaringType, (this.declaringType.Document as b.CodeDocument), this.node.TypeNode);
+        return this.provider.ResolveTypeReference((CoreModel.MethodSymbol)null, (CoreModel.TypeReference)this.declaringType, (this.declaringType.Document as ParseTree.CodeDocument), this.node.TypeNode);
       }
     }
 
@@ -106,7 +106,7 @@ namespace a {
 
     public CoreModel.AccessLevel Visibility {
       get {
-        return b.KeywordRegistry.ToVisibility(this.node.VisibilityToken);
+        return ParseTree.KeywordRegistry.ToVisibility(this.node.VisibilityToken);
       }
     }
 
@@ -143,7 +143,7 @@ namespace a {
       }
     }
 
-    public b.FieldNode Source {
+    public ParseTree.FieldNode Source {
       get {
         return this.node;
       }
@@ -156,7 +156,7 @@ namespace a {
       }
     }
 
-    public b.SyntaxNode Node {
+    public ParseTree.SyntaxNode Node {
       get {
         // Always points at the first name, even for later names in the same declaration.
         return ((this.node.NameCount <= 0) ? null : this.node[0]);

@@ -1,10 +1,10 @@
-namespace a {
+namespace CodeCompletion {
   using System;
   using System.Collections.Generic;
   using System.Collections.Specialized;
   using System.IO;
   using System.Text;
-  using b;
+  using ParseTree;
   using BranoMex.Prirara.Compiler;
   using BranoMex.Prirara.CodeModel;
 
@@ -308,7 +308,7 @@ namespace a {
         } else if (!aFullName.StartsWith(aReferenceSoFar, StringComparison.InvariantCulture) || aFullName.LastIndexOf('.') > lDot)
           return;
 
-        b.TyperefMessage l_item = null;
+        ParseTree.TyperefMessage l_item = null;
         if (aReferenceSoFar.Length == 0) {
           var l_dot = aName.LastIndexOf('.');
           if (l_dot != -1) {
@@ -326,19 +326,19 @@ namespace a {
 
         switch (aKind) {
           case CompletionKind.Class:
-            l_item = new b.TyperefMessage(Operator.Value0, aName + aSuffix, owner, null);
+            l_item = new ParseTree.TyperefMessage(Operator.Value0, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Enumeration:
-            l_item = new b.TyperefMessage(Operator.Value18, aName + aSuffix, owner, null);
+            l_item = new ParseTree.TyperefMessage(Operator.Value18, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Interface:
-            l_item = new b.TyperefMessage(Operator.Value48, aName + aSuffix, owner, null);
+            l_item = new ParseTree.TyperefMessage(Operator.Value48, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Record:
-            l_item = new b.TyperefMessage(Operator.Value108, aName + aSuffix, owner, null);
+            l_item = new ParseTree.TyperefMessage(Operator.Value108, aName + aSuffix, owner, null);
             break;
           case CompletionKind.Namespace:
-            l_item = new b.TyperefMessage(Operator.Namespace, aName + aSuffix, owner, null);
+            l_item = new ParseTree.TyperefMessage(Operator.Namespace, aName + aSuffix, owner, null);
             break;
         }
 
@@ -387,7 +387,7 @@ namespace BranoMex.Prirara.CodeModel {
     using System.Text.RegularExpressions;
     using System.Threading;
     using System.Xml;
-    using b;
+    using ParseTree;
     using BranoMex.Prirara.Compiler;
 
   public class AssemblyReferenceDictionary : Dictionary<String, AssemblyReferenceInfo> {

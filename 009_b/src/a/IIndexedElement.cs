@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// An element that knows its position among its owner's members of the same kind (a field,

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// A method of the code model (a source method, a metaclass's "new" entry): a member that

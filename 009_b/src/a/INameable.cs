@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
     using BranoMex.Prirara.Compiler;
 
 /// <summary>
@@ -37,7 +37,7 @@ public class TypeValue : CoreModel.ExpressionNode {
 /// </summary>
 public class ErrorValue : CoreModel.ExpressionNode {
     private string message;
-    public ErrorValue(b.SyntaxNode node)
+    public ErrorValue(ParseTree.SyntaxNode node)
     {
         string text;
         // With a null node the message ends in an empty string after the prefix, since

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// A code-model element built from source: its syntax node and text, and whether it comes from
@@ -7,7 +7,7 @@ namespace a
   public interface ISourceElement
   {
     bool IsExternal();
-    b.SyntaxNode Node { get; }
+    ParseTree.SyntaxNode Node { get; }
     string SourceText { get; }
   }
 }

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// A symbol reference that can tell whether its symbol comes from outside the project's sources

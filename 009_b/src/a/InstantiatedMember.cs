@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
   using System;
 
   /// <summary>
@@ -151,7 +151,7 @@ namespace a {
     /// Source-related properties return null when the wrapped member is not a source or code
     /// element.
     /// </summary>
-    public b.SyntaxNode Node {
+    public ParseTree.SyntaxNode Node {
       get {
         return ((!(this.member is ISourceElement)) ? null : ((this.member as ISourceElement).Node));
       }
@@ -163,13 +163,13 @@ namespace a {
       }
     }
 
-    public b.CodeDocument Document {
+    public ParseTree.CodeDocument Document {
       get {
         return ((!(this.member is ICodeElement)) ? null : ((this.member as ICodeElement).Document));
       }
     }
 
-    public b.MethodDeclaration Scope {
+    public ParseTree.MethodDeclaration Scope {
       get {
         return ((!(this.member is ICodeElement)) ? null : ((this.member as ICodeElement).Scope));
       }
@@ -296,7 +296,7 @@ namespace a {
       }
     }
 
-    public b.AttributeSectionCollection Attributes {
+    public ParseTree.AttributeSectionCollection Attributes {
       get {
         return null;
       }
@@ -351,13 +351,13 @@ namespace a {
       }
     }
 
-    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
     bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
     bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
     bool INodeElement.IsValid() { return !(this.member is ICodeElement) || (this.member as ICodeElement).IsValid(); }
   }
 }

@@ -6,7 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using BranoMex.Prirara.CodeModel;
-using b;
+using ParseTree;
 using CoreModel;
 using Tokens;
 using Loading;
@@ -14,7 +14,7 @@ using Parsing;
 
 using Resources = BranoMex.Prirara.Compiler.Properties.Resources;
 
-namespace a
+namespace CodeCompletion
 {
 
   /// <summary>CodeModel's language support for Pascal</summary>

@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
 
   /// <summary>
   /// Mutable holder for the element, declaring type and member that make up a lookup context; every

@@ -1,5 +1,5 @@
-namespace a {
-  using b;
+namespace CodeCompletion {
+  using ParseTree;
   using CoreModel;
   using System;
   using System.ComponentModel;
@@ -112,7 +112,7 @@ namespace a {
     public override bool IsAbstract {
       get { return false; }
     }
-    public b.MethodDeclaration Scope {
+    public ParseTree.MethodDeclaration Scope {
       get { return null; }
     }
     public int Index {
@@ -156,15 +156,15 @@ namespace a {
       get { return true; }
     }
 
-    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
     bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
     bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
     bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
-    b.SyntaxNode INodeElement.Node { get { return null; } }
+    ParseTree.SyntaxNode INodeElement.Node { get { return null; } }
     string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
   }
 }

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   public partial class MethodElement
   {

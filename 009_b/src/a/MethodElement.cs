@@ -4,17 +4,17 @@ using System.ComponentModel;
 using System.Text;
 using System.Runtime.InteropServices;
 
-namespace a
+namespace CodeCompletion
 {
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-  public partial class MethodElement : CoreModel.MethodSymbol, ICodeElement, IMethod, b.IOutdatable, SourceMember, ISourceElement
+  public partial class MethodElement : CoreModel.MethodSymbol, ICodeElement, IMethod, ParseTree.IOutdatable, SourceMember, ISourceElement
   {
     /// <summary>
     /// Only stores the node, declaring type, provider and document and computes the name key;
     /// parameters, generic parameters, return type, attributes and implementation are built lazily
     /// on first use.
     /// </summary>
-    public MethodElement(b.RoutineNode node, CoreModel.TypeReference declaringType, b.CodeDocument document, CodeCompletionProvider provider)
+    public MethodElement(ParseTree.RoutineNode node, CoreModel.TypeReference declaringType, ParseTree.CodeDocument document, CodeCompletionProvider provider)
     {
       this.node = node;
       this.declaringType = declaringType;
@@ -36,21 +36,21 @@ namespace a
     private int index;
     private CodeCompletionProvider provider;
     private CoreModel.TypeReference declaringType;
-    private b.RoutineNode node;
+    private ParseTree.RoutineNode node;
     private object tag;
     private string nameKey;
     private ParameterElement[] parameters;
     private ResultParameter returnType;
-    private b.CodeDocument document;
-    private b.MethodDeclaration implementation;
+    private ParseTree.CodeDocument document;
+    private ParseTree.MethodDeclaration implementation;
     
     public override CoreModel.AccessLevel Visibility
     {
       get
       {
-        if ((SourceNode is b.MethodNode))
+        if ((SourceNode is ParseTree.MethodNode))
         {
-          return b.KeywordRegistry.ToVisibility(((b.MethodNode)(SourceNode)).Visibility);
+          return ParseTree.KeywordRegistry.ToVisibility(((ParseTree.MethodNode)(SourceNode)).Visibility);
         }
         else
         {
@@ -65,15 +65,15 @@ namespace a
       {
         EditorBrowsableState result = System.ComponentModel.EditorBrowsableState.Always;
         // Looked up by its fully qualified name; a method without the attribute reports Always.
-        b.AttributeNode browsable = ((b.DisplayNodeBase)(node)).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
+        ParseTree.AttributeNode browsable = ((ParseTree.DisplayNodeBase)(node)).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
         if (((browsable != null) 
               && (browsable.Arguments.Items.Count >= 1)))
         {
-          b.ParseNode value = browsable.Arguments.Items[0].Value;
+          ParseTree.ParseNode value = browsable.Arguments.Items[0].Value;
           // Only a plain identifier argument is parsed; any other argument form leaves the result
           // at Always.
           if (((value.Count > 0) 
-                && (value[0].NodeType == b.MessageCode.Value137)))
+                && (value[0].NodeType == ParseTree.MessageCode.Value137)))
           {
             string valueText = value[0].GetString(false).Trim();
             try
@@ -97,21 +97,21 @@ namespace a
       {
         string result = default(string);
         // Only a MethodNode carries attributes here; any other routine node yields null.
-        b.AttributeSectionCollection attributes = (SourceNode as b.MethodNode)?.Attributes;
-        b.AttributeNode[] conditionals = attributes?.FindAllByName("conditional");
+        ParseTree.AttributeSectionCollection attributes = (SourceNode as ParseTree.MethodNode)?.Attributes;
+        ParseTree.AttributeNode[] conditionals = attributes?.FindAllByName("conditional");
         if ((conditionals == null))
         {
           return ((string)(null));
         }
         System.Text.StringBuilder symbols = new StringBuilder();
-        foreach (b.AttributeNode conditional in conditionals)
+        foreach (ParseTree.AttributeNode conditional in conditionals)
         {
           if ((conditional.Arguments.Items.Count > 0))
           {
-            b.Argument symbol = conditional.Arguments.Items[0];
+            ParseTree.Argument symbol = conditional.Arguments.Items[0];
             // Each symbol is followed by a bar, e.g. two attributes with DEBUG and TRACE give
             // "DEBUG|TRACE|", trailing bar included.
-            symbols.AppendFormat("{0}|", b.KeywordRegistry.Unescape(symbol.Value.GetString(false)));
+            symbols.AppendFormat("{0}|", ParseTree.KeywordRegistry.Unescape(symbol.Value.GetString(false)));
           }
         }
         // Null rather than an empty string when no conditional attribute has an argument.
@@ -145,15 +145,15 @@ namespace a
       {
         switch (node.Header.Kind)
         {
-          case b.MethodKind.Value1:
+          case ParseTree.MethodKind.Value1:
             {
               return CoreModel.MethodKind2.Constructor;
             }
-          case b.MethodKind.Value2:
+          case ParseTree.MethodKind.Value2:
             {
               return CoreModel.MethodKind2.Finalizer;
             }
-          case b.MethodKind.Value6:
+          case ParseTree.MethodKind.Value6:
             {
               return CoreModel.MethodKind2.Operator;
             }
@@ -258,14 +258,14 @@ namespace a
       }
     }
     
-    public b.AttributeSectionCollection CustomAttributes
+    public ParseTree.AttributeSectionCollection CustomAttributes
     {
       get
       {
-        b.AttributeSectionCollection result = default(b.AttributeSectionCollection);
-        if ((node is b.MethodNode))
+        ParseTree.AttributeSectionCollection result = default(ParseTree.AttributeSectionCollection);
+        if ((node is ParseTree.MethodNode))
         {
-          result = ((b.MethodNode)(node)).Attributes;
+          result = ((ParseTree.MethodNode)(node)).Attributes;
         }
         return result;
       }
@@ -287,11 +287,11 @@ namespace a
       {
         return;
       }
-      if (((node is b.MethodNode) 
-            && (((b.MethodNode)(node)).Attributes != null)))
+      if (((node is ParseTree.MethodNode) 
+            && (((ParseTree.MethodNode)(node)).Attributes != null)))
       {
         resolvedAttributes = new CoreModel.AttributeSet();
-        provider.ResolveAttributes(document, ((b.MethodNode)(node)).Attributes, resolvedAttributes);
+        provider.ResolveAttributes(document, ((ParseTree.MethodNode)(node)).Attributes, resolvedAttributes);
       }
     }
     
@@ -301,7 +301,7 @@ namespace a
       // The implementation's comment is used only when the declaration has none or an empty one.
       if (string.IsNullOrEmpty(result))
       {
-        b.MethodDeclaration found = FindImplementation();
+        ParseTree.MethodDeclaration found = FindImplementation();
         if ((found != null))
         {
           result = found.GetDocumentation();
@@ -310,17 +310,17 @@ namespace a
       return result;
     }
     
-    private b.MethodDeclaration FindImplementation()
+    private ParseTree.MethodDeclaration FindImplementation()
     {
-      b.MethodDeclaration result = default(b.MethodDeclaration);
+      ParseTree.MethodDeclaration result = default(ParseTree.MethodDeclaration);
       // Methods without a body, in interfaces, or marked external never have an implementation, so
       // the search is skipped.
       if ((HasNoBody || declaringType.IsInterface))
       {
         return result;
       }
-      if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
+      if (((node is ParseTree.MethodNode) 
+           && (((ParseTree.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return result;
       }
@@ -331,13 +331,13 @@ namespace a
         return implementation;
       }
       // When the node is itself an implementation it is its own implementation.
-      result = node as b.MethodDeclaration;
+      result = node as ParseTree.MethodDeclaration;
       if (((result == null) 
-            && (node is b.MethodNode)))
+            && (node is ParseTree.MethodNode)))
       {
         if ((declaringType is SourceTypeElement))
         {
-          result = ((SourceTypeElement)(declaringType)).FindImplementation((b.MethodNode)(node), true);
+          result = ((SourceTypeElement)(declaringType)).FindImplementation((ParseTree.MethodNode)(node), true);
         }
       }
       // A null result is cached too, but the null check above means the search runs again next
@@ -346,7 +346,7 @@ namespace a
       return result;
     }
     
-    bool b.IOutdatable.CheckOutdated()
+    bool ParseTree.IOutdatable.CheckOutdated()
     {
       // Staleness follows the declaring source type only; any other declaring type is never stale.
       if ((declaringType is SourceTypeElement))
@@ -443,12 +443,12 @@ namespace a
               && (node.Header.WhereClause != null)) 
               && (genericParameters != null)))
       {
-        System.Collections.Generic.List<b.ConstraintNode> constraints = node.Header.WhereClause.Constraints;
+        System.Collections.Generic.List<ParseTree.ConstraintNode> constraints = node.Header.WhereClause.Constraints;
         foreach (GenericParameter parameter in genericParameters)
         {
           if ((constraints != null))
           {
-            foreach (b.ConstraintNode constraint in constraints)
+            foreach (ParseTree.ConstraintNode constraint in constraints)
             {
               // Parameter names match ignoring case, e.g. a constraint on "t" applies to parameter
               // "T".
@@ -456,7 +456,7 @@ namespace a
                     && ((constraint.Type != null) 
                     && (string.Compare(constraint.ParameterName, ((CoreModel.TypeReference)(parameter)).Name, System.StringComparison.InvariantCultureIgnoreCase) == 0))))
               {
-                CoreModel.TypeReference resolved = provider.ResolveType(this, declaringType, declaringType.Document as b.CodeDocument, constraint.Type);
+                CoreModel.TypeReference resolved = provider.ResolveType(this, declaringType, declaringType.Document as ParseTree.CodeDocument, constraint.Type);
                 // A constraint that resolves back to the parameter itself is not added, avoiding a
                 // self-reference.
                 if (!object.ReferenceEquals(resolved, parameter))
@@ -528,12 +528,12 @@ namespace a
     
     public bool IsConstructor()
     {
-      return (node.Header.Kind == b.MethodKind.Value1);
+      return (node.Header.Kind == ParseTree.MethodKind.Value1);
     }
     
     public bool IsOperator()
     {
-      return (node.Header.Kind == b.MethodKind.Value6);
+      return (node.Header.Kind == ParseTree.MethodKind.Value6);
     }
     
     public bool IsIterator()
@@ -543,14 +543,14 @@ namespace a
     
     public bool HasAttribute(string name)
     {
-      b.AttributeSectionCollection attributes = (SourceNode as b.MethodNode)?.Attributes;
-      b.AttributeNode attribute = attributes?.FindAttribute(name);
+      ParseTree.AttributeSectionCollection attributes = (SourceNode as ParseTree.MethodNode)?.Attributes;
+      ParseTree.AttributeNode attribute = attributes?.FindAttribute(name);
       return (attribute != null);
     }
     
     public bool IsFinalizer()
     {
-      return (node.Header.Kind == b.MethodKind.Value2);
+      return (node.Header.Kind == ParseTree.MethodKind.Value2);
     }
     
     public bool IsMissingImplementation()
@@ -565,8 +565,8 @@ namespace a
       {
         return false;
       }
-      if (((node is b.MethodNode) 
-           && (((b.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
+      if (((node is ParseTree.MethodNode) 
+           && (((ParseTree.MethodNode)(node)).HasModifier(Tokens.TokenKind.External) == true)))
       {
         return false;
       }
@@ -579,17 +579,17 @@ namespace a
       return result;
     }
     
-    private b.RoutineNode SourceNode
+    private ParseTree.RoutineNode SourceNode
     {
       get { return node; }
     }
     
-    internal b.RoutineNode Origin
+    internal ParseTree.RoutineNode Origin
     {
       get { return node; }
     }
     
-    public b.CodeDocument Document
+    public ParseTree.CodeDocument Document
     {
       get { return this.document; }
     }
@@ -628,13 +628,13 @@ namespace a
       get
       {
         bool result;
-        if ((SourceNode is b.MethodNode))
+        if ((SourceNode is ParseTree.MethodNode))
         {
-          // A method implementation (b.MethodDeclaration, also a nested routine) is never external;
+          // A method implementation (ParseTree.MethodDeclaration, also a nested routine) is never external;
           // any other non-method routine node is treated as external.
-          result = ((b.MethodNode)(SourceNode)).IsExternal;
+          result = ((ParseTree.MethodNode)(SourceNode)).IsExternal;
         }
-        else if ((SourceNode is b.MethodDeclaration))
+        else if ((SourceNode is ParseTree.MethodDeclaration))
         {
           result = false;
         }
@@ -718,13 +718,13 @@ namespace a
       get { return SourceNode == null ? "" : SourceNode.GetDocumentation(); }
     }
 
-    public b.SyntaxNode DeclarationNode
+    public ParseTree.SyntaxNode DeclarationNode
     {
       get
       {
         // With a null node the header is null and the access to header.Name throws.
-        b.MethodHeaderNode header = ((node != null) 
-                    ? node.Header : default(b.MethodHeaderNode));
+        ParseTree.MethodHeaderNode header = ((node != null) 
+                    ? node.Header : default(ParseTree.MethodHeaderNode));
         if ((header.Name != null))
         {
           return header.Name;
@@ -738,7 +738,7 @@ namespace a
     
     public bool IsStale
     {
-      get { return ((b.IOutdatable)(this)).CheckOutdated(); }
+      get { return ((ParseTree.IOutdatable)(this)).CheckOutdated(); }
     }
     
     public string DocSummary
@@ -756,7 +756,7 @@ namespace a
       get { return 0; }
     }
     
-    public b.MethodDeclaration Scope
+    public ParseTree.MethodDeclaration Scope
     {
       get { return FindImplementation(); }
       // Setting this fills the cache FindImplementation returns, but only for methods that pass
@@ -769,20 +769,20 @@ namespace a
       get { return true; }
     }
 
-    // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+    // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
     bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
     bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
     bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-    b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+    ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
     bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
-    b.SyntaxNode INodeElement.Node { get { return SourceNode as b.SyntaxNode; } }
+    ParseTree.SyntaxNode INodeElement.Node { get { return SourceNode as ParseTree.SyntaxNode; } }
     string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
 
     // The same as a source member (what go to definition navigates to: the declaration node).
     bool ISourceElement.IsExternal() { return IsExternal; }
-    b.SyntaxNode ISourceElement.Node { get { return ((INodeElement)this).Node; } }
+    ParseTree.SyntaxNode ISourceElement.Node { get { return ((INodeElement)this).Node; } }
     string ISourceElement.SourceText { get { return ((INodeElement)this).SourceText; } }
   }
 }

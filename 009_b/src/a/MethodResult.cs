@@ -1,5 +1,5 @@
-namespace a {
-  using b;
+namespace CodeCompletion {
+  using ParseTree;
   using CoreModel;
   using System.ComponentModel;
   using System.Globalization;

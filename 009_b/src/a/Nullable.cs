@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 using BranoMex.Prirara.CodeModel;
 
-namespace a {
+namespace CodeCompletion {
 
   /// <summary>
   /// Value reference that names an annotation.
@@ -26,13 +26,13 @@ namespace a {
 
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class CodeReferenceForAnnotationsArguments : CodeItem {
-    private b.AttributeNode fData;
+    private ParseTree.AttributeNode fData;
 
     public CodeReferenceForAnnotationsArguments() {
       ;
     }
 
-    public b.AttributeNode Data {
+    public ParseTree.AttributeNode Data {
       get {return fData;}
       set {fData = value;}
     }
@@ -45,12 +45,12 @@ namespace a {
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class CodeReferenceForAnnotationOfNodeValue : CoreModel.ExpressionNode {
     private AnnotationArgument fAnnotationReference;
-    private b.ParseNode fReferencesParseScope;
+    private ParseTree.ParseNode fReferencesParseScope;
     private AnnotationTarget fTarget;
     private String fNodeNameOfAnnotatedNode;
     private String fTypeName;
     
-    public CodeReferenceForAnnotationOfNodeValue(AnnotationArgument aAnnotationReference, b.ParseNode aReferencesParseScope)  {
+    public CodeReferenceForAnnotationOfNodeValue(AnnotationArgument aAnnotationReference, ParseTree.ParseNode aReferencesParseScope)  {
       fAnnotationReference = aAnnotationReference;
       fReferencesParseScope = aReferencesParseScope;
     }
@@ -62,7 +62,7 @@ namespace a {
       set {fAnnotationReference = value;}
     }
 
-    public b.ParseNode ReferencesParseScope {
+    public ParseTree.ParseNode ReferencesParseScope {
       get {return fReferencesParseScope;}
       set {fReferencesParseScope = value;}
     }

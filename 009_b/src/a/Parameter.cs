@@ -1,10 +1,10 @@
-namespace a
+namespace CodeCompletion
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Globalization;
-    using b;
+    using ParseTree;
     using Compiler;
 
     public partial class GenericParameter : CompilerDirective, IOutdatable

@@ -1,6 +1,6 @@
-namespace a {
+namespace CodeCompletion {
     using BranoMex.Prirara.Compiler;
-    using b;
+    using ParseTree;
 using System;
 using System.ComponentModel;
 
@@ -15,7 +15,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
     public override ParameterModifier Modifier { get { return Kind; } }
 
     private CodeCompletionProvider provider;
-    private b.Parameter declaration;
+    private ParseTree.Parameter declaration;
     private TypeReference parameterType;
     private IConstant constantValue;
     private int index;
@@ -77,7 +77,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         }
     }
 
-    public ParameterElement(b.Parameter declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParseTree.Parameter declaration, CodeDocument document, int index, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;
@@ -88,7 +88,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
         this.document = document;
     }
 
-    public ParameterElement(b.Parameter declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParseTree.Parameter declaration, CodeDocument document, ICodeElement owner, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.owner = owner;
@@ -102,7 +102,7 @@ public class ParameterElement : ParameterSymbol, IOutdatable, IParameterElement,
     /// This constructor sets no owner, so ParameterType, which casts the owner, must not be used on
     /// such elements.
     /// </summary>
-    public ParameterElement(b.Parameter declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
+    public ParameterElement(ParseTree.Parameter declaration, CodeDocument document, TypeReference declaringType, CodeCompletionProvider provider)
     {
         this.declaration = declaration;
         this.provider = provider;

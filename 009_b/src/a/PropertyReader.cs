@@ -1,4 +1,4 @@
-namespace a;
+namespace CodeCompletion;
 
 using System;
 using System.Text;
@@ -31,7 +31,7 @@ public class PropertyReader
 			// Drops the four-character accessor prefix, e.g. "get_Items" gives "Items".
 			ValueString = ValueString.Substring(4);
 			// Names that are reserved words are escaped with a leading '&'.
-			if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
+			if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
 			ResultString.Append(ValueString);
 			// Any getter parameters are indexer parameters, written as "Items[i: Integer]".
 			if (mGetter.ParameterCount != 0)
@@ -52,7 +52,7 @@ public class PropertyReader
 							break;
 					}
 					if (mGetter.GetParameter(Index).IsParams) ResultString.Append("params ");
-					if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
+					if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
 
 					ResultString.Append(ValueString);
 					ResultString.Append(": ");
@@ -70,7 +70,7 @@ public class PropertyReader
 		{
 			ValueString = mSetter.Name;
 			ValueString = ValueString.Substring(4);
-			if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
+			if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
 
 			ResultString.Append(ValueString);
 			// The setter's last parameter is the value, so only the ones before it are indexers; a
@@ -93,7 +93,7 @@ public class PropertyReader
 							break;
 					}
 					if (mSetter.GetParameter(Index).IsParams) ResultString.Append("params ");
-					if (b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
+					if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(ValueString))) ResultString.Append('&');
 
 					ResultString.Append(ValueString);
 					ResultString.Append(": ");

@@ -1,12 +1,12 @@
 // The Finish handlers' completion of a "group" query clause names it GroupClauseNode: it is the parsed
-// b.GroupByClause ("group E by K" or "group by K select E").
-global using GroupClauseNode = b.GroupByClause;
+// ParseTree.GroupByClause ("group E by K" or "group by K select E").
+global using GroupClauseNode = ParseTree.GroupByClause;
 // A property declaration node (NodeType PropertyDeclaration; its type is FieldNode's Type).
-global using PropertyNode = b.PropertyDeclaration;
+global using PropertyNode = ParseTree.PropertyDeclaration;
 
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
 
   public static class QueryClauseNames
   {

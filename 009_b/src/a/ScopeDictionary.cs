@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
     using System.Collections.Generic;
-    using b;
+    using ParseTree;
 
     /// <summary>The completion provider's open documents, keyed by file path; a path it does not hold gives null (the project's RemoveFile and GetFileInfo read it so).</summary>
     public class ScopeDictionary : Dictionary<string, CodeDocument>

@@ -1,6 +1,6 @@
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
   using CoreModel;
 
   // The fields of a source type as the compiler's lookups (HasVar/GetVar) find them: the type's

@@ -1,16 +1,16 @@
 // The files name the type a parsed document declares SourceClass (the provider's pending and
 // nested types), UnitType (a document's items, GetContext), TypeDefinition (End-Of-File's
 // constants, the Finish handlers' member list) and SourceTypeElement (MethodElement): one class.
-global using UnitType = a.SourceClass;
-global using TypeDefinition = a.SourceClass;
-global using SourceTypeElement = a.SourceClass;
+global using UnitType = CodeCompletion.SourceClass;
+global using TypeDefinition = CodeCompletion.SourceClass;
+global using SourceTypeElement = CodeCompletion.SourceClass;
 
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections.Generic;
   using System.Reflection;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   /// <summary>
@@ -265,7 +265,7 @@ namespace a
           continue;
         if (child is MethodNode)
           list.Add(new MethodElement((MethodNode)child, this, Document, provider));
-        else if (child is FieldNode && !(child is b.PropertyDeclaration))
+        else if (child is FieldNode && !(child is ParseTree.PropertyDeclaration))
         {
           FieldNode field = (FieldNode)child;
           for (int i = 0; i < field.NameCount; i++)

@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
   /// <summary>
   /// A member declared in a parsed unit (a method, field, enum value or event of a source type): it

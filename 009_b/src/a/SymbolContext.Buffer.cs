@@ -1,4 +1,4 @@
-namespace a
+namespace CodeCompletion
 {
     // The buffer editor's (012's BufferUtil) name for a context's unit scope.
     public partial class SymbolContext

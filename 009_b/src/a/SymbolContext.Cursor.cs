@@ -1,12 +1,12 @@
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
   using CoreModel;
 
   public partial class SymbolContext
   {
     /// <summary>The cursor's position as the caller gave it (Position).</summary>
-    public b.SourcePosition CursorPosition
+    public ParseTree.SourcePosition CursorPosition
     {
       get { return Position; }
     }
@@ -53,15 +53,15 @@ namespace a
       public SyntaxNode TargetNode { get { return hints.Node; } set { hints.Node = value; } }
 
       /// <summary>Where the hinted call starts (Position).</summary>
-      public b.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
+      public ParseTree.SourcePosition StartPoint { get { return hints.Position; } set { hints.Position = value; } }
     }
 
     extension(BranoMex.Prirara.TokenWrapper.TokenItem token)
     {
       /// <summary>Where the token starts, as a leaf node gives its start point (StartLine, StartColumn).</summary>
-      public b.SourcePosition GetStartPoint()
+      public ParseTree.SourcePosition GetStartPoint()
       {
-        b.SourcePosition result = new b.SourcePosition();
+        ParseTree.SourcePosition result = new ParseTree.SourcePosition();
         result.Line = token.StartLine;
         result.Column = token.StartColumn;
         return result;

@@ -1,6 +1,6 @@
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
 
   public partial class SymbolContext
   {

@@ -1,8 +1,8 @@
-namespace a
+namespace CodeCompletion
 {
   using System;
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
 
   // The request state the provider's obfuscated half reads under its own names, joined to
   // SymbolContext's and ChainLink's named members.
@@ -135,9 +135,9 @@ namespace a
   }
 }
 
-namespace a
+namespace CodeCompletion
 {
-  using b;
+  using ParseTree;
 
   public static class SyntaxNodeProviderNames
   {

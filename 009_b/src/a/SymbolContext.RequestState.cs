@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
     using System.Collections.Generic;
-    using b;
+    using ParseTree;
     using Tokens;
 
     // The rest of SymbolContext and ChainLink: what the completion provider's methods read and
@@ -13,7 +13,7 @@ namespace a
     {
         private List<object> fLocals;
         private List<CoreModel.MemberDefinition> fOverloads;
-        private List<b.MethodSignature> fSignatures;
+        private List<ParseTree.MethodSignature> fSignatures;
         private ChainLink fHoverTarget;
         private SyntaxNode fCursorNode;
         private SyntaxNode fNodeAtOffset;
@@ -151,11 +151,11 @@ namespace a
         }
 
         /// <summary>The signatures of the built-in routines offered as hints.</summary>
-        public List<b.MethodSignature> Signatures
+        public List<ParseTree.MethodSignature> Signatures
         {
             get
             {
-                if (fSignatures == null) fSignatures = new List<b.MethodSignature>();
+                if (fSignatures == null) fSignatures = new List<ParseTree.MethodSignature>();
                 return fSignatures;
             }
         }

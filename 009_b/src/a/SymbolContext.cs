@@ -1,7 +1,7 @@
-namespace a
+namespace CodeCompletion
 {
     using System.Collections.Generic;
-    using b;
+    using ParseTree;
     using Compiler;
     using Tokens;
 

@@ -1,4 +1,4 @@
-namespace a {
+namespace CodeCompletion {
 
   /// <summary>
   /// Implicit "value" parameter of a property setter, whose type is taken from the property's
@@ -11,15 +11,15 @@ namespace a {
     private CodeCompletionProvider provider;
     private SourceTypeBase declaringType;
     private CoreModel.MethodSymbol member;
-    private b.DisplayNodeBase propertyNode;
-    private b.CodeDocument document;
+    private ParseTree.DisplayNodeBase propertyNode;
+    private ParseTree.CodeDocument document;
     private object tag;
 
     bool ISourceElement.IsExternal() {
       return false;
     }
 
-    public ValueParameter(SourceTypeBase ownerType, CoreModel.MethodSymbol ownerMember, b.CodeDocument ownerDocument, b.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
+    public ValueParameter(SourceTypeBase ownerType, CoreModel.MethodSymbol ownerMember, ParseTree.CodeDocument ownerDocument, ParseTree.DisplayNodeBase node, CodeCompletionProvider completionProvider) {
       this.document = ownerDocument;
       this.propertyNode = node;
       this.declaringType = ownerType;
@@ -93,7 +93,7 @@ namespace a {
       }
     }
 
-    public b.SyntaxNode Node {
+    public ParseTree.SyntaxNode Node {
       get {
         return null;
       }

@@ -1,15 +1,15 @@
-namespace b {
+namespace ParseTree {
   using System;
 
   /// <summary>
   /// Code-model type for an anonymous class; each member becomes a public field-like
   /// AnonymousClassMember, and lookups scan the member array linearly.
   /// </summary>
-  public class AnonymousClass : CoreModel.TypeReference, a.ISourceElement {
+  public class AnonymousClass : CoreModel.TypeReference, CodeCompletion.ISourceElement {
     private AnonymousTypeExpression node;
     private AnonymousClassMember[] members;
 
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousTypeExpression typeNode)
+    public AnonymousClass(CodeCompletion.SymbolContext context, CodeCompletion.CodeCompletionProvider provider, AnonymousTypeExpression typeNode)
       : base (context.Document, provider)  {
       this.node = typeNode;
       AnonymousClass self = this;
@@ -42,7 +42,7 @@ namespace b {
     /// Builds members from parallel arrays; types must be at least as long as names, since types[i]
     /// is read for every name.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, string[] names, CoreModel.TypeReference[] types)
+    public AnonymousClass(CodeCompletion.SymbolContext context, CodeCompletion.CodeCompletionProvider provider, string[] names, CoreModel.TypeReference[] types)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       AnonymousClass self = this;
@@ -72,7 +72,7 @@ namespace b {
     /// Builds a new anonymous class that copies every member of baseClass and appends one more, so
     /// baseClass itself is left unchanged.
     /// </summary>
-    public AnonymousClass(a.SymbolContext context, a.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, CoreModel.TypeReference memberType)
+    public AnonymousClass(CodeCompletion.SymbolContext context, CodeCompletion.CodeCompletionProvider provider, AnonymousClass baseClass, string memberName, CoreModel.TypeReference memberType)
       : base (context.Document, provider)  {
       base.SetNames(BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName, BranoMex.Prirara.Compiler.Properties.Resources.AnonymousTypeName);
       if (baseClass == null) {

@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
   using System;
   using System.Text;
   using System.ComponentModel;
@@ -7,7 +7,7 @@ namespace b {
   /// A single member of an anonymous class, exposed to completion as a public instance field: a
   /// field of the compiler's model, whose name, type and declaring type it sets.
   /// </summary>
-  public class AnonymousClassMember : CoreModel.FieldSymbol, a.ISourceElement, a.IIndexedElement, CoreModel.IVariable  {
+  public class AnonymousClassMember : CoreModel.FieldSymbol, CodeCompletion.ISourceElement, CodeCompletion.IIndexedElement, CoreModel.IVariable  {
     private AnonymousTypeMember node;
     private string upperName;
     private int hash;
@@ -19,7 +19,7 @@ namespace b {
     /// <summary>
     /// An explicit DeclaredType takes precedence over the type inferred from the value expression.
     /// </summary>
-    public AnonymousClassMember(a.CodeCompletionProvider provider, a.SymbolContext context, AnonymousClass ownerType, AnonymousTypeMember memberNode) {
+    public AnonymousClassMember(CodeCompletion.CodeCompletionProvider provider, CodeCompletion.SymbolContext context, AnonymousClass ownerType, AnonymousTypeMember memberNode) {
       declaringType = ownerType;
       node = memberNode;
       CoreModel.ExpressionNode valueInfo = provider.InferExpressionType(context, memberNode.Expression);

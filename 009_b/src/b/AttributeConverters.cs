@@ -1,7 +1,7 @@
 using System.CodeDom;
 using System.Reflection;
 
-namespace b
+namespace ParseTree
 {
   public class MemberAttributesConverter : StandardValueConverter
   {

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// The operator of a binary expression (BinaryExpression.OperatorKind), as the parser sets it

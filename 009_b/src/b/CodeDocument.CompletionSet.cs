@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     // The editor's completion window (012 CompletionSet) asks for a new parse once while it waits
     // for typing to pause, and marks that it did so until the list is built.

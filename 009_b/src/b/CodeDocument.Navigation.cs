@@ -6,25 +6,25 @@ namespace SyntaxTree
     /// </summary>
     public class NavigationEntry
     {
-        public NavigationEntry(b.SyntaxNode node, string text)
+        public NavigationEntry(ParseTree.SyntaxNode node, string text)
         {
             Node = node;
             Text = text;
         }
 
-        public b.SyntaxNode Node { get; private set; }
+        public ParseTree.SyntaxNode Node { get; private set; }
 
         public string Text { get; private set; }
 
         /// <summary>The declaration's kind (the entry's image in the bar).</summary>
-        public b.MessageCode NodeType
+        public ParseTree.MessageCode NodeType
         {
             get { return Node.NodeType; }
         }
     }
 }
 
-namespace b
+namespace ParseTree
 {
     using System.Collections.Generic;
     using SyntaxTree;

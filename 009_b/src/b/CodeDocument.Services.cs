@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System.Collections.Generic;
 
@@ -45,7 +45,7 @@ namespace b
         /// The provider that holds the document (Host) while it is in the project; null once the file
         /// was removed. Only null (detach) or the document's own host may be set.
         /// </summary>
-        public a.CodeCompletionProvider mParent
+        public CodeCompletion.CodeCompletionProvider mParent
         {
             get { return detached ? null : host; }
             set

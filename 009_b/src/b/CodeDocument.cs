@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System;
     using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace b
     /// </summary>
     public partial class CodeDocument
     {
-        private readonly a.CodeCompletionProvider host;
+        private readonly CodeCompletion.CodeCompletionProvider host;
         private string filePath;
         private string source;
         private CompilationUnit unit;
@@ -25,13 +25,13 @@ namespace b
         private StringCollection interfaceUses = new StringCollection();
         private StringCollection implementationUses = new StringCollection();
 
-        public CodeDocument(a.CodeCompletionProvider host, string filePath)
+        public CodeDocument(CodeCompletion.CodeCompletionProvider host, string filePath)
         {
             this.host = host;
             this.filePath = filePath;
         }
 
-        public a.CodeCompletionProvider Host
+        public CodeCompletion.CodeCompletionProvider Host
         {
             get { return host; }
         }
@@ -41,7 +41,7 @@ namespace b
         /// (GlobalScope; a document keeps none of its own). Every caller passes true; null
         /// without a provider.
         /// </summary>
-        public a.SymbolTable GetSymbolTable(bool useProjectScope)
+        public CodeCompletion.SymbolTable GetSymbolTable(bool useProjectScope)
         {
             return host != null ? host.GlobalScope : null;
         }
@@ -196,7 +196,7 @@ namespace b
         }
 
         /// <summary>
-        /// Makes the source types of a freshly parsed unit (a.SourceClass, one per declared type;
+        /// Makes the source types of a freshly parsed unit (CodeCompletion.SourceClass, one per declared type;
         /// a type written in parts in this document gets its parts joined) and lists them as the
         /// document's Items. A top-level one is registered with the host by its full name, unless
         /// another document already holds that name; every one is added to pending, where the host
@@ -211,11 +211,11 @@ namespace b
             CollectDeclarations(unit, declarations);
             foreach (NamedSymbol declaration in declarations)
             {
-                a.SourceClass type = new a.SourceClass(this, declaration, host);
-                a.SourceClass existing = null;
+                CodeCompletion.SourceClass type = new CodeCompletion.SourceClass(this, declaration, host);
+                CodeCompletion.SourceClass existing = null;
                 foreach (TypeReference item in items)
                     if (string.Equals(item.FullName, type.FullName, StringComparison.OrdinalIgnoreCase))
-                        existing = item as a.SourceClass;
+                        existing = item as CodeCompletion.SourceClass;
                 if (existing != null)
                 {
                     existing.AddDeclaration(declaration);
@@ -229,7 +229,7 @@ namespace b
                     lock (host.GlobalTypes)
                     {
                         TypeReference known;
-                        if (!host.GlobalTypes.TryGetValue(type.UniqueName, out known) || (known is a.SourceClass && ((a.SourceClass)known).Document == this))
+                        if (!host.GlobalTypes.TryGetValue(type.UniqueName, out known) || (known is CodeCompletion.SourceClass && ((CodeCompletion.SourceClass)known).Document == this))
                             host.GlobalTypes[type.UniqueName] = type;
                     }
                 }
@@ -329,7 +329,7 @@ namespace b
         }
 
         /// <summary>The code model that owns the document (Host).</summary>
-        public a.CodeCompletionProvider __na40d2c8827daada3a854d3f2
+        public CodeCompletion.CodeCompletionProvider __na40d2c8827daada3a854d3f2
         {
             get { return host; }
         }
@@ -373,7 +373,7 @@ namespace b
         }
 
         /// <summary>The code model that resolves the document's names (Host).</summary>
-        public a.CodeCompletionProvider Resolver
+        public CodeCompletion.CodeCompletionProvider Resolver
         {
             get { return host; }
         }

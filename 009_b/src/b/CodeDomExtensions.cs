@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 
 /// <summary>
 /// Raised when a source reference cannot be resolved.

@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 /// <summary>
 /// Holds the async options, shared through a lazily created instance.
 /// </summary>

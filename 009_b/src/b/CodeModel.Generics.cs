@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 /// <summary>
 /// Completion item for a property, holding the syntax nodes of its read and, when set, write
 /// accessors.

@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
   using System;
 
   // The enums of CodeModelTypes.cs, moved here so that they build before the node types the
@@ -105,7 +105,7 @@ namespace b {
     Value178 = 178,
     Value179 = 179,
     Value180 = 180,
-    // A designator ("a.b(1)[2]", b.Designator): the node a dotted local name is read into.
+    // A designator ("a.b(1)[2]", ParseTree.Designator): the node a dotted local name is read into.
     _LocalName = Value180,
     Value181 = 181,
     Value182 = 182,
@@ -136,7 +136,7 @@ namespace b {
     Value207 = 207,
     Value208 = 208,
     DeclarationList = Value151,
-    // A b.ParseNode itself (its NodeType): the editor's completion window (012) checks for one holding a ':'.
+    // A ParseTree.ParseNode itself (its NodeType): the editor's completion window (012) checks for one holding a ':'.
     Parse = Value129,
     QualifiedName = Value137,
     // Node kinds the callers name; their numbers among the ValueN members are not known, so they follow the last one.
@@ -188,7 +188,7 @@ namespace b {
     Expression = 252,
     FromClause = Value194,
     GenericName = 254,
-    // A type name's generic parameter list (b.TypeParameterList, the Finish handlers' GenericParametersNode).
+    // A type name's generic parameter list (ParseTree.TypeParameterList, the Finish handlers' GenericParametersNode).
     GenericParameters = TypeParameterList,
     GenericTypeName = 256,
     Group = 257,
@@ -202,7 +202,7 @@ namespace b {
     Interface = 265,
     InterfaceDeclaration = 266,
     InvariantsSection = 267,
-    // An invocation's argument list is a b.ArgumentList (Selector, Labels).
+    // An invocation's argument list is a ParseTree.ArgumentList (Selector, Labels).
     Invocation = ArgumentList,
     JoinClause = Value193,
     Keyword = 270,
@@ -235,7 +235,7 @@ namespace b {
     OrderByClause = Value197,
     Parameter = 298,
     ParameterList = 299,
-    // The parentheses after a value (a call, a cast as T(x)) are its b.ArgumentList (ProcessSyntaxNode reads its Labels).
+    // The parentheses after a value (a call, a cast as T(x)) are its ParseTree.ArgumentList (ProcessSyntaxNode reads its Labels).
     ParensValue = ArgumentList,
     Parenthesis = 301,
     ParenthesisNode = 302,
@@ -291,19 +291,19 @@ namespace b {
     ᄭ = Identifier,
     ᄲ = 351,
     㽵 = Symbol,
-    // The uses clause (b.NameListNode, UsesClause): GetQualifiedName climbs to it for the name typed there.
+    // The uses clause (ParseTree.NameListNode, UsesClause): GetQualifiedName climbs to it for the name typed there.
     㽼 = Value176,
     㽽 = 354,
     㾈 = 355,
     㾝 = 356,
-    // The const section (b.Clause); no number of the first commit names it.
+    // The const section (ParseTree.Clause); no number of the first commit names it.
     ConstSection = 357,
-    // A method's require and ensure sections (b.RequireBlock, b.EnsureBlock).
+    // A method's require and ensure sections (ParseTree.RequireBlock, ParseTree.EnsureBlock).
     RequireSection = 358,
     EnsureSection = 359,
     // The outlining's (012 HiddenRegionBuilder): the unit's namespace (b.NamespaceDeclaration), its
-    // interface and implementation sections (b.DeclarationSection, b.DeclarationSectionNode), a
-    // method's require and ensure blocks, and the code an inactive directive skips (b.SkippedNode).
+    // interface and implementation sections (ParseTree.DeclarationSection, ParseTree.DeclarationSectionNode), a
+    // method's require and ensure blocks, and the code an inactive directive skips (ParseTree.SkippedNode).
     Namespace = Value159,
     InterfaceSection = Value145,
     ImplementationSection = Value138,
@@ -312,60 +312,60 @@ namespace b {
     UndefinedBlock = Skipped,
     // The view filter's (012 IVsTextViewHandler): a method implementation, where Extract Method is offered.
     Method = MethodDeclaration,
-    // The "forward;" after a method header (b.ForwardNode).
+    // The "forward;" after a method header (ParseTree.ForwardNode).
     Forward = 361,
-    // One type argument of a GenericArgumentsNode (b.GenericArgumentNode).
+    // One type argument of a GenericArgumentsNode (ParseTree.GenericArgumentNode).
     GenericArgument = 362,
-    // A var section and one of its declarations (b.VariableSection, b.LocalDeclaration).
+    // A var section and one of its declarations (ParseTree.VariableSection, ParseTree.LocalDeclaration).
     VarSection = 363,
     LocalDeclaration = 364,
-    // A var statement (b.LocalVarStatement).
+    // A var statement (ParseTree.LocalVarStatement).
     LocalVarStatement = 365,
     // Expression forms (b/ExpressionNodes.cs).
     CaseExpression = 366,
     PointerTypeExpression = 367,
     TypeOfExpression = 368,
     SizeOfExpression = 369,
-    // The keyword-only query clauses (b.ReverseClause, b.DistinctClause).
+    // The keyword-only query clauses (ParseTree.ReverseClause, ParseTree.DistinctClause).
     ReverseClause = Value202,
     DistinctClause = Value203,
-    // "future T" after "new" (b.FutureTypeExpression).
+    // "future T" after "new" (ParseTree.FutureTypeExpression).
     FutureTypeExpression = 372,
-    // A generic method's constraints after its header and one constraint (b.ConstraintClause, b.ConstraintNode).
+    // A generic method's constraints after its header and one constraint (ParseTree.ConstraintClause, ParseTree.ConstraintNode).
     ConstraintClause = 373,
     Constraint = 374,
     // The Visual Studio integration's (012, NodeKind) names for kinds held here: a method's
-    // declaration in a class (b.MethodNode) and its header, a uses clause (b.NameListNode), an
+    // declaration in a class (ParseTree.MethodNode) and its header, a uses clause (ParseTree.NameListNode), an
     // attribute section, a compiler directive block, a binary expression, a const section, a
-    // var section's declaration (b.LocalDeclaration) and a generic argument list (b.GenericArgumentsNode).
+    // var section's declaration (ParseTree.LocalDeclaration) and a generic argument list (ParseTree.GenericArgumentsNode).
     MethodDeclaration = Value154,
     MethodHeader = Value156,
     UsesClause = Value176,
     AttributeBlock = Value109,
-    // BufferUtil's name for an attribute section before a declaration (b.AttributeSection).
+    // BufferUtil's name for an attribute section before a declaration (ParseTree.AttributeSection).
     Annotation = Value109,
     Directive = Value122,
     Binary = BinaryExpression,
     Clause = ConstSection,
     VariableDeclaration = LocalDeclaration,
     GenericArguments = 㽽,
-    // BufferUtil's: a type reference (b.TypeNameNode, the node its help keyword climbs to), and an
-    // operator's declaration in a class — the class body makes a b.MethodNode for it, so no node
+    // BufferUtil's: a type reference (ParseTree.TypeNameNode, the node its help keyword climbs to), and an
+    // operator's declaration in a class — the class body makes a ParseTree.MethodNode for it, so no node
     // reports this kind and the buffer takes operators with the method declarations (390-399 are b6's).
     TypeReference = Value157,
     OperatorDeclaration = 390,
-    // BufferCommand's (012): a statement (b.Statement's kind).
+    // BufferCommand's (012): a statement (ParseTree.Statement's kind).
     _Statement = Value169,
-    // BufferUtil's: a statement led by a keyword (if, for, while, case, with, repeat, raise; b.Statement, its Keyword).
+    // BufferUtil's: a statement led by a keyword (if, for, while, case, with, repeat, raise; ParseTree.Statement, its Keyword).
     KeywordStatement = Value169,
-    // BufferUtil's: a try statement (b.KeywordTry), whose except or finally section guards its statements.
+    // BufferUtil's: a try statement (ParseTree.KeywordTry), whose except or finally section guards its statements.
     GuardedStatement = KeywordTry,
     // The completion window's (012 CompletionSet): an attribute section, and an operator's header
     // (MethodHeaderNode reads operator headers too).
     AttributeGroup = Value109,
     OperatorHeader = Value156,
-    // BufferUtil's: a declaration's name (b.TypeNameNode, a method header's name) and the target of
-    // an assignment (b.Designator, the node the ":=" follows).
+    // BufferUtil's: a declaration's name (ParseTree.TypeNameNode, a method header's name) and the target of
+    // an assignment (ParseTree.Designator, the node the ":=" follows).
     DeclarationName = Value157,
     Assignment = Value180,
   }

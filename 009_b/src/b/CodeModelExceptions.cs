@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 
 /// <summary>A referenced assembly could not be read while a unit was parsed (CompilationUnit reports it).</summary>
 public class AssemblyReadException : CGOSException

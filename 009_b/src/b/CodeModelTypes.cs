@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
   using System;
   using System.Collections.Generic;
 
@@ -125,7 +125,7 @@ namespace b {
   /// </summary>
   public interface ICodeFragment {
     IReturnReference GetItem(int index);
-    string GetText(a.CodeCompletionProvider provider);
+    string GetText(CodeCompletion.CodeCompletionProvider provider);
     int Count { get; }
     QualifiedName Code { get; }
     bool IsValid { get; }

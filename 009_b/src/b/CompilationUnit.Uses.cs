@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     public sealed partial class CompilationUnit
     {

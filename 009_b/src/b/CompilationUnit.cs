@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -153,7 +153,7 @@ namespace b {
         /// whose parameters and return type match the indexer, or, for a non-indexed declaration, a
         /// field whose type matches.
         /// </summary>
-        public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+        public DisplayNodeBase FindReadAccessor(IndexerDeclaration indexer, CodeCompletion.CodeCompletionProvider provider) {
             // Anything other than exactly one designator, such as an expression, returns null.
             if (indexer.ReadExpression.ChildCount!=1 || !(indexer.ReadExpression[0] is Designator)) return null;
             NamedSymbol owner=indexer.FindName();
@@ -196,7 +196,7 @@ namespace b {
         /// Mirror of FindReadAccessor for the write side; the method signature has no return part,
         /// and the indexer type is passed separately as the type to match.
         /// </summary>
-        public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+        public DisplayNodeBase FindWriteAccessor(IndexerDeclaration indexer, CodeCompletion.CodeCompletionProvider provider) {
             if (indexer.WriteExpression.ChildCount!=1 || !(indexer.WriteExpression[0] is Designator)) return null;
             NamedSymbol owner=indexer.FindName();
             if (!IsAccessorOwner(owner)) return null;
@@ -244,7 +244,7 @@ namespace b {
         /// Joins the parameter signatures in order with no separator; zero parameters gives an
         /// empty string.
         /// </summary>
-        private static string BuildParameterSignature(IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+        private static string BuildParameterSignature(IndexerDeclaration indexer, CodeCompletion.CodeCompletionProvider provider) {
             StringBuilder signature=new StringBuilder();
             for (int index=0; index<indexer.ParameterCount; index++) {
                 signature.Append(indexer.GetParameter(index).GetKey(provider));
@@ -256,7 +256,7 @@ namespace b {
         /// A field list matches if any of its fields matches; a list with null fields never
         /// matches.
         /// </summary>
-        private static bool MatchesFieldMember(DisplayNodeBase member, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+        private static bool MatchesFieldMember(DisplayNodeBase member, string name, IndexerDeclaration indexer, CodeCompletion.CodeCompletionProvider provider) {
             if (member.NodeType==MessageCode.Value114) {
                 List<FieldNode> fields=((FieldListNode)member).Fields;
                 if (fields==null) return false;
@@ -272,14 +272,14 @@ namespace b {
         /// A field declaring several names matches if any one name equals the accessor name and the
         /// field type equals the indexer type.
         /// </summary>
-        private static bool MatchesField(FieldNode field, string name, IndexerDeclaration indexer, a.CodeCompletionProvider provider) {
+        private static bool MatchesField(FieldNode field, string name, IndexerDeclaration indexer, CodeCompletion.CodeCompletionProvider provider) {
             for (int index=0; index<field.NameCount; index++) {
                 if (field.GetName(index)!=null && field.GetName(index).LowerText==name && field.FieldType.IsEqual((SyntaxNode)indexer.ReturnType, provider)) return true;
             }
             return false;
         }
 
-        public MethodNode FindDeclaration(MethodDeclaration implementation, a.CodeCompletionProvider provider) {
+        public MethodNode FindDeclaration(MethodDeclaration implementation, CodeCompletion.CodeCompletionProvider provider) {
             return FindDeclaration(implementation, provider, true, true);
         }
 
@@ -288,7 +288,7 @@ namespace b {
         /// otherwise the first candidate with the same name is returned when useFirstCandidate is
         /// set.
         /// </summary>
-        public MethodNode FindDeclaration(MethodDeclaration implementation, a.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool useFirstCandidate) {
+        public MethodNode FindDeclaration(MethodDeclaration implementation, CodeCompletion.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool useFirstCandidate) {
             MethodNode firstCandidate=null;
             bool isUnnamed=false;
             MethodHeaderNode header=implementation.Header;
@@ -331,7 +331,7 @@ namespace b {
             return null;
         }
 
-        public MethodDeclaration FindImplementation(MethodNode declaration, a.CodeCompletionProvider provider) {
+        public MethodDeclaration FindImplementation(MethodNode declaration, CodeCompletion.CodeCompletionProvider provider) {
             return FindImplementation(declaration, provider, true, true);
         }
 
@@ -340,7 +340,7 @@ namespace b {
         /// then searches the implementation section strictly first and loosely only if retryLoose
         /// is set.
         /// </summary>
-        public MethodDeclaration FindImplementation(MethodNode declaration, a.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool retryLoose) {
+        public MethodDeclaration FindImplementation(MethodNode declaration, CodeCompletion.CodeCompletionProvider provider, bool strict, [DefaultParameterValue(true)] bool retryLoose) {
             // Without an implementation section there is nothing to search.
             if (fMainNamespace==null || fMainNamespace.ImplementationSection==null) return null;
             string name;

@@ -6,7 +6,7 @@ using BranoMex.Prirara.Compiler;
 using BranoMex.Prirara.Compiler.Properties;
 using System.ComponentModel.Design;
 
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// Carries the compiled unit to event handlers; the setter lets a handler swap in another unit

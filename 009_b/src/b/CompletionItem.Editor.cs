@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     // The names the Visual Studio integration (012) reads a completion item by.
     public abstract partial class CompletionItem

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   // What the completion provider records on an entry beside its kind and name: the dotted name
   // of an entry shown as "Name (Qualifier)", the symbol it stands for and the text inserted when

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using BranoMex.Prirara.Compiler.Properties;
 
-namespace b
+namespace ParseTree
 {
 	using BranoMex.Prirara.CodeModel;
 

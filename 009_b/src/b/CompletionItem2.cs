@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// A completion entry with a fixed text: a keyword, a snippet or a member the provider lists by

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 

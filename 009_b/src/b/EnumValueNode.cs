@@ -2,7 +2,7 @@ using System.Text;
 using BranoMex.Prirara.Compiler;
 using BranoMex.Prirara.Compiler.Properties;
 using BranoMex.Prirara.CodeModel;
-namespace b
+namespace ParseTree
 {
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class EnumValueNode : DisplayNodeBase

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System.Collections.Generic;
     using System.Globalization;
@@ -168,7 +168,7 @@ namespace b
         }
 
         /// <summary>Declaring the field inserts its declaration line.</summary>
-        internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider provider)
+        internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, CodeCompletion.CodeCompletionProvider provider)
         {
             Configuration.ParseOptions entry = new Configuration.ParseOptions();
             entry.Label = GetNames();

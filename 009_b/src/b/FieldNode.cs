@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 
@@ -69,6 +69,6 @@ namespace b
         /// The entries that declaring the member inserts: the member itself first, then what it
         /// needs beside it (a property's getter and setter).
         /// </summary>
-        internal abstract Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider provider);
+        internal abstract Configuration.ParseOptions[] InternalGetExpansion(string scopeName, CodeCompletion.CodeCompletionProvider provider);
     }
 }

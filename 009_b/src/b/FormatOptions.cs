@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// The indentation the code model writes code with (SyntaxNode.AppendTabulation): tabs, or

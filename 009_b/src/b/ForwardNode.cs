@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using TokenKind = Tokens.TokenKind;
 

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   using CoreModel;
 
@@ -16,10 +16,10 @@ namespace b
       Name = element.RawName;
       DeclaringType = element.DeclaringType;
       IsStatic = true;
-      a.EnumValueMember enumValue = element as a.EnumValueMember;
+      CodeCompletion.EnumValueMember enumValue = element as CodeCompletion.EnumValueMember;
       if (enumValue != null)
         FieldType = enumValue.ResolvedType;
-      a.ConstantReference constant = element as a.ConstantReference;
+      CodeCompletion.ConstantReference constant = element as CodeCompletion.ConstantReference;
       if (constant != null)
       {
         FieldType = constant.ResolvedType;

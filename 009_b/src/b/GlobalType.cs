@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// Synthetic static class holding a namespace's free-standing methods, constants and variables;
@@ -10,20 +10,20 @@ namespace b
   public class GlobalType: TypeReference
   {
     private string namespaceName;
-    private a.CodeCompletionProvider provider;
+    private CodeCompletion.CodeCompletionProvider provider;
 
-    private List<a.IMethod> md;
+    private List<CodeCompletion.IMethod> md;
     private List<CoreModel.IConstant> mc;
     private List<IPropertyElement> mb;
 
-    public GlobalType(string aPriraraNamespace, a.CodeCompletionProvider aProvider)
+    public GlobalType(string aPriraraNamespace, CodeCompletion.CodeCompletionProvider aProvider)
       : base(null, aProvider)
     {
       namespaceName = aPriraraNamespace;
       provider = aProvider;
       SetNames(namespaceName + ".__GLOBAL", namespaceName + ".__GLOBAL");
 
-      md = new List<a.IMethod>();
+      md = new List<CodeCompletion.IMethod>();
       mc = new List<CoreModel.IConstant>();
       mb = new List<IPropertyElement>();
     }
@@ -72,7 +72,7 @@ namespace b
     /// Entries with a null or empty name are ignored here, and likewise in the two adders below;
     /// duplicates are not checked.
     /// </summary>
-    public void AddMethod(a.IMethod aMethod)
+    public void AddMethod(CodeCompletion.IMethod aMethod)
     {
       if (string.IsNullOrEmpty(aMethod.Name))
         return;
@@ -96,9 +96,9 @@ namespace b
       mb.Add(prop);
     }
 
-    public a.IMethod FindMethod(CodeDocument document, MethodHeaderNode header)
+    public CodeCompletion.IMethod FindMethod(CodeDocument document, MethodHeaderNode header)
     {
-      a.IMethod method = null;
+      CodeCompletion.IMethod method = null;
       MethodList mss = new MethodList();
       // Lookup takes the normalized header name; the header must have a name.
       GetStaticMethods(CoreModel.TypeFindMethodsMask.Instances, CoreModel.Helpers.ToUpperFast(header.Name.GetString(false)), mss);
@@ -150,7 +150,7 @@ namespace b
             continue;
         }
 
-        method = m as a.IMethod;
+        method = m as CodeCompletion.IMethod;
         break;
       }
 
@@ -186,7 +186,7 @@ namespace b
 
       for (int i = md.Count - 1; i >= 0; --i)
       {
-        a.IMethod m = md[i];
+        CodeCompletion.IMethod m = md[i];
         // For methods and variables the stored hash is read from Index.
         if (m.Index == hash && m.NormalizedName == aName)
           ls.Add(m);
@@ -216,7 +216,7 @@ namespace b
       int h = CoreModel.Helpers.GetStringHash(aName);
       for (int i = md.Count - 1; i >= 0; i--)
       {
-        a.IMethod m = md[i];
+        CodeCompletion.IMethod m = md[i];
         if (m.Index == h && m.NormalizedName == aName
           && m.GenericParameterCount > 0)
           return true;
@@ -230,7 +230,7 @@ namespace b
 
       for (int i = md.Count - 1; i >= 0; i--)
       {
-        a.IMethod m = md[i];
+        CodeCompletion.IMethod m = md[i];
         if (m.Index == h && m.NormalizedName == aName)
           return true;
       }

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// What a property or indexer declaration tells of its accessors: IsEmpty is true when it is

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// A bracketing token, "(" or ")" (ParenthesisNode) and "[" or "]" (BracketNode), that knows

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// A cached code-model element (parameter, method, property accessor, result) that can tell

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// A type as written in the source: after the colon of a result, variable, parameter or
@@ -70,7 +70,7 @@ namespace b
         /// The type as written, normalized: what a header compares when it matches by simple
         /// names.
         /// </summary>
-        public string GetKey(a.CodeCompletionProvider provider)
+        public string GetKey(CodeCompletion.CodeCompletionProvider provider)
         {
             return CoreModel.Helpers.ToUpperFast(GetString(false));
         }
@@ -79,7 +79,7 @@ namespace b
         /// The name of the type the provider resolves this to, normalized; the text as written
         /// when it does not resolve (as a parameter's key is made).
         /// </summary>
-        public string GetResolvedKey(a.CodeCompletionProvider provider)
+        public string GetResolvedKey(CodeCompletion.CodeCompletionProvider provider)
         {
             CoreModel.TypeReference symbol = provider.ResolveType(this);
             if (symbol == null)

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>Names as written in the source.</summary>
   public static class Identifiers

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Collections.Specialized;
 using BranoMex.Prirara.Compiler;
 using BranoMex.Prirara.Compiler.Properties;
-namespace b
+namespace ParseTree
 {
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public class ImportDescriptor

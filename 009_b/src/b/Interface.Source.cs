@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
     using System;
     using System.Runtime.InteropServices;
     using System.Text;
@@ -335,7 +335,7 @@ namespace b {
             return text.ToString();
         }
 
-        public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider) {
+        public override bool IsEqual(SyntaxNode other, CodeCompletion.CodeCompletionProvider provider) {
             if (other==null) return false;
             if (other is QualifiedName) {
                 // Two qualified names are equal when their lower-case text matches, so the

@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
     using System;
     using System.Globalization;
     using System.Runtime.InteropServices;
@@ -307,7 +307,7 @@ namespace b {
         /// As with properties, missing add or remove methods are ignored, so an event with no
         /// accessors is reported as static.
         /// </summary>
-        public static bool IsStaticEvent(a.EventSymbol eventSymbol) {
+        public static bool IsStaticEvent(CodeCompletion.EventSymbol eventSymbol) {
             bool result = true;
             if (eventSymbol.AddMethod != null && !eventSymbol.AddMethod.IsStatic) return false;
             if (eventSymbol.RemoveMethod != null && !eventSymbol.RemoveMethod.IsStatic) return false;
@@ -329,7 +329,7 @@ namespace b {
         /// True only if every event accessor that is present is virtual. An event with no add or
         /// remove method counts as virtual.
         /// </summary>
-        public static bool IsVirtualEvent(a.EventSymbol eventSymbol) {
+        public static bool IsVirtualEvent(CodeCompletion.EventSymbol eventSymbol) {
             bool result = true;
             if (eventSymbol.AddMethod != null && !eventSymbol.AddMethod.IsVirtual) return false;
             if (eventSymbol.RemoveMethod != null && !eventSymbol.RemoveMethod.IsVirtual) return false;

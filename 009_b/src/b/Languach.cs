@@ -1,6 +1,6 @@
 // The Finish handlers name a type name's generic parameter list (the TypeParameterList child of a TypeNameNode) GenericParametersNode.
-global using GenericParametersNode = b.TypeParameterList;
-namespace b
+global using GenericParametersNode = ParseTree.TypeParameterList;
+namespace ParseTree
 {
 	using System;
 	using System.Collections.Generic;

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
 #pragma warning disable 108
 

@@ -1,6 +1,6 @@
 using BranoMex.Prirara.CodeModel;
 
-namespace b {
+namespace ParseTree {
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public class MemberHint : CompletionItem {
         private CoreModel.MemberEntry member;
@@ -111,7 +111,7 @@ namespace b {
                 description = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Override from {0}", Helpers.GetDisplayTypeName(ownerType));
                 // A documentation summary is added only when one exists for the id. It goes on a
                 // new CRLF line under the "Override from" header.
-                string summary = a.CodeCompletionProvider.Documentation.GetSummary(memberId);
+                string summary = CodeCompletion.CodeCompletionProvider.Documentation.GetSummary(memberId);
                 if (!(string.IsNullOrEmpty(summary))) description = description + "\r\n" + summary;
             }
             return description;
@@ -223,7 +223,7 @@ namespace b {
             int count; string signature = ""; Configuration.ParseOptions[] entries = default;
             CoreModel.IEventSymbol eventMember; string typeName;
             object[] args;
-            a.FieldMember field;
+            CodeCompletion.FieldMember field;
             Member method;
             System.Text.StringBuilder declaration, implementation, parameters, signatureText;
             int index, last;
@@ -236,7 +236,7 @@ namespace b {
                 // Events are declared as "Name : Type; override;" and get no implementation body.
                 entries[0].Declaration = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} : {1}; override;", member.Name, typeName);
                 entries[0].Signature = ToIdTypeName(typeName); break;
-            case System.Reflection.MemberTypes.Field: field = (a.FieldMember)member.Symbol;
+            case System.Reflection.MemberTypes.Field: field = (CodeCompletion.FieldMember)member.Symbol;
                 entries = new Configuration.ParseOptions[1]; entries[0] = new Configuration.ParseOptions();
                 entries[0].Label = member.Name;
                 entries[0].Verbosity = Configuration.Verbosity.Field;

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   using CoreModel;
 
@@ -16,8 +16,8 @@ namespace b
       {
         get
         {
-          if (symbol is a.EventSymbol)
-            return KeywordRegistry.ToAccessLevel(((a.EventSymbol)symbol).Source.Scope);
+          if (symbol is CodeCompletion.EventSymbol)
+            return KeywordRegistry.ToAccessLevel(((CodeCompletion.EventSymbol)symbol).Source.Scope);
           if (symbol is FieldSymbol)
             return Helpers.ToAccessLevel(((FieldSymbol)symbol).Visibility);
           return AccessLevel.Default;

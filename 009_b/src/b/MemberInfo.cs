@@ -1,12 +1,12 @@
 using System.Globalization;
 using System.Text;
-using a;
+using CodeCompletion;
 using Comments;
 using Configuration;
 using CoreModel;
 using PropertyAccess = BranoMex.Prirara.CodeModel.PropertyAccess;
 
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// Completion entry for one member of a type: picks the list icon from member kind and

@@ -3,7 +3,7 @@ using System.Text;
 using BranoMex.Prirara.Compiler;
 using BranoMex.Prirara.Compiler.Properties;
 using BranoMex.Prirara.CodeModel;
-namespace b
+namespace ParseTree
 {
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public sealed class MethodHeaderNode : SyntaxNode
@@ -165,7 +165,7 @@ namespace b
 		/// Two headers are equal when both names are null, or both are set and equal, and Matches
 		/// also holds.
 		/// </summary>
-		public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+		public override bool IsEqual(SyntaxNode other, CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (other == null)
 				return false;
@@ -189,7 +189,7 @@ namespace b
 			return result;
 		}
 		
-		public bool Matches(MethodHeaderNode other, a.CodeCompletionProvider provider)
+		public bool Matches(MethodHeaderNode other, CodeCompletion.CodeCompletionProvider provider)
 		{
 			return this.Matches(other, provider, true);
 		}
@@ -198,7 +198,7 @@ namespace b
 		/// Compares kind, parameters, return type and the class-member flag. A method matches a
 		/// procedure when it has no return type, and a function when it has one.
 		/// </summary>
-		public bool Matches(MethodHeaderNode other, a.CodeCompletionProvider provider, bool compareSimpleNames)
+		public bool Matches(MethodHeaderNode other, CodeCompletion.CodeCompletionProvider provider, bool compareSimpleNames)
 		{
 			bool kindMatches, parametersMatch, returnTypeMatches;
 			bool result = false;
@@ -248,7 +248,7 @@ namespace b
 		/// Kind must be in the given set; parameters are compared as simple-name text, where an
 		/// empty string stands for no list.
 		/// </summary>
-		public bool Matches(BranoMex.Prirara.CodeModel.MethodHeaderTypes kinds, string parameterText, IReturnReference otherReturnType, bool isClass, a.CodeCompletionProvider provider)
+		public bool Matches(BranoMex.Prirara.CodeModel.MethodHeaderTypes kinds, string parameterText, IReturnReference otherReturnType, bool isClass, CodeCompletion.CodeCompletionProvider provider)
 		{
 			bool kindMatches, parametersMatch, returnTypeMatches;
 			bool result = false;
@@ -263,7 +263,7 @@ namespace b
 		/// <summary>
 		/// Kind is not compared here; an empty string stands for no parameters or no return type.
 		/// </summary>
-		public bool Matches(string parameterText, string returnTypeText, bool isClass, a.CodeCompletionProvider provider)
+		public bool Matches(string parameterText, string returnTypeText, bool isClass, CodeCompletion.CodeCompletionProvider provider)
 		{
 			bool parametersMatch, returnTypeMatches;
 			bool result = false;

@@ -1,8 +1,8 @@
 // The designer's finder of a method's implementation is named MethodLocator (DesignerClassInfo)
 // and MethodMatcher (FirstPassViewSetUpdater): one class.
-global using MethodMatcher = b.MethodLocator;
+global using MethodMatcher = ParseTree.MethodLocator;
 
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// Finds the implementation of a method declared in a class: the method body in the unit of
@@ -10,7 +10,7 @@ namespace b
     /// </summary>
     public static class MethodLocator
     {
-        public static MethodDeclaration FindMatchingMethod(SyntaxNode scope, MethodHeaderNode header, a.CodeCompletionProvider provider)
+        public static MethodDeclaration FindMatchingMethod(SyntaxNode scope, MethodHeaderNode header, CodeCompletion.CodeCompletionProvider provider)
         {
             MethodNode declaration = header == null ? null : header.Parent as MethodNode;
             CompilationUnit unit = scope == null ? null : (scope as CompilationUnit ?? scope.Root);

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// A method declared in a class or interface section: its header (kind keyword, name,

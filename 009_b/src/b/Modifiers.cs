@@ -8,7 +8,7 @@ using BranoMex.Prirara.Compiler;
 // The scanner kinds TokenList.CurrentKind returns.
 using TokenType = Tokens.TokenKind;
 
-namespace b {
+namespace ParseTree {
 
   /// <summary>
   /// Parses a keyword, an optional "Name:" label, a comma-separated type list, an optional
@@ -110,9 +110,9 @@ namespace b {
   /// cached.
   /// </summary>
   [type: StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-  public class GenericNameSymbol : a.ISymbolSource, a.IIndexedElement, ISymbolReference {
+  public class GenericNameSymbol : CodeCompletion.ISymbolSource, CodeCompletion.IIndexedElement, ISymbolReference {
     private CodeDocument fDocument;
-    private a.CodeCompletionProvider fProvider;
+    private CodeCompletion.CodeCompletionProvider fProvider;
     private TypeReference fOwner;
     private int fIndex;
     private LocalDeclaration fTypedNode;
@@ -122,7 +122,7 @@ namespace b {
 
     public bool ComputeIsExternal() => false;
 
-    public GenericNameSymbol(LocalDeclaration aNode, int aIndex, TypeReference aOwner, a.CodeCompletionProvider aProvider, CodeDocument aDocument) {
+    public GenericNameSymbol(LocalDeclaration aNode, int aIndex, TypeReference aOwner, CodeCompletion.CodeCompletionProvider aProvider, CodeDocument aDocument) {
       fTypedNode = aNode;
       fIndex = aIndex;
       fOwner = aOwner;

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System;
     using System.Collections.Specialized;

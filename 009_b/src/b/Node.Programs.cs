@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace b
+namespace ParseTree
 {
   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
   public sealed partial class Statement : SyntaxNode

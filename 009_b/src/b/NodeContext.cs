@@ -1,22 +1,22 @@
-namespace b
+namespace ParseTree
 {
     public class NodeContext
     {
-        private static a.CodeCompletionProvider m_CompletionProvider;
+        private static CodeCompletion.CodeCompletionProvider m_CompletionProvider;
 
         /// <summary>
         /// Lazily creates a default provider on first access, which is not thread-safe.
         /// HasDefaultScope reports false until the provider has been created or assigned.
         /// </summary>
-        private static a.CodeCompletionProvider GetCompletionProvider()
+        private static CodeCompletion.CodeCompletionProvider GetCompletionProvider()
         {
             if (m_CompletionProvider == null)
-                m_CompletionProvider = new a.CodeCompletionProvider("", null);
+                m_CompletionProvider = new CodeCompletion.CodeCompletionProvider("", null);
 
             return m_CompletionProvider;
         }
 
-        public static a.CodeCompletionProvider CompletionProvider
+        public static CodeCompletion.CodeCompletionProvider CompletionProvider
         {
             get { return GetCompletionProvider(); }
             set { m_CompletionProvider = value; }

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     // names the code model's callers (a/) give to members these nodes hold under
     // other names.

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     // Interfaces the first commit's declaration nodes implement. No caller reads a node through
     // them, so they carry no members.

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
 	[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 	public class KeywordExpression1 : ParseNode
@@ -151,7 +151,7 @@ namespace b
 			return result.ToString();
 		}
 
-		public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+		public override bool IsEqual(SyntaxNode other, CodeCompletion.CodeCompletionProvider provider)
 		{
 			// A null list counts as equal only to a list whose key is empty, which lets "no
 			// parentheses" match "()".
@@ -164,7 +164,7 @@ namespace b
 			return result;
 		}
 
-		public string GetResolvedKey(a.CodeCompletionProvider provider)
+		public string GetResolvedKey(CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (resolvedKey == null)
 			{
@@ -188,7 +188,7 @@ namespace b
 			return resolvedKey;
 		}
 
-		public string GetKey(a.CodeCompletionProvider provider)
+		public string GetKey(CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (key == null)
 			{
@@ -353,7 +353,7 @@ namespace b
 			for (int index = 0; index < names.Count; index++) { if (index > 0) result.Append(", "); result.Append(names[index].GetString(false)); }
 			return result.ToString();
 		}
-		public string GetResolvedKey(a.CodeCompletionProvider provider)
+		public string GetResolvedKey(CodeCompletion.CodeCompletionProvider provider)
 		{
 			// The key is cached on first use and never recomputed. The provider passed on that
 			// first call fixes the result for later calls.
@@ -392,7 +392,7 @@ namespace b
 		/// Like GetResolvedKey, but it uses only the written type text and never consults the
 		/// provider. An alias and its target therefore produce different keys here.
 		/// </summary>
-		public string GetKey(a.CodeCompletionProvider provider)
+		public string GetKey(CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (key == null)
 			{

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   // Kinds the parse tree's files name. The ValueN members are the placeholders the files use
   // (ValueN = N); the named ones are the names the callers use, their numbers not known.

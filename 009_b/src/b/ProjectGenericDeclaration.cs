@@ -1,5 +1,5 @@
-namespace b {
-  using a;
+namespace ParseTree {
+  using CodeCompletion;
   using CoreModel;
 
   /// <summary>

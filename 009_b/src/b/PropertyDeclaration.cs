@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System;
     using System.Collections.Generic;
@@ -10,7 +10,7 @@ namespace b
     /// Parsed "property" declaration: name, optional bracketed index parameters, a return type,
     /// optional read and write keywords and a terminating semicolon.
     /// </summary>
-    public sealed class PropertyDeclaration : FieldNode, IAccessorInfo, a.PropertyDeclaration
+    public sealed class PropertyDeclaration : FieldNode, IAccessorInfo, CodeCompletion.PropertyDeclaration
     {
         private bool m_HasRead;
         private bool m_HasWrite;
@@ -46,13 +46,13 @@ namespace b
         /// The declared type as a signature name: the resolved type's normalized name, the text as
         /// written when it does not resolve.
         /// </summary>
-        private string ReturnTypeKey(a.CodeCompletionProvider provider)
+        private string ReturnTypeKey(CodeCompletion.CodeCompletionProvider provider)
         {
             IReturnReference type = m_ReturnType as IReturnReference;
             return type == null ? "" : type.GetResolvedKey(provider);
         }
 
-        internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, a.CodeCompletionProvider serviceProvider)
+        internal override Configuration.ParseOptions[] InternalGetExpansion(string scopeName, CodeCompletion.CodeCompletionProvider serviceProvider)
         {
 
             System.Text.StringBuilder data = new System.Text.StringBuilder();
@@ -375,7 +375,7 @@ namespace b
         /// The parameter string is computed once and cached. Later calls ignore the provider
         /// argument.
         /// </summary>
-        public string GetParameterString(a.CodeCompletionProvider provider)
+        public string GetParameterString(CodeCompletion.CodeCompletionProvider provider)
         {
             if (m_ParameterString == null)
             {

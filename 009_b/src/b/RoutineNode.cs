@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     /// <summary>
     /// A method in the parse tree, declared (MethodNode) or implemented (MethodDeclaration): its

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// Base of the converters that show a fixed list of values under display names (the code

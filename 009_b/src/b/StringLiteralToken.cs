@@ -1,6 +1,6 @@
 using System;
 
-namespace b
+namespace ParseTree
 {
   internal class StringLiteralToken : BranoMex.Prirara.TokenWrapper.TokenItem
   {

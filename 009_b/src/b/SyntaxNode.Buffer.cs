@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     // The names the buffer editor (012's BufferUtil) reads the parse tree by, for what the nodes
     // hold under other names.
@@ -45,16 +45,16 @@ namespace b
 /// <summary>The buffer editor's names for a type declaration's name (012's BufferUtil reads them without importing b).</summary>
 public static class BufferNodeNames
 {
-    /// <summary>The source declaration node (a.ISourceElement.Node) of what an operand's first child names in the unit's document.</summary>
-    internal static b.DisplayNodeBase DeclarationOf(b.CompilationUnit unit, b.SyntaxNode operand, a.CodeCompletionProvider provider)
+    /// <summary>The source declaration node (CodeCompletion.ISourceElement.Node) of what an operand's first child names in the unit's document.</summary>
+    internal static ParseTree.DisplayNodeBase DeclarationOf(ParseTree.CompilationUnit unit, ParseTree.SyntaxNode operand, CodeCompletion.CodeCompletionProvider provider)
     {
         if (operand == null || operand.ChildCount == 0 || unit.UnitOptions == null)
             return null;
-        a.ISourceElement source = provider.GetSymbolAt(unit.UnitOptions, operand.GetChild(0)) as a.ISourceElement;
-        return source == null ? null : source.Node as b.DisplayNodeBase;
+        CodeCompletion.ISourceElement source = provider.GetSymbolAt(unit.UnitOptions, operand.GetChild(0)) as CodeCompletion.ISourceElement;
+        return source == null ? null : source.Node as ParseTree.DisplayNodeBase;
     }
 
-    extension(b.NamedSymbol declaration)
+    extension(ParseTree.NamedSymbol declaration)
     {
         /// <summary>The declared name without its qualifier (the name node's last identifier).</summary>
         public string Name
@@ -75,39 +75,39 @@ public static class BufferNodeNames
         }
 
         /// <summary>The declared name's node (NameNode), whose Qualifier is the part before the name.</summary>
-        public b.QualifiedName Qualifier
+        public ParseTree.QualifiedName Qualifier
         {
             get { return declaration.NameNode; }
         }
 
         /// <summary>What the declaration declares, by its node kind (a class, a record, an interface, or another type).</summary>
-        public b.ContainerKind Kind
+        public ParseTree.ContainerKind Kind
         {
             get
             {
                 switch (declaration.NodeType)
                 {
-                    case b.MessageCode.Value112: return b.ContainerKind.Class;
-                    case b.MessageCode.Value144: return b.ContainerKind.Record;
-                    case b.MessageCode.Value166: return b.ContainerKind.Interface;
-                    default: return b.ContainerKind.Other;
+                    case ParseTree.MessageCode.Value112: return ParseTree.ContainerKind.Class;
+                    case ParseTree.MessageCode.Value144: return ParseTree.ContainerKind.Record;
+                    case ParseTree.MessageCode.Value166: return ParseTree.ContainerKind.Interface;
+                    default: return ParseTree.ContainerKind.Other;
                 }
             }
         }
     }
 
-    extension(b.QualifiedName name)
+    extension(ParseTree.QualifiedName name)
     {
         /// <summary>The first identifier of a qualified name ("TOuter" of "TOuter.TInner"); null for a name of one identifier.</summary>
-        public b.SyntaxNode Qualifier
+        public ParseTree.SyntaxNode Qualifier
         {
             get
             {
-                b.SyntaxNode first = null;
+                ParseTree.SyntaxNode first = null;
                 int count = 0;
                 for (int i = 0; i < name.ChildCount; i++)
                 {
-                    if (name[i] is b.Identifier)
+                    if (name[i] is ParseTree.Identifier)
                     {
                         if (count == 0)
                             first = name[i];
@@ -119,16 +119,16 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.SectionNode section)
+    extension(ParseTree.SectionNode section)
     {
         /// <summary>The section's type sections (UsesClauses), as the rename walks the interface's classes.</summary>
-        public System.Collections.Generic.List<b.TypeSection> TypeSections
+        public System.Collections.Generic.List<ParseTree.TypeSection> TypeSections
         {
             get { return section.UsesClauses; }
         }
     }
 
-    extension(b.TypeNameNode name)
+    extension(ParseTree.TypeNameNode name)
     {
         /// <summary>The name's last part with its generic arguments (LeafName): a method implementation's own name.</summary>
         public string Name
@@ -143,21 +143,21 @@ public static class BufferNodeNames
         }
 
         /// <summary>Where the type part of a method's name ends ("TCircle" of "TCircle.Area": the identifier before the last); the last identifier's end for a name of one, the node's for one without.</summary>
-        public b.SourcePosition GetNameEndPoint(bool inclusive)
+        public ParseTree.SourcePosition GetNameEndPoint(bool inclusive)
         {
-            b.SyntaxNode last = null;
+            ParseTree.SyntaxNode last = null;
             for (int i = name.ChildCount - 1; i >= 0; i--)
             {
-                if (name[i] is b.Identifier && last != null)
+                if (name[i] is ParseTree.Identifier && last != null)
                     return name[i].GetEndPoint(inclusive);
-                if (name[i] is b.Identifier)
+                if (name[i] is ParseTree.Identifier)
                     last = name[i];
             }
             return last != null ? last.GetEndPoint(inclusive) : name.GetEndPoint(inclusive);
         }
     }
 
-    extension(b.CompilationUnit unit)
+    extension(ParseTree.CompilationUnit unit)
     {
         /// <summary>Adds the method implementations of the class called name (lower case) to result (FindAllInstances).</summary>
         public void FindMethods(string name, System.Collections.ArrayList result)
@@ -166,25 +166,25 @@ public static class BufferNodeNames
         }
 
         /// <summary>The node that starts on the line or spans it (FindNodeLeft); null when there is none.</summary>
-        public b.SyntaxNode FindByLine(int line)
+        public ParseTree.SyntaxNode FindByLine(int line)
         {
             return unit.FindNodeLeft(line);
         }
 
         /// <summary>The declaration in source of the name a binary expression's left operand is (its first child resolved by the provider); null when it is no source declaration.</summary>
-        public b.DisplayNodeBase FindLeftDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        public ParseTree.DisplayNodeBase FindLeftDeclaration(ParseTree.BinaryExpression binary, CodeCompletion.CodeCompletionProvider provider)
         {
             return BufferNodeNames.DeclarationOf(unit, binary.Left, provider);
         }
 
         /// <summary>The declaration in source of the name a binary expression's right operand is; null when it is no source declaration.</summary>
-        public b.DisplayNodeBase FindRightDeclaration(b.BinaryExpression binary, a.CodeCompletionProvider provider)
+        public ParseTree.DisplayNodeBase FindRightDeclaration(ParseTree.BinaryExpression binary, CodeCompletion.CodeCompletionProvider provider)
         {
             return BufferNodeNames.DeclarationOf(unit, binary.Right, provider);
         }
     }
 
-    extension(b.MethodHeaderNode header)
+    extension(ParseTree.MethodHeaderNode header)
     {
         /// <summary>A class (static) method (IsClassMember).</summary>
         public bool IsClassMethod
@@ -199,10 +199,10 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.ItemsCollection messages)
+    extension(ParseTree.ItemsCollection messages)
     {
         /// <summary>The most severe message's severity (GetHighestSeverity).</summary>
-        public b.MessageSeverity HighestSeverity()
+        public ParseTree.MessageSeverity HighestSeverity()
         {
             return messages.GetHighestSeverity();
         }
@@ -247,7 +247,7 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.BinaryExpression binary)
+    extension(ParseTree.BinaryExpression binary)
     {
         /// <summary>Whether the left operand was parsed (Left is set).</summary>
         public bool HasLeft
@@ -262,22 +262,22 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.DeclarationList body)
+    extension(ParseTree.DeclarationList body)
     {
         /// <summary>The body's "begin" keyword node (its first child); null when the body does not start with one.</summary>
-        public b.SyntaxNode BeginBlock
+        public ParseTree.SyntaxNode BeginBlock
         {
-            get { return body.ChildCount > 0 && body[0] is b.KeywordNode ? body[0] : null; }
+            get { return body.ChildCount > 0 && body[0] is ParseTree.KeywordNode ? body[0] : null; }
         }
 
         /// <summary>The body's closing "end" keyword node (its last keyword child); null when it has none.</summary>
-        public b.SyntaxNode EndNode
+        public ParseTree.SyntaxNode EndNode
         {
             get
             {
                 for (int i = body.ChildCount - 1; i > 0; i--)
                 {
-                    if (body[i] is b.KeywordNode)
+                    if (body[i] is ParseTree.KeywordNode)
                         return body[i];
                 }
                 return null;
@@ -285,39 +285,39 @@ public static class BufferNodeNames
         }
     }
 
-    extension(b.LocalDeclaration variable)
+    extension(ParseTree.LocalDeclaration variable)
     {
         /// <summary>The declaration's initial value (Expression); null when none is written.</summary>
-        public b.ParseNode Body
+        public ParseTree.ParseNode Body
         {
             get { return variable.Expression; }
         }
     }
 
-    extension(a.SourceClass type)
+    extension(CodeCompletion.SourceClass type)
     {
         /// <summary>The declaration node of the type's part at the index (Declarations[index]).</summary>
-        public b.NamedSymbol GetNode(int index)
+        public ParseTree.NamedSymbol GetNode(int index)
         {
             return type.Declarations[index];
         }
     }
 
-    extension(b.CodeDocument document)
+    extension(ParseTree.CodeDocument document)
     {
         /// <summary>The project's model that resolves the document's names (Host).</summary>
-        public a.CodeCompletionProvider Resolver
+        public CodeCompletion.CodeCompletionProvider Resolver
         {
             get { return document.Host; }
         }
     }
 
-    extension(b.KeywordRegistry)
+    extension(ParseTree.KeywordRegistry)
     {
         /// <summary>The language's reserved words (Keywords, case-insensitive), as a generated header escapes a type name that is one.</summary>
-        public static b.KeywordTable Reserved
+        public static ParseTree.KeywordTable Reserved
         {
-            get { return b.KeywordRegistry.Keywords; }
+            get { return ParseTree.KeywordRegistry.Keywords; }
         }
     }
 }

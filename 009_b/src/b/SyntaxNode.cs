@@ -3,10 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text;
-using a;
+using CodeCompletion;
 using BranoMex.Prirara.Compiler.Properties;
 
-namespace b
+namespace ParseTree
 {
     using TokenKind = Tokens.TokenKind;
     using TokenCategory = Tokens.TokenCategory;
@@ -613,7 +613,7 @@ namespace b
         /// Two nodes are equal when they are of one kind and their text matches without regard to
         /// case; subclasses compare by their own keys and fall back to this.
         /// </summary>
-        public virtual bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+        public virtual bool IsEqual(SyntaxNode other, CodeCompletion.CodeCompletionProvider provider)
         {
             return other != null && other.NodeType == NodeType
                 && string.Equals(other.NormalizedText, NormalizedText, StringComparison.OrdinalIgnoreCase);

@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 
 /// <summary>
 /// Summary description for Thread.

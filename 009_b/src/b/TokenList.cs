@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 using BranoMex.Prirara.TokenWrapper;
 using TokenKind = Tokens.TokenKind;
 
-namespace b
+namespace ParseTree
 {
   public class TokenList : List<BranoMex.Prirara.TokenWrapper.TokenItem>, Ⴤ.ITokenSink
   {

@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 
@@ -58,7 +58,7 @@ namespace b
     }
 }
 
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 
@@ -105,7 +105,7 @@ namespace b
     }
 }
 
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 
@@ -153,7 +153,7 @@ namespace b
     }
 }
 
-namespace b
+namespace ParseTree
 {
     using BranoMex.Prirara.TokenWrapper;
 

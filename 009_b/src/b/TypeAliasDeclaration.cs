@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
 
   /// <summary>
   /// Parses "Name = Type;" as a type alias (the type a type reference); a missing semicolon is

@@ -3,7 +3,7 @@ using System.Text;
 using BranoMex.Prirara.Compiler;
 using BranoMex.Prirara.Compiler.Properties;
 using BranoMex.Prirara.CodeModel;
-namespace b
+namespace ParseTree
 {
 	[global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet=global::System.Runtime.InteropServices.CharSet.Auto)]
 	public class TypeNameNode : SyntaxNode
@@ -245,7 +245,7 @@ namespace b
 		/// <summary>
 		/// Type names compare by NormalizedText alone; when that differs, the result is false.
 		/// </summary>
-		public override bool IsEqual(SyntaxNode other, a.CodeCompletionProvider provider)
+		public override bool IsEqual(SyntaxNode other, CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (other == null)
 				return false;

@@ -1,4 +1,4 @@
-namespace b;
+namespace ParseTree;
 /// <summary>
 /// Completion item whose description is built on demand by the given provider from the stored
 /// value.
@@ -6,11 +6,11 @@ namespace b;
 public class TyperefMessage : CompletionItem
 {
 	private object mValue;
-	private a.CodeCompletionProvider mFormat;
+	private CodeCompletion.CodeCompletionProvider mFormat;
 
 	protected override string IntGetDescription() => mFormat.GetMessage(mValue);
 
-	public TyperefMessage(Operator context, string aCode, a.CodeCompletionProvider aFormat, object aValue) : base(context, aCode)
+	public TyperefMessage(Operator context, string aCode, CodeCompletion.CodeCompletionProvider aFormat, object aValue) : base(context, aCode)
 	{
 		mFormat = aFormat;
 		mValue = aValue;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 
-namespace b
+namespace ParseTree
 {
     public sealed class ParsedDelegateType : NamedSymbol
     {
@@ -172,7 +172,7 @@ namespace b
     }
 }
 
-namespace a
+namespace CodeCompletion
 {
     /// <summary>
     /// One of the members a delegate type implicitly has: Invoke, BeginInvoke, EndInvoke, or the
@@ -188,10 +188,10 @@ namespace a
         private int _nameHash;
         private string _upperName;
         private DelegateMethodKind _kind;
-        private a.ResultParameter _result;
+        private CodeCompletion.ResultParameter _result;
         private CoreModel.ParameterSymbol[] _parameters;
-        private b.ParsedDelegateType _declaration;
-        private b.CodeDocument _document;
+        private ParseTree.ParsedDelegateType _declaration;
+        private ParseTree.CodeDocument _document;
 
         public override int ParameterCount
         {
@@ -245,8 +245,8 @@ namespace a
                 case DelegateMethodKind.Invoke:
                 case DelegateMethodKind.BeginInvoke:
                     List<CoreModel.ParameterSymbol> list = new List<CoreModel.ParameterSymbol>();
-                    b.ParsedDelegateType declaration = _declaration;
-                    b.ParameterList inner = declaration != null ? declaration.Inner : null;
+                    ParseTree.ParsedDelegateType declaration = _declaration;
+                    ParseTree.ParameterList inner = declaration != null ? declaration.Inner : null;
                     if (inner != null)
                     {
                         for (int i = 0; i < _declaration.Inner.GetCount(); i++)
@@ -257,19 +257,19 @@ namespace a
                             // parameters: a, b and s.
                             for (int j = 0; j < _declaration.Inner.GetItem(i).Names.Count; j++)
                             {
-                                list.Add(new a.ParameterElement(_declaration.Inner.GetItem(i), Document, j, this, _owner, _provider));
+                                list.Add(new CodeCompletion.ParameterElement(_declaration.Inner.GetItem(i), Document, j, this, _owner, _provider));
                             }
                         }
                     }
                     // Invoke returns the declared result type, which may be absent for a
                     // procedure. BeginInvoke builds its result from a null element.
                     if (_kind == DelegateMethodKind.Invoke)
-                        _result = new a.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
+                        _result = new CodeCompletion.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
                     else
                     {
                         list.Add(new SyntheticParameter(this, "callback", _provider.FindType("SYSTEM.ASYNCCALLBACK")));
                         list.Add(new SyntheticParameter(this, "asyncState", _provider.FindType("SYSTEM.OBJECT")));
-                        _result = new a.ResultParameter(null, _document, this, _owner, _provider);
+                        _result = new CodeCompletion.ResultParameter(null, _document, this, _owner, _provider);
                     }
                     _parameters = list.ToArray();
                     break;
@@ -290,7 +290,7 @@ namespace a
                     {
                         new SyntheticParameter(this, "asyncResult", _provider.FindType("SYSTEM.IASYNCRESULT"))
                     };
-                    _result = new a.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
+                    _result = new CodeCompletion.ResultParameter(_declaration.Element, _document, this, _owner, _provider);
                     break;
             }
         }
@@ -324,7 +324,7 @@ namespace a
         /// The owner's Provider is expected to be a CodeCompletionProvider. The "as" cast otherwise
         /// leaves _provider null, and building the synthetic parameters later would throw.
         /// </summary>
-        public DelegateMethod(DelegateMethodKind aKind, b.ParsedDelegateType aDeclaration, TypeReference aOwner, b.CodeDocument aDocument)
+        public DelegateMethod(DelegateMethodKind aKind, ParseTree.ParsedDelegateType aDeclaration, TypeReference aOwner, ParseTree.CodeDocument aDocument)
         {
             switch (aKind)
             {
@@ -361,7 +361,7 @@ namespace a
 
         public string Documentation { get { return ""; } }
 
-        public b.SyntaxNode Node { get { return _declaration; } }
+        public ParseTree.SyntaxNode Node { get { return _declaration; } }
 
         public object Tag
         {
@@ -406,7 +406,7 @@ namespace a
             get { return _kind == DelegateMethodKind.Method ? CoreModel.MethodKind2.Constructor : CoreModel.MethodKind2.Method; }
         }
 
-        public b.AttributeSectionCollection Attributes { get { return null; } }
+        public ParseTree.AttributeSectionCollection Attributes { get { return null; } }
 
         public bool IsAccessibleOutside { get { return true; } }
 
@@ -428,9 +428,9 @@ namespace a
 
         public bool IsGeneric { get { return false; } }
 
-        public b.CodeDocument Document { get { return _document; } }
+        public ParseTree.CodeDocument Document { get { return _document; } }
 
-        public b.MethodDeclaration Scope { get { return null; } }
+        public ParseTree.MethodDeclaration Scope { get { return null; } }
 
         public CoreModel.Category SymbolKind { get { return CoreModel.Category.Method; } }
 
@@ -438,13 +438,13 @@ namespace a
 
         public bool IsVisible { get { return true; } }
 
-        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
         bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
         bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
         bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
         string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }
@@ -613,12 +613,12 @@ namespace a
 
         public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
-        public b.SyntaxNode Node { get { return null; } }
+        public ParseTree.SyntaxNode Node { get { return null; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
-        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
+        public ParseTree.CodeDocument Document { get { return _owner.Document as ParseTree.CodeDocument; } }
 
         public int Order { get { return 0; } }
 
@@ -695,9 +695,9 @@ namespace a
 
         public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
-        public b.AttributeSectionCollection Attributes { get { return null; } }
+        public ParseTree.AttributeSectionCollection Attributes { get { return null; } }
 
-        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
+        public ParseTree.CodeDocument Document { get { return _owner.Document as ParseTree.CodeDocument; } }
 
         public ObsoleteAttribute ObsoleteInfo { get { return null; } }
 
@@ -743,7 +743,7 @@ namespace a
 
         public bool IsGeneric { get { return false; } }
 
-        public b.MethodDeclaration Scope { get { return null; } }
+        public ParseTree.MethodDeclaration Scope { get { return null; } }
 
         public bool IsClassMember { get { return IsStatic; } }
 
@@ -753,7 +753,7 @@ namespace a
 
         public CoreModel.TypeReference ReturnType { get { return Result.ParameterType; } }
 
-        public b.SyntaxNode Node { get { return null; } }
+        public ParseTree.SyntaxNode Node { get { return null; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
@@ -765,13 +765,13 @@ namespace a
 
         public bool IsVisible { get { return true; } }
 
-        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
         bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
         bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
         bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
         string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }
@@ -830,7 +830,7 @@ namespace a
 
         public CoreModel.Category Access { get { return CoreModel.Category.Parameter; } }
 
-        public b.SyntaxNode Node { get { return null; } }
+        public ParseTree.SyntaxNode Node { get { return null; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
@@ -931,12 +931,12 @@ namespace a
 
         public bool CanRead { get { return true; } }
 
-        public b.SyntaxNode Node { get { return null; } }
+        public ParseTree.SyntaxNode Node { get { return null; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
         public string Documentation { get { return ""; } }
-        public b.CodeDocument Document { get { return _owner.Document as b.CodeDocument; } }
+        public ParseTree.CodeDocument Document { get { return _owner.Document as ParseTree.CodeDocument; } }
 
         public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
@@ -955,12 +955,12 @@ namespace a
         private int _nameHash;
         private AccessorMethod _constAccessor;
         private AccessorMethod _readAccessor;
-        private a.ParameterElement[] _parameters;
-        private a.ResultParameter _result;
+        private CodeCompletion.ParameterElement[] _parameters;
+        private CodeCompletion.ResultParameter _result;
         private CodeCompletionProvider _provider;
         private TypeReference _owner;
-        private a.PropertyDeclaration _node;
-        private b.CodeDocument _document;
+        private CodeCompletion.PropertyDeclaration _node;
+        private ParseTree.CodeDocument _document;
         private object _tag;
 
         public CoreModel.ParameterSymbol Result
@@ -970,7 +970,7 @@ namespace a
                 if (_result != null && _result.IsOutdated) _result = null;
                 // The result type comes from the property node's type (TypeNode), and the result is
                 // rebuilt only when the cached one reports invalid.
-                if (_result == null) _result = new a.ResultParameter(_node.TypeNode, _document, null, _owner, _provider);
+                if (_result == null) _result = new CodeCompletion.ResultParameter(_node.TypeNode, _document, null, _owner, _provider);
                 return _result;
             }
         }
@@ -987,7 +987,7 @@ namespace a
                 // The condition reduces to IsEmpty or not CanWrite. When it is false the accessor
                 // stays null, and the property reports no read accessor.
                 if (_readAccessor == null && (_node.IsEmpty || !(_node.HasWrite || _node.IsEmpty)))
-                    _readAccessor = new AccessorMethod(_node, a.AccessorKind.Active, _owner as a.SourceTypeBase, _provider);
+                    _readAccessor = new AccessorMethod(_node, CodeCompletion.AccessorKind.Active, _owner as CodeCompletion.SourceTypeBase, _provider);
                 return _readAccessor;
             }
         }
@@ -1000,7 +1000,7 @@ namespace a
                 // The condition reduces to CanWrite or not IsEmpty. When it is false the accessor
                 // stays null. A property that is neither empty nor writable gets both accessors.
                 if (_constAccessor == null && (_node.HasWrite || !(_node.HasWrite || _node.IsEmpty)))
-                    _constAccessor = new AccessorMethod(_node, a.AccessorKind.Default, _owner as a.SourceTypeBase, _provider);
+                    _constAccessor = new AccessorMethod(_node, CodeCompletion.AccessorKind.Default, _owner as CodeCompletion.SourceTypeBase, _provider);
                 return _constAccessor;
             }
         }
@@ -1018,11 +1018,11 @@ namespace a
                 // The cast through object needs the node to derive from DisplayNodeBase. A node
                 // that does not would turn the "as" result into null, and the Attributes call
                 // would throw.
-                b.AttributeNode attribute = ((object)_node as b.DisplayNodeBase).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
+                ParseTree.AttributeNode attribute = ((object)_node as ParseTree.DisplayNodeBase).Attributes.FindAttribute("System.ComponentModel.EditorBrowsable");
                 if (attribute != null && attribute.Arguments.ArgumentList.Count >= 1)
                 {
-                    b.ParseNode value = attribute.Arguments.ArgumentList[0].Value;
-                    if (value.ChildCount > 0 && value[0] is b.QualifiedName)
+                    ParseTree.ParseNode value = attribute.Arguments.ArgumentList[0].Value;
+                    if (value.ChildCount > 0 && value[0] is ParseTree.QualifiedName)
                     {
                         string text = value[0].GetString(false).Trim();
                         text = text.Substring(text.LastIndexOf('.') + 1);
@@ -1046,15 +1046,15 @@ namespace a
         /// </summary>
         private void LoadParameters()
         {
-            List<a.ParameterElement> list = new List<a.ParameterElement>();
+            List<CodeCompletion.ParameterElement> list = new List<CodeCompletion.ParameterElement>();
             for (int i = 0; i < _node.ParameterCount; i++)
             {
-                list.Add(new a.ParameterElement(_node.GetParameter(i), _document, _owner, _provider));
+                list.Add(new CodeCompletion.ParameterElement(_node.GetParameter(i), _document, _owner, _provider));
             }
             _parameters = list.ToArray();
         }
 
-        public ParsedProperty(a.PropertyDeclaration aNode, b.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
+        public ParsedProperty(CodeCompletion.PropertyDeclaration aNode, ParseTree.CodeDocument aDocument, TypeReference aOwner, CodeCompletionProvider aProvider)
         {
             _node = aNode;
             _document = aDocument;
@@ -1089,9 +1089,9 @@ namespace a
 
         public CoreModel.IAttributeInfo GetAttributeAt(int aIndex) { return default(CoreModel.IAttributeInfo); }
 
-        private b.DisplayNodeBase DisplayNode
+        private ParseTree.DisplayNodeBase DisplayNode
         {
-            get { return (b.DisplayNodeBase)(object)_node; }
+            get { return (ParseTree.DisplayNodeBase)(object)_node; }
         }
 
         public object Tag
@@ -1109,7 +1109,7 @@ namespace a
 
         public CoreModel.TypeReference DeclaringType { get { return _owner; } }
 
-        public CoreModel.AccessLevel Accessibility { get { return b.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
+        public CoreModel.AccessLevel Accessibility { get { return ParseTree.KeywordRegistry.ToAccessLevel(DisplayNode.Visibility); } }
 
         public int ParameterCount { get { return _node.ParameterCount; } }
 
@@ -1133,16 +1133,16 @@ namespace a
 
         public CoreModel.Category SymbolKind { get { return CoreModel.Category.Property; } }
 
-        public b.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
+        public ParseTree.AttributeSectionCollection Attributes { get { return _node.Attributes; } }
 
-        public a.PropertyDeclaration Source { get { return _node; } }
+        public CodeCompletion.PropertyDeclaration Source { get { return _node; } }
 
-        public b.SyntaxNode Node { get { return _node.Identifier; } }
+        public ParseTree.SyntaxNode Node { get { return _node.Identifier; } }
 
         public bool IsInvalid { get { return ((IOutdatable)this).CheckOutdated(); } }
 
-        public string Documentation { get { return ((b.SyntaxNode)(object)_node).GetDocumentation(); } }
-        public b.CodeDocument Document { get { return _document; } }
+        public string Documentation { get { return ((ParseTree.SyntaxNode)(object)_node).GetDocumentation(); } }
+        public ParseTree.CodeDocument Document { get { return _document; } }
 
         public int Order { get { return 0; } }
 
@@ -1241,11 +1241,11 @@ namespace a
 
         public bool IsDeprecated { get { return false; } }
 
-        public b.AttributeSectionCollection Attributes { get { return null; } }
+        public ParseTree.AttributeSectionCollection Attributes { get { return null; } }
 
-        public b.CodeDocument Document { get { return null; } }
+        public ParseTree.CodeDocument Document { get { return null; } }
 
-        public b.MethodDeclaration Scope { get { return null; } }
+        public ParseTree.MethodDeclaration Scope { get { return null; } }
 
         public bool IsClassMember { get { return false; } }
 
@@ -1253,7 +1253,7 @@ namespace a
 
         public string Documentation { get { return null; } }
 
-        public b.SyntaxNode Node { get { return null; } }
+        public ParseTree.SyntaxNode Node { get { return null; } }
 
         public static EmptyMethod Instance { get { return _instance; } }
 
@@ -1267,13 +1267,13 @@ namespace a
         /// </summary>
         private static readonly EmptyMethod _instance = new EmptyMethod();
 
-        // ICodeElement's refactoring queries and node view (a.CodeElementRules).
+        // ICodeElement's refactoring queries and node view (CodeCompletion.CodeElementRules).
         bool ICodeElement.CanRename() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanDelete() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanMove() { return CodeElementRules.IsEditable(this); }
         bool ICodeElement.CanRenameTo(string name) { return CodeElementRules.CanRenameTo(this, name); }
         bool ICodeElement.CanExtract() { return CodeElementRules.IsEditable(this); }
-        b.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
+        ParseTree.NamedSymbol ICodeElement.Owner { get { return CodeElementRules.GetOwner(this); } }
         bool INodeElement.IsValid() { return !((IOutdatable)this).CheckOutdated(); }
         string INodeElement.SourceText { get { return CodeElementRules.GetSourceText(((INodeElement)this).Node); } }
     }

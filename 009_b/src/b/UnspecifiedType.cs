@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
   /// <summary>
   /// The type of an untyped var or out parameter ("procedure P(var X)"): Object modified by Void,

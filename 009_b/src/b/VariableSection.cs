@@ -1,4 +1,4 @@
-namespace b
+namespace ParseTree
 {
     using System.Collections.Generic;
     using TokenKind = Tokens.TokenKind;

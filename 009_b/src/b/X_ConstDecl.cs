@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using TokenKind = Tokens.TokenKind;
-namespace b
+namespace ParseTree
 {
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public sealed class ConstDeclaration : DisplayNodeBase
@@ -148,7 +148,7 @@ namespace b
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	public sealed class IndexerDeclaration : DisplayNodeBase, IAccessorInfo, a.PropertyDeclaration
+	public sealed class IndexerDeclaration : DisplayNodeBase, IAccessorInfo, CodeCompletion.PropertyDeclaration
 	{
 		private string m_parametersText;
 		private ParseNode m_readExpr;
@@ -405,7 +405,7 @@ namespace b
 		/// The text is built once and cached. Later calls return the first result whatever provider
 		/// they pass.
 		/// </summary>
-		public string GetParametersText(a.CodeCompletionProvider provider)
+		public string GetParametersText(CodeCompletion.CodeCompletionProvider provider)
 		{
 			if (m_parametersText == null)
 			{
@@ -889,7 +889,7 @@ namespace Configuration
 		/// <summary>
 		/// Declarations are public unless a setting says otherwise.
 		/// </summary>
-		public b.ScopeKind DefaultVisibility = b.ScopeKind.Public;
+		public ParseTree.ScopeKind DefaultVisibility = ParseTree.ScopeKind.Public;
 		public string Title = "";
 		public string Category = "";
 		public string Description = "";

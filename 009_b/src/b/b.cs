@@ -1,4 +1,4 @@
-namespace b {
+namespace ParseTree {
 
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)] 
   public class DirectiveToken: BranoMex.Prirara.TokenWrapper.TokenItem {

@@ -4,7 +4,7 @@ namespace BuildNotifier
 {
    /// <summary>
    /// A code document's notice that its code model was built (its Notify event): the sender and
-   /// the compile result's event arguments (ProgressPayload, 009's b.CompilationUnitEventArgs).
+   /// the compile result's event arguments (ProgressPayload, 009's ParseTree.CompilationUnitEventArgs).
    /// </summary>
    public delegate void ProgressHandler(object sender, ProgressPayload payload);
 

@@ -1,9 +1,9 @@
 // A document a designer works on (DocumentCommonDesigner: Language.FileDocData, a file of the
 // designer's hierarchy that hands out the buffer editor the designer's code is written through) is
-// the code model's build source, b.IBuildSource; that buffer editor (CodeEditorBase:
-// Utilities.BufferUtil) is its unit builder, b.IUnitBuilder.
-global using DocumentCommonDesigner = b.IBuildSource;
-global using CodeEditorBase = b.IUnitBuilder;
+// the code model's build source, ParseTree.IBuildSource; that buffer editor (CodeEditorBase:
+// Utilities.BufferUtil) is its unit builder, ParseTree.IUnitBuilder.
+global using DocumentCommonDesigner = ParseTree.IBuildSource;
+global using CodeEditorBase = ParseTree.IUnitBuilder;
 
 namespace DesignerCore
 {

@@ -92,16 +92,16 @@ public class CodeEventElement : MemberElementBase, IIndexedLookup, EnvDTE80.Code
     EnvDTE.TextPoint result = null;
     // Only source-declared events have a syntax node; for any other event both points stay null.
     // The end point passes true to GetEndPoint.
-    if (eventMember is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)eventMember).Node).GetEndPoint(true));
+    if (eventMember is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)eventMember).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (eventMember is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)eventMember).Node).GetStartPoint());
+    if (eventMember is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)eventMember).Node).GetStartPoint());
     return result;
   }
 
   protected override string GetName() => MemberInfo.Name;
-  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(eventMember);
+  protected override string GetXmlDoc() => global::CodeCompletion.CodeCompletionProvider.GetDocumentation(eventMember);
 }

@@ -49,17 +49,17 @@ internal class CodeVariableElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
     // Fields not declared in source have no node, leaving the text points null.
-    if (self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)self).Node).GetEndPoint(true));
+    if (self is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)self).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)self).Node).GetStartPoint());
+    if (self is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)self).Node).GetStartPoint());
     return result;
   }
 
   protected override string GetName() => MemberInfo.Name;
   protected override void SetName(string value) => NotImplemented("VariableElement.SetName");
-  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(self);
+  protected override string GetXmlDoc() => global::CodeCompletion.CodeCompletionProvider.GetDocumentation(self);
 }

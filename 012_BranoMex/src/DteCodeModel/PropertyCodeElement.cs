@@ -75,19 +75,19 @@ internal class CodePropertyElement : MemberElementBase, IIndexedLookup, EnvDTE.C
   public int NativeId => ((CoreModel.MemberDefinition)self).NativeId;
   protected override EnvDTE.TextPoint GetEndPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)this.self).Node).GetEndPoint(true));
+    if (this.self is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)this.self).Node).GetEndPoint(true));
     return result;
   }
 
   protected override EnvDTE.TextPoint GetStartPoint() {
     EnvDTE.TextPoint result = null;
-    if (this.self is global::a.ISourceElement) result = ToTextPoint(((global::b.SyntaxNode)((global::a.ISourceElement)this.self).Node).GetStartPoint());
+    if (this.self is global::CodeCompletion.ISourceElement) result = ToTextPoint(((global::ParseTree.SyntaxNode)((global::CodeCompletion.ISourceElement)this.self).Node).GetStartPoint());
     return result;
   }
 
   protected override string GetName() => MemberInfo.Name;
   protected override void SetName(string value) => NotImplemented("PropertyElement.SetName");
-  protected override string GetXmlDoc() => global::a.CodeCompletionProvider.GetDocumentation(this.self);
+  protected override string GetXmlDoc() => global::CodeCompletion.CodeCompletionProvider.GetDocumentation(this.self);
 }
 
 /// <summary>

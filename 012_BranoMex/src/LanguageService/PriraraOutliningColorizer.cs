@@ -92,7 +92,7 @@ namespace LanguageService
             int lState = 0;
             int I;
             string lLexeme = null;
-            global::b.SyntaxNode lCachedNode = null;
+            global::ParseTree.SyntaxNode lCachedNode = null;
             lLexeme = (Marshal.PtrToStringAuto(aText)).Substring(0, aLength);
             SyntaxTree.TextPosition lPosition = new SyntaxTree.TextPosition();
             // Attributes are zeroed first so that characters with no node, or a failed lookup, get
@@ -108,7 +108,7 @@ namespace LanguageService
                     lPosition.Line = I;
                     if (FLanguage.SourceBuffer != null)
                     {
-                        global::b.CompilationUnit lRoot = FLanguage.SourceBuffer.RootNode;
+                        global::ParseTree.CompilationUnit lRoot = FLanguage.SourceBuffer.RootNode;
                         if (lRoot != null)
                         {
                             for (int k = 0; k < aLength; k++)
@@ -117,7 +117,7 @@ namespace LanguageService
                                 // The last node found is reused while it still contains the
                                 // column, which avoids a tree search for every character.
                                 if ((lCachedNode == null) || !lCachedNode.Contains(lPosition))
-                                    lCachedNode = ((global::b.SyntaxNode)lRoot).Find(lPosition, false);
+                                    lCachedNode = ((global::ParseTree.SyntaxNode)lRoot).Find(lPosition, false);
                                 if (lCachedNode != null)
                                     colorAttributes[k] = (uint)lCachedNode.Info.ColorAttribute;
                             }

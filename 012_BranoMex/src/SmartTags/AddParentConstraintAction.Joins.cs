@@ -58,9 +58,9 @@ namespace BranoMex.Prirara.Compiler.Tom
     public static class ExpectationConsts
     {
         /// <summary>The declaration's ancestor references, read only.</summary>
-        public static IReadOnlyList<b.IReturnReference> CreateImmutableList(List<b.IReturnReference> references)
+        public static IReadOnlyList<ParseTree.IReturnReference> CreateImmutableList(List<ParseTree.IReturnReference> references)
         {
-            return references == null ? new List<b.IReturnReference>() : new List<b.IReturnReference>(references);
+            return references == null ? new List<ParseTree.IReturnReference>() : new List<ParseTree.IReturnReference>(references);
         }
     }
 
@@ -81,16 +81,16 @@ namespace SmartTags
 
     public static class AddParentConstraintJoins
     {
-        extension(b.NamedSymbol node)
+        extension(ParseTree.NamedSymbol node)
         {
             /// <summary>The declaration's ancestor list (a class declaration's Ancestors; none for any other node).</summary>
-            public List<b.IReturnReference> sourceInherits { get { b.Scope scope = node as b.Scope; return scope == null ? null : scope.Ancestors; } }
+            public List<ParseTree.IReturnReference> sourceInherits { get { ParseTree.Scope scope = node as ParseTree.Scope; return scope == null ? null : scope.Ancestors; } }
         }
 
         extension(ScopeLoader loader)
         {
             /// <summary>The base class: the first of the ancestors, loaded; null when there is none.</summary>
-            public TOM.Expectation LoadExpectation(IReadOnlyList<b.IReturnReference> ancestors)
+            public TOM.Expectation LoadExpectation(IReadOnlyList<ParseTree.IReturnReference> ancestors)
             {
                 return ancestors.Count == 0 ? null : loader.LoadExpectation(ancestors[0]);
             }

@@ -4,7 +4,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using SyntaxTree;
 using TOM = BranoMex.Prirara.Compiler.Tom;
-using TypeNode = b.Scope; // the hovered class declaration, as in ImplementInterfaceAction
+using TypeNode = ParseTree.Scope; // the hovered class declaration, as in ImplementInterfaceAction
 
 
 namespace SmartTags

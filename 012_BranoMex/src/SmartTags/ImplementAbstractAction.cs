@@ -2,7 +2,7 @@ using System;
 using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using SyntaxTree;
-using TypeNode = b.Scope; // the hovered class declaration; its ancestors are TypeRefNode (b.IReturnReference), each loaded as a MetaType
+using TypeNode = ParseTree.Scope; // the hovered class declaration; its ancestors are TypeRefNode (ParseTree.IReturnReference), each loaded as a MetaType
 
 namespace SmartTags
 {

@@ -1,8 +1,8 @@
 // The names the smart tags (ImplementInterfaceAction, ImplementAbstractAction,
 // AddParentConstraintAction) read the code model by: an ancestor reference of a class declaration
-// (TypeRefNode = b.IReturnReference), the document's type loader (mScopeLoader), the declaration's
+// (TypeRefNode = ParseTree.IReturnReference), the document's type loader (mScopeLoader), the declaration's
 // ancestor list (Ancestors.Items.get_Entry(i)).
-global using TypeRefNode = b.IReturnReference;
+global using TypeRefNode = ParseTree.IReturnReference;
 
 namespace SmartTags
 {
@@ -11,15 +11,15 @@ namespace SmartTags
     /// <summary>Loads the types a class declaration's ancestor references name, through the document's completion provider.</summary>
     public sealed class ScopeLoader
     {
-        private readonly b.CodeDocument document;
+        private readonly ParseTree.CodeDocument document;
 
-        public ScopeLoader(b.CodeDocument document)
+        public ScopeLoader(ParseTree.CodeDocument document)
         {
             this.document = document;
         }
 
         /// <summary>The type the reference names; ByRefParamException when the provider finds none (the smart tags then skip that ancestor).</summary>
-        public CoreModel.TypeReference LoadExpectation(b.IReturnReference reference)
+        public CoreModel.TypeReference LoadExpectation(ParseTree.IReturnReference reference)
         {
             CoreModel.TypeReference type = reference == null || document.Host == null ? null : document.Host.FindType(null, null, document, reference.Name);
             if (type == null)
@@ -38,20 +38,20 @@ namespace SmartTags
 
     public static class SmartTagJoins
     {
-        extension(b.CodeDocument document)
+        extension(ParseTree.CodeDocument document)
         {
             /// <summary>A loader of the types the document's declarations name.</summary>
             public ScopeLoader mScopeLoader { get { return new ScopeLoader(document); } }
         }
 
-        extension(List<b.IReturnReference> ancestors)
+        extension(List<ParseTree.IReturnReference> ancestors)
         {
             /// <summary>The ancestor references themselves (the list).</summary>
-            public List<b.IReturnReference> Items { get { return ancestors; } }
+            public List<ParseTree.IReturnReference> Items { get { return ancestors; } }
         }
 
         /// <summary>The ancestor reference at index.</summary>
-        public static b.IReturnReference get_Entry(this List<b.IReturnReference> ancestors, int index)
+        public static ParseTree.IReturnReference get_Entry(this List<ParseTree.IReturnReference> ancestors, int index)
         {
             return ancestors[index];
         }

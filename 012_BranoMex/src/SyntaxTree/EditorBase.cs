@@ -3,7 +3,7 @@ namespace SyntaxTree
 	/// <summary>
 	/// A part of the editor that follows the parse of its document (the code window manager, the
 	/// view filter, the smart-tag marker client, the task list providers, the single-file
-	/// generator): CommandRouter hands it each new compile result (009's b.CompilationUnit, which
+	/// generator): CommandRouter hands it each new compile result (009's ParseTree.CompilationUnit, which
 	/// the callers name CompilationResult, ParseResult and FileNode). Each part answers whether it
 	/// changed anything. The parts name their handler in their own words (ProcessActiveView,
 	/// RefreshMethodTipAfterParse, RefreshMarkers, RefreshRequested) and implement this member

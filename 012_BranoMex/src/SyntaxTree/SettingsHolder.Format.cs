@@ -4,12 +4,12 @@ namespace SyntaxTree
 	{
 		/// <summary>
 		/// The format options the code model writes code with (the language service sets an
-		/// EditorOptions): 009's b.FormatOptions.Instance, which b.SyntaxNode reads.
+		/// EditorOptions): 009's ParseTree.FormatOptions.Instance, which ParseTree.SyntaxNode reads.
 		/// </summary>
-		public static b.FormatOptions ᆪ
+		public static ParseTree.FormatOptions ᆪ
 		{
-			get { return b.FormatOptions.Instance; }
-			set { b.FormatOptions.Instance = value; }
+			get { return ParseTree.FormatOptions.Instance; }
+			set { ParseTree.FormatOptions.Instance = value; }
 		}
 	}
 }

@@ -2,18 +2,18 @@ namespace SyntaxTree
 {
     /// <summary>
     /// The class body node that ۍ.BlockPositions reads a section's insertion positions from: 009's
-    /// b.TypeBodyNode (BufferUtil's TypeBodyNode), which converts to it.
+    /// ParseTree.TypeBodyNode (BufferUtil's TypeBodyNode), which converts to it.
     /// </summary>
     public partial class Ⴟ
     {
-        public Ⴟ(b.TypeBodyNode body)
+        public Ⴟ(ParseTree.TypeBodyNode body)
         {
             Body = body;
         }
 
-        public b.TypeBodyNode Body { get; private set; }
+        public ParseTree.TypeBodyNode Body { get; private set; }
 
-        public static implicit operator Ⴟ(b.TypeBodyNode body)
+        public static implicit operator Ⴟ(ParseTree.TypeBodyNode body)
         {
             return body == null ? null : new Ⴟ(body);
         }

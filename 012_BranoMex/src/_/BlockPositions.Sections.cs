@@ -15,11 +15,11 @@ namespace ۍ {
     /// </summary>
     public static class BlockPositionsSections
     {
-        extension(b.TypeBodyNode body)
+        extension(ParseTree.TypeBodyNode body)
         {
             public TextPosition ᅝ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
-                b.SyntaxNode keyword, last, tail;
+                ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
@@ -28,7 +28,7 @@ namespace ۍ {
 
             public TextPosition ᅞ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
-                b.SyntaxNode keyword, last, tail;
+                ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
@@ -42,7 +42,7 @@ namespace ۍ {
 
             public TextPosition __n5e17718972c846712d682b82(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
-                b.SyntaxNode keyword, last, tail;
+                ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
                 pending = keyword == null;
                 saved = pending ? (tail == body ? body.GetStartPoint() : tail.GetEndPoint(false)) : keyword.GetStartPoint();
@@ -54,18 +54,18 @@ namespace ۍ {
             /// that section (the keyword itself when it is empty) and the body's last child (the body
             /// when it has none).
             /// </summary>
-            private void FindSection(AccessLevel level, out b.SyntaxNode keyword, out b.SyntaxNode last, out b.SyntaxNode tail)
+            private void FindSection(AccessLevel level, out ParseTree.SyntaxNode keyword, out ParseTree.SyntaxNode last, out ParseTree.SyntaxNode tail)
             {
-                b.ScopeKind scope = ScopeOf(level);
+                ParseTree.ScopeKind scope = ScopeOf(level);
                 keyword = null;
                 last = null;
                 tail = body;
                 bool inSection = false;
-                foreach (b.SyntaxNode child in body)
+                foreach (ParseTree.SyntaxNode child in body)
                 {
                     tail = child;
-                    b.VisibilityNode visibility = child as b.VisibilityNode;
-                    if (visibility != null && visibility.Scope != b.ScopeKind.None)
+                    ParseTree.VisibilityNode visibility = child as ParseTree.VisibilityNode;
+                    if (visibility != null && visibility.Scope != ParseTree.ScopeKind.None)
                     {
                         inSection = visibility.Scope == scope;
                         if (inSection)
@@ -81,15 +81,15 @@ namespace ۍ {
         }
 
         /// <summary>The keyword's scope for a level; the combined assembly levels have no keyword of their own.</summary>
-        private static b.ScopeKind ScopeOf(AccessLevel level)
+        private static ParseTree.ScopeKind ScopeOf(AccessLevel level)
         {
             switch (level)
             {
-                case AccessLevel.Private: return b.ScopeKind.Private;
-                case AccessLevel.Protected: return b.ScopeKind.Protected;
-                case AccessLevel.Assembly: return b.ScopeKind.Assembly;
-                case AccessLevel.Public: return b.ScopeKind.Public;
-                default: return b.ScopeKind.None;
+                case AccessLevel.Private: return ParseTree.ScopeKind.Private;
+                case AccessLevel.Protected: return ParseTree.ScopeKind.Protected;
+                case AccessLevel.Assembly: return ParseTree.ScopeKind.Assembly;
+                case AccessLevel.Public: return ParseTree.ScopeKind.Public;
+                default: return ParseTree.ScopeKind.None;
             }
         }
     }

@@ -35,7 +35,7 @@ namespace ۍ {
         /// Each call may overwrite pending and savedPosition; the values from the last call, for
         /// the outer position, are kept.
         /// </summary>
-        public BlockPositions(b.TypeBodyNode caret, AccessLevel token, bool terminated) {
+        public BlockPositions(ParseTree.TypeBodyNode caret, AccessLevel token, bool terminated) {
             this.terminated = terminated;
             sourceBlock = token;
             startPosition = caret.ᅝ(token, terminated, out pending, out savedPosition);

@@ -1,12 +1,12 @@
 namespace ۍ {
     /// <summary>
     /// The model's names CodeBlockEnumerator reads on the background file's tree, where a directive
-    /// stands as a b.DirectiveBlock over its b.DirectiveToken: ᆔ the kind of the node's token
+    /// stands as a ParseTree.DirectiveBlock over its ParseTree.DirectiveToken: ᆔ the kind of the node's token
     /// (Token.Kind), ቍ the node's banner (a directive's argument, which begins with the code block's
     /// cookie), ޚ the node's token (Token) and ቐ the directive that closes the block (EndNode).
     /// </summary>
     public static class CodeBlockEnumeratorJoins {
-        extension(global::b.SyntaxNode node) {
+        extension(global::ParseTree.SyntaxNode node) {
             public global::Tokens.TokenKind ᆔ { get { return node.Token.Kind; } }
 
             public string ቍ { get { return node.Banner; } }
@@ -14,8 +14,8 @@ namespace ۍ {
             public global::BranoMex.Prirara.TokenWrapper.TokenItem ޚ { get { return node.Token; } }
         }
 
-        extension(global::b.DirectiveToken token) {
-            public global::b.SyntaxNode ቐ { get { return token.EndNode; } }
+        extension(global::ParseTree.DirectiveToken token) {
+            public global::ParseTree.SyntaxNode ቐ { get { return token.EndNode; } }
         }
     }
 }

@@ -26,21 +26,21 @@ namespace ۍ {
         /// Walks the tree depth-first. A directive token's text begins with the decimal cookie, and
         /// the rest after the first space is ignored.
         /// </summary>
-        private void CollectBlocks(global::b.SyntaxNode node) {
+        private void CollectBlocks(global::ParseTree.SyntaxNode node) {
             Microsoft.VisualStudio.TextManager.Interop.TextSpanAndCookie block;
             TextSpanAndCookie empty = default(TextSpanAndCookie);
             block = empty;
 
             if ((node != null)) {
-                foreach (global::b.SyntaxNode child in node) {
-                    if (((child is global::b.DirectiveBlock) && ((((global::b.DirectiveBlock)(child)).ᆔ == Tokens.TokenKind.Directive)))) {
-                        global::b.DirectiveBlock token = ((global::b.DirectiveBlock)(child));
-                        string[] parts = ((global::b.SyntaxNode)(token)).ቍ.Split(new char[] {
+                foreach (global::ParseTree.SyntaxNode child in node) {
+                    if (((child is global::ParseTree.DirectiveBlock) && ((((global::ParseTree.DirectiveBlock)(child)).ᆔ == Tokens.TokenKind.Directive)))) {
+                        global::ParseTree.DirectiveBlock token = ((global::ParseTree.DirectiveBlock)(child));
+                        string[] parts = ((global::ParseTree.SyntaxNode)(token)).ቍ.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
-                        ((global::b.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
-                        global::b.SyntaxNode blockEnd = ((global::b.DirectiveToken)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
+                        ((global::ParseTree.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
+                        global::ParseTree.SyntaxNode blockEnd = ((global::ParseTree.DirectiveToken)(((global::ParseTree.SyntaxNode)(token)).ޚ)).ቐ;
                         blockEnd.ᇆ(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.

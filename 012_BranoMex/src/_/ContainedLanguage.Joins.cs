@@ -25,7 +25,7 @@ namespace ۍ
             public static string ڣ(string value) { return CoreModel.Helpers.ToUpperFast(value); }
         }
 
-        extension(b.CodeDocument document)
+        extension(ParseTree.CodeDocument document)
         {
             /// <summary>Whether the document has been parsed once (IsLoaded).</summary>
             public bool ለ { get { return document.IsLoaded; } }

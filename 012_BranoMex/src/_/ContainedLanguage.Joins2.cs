@@ -10,12 +10,12 @@ namespace ۍ
     /// </summary>
     public static class ContainedLanguageJoins2
     {
-        extension(a.CodeCompletionProvider provider)
+        extension(CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>Where the handler methodName of className for the event is (FindEventHandler), as an editor position.</summary>
             public bool ݑ(string className, string typeName, string eventName, string methodName, out global::SyntaxTree.TextPosition position)
             {
-                b.SourcePosition found;
+                ParseTree.SourcePosition found;
                 bool result = provider.FindEventHandler(className, typeName, eventName, methodName, out found);
                 position = found;
                 return result;
@@ -46,7 +46,7 @@ namespace ۍ
                     CoreModel.MethodSymbol method = entry.Symbol as CoreModel.MethodSymbol;
                     if (method == null || method.IsConstructor || handlers.Contains(method.Name))
                         continue;
-                    b.SourcePosition position;
+                    ParseTree.SourcePosition position;
                     if (provider.FindEventHandler(className, typeName, eventName, method.Name, out position))
                         handlers.Add(method.Name);
                 }
@@ -88,25 +88,25 @@ namespace ۍ
             }
         }
 
-        extension(b.CompilationUnit unit)
+        extension(ParseTree.CompilationUnit unit)
         {
             /// <summary>The first type declared under name (case-insensitive, as the language reads names); null when none is.</summary>
-            public b.Scope ݛ(string name)
+            public ParseTree.Scope ݛ(string name)
             {
                 return FindScope(unit, name);
             }
         }
 
-        private static b.Scope FindScope(b.SyntaxNode node, string name)
+        private static ParseTree.Scope FindScope(ParseTree.SyntaxNode node, string name)
         {
-            foreach (b.SyntaxNode child in node.Children)
+            foreach (ParseTree.SyntaxNode child in node.Children)
             {
                 if (child == null)
                     continue;
-                b.Scope type = child as b.Scope;
+                ParseTree.Scope type = child as ParseTree.Scope;
                 if (type != null && string.Equals(type.Name, name, StringComparison.OrdinalIgnoreCase))
                     return type;
-                b.Scope nested = FindScope(child, name);
+                ParseTree.Scope nested = FindScope(child, name);
                 if (nested != null)
                     return nested;
             }

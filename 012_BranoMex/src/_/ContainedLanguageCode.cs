@@ -537,7 +537,7 @@ namespace ۍ {
             return (primary == lines);
         }
 
-        public global::b.CodeDocument SourceBuffer {
+        public global::ParseTree.CodeDocument SourceBuffer {
             get {
                 return afs;
             }

@@ -1,6 +1,6 @@
 namespace ۍ {
     /// <summary>The field SharedProject.cs reads and writes behind Services: the project's model.</summary>
     public partial class SharedProject {
-        private global::a.CodeCompletionProvider ags;
+        private global::CodeCompletion.CodeCompletionProvider ags;
     }
 }

@@ -108,7 +108,7 @@ namespace ۍ {
             }
         }
 
-        public global::a.CodeCompletionProvider Services {
+        public global::CodeCompletion.CodeCompletionProvider Services {
             get
             {
                 return ags;

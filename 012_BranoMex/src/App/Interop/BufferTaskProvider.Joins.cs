@@ -1,17 +1,17 @@
 // The names the buffer task provider reads on 009's code model, forwarding to the members that
 // hold them: a node's messages (Notifications, an ItemsCollection of CompilerMessage), a message's
 // placement, node and text, where a node starts and ends, and the document's parse state.
-global using ᄆ = b.ItemsCollection;
-global using ᄇ = b.CompilerMessage;
+global using ᄆ = ParseTree.ItemsCollection;
+global using ᄇ = ParseTree.CompilerMessage;
 
 namespace App.Interop
 {
     public static class BufferTaskCodeModelNames
     {
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>The messages attached to the node and its children (Notifications).</summary>
-            public global::b.ItemsCollection ᄆ { get { return node.Notifications; } }
+            public global::ParseTree.ItemsCollection ᄆ { get { return node.Notifications; } }
 
             /// <summary>Where the node starts, as a line and a column (StartPoint).</summary>
             public void ᇆ(out int line, out int column) { node.StartPoint(out line, out column); }
@@ -20,25 +20,25 @@ namespace App.Interop
             public void ᇇ(out int line, out int column, bool codeOnly) { node.EndPoint(out line, out column, codeOnly); }
         }
 
-        extension(global::b.ItemsCollection messages)
+        extension(global::ParseTree.ItemsCollection messages)
         {
             /// <summary>The message at the index (the indexer).</summary>
-            public global::b.CompilerMessage get_ࢶ(int index) { return messages[index]; }
+            public global::ParseTree.CompilerMessage get_ࢶ(int index) { return messages[index]; }
         }
 
-        extension(global::b.CompilerMessage message)
+        extension(global::ParseTree.CompilerMessage message)
         {
             /// <summary>Where the message lies on its node (Severity: 0 its start, 1 its end, 2 both).</summary>
-            public global::b.MessageSeverity ด { get { return message.Severity; } }
+            public global::ParseTree.MessageSeverity ด { get { return message.Severity; } }
 
             /// <summary>The node the message is about (Element).</summary>
-            public global::b.SyntaxNode __n8e1a61239861ef4a51292357 { get { return message.Element; } }
+            public global::ParseTree.SyntaxNode __n8e1a61239861ef4a51292357 { get { return message.Element; } }
 
             /// <summary>The message's text (Message).</summary>
             public string __nef50596ddbdfa232b3812420 { get { return message.Message; } }
         }
 
-        extension(global::b.CodeDocument document)
+        extension(global::ParseTree.CodeDocument document)
         {
             /// <summary>The text has been parsed once (HasCompileResult).</summary>
             public bool ᇅ { get { return document.HasCompileResult; } }
@@ -63,7 +63,7 @@ namespace App.Interop
             }
         }
 
-        extension(global::a.CodeCompletionProvider provider)
+        extension(global::CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>The project file's path (ProjectFileName; 009's ᇈ is internal).</summary>
             public string ᇈ { get { return provider.ProjectFileName; } }

@@ -87,10 +87,10 @@ namespace App.Interop
         /// Only comments that start with exactly "// " followed by a token become tasks. The
         /// three-character prefix is cut from the task text.
         /// </summary>
-        private void processNode(global::b.SyntaxNode n)
+        private void processNode(global::ParseTree.SyntaxNode n)
         {
             // 009 makes a "//" comment a Comment node only before a member; elsewhere a ListNode (Value117).
-            if (n.NodeType == global::b.MessageCode.Comment || n is global::b.ListNode)
+            if (n.NodeType == global::ParseTree.MessageCode.Comment || n is global::ParseTree.ListNode)
             {
                 string sss = n.GetString(true).Trim();
                 foreach (var item in lCommentMatch.Keys)
@@ -110,7 +110,7 @@ namespace App.Interop
                 }
             }
             else if (n != null)
-                foreach (global::b.SyntaxNode cn in n)
+                foreach (global::ParseTree.SyntaxNode cn in n)
                     processNode(cn);
         }
         #endregion

@@ -1,5 +1,5 @@
 // The state the outlining (HiddenRegionBuilder) reads on a node's child list: 009's code model
-// keeps no state on the list itself, so it is the owner's parse state (ParseState, b.ConstantKind):
+// keeps no state on the list itself, so it is the owner's parse state (ParseState, ParseTree.ConstantKind):
 // Value1 when the owner carries messages (HasNotification: it did not parse cleanly), else Parsed (Value0).
 namespace App.Interop
 {
@@ -8,9 +8,9 @@ namespace App.Interop
     public static class HiddenRegionChildListNames
     {
         /// <summary>The parse state of the node that owns the list (its first node's parent).</summary>
-        public static ParseState GetState(this IList<global::b.SyntaxNode> children)
+        public static ParseState GetState(this IList<global::ParseTree.SyntaxNode> children)
         {
-            global::b.SyntaxNode owner = children.Count > 0 ? children[0].Parent : null;
+            global::ParseTree.SyntaxNode owner = children.Count > 0 ? children[0].Parent : null;
             if (owner != null && owner.HasNotification)
                 return ParseState.Value1;
             return ParseState.Parsed;

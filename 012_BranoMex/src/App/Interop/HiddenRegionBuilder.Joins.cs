@@ -4,7 +4,7 @@ namespace App.Interop
 {
     public static class HiddenRegionCodeModelNames
     {
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>The text a collapsed region shows (Banner).</summary>
             public string BannerText { get { return node.Banner; } }
@@ -22,15 +22,15 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.NamespaceDeclaration declaration)
+        extension(global::ParseTree.NamespaceDeclaration declaration)
         {
             /// <summary>The namespace lies inside another namespace declaration.</summary>
             public bool HasParent
             {
                 get
                 {
-                    for (global::b.SyntaxNode parent = declaration.Parent; parent != null; parent = parent.Parent)
-                        if (parent is global::b.NamespaceDeclaration)
+                    for (global::ParseTree.SyntaxNode parent = declaration.Parent; parent != null; parent = parent.Parent)
+                        if (parent is global::ParseTree.NamespaceDeclaration)
                             return true;
                     return false;
                 }

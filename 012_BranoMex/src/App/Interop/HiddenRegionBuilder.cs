@@ -17,7 +17,7 @@ namespace App.Interop
     {
         private List<RegionEntry> FUncollapsedRegionsList;
 
-        public HiddenRegionBuilder(global::b.CompilationUnit aGlobal, IVsTextLines aTextLines)
+        public HiddenRegionBuilder(global::ParseTree.CompilationUnit aGlobal, IVsTextLines aTextLines)
         {
             FUncollapsedRegionsList = new List<RegionEntry>();
             FillRegions(aGlobal, aTextLines);
@@ -44,15 +44,15 @@ namespace App.Interop
             return lRegions;
         }
 
-        private void FillRegions(global::b.SyntaxNode aNode, IVsTextLines aTextLines)
+        private void FillRegions(global::ParseTree.SyntaxNode aNode, IVsTextLines aTextLines)
         {
             if (aNode != null)
             {
-                global::b.SyntaxNode lCurrent;
+                global::ParseTree.SyntaxNode lCurrent;
                 System.Collections.IEnumerator enumerator = aNode.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
-                    lCurrent = (global::b.SyntaxNode)enumerator.Current;
+                    lCurrent = (global::ParseTree.SyntaxNode)enumerator.Current;
                     // Only nodes without children, or whose child list state is below 2, are
                     // visited; this check also stops recursion into the other nodes.
                     if ((lCurrent.Children.Count <= 0) || ((int)lCurrent.Children.GetState() < 2))
@@ -63,15 +63,15 @@ namespace App.Interop
 
                         // Nested namespaces are skipped so that only the outermost namespace gets
                         // a region.
-                        if (lCurrent.NodeType == global::b.MessageCode.Namespace)
-                            if (((global::b.NamespaceDeclaration)lCurrent).HasParent)
+                        if (lCurrent.NodeType == global::ParseTree.MessageCode.Namespace)
+                            if (((global::ParseTree.NamespaceDeclaration)lCurrent).HasParent)
                                 continue;
 
                         if (lCurrent.LastHiddenNode != null || lCurrent.NextVisibleNode != null)
                         {
                             lUnCollapsedRegion = new RegionEntry();
-                            if (lCurrent is global::b.TokenNode)
-                                if (((global::b.TokenNode)lCurrent).Kind == global::b.ElementKind.Region)
+                            if (lCurrent is global::ParseTree.TokenNode)
+                                if (((global::ParseTree.TokenNode)lCurrent).Kind == global::ParseTree.ElementKind.Region)
                                     lUnCollapsedRegion.StartsCollapsed = true;
 
                             //the collapsed region start at the end of the last visible node
@@ -134,23 +134,23 @@ namespace App.Interop
 
 
                             bool lCollapseByDefault = false;
-                            if ((lCurrent.NodeType == global::b.MessageCode.Token && ((global::b.TokenNode)lCurrent).Kind == global::b.ElementKind.Region && CollapseSettings.Regions)
-                                || (lCurrent.NodeType == global::b.MessageCode.InterfaceSection && CollapseSettings.Interface)
-                                || (lCurrent.NodeType == global::b.MessageCode.ImplementationSection && CollapseSettings.Implementation)
+                            if ((lCurrent.NodeType == global::ParseTree.MessageCode.Token && ((global::ParseTree.TokenNode)lCurrent).Kind == global::ParseTree.ElementKind.Region && CollapseSettings.Regions)
+                                || (lCurrent.NodeType == global::ParseTree.MessageCode.InterfaceSection && CollapseSettings.Interface)
+                                || (lCurrent.NodeType == global::ParseTree.MessageCode.ImplementationSection && CollapseSettings.Implementation)
                                 || (lCurrent is ContainerNode && CollapseSettings.Declarations)
-                                || (lCurrent.NodeType == global::b.MessageCode.Require && CollapseSettings.RequireBlocks)
-                                || (lCurrent.NodeType == global::b.MessageCode.Ensure && CollapseSettings.EnsureBlocks))
+                                || (lCurrent.NodeType == global::ParseTree.MessageCode.Require && CollapseSettings.RequireBlocks)
+                                || (lCurrent.NodeType == global::ParseTree.MessageCode.Ensure && CollapseSettings.EnsureBlocks))
                                 lCollapseByDefault = true;
                             else
                             {
                                 bool lIsConditional = false;
-                                if (lCurrent.NodeType == global::b.MessageCode.Token)
+                                if (lCurrent.NodeType == global::ParseTree.MessageCode.Token)
                                 {
-                                    global::b.ElementKind lKind = ((global::b.TokenNode)lCurrent).Kind;
-                                    lIsConditional = (lKind == global::b.ElementKind.IfDef) || (lKind == global::b.ElementKind.IfNDef) || (lKind == global::b.ElementKind.If);
+                                    global::ParseTree.ElementKind lKind = ((global::ParseTree.TokenNode)lCurrent).Kind;
+                                    lIsConditional = (lKind == global::ParseTree.ElementKind.IfDef) || (lKind == global::ParseTree.ElementKind.IfNDef) || (lKind == global::ParseTree.ElementKind.If);
                                 }
 
-                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::b.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
+                                if (lIsConditional && lCurrent.NextSibling(false).NodeType == global::ParseTree.MessageCode.UndefinedBlock && CollapseSettings.UndefinedBlocks)
                                     lCollapseByDefault = true;
                             }
 

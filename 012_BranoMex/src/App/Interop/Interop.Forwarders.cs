@@ -4,25 +4,25 @@ namespace App.Interop
 {
     public static class InteropCodeModelNames
     {
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>The compilation unit the node belongs to (Root).</summary>
-            public global::b.CompilationUnit UnitInfo { get { return node.Root; } }
+            public global::ParseTree.CompilationUnit UnitInfo { get { return node.Root; } }
         }
 
-        extension(global::b.CompilationUnit unit)
+        extension(global::ParseTree.CompilationUnit unit)
         {
             /// <summary>The document the unit was parsed from (UnitOptions).</summary>
-            public global::b.CodeDocument CompilationInfo { get { return unit.UnitOptions; } }
+            public global::ParseTree.CodeDocument CompilationInfo { get { return unit.UnitOptions; } }
         }
 
-        extension(global::b.CodeDocument document)
+        extension(global::ParseTree.CodeDocument document)
         {
             /// <summary>The provider (the project's code model) the document belongs to (Host).</summary>
-            public global::a.CodeCompletionProvider Project { get { return document.Host; } }
+            public global::CodeCompletion.CodeCompletionProvider Project { get { return document.Host; } }
         }
 
-        extension(global::a.CodeCompletionProvider provider)
+        extension(global::CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>The project file's path (ProjectFileName).</summary>
             public string Filename { get { return provider.ProjectFileName; } }

@@ -6,7 +6,7 @@ namespace App.Interop
         extension(MatchSpanList spans)
         {
             /// <summary>Adds the node's span (AddProgramElement).</summary>
-            public void Add(global::b.SyntaxNode node) { spans.AddProgramElement(node); }
+            public void Add(global::ParseTree.SyntaxNode node) { spans.AddProgramElement(node); }
         }
     }
 }

@@ -1,10 +1,10 @@
 // The signature scan the method tip (MethodTipSession) shows: the provider's parameter hints for
-// the call at the caret (009's GetParameterHints, its b.MethodSignature overloads) together with
+// the call at the caret (009's GetParameterHints, its ParseTree.MethodSignature overloads) together with
 // the call's bracketed argument list, whose children the tip walks to find the current parameter.
 namespace App.Interop
 {
     using System.Collections.Generic;
-    using global::a;
+    using global::CodeCompletion;
     using SyntaxTree;
 
     /// <summary>
@@ -36,7 +36,7 @@ namespace App.Interop
     /// <summary>One parameter of an overload: its name, its declaration ("name: Type") and its hint.</summary>
     public class ScanParameter
     {
-        public ScanParameter(global::b.ParameterSignature parameter)
+        public ScanParameter(global::ParseTree.ParameterSignature parameter)
         {
             Name = parameter.Name;
             TypeName = parameter.Text;
@@ -51,13 +51,13 @@ namespace App.Interop
     /// <summary>One overload: its caption, its result text (" : Type"), its hint and its parameters.</summary>
     public class ScanSignature
     {
-        public ScanSignature(global::b.MethodSignature signature)
+        public ScanSignature(global::ParseTree.MethodSignature signature)
         {
             DisplayString = signature.Caption;
             ReturnType = signature.ResultText;
             Description = signature.Hint;
             Parameters = new List<ScanParameter>();
-            foreach (global::b.ParameterSignature parameter in signature.Parameters)
+            foreach (global::ParseTree.ParameterSignature parameter in signature.Parameters)
                 Parameters.Add(new ScanParameter(parameter));
         }
 
@@ -76,7 +76,7 @@ namespace App.Interop
     {
         private readonly List<ScanSignature> signatures = new List<ScanSignature>();
 
-        public global::b.SyntaxNode Parameters { get; set; }
+        public global::ParseTree.SyntaxNode Parameters { get; set; }
         public bool IsSquared { get; set; }
         public TextPosition NameRange { get; set; }
 
@@ -99,13 +99,13 @@ namespace App.Interop
     public static class MethodTipScan
     {
         /// <summary>The "(" or "[" child of node that opens an argument list around the position, or null.</summary>
-        private static global::b.SyntaxNode OpeningBracket(global::b.SyntaxNode node, TextPosition position)
+        private static global::ParseTree.SyntaxNode OpeningBracket(global::ParseTree.SyntaxNode node, TextPosition position)
         {
-            foreach (global::b.SyntaxNode child in node.Children)
+            foreach (global::ParseTree.SyntaxNode child in node.Children)
             {
                 if (child.Range.leType != ParserEntryType.ntiNone && child.Range.Start < position)
                 {
-                    global::b.NodeList matches = ((global::b.IMatchingToken)child).Matches;
+                    global::ParseTree.NodeList matches = ((global::ParseTree.IMatchingToken)child).Matches;
                     if (matches.Count == 0 || position <= (TextPosition)matches[0].GetStartPoint())
                         return child;
                 }
@@ -113,7 +113,7 @@ namespace App.Interop
             return null;
         }
 
-        extension(global::a.CodeCompletionProvider provider)
+        extension(global::CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>
             /// The signatures of the call at the position (GetParameterHints) and the innermost
@@ -122,15 +122,15 @@ namespace App.Interop
             public ScanPosition FindSignature(ItemKind document, TextPosition position)
             {
                 ScanPosition result = new ScanPosition();
-                global::b.CustomAttributeCollection hints = provider.GetParameterHints(document, position);
+                global::ParseTree.CustomAttributeCollection hints = provider.GetParameterHints(document, position);
                 if (hints != null)
-                    foreach (global::b.MethodSignature signature in hints.GetSignatures())
+                    foreach (global::ParseTree.MethodSignature signature in hints.GetSignatures())
                         result.Add(new ScanSignature(signature));
-                global::b.SyntaxNode root = document.Root;
-                global::b.SyntaxNode node = root == null ? null : root.Find(position, true);
+                global::ParseTree.SyntaxNode root = document.Root;
+                global::ParseTree.SyntaxNode node = root == null ? null : root.Find(position, true);
                 for (; node != null; node = node.Parent)
                 {
-                    global::b.SyntaxNode bracket = OpeningBracket(node, position);
+                    global::ParseTree.SyntaxNode bracket = OpeningBracket(node, position);
                     if (bracket != null)
                     {
                         result.Parameters = node;
@@ -145,16 +145,16 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.MessageCode)
+        extension(global::ParseTree.MessageCode)
         {
             /// <summary>The kind of the "(" and ")" tokens of a call (ParenthesisNode).</summary>
-            public static global::b.MessageCode ntType { get { return global::b.MessageCode.ParenthesisNode; } }
+            public static global::ParseTree.MessageCode ntType { get { return global::ParseTree.MessageCode.ParenthesisNode; } }
 
             /// <summary>The kind of the "[" and "]" tokens of an index (BracketNode).</summary>
-            public static global::b.MessageCode ntInherited { get { return global::b.MessageCode.BracketNode; } }
+            public static global::ParseTree.MessageCode ntInherited { get { return global::ParseTree.MessageCode.BracketNode; } }
         }
 
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>
             /// Where the node lies, and for an opening "(" or "[" (one whose match follows it) the
@@ -167,10 +167,10 @@ namespace App.Interop
                     NodeRange range = new NodeRange();
                     range.Start = node.GetStartPoint();
                     range.End = node.GetEndPoint(true);
-                    global::b.IMatchingToken paired = node as global::b.IMatchingToken;
-                    if (paired != null && (node is global::b.ParenthesisNode || node is global::b.BracketNode)
+                    global::ParseTree.IMatchingToken paired = node as global::ParseTree.IMatchingToken;
+                    if (paired != null && (node is global::ParseTree.ParenthesisNode || node is global::ParseTree.BracketNode)
                         && (paired.Matches.Count == 0 || range.Start < (TextPosition)paired.Matches[0].GetStartPoint()))
-                        range.leType = node is global::b.BracketNode ? ParserEntryType.ntiInherited : ParserEntryType.ntiType;
+                        range.leType = node is global::ParseTree.BracketNode ? ParserEntryType.ntiInherited : ParserEntryType.ntiType;
                     return range;
                 }
             }

@@ -26,7 +26,7 @@ namespace App.Interop
         /// types and combo 1 for members; every callback returns S_OK even when it fails, so the
         /// bar never raises an error.
         /// </summary>
-        public PriraraNavigationBar(IVsCodeWindow aCodeWin, global::b.CodeDocument aLanguage)
+        public PriraraNavigationBar(IVsCodeWindow aCodeWin, global::ParseTree.CodeDocument aLanguage)
         {
             FCodeWindow = aCodeWin;
             FCodeWindow.GetPrimaryView(out FViewAdapter);
@@ -231,7 +231,7 @@ namespace App.Interop
             {
                 try
                 {
-                    global::b.SyntaxNode lSelection = null;
+                    global::ParseTree.SyntaxNode lSelection = null;
                     ServiceProvider lSP = new ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)FCodeWindow);
                     IVsTextManager lTextMgr = lSP.GetService(typeof(SVsTextManager)) as IVsTextManager;
                     switch (aCombo)
@@ -263,13 +263,13 @@ namespace App.Interop
                                 // the parent namespace name when there is one; a nameless method
                                 // (a constructor) by its container name alone. A class's name is the one its
                                 // implementations are qualified with (Scope.ᆌ: a generic one's with its parameters, Box<T>).
-                                string lContainerName = lContainer is global::b.Scope ? ((global::b.Scope)lContainer).ᆌ : lContainer.Name;
+                                string lContainerName = lContainer is global::ParseTree.Scope ? ((global::ParseTree.Scope)lContainer).ᆌ : lContainer.Name;
                                 if (lNamedNode.Namespace.Parent == null || lNamedNode.Namespace.Name == null)
                                     lMemberNameToFind = lContainerName;
                                 else
                                     lMemberNameToFind = lContainerName + "." + lNamedNode.Namespace.Parent.Name;
 
-                                ClassMemberNode lChildMember = ((global::b.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
+                                ClassMemberNode lChildMember = ((global::ParseTree.SyntaxNode)lSelection.Type.ParentUnit.Root).FindMember(lNamedNode.Namespace,
                                   lMemberNameToFind, false, FLanguage.FGeneralCompilerError);
                                 // If no matching member is found, navigation falls back to the
                                 // node that was originally selected.
@@ -295,9 +295,9 @@ namespace App.Interop
                         // implementation's first line rather than to the declaration.
                         if ((lSelection is ClassMemberNode) && (((ClassMemberNode)lSelection).Implementation != null))
                         {
-                            lEndLine = ((global::b.SyntaxNode)((ClassMemberNode)lSelection).Implementation).Info.StartLine;
+                            lEndLine = ((global::ParseTree.SyntaxNode)((ClassMemberNode)lSelection).Implementation).Info.StartLine;
                             lEndIdx = 0;
-                            lEndPoint = ((global::b.SyntaxNode)((ClassMemberNode)lSelection).Implementation).GetEndPoint();
+                            lEndPoint = ((global::ParseTree.SyntaxNode)((ClassMemberNode)lSelection).Implementation).GetEndPoint();
                         }
                         else
                         {

@@ -13,11 +13,11 @@ namespace ۍ
   /// </summary>
   public class ߞ : SelectionFormBase
   {
-    private readonly b.CompilationUnit unit;
+    private readonly ParseTree.CompilationUnit unit;
     private readonly string namespaceName;
     private readonly bool interfaceUses;
 
-    public ߞ(BufferUtil buffer, b.CompilationUnit unit, EditContext context, string namespaceName, bool interfaceUses)
+    public ߞ(BufferUtil buffer, ParseTree.CompilationUnit unit, EditContext context, string namespaceName, bool interfaceUses)
     {
       Buffer = buffer;
       Context = context;
@@ -28,15 +28,15 @@ namespace ۍ
 
     protected override void Execute()
     {
-      b.NamespaceDeclaration declaration = unit.__ncf70edda3df147cd268f63d4;
+      ParseTree.NamespaceDeclaration declaration = unit.__ncf70edda3df147cd268f63d4;
       if (declaration == null)
         return;
-      b.SectionNode section = interfaceUses ? (b.SectionNode)declaration.ᆂ : declaration.Implementation;
+      ParseTree.SectionNode section = interfaceUses ? (ParseTree.SectionNode)declaration.ᆂ : declaration.Implementation;
       if (section == null)
         return;
       Buffer.Host.Load();
       try {
-        b.NameListNode uses = section.Uses;
+        ParseTree.NameListNode uses = section.Uses;
         if (uses != null && uses.Terminator != null)
           Buffer.Host.Insert(", " + namespaceName, uses.Terminator.GetStartPoint());
         else if (section.HeaderNode != null)

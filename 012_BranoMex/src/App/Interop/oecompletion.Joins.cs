@@ -5,29 +5,29 @@
 global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
 // An override item, whose kind (Method, Property) OnCommit switches on and whose ᆴ() gives the
-// member code to insert (b.MemberHint, CreateOverrideEntries).
-global using ჵ = b.MemberHint;
-// The node kind whose non-expression parents end listIdentifier's walk up (b.ParseNode, as the
+// member code to insert (ParseTree.MemberHint, CreateOverrideEntries).
+global using ჵ = ParseTree.MemberHint;
+// The node kind whose non-expression parents end listIdentifier's walk up (ParseTree.ParseNode, as the
 // completion provider's DetermineExpectedType walks through them), and the code model's readiness.
-global using __nf3234d8d26b06771855663a2 = b.ParseNode;
-global using ჴ = b.ჴ;
-// The language's reserved words (b.KeywordRegistry's table, keyed ignoring case).
-global using __ndebb1e62b3fd8ec7e474b674 = b.KeywordRegistry;
+global using __nf3234d8d26b06771855663a2 = ParseTree.ParseNode;
+global using ჴ = ParseTree.ჴ;
+// The language's reserved words (ParseTree.KeywordRegistry's table, keyed ignoring case).
+global using __ndebb1e62b3fd8ec7e474b674 = ParseTree.KeywordRegistry;
 
 namespace App.Interop
 {
     public static class CompletionSetCodeModelNames
     {
-        extension(global::a.CodeCompletionProvider provider)
+        extension(global::CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>The completion list at the position (GetCompletions).</summary>
-            public global::BranoMex.Prirara.CodeModel.IDEListItemCollection ᆯ(global::b.CodeDocument document, global::b.SourcePosition position)
+            public global::BranoMex.Prirara.CodeModel.IDEListItemCollection ᆯ(global::ParseTree.CodeDocument document, global::ParseTree.SourcePosition position)
             {
                 return provider.GetCompletions(document, position);
             }
 
             /// <summary>Records the chosen item as the scope's most recent (RecordSelection).</summary>
-            public void ᆱ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, global::b.CompletionItem item)
+            public void ᆱ(global::BranoMex.Prirara.CodeModel.IDEListItemCollection items, global::ParseTree.CompletionItem item)
             {
                 provider.RecordSelection(items, item);
             }
@@ -39,19 +39,19 @@ namespace App.Interop
             }
 
             /// <summary>The completion context at the position (GetSymbolContext; 009's BuildContext is internal).</summary>
-            public global::a.SymbolContext ᅴ(global::b.CodeDocument document, global::b.SourcePosition position, bool includeMembers, bool resolveTypes)
+            public global::CodeCompletion.SymbolContext ᅴ(global::ParseTree.CodeDocument document, global::ParseTree.SourcePosition position, bool includeMembers, bool resolveTypes)
             {
                 return provider.GetSymbolContext(document, position, includeMembers, resolveTypes);
             }
 
             /// <summary>The type a name stands for where member, scope and document are (FindType; 009's ᆊ of these is internal).</summary>
-            public global::CoreModel.TypeReference ᆊ(global::CoreModel.MethodSymbol member, global::CoreModel.TypeReference scope, global::b.CodeDocument document, string name)
+            public global::CoreModel.TypeReference ᆊ(global::CoreModel.MethodSymbol member, global::CoreModel.TypeReference scope, global::ParseTree.CodeDocument document, string name)
             {
                 return provider.FindType(member, scope, document, name);
             }
 
             /// <summary>A type's name as it is written at the context, shortened by the uses in force there (FindOriginalText).</summary>
-            public string __n3b0b16952f489e41933588ce(global::a.SymbolContext context, global::CoreModel.TypeReference type)
+            public string __n3b0b16952f489e41933588ce(global::CodeCompletion.SymbolContext context, global::CoreModel.TypeReference type)
             {
                 return provider.FindOriginalText(context, type);
             }
@@ -64,13 +64,13 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.KeywordRegistry)
+        extension(global::ParseTree.KeywordRegistry)
         {
             /// <summary>The reserved words (Keywords).</summary>
-            public static global::b.KeywordTable ᆽ { get { return global::b.KeywordRegistry.Keywords; } }
+            public static global::ParseTree.KeywordTable ᆽ { get { return global::ParseTree.KeywordRegistry.Keywords; } }
         }
 
-        extension(global::b.CompletionItem item)
+        extension(global::ParseTree.CompletionItem item)
         {
             /// <summary>The item's description (Description).</summary>
             public string __n68a0cf002dd06f67ca512c1f { get { return item.Description; } }
@@ -85,7 +85,7 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.MemberHint hint)
+        extension(global::ParseTree.MemberHint hint)
         {
             /// <summary>The override's declaration and the accessors it needs (CreateOverrideEntries).</summary>
             public global::Configuration.ParseOptions[] ᆴ()
@@ -103,22 +103,22 @@ namespace App.Interop
             public string ᆐ { get { return step.Implementation; } }
         }
 
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>The nearest enclosing node of the type (FindFirstNodeOfType).</summary>
-            public global::b.SyntaxNode ᅲ(System.Type type)
+            public global::ParseTree.SyntaxNode ᅲ(System.Type type)
             {
                 return node.FindFirstNodeOfType(type);
             }
 
             /// <summary>The nearest enclosing node of the kind, the node itself included when includeSelf (FindFirstNodeOfType).</summary>
-            public global::b.SyntaxNode ᅲ(global::b.MessageCode kind, bool includeSelf)
+            public global::ParseTree.SyntaxNode ᅲ(global::ParseTree.MessageCode kind, bool includeSelf)
             {
                 return node.FindFirstNodeOfType(kind, includeSelf);
             }
         }
 
-        extension(global::a.SymbolContext context)
+        extension(global::CodeCompletion.SymbolContext context)
         {
             /// <summary>The member the cursor is in (Member).</summary>
             public object __n789a75461601d9b1eedb35eb { get { return context.Member; } }
@@ -127,7 +127,7 @@ namespace App.Interop
             public global::CoreModel.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
         }
 
-        extension(global::b.CodeDocument document)
+        extension(global::ParseTree.CodeDocument document)
         {
             /// <summary>The interface section's uses (InterfaceUses).</summary>
             public System.Collections.Specialized.StringCollection ᆻ { get { return document.InterfaceUses; } }
@@ -136,13 +136,13 @@ namespace App.Interop
             public System.Collections.Specialized.StringCollection ᆼ { get { return document.ImplementationUses; } }
         }
 
-        extension(global::b.SyntaxNode node)
+        extension(global::ParseTree.SyntaxNode node)
         {
             /// <summary>The node's token (Token).</summary>
             public global::BranoMex.Prirara.TokenWrapper.TokenItem ޚ { get { return node.Token; } }
         }
 
-        extension(global::b.ParseNode node)
+        extension(global::ParseTree.ParseNode node)
         {
             /// <summary>The kind of the node's token (Token.Kind).</summary>
             public global::Tokens.TokenKind ᅮ { get { return node.Token.Kind; } }
@@ -172,7 +172,7 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.NamedSymbol symbol)
+        extension(global::ParseTree.NamedSymbol symbol)
         {
             /// <summary>The declared type name (TypeName), as an operator's signature names its operand type.</summary>
             public string ᆌ { get { return symbol.TypeName; } }

@@ -775,7 +775,7 @@ namespace App.Interop
                                         item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).MakeGenericInstance(item, allParams);
                                     }
                                 
-                                    a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
+                                    CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
                                     CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,

@@ -42,10 +42,10 @@ namespace BranoMex.Prirara.CodeDom
     public override TypeConverter GetConverter(Type aType)
     {
       if (aType == typeof(MemberAttributes))
-        return global::b.MemberAttributesConverter.Instance;
+        return global::ParseTree.MemberAttributesConverter.Instance;
 
       if (aType == typeof(TypeAttributes))
-        return global::b.TypeAttributesConverter.Instance;
+        return global::ParseTree.TypeAttributesConverter.Instance;
 
       return base.GetConverter(aType);
     }

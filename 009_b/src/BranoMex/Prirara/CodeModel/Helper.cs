@@ -5,13 +5,13 @@ namespace BranoMex.Prirara.CodeModel
   {
     /// <summary>
     /// A name as it is written in source: a name that is a keyword gets the '&amp;' that makes it
-    /// an identifier ("type" gives "&amp;type"); b.Identifiers.Unescape takes it off again.
+    /// an identifier ("type" gives "&amp;type"); ParseTree.Identifiers.Unescape takes it off again.
     /// </summary>
     public static string escapeIdentifier(string name)
     {
       if (string.IsNullOrEmpty(name) || name[0] == '&')
         return name;
-      return b.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)) ? "&" + name : name;
+      return ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)) ? "&" + name : name;
     }
   }
 }

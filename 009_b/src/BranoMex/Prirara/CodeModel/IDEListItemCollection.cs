@@ -12,7 +12,7 @@ namespace BranoMex.Prirara.CodeModel
 		private bool fSorted = true;
 		private bool fNonExclusive;
 		private bool fFollowsDot = false;
-		private b.CompletionItem fDefaultItem = null;
+		private ParseTree.CompletionItem fDefaultItem = null;
 		private string fScopeString;
 
 		public IDEListItemCollection()
@@ -21,14 +21,14 @@ namespace BranoMex.Prirara.CodeModel
 
 		#region Public Methods and Properties
 
-		private b.CompletionItem GetItem(int index) {
-			return (b.CompletionItem)List[index];
+		private ParseTree.CompletionItem GetItem(int index) {
+			return (ParseTree.CompletionItem)List[index];
 		}
-		private void SetItem(int index, b.CompletionItem item) {
+		private void SetItem(int index, ParseTree.CompletionItem item) {
 			List[index] = item;
 		}
 
-		public b.CompletionItem this[int index]
+		public ParseTree.CompletionItem this[int index]
 		{
 			get {
 				return GetItem(index);
@@ -73,7 +73,7 @@ namespace BranoMex.Prirara.CodeModel
 			}
 		}
 
-		public b.CompletionItem DefaultItem 
+		public ParseTree.CompletionItem DefaultItem 
 		{
 			get 
 			{
@@ -101,7 +101,7 @@ namespace BranoMex.Prirara.CodeModel
 		/// checkOverloads a same-name, same-kind match is not inserted; the existing entry's
 		/// Occurrences goes up by one instead.
 		/// </summary>
-		public int Add(b.CompletionItem  item, bool checkOverloads) 
+		public int Add(ParseTree.CompletionItem  item, bool checkOverloads) 
 		{
 			int index;
 			int result = 0;
@@ -178,9 +178,9 @@ namespace BranoMex.Prirara.CodeModel
 		/// <summary>
 		/// Returns null when no entry compares equal; only meaningful while the list is sorted.
 		/// </summary>
-		public b.CompletionItem BinSearch(b.CompletionItem item) 
+		public ParseTree.CompletionItem BinSearch(ParseTree.CompletionItem item) 
 		{
-			b.CompletionItem  result=null;
+			ParseTree.CompletionItem  result=null;
 			int index = this.InnerList.BinarySearch(item);
 			if (index >= 0) 
 			{
@@ -190,7 +190,7 @@ namespace BranoMex.Prirara.CodeModel
 			return result;
 		}
 
-		public void AddRange(b.CompletionItem[] items, bool checkOverloads) {
+		public void AddRange(ParseTree.CompletionItem[] items, bool checkOverloads) {
 			if (items != null) 
 			{
 				int i;
@@ -217,7 +217,7 @@ namespace BranoMex.Prirara.CodeModel
 		/// <summary>
 		/// Matches by reference, not by CompareTo, so an equal but distinct item gives -1.
 		/// </summary>
-		public int IndexOf(b.CompletionItem  item) {
+		public int IndexOf(ParseTree.CompletionItem  item) {
 			int result = -1;
 			int last = List.Count - 1;
 			int i;
@@ -231,24 +231,24 @@ namespace BranoMex.Prirara.CodeModel
 			return result;
 		}
 
-		public void Insert(int index, b.CompletionItem item) {
+		public void Insert(int index, ParseTree.CompletionItem item) {
 			List.Insert(index, item);
 		}
 
-		public void Remove(b.CompletionItem item) {
+		public void Remove(ParseTree.CompletionItem item) {
 			List.Remove(item);
 		}
 
 
-		public b.CompletionItem[] ToArray() {
-			return (b.CompletionItem[])InnerList.ToArray(typeof(b.CompletionItem));
+		public ParseTree.CompletionItem[] ToArray() {
+			return (ParseTree.CompletionItem[])InnerList.ToArray(typeof(ParseTree.CompletionItem));
 		}
 
-		public b.CompletionItem Find(b.CompletionItem item) 
+		public ParseTree.CompletionItem Find(ParseTree.CompletionItem item) 
 		{
 			if (this != null) 
 			{
-				foreach (b.CompletionItem current in this) 
+				foreach (ParseTree.CompletionItem current in this) 
 				{
 					if ((object)current == (object)item)
 						return current;
@@ -260,11 +260,11 @@ namespace BranoMex.Prirara.CodeModel
 		/// <summary>
 		/// Returns the first case-insensitive name match in list order, or null.
 		/// </summary>
-		public b.CompletionItem Find(string name) 
+		public ParseTree.CompletionItem Find(string name) 
 		{
-			b.CompletionItem result = null;
+			ParseTree.CompletionItem result = null;
 			if (this != null) {
-				foreach (b.CompletionItem current in this) 
+				foreach (ParseTree.CompletionItem current in this) 
 				{
 					if (string.Compare(current.Name, name, StringComparison.InvariantCultureIgnoreCase) == 0) 
 					{
@@ -275,7 +275,7 @@ namespace BranoMex.Prirara.CodeModel
 			}
 			return result;
 		}
-        public bool Contains(b.CompletionItem item) 
+        public bool Contains(ParseTree.CompletionItem item) 
 		{
 			return !(Find(item) == null);
 		}

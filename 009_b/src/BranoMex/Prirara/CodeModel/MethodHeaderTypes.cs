@@ -1,9 +1,9 @@
 namespace BranoMex.Prirara.CodeModel
 {
-    using b;
+    using ParseTree;
 
     /// <summary>
-    /// A set of method header kinds (b.MethodKind), held as bits: bit n of the words stands for
+    /// A set of method header kinds (ParseTree.MethodKind), held as bits: bit n of the words stands for
     /// the kind numbered n. An indexer's accessor lookup hands one to MethodHeaderNode.Matches.
     /// </summary>
     public sealed class MethodHeaderTypes

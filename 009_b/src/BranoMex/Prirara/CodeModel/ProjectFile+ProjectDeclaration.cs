@@ -49,8 +49,8 @@ namespace BranoMex.Prirara.CodeModel {
   }
 }
 
-namespace b {
-  using a;
+namespace ParseTree {
+  using CodeCompletion;
   using CoreModel;
   using BranoMex.Prirara.CodeModel;
   using System.Collections.Generic;

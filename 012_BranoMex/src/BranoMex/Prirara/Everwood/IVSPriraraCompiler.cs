@@ -20,7 +20,7 @@ namespace BranoMex.Prirara.Everwood
 		/// <summary>
 		/// Answers for the project's target platform (the code model's Platform; ProjectInfo.DisableDebugLaunch).
 		/// </summary>
-		bool IsSupported(a.TargetPlatform platform);
+		bool IsSupported(CodeCompletion.TargetPlatform platform);
 	}
 
 	[ComVisible(true)]

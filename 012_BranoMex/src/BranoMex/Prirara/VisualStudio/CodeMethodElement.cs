@@ -8,9 +8,9 @@ using Metadata;
 using SyntaxTree;
 using Design;
 using BranoMex.Prirara.VisualStudio.CodeModel;
-using MetadataMethod = a.MethodElement; // a method declared in source; its CodeContext is the implementation node
-using IIndexedElement = a.MethodElement;
-using BodyNode = b.DeclarationList;
+using MetadataMethod = CodeCompletion.MethodElement; // a method declared in source; its CodeContext is the implementation node
+using IIndexedElement = CodeCompletion.MethodElement;
+using BodyNode = ParseTree.DeclarationList;
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 internal class CodeMethodElement : MemberElementBase, IIndexedLookup, CodeFunction, CodeFunction2, BranoMex.Prirara.VisualStudio.FileCodeModel.IPriraraMethodCodeElement

@@ -10,7 +10,7 @@ using Microsoft.VisualStudio.OLE.Interop;
 using BranoMex.Prirara.CodeModel;
 using Metadata;
 using SyntaxTree;
-using MetadataType = a.SourceTypeBase;
+using MetadataType = CodeCompletion.SourceTypeBase;
 
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public abstract class CodeContainerBase : CodeTypeElement, ICodeContainer

@@ -40,9 +40,9 @@ namespace BranoMex.Prirara.CodeModel.Queries
   public class LambdaValue : ExpressionNode
   {
     private readonly QueryRange range;
-    private readonly b.ParseNode body;
+    private readonly ParseTree.ParseNode body;
 
-    public LambdaValue(QueryRange range, b.ParseNode body)
+    public LambdaValue(QueryRange range, ParseTree.ParseNode body)
     {
       this.range = range;
       this.body = body;
@@ -50,7 +50,7 @@ namespace BranoMex.Prirara.CodeModel.Queries
 
     public override ValueKind ValueKind { get { return ValueKind.Lambda; } }
     public QueryRange Range { get { return range; } }
-    public b.ParseNode Body { get { return body; } }
+    public ParseTree.ParseNode Body { get { return body; } }
     public LambdaMode Mode { get; set; }
     public string ResultName { get; set; }
     public string TypeName { get; set; }

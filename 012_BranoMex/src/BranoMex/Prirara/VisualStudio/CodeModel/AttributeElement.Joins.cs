@@ -8,23 +8,23 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
         /// whose name is the attribute type's (with or without the "Attribute" suffix, any qualifier);
         /// null for an attribute read from metadata.
         /// </summary>
-        public static b.AttributeNode SourceNode(CodeObject element, CoreModel.CustomAttribute attribute)
+        public static ParseTree.AttributeNode SourceNode(CodeObject element, CoreModel.CustomAttribute attribute)
         {
             EnvDTE.CodeType owner = element.Parent as EnvDTE.CodeType;
             CoreModel.TypeReference attributeType = attribute.GetAttributeType();
-            a.SourceClass source = owner == null || attributeType == null ? null : element.Model.MetadataModel.FindType(CodeHelper.ParseName(owner.FullName)) as a.SourceClass;
+            CodeCompletion.SourceClass source = owner == null || attributeType == null ? null : element.Model.MetadataModel.FindType(CodeHelper.ParseName(owner.FullName)) as CodeCompletion.SourceClass;
             if (source == null)
                 return null;
             string typeName = attributeType.Name;
             string shortName = typeName.EndsWith("Attribute") ? typeName.Substring(0, typeName.Length - "Attribute".Length) : typeName;
-            foreach (b.NamedSymbol declaration in source.Declarations)
+            foreach (ParseTree.NamedSymbol declaration in source.Declarations)
             {
                 if (declaration.Attributes == null)
                     continue;
-                foreach (b.AttributeSection section in declaration.Attributes)
+                foreach (ParseTree.AttributeSection section in declaration.Attributes)
                     for (int i = 0; i < section.ChildCount; i++)
                     {
-                        b.AttributeNode node = section[i] as b.AttributeNode;
+                        ParseTree.AttributeNode node = section[i] as ParseTree.AttributeNode;
                         if (node == null || node.Name == null)
                             continue;
                         string written = node.Name.GetString(false);

@@ -9,7 +9,7 @@ using BuildNotifier;
 using Tokens;
 using Metadata;
 using SyntaxTree;
-using TypeNode = a.SourceClass; // a source type; a type written in parts has one declaration per part
+using TypeNode = CodeCompletion.SourceClass; // a source type; a type written in parts has one declaration per part
 
 namespace BranoMex.Prirara.VisualStudio.CodeModel {
 	/// <summary>

@@ -3,13 +3,13 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
     /// <summary>How a parameter is passed, as ParameterElement maps it to a DTE parameter kind.</summary>
     public enum ParameterFlags { None, Const, Var, Out }
 
-    /// <summary>What ParameterElement reads of a parameter declared in source (TreeNode = a.ParameterElement).</summary>
+    /// <summary>What ParameterElement reads of a parameter declared in source (TreeNode = CodeCompletion.ParameterElement).</summary>
     public static class ParameterElementJoins
     {
-        extension(a.ParameterElement parameter)
+        extension(CodeCompletion.ParameterElement parameter)
         {
             /// <summary>The declaration node the parameter was read from (Node): its source range.</summary>
-            public b.SyntaxNode Range { get { return parameter.Node; } }
+            public ParseTree.SyntaxNode Range { get { return parameter.Node; } }
         }
 
         extension(CoreModel.ParameterSymbol parameter)
@@ -22,8 +22,8 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel
             {
                 get
                 {
-                    var source = parameter as a.ParameterElement;
-                    var declaration = source == null ? null : source.Node as b.Parameter;
+                    var source = parameter as CodeCompletion.ParameterElement;
+                    var declaration = source == null ? null : source.Node as ParseTree.Parameter;
                     if (declaration != null && declaration.Modifier != null && declaration.Modifier.Token.Kind == Tokens.TokenKind.Const) return ParameterFlags.Const;
                     var mode = source != null ? source.Kind : parameter.Modifier;
                     if (mode == CoreModel.ParameterMode.Var) return ParameterFlags.Var;

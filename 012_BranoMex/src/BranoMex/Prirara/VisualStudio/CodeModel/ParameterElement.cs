@@ -6,7 +6,7 @@ using DTECM = EnvDTE.vsCMElement;
 using BranoMex.Prirara.CodeModel;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Metadata;
-using TreeNode = a.ParameterElement; // a parameter declared in source; one from metadata has no range
+using TreeNode = CodeCompletion.ParameterElement; // a parameter declared in source; one from metadata has no range
 using ParameterDefinition = Metadata.MetadataParameter; // an imported parameter: its Cecil definition holds the attributes and index
 
 namespace BranoMex.Prirara.VisualStudio.CodeModel {

@@ -1,4 +1,4 @@
-// What 012's language service and file code model read on 009's parsed document (b.CodeDocument)
+// What 012's language service and file code model read on 009's parsed document (ParseTree.CodeDocument)
 // under their own names; each forwards to the document's member. A navigation-bar entry the code
 // window manager names TypeModel is the document's SyntaxTree.NavigationEntry.
 global using TypeModel = SyntaxTree.NavigationEntry;
@@ -6,7 +6,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
 {
     internal static class CodeDocumentJoins
     {
-        extension(b.CodeDocument document)
+        extension(ParseTree.CodeDocument document)
         {
             // Project (= Host) is App.Interop's (Interop.Forwarders.cs).
 
@@ -23,10 +23,10 @@ namespace BranoMex.Prirara.VisualStudio.Language
             }
         }
 
-        extension(b.SyntaxNode node)
+        extension(ParseTree.SyntaxNode node)
         {
             /// <summary>The parse's messages gathered at the node (Notifications; at the root, the whole file's).</summary>
-            public b.ItemsCollection Messages { get { return node.Notifications; } }
+            public ParseTree.ItemsCollection Messages { get { return node.Notifications; } }
         }
     }
 }

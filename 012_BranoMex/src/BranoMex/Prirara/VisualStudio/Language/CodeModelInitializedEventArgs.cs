@@ -1,5 +1,5 @@
-// FileDocData's DataChanged is its build source's Changed (b.IBuildSource), one handler type.
-global using CodeModelInitializedEventHandler = b.ItemEventHandler;
+// FileDocData's DataChanged is its build source's Changed (ParseTree.IBuildSource), one handler type.
+global using CodeModelInitializedEventHandler = ParseTree.ItemEventHandler;
 
 using System;
 using DesignerCore;
@@ -9,7 +9,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
 	/// <summary>
 	/// FileDocData's DataChanged notice: the buffer editor it has just made over its file.
 	/// </summary>
-	public class CodeModelInitializedEventArgs : b.ItemEventArgs
+	public class CodeModelInitializedEventArgs : ParseTree.ItemEventArgs
 	{
 		private readonly CodeEditorBase updater;
 

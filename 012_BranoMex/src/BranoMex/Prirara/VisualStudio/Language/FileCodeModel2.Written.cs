@@ -18,17 +18,17 @@ namespace BranoMex.Prirara.VisualStudio.Language
 
   internal static class SyntaxNodeLocations
   {
-    extension(global::b.MethodDeclaration node)
+    extension(global::ParseTree.MethodDeclaration node)
     {
       /// <summary>The location of the method: its compilation unit's file.</summary>
       public SourceLocation Location
       {
         get
         {
-          global::b.SyntaxNode root = node;
+          global::ParseTree.SyntaxNode root = node;
           while (root.Parent != null)
             root = root.Parent;
-          global::b.CompilationUnit unit = root as global::b.CompilationUnit;
+          global::ParseTree.CompilationUnit unit = root as global::ParseTree.CompilationUnit;
           string fileName = unit != null ? unit.FileName : null;
           return new SourceLocation(fileName != null ? new SourceFile(fileName) : null);
         }

@@ -173,14 +173,14 @@ namespace BranoMex.Prirara.VisualStudio.Language
 			remove { codeModelInitialized -= value; }
 		}
 
-		// As the code model's build source (b.IBuildSource): the builder is the buffer editor,
+		// As the code model's build source (ParseTree.IBuildSource): the builder is the buffer editor,
 		// Changed is DataChanged.
-		b.IUnitBuilder b.IBuildSource.GetBuilder()
+		ParseTree.IUnitBuilder ParseTree.IBuildSource.GetBuilder()
 		{
 			return CreateBufferUtil();
 		}
 
-		event b.ItemEventHandler b.IBuildSource.Changed
+		event ParseTree.ItemEventHandler ParseTree.IBuildSource.Changed
 		{
 			add { DataChanged += value; }
 			remove { DataChanged -= value; }

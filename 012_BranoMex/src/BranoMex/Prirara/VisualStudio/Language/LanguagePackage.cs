@@ -24,7 +24,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             SyntaxTree.SettingsHolder.Default = new MonoPathProvider("", null);
             // The framework's types (mscorlib) for that model, which no project's references load.
             SyntaxTree.SettingsHolder.Default.RebuildAssemblies();
-            b.UpdateQueue.Start();
+            ParseTree.UpdateQueue.Start();
             Utilities.VSPriraraCompilerFactory.CompilerType = typeof(Utilities.VSPriraraCompiler);
 
             IOleComponentManager manager = services.GetService(typeof(SOleComponentManager)) as IOleComponentManager;
@@ -51,7 +51,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
         public int FContinueMessageLoop(uint uReason, IntPtr pvLoopData, MSG[] pMsgPeeked) { return 1; }
         public int FQueryTerminate(int fPromptUser) { return 1; }
         /// <summary>The shell shuts down: the parse queue's thread ends.</summary>
-        public void Terminate() { b.UpdateQueue.Stop(); }
+        public void Terminate() { ParseTree.UpdateQueue.Stop(); }
         public IntPtr HwndGetWindow(uint dwWhich, uint dwReserved) { return IntPtr.Zero; }
     }
 }

@@ -32,11 +32,11 @@ public class MemberRef
 }
 
 /// <summary>An interface's member as a completion member item (its code is the one the list inserts), with the member it stands for.</summary>
-public class MemberListItem : b.MemberInfo
+public class MemberListItem : ParseTree.MemberInfo
 {
 	public readonly MemberRef Member;
 
-	public MemberListItem(MetaType contextType, CoreModel.MemberEntry entry, MetaType declaringType, a.CodeCompletionProvider resolver)
+	public MemberListItem(MetaType contextType, CoreModel.MemberEntry entry, MetaType declaringType, CodeCompletion.CodeCompletionProvider resolver)
 		: base(contextType, entry, declaringType, resolver)
 	{
 		Member = new MemberRef(MemberRef.KindOf(entry.Kind), entry.Entity);
@@ -45,29 +45,29 @@ public class MemberListItem : b.MemberInfo
 
 public static class BufferInterfaceMembers
 {
-	extension(b.MemberCodeProvider item)
+	extension(ParseTree.MemberCodeProvider item)
 	{
-		/// <summary>The type whose member a member item lists (a b.MemberInfo's OwnerType); null for other items.</summary>
+		/// <summary>The type whose member a member item lists (a ParseTree.MemberInfo's OwnerType); null for other items.</summary>
 		public MetaType DeclaringType
 		{
-			get { return item is b.MemberInfo member ? member.OwnerType : null; }
+			get { return item is ParseTree.MemberInfo member ? member.OwnerType : null; }
 		}
 	}
 
-	extension(a.CodeCompletionProvider provider)
+	extension(CodeCompletion.CodeCompletionProvider provider)
 	{
 		/// <summary>
 		/// Adds the members of an interface and of the interfaces it extends to items, one
 		/// MemberListItem each, seen from the context's type: the instance ones, or the static ones
 		/// when staticOnly; constructors are left out (an interface's methods all count as hidden).
 		/// </summary>
-		public void CollectInterfaceMembers(a.SymbolContext context, MetaType interfaceType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted)
+		public void CollectInterfaceMembers(CodeCompletion.SymbolContext context, MetaType interfaceType, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted)
 		{
 			CollectInterfaceMembers(provider, context, interfaceType, staticOnly, items, sorted, new System.Collections.Generic.HashSet<MetaType>());
 		}
 	}
 
-	private static void CollectInterfaceMembers(a.CodeCompletionProvider provider, a.SymbolContext context, MetaType type, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted, System.Collections.Generic.HashSet<MetaType> seen)
+	private static void CollectInterfaceMembers(CodeCompletion.CodeCompletionProvider provider, CodeCompletion.SymbolContext context, MetaType type, bool staticOnly, BranoMex.Prirara.CodeModel.IDEListItemCollection items, bool sorted, System.Collections.Generic.HashSet<MetaType> seen)
 	{
 		if (type == null || !seen.Add(type))
 			return;

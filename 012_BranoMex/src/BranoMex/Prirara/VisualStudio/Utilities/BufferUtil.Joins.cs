@@ -11,13 +11,13 @@ public static class BufferStepNames
 			{
 				switch (step.DefaultVisibility)
 				{
-					case b.ScopeKind.Private: return SyntaxTree.AccessLevel.Private;
-					case b.ScopeKind.Protected:
-					case b.ScopeKind.ProtectedStatic: return SyntaxTree.AccessLevel.Protected;
-					case b.ScopeKind.Assembly: return SyntaxTree.AccessLevel.Assembly;
-					case b.ScopeKind.AssemblyAndProtected: return SyntaxTree.AccessLevel.AssemblyAndProtected;
-					case b.ScopeKind.AssemblyOrProtected: return SyntaxTree.AccessLevel.AssemblyOrProtected;
-					case b.ScopeKind.Public: return SyntaxTree.AccessLevel.Public;
+					case ParseTree.ScopeKind.Private: return SyntaxTree.AccessLevel.Private;
+					case ParseTree.ScopeKind.Protected:
+					case ParseTree.ScopeKind.ProtectedStatic: return SyntaxTree.AccessLevel.Protected;
+					case ParseTree.ScopeKind.Assembly: return SyntaxTree.AccessLevel.Assembly;
+					case ParseTree.ScopeKind.AssemblyAndProtected: return SyntaxTree.AccessLevel.AssemblyAndProtected;
+					case ParseTree.ScopeKind.AssemblyOrProtected: return SyntaxTree.AccessLevel.AssemblyOrProtected;
+					case ParseTree.ScopeKind.Public: return SyntaxTree.AccessLevel.Public;
 					default: return SyntaxTree.AccessLevel.None;
 				}
 			}
@@ -33,40 +33,40 @@ public static class BufferStepNames
 		}
 	}
 
-	extension(b.DeclarationSectionNode section)
+	extension(ParseTree.DeclarationSectionNode section)
 	{
 		/// <summary>The section's closing "end" (ClosingKeyword), before which a member goes that the section holds none of.</summary>
-		public b.SyntaxNode EndMarker
+		public ParseTree.SyntaxNode EndMarker
 		{
 			get { return section.ClosingKeyword; }
 		}
 	}
 
-	extension(b.TokenNode node)
+	extension(ParseTree.TokenNode node)
 	{
 		/// <summary>A directive node's kind (its DirectiveToken's Kind: region, ifdef, ...); None for any other token.</summary>
-		public b.ElementKind Kind
+		public ParseTree.ElementKind Kind
 		{
-			get { return node.Token is b.DirectiveToken directive ? directive.Kind : b.ElementKind.None; }
+			get { return node.Token is ParseTree.DirectiveToken directive ? directive.Kind : ParseTree.ElementKind.None; }
 		}
 	}
 
-	extension(a.CodeCompletionProvider provider)
+	extension(CodeCompletion.CodeCompletionProvider provider)
 	{
 		/// <summary>The resolver's context at a node of the document (the provider's GetContext).</summary>
-		public a.SymbolContext CreateContext(b.CodeDocument document, b.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
+		public CodeCompletion.SymbolContext CreateContext(ParseTree.CodeDocument document, ParseTree.SyntaxNode node, bool ignoreInvalid, bool skipToParent)
 		{
 			return provider.GetContext(document, node, ignoreInvalid, skipToParent);
 		}
 
 		/// <summary>What the name at a node of the document stands for: a member, a type or a parameter (the provider's GetSymbolAt).</summary>
-		public CoreModel.Symbol ResolveMember(b.CodeDocument document, b.SyntaxNode node)
+		public CoreModel.Symbol ResolveMember(ParseTree.CodeDocument document, ParseTree.SyntaxNode node)
 		{
 			return provider.GetSymbolAt(document, node);
 		}
 
 		/// <summary>The F1 help keyword of the name at a node: a type's full name, a member's as its declaring type's full name and its own; else the node's text.</summary>
-		public string GetHelpKeyword(b.CodeDocument document, b.SyntaxNode node)
+		public string GetHelpKeyword(ParseTree.CodeDocument document, ParseTree.SyntaxNode node)
 		{
 			CoreModel.Symbol symbol = provider.GetSymbolAt(document, node);
 			if (symbol is CoreModel.TypeReference type)
@@ -77,36 +77,36 @@ public static class BufferStepNames
 		}
 
 		/// <summary>The type an expression evaluates to at the context (ResolveExpressionType), given the type it is expected to have, if any.</summary>
-		public CoreModel.TypeReference ResolveType(a.SymbolContext context, b.ParseNode expression, CoreModel.TypeReference expectedType)
+		public CoreModel.TypeReference ResolveType(CodeCompletion.SymbolContext context, ParseTree.ParseNode expression, CoreModel.TypeReference expectedType)
 		{
 			return provider.ResolveExpressionType(context, expression, expectedType);
 		}
 
 		/// <summary>The members a type still has to implement (GetAllMembers with its interfaces): the abstract ones no descendant overrides and its interfaces' unimplemented ones, filtered as GetAllMembers filters.</summary>
-		public void CollectAbstractMembers(CoreModel.TypeReference type, CoreModel.MethodList members, a.LookupFlags filter, bool includeInterfaces, bool inheritedOnly)
+		public void CollectAbstractMembers(CoreModel.TypeReference type, CoreModel.MethodList members, CodeCompletion.LookupFlags filter, bool includeInterfaces, bool inheritedOnly)
 		{
 			provider.GetAllMembers(type, members, filter, includeInterfaces, inheritedOnly);
 		}
 
 		/// <summary>A type's name as written at the context, shortened by the uses in force there (FormatContextTypeName).</summary>
-		public string TypeToString(a.SymbolContext context, CoreModel.TypeReference type)
+		public string TypeToString(CodeCompletion.SymbolContext context, CoreModel.TypeReference type)
 		{
 			return provider.FormatContextTypeName(context, type);
 		}
 	}
 
-	extension(a.CodeCompletionProvider)
+	extension(CodeCompletion.CodeCompletionProvider)
 	{
 		/// <summary>The documentation summary of a method (GetDocSummary: a source member's own text, else the XML documentation's).</summary>
 		public static string GetDocumentation(CoreModel.MethodSymbol method)
 		{
-			return a.CodeCompletionProvider.GetDocSummary(method);
+			return CodeCompletion.CodeCompletionProvider.GetDocSummary(method);
 		}
 
 		/// <summary>The documentation summary of a type (GetDocSummary).</summary>
 		public static string GetDocumentation(CoreModel.TypeReference type)
 		{
-			return a.CodeCompletionProvider.GetDocSummary(type);
+			return CodeCompletion.CodeCompletionProvider.GetDocSummary(type);
 		}
 	}
 }

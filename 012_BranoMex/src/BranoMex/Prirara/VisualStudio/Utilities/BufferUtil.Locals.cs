@@ -6,7 +6,7 @@ public partial class BufferUtil
 {
 	/// <summary>
 	/// Adds the names of the local variables a node declares that are visible on the line: a
-	/// declaration's names (a var statement's or var section's entries, b.LocalDeclaration), and
+	/// declaration's names (a var statement's or var section's entries, ParseTree.LocalDeclaration), and
 	/// the declarations of the statements under a node that spans the line or is itself a var
 	/// statement or section (CollectLocals). A node that starts after the line declares nothing
 	/// visible yet; a block that ended before it hides its own variables.
@@ -15,14 +15,14 @@ public partial class BufferUtil
 	{
 		if (node == null || node.GetStartPoint().Line > line)
 			return;
-		b.LocalDeclaration declaration = node as b.LocalDeclaration;
+		ParseTree.LocalDeclaration declaration = node as ParseTree.LocalDeclaration;
 		if (declaration != null)
 		{
-			foreach (b.QualifiedName name in declaration.Names)
+			foreach (ParseTree.QualifiedName name in declaration.Names)
 				names.Add(name.GetString(false));
 			return;
 		}
-		if (node is b.LocalVarStatement || node is b.VariableSection || node.GetEndPoint().Line >= line)
+		if (node is ParseTree.LocalVarStatement || node is ParseTree.VariableSection || node.GetEndPoint().Line >= line)
 			CollectLocals(node, line, names);
 	}
 }

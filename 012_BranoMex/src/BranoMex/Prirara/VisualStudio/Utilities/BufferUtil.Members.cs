@@ -2,11 +2,11 @@ namespace BranoMex.Prirara.VisualStudio.Utilities;
 
 /// <summary>
 /// An abstract method of a base type that "implement abstract members" redeclares: the
-/// completion's member item (009's b.MemberInfo) for the method as the base type declares it, so
+/// completion's member item (009's ParseTree.MemberInfo) for the method as the base type declares it, so
 /// its code (a declaration and an implementation with an empty body) is the one the completion
 /// list inserts.
 /// </summary>
-public class MissingMethodItem : b.MemberInfo
+public class MissingMethodItem : ParseTree.MemberInfo
 {
 	public MissingMethodItem(MetaType baseType, ElementKey method, MonoPathProvider resolver)
 		: base(baseType, new CoreModel.MemberEntry(method), baseType, resolver)
@@ -19,7 +19,7 @@ public class MissingMethodItem : b.MemberInfo
 /// from its accessors (Getter, Setter): its code is the completion's member item's for the
 /// property the accessors belong to (the declaring type's GetPropertyForMethod).
 /// </summary>
-public class MissingPropertyItem : b.MemberCodeProvider
+public class MissingPropertyItem : ParseTree.MemberCodeProvider
 {
 	public ElementKey Getter;
 	public ElementKey Setter;
@@ -47,6 +47,6 @@ public class MissingPropertyItem : b.MemberCodeProvider
 		CoreModel.MemberDefinition property = type == null ? null : type.GetPropertyForMethod(accessor) as CoreModel.MemberDefinition;
 		if (!(property is CoreModel.IPropertyElement))
 			return null;
-		return new b.MemberInfo(type, new CoreModel.MemberEntry(property), type, null).GetMemberCode(name);
+		return new ParseTree.MemberInfo(type, new CoreModel.MemberEntry(property), type, null).GetMemberCode(name);
 	}
 }

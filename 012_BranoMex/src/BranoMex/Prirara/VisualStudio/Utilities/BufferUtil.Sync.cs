@@ -16,8 +16,8 @@ public partial class BufferUtil
 		SyntaxNode node = Tree.Find(view.Caret, false);
 		if (node == null)
 			return;
-		b.MethodHeaderNode from;
-		b.MethodHeaderNode to;
+		ParseTree.MethodHeaderNode from;
+		ParseTree.MethodHeaderNode to;
 		ContainerNode container;
 		if (node.IsInside(NodeKind.MethodImplementation) || node.NodeType == NodeKind.MethodImplementation)
 		{

@@ -2,10 +2,10 @@ namespace BranoMex.Prirara.VisualStudio.Utilities;
 
 using System;
 using SyntaxTree;
-using b;
+using ParseTree;
 
 /// <summary>
-/// The buffer editor as the code model's unit builder (b.IUnitBuilder, what FileDocData hands the
+/// The buffer editor as the code model's unit builder (ParseTree.IUnitBuilder, what FileDocData hands the
 /// designer's code provider): Reset and Complete open and close one update of the unit's first class
 /// (BeginUpdate, EndUpdate), as the designer writes to the form's class; a method goes in through
 /// InsertMethod, a field through InsertField, a rebound signature through ReplaceNode. The lookups

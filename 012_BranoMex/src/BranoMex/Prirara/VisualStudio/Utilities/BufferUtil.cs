@@ -10,13 +10,13 @@ using System.Text.RegularExpressions;
 using BranoMex.Prirara;
 using BranoMex.Prirara.CodeModel;
 using SyntaxTree;
-// A directive node's kind (TokenNode.Kind: region, ifdef, ...) is b.ElementKind.
-using TokenKind = b.ElementKind;
+// A directive node's kind (TokenNode.Kind: region, ifdef, ...) is ParseTree.ElementKind.
+using TokenKind = ParseTree.ElementKind;
 using Metadata;
 using Editing;
 // A declaration with modifiers and a written type (a method's or an operator's declaration in a
-// class: HasModifier, DataType) is the code model's b.DisplayNodeBase (b.MethodNode's base).
-using DeclarationNode = b.DisplayNodeBase;
+// class: HasModifier, DataType) is the code model's ParseTree.DisplayNodeBase (ParseTree.MethodNode's base).
+using DeclarationNode = ParseTree.DisplayNodeBase;
 
 [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 [ComVisible(false)]
@@ -470,7 +470,7 @@ public partial class BufferUtil : CodeEditorBase
 	
 	private void CreateInsertionPoint(InsertionPoint[] points, AccessLevel level, bool bySection)
 	{
-		// The container is the class declaration (b.Scope); the points lie in its body of members.
+		// The container is the class declaration (ParseTree.Scope); the points lie in its body of members.
 		InsertionPoint point = new InsertionPoint(((MarkerItem)currentContainer).ᆒ, level, bySection);
 		points[(int)level] = point;
 		// Only the section-based set picks the default. The first existing section in call order
@@ -2321,7 +2321,7 @@ public partial class BufferUtil : CodeEditorBase
 		GuardedStatementNode guarded;
 		switch (kind) {
 			case NodeKind.KeywordStatement:
-				b.Statement statement = (b.Statement)block;
+				ParseTree.Statement statement = (ParseTree.Statement)block;
 				if (statement.Keyword != TokenId.None)
 				{
 					TokenId keyword = statement.Keyword;

@@ -47,8 +47,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
         static FileUtils()
         {
-            m_MonoFrameworkPath = global::a.CodeCompletionProvider.XPlatFrameworkDir();
-            m_MonoDir = global::a.CodeCompletionProvider.XPlatMonoDir();
+            m_MonoFrameworkPath = global::CodeCompletion.CodeCompletionProvider.XPlatFrameworkDir();
+            m_MonoDir = global::CodeCompletion.CodeCompletionProvider.XPlatMonoDir();
 
 			// Reads the related-file rules once per process from the language's project registry
 			// subtree. The static constructor throws if the key or any RelationType value is

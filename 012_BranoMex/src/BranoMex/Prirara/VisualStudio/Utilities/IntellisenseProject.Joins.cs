@@ -15,17 +15,17 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
       public void ࡳ(uint id) { items.Remove(id); }
     }
 
-    extension(global::a.CodeCompletionProvider provider)
+    extension(global::CodeCompletion.CodeCompletionProvider provider)
     {
-      public global::a.ScopeDictionary ᆜ { get { return provider.Files; } }
+      public global::CodeCompletion.ScopeDictionary ᆜ { get { return provider.Files; } }
     }
 
-    extension(global::a.ScopeDictionary documents)
+    extension(global::CodeCompletion.ScopeDictionary documents)
     {
       /// <summary>Moves the document under oldPath to newPath (nothing when none is there).</summary>
       public void ሊ(string oldPath, string newPath)
       {
-        global::b.CodeDocument document;
+        global::ParseTree.CodeDocument document;
         if (documents.TryGetValue(oldPath, out document))
         {
           documents.Remove(oldPath);
@@ -34,7 +34,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
       }
     }
 
-    extension(global::b.CodeDocument document)
+    extension(global::ParseTree.CodeDocument document)
     {
       public string ሂ { get { return document.Filename; } set { document.Filename = value; } }
 

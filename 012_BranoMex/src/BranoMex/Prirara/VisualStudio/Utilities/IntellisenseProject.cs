@@ -66,7 +66,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
 
         public int 
             AddFile(string fileName, uint itemId) { 
-            global::b.CodeDocument model;
+            global::ParseTree.CodeDocument model;
             // While a refresh is pending, a file model is created; otherwise the already-loaded
             // model is looked up by name.
             if (m_projectForFiles.ProjectInfoRef.RefreshPending)

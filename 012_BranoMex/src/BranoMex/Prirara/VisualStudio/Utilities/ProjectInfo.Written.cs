@@ -13,21 +13,21 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
   /// <summary>ProjectInfo's name for the node kind of a class member: a method declaration (ClassMemberNode).</summary>
   internal static class ProjectInfoNodeKinds
   {
-    extension(global::b.MessageCode)
+    extension(global::ParseTree.MessageCode)
     {
-      public static global::b.MessageCode ClassMember { get { return global::b.MessageCode.MethodDeclaration; } }
+      public static global::ParseTree.MessageCode ClassMember { get { return global::ParseTree.MessageCode.MethodDeclaration; } }
     }
 
     // A class member's declaration (ClassMemberNode.Declaration) is its method header, whose
     // name node is the header's name.
-    extension(global::b.MethodDeclaration member)
+    extension(global::ParseTree.MethodDeclaration member)
     {
-      public global::b.MethodHeaderNode Declaration { get { return member.Header; } }
+      public global::ParseTree.MethodHeaderNode Declaration { get { return member.Header; } }
     }
 
-    extension(global::b.MethodHeaderNode header)
+    extension(global::ParseTree.MethodHeaderNode header)
     {
-      public global::b.TypeNameNode NameNode { get { return header.Name; } }
+      public global::ParseTree.TypeNameNode NameNode { get { return header.Name; } }
     }
   }
 }

@@ -32,8 +32,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
   using VariableEntry = CoreModel.FieldSymbol;
   using ConstantEntry = CoreModel.ConstantSymbol;
   using EventAccessorKind = CoreModel.EventProcKind;
-  using MetadataMember = a.ISourceElement;
-  using MetadataType = a.SourceTypeBase;
+  using MetadataMember = CodeCompletion.ISourceElement;
+  using MetadataType = CodeCompletion.SourceTypeBase;
   
 #pragma warning disable 1591, 1573
   [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]

@@ -18,9 +18,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
           references.Add(action.ToString());
     }
 
-    public bool IsSupported(a.TargetPlatform platform)
+    public bool IsSupported(CodeCompletion.TargetPlatform platform)
     {
-      return platform != a.TargetPlatform.Value0;
+      return platform != CodeCompletion.TargetPlatform.Value0;
     }
   }
 }
