@@ -202,7 +202,7 @@ namespace CodeCompletion
           segment = segment.NextSibling(true);
           continue;
         }
-        // A literal starts the chain with a value of its type, as the evaluator (䀹) reads one.
+        // A literal starts the chain with a value of its type, as the evaluator (EvaluateExpression) reads one.
         if (value == null && (segment is ParseTree.LiteralNode || segment is ParseTree.StringNode) && (value = LiteralValue((ParseTree.TokenNode)segment)) != null)
         {
           segment = segment.NextSibling(true);

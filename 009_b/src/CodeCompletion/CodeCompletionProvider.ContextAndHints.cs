@@ -393,14 +393,14 @@ namespace CodeCompletion
 			RecentItems recent;
 			ParseTree.Operator kind = item.Kind;
 			if (kind == ParseTree.Operator.Keyword || kind == ParseTree.Operator.Snippet || kind == ParseTree.Operator.Template) return;
-			Dictionary<string, RecentItems> dictionary = 㿩;
+			Dictionary<string, RecentItems> dictionary = recentItems;
 			System.Threading.Monitor.Enter(dictionary);
 			try
 			{
-				if (!㿩.TryGetValue(items.ScopeString, out recent))
+				if (!recentItems.TryGetValue(items.ScopeString, out recent))
 				{
 					recent = new RecentItems();
-					㿩.Add(items.ScopeString, recent);
+					recentItems.Add(items.ScopeString, recent);
 				}
 				int index = recent.IndexOf(item.Name);
 				recent.LastUsed = DateTime.Now;
@@ -421,12 +421,12 @@ namespace CodeCompletion
 				}
 				// At most once every 15 minutes, scopes unused for more than 15 minutes are
 				// dropped. The first call only starts the timer.
-				if (㿪 == default(DateTime)) 㿪 = DateTime.Now; else
+				if (lastRecentCleanup == default(DateTime)) lastRecentCleanup = DateTime.Now; else
 				{
-					if ((DateTime.Now - 㿪).TotalMinutes > 15)
+					if ((DateTime.Now - lastRecentCleanup).TotalMinutes > 15)
 					{
 						List<string> expired = new List<string>();
-						foreach (KeyValuePair<string, RecentItems> entry in 㿩)
+						foreach (KeyValuePair<string, RecentItems> entry in recentItems)
 						{
 							if ((DateTime.Now - entry.Value.LastUsed).TotalMinutes > 15)
 							{
@@ -435,9 +435,9 @@ namespace CodeCompletion
 						}
 						for (int i = expired.Count - 1; i >= 0; i--)
 						{
-							㿩.Remove(expired[i]);
+							recentItems.Remove(expired[i]);
 						}
-						㿪 = DateTime.Now;
+						lastRecentCleanup = DateTime.Now;
 					}
 				}
 			}
@@ -455,11 +455,11 @@ namespace CodeCompletion
 			string result = null;
 			if (items.ScopeString == (string)null) return result;
 			RecentItems recent;
-			Dictionary<string, RecentItems> dictionary = 㿩;
+			Dictionary<string, RecentItems> dictionary = recentItems;
 			System.Threading.Monitor.Enter(dictionary);
 			try
 			{
-				if (㿩.TryGetValue(items.ScopeString, out recent))
+				if (recentItems.TryGetValue(items.ScopeString, out recent))
 				{
 					for (int i = 0; i < recent.Count; i++)
 					{

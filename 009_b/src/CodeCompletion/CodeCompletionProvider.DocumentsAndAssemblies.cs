@@ -21,14 +21,14 @@ namespace CodeCompletion
       EnterLock();
       try
       {
-        㿬.Clear();
-        㿭.Clear();
+        namespaceKeys.Clear();
+        namespaceNames.Clear();
         GlobalTypes.Clear();
-        if (㿯 != null)
-          㿯.Clear();
+        if (pendingTypes != null)
+          pendingTypes.Clear();
         assemblyLoader.Clear();
-        ㇶ.Clear();
-        㿶 = false;
+        assemblyReferences.Clear();
+        cirrusReferenced = false;
         㿱.Clear();
       }
       finally
@@ -226,11 +226,11 @@ namespace CodeCompletion
         if (!childScopes.ContainsKey(document.FilePath))
           childScopes.Add(document.FilePath, document);
         document.SetUnit(unit);
-        if (㿯 == null)
-          㿯 = new List<TypeReference>();
+        if (pendingTypes == null)
+          pendingTypes = new List<TypeReference>();
         // Collected types stay pending until ResolvePendingTypes links them to an outer type.
         // Passing resolvePending false lets a caller add several documents and resolve them once.
-        document.CollectTypes(unit, 㿯);
+        document.CollectTypes(unit, pendingTypes);
         if (resolvePending)
           ResolvePendingTypes();
         RebuildNamespaceIndex();
@@ -295,13 +295,13 @@ namespace CodeCompletion
     public void ResolvePendingTypes()
     {
       bool changed = true;
-      if (㿯 == null) return;
+      if (pendingTypes == null) return;
       while (changed)
       {
         changed = false;
-        for (int i = 㿯.Count - 1; i >= 0; i--)
+        for (int i = pendingTypes.Count - 1; i >= 0; i--)
         {
-          SourceTypeBase pending = 㿯[i] as SourceTypeBase;
+          SourceTypeBase pending = pendingTypes[i] as SourceTypeBase;
           if (pending == null) continue;
           NamedSymbol node = pending.Node;
           if (node == null) continue;
@@ -327,7 +327,7 @@ namespace CodeCompletion
             parent.AddNestedType(pending);
             pending.Container = parent;
           }
-          㿯[i] = null;
+          pendingTypes[i] = null;
           changed = true;
         }
       }
@@ -433,29 +433,29 @@ namespace CodeCompletion
           foreach (KeyValuePair<string, TypeReference> entry in GlobalTypes)
           {
             if (entry.Value is SourceTypeBase)
-              㿲.Add(entry.Value);
+              keptSourceTypes.Add(entry.Value);
           }
         }
         GlobalTypes.Clear();
-        for (int i = 0; i < 㿲.Count; i++)
+        for (int i = 0; i < keptSourceTypes.Count; i++)
         {
-          TypeReference type = 㿲[i];
+          TypeReference type = keptSourceTypes[i];
           SourceClass sourceClass = type as SourceClass;
           if (sourceClass != null)
             sourceClass.ResetMembers();
           GlobalTypes.Add(type.UniqueName, type);
         }
-        㿲.Clear();
+        keptSourceTypes.Clear();
         㿱.Clear();
         assemblyLoader.Clear();
 
         bool needCorlib = true;
-        foreach (string key in ㇶ.Keys)
+        foreach (string key in assemblyReferences.Keys)
         {
           if (key.EndsWith(new string(Path.DirectorySeparatorChar, 1) + "mscorlib.dll", StringComparison.InvariantCultureIgnoreCase))
             needCorlib = false;
-          assemblyLoader.Load(key, ㇶ[key].IsResolved, null);
-          if (㿷)
+          assemblyLoader.Load(key, assemblyReferences[key].IsResolved, null);
+          if (checkXmlDocOnLoad)
           {
             string file = Path.ChangeExtension(key, ".xml");
             if (File.Exists(file))
@@ -475,14 +475,14 @@ namespace CodeCompletion
         catch
         {
         }
-        㿳 = new EnumTypeSymbol(null, this, base.GlobalScope, FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
-        RegisterType(㿳);
+        callingConventionType = new EnumTypeSymbol(null, this, base.GlobalScope, FindType("SYSTEM.RUNTIME.INTEROPSERVICES.CALLINGCONVENTION"));
+        RegisterType(callingConventionType);
       }
       finally
       {
         ExitLock();
       }
-      㿫 = false;
+      rebuildDue = false;
     }
 
     /// <summary>
@@ -534,9 +534,9 @@ namespace CodeCompletion
         AssemblyName assemName = AssemblyName.GetAssemblyName(path);
         result = null;
 
-        foreach (string key in ㇶ.Keys)
+        foreach (string key in assemblyReferences.Keys)
         {
-          AssemblyEntry entry = ㇶ[key];
+          AssemblyEntry entry = assemblyReferences[key];
           if (entry.Assembly != null && entry.Assembly.Name == assemName.Name)
           {
             result = key;
@@ -555,7 +555,7 @@ namespace CodeCompletion
     {
       if (path.EndsWith("branomex.prirara.cirrus.dll", StringComparison.InvariantCultureIgnoreCase))
       {
-        㿶 = true;
+        cirrusReferenced = true;
       }
       EnterLock();
       AssemblyName result;
@@ -565,7 +565,7 @@ namespace CodeCompletion
         result = null;
         // A path that fails to load is still recorded, with a null assembly. It then counts as
         // loaded and is not retried until it is unloaded.
-        if (!ㇶ.ContainsKey(path))
+        if (!assemblyReferences.ContainsKey(path))
         {
           try
           {
@@ -577,8 +577,8 @@ namespace CodeCompletion
           }
           AssemblyEntry entry = new AssemblyEntry(result);
           entry.IsResolved = onlyExportedTypes;
-          ㇶ[path] = entry;
-          if (㿷)
+          assemblyReferences[path] = entry;
+          if (checkXmlDocOnLoad)
           {
             string file = Path.ChangeExtension(path, ".xml");
             if (File.Exists(file))
@@ -589,10 +589,10 @@ namespace CodeCompletion
         }
         if (result != null)
         {
-          㿫 = true;
-          // A rebuild is marked as due by setting the flag. While 㿮 is set the rebuild is left to
+          rebuildDue = true;
+          // A rebuild is marked as due by setting the flag. While isLoading is set the rebuild is left to
           // the caller.
-          if (!㿮)
+          if (!isLoading)
           {
             RebuildAssemblies();
           }
@@ -608,16 +608,16 @@ namespace CodeCompletion
     public void UnloadAssembly(string path)
     {
       if (path.EndsWith("branomex.prirara.cirrus.dll", StringComparison.InvariantCultureIgnoreCase))
-        㿶 = false;
+        cirrusReferenced = false;
       EnterLock();
       try
       {
         path = ExpandPathVariables(path);
-        if (ㇶ.ContainsKey(path))
+        if (assemblyReferences.ContainsKey(path))
         {
-          ㇶ.Remove(path);
-          㿫 = true;
-          if (!㿮)
+          assemblyReferences.Remove(path);
+          rebuildDue = true;
+          if (!isLoading)
             RebuildAssemblies();
         }
       }
@@ -633,7 +633,7 @@ namespace CodeCompletion
       try
       {
         path = ExpandPathVariables(path);
-        return ㇶ.ContainsKey(path);
+        return assemblyReferences.ContainsKey(path);
       }
       finally
       {
@@ -647,8 +647,8 @@ namespace CodeCompletion
       try
       {
         path = ExpandPathVariables(path);
-        if (ㇶ.ContainsKey(path))
-          return ㇶ[path].Assembly;
+        if (assemblyReferences.ContainsKey(path))
+          return assemblyReferences[path].Assembly;
         else
           return null;
       }

@@ -328,7 +328,7 @@ namespace CodeCompletion
         /// </summary>
         internal CoreModel.ExpressionNode ResolveExpressionType(SymbolContext context, ParseTree.ParseNode node)
         {
-            CoreModel.ExpressionNode result = 䀹(context, node);
+            CoreModel.ExpressionNode result = EvaluateExpression(context, node);
             if (((result != null) && (result.ValueKind == CoreModel.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
                 ResolveAnonymousMethod(context, context.ExpectedType, null, result as AnonymousMethodResult, null);
@@ -606,7 +606,7 @@ namespace CodeCompletion
                 node = method.䌦.FindDescendantOfKind(ParseTree.MessageCode.ntExpression);
             }
             this.䀬(context, node, true);
-            CoreModel.ExpressionNode bodyResult = this.䀹(context, method.䌦.ᅳ);
+            CoreModel.ExpressionNode bodyResult = this.EvaluateExpression(context, method.䌦.ᅳ);
             if ((bodyResult == null) || (bodyResult.ValueKind == CoreModel.ValueKind.tyMetaType))
             {
                 this.䀬(context, method.䌦.ᅳ, false);

@@ -16,26 +16,23 @@ namespace CodeCompletion
     // The type registry by upper-case full name (the resolver's typesByName): the loaded
     // assemblies' types and the documents' source types, which completion lists.
     internal Dictionary<string, TypeReference> GlobalTypes { get { return typesByName; } }
-    private List<TypeReference> 㿯;                        // types collected from documents, waiting for their outer type
-    private List<TypeReference> 㿲 = new List<TypeReference>();   // source types kept across an assembly rebuild
+    private List<TypeReference> pendingTypes;                        // types collected from documents, waiting for their outer type
+    private List<TypeReference> keptSourceTypes = new List<TypeReference>();   // source types kept across an assembly rebuild
     private List<TypeReference> 㿱 = new List<TypeReference>();
     private List<TypeReference> knownTypes;
     private Dictionary<string, TypeReference> symbolCache;
-    private TypeReference 㿳;                              // the CALLINGCONVENTION enum symbol
+    private TypeReference callingConventionType;                              // the CALLINGCONVENTION enum symbol
     private Hashtable typeTable;
 
     // The project's extension methods, which every document sees (GlobalScope).
     private SymbolTable globalScope = new SymbolTable();
 
     // Referenced assemblies, by path.
-    private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary ㇶ = new BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary();
-
-    /// <summary>The referenced assemblies (ㇶ), as AssemblyReferences hands them out.</summary>
-    private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary assemblyReferences { get { return ㇶ; } }
+    private BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary assemblyReferences = new BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary();
 
     // Recently chosen names per scope, and when expired scopes were last dropped.
-    private Dictionary<string, RecentItems> 㿩 = new Dictionary<string, RecentItems>();
-    private DateTime 㿪;
+    private Dictionary<string, RecentItems> recentItems = new Dictionary<string, RecentItems>();
+    private DateTime lastRecentCleanup;
 
     // The context overload resolution runs in (the request is put in it before each match).
     private CompletionMatchContext resolutionContext;
@@ -47,10 +44,10 @@ namespace CodeCompletion
     private bool initialized;
     private bool isModified;
     private bool allowUnsafe;
-    private bool 㿶;
-    private bool 㿫;
-    private bool 㿷;                                       // load the XML documentation beside each assembly
-    private bool 㿮;
+    private bool cirrusReferenced;
+    private bool rebuildDue;
+    private bool checkXmlDocOnLoad;                                       // load the XML documentation beside each assembly
+    private bool isLoading;
     private string languageName;
     private ResolutionContext typeContext;
     private TokenList parser;

@@ -17,9 +17,9 @@ namespace CodeCompletion
   // completion lists show for a namespace, a member or a type.
   public partial class CodeCompletionProvider
   {
-    // Parallel lists, one entry a namespace: its upper-case key (㿬) and its name as written (㿭).
-    private List<string> 㿬 = new List<string>();
-    private List<string> 㿭 = new List<string>();
+    // Parallel lists, one entry a namespace: its upper-case key (namespaceKeys) and its name as written (namespaceNames).
+    private List<string> namespaceKeys = new List<string>();
+    private List<string> namespaceNames = new List<string>();
 
     /// <summary>
     /// Rebuilds the source namespace lists from the documents' namespaces; "A.B.C" also enters
@@ -27,8 +27,8 @@ namespace CodeCompletion
     /// </summary>
     internal void RebuildNamespaceIndex()
     {
-      㿬.Clear();
-      㿭.Clear();
+      namespaceKeys.Clear();
+      namespaceNames.Clear();
       foreach (CodeDocument document in childScopes.Values)
       {
         string name = document.Namespace;
@@ -40,10 +40,10 @@ namespace CodeCompletion
           dot = name.IndexOf('.', dot + 1);
           string part = dot < 0 ? name : name.Substring(0, dot);
           string key = part.ToUpperInvariant();
-          if (!㿬.Contains(key))
+          if (!namespaceKeys.Contains(key))
           {
-            㿬.Add(key);
-            㿭.Add(part);
+            namespaceKeys.Add(key);
+            namespaceNames.Add(part);
           }
         }
       }

@@ -9,7 +9,7 @@ namespace CodeCompletion
     /// <summary>The referenced assemblies by path (the provider's reference table).</summary>
     public BranoMex.Prirara.CodeModel.AssemblyReferenceDictionary References
     {
-      get { return ㇶ; }
+      get { return assemblyReferences; }
     }
 
     /// <summary>Whether the assembly at path is referenced (IsAssemblyLoaded).</summary>
@@ -45,8 +45,8 @@ namespace CodeCompletion
     /// <summary>Whether a reference's XML documentation beside it is loaded with it.</summary>
     public bool CheckXmlDocOnLoad
     {
-      get { return 㿷; }
-      set { 㿷 = value; }
+      get { return checkXmlDocOnLoad; }
+      set { checkXmlDocOnLoad = value; }
     }
 
     /// <summary>
@@ -55,11 +55,11 @@ namespace CodeCompletion
     /// </summary>
     public bool Loading
     {
-      get { return 㿮; }
+      get { return isLoading; }
       set
       {
-        㿮 = value;
-        if (!value && 㿫)
+        isLoading = value;
+        if (!value && rebuildDue)
           RebuildAssemblies();
       }
     }

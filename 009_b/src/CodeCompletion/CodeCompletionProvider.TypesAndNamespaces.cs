@@ -166,7 +166,7 @@ namespace CodeCompletion
     {
       // The three upper-case literals are accepted even when neither the loader nor the local list
       // knows them.
-      if (this.assemblyLoader.ធ(name) || this.㿬.Contains(name))
+      if (this.assemblyLoader.ធ(name) || this.namespaceKeys.Contains(name))
         return true;
       return (name == "BRANOMEX" || name == "BRANOMEX.PRIRARA" || name == "BRANOMEX.PRIRARA.SYSTEM");
     }
@@ -219,24 +219,24 @@ namespace CodeCompletion
         prefix += ".";
       else
         prefix = null;
-      // 㿬 and 㿭 are read at the same index, so the two lists must stay parallel and equal in
-      // length. The match is made on the 㿬 entry but the 㿭 entry is the one shown.
-      for (int i = 0; i < this.㿬.Count; ++i)
+      // namespaceKeys and namespaceNames are read at the same index, so the two lists must stay parallel and equal in
+      // length. The match is made on the namespaceKeys entry but the namespaceNames entry is the one shown.
+      for (int i = 0; i < this.namespaceKeys.Count; ++i)
       {
-        string name = this.㿬[i];
+        string name = this.namespaceKeys[i];
         if (prefix == null)
         {
           if (name.IndexOf('.') < 0)
           {
-            name = this.㿭[i];
+            name = this.namespaceNames[i];
             if (!names.Contains(name))
               names.Add(name);
           }
         }
         else if (name.StartsWith(prefix, StringComparison.Ordinal) && name.LastIndexOf('.') <= length && name.Length > length)
         {
-          name = this.㿭[i];
-          // The 㿭 entry is cut by the length of the 㿬 prefix, which assumes the two spellings have
+          name = this.namespaceNames[i];
+          // The namespaceNames entry is cut by the length of the namespaceKeys prefix, which assumes the two spellings have
           // equal length.
           name = name.Substring(prefix.Length);
           if (!names.Contains(name))
@@ -573,21 +573,21 @@ namespace CodeCompletion
           prefix += ".";
         else
           prefix = null;
-        for (int i = 0; i < this.㿬.Count; ++i)
+        for (int i = 0; i < this.namespaceKeys.Count; ++i)
         {
-          string name = this.㿬[i];
+          string name = this.namespaceKeys[i];
           if (prefix == null)
           {
             if (name.IndexOf('.') < 0)
             {
-              name = this.㿭[i];
+              name = this.namespaceNames[i];
               if (!names.Contains(name))
                 names.Add(name);
             }
           }
           else if (name.StartsWith(prefix, StringComparison.InvariantCulture) && name.LastIndexOf('.') <= length && name.Length > length)
           {
-            name = this.㿭[i];
+            name = this.namespaceNames[i];
             name = name.Substring(prefix.Length);
             if (!names.Contains(name))
               names.Add(name);

@@ -223,7 +223,7 @@ namespace CodeCompletion
       SymbolContext context = new SymbolContext();
       context.Document = document;
       context.Scope = scope;
-      ExpressionNode result = 䀹(context, value);
+      ExpressionNode result = EvaluateExpression(context, value);
       if (result == null || result.ValueKind == ValueKind.Error) return null;
       ClassReference named = result as ClassReference;
       return named != null ? named.ReferencedType : GetArgumentType((DisplayContext)null, result);

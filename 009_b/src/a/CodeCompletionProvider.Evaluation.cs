@@ -79,7 +79,7 @@ namespace CodeCompletion
     /// read segment by segment from its first child (ProcessSyntaxNode), each segment applied to
     /// the value of the ones before, until a segment fails or none is left.
     /// </summary>
-    internal ExpressionNode 䀹(SymbolContext context, SyntaxNode node)
+    internal ExpressionNode EvaluateExpression(SymbolContext context, SyntaxNode node)
     {
       if (node == null) return null;
       AnonymousMethodExpression anonymousMethod = node as AnonymousMethodExpression;
@@ -87,16 +87,16 @@ namespace CodeCompletion
       ParseTree.BinaryExpression binary = node as ParseTree.BinaryExpression;
       if (binary != null)
       {
-        ExpressionNode left = 䀹(context, binary.Left);
+        ExpressionNode left = EvaluateExpression(context, binary.Left);
         if (left == null || left.ValueKind == ValueKind.Error) return left;
-        ExpressionNode right = 䀹(context, binary.Right);
+        ExpressionNode right = EvaluateExpression(context, binary.Right);
         if (right == null || right.ValueKind == ValueKind.Error) return right;
         return GetBinaryOperatorResult(context, left, right, binary.OperatorKind);
       }
       ParseNode expression = node as ParseNode;
       if (expression == null) return null;
       if (expression.NodeType == MessageCode.Value129 && expression.ChildCount == 1 && expression[0] is ParseNode)
-        return 䀹(context, expression[0]);
+        return EvaluateExpression(context, expression[0]);
       ExpressionNode result = null;
       SyntaxNode segment = expression.GetFirstChild();
       while (segment != null)
@@ -171,7 +171,7 @@ namespace CodeCompletion
           value = child.NextSibling(true).NextSibling(true) as ParseNode;
         if (value != null)
         {
-          ExpressionNode result = 䀹(context, value);
+          ExpressionNode result = EvaluateExpression(context, value);
           if (result != null && result.ValueKind != ValueKind.Error)
             return InstantiateGenerics(delegateType, GetArgumentType((DisplayContext)null, result));
         }
@@ -208,7 +208,7 @@ namespace CodeCompletion
       {
         SymbolContext context = NewEvaluationContext(document, scope, member as MethodSymbol, value);
         context.EvaluateConstants = true;
-        return 䀹(context, value);
+        return EvaluateExpression(context, value);
       }
       finally
       {
@@ -230,7 +230,7 @@ namespace CodeCompletion
       EnterLock();
       try
       {
-        ExpressionNode result = 䀹(context, value);
+        ExpressionNode result = EvaluateExpression(context, value);
         IConstant constant = result as IConstant;
         return constant ?? context.ResultContext as IConstant;
       }
