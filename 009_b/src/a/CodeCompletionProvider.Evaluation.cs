@@ -1,5 +1,5 @@
 // An outdated source type (its declaration changed since it was built) as the type list skips it.
-global using ᄫ = a.SourceTypeBase;
+global using ᄫ = CodeCompletion.SourceTypeBase;
 // A type named as a value (a class reference) and what it was named in.
 global using TypeReferenceValue = CoreModel.ClassReference;
 global using ValueSource = CoreModel.SymbolOwner;
@@ -7,13 +7,13 @@ global using ValueSource = CoreModel.SymbolOwner;
 global using LocalSymbol = System.Object;
 // What a node resolved to, as GetSymbolInfo tells it apart: a value that could not be evaluated
 // (an ErrorValue), or any other value (its Info gives its kind).
-global using UnresolvedResult = a.ErrorValue;
+global using UnresolvedResult = CodeCompletion.ErrorValue;
 global using SymbolResult = CoreModel.ExpressionNode;
 
-namespace a
+namespace CodeCompletion
 {
   using System.Collections.Generic;
-  using b;
+  using ParseTree;
   using CoreModel;
 
   /// <summary>Whether the type list is built for an attribute (䎡: only the document's own types, no keywords).</summary>
@@ -79,33 +79,33 @@ namespace a
     /// read segment by segment from its first child (ProcessSyntaxNode), each segment applied to
     /// the value of the ones before, until a segment fails or none is left.
     /// </summary>
-    internal ExpressionNode 䀹(SymbolContext context, SyntaxNode node)
+    internal ExpressionNode EvaluateExpression(SymbolContext context, SyntaxNode node)
     {
       if (node == null) return null;
       AnonymousMethodExpression anonymousMethod = node as AnonymousMethodExpression;
       if (anonymousMethod != null) return new AnonymousMethodResult(anonymousMethod);
-      b.BinaryExpression binary = node as b.BinaryExpression;
+      ParseTree.BinaryExpression binary = node as ParseTree.BinaryExpression;
       if (binary != null)
       {
-        ExpressionNode left = 䀹(context, binary.Left);
+        ExpressionNode left = EvaluateExpression(context, binary.Left);
         if (left == null || left.ValueKind == ValueKind.Error) return left;
-        ExpressionNode right = 䀹(context, binary.Right);
+        ExpressionNode right = EvaluateExpression(context, binary.Right);
         if (right == null || right.ValueKind == ValueKind.Error) return right;
         return GetBinaryOperatorResult(context, left, right, binary.OperatorKind);
       }
       ParseNode expression = node as ParseNode;
       if (expression == null) return null;
       if (expression.NodeType == MessageCode.Value129 && expression.ChildCount == 1 && expression[0] is ParseNode)
-        return 䀹(context, expression[0]);
+        return EvaluateExpression(context, expression[0]);
       ExpressionNode result = null;
       SyntaxNode segment = expression.GetFirstChild();
       while (segment != null)
       {
         // A literal starts a chain with a value of its type; the "." between two names is
         // stepped over (the next name is applied to the value so far).
-        if (result == null && (segment is b.LiteralNode || segment is b.StringNode))
+        if (result == null && (segment is ParseTree.LiteralNode || segment is ParseTree.StringNode))
         {
-          result = LiteralValue((b.TokenNode)segment);
+          result = LiteralValue((ParseTree.TokenNode)segment);
           if (result == null) break;
           segment = segment.NextSibling(true);
           continue;
@@ -123,7 +123,7 @@ namespace a
     }
 
     /// <summary>A literal's value: one of the type its token writes (integer, real, character, string, boolean); null for nil or an unknown type.</summary>
-    internal ExpressionNode LiteralValue(b.TokenNode literal)
+    internal ExpressionNode LiteralValue(ParseTree.TokenNode literal)
     {
       if (literal.Token == null) return null;
       string typeName;
@@ -171,7 +171,7 @@ namespace a
           value = child.NextSibling(true).NextSibling(true) as ParseNode;
         if (value != null)
         {
-          ExpressionNode result = 䀹(context, value);
+          ExpressionNode result = EvaluateExpression(context, value);
           if (result != null && result.ValueKind != ValueKind.Error)
             return InstantiateGenerics(delegateType, GetArgumentType((DisplayContext)null, result));
         }
@@ -208,7 +208,7 @@ namespace a
       {
         SymbolContext context = NewEvaluationContext(document, scope, member as MethodSymbol, value);
         context.EvaluateConstants = true;
-        return 䀹(context, value);
+        return EvaluateExpression(context, value);
       }
       finally
       {
@@ -230,7 +230,7 @@ namespace a
       EnterLock();
       try
       {
-        ExpressionNode result = 䀹(context, value);
+        ExpressionNode result = EvaluateExpression(context, value);
         IConstant constant = result as IConstant;
         return constant ?? context.ResultContext as IConstant;
       }
@@ -289,7 +289,7 @@ namespace a
           if (node.Variables == null) return result;
           foreach (SyntaxNode parameter in node.Variables.Children)
           {
-            if (!(parameter is b.Parameter)) continue;
+            if (!(parameter is ParseTree.Parameter)) continue;
             foreach (SyntaxNode name in parameter.Children)
               if (name is QualifiedName) result.Add((QualifiedName)name);
           }
@@ -307,7 +307,7 @@ namespace a
     extension(ConstantValue)
     {
       /// <summary>An operator's spelling in messages (ConstantValue.OperatorSymbol of its kind).</summary>
-      public static string __nb3f89edde108fa1399c19cb8(b.BinaryOperator op)
+      public static string __nb3f89edde108fa1399c19cb8(ParseTree.BinaryOperator op)
       {
         return ConstantValue.OperatorSymbol((OperatorKind)op);
       }
@@ -333,7 +333,7 @@ namespace a
       }
     }
 
-    extension(b.MemberInfo item)
+    extension(ParseTree.MemberInfo item)
     {
       /// <summary>The text the item inserts (InsertText).</summary>
       public string ᆶ
