@@ -25,6 +25,6 @@ global using SymbolMember = CoreModel.MemberEntry;
 global using Visibility = CoreModel.AccessLevel;
 // What a class reference (CoreModel.ClassReference) was made in: a type or method that owns symbols.
 global using TypeOwner = CoreModel.SymbolOwner;
-// A found event or field as a member description reads it (its Type; Visibility in b/MemberInfo.Symbols.cs).
+// A found event or field as a member description reads it (its Type; Visibility in ParseTree/MemberInfo.Symbols.cs).
 global using CodeEvent = CoreModel.TypedSymbol;
 global using CodeProperty = CoreModel.TypedSymbol;

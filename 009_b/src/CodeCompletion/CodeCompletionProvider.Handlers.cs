@@ -2,7 +2,7 @@ namespace CodeCompletion
 {
   using BranoMex.Prirara.CodeModel;
 
-  // names the completion dispatch (a/Languages.Code.Pascal.cs CompleteAt) calls for
+  // names the completion dispatch (CodeCompletionProvider.CompleteAt) calls for
   // handlers the provider holds under other names.
   public partial class CodeCompletionProvider
   {
@@ -96,67 +96,67 @@ namespace CodeCompletion
       return FinishQueryExpressionFrom(context, items);
     }
 
-    /// <summary>Node kind Value193, a join clause (ParseTree.JoinClause, as the query evaluator in a/.5 reads Value193) (FinishQueryExpressionJoin).</summary>
+    /// <summary>Node kind Value193, a join clause (ParseTree.JoinClause, as the query evaluator EvaluateQuery reads Value193) (FinishQueryExpressionJoin).</summary>
     internal bool CompleteValue193(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionJoin(context, items);
     }
 
-    /// <summary>Node kind Value194, a further from clause (ParseTree.FromClause, a/.5's Value194) (FinishQueryExpressionWhere).</summary>
+    /// <summary>Node kind Value194, a further from clause (ParseTree.FromClause, EvaluateQuery's Value194) (FinishQueryExpressionWhere).</summary>
     internal bool CompleteValue194(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionWhere(context, items);
     }
 
-    /// <summary>Node kind Value195, a where clause (ParseTree.WhereClause, a/.5's Value195): an expression after the keyword (FinishQueryExpressionSkip).</summary>
+    /// <summary>Node kind Value195, a where clause (ParseTree.WhereClause, EvaluateQuery's Value195): an expression after the keyword (FinishQueryExpressionSkip).</summary>
     internal bool CompleteValue195(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionSkip(context, items);
     }
 
-    /// <summary>Node kind Value196, a with clause (ParseTree.LetClause, a/.5's Value196: name := expression) (FinishQueryExpressionWith).</summary>
+    /// <summary>Node kind Value196, a with clause (ParseTree.LetClause, EvaluateQuery's Value196: name := expression) (FinishQueryExpressionWith).</summary>
     internal bool CompleteValue196(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionWith(context, items);
     }
 
-    /// <summary>Node kind Value197, an order by clause (ParseTree.OrderByClause, a/.5's Value197) (FinishQueryExpressionOrderBy).</summary>
+    /// <summary>Node kind Value197, an order by clause (ParseTree.OrderByClause, EvaluateQuery's Value197) (FinishQueryExpressionOrderBy).</summary>
     internal bool CompleteValue197(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionOrderBy(context, items);
     }
 
-    /// <summary>Node kind Value198, a select clause (ParseTree.SelectClause, a/.5's Value198: select ... into) (FinishQueryExpressionOrderInto).</summary>
+    /// <summary>Node kind Value198, a select clause (ParseTree.SelectClause, EvaluateQuery's Value198: select ... into) (FinishQueryExpressionOrderInto).</summary>
     internal bool CompleteValue198(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionOrderInto(context, items);
     }
 
-    /// <summary>Node kind Value199, a group by clause (ParseTree.GroupByClause, a/.5's Value199) (FinishQueryExpressionSelectBy).</summary>
+    /// <summary>Node kind Value199, a group by clause (ParseTree.GroupByClause, EvaluateQuery's Value199) (FinishQueryExpressionSelectBy).</summary>
     internal bool CompleteValue199(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionSelectBy(context, items);
     }
 
-    /// <summary>Node kind Value200, a skip clause (ParseTree.SkipClause, a/.5's Value200) (FinishQueryExpressionTake).</summary>
+    /// <summary>Node kind Value200, a skip clause (ParseTree.SkipClause, EvaluateQuery's Value200) (FinishQueryExpressionTake).</summary>
     internal bool CompleteValue200(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionTake(context, items);
     }
 
-    /// <summary>Node kind Value201, a take clause (ParseTree.TakeClause, a/.5's Value201) (FinishQueryExpressionDistinct).</summary>
+    /// <summary>Node kind Value201, a take clause (ParseTree.TakeClause, EvaluateQuery's Value201) (FinishQueryExpressionDistinct).</summary>
     internal bool CompleteValue201(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionDistinct(context, items);
     }
 
-    /// <summary>Node kind Value202, a reverse clause (ParseTree.ReverseClause, a/.5's Value202) (FinishQueryExpressionInEnd).</summary>
+    /// <summary>Node kind Value202, a reverse clause (ParseTree.ReverseClause, EvaluateQuery's Value202) (FinishQueryExpressionInEnd).</summary>
     internal bool CompleteValue202(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionInEnd(context, items);
     }
 
-    /// <summary>Node kind Value203, a distinct clause (ParseTree.DistinctClause, a/.5's Value203) (FinishQueryExpressionReverse).</summary>
+    /// <summary>Node kind Value203, a distinct clause (ParseTree.DistinctClause, EvaluateQuery's Value203) (FinishQueryExpressionReverse).</summary>
     internal bool CompleteValue203(SymbolContext context, IDEListItemCollection items)
     {
       return FinishQueryExpressionReverse(context, items);

@@ -5,7 +5,7 @@ namespace CoreModel
 
   /// <summary>
   /// How a symbol lookup ended: found, not there, or stopped by a failed resolution (Error is
-  /// the name a/'s interface and intrinsic lookups give the same outcome, which their callers
+  /// the name CodeCompletionProvider's interface and intrinsic lookups (LookupWithInterfaces, ResolveIntrinsic) give the same outcome, which their callers
   /// read as Failed).
   /// </summary>
   public enum LookupOutcome

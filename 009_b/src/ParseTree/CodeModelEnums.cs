@@ -140,7 +140,7 @@ namespace ParseTree {
     Parse = Value129,
     QualifiedName = Value137,
     // Node kinds the callers name; their numbers among the ValueN members are not known, so they follow the last one.
-    // The query expression and its clauses are Value192-Value203: the query evaluator (a/CodeCompletionProvider.Queries.cs)
+    // The query expression and its clauses are Value192-Value203: the query evaluator (CodeCompletionProvider.EvaluateQuery)
     // dispatches on those numbers and casts to these node classes.
     AngleBracket = 209,
     AnonymousMethodExpression = 210,
@@ -321,7 +321,7 @@ namespace ParseTree {
     LocalDeclaration = 364,
     // A var statement (ParseTree.LocalVarStatement).
     LocalVarStatement = 365,
-    // Expression forms (b/ExpressionNodes.cs).
+    // Expression forms (ExpressionNodes.cs).
     CaseExpression = 366,
     PointerTypeExpression = 367,
     TypeOfExpression = 368,

@@ -5,7 +5,7 @@ namespace ParseTree
 
     public sealed partial class Statement
     {
-        /// <summary>The statement's keyword (set by each Parse*; a/Languages.Code.Pascal switches on it).</summary>
+        /// <summary>The statement's keyword (set by each Parse*; CodeCompletionProvider switches on it).</summary>
         public Tokens.TokenKind Kind
         {
             get { return keyword; }
