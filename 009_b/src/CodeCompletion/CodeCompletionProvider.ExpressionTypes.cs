@@ -96,7 +96,7 @@ namespace CodeCompletion
                         {
                             if ((rightType.TypeCode == 13) || (rightType.TypeCode == 2))
                             {
-                                resultType = this.Ꮲ;
+                                resultType = this.FStringTypeDef;
                             }
                         }
                         break;
@@ -556,7 +556,7 @@ namespace CodeCompletion
                 {
                     items.Add(new ParseTree.MemberInfo(type, members[i], type, this, false)
                     {
-                        ᆶ = name
+                        InsertText = name
                     }, false);
                 }
             }
@@ -605,11 +605,11 @@ namespace CodeCompletion
             {
                 node = method.䌦.FindDescendantOfKind(ParseTree.MessageCode.ntExpression);
             }
-            this.䀬(context, node, true);
-            CoreModel.ExpressionNode bodyResult = this.EvaluateExpression(context, method.䌦.ᅳ);
+            this.SetScope(context, node, true);
+            CoreModel.ExpressionNode bodyResult = this.EvaluateExpression(context, method.䌦.Body);
             if ((bodyResult == null) || (bodyResult.ValueKind == CoreModel.ValueKind.tyMetaType))
             {
-                this.䀬(context, method.䌦.ᅳ, false);
+                this.SetScope(context, method.䌦.Body, false);
                 for (int j = locals.Length - 1; j >= 0; j--)
                 {
                     context.Locals.Remove(locals[j]);
@@ -617,7 +617,7 @@ namespace CodeCompletion
                 return false;
             }
             CoreModel.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
-            CoreModel.TypeReference genericResult = this.ᅷ(context, method.䌦.ᅳ, targetType);
+            CoreModel.TypeReference genericResult = this.ᅷ(context, method.䌦.Body, targetType);
             if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in
@@ -626,7 +626,7 @@ namespace CodeCompletion
             }
             method.䌼 = genericResult;
             bool flag = true;
-            this.䀬(context, method.䌦.ᅳ, false);
+            this.SetScope(context, method.䌦.Body, false);
             for (int k = locals.Length - 1; k >= 0; k--)
             {
                 context.Locals.Remove(locals[k]);

@@ -354,7 +354,7 @@ namespace CodeCompletion
           else if (builder.lStripAttribute && text.EndsWith("Attribute", StringComparison.OrdinalIgnoreCase) && text.Length > 9 && type.IsAttribute)
             text = text.Substring(0, text.Length - 9);
           ᄫ candidate = type as ᄫ;
-          if (candidate != null && candidate.䉝())
+          if (candidate != null && candidate.IsOutdated)
             continue;
           if (type.IsEnum)
             item = new ParseTree.TyperefMessage(ParseTree.Operator.Value18, text, this, type);
@@ -458,7 +458,7 @@ namespace CodeCompletion
       {
         if (builder.aReferenceSoFar.EndsWith(".", StringComparison.Ordinal))
           builder.aReferenceSoFar = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.Length - 1);
-        current = this.ᆊ((CoreModel.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
+        current = this.FindType((CoreModel.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
       }
       // Nested types are gathered from the base chain (ParentType) of each outer type, moving
       // outwards through NestedIn.

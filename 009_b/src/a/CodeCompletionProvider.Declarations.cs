@@ -97,12 +97,6 @@ namespace CodeCompletion
       get { return currentPath; }
     }
 
-    /// <summary>The type a name stands for with no member, scope or document to look in (FindType).</summary>
-    public TypeReference ᆊ(string name)
-    {
-      return FindType(name);
-    }
-
     /// <summary>The type a name written as an identifier names, in a member's scope (FindType by its upper-case text).</summary>
     internal TypeReference ResolveType(MethodSymbol member, TypeReference scope, CodeDocument document, Identifier name)
     {

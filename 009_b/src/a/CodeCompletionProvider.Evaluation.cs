@@ -46,18 +46,6 @@ namespace CodeCompletion
 
   public partial class CodeCompletionProvider
   {
-    /// <summary>The string type (FStringTypeDef): what a string or char concatenation gives.</summary>
-    internal TypeReference Ꮲ
-    {
-      get { return FStringTypeDef; }
-    }
-
-    /// <summary>The type a name stands for where member, scope and document are (FindType).</summary>
-    internal TypeReference ᆊ(MethodSymbol member, TypeReference scope, CodeDocument document, string name)
-    {
-      return FindType(member, scope, document, name);
-    }
-
     /// <summary>
     /// Opens (open) or closes the scope of a nested body's locals: the node the locals added to
     /// context.Locals belong to while the body is resolved.
@@ -259,25 +247,10 @@ namespace CodeCompletion
       items.NonExclusive = true;
       return CollectCompletions(context, "", items);
     }
-
-    /// <summary>The same as SetScope.</summary>
-    internal void 䀬(SymbolContext context, SyntaxNode node, bool open)
-    {
-      SetScope(context, node, open);
-    }
   }
 
   public static class EvaluationNames
   {
-    extension(SourceTypeBase type)
-    {
-      /// <summary>Whether the type's declaration changed since it was built (IsOutdated).</summary>
-      public bool 䉝()
-      {
-        return type.IsOutdated;
-      }
-    }
-
     extension(AnonymousMethodExpression node)
     {
       /// <summary>The names the anonymous method's parameters declare, in order.</summary>
@@ -295,12 +268,6 @@ namespace CodeCompletion
           }
           return result;
         }
-      }
-
-      /// <summary>The anonymous method's body (Body).</summary>
-      public SyntaxNode ᅳ
-      {
-        get { return node.Body; }
       }
     }
 
@@ -330,16 +297,6 @@ namespace CodeCompletion
             default: return ᄏ.None;
           }
         }
-      }
-    }
-
-    extension(ParseTree.MemberInfo item)
-    {
-      /// <summary>The text the item inserts (InsertText).</summary>
-      public string ᆶ
-      {
-        get { return item.InsertText; }
-        set { item.InsertText = value; }
       }
     }
 

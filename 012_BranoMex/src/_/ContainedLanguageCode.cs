@@ -43,7 +43,7 @@ namespace ۍ {
 
         private CoreModel.TypeReference GetEventArgumentType(string className, string eventName) {
             eventName = ڇ.ڣ(eventName);
-            CoreModel.TypeReference classElement = owner.Session.Services.ᆊ(ڇ.ڣ(className));
+            CoreModel.TypeReference classElement = owner.Session.Services.FindType(ڇ.ڣ(className));
 
             if (classElement != null) {
                 ᄖ handlers = new ᄖ();
