@@ -287,7 +287,7 @@ namespace CodeCompletion
                     // The left operand's operators are searched first; the right operand's are
                     // searched only when no left overload survives matching.
                     leftType.GetBinOperators(op, operators);
-                    MatchContext.ݩ = context;
+                    MatchContext.State = context;
                     base.FindBestMatch(null, null, MatchContext, leftType, operators, arguments);
                     if (operators.Count > 0)
                     {
@@ -296,7 +296,7 @@ namespace CodeCompletion
                     else
                     {
                         rightType.GetBinOperators(op, operators);
-                        MatchContext.ݩ = context;
+                        MatchContext.State = context;
                         base.FindBestMatch(null, null, MatchContext, rightType, operators, arguments);
                         if (operators.Count > 0)
                         {

@@ -257,7 +257,7 @@ namespace CodeCompletion
       builder.aContext = context;
       builder.aResult = result;
       builder.owner = this;
-      // Inside the attribute-related construct, only types from the same ݩ are offered, and
+      // Inside the attribute-related construct, only types from the same document are offered, and
       // assembly types and keywords are skipped further down.
       if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(ParseTree.MessageCode.ᄲ))
         attributeMode = 䎠.䎡;
@@ -267,9 +267,9 @@ namespace CodeCompletion
       string parentName = null;
       // With nothing typed and a current namespace set, the children of the current namespace are
       // offered first.
-      if (builder.aReferenceSoFar.Length == 0 && (builder.aContext.ݩ.䃣 ?? "").Length > 0)
+      if (builder.aReferenceSoFar.Length == 0 && (builder.aContext.Document.䃣 ?? "").Length > 0)
       {
-        this.AddNamespaceCompletions(builder.aContext.ݩ.䃣, builder.aResult);
+        this.AddNamespaceCompletions(builder.aContext.Document.䃣, builder.aResult);
       }
       else
       {
@@ -279,9 +279,9 @@ namespace CodeCompletion
           parentName = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.LastIndexOf('.'));
         // When the typed prefix names a namespace under the current one, the reference is
         // rewritten as fully qualified so the registry keys below match it.
-        if (this.IsKnownNamespace(builder.aContext.ݩ.䃣 + "." + parentName))
+        if (this.IsKnownNamespace(builder.aContext.Document.䃣 + "." + parentName))
         {
-          builder.aReferenceSoFar = builder.aContext.ݩ.䃣 + "." + builder.aReferenceSoFar;
+          builder.aReferenceSoFar = builder.aContext.Document.䃣 + "." + builder.aReferenceSoFar;
           builder.lDot = builder.aReferenceSoFar.Length;
         }
       }
@@ -304,14 +304,14 @@ namespace CodeCompletion
             continue;
           if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
             continue;
-          if (attributeMode == 䎠.䎡 && type.ݩ != builder.aContext.ݩ)
+          if (attributeMode == 䎠.䎡 && type.Document != builder.aContext.Document)
             continue;
           if (builder.aReferenceSoFar.Length == 0)
           {
             // An unqualified entry that the namespace does not bring into scope is offered with
             // its namespace shown in brackets only when allowUnqualified is set. Otherwise it is
             // skipped.
-            if (text.LastIndexOf('.') != -1 && !builder.aContext.ݩ.䄈(!builder.aContext.䁛, text))
+            if (text.LastIndexOf('.') != -1 && !builder.aContext.Document.䄈(!builder.aContext.䁛, text))
             {
               if (this.allowUnqualified)
                 qualifier = "";
@@ -321,7 +321,7 @@ namespace CodeCompletion
           }
           else if (!text.StartsWith(builder.aReferenceSoFar, StringComparison.InvariantCulture) || text.LastIndexOf('.') > builder.lDot)
             continue;
-          if (!SymbolContext.䋛(builder.aContext.Scope, builder.aContext.ݩ, type))
+          if (!SymbolContext.IsTypeAccessible(builder.aContext.Scope, builder.aContext.Document, type))
             continue;
           text = ShownName(type);
           if (builder.aReferenceSoFar.Length == 0)
@@ -458,7 +458,7 @@ namespace CodeCompletion
       {
         if (builder.aReferenceSoFar.EndsWith(".", StringComparison.Ordinal))
           builder.aReferenceSoFar = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.Length - 1);
-        current = this.FindType((CoreModel.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.ݩ, builder.aReferenceSoFar);
+        current = this.FindType((CoreModel.MethodSymbol) builder.aContext.Member, builder.aContext.Scope, builder.aContext.Document, builder.aReferenceSoFar);
       }
       // Nested types are gathered from the base chain (ParentType) of each outer type, moving
       // outwards through NestedIn.
@@ -473,7 +473,7 @@ namespace CodeCompletion
           {
             foreach (TypeReference nested in nestedTypes)
             {
-              if (CoreModel.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.ݩ, nested)) || nested.NestedIn == builder.aContext.Scope)
+              if (CoreModel.Helpers.IsAccessible(nested.NestedAccess, SymbolContext.GetAccessLevel(builder.aContext.Scope, builder.aContext.Document, nested)) || nested.NestedIn == builder.aContext.Scope)
               {
                 // A nested type is listed by its own name (its NameWithCase is its full name).
                 text = ShownName(nested);

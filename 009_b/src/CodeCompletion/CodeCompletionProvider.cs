@@ -483,7 +483,7 @@ namespace CodeCompletion {
     }
     protected NamedSymbol CheckCalledCtor(SymbolContext c) {
       NamedSymbol Result = default(NamedSymbol);
-      if (c.ݩ == null || !(c.Scope is ᄬ)) return Result;
+      if (c.Document == null || !(c.Scope is ᄬ)) return Result;
       for (int i = 0; i < (c.Scope as ᄬ).ᇱ.Count; i++) {
         Result = (c.Scope as ᄬ).ᇱ[i];
         if (Result == null) continue;

@@ -30,13 +30,6 @@ namespace CodeCompletion
       set { State = value; }
     }
 
-    /// <summary>The same as State (the name the obfuscated half of the provider uses).</summary>
-    public SymbolContext ݩ
-    {
-      get { return State; }
-      set { State = value; }
-    }
-
     public override object aFile
     {
       get { return State; }

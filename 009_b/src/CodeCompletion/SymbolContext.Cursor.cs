@@ -79,9 +79,6 @@ namespace CodeCompletion
 
     extension(TypeReference type)
     {
-      /// <summary>The document the type is declared in (Document; null for an imported type), as a context's ݩ is its document.</summary>
-      public object ݩ { get { return type.Document; } }
-
       /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>
       public GenericParameterSymbol GetTypeParameter(int index)
       {

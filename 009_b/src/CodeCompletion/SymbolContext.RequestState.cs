@@ -212,21 +212,6 @@ namespace CodeCompletion
             get { return Document; }
         }
 
-        /// <summary>
-        /// The same as Document (the completion builder reads the document's namespace and uses on it,
-        /// and passes it where GetAccessLevel/IsTypeAccessible take the document).
-        /// </summary>
-        public CodeDocument ݩ
-        {
-            get { return Document; }
-        }
-
-        /// <summary>The same as IsTypeAccessible.</summary>
-        public static bool 䋛(TypeReference fromType, CodeDocument document, TypeReference targetType)
-        {
-            return IsTypeAccessible(fromType, document, targetType);
-        }
-
         /// <summary>Whether the cursor is in the implementation section (the same as InImplementation).</summary>
         public bool IsImplementation
         {

@@ -776,7 +776,7 @@ namespace App.Interop
                                     }
                                 
                                     CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, CoreModel.Helpers.ToUpperFast(overloadContext));
+                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -799,11 +799,11 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.ݩ.ᆻ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
-                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.ᆻ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
