@@ -465,7 +465,7 @@ namespace CodeCompletion
                         sb.Append(" := ");
                         sb.Append(this.䀃(initializer));
                     }
-                    parameters[j] = new ParseTree.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.䀒(parameter));
+                    parameters[j] = new ParseTree.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.GetDocText(parameter));
                 }
                 string caption = "";
                 if (member.Kind == CoreModel.MethodKind2.Constructor)
@@ -483,13 +483,13 @@ namespace CodeCompletion
                 {
                     caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
                 }
-                ParseTree.MethodSignature item = new ParseTree.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.䀒(member), parameters);
+                ParseTree.MethodSignature item = new ParseTree.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.GetDocText(member), parameters);
                 if (member.GenericParameterCount > 0)
                 {
                     item.GenericParameters = new List<ParseTree.GenericParameterSignature>();
                     for (int k = 0; k < member.GenericParameterCount; k++)
                     {
-                        item.GenericParameters.Add(new ParseTree.GenericParameterSignature(member.GetGenericParameter(k).Name, this.䀒(member.GetGenericParameter(k))));
+                        item.GenericParameters.Add(new ParseTree.GenericParameterSignature(member.GetGenericParameter(k).Name, this.GetDocText(member.GetGenericParameter(k))));
                     }
                 }
                 context.䊿.ݯ(item);
@@ -552,7 +552,7 @@ namespace CodeCompletion
                     name = "&" + name;
                 }
                 name = name + " := ";
-                if ((members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Property) || (members[i].__n5c170a7018a7fcda34b16d5b == CoreModel.ᄏ.Static_Property))
+                if ((members[i].KindWithStatic == CoreModel.MemberKindWithStatic.Property) || (members[i].KindWithStatic == CoreModel.MemberKindWithStatic.Static_Property))
                 {
                     items.Add(new ParseTree.MemberInfo(type, members[i], type, this, false)
                     {
@@ -583,33 +583,33 @@ namespace CodeCompletion
                 return false;
             }
             CoreModel.MethodSymbol invoke = CoreModel.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
-            if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
+            if ((invoke == null) || (invoke.ParameterCount != method.Node.ParameterNames.Count))
             {
                 return false;
             }
             CoreModel.TypeReference resolvedDelegate = base.InstantiateGenerics(owner, genericArgs, delegateType);
-            LocalVariable[] locals = new LocalVariable[method.䌦.ᆗ.Count];
+            LocalVariable[] locals = new LocalVariable[method.Node.ParameterNames.Count];
             // Parameters are typed from Invoke and added as temporary locals. Every exit after
             // this point removes them in reverse order, so later lookups do not see them.
-            for (int i = 0; i < method.䌦.ᆗ.Count; i++)
+            for (int i = 0; i < method.Node.ParameterNames.Count; i++)
             {
-                locals[i] = new LocalVariable(this, context, method.䌦.ᆗ[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
+                locals[i] = new LocalVariable(this, context, method.Node.ParameterNames[i].sb, base.InstantiateGenerics(resolvedDelegate, invoke.GetParameter(i).Type));
                 context.Locals.Add(locals[i]);
             }
             ParseTree.SyntaxNode node = null;
-            if (method.䌦.ᆗ.Count > 0)
+            if (method.Node.ParameterNames.Count > 0)
             {
-                node = method.䌦.ᆗ[method.䌦.ᆗ.Count - 1];
+                node = method.Node.ParameterNames[method.Node.ParameterNames.Count - 1];
             }
             else
             {
-                node = method.䌦.FindDescendantOfKind(ParseTree.MessageCode.ntExpression);
+                node = method.Node.FindDescendantOfKind(ParseTree.MessageCode.ntExpression);
             }
             this.SetScope(context, node, true);
-            CoreModel.ExpressionNode bodyResult = this.EvaluateExpression(context, method.䌦.Body);
+            CoreModel.ExpressionNode bodyResult = this.EvaluateExpression(context, method.Node.Body);
             if ((bodyResult == null) || (bodyResult.ValueKind == CoreModel.ValueKind.tyMetaType))
             {
-                this.SetScope(context, method.䌦.Body, false);
+                this.SetScope(context, method.Node.Body, false);
                 for (int j = locals.Length - 1; j >= 0; j--)
                 {
                     context.Locals.Remove(locals[j]);
@@ -617,16 +617,16 @@ namespace CodeCompletion
                 return false;
             }
             CoreModel.TypeReference targetType = base.InstantiateGenerics(owner, genericArgs, delegateType);
-            CoreModel.TypeReference genericResult = this.ᅷ(context, method.䌦.Body, targetType);
+            CoreModel.TypeReference genericResult = this.GetBodyResultType(context, method.Node.Body, targetType);
             if (invoke.Result.Type != null)
             {
                 // Unifying the declared return type with the body result fills genericArgs in
                 // place, and the caller reads it from there.
                 base.IsCompatibleWith(base.InstantiateGenerics(targetType, null, invoke.Result.Type), genericResult, genericArgs);
             }
-            method.䌼 = genericResult;
+            method.BodyType = genericResult;
             bool flag = true;
-            this.SetScope(context, method.䌦.Body, false);
+            this.SetScope(context, method.Node.Body, false);
             for (int k = locals.Length - 1; k >= 0; k--)
             {
                 context.Locals.Remove(locals[k]);

@@ -50,7 +50,7 @@ namespace CodeCompletion
     }
 
     /// <summary>The documentation summary of a namespace (its "N:" entry).</summary>
-    internal string 䀒(string namespaceName)
+    internal string GetDocText(string namespaceName)
     {
       BranoMex.Prirara.CodeModel.XmlMemberDoc entry = docCache["N:" + namespaceName];
       return entry != null ? entry.Summary : "";
@@ -62,10 +62,10 @@ namespace CodeCompletion
       AddNamespaceCompletions(prefix, items);
     }
 
-    /// <summary>The text a namespace item shows (its documentation summary, 䀒).</summary>
+    /// <summary>The text a namespace item shows (its documentation summary, GetDocText).</summary>
     internal string GetNamespaceDescription(string namespaceName)
     {
-      return 䀒(namespaceName);
+      return GetDocText(namespaceName);
     }
 
     /// <summary>The text a type item shows (its documentation summary, GetDocSummary).</summary>
@@ -74,20 +74,20 @@ namespace CodeCompletion
       return GetDocSummary(type);
     }
 
-    /// <summary>The text a type parameter's item shows (its documentation summary, as 䀒 gives it in hints).</summary>
+    /// <summary>The text a type parameter's item shows (its documentation summary, as GetDocText gives it in hints).</summary>
     internal string Describe(TypeReference type)
     {
-      return 䀒(type);
+      return GetDocText(type);
     }
 
     /// <summary>The documentation summary of a method (GetDocSummary).</summary>
-    internal string 䀒(MethodSymbol member)
+    internal string GetDocText(MethodSymbol member)
     {
       return GetDocSummary(member);
     }
 
     /// <summary>The documentation summary of a type, such as a generic parameter (GetDocSummary).</summary>
-    internal string 䀒(TypeReference type)
+    internal string GetDocText(TypeReference type)
     {
       return GetDocSummary(type);
     }

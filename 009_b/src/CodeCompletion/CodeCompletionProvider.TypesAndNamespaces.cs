@@ -246,12 +246,12 @@ namespace CodeCompletion
       // Names already present are skipped above, so each namespace is added once, even when the
       // loader and the local list both supply it.
       for (int i = 0; i < names.Count; ++i)
-        result.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Value90, names[i], this.䀒(names[i])), false);
+        result.Add(new ParseTree.CompletionItem2(ParseTree.Operator.Value90, names[i], this.GetDocText(names[i])), false);
     }
 
     internal bool CollectCompletions(SymbolContext context, string referenceSoFar, BranoMex.Prirara.CodeModel.IDEListItemCollection result)
     {
-      䎠 attributeMode = default(䎠);
+      TypeListMode attributeMode = default(TypeListMode);
       CompletionBuilder builder = new CompletionBuilder();
       builder.aReferenceSoFar = referenceSoFar;
       builder.aContext = context;
@@ -260,7 +260,7 @@ namespace CodeCompletion
       // Inside the attribute-related construct, only types from the same document are offered, and
       // assembly types and keywords are skipped further down.
       if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(ParseTree.MessageCode.ᄲ))
-        attributeMode = 䎠.䎡;
+        attributeMode = TypeListMode.䎡;
       builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == ParseTree.MessageCode.Value109;
       builder.aReferenceSoFar = CoreModel.Helpers.ToUpperFast(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
@@ -304,7 +304,7 @@ namespace CodeCompletion
             continue;
           if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
             continue;
-          if (attributeMode == 䎠.䎡 && type.Document != builder.aContext.Document)
+          if (attributeMode == TypeListMode.䎡 && type.Document != builder.aContext.Document)
             continue;
           if (builder.aReferenceSoFar.Length == 0)
           {
@@ -382,7 +382,7 @@ namespace CodeCompletion
           item.InsertText = ShownName(type);
         }
       }
-      if (attributeMode == default(䎠))
+      if (attributeMode == default(TypeListMode))
       {
         this.assemblyLoader.ឝ(new CoreModel.ឞ(builder.AddCompletionItem), null);
         // The type keywords are offered only when nothing has been typed and the call is not in

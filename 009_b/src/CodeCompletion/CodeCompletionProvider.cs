@@ -103,9 +103,9 @@ namespace CodeCompletion {
       }
 
       p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
-      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).ᆒ == null)
+      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).TypeBody == null)
         return;
-      if (p1 is ParseTree.㾝 && (p1 as ParseTree.㾝).ᆒ == null)
+      if (p1 is ParseTree.ITypeWithBody && (p1 as ParseTree.ITypeWithBody).TypeBody == null)
         return;
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
           cl = ((ParseTree.Scope)p1).ᆌ;
@@ -181,9 +181,9 @@ namespace CodeCompletion {
       }
       
       p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
-      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).ᆒ == null)
+      if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).TypeBody == null)
         return;
-      if (p1 is ParseTree.㾝 && (p1 as ParseTree.㾝).ᆒ == null)
+      if (p1 is ParseTree.ITypeWithBody && (p1 as ParseTree.ITypeWithBody).TypeBody == null)
         return;
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
           cl = ((ParseTree.Scope)p1).ᆌ;

@@ -107,7 +107,7 @@ namespace CodeCompletion
       get
       {
         Scope scope = Node as Scope;
-        return scope != null && scope.ᆒ != null && scope.ᆒ.IsInterface;
+        return scope != null && scope.TypeBody != null && scope.TypeBody.IsInterface;
       }
       set { }
     }

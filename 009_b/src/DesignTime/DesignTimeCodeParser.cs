@@ -65,7 +65,7 @@ namespace DesignTime
                 {
                     var candidate = item as NamedSymbol;
                     // A class declared forward ("class;"), one with no members ("class(Exception);") and a class reference have no body; a record or interface is no form class.
-                    if ((candidate is Scope && ((Scope)candidate).ᆒ != null && candidate.NodeType == MessageCode.Value112 || candidate is ClassBlockNode) && (aName == null || candidate.Name == aName)) return candidate;
+                    if ((candidate is Scope && ((Scope)candidate).TypeBody != null && candidate.NodeType == MessageCode.Value112 || candidate is ClassBlockNode) && (aName == null || candidate.Name == aName)) return candidate;
                 }
             }
             return null;

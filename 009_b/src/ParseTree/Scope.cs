@@ -9,10 +9,10 @@ namespace ParseTree
         ParameterList TypeParameters { get; }
     }
 
-    /// <summary>A type declaration with a body of members (ᆒ: null for a forward declaration).</summary>
-    public interface 㾝
+    /// <summary>A type declaration with a body of members (TypeBody: null for a forward declaration).</summary>
+    public interface ITypeWithBody
     {
-        TypeBodyNode ᆒ { get; }
+        TypeBodyNode TypeBody { get; }
     }
 
     /// <summary>
@@ -23,7 +23,7 @@ namespace ParseTree
     /// a class is Value112, a record Value144, an interface Value166 (the kinds the completion's
     /// dispatch sends to the class body handler).
     /// </summary>
-    public partial class Scope : NamedSymbol, 㾝
+    public partial class Scope : NamedSymbol, ITypeWithBody
     {
         private readonly List<IReturnReference> ancestors = new List<IReturnReference>();
         private TokenKind keyword;
@@ -148,7 +148,7 @@ namespace ParseTree
         }
 
         /// <summary>The type's body with its members; null for a forward declaration or a class reference type.</summary>
-        public TypeBodyNode ᆒ
+        public TypeBodyNode TypeBody
         {
             get { return body; }
         }

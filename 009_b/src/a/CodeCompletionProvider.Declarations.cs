@@ -146,7 +146,7 @@ namespace CodeCompletion
     /// The documentation of a parameter: the &lt;param&gt; entry of its method's XML
     /// documentation (the method a parameter element belongs to); "" when there is none.
     /// </summary>
-    internal string 䀒(ParameterSymbol parameter)
+    internal string GetDocText(ParameterSymbol parameter)
     {
       ParameterElement element = parameter as ParameterElement;
       MethodSymbol method = element != null ? element.Owner as MethodSymbol : null;

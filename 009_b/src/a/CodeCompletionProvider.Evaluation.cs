@@ -17,26 +17,26 @@ namespace CodeCompletion
   using CoreModel;
 
   /// <summary>Whether the type list is built for an attribute (䎡: only the document's own types, no keywords).</summary>
-  internal enum 䎠
+  internal enum TypeListMode
   {
     None,
     䎡,
   }
 
   /// <summary>
-  /// An anonymous method met while an expression is evaluated: its node (䌦) and, once it has been
-  /// matched against a delegate (ResolveAnonymousMethod), the type its body gives (䌼).
+  /// An anonymous method met while an expression is evaluated: its node (Node) and, once it has been
+  /// matched against a delegate (ResolveAnonymousMethod), the type its body gives (BodyType).
   /// </summary>
   public class AnonymousMethodResult : ExpressionNode
   {
     public AnonymousMethodResult(AnonymousMethodExpression node)
     {
-      䌦 = node;
+      Node = node;
     }
 
-    public AnonymousMethodExpression 䌦 { get; private set; }
+    public AnonymousMethodExpression Node { get; private set; }
 
-    public TypeReference 䌼 { get; set; }
+    public TypeReference BodyType { get; set; }
 
     public override ValueKind ValueKind
     {
@@ -146,7 +146,7 @@ namespace CodeCompletion
     /// The type an anonymous method's body gives, seen from the delegate it is assigned to: the
     /// type of the first "exit value" or "Result := value" in it, evaluated where the body is.
     /// </summary>
-    internal TypeReference ᅷ(SymbolContext context, SyntaxNode body, TypeReference delegateType)
+    internal TypeReference GetBodyResultType(SymbolContext context, SyntaxNode body, TypeReference delegateType)
     {
       if (body == null) return null;
       foreach (SyntaxNode child in body.Children)
@@ -163,7 +163,7 @@ namespace CodeCompletion
           if (result != null && result.ValueKind != ValueKind.Error)
             return InstantiateGenerics(delegateType, GetArgumentType((DisplayContext)null, result));
         }
-        TypeReference nested = ᅷ(context, child, delegateType);
+        TypeReference nested = GetBodyResultType(context, child, delegateType);
         if (nested != null) return nested;
       }
       return null;
@@ -254,7 +254,7 @@ namespace CodeCompletion
     extension(AnonymousMethodExpression node)
     {
       /// <summary>The names the anonymous method's parameters declare, in order.</summary>
-      public List<QualifiedName> ᆗ
+      public List<QualifiedName> ParameterNames
       {
         get
         {
@@ -283,18 +283,18 @@ namespace CodeCompletion
     extension(MemberEntry entry)
     {
       /// <summary>The entry's kind with its static flag (a static property is Static_Property).</summary>
-      public ᄏ __n5c170a7018a7fcda34b16d5b
+      public MemberKindWithStatic KindWithStatic
       {
         get
         {
           switch (entry.Kind)
           {
-            case MemberEntryKind.Field: return entry.IsStatic ? ᄏ.Static_Field : ᄏ.Field;
-            case MemberEntryKind.Property: return entry.IsStatic ? ᄏ.Static_Property : ᄏ.Property;
-            case MemberEntryKind.Event: return entry.IsStatic ? ᄏ.Static_Event : ᄏ.Event;
-            case MemberEntryKind.Constructor: return ᄏ.Constructor;
-            case MemberEntryKind.Method: return entry.IsStatic ? ᄏ.Static_Method : ᄏ.Method;
-            default: return ᄏ.None;
+            case MemberEntryKind.Field: return entry.IsStatic ? MemberKindWithStatic.Static_Field : MemberKindWithStatic.Field;
+            case MemberEntryKind.Property: return entry.IsStatic ? MemberKindWithStatic.Static_Property : MemberKindWithStatic.Property;
+            case MemberEntryKind.Event: return entry.IsStatic ? MemberKindWithStatic.Static_Event : MemberKindWithStatic.Event;
+            case MemberEntryKind.Constructor: return MemberKindWithStatic.Constructor;
+            case MemberEntryKind.Method: return entry.IsStatic ? MemberKindWithStatic.Static_Method : MemberKindWithStatic.Method;
+            default: return MemberKindWithStatic.None;
           }
         }
       }
@@ -359,7 +359,7 @@ namespace CoreModel
   }
 
   /// <summary>What a member entry is, with static members told apart (MemberEntry's kind and static flag).</summary>
-  public enum ᄏ
+  public enum MemberKindWithStatic
   {
     None,
     Method,

@@ -55,7 +55,7 @@ public partial class BufferUtil
 	static MarkerItem FirstClass(SyntaxNode node)
 	{
 		// A class declared forward ("class;"), one with no members ("class(Exception);") and a class reference have no body; a record or interface is no form class.
-		if (node == null || node is MarkerItem && ((MarkerItem)node).ᆒ != null && node.NodeType == NodeKind.ClassDeclaration)
+		if (node == null || node is MarkerItem && ((MarkerItem)node).TypeBody != null && node.NodeType == NodeKind.ClassDeclaration)
 			return (MarkerItem)node;
 		foreach (SyntaxNode child in node)
 		{

@@ -471,7 +471,7 @@ public partial class BufferUtil : CodeEditorBase
 	private void CreateInsertionPoint(InsertionPoint[] points, AccessLevel level, bool bySection)
 	{
 		// The container is the class declaration (ParseTree.Scope); the points lie in its body of members.
-		InsertionPoint point = new InsertionPoint(((MarkerItem)currentContainer).ᆒ, level, bySection);
+		InsertionPoint point = new InsertionPoint(((MarkerItem)currentContainer).TypeBody, level, bySection);
 		points[(int)level] = point;
 		// Only the section-based set picks the default. The first existing section in call order
 		// wins (private, protected, assembly, assembly and protected, assembly or protected,
