@@ -353,7 +353,7 @@ namespace CodeCompletion
           }
           else if (builder.lStripAttribute && text.EndsWith("Attribute", StringComparison.OrdinalIgnoreCase) && text.Length > 9 && type.IsAttribute)
             text = text.Substring(0, text.Length - 9);
-          ᄫ candidate = type as ᄫ;
+          SourceTypeBase candidate = type as SourceTypeBase;
           if (candidate != null && candidate.IsOutdated)
             continue;
           if (type.IsEnum)

@@ -483,9 +483,9 @@ namespace CodeCompletion {
     }
     protected NamedSymbol CheckCalledCtor(SymbolContext c) {
       NamedSymbol Result = default(NamedSymbol);
-      if (c.Document == null || !(c.Scope is ᄬ)) return Result;
-      for (int i = 0; i < (c.Scope as ᄬ).ᇱ.Count; i++) {
-        Result = (c.Scope as ᄬ).ᇱ[i];
+      if (c.Document == null || !(c.Scope is SourceClass)) return Result;
+      for (int i = 0; i < (c.Scope as SourceClass).ᇱ.Count; i++) {
+        Result = (c.Scope as SourceClass).ᇱ[i];
         if (Result == null) continue;
         if (Result.Root == c.䊷.Root) return Result;
       }

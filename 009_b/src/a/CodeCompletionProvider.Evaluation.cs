@@ -1,5 +1,3 @@
-// An outdated source type (its declaration changed since it was built) as the type list skips it.
-global using ᄫ = CodeCompletion.SourceTypeBase;
 // A type named as a value (a class reference) and what it was named in.
 global using TypeReferenceValue = CoreModel.ClassReference;
 global using ValueSource = CoreModel.SymbolOwner;

@@ -1,8 +1,6 @@
 // A method implemented outside any type the document declares (a routine whose class is not
-// found) is a method element of its own; a source type over its declarations, as GetContext and
-// CheckCalledCtor read it; an overload a call is resolved among.
+// found) is a method element of its own; an overload a call is resolved among.
 global using ImplementationMember = CodeCompletion.MethodElement;
-global using ᄬ = CodeCompletion.SourceClass;
 global using OverloadCandidate = CoreModel.MemberDefinition;
 // The bracketed index arguments of a value (an ArrayBounds node: its Params are its Items).
 global using ValueParams = ParseTree.ArrayBounds;
