@@ -491,9 +491,9 @@ namespace CodeCompletion
     /// </summary>
     public string ExpandPathVariables(string path)
     {
-      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(framework)", ᆚ);
-      if (!String.IsNullOrEmpty(ᇈ))
-        path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ᇈ));
+      path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(framework)", currentPath);
+      if (!String.IsNullOrEmpty(ProjectFileName))
+        path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(project)", Path.GetDirectoryName(ProjectFileName));
       path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(monoframework)", currentUnitName);
       path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "$(mono)", currentFileName);
       path = CoreModel.StringHelper.ReplaceIgnoreCase(path, "{monoframework}", currentUnitName);

@@ -91,12 +91,6 @@ namespace CodeCompletion
 
   public partial class CodeCompletionProvider
   {
-    /// <summary>The folder of the framework's assemblies (CurrentPath, the definition files path): what "$(framework)" stands for.</summary>
-    internal string ᆚ
-    {
-      get { return currentPath; }
-    }
-
     /// <summary>The type a name written as an identifier names, in a member's scope (FindType by its upper-case text).</summary>
     internal TypeReference ResolveType(MethodSymbol member, TypeReference scope, CodeDocument document, Identifier name)
     {
@@ -178,12 +172,6 @@ namespace CodeCompletion
 
     /// <summary>The project file the host opened (what "$(project)" in a reference path is relative to); none until it is set.</summary>
     public string ProjectFileName { get; set; }
-
-    /// <summary>The same as ProjectFileName.</summary>
-    internal string ᇈ
-    {
-      get { return ProjectFileName; }
-    }
 
     /// <summary>
     /// Sets the type a new type declaration derives from (NodeCompletionParentType) from the node

@@ -220,7 +220,7 @@ namespace App.Interop
                     fileName,
                     textLines,
                     (VSTASKCATEGORY)30,
-                    0, "", त.__na40d2c8827daada3a854d3f2.ᇈ, true))
+                    0, "", त.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
                     changed = true;
 
             } // end for
