@@ -103,7 +103,7 @@ namespace CodeCompletion
     extension(CodeDocument document)
     {
       /// <summary>The document's namespace in upper case, the key the namespace lists and the typed reference are compared by.</summary>
-      public string 䃣 { get { return CoreModel.Helpers.ToUpperFast(document.Namespace); } }
+      public string UpperNamespace { get { return CoreModel.Helpers.ToUpperFast(document.Namespace); } }
     }
   }
 }

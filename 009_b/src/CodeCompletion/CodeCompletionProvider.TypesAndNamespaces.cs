@@ -267,9 +267,9 @@ namespace CodeCompletion
       string parentName = null;
       // With nothing typed and a current namespace set, the children of the current namespace are
       // offered first.
-      if (builder.aReferenceSoFar.Length == 0 && (builder.aContext.Document.䃣 ?? "").Length > 0)
+      if (builder.aReferenceSoFar.Length == 0 && (builder.aContext.Document.UpperNamespace ?? "").Length > 0)
       {
-        this.AddNamespaceCompletions(builder.aContext.Document.䃣, builder.aResult);
+        this.AddNamespaceCompletions(builder.aContext.Document.UpperNamespace, builder.aResult);
       }
       else
       {
@@ -279,9 +279,9 @@ namespace CodeCompletion
           parentName = builder.aReferenceSoFar.Substring(0, builder.aReferenceSoFar.LastIndexOf('.'));
         // When the typed prefix names a namespace under the current one, the reference is
         // rewritten as fully qualified so the registry keys below match it.
-        if (this.IsKnownNamespace(builder.aContext.Document.䃣 + "." + parentName))
+        if (this.IsKnownNamespace(builder.aContext.Document.UpperNamespace + "." + parentName))
         {
-          builder.aReferenceSoFar = builder.aContext.Document.䃣 + "." + builder.aReferenceSoFar;
+          builder.aReferenceSoFar = builder.aContext.Document.UpperNamespace + "." + builder.aReferenceSoFar;
           builder.lDot = builder.aReferenceSoFar.Length;
         }
       }
