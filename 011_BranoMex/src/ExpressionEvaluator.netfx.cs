@@ -1,4 +1,4 @@
-using ә;
+using DebugProperties;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.VisualStudio.Debugger.Interop;
-using ә;
+using DebugProperties;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 
 /// <summary>

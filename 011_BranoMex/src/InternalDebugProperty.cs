@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.VisualStudio.Debugger.Interop;
-using ә;
+using DebugProperties;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;
 using BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties;
 

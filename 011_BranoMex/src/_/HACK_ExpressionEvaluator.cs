@@ -1,4 +1,4 @@
-namespace ә
+namespace DebugProperties
 {
     using Microsoft.VisualStudio.Debugger.Interop;
     using BranoMex.Prirara.VisualStudio.ExpressionEvaluator;

@@ -1,6 +1,6 @@
 #pragma warning disable
 
-namespace ә
+namespace DebugProperties
 {
     using Microsoft.VisualStudio.Debugger.Interop;
     using System;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
-using ә;
+using DebugProperties;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {

@@ -1,5 +1,5 @@
 using Microsoft.VisualStudio.Debugger.Interop;
-using ә;
+using DebugProperties;
 
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 {

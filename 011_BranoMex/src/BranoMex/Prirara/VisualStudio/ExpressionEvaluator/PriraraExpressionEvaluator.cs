@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio.Debugger.Interop;
-using ә;
+using DebugProperties;
 namespace BranoMex.Prirara.VisualStudio.ExpressionEvaluator
 
 
