@@ -63,9 +63,9 @@ global using NamedCodeNode = b.MethodNode;
 // A code document's Parsed event handler (the view filter and code window manager subscribe):
 global using ParsedEventHandler = System.EventHandler<b.CompilationUnitEventArgs>;
 // Where BufferUtil inserts a class body's members of one visibility (InsertionPoint) is the
-// body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
+// body's EditorSupport.BlockPositions (made from the body node, the visibility and whether the members open a
 // section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
-global using InsertionPoint = ۍ.BlockPositions;
+global using InsertionPoint = EditorSupport.BlockPositions;
 // More of 009's parse nodes under the editing code's names: a method header (MethodHeader: what a
 // method's declaration and implementation hold as Header) is b.MethodHeaderNode; a var section
 // (LocalVarSectionNode: what a method implementation's VarSections list holds; VarSectionNode: the

@@ -4,7 +4,7 @@ global using App.Interop;
 global using App.Lookup;
 global using App.Levels;
 global using BuildNotifier;
-global using ۍ;
+global using EditorSupport;
 global using BranoMex.Prirara.VisualStudio;
 global using BranoMex.Prirara.VisualStudio.Language;
 global using BranoMex.Prirara.VisualStudio.Utilities;

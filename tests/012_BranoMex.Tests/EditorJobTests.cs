@@ -347,11 +347,11 @@ namespace BranoMex.Prirara.VisualStudio.Tests
         [Fact]
         public void SmartTagMarksTheInterfaceAClassImplements()
         {
-            ۍ.TextMarkerClient client = null;
-            ۍ.ErrorCallback created = e => client = e.Owner;
-            ۍ.TextMarkerClient.InstanceCreated += created;
+            EditorSupport.TextMarkerClient client = null;
+            EditorSupport.ErrorCallback created = e => client = e.Owner;
+            EditorSupport.TextMarkerClient.InstanceCreated += created;
             HostEditor editor = host.Open("Shapes.pas");
-            ۍ.TextMarkerClient.InstanceCreated -= created;
+            EditorSupport.TextMarkerClient.InstanceCreated -= created;
             int line = editor.Buffer.Lines.FindIndex(l => l.Contains("class(TShape)"));
             editor.View.SetCaretPos(line, editor.Buffer.Lines[line].Length - 1);
             editor.View.Type(", IShape");
@@ -370,9 +370,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(unit));
             File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  IPlant = public interface\n    method Water;\n    property Height: Integer read;\n  end;\n\n" +
                 "  TPlant = public class(IPlant)\n  end;\n\nimplementation\n\nend.\n");
-            ۍ.TextMarkerClient.InstanceCreated += created;
+            EditorSupport.TextMarkerClient.InstanceCreated += created;
             editor = host.Session.Open(unit);
-            ۍ.TextMarkerClient.InstanceCreated -= created;
+            EditorSupport.TextMarkerClient.InstanceCreated -= created;
             host.Session.Wait(editor);
             editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
             editor.Document.Host.ResolvePendingTypes();

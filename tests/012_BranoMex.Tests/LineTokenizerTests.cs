@@ -6,7 +6,7 @@ using Editing;
 using Microsoft.VisualStudio.TextManager.Interop;
 using SyntaxTree;
 using Xunit;
-using ۍ;
+using EditorSupport;
 
 namespace BranoMex.Prirara.VisualStudio.Tests
 {

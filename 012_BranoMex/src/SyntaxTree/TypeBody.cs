@@ -1,7 +1,7 @@
 namespace SyntaxTree
 {
     /// <summary>
-    /// The class body node that ۍ.BlockPositions reads a section's insertion positions from: 009's
+    /// The class body node that EditorSupport.BlockPositions reads a section's insertion positions from: 009's
     /// b.TypeBodyNode (BufferUtil's TypeBodyNode), which converts to it.
     /// </summary>
     public partial class Ⴟ

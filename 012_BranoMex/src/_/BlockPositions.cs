@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     using AccessLevel = global::SyntaxTree.AccessLevel;
     using TextPosition = global::SyntaxTree.TextPosition;
 

@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     /// <summary>
     /// The model's names CodeBlockEnumerator reads on the background file's tree, where a directive
     /// stands as a b.DirectiveBlock over its b.DirectiveToken: ᆔ the kind of the node's token

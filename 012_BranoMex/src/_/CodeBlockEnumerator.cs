@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     using System;
     using System.Collections.Generic;
     using Microsoft.VisualStudio;

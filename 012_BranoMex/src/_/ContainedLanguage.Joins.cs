@@ -8,7 +8,7 @@ global using ᄢ = CoreModel.IParameterizedMember;
 global using ᄠ = CoreModel.ParameterSymbol;
 global using ڇ = CoreModel.Helpers;
 
-namespace ۍ
+namespace EditorSupport
 {
     /// <summary>The model's obfuscated member names ContainedLanguage reads (ᇡ GetParameter, ৼ Type, ڣ ToUpperFast, ለ IsLoaded, ቑ HasChanged, ቒ the Text setter).</summary>
     public static class ContainedLanguageJoins

@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.TextManager.Interop;
     using BranoMex.Prirara.VisualStudio.Language;

@@ -10,7 +10,7 @@ using System.Diagnostics;
 using App.Interop;
 using SyntaxTree;
 
-namespace ۍ
+namespace EditorSupport
 {
     /// <summary>
     /// Keeps the smart tag markers of one code window. Each code window gets its own

@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     /// <summary>The field SharedProject.cs reads and writes behind Services: the project's model.</summary>
     public partial class SharedProject {
         private global::a.CodeCompletionProvider ags;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.VisualStudio.Shell;
 using BranoMex.Prirara.VisualStudio.Utilities;
 
-namespace ۍ {
+namespace EditorSupport {
     /// <summary>
     ///  Holds the most essential information about the loaded projects.
     /// </summary>

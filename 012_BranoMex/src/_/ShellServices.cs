@@ -5,7 +5,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
-namespace ۍ {
+namespace EditorSupport {
     /// <summary>
     /// The shell's services as the editor code reaches them without a site: each member asks the
     /// running shell through Package.GetGlobalService when it is called.

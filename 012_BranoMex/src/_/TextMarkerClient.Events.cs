@@ -1,4 +1,4 @@
-namespace ۍ
+namespace EditorSupport
 {
     /// <summary>A smart-tag marker was hovered (TextMarkerClient.HoverMarker; the actions mark what they offer).</summary>
     public delegate void NotifyEventHandler(object sender, SmartTagEventArgs e);

@@ -1,4 +1,4 @@
-namespace ۍ
+namespace EditorSupport
 {
     using BranoMex.Prirara.VisualStudio.Utilities;
 

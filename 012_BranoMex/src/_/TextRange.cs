@@ -1,6 +1,6 @@
 using SyntaxTree;
 
-namespace ۍ {
+namespace EditorSupport {
     /// <summary>
     /// A span of a text buffer from a start position to an end position, laid out as the editor's
     /// TextSpan (DocumentHolder.ToTextSpan/FromTextSpan copy the four numbers). The start is kept in

@@ -6,7 +6,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Editing;
 using SyntaxTree;
-using ۍ;
+using EditorSupport;
 
 namespace App.Interop
 {

@@ -80,7 +80,7 @@ namespace App.Interop
         {
             string lResult = "";
             if (aPoint.Column > 0)
-                lResult = BufferUtil2.Host.GetNameOf(new ۍ.TextRange(aPoint.Line, 0, aPoint.Line, aPoint.Column));
+                lResult = BufferUtil2.Host.GetNameOf(new EditorSupport.TextRange(aPoint.Line, 0, aPoint.Line, aPoint.Column));
             return lResult;
         }
 
@@ -199,14 +199,14 @@ namespace App.Interop
                     // from the output message.
                     if (!autoTriggered)
                         MessageBeep(0);
-                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    EditorSupport.ShellServices.WriteOutput("No completion: " + lException.Message);
                     list = null;
                 }
                 catch (ჰ lException)
                 {
                     if (!autoTriggered)
                         MessageBeep(0);
-                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    EditorSupport.ShellServices.WriteOutput("No completion: " + lException.Message);
                     list = null;
                 }
 
@@ -688,7 +688,7 @@ namespace App.Interop
                             // nothing for it.
                             if (listItem.ع == ჲ.CompilerError)
                             {
-                                ۍ.ShellServices.TraceMessage("CC error: " + commitString);
+                                EditorSupport.ShellServices.TraceMessage("CC error: " + commitString);
                                 commitString = "";
                             }
                             else if ((object)listItem is ჵ)
@@ -806,7 +806,7 @@ namespace App.Interop
                                             il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
-                                        ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
+                                        EditorSupport.ߞ gg = new EditorSupport.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
                                     // Inside an attribute the "Attribute" suffix is optional, so

@@ -22,7 +22,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
     using BranoMex.Prirara.VisualStudio.Utilities;
     using BranoMex.Prirara.VisualStudio.Language;
     using BranoMex.Prirara.VisualStudio.Properties;
-    using ۍ;
+    using EditorSupport;
     using SettingsHolder = SyntaxTree.SettingsHolder;
     using TextPosition = SyntaxTree.TextPosition;
 

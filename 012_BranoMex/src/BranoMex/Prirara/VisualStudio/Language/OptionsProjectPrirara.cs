@@ -7,7 +7,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
     using System.Runtime.InteropServices;
 
     using App.Interop;
-    using ۍ;
+    using EditorSupport;
 
     [
     ComVisible(true), 

@@ -26,8 +26,8 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
     [ComVisible(true)]
     public class IntellisenseProject : IVsIntellisenseProject, IVsContainedLanguageFactory
     {	
-        private ۍ.ContainedLanguage m_containedLanguage;
-        private ۍ.SharedProject m_projectForFiles;
+        private EditorSupport.ContainedLanguage m_containedLanguage;
+        private EditorSupport.SharedProject m_projectForFiles;
         private IVsIntellisenseProjectHost m_intellisenseProjectHost;
         private bool active = false;
 
@@ -88,7 +88,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
         /// released, and release may close the project info once its count reaches zero.
         /// </summary>
         public int Close() {
-            BuildNotifier.DocumentHolder.ActionRequested -= new ۍ.StatusCallback(ChangeState);
+            BuildNotifier.DocumentHolder.ActionRequested -= new EditorSupport.StatusCallback(ChangeState);
             if (m_containedLanguage != null)
                 m_containedLanguage.Disconnect();
             m_containedLanguage = null;
@@ -137,7 +137,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
                     IVsTextLines text = holder.TextLines;
                     if (text != null)
                     {
-                        codeModel = new BranoMex.Prirara.VisualStudio.Language.FileCodeModel(item.Kind, ۍ.ShellServices.Dte, f, text);
+                        codeModel = new BranoMex.Prirara.VisualStudio.Language.FileCodeModel(item.Kind, EditorSupport.ShellServices.Dte, f, text);
                         return 0;
                     }
                 }
@@ -151,14 +151,14 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             // One contained language is created lazily and reused for every later request,
             // whatever hierarchy or coordinator is passed.
             if (m_containedLanguage == null)
-                m_containedLanguage = new ۍ.ContainedLanguage(this, hierarchy, itemId, coordinator);
+                m_containedLanguage = new EditorSupport.ContainedLanguage(this, hierarchy, itemId, coordinator);
             language = m_containedLanguage;
             return 0;
         }
 
         public int GetProjectCodeModel(object project, out object codeModel)
         {
-            codeModel = new  BranoMex.Prirara.VisualStudio.Language.PriraraProjectCodeModel(m_projectForFiles.Services, ۍ.ShellServices.Dte, (EnvDTE.Project)project);
+            codeModel = new  BranoMex.Prirara.VisualStudio.Language.PriraraProjectCodeModel(m_projectForFiles.Services, EditorSupport.ShellServices.Dte, (EnvDTE.Project)project);
             return 0;
         }
         
@@ -173,9 +173,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             object hierarchy;
             m_intellisenseProjectHost.GetHostProperty(2u, out hierarchy);
             IntellisenseProject.projects.Add(this);
-            m_projectForFiles = ۍ.SharedProject.Acquire((string)projectFile, (IVsHierarchy)hierarchy);
+            m_projectForFiles = EditorSupport.SharedProject.Acquire((string)projectFile, (IVsHierarchy)hierarchy);
 
-            BuildNotifier.DocumentHolder.ActionRequested += new ۍ.StatusCallback(ChangeState);
+            BuildNotifier.DocumentHolder.ActionRequested += new EditorSupport.StatusCallback(ChangeState);
             return 0;
         }
 
@@ -271,7 +271,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             return 0;
         }
 
-        public ۍ.SharedProject Session {
+        public EditorSupport.SharedProject Session {
             get
             {
                 return m_projectForFiles;

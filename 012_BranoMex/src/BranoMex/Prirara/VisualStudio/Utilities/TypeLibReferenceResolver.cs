@@ -53,7 +53,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities
 
 		public void ReportEvent(ImporterEventKind eventKind, int eventCode, string eventMsg)
 		{
-			ۍ.ShellServices.TraceMessage(eventMsg);
+			EditorSupport.ShellServices.TraceMessage(eventMsg);
 		}
 
 		public Assembly ResolveRef(object typeLib)
