@@ -1,6 +1,6 @@
 using SyntaxTree;
 
-/// <summary>The field LORLENEX.da.cs reads and writes behind Kind: the item's code document.</summary>
+/// <summary>The field Item.cs reads and writes behind Kind: the item's code document.</summary>
 public partial class Item
 {
 	private ItemKind itemKind;

@@ -9,7 +9,7 @@ namespace BuildNotifier
    public delegate void ProgressHandler(object sender, ProgressPayload payload);
 
    /// <summary>
-   /// The fields LORLENEX.GUIThreadTask.cs reads and writes: the document listened to, the two
+   /// The fields BuildNotifierForm.cs reads and writes: the document listened to, the two
    /// handlers (called at once, and posted to the form's thread) and the last notice received.
    /// </summary>
    public partial class BuildNotifierForm
