@@ -3,7 +3,7 @@ using SyntaxTree;
 namespace BuildNotifier {
   /// <summary>
   /// The editing code's names for the view's members (ITextNavigator): Caret is Position,
-  /// Selection is Range, View (ࢬ) is CodeView, ࢫ the caret; ScrollToCaret and Refresh bring the caret into view
+  /// Selection is Range, View is CodeView; ScrollToCaret and Refresh bring the caret into view
   /// (CenterOnCaret); PushNavigation records the place left (Navigate at the caret); a navigation
   /// target is shown by SelectRange.
   /// </summary>
@@ -19,14 +19,6 @@ namespace BuildNotifier {
     }
 
     public object View {
-      get { return CodeView; }
-    }
-
-    public TextPosition ࢫ {
-      get { return Position; }
-    }
-
-    public object ࢬ {
       get { return CodeView; }
     }
 

@@ -39,10 +39,5 @@ namespace Editing
 		void PushNavigation();
 
 		void NavigateTo(TextSelection target);
-
-		/// <summary>Completion's names for the caret (Position) and the view (CodeView).</summary>
-		TextPosition ࢫ { get; }
-
-		object ࢬ { get; }
 	}
 }

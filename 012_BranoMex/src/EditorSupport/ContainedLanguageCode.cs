@@ -285,18 +285,18 @@ namespace EditorSupport {
                 if (dot > -1)
                     shortClassName = shortClassName.Substring(dot + 1);
                 BufferUtil buffer = GetBufferForItem(insertionItemId);
-                MarkerItem classItem = ((MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
+                MarkerItem classItem = ((MarkerItem)(buffer.Tree.ݛ(shortClassName)));
                 string parameters = owner.Session.Services.ݜ(eventType);
                 string declaration = String.Format("method {0}{1};", handlerName, parameters);
                 string implementation = String.Format("method {0}.{1}{2};\r\nbegin\r\n  \r\nend;", shortClassName, handlerName, parameters);
 
                 // The buffer is opened around the insert and always closed in finally, even if the
                 // insert throws.
-                buffer.ݝ(classItem);
+                buffer.BeginUpdate(classItem);
                 try {
-                    afq = buffer.ݞ(declaration, true, implementation, false, SyntaxTree.AccessLevel.Protected, false);
+                    afq = buffer.InsertMethod(declaration, true, implementation, false, SyntaxTree.AccessLevel.Protected, false);
                 } finally {
-                    buffer.ݟ(false);
+                    buffer.EndUpdate(false);
                 }
 
             } catch (System.Exception) {
@@ -490,7 +490,7 @@ namespace EditorSupport {
             BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
             TextRange range = default(TextRange);
-            bool result = buffer.ࡤ(SourceBuffer.ݚ, position, ref range);
+            bool result = buffer.GetBlockRange(SourceBuffer.ݚ, position, ref range);
             span = BuildNotifier.DocumentHolder.ToTextSpan(range);
 
             return result;
@@ -524,7 +524,7 @@ namespace EditorSupport {
                 BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
                 TextRange range = default(TextRange);
-                result = buffer.ࡤ(SourceBuffer.ݚ, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
+                result = buffer.GetBlockRange(SourceBuffer.ݚ, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
                 span = BuildNotifier.DocumentHolder.ToTextSpan(range);
             }
 

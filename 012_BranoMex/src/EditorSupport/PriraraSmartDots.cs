@@ -104,7 +104,7 @@ namespace EditorSupport
             {
                 ((IVsTextViewEx)textView).UpdateSmartTagWindow(tipWindow, 4);
                 tipWindow = null;
-                ReloadMarkers(BufferUtil2.ݚ);
+                ReloadMarkers(BufferUtil2.Tree);
             }
         }
 
@@ -361,7 +361,7 @@ namespace EditorSupport
             if (BufferUtil2 != null)
             {
                 if (hierarchy == null)
-                    hierarchy = BufferUtil2.ݚ;
+                    hierarchy = BufferUtil2.Tree;
                 ReloadMarkers(hierarchy);
             }
             return result;

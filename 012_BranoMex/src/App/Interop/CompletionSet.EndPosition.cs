@@ -10,7 +10,7 @@ namespace App.Interop
     {
         public void updateCompletionEndPosition()
         {
-            lineTo = getLineTo(BufferUtil2.Cursor.ࢫ).ToLower();
+            lineTo = getLineTo(BufferUtil2.Cursor.Position).ToLower();
             updatingStatus = false;
         }
     }

@@ -134,7 +134,7 @@ namespace App.Interop
                 return;
             try
             {
-                TextPosition lClickPoint = BufferUtil2.Cursor.ࢫ;
+                TextPosition lClickPoint = BufferUtil2.Cursor.Position;
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
@@ -359,7 +359,7 @@ namespace App.Interop
             
             try
             {
-                TextPosition lZeroPoint = BufferUtil2.Cursor.ࢫ;
+                TextPosition lZeroPoint = BufferUtil2.Cursor.Position;
                 list = null;
                 SyntaxNode lFinal = ((SyntaxNode)lParser).Find(lZeroPoint, false);
                 inAttribute = (lFinal != null && lFinal.ᆇ(NodeKind.Attribute));
@@ -446,7 +446,7 @@ namespace App.Interop
         /// </summary>
         public void HandleSpaceKey(ref uint epFlags)
         {
-            TextPosition lPoint = BufferUtil2.Cursor.ࢫ;
+            TextPosition lPoint = BufferUtil2.Cursor.Position;
             lineTo = getLineTo(lPoint).ToLower();
             if (CurrentDocument == null || CurrentDocument.ݚ == null)
                 return;
@@ -554,7 +554,7 @@ namespace App.Interop
             if (HasItems)
             {
                 updatingStatus = true;
-                ((IVsTextView)BufferUtil2.Cursor.ࢬ).UpdateCompletionStatus(this, triggerFlags);
+                ((IVsTextView)BufferUtil2.Cursor.CodeView).UpdateCompletionStatus(this, triggerFlags);
                 if (hintTimer == null)
                 {
                     hintTimer = new Timer();
@@ -590,7 +590,7 @@ namespace App.Interop
             }
             else if (triggerChar == ':')
             {
-                TextPosition lOldAll = BufferUtil2.Cursor.ࢫ;
+                TextPosition lOldAll = BufferUtil2.Cursor.Position;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
                 if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
                     return;
@@ -756,7 +756,7 @@ namespace App.Interop
                                     itemClass == ჲ.Record) &&
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
-                                    TextPosition tNow = BufferUtil2.Cursor.ࢫ;
+                                    TextPosition tNow = BufferUtil2.Cursor.Position;
                                     CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
@@ -931,7 +931,7 @@ namespace App.Interop
             lineHeight = 0;
             try
             {
-                TextPosition p = BufferUtil2.Cursor.ࢫ;
+                TextPosition p = BufferUtil2.Cursor.Position;
                 pStart = p.Line;
                 length = p.Column;
                 lineHeight = p.Column;

@@ -300,7 +300,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
 
             string lsIdent;
             string lsNotAKeyword;
-            loBufferUtil.ࡆ(loCursorPos, out lsIdent,
+            loBufferUtil.GetHelpKeyword(loCursorPos, out lsIdent,
                     out lsNotAKeyword);
 
             loUserContext.AddAttribute(VSUSERCONTEXTATTRIBUTEUSAGE.VSUC_Usage_Filter,
@@ -411,13 +411,13 @@ namespace BranoMex.Prirara.VisualStudio.Language {
                     // filters and the built-in check are skipped. 1 is S_FALSE, meaning no valid
                     // breakpoint here.
                     if (item.CanHighlight((IVsTextLines)loTextBuffer)) {
-                        if (item.ࡤ(new TextPosition(liLine, liCol), ref aspan[0]))
+                        if (item.TryGetMemberSpan(new TextPosition(liLine, liCol), ref aspan[0]))
                             return VSConstants.S_OK;
                         else
                             return 1;
                     }
                     if (item.CanCollapse((IVsTextLines)loTextBuffer)) {
-                        if (item.__n8a24d970f24a944c93550ba2(new TextPosition(liLine, liCol), ref aspan[0]))
+                        if (item.TryMapMemberSpan(new TextPosition(liLine, liCol), ref aspan[0]))
                             return VSConstants.S_OK;
                         else
                             return 1;
@@ -430,7 +430,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             // On success the span is written back so the debugger places the breakpoint where the
             // check put it.
             TextRange lsp = DocumentHolder.FromTextSpan(aspan[0]);
-            if (loBufferUtil.ࡤ(new TextPosition(liLine, liCol), ref lsp)) {
+            if (loBufferUtil.GetBlockRange(new TextPosition(liLine, liCol), ref lsp)) {
                 aspan[0] = DocumentHolder.ToTextSpan(lsp);
                 return VSConstants.S_OK;
             } else
@@ -457,7 +457,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
                 return unchecked((int)0x8000FFFF);
 
             List<string> lsExpressions = new List<string>();
-            loBufferUtil.ࡦ(new TextPosition(liLine, liCol),
+            loBufferUtil.CollectVisibleLocals(new TextPosition(liLine, liCol),
                     cLines, lsExpressions);
             ExpressionEnumerator loEnumerator = new ExpressionEnumerator(lsExpressions);
             ppEnum = loEnumerator;
@@ -475,7 +475,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
             if (loBufferUtil == null)
                 return unchecked((int)0x8000FFFF);
 
-            loBufferUtil.ࡧ(new TextPosition(liLine, liCol),
+            loBufferUtil.GetIdentifierAt(new TextPosition(liLine, liCol),
                     out pbstrName, out piLineOffset);
 
             // An empty name is reported as S_FALSE.

@@ -128,55 +128,6 @@ public partial class BufferUtil
 		return GetWordAfter(position, endColumn);
 	}
 
-	// The language service's and the contained language's obfuscated names: the parsed file (ݚ),
-	// an edit batch at a class (ݝ .. ݟ) with a method inserted (ݞ), the help keyword at a
-	// position (ࡆ), a breakpoint's block range (ࡤ), the locals a debugger shows near a position
-	// (ࡦ), and the name and line offset of the location (ࡧ).
-
-	public CodeFile ݚ
-	{
-		get { return Tree; }
-	}
-
-	public void ݝ(ContainerNode container)
-	{
-		BeginUpdate(container);
-	}
-
-	public TextPosition ݞ(string declaration, bool declarationAtEnd, string implementation, bool implementationAtStart, AccessLevel level, bool bySection)
-	{
-		return InsertMethod(declaration, declarationAtEnd, implementation, implementationAtStart, level, bySection);
-	}
-
-	public void ݟ(bool reparse)
-	{
-		EndUpdate(reparse);
-	}
-
-	public void ࡆ(TextPosition position, out string keyword, out string context)
-	{
-		GetHelpKeyword(position, out keyword, out context);
-	}
-
-	public bool ࡤ(CodeFile file, TextPosition position, ref TextRange range)
-	{
-		return GetBlockRange(file, position, ref range);
-	}
-
-	public bool ࡤ(TextPosition position, ref TextRange range)
-	{
-		return GetBlockRange(position, ref range);
-	}
-
-	public void ࡦ(TextPosition position, int lineOffset, List<string> names)
-	{
-		CollectVisibleLocals(position, lineOffset, names);
-	}
-
-	public void ࡧ(TextPosition position, out string name, out int offset)
-	{
-		GetIdentifierAt(position, out name, out offset);
-	}
 	/// <summary>
 	/// The routine at a position (the debugger's name of a location): its name as its header
 	/// writes it, the position's line offset from the routine's first line and the routine's range;
