@@ -1,8 +1,3 @@
-// 009's names for what the editing code (smart tags, parse handlers) calls by obfuscated names:
-// a document's parse notification handler (ᄅ, the delegate of CodeDocument.ᇄ/Parsed) and a set
-// of type declarations the smart tags walk (ᄉ: a type section).
-global using ᄅ = System.EventHandler<b.CompilationUnitEventArgs>;
-global using ᄉ = b.TypeSection;
 // The case-label state's names: the type it resolves the selector's declared type to (GlobalId)
 // and the resolver's context it resolves in (IGridCodeModel).
 global using GlobalId = CoreModel.TypeReference;

@@ -39,15 +39,13 @@ global using CodeFile = b.CompilationUnit;
 global using CodeListItem = b.MemberCodeProvider;
 global using ExecutionStep = Configuration.ParseOptions;
 // A document's compile result, which CommandRouter hands to each EditorBase (CompilationResult,
-// ParseResult, FileNode, the obfuscated __nbde76…; a code document's ݚ and LatestCompileResult)
+// ParseResult, FileNode; a code document's ݚ and LatestCompileResult)
 // is the parsed file, 009's b.CompilationUnit; the event that carries it when a parse or compile
-// finishes (ᄄ with ݚ, ParsedEventArgs with Root, CompilationFinishedEventArgs with Result) is
+// finishes (ParsedEventArgs with Root, CompilationFinishedEventArgs with Result) is
 // 009's b.CompilationUnitEventArgs (009: those three names of its CompilationUnit):
 global using CompilationResult = b.CompilationUnit;
 global using ParseResult = b.CompilationUnit;
 global using FileNode = b.CompilationUnit;
-global using __nbde76b293f2c93f2959f0487 = b.CompilationUnit;
-global using ᄄ = b.CompilationUnitEventArgs;
 global using ParsedEventArgs = b.CompilationUnitEventArgs;
 global using CompilationFinishedEventArgs = b.CompilationUnitEventArgs;
 // A code document's notice that its code model was built (BuildNotifierForm's ProgressPayload):

@@ -64,7 +64,7 @@ namespace EditorSupport {
         }
 
         public CodeBlockEnumerator
-            (__nbde76b293f2c93f2959f0487 root) {
+            (b.CompilationUnit root) {
             blocks = new System.Collections.Generic.List<Microsoft.VisualStudio.TextManager.Interop.TextSpanAndCookie>();
             position = 0;
             // A malformed directive aborts collection silently, leaving whatever blocks were

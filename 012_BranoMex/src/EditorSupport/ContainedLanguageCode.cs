@@ -37,7 +37,7 @@ namespace EditorSupport {
                     System.IntPtr source,
                     int maxLength);
 
-        private void RebuildCodeBlocks(__nbde76b293f2c93f2959f0487 tree) {
+        private void RebuildCodeBlocks(b.CompilationUnit tree) {
             codeBlocks = new CodeBlockEnumerator(tree);
         }
 
@@ -85,7 +85,7 @@ namespace EditorSupport {
             return result;
         }
 
-        protected void OnDocumentChanged(object sender, ᄄ e) {
+        protected void OnDocumentChanged(object sender, b.CompilationUnitEventArgs e) {
             RebuildCodeBlocks(e.ݚ);
         }
 
@@ -122,7 +122,7 @@ namespace EditorSupport {
             documentName = (documentName + ".$$background$$.pas");
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
-            afs.ᇄ += new ᄅ(OnDocumentChanged);
+            afs.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnDocumentChanged);
             afs.ቑ = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
@@ -143,7 +143,7 @@ namespace EditorSupport {
         /// registered, so a closed language no longer receives events.
         /// </summary>
         public void Disconnect() {
-            afs.ᇄ -= new ᄅ(OnDocumentChanged);
+            afs.ᇄ -= new EventHandler<b.CompilationUnitEventArgs>(OnDocumentChanged);
             LanguageService.RemoveBreakpointHandler(this);
         }
 

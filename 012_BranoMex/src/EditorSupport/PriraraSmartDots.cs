@@ -58,7 +58,7 @@ namespace EditorSupport
             // Hook the close event from the buffer 
             BufferUtil2.Changed += new EventHandler(OnBufferClosed);
             // Hook parse complete for updating markers
-            BufferUtil2.Document.ᇄ += new ᄅ(OnParseCompleted);
+            BufferUtil2.Document.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
             filter.CaretMoved += new FileChangedHandler(OnCaretMoved);
             filter.SessionChanged += new EventHandler(OnSessionChanged);
             // The InstanceCreated handlers run here, before the client is added to the instances
@@ -72,7 +72,7 @@ namespace EditorSupport
         /// </summary>
         /// <param name="sender">Object calling this method.</param>
         /// <param name="args">Event arguments holding the code hierarchy.</param>
-        private void OnParseCompleted(object sender, ᄄ args)
+        private void OnParseCompleted(object sender, b.CompilationUnitEventArgs args)
         {
             CommandRouter.ju(this, args.ݚ, false);
         }
@@ -87,7 +87,7 @@ namespace EditorSupport
             // of the filter, so it runs only once.
             Detach(this);
             textView = null;
-            BufferUtil2.Document.ᇄ -= new ᄅ(OnParseCompleted);
+            BufferUtil2.Document.ᇄ -= new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
             BufferUtil2.Changed -= new EventHandler(OnBufferClosed);
             BufferUtil2 = null;
             filter.CaretMoved -= new FileChangedHandler(OnCaretMoved);
@@ -115,7 +115,7 @@ namespace EditorSupport
         /// Disposes the current markers and processes the marker sets of the
         /// given code hierarchy.
         /// </summary>
-        protected void ReloadMarkers(__nbde76b293f2c93f2959f0487 hierarchy)
+        protected void ReloadMarkers(b.CompilationUnit hierarchy)
         {
             try
             {
@@ -123,16 +123,16 @@ namespace EditorSupport
                 // no markers.
                 markers.DisposeAll();
 
-                __nbde76b293f2c93f2959f0487 current = hierarchy;
+                b.CompilationUnit current = hierarchy;
                 if (current == null)
                     return;
 
                 if (current.__ncf70edda3df147cd268f63d4 != null && current.__ncf70edda3df147cd268f63d4.ᆂ != null)
                 {
-                    List<ᄉ> markerSets = ((MarkerListHolder)current.__ncf70edda3df147cd268f63d4.ᆂ).__n684bcf8a9e4b2d0c19dcbe3c;
+                    List<b.TypeSection> markerSets = ((MarkerListHolder)current.__ncf70edda3df147cd268f63d4.ᆂ).__n684bcf8a9e4b2d0c19dcbe3c;
 
                     if (markerSets != null)
-                        foreach (ᄉ markerSet in markerSets)
+                        foreach (b.TypeSection markerSet in markerSets)
                             ProcessMarkerSet(markerSet);
                 }
             }
@@ -158,7 +158,7 @@ namespace EditorSupport
         /// Raises the marker event for every marker item of the set.
         /// </summary>
         /// <param name="markerSet"></param>
-        protected void ProcessMarkerSet(ᄉ markerSet)
+        protected void ProcessMarkerSet(b.TypeSection markerSet)
         {
             if (markerSet != null)
             {
@@ -355,7 +355,7 @@ namespace EditorSupport
         /// <param name="hierarchy">The hierarchy for this parse request</param>
         /// <returns>Always false</returns>
         bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshMarkers(result); }
-        public bool RefreshMarkers(__nbde76b293f2c93f2959f0487 hierarchy)
+        public bool RefreshMarkers(b.CompilationUnit hierarchy)
         {
             bool result = false;
             if (BufferUtil2 != null)

@@ -38,7 +38,7 @@ namespace App.Interop
         /// </summary>
         /// <param name="sender">Object calling this method.</param>
         /// <param name="args">Event arguments holding the code hierarchy.</param>
-        private void OnParseCompleted(object sender, ᄄ args)
+        private void OnParseCompleted(object sender, b.CompilationUnitEventArgs args)
         {
             CommandRouter.ju(this, args.ݚ, true);
         }
@@ -106,7 +106,7 @@ namespace App.Interop
             // Listen for new parse results.
             if (त != null)
             {
-                त.ᇄ += new ᄅ(OnParseCompleted);
+                त.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
                 // If a parse result is already available, tasks are built at once instead of
                 // waiting for the next parse event.
                 if (त.ᇅ) RefreshTasks(त.ݚ);
@@ -139,7 +139,7 @@ namespace App.Interop
                 {
                     // Without this unsubscription the parse source keeps this provider alive and
                     // keeps calling it after the project closes.
-                    त.ᇄ -= new ᄅ(OnParseCompleted);
+                    त.ᇄ -= new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
                     त = null;
                 }
                 // With the buffer cleared, RefreshTasks returns early, so later parse results
@@ -156,7 +156,7 @@ namespace App.Interop
         /// tasks are flagged first, then added or updated, and stale ones are removed.
         /// </summary>
         /// <param name="hierarchy">The code hierarchy for the current file</param>
-        public void RefreshTasks(__nbde76b293f2c93f2959f0487 hierarchy)
+        public void RefreshTasks(b.CompilationUnit hierarchy)
         {
             //no buffer, no work to be done.
             if (textLines == null) return;
@@ -342,7 +342,7 @@ namespace App.Interop
         /// <param name="hierarchy">The code hierarchy of the completed parse</param>
         /// <returns>Always false</returns>
         bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshRequested(result); }
-        public bool RefreshRequested(__nbde76b293f2c93f2959f0487 hierarchy)
+        public bool RefreshRequested(b.CompilationUnit hierarchy)
         {
             bool result = false;
             // This always returns false, whatever RefreshTasks did.

@@ -129,7 +129,7 @@ namespace App.Interop
             // it.
             if (autoTriggered && !BranoMex.Prirara.VisualStudio.Language.EditorOptions.AutoListMembers)
                 return;
-            __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+            b.CompilationUnit parser = CurrentDocument.ݚ;
             if (parser == null)
                 return;
             try
@@ -353,7 +353,7 @@ namespace App.Interop
         {
             if (CurrentDocument == null)
                 return;
-            __nbde76b293f2c93f2959f0487 lParser = CurrentDocument.ݚ;
+            b.CompilationUnit lParser = CurrentDocument.ݚ;
             if (lParser == null)
                 return;
             
@@ -576,7 +576,7 @@ namespace App.Interop
                 CurrentDocument.ᆋ = false;
             if (delayTimer != null)
                 delayTimer.Enabled = false;
-            __nbde76b293f2c93f2959f0487 lScopeFull = CurrentDocument.ݚ;
+            b.CompilationUnit lScopeFull = CurrentDocument.ݚ;
             list = null;
             // '[' and ',' open a list only inside attributes, and ',' only outside generic
             // arguments (see HandleDelimiter).
@@ -787,7 +787,7 @@ namespace App.Interop
                                     }
                                     else
                                     {
-                                        __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+                                        b.CompilationUnit parser = CurrentDocument.ݚ;
                                         bool assignImp = SettingsStore.AllTypesIntfUses;
                                         // A namespace import goes into the interface uses list
                                         // when the settings ask for it, or when the cursor lies
