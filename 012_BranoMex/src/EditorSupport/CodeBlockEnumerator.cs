@@ -39,9 +39,9 @@ namespace EditorSupport {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
-                        ((global::b.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
+                        ((global::b.SyntaxNode)(token)).StartPoint(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
                         global::b.SyntaxNode blockEnd = ((global::b.DirectiveToken)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
-                        blockEnd.ᇆ(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
+                        blockEnd.StartPoint(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.
                         block.CodeSpan.iStartLine = (block.CodeSpan.iStartLine + 1);

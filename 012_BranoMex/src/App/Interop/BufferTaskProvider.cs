@@ -109,7 +109,7 @@ namespace App.Interop
                 त.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
                 // If a parse result is already available, tasks are built at once instead of
                 // waiting for the next parse event.
-                if (त.ᇅ) RefreshTasks(त.ݚ);
+                if (त.HasCompileResult) RefreshTasks(त.ݚ);
             }
 
             initialized = true;
@@ -167,7 +167,7 @@ namespace App.Interop
             // and RemoveStaleTasks removes the ones still flagged.
             ResetTaskFlags();
 
-            ᄆ messages = ((SyntaxNode)hierarchy).ᄆ;
+            b.ItemsCollection messages = ((SyntaxNode)hierarchy).Notifications;
             int count = messages.Count;
             // A positive limit caps the number of reported messages, for example 200 messages with
             // a limit of 50 gives 50 tasks; zero or a negative value means no cap.
@@ -182,14 +182,14 @@ namespace App.Interop
 
             for (int i = 0; i < count; i++)
             {
-                ᄇ message = messages.get_ࢶ(i);
+                b.CompilerMessage message = messages[i];
 
-                switch ((int)message.ด)
+                switch ((int)message.Severity)
                 {
                     // Kind 2 carries both a start and an end position.
                     case 2:
-                        message.__n8e1a61239861ef4a51292357.ᇆ(out startLine, out startColumn);
-                        message.__n8e1a61239861ef4a51292357.ᇇ(out endLine, out endColumn, true);
+                        message.Element.StartPoint(out startLine, out startColumn);
+                        message.Element.EndPoint(out endLine, out endColumn, true);
                         // A zero-width span is widened by one column so the marker stays visible;
                         // start 5:10 and end 5:10 become 5:10 to 5:11.
                         if (endLine == startLine && endColumn == startColumn)
@@ -198,14 +198,14 @@ namespace App.Interop
                     // Kind 0 has only a start position, so a one-character span starting there is
                     // used.
                     case 0:
-                        message.__n8e1a61239861ef4a51292357.ᇆ(out startLine, out startColumn);
+                        message.Element.StartPoint(out startLine, out startColumn);
                         endColumn = startColumn + 1;
                         endLine = startLine;
                         break;
                     // Kind 1 has only an end position, which is used as the start of a
                     // one-character span.
                     case 1:
-                        message.__n8e1a61239861ef4a51292357.ᇇ(out startLine, out startColumn, true);
+                        message.Element.EndPoint(out startLine, out startColumn, true);
                         endLine = startLine;
                         endColumn = startColumn + 1;
                         break;
@@ -215,12 +215,12 @@ namespace App.Interop
                 // unless GetFileName ran earlier.
                 if (AddOrUpdateTask(this, MARKERTYPE.MARKER_CODESENSE_ERROR, true,
                     VSTASKPRIORITY.TP_NORMAL, startLine, startColumn, endLine, endColumn,
-                    message.__nef50596ddbdfa232b3812420,
+                    message.Message,
                     false,
                     fileName,
                     textLines,
                     (VSTASKCATEGORY)30,
-                    0, "", त.__na40d2c8827daada3a854d3f2.ᇈ, true))
+                    0, "", त.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
                     changed = true;
 
             } // end for
