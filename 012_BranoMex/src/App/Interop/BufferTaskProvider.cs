@@ -86,7 +86,7 @@ namespace App.Interop
 
             textLines = lines;        // Keep the needed references
             tokenizer = lineTokenizer;
-            त = outputFile;
+            document = outputFile;
 
             // Register for text change events.
             IConnectionPointContainer container = textLines as IConnectionPointContainer;
@@ -104,12 +104,12 @@ namespace App.Interop
             enumerator = new TaskItemEnumerator(taskItems);
 
             // Listen for new parse results.
-            if (त != null)
+            if (document != null)
             {
-                त.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
+                document.ᇄ += new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
                 // If a parse result is already available, tasks are built at once instead of
                 // waiting for the next parse event.
-                if (त.HasCompileResult) RefreshTasks(त.ݚ);
+                if (document.HasCompileResult) RefreshTasks(document.ݚ);
             }
 
             initialized = true;
@@ -135,12 +135,12 @@ namespace App.Interop
                 // This runs before the references are cleared because it may still need the
                 // buffer.
                 ݳ();
-                if (त != null)
+                if (document != null)
                 {
                     // Without this unsubscription the parse source keeps this provider alive and
                     // keeps calling it after the project closes.
-                    त.ᇄ -= new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
-                    त = null;
+                    document.ᇄ -= new EventHandler<b.CompilationUnitEventArgs>(OnParseCompleted);
+                    document = null;
                 }
                 // With the buffer cleared, RefreshTasks returns early, so later parse results
                 // produce no tasks.
@@ -220,7 +220,7 @@ namespace App.Interop
                     fileName,
                     textLines,
                     (VSTASKCATEGORY)30,
-                    0, "", त.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
+                    0, "", document.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
                     changed = true;
 
             } // end for
@@ -309,7 +309,7 @@ namespace App.Interop
                 tokenizer.UpdateTokens();
 
                 // This flags the parse source so it reparses after the edit.
-                त.ᇉ = true;
+                document.ᇉ = true;
 
             }
             catch (Exception)

@@ -11,13 +11,13 @@ namespace EditorSupport
   /// without one gets a new "uses Name;" after its keyword. It runs when the editor is idle, like
   /// the window's other commands.
   /// </summary>
-  public class ߞ : SelectionFormBase
+  public class AddUsesCommand : SelectionFormBase
   {
     private readonly b.CompilationUnit unit;
     private readonly string namespaceName;
     private readonly bool interfaceUses;
 
-    public ߞ(BufferUtil buffer, b.CompilationUnit unit, EditContext context, string namespaceName, bool interfaceUses)
+    public AddUsesCommand(BufferUtil buffer, b.CompilationUnit unit, EditContext context, string namespaceName, bool interfaceUses)
     {
       Buffer = buffer;
       Context = context;

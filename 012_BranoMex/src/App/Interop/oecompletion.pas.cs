@@ -806,7 +806,7 @@ namespace App.Interop
                                             il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
-                                        EditorSupport.ߞ gg = new EditorSupport.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
+                                        EditorSupport.AddUsesCommand gg = new EditorSupport.AddUsesCommand(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
                                     // Inside an attribute the "Attribute" suffix is optional, so
