@@ -33,14 +33,14 @@ namespace EditorSupport {
 
             if ((node != null)) {
                 foreach (global::b.SyntaxNode child in node) {
-                    if (((child is global::b.DirectiveBlock) && ((((global::b.DirectiveBlock)(child)).ᆔ == Tokens.TokenKind.Directive)))) {
+                    if (((child is global::b.DirectiveBlock) && ((((global::b.DirectiveBlock)(child)).Token.Kind == Tokens.TokenKind.Directive)))) {
                         global::b.DirectiveBlock token = ((global::b.DirectiveBlock)(child));
-                        string[] parts = ((global::b.SyntaxNode)(token)).ቍ.Split(new char[] {
+                        string[] parts = ((global::b.SyntaxNode)(token)).Banner.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
                         ((global::b.SyntaxNode)(token)).StartPoint(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
-                        global::b.SyntaxNode blockEnd = ((global::b.DirectiveToken)(((global::b.SyntaxNode)(token)).ޚ)).ቐ;
+                        global::b.SyntaxNode blockEnd = ((global::b.DirectiveToken)(((global::b.SyntaxNode)(token)).Token)).EndNode;
                         blockEnd.StartPoint(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.
