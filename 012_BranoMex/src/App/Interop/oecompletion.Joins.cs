@@ -11,8 +11,6 @@ global using ჵ = b.MemberHint;
 // completion provider's DetermineExpectedType walks through them), and the code model's readiness.
 global using __nf3234d8d26b06771855663a2 = b.ParseNode;
 global using ჴ = b.ჴ;
-// The language's reserved words (b.KeywordRegistry's table, keyed ignoring case).
-global using __ndebb1e62b3fd8ec7e474b674 = b.KeywordRegistry;
 
 namespace App.Interop
 {
@@ -64,17 +62,8 @@ namespace App.Interop
             }
         }
 
-        extension(global::b.KeywordRegistry)
-        {
-            /// <summary>The reserved words (Keywords).</summary>
-            public static global::b.KeywordTable ᆽ { get { return global::b.KeywordRegistry.Keywords; } }
-        }
-
         extension(global::b.CompletionItem item)
         {
-            /// <summary>The item's description (Description).</summary>
-            public string __n68a0cf002dd06f67ca512c1f { get { return item.Description; } }
-
             /// <summary>The dotted name of a type item shown as "Name (Qualifier)" (FullName).</summary>
             public string ᆶ { get { return item.FullName; } }
 
@@ -94,15 +83,6 @@ namespace App.Interop
             }
         }
 
-        extension(global::Configuration.ParseOptions step)
-        {
-            /// <summary>The text inserted at the cursor (Declaration).</summary>
-            public string ᆎ { get { return step.Declaration; } }
-
-            /// <summary>The text a snippet inserts after it (Implementation).</summary>
-            public string ᆐ { get { return step.Implementation; } }
-        }
-
         extension(global::b.SyntaxNode node)
         {
             /// <summary>The nearest enclosing node of the type (FindFirstNodeOfType).</summary>
@@ -118,43 +98,10 @@ namespace App.Interop
             }
         }
 
-        extension(global::a.SymbolContext context)
-        {
-            /// <summary>The member the cursor is in (Member).</summary>
-            public object __n789a75461601d9b1eedb35eb { get { return context.Member; } }
-
-            /// <summary>The type the cursor is in (Scope).</summary>
-            public global::CoreModel.TypeReference __n70de6ef3108acb7dea93323a { get { return context.Scope; } }
-        }
-
-        extension(global::b.CodeDocument document)
-        {
-            /// <summary>The interface section's uses (InterfaceUses).</summary>
-            public System.Collections.Specialized.StringCollection ᆻ { get { return document.InterfaceUses; } }
-
-            /// <summary>The implementation section's uses (ImplementationUses).</summary>
-            public System.Collections.Specialized.StringCollection ᆼ { get { return document.ImplementationUses; } }
-        }
-
-        extension(global::b.SyntaxNode node)
-        {
-            /// <summary>The node's token (Token).</summary>
-            public global::BranoMex.Prirara.TokenWrapper.TokenItem ޚ { get { return node.Token; } }
-        }
-
         extension(global::b.ParseNode node)
         {
             /// <summary>The kind of the node's token (Token.Kind).</summary>
             public global::Tokens.TokenKind ᅮ { get { return node.Token.Kind; } }
-        }
-
-        extension(global::BranoMex.Prirara.TokenWrapper.TokenItem token)
-        {
-            /// <summary>The token's kind (Kind).</summary>
-            public global::Tokens.TokenKind ᅨ { get { return token.Kind; } }
-
-            /// <summary>The token's text (Text).</summary>
-            public string ޚ { get { return token.Text; } }
         }
 
         extension(global::CoreModel.TypeReference type)
@@ -185,18 +132,6 @@ namespace App.Interop
             {
                 return tokenizer.PositionToToken(line, column);
             }
-        }
-
-        extension(global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorInfo info)
-        {
-            /// <summary>The operator's name (Name).</summary>
-            public string __n0f13580e8ceb19f112cc8606 { get { return info.Name; } }
-
-            /// <summary>The operator's description (Description).</summary>
-            public string __n68a0cf002dd06f67ca512c1f { get { return info.Description; } }
-
-            /// <summary>The operator's kind (Kind: unary, binary, conversion, comparison).</summary>
-            public global::BranoMex.Prirara.TokenWrapper.Tokenizer.OperatorKind ৼ { get { return info.Kind; } }
         }
     }
 }

@@ -95,7 +95,7 @@ namespace App.Interop
                 for (int i = 0; i < Tokenizer.Operators.Length; i++)
                 {
                     Tokenizer.OperatorInfo lOperator = Tokenizer.Operators[i];
-                    list.Add(new ჱ(ჲ.Template, lOperator.__n0f13580e8ceb19f112cc8606, lOperator.__n68a0cf002dd06f67ca512c1f), false);
+                    list.Add(new ჱ(ჲ.Template, lOperator.Name, lOperator.Description), false);
                 }
             }
         }
@@ -142,7 +142,7 @@ namespace App.Interop
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
-                    Tokens.TokenKind lKind = lToken.ᅨ;
+                    Tokens.TokenKind lKind = lToken.Kind;
                     // No list appears inside comments, strings or character literals. The token
                     // kinds are tested as ranges, so this relies on the enum order between
                     // LineComment and DocComment, and between StringStart and StringEnd.
@@ -457,14 +457,14 @@ namespace App.Interop
                 SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
                 if (this.EndsWithKeyword(lineTo, "operator"))
                 {
-                    Tokens.TokenKind foundType = lo.ޚ.ᅨ;
+                    Tokens.TokenKind foundType = lo.Token.Kind;
                     // After "operator" inside a comment, a string or a quoted literal, nothing is
                     // offered.
                     if (foundType == Tokens.TokenKind.LineComment ||
                         foundType == Tokens.TokenKind.BlockComment ||
                         foundType == Tokens.TokenKind.BraceComment ||
                         foundType == Tokens.TokenKind.StringText ||
-                        (lo.ޚ.ᅨ == Tokens.TokenKind.Literal && lo.ޚ.ޚ.StartsWith("'")))
+                        (lo.Token.Kind == Tokens.TokenKind.Literal && lo.Token.Text.StartsWith("'")))
                         return;
                     getListForOperators(lPoint);
                     return;
@@ -701,13 +701,13 @@ namespace App.Interop
                                         // second text, prefixed with '|', to a snippet command
                                         // that runs after the commit.
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
-                                        listItem.ᆮ = "|" + data[0].ᆐ;
+                                        commitString = data[0].Declaration;
+                                        listItem.ᆮ = "|" + data[0].Implementation;
                                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
                                         break;
                                     case ჲ.Method:
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
+                                        commitString = data[0].Declaration;
                                         // Methods with more than one step get a batch command for
                                         // the remaining steps. The first step's text is always the
                                         // one inserted directly.
@@ -716,7 +716,7 @@ namespace App.Interop
                                         break;
                                     case ჲ.Property:
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
+                                        commitString = data[0].Declaration;
                                         break;
                                 }
                             }
@@ -776,7 +776,7 @@ namespace App.Interop
                                     }
                                 
                                     a.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.ݩ, CoreModel.Helpers.ToUpperFast(overloadContext));
+                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆊ((CoreModel.MethodSymbol)il.Member, il.Scope, il.ݩ, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -799,11 +799,11 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.ݩ.ᆻ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
-                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.InterfaceUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.ݩ.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.ݩ.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
                                         EditorSupport.AddUsesCommand gg = new EditorSupport.AddUsesCommand(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
@@ -840,7 +840,7 @@ namespace App.Interop
                                     // "inherited". In those two places no escaping is needed, and
                                     // no type-argument follow-up is created either. A keyword item is
                                     // the word itself, not a name, and is not escaped.
-                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && __ndebb1e62b3fd8ec7e474b674.ᆽ.ContainsKey(commitString))
+                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && b.KeywordRegistry.Keywords.ContainsKey(commitString))
                                     {
                                         // The text before the typed prefix is taken from lineTo.
                                         // For example, lineTo "x.fo" with prefix "fo" leaves "x.",
@@ -865,7 +865,7 @@ namespace App.Interop
                                 // "Negate" in type "TFoo" yields "Negate(aOperand: TFoo) : TFoo;".
                                 // The index used here is the committed index, which matches the
                                 // order in which getListForOperators filled the list.
-                                switch ((int)Tokenizer.Operators[index].ৼ)
+                                switch ((int)Tokenizer.Operators[index].Kind)
                                 {
                                     case 2:
                                         commitString = String.Format("{0}(aType: System.Type) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
@@ -1002,7 +1002,7 @@ namespace App.Interop
             try
             {
                 if ((i >= 0) && (i < list.Count))
-                    desc = list[i].__n68a0cf002dd06f67ca512c1f;
+                    desc = list[i].Description;
                 if (desc == null)
                     desc = "<nil>";
             }
