@@ -1,7 +1,7 @@
 // The names the completion window (CompletionSet) reads on 009's code model and 010's tokenizer,
 // forwarding to the members that hold them: the provider's list at a position and its option to
-// offer types of namespaces not in uses, an item's description, full name and committed text, the
-// token under the caret, and the operator table's entries.
+// offer types of namespaces not in uses, an item's full name and committed text, and the token
+// under the caret.
 global using ჯ = Parsing.InvalidContextException;
 global using ჰ = Parsing.CompletionUnavailableException;
 // An override item, whose kind (Method, Property) OnCommit switches on and whose ᆴ() gives the
