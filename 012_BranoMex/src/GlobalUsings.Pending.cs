@@ -39,15 +39,13 @@ global using CodeFile = ParseTree.CompilationUnit;
 global using CodeListItem = ParseTree.MemberCodeProvider;
 global using ExecutionStep = Configuration.ParseOptions;
 // A document's compile result, which CommandRouter hands to each EditorBase (CompilationResult,
-// ParseResult, FileNode, the obfuscated __nbde76…; a code document's ݚ and LatestCompileResult)
+// ParseResult, FileNode; a code document's ݚ and LatestCompileResult)
 // is the parsed file, 009's ParseTree.CompilationUnit; the event that carries it when a parse or compile
-// finishes (ᄄ with ݚ, ParsedEventArgs with Root, CompilationFinishedEventArgs with Result) is
+// finishes (ParsedEventArgs with Root, CompilationFinishedEventArgs with Result) is
 // 009's ParseTree.CompilationUnitEventArgs (009: those three names of its CompilationUnit):
 global using CompilationResult = ParseTree.CompilationUnit;
 global using ParseResult = ParseTree.CompilationUnit;
 global using FileNode = ParseTree.CompilationUnit;
-global using __nbde76b293f2c93f2959f0487 = ParseTree.CompilationUnit;
-global using ᄄ = ParseTree.CompilationUnitEventArgs;
 global using ParsedEventArgs = ParseTree.CompilationUnitEventArgs;
 global using CompilationFinishedEventArgs = ParseTree.CompilationUnitEventArgs;
 // A code document's notice that its code model was built (BuildNotifierForm's ProgressPayload):
@@ -63,9 +61,9 @@ global using NamedCodeNode = ParseTree.MethodNode;
 // A code document's Parsed event handler (the view filter and code window manager subscribe):
 global using ParsedEventHandler = System.EventHandler<ParseTree.CompilationUnitEventArgs>;
 // Where BufferUtil inserts a class body's members of one visibility (InsertionPoint) is the
-// body's ۍ.BlockPositions (made from the body node, the visibility and whether the members open a
+// body's EditorSupport.BlockPositions (made from the body node, the visibility and whether the members open a
 // section of their own; Reset, ShiftPositions, ShiftOnEdit/ShiftOnInsert, GetStartPoint/GetEndPoint):
-global using InsertionPoint = ۍ.BlockPositions;
+global using InsertionPoint = EditorSupport.BlockPositions;
 // More of 009's parse nodes under the editing code's names: a method header (MethodHeader: what a
 // method's declaration and implementation hold as Header) is ParseTree.MethodHeaderNode; a var section
 // (LocalVarSectionNode: what a method implementation's VarSections list holds; VarSectionNode: the

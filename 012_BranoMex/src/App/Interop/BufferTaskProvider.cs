@@ -6,7 +6,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using BranoMex.Prirara.VisualStudio.Utilities;
 using Editing;
 using SyntaxTree;
-using ۍ;
+using EditorSupport;
 
 namespace App.Interop
 {
@@ -38,7 +38,7 @@ namespace App.Interop
         /// </summary>
         /// <param name="sender">Object calling this method.</param>
         /// <param name="args">Event arguments holding the code hierarchy.</param>
-        private void OnParseCompleted(object sender, ᄄ args)
+        private void OnParseCompleted(object sender, ParseTree.CompilationUnitEventArgs args)
         {
             CommandRouter.ju(this, args.ݚ, true);
         }
@@ -86,7 +86,7 @@ namespace App.Interop
 
             textLines = lines;        // Keep the needed references
             tokenizer = lineTokenizer;
-            त = outputFile;
+            document = outputFile;
 
             // Register for text change events.
             IConnectionPointContainer container = textLines as IConnectionPointContainer;
@@ -104,12 +104,12 @@ namespace App.Interop
             enumerator = new TaskItemEnumerator(taskItems);
 
             // Listen for new parse results.
-            if (त != null)
+            if (document != null)
             {
-                त.ᇄ += new ᄅ(OnParseCompleted);
+                document.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
                 // If a parse result is already available, tasks are built at once instead of
                 // waiting for the next parse event.
-                if (त.ᇅ) RefreshTasks(त.ݚ);
+                if (document.HasCompileResult) RefreshTasks(document.ݚ);
             }
 
             initialized = true;
@@ -135,12 +135,12 @@ namespace App.Interop
                 // This runs before the references are cleared because it may still need the
                 // buffer.
                 ݳ();
-                if (त != null)
+                if (document != null)
                 {
                     // Without this unsubscription the parse source keeps this provider alive and
                     // keeps calling it after the project closes.
-                    त.ᇄ -= new ᄅ(OnParseCompleted);
-                    त = null;
+                    document.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
+                    document = null;
                 }
                 // With the buffer cleared, RefreshTasks returns early, so later parse results
                 // produce no tasks.
@@ -156,7 +156,7 @@ namespace App.Interop
         /// tasks are flagged first, then added or updated, and stale ones are removed.
         /// </summary>
         /// <param name="hierarchy">The code hierarchy for the current file</param>
-        public void RefreshTasks(__nbde76b293f2c93f2959f0487 hierarchy)
+        public void RefreshTasks(ParseTree.CompilationUnit hierarchy)
         {
             //no buffer, no work to be done.
             if (textLines == null) return;
@@ -167,7 +167,7 @@ namespace App.Interop
             // and RemoveStaleTasks removes the ones still flagged.
             ResetTaskFlags();
 
-            ᄆ messages = ((SyntaxNode)hierarchy).ᄆ;
+            ParseTree.ItemsCollection messages = ((SyntaxNode)hierarchy).Notifications;
             int count = messages.Count;
             // A positive limit caps the number of reported messages, for example 200 messages with
             // a limit of 50 gives 50 tasks; zero or a negative value means no cap.
@@ -182,14 +182,14 @@ namespace App.Interop
 
             for (int i = 0; i < count; i++)
             {
-                ᄇ message = messages.get_ࢶ(i);
+                ParseTree.CompilerMessage message = messages[i];
 
-                switch ((int)message.ด)
+                switch ((int)message.Severity)
                 {
                     // Kind 2 carries both a start and an end position.
                     case 2:
-                        message.__n8e1a61239861ef4a51292357.ᇆ(out startLine, out startColumn);
-                        message.__n8e1a61239861ef4a51292357.ᇇ(out endLine, out endColumn, true);
+                        message.Element.StartPoint(out startLine, out startColumn);
+                        message.Element.EndPoint(out endLine, out endColumn, true);
                         // A zero-width span is widened by one column so the marker stays visible;
                         // start 5:10 and end 5:10 become 5:10 to 5:11.
                         if (endLine == startLine && endColumn == startColumn)
@@ -198,14 +198,14 @@ namespace App.Interop
                     // Kind 0 has only a start position, so a one-character span starting there is
                     // used.
                     case 0:
-                        message.__n8e1a61239861ef4a51292357.ᇆ(out startLine, out startColumn);
+                        message.Element.StartPoint(out startLine, out startColumn);
                         endColumn = startColumn + 1;
                         endLine = startLine;
                         break;
                     // Kind 1 has only an end position, which is used as the start of a
                     // one-character span.
                     case 1:
-                        message.__n8e1a61239861ef4a51292357.ᇇ(out startLine, out startColumn, true);
+                        message.Element.EndPoint(out startLine, out startColumn, true);
                         endLine = startLine;
                         endColumn = startColumn + 1;
                         break;
@@ -215,12 +215,12 @@ namespace App.Interop
                 // unless GetFileName ran earlier.
                 if (AddOrUpdateTask(this, MARKERTYPE.MARKER_CODESENSE_ERROR, true,
                     VSTASKPRIORITY.TP_NORMAL, startLine, startColumn, endLine, endColumn,
-                    message.__nef50596ddbdfa232b3812420,
+                    message.Message,
                     false,
                     fileName,
                     textLines,
                     (VSTASKCATEGORY)30,
-                    0, "", त.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
+                    0, "", document.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
                     changed = true;
 
             } // end for
@@ -309,7 +309,7 @@ namespace App.Interop
                 tokenizer.UpdateTokens();
 
                 // This flags the parse source so it reparses after the edit.
-                त.ᇉ = true;
+                document.ᇉ = true;
 
             }
             catch (Exception)
@@ -342,7 +342,7 @@ namespace App.Interop
         /// <param name="hierarchy">The code hierarchy of the completed parse</param>
         /// <returns>Always false</returns>
         bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshRequested(result); }
-        public bool RefreshRequested(__nbde76b293f2c93f2959f0487 hierarchy)
+        public bool RefreshRequested(ParseTree.CompilationUnit hierarchy)
         {
             bool result = false;
             // This always returns false, whatever RefreshTasks did.

@@ -80,7 +80,7 @@ namespace App.Interop
         {
             string lResult = "";
             if (aPoint.Column > 0)
-                lResult = BufferUtil2.Host.GetNameOf(new ۍ.TextRange(aPoint.Line, 0, aPoint.Line, aPoint.Column));
+                lResult = BufferUtil2.Host.GetNameOf(new EditorSupport.TextRange(aPoint.Line, 0, aPoint.Line, aPoint.Column));
             return lResult;
         }
 
@@ -95,7 +95,7 @@ namespace App.Interop
                 for (int i = 0; i < Tokenizer.Operators.Length; i++)
                 {
                     Tokenizer.OperatorInfo lOperator = Tokenizer.Operators[i];
-                    list.Add(new ჱ(ჲ.Template, lOperator.__n0f13580e8ceb19f112cc8606, lOperator.__n68a0cf002dd06f67ca512c1f), false);
+                    list.Add(new ჱ(ჲ.Template, lOperator.Name, lOperator.Description), false);
                 }
             }
         }
@@ -129,12 +129,12 @@ namespace App.Interop
             // it.
             if (autoTriggered && !BranoMex.Prirara.VisualStudio.Language.EditorOptions.AutoListMembers)
                 return;
-            __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit parser = CurrentDocument.ݚ;
             if (parser == null)
                 return;
             try
             {
-                TextPosition lClickPoint = BufferUtil2.Cursor.ࢫ;
+                TextPosition lClickPoint = BufferUtil2.Cursor.Position;
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
@@ -142,7 +142,7 @@ namespace App.Interop
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
-                    Tokens.TokenKind lKind = lToken.ᅨ;
+                    Tokens.TokenKind lKind = lToken.Kind;
                     // No list appears inside comments, strings or character literals. The token
                     // kinds are tested as ranges, so this relies on the enum order between
                     // LineComment and DocComment, and between StringStart and StringEnd.
@@ -199,14 +199,14 @@ namespace App.Interop
                     // from the output message.
                     if (!autoTriggered)
                         MessageBeep(0);
-                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    EditorSupport.ShellServices.WriteOutput("No completion: " + lException.Message);
                     list = null;
                 }
                 catch (ჰ lException)
                 {
                     if (!autoTriggered)
                         MessageBeep(0);
-                    ۍ.ShellServices.WriteOutput("No completion: " + lException.Message);
+                    EditorSupport.ShellServices.WriteOutput("No completion: " + lException.Message);
                     list = null;
                 }
 
@@ -353,13 +353,13 @@ namespace App.Interop
         {
             if (CurrentDocument == null)
                 return;
-            __nbde76b293f2c93f2959f0487 lParser = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit lParser = CurrentDocument.ݚ;
             if (lParser == null)
                 return;
             
             try
             {
-                TextPosition lZeroPoint = BufferUtil2.Cursor.ࢫ;
+                TextPosition lZeroPoint = BufferUtil2.Cursor.Position;
                 list = null;
                 SyntaxNode lFinal = ((SyntaxNode)lParser).Find(lZeroPoint, false);
                 inAttribute = (lFinal != null && lFinal.ᆇ(NodeKind.Attribute));
@@ -446,7 +446,7 @@ namespace App.Interop
         /// </summary>
         public void HandleSpaceKey(ref uint epFlags)
         {
-            TextPosition lPoint = BufferUtil2.Cursor.ࢫ;
+            TextPosition lPoint = BufferUtil2.Cursor.Position;
             lineTo = getLineTo(lPoint).ToLower();
             if (CurrentDocument == null || CurrentDocument.ݚ == null)
                 return;
@@ -457,14 +457,14 @@ namespace App.Interop
                 SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
                 if (this.EndsWithKeyword(lineTo, "operator"))
                 {
-                    Tokens.TokenKind foundType = lo.ޚ.ᅨ;
+                    Tokens.TokenKind foundType = lo.Token.Kind;
                     // After "operator" inside a comment, a string or a quoted literal, nothing is
                     // offered.
                     if (foundType == Tokens.TokenKind.LineComment ||
                         foundType == Tokens.TokenKind.BlockComment ||
                         foundType == Tokens.TokenKind.BraceComment ||
                         foundType == Tokens.TokenKind.StringText ||
-                        (lo.ޚ.ᅨ == Tokens.TokenKind.Literal && lo.ޚ.ޚ.StartsWith("'")))
+                        (lo.Token.Kind == Tokens.TokenKind.Literal && lo.Token.Text.StartsWith("'")))
                         return;
                     getListForOperators(lPoint);
                     return;
@@ -554,7 +554,7 @@ namespace App.Interop
             if (HasItems)
             {
                 updatingStatus = true;
-                ((IVsTextView)BufferUtil2.Cursor.ࢬ).UpdateCompletionStatus(this, triggerFlags);
+                ((IVsTextView)BufferUtil2.Cursor.CodeView).UpdateCompletionStatus(this, triggerFlags);
                 if (hintTimer == null)
                 {
                     hintTimer = new Timer();
@@ -576,7 +576,7 @@ namespace App.Interop
                 CurrentDocument.ᆋ = false;
             if (delayTimer != null)
                 delayTimer.Enabled = false;
-            __nbde76b293f2c93f2959f0487 lScopeFull = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit lScopeFull = CurrentDocument.ݚ;
             list = null;
             // '[' and ',' open a list only inside attributes, and ',' only outside generic
             // arguments (see HandleDelimiter).
@@ -590,7 +590,7 @@ namespace App.Interop
             }
             else if (triggerChar == ':')
             {
-                TextPosition lOldAll = BufferUtil2.Cursor.ࢫ;
+                TextPosition lOldAll = BufferUtil2.Cursor.Position;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
                 if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
                     return;
@@ -688,7 +688,7 @@ namespace App.Interop
                             // nothing for it.
                             if (listItem.ع == ჲ.CompilerError)
                             {
-                                ۍ.ShellServices.TraceMessage("CC error: " + commitString);
+                                EditorSupport.ShellServices.TraceMessage("CC error: " + commitString);
                                 commitString = "";
                             }
                             else if ((object)listItem is ჵ)
@@ -701,13 +701,13 @@ namespace App.Interop
                                         // second text, prefixed with '|', to a snippet command
                                         // that runs after the commit.
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
-                                        listItem.ᆮ = "|" + data[0].ᆐ;
+                                        commitString = data[0].Declaration;
+                                        listItem.ᆮ = "|" + data[0].Implementation;
                                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
                                         break;
                                     case ჲ.Method:
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
+                                        commitString = data[0].Declaration;
                                         // Methods with more than one step get a batch command for
                                         // the remaining steps. The first step's text is always the
                                         // one inserted directly.
@@ -716,7 +716,7 @@ namespace App.Interop
                                         break;
                                     case ჲ.Property:
                                         data = ((ჵ)(object)listItem).ᆴ();
-                                        commitString = data[0].ᆎ;
+                                        commitString = data[0].Declaration;
                                         break;
                                 }
                             }
@@ -756,7 +756,7 @@ namespace App.Interop
                                     itemClass == ჲ.Record) &&
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
-                                    TextPosition tNow = BufferUtil2.Cursor.ࢫ;
+                                    TextPosition tNow = BufferUtil2.Cursor.Position;
                                     CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
@@ -776,7 +776,7 @@ namespace App.Interop
                                     }
                                 
                                     CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.__n789a75461601d9b1eedb35eb, il.__n70de6ef3108acb7dea93323a, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
+                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.Member, il.Scope, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
@@ -787,7 +787,7 @@ namespace App.Interop
                                     }
                                     else
                                     {
-                                        __nbde76b293f2c93f2959f0487 parser = CurrentDocument.ݚ;
+                                        ParseTree.CompilationUnit parser = CurrentDocument.ݚ;
                                         bool assignImp = SettingsStore.AllTypesIntfUses;
                                         // A namespace import goes into the interface uses list
                                         // when the settings ask for it, or when the cursor lies
@@ -799,14 +799,14 @@ namespace App.Interop
                                             assignImp = true;
                                         if (assignImp)
                                         {
-                                            il.Document.ᆻ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
-                                            il.Document.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.InterfaceUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         }
                                         else
-                                            il.Document.ᆼ.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
+                                            il.Document.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
                                         commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
-                                        ۍ.ߞ gg = new ۍ.ߞ(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
+                                        EditorSupport.AddUsesCommand gg = new EditorSupport.AddUsesCommand(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
                                     // Inside an attribute the "Attribute" suffix is optional, so
@@ -840,7 +840,7 @@ namespace App.Interop
                                     // "inherited". In those two places no escaping is needed, and
                                     // no type-argument follow-up is created either. A keyword item is
                                     // the word itself, not a name, and is not escaped.
-                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && __ndebb1e62b3fd8ec7e474b674.ᆽ.ContainsKey(commitString))
+                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && ParseTree.KeywordRegistry.Keywords.ContainsKey(commitString))
                                     {
                                         // The text before the typed prefix is taken from lineTo.
                                         // For example, lineTo "x.fo" with prefix "fo" leaves "x.",
@@ -865,7 +865,7 @@ namespace App.Interop
                                 // "Negate" in type "TFoo" yields "Negate(aOperand: TFoo) : TFoo;".
                                 // The index used here is the committed index, which matches the
                                 // order in which getListForOperators filled the list.
-                                switch ((int)Tokenizer.Operators[index].ৼ)
+                                switch ((int)Tokenizer.Operators[index].Kind)
                                 {
                                     case 2:
                                         commitString = String.Format("{0}(aType: System.Type) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
@@ -931,7 +931,7 @@ namespace App.Interop
             lineHeight = 0;
             try
             {
-                TextPosition p = BufferUtil2.Cursor.ࢫ;
+                TextPosition p = BufferUtil2.Cursor.Position;
                 pStart = p.Line;
                 length = p.Column;
                 lineHeight = p.Column;
@@ -1002,7 +1002,7 @@ namespace App.Interop
             try
             {
                 if ((i >= 0) && (i < list.Count))
-                    desc = list[i].__n68a0cf002dd06f67ca512c1f;
+                    desc = list[i].Description;
                 if (desc == null)
                     desc = "<nil>";
             }

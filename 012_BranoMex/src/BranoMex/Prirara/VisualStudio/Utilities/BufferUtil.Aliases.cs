@@ -13,7 +13,7 @@ global using MetaTypedMember = CoreModel.MemberDefinition;
 global using MetaProperty = CoreModel.IProperty;
 // Parse-tree nodes by the code model's class names: a node that is no code (TriviaNode: a comment,
 // a directive block, skipped or list text; IsCodeNode false) is ParseTree.TokenGroupNode, a comment
-// (CommentNode) ParseTree.CommentNode, an identifier (IdentifierNode) b.Identifier, a one-token node
+// (CommentNode) ParseTree.CommentNode, an identifier (IdentifierNode) ParseTree.Identifier, a one-token node
 // (TokenNode) ParseTree.TokenNode, a type section (TypeSection) ParseTree.TypeSection.
 global using TriviaNode = ParseTree.TokenGroupNode;
 global using CommentNode = ParseTree.CommentNode;

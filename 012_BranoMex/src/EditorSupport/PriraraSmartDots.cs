@@ -10,7 +10,7 @@ using System.Diagnostics;
 using App.Interop;
 using SyntaxTree;
 
-namespace ۍ
+namespace EditorSupport
 {
     /// <summary>
     /// Keeps the smart tag markers of one code window. Each code window gets its own
@@ -58,7 +58,7 @@ namespace ۍ
             // Hook the close event from the buffer 
             BufferUtil2.Changed += new EventHandler(OnBufferClosed);
             // Hook parse complete for updating markers
-            BufferUtil2.Document.ᇄ += new ᄅ(OnParseCompleted);
+            BufferUtil2.Document.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
             filter.CaretMoved += new FileChangedHandler(OnCaretMoved);
             filter.SessionChanged += new EventHandler(OnSessionChanged);
             // The InstanceCreated handlers run here, before the client is added to the instances
@@ -72,7 +72,7 @@ namespace ۍ
         /// </summary>
         /// <param name="sender">Object calling this method.</param>
         /// <param name="args">Event arguments holding the code hierarchy.</param>
-        private void OnParseCompleted(object sender, ᄄ args)
+        private void OnParseCompleted(object sender, ParseTree.CompilationUnitEventArgs args)
         {
             CommandRouter.ju(this, args.ݚ, false);
         }
@@ -87,7 +87,7 @@ namespace ۍ
             // of the filter, so it runs only once.
             Detach(this);
             textView = null;
-            BufferUtil2.Document.ᇄ -= new ᄅ(OnParseCompleted);
+            BufferUtil2.Document.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
             BufferUtil2.Changed -= new EventHandler(OnBufferClosed);
             BufferUtil2 = null;
             filter.CaretMoved -= new FileChangedHandler(OnCaretMoved);
@@ -104,7 +104,7 @@ namespace ۍ
             {
                 ((IVsTextViewEx)textView).UpdateSmartTagWindow(tipWindow, 4);
                 tipWindow = null;
-                ReloadMarkers(BufferUtil2.ݚ);
+                ReloadMarkers(BufferUtil2.Tree);
             }
         }
 
@@ -115,7 +115,7 @@ namespace ۍ
         /// Disposes the current markers and processes the marker sets of the
         /// given code hierarchy.
         /// </summary>
-        protected void ReloadMarkers(__nbde76b293f2c93f2959f0487 hierarchy)
+        protected void ReloadMarkers(ParseTree.CompilationUnit hierarchy)
         {
             try
             {
@@ -123,16 +123,16 @@ namespace ۍ
                 // no markers.
                 markers.DisposeAll();
 
-                __nbde76b293f2c93f2959f0487 current = hierarchy;
+                ParseTree.CompilationUnit current = hierarchy;
                 if (current == null)
                     return;
 
                 if (current.__ncf70edda3df147cd268f63d4 != null && current.__ncf70edda3df147cd268f63d4.ᆂ != null)
                 {
-                    List<ᄉ> markerSets = ((MarkerListHolder)current.__ncf70edda3df147cd268f63d4.ᆂ).__n684bcf8a9e4b2d0c19dcbe3c;
+                    List<ParseTree.TypeSection> markerSets = ((MarkerListHolder)current.__ncf70edda3df147cd268f63d4.ᆂ).__n684bcf8a9e4b2d0c19dcbe3c;
 
                     if (markerSets != null)
-                        foreach (ᄉ markerSet in markerSets)
+                        foreach (ParseTree.TypeSection markerSet in markerSets)
                             ProcessMarkerSet(markerSet);
                 }
             }
@@ -158,7 +158,7 @@ namespace ۍ
         /// Raises the marker event for every marker item of the set.
         /// </summary>
         /// <param name="markerSet"></param>
-        protected void ProcessMarkerSet(ᄉ markerSet)
+        protected void ProcessMarkerSet(ParseTree.TypeSection markerSet)
         {
             if (markerSet != null)
             {
@@ -355,13 +355,13 @@ namespace ۍ
         /// <param name="hierarchy">The hierarchy for this parse request</param>
         /// <returns>Always false</returns>
         bool EditorBase.ProcessDocument(CompilationResult result) { return RefreshMarkers(result); }
-        public bool RefreshMarkers(__nbde76b293f2c93f2959f0487 hierarchy)
+        public bool RefreshMarkers(ParseTree.CompilationUnit hierarchy)
         {
             bool result = false;
             if (BufferUtil2 != null)
             {
                 if (hierarchy == null)
-                    hierarchy = BufferUtil2.ݚ;
+                    hierarchy = BufferUtil2.Tree;
                 ReloadMarkers(hierarchy);
             }
             return result;

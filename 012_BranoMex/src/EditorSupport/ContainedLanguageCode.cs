@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     using Microsoft.VisualStudio;
     using Microsoft.VisualStudio.TextManager.Interop;
     using BranoMex.Prirara.VisualStudio.Language;
@@ -37,7 +37,7 @@ namespace ۍ {
                     System.IntPtr source,
                     int maxLength);
 
-        private void RebuildCodeBlocks(__nbde76b293f2c93f2959f0487 tree) {
+        private void RebuildCodeBlocks(ParseTree.CompilationUnit tree) {
             codeBlocks = new CodeBlockEnumerator(tree);
         }
 
@@ -85,7 +85,7 @@ namespace ۍ {
             return result;
         }
 
-        protected void OnDocumentChanged(object sender, ᄄ e) {
+        protected void OnDocumentChanged(object sender, ParseTree.CompilationUnitEventArgs e) {
             RebuildCodeBlocks(e.ݚ);
         }
 
@@ -122,7 +122,7 @@ namespace ۍ {
             documentName = (documentName + ".$$background$$.pas");
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
-            afs.ᇄ += new ᄅ(OnDocumentChanged);
+            afs.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
             afs.ቑ = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
@@ -143,7 +143,7 @@ namespace ۍ {
         /// registered, so a closed language no longer receives events.
         /// </summary>
         public void Disconnect() {
-            afs.ᇄ -= new ᄅ(OnDocumentChanged);
+            afs.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
             LanguageService.RemoveBreakpointHandler(this);
         }
 
@@ -285,18 +285,18 @@ namespace ۍ {
                 if (dot > -1)
                     shortClassName = shortClassName.Substring(dot + 1);
                 BufferUtil buffer = GetBufferForItem(insertionItemId);
-                MarkerItem classItem = ((MarkerItem)(buffer.ݚ.ݛ(shortClassName)));
+                MarkerItem classItem = ((MarkerItem)(buffer.Tree.ݛ(shortClassName)));
                 string parameters = owner.Session.Services.ݜ(eventType);
                 string declaration = String.Format("method {0}{1};", handlerName, parameters);
                 string implementation = String.Format("method {0}.{1}{2};\r\nbegin\r\n  \r\nend;", shortClassName, handlerName, parameters);
 
                 // The buffer is opened around the insert and always closed in finally, even if the
                 // insert throws.
-                buffer.ݝ(classItem);
+                buffer.BeginUpdate(classItem);
                 try {
-                    afq = buffer.ݞ(declaration, true, implementation, false, SyntaxTree.AccessLevel.Protected, false);
+                    afq = buffer.InsertMethod(declaration, true, implementation, false, SyntaxTree.AccessLevel.Protected, false);
                 } finally {
-                    buffer.ݟ(false);
+                    buffer.EndUpdate(false);
                 }
 
             } catch (System.Exception) {
@@ -490,7 +490,7 @@ namespace ۍ {
             BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
             TextRange range = default(TextRange);
-            bool result = buffer.ࡤ(SourceBuffer.ݚ, position, ref range);
+            bool result = buffer.GetBlockRange(SourceBuffer.ݚ, position, ref range);
             span = BuildNotifier.DocumentHolder.ToTextSpan(range);
 
             return result;
@@ -524,7 +524,7 @@ namespace ۍ {
                 BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
                 TextRange range = default(TextRange);
-                result = buffer.ࡤ(SourceBuffer.ݚ, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
+                result = buffer.GetBlockRange(SourceBuffer.ݚ, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
                 span = BuildNotifier.DocumentHolder.ToTextSpan(range);
             }
 

@@ -1,4 +1,4 @@
-namespace ۍ {
+namespace EditorSupport {
     using System;
     using System.Collections.Generic;
     using Microsoft.VisualStudio;
@@ -33,15 +33,15 @@ namespace ۍ {
 
             if ((node != null)) {
                 foreach (global::ParseTree.SyntaxNode child in node) {
-                    if (((child is global::ParseTree.DirectiveBlock) && ((((global::ParseTree.DirectiveBlock)(child)).ᆔ == Tokens.TokenKind.Directive)))) {
+                    if (((child is global::ParseTree.DirectiveBlock) && ((((global::ParseTree.DirectiveBlock)(child)).Token.Kind == Tokens.TokenKind.Directive)))) {
                         global::ParseTree.DirectiveBlock token = ((global::ParseTree.DirectiveBlock)(child));
-                        string[] parts = ((global::ParseTree.SyntaxNode)(token)).ቍ.Split(new char[] {
+                        string[] parts = ((global::ParseTree.SyntaxNode)(token)).Banner.Split(new char[] {
                                     ' '}, 2);
                         block.ulHTMLCookie = uint.Parse(parts[0]);
 
-                        ((global::ParseTree.SyntaxNode)(token)).ᇆ(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
-                        global::ParseTree.SyntaxNode blockEnd = ((global::ParseTree.DirectiveToken)(((global::ParseTree.SyntaxNode)(token)).ޚ)).ቐ;
-                        blockEnd.ᇆ(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
+                        ((global::ParseTree.SyntaxNode)(token)).StartPoint(out block.CodeSpan.iStartLine, out block.CodeSpan.iStartIndex);
+                        global::ParseTree.SyntaxNode blockEnd = ((global::ParseTree.DirectiveToken)(((global::ParseTree.SyntaxNode)(token)).Token)).EndNode;
+                        blockEnd.StartPoint(out block.CodeSpan.iEndLine, out block.CodeSpan.iEndIndex);
                         // The span starts on the line after the directive, at column 0, so the
                         // directive line itself is excluded.
                         block.CodeSpan.iStartLine = (block.CodeSpan.iStartLine + 1);
@@ -64,7 +64,7 @@ namespace ۍ {
         }
 
         public CodeBlockEnumerator
-            (__nbde76b293f2c93f2959f0487 root) {
+            (ParseTree.CompilationUnit root) {
             blocks = new System.Collections.Generic.List<Microsoft.VisualStudio.TextManager.Interop.TextSpanAndCookie>();
             position = 0;
             // A malformed directive aborts collection silently, leaving whatever blocks were
