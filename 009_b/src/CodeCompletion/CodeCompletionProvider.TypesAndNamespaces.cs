@@ -625,7 +625,7 @@ namespace CodeCompletion
       string text;
       if (includeName && member.ᇪ != CoreModel.MemberKind._variable)
       {
-        text = ((CoreModel.ᄓ) member).__n0f13580e8ceb19f112cc8606;
+        text = member.Name;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the
         // signature stays parseable.
         if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
@@ -640,7 +640,7 @@ namespace CodeCompletion
           if (i != 0)
             builder.Append("; ");
           CoreModel.ParameterSymbol parameter = ((CoreModel.MethodSymbol) member).GetParameter(i);
-          text = ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+          text = parameter.Name;
           if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(text)))
             text = "&" + text;
           // Neighbouring parameters with the same type, mode and params flag are merged into one
@@ -648,10 +648,10 @@ namespace CodeCompletion
           while (i + 1 < ((CoreModel.MethodSymbol) member).ParameterCount && OverloadResolver.Compare(((CoreModel.MethodSymbol) member).GetParameter(i + 1).Type, parameter.Type, true) && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).Modifier == parameter.Modifier && ((CoreModel.MethodSymbol) member).GetParameter(i + 1).IsParams == parameter.IsParams)
           {
             parameter = ((CoreModel.MethodSymbol) member).GetParameter(++i);
-            if (ParseTree.KeywordRegistry.Keywords.ContainsKey(((CoreModel.ᄓ) parameter).ᇒ))
-              text += ", &" + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+            if (ParseTree.KeywordRegistry.Keywords.ContainsKey(parameter.UpperName))
+              text += ", &" + parameter.Name;
             else
-              text = text + ", " + ((CoreModel.ᄓ) parameter).__n0f13580e8ceb19f112cc8606;
+              text = text + ", " + parameter.Name;
           }
           switch (parameter.Modifier)
           {

@@ -1,26 +1,7 @@
 namespace CoreModel
 {
-    /// <summary>
-    /// A named symbol as the code model's signature builder reads it (a method or a parameter):
-    /// the name as written and its upper-case form, which keyword lookups key by.
-    /// </summary>
-    public interface ᄓ
+    public partial class ParameterSymbol
     {
-        string __n0f13580e8ceb19f112cc8606 { get; }
-        string ᇒ { get; }
-    }
-
-    public partial class MethodSymbol : ᄓ
-    {
-        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
-        string ᄓ.ᇒ { get { return UpperName; } }
-    }
-
-    public partial class ParameterSymbol : ᄓ
-    {
-        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
-        string ᄓ.ᇒ { get { return UpperName; } }
-
         /// <summary>The constant a parameter's default is (its DefaultValue's value); null without a constant default.</summary>
         public ConstantValue ሎ
         {
