@@ -106,12 +106,6 @@ namespace App.Codegen
             }
         }
 
-        /// <summary>ExpressionPumper's name for EmitConstant.</summary>
-        internal static Boolean ᚚ(EmitContext context, CodeModel.ConstantInitializer constant)
-        {
-            return EmitConstant(context, constant);
-        }
-
         /// <summary>Pushes an omitted argument's default (a parameter's DefaultValue constant).</summary>
         internal static Boolean EmitDefaultParameter(EmitContext context, ExpressionNode defaultValue)
         {

@@ -621,7 +621,7 @@ namespace App.Codegen
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
-                        if (!ᚚ(context, (ᅀ)node))
+                        if (!EmitConstant(context, (ᅀ)node))
                             context.Resolver.ggm(node, OpCode.GenInternalError, "D02");
 
                         break;
