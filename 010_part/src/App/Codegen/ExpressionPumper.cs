@@ -24,7 +24,7 @@ namespace App.Codegen
             // receives the null node itself, so no source position is available.
             if (node == null)
             {
-                context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
+                context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D03");
                 return false;
             }
 
@@ -42,7 +42,7 @@ namespace App.Codegen
                 // a void-to-any mismatch.
                 if (type == null)
                 {
-                    context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                    context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                     return false;
                 }
                 local = new ConstantHandle();
@@ -61,12 +61,12 @@ namespace App.Codegen
             switch (node.ValueKind)
             {
                 case ValueKind.ᘣ:
-                    context.Resolver.ggm(node, OpCode.EcgUnquotingNotSupportedHere, "");
+                    context.Resolver.AddDiagnostic(node, OpCode.EcgUnquotingNotSupportedHere, "");
                     return false;
                 case ValueKind.ᘊ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The block's statements are emitted first, and its result expression is
@@ -78,7 +78,7 @@ namespace App.Codegen
                 case ValueKind.ᗾ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         return EmitAssignment(context, (ConditionalExpression2)node);
@@ -89,12 +89,12 @@ namespace App.Codegen
                         // pinned first.
                         if (((ConstNode)node).RequiresPin)
                         {
-                            context.Resolver.ggm(node, OpCode.GenAddressOfMustBePinned, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenAddressOfMustBePinned, "");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The inner operand is emitted in address mode. If it cannot give an
@@ -171,7 +171,7 @@ namespace App.Codegen
                 case ValueKind.ᘆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The temporary gets the node's type and is loaded by address. The
@@ -196,12 +196,12 @@ namespace App.Codegen
                         // is reported as an internal error.
                         if (arrayExpr.Storage == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenInternalError, "A01");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "A01");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         if (! (arrayExpr.Storage is Int32))
@@ -330,7 +330,7 @@ namespace App.Codegen
                             context.Builder.セ(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -348,7 +348,7 @@ namespace App.Codegen
                             // refers to it. This is reported with the callee's name.
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
                                 return false;
                             }
 
@@ -365,7 +365,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -384,7 +384,7 @@ namespace App.Codegen
                             field = context.Module.ᕻ(owner, ((AssignmentExpression)node).Value);
                             if (field == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
                                 return false;
                             }
 
@@ -392,7 +392,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -406,7 +406,7 @@ namespace App.Codegen
                             method = context.Module.ᕼ(((IndexExpression)node).Target);
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
                                 return false;
                             }
 
@@ -419,7 +419,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -431,7 +431,7 @@ namespace App.Codegen
                             return EmitConditionalPair(context, (ConditionalExpression)node);
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                     }
@@ -440,7 +440,7 @@ namespace App.Codegen
                         // Only single-index access is supported here.
                         if (((ArrayAccessNode)node).Dimensions.Count != 1)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -453,7 +453,7 @@ namespace App.Codegen
                             // element address is computed.
                             if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;
                             }
 
@@ -467,7 +467,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -482,14 +482,14 @@ namespace App.Codegen
                             // as a type mismatch.
                             if (((MethodCallNode)node).Method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
 
                             method = context.Module.ᕼ(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
                                 return false;
                             }
 
@@ -502,7 +502,7 @@ namespace App.Codegen
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -532,7 +532,7 @@ namespace App.Codegen
                                 }
                                 else
                                 {
-                                    context.Resolver.ggm(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
+                                    context.Resolver.AddDiagnostic(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
                                     return false;
                                 }
 
@@ -546,7 +546,7 @@ namespace App.Codegen
                 case ValueKind.ᗻ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -557,7 +557,7 @@ namespace App.Codegen
                 case ValueKind.ᘅ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -576,7 +576,7 @@ namespace App.Codegen
                 case ValueKind.ᗽ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -589,7 +589,7 @@ namespace App.Codegen
                 case ValueKind.ጞ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -602,7 +602,7 @@ namespace App.Codegen
                 case ValueKind.ᒆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -615,14 +615,14 @@ namespace App.Codegen
                 case ValueKind.ඨ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
                         if (!EmitConstant(context, (ᅀ)node))
-                            context.Resolver.ggm(node, OpCode.GenInternalError, "D02");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D02");
 
                         break;
                     }
@@ -639,7 +639,7 @@ namespace App.Codegen
                         if (field == null)
                         {
                             // The diagnostic is reported at node.Position rather than at the node.
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).Field.ToString());
+                            context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).Field.ToString());
                             return false;
                         }
 
@@ -694,7 +694,7 @@ namespace App.Codegen
                         と target = context.Module.ᕻ(targetType, member.Member);
                         if (target == null)
                         {
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
+                            context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
                             return false;
                         }
 
@@ -761,7 +761,7 @@ namespace App.Codegen
                                 // diagnostic reports the expected count.
                                 if (boundsExpr.Length != arrayAccess.Count)
                                 {
-                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
+                                    context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
                                     return false;
                                 }
 
@@ -776,7 +776,7 @@ namespace App.Codegen
                                     // kind whose code is 1 or 2.
                                     if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
                                     {
-                                        context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
                                     }
 
@@ -836,7 +836,7 @@ namespace App.Codegen
                                 // Single-dimension access requires exactly one index.
                                 if (arrayAccess.Count != 1)
                                 {
-                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
+                                    context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
                                     return false;
                                 }
 
@@ -847,7 +847,7 @@ namespace App.Codegen
                                 type = context.Resolver.GetArgumentType(context.Scope, arrayAccess[0]);
                                 if (type == null || !ڇ.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
                                 {
-                                    context.Resolver.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    context.Resolver.AddDiagnostic(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
                                 }
 
@@ -882,7 +882,7 @@ namespace App.Codegen
                             type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.ArrayOperand);
                             if (type == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                                 return false;
                             }
 
@@ -905,14 +905,14 @@ namespace App.Codegen
                 case ValueKind.ᘍ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         type = context.Resolver.GetArgumentType(context.Scope, ((MemberAccessExpression)node).Target);
                         if (type == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
@@ -1001,7 +1001,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ৼ:{
-                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
+                        context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
                         return false;
                     }
 
@@ -1034,14 +1034,14 @@ namespace App.Codegen
                             return true;
                         }
 
-                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                        context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                         return false;
                     }
 
                 case ValueKind.ᘢ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -1057,7 +1057,7 @@ namespace App.Codegen
                     }
 
                 default:
-                    context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
+                    context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D03");
                     return false;
             }
             // Shared depth update for cases that break out: a store takes one value off the stack,
@@ -1130,7 +1130,7 @@ namespace App.Codegen
 
                         if (type == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
@@ -1140,7 +1140,7 @@ namespace App.Codegen
                         int count = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
                         if (arrayAccess.Count != count)
                         {
-                            context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
+                            context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
                             return false;
                         }
 
@@ -1152,7 +1152,7 @@ namespace App.Codegen
                             TypeReference indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
                             if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
                             {
-                                context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                 return false;
                             }
 
