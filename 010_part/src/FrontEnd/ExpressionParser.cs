@@ -288,7 +288,7 @@ namespace FrontEnd
             if (optionalOpType)
             {
               var lnot = new CoreModel.UnaryNode();
-              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)lnot.Position);
+              scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)lnot.Position);
               lnot.Operand = Result;
               lnot.Operator = CoreModel.OperatorKind.Not;
               Result = lnot;
@@ -526,7 +526,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)newOp.Position);
             newOp.Operator = CoreModel.OperatorKind.Not;
             newOp.Operand = Result;
             Result = newOp;
@@ -542,7 +542,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)newOp.Position);
             newOp.Operator = CoreModel.OperatorKind.Minus;
             newOp.Operand = Result;
             Result = newOp;
@@ -556,7 +556,7 @@ namespace FrontEnd
             }
 
             newOp = new CoreModel.UnaryNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)newOp.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)newOp.Position);
             newOp.Operator = CoreModel.OperatorKind.Plus;
             newOp.Operand = Result;
             Result = newOp;
@@ -564,7 +564,7 @@ namespace FrontEnd
         case TokenKind.Nil:
             scope.Session.Tokenizer.Next();
             Result = new CoreModel.LiteralNode();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             break;
         case TokenKind.At:
             scope.Session.Tokenizer.Next();
@@ -618,20 +618,20 @@ namespace FrontEnd
         case TokenKind.StringLiteral:
         case TokenKind.CharLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseStringLiteral(scope);
             break;
         case TokenKind.Number:
         case TokenKind.HexLiteral:
         case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.Session.Tokenizer.ڞ);
             scope.Session.Tokenizer.Next();
             break;
         case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.Session.Tokenizer.ڞ);
             scope.Session.Tokenizer.Next();
             break;
@@ -647,14 +647,14 @@ namespace FrontEnd
         case TokenKind.True:
             scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.AsBoolean = true;
             break;
         case TokenKind.False:
             scope.Session.Tokenizer.Next();
             Result = new CodeModel.ConstantInitializer();
-            scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+            scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
             ((CodeModel.ConstantInitializer)Result).Value = new CoreModel.ConstantValue(scope.Host.FBooleanTypeDef);
             ((CodeModel.ConstantInitializer)Result).Value.AsBoolean = false;
             break;
@@ -765,7 +765,7 @@ namespace FrontEnd
       if (scope.Session.DeferResolve)
       {
         Result = new CoreModel.ThisReference();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
         if (!scope.Host.CheckUnitFeature(scope.Session,TokenKind.Identifier,OpCode.ᢾ))
         {
           return null;
@@ -796,13 +796,13 @@ namespace FrontEnd
       if (scope.Method.IsStatic)
       {
         target = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)target.Position);
         ((CoreModel.LocalVariableExpression)target).Type = scope.Method.DeclaringType.ParentType;
       }
       else
       {
         target = new Prirara.Compiler.NullExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)target.Position);
       }
 
       // An identifier or a constructor keyword calls an inherited member; the keyword forms are
@@ -852,7 +852,7 @@ namespace FrontEnd
           call.Kind = (CoreModel.CallKind)0;
         }
 
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Position);
         call.SetMethodName(scope.Method.Name, scope.Method.UpperName);
         call.OwnerType = scope.Method.DeclaringType.SelfType;
         call.IsInherited = true;
@@ -861,7 +861,7 @@ namespace FrontEnd
         for (var i = 0; i < scope.Method.Parameters.Count; i++)
         {
           target = new CoreModel.ArgumentLoad();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)target.Position);
+          scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)target.Position);
           ((CoreModel.ArgumentLoad)target).Index = i;
           var slot = call.Arguments.Add();
           slot.Value = target;
@@ -998,7 +998,7 @@ namespace FrontEnd
     {
       scope.Session.Tokenizer.Next();
       result = new CoreModel.ArrayExpression();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)result.Position);
+      scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)result.Position);
       if (scope.Session.Tokenizer.Token != TokenKind.CloseBracket)
       {
         while (true)
@@ -1121,7 +1121,7 @@ namespace FrontEnd
             Result = indexer;
           }
 
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)indexer.Position);
+          scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)indexer.Position);
           indexer.IsAsync = true;
           indexer.Parameters = new CoreModel.ArgumentList();
           if (!ParseDelimitedExpressionList(scope,true,indexer.Parameters))
@@ -1146,7 +1146,7 @@ namespace FrontEnd
             Result = call;
           }
 
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
+          scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Position);
           call.IsAsync = false;
           CoreModel.NamedArgumentList namedArguments = null;
           call.Parameters = new CoreModel.ArgumentList();
@@ -1278,7 +1278,7 @@ namespace FrontEnd
       {
         var Result2 = new CoreModel.LambdaBlock();
         Result2.Site = site;
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)Result2.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result2.Position);
 
         return Result2;
       }
@@ -1340,7 +1340,7 @@ namespace FrontEnd
         }
 
         var location = new CoreModel.SourcePosition();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)location);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)location);
         var names = ParseHelpers.ParseQualifiedName(scope,false);
         if (names == null)
         {
@@ -1510,7 +1510,7 @@ namespace FrontEnd
       if (scope.Session.Tokenizer.Token == TokenKind.OpenBracket)
       {
         var arrayAccess = new CoreModel.ArrayAccessNode();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)arrayAccess.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)arrayAccess.Position);
         arrayAccess.Type = type.GetAsSimpleArray();
         if (!ParseDelimitedExpressionList(scope,true,arrayAccess.Dimensions))
         {
@@ -1529,7 +1529,7 @@ namespace FrontEnd
       }
 
       var call = new CoreModel.CallNode();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Position);
+      scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Position);
       call.OwnerType = type;
       CoreModel.NamedArgumentList namedArguments = null;
       if (type.IsDelegate)
@@ -1570,7 +1570,7 @@ namespace FrontEnd
 
         scope.Session.Tokenizer.Next();
         call.Self = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Self.Position);
         ((CoreModel.LocalVariableExpression)call.Self).Type = type;
         call.Kind = (CoreModel.CallKind)2;
         call.SetMethodName("","");
@@ -1644,7 +1644,7 @@ namespace FrontEnd
         if (type.IsMetaClassFor != null)
         {
           call.Self = new CoreModel.CallNode();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+          scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Self.Position);
           ((CoreModel.CallNode)call.Self).OwnerType = type;
           ((CoreModel.CallNode)call.Self).SetMethodName("Instance","INSTANCE");
           ((CoreModel.CallNode)call.Self).Kind = (CoreModel.CallKind)6;
@@ -1663,7 +1663,7 @@ namespace FrontEnd
           }
 
           var metaCast = new CoreModel.UnaryNode();
-          scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)metaCast.Position);
+          scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)metaCast.Position);
           metaCast.Type = type.IsMetaClassFor;
           metaCast.Operator = CoreModel.OperatorKind.Cast;
           metaCast.Operand = call;
@@ -1671,7 +1671,7 @@ namespace FrontEnd
         }
 
         call.Self = new CoreModel.LocalVariableExpression();
-        scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)call.Self.Position);
+        scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)call.Self.Position);
         ((CoreModel.LocalVariableExpression)call.Self).Type = type;
         call.Kind = (CoreModel.CallKind)2;
         call.SetMethodName("","");
@@ -1830,7 +1830,7 @@ namespace FrontEnd
 
               hasNamedArguments = true;
               var named = namedArguments.Add();
-              scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)named.Position);
+              scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)named.Position);
               scope.Session.Tokenizer.Next();
               named.Initialize(name,text);
               named.Value = ParseFullExpression(scope);
@@ -1908,7 +1908,7 @@ namespace FrontEnd
       }
 
       var nk = new CoreModel.LocalVariableExpression();
-      scope.Session.Tokenizer.ehu((CoreModel.SourceLocation)nk.Position);
+      scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)nk.Position);
       nk.Type = typeRef;
 
       return nk;

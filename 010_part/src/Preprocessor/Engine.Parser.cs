@@ -232,11 +232,8 @@ namespace CoreModel
         // An identifier's key (Key); any other token's text as written (a string or number literal).
         public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
 
-        /// <summary>Sets a node's place to the current token (ehu).</summary>
-        public void MarkStart(SourceLocation place) { ehu(place); }
-
         /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
-        public void ehu(SourceLocation place)
+        public void MarkStart(SourceLocation place)
         {
             if (place is SourcePosition)
                 MarkStart((SourcePosition)place);
