@@ -971,26 +971,26 @@ namespace FrontEnd {
             // binding a class to an imported parent (StringWriter) can register the types its members name, so the walk reads a copy
             foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference>>(typesByName)) {
                 CoreModel.TypeReference type = entry.Value;
-                if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
+                if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.EnsureBound(this, scope, type))
                     HasFatalError = true;
             }
             if (DeferredTypes.Count > 0) {
                 for (int i = 0; i < DeferredTypes.Count; i++) {
                     CoreModel.TypeReference type = DeferredTypes[i];
                     RegisterType(type);
-                    if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.Ⱚ(this, scope, type))
+                    if (type.Kind == CoreModel.TypeKind.Regular && !GenericBinder.EnsureBound(this, scope, type))
                         HasFatalError = true;
                 }
                 DeferredTypes.Clear();
             }
             for (int i = UnresolvedTypes.Count - 1; i >= 0; i--) {
                 CoreModel.ClassSymbol type = (CoreModel.ClassSymbol)UnresolvedTypes[i];
-                if (!GenericBinder.Ⱚ(this, scope, type))
+                if (!GenericBinder.EnsureBound(this, scope, type))
                     HasFatalError = true;
             }
             foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
                 CoreModel.TypeReference type = entry.Value;
-                if (type.Kind != CoreModel.TypeKind.Regular && type.Session != null && !GenericBinder.Ⱚ(this, scope, type))
+                if (type.Kind != CoreModel.TypeKind.Regular && type.Session != null && !GenericBinder.EnsureBound(this, scope, type))
                     HasFatalError = true;
             }
             foreach (System.Collections.Generic.KeyValuePair<string, CoreModel.TypeReference> entry in typesByName) {
@@ -1019,7 +1019,7 @@ namespace FrontEnd {
                 if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
-                if (!GenericBinder.Ⱚ(this, scope, classType))
+                if (!GenericBinder.EnsureBound(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
@@ -1042,7 +1042,7 @@ namespace FrontEnd {
                 if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
-                if (!GenericBinder.Ⱚ(this, scope, classType))
+                if (!GenericBinder.EnsureBound(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
@@ -1094,7 +1094,7 @@ namespace FrontEnd {
                 if (type.Session == null || type.Kind != CoreModel.TypeKind.Regular)
                     continue;
                 CoreModel.ClassSymbol classType = (CoreModel.ClassSymbol)type;
-                if (!GenericBinder.Ⱚ(this, scope, classType))
+                if (!GenericBinder.EnsureBound(this, scope, classType))
                     HasFatalError = true;
                 else if (!TypeValidator.ValidateTypeHierarchy(this, classType))
                     HasFatalError = true;
@@ -1333,7 +1333,7 @@ namespace FrontEnd {
                         HasFatalError = true;
                     }
                     reference.Parent = outer;
-                } else if (!GenericBinder.Ⱚ(this, scope, reference.Parent))
+                } else if (!GenericBinder.EnsureBound(this, scope, reference.Parent))
                     return null;
                 else reference.Parent = CoreModel.OverloadResolver.UnwrapLink(reference.Parent);
             }
@@ -1368,7 +1368,7 @@ namespace FrontEnd {
                     return null;
                 return found;
             } else if ((found != null) && (found.Kind == CoreModel.TypeKind.TypeLink)) {
-                GenericBinder.Ⱚ(this, scope, found);
+                GenericBinder.EnsureBound(this, scope, found);
                 found = CoreModel.OverloadResolver.UnwrapLink(found);
                 if ((found != null) && (found.Kind == CoreModel.TypeKind.TypeLink))
                     return null;

@@ -8,7 +8,7 @@ namespace FrontEnd
     /// Binds generic types and the types built from them: instances of a generic definition with
     /// their arguments checked against the parameters' constraints (Instantiate, CheckConstraints),
     /// a declared generic class's parameters and the instances it inherits or implements
-    /// (ValidateGenericClass), a declared type's header before it is used (Ⱚ), and the bounds of
+    /// (ValidateGenericClass), a declared type's header before it is used (EnsureBound), and the bounds of
     /// a subrange (BindSubrange). Errors go through the project; each answers false after one.
     /// </summary>
     internal static class GenericBinder
@@ -18,7 +18,7 @@ namespace FrontEnd
         /// (TypeValidator.ValidateTypeDefinition) and its generic parameters' constraints; a
         /// generic instance's definition and arguments.
         /// </summary>
-        internal static bool Ⱚ(CompilerProject project, ScopeContext scope, TypeReference type)
+        internal static bool EnsureBound(CompilerProject project, ScopeContext scope, TypeReference type)
         {
             // A generic instance named in an interface section (List<Int32>) is kept as a link with
             // its generic type and arguments (ParserType): bound, it links to the instance.
@@ -62,9 +62,9 @@ namespace FrontEnd
                 GenericInstance instance = (GenericInstance)type;
                 // A sequence of T in an interface section is only registered there (ParserType): its
                 // forward arguments are resolved here, as BindSequence does in an implementation.
-                bool bound = BindWrapped(project, scope, instance) && Ⱚ(project, scope, instance.GenericType);
+                bool bound = BindWrapped(project, scope, instance) && EnsureBound(project, scope, instance.GenericType);
                 for (int i = 0; i < instance.TypeArguments.Count; i++)
-                    bound &= Ⱚ(project, scope, instance.TypeArguments[i]);
+                    bound &= EnsureBound(project, scope, instance.TypeArguments[i]);
                 return bound;
             }
             ClassSymbol declared = type as ClassSymbol;
@@ -92,7 +92,7 @@ namespace FrontEnd
                 forward.IsMarked = true;
                 project.ReportError(forward, OpCode.TypeNotFound, forward.Name);
             }
-            return type != null && Ⱚ(project, scope, type) ? OverloadResolver.UnwrapLink(type) : null;
+            return type != null && EnsureBound(project, scope, type) ? OverloadResolver.UnwrapLink(type) : null;
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace FrontEnd
     
         /// <summary>
         /// Binds the type a wrapper type (sequence of, nullable, future) is built on: a forward
-        /// reference is resolved in the scope and the type bound as Ⱚ does.
+        /// reference is resolved in the scope and the type bound as EnsureBound does.
         /// </summary>
         private static bool BindWrapped(CompilerProject project, ScopeContext scope, GenericInstance wrapper)
         {
@@ -368,7 +368,7 @@ namespace FrontEnd
                     if (wrapper is NullableType)
                         ((NullableType)wrapper).UnderlyingType = resolved;
                 }
-                if (!Ⱚ(project, scope, arguments[i]))
+                if (!EnsureBound(project, scope, arguments[i]))
                     return false;
                 arguments[i] = OverloadResolver.UnwrapLink(arguments[i]); // a linked argument (sequence of List<String>) is its target, as a forward one is
             }
@@ -477,10 +477,10 @@ namespace FrontEnd
             return EvaluateDefault(project, scope, value);
         }
 
-        /// <summary>Ⱚ in the project's root scope, for a type built outside a unit (a meta class).</summary>
+        /// <summary>EnsureBound in the project's root scope, for a type built outside a unit (a meta class).</summary>
         internal static bool Bind(CompilerProject project, TypeReference type)
         {
-            return Ⱚ(project, ScopeContext.Create(project), type);
+            return EnsureBound(project, ScopeContext.Create(project), type);
         }
 
         /// <summary>
@@ -759,12 +759,12 @@ namespace FrontEnd
     
         /// <summary>
         /// Readies the element type of a set ("set of T" where T is a declared enum) before the set
-        /// is laid out: the type is bound (Ⱚ) and, when some of its elements have no value yet,
+        /// is laid out: the type is bound (EnsureBound) and, when some of its elements have no value yet,
         /// its element values are given (BindEnum).
         /// </summary>
         internal static void SanitizeSetType(CompilerProject project, ScopeContext scope, ClassSymbol type)
         {
-            if (!Ⱚ(project, scope, type))
+            if (!EnsureBound(project, scope, type))
             {
                 project.HasFatalError = true;
                 return;

@@ -86,7 +86,7 @@ namespace FrontEnd
             }
             // A generic instance named in the interface section (IComparable<T>) is a link until bound: bound, the type takes the instance.
             if (parent is ProjectedType)
-                type.ParentType = GenericBinder.Ⱚ(project, scope, parent) ? OverloadResolver.UnwrapLink(parent) : null;
+                type.ParentType = GenericBinder.EnsureBound(project, scope, parent) ? OverloadResolver.UnwrapLink(parent) : null;
             // The parser takes a class's first listed type as its ancestor; when that is an
             // interface, the class implements it and has the default ancestor.
             if (type.ParentType != null && type.ParentType.Kind != TypeKind.Reference && type.ParentType.IsInterface && !type.IsInterface)
@@ -100,7 +100,7 @@ namespace FrontEnd
             for (int i = 0; interfaces != null && i < interfaces.Length; i++)
             {
                 if (interfaces[i] is ProjectedType)
-                    type.SetInterface(i, GenericBinder.Ⱚ(project, scope, interfaces[i]) ? OverloadResolver.UnwrapLink(interfaces[i]) : null);
+                    type.SetInterface(i, GenericBinder.EnsureBound(project, scope, interfaces[i]) ? OverloadResolver.UnwrapLink(interfaces[i]) : null);
                 if (interfaces[i] == null || interfaces[i].Kind != TypeKind.Reference)
                     continue;
                 TypeReference resolved = project.ResolveTypeReference(scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)interfaces[i]);
@@ -455,7 +455,7 @@ namespace FrontEnd
                         // a generic instance named there (IComparable<T>) is a link until bound, as a signature's is;
                         // it is off the parameter meanwhile, as binding one of its own class (where T is Node<T>) binds these again
                         parameter.SetConstraintAt(c, null);
-                        result &= GenericBinder.Ⱚ(project, scope, constraint);
+                        result &= GenericBinder.EnsureBound(project, scope, constraint);
                         parameter.SetConstraintAt(c, OverloadResolver.UnwrapLink(constraint));
                     }
                 }
@@ -484,7 +484,7 @@ namespace FrontEnd
                     else if (resolved != null)
                         parameter.SetConstraintAt(c, resolved);
                     // a generic instance named there (IComparable<T>) is a link until bound, as a signature's is
-                    else if (!GenericBinder.Ⱚ(project, scope, parameter.GetConstraint(c)))
+                    else if (!GenericBinder.EnsureBound(project, scope, parameter.GetConstraint(c)))
                         result = false;
                     else
                         parameter.SetConstraintAt(c, OverloadResolver.UnwrapLink(parameter.GetConstraint(c)));
