@@ -218,7 +218,7 @@ namespace App.Codegen
                                 for (; index < arrayExpr.Dimensions.Length; index++)
                                     ((IStackBuilder)context.Builder).ィ(arrayExpr.Dimensions[index]);
 
-                                context.Builder.オ(RefKind.NewObject, context.Module.ᕼ(((ArrayType)arrayExpr.Type).Constructor));
+                                context.Builder.オ(RefKind.NewObject, context.Module.GetMethodRef(((ArrayType)arrayExpr.Type).Constructor));
                                 // The constructor pops all the lengths and pushes one array, a net
                                 // change of 1 - rank. For example, with rank 3 the depth rises by
                                 // 3 and then falls by 2.
@@ -261,7 +261,7 @@ namespace App.Codegen
                             if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.DeclaringType) != operandType)
                                 context.Builder.EmitLoadType(context.Module.GetTypeRef(operandType));
 
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                         }
                         else
                         {
@@ -278,7 +278,7 @@ namespace App.Codegen
                             context.Builder.キ(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
                             context.HasBranches = true;
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
                             context.Builder.キ(ScopeKind.キ, endLabel);
@@ -343,7 +343,7 @@ namespace App.Codegen
                         if (mode == EmitMode.get_value)
                         {
                             owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee) as GenericInstance;
-                            method = context.Module.ᕼ(owner, ((CallExpression)node).Callee);
+                            method = context.Module.GetMethodRef(owner, ((CallExpression)node).Callee);
                             // A missing method means the element was removed while something still
                             // refers to it. This is reported with the callee's name.
                             if (method == null)
@@ -353,7 +353,7 @@ namespace App.Codegen
                             }
 
                             if (((CallExpression)node).Arguments != null && ((CallExpression)node).Arguments.Count > 0)
-                                method = context.Module.た(method, ((CallExpression)node).Arguments);
+                                method = context.Module.MakeGenericMethod(method, ((CallExpression)node).Arguments);
 
                             // The +2 and -2 cancel out, so only the shared +1 after the switch
                             // changes the depth.
@@ -381,7 +381,7 @@ namespace App.Codegen
                             // The +2 and -2 pair cancel out, the same as in the method case above.
                             context.AdjustStack(2);
                             context.AdjustStack(-2);
-                            field = context.Module.ᕻ(owner, ((AssignmentExpression)node).Value);
+                            field = context.Module.GetFieldRef(owner, ((AssignmentExpression)node).Value);
                             if (field == null)
                             {
                                 context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
@@ -403,7 +403,7 @@ namespace App.Codegen
                         っ method;
                         if (mode == EmitMode.get_value)
                         {
-                            method = context.Module.ᕼ(((IndexExpression)node).Target);
+                            method = context.Module.GetMethodRef(((IndexExpression)node).Target);
                             if (method == null)
                             {
                                 context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
@@ -486,7 +486,7 @@ namespace App.Codegen
                                 return false;
                             }
 
-                            method = context.Module.ᕼ(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
+                            method = context.Module.GetMethodRef(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
                             if (method == null)
                             {
                                 context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
@@ -494,7 +494,7 @@ namespace App.Codegen
                             }
 
                             if (((MethodCallNode)node).GenericArguments != null && ((MethodCallNode)node).GenericArguments.Count > 0)
-                                method = context.Module.た(method, ((MethodCallNode)node).GenericArguments);
+                                method = context.Module.MakeGenericMethod(method, ((MethodCallNode)node).GenericArguments);
 
                             // The second argument is true only when the target method has the IsVirtual
                             // flag.
@@ -635,7 +635,7 @@ namespace App.Codegen
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
-                        と field = context.Module.ᕻ(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
+                        と field = context.Module.GetFieldRef(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
                         if (field == null)
                         {
                             // The diagnostic is reported at node.Position rather than at the node.
@@ -691,7 +691,7 @@ namespace App.Codegen
                         // The +1 here is offset by the -2 after the access, together with the
                         // shared update at the end.
                         context.AdjustStack(1);
-                        と target = context.Module.ᕻ(targetType, member.Member);
+                        と target = context.Module.GetFieldRef(targetType, member.Member);
                         if (target == null)
                         {
                             context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
@@ -804,7 +804,7 @@ namespace App.Codegen
                             switch (mode)
                             {
                                 case EmitMode.set_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).SetMethod));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).SetMethod));
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
@@ -814,13 +814,13 @@ namespace App.Codegen
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).GetMethod));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).GetMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).AddressMethod));
+                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).AddressMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;

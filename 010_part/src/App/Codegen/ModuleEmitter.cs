@@ -167,12 +167,8 @@ namespace App.Codegen
 
         // The codegen files' names for the three lookups.
         public ITypeScope GetTypeToken(TypeReference type) { return this.GetTypeRef(type); }
-        public IReference ᕼ(MethodSymbol method) { return this.GetMethodRef(method); }
-        public IReference ᕼ(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }
         public IReference ResolveMember(MethodSymbol method) { return this.GetMethodRef(method); }
         public IReference ResolveMember(TypeReference owner, MethodSymbol method) { return this.GetMethodRef(owner, method); }
-        public IMemberReference ᕻ(TypeReference owner, MemberDefinition field) { return this.GetFieldRef(owner, field); }
-        public IReference た(IReference method, System.Collections.Generic.IList<TypeReference> arguments) { return this.MakeGenericMethod(method, arguments); }
 
         /// <summary>
         /// Starts the output (Begin), hands it the project's source types (EmitProjectTypes) and writes it;
