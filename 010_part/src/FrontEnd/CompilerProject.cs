@@ -2482,7 +2482,7 @@ namespace FrontEnd {
         /// </summary>
         private void AddImplicitConstructor(CoreModel.TypeReference type) {
             if (type.Session != null && !type.IsInterface && !type.IsValueType && !type.IsDelegate && !(type.IsAbstract && type.IsSealed) && !type.HasConstructor(CoreModel.TypeFindMethodsMask.All))
-                ((CoreModel.ClassSymbol)type).ᕼ(0);
+                ((CoreModel.ClassSymbol)type).GetOrCreateConstructor(0);
             foreach (CoreModel.TypeReference nested in type.NestedTypes)
                 if (nested.Kind == CoreModel.TypeKind.Regular)
                     AddImplicitConstructor(nested);

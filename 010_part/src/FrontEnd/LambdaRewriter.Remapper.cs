@@ -53,7 +53,7 @@ namespace FrontEnd
 		/// its parameterless public constructor first, whose body calls the inherited one, as the
 		/// iterator's closure class gets it (FrontEnd/IteratorRewriter.cs).
 		/// </summary>
-		internal static MethodDefinition ᕼ(this ClassSymbol type, int index)
+		internal static MethodDefinition GetOrCreateConstructor(this ClassSymbol type, int index)
 		{
 			MethodList constructors = new MethodList();
 			type.GetConstructors(TypeFindMethodsMask.All, constructors);

@@ -287,7 +287,7 @@ namespace FrontEnd
 				constructorCall.InstantiatedType = displayClass.SelfType;
 			}
 			constructorCall.Kind = CallKind.Ꮔ;
-			constructorCall.Method = displayClass.ᕼ(0);
+			constructorCall.Method = displayClass.GetOrCreateConstructor(0);
 			constructorCall.OwnerType = constructorCall.InstantiatedType;
 			constructorCall.Position.Assign(method.Position);
 			// Sealed or generic scope lists get an extra member here so the display class has a
