@@ -52,7 +52,7 @@ namespace App.Codegen
                     return false;
                 // The temporary is released immediately after its address is loaded. The slot may
                 // therefore be reused by later code while that address is still on the stack.
-                context.Builder.ゟ(local.LocalIndex, true);
+                context.Builder.EmitLoadLocal(local.LocalIndex, true);
                 context.Scope.ReleaseTemp(local.LocalIndex);
                 // This one push accounts for the address loaded just above.
                 context.AdjustStack(1);
@@ -113,7 +113,7 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AddressOfExpression)node).Operand, EmitMode.get_value))
                                 return false;
 
-                            context.Builder.ゲ(context.Module.GetTypeRef(type));
+                            context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -126,7 +126,7 @@ namespace App.Codegen
                                 // For a store, the address and the value are both taken off the
                                 // stack, so the depth drops by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(type));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -144,9 +144,9 @@ namespace App.Codegen
 
                             // The two operands are combined into one address. The depth drops by 1
                             // because two stack entries become one.
-                            context.Builder.Ԧ(ベ.ݯ);
+                            context.Builder.EmitOperation(ベ.ݯ);
                             context.AdjustStack(-1);
-                            context.Builder.ゲ(context.Module.GetTypeRef(type));
+                            context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -154,7 +154,7 @@ namespace App.Codegen
                                 if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
-                                context.Builder.Ԧ(ベ.ݯ);
+                                context.Builder.EmitOperation(ベ.ݯ);
                                 context.AdjustStack(-1);
                             }
                             else
@@ -162,7 +162,7 @@ namespace App.Codegen
                                 // A store consumes the address and the value, so the depth drops
                                 // by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(type));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -175,16 +175,16 @@ namespace App.Codegen
                             return false;
                         }
                         // The temporary gets the node's type and is loaded by address. The
-                        // instruction emitted through ザ works on that address. The temporary is
+                        // instruction emitted through EmitInitObj works on that address. The temporary is
                         // then loaded as a value and released.
                         index = context.Scope.AllocateTemp(((NullableExpr)node).Type);
                         // The +1 and -1 record the address pushed and then consumed. The value
                         // pushed afterwards is counted in the shared update after the switch.
                         context.AdjustStack(1);
-                        context.Builder.ゟ(index, true);
-                        context.Builder.ザ(context.Module.GetTypeRef(((NullableExpr)node).Type));
+                        context.Builder.EmitLoadLocal(index, true);
+                        context.Builder.EmitInitObj(context.Module.GetTypeRef(((NullableExpr)node).Type));
                         context.AdjustStack(-1);
-                        context.Builder.ゟ(index, false);
+                        context.Builder.EmitLoadLocal(index, false);
                         context.Scope.ReleaseTemp(index);
                         break;
                     }
@@ -216,9 +216,9 @@ namespace App.Codegen
                                 context.AdjustStack(arrayExpr.Dimensions.Length);
                                 index = 0;
                                 for (; index < arrayExpr.Dimensions.Length; index++)
-                                    ((IStackBuilder)context.Builder).ィ(arrayExpr.Dimensions[index]);
+                                    ((IStackBuilder)context.Builder).EmitInt32(arrayExpr.Dimensions[index]);
 
-                                context.Builder.オ(RefKind.NewObject, context.Module.GetMethodRef(((ArrayType)arrayExpr.Type).Constructor));
+                                context.Builder.EmitCall(RefKind.NewObject, context.Module.GetMethodRef(((ArrayType)arrayExpr.Type).Constructor));
                                 // The constructor pops all the lengths and pushes one array, a net
                                 // change of 1 - rank. For example, with rank 3 the depth rises by
                                 // 3 and then falls by 2.
@@ -226,21 +226,21 @@ namespace App.Codegen
                             }
                             else
                             {
-                                ((IStackBuilder)context.Builder).ィ(arrayExpr.Count);
+                                ((IStackBuilder)context.Builder).EmitInt32(arrayExpr.Count);
                                 context.AdjustStack(1);
-                                context.Builder.シ(context.Module.GetTypeRef(arrayExpr.Type.SubType));
+                                context.Builder.EmitNewArray(context.Module.GetTypeRef(arrayExpr.Type.SubType));
                             }
-                            // The following ズ call presumably consumes the array and leaves the
+                            // The following EmitInitializeArray call presumably consumes the array and leaves the
                             // result, so this +1 is paired with that use.
                             context.AdjustStack(1);
-                            context.Builder.ズ(context.Module.GetTypeRef(arrayExpr.Type), arrayExpr.Storage);
+                            context.Builder.EmitInitializeArray(context.Module.GetTypeRef(arrayExpr.Type), arrayExpr.Storage);
                         }
                         else
                         {
                             // Storage already holds a local index here, so the value is loaded from that
                             // local. The local is then released, and Storage is cleared so that a second
                             // emission cannot reuse the released slot.
-                            context.Builder.ゟ((Int32)arrayExpr.Storage, false);
+                            context.Builder.EmitLoadLocal((Int32)arrayExpr.Storage, false);
                             context.Scope.ReleaseTemp((Int32)arrayExpr.Storage);
                             arrayExpr.Storage = null;
                         }
@@ -261,7 +261,7 @@ namespace App.Codegen
                             if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.DeclaringType) != operandType)
                                 context.Builder.EmitLoadType(context.Module.GetTypeRef(operandType));
 
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.EmitCall(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                         }
                         else
                         {
@@ -269,22 +269,22 @@ namespace App.Codegen
                             // be tested for null. The +1 and -1 cover the duplicate until the
                             // branch consumes it.
                             context.AdjustStack(1);
-                            context.Builder.Ԧ(ベ.Dup);
+                            context.Builder.EmitOperation(ベ.Dup);
                             object nullLabel = context.Builder.GetCodeGen();
                             object endLabel = context.Builder.GetCodeGen();
                             context.AdjustStack(-1);
                             // A null operand jumps to nullLabel, where the duplicate is popped and
                             // 0 is pushed, so the cast call is skipped for null.
-                            context.Builder.キ(ScopeKind.ㄅ, nullLabel);
+                            context.Builder.EmitBranch(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
                             context.HasBranches = true;
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.EmitCall(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
-                            context.Builder.キ(ScopeKind.キ, endLabel);
+                            context.Builder.EmitBranch(ScopeKind.キ, endLabel);
                             context.Builder.SetCodeGen(nullLabel);
-                            context.Builder.Ԧ(ベ.Pop);
-                            ((IStackBuilder)context.Builder).ィ(0);
+                            context.Builder.EmitOperation(ベ.Pop);
+                            ((IStackBuilder)context.Builder).EmitInt32(0);
                             context.Builder.SetCodeGen(endLabel);
                         }
 
@@ -295,17 +295,17 @@ namespace App.Codegen
                         var call = (ExpressionWrapper)node;
                         if (call.Target.MethodKind == MethodKind.ᐒ)
                         {
-                            // For an indirect store, the first call is emitted through ゴ with the
+                            // For an indirect store, the first call is emitted through EmitMkRefAny with the
                             // element type. The inner expression is then stored in set_value mode.
                             if (mode == EmitMode.set_indirect)
                             {
-                                context.Builder.ゴ(context.Module.GetTypeRef(call.Target.Type));
+                                context.Builder.EmitMkRefAny(context.Module.GetTypeRef(call.Target.Type));
                                 if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.set_value))
                                     return false;
                             }
                             else
                                 if (mode == EmitMode.set_value)
-                                    context.Builder.サ(context.Module.GetTypeRef(call.Target.Type));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(call.Target.Type));
                                 else
                                 {
                                     if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.get_value))
@@ -313,9 +313,9 @@ namespace App.Codegen
 
                                     // Get modes load through the element type. Only value modes
                                     // also dereference, and address mode keeps the reference.
-                                    context.Builder.コ(context.Module.GetTypeRef(call.Target.Type));
+                                    context.Builder.EmitRefAnyVal(context.Module.GetTypeRef(call.Target.Type));
                                     if (mode != EmitMode.get_or_address)
-                                        context.Builder.ゲ(context.Module.GetTypeRef(call.Target.Type));
+                                        context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(call.Target.Type));
                                 }
                         }
                         else
@@ -327,7 +327,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘏ:{
                         if (mode == EmitMode.get_value)
-                            context.Builder.セ(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
+                            context.Builder.EmitTypeOf(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
                         else
                         {
                             context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
@@ -361,7 +361,7 @@ namespace App.Codegen
                             context.AdjustStack(-2);
                             // When no owning generic instance is found, the callee's own declaring
                             // type is used.
-                            context.Builder.ゼ(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.DeclaringType : owner), method);
+                            context.Builder.EmitMethodOf(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.DeclaringType : owner), method);
                         }
                         else
                         {
@@ -388,7 +388,7 @@ namespace App.Codegen
                                 return false;
                             }
 
-                            context.Builder.ゾ(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.DeclaringType : owner), field);
+                            context.Builder.EmitFieldOf(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.DeclaringType : owner), field);
                         }
                         else
                         {
@@ -412,7 +412,7 @@ namespace App.Codegen
 
                             // When no explicit index type is given, the target's declaring type is
                             // used.
-                            context.Builder.ソ(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.DeclaringType : ((IndexExpression)node).Index), method);
+                            context.Builder.EmitConstructorOf(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.DeclaringType : ((IndexExpression)node).Index), method);
                             // This +1 and -1 pair leaves the depth unchanged.
                             context.AdjustStack(1);
                             context.AdjustStack(-1);
@@ -463,7 +463,7 @@ namespace App.Codegen
                             // The index is consumed here. The result replaces the base value, and
                             // that result is counted by the shared +1.
                             context.AdjustStack(-1);
-                            context.Builder.シ(context.Module.GetTypeRef(((ArrayAccessNode)node).Type.SubType));
+                            context.Builder.EmitNewArray(context.Module.GetTypeRef(((ArrayAccessNode)node).Type.SubType));
                         }
                         else
                         {
@@ -498,7 +498,7 @@ namespace App.Codegen
 
                             // The second argument is true only when the target method has the IsVirtual
                             // flag.
-                            context.Builder.タ(method, ((MethodCallNode)node).Method != null && ((MethodCallNode)node).Method.IsVirtual);
+                            context.Builder.EmitLoadFunction(method, ((MethodCallNode)node).Method != null && ((MethodCallNode)node).Method.IsVirtual);
                         }
                         else
                         {
@@ -516,7 +516,7 @@ namespace App.Codegen
                             // modes dereference it and address mode keeps it as is.
                             context.Builder.EmitLoadArgument(0, false);
                             if (context.Scope.SelfType.IsValueType)
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
+                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -528,7 +528,7 @@ namespace App.Codegen
                                     // The store goes through the address, and the shared -1 covers
                                     // the second stack entry.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                                 }
                                 else
                                 {
@@ -550,7 +550,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        context.Builder.チ(context.Module.GetTypeRef(((ReturnExpression)node).ԛ));
+                        context.Builder.EmitSizeOf(context.Module.GetTypeRef(((ReturnExpression)node).ԛ));
                         break;
                     }
 
@@ -561,11 +561,11 @@ namespace App.Codegen
                             return false;
                         }
 
-                        // A pointer literal is pushed as the integer 0 and then converted with ォ.
+                        // A pointer literal is pushed as the integer 0 and then converted with EmitConvert.
                         if (((LiteralNode)node).Kind == LiteralKind.Pointer)
                         {
-                            ((IStackBuilder)context.Builder).ィ(0);
-                            context.Builder.ォ(ヵ.ヾ);
+                            ((IStackBuilder)context.Builder).EmitInt32(0);
+                            context.Builder.EmitConvert(ヵ.ヾ);
                         }
                         else
                             context.Builder.ァ();
@@ -631,7 +631,7 @@ namespace App.Codegen
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
                         if (((FieldAccessExpression)node).Field.IsVolatile)
-                            context.Builder.Ԧ(ベ.Volatile);
+                            context.Builder.EmitOperation(ベ.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
@@ -644,12 +644,12 @@ namespace App.Codegen
                         }
 
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.Builder.ッ(field, false);
+                            context.Builder.EmitLoadStaticField(field, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ッ(field, true);
+                                context.Builder.EmitLoadStaticField(field, true);
                             else
-                                context.Builder.ヅ(field);
+                                context.Builder.EmitStoreStaticField(field);
 
                         break;
                     }
@@ -701,17 +701,17 @@ namespace App.Codegen
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
                         if (member.Member.IsVolatile)
-                            context.Builder.Ԧ(ベ.Volatile);
+                            context.Builder.EmitOperation(ベ.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
                         // as a value regardless of mode.
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Parent != null && ((ExpressionRef)node).Parent.ValueKind == ValueKind.ᘟ)
-                            context.Builder.ヂ(target, false);
+                            context.Builder.EmitLoadField(target, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ヂ(target, true);
+                                context.Builder.EmitLoadField(target, true);
                             else
-                                context.Builder.ツ(target);
+                                context.Builder.EmitStoreField(target);
 
                         context.AdjustStack(-2);
                         if (mode != EmitMode.set_value)
@@ -733,7 +733,7 @@ namespace App.Codegen
                                 // A store into a bounded-array element consumes the address and
                                 // the value.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
                             else
                             {
@@ -741,7 +741,7 @@ namespace App.Codegen
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
-                                    context.Builder.ゲ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
+                                    context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
 
                             return true;
@@ -783,10 +783,10 @@ namespace App.Codegen
                                     if (!EmitNode(context, arrayAccess[index], EmitMode.get_value))
                                         return false;
 
-                                    // Indices whose kind code is not 7 are converted with ォ before
+                                    // Indices whose kind code is not 7 are converted with EmitConvert before
                                     // use.
                                     if (indexType.TypeCode != 7)
-                                        context.Builder.ォ(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ヵ.ヶ);
 
                                     // Non-zero low bounds are subtracted, so the index is
                                     // zero-based. For example, with a low bound of 5, an index of
@@ -794,9 +794,9 @@ namespace App.Codegen
                                     if (boundsExpr[index] != 0)
                                     {
                                         context.AdjustStack(1);
-                                        ((IStackBuilder)context.Builder).ィ(boundsExpr[index]);
+                                        ((IStackBuilder)context.Builder).EmitInt32(boundsExpr[index]);
                                         context.AdjustStack(-1);
-                                        context.Builder.Ԧ(ベ.Sub);
+                                        context.Builder.EmitOperation(ベ.Sub);
                                     }
                                 }
                             }
@@ -804,7 +804,7 @@ namespace App.Codegen
                             switch (mode)
                             {
                                 case EmitMode.set_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).SetMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).SetMethod));
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
@@ -814,13 +814,13 @@ namespace App.Codegen
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).GetMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).GetMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).AddressMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).AddressMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
@@ -856,7 +856,7 @@ namespace App.Codegen
                                 // bound of 5 pushes 2.
                                 if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
                                 {
-                                    ((IStackBuilder)context.Builder).ィ(((ᅀ)arrayAccess[0]).Value.AsInt32 - bounds[0]);
+                                    ((IStackBuilder)context.Builder).EmitInt32(((ᅀ)arrayAccess[0]).Value.AsInt32 - bounds[0]);
                                     context.AdjustStack(1);
                                 }
                                 else
@@ -865,12 +865,12 @@ namespace App.Codegen
                                         return false;
 
                                     if (type.TypeCode != 7)
-                                        context.Builder.ォ(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ヵ.ヶ);
 
                                     if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
                                     {
-                                        ((IStackBuilder)context.Builder).ィ(bounds[0]);
-                                        context.Builder.Ԧ(ベ.Sub);
+                                        ((IStackBuilder)context.Builder).EmitInt32(bounds[0]);
+                                        context.Builder.EmitOperation(ベ.Sub);
                                         context.AdjustStack(1);
                                         context.AdjustStack(-1);
                                     }
@@ -891,12 +891,12 @@ namespace App.Codegen
                             // -1.
                             context.AdjustStack(-2);
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ジ(context.Module.GetTypeRef(type.SubType), true);
+                                context.Builder.EmitLoadElement(context.Module.GetTypeRef(type.SubType), true);
                             else
                                 if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                                    context.Builder.ジ(context.Module.GetTypeRef(type.SubType), false);
+                                    context.Builder.EmitLoadElement(context.Module.GetTypeRef(type.SubType), false);
                                 else
-                                    context.Builder.ス(context.Module.GetTypeRef(type.SubType));
+                                    context.Builder.EmitStoreElement(context.Module.GetTypeRef(type.SubType));
                         }
 
                         break;
@@ -950,10 +950,10 @@ namespace App.Codegen
 
                 case ValueKind.ᘄ:{
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.Builder.ゟ(((ConstantHandle)node).LocalIndex, false);
+                            context.Builder.EmitLoadLocal(((ConstantHandle)node).LocalIndex, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ゟ(((ConstantHandle)node).LocalIndex, true);
+                                context.Builder.EmitLoadLocal(((ConstantHandle)node).LocalIndex, true);
                             else
                                 context.Builder.EmitLdcI4(((ConstantHandle)node).LocalIndex);
 
@@ -975,7 +975,7 @@ namespace App.Codegen
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
                                 context.Builder.EmitLoadArgument(index, false);
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
@@ -985,7 +985,7 @@ namespace App.Codegen
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
                                 }
                         }
                         else
@@ -995,7 +995,7 @@ namespace App.Codegen
                                 if (mode == EmitMode.get_or_address)
                                     context.Builder.EmitLoadArgument(index, true);
                                 else
-                                    context.Builder.ゞ(index);
+                                    context.Builder.EmitStoreArg(index);
 
                         break;
                     }
@@ -1160,14 +1160,14 @@ namespace App.Codegen
                                 return false;
 
                             if (indexType.TypeCode != 7)
-                                context.Builder.ォ(ヵ.ヶ);
+                                context.Builder.EmitConvert(ヵ.ヶ);
 
                             if (bounds != null && index < bounds.Length && bounds[index] != 0)
                             {
                                 context.AdjustStack(1);
-                                ((IStackBuilder)context.Builder).ィ(bounds[index]);
+                                ((IStackBuilder)context.Builder).EmitInt32(bounds[index]);
                                 context.AdjustStack(-1);
-                                context.Builder.Ԧ(ベ.Sub);
+                                context.Builder.EmitOperation(ベ.Sub);
                             }
                         }
 
@@ -1175,7 +1175,7 @@ namespace App.Codegen
                         TypeReference element = count == 1 ? type.SubType : null;
                         if (element != null && element.IsValueType && !element.IsEnum && !(element.TypeCode >= 1 && element.TypeCode <= 12 || element.TypeCode == 15 || element.TypeCode == 16))
                         {
-                            context.Builder.ジ(context.Module.GetTypeRef(element), true);
+                            context.Builder.EmitLoadElement(context.Module.GetTypeRef(element), true);
                             context.AdjustStack(-1);
                         }
                         return true;
