@@ -4,7 +4,7 @@ namespace CoreModel
     using System.Collections.Generic;
 
     /// <summary>
-    /// Kind of a type in the compiler's model (callers also name it ᄙ).
+    /// Kind of a type in the compiler's model.
     /// </summary>
     public enum TypeKind
     {

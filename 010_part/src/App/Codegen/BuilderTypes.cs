@@ -59,7 +59,7 @@ public enum Operation : int {
   Negate,
   Assigned,
 
-  // The codegen files' names (StackOp.X, ベ.X, SimpleOpCode.X, OpKind.X): the plain forms are the
+  // The codegen files' names (StackOp.X, Operation.X, SimpleOpCode.X, OpKind.X): the plain forms are the
   // signed/float ones; the Integer forms are chosen where Helpers.IsIntegerKindCode (the unsigned
   // kinds) holds, so they are the unsigned instructions.
   Sub = Subtract, Mul = Multiply, Div = Divide, Rem = Remainder, Shl = ShiftLeft, Shr = ShiftRight,

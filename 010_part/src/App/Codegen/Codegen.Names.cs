@@ -4,7 +4,6 @@
 
 // The stack operations IStackBuilder.EmitOperation takes (Builders.cs calls them Operation).
 global using StackOp = App.Codegen.Operation;
-global using ベ = App.Codegen.Operation;
 global using SimpleOpCode = App.Codegen.Operation;
 global using OpKind = App.Codegen.Operation;
 
@@ -13,7 +12,6 @@ global using ConvOpCode = App.Codegen.ConversionTarget;
 global using NumericConversion = App.Codegen.ConversionTarget;
 global using NumericKind = App.Codegen.ConversionTarget;
 global using ConversionKind = App.Codegen.ConversionTarget;
-global using ヵ = App.Codegen.ConversionTarget;
 
 // The type-kind tests and display names (CoreModel.Helpers).
 global using TypeCodes = CoreModel.Helpers;
@@ -28,7 +26,6 @@ global using UnaryOperatorKind = CoreModel.OperatorKind;
 
 // The model's helper routines (as GlobalUsings' SymbolHelpers/CodeHelpers) and its method list.
 global using SymbolHelper = CoreModel.Helpers;
-global using ڇ = CoreModel.Helpers;
 global using MemberList = CoreModel.MethodList;
 
 // The warnings the code generator adds (ValidatorBase.AddWarning takes Metadata.ElementType).
@@ -41,15 +38,5 @@ global using AttributeSpec = CodeModel.SymbolDefinition;
 // How an argument is passed (ArgumentList.Add's mode).
 global using ArgumentMode = CoreModel.ParameterMode;
 
-// The type kinds (010a: ᄙ = TypeKind).
-global using ᄙ = CoreModel.TypeKind;
-
-// ExpressionPumper's names for the back end's method and field handles.
-global using っ = App.Codegen.IReference;
-global using と = App.Codegen.IMemberReference;
-
 // The type tests and comparisons of ExpressionEmitter (AreSameConstant, GetTypeRelation).
 global using TypeUtils = CoreModel.Helpers;
-
-// A parameter's passing mode (010c: ᄣ = ParameterMode).
-global using ᄣ = CoreModel.ParameterMode;

@@ -7,7 +7,6 @@ namespace App.Codegen
     using CoreModel;
     using Prirara.Compiler;
     using OpCode = Metadata.OpCode;
-    using ᅀ = CodeModel.ConstantInitializer;
 
     internal partial class CodeGenerator
     {
@@ -144,7 +143,7 @@ namespace App.Codegen
 
                             // The two operands are combined into one address. The depth drops by 1
                             // because two stack entries become one.
-                            context.Builder.EmitOperation(ベ.ݯ);
+                            context.Builder.EmitOperation(Operation.ݯ);
                             context.AdjustStack(-1);
                             context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(type));
                         }
@@ -154,7 +153,7 @@ namespace App.Codegen
                                 if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
-                                context.Builder.EmitOperation(ベ.ݯ);
+                                context.Builder.EmitOperation(Operation.ݯ);
                                 context.AdjustStack(-1);
                             }
                             else
@@ -209,7 +208,7 @@ namespace App.Codegen
                             // Multi-dimensional arrays that need nested construction are created
                             // through a constructor that takes every dimension length. Other
                             // arrays use a single-length creation instruction.
-                            if (arrayExpr.Type.Kind == ᄙ.ᓵ && NeedsNestedArray(arrayExpr.Type))
+                            if (arrayExpr.Type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(arrayExpr.Type))
                             {
                                 // Every dimension length is pushed, so the depth rises by the
                                 // rank.
@@ -269,7 +268,7 @@ namespace App.Codegen
                             // be tested for null. The +1 and -1 cover the duplicate until the
                             // branch consumes it.
                             context.AdjustStack(1);
-                            context.Builder.EmitOperation(ベ.Dup);
+                            context.Builder.EmitOperation(Operation.Dup);
                             object nullLabel = context.Builder.GetCodeGen();
                             object endLabel = context.Builder.GetCodeGen();
                             context.AdjustStack(-1);
@@ -283,7 +282,7 @@ namespace App.Codegen
                             // paths leave exactly one value on the stack.
                             context.Builder.EmitBranch(ScopeKind.キ, endLabel);
                             context.Builder.SetCodeGen(nullLabel);
-                            context.Builder.EmitOperation(ベ.Pop);
+                            context.Builder.EmitOperation(Operation.Pop);
                             ((IStackBuilder)context.Builder).EmitInt32(0);
                             context.Builder.SetCodeGen(endLabel);
                         }
@@ -339,7 +338,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘖ:{
                         GenericInstance owner;
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_value)
                         {
                             owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee) as GenericInstance;
@@ -374,7 +373,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘗ:{
                         GenericInstance owner;
-                        と field;
+                        IMemberReference field;
                         if (mode == EmitMode.get_value)
                         {
                             owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value) as GenericInstance;
@@ -400,7 +399,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘘ:{
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_value)
                         {
                             method = context.Module.GetMethodRef(((IndexExpression)node).Target);
@@ -453,7 +452,7 @@ namespace App.Codegen
                             // element address is computed.
                             if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
                             {
-                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;
                             }
 
@@ -475,7 +474,7 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘈ:{
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
                             // A node without a target method cannot be loaded, so it is reported
@@ -565,7 +564,7 @@ namespace App.Codegen
                         if (((LiteralNode)node).Kind == LiteralKind.Pointer)
                         {
                             ((IStackBuilder)context.Builder).EmitInt32(0);
-                            context.Builder.EmitConvert(ヵ.ヾ);
+                            context.Builder.EmitConvert(ConversionTarget.ヾ);
                         }
                         else
                             context.Builder.ァ();
@@ -621,7 +620,7 @@ namespace App.Codegen
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
-                        if (!EmitConstant(context, (ᅀ)node))
+                        if (!EmitConstant(context, (CodeModel.ConstantInitializer)node))
                             context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D02");
 
                         break;
@@ -631,11 +630,11 @@ namespace App.Codegen
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
                         if (((FieldAccessExpression)node).Field.IsVolatile)
-                            context.Builder.EmitOperation(ベ.Volatile);
+                            context.Builder.EmitOperation(Operation.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
-                        と field = context.Module.GetFieldRef(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
+                        IMemberReference field = context.Module.GetFieldRef(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
                         if (field == null)
                         {
                             // The diagnostic is reported at node.Position rather than at the node.
@@ -670,7 +669,7 @@ namespace App.Codegen
                             // goes through EmitLoadType. A value-type receiver is addressed so
                             // that the field is read in place, and a reference receiver is loaded
                             // as a value.
-                            if (targetType != null && targetType.Kind == ᄙ.ᓶ)
+                            if (targetType != null && targetType.Kind == CoreModel.TypeKind.ᓶ)
                             {
                                 if (!EmitNode(context, member.Instance, EmitMode.get_value))
                                     return false;
@@ -691,7 +690,7 @@ namespace App.Codegen
                         // The +1 here is offset by the -2 after the access, together with the
                         // shared update at the end.
                         context.AdjustStack(1);
-                        と target = context.Module.GetFieldRef(targetType, member.Member);
+                        IMemberReference target = context.Module.GetFieldRef(targetType, member.Member);
                         if (target == null)
                         {
                             context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
@@ -701,7 +700,7 @@ namespace App.Codegen
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
                         if (member.Member.IsVolatile)
-                            context.Builder.EmitOperation(ベ.Volatile);
+                            context.Builder.EmitOperation(Operation.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
                         // as a value regardless of mode.
@@ -752,7 +751,7 @@ namespace App.Codegen
                         int[] bounds;
                         // Nested multi-dimensional arrays are accessed through the array type's
                         // generated get, set and address methods.
-                        if (type.Kind == ᄙ.ᓵ && NeedsNestedArray(type))
+                        if (type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type))
                         {
                             if (mode != EmitMode.set_value)
                             {
@@ -774,9 +773,9 @@ namespace App.Codegen
                                     indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
                                     // Each index must be ordinal: an integer kind, an enum, or a
                                     // kind whose code is 1 or 2.
-                                    if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
+                                    if (indexType == null || !Helpers.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
                                     {
-                                        context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
                                     }
 
@@ -786,7 +785,7 @@ namespace App.Codegen
                                     // Indices whose kind code is not 7 are converted with EmitConvert before
                                     // use.
                                     if (indexType.TypeCode != 7)
-                                        context.Builder.EmitConvert(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                                     // Non-zero low bounds are subtracted, so the index is
                                     // zero-based. For example, with a low bound of 5, an index of
@@ -796,7 +795,7 @@ namespace App.Codegen
                                         context.AdjustStack(1);
                                         ((IStackBuilder)context.Builder).EmitInt32(boundsExpr[index]);
                                         context.AdjustStack(-1);
-                                        context.Builder.EmitOperation(ベ.Sub);
+                                        context.Builder.EmitOperation(Operation.Sub);
                                     }
                                 }
                             }
@@ -845,9 +844,9 @@ namespace App.Codegen
 
                                 bounds = type.LowBounds;
                                 type = context.Resolver.GetArgumentType(context.Scope, arrayAccess[0]);
-                                if (type == null || !ڇ.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
+                                if (type == null || !Helpers.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
                                 {
-                                    context.Resolver.AddDiagnostic(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    context.Resolver.AddDiagnostic(arrayAccess[0], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
                                 }
 
@@ -856,7 +855,7 @@ namespace App.Codegen
                                 // bound of 5 pushes 2.
                                 if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
                                 {
-                                    ((IStackBuilder)context.Builder).EmitInt32(((ᅀ)arrayAccess[0]).Value.AsInt32 - bounds[0]);
+                                    ((IStackBuilder)context.Builder).EmitInt32(((CodeModel.ConstantInitializer)arrayAccess[0]).Value.AsInt32 - bounds[0]);
                                     context.AdjustStack(1);
                                 }
                                 else
@@ -865,12 +864,12 @@ namespace App.Codegen
                                         return false;
 
                                     if (type.TypeCode != 7)
-                                        context.Builder.EmitConvert(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                                     if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
                                     {
                                         ((IStackBuilder)context.Builder).EmitInt32(bounds[0]);
-                                        context.Builder.EmitOperation(ベ.Sub);
+                                        context.Builder.EmitOperation(Operation.Sub);
                                         context.AdjustStack(1);
                                         context.AdjustStack(-1);
                                     }
@@ -969,7 +968,7 @@ namespace App.Codegen
 
                         // Non-positional parameters hold an address, so get modes dereference it
                         // and stores go through it.
-                        var outerParameter = !(context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional);
+                        var outerParameter = !(context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ParameterMode.Positional);
                         if (outerParameter)
                         {
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
@@ -1096,7 +1095,7 @@ namespace App.Codegen
                 case ValueKind.ᘇ:
                     // A var or out parameter is stored through the address it holds (EmitNode's set
                     // path), pushed as its address is read.
-                    return context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
+                    return context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ParameterMode.Positional || EmitNode(context, node, EmitMode.get_or_address);
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
@@ -1136,8 +1135,8 @@ namespace App.Codegen
 
                         // The array and its zero-based native-int indices, as EmitNode's get path
                         // pushes them; set_value then calls the array's setter or stores the element.
-                        int[] bounds = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
-                        int count = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
+                        int[] bounds = type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
+                        int count = type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
                         if (arrayAccess.Count != count)
                         {
                             context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
@@ -1150,9 +1149,9 @@ namespace App.Codegen
                         for (int index = 0; index < count; index++)
                         {
                             TypeReference indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
-                            if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
+                            if (indexType == null || !Helpers.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
                             {
-                                context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                 return false;
                             }
 
@@ -1160,14 +1159,14 @@ namespace App.Codegen
                                 return false;
 
                             if (indexType.TypeCode != 7)
-                                context.Builder.EmitConvert(ヵ.ヶ);
+                                context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                             if (bounds != null && index < bounds.Length && bounds[index] != 0)
                             {
                                 context.AdjustStack(1);
                                 ((IStackBuilder)context.Builder).EmitInt32(bounds[index]);
                                 context.AdjustStack(-1);
-                                context.Builder.EmitOperation(ベ.Sub);
+                                context.Builder.EmitOperation(Operation.Sub);
                             }
                         }
 
@@ -1424,7 +1423,7 @@ namespace App.Codegen
                         }
                         if (!CodeGenerator.EmitImplicitConversion(context, ((YieldStatement)statement).Value, context.Scope.ClosureClass.Current)
                             || !SetState(context, number)
-                            || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
+                            || !EmitStatement(context, new ReferenceTemp(statement, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
                             return false;
                         context.Builder.SetCodeGen(context.GetLabel(statement));
                         context.Resumes.Add(new System.Collections.Generic.KeyValuePair<int, object>(number, context.GetLabel(statement)));
@@ -1444,7 +1443,7 @@ namespace App.Codegen
         /// <summary>@State := state (-1: running or ended, which GetEnumerator, testing for 0, does not hand out again).</summary>
         private static Boolean SetState(EmitContext context, int state)
         {
-            return CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
+            return CodeGenerator.EmitImplicitConversion(context, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
         }
 
         /// <summary>
@@ -1494,7 +1493,7 @@ namespace App.Codegen
         /// <summary>A jump to label when @State compares (kind) true with state.</summary>
         private static Boolean EmitStateTest(EmitContext context, int state, OperatorKind kind, object label)
         {
-            var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(context.Scope), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), kind, false);
+            var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(context.Scope), new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), state), kind, false);
             if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
                 return false;
             context.HasBranches = true;
@@ -1584,7 +1583,7 @@ namespace App.Codegen
             var atLast = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, last, OperatorKind.NotEqual, false);
             if (atLast == null || !EmitCondition(context, atLast, end))
                 return false;
-            var step = loop.Result ?? new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1);
+            var step = loop.Result ?? new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), 1);
             var stepped = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, step, loop.IsSimple ? OperatorKind.Subtract : OperatorKind.Add, false);
             if (stepped == null || !CodeGenerator.EmitImplicitConversion(context, stepped, loop.Right))
                 return false;
@@ -1872,7 +1871,7 @@ namespace App.Codegen
             var indexValue = index == null ? null : index.Value;
             if (index != null && index.Value == null)
                 index.Value = Temp(context, index.Type);
-            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
+            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new CodeModel.ConstantInitializer(index.Type, 0), index.Value))
                 return false;
 
             Func<bool> rounds = () =>
@@ -1916,7 +1915,7 @@ namespace App.Codegen
                     || !EmitLoopBody(context, loop.Statement, end, next))
                     return false;
                 context.Builder.SetCodeGen(next);
-                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
+                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
                     return false;
                 context.Builder.EmitBranch(ScopeKind.Always, top);
                 context.Builder.SetCodeGen(end);
