@@ -70,7 +70,7 @@ namespace App.Codegen
                         }
                         // The block's statements are emitted first, and its result expression is
                         // then loaded as a value.
-                        ㅐ.ㅑ(((BlockNode)node).Prelude, context);
+                        ㅐ.EmitStatement(context, ((BlockNode)node).Prelude);
                         return EmitNode(context, ((BlockNode)node).ResultExpression, EmitMode.get_value);
                     }
 
@@ -135,10 +135,10 @@ namespace App.Codegen
                         type = context.Resolver.GetArgumentType(context.Scope, node);
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
-                            // The ㆺ pre-pass runs on both operands before either is emitted. The
+                            // The PrepareNode pre-pass runs on both operands before either is emitted. The
                             // second operand is then pushed before the first, so the order of the
                             // two EmitNode calls matters.
-                            if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                            if (!PrepareNode(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !PrepareNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                 return false;
 
                             // The two operands are combined into one address. The depth drops by 1
@@ -150,7 +150,7 @@ namespace App.Codegen
                         else
                             if (mode == EmitMode.get_or_address)
                             {
-                                if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                                if (!PrepareNode(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !PrepareNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
                                 context.Builder.EmitOperation(Operation.ݯ);
@@ -249,7 +249,7 @@ namespace App.Codegen
 
                 case ValueKind.Cast:{
                         // The operand is emitted as a value before anything is cast.
-                        if (!ㆺ(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
+                        if (!PrepareNode(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
                             return false;
 
                         TypeReference operandType = context.Resolver.GetArgumentType(context.Scope, ((CastExpression)node).Operand);
@@ -326,7 +326,7 @@ namespace App.Codegen
 
                 case ValueKind.ᘏ:{
                         if (mode == EmitMode.get_value)
-                            context.Builder.EmitTypeOf(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
+                            context.Builder.EmitTypeOf(context.Module.GetTypeRef(((ParameterExpression)node).Type));
                         else
                         {
                             context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
@@ -549,7 +549,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        context.Builder.EmitSizeOf(context.Module.GetTypeRef(((ReturnExpression)node).ԛ));
+                        context.Builder.EmitSizeOf(context.Module.GetTypeRef(((ReturnExpression)node).Type));
                         break;
                     }
 
@@ -567,7 +567,7 @@ namespace App.Codegen
                             context.Builder.EmitConvert(ConversionTarget.ヾ);
                         }
                         else
-                            context.Builder.ァ();
+                            context.Builder.EmitNull();
 
                         break;
                     }
@@ -660,9 +660,9 @@ namespace App.Codegen
                         // the receiver is emitted here.
                         if (mode != EmitMode.set_value)
                         {
-                            // The ㅼ pre-step runs before the receiver is emitted, and the matching
-                            // ㅿ step runs after the access.
-                            if (!ㅼ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                            // The BeginConditionalAssignment pre-step runs before the receiver is emitted, and the matching
+                            // EndConditionalAssignment step runs after the access.
+                            if (!BeginConditionalAssignment(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
                                 return false;
 
                             // For a receiver whose type is of kind ᓶ, the value is loaded and then
@@ -714,7 +714,7 @@ namespace App.Codegen
 
                         context.AdjustStack(-2);
                         if (mode != EmitMode.set_value)
-                            if (!ㅿ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                            if (!EndConditionalAssignment(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
                                 return false;
 
                         break;
@@ -736,7 +736,7 @@ namespace App.Codegen
                             }
                             else
                             {
-                                if (!ㆺ(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
+                                if (!PrepareNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
@@ -974,7 +974,7 @@ namespace App.Codegen
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
                                 context.Builder.EmitLoadArgument(index, false);
-                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].Type));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
@@ -984,7 +984,7 @@ namespace App.Codegen
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
                                     context.AdjustStack(-1);
-                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].Type));
                                 }
                         }
                         else
@@ -1027,7 +1027,7 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AssignmentTarget)node).Source, mode))
                                 return false;
 
-                            if (!ㅾ(context, (AssignmentTarget)node))
+                            if (!EmitNullCheck(context, (AssignmentTarget)node))
                                 return false;
 
                             return true;
@@ -1184,12 +1184,6 @@ namespace App.Codegen
             return true;
         }
 
-        /// <summary>ExpressionPumper's name for PrepareNode.</summary>
-        internal static Boolean ㆺ(EmitContext context, ExpressionNode node, EmitMode mode)
-        {
-            return PrepareNode(context, node, mode);
-        }
-
         /// <summary>ILMethods' name for PrepareNode (before an argument or a named member's value is emitted).</summary>
         internal static Boolean ResolveNode(EmitContext context, ExpressionNode node, EmitMode mode)
         {
@@ -1197,22 +1191,22 @@ namespace App.Codegen
         }
 
         /// <summary>
-        /// The steps around a call, as around a member access (ㅼ/ㅿ): a call on a conditional
+        /// The steps around a call, as around a member access (BeginConditionalAssignment/EndConditionalAssignment): a call on a conditional
         /// receiver (x?.f()) gets its null-test labels before and its join after.
         /// </summary>
         internal static Boolean EmitCallPrologue(EmitContext context, CallNode call, bool isAddress)
         {
-            return ㅼ(context, call, isAddress);
+            return BeginConditionalAssignment(context, call, isAddress);
         }
 
         internal static Boolean EmitCallEpilogue(EmitContext context, CallNode call, bool isAddress)
         {
-            return ㅿ(context, call, isAddress);
+            return EndConditionalAssignment(context, call, isAddress);
         }
     }
 
     /// <summary>
-    /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
+    /// The statement emitter (ExpressionPumper's ㅐ.EmitStatement: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
     /// with, using and locking, try with its except (and where filters) and finally parts, exit,
@@ -1221,11 +1215,6 @@ namespace App.Codegen
     /// </summary>
     internal static class ㅐ
     {
-        internal static Boolean ㅑ(CodeModel.ElementBase2 statement, EmitContext context)
-        {
-            return EmitStatement(context, statement);
-        }
-
         internal static Boolean EmitStatement(EmitContext context, CodeModel.ElementBase2 statement)
         {
             if (statement == null)

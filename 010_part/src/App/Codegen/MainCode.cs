@@ -2,22 +2,6 @@ using System;
 
 namespace App.Codegen {
     using CoreModel;using OpCode = Metadata.OpCode;using LookupFlags = CoreModel.TypeFindMethodsMask;using ConstantValueNode = CodeModel.ConstantInitializer;internal partial class CodeGenerator{
-		/// <summary>
-		/// Sets up the labels for one conditional assignment. It links a chained target to the one
-		/// before it, then attaches a ConversionInfo to the target unless it already has one. It
-		/// always returns true.
-		/// </summary>
-		// ExpressionPumper's names for the pre- and post-steps around a member access (x?.y).
-		internal static bool ㅼ(EmitContext context, ExpressionRef expression, bool isResolved)
-		{
-			return BeginConditionalAssignment(context, expression, isResolved);
-		}
-
-		internal static bool ㅿ(EmitContext context, ExpressionRef expression, bool keepValue)
-		{
-			return EndConditionalAssignment(context, expression, keepValue);
-		}
-
 		// ExpressionEmitter's name for EmitNumericConversion (false: no built-in conv applies, the caller falls back);
 		// a Single or Double made the other (implicitly: a value cast from either is refused) takes its conv as an integer does.
 		internal static bool EmitBuiltinConversion(EmitContext context, TypeReference source, TypeReference target)
@@ -25,12 +9,11 @@ namespace App.Codegen {
 			return EmitNumericConversion(context, Helpers.IsFloatKind(source.TypeCode) && Helpers.IsFloatKind(target.TypeCode) ? null : source, target);
 		}
 
-		// ExpressionPumper's name for EmitNullCheck (a wrapped receiver x?. just emitted).
-		internal static bool ㅾ(EmitContext context, AssignmentTarget target)
-		{
-			return EmitNullCheck(context, target);
-		}
-
+		/// <summary>
+		/// Sets up the labels for one conditional assignment. It links a chained target to the one
+		/// before it, then attaches a ConversionInfo to the target unless it already has one. It
+		/// always returns true.
+		/// </summary>
 		internal static bool BeginConditionalAssignment(EmitContext context, ExpressionRef expression, bool isResolved)
 		{
 			AssignmentTarget target = expression.Target as AssignmentTarget;
