@@ -353,10 +353,10 @@ public class StatementEmitterTests
         builder.BeginCode(context);
         // as ModuleEmitter.EmitBody: exit jumps to the end, where Result is returned
         context.ExitLabel = builder.GetCodeGen();
-        Assert.True(ㅐ.EmitStatement(context, body));
+        Assert.True(StatementEmitter.EmitStatement(context, body));
         builder.SetCodeGen(context.ExitLabel);
         context.ExitLabel = null;
-        Assert.True(ㅐ.EmitStatement(context, new ReferenceTemp(body, null)));
+        Assert.True(StatementEmitter.EmitStatement(context, new ReferenceTemp(body, null)));
         builder.SetMaxStack(context.MaxStack);
         // the locals, with the temporaries the emitter declared
         var declared = new ParameterTypeBuilder[method.Locals.Count];

@@ -70,7 +70,7 @@ namespace App.Codegen
                         }
                         // The block's statements are emitted first, and its result expression is
                         // then loaded as a value.
-                        ㅐ.EmitStatement(context, ((BlockNode)node).Prelude);
+                        StatementEmitter.EmitStatement(context, ((BlockNode)node).Prelude);
                         return EmitNode(context, ((BlockNode)node).ResultExpression, EmitMode.get_value);
                     }
 
@@ -1206,14 +1206,14 @@ namespace App.Codegen
     }
 
     /// <summary>
-    /// The statement emitter (ExpressionPumper's ㅐ.EmitStatement: a block expression's statements, run
+    /// The statement emitter (ExpressionPumper's StatementEmitter.EmitStatement: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
     /// with, using and locking, try with its except (and where filters) and finally parts, exit,
     /// raise, break, continue, goto and labels, and an iterator's yield (a resume point of its
     /// MoveNext). A statement it cannot emit is reported as an internal error (S + its kind).
     /// </summary>
-    internal static class ㅐ
+    internal static class StatementEmitter
     {
         internal static Boolean EmitStatement(EmitContext context, CodeModel.ElementBase2 statement)
         {

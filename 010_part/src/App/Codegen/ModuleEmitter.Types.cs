@@ -6,7 +6,7 @@ namespace App.Codegen
     /// <summary>
     /// The walk that hands the compiled project's source types to the back end: each type (nested
     /// ones inside their owner) with its base type, interfaces and generic parameters, then their
-    /// fields and method signatures, then the method bodies (ㅐ.EmitStatement), and the entry point
+    /// fields and method signatures, then the method bodies (StatementEmitter.EmitStatement), and the entry point
     /// of an executable. Each member's handle goes into its Payload, where GetTypeRef,
     /// GetMethodRef and GetFieldRef find it.
     /// </summary>
@@ -302,11 +302,11 @@ namespace App.Codegen
             builder.BeginCode(context);
             // exit jumps to the body's end (a leave out of a try block), where Result is returned
             context.ExitLabel = builder.GetCodeGen();
-            if (!ㅐ.EmitResumePoints(context, method, () => ㅐ.EmitStatement(context, method.Body)))
+            if (!StatementEmitter.EmitResumePoints(context, method, () => StatementEmitter.EmitStatement(context, method.Body)))
                 return false;
             builder.SetCodeGen(context.ExitLabel);
             context.ExitLabel = null;
-            if (!ㅐ.EmitStatement(context, new ReferenceTemp(method.Body, null)))
+            if (!StatementEmitter.EmitStatement(context, new ReferenceTemp(method.Body, null)))
                 return false;
             builder.AddLocals(method.Locals.Count);
             for (int i = 0; i < method.Locals.Count; i++)
