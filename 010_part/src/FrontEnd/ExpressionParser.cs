@@ -626,13 +626,13 @@ namespace FrontEnd
         case TokenKind.CharCode:
             Result = new CodeModel.ConstantInitializer();
             scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
-            ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.Session.Tokenizer.ڞ);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseIntegerLiteral(scope, scope.Session.Tokenizer.KeyOrText);
             scope.Session.Tokenizer.Next();
             break;
         case TokenKind.RealLiteral:
             Result = new CodeModel.ConstantInitializer();
             scope.Session.Tokenizer.MarkStart((CoreModel.SourceLocation)Result.Position);
-            ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.Session.Tokenizer.ڞ);
+            ((CodeModel.ConstantInitializer)Result).Value = ParseDoubleLiteral(scope, scope.Session.Tokenizer.KeyOrText);
             scope.Session.Tokenizer.Next();
             break;
         case TokenKind.New:
@@ -809,7 +809,7 @@ namespace FrontEnd
       // looked up under the reserved name that starts with the NUL character.
       if ((scope.Session.Tokenizer.Token == TokenKind.Identifier) || (scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor))
       {
-        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0Create" : scope.Session.Tokenizer.Text),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0CREATE" : scope.Session.Tokenizer.ڞ),scope.Method.DeclaringType.ParentType,ref target))
+        switch (MemberResolver2.FindMemberInHierarchy(scope,(target.ValueKind == CoreModel.ValueKind.TypeName),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0Create" : scope.Session.Tokenizer.Text),((scope.Session.Tokenizer.Token == TokenKind.Create) || (scope.Session.Tokenizer.Token == TokenKind.Constructor) ? "\0CREATE" : scope.Session.Tokenizer.KeyOrText),scope.Method.DeclaringType.ParentType,ref target))
         {
           case (CoreModel.ResolveResult)2:
             return null;
@@ -903,7 +903,7 @@ namespace FrontEnd
           }
 
           lastWasString = true;
-          part = scope.Session.Tokenizer.ڞ;
+          part = scope.Session.Tokenizer.KeyOrText;
           if (part.Length > 0 && part[0] == '"')
           {
             quoted = true;
@@ -927,7 +927,7 @@ namespace FrontEnd
         else
         {
           lastWasString = false;
-          part = CoreModel.Helpers.UnquoteRun(scope.Session.Tokenizer.ڞ);
+          part = CoreModel.Helpers.UnquoteRun(scope.Session.Tokenizer.KeyOrText);
           if (part == null)
           {
             scope.Host.HasFatalError = true;
@@ -1218,7 +1218,7 @@ namespace FrontEnd
         if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
         {
           scope.Session.Tokenizer.SavePosition();
-          clause.UpperName = scope.Session.Tokenizer.ڞ;
+          clause.UpperName = scope.Session.Tokenizer.KeyOrText;
           clause.Name = scope.Session.Tokenizer.Text;
           scope.Session.Tokenizer.Next();
           if (scope.Session.Tokenizer.Token == TokenKind.Colon)
@@ -1402,7 +1402,7 @@ namespace FrontEnd
             return null;
           }
 
-          names[0] = scope.Session.Tokenizer.ڞ;
+          names[0] = scope.Session.Tokenizer.KeyOrText;
           names[1] = scope.Session.Tokenizer.Text;
 
           if ((type.GetNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null) && (type.GetGenericNestedClass(CoreModel.Helpers.GetTypeRelation((CoreModel.ResolutionContext)scope,type,false),names[0]) == null))
@@ -1815,7 +1815,7 @@ namespace FrontEnd
           if (scope.Session.Tokenizer.Token == TokenKind.Identifier)
           {
             var name = scope.Session.Tokenizer.Text;
-            var text = scope.Session.Tokenizer.ڞ;
+            var text = scope.Session.Tokenizer.KeyOrText;
             scope.Session.Tokenizer.Next();
             if (scope.Session.Tokenizer.Token != TokenKind.Assign)
             {

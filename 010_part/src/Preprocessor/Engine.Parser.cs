@@ -230,7 +230,7 @@ namespace CoreModel
 
         // The names FrontEnd/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
         // An identifier's key (Key); any other token's text as written (a string or number literal).
-        public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
+        public string KeyOrText { get { return Token == TokenKind.Identifier ? Key : Text; } }
 
         /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
         public void MarkStart(SourceLocation place)
