@@ -371,7 +371,7 @@ namespace CodeCompletion
                 {
                     continue;
                 }
-                CoreModel.TypeReference owner = base.ᑷ(type, (CoreModel.ᄐ)member);
+                CoreModel.TypeReference owner = base.GetDeclaringInstance(type, (CoreModel.ITypedMember)member);
                 // An earlier member counts as a duplicate when its parameter count, generic count,
                 // result type, and each parameter's modifier and type all match once instantiated
                 // on the owner. The later one is then dropped, so the first occurrence is the one
@@ -379,7 +379,7 @@ namespace CodeCompletion
                 for (int k = 0; k < i; k++)
                 {
                     CoreModel.MethodSymbol other = members.GetItem(k);
-                    CoreModel.TypeReference otherOwner = base.ᑷ(type, (CoreModel.ᄐ)other);
+                    CoreModel.TypeReference otherOwner = base.GetDeclaringInstance(type, (CoreModel.ITypedMember)other);
                     if (other.ParameterCount != member.ParameterCount)
                     {
                         continue;
@@ -459,7 +459,7 @@ namespace CodeCompletion
                     sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
                     sb.Append(": ");
                     sb.Append(FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, parameter.Type)));
-                    CoreModel.ConstantValue initializer = parameter.ሎ;
+                    CoreModel.ConstantValue initializer = parameter.DefaultConstant;
                     if (initializer != null)
                     {
                         sb.Append(" := ");
@@ -506,7 +506,7 @@ namespace CodeCompletion
             CoreModel.TypeReference result = default(CoreModel.TypeReference);
             if (type == null) return result;
             name = CoreModel.Helpers.ToUpperFast(name);
-            if (type.HasVar(visibility, name)) return ((CoreModel.ᄐ)type.GetVar(visibility, name)).__n5c170a7018a7fcda34b16d5b;
+            if (type.HasVar(visibility, name)) return ((CoreModel.ITypedMember)type.GetVar(visibility, name)).Type;
             CoreModel.MethodList values = new CoreModel.MethodList();
             type.GetProperties(visibility, name, true, values);
             for (int i = values.Count - 1; i >= 0; i--)
@@ -582,7 +582,7 @@ namespace CodeCompletion
             {
                 return false;
             }
-            CoreModel.MethodSymbol invoke = CoreModel.OverloadResolver.ᒛ(base.InstantiateGenerics(owner, genericArgs, delegateType));
+            CoreModel.MethodSymbol invoke = CoreModel.OverloadResolver.GetDelegateInvoke(base.InstantiateGenerics(owner, genericArgs, delegateType));
             if ((invoke == null) || (invoke.ParameterCount != method.䌦.ᆗ.Count))
             {
                 return false;

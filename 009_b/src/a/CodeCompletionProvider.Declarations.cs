@@ -253,7 +253,7 @@ namespace CodeCompletion
       GenericInstance wrapper = delegateType as GenericInstance;
       if (!delegateType.IsDelegate && wrapper != null && wrapper.TypeArguments.Count == 1) delegateType = wrapper.TypeArguments[0];
       if (delegateType == null || !delegateType.IsDelegate) return false;
-      MethodSymbol invoke = OverloadResolver.ᒛ(InstantiateGenerics(ownerType, genericArgs, delegateType));
+      MethodSymbol invoke = OverloadResolver.GetDelegateInvoke(InstantiateGenerics(ownerType, genericArgs, delegateType));
       if (invoke == null) return false;
       CompilerCore.ImplicitSelectorValue implicitSelector = selector as CompilerCore.ImplicitSelectorValue;
       if (implicitSelector != null)
@@ -323,8 +323,8 @@ namespace CodeCompletion
       {
         get
         {
-          ᄐ member = entry.Target as ᄐ;
-          if (member != null) return member.__n5c170a7018a7fcda34b16d5b;
+          ITypedMember member = entry.Target as ITypedMember;
+          if (member != null) return member.Type;
           IProperty property = entry.Target as IProperty;
           if (property != null && property.ReadMethod != null && property.ReadMethod.Result != null) return property.ReadMethod.Result.Type;
           return null;

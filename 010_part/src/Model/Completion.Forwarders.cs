@@ -3,7 +3,7 @@ namespace CoreModel
     public partial class ParameterSymbol
     {
         /// <summary>The constant a parameter's default is (its DefaultValue's value); null without a constant default.</summary>
-        public ConstantValue ሎ
+        public ConstantValue DefaultConstant
         {
             get
             {
@@ -16,7 +16,7 @@ namespace CoreModel
     public partial class OverloadResolver
     {
         /// <summary>A delegate type's Invoke method; null when the type has none or several.</summary>
-        public static MethodSymbol ᒛ(TypeReference delegateType)
+        public static MethodSymbol GetDelegateInvoke(TypeReference delegateType)
         {
             if (delegateType == null) return null;
             MethodList methods = new MethodList();
@@ -33,16 +33,16 @@ namespace CoreModel
     /// A member as the code model's hint and lookup code reads it (a method, field, property or
     /// event): the type that declares it and its own type (a field's type, a method's result).
     /// </summary>
-    public interface ᄐ
+    public interface ITypedMember
     {
         TypeReference DeclaringType { get; }
-        TypeReference __n5c170a7018a7fcda34b16d5b { get; }
+        TypeReference Type { get; }
     }
 
-    public abstract partial class MemberDefinition : ᄐ
+    public abstract partial class MemberDefinition : ITypedMember
     {
         /// <summary>The member's own type (TypedSymbol.Type: a field's type, a method's result); null for a member without one.</summary>
-        TypeReference ᄐ.__n5c170a7018a7fcda34b16d5b
+        TypeReference ITypedMember.Type
         {
             get
             {
@@ -59,7 +59,7 @@ namespace CoreModel
         /// type that type derives from or implements (FindGenericInstance), so the member's
         /// parameter and result types instantiate on it; else type itself.
         /// </summary>
-        public TypeReference ᑷ(TypeReference type, ᄐ member)
+        public TypeReference GetDeclaringInstance(TypeReference type, ITypedMember member)
         {
             if (type == null || member == null || member.DeclaringType == null) return type;
             TypeReference declaring = member.DeclaringType.GenInstType ?? member.DeclaringType;

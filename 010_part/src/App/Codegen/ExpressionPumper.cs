@@ -341,7 +341,7 @@ namespace App.Codegen
                         IReference method;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee) as GenericInstance;
+                            owner = context.Resolver.GetDeclaringInstance(((CallExpression)node).Receiver, (ITypedMember)((CallExpression)node).Callee) as GenericInstance;
                             method = context.Module.GetMethodRef(owner, ((CallExpression)node).Callee);
                             // A missing method means the element was removed while something still
                             // refers to it. This is reported with the callee's name.
@@ -376,7 +376,7 @@ namespace App.Codegen
                         IMemberReference field;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value) as GenericInstance;
+                            owner = context.Resolver.GetDeclaringInstance(((AssignmentExpression)node).Target, (ITypedMember)((AssignmentExpression)node).Value) as GenericInstance;
                             // The +2 and -2 pair cancel out, the same as in the method case above.
                             context.AdjustStack(2);
                             context.AdjustStack(-2);
@@ -1973,7 +1973,7 @@ namespace App.Codegen
         private static void EmitInstanceCall(EmitContext context, TypeReference owner, MethodSymbol method, bool virtualCall)
         {
             // the method as a member of the instance of its (generic) declaring type the owner is or implements
-            var instance = context.Resolver.ᑷ(owner, method) as GenericInstance;
+            var instance = context.Resolver.GetDeclaringInstance(owner, method) as GenericInstance;
             if (instance != null && !OverloadResolver.IsSameType(instance.GenInstType, method.DeclaringType, false))
                 instance = null;
             var reference = context.Module.GetMethodRef(instance, method);

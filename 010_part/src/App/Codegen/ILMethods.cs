@@ -456,7 +456,7 @@ namespace App.Codegen
             {
                 call.Kind = CallKind.Direct;
             }
-            IReference methodRef = context.Module.GetMethodRef(call.Kind == CallKind.Extension ? null : context.Resolver.ᑷ(call.SelfType, method) as GenericInstance, method); // an extension method is its static class's, not the receiver's
+            IReference methodRef = context.Module.GetMethodRef(call.Kind == CallKind.Extension ? null : context.Resolver.GetDeclaringInstance(call.SelfType, method) as GenericInstance, method); // an extension method is its static class's, not the receiver's
             if (methodRef == null)
             {
                 context.Resolver.ReportError(call, OpCode.UnknownMember, method.ToString());
