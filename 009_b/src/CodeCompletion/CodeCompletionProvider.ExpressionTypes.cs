@@ -470,7 +470,7 @@ namespace CodeCompletion
                 string caption = "";
                 if (member.Kind == CoreModel.MethodKind2.Constructor)
                 {
-                    caption = CoreModel.Helpers.գ(type);
+                    caption = CoreModel.OverloadResolver.GetTypeName(type);
                 }
                 else if (node.NodeType == ParseTree.MessageCode.ntMethodImpl)
                 {

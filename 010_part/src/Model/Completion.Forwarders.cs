@@ -71,15 +71,6 @@ namespace CoreModel
 
 namespace CoreModel
 {
-    public sealed partial class Helpers
-    {
-        /// <summary>A type's name as a constructor's hint caption shows it (OverloadResolver.GetTypeName).</summary>
-        public static string գ(TypeReference type)
-        {
-            return OverloadResolver.GetTypeName(type);
-        }
-    }
-
     public partial class OverloadResolver
     {
         /// <summary>The name of a type as seen from owner (its generic parameters put in from owner: InstantiateGenerics).</summary>
