@@ -1,28 +1,9 @@
 namespace CoreModel
 {
-    /// <summary>
-    /// A named symbol as the code model's signature builder reads it (a method or a parameter):
-    /// the name as written and its upper-case form, which keyword lookups key by.
-    /// </summary>
-    public interface ᄓ
+    public partial class ParameterSymbol
     {
-        string __n0f13580e8ceb19f112cc8606 { get; }
-        string ᇒ { get; }
-    }
-
-    public partial class MethodSymbol : ᄓ
-    {
-        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
-        string ᄓ.ᇒ { get { return UpperName; } }
-    }
-
-    public partial class ParameterSymbol : ᄓ
-    {
-        string ᄓ.__n0f13580e8ceb19f112cc8606 { get { return Name; } }
-        string ᄓ.ᇒ { get { return UpperName; } }
-
         /// <summary>The constant a parameter's default is (its DefaultValue's value); null without a constant default.</summary>
-        public ConstantValue ሎ
+        public ConstantValue DefaultConstant
         {
             get
             {
@@ -35,7 +16,7 @@ namespace CoreModel
     public partial class OverloadResolver
     {
         /// <summary>A delegate type's Invoke method; null when the type has none or several.</summary>
-        public static MethodSymbol ᒛ(TypeReference delegateType)
+        public static MethodSymbol GetDelegateInvoke(TypeReference delegateType)
         {
             if (delegateType == null) return null;
             MethodList methods = new MethodList();
@@ -52,16 +33,16 @@ namespace CoreModel
     /// A member as the code model's hint and lookup code reads it (a method, field, property or
     /// event): the type that declares it and its own type (a field's type, a method's result).
     /// </summary>
-    public interface ᄐ
+    public interface ITypedMember
     {
         TypeReference DeclaringType { get; }
-        TypeReference __n5c170a7018a7fcda34b16d5b { get; }
+        TypeReference Type { get; }
     }
 
-    public abstract partial class MemberDefinition : ᄐ
+    public abstract partial class MemberDefinition : ITypedMember
     {
         /// <summary>The member's own type (TypedSymbol.Type: a field's type, a method's result); null for a member without one.</summary>
-        TypeReference ᄐ.__n5c170a7018a7fcda34b16d5b
+        TypeReference ITypedMember.Type
         {
             get
             {
@@ -78,7 +59,7 @@ namespace CoreModel
         /// type that type derives from or implements (FindGenericInstance), so the member's
         /// parameter and result types instantiate on it; else type itself.
         /// </summary>
-        public TypeReference ᑷ(TypeReference type, ᄐ member)
+        public TypeReference GetDeclaringInstance(TypeReference type, ITypedMember member)
         {
             if (type == null || member == null || member.DeclaringType == null) return type;
             TypeReference declaring = member.DeclaringType.GenInstType ?? member.DeclaringType;
@@ -90,15 +71,6 @@ namespace CoreModel
 
 namespace CoreModel
 {
-    public sealed partial class Helpers
-    {
-        /// <summary>A type's name as a constructor's hint caption shows it (OverloadResolver.GetTypeName).</summary>
-        public static string գ(TypeReference type)
-        {
-            return OverloadResolver.GetTypeName(type);
-        }
-    }
-
     public partial class OverloadResolver
     {
         /// <summary>The name of a type as seen from owner (its generic parameters put in from owner: InstantiateGenerics).</summary>

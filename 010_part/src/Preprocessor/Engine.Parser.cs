@@ -230,13 +230,10 @@ namespace CoreModel
 
         // The names FrontEnd/ExpressionParser.cs reads the engine under (scope.Session.Tokenizer.X).
         // An identifier's key (Key); any other token's text as written (a string or number literal).
-        public string ڞ { get { return Token == TokenKind.Identifier ? Key : Text; } }
-
-        /// <summary>Sets a node's place to the current token (ehu).</summary>
-        public void MarkStart(SourceLocation place) { ehu(place); }
+        public string KeyOrText { get { return Token == TokenKind.Identifier ? Key : Text; } }
 
         /// <summary>Sets a place (a node's position, or the node itself) to the current token.</summary>
-        public void ehu(SourceLocation place)
+        public void MarkStart(SourceLocation place)
         {
             if (place is SourcePosition)
                 MarkStart((SourcePosition)place);

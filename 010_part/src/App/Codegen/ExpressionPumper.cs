@@ -7,7 +7,6 @@ namespace App.Codegen
     using CoreModel;
     using Prirara.Compiler;
     using OpCode = Metadata.OpCode;
-    using ᅀ = CodeModel.ConstantInitializer;
 
     internal partial class CodeGenerator
     {
@@ -24,7 +23,7 @@ namespace App.Codegen
             // receives the null node itself, so no source position is available.
             if (node == null)
             {
-                context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
+                context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D03");
                 return false;
             }
 
@@ -42,7 +41,7 @@ namespace App.Codegen
                 // a void-to-any mismatch.
                 if (type == null)
                 {
-                    context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                    context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                     return false;
                 }
                 local = new ConstantHandle();
@@ -52,7 +51,7 @@ namespace App.Codegen
                     return false;
                 // The temporary is released immediately after its address is loaded. The slot may
                 // therefore be reused by later code while that address is still on the stack.
-                context.Builder.ゟ(local.LocalIndex, true);
+                context.Builder.EmitLoadLocal(local.LocalIndex, true);
                 context.Scope.ReleaseTemp(local.LocalIndex);
                 // This one push accounts for the address loaded just above.
                 context.AdjustStack(1);
@@ -61,24 +60,24 @@ namespace App.Codegen
             switch (node.ValueKind)
             {
                 case ValueKind.ᘣ:
-                    context.Resolver.ggm(node, OpCode.EcgUnquotingNotSupportedHere, "");
+                    context.Resolver.AddDiagnostic(node, OpCode.EcgUnquotingNotSupportedHere, "");
                     return false;
                 case ValueKind.ᘊ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The block's statements are emitted first, and its result expression is
                         // then loaded as a value.
-                        ㅐ.ㅑ(((BlockNode)node).Prelude, context);
+                        StatementEmitter.EmitStatement(context, ((BlockNode)node).Prelude);
                         return EmitNode(context, ((BlockNode)node).ResultExpression, EmitMode.get_value);
                     }
 
                 case ValueKind.ᗾ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         return EmitAssignment(context, (ConditionalExpression2)node);
@@ -89,12 +88,12 @@ namespace App.Codegen
                         // pinned first.
                         if (((ConstNode)node).RequiresPin)
                         {
-                            context.Resolver.ggm(node, OpCode.GenAddressOfMustBePinned, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenAddressOfMustBePinned, "");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The inner operand is emitted in address mode. If it cannot give an
@@ -113,7 +112,7 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AddressOfExpression)node).Operand, EmitMode.get_value))
                                 return false;
 
-                            context.Builder.ゲ(context.Module.GetTypeRef(type));
+                            context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -126,7 +125,7 @@ namespace App.Codegen
                                 // For a store, the address and the value are both taken off the
                                 // stack, so the depth drops by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(type));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -136,25 +135,25 @@ namespace App.Codegen
                         type = context.Resolver.GetArgumentType(context.Scope, node);
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
-                            // The ㆺ pre-pass runs on both operands before either is emitted. The
+                            // The PrepareNode pre-pass runs on both operands before either is emitted. The
                             // second operand is then pushed before the first, so the order of the
                             // two EmitNode calls matters.
-                            if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                            if (!PrepareNode(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !PrepareNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                 return false;
 
                             // The two operands are combined into one address. The depth drops by 1
                             // because two stack entries become one.
-                            context.Builder.Ԧ(ベ.ݯ);
+                            context.Builder.EmitOperation(Operation.ݯ);
                             context.AdjustStack(-1);
-                            context.Builder.ゲ(context.Module.GetTypeRef(type));
+                            context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(type));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
                             {
-                                if (!ㆺ(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !ㆺ(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
+                                if (!PrepareNode(context, ((AssignOpNode)node).Target, EmitMode.get_value) || !PrepareNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Value, EmitMode.get_value) || !EmitNode(context, ((AssignOpNode)node).Target, EmitMode.get_value))
                                     return false;
 
-                                context.Builder.Ԧ(ベ.ݯ);
+                                context.Builder.EmitOperation(Operation.ݯ);
                                 context.AdjustStack(-1);
                             }
                             else
@@ -162,7 +161,7 @@ namespace App.Codegen
                                 // A store consumes the address and the value, so the depth drops
                                 // by 2.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(type));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(type));
                             }
 
                         return true;
@@ -171,20 +170,20 @@ namespace App.Codegen
                 case ValueKind.ᘆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         // The temporary gets the node's type and is loaded by address. The
-                        // instruction emitted through ザ works on that address. The temporary is
+                        // instruction emitted through EmitInitObj works on that address. The temporary is
                         // then loaded as a value and released.
                         index = context.Scope.AllocateTemp(((NullableExpr)node).Type);
                         // The +1 and -1 record the address pushed and then consumed. The value
                         // pushed afterwards is counted in the shared update after the switch.
                         context.AdjustStack(1);
-                        context.Builder.ゟ(index, true);
-                        context.Builder.ザ(context.Module.GetTypeRef(((NullableExpr)node).Type));
+                        context.Builder.EmitLoadLocal(index, true);
+                        context.Builder.EmitInitObj(context.Module.GetTypeRef(((NullableExpr)node).Type));
                         context.AdjustStack(-1);
-                        context.Builder.ゟ(index, false);
+                        context.Builder.EmitLoadLocal(index, false);
                         context.Scope.ReleaseTemp(index);
                         break;
                     }
@@ -196,12 +195,12 @@ namespace App.Codegen
                         // is reported as an internal error.
                         if (arrayExpr.Storage == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenInternalError, "A01");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "A01");
                             return false;
                         }
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                         if (! (arrayExpr.Storage is Int32))
@@ -209,16 +208,16 @@ namespace App.Codegen
                             // Multi-dimensional arrays that need nested construction are created
                             // through a constructor that takes every dimension length. Other
                             // arrays use a single-length creation instruction.
-                            if (arrayExpr.Type.Kind == ᄙ.ᓵ && NeedsNestedArray(arrayExpr.Type))
+                            if (arrayExpr.Type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(arrayExpr.Type))
                             {
                                 // Every dimension length is pushed, so the depth rises by the
                                 // rank.
                                 context.AdjustStack(arrayExpr.Dimensions.Length);
                                 index = 0;
                                 for (; index < arrayExpr.Dimensions.Length; index++)
-                                    ((IStackBuilder)context.Builder).ィ(arrayExpr.Dimensions[index]);
+                                    ((IStackBuilder)context.Builder).EmitInt32(arrayExpr.Dimensions[index]);
 
-                                context.Builder.オ(RefKind.NewObject, context.Module.ᕼ(((ArrayType)arrayExpr.Type).Constructor));
+                                context.Builder.EmitCall(RefKind.NewObject, context.Module.GetMethodRef(((ArrayType)arrayExpr.Type).Constructor));
                                 // The constructor pops all the lengths and pushes one array, a net
                                 // change of 1 - rank. For example, with rank 3 the depth rises by
                                 // 3 and then falls by 2.
@@ -226,21 +225,21 @@ namespace App.Codegen
                             }
                             else
                             {
-                                ((IStackBuilder)context.Builder).ィ(arrayExpr.Count);
+                                ((IStackBuilder)context.Builder).EmitInt32(arrayExpr.Count);
                                 context.AdjustStack(1);
-                                context.Builder.シ(context.Module.GetTypeRef(arrayExpr.Type.SubType));
+                                context.Builder.EmitNewArray(context.Module.GetTypeRef(arrayExpr.Type.SubType));
                             }
-                            // The following ズ call presumably consumes the array and leaves the
+                            // The following EmitInitializeArray call presumably consumes the array and leaves the
                             // result, so this +1 is paired with that use.
                             context.AdjustStack(1);
-                            context.Builder.ズ(context.Module.GetTypeRef(arrayExpr.Type), arrayExpr.Storage);
+                            context.Builder.EmitInitializeArray(context.Module.GetTypeRef(arrayExpr.Type), arrayExpr.Storage);
                         }
                         else
                         {
                             // Storage already holds a local index here, so the value is loaded from that
                             // local. The local is then released, and Storage is cleared so that a second
                             // emission cannot reuse the released slot.
-                            context.Builder.ゟ((Int32)arrayExpr.Storage, false);
+                            context.Builder.EmitLoadLocal((Int32)arrayExpr.Storage, false);
                             context.Scope.ReleaseTemp((Int32)arrayExpr.Storage);
                             arrayExpr.Storage = null;
                         }
@@ -250,7 +249,7 @@ namespace App.Codegen
 
                 case ValueKind.Cast:{
                         // The operand is emitted as a value before anything is cast.
-                        if (!ㆺ(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
+                        if (!PrepareNode(context, ((CastExpression)node).Operand, EmitMode.get_value) || !EmitNode(context, ((CastExpression)node).Operand, EmitMode.get_value))
                             return false;
 
                         TypeReference operandType = context.Resolver.GetArgumentType(context.Scope, ((CastExpression)node).Operand);
@@ -261,7 +260,7 @@ namespace App.Codegen
                             if ((((CastExpression)node).Type != null ? ((CastExpression)node).Type : ((CastExpression)node).TargetType.DeclaringType) != operandType)
                                 context.Builder.EmitLoadType(context.Module.GetTypeRef(operandType));
 
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.EmitCall(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                         }
                         else
                         {
@@ -269,22 +268,22 @@ namespace App.Codegen
                             // be tested for null. The +1 and -1 cover the duplicate until the
                             // branch consumes it.
                             context.AdjustStack(1);
-                            context.Builder.Ԧ(ベ.Dup);
+                            context.Builder.EmitOperation(Operation.Dup);
                             object nullLabel = context.Builder.GetCodeGen();
                             object endLabel = context.Builder.GetCodeGen();
                             context.AdjustStack(-1);
                             // A null operand jumps to nullLabel, where the duplicate is popped and
                             // 0 is pushed, so the cast call is skipped for null.
-                            context.Builder.キ(ScopeKind.ㄅ, nullLabel);
+                            context.Builder.EmitBranch(ScopeKind.ㄅ, nullLabel);
                             // This flag is set whenever the null-guarded cast sequence is emitted.
                             context.HasBranches = true;
-                            context.Builder.オ(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.ᕼ(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
+                            context.Builder.EmitCall(((CastExpression)node).TargetType.IsVirtual ? RefKind.Virtual : RefKind.Direct, context.Module.GetMethodRef(((CastExpression)node).Type as GenericInstance, ((CastExpression)node).TargetType));
                             // The non-null path jumps over the null handler to endLabel, so both
                             // paths leave exactly one value on the stack.
-                            context.Builder.キ(ScopeKind.キ, endLabel);
+                            context.Builder.EmitBranch(ScopeKind.キ, endLabel);
                             context.Builder.SetCodeGen(nullLabel);
-                            context.Builder.Ԧ(ベ.Pop);
-                            ((IStackBuilder)context.Builder).ィ(0);
+                            context.Builder.EmitOperation(Operation.Pop);
+                            ((IStackBuilder)context.Builder).EmitInt32(0);
                             context.Builder.SetCodeGen(endLabel);
                         }
 
@@ -295,17 +294,17 @@ namespace App.Codegen
                         var call = (ExpressionWrapper)node;
                         if (call.Target.MethodKind == MethodKind.ᐒ)
                         {
-                            // For an indirect store, the first call is emitted through ゴ with the
+                            // For an indirect store, the first call is emitted through EmitMkRefAny with the
                             // element type. The inner expression is then stored in set_value mode.
                             if (mode == EmitMode.set_indirect)
                             {
-                                context.Builder.ゴ(context.Module.GetTypeRef(call.Target.Type));
+                                context.Builder.EmitMkRefAny(context.Module.GetTypeRef(call.Target.Type));
                                 if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.set_value))
                                     return false;
                             }
                             else
                                 if (mode == EmitMode.set_value)
-                                    context.Builder.サ(context.Module.GetTypeRef(call.Target.Type));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(call.Target.Type));
                                 else
                                 {
                                     if (!EmitNode(context, (ExpressionNode)call.Target.Value, EmitMode.get_value))
@@ -313,9 +312,9 @@ namespace App.Codegen
 
                                     // Get modes load through the element type. Only value modes
                                     // also dereference, and address mode keeps the reference.
-                                    context.Builder.コ(context.Module.GetTypeRef(call.Target.Type));
+                                    context.Builder.EmitRefAnyVal(context.Module.GetTypeRef(call.Target.Type));
                                     if (mode != EmitMode.get_or_address)
-                                        context.Builder.ゲ(context.Module.GetTypeRef(call.Target.Type));
+                                        context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(call.Target.Type));
                                 }
                         }
                         else
@@ -327,10 +326,10 @@ namespace App.Codegen
 
                 case ValueKind.ᘏ:{
                         if (mode == EmitMode.get_value)
-                            context.Builder.セ(context.Module.GetTypeRef(((ParameterExpression)node).ԛ));
+                            context.Builder.EmitTypeOf(context.Module.GetTypeRef(((ParameterExpression)node).Type));
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -339,21 +338,21 @@ namespace App.Codegen
 
                 case ValueKind.ᘖ:{
                         GenericInstance owner;
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((CallExpression)node).Receiver, (ᄐ)((CallExpression)node).Callee) as GenericInstance;
-                            method = context.Module.ᕼ(owner, ((CallExpression)node).Callee);
+                            owner = context.Resolver.GetDeclaringInstance(((CallExpression)node).Receiver, (ITypedMember)((CallExpression)node).Callee) as GenericInstance;
+                            method = context.Module.GetMethodRef(owner, ((CallExpression)node).Callee);
                             // A missing method means the element was removed while something still
                             // refers to it. This is reported with the callee's name.
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((CallExpression)node).Callee.ToString());
                                 return false;
                             }
 
                             if (((CallExpression)node).Arguments != null && ((CallExpression)node).Arguments.Count > 0)
-                                method = context.Module.た(method, ((CallExpression)node).Arguments);
+                                method = context.Module.MakeGenericMethod(method, ((CallExpression)node).Arguments);
 
                             // The +2 and -2 cancel out, so only the shared +1 after the switch
                             // changes the depth.
@@ -361,11 +360,11 @@ namespace App.Codegen
                             context.AdjustStack(-2);
                             // When no owning generic instance is found, the callee's own declaring
                             // type is used.
-                            context.Builder.ゼ(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.DeclaringType : owner), method);
+                            context.Builder.EmitMethodOf(context.Module.GetTypeRef(owner == null ? ((CallExpression)node).Callee.DeclaringType : owner), method);
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -374,25 +373,25 @@ namespace App.Codegen
 
                 case ValueKind.ᘗ:{
                         GenericInstance owner;
-                        と field;
+                        IMemberReference field;
                         if (mode == EmitMode.get_value)
                         {
-                            owner = context.Resolver.ᑷ(((AssignmentExpression)node).Target, (ᄐ)((AssignmentExpression)node).Value) as GenericInstance;
+                            owner = context.Resolver.GetDeclaringInstance(((AssignmentExpression)node).Target, (ITypedMember)((AssignmentExpression)node).Value) as GenericInstance;
                             // The +2 and -2 pair cancel out, the same as in the method case above.
                             context.AdjustStack(2);
                             context.AdjustStack(-2);
-                            field = context.Module.ᕻ(owner, ((AssignmentExpression)node).Value);
+                            field = context.Module.GetFieldRef(owner, ((AssignmentExpression)node).Value);
                             if (field == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((AssignmentExpression)node).Value.ToString());
                                 return false;
                             }
 
-                            context.Builder.ゾ(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.DeclaringType : owner), field);
+                            context.Builder.EmitFieldOf(context.Module.GetTypeRef(owner == null ? ((AssignmentExpression)node).Value.DeclaringType : owner), field);
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -400,26 +399,26 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘘ:{
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_value)
                         {
-                            method = context.Module.ᕼ(((IndexExpression)node).Target);
+                            method = context.Module.GetMethodRef(((IndexExpression)node).Target);
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((IndexExpression)node).Target.ToString());
                                 return false;
                             }
 
                             // When no explicit index type is given, the target's declaring type is
                             // used.
-                            context.Builder.ソ(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.DeclaringType : ((IndexExpression)node).Index), method);
+                            context.Builder.EmitConstructorOf(context.Module.GetTypeRef(((IndexExpression)node).Index == null ? ((IndexExpression)node).Target.DeclaringType : ((IndexExpression)node).Index), method);
                             // This +1 and -1 pair leaves the depth unchanged.
                             context.AdjustStack(1);
                             context.AdjustStack(-1);
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -431,7 +430,7 @@ namespace App.Codegen
                             return EmitConditionalPair(context, (ConditionalExpression)node);
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
                     }
@@ -440,7 +439,7 @@ namespace App.Codegen
                         // Only single-index access is supported here.
                         if (((ArrayAccessNode)node).Dimensions.Count != 1)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -453,7 +452,7 @@ namespace App.Codegen
                             // element address is computed.
                             if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;
                             }
 
@@ -463,11 +462,11 @@ namespace App.Codegen
                             // The index is consumed here. The result replaces the base value, and
                             // that result is counted by the shared +1.
                             context.AdjustStack(-1);
-                            context.Builder.シ(context.Module.GetTypeRef(((ArrayAccessNode)node).Type.SubType));
+                            context.Builder.EmitNewArray(context.Module.GetTypeRef(((ArrayAccessNode)node).Type.SubType));
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -475,34 +474,34 @@ namespace App.Codegen
                     }
 
                 case ValueKind.ᘈ:{
-                        っ method;
+                        IReference method;
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                         {
                             // A node without a target method cannot be loaded, so it is reported
                             // as a type mismatch.
                             if (((MethodCallNode)node).Method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                                 return false;
                             }
 
-                            method = context.Module.ᕼ(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
+                            method = context.Module.GetMethodRef(((MethodCallNode)node).InstanceType as GenericInstance, ((MethodCallNode)node).Method);
                             if (method == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
+                                context.Resolver.AddDiagnostic(node, OpCode.GenElementWasRemovedButIsStillReference, ((MethodCallNode)node).Method.ToString());
                                 return false;
                             }
 
                             if (((MethodCallNode)node).GenericArguments != null && ((MethodCallNode)node).GenericArguments.Count > 0)
-                                method = context.Module.た(method, ((MethodCallNode)node).GenericArguments);
+                                method = context.Module.MakeGenericMethod(method, ((MethodCallNode)node).GenericArguments);
 
                             // The second argument is true only when the target method has the IsVirtual
                             // flag.
-                            context.Builder.タ(method, ((MethodCallNode)node).Method != null && ((MethodCallNode)node).Method.IsVirtual);
+                            context.Builder.EmitLoadFunction(method, ((MethodCallNode)node).Method != null && ((MethodCallNode)node).Method.IsVirtual);
                         }
                         else
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -516,7 +515,7 @@ namespace App.Codegen
                             // modes dereference it and address mode keeps it as is.
                             context.Builder.EmitLoadArgument(0, false);
                             if (context.Scope.SelfType.IsValueType)
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
+                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                         }
                         else
                             if (mode == EmitMode.get_or_address)
@@ -528,11 +527,11 @@ namespace App.Codegen
                                     // The store goes through the address, and the shared -1 covers
                                     // the second stack entry.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.SelfType.SelfType));
                                 }
                                 else
                                 {
-                                    context.Resolver.ggm(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
+                                    context.Resolver.AddDiagnostic(node, OpCode.GenCannotAssignToReadonlyVariable, "self");
                                     return false;
                                 }
 
@@ -546,29 +545,29 @@ namespace App.Codegen
                 case ValueKind.ᗻ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
-                        context.Builder.チ(context.Module.GetTypeRef(((ReturnExpression)node).ԛ));
+                        context.Builder.EmitSizeOf(context.Module.GetTypeRef(((ReturnExpression)node).Type));
                         break;
                     }
 
                 case ValueKind.ᘅ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
-                        // A pointer literal is pushed as the integer 0 and then converted with ォ.
+                        // A pointer literal is pushed as the integer 0 and then converted with EmitConvert.
                         if (((LiteralNode)node).Kind == LiteralKind.Pointer)
                         {
-                            ((IStackBuilder)context.Builder).ィ(0);
-                            context.Builder.ォ(ヵ.ヾ);
+                            ((IStackBuilder)context.Builder).EmitInt32(0);
+                            context.Builder.EmitConvert(ConversionTarget.ヾ);
                         }
                         else
-                            context.Builder.ァ();
+                            context.Builder.EmitNull();
 
                         break;
                     }
@@ -576,7 +575,7 @@ namespace App.Codegen
                 case ValueKind.ᗽ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -589,7 +588,7 @@ namespace App.Codegen
                 case ValueKind.ጞ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -602,7 +601,7 @@ namespace App.Codegen
                 case ValueKind.ᒆ:{
                         if (mode != EmitMode.get_default && mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -615,14 +614,14 @@ namespace App.Codegen
                 case ValueKind.ඨ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         // A failure here is only reported. The case still breaks out and counts
                         // one push.
-                        if (!ᚚ(context, (ᅀ)node))
-                            context.Resolver.ggm(node, OpCode.GenInternalError, "D02");
+                        if (!EmitConstant(context, (CodeModel.ConstantInitializer)node))
+                            context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D02");
 
                         break;
                     }
@@ -631,25 +630,25 @@ namespace App.Codegen
                         // For volatile fields, the Volatile prefix must come immediately before
                         // the field access.
                         if (((FieldAccessExpression)node).Field.IsVolatile)
-                            context.Builder.Ԧ(ベ.Volatile);
+                            context.Builder.EmitOperation(Operation.Volatile);
 
                         // The field is resolved before the mode is checked, so a removed field is
                         // reported in every mode.
-                        と field = context.Module.ᕻ(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
+                        IMemberReference field = context.Module.GetFieldRef(((FieldAccessExpression)node).Type, ((FieldAccessExpression)node).Field);
                         if (field == null)
                         {
                             // The diagnostic is reported at node.Position rather than at the node.
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).Field.ToString());
+                            context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, ((FieldAccessExpression)node).Field.ToString());
                             return false;
                         }
 
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.Builder.ッ(field, false);
+                            context.Builder.EmitLoadStaticField(field, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ッ(field, true);
+                                context.Builder.EmitLoadStaticField(field, true);
                             else
-                                context.Builder.ヅ(field);
+                                context.Builder.EmitStoreStaticField(field);
 
                         break;
                     }
@@ -661,16 +660,16 @@ namespace App.Codegen
                         // the receiver is emitted here.
                         if (mode != EmitMode.set_value)
                         {
-                            // The ㅼ pre-step runs before the receiver is emitted, and the matching
-                            // ㅿ step runs after the access.
-                            if (!ㅼ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                            // The BeginConditionalAssignment pre-step runs before the receiver is emitted, and the matching
+                            // EndConditionalAssignment step runs after the access.
+                            if (!BeginConditionalAssignment(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
                                 return false;
 
                             // For a receiver whose type is of kind ᓶ, the value is loaded and then
                             // goes through EmitLoadType. A value-type receiver is addressed so
                             // that the field is read in place, and a reference receiver is loaded
                             // as a value.
-                            if (targetType != null && targetType.Kind == ᄙ.ᓶ)
+                            if (targetType != null && targetType.Kind == CoreModel.TypeKind.ᓶ)
                             {
                                 if (!EmitNode(context, member.Instance, EmitMode.get_value))
                                     return false;
@@ -691,31 +690,31 @@ namespace App.Codegen
                         // The +1 here is offset by the -2 after the access, together with the
                         // shared update at the end.
                         context.AdjustStack(1);
-                        と target = context.Module.ᕻ(targetType, member.Member);
+                        IMemberReference target = context.Module.GetFieldRef(targetType, member.Member);
                         if (target == null)
                         {
-                            context.Resolver.ggm(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
+                            context.Resolver.AddDiagnostic(node.Position, OpCode.GenElementWasRemovedButIsStillReference, member.Member.ToString());
                             return false;
                         }
 
                         // The volatile prefix is emitted only after target resolution succeeds, so
                         // a failed lookup does not leave a dangling prefix.
                         if (member.Member.IsVolatile)
-                            context.Builder.Ԧ(ベ.Volatile);
+                            context.Builder.EmitOperation(Operation.Volatile);
 
                         // When the parent is an assignment target of kind ᘟ, the field is loaded
                         // as a value regardless of mode.
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value || ((ExpressionRef)node).Parent != null && ((ExpressionRef)node).Parent.ValueKind == ValueKind.ᘟ)
-                            context.Builder.ヂ(target, false);
+                            context.Builder.EmitLoadField(target, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ヂ(target, true);
+                                context.Builder.EmitLoadField(target, true);
                             else
-                                context.Builder.ツ(target);
+                                context.Builder.EmitStoreField(target);
 
                         context.AdjustStack(-2);
                         if (mode != EmitMode.set_value)
-                            if (!ㅿ(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
+                            if (!EndConditionalAssignment(context, (ExpressionRef)node, mode == EmitMode.get_or_address))
                                 return false;
 
                         break;
@@ -733,15 +732,15 @@ namespace App.Codegen
                                 // A store into a bounded-array element consumes the address and
                                 // the value.
                                 context.AdjustStack(-2);
-                                context.Builder.サ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
+                                context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
                             else
                             {
-                                if (!ㆺ(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
+                                if (!PrepareNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitNode(context, arrayAccess.ArrayOperand, EmitMode.get_or_address) || !EmitArrayElementAddress(context, (BoundedArray)type, arrayAccess))
                                     return false;
 
                                 if (mode != EmitMode.get_or_address)
-                                    context.Builder.ゲ(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
+                                    context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Resolver.GetArgumentType(context.Scope, node)));
                             }
 
                             return true;
@@ -752,7 +751,7 @@ namespace App.Codegen
                         int[] bounds;
                         // Nested multi-dimensional arrays are accessed through the array type's
                         // generated get, set and address methods.
-                        if (type.Kind == ᄙ.ᓵ && NeedsNestedArray(type))
+                        if (type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type))
                         {
                             if (mode != EmitMode.set_value)
                             {
@@ -761,7 +760,7 @@ namespace App.Codegen
                                 // diagnostic reports the expected count.
                                 if (boundsExpr.Length != arrayAccess.Count)
                                 {
-                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
+                                    context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, ((ArrayType)type).LowBounds.Length.ToString());
                                     return false;
                                 }
 
@@ -774,19 +773,19 @@ namespace App.Codegen
                                     indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
                                     // Each index must be ordinal: an integer kind, an enum, or a
                                     // kind whose code is 1 or 2.
-                                    if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
+                                    if (indexType == null || !Helpers.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 2 && !indexType.IsEnum && indexType.TypeCode != 1)
                                     {
-                                        context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                        context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                         return false;
                                     }
 
                                     if (!EmitNode(context, arrayAccess[index], EmitMode.get_value))
                                         return false;
 
-                                    // Indices whose kind code is not 7 are converted with ォ before
+                                    // Indices whose kind code is not 7 are converted with EmitConvert before
                                     // use.
                                     if (indexType.TypeCode != 7)
-                                        context.Builder.ォ(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                                     // Non-zero low bounds are subtracted, so the index is
                                     // zero-based. For example, with a low bound of 5, an index of
@@ -794,9 +793,9 @@ namespace App.Codegen
                                     if (boundsExpr[index] != 0)
                                     {
                                         context.AdjustStack(1);
-                                        ((IStackBuilder)context.Builder).ィ(boundsExpr[index]);
+                                        ((IStackBuilder)context.Builder).EmitInt32(boundsExpr[index]);
                                         context.AdjustStack(-1);
-                                        context.Builder.Ԧ(ベ.Sub);
+                                        context.Builder.EmitOperation(Operation.Sub);
                                     }
                                 }
                             }
@@ -804,7 +803,7 @@ namespace App.Codegen
                             switch (mode)
                             {
                                 case EmitMode.set_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).SetMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).SetMethod));
                                     // The array and all the indices are consumed. The value
                                     // pushed, or for a store the value consumed, is settled by the
                                     // shared update.
@@ -814,13 +813,13 @@ namespace App.Codegen
 
                                 case EmitMode.get_default :
                                 case EmitMode.get_value :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).GetMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).GetMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
 
                                 case EmitMode.get_or_address :
-                                    context.Builder.オ(RefKind.ᑹ, context.Module.ᕼ(((ArrayType)type).AddressMethod));
+                                    context.Builder.EmitCall(RefKind.ᑹ, context.Module.GetMethodRef(((ArrayType)type).AddressMethod));
                                     context.AdjustStack(-(arrayAccess.Count + 1));
 
                                     break;
@@ -836,7 +835,7 @@ namespace App.Codegen
                                 // Single-dimension access requires exactly one index.
                                 if (arrayAccess.Count != 1)
                                 {
-                                    context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
+                                    context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, "1");
                                     return false;
                                 }
 
@@ -845,9 +844,9 @@ namespace App.Codegen
 
                                 bounds = type.LowBounds;
                                 type = context.Resolver.GetArgumentType(context.Scope, arrayAccess[0]);
-                                if (type == null || !ڇ.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
+                                if (type == null || !Helpers.IsIntegerKind(type.TypeCode) && type.TypeCode != 1 && !type.IsEnum && type.TypeCode != 2)
                                 {
-                                    context.Resolver.ggm(arrayAccess[0], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
+                                    context.Resolver.AddDiagnostic(arrayAccess[0], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(type) + "|" + Resources.COOrdinalType);
                                     return false;
                                 }
 
@@ -856,7 +855,7 @@ namespace App.Codegen
                                 // bound of 5 pushes 2.
                                 if (bounds != null && bounds.Length > 0 && bounds[0] != 0 && arrayAccess[0].ValueKind == ValueKind.ඨ)
                                 {
-                                    ((IStackBuilder)context.Builder).ィ(((ᅀ)arrayAccess[0]).Value.AsInt32 - bounds[0]);
+                                    ((IStackBuilder)context.Builder).EmitInt32(((CodeModel.ConstantInitializer)arrayAccess[0]).Value.AsInt32 - bounds[0]);
                                     context.AdjustStack(1);
                                 }
                                 else
@@ -865,12 +864,12 @@ namespace App.Codegen
                                         return false;
 
                                     if (type.TypeCode != 7)
-                                        context.Builder.ォ(ヵ.ヶ);
+                                        context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                                     if (bounds != null && bounds.Length > 0 && bounds[0] != 0)
                                     {
-                                        ((IStackBuilder)context.Builder).ィ(bounds[0]);
-                                        context.Builder.Ԧ(ベ.Sub);
+                                        ((IStackBuilder)context.Builder).EmitInt32(bounds[0]);
+                                        context.Builder.EmitOperation(Operation.Sub);
                                         context.AdjustStack(1);
                                         context.AdjustStack(-1);
                                     }
@@ -882,7 +881,7 @@ namespace App.Codegen
                             type = context.Resolver.GetArgumentType(context.Scope, arrayAccess.ArrayOperand);
                             if (type == null)
                             {
-                                context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                                context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                                 return false;
                             }
 
@@ -891,12 +890,12 @@ namespace App.Codegen
                             // -1.
                             context.AdjustStack(-2);
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ジ(context.Module.GetTypeRef(type.SubType), true);
+                                context.Builder.EmitLoadElement(context.Module.GetTypeRef(type.SubType), true);
                             else
                                 if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                                    context.Builder.ジ(context.Module.GetTypeRef(type.SubType), false);
+                                    context.Builder.EmitLoadElement(context.Module.GetTypeRef(type.SubType), false);
                                 else
-                                    context.Builder.ス(context.Module.GetTypeRef(type.SubType));
+                                    context.Builder.EmitStoreElement(context.Module.GetTypeRef(type.SubType));
                         }
 
                         break;
@@ -905,14 +904,14 @@ namespace App.Codegen
                 case ValueKind.ᘍ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
                         type = context.Resolver.GetArgumentType(context.Scope, ((MemberAccessExpression)node).Target);
                         if (type == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
@@ -950,10 +949,10 @@ namespace App.Codegen
 
                 case ValueKind.ᘄ:{
                         if (mode == EmitMode.get_default || mode == EmitMode.get_value)
-                            context.Builder.ゟ(((ConstantHandle)node).LocalIndex, false);
+                            context.Builder.EmitLoadLocal(((ConstantHandle)node).LocalIndex, false);
                         else
                             if (mode == EmitMode.get_or_address)
-                                context.Builder.ゟ(((ConstantHandle)node).LocalIndex, true);
+                                context.Builder.EmitLoadLocal(((ConstantHandle)node).LocalIndex, true);
                             else
                                 context.Builder.EmitLdcI4(((ConstantHandle)node).LocalIndex);
 
@@ -969,13 +968,13 @@ namespace App.Codegen
 
                         // Non-positional parameters hold an address, so get modes dereference it
                         // and stores go through it.
-                        var outerParameter = !(context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional);
+                        var outerParameter = !(context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ParameterMode.Positional);
                         if (outerParameter)
                         {
                             if (mode == EmitMode.get_default || mode == EmitMode.get_value)
                             {
                                 context.Builder.EmitLoadArgument(index, false);
-                                context.Builder.ゲ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                context.Builder.EmitLoadIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].Type));
                             }
                             else
                                 if (mode == EmitMode.get_or_address)
@@ -985,7 +984,7 @@ namespace App.Codegen
                                     // An indirect store consumes the address, and the shared -1
                                     // consumes the value.
                                     context.AdjustStack(-1);
-                                    context.Builder.サ(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].ԛ));
+                                    context.Builder.EmitStoreIndirect(context.Module.GetTypeRef(context.Scope.Parameters[((ArgumentLoad)node).Index].Type));
                                 }
                         }
                         else
@@ -995,13 +994,13 @@ namespace App.Codegen
                                 if (mode == EmitMode.get_or_address)
                                     context.Builder.EmitLoadArgument(index, true);
                                 else
-                                    context.Builder.ゞ(index);
+                                    context.Builder.EmitStoreArg(index);
 
                         break;
                     }
 
                 case ValueKind.ৼ:{
-                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
+                        context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, Resources.COTypeIdentifier);
                         return false;
                     }
 
@@ -1028,20 +1027,20 @@ namespace App.Codegen
                             if (!EmitNode(context, ((AssignmentTarget)node).Source, mode))
                                 return false;
 
-                            if (!ㅾ(context, (AssignmentTarget)node))
+                            if (!EmitNullCheck(context, (AssignmentTarget)node))
                                 return false;
 
                             return true;
                         }
 
-                        context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                        context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                         return false;
                     }
 
                 case ValueKind.ᘢ:{
                         if (mode != EmitMode.get_value)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatch, "");
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatch, "");
                             return false;
                         }
 
@@ -1057,7 +1056,7 @@ namespace App.Codegen
                     }
 
                 default:
-                    context.Resolver.ggm(node, OpCode.GenInternalError, "D03");
+                    context.Resolver.AddDiagnostic(node, OpCode.GenInternalError, "D03");
                     return false;
             }
             // Shared depth update for cases that break out: a store takes one value off the stack,
@@ -1096,7 +1095,7 @@ namespace App.Codegen
                 case ValueKind.ᘇ:
                     // A var or out parameter is stored through the address it holds (EmitNode's set
                     // path), pushed as its address is read.
-                    return context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ᄣ.Positional || EmitNode(context, node, EmitMode.get_or_address);
+                    return context.Scope.Parameters[((ArgumentLoad)node).Index].Modifier == ParameterMode.Positional || EmitNode(context, node, EmitMode.get_or_address);
 
                 case ValueKind.ᘂ:{
                         var member = (ParamRefNode)node;
@@ -1130,17 +1129,17 @@ namespace App.Codegen
 
                         if (type == null)
                         {
-                            context.Resolver.ggm(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
+                            context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Resources.COVoid + "|" + Resources.COAnyType);
                             return false;
                         }
 
                         // The array and its zero-based native-int indices, as EmitNode's get path
                         // pushes them; set_value then calls the array's setter or stores the element.
-                        int[] bounds = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
-                        int count = type.Kind == ᄙ.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
+                        int[] bounds = type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type) ? ((ArrayType)type).LowBounds : type.LowBounds;
+                        int count = type.Kind == CoreModel.TypeKind.ᓵ && NeedsNestedArray(type) ? bounds.Length : 1;
                         if (arrayAccess.Count != count)
                         {
-                            context.Resolver.ggm(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
+                            context.Resolver.AddDiagnostic(arrayAccess, OpCode.EcgWrongNumberOfIndices, count.ToString());
                             return false;
                         }
 
@@ -1150,9 +1149,9 @@ namespace App.Codegen
                         for (int index = 0; index < count; index++)
                         {
                             TypeReference indexType = context.Resolver.GetArgumentType(context.Scope, arrayAccess[index]);
-                            if (indexType == null || !ڇ.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
+                            if (indexType == null || !Helpers.IsIntegerKind(indexType.TypeCode) && indexType.TypeCode != 1 && indexType.TypeCode != 2 && !indexType.IsEnum)
                             {
-                                context.Resolver.ggm(arrayAccess[index], OpCode.GenTypeMismatchAssign, ڇ.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
+                                context.Resolver.AddDiagnostic(arrayAccess[index], OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(indexType) + "|" + Resources.COOrdinalType);
                                 return false;
                             }
 
@@ -1160,14 +1159,14 @@ namespace App.Codegen
                                 return false;
 
                             if (indexType.TypeCode != 7)
-                                context.Builder.ォ(ヵ.ヶ);
+                                context.Builder.EmitConvert(ConversionTarget.ヶ);
 
                             if (bounds != null && index < bounds.Length && bounds[index] != 0)
                             {
                                 context.AdjustStack(1);
-                                ((IStackBuilder)context.Builder).ィ(bounds[index]);
+                                ((IStackBuilder)context.Builder).EmitInt32(bounds[index]);
                                 context.AdjustStack(-1);
-                                context.Builder.Ԧ(ベ.Sub);
+                                context.Builder.EmitOperation(Operation.Sub);
                             }
                         }
 
@@ -1175,7 +1174,7 @@ namespace App.Codegen
                         TypeReference element = count == 1 ? type.SubType : null;
                         if (element != null && element.IsValueType && !element.IsEnum && !(element.TypeCode >= 1 && element.TypeCode <= 12 || element.TypeCode == 15 || element.TypeCode == 16))
                         {
-                            context.Builder.ジ(context.Module.GetTypeRef(element), true);
+                            context.Builder.EmitLoadElement(context.Module.GetTypeRef(element), true);
                             context.AdjustStack(-1);
                         }
                         return true;
@@ -1185,12 +1184,6 @@ namespace App.Codegen
             return true;
         }
 
-        /// <summary>ExpressionPumper's name for PrepareNode.</summary>
-        internal static Boolean ㆺ(EmitContext context, ExpressionNode node, EmitMode mode)
-        {
-            return PrepareNode(context, node, mode);
-        }
-
         /// <summary>ILMethods' name for PrepareNode (before an argument or a named member's value is emitted).</summary>
         internal static Boolean ResolveNode(EmitContext context, ExpressionNode node, EmitMode mode)
         {
@@ -1198,35 +1191,30 @@ namespace App.Codegen
         }
 
         /// <summary>
-        /// The steps around a call, as around a member access (ㅼ/ㅿ): a call on a conditional
+        /// The steps around a call, as around a member access (BeginConditionalAssignment/EndConditionalAssignment): a call on a conditional
         /// receiver (x?.f()) gets its null-test labels before and its join after.
         /// </summary>
         internal static Boolean EmitCallPrologue(EmitContext context, CallNode call, bool isAddress)
         {
-            return ㅼ(context, call, isAddress);
+            return BeginConditionalAssignment(context, call, isAddress);
         }
 
         internal static Boolean EmitCallEpilogue(EmitContext context, CallNode call, bool isAddress)
         {
-            return ㅿ(context, call, isAddress);
+            return EndConditionalAssignment(context, call, isAddress);
         }
     }
 
     /// <summary>
-    /// The statement emitter (ExpressionPumper's ㅐ.ㅑ: a block expression's statements, run
+    /// The statement emitter (ExpressionPumper's StatementEmitter.EmitStatement: a block expression's statements, run
     /// before its value): a block's statements in order, an assignment (a call statement when it
     /// has no target: its value, if any, is dropped), if, case, while, repeat, for and for each,
     /// with, using and locking, try with its except (and where filters) and finally parts, exit,
     /// raise, break, continue, goto and labels, and an iterator's yield (a resume point of its
     /// MoveNext). A statement it cannot emit is reported as an internal error (S + its kind).
     /// </summary>
-    internal static class ㅐ
+    internal static class StatementEmitter
     {
-        internal static Boolean ㅑ(CodeModel.ElementBase2 statement, EmitContext context)
-        {
-            return EmitStatement(context, statement);
-        }
-
         internal static Boolean EmitStatement(EmitContext context, CodeModel.ElementBase2 statement)
         {
             if (statement == null)
@@ -1424,7 +1412,7 @@ namespace App.Codegen
                         }
                         if (!CodeGenerator.EmitImplicitConversion(context, ((YieldStatement)statement).Value, context.Scope.ClosureClass.Current)
                             || !SetState(context, number)
-                            || !EmitStatement(context, new ReferenceTemp(statement, new ᅀ(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
+                            || !EmitStatement(context, new ReferenceTemp(statement, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.BOOLEAN"), true))))
                             return false;
                         context.Builder.SetCodeGen(context.GetLabel(statement));
                         context.Resumes.Add(new System.Collections.Generic.KeyValuePair<int, object>(number, context.GetLabel(statement)));
@@ -1444,7 +1432,7 @@ namespace App.Codegen
         /// <summary>@State := state (-1: running or ended, which GetEnumerator, testing for 0, does not hand out again).</summary>
         private static Boolean SetState(EmitContext context, int state)
         {
-            return CodeGenerator.EmitImplicitConversion(context, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
+            return CodeGenerator.EmitImplicitConversion(context, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), state), StateField(context.Scope));
         }
 
         /// <summary>
@@ -1494,7 +1482,7 @@ namespace App.Codegen
         /// <summary>A jump to label when @State compares (kind) true with state.</summary>
         private static Boolean EmitStateTest(EmitContext context, int state, OperatorKind kind, object label)
         {
-            var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(context.Scope), new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), state), kind, false);
+            var test = CodeGenerator.NodeFactory.CreateBinary(context, StateField(context.Scope), new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), state), kind, false);
             if (test == null || !CodeGenerator.EmitNode(context, test, EmitMode.get_value))
                 return false;
             context.HasBranches = true;
@@ -1584,7 +1572,7 @@ namespace App.Codegen
             var atLast = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, last, OperatorKind.NotEqual, false);
             if (atLast == null || !EmitCondition(context, atLast, end))
                 return false;
-            var step = loop.Result ?? new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1);
+            var step = loop.Result ?? new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), 1);
             var stepped = CodeGenerator.NodeFactory.CreateBinary(context, loop.Right, step, loop.IsSimple ? OperatorKind.Subtract : OperatorKind.Add, false);
             if (stepped == null || !CodeGenerator.EmitImplicitConversion(context, stepped, loop.Right))
                 return false;
@@ -1872,7 +1860,7 @@ namespace App.Codegen
             var indexValue = index == null ? null : index.Value;
             if (index != null && index.Value == null)
                 index.Value = Temp(context, index.Type);
-            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new ᅀ(index.Type, 0), index.Value))
+            if (index != null && !CodeGenerator.EmitImplicitConversion(context, new CodeModel.ConstantInitializer(index.Type, 0), index.Value))
                 return false;
 
             Func<bool> rounds = () =>
@@ -1916,7 +1904,7 @@ namespace App.Codegen
                     || !EmitLoopBody(context, loop.Statement, end, next))
                     return false;
                 context.Builder.SetCodeGen(next);
-                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new ᅀ(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
+                if (index != null && !CodeGenerator.EmitImplicitConversion(context, CodeGenerator.NodeFactory.CreateBinary(context, index.Value, new CodeModel.ConstantInitializer(context.Resolver.FindType("SYSTEM.INT32"), 1), OperatorKind.Add, false), index.Value))
                     return false;
                 context.Builder.EmitBranch(ScopeKind.Always, top);
                 context.Builder.SetCodeGen(end);
@@ -1985,7 +1973,7 @@ namespace App.Codegen
         private static void EmitInstanceCall(EmitContext context, TypeReference owner, MethodSymbol method, bool virtualCall)
         {
             // the method as a member of the instance of its (generic) declaring type the owner is or implements
-            var instance = context.Resolver.ᑷ(owner, method) as GenericInstance;
+            var instance = context.Resolver.GetDeclaringInstance(owner, method) as GenericInstance;
             if (instance != null && !OverloadResolver.IsSameType(instance.GenInstType, method.DeclaringType, false))
                 instance = null;
             var reference = context.Module.GetMethodRef(instance, method);
