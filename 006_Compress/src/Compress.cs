@@ -36,8 +36,8 @@ namespace Compress {
             TObjectHelper.Free(this);
         }
         
-        [return: TAliasType(typeof(__na21253d601aa31a4612b438b))]
-        public __na21253d601aa31a4612b438b ClassType() {
+        [return: TAliasType(typeof(MetaTObject))]
+        public MetaTObject ClassType() {
             return TObjectHelper.ClassType(this);
         }
         
@@ -52,8 +52,8 @@ namespace Compress {
         }
         
         [TMethod(4)]
-        [return: TAliasType(typeof(__na21253d601aa31a4612b438b))]
-        public static __na21253d601aa31a4612b438b ClassParent(MetaEInvalidKey Self) {
+        [return: TAliasType(typeof(MetaTObject))]
+        public static MetaTObject ClassParent(MetaEInvalidKey Self) {
             return TObjectHelper.ClassParent(Self);
         }
         
@@ -63,7 +63,7 @@ namespace Compress {
         }
         
         [TMethod(4)]
-        public static bool InheritsFrom(MetaEInvalidKey Self, __na21253d601aa31a4612b438b AClass) {
+        public static bool InheritsFrom(MetaEInvalidKey Self, MetaTObject AClass) {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
         
@@ -195,8 +195,8 @@ namespace Compress {
             TObjectHelper.Free(this);
         }
         
-        [return: TAliasType(typeof(__na21253d601aa31a4612b438b))]
-        public __na21253d601aa31a4612b438b ClassType() {
+        [return: TAliasType(typeof(MetaTObject))]
+        public MetaTObject ClassType() {
             return TObjectHelper.ClassType(this);
         }
         
@@ -211,8 +211,8 @@ namespace Compress {
         }
         
         [TMethod(4)]
-        [return: TAliasType(typeof(__na21253d601aa31a4612b438b))]
-        public static __na21253d601aa31a4612b438b ClassParent(MetaTCompressedFileInfo Self) {
+        [return: TAliasType(typeof(MetaTObject))]
+        public static MetaTObject ClassParent(MetaTCompressedFileInfo Self) {
             return TObjectHelper.ClassParent(Self);
         }
         
@@ -222,7 +222,7 @@ namespace Compress {
         }
         
         [TMethod(4)]
-        public static bool InheritsFrom(MetaTCompressedFileInfo Self, __na21253d601aa31a4612b438b AClass) {
+        public static bool InheritsFrom(MetaTCompressedFileInfo Self, MetaTObject AClass) {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
         

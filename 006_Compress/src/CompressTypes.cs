@@ -33,13 +33,13 @@ namespace Compress
     public delegate void TShowProgressEvent(ref int PercentageDone);
 
     /// <summary>Class reference of EInvalidKey.</summary>
-    public class MetaEInvalidKey : __na21253d601aa31a4612b438b
+    public class MetaEInvalidKey : MetaTObject
     {
         public MetaEInvalidKey() : base(typeof(EInvalidKey)) { }
     }
 
     /// <summary>Class reference of TCompressedFileInfo.</summary>
-    public class MetaTCompressedFileInfo : __na21253d601aa31a4612b438b
+    public class MetaTCompressedFileInfo : MetaTObject
     {
         public MetaTCompressedFileInfo() : base(typeof(TCompressedFileInfo)) { }
     }

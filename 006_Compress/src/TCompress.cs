@@ -2000,10 +2000,10 @@ namespace Compress
             Elrevia.Delphi.TObjectHelper.Free(this);
         }
 
-        [return: Elrevia.Delphi.TAliasTypeAttribute(typeof(Elrevia.Delphi.__na21253d601aa31a4612b438b))]
-        public Elrevia.Delphi.__na21253d601aa31a4612b438b ClassType()
+        [return: Elrevia.Delphi.TAliasTypeAttribute(typeof(Elrevia.Delphi.MetaTObject))]
+        public Elrevia.Delphi.MetaTObject ClassType()
         {
-            Elrevia.Delphi.__na21253d601aa31a4612b438b result;
+            Elrevia.Delphi.MetaTObject result;
 
             result = Elrevia.Delphi.TObjectHelper.ClassType(this);
             return result;
@@ -2014,7 +2014,7 @@ namespace Compress
         {
             string result;
 
-            result = Elrevia.Delphi.TObjectHelper.ClassName((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self);
+            result = Elrevia.Delphi.TObjectHelper.ClassName((Elrevia.Delphi.MetaTObject) Self);
             return result;
         }
 
@@ -2023,17 +2023,17 @@ namespace Compress
         {
             bool result;
 
-            result = Elrevia.Delphi.TObjectHelper.ClassNameIs((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self, Name);
+            result = Elrevia.Delphi.TObjectHelper.ClassNameIs((Elrevia.Delphi.MetaTObject) Self, Name);
             return result;
         }
 
         [Elrevia.Delphi.TMethodAttribute(4u)]
-        [return: Elrevia.Delphi.TAliasTypeAttribute(typeof(Elrevia.Delphi.__na21253d601aa31a4612b438b))]
-        public static Elrevia.Delphi.__na21253d601aa31a4612b438b ClassParent(TCompress.o Self)
+        [return: Elrevia.Delphi.TAliasTypeAttribute(typeof(Elrevia.Delphi.MetaTObject))]
+        public static Elrevia.Delphi.MetaTObject ClassParent(TCompress.o Self)
         {
-            Elrevia.Delphi.__na21253d601aa31a4612b438b result;
+            Elrevia.Delphi.MetaTObject result;
 
-            result = Elrevia.Delphi.TObjectHelper.ClassParent((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self);
+            result = Elrevia.Delphi.TObjectHelper.ClassParent((Elrevia.Delphi.MetaTObject) Self);
             return result;
         }
 
@@ -2042,16 +2042,16 @@ namespace Compress
         {
             System.Type result;
 
-            result = Elrevia.Delphi.TObjectHelper.ClassInfo((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self);
+            result = Elrevia.Delphi.TObjectHelper.ClassInfo((Elrevia.Delphi.MetaTObject) Self);
             return result;
         }
 
         [Elrevia.Delphi.TMethodAttribute(4u)]
-        public static bool InheritsFrom(TCompress.o Self, Elrevia.Delphi.__na21253d601aa31a4612b438b AClass)
+        public static bool InheritsFrom(TCompress.o Self, Elrevia.Delphi.MetaTObject AClass)
         {
             bool result;
 
-            result = Elrevia.Delphi.TObjectHelper.InheritsFrom((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self, AClass);
+            result = Elrevia.Delphi.TObjectHelper.InheritsFrom((Elrevia.Delphi.MetaTObject) Self, AClass);
             return result;
         }
 
@@ -2060,7 +2060,7 @@ namespace Compress
         {
             System.Reflection.MemberInfo result;
 
-            result = Elrevia.Delphi.TObjectHelper.MethodAddress((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self, AName);
+            result = Elrevia.Delphi.TObjectHelper.MethodAddress((Elrevia.Delphi.MetaTObject) Self, AName);
             return result;
         }
 
@@ -2069,7 +2069,7 @@ namespace Compress
         {
             string result;
 
-            result = Elrevia.Delphi.TObjectHelper.MethodName((Elrevia.Delphi.__na21253d601aa31a4612b438b) Self, ACode);
+            result = Elrevia.Delphi.TObjectHelper.MethodName((Elrevia.Delphi.MetaTObject) Self, ACode);
             return result;
         }
 
@@ -2129,7 +2129,7 @@ namespace Compress
 
         [System.Runtime.InteropServices.ComVisible(false)]
         [System.CLSCompliant(false)]
-        public class o : Elrevia.Delphi.__na21253d601aa31a4612b438b
+        public class o : Elrevia.Delphi.MetaTObject
         {
             static o()
             {

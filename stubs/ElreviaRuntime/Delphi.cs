@@ -67,10 +67,10 @@ namespace Elrevia.Delphi
     }
 
     /// <summary>The class-reference base every metaclass of the runtime derives from.</summary>
-    public class __na21253d601aa31a4612b438b : TClass
+    public class MetaTObject : TClass
     {
-        public __na21253d601aa31a4612b438b() { }
-        public __na21253d601aa31a4612b438b(Type t) : base(t) { }
+        public MetaTObject() { }
+        public MetaTObject(Type t) : base(t) { }
     }
 
     public static class TObjectHelper
@@ -82,9 +82,9 @@ namespace Elrevia.Delphi
                 d.Dispose();
         }
 
-        public static __na21253d601aa31a4612b438b ClassType(object obj)
+        public static MetaTObject ClassType(object obj)
         {
-            return new __na21253d601aa31a4612b438b(obj.GetType());
+            return new MetaTObject(obj.GetType());
         }
 
         public static string ClassName(TClass self) { return self.InstanceType.Name; }
@@ -94,10 +94,10 @@ namespace Elrevia.Delphi
             return string.Equals(ClassName(self), name, StringComparison.OrdinalIgnoreCase);
         }
 
-        public static __na21253d601aa31a4612b438b ClassParent(TClass self)
+        public static MetaTObject ClassParent(TClass self)
         {
             Type b = self.InstanceType.BaseType;
-            return b == null ? null : new __na21253d601aa31a4612b438b(b);
+            return b == null ? null : new MetaTObject(b);
         }
 
         public static Type ClassInfo(TClass self) { return self.InstanceType; }
