@@ -8,7 +8,7 @@ using Elrevia.Vcl.Units;
 namespace Compress
 {
     [Elrevia.Delphi.TUnitNameAttribute("Compress")]
-    public partial class TCompress : System.ComponentModel.Component, System.IDisposable, Elrevia.Vcl.__n540d45434920155a96117943, Elrevia.Vcl.__n55dcf512b8b3d981086a5e3e
+    public partial class TCompress : System.ComponentModel.Component, System.IDisposable, Elrevia.Vcl.IComponentVirtuals, Elrevia.Vcl.IPersistentVirtuals
     {
         internal string ProcessString([System.Runtime.InteropServices.In] string str, TCompressionMethod compressionMethod, TCProcessMode mode)
         {
@@ -1591,7 +1591,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.SetName(this, NewName);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.SetName(string NewName)
+        void Elrevia.Vcl.IComponentVirtuals.SetName(string NewName)
         {
             this.SetName(NewName);
         }
@@ -1653,7 +1653,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.DefineProperties(this, Filer);
         }
 
-        void Elrevia.Vcl.__n55dcf512b8b3d981086a5e3e.DefineProperties(Elrevia.Vcl.TFiler Filer)
+        void Elrevia.Vcl.IPersistentVirtuals.DefineProperties(Elrevia.Vcl.TFiler Filer)
         {
             this.DefineProperties(Filer);
         }
@@ -1663,7 +1663,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.GetChildren(this, Proc, Root);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.GetChildren(Elrevia.Vcl.TGetChildProc Proc, System.ComponentModel.Component Root)
+        void Elrevia.Vcl.IComponentVirtuals.GetChildren(Elrevia.Vcl.TGetChildProc Proc, System.ComponentModel.Component Root)
         {
             this.GetChildren(Proc, Root);
         }
@@ -1676,7 +1676,7 @@ namespace Compress
             return result;
         }
 
-        System.ComponentModel.Component Elrevia.Vcl.__n540d45434920155a96117943.GetChildOwner()
+        System.ComponentModel.Component Elrevia.Vcl.IComponentVirtuals.GetChildOwner()
         {
             return this.GetChildOwner();
         }
@@ -1689,7 +1689,7 @@ namespace Compress
             return result;
         }
 
-        System.ComponentModel.Component Elrevia.Vcl.__n540d45434920155a96117943.GetChildParent()
+        System.ComponentModel.Component Elrevia.Vcl.IComponentVirtuals.GetChildParent()
         {
             return this.GetChildParent();
         }
@@ -1702,7 +1702,7 @@ namespace Compress
             return result;
         }
 
-        System.MarshalByRefObject Elrevia.Vcl.__n55dcf512b8b3d981086a5e3e.GetOwner()
+        System.MarshalByRefObject Elrevia.Vcl.IPersistentVirtuals.GetOwner()
         {
             return this.GetOwner();
         }
@@ -1725,7 +1725,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.Loaded(this);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.Loaded()
+        void Elrevia.Vcl.IComponentVirtuals.Loaded()
         {
             this.Loaded();
         }
@@ -1735,7 +1735,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.Notification(this, AComponent, Operation);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.Notification(System.ComponentModel.Component AComponent, Elrevia.Vcl.TOperation Operation)
+        void Elrevia.Vcl.IComponentVirtuals.Notification(System.ComponentModel.Component AComponent, Elrevia.Vcl.TOperation Operation)
         {
             this.Notification(AComponent, Operation);
         }
@@ -1745,7 +1745,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.PaletteCreated(this);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.PaletteCreated()
+        void Elrevia.Vcl.IComponentVirtuals.PaletteCreated()
         {
             this.PaletteCreated();
         }
@@ -1755,7 +1755,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.ReadState(this, Reader);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.ReadState(Elrevia.Vcl.TReader Reader)
+        void Elrevia.Vcl.IComponentVirtuals.ReadState(Elrevia.Vcl.TReader Reader)
         {
             this.ReadState(Reader);
         }
@@ -1785,7 +1785,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.SetChildOrder(this, Child, Order);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.SetChildOrder(System.ComponentModel.Component Child, int Order)
+        void Elrevia.Vcl.IComponentVirtuals.SetChildOrder(System.ComponentModel.Component Child, int Order)
         {
             this.SetChildOrder(Child, Order);
         }
@@ -1795,7 +1795,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.Updating(this);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.Updating()
+        void Elrevia.Vcl.IComponentVirtuals.Updating()
         {
             this.Updating();
         }
@@ -1805,7 +1805,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.Updated(this);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.Updated()
+        void Elrevia.Vcl.IComponentVirtuals.Updated()
         {
             this.Updated();
         }
@@ -1815,7 +1815,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.ValidateRename(this, AComponent, CurName, NewName);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.ValidateRename(System.ComponentModel.Component AComponent, string CurName, string NewName)
+        void Elrevia.Vcl.IComponentVirtuals.ValidateRename(System.ComponentModel.Component AComponent, string CurName, string NewName)
         {
             this.ValidateRename(AComponent, CurName, NewName);
         }
@@ -1825,7 +1825,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.ValidateContainer(this, AComponent);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.ValidateContainer(System.ComponentModel.Component AComponent)
+        void Elrevia.Vcl.IComponentVirtuals.ValidateContainer(System.ComponentModel.Component AComponent)
         {
             this.ValidateContainer(AComponent);
         }
@@ -1835,7 +1835,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.ValidateInsert(this, AComponent);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.ValidateInsert(System.ComponentModel.Component AComponent)
+        void Elrevia.Vcl.IComponentVirtuals.ValidateInsert(System.ComponentModel.Component AComponent)
         {
             this.ValidateInsert(AComponent);
         }
@@ -1845,7 +1845,7 @@ namespace Compress
             Elrevia.Vcl.TComponentHelper.WriteState(this, Writer);
         }
 
-        void Elrevia.Vcl.__n540d45434920155a96117943.WriteState(Elrevia.Vcl.TWriter Writer)
+        void Elrevia.Vcl.IComponentVirtuals.WriteState(Elrevia.Vcl.TWriter Writer)
         {
             this.WriteState(Writer);
         }
@@ -1977,7 +1977,7 @@ namespace Compress
             Elrevia.Vcl.TPersistentHelper.AssignTo(this, Dest);
         }
 
-        void Elrevia.Vcl.__n55dcf512b8b3d981086a5e3e.AssignTo(System.MarshalByRefObject Dest)
+        void Elrevia.Vcl.IPersistentVirtuals.AssignTo(System.MarshalByRefObject Dest)
         {
             this.AssignTo(Dest);
         }

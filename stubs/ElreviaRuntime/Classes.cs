@@ -19,7 +19,7 @@ namespace Elrevia.Vcl
     public delegate void TGetChildProc(Component child);
 
     /// <summary>The component's TComponent half, called through the interface.</summary>
-    public interface __n540d45434920155a96117943
+    public interface IComponentVirtuals
     {
         void SetName(string NewName);
         void GetChildren(TGetChildProc Proc, Component Root);
@@ -39,7 +39,7 @@ namespace Elrevia.Vcl
     }
 
     /// <summary>The component's TPersistent half, called through the interface.</summary>
-    public interface __n55dcf512b8b3d981086a5e3e
+    public interface IPersistentVirtuals
     {
         void DefineProperties(TFiler Filer);
         MarshalByRefObject GetOwner();
@@ -177,7 +177,7 @@ namespace Elrevia.Vcl
 
         internal static ComponentState State(object c) { return states.GetValue(c, k => new ComponentState()); }
 
-        private static __n540d45434920155a96117943 Intf(Component c) { return c as __n540d45434920155a96117943; }
+        private static IComponentVirtuals Intf(Component c) { return c as IComponentVirtuals; }
 
         /// <summary>The constructor's work: the owner, if any, takes the new component.</summary>
         public static void Create(Component self, Component AOwner)
@@ -425,7 +425,7 @@ namespace Elrevia.Vcl
         /// <summary>The destination's AssignTo is asked when the source can't copy itself.</summary>
         public static void Assign(MarshalByRefObject self, MarshalByRefObject source)
         {
-            var p = source as __n55dcf512b8b3d981086a5e3e;
+            var p = source as IPersistentVirtuals;
             if (p != null)
                 p.AssignTo(self);
             else
@@ -439,7 +439,7 @@ namespace Elrevia.Vcl
 
         public static IDesignerNotify GetRootDesigner(MarshalByRefObject self)
         {
-            var p = self as __n55dcf512b8b3d981086a5e3e;
+            var p = self as IPersistentVirtuals;
             MarshalByRefObject owner = p != null ? p.GetOwner() : null;
             return owner == null ? null : GetRootDesigner(owner);
         }
