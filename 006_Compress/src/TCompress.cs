@@ -2142,7 +2142,7 @@ namespace Compress
                 FInstanceTypeHandle = typeof(TCompress).TypeHandle;
             }
 
-            public virtual object __n1049ec8bca7661586f504ffd(System.ComponentModel.Component AOwner)
+            public virtual object Create(System.ComponentModel.Component AOwner)
             {
                 object result;
 
