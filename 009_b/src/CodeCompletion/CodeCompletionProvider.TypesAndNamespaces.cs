@@ -176,7 +176,7 @@ namespace CodeCompletion
       List<string> names = new List<string>();
       if (prefix.EndsWith(".", StringComparison.Ordinal))
         prefix = prefix.Substring(0, prefix.Length - 1);
-      this.assemblyLoader.Ր(prefix, 0, names);
+      this.assemblyLoader.AddNamespaces(prefix, 0, names);
       int length = prefix.Length;
       if (prefix.Length == 0)
       {
@@ -189,7 +189,7 @@ namespace CodeCompletion
           if (names[i].IndexOf('.') >= 0)
             names.RemoveAt(i);
           else
-            names[i] = this.assemblyLoader.វ(names[i]);
+            names[i] = this.assemblyLoader.GetNamespaceSpelling(names[i]);
         }
         if (!names.Contains("BranoMex"))
           names.Add("BranoMex");
@@ -204,7 +204,7 @@ namespace CodeCompletion
           if (names[i].LastIndexOf('.') > length || names[i].Length <= length)
             names.RemoveAt(i);
           else
-            names[i] = this.assemblyLoader.វ(names[i]).Substring(prefix.Length + 1);
+            names[i] = this.assemblyLoader.GetNamespaceSpelling(names[i]).Substring(prefix.Length + 1);
         }
         // The comparison is ordinal and the two literals differ in case, so each branch fires only
         // for that exact spelling of the prefix.
@@ -547,7 +547,7 @@ namespace CodeCompletion
       {
         if (prefix.EndsWith(".", StringComparison.Ordinal))
           prefix = prefix.Substring(0, prefix.Length - 1);
-        this.assemblyLoader.Ր(prefix, 0, names);
+        this.assemblyLoader.AddNamespaces(prefix, 0, names);
         int length = prefix.Length;
         if (length == 0)
         {
@@ -556,7 +556,7 @@ namespace CodeCompletion
             if (names[i].IndexOf('.') >= 0)
               names.RemoveAt(i);
             else
-              names[i] = this.assemblyLoader.វ(names[i]);
+              names[i] = this.assemblyLoader.GetNamespaceSpelling(names[i]);
           }
         }
         else
@@ -566,7 +566,7 @@ namespace CodeCompletion
             if (names[i].LastIndexOf('.') > length || names[i].Length <= length)
               names.RemoveAt(i);
             else
-              names[i] = this.assemblyLoader.វ(names[i]).Substring(prefix.Length + 1);
+              names[i] = this.assemblyLoader.GetNamespaceSpelling(names[i]).Substring(prefix.Length + 1);
           }
         }
         if (prefix.Length > 0)

@@ -68,15 +68,6 @@ namespace CodeCompletion
       }
     }
 
-    extension(TypeResolver loader)
-    {
-      /// <summary>Inserts the known namespaces at or below a name into the list (Ր): a uses clause's "name.*".</summary>
-      public bool AddNamespaces(string name, int index, System.Collections.Generic.List<string> list)
-      {
-        return loader.Ր(name, index, list);
-      }
-    }
-
     extension(TypeReference type)
     {
       /// <summary>The type's generic parameter at the index (GetGenericParameter).</summary>

@@ -49,7 +49,7 @@ namespace Loading
       if (@namespace != null)
         namespaces.Add(@namespace.ToUpperInvariant());
       else
-        importer.Ր("", 0, namespaces);
+        importer.AddNamespaces("", 0, namespaces);
       List<TypeReference> types = new List<TypeReference>();
       importer.CollectReferencedTypes(namespaces, types);
       foreach (TypeReference type in types)
@@ -70,7 +70,7 @@ namespace Loading
     public override TypeReference[] FindListOfAlternatesFor(string name) { return importer.FindListOfAlternatesFor(name); }
     public override void CollectReferencedTypes(IList<string> namespaces, IList<TypeReference> types) { importer.CollectReferencedTypes(namespaces, types); }
     public override bool IsKnownNamespace(string name) { return importer.IsKnownNamespace(name); }
-    public override bool Ր(string name, int index, List<string> list) { return importer.Ր(name, index, list); }
-    public override string វ(string name) { return importer.វ(name); }
+    public override bool AddNamespaces(string name, int index, List<string> list) { return importer.AddNamespaces(name, index, list); }
+    public override string GetNamespaceSpelling(string name) { return importer.GetNamespaceSpelling(name); }
   }
 }

@@ -30,7 +30,7 @@ namespace Loading
     /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
     public abstract bool ធ(string upperName);
 
-    // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are CoreModel.TypeResolver's.
+    // AddNamespaces (the namespaces below a prefix) and GetNamespaceSpelling (a namespace's spelling) are CoreModel.TypeResolver's.
 
     /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
     public abstract void ឝ(CoreModel.ឞ add, string @namespace);

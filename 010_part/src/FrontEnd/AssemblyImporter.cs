@@ -187,7 +187,7 @@ namespace FrontEnd
             return name != null && allNamespaces.ContainsKey(name);
         }
 
-        public override bool Ր(string name, int index, List<string> list)
+        public override bool AddNamespaces(string name, int index, List<string> list)
         {
             bool found = false;
             foreach (string key in allNamespaces.Keys)
@@ -199,7 +199,7 @@ namespace FrontEnd
             return found;
         }
 
-        public override string វ(string name)
+        public override string GetNamespaceSpelling(string name)
         {
             string spelled;
             return name != null && allNamespaces.TryGetValue(name, out spelled) ? spelled : null;

@@ -829,7 +829,7 @@ namespace FrontEnd {
                 string name = session.nameList[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
                 if (name.EndsWith(".*")) {
                     name = name.Substring(0, name.Length - 2);
-                    bool expanded = Resolver.Ր(name, i + 1, session.nameList);
+                    bool expanded = Resolver.AddNamespaces(name, i + 1, session.nameList);
                     foreach (System.Collections.Generic.KeyValuePair<string, CompilerProject> entry in ProjectsByNamespace) {
                         if ((entry.Key == name) || entry.Key.StartsWith(name + ".")) {
                             session.nameList.Insert(i + 1, entry.Key);
@@ -853,7 +853,7 @@ namespace FrontEnd {
                     i--;
                 } else {
                     session.Names[i] = name;
-                    name = Resolver.វ(name);
+                    name = Resolver.GetNamespaceSpelling(name);
                     if (name != null)
                         session.tokenList.Add(name);
                 }

@@ -41,10 +41,10 @@ namespace CoreModel
         /// an empty name) into list at index, leaving out those list holds: a uses clause's
         /// "name.*", the completion list's namespaces under a prefix. True when there was one.
         /// </summary>
-        public abstract bool Ր(string name, int index, List<string> list);
+        public abstract bool AddNamespaces(string name, int index, List<string> list);
 
         /// <summary>The namespace name (upper-case) as the assemblies spell it; null when none declares it.</summary>
-        public abstract string វ(string name);
+        public abstract string GetNamespaceSpelling(string name);
 
         /// <summary>Whether a loaded assembly declares a type of that upper-case full name.</summary>
         public abstract bool TypeExists(string name);
