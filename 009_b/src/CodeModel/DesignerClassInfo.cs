@@ -86,7 +86,7 @@ namespace CodeModel {
 
 
         public ParseTree.MethodHeaderNode FindMethodHeader(CodeMemberMethod codeMemberMethod) {
-            var name = CoreModel.Helpers.ᅰ(codeMemberMethod.Name);
+            var name = CoreModel.Helpers.EscapeReservedWord(codeMemberMethod.Name);
             // The UserData flag decides which file's class body is searched. Without the flag, or
             // when it is false, the primary scope is used. If the flag is set and there is no
             // secondary scope, the result is null.
@@ -110,7 +110,7 @@ namespace CodeModel {
                                 var parameter = parameters.GetItem(i);
                                 // A header parameter entry that lists more than one name, as in
                                 // "a, b: Integer", never matches a single CodeDom parameter.
-                                var mismatch = parameter.Names.Count > 1 || parameter.Names[0].Text != CoreModel.Helpers.ᅰ(codeMemberMethod.Parameters[i].Name);
+                                var mismatch = parameter.Names.Count > 1 || parameter.Names[0].Text != CoreModel.Helpers.EscapeReservedWord(codeMemberMethod.Parameters[i].Name);
                                 if (mismatch) {
                                     matches = false;
                                     break;
@@ -291,7 +291,7 @@ namespace CodeModel {
 
             // From here the name is in the converted form. The caller sees this value through the
             // ref parameter.
-            name = CoreModel.Helpers.ᅰ(name);
+            name = CoreModel.Helpers.EscapeReservedWord(name);
             if (scope != null) {
                 foreach (object item in scope) {
                     var field = item as ParseTree.FieldNode;

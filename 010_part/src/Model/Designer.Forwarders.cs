@@ -4,7 +4,7 @@ namespace CoreModel
     public sealed partial class Helpers
     {
         /// <summary>A CodeDom name as the source writes it: a reserved word escaped with '&amp;' (as a project's names are made identifiers).</summary>
-        public static string ᅰ(string name)
+        public static string EscapeReservedWord(string name)
         {
             return Scanning.Scanner.IsReservedWord(name) ? "&" + name : name;
         }
