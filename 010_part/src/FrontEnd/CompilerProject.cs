@@ -27,8 +27,8 @@ namespace FrontEnd {
         internal CoreModel.TypeReference ImplementationServicesType;
         internal CoreModel.TypeReference AspectsType;
         internal ExpressionBuilder DynamicResolver;
-        // System.Reflection.MemberInfo, registered with the framework types (nothing reads it under this name yet).
-        internal CoreModel.TypeReference ᄏ;
+        // System.Reflection.MemberInfo, registered with the framework types (nothing reads it yet).
+        internal CoreModel.TypeReference FMemberInfoTypeDef;
         private string targetTypeName;
         private bool showWarnings;
         private bool checkOverflow;
@@ -2306,9 +2306,9 @@ namespace FrontEnd {
                 FMethodInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.METHODINFO"
                     );
                 RegisterType(FMethodInfoTypeDef);
-                ᄏ = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
+                FMemberInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
                     );
-                RegisterType(ᄏ);
+                RegisterType(FMemberInfoTypeDef);
                 FExpressionTypeDef = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION"
                     );
                 if (FExpressionTypeDef == null)
