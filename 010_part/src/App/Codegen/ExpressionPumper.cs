@@ -32,7 +32,7 @@ namespace App.Codegen
             int index;
             // When an address is wanted but the node cannot supply one in place, the value is
             // computed into a fresh temporary and the temporary's address is pushed instead.
-            if (mode == EmitMode.get_or_address && !context.Resolver.ᝧ(context.Scope, node, false))
+            if (mode == EmitMode.get_or_address && !context.Resolver.IsAddressable(context.Scope, node, false))
             {
                 // The argument type is unwrapped first so that the temporary is declared with the
                 // underlying type.

@@ -61,7 +61,7 @@ internal static class ValidatorNames {
   }
 
   /// <summary>ExpressionPumper: the node has a place of its own (its address can be taken in place); self in a value type's method is one (argument 0 holds its address).</summary>
-  public static bool ᝧ(this ValidatorBase validator, MethodDefinition scope, ExpressionNode expression, bool validate) {
+  public static bool IsAddressable(this ValidatorBase validator, MethodDefinition scope, ExpressionNode expression, bool validate) {
     if (expression != null && expression.ValueKind == ValueKind.Self && scope != null && !scope.IsStatic && scope.DeclaringType != null && scope.DeclaringType.IsValueType)
       return true;
     return validator.RequiresValidation(scope, expression, validate);
