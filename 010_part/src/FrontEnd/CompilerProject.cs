@@ -1696,7 +1696,7 @@ namespace FrontEnd {
                         HasFatalError = true;
                         failed = true;
                     }
-                    if (!GenericBinder.Ⰼ(this, location, scope.CurrentType, arguments.GenericArguments, method.GetGenericParameter(i), arguments.GenericArguments[i], 0)) {
+                    if (!GenericBinder.CheckGenericArgument(this, location, scope.CurrentType, arguments.GenericArguments, method.GetGenericParameter(i), arguments.GenericArguments[i], 0)) {
                         HasFatalError = true;
                         failed = true;
                     }

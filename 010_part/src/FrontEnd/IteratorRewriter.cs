@@ -53,10 +53,10 @@ namespace FrontEnd
             }
             project.AddCompilerGeneratedAttribute(method.ClosureClass);
             method.ClosureClass.NestedIn = owner;
-            GenericBinder.Ⱅ(project, method.ClosureClass);
+            GenericBinder.CopyOuterGenericParameters(project, method.ClosureClass);
             int index;
             GenericParam genericParam;
-            // The method's own generic parameters are appended after whatever GenericBinder.Ⱅ
+            // The method's own generic parameters are appended after whatever GenericBinder.CopyOuterGenericParameters
             // already placed on the class, owned by it and numbered there, so the body (MoveNext) names
             // the class's and the outer signature maps onto the new method's. Lines 118 and 128 depend on this order.
             if (method.GenericParameterCount > 0)

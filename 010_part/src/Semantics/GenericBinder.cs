@@ -156,7 +156,7 @@ namespace FrontEnd
         /// Checks one generic argument of a method call against its parameter's constraints (the
         /// call's other arguments put in for the method's parameters the constraints name).
         /// </summary>
-        internal static bool Ⰼ(CompilerProject project, SourceLocation location, TypeReference currentType, IList<TypeReference> arguments, GenericParameterSymbol parameter, TypeReference argument, int depth)
+        internal static bool CheckGenericArgument(CompilerProject project, SourceLocation location, TypeReference currentType, IList<TypeReference> arguments, GenericParameterSymbol parameter, TypeReference argument, int depth)
         {
             argument = OverloadResolver.UnwrapLink(argument);
             if (parameter == null || argument == null)
@@ -273,7 +273,7 @@ namespace FrontEnd
         /// in NestedIn) the generic parameters of that type, in their order, with their
         /// constraints, so the generated code can name them.
         /// </summary>
-        internal static void Ⱅ(CompilerProject project, ClassSymbol type)
+        internal static void CopyOuterGenericParameters(CompilerProject project, ClassSymbol type)
         {
             TypeReference owner = type.NestedIn;
             if (owner == null)
