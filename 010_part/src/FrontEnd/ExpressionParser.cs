@@ -576,7 +576,7 @@ namespace FrontEnd
 
             if (!scope.Session.DeferResolve)
             {
-              Result = CallBinder.ⲗ(scope.Host,scope,Result);
+              Result = CallBinder.BindAddressOf(scope.Host,scope,Result);
             }
 
             if (Result == null)

@@ -492,7 +492,7 @@ namespace FrontEnd
             return reference;
         }
 
-        internal static ExpressionNode ⲗ(CompilerProject project, ScopeContext scope, ExpressionNode operand)
+        internal static ExpressionNode BindAddressOf(CompilerProject project, ScopeContext scope, ExpressionNode operand)
         {
             if (operand == null)
                 return null;
