@@ -1018,7 +1018,7 @@ namespace FrontEnd
             {
               return false;
             }
-            ((CoreModel.ArrayExpression)result).ጮ = true;
+            ((CoreModel.ArrayExpression)result).HasRanges = true;
           }
           ((CoreModel.ArrayExpression)result).ݯ(item);
           if (scope.Session.Tokenizer.Token == TokenKind.CloseBracket)

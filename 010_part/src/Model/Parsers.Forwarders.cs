@@ -93,7 +93,7 @@ namespace CoreModel
     public partial class ArrayExpression
     {
         /// <summary>The list holds ranges (a..b), as FrontEnd/ExpressionParser.cs marks it.</summary>
-        public bool ጮ { get; set; }
+        public bool HasRanges { get; set; }
     }
 
     public partial class BinaryNode
