@@ -10,7 +10,7 @@ namespace CoreModel
     /// <summary>
     /// Only writer of isFlags; IsEnumFlags reports whatever is set here.
     /// </summary>
-    public bool Ԏ
+    public bool IsFlags
     {
       get => isFlags;
       set => isFlags = value;

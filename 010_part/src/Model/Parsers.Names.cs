@@ -95,9 +95,6 @@ namespace CoreModel
 
     public partial class EnumTypeElement
     {
-        /// <summary>Declared flags (Ԏ, the only writer of IsEnumFlags).</summary>
-        public bool IsFlags { get { return Ԏ; } set { Ԏ = value; } }
-
         /// <summary>The enum's value__ field, added to its members (CreateField).</summary>
         public FieldSymbol AddValueField() { return CreateField(); }
     }
