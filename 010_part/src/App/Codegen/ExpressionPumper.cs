@@ -450,7 +450,7 @@ namespace App.Codegen
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
+                            if (!context.Resolver.IsAssignable(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value), null))
                             {
                                 context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;

@@ -55,11 +55,6 @@ internal static class ValidatorNames {
     return validator.IsCompatible(target, source, tags, false);
   }
 
-  /// <summary>ExpressionPumper: a value of source can be assigned to target (CompilerProject's two-argument س).</summary>
-  public static bool س(this ValidatorBase validator, TypeReference target, TypeReference source) {
-    return validator.IsAssignable(target, source, null);
-  }
-
   /// <summary>ExpressionPumper: the node has a place of its own (its address can be taken in place); self in a value type's method is one (argument 0 holds its address).</summary>
   public static bool IsAddressable(this ValidatorBase validator, MethodDefinition scope, ExpressionNode expression, bool validate) {
     if (expression != null && expression.ValueKind == ValueKind.Self && scope != null && !scope.IsStatic && scope.DeclaringType != null && scope.DeclaringType.IsValueType)
