@@ -7,12 +7,6 @@ namespace App.Codegen
 
     internal partial class CodeGenerator
     {
-        /// <summary>ExpressionPumper's name for EmitUnaryNode (its Unary case).</summary>
-        internal static bool ㆋ(EmitContext ctx, UnaryNode el)
-        {
-            return EmitUnaryNode(ctx, el);
-        }
-
         /// <summary>ExpressionEmitter.cs's name for EmitUnaryNode.</summary>
         internal static bool EmitUnaryOperation(EmitContext ctx, UnaryNode el)
         {

@@ -579,7 +579,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        if (!ㆋ(context, (UnaryNode)node))
+                        if (!EmitUnaryNode(context, (UnaryNode)node))
                             return false;
 
                         return true;
