@@ -2790,7 +2790,7 @@ namespace FrontEnd {
         }
 
         public bool CoerceExpression(ScopeContext scope, CoreModel.TypeReference targetType, ref CoreModel.ExpressionNode value) {
-            if (!ValueResolver.ⱴ(this, scope, targetType, ref value))
+            if (!ValueResolver.ResolveWithExpectedType(this, scope, targetType, ref value))
                 return false;
             if ((value != null) && (value.ValueKind == CoreModel.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
                 CoreModel.CallNode creation = new CoreModel.CallNode();

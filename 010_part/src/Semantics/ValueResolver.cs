@@ -79,12 +79,6 @@ namespace FrontEnd
             }
         }
 
-        /// <summary>CompilerProject.CoerceExpression's name for ResolveWithExpectedType.</summary>
-        internal static bool ⱴ(CompilerProject project, ScopeContext scope, TypeReference expectedType, ref ExpressionNode expression)
-        {
-            return ResolveWithExpectedType(project, scope, expectedType, ref expression);
-        }
-
         /// <summary>
         /// Wraps a resolved value into the deferred value of a future type (a future, or with
         /// isAsync an asynchronous one): the closure evaluates the value when the future is read.
