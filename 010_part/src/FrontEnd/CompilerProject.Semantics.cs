@@ -15,11 +15,6 @@ namespace FrontEnd {
             get { return new System.Collections.Generic.List<string>(); }
         }
 
-        /// <summary>LambdaRewriter's name for CreateMethod.</summary>
-        internal static CoreModel.MethodDefinition ݞ(CoreModel.ClassSymbol owner, string name, string upperName, CoreModel.MethodKind2 kind, bool isStatic, CoreModel.AccessLevel visibility) {
-            return CreateMethod(owner, name, upperName, kind, isStatic, visibility);
-        }
-
         /// <summary>The routine assert calls (GetEntryMethod: AssertClassName.AssertMethodName).</summary>
         internal CoreModel.MethodSymbol GetAssertMethod() {
             return GetEntryMethod();
