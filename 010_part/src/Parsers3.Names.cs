@@ -211,15 +211,6 @@ namespace CoreModel
 
 namespace CoreModel
 {
-    // FrontEnd/ExpressionParser.cs's name for appending an item to an array literal.
-    public partial class ArrayExpression
-    {
-        public void ݯ(ExpressionNode item) { Items.Add(item); }
-    }
-}
-
-namespace CoreModel
-{
     public abstract partial class TypeReference
     {
         /// <summary>A class declared abstract (ClassSymbol's AbstractFlag); ParserType compares a partial class's declarations.</summary>

@@ -1020,7 +1020,7 @@ namespace FrontEnd
             }
             ((CoreModel.ArrayExpression)result).HasRanges = true;
           }
-          ((CoreModel.ArrayExpression)result).ݯ(item);
+          ((CoreModel.ArrayExpression)result).Add(item);
           if (scope.Session.Tokenizer.Token == TokenKind.CloseBracket)
           {
             break;
