@@ -226,7 +226,7 @@ namespace AspectBinding
         }
 
         public object Value {
-            // A direct cast, so a symbol that is not a CoreModel.ᅒ throws InvalidCastException.
+            // A direct cast, so a symbol that is not a CoreModel.ConstantSymbol throws InvalidCastException.
             get { return ((CoreModel.ConstantSymbol)base.field).Value.Value; }
         }
 

@@ -354,7 +354,7 @@ namespace CoreModel
 				{
 					MethodSymbol symbol = all[i];
 
-					// Symbols where ParameterCount is zero are skipped, so ᇡ(0) is only read when ParameterCount is nonzero.
+					// Symbols where ParameterCount is zero are skipped, so GetParameter(0) is only read when ParameterCount is nonzero.
 					if (symbol.ParameterCount != 0)
 					{
 						TypeReference owner = symbol.GetParameter(0).Type;

@@ -834,7 +834,7 @@ namespace FrontEnd
       else
       {
         // The bare form forwards every parameter of the current method, in order and with its
-        // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
+        // passing mode, to the inherited method of the same name; methods of kind ClassConstructor cannot do
         // this.
         if (((CoreModel.MethodDefinition)scope.Method).Kind == CoreModel.MethodKind2.ClassConstructor)
         {

@@ -154,7 +154,7 @@ namespace CoreModel
     }
 
     /// <summary>
-    /// An expression of the compiler's model (callers also name it ᄿ).
+    /// An expression of the compiler's model.
     /// </summary>
     public abstract partial class ExpressionNode : SourceLocation
     {

@@ -368,7 +368,7 @@ namespace CoreModel
     }
 
     /// <summary>
-    /// The scope a name or call is resolved in (callers also name it บ and ScopeBase).
+    /// The scope a name or call is resolved in.
     /// </summary>
     public partial class ResolutionContext
     {

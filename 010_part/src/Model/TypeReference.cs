@@ -174,7 +174,7 @@ namespace CoreModel
         _variable = Field,
     }
 
-    /// <summary>The access a member is declared with (callers also name it ᄡ); a lookup takes the relation TypeFindMethodsMask.</summary>
+    /// <summary>The access a member is declared with; a lookup takes the relation TypeFindMethodsMask.</summary>
     public enum AccessLevel
     {
         None,
