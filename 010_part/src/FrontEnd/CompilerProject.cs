@@ -27,8 +27,8 @@ namespace FrontEnd {
         internal CoreModel.TypeReference ImplementationServicesType;
         internal CoreModel.TypeReference AspectsType;
         internal ExpressionBuilder DynamicResolver;
-        // System.Reflection.MemberInfo, registered with the framework types (nothing reads it under this name yet).
-        internal CoreModel.TypeReference ᄏ;
+        // System.Reflection.MemberInfo, registered with the framework types (nothing reads it yet).
+        internal CoreModel.TypeReference FMemberInfoTypeDef;
         private string targetTypeName;
         private bool showWarnings;
         private bool checkOverflow;
@@ -829,7 +829,7 @@ namespace FrontEnd {
                 string name = session.nameList[i].ToUpper(System.Globalization.CultureInfo.InvariantCulture);
                 if (name.EndsWith(".*")) {
                     name = name.Substring(0, name.Length - 2);
-                    bool expanded = Resolver.Ր(name, i + 1, session.nameList);
+                    bool expanded = Resolver.AddNamespaces(name, i + 1, session.nameList);
                     foreach (System.Collections.Generic.KeyValuePair<string, CompilerProject> entry in ProjectsByNamespace) {
                         if ((entry.Key == name) || entry.Key.StartsWith(name + ".")) {
                             session.nameList.Insert(i + 1, entry.Key);
@@ -853,7 +853,7 @@ namespace FrontEnd {
                     i--;
                 } else {
                     session.Names[i] = name;
-                    name = Resolver.វ(name);
+                    name = Resolver.GetNamespaceSpelling(name);
                     if (name != null)
                         session.tokenList.Add(name);
                 }
@@ -1696,7 +1696,7 @@ namespace FrontEnd {
                         HasFatalError = true;
                         failed = true;
                     }
-                    if (!GenericBinder.Ⰼ(this, location, scope.CurrentType, arguments.GenericArguments, method.GetGenericParameter(i), arguments.GenericArguments[i], 0)) {
+                    if (!GenericBinder.CheckGenericArgument(this, location, scope.CurrentType, arguments.GenericArguments, method.GetGenericParameter(i), arguments.GenericArguments[i], 0)) {
                         HasFatalError = true;
                         failed = true;
                     }
@@ -2306,9 +2306,9 @@ namespace FrontEnd {
                 FMethodInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.METHODINFO"
                     );
                 RegisterType(FMethodInfoTypeDef);
-                ᄏ = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
+                FMemberInfoTypeDef = Resolver.ResolveType("SYSTEM.REFLECTION.MEMBERINFO"
                     );
-                RegisterType(ᄏ);
+                RegisterType(FMemberInfoTypeDef);
                 FExpressionTypeDef = Resolver.ResolveType("SYSTEM.EXPRESSIONS.EXPRESSION"
                     );
                 if (FExpressionTypeDef == null)
@@ -2790,7 +2790,7 @@ namespace FrontEnd {
         }
 
         public bool CoerceExpression(ScopeContext scope, CoreModel.TypeReference targetType, ref CoreModel.ExpressionNode value) {
-            if (!ValueResolver.ⱴ(this, scope, targetType, ref value))
+            if (!ValueResolver.ResolveWithExpectedType(this, scope, targetType, ref value))
                 return false;
             if ((value != null) && (value.ValueKind == CoreModel.ValueKind.MethodAddress) && (targetType != null) && targetType.IsDelegate) {
                 CoreModel.CallNode creation = new CoreModel.CallNode();

@@ -576,7 +576,7 @@ namespace FrontEnd
 
             if (!scope.Session.DeferResolve)
             {
-              Result = CallBinder.ⲗ(scope.Host,scope,Result);
+              Result = CallBinder.BindAddressOf(scope.Host,scope,Result);
             }
 
             if (Result == null)
@@ -834,7 +834,7 @@ namespace FrontEnd
       else
       {
         // The bare form forwards every parameter of the current method, in order and with its
-        // passing mode, to the inherited method of the same name; methods of kind Ꮤ cannot do
+        // passing mode, to the inherited method of the same name; methods of kind ClassConstructor cannot do
         // this.
         if (((CoreModel.MethodDefinition)scope.Method).Kind == CoreModel.MethodKind2.ClassConstructor)
         {
@@ -1018,9 +1018,9 @@ namespace FrontEnd
             {
               return false;
             }
-            ((CoreModel.ArrayExpression)result).ጮ = true;
+            ((CoreModel.ArrayExpression)result).HasRanges = true;
           }
-          ((CoreModel.ArrayExpression)result).ݯ(item);
+          ((CoreModel.ArrayExpression)result).Add(item);
           if (scope.Session.Tokenizer.Token == TokenKind.CloseBracket)
           {
             break;

@@ -32,7 +32,7 @@ namespace App.Codegen
             int index;
             // When an address is wanted but the node cannot supply one in place, the value is
             // computed into a fresh temporary and the temporary's address is pushed instead.
-            if (mode == EmitMode.get_or_address && !context.Resolver.ᝧ(context.Scope, node, false))
+            if (mode == EmitMode.get_or_address && !context.Resolver.IsAddressable(context.Scope, node, false))
             {
                 // The argument type is unwrapped first so that the temporary is declared with the
                 // underlying type.
@@ -450,7 +450,7 @@ namespace App.Codegen
 
                             // The index must be assignable to Int32. It is converted before the
                             // element address is computed.
-                            if (!context.Resolver.س(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)))
+                            if (!context.Resolver.IsAssignable(context.Resolver.FInt32TypeDef, context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value), null))
                             {
                                 context.Resolver.AddDiagnostic(node, OpCode.GenTypeMismatchAssign, Helpers.GetDisplayTypeName(context.Resolver.GetArgumentType(context.Scope, ((ArrayAccessNode)node).Dimensions[0].Value)) + "|Integer");
                                 return false;
@@ -579,7 +579,7 @@ namespace App.Codegen
                             return false;
                         }
 
-                        if (!ㆋ(context, (UnaryNode)node))
+                        if (!EmitUnaryNode(context, (UnaryNode)node))
                             return false;
 
                         return true;
