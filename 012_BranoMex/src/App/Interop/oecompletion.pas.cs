@@ -88,7 +88,7 @@ namespace App.Interop
         {
             list = new IDEListItemCollection();
             SyntaxNode lNode = ((SyntaxNode)CurrentDocument.ݚ).Find(aPoint, false);
-            currentSymbol = lNode.ᅲ(typeof(ContainerNode)) as ContainerNode;
+            currentSymbol = lNode.FindFirstNodeOfType(typeof(ContainerNode)) as ContainerNode;
             resultKind = ResultKind.Operators;
             if (Tokenizer.Operators != null)
             {
@@ -138,7 +138,7 @@ namespace App.Interop
                 LineTokenizer lTokenizer;
                 if (!LineTokenizer.Instances.TryGetValue(BufferUtil2.Host.Title, out lTokenizer))
                     lTokenizer = new LineTokenizer(BufferUtil2.Host);
-                TokenItem lToken = lTokenizer.ڞ(lClickPoint.Line, lClickPoint.Column);
+                TokenItem lToken = lTokenizer.PositionToToken(lClickPoint.Line, lClickPoint.Column);
                 bool lInCommentOrString;
                 if (lToken != null)
                 {
@@ -170,7 +170,7 @@ namespace App.Interop
                 leftAttribute = false;
                 if (inAttribute)
                 {
-                    SyntaxNode loGroup = lNode.ᅲ(NodeKind.AttributeGroup, true);
+                    SyntaxNode loGroup = lNode.FindFirstNodeOfType(NodeKind.AttributeGroup, true);
                     // If the cursor is not at the start column of the attribute group, it sits
                     // past the attribute name, among its arguments. It is then treated as "left"
                     // of an attribute rather than on its name.
@@ -190,10 +190,10 @@ namespace App.Interop
                 
                 try
                 {
-                    CurrentDocument.__na40d2c8827daada3a854d3f2.ष = SettingsStore.ShowAllTypes;
-                    list = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆯ(CurrentDocument, lClickPoint);
+                    CurrentDocument.__na40d2c8827daada3a854d3f2.AllowUnqualified = SettingsStore.ShowAllTypes;
+                    list = CurrentDocument.__na40d2c8827daada3a854d3f2.GetCompletions(CurrentDocument, lClickPoint);
                 }
-                catch (ჯ lException)
+                catch (Parsing.InvalidContextException lException)
                 {
                     // Only a manual request beeps on failure. Automatic ones fail silently apart
                     // from the output message.
@@ -202,7 +202,7 @@ namespace App.Interop
                     EditorSupport.ShellServices.WriteOutput("No completion: " + lException.Message);
                     list = null;
                 }
-                catch (ჰ lException)
+                catch (Parsing.CompletionUnavailableException lException)
                 {
                     if (!autoTriggered)
                         MessageBeep(0);
@@ -254,7 +254,7 @@ namespace App.Interop
                     }
                     return Object.ReferenceEquals(pointer, pointer.ᅭ.ᅡ());
                 } 
-                if (pointer.ᅭ.NodeType != NodeKind.Expression && pointer.ᅭ is __nf3234d8d26b06771855663a2)
+                if (pointer.ᅭ.NodeType != NodeKind.Expression && pointer.ᅭ is ParseNode)
                     return false;
                 pointer = pointer.ᅭ;
             }
@@ -490,7 +490,7 @@ namespace App.Interop
                 {
                     // A ':' that the parser already holds as its own Colon node does not open a
                     // list. The same check is made in DispatchTrigger.
-                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == Tokens.TokenKind.Colon) 
+                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).Token.Kind == Tokens.TokenKind.Colon) 
                         return;
                     autoTriggered = true;
                     getList(ref epFlags);
@@ -592,7 +592,7 @@ namespace App.Interop
             {
                 TextPosition lOldAll = BufferUtil2.Cursor.Position;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
-                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
+                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).Token.Kind == Tokens.TokenKind.Colon)
                     return;
                 getList(ref triggerFlags);
             }
@@ -637,7 +637,7 @@ namespace App.Interop
             else
             {
                 listItem = list[index];
-                CurrentDocument.__na40d2c8827daada3a854d3f2.ᆱ(list, listItem);
+                CurrentDocument.__na40d2c8827daada3a854d3f2.RecordSelection(list, listItem);
                 // When '<' is typed on an item without generic parameters, look ahead through the
                 // following items that still start with the prefix. If one of them has a '<',
                 // commit that generic form instead. The search stops at the first item that no
@@ -674,7 +674,7 @@ namespace App.Interop
                 {
                     if (listItem.ᆮ != null)
                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
-                    commitString = listItem.ᆳ();
+                    commitString = listItem.CommitText();
                 }
                 else
                 {
@@ -691,7 +691,7 @@ namespace App.Interop
                                 EditorSupport.ShellServices.TraceMessage("CC error: " + commitString);
                                 commitString = "";
                             }
-                            else if ((object)listItem is ჵ)
+                            else if ((object)listItem is ParseTree.MemberHint)
                             {
                                 itemClass = listItem.ع;
                                 switch (itemClass)
@@ -700,13 +700,13 @@ namespace App.Interop
                                         // Template items commit the first step's text and hand the
                                         // second text, prefixed with '|', to a snippet command
                                         // that runs after the commit.
-                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        data = ((ParseTree.MemberHint)(object)listItem).CreateOverrideEntries();
                                         commitString = data[0].Declaration;
                                         listItem.ᆮ = "|" + data[0].Implementation;
                                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
                                         break;
                                     case ჲ.Method:
-                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        data = ((ParseTree.MemberHint)(object)listItem).CreateOverrideEntries();
                                         commitString = data[0].Declaration;
                                         // Methods with more than one step get a batch command for
                                         // the remaining steps. The first step's text is always the
@@ -715,7 +715,7 @@ namespace App.Interop
                                             batchCommand = new Editing.BatchCommand(BufferUtil2, listItem, data);
                                         break;
                                     case ჲ.Property:
-                                        data = ((ჵ)(object)listItem).ᆴ();
+                                        data = ((ParseTree.MemberHint)(object)listItem).CreateOverrideEntries();
                                         commitString = data[0].Declaration;
                                         break;
                                 }
@@ -757,12 +757,12 @@ namespace App.Interop
                                     listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.Position;
-                                    CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
+                                    CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType(CoreModel.Helpers.ToUpperFast(listItem.FullName));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
                                     // gives "Foo".
-                                    string overloadContext = item.ᆷ.Substring(fullNameSpace.Length + 1);
+                                    string overloadContext = item.FullName.Substring(fullNameSpace.Length + 1);
                                     CoreModel.TypeReference item1 = item;
                                     
                                     // Generic types first collect all of their type parameters, so
@@ -775,14 +775,14 @@ namespace App.Interop
                                         item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).MakeGenericInstance(item, allParams);
                                     }
                                 
-                                    CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
+                                    CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.GetSymbolContext(CurrentDocument, tNow, false, true);
                                     CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.Member, il.Scope, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
                                     if (lookHere != null || SettingsStore.AllTypesPrepend || fullNameSpace.Trim() == "")
                                     {
-                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.FindOriginalText(il, item1);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
                                     else
@@ -805,7 +805,7 @@ namespace App.Interop
                                         else
                                             il.Document.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
-                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.FindOriginalText(il, item1);
                                         EditorSupport.AddUsesCommand gg = new EditorSupport.AddUsesCommand(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
@@ -824,7 +824,7 @@ namespace App.Interop
                                 else
                                 {
                                     bool createArgument = true;
-                                    commitString = listItem.ᆳ();
+                                    commitString = listItem.CommitText();
                                     if (inAttribute && commitString.Length > 9 && commitString.ToLower().EndsWith("attribute"))
                                         commitString = commitString.Substring(0, commitString.Length - 9);
                                     // After the attribute name, a method or event names an
@@ -859,7 +859,7 @@ namespace App.Interop
                         case ResultKind.Operators:
                             if (currentSymbol != null)
                             {
-                                string aTypename = currentSymbol.ᆌ;
+                                string aTypename = currentSymbol.TypeName;
                                 // The operator's kind selects the signature that is generated from
                                 // the enclosing type's name. For example, kind 0 with item
                                 // "Negate" in type "TFoo" yields "Negate(aOperand: TFoo) : TFoo;".
@@ -1040,7 +1040,7 @@ namespace App.Interop
             // equals the typed text exactly. An exact match resets defaultIndex and ends the loop.
             if (list.DefaultItem == null || (length != 0 && !list.DefaultItem.__nef50596ddbdfa232b3812420.StartsWith(bestMatch)))
             {
-                test = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆾ(list, bestMatch != null ? bestMatch : "");
+                test = CurrentDocument.__na40d2c8827daada3a854d3f2.GetRecentSelection(list, bestMatch != null ? bestMatch : "");
                 if (test != null)
                 {
                     defaultIndex = -1;
