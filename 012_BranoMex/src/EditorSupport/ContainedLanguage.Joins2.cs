@@ -4,16 +4,16 @@ namespace EditorSupport
     using System.Text;
 
     /// <summary>
-    /// The names ContainedLanguage's event-handler support (IVsContainedLanguageCodeSupport) reads
-    /// on the provider (ݑ FindEventHandler, ݙ GetEventDelegateType, ݘ the compatible handlers, ݜ a delegate's parameter list as
-    /// a handler declares it) and on the parsed unit (ݛ the type declared under a name).
+    /// What ContainedLanguage's event-handler support (IVsContainedLanguageCodeSupport) reads
+    /// on the provider (a handler's editor position, the compatible handlers, a delegate's parameter list as
+    /// a handler declares it) and on the parsed unit (the type declared under a name).
     /// </summary>
     public static class ContainedLanguageJoins2
     {
         extension(CodeCompletion.CodeCompletionProvider provider)
         {
             /// <summary>Where the handler methodName of className for the event is (FindEventHandler), as an editor position.</summary>
-            public bool ݑ(string className, string typeName, string eventName, string methodName, out global::SyntaxTree.TextPosition position)
+            public bool FindEventHandlerPosition(string className, string typeName, string eventName, string methodName, out global::SyntaxTree.TextPosition position)
             {
                 ParseTree.SourcePosition found;
                 bool result = provider.FindEventHandler(className, typeName, eventName, methodName, out found);
@@ -21,17 +21,11 @@ namespace EditorSupport
                 return result;
             }
 
-            /// <summary>The event's delegate type (GetEventDelegateType).</summary>
-            public CoreModel.TypeReference ݙ(string typeName, string eventName)
-            {
-                return provider.GetEventDelegateType(typeName, eventName);
-            }
-
             /// <summary>
             /// The names of className's methods that can handle the event: each method name the
             /// type holds (once) that FindEventHandler accepts as a handler of the event's delegate.
             /// </summary>
-            public string[] ݘ(string className, string typeName, string eventName)
+            public string[] GetCompatibleHandlers(string className, string typeName, string eventName)
             {
                 System.Collections.Generic.List<string> handlers = new System.Collections.Generic.List<string>();
                 CoreModel.TypeReference classType = provider.FindType(CoreModel.StringHelper.Clean(className));
@@ -57,7 +51,7 @@ namespace EditorSupport
             /// The delegate's Invoke parameters as a handler method declares them, e.g.
             /// "(sender: System.Object; e: System.EventArgs)"; empty for no delegate or no parameters.
             /// </summary>
-            public string ݜ(CoreModel.TypeReference delegateType)
+            public string GetHandlerParameterList(CoreModel.TypeReference delegateType)
             {
                 if (delegateType == null)
                     return "";
@@ -91,7 +85,7 @@ namespace EditorSupport
         extension(ParseTree.CompilationUnit unit)
         {
             /// <summary>The first type declared under name (case-insensitive, as the language reads names); null when none is.</summary>
-            public ParseTree.Scope ݛ(string name)
+            public ParseTree.Scope FindTypeDeclaration(string name)
             {
                 return FindScope(unit, name);
             }

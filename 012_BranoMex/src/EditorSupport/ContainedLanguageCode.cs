@@ -42,18 +42,18 @@ namespace EditorSupport {
         }
 
         private CoreModel.TypeReference GetEventArgumentType(string className, string eventName) {
-            eventName = ڇ.ڣ(eventName);
-            CoreModel.TypeReference classElement = owner.Session.Services.FindType(ڇ.ڣ(className));
+            eventName = CoreModel.Helpers.ToUpperFast(eventName);
+            CoreModel.TypeReference classElement = owner.Session.Services.FindType(CoreModel.Helpers.ToUpperFast(className));
 
             if (classElement != null) {
-                ᄖ handlers = new ᄖ();
-                classElement.GetEventProcs(default(ᄔ), eventName, default(ᅓ), handlers);
+                CoreModel.MethodList handlers = new CoreModel.MethodList();
+                classElement.GetEventProcs(default(CoreModel.TypeFindMethodsMask), eventName, default(CoreModel.EventProcKind), handlers);
 
                 if (handlers.Count > 0) {
                     ElementKey handler = handlers.Get(0);
-                    ᄠ parameter = ((ᄢ)(handler)).ᇡ(0);
+                    CoreModel.ParameterSymbol parameter = ((CoreModel.IParameterizedMember)(handler)).GetParameter(0);
 
-                    return parameter.ৼ;
+                    return parameter.Type;
                 } else {
                     return null;
                 }
@@ -123,10 +123,10 @@ namespace EditorSupport {
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
             afs.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
-            afs.ቑ = false;
+            afs.HasChanged = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
-            if (afs.ለ)
+            if (afs.IsLoaded)
                 RebuildCodeBlocks(afs.ݚ);
 
             refreshTimer = new Timer();
@@ -268,7 +268,7 @@ namespace EditorSupport {
                 // Stored so GetMemberNavigationPoint can report which item the handler lives in.
                 handlerItemId = insertionItemId;
 
-                if (owner.Session.Services.ݑ(className, objectTypeName, eventName, handlerName, out afq)) {
+                if (owner.Session.Services.FindEventHandlerPosition(className, objectTypeName, eventName, handlerName, out afq)) {
                     // -5000 is replaced by the editor indent; other negative columns become an
                     // offset past it. With an indent of 2, a column of -3 becomes 5.
                     if ((afq.Column == -5000))
@@ -278,15 +278,15 @@ namespace EditorSupport {
                     return 0;
                 }
 
-                CoreModel.TypeReference eventType = owner.Session.Services.ݙ(objectTypeName, eventName);
+                CoreModel.TypeReference eventType = owner.Session.Services.GetEventDelegateType(objectTypeName, eventName);
                 string shortClassName = className;
                 int dot = shortClassName.LastIndexOf('.');
                 // Keeps only the text after the last dot, so A.B.Form1 becomes Form1.
                 if (dot > -1)
                     shortClassName = shortClassName.Substring(dot + 1);
                 BufferUtil buffer = GetBufferForItem(insertionItemId);
-                MarkerItem classItem = ((MarkerItem)(buffer.Tree.ݛ(shortClassName)));
-                string parameters = owner.Session.Services.ݜ(eventType);
+                MarkerItem classItem = ((MarkerItem)(buffer.Tree.FindTypeDeclaration(shortClassName)));
+                string parameters = owner.Session.Services.GetHandlerParameterList(eventType);
                 string declaration = String.Format("method {0}{1};", handlerName, parameters);
                 string implementation = String.Format("method {0}.{1}{2};\r\nbegin\r\n  \r\nend;", shortClassName, handlerName, parameters);
 
@@ -330,7 +330,7 @@ namespace EditorSupport {
             string eventName, out int count, out System.IntPtr names, out System.IntPtr memberIds) {
             string[] result = new string[0];
 
-            string[] handlers = owner.Session.Services.ݘ(className, objectTypeName, eventName);
+            string[] handlers = owner.Session.Services.GetCompatibleHandlers(className, objectTypeName, eventName);
 
             names = System.IntPtr.Zero;
             count = handlers.Length;
@@ -428,7 +428,7 @@ namespace EditorSupport {
             // first.
             buffer = null;
 
-            afs.ቒ(text);
+            afs.Text = text;
 
             try {
                 int primaryResult = ((IVsTextBufferCoordinator)(bufferCoordinator)).GetPrimaryBuffer(out buffer);
