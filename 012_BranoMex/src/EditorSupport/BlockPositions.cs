@@ -82,7 +82,7 @@ namespace EditorSupport {
                     endPosition.Line = endPosition.Line + length;
                     // Inner edits also move the end by the editor setting in the other coordinate
                     // and the outer position by the same length.
-                    endPosition.Column = endPosition.Column + EditorOptions.ݔ;
+                    endPosition.Column = endPosition.Column + EditorOptions.IndentSize;
                     outerPosition.Line = outerPosition.Line + length;
                     pending = false;
                 }

@@ -272,9 +272,9 @@ namespace EditorSupport {
                     // -5000 is replaced by the editor indent; other negative columns become an
                     // offset past it. With an indent of 2, a column of -3 becomes 5.
                     if ((afq.Column == -5000))
-                        afq.Column = EditorOptions.ݔ;
+                        afq.Column = EditorOptions.IndentSize;
                     else if ((afq.Column < 0))
-                        afq.Column = (-afq.Column + EditorOptions.ݔ);
+                        afq.Column = (-afq.Column + EditorOptions.IndentSize);
                     return 0;
                 }
 
@@ -312,7 +312,7 @@ namespace EditorSupport {
 
         public BufferUtil GetBufferForItem(uint item) {
             string fileName = owner.Session.Files.FindById(item).Name;
-            FileUtils.ݕ(fileName);
+            FileUtils.ShowThisFileFromProject(fileName);
             return new BufferUtil(new BuildNotifier.DocumentHolder(fileName, (IVsHierarchy)null));
         }
 

@@ -29,7 +29,7 @@ namespace EditorSupport {
 
             // Reuses an existing ProjectInfo for this file when one exists. Only a newly created
             // one is marked RefreshPending, and only that one is closed on final release.
-            if (!ProjectInfo.ݗ.TryGetValue(fileName, out projectInfo)) {
+            if (!ProjectInfo.ProjectInfos.TryGetValue(fileName, out projectInfo)) {
                 projectInfo = new ProjectInfo(fileName, hierarchy);
                 projectInfo.RefreshPending = true;
             }

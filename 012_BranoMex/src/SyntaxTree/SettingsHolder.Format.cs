@@ -6,7 +6,7 @@ namespace SyntaxTree
 		/// The format options the code model writes code with (the language service sets an
 		/// EditorOptions): 009's ParseTree.FormatOptions.Instance, which ParseTree.SyntaxNode reads.
 		/// </summary>
-		public static ParseTree.FormatOptions ᆪ
+		public static ParseTree.FormatOptions FormatOptions
 		{
 			get { return ParseTree.FormatOptions.Instance; }
 			set { ParseTree.FormatOptions.Instance = value; }

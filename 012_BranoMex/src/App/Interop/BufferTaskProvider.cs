@@ -134,7 +134,7 @@ namespace App.Interop
                 }
                 // This runs before the references are cleared because it may still need the
                 // buffer.
-                ݳ();
+                Unregister();
                 if (document != null)
                 {
                     // Without this unsubscription the parse source keeps this provider alive and
@@ -229,7 +229,7 @@ namespace App.Interop
 
             // The task list is only notified when something was added, updated or removed, which
             // avoids needless redraws.
-            if (changed) ݰ();
+            if (changed) TasksRefresh();
         }
 
         /// <summary>

@@ -126,7 +126,7 @@ namespace BranoMex.Prirara.VisualStudio.Language {
         public LanguageService() {
             fColorableItems = new List<ColorableItem>();
             SettingsHolder.VisibilityOptions = new DesignerSettings();
-            SettingsHolder.ᆪ = new EditorOptions();
+            SettingsHolder.FormatOptions = new EditorOptions();
 
             fInterpreter = new LanguageInterpreter();
             fInterpreter.oo();

@@ -72,9 +72,9 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             if (m_projectForFiles.ProjectInfoRef.RefreshPending)
                 model = m_projectForFiles.ProjectInfoRef.GetFileModel(fileName, true);
             else
-                model = m_projectForFiles.Services.ᆜ[fileName];
+                model = m_projectForFiles.Services.Files[fileName];
 
-            m_projectForFiles.Files.ݯ( new global::Item(fileName, itemId,  model));
+            m_projectForFiles.Files.Add( new global::Item(fileName, itemId,  model));
             return 0;
         }
 
@@ -208,7 +208,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
 
         public int RemoveFile(string fileName, uint itemId) { 
             m_projectForFiles.ProjectInfoRef.RemoveFile(fileName);
-            m_projectForFiles.Files.ࡳ(itemId);
+            m_projectForFiles.Files.Remove(itemId);
             return 0; 
         }
 
@@ -223,12 +223,12 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             if ((item != null)) {
                 item.Name = newName;
 
-                item.Kind.__na40d2c8827daada3a854d3f2.ᆜ.ሊ(oldName, newName);
+                item.Kind.__na40d2c8827daada3a854d3f2.Files.RenameDocument(oldName, newName);
 
-                item.Kind.ሂ = newName;
+                item.Kind.Filename = newName;
                 // The file model is renamed both in its container and in its own name before being
                 // scheduled for reprocessing.
-                item.Kind.ሮ(1000);
+                item.Kind.ScheduleLoad(1000);
                 return 0;
             }
             throw new System.Exception(Properties.Resources.strUnknown_item_ID);
