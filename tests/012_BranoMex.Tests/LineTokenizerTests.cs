@@ -29,7 +29,7 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 			public void Save() => throw new NotSupportedException();
 			public void Validate() => throw new NotSupportedException();
 			public IVsTextLines TextLines => throw new NotSupportedException();
-			public object ࢍ => throw new NotSupportedException();
+			public object BufferObject => throw new NotSupportedException();
 			public string TextBuffer => Title;
 			public ParseTree.CodeDocument Item => throw new NotSupportedException();
 			public ParseTree.CodeDocument ali => throw new NotSupportedException();

@@ -5,7 +5,7 @@ namespace BuildNotifier {
 	/// The names IDesignModel gives DocumentHolder's members (the editing code reads them so):
 	/// Title is the file name, LineCount the line count, GetLineText a line's text; Insert,
 	/// InsertText, ReplaceText and Replace replace a range's text (findText), DeleteText deletes it (Add),
-	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow, ࢍ the text buffer (Buffer),
+	/// IndentTo pads (PadToColumn), IsReady is IsInCodeWindow, BufferObject the text buffer (Buffer),
 	/// TextBuffer the file name, and Item, ali, ParsedDocument and Editor the code document
 	/// (ProjectDocuments). A document holder tokenizes with no
 	/// parser's settings (ParserManager null).
@@ -62,7 +62,7 @@ namespace BuildNotifier {
 			PadToColumn( position, column );
 		}
 
-		public object ࢍ {
+		public object BufferObject {
 			get { return Buffer; }
 		}
 

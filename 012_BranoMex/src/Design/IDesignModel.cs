@@ -33,7 +33,7 @@ namespace Design
 		IVsTextLines TextLines { get; }
 
 		/// <summary>The text buffer object (the smart tags read it as the buffer's IVsTextLines).</summary>
-		object ࢍ { get; }
+		object BufferObject { get; }
 
 		/// <summary>The key the buffer's line tokenizer is filed under (Title).</summary>
 		string TextBuffer { get; }

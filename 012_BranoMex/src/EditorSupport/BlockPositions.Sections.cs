@@ -3,9 +3,9 @@ namespace EditorSupport {
     using TextPosition = global::SyntaxTree.TextPosition;
 
     /// <summary>
-    /// The four positions BlockPositions takes from a class body for one visibility section (ᅝ
-    /// start: the start of the line after the section's keyword; ᅞ inner: the start of the line
-    /// after the section's last member; the end: where the section's text stops; the outer: the
+    /// The four positions BlockPositions takes from a class body for one visibility section (SectionStart
+    /// start: the start of the line after the section's keyword; SectionInner inner: the start of the line
+    /// after the section's last member, SectionInner again for the end: where the section's text stops; SectionOuter the outer: the
     /// start of the line after the section's keyword too, where a field or constant not put at the
     /// end goes; a section beside it goes before the keyword, the saved position). BufferUtil inserts
     /// a member there as its own line, followed by the text that stood before the position on that
@@ -17,7 +17,7 @@ namespace EditorSupport {
     {
         extension(ParseTree.TypeBodyNode body)
         {
-            public TextPosition ᅝ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            public TextPosition SectionStart(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
                 ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
@@ -26,7 +26,7 @@ namespace EditorSupport {
                 return pending ? saved : new TextPosition(keyword.GetEndPoint(true).Line + 1, 0);
             }
 
-            public TextPosition ᅞ(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            public TextPosition SectionInner(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
                 ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);
@@ -35,12 +35,7 @@ namespace EditorSupport {
                 return pending ? saved : new TextPosition(last.GetEndPoint(true).Line + 1, 0);
             }
 
-            public TextPosition __n8aed537463a417c14d71ee87(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
-            {
-                return body.ᅞ(level, terminated, out pending, out saved);
-            }
-
-            public TextPosition __n5e17718972c846712d682b82(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
+            public TextPosition SectionOuter(AccessLevel level, bool terminated, out bool pending, out TextPosition saved)
             {
                 ParseTree.SyntaxNode keyword, last, tail;
                 body.FindSection(level, out keyword, out last, out tail);

@@ -38,10 +38,10 @@ namespace EditorSupport {
         public BlockPositions(ParseTree.TypeBodyNode caret, AccessLevel token, bool terminated) {
             this.terminated = terminated;
             sourceBlock = token;
-            startPosition = caret.ᅝ(token, terminated, out pending, out savedPosition);
-            innerPosition = caret.ᅞ(token, terminated, out pending, out savedPosition);
-            endPosition = caret.__n8aed537463a417c14d71ee87(token, terminated, out pending, out savedPosition);
-            outerPosition = caret.__n5e17718972c846712d682b82(token, terminated, out pending, out savedPosition);
+            startPosition = caret.SectionStart(token, terminated, out pending, out savedPosition);
+            innerPosition = caret.SectionInner(token, terminated, out pending, out savedPosition);
+            endPosition = caret.SectionInner(token, terminated, out pending, out savedPosition);
+            outerPosition = caret.SectionOuter(token, terminated, out pending, out savedPosition);
         }
 
         /// <summary>

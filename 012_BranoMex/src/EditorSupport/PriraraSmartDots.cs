@@ -371,7 +371,7 @@ namespace EditorSupport
         {
             get
             {
-                return (IVsTextLines)BufferUtil2.Host.ࢍ;
+                return (IVsTextLines)BufferUtil2.Host.BufferObject;
             }
         }
 
@@ -440,11 +440,11 @@ namespace EditorSupport
         {
             get
             {
-                return ෂ;
+                return marker;
             }
             set
             {
-                ෂ = value;
+                marker = value;
             }
         }
     }

@@ -11,6 +11,6 @@ namespace EditorSupport
     /// <summary>The hovered marker item (Marker).</summary>
     public partial class SmartTagEventArgs
     {
-        private MarkerItem ෂ;
+        private MarkerItem marker;
     }
 }

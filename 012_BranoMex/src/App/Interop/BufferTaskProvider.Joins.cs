@@ -12,7 +12,7 @@ namespace App.Interop
             /// document table's, as the user edits it) and parses it again; a file not open in the
             /// editor is parsed again as last read (ScheduleLoad).
             /// </summary>
-            public bool ᇉ
+            public bool ReparseAfterEdit
             {
                 set
                 {

@@ -309,7 +309,7 @@ namespace App.Interop
                 tokenizer.UpdateTokens();
 
                 // This flags the parse source so it reparses after the edit.
-                document.ᇉ = true;
+                document.ReparseAfterEdit = true;
 
             }
             catch (Exception)

@@ -3,6 +3,6 @@
 /// <summary>
 /// The item an App.Lookup.IItemSource hands out.
 /// </summary>
-public class ห
+public class LookupItem
 {
 }

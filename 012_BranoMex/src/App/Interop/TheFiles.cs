@@ -154,7 +154,7 @@ namespace App.Levels {
 namespace App.Lookup {
 	public interface IItemSource
 	{
-		ห Item {
+		LookupItem Item {
 			get;
 		}
 

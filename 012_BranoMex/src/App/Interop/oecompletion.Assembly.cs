@@ -5,14 +5,14 @@ namespace App.Interop
   /// reference yet (the item's Data): committing it adds the reference by this name
   /// (CompletionSet, through the project's VSProject.References).
   /// </summary>
-  public sealed class ჶ
+  public sealed class AssemblyReference
   {
-    public ჶ(string assemblyName)
+    public AssemblyReference(string assemblyName)
     {
-      __n160ae0ad7cbcfa694b96269a = assemblyName;
+      AssemblyName = assemblyName;
     }
 
     /// <summary>The assembly's name, as the project's reference list takes it.</summary>
-    public string __n160ae0ad7cbcfa694b96269a { get; private set; }
+    public string AssemblyName { get; private set; }
   }
 }

@@ -720,7 +720,7 @@ namespace App.Interop
                                         break;
                                 }
                             }
-                            else if (listItem.ᆵ != null && listItem.ᆵ is ჶ)
+                            else if (listItem.ᆵ != null && listItem.ᆵ is AssemblyReference)
                             {
                                 // This item stands for an assembly that is not yet referenced. The
                                 // reference is added through the project automation object, which
@@ -734,7 +734,7 @@ namespace App.Interop
                                 {
                                     EnvDTE.Project pro = (EnvDTE.Project)lExtObject;
                                     VSLangProj.VSProject vsproject = (VSLangProj.VSProject)pro.Object;
-                                    vsproject.References.Add("*" + ((ჶ)(object)listItem.ᆵ).__n160ae0ad7cbcfa694b96269a);
+                                    vsproject.References.Add("*" + ((AssemblyReference)(object)listItem.ᆵ).AssemblyName);
                                     commitString = "";
                                     retrigger = true;
                                 }
