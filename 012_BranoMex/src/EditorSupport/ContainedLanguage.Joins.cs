@@ -8,7 +8,7 @@ namespace EditorSupport
     /// on the provider (a handler's editor position, the compatible handlers, a delegate's parameter list as
     /// a handler declares it) and on the parsed unit (the type declared under a name).
     /// </summary>
-    public static class ContainedLanguageJoins2
+    public static class ContainedLanguageJoins
     {
         extension(CodeCompletion.CodeCompletionProvider provider)
         {
