@@ -38,10 +38,10 @@ namespace EditorSupport {
         public BlockPositions(ParseTree.TypeBodyNode caret, AccessLevel token, bool terminated) {
             this.terminated = terminated;
             sourceBlock = token;
-            startPosition = caret.ᅝ(token, terminated, out pending, out savedPosition);
-            innerPosition = caret.ᅞ(token, terminated, out pending, out savedPosition);
-            endPosition = caret.__n8aed537463a417c14d71ee87(token, terminated, out pending, out savedPosition);
-            outerPosition = caret.__n5e17718972c846712d682b82(token, terminated, out pending, out savedPosition);
+            startPosition = caret.SectionStart(token, terminated, out pending, out savedPosition);
+            innerPosition = caret.SectionInner(token, terminated, out pending, out savedPosition);
+            endPosition = caret.SectionInner(token, terminated, out pending, out savedPosition);
+            outerPosition = caret.SectionOuter(token, terminated, out pending, out savedPosition);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace EditorSupport {
                     endPosition.Line = endPosition.Line + length;
                     // Inner edits also move the end by the editor setting in the other coordinate
                     // and the outer position by the same length.
-                    endPosition.Column = endPosition.Column + EditorOptions.ݔ;
+                    endPosition.Column = endPosition.Column + EditorOptions.IndentSize;
                     outerPosition.Line = outerPosition.Line + length;
                     pending = false;
                 }
