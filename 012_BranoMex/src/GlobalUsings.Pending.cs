@@ -39,7 +39,7 @@ global using CodeFile = ParseTree.CompilationUnit;
 global using CodeListItem = ParseTree.MemberCodeProvider;
 global using ExecutionStep = Configuration.ParseOptions;
 // A document's compile result, which CommandRouter hands to each EditorBase (CompilationResult,
-// ParseResult, FileNode; a code document's ݚ and LatestCompileResult)
+// ParseResult, FileNode; a code document's Unit and LatestCompileResult)
 // is the parsed file, 009's ParseTree.CompilationUnit; the event that carries it when a parse or compile
 // finishes (ParsedEventArgs with Root, CompilationFinishedEventArgs with Result) is
 // 009's ParseTree.CompilationUnitEventArgs (009: those three names of its CompilationUnit):

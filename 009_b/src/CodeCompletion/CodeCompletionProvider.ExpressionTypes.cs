@@ -338,7 +338,7 @@ namespace CodeCompletion
             {
                 result = context.䊻;
             }
-            else if ((context.䊷 == null) || (context.䊷.NodeType != ParseTree.MessageCode.ntParameters))
+            else if ((context.ContextNode == null) || (context.ContextNode.NodeType != ParseTree.MessageCode.ntParameters))
             {
                 // A meta-type result (what the anonymous-method resolution above also takes for
                 // no result) is none outside a parameter list; values and types are kept, so a
@@ -358,7 +358,7 @@ namespace CodeCompletion
         /// </summary>
         internal void AddMethodHints(CoreModel.TypeReference type, SymbolContext context, [DefaultParameterValue(null)] ParseTree.GenericArgumentsNode typeArgs, [DefaultParameterValue(null)] IList<CoreModel.TypeReference> genericArgs, ParseTree.SyntaxNode node, CoreModel.MethodList members, [DefaultParameterValue(false)] bool isExtension)
         {
-            if (!䀤(context, typeArgs, genericArgs, node))
+            if (!ShouldCollectSignatures(context, typeArgs, genericArgs, node))
             {
                 return;
             }
@@ -456,16 +456,16 @@ namespace CodeCompletion
                                 }
                         }
                     }
-                    sb.Append(parameter.__n0f13580e8ceb19f112cc8606);
+                    sb.Append(parameter.Name);
                     sb.Append(": ");
                     sb.Append(FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, parameter.Type)));
                     CoreModel.ConstantValue initializer = parameter.DefaultConstant;
                     if (initializer != null)
                     {
                         sb.Append(" := ");
-                        sb.Append(this.䀃(initializer));
+                        sb.Append(RelativePathToValue(initializer));
                     }
-                    parameters[j] = new ParseTree.ParameterSignature(parameter.__n0f13580e8ceb19f112cc8606, sb.ToString(), this.GetDocText(parameter));
+                    parameters[j] = new ParseTree.ParameterSignature(parameter.Name, sb.ToString(), this.GetDocText(parameter));
                 }
                 string caption = "";
                 if (member.Kind == CoreModel.MethodKind2.Constructor)
@@ -474,14 +474,14 @@ namespace CodeCompletion
                 }
                 else if (node.NodeType == ParseTree.MessageCode.ntMethodImpl)
                 {
-                    context.䊿.ᇂ = true;
+                    context.ParameterHints.IsLocked = true;
                     // In a method implementation, the first four characters of the member name are
                     // dropped from the caption.
-                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606.Substring(4) });
+                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.Name.Substring(4) });
                 }
                 else
                 {
-                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.__n0f13580e8ceb19f112cc8606 });
+                    caption = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", new object[] { FormatContextTypeName(context, type), member.Name });
                 }
                 ParseTree.MethodSignature item = new ParseTree.MethodSignature(caption, ((member.Result.Type != null) ? (" : " + FormatContextTypeName(context, base.InstantiateGenerics(type, genericArgs, member.Result.Type))) : ""), this.GetDocText(member), parameters);
                 if (member.GenericParameterCount > 0)
@@ -492,7 +492,7 @@ namespace CodeCompletion
                         item.GenericParameters.Add(new ParseTree.GenericParameterSignature(member.GetGenericParameter(k).Name, this.GetDocText(member.GetGenericParameter(k))));
                     }
                 }
-                context.䊿.ݯ(item);
+                context.ParameterHints.ݯ(item);
             }
         }
 
@@ -544,7 +544,7 @@ namespace CodeCompletion
                 {
                     continue;
                 }
-                string name = members[i].__n0f13580e8ceb19f112cc8606;
+                string name = members[i].Name;
                 // A property name that is a keyword is prefixed with "&" so the inserted text
                 // still parses as an identifier.
                 if (ParseTree.KeywordRegistry.Keywords.ContainsKey(CoreModel.Helpers.ToUpperFast(name)))

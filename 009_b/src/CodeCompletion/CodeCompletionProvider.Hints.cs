@@ -18,12 +18,6 @@ namespace CodeCompletion
       return Contains(node, context.OriginalNode) || Contains(typeArgs, context.OriginalNode);
     }
 
-    /// <summary>The same check under the name the obfuscated half of the provider uses.</summary>
-    internal bool 䀤(SymbolContext context, GenericArgumentsNode typeArgs, IList<TypeReference> genericArgs, SyntaxNode node)
-    {
-      return ShouldCollectSignatures(context, typeArgs, genericArgs, node);
-    }
-
     private static bool Contains(SyntaxNode outer, SyntaxNode node)
     {
       if (outer == null) return false;

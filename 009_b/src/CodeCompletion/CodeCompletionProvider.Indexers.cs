@@ -52,12 +52,6 @@ namespace CodeCompletion
       return InstantiateGenerics(type, genericArguments, resultType);
     }
 
-    /// <summary>A constant as source text (RelativePathToValue: a parameter's default in a hint).</summary>
-    internal string 䀃(ConstantValue value)
-    {
-      return RelativePathToValue(value);
-    }
-
     /// <summary>The type name typed at a node, which completion narrows the list by (GetQualifiedName, as GetNodeName).</summary>
     internal string GetTypeName(SymbolContext context, SyntaxNode node)
     {

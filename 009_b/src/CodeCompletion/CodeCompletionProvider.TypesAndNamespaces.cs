@@ -37,7 +37,7 @@ namespace CodeCompletion
     {
       string key;
       if (type != null)
-        key = type.__n0f13580e8ceb19f112cc8606;
+        key = type.FullName;
       else
         key = null;
       this.RemoveType(key);
@@ -48,7 +48,7 @@ namespace CodeCompletion
       this.EnterLock();
       try
       {
-        string key = type.__n0f13580e8ceb19f112cc8606;
+        string key = type.FullName;
         // Adding a key that already exists replaces the entry, so the last registered type wins.
         if (this.typesByName.ContainsKey(key))
           this.typesByName[key] = type;
@@ -259,9 +259,9 @@ namespace CodeCompletion
       builder.owner = this;
       // Inside the attribute-related construct, only types from the same document are offered, and
       // assembly types and keywords are skipped further down.
-      if (builder.aContext.䊷 != null && builder.aContext.䊷.ᆇ(ParseTree.MessageCode.ᄲ))
+      if (builder.aContext.ContextNode != null && builder.aContext.ContextNode.IsNodeUnderType(ParseTree.MessageCode.ᄲ))
         attributeMode = TypeListMode.䎡;
-      builder.lStripAttribute = builder.aContext.ᅶ != null && builder.aContext.ᅶ.䋜 == ParseTree.MessageCode.Value109;
+      builder.lStripAttribute = builder.aContext.Current != null && builder.aContext.Current.ParentNodeType == ParseTree.MessageCode.Value109;
       builder.aReferenceSoFar = CoreModel.Helpers.ToUpperFast(builder.aReferenceSoFar);
       builder.lDot = builder.aReferenceSoFar.Length;
       string parentName = null;
@@ -302,7 +302,7 @@ namespace CodeCompletion
           // and pointer types under a generated key); they are no entries of the list.
           if (type.IsExternal || type.Name == null)
             continue;
-          if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Ԏ) != 0)
+          if (type == builder.aContext.Scope && (1 & (int) builder.aContext.Options) != 0)
             continue;
           if (attributeMode == TypeListMode.䎡 && type.Document != builder.aContext.Document)
             continue;
@@ -311,7 +311,7 @@ namespace CodeCompletion
             // An unqualified entry that the namespace does not bring into scope is offered with
             // its namespace shown in brackets only when allowUnqualified is set. Otherwise it is
             // skipped.
-            if (text.LastIndexOf('.') != -1 && !builder.aContext.Document.䄈(!builder.aContext.䁛, text))
+            if (text.LastIndexOf('.') != -1 && !builder.aContext.Document.䄈(!builder.aContext.InImplementation, text))
             {
               if (this.allowUnqualified)
                 qualifier = "";
@@ -444,13 +444,13 @@ namespace CodeCompletion
         }
         else
         {
-          ParseTree.MethodNode method = builder.aContext.䊷.ᅲ(ParseTree.MessageCode.Value154) as ParseTree.MethodNode;
-          ParseTree.MethodHeaderNode header = method == null ? null : method.ᅹ;
+          ParseTree.MethodNode method = builder.aContext.ContextNode.ᅲ(ParseTree.MessageCode.Value154) as ParseTree.MethodNode;
+          ParseTree.MethodHeaderNode header = method == null ? null : method.Header;
           ParseTree.TypeParameterList genericArgs = header == null ? null : header.GenericArgs;
           if (genericArgs != null)
           {
-            for (int i = 0; i < genericArgs.ሄ.Count; ++i)
-              builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.ᵾ, genericArgs.ሄ[i], ""), false);
+            for (int i = 0; i < genericArgs.Items.Count; ++i)
+              builder.aResult.Add(new ParseTree.CompletionItem2(ParseTree.Operator.ᵾ, genericArgs.Items[i], ""), false);
           }
         }
       }
@@ -519,7 +519,7 @@ namespace CodeCompletion
           case ParseTree.MessageCode.Value169:
             // The four loop statements count. Reaching either of the two boundary node
             // kinds stops the upward search with false.
-            switch (((ParseTree.Statement) node).ᅮ)
+            switch (((ParseTree.Statement) node).Keyword)
             {
               case Tokens.TokenKind.For:
               case Tokens.TokenKind.While:

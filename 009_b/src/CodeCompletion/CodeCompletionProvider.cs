@@ -82,7 +82,7 @@ namespace CodeCompletion {
       valueName = "f" + fieldName;
       funcName = "get_" + fieldName;
       funcNameWoIs = "Get" + fieldName;
-      string tpe = p.Type.ᇭ().Trim();
+      string tpe = p.Type.Text.Trim();
       string compFieldName = CoreModel.Helpers.ToLowerFast(valueName);
       string compFuncName = CoreModel.Helpers.ToLowerFast(funcName);
       string compFuncNameWoIs = CoreModel.Helpers.ToLowerFast(funcNameWoIs);
@@ -110,8 +110,8 @@ namespace CodeCompletion {
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
           cl = ((ParseTree.Scope)p1).ᆌ;
         else
-          cl = p1.ᇸ;
-      if (!hasField && !p.ᇂ) {
+          cl = p1.FullName;
+      if (!hasField && !p.HasParameters) {
         fld = new ParseTree.CompletionItem2(ParseTree.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
@@ -128,11 +128,11 @@ namespace CodeCompletion {
         (m2 as ParseTree.CompletionItem).Symbol = p1;
         if (p.IsClassMember)
           intfT = "class ";
-        if (p.ᇂ) {
+        if (p.HasParameters) {
           sb.Append('(');
-          for (int i = 0; i < p.䈟; i++) {
+          for (int i = 0; i < p.ParameterCount; i++) {
             if (i > 0) sb.Append("; ");
-            sb.Append(p.GetParameter(i).ᇭ().Trim());
+            sb.Append(p.GetParameter(i).Text.Trim());
           }
           sb.Append(')');
           sF = sb.ToString();
@@ -160,7 +160,7 @@ namespace CodeCompletion {
       valueName = "f" + fieldName;
       funcName = "set_" + fieldName;
       funcNameWoIs = "Set" + fieldName;
-      string tpe = p.Type.ᇭ().Trim();
+      string tpe = p.Type.Text.Trim();
       string compFieldName = CoreModel.Helpers.ToLowerFast(valueName);
       string compFuncName = CoreModel.Helpers.ToLowerFast(funcName);
       string compFuncNameWoIs = CoreModel.Helpers.ToLowerFast(funcNameWoIs);
@@ -188,9 +188,9 @@ namespace CodeCompletion {
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
           cl = ((ParseTree.Scope)p1).ᆌ;
         else
-          cl = p1.ᇸ;
+          cl = p1.FullName;
 
-      if (!hasField && !p.ᇂ) {
+      if (!hasField && !p.HasParameters) {
         fld = new ParseTree.CompletionItem2(ParseTree.Operator.㻒, valueName, BranoMex.Prirara.Compiler.Properties.Resources.Field);
         if (p.IsClassMember)
           fld.InsertText = string.Format(System.Globalization.CultureInfo.InvariantCulture, "class var {0}: {1};", valueName, tpe);
@@ -206,11 +206,11 @@ namespace CodeCompletion {
         (m2 as ParseTree.CompletionItem).Symbol = p1;
         if (p.IsClassMember)
           intfT = "class ";
-        if (p.ᇂ) {
+        if (p.HasParameters) {
           sb.Append('(');
-          for (int i = 0; i < p.䈟; i++) {
+          for (int i = 0; i < p.ParameterCount; i++) {
             if (i > 0) sb.Append("; ");
-            sb.Append(p.GetParameter(i).ᇭ().Trim());
+            sb.Append(p.GetParameter(i).Text.Trim());
           }
           sb.AppendFormat("; value: {0})", tpe);
           sF = sb.ToString();
@@ -484,10 +484,10 @@ namespace CodeCompletion {
     protected NamedSymbol CheckCalledCtor(SymbolContext c) {
       NamedSymbol Result = default(NamedSymbol);
       if (c.Document == null || !(c.Scope is SourceClass)) return Result;
-      for (int i = 0; i < (c.Scope as SourceClass).ᇱ.Count; i++) {
-        Result = (c.Scope as SourceClass).ᇱ[i];
+      for (int i = 0; i < (c.Scope as SourceClass).Declarations.Count; i++) {
+        Result = (c.Scope as SourceClass).Declarations[i];
         if (Result == null) continue;
-        if (Result.Root == c.䊷.Root) return Result;
+        if (Result.Root == c.ContextNode.Root) return Result;
       }
       return null;
     }

@@ -26,22 +26,10 @@ namespace CodeCompletion
       }
     }
 
-    /// <summary>The node the chain starts from (ContextNode): what the cursor is in.</summary>
-    public SyntaxNode 䊷
-    {
-      get { return ContextNode; }
-    }
-
     /// <summary>The node of the link being looked at (Current's node); null without one.</summary>
     public SyntaxNode 䊸
     {
       get { return Current != null ? Current.Node : null; }
-    }
-
-    /// <summary>The link being looked at (Current).</summary>
-    public ChainLink ᅶ
-    {
-      get { return Current; }
     }
 
     /// <summary>Whether a named constant evaluates to its value (not only its type): a declaration's value is evaluated so (ResolveValue).</summary>
@@ -49,24 +37,6 @@ namespace CodeCompletion
 
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
     public CoreModel.ExpressionNode 䊻 { get; set; }
-
-    /// <summary>The hints a parameter-hint request collects (ParameterHints).</summary>
-    public CustomAttributeCollection 䊿
-    {
-      get { return ParameterHints; }
-    }
-
-    /// <summary>How the request is made (Options).</summary>
-    public CompletionOptions Ԏ
-    {
-      get { return Options; }
-    }
-
-    /// <summary>Whether the implementation section's uses are searched too (InImplementation).</summary>
-    public bool 䁛
-    {
-      get { return InImplementation; }
-    }
 
     /// <summary>
     /// The nodes whose locals are in scope while a nested body (a lambda's, an anonymous method's)
@@ -84,20 +54,12 @@ namespace CodeCompletion
 
   public partial class ChainLink
   {
-    /// <summary>The parent node's kind (ParentNodeType).</summary>
-    public MessageCode 䋜
-    {
-      get { return ParentNodeType; }
-    }
   }
 
   public static class SymbolContextProviderNames
   {
     extension(CustomAttributeCollection hints)
     {
-      /// <summary>Set when the hints are for a method implementation's header (IsLocked).</summary>
-      public bool ᇂ { get { return hints.IsLocked; } set { hints.IsLocked = value; } }
-
       /// <summary>Adds a signature to the hints.</summary>
       public void ݯ(MethodSignature signature)
       {

@@ -321,19 +321,6 @@ namespace ParseTree
             get { return items; }
         }
 
-        /// <summary>The same as Parsed.</summary>
-        public event EventHandler<CompilationUnitEventArgs> ᇄ
-        {
-            add { Parsed += value; }
-            remove { Parsed -= value; }
-        }
-
-        /// <summary>The code model that owns the document (Host).</summary>
-        public CodeCompletion.CodeCompletionProvider __na40d2c8827daada3a854d3f2
-        {
-            get { return host; }
-        }
-
         /// <summary>The last parse of the text (Unit): the document's compile result.</summary>
         public CompilationUnit Root
         {
@@ -376,12 +363,6 @@ namespace ParseTree
         public CodeCompletion.CodeCompletionProvider Resolver
         {
             get { return host; }
-        }
-
-        /// <summary>The last parse of the text (Unit).</summary>
-        public CompilationUnit ݚ
-        {
-            get { return unit; }
         }
 
         /// <summary>The last parse of the text (Unit).</summary>

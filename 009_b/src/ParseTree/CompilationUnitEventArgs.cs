@@ -37,10 +37,5 @@ namespace ParseTree
         {
             get { return compilationUnit; }
         }
-        /// <summary>The unit (CompilationUnit).</summary>
-        public CompilationUnit ݚ
-        {
-            get { return compilationUnit; }
-        }
     }
 }

@@ -5,32 +5,11 @@ namespace ParseTree
     {
         private string insertText;
 
-        /// <summary>The item's name (Name).</summary>
-        public string __nef50596ddbdfa232b3812420
-        {
-            get { return Name; }
-            set { Name = value; }
-        }
-
-        /// <summary>The item's kind (Kind).</summary>
-        public Operator ع
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         /// <summary>The text the item inserts (InsertText: a type's full name, a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
         public string ᆮ
         {
             get { return insertText; }
             set { insertText = value; }
-        }
-
-        /// <summary>What the item stands for (Data): the member, type or reference it was made from.</summary>
-        public object ᆵ
-        {
-            get { return Data; }
-            set { Data = value; }
         }
 
         /// <summary>Where a snippet or batch item inserts, or what it stands for (Data): the type or section node the editor begins its insert at.</summary>

@@ -150,13 +150,6 @@ namespace ParseTree {
             }
         }
 
-        /// <summary>The interface section (as InterfaceSection), where the unit's type declarations stand.</summary>
-        public DeclarationSection ᆂ {
-            get {
-                return fInterfaceSection;
-            }
-        }
-
         /// <summary>The implementation section (as ImplementationSection).</summary>
         public DeclarationSectionNode ImplementationBlock {
             get {

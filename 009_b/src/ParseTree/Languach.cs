@@ -94,11 +94,6 @@ namespace ParseTree
 			get { return Items; }
 		}
 
-		/// <summary>The parameters' names (Items), as the generic-arguments completion lists them.</summary>
-		public System.Collections.Generic.List<string> ሄ {
-			get { return Items; }
-		}
-
 		/// <summary>The parameters' names in order, as written (a new list on each read).</summary>
 		public System.Collections.Generic.List<string> Items {
 			get {

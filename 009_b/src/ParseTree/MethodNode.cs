@@ -30,12 +30,6 @@ namespace ParseTree
             ParseDirectives(false, DirectiveFlags.Calling | DirectiveFlags.Value2);
         }
 
-        /// <summary>The method's header (Header).</summary>
-        public MethodHeaderNode ᅹ
-        {
-            get { return header; }
-        }
-
         public MethodHeaderNode Header
         {
             get { return header; }

@@ -59,12 +59,6 @@ namespace ParseTree
             get { return FullName; }
         }
 
-        /// <summary>The declared name as written (FullName): the class a generated method is qualified with.</summary>
-        public string ᇸ
-        {
-            get { return FullName; }
-        }
-
         public string SimpleName
         {
             get { return simpleName; }

@@ -903,12 +903,6 @@ namespace ParseTree
       }
     }
 
-    /// <summary>The statement's keyword (Keyword): for, while, repeat, ...</summary>
-    public Tokens.TokenKind ᅮ
-    {
-      get { return keyword; }
-    }
-
     /// <summary>Whether the statement declares variables (HasVariables): a for loop's.</summary>
     public bool HasLoopVariables
     {

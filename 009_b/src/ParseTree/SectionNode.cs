@@ -36,12 +36,6 @@ namespace ParseTree
             }
         }
 
-        /// <summary>The section's type sections (UsesClauses): the sets of type declarations the smart tags walk.</summary>
-        public List<TypeSection> __n684bcf8a9e4b2d0c19dcbe3c
-        {
-            get { return usesClauses; }
-        }
-
         public List<TypeSection> UsesClauses
         {
             get

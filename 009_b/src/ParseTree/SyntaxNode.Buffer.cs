@@ -4,7 +4,7 @@ namespace ParseTree
     // hold under other names.
     public abstract partial class SyntaxNode
     {
-        /// <summary>The node's text as written, for generated code (GetString(false), as ᇭ gives it).</summary>
+        /// <summary>The node's text as written, for generated code (GetString(false), as Text gives it).</summary>
         public string ToSource()
         {
             return GetString(false);

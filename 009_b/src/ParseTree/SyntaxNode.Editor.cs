@@ -18,12 +18,6 @@ namespace ParseTree
             get { return Token; }
         }
 
-        /// <summary>The node's parent (Parent).</summary>
-        public SyntaxNode ᅭ
-        {
-            get { return Parent; }
-        }
-
         /// <summary>The nearest ancestor of the kind (FindFirstNodeOfType); null when there is none.</summary>
         public SyntaxNode FindParent(MessageCode kind)
         {
@@ -74,12 +68,6 @@ namespace ParseTree
             return IsNodeUnderType(kinds);
         }
 
-        /// <summary>Whether an ancestor is of the kind (IsNodeUnderType).</summary>
-        public bool ᆇ(MessageCode kind)
-        {
-            return IsNodeUnderType(kind);
-        }
-
         /// <summary>The child at the index (this[index]).</summary>
         public SyntaxNode GetChild(int index)
         {
@@ -90,12 +78,6 @@ namespace ParseTree
         public SyntaxNode FirstChild()
         {
             return ChildCount == 0 ? null : this[0];
-        }
-
-        /// <summary>The first child (FirstChild).</summary>
-        public SyntaxNode ᅡ()
-        {
-            return FirstChild();
         }
 
         /// <summary>The last child; null for a node without children.</summary>
@@ -167,12 +149,6 @@ namespace ParseTree
         public ItemsCollection Messages
         {
             get { return Notifications; }
-        }
-
-        /// <summary>The namespace or unit the file declares (Namespace).</summary>
-        public NamespaceDeclaration __ncf70edda3df147cd268f63d4
-        {
-            get { return Namespace; }
         }
 
         /// <summary>The source file's path (FileName).</summary>

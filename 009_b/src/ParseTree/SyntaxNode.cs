@@ -61,12 +61,6 @@ namespace ParseTree
             get { return GetString(false); }
         }
 
-        /// <summary>The node's text as written (GetString(false)): a type's or parameter's text put into generated code.</summary>
-        public string ᇭ()
-        {
-            return GetString(false);
-        }
-
         /// <summary>The nearest enclosing declared symbol (a type declaration): FindFirstNodeOfType(NamedSymbol).</summary>
         public NamedSymbol GetEnclosingSymbol()
         {

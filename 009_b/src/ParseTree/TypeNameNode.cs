@@ -88,7 +88,7 @@ namespace ParseTree
 					case NameState.GenericArgs:
 						pendingGenericArgs = new TypeParameterList(Reader);
 						this.AddChild(pendingGenericArgs);
-						// A double colon acts as a separator only when bit 2 of Ԏ is clear.
+						// A double colon acts as a separator only when bit 2 of Reader.Flags is clear.
 						if (Reader.PeekKind() == Tokens.TokenKind.DoubleColon && 0 == ((int)Reader.Flags & 2))
 							this.AddAndAdvance(new Symbol(Reader, Reader.Current));
 						else if (Reader.PeekKind() == Tokens.TokenKind.Dot)

@@ -199,15 +199,6 @@ namespace CodeCompletion
         get { return node.Items; }
       }
     }
-
-    extension(SourceClass type)
-    {
-      /// <summary>The declarations the type is made of (Declarations: one per part).</summary>
-      public List<NamedSymbol> ᇱ
-      {
-        get { return type.Declarations; }
-      }
-    }
   }
 }
 

@@ -457,17 +457,11 @@ namespace ParseTree
 		/// <summary>Whether the declaration has an index parameter list in brackets.</summary>
 		public bool HasParameters { get { return m_isIndexed; } }
 
-		/// <summary>Whether the indexer has parameters (IsIndexed), as the accessor completion reads it.</summary>
-		public bool ᇂ { get { return m_isIndexed; } }
-
 		/// <summary>The property's name as written (what its accessors are named after).</summary>
 		public QualifiedName Code { get { return m_name; } }
 
 		/// <summary>The property's name as written (Code).</summary>
 		public QualifiedName Identifier { get { return m_name; } }
-
-		/// <summary>The parameter count (ParameterCount).</summary>
-		public int 䈟 { get { return m_parameters.Count; } }
 
 		/// <summary>The type after the colon.</summary>
 		public IReturnReference ReturnType { get { return DataType as IReturnReference; } }

@@ -28,10 +28,10 @@ namespace EditorSupport
 
     protected override void Execute()
     {
-      ParseTree.NamespaceDeclaration declaration = unit.__ncf70edda3df147cd268f63d4;
+      ParseTree.NamespaceDeclaration declaration = unit.Namespace;
       if (declaration == null)
         return;
-      ParseTree.SectionNode section = interfaceUses ? (ParseTree.SectionNode)declaration.ᆂ : declaration.Implementation;
+      ParseTree.SectionNode section = interfaceUses ? (ParseTree.SectionNode)declaration.InterfaceSection : declaration.Implementation;
       if (section == null)
         return;
       Buffer.Host.Load();

@@ -86,7 +86,7 @@ namespace EditorSupport {
         }
 
         protected void OnDocumentChanged(object sender, ParseTree.CompilationUnitEventArgs e) {
-            RebuildCodeBlocks(e.ݚ);
+            RebuildCodeBlocks(e.CompilationUnit);
         }
 
         protected void OnRefreshTimerTick(object sender, System.EventArgs e) {
@@ -122,12 +122,12 @@ namespace EditorSupport {
             documentName = (documentName + ".$$background$$.pas");
 
             afs = project.Session.ProjectInfoRef.GetFileModel(documentName, false);
-            afs.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
+            afs.Parsed += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
             afs.ቑ = false;
             // Blocks are built now only when the model already has a tree; otherwise they wait for
             // the first OnDocumentChanged.
             if (afs.ለ)
-                RebuildCodeBlocks(afs.ݚ);
+                RebuildCodeBlocks(afs.Unit);
 
             refreshTimer = new Timer();
             // A 350 ms interval collapses bursts of edits into a single Refresh.
@@ -143,7 +143,7 @@ namespace EditorSupport {
         /// registered, so a closed language no longer receives events.
         /// </summary>
         public void Disconnect() {
-            afs.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
+            afs.Parsed -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnDocumentChanged);
             LanguageService.RemoveBreakpointHandler(this);
         }
 
@@ -490,7 +490,7 @@ namespace EditorSupport {
             BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
             TextRange range = default(TextRange);
-            bool result = buffer.GetBlockRange(SourceBuffer.ݚ, position, ref range);
+            bool result = buffer.GetBlockRange(SourceBuffer.Unit, position, ref range);
             span = BuildNotifier.DocumentHolder.ToTextSpan(range);
 
             return result;
@@ -524,7 +524,7 @@ namespace EditorSupport {
                 BufferUtil buffer = new BufferUtil(new BuildNotifier.DocumentHolder(secondary));
 
                 TextRange range = default(TextRange);
-                result = buffer.GetBlockRange(SourceBuffer.ݚ, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
+                result = buffer.GetBlockRange(SourceBuffer.Unit, new SyntaxTree.TextPosition(secondarySpans[0].iStartLine, secondarySpans[0].iStartIndex), ref range);
                 span = BuildNotifier.DocumentHolder.ToTextSpan(range);
             }
 

@@ -58,7 +58,7 @@ namespace EditorSupport
             // Hook the close event from the buffer 
             BufferUtil2.Changed += new EventHandler(OnBufferClosed);
             // Hook parse complete for updating markers
-            BufferUtil2.Document.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
+            BufferUtil2.Document.Parsed += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
             filter.CaretMoved += new FileChangedHandler(OnCaretMoved);
             filter.SessionChanged += new EventHandler(OnSessionChanged);
             // The InstanceCreated handlers run here, before the client is added to the instances
@@ -74,7 +74,7 @@ namespace EditorSupport
         /// <param name="args">Event arguments holding the code hierarchy.</param>
         private void OnParseCompleted(object sender, ParseTree.CompilationUnitEventArgs args)
         {
-            CommandRouter.ju(this, args.ݚ, false);
+            CommandRouter.ju(this, args.CompilationUnit, false);
         }
         /// <summary>
         /// Handler for the our buffers close event. We simply close ourselves in this case.
@@ -87,7 +87,7 @@ namespace EditorSupport
             // of the filter, so it runs only once.
             Detach(this);
             textView = null;
-            BufferUtil2.Document.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
+            BufferUtil2.Document.Parsed -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
             BufferUtil2.Changed -= new EventHandler(OnBufferClosed);
             BufferUtil2 = null;
             filter.CaretMoved -= new FileChangedHandler(OnCaretMoved);
@@ -127,9 +127,9 @@ namespace EditorSupport
                 if (current == null)
                     return;
 
-                if (current.__ncf70edda3df147cd268f63d4 != null && current.__ncf70edda3df147cd268f63d4.ᆂ != null)
+                if (current.Namespace != null && current.Namespace.InterfaceSection != null)
                 {
-                    List<ParseTree.TypeSection> markerSets = ((MarkerListHolder)current.__ncf70edda3df147cd268f63d4.ᆂ).__n684bcf8a9e4b2d0c19dcbe3c;
+                    List<ParseTree.TypeSection> markerSets = ((MarkerListHolder)current.Namespace.InterfaceSection).UsesClauses;
 
                     if (markerSets != null)
                         foreach (ParseTree.TypeSection markerSet in markerSets)

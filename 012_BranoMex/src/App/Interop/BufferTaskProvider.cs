@@ -40,7 +40,7 @@ namespace App.Interop
         /// <param name="args">Event arguments holding the code hierarchy.</param>
         private void OnParseCompleted(object sender, ParseTree.CompilationUnitEventArgs args)
         {
-            CommandRouter.ju(this, args.ݚ, true);
+            CommandRouter.ju(this, args.CompilationUnit, true);
         }
         /// <summary>
         /// Accesses the filename for the file (including path), caching the name.
@@ -106,10 +106,10 @@ namespace App.Interop
             // Listen for new parse results.
             if (document != null)
             {
-                document.ᇄ += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
+                document.Parsed += new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
                 // If a parse result is already available, tasks are built at once instead of
                 // waiting for the next parse event.
-                if (document.HasCompileResult) RefreshTasks(document.ݚ);
+                if (document.HasCompileResult) RefreshTasks(document.Unit);
             }
 
             initialized = true;
@@ -139,7 +139,7 @@ namespace App.Interop
                 {
                     // Without this unsubscription the parse source keeps this provider alive and
                     // keeps calling it after the project closes.
-                    document.ᇄ -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
+                    document.Parsed -= new EventHandler<ParseTree.CompilationUnitEventArgs>(OnParseCompleted);
                     document = null;
                 }
                 // With the buffer cleared, RefreshTasks returns early, so later parse results
@@ -220,7 +220,7 @@ namespace App.Interop
                     fileName,
                     textLines,
                     (VSTASKCATEGORY)30,
-                    0, "", document.__na40d2c8827daada3a854d3f2.ProjectFileName, true))
+                    0, "", document.Host.ProjectFileName, true))
                     changed = true;
 
             } // end for

@@ -87,7 +87,7 @@ namespace App.Interop
         private void getListForOperators(TextPosition aPoint)
         {
             list = new IDEListItemCollection();
-            SyntaxNode lNode = ((SyntaxNode)CurrentDocument.ݚ).Find(aPoint, false);
+            SyntaxNode lNode = ((SyntaxNode)CurrentDocument.Unit).Find(aPoint, false);
             currentSymbol = lNode.ᅲ(typeof(ContainerNode)) as ContainerNode;
             resultKind = ResultKind.Operators;
             if (Tokenizer.Operators != null)
@@ -129,7 +129,7 @@ namespace App.Interop
             // it.
             if (autoTriggered && !BranoMex.Prirara.VisualStudio.Language.EditorOptions.AutoListMembers)
                 return;
-            ParseTree.CompilationUnit parser = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit parser = CurrentDocument.Unit;
             if (parser == null)
                 return;
             try
@@ -165,7 +165,7 @@ namespace App.Interop
                 }
 
                 SyntaxNode lNode = ((SyntaxNode)parser).Find(lClickPoint, false);
-                inAttribute = (lNode != null && lNode.ᆇ(NodeKind.Attribute));
+                inAttribute = (lNode != null && lNode.IsNodeUnderType(NodeKind.Attribute));
                 
                 leftAttribute = false;
                 if (inAttribute)
@@ -190,8 +190,8 @@ namespace App.Interop
                 
                 try
                 {
-                    CurrentDocument.__na40d2c8827daada3a854d3f2.ष = SettingsStore.ShowAllTypes;
-                    list = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆯ(CurrentDocument, lClickPoint);
+                    CurrentDocument.Host.ष = SettingsStore.ShowAllTypes;
+                    list = CurrentDocument.Host.ᆯ(CurrentDocument, lClickPoint);
                 }
                 catch (ჯ lException)
                 {
@@ -244,7 +244,7 @@ namespace App.Interop
                 if (pointer == null)
                     break;
 
-                if (pointer.ᅭ.NodeType == NodeKind.Block)
+                if (pointer.Parent.NodeType == NodeKind.Block)
                 {
                     if (!pointer.IsCodeNode)
                     {
@@ -252,11 +252,11 @@ namespace App.Interop
                         if (prevSibling != null)
                             pointer = prevSibling;
                     }
-                    return Object.ReferenceEquals(pointer, pointer.ᅭ.ᅡ());
+                    return Object.ReferenceEquals(pointer, pointer.Parent.FirstChild());
                 } 
-                if (pointer.ᅭ.NodeType != NodeKind.Expression && pointer.ᅭ is __nf3234d8d26b06771855663a2)
+                if (pointer.Parent.NodeType != NodeKind.Expression && pointer.Parent is __nf3234d8d26b06771855663a2)
                     return false;
-                pointer = pointer.ᅭ;
+                pointer = pointer.Parent;
             }
 
             return false;
@@ -353,7 +353,7 @@ namespace App.Interop
         {
             if (CurrentDocument == null)
                 return;
-            ParseTree.CompilationUnit lParser = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit lParser = CurrentDocument.Unit;
             if (lParser == null)
                 return;
             
@@ -362,7 +362,7 @@ namespace App.Interop
                 TextPosition lZeroPoint = BufferUtil2.Cursor.Position;
                 list = null;
                 SyntaxNode lFinal = ((SyntaxNode)lParser).Find(lZeroPoint, false);
-                inAttribute = (lFinal != null && lFinal.ᆇ(NodeKind.Attribute));
+                inAttribute = (lFinal != null && lFinal.IsNodeUnderType(NodeKind.Attribute));
                 if (!inAttribute)
                     return;
                 if (aChar == '[')
@@ -370,7 +370,7 @@ namespace App.Interop
                     autoTriggered = true;
                     getList(ref epFlags);
                 }
-                else if (aChar == ',' && !lFinal.ᆇ(NodeKind.GenericArguments))
+                else if (aChar == ',' && !lFinal.IsNodeUnderType(NodeKind.GenericArguments))
                 {
                     autoTriggered = true;
                     getList(ref epFlags);
@@ -448,13 +448,13 @@ namespace App.Interop
         {
             TextPosition lPoint = BufferUtil2.Cursor.Position;
             lineTo = getLineTo(lPoint).ToLower();
-            if (CurrentDocument == null || CurrentDocument.ݚ == null)
+            if (CurrentDocument == null || CurrentDocument.Unit == null)
                 return;
             
             list = null;
             try
             {
-                SyntaxNode lo = ((SyntaxNode)CurrentDocument.ݚ).Find(lPoint, true);
+                SyntaxNode lo = ((SyntaxNode)CurrentDocument.Unit).Find(lPoint, true);
                 if (this.EndsWithKeyword(lineTo, "operator"))
                 {
                     Tokens.TokenKind foundType = lo.Token.Kind;
@@ -479,7 +479,7 @@ namespace App.Interop
                 }
                 // After method-kind keywords, the list is offered only outside an existing method
                 // or operator header.
-                if (lo != null && !lo.ᆇ(NodeKind.MethodHeader) && !lo.ᆇ(NodeKind.OperatorHeader) && 
+                if (lo != null && !lo.IsNodeUnderType(NodeKind.MethodHeader) && !lo.IsNodeUnderType(NodeKind.OperatorHeader) && 
                     (this.EndsWithKeyword(lineTo, "method") || this.EndsWithKeyword(lineTo, "constructor") || this.EndsWithKeyword(lineTo, "finalizer") || this.EndsWithKeyword(lineTo, "function") || this.EndsWithKeyword(lineTo, "procedure")))
                 {
                     autoTriggered = true;
@@ -490,7 +490,7 @@ namespace App.Interop
                 {
                     // A ':' that the parser already holds as its own Colon node does not open a
                     // list. The same check is made in DispatchTrigger.
-                    if (lo.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.ᅭ).ᅮ == Tokens.TokenKind.Colon) 
+                    if (lo.Parent.NodeType == NodeKind.Parse && ((ParseNode)(object)lo.Parent).ᅮ == Tokens.TokenKind.Colon) 
                         return;
                     autoTriggered = true;
                     getList(ref epFlags);
@@ -576,7 +576,7 @@ namespace App.Interop
                 CurrentDocument.ᆋ = false;
             if (delayTimer != null)
                 delayTimer.Enabled = false;
-            ParseTree.CompilationUnit lScopeFull = CurrentDocument.ݚ;
+            ParseTree.CompilationUnit lScopeFull = CurrentDocument.Unit;
             list = null;
             // '[' and ',' open a list only inside attributes, and ',' only outside generic
             // arguments (see HandleDelimiter).
@@ -592,7 +592,7 @@ namespace App.Interop
             {
                 TextPosition lOldAll = BufferUtil2.Cursor.Position;
                 SyntaxNode lEOld = ((SyntaxNode)lScopeFull).Find(lOldAll, true);
-                if (lEOld.ᅭ.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.ᅭ).ᅮ == Tokens.TokenKind.Colon)
+                if (lEOld.Parent.NodeType == NodeKind.Parse && ((ParseNode)(object)lEOld.Parent).ᅮ == Tokens.TokenKind.Colon)
                     return;
                 getList(ref triggerFlags);
             }
@@ -637,12 +637,12 @@ namespace App.Interop
             else
             {
                 listItem = list[index];
-                CurrentDocument.__na40d2c8827daada3a854d3f2.ᆱ(list, listItem);
+                CurrentDocument.Host.ᆱ(list, listItem);
                 // When '<' is typed on an item without generic parameters, look ahead through the
                 // following items that still start with the prefix. If one of them has a '<',
                 // commit that generic form instead. The search stops at the first item that no
                 // longer matches the prefix.
-                if (CP == '<' && listItem.__nef50596ddbdfa232b3812420.IndexOf('<') == -1)
+                if (CP == '<' && listItem.Name.IndexOf('<') == -1)
                 {
                     // The count and index are shifted by one because the do/while below tests for
                     // inequality only after each step. When index is already the last item, the
@@ -654,9 +654,9 @@ namespace App.Interop
                         maxToCheck += 1;
                         do
                         {
-                            if (!list[u].__nef50596ddbdfa232b3812420.ToLower().StartsWith(aPrefix))
+                            if (!list[u].Name.ToLower().StartsWith(aPrefix))
                                 break;
-                            if (list[u].__nef50596ddbdfa232b3812420.IndexOf('<') != -1)
+                            if (list[u].Name.IndexOf('<') != -1)
                             {
                                 index = u;
                                 listItem = list[u];
@@ -670,7 +670,7 @@ namespace App.Interop
                 // member that is followed by further input. The flag is read before the branches
                 // below, because some of them override it.
                 retrigger = listItem.ᆲ;
-                if (listItem.ع == ჲ.Snippet || listItem.ع == ჲ.Expansion)
+                if (listItem.Kind == ჲ.Snippet || listItem.Kind == ჲ.Expansion)
                 {
                     if (listItem.ᆮ != null)
                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
@@ -686,14 +686,14 @@ namespace App.Interop
                         case ResultKind.Members:
                             // An item of kind CompilerError only carries a diagnostic. Commit
                             // nothing for it.
-                            if (listItem.ع == ჲ.CompilerError)
+                            if (listItem.Kind == ჲ.CompilerError)
                             {
                                 EditorSupport.ShellServices.TraceMessage("CC error: " + commitString);
                                 commitString = "";
                             }
                             else if ((object)listItem is ჵ)
                             {
-                                itemClass = listItem.ع;
+                                itemClass = listItem.Kind;
                                 switch (itemClass)
                                 {
                                     case ჲ.Template:
@@ -720,7 +720,7 @@ namespace App.Interop
                                         break;
                                 }
                             }
-                            else if (listItem.ᆵ != null && listItem.ᆵ is ჶ)
+                            else if (listItem.Data != null && listItem.Data is ჶ)
                             {
                                 // This item stands for an assembly that is not yet referenced. The
                                 // reference is added through the project automation object, which
@@ -734,19 +734,19 @@ namespace App.Interop
                                 {
                                     EnvDTE.Project pro = (EnvDTE.Project)lExtObject;
                                     VSLangProj.VSProject vsproject = (VSLangProj.VSProject)pro.Object;
-                                    vsproject.References.Add("*" + ((ჶ)(object)listItem.ᆵ).__n160ae0ad7cbcfa694b96269a);
+                                    vsproject.References.Add("*" + ((ჶ)(object)listItem.Data).__n160ae0ad7cbcfa694b96269a);
                                     commitString = "";
                                     retrigger = true;
                                 }
                             }
                             else if (list.FollowsDot)
                             {
-                                commitString = listItem.__nef50596ddbdfa232b3812420;
+                                commitString = listItem.Name;
                                 selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                             }
                             else
                             {
-                                itemClass = listItem.ع;
+                                itemClass = listItem.Kind;
                                 // Type items whose display text contains "(" are resolved through
                                 // the code model. This lets the inserted name be qualified, or
                                 // lets a uses entry be added for it.
@@ -754,10 +754,10 @@ namespace App.Interop
                                     itemClass == ჲ.Delegate || 
                                     itemClass == ჲ.Interface ||
                                     itemClass == ჲ.Record) &&
-                                    listItem.ᆮ != null && listItem.__nef50596ddbdfa232b3812420.Contains("("))
+                                    listItem.ᆮ != null && listItem.Name.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.Position;
-                                    CoreModel.TypeReference item = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
+                                    CoreModel.TypeReference item = CurrentDocument.Host.FindType(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));
                                     string fullNameSpace = item.Namespace;
                                     // overloadContext is the full name without its namespace and
                                     // the dot after it. For example, "A.B.Foo" in namespace "A.B"
@@ -772,22 +772,22 @@ namespace App.Interop
                                         List<CoreModel.TypeReference> allParams = new List<CoreModel.TypeReference>();
                                         for (int r = 0; r < item.GenericParameterCount; r++)
                                             allParams.Add((CoreModel.TypeReference)item.GetGenericParameter(r));
-                                        item1 = ((CoreModel.OverloadResolver)CurrentDocument.__na40d2c8827daada3a854d3f2).MakeGenericInstance(item, allParams);
+                                        item1 = ((CoreModel.OverloadResolver)CurrentDocument.Host).MakeGenericInstance(item, allParams);
                                     }
                                 
-                                    CodeCompletion.SymbolContext il = CurrentDocument.__na40d2c8827daada3a854d3f2.ᅴ(CurrentDocument, tNow, false, true);
-                                    CoreModel.TypeReference lookHere = CurrentDocument.__na40d2c8827daada3a854d3f2.FindType((CoreModel.MethodSymbol)il.Member, il.Scope, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
+                                    CodeCompletion.SymbolContext il = CurrentDocument.Host.ᅴ(CurrentDocument, tNow, false, true);
+                                    CoreModel.TypeReference lookHere = CurrentDocument.Host.FindType((CoreModel.MethodSymbol)il.Member, il.Scope, il.Document, CoreModel.Helpers.ToUpperFast(overloadContext));
                                     // If the short name already resolves from the cursor, or
                                     // settings ask for full names, or the type has no namespace,
                                     // insert the text without touching the uses clauses.
                                     if (lookHere != null || SettingsStore.AllTypesPrepend || fullNameSpace.Trim() == "")
                                     {
-                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        commitString = CurrentDocument.Host.__n3b0b16952f489e41933588ce(il, item1);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
                                     else
                                     {
-                                        ParseTree.CompilationUnit parser = CurrentDocument.ݚ;
+                                        ParseTree.CompilationUnit parser = CurrentDocument.Unit;
                                         bool assignImp = SettingsStore.AllTypesIntfUses;
                                         // A namespace import goes into the interface uses list
                                         // when the settings ask for it, or when the cursor lies
@@ -795,7 +795,7 @@ namespace App.Interop
                                         // into the implementation list. The imports are also added
                                         // to the local scope first, so the name built on the next
                                         // line takes them into account.
-                                        if (!assignImp && parser.__ncf70edda3df147cd268f63d4.ᆂ != null && ((SyntaxNode)parser.__ncf70edda3df147cd268f63d4.ᆂ).Contains(tNow))
+                                        if (!assignImp && parser.Namespace.InterfaceSection != null && ((SyntaxNode)parser.Namespace.InterfaceSection).Contains(tNow))
                                             assignImp = true;
                                         if (assignImp)
                                         {
@@ -805,7 +805,7 @@ namespace App.Interop
                                         else
                                             il.Document.ImplementationUses.Add(CoreModel.Helpers.ToUpperFast(fullNameSpace));
                                         
-                                        commitString = CurrentDocument.__na40d2c8827daada3a854d3f2.__n3b0b16952f489e41933588ce(il, item1);
+                                        commitString = CurrentDocument.Host.__n3b0b16952f489e41933588ce(il, item1);
                                         EditorSupport.AddUsesCommand gg = new EditorSupport.AddUsesCommand(BufferUtil2, parser, listItem, fullNameSpace, assignImp);
                                         selectTypeArgument = new SelectTypeArgument(BufferUtil2, listItem, commitString);
                                     }
@@ -816,7 +816,7 @@ namespace App.Interop
                                     if (inAttribute && commitString.Length > 9 && commitString.ToLower().EndsWith("attribute"))
                                         commitString = commitString.Substring(0, commitString.Length - 9);
                                 }
-                                else if (listItem.ع == ჲ.Replacement)
+                                else if (listItem.Kind == ჲ.Replacement)
                                 {
                                     commitString = "";
                                     ReplaceTokensCommand tp = new ReplaceTokensCommand(BufferUtil2, listItem);
@@ -830,7 +830,7 @@ namespace App.Interop
                                     // After the attribute name, a method or event names an
                                     // argument to assign. " := " is appended and the list reopens
                                     // for the value.
-                                    if (leftAttribute && (listItem.ع == ჲ.Method || listItem.ع == ჲ.Event))
+                                    if (leftAttribute && (listItem.Kind == ჲ.Method || listItem.Kind == ჲ.Event))
                                     {
                                         commitString = commitString + " := ";
                                         retrigger = true;
@@ -840,7 +840,7 @@ namespace App.Interop
                                     // "inherited". In those two places no escaping is needed, and
                                     // no type-argument follow-up is created either. A keyword item is
                                     // the word itself, not a name, and is not escaped.
-                                    if (listItem.ع != ჲ.Namespace && listItem.ع != ჲ.Keyword && ParseTree.KeywordRegistry.Keywords.ContainsKey(commitString))
+                                    if (listItem.Kind != ჲ.Namespace && listItem.Kind != ჲ.Keyword && ParseTree.KeywordRegistry.Keywords.ContainsKey(commitString))
                                     {
                                         // The text before the typed prefix is taken from lineTo.
                                         // For example, lineTo "x.fo" with prefix "fo" leaves "x.",
@@ -868,22 +868,22 @@ namespace App.Interop
                                 switch ((int)Tokenizer.Operators[index].Kind)
                                 {
                                     case 2:
-                                        commitString = String.Format("{0}(aType: System.Type) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        commitString = String.Format("{0}(aType: System.Type) : {1};", listItem.Name, aTypename);
                                         break;
                                     case 0:
-                                        commitString = String.Format("{0}(aOperand: {1}) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        commitString = String.Format("{0}(aOperand: {1}) : {1};", listItem.Name, aTypename);
                                         break;
                                     case 1:
-                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : {1};", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : {1};", listItem.Name, aTypename);
                                         break;
                                     case 3:
-                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : Boolean;", listItem.__nef50596ddbdfa232b3812420, aTypename);
+                                        commitString = String.Format("{0}(aOperand1: {1}; aOperand2: Object) : Boolean;", listItem.Name, aTypename);
                                         break;
                                 }
                             }
                             break;
                         case ResultKind.About:
-                            if (listItem.__nef50596ddbdfa232b3812420 == "Website" && listItem.ع == ჲ.None)
+                            if (listItem.Name == "Website" && listItem.Kind == ჲ.None)
                             {
                                 // The about actions run from a 250 ms timer, so they happen after
                                 // the commit has returned to the editor rather than inside this
@@ -894,7 +894,7 @@ namespace App.Interop
                                 aboutTimer.Enabled = false;
                                 aboutTimer.Enabled = true;
                             }
-                            else if (listItem.__nef50596ddbdfa232b3812420 == "Credits" && listItem.ع == ჲ.None)
+                            else if (listItem.Name == "Credits" && listItem.Kind == ჲ.None)
                             {
                                 aboutTimer = new Timer();
                                 aboutTimer.Interval = 250;
@@ -908,7 +908,7 @@ namespace App.Interop
 
                 // Attribute target items end in ": ", so committing one reopens the list for the
                 // attribute name.
-                if (retrigger || (inAttribute && listItem != null && listItem.__nef50596ddbdfa232b3812420.EndsWith(": ")))
+                if (retrigger || (inAttribute && listItem != null && listItem.Name.EndsWith(": ")))
                 {
                     RestartRequestTimer(triggerFlags);
                 }
@@ -983,11 +983,11 @@ namespace App.Interop
                         return 0;
                     }
 
-                    desc = point.__nef50596ddbdfa232b3812420;
+                    desc = point.Name;
                     if (desc == null)
                         desc = "<nil text>";
                     if ((piGlyph != null) && (piGlyph.Length > 0))
-                        piGlyph[0] = (int)point.ع;
+                        piGlyph[0] = (int)point.Kind;
                 }
             }
             catch (Exception)
@@ -1038,9 +1038,9 @@ namespace App.Interop
             // If no default item exists, or the default no longer fits what was typed, ask the
             // code model for a preferred entry. That entry is used only when no item's bare name
             // equals the typed text exactly. An exact match resets defaultIndex and ends the loop.
-            if (list.DefaultItem == null || (length != 0 && !list.DefaultItem.__nef50596ddbdfa232b3812420.StartsWith(bestMatch)))
+            if (list.DefaultItem == null || (length != 0 && !list.DefaultItem.Name.StartsWith(bestMatch)))
             {
-                test = CurrentDocument.__na40d2c8827daada3a854d3f2.ᆾ(list, bestMatch != null ? bestMatch : "");
+                test = CurrentDocument.Host.ᆾ(list, bestMatch != null ? bestMatch : "");
                 if (test != null)
                 {
                     defaultIndex = -1;
@@ -1051,7 +1051,7 @@ namespace App.Interop
                         max += 1;
                         do
                         {
-                            other = list[index1].__nef50596ddbdfa232b3812420;
+                            other = list[index1].Name;
                             // The comparison uses only the bare name, cut at the first '[', '<',
                             // '(' or space. For example, "List<T>" compares as "List".
                             loc = other.IndexOfAny(new char[] { '[', '<', '(', ' ' });
@@ -1062,7 +1062,7 @@ namespace App.Interop
                                 defaultIndex = -1;
                                 break;
                             }
-                            if (list[index1].__nef50596ddbdfa232b3812420 == test)
+                            if (list[index1].Name == test)
                                 defaultIndex = index1;
                             index1 += 1;
                         } while (index1 != max);
@@ -1111,7 +1111,7 @@ namespace App.Interop
                     max += 1;
                     do
                     {
-                        other = list[index1].__nef50596ddbdfa232b3812420.ToLower();
+                        other = list[index1].Name.ToLower();
                         // With the full-auto setting and a character trigger, an exact
                         // (case-insensitive) name match takes the index directly.
                         if (charTriggered && SettingsStore.AutoCcFull && other == lookFor)

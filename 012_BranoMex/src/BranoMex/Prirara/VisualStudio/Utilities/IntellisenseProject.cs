@@ -223,7 +223,7 @@ namespace BranoMex.Prirara.VisualStudio.Utilities {
             if ((item != null)) {
                 item.Name = newName;
 
-                item.Kind.__na40d2c8827daada3a854d3f2.ᆜ.ሊ(oldName, newName);
+                item.Kind.Host.ᆜ.ሊ(oldName, newName);
 
                 item.Kind.ሂ = newName;
                 // The file model is renamed both in its container and in its own name before being
