@@ -317,13 +317,13 @@ namespace CodeCompletion
                 result = new TypedValue(resultType);
                 return result;
             }
-            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + CoreModel.ConstantValue.__nb3f89edde108fa1399c19cb8(op) + " " + base.GetTypeName(null, right)));
+            result = new ErrorValue(Resources.ᰁ(base.GetTypeName(null, left) + " " + CoreModel.ConstantValue.BinaryOperatorSymbol(op) + " " + base.GetTypeName(null, right)));
             return result;
         }
 
         /// <summary>
         /// Resolves a node's type. An anonymous method is resolved against the expected delegate in
-        /// context.ExpectedType, and a result stored in context.䊻 takes priority. Outside a parameter list,
+        /// context.ExpectedType, and a result stored in context.PrecomputedValue takes priority. Outside a parameter list,
         /// a meta-type result becomes null.
         /// </summary>
         internal CoreModel.ExpressionNode ResolveExpressionType(SymbolContext context, ParseTree.ParseNode node)
@@ -332,11 +332,11 @@ namespace CodeCompletion
             if (((result != null) && (result.ValueKind == CoreModel.ValueKind.tyAnonymousMethod)) && (context.ExpectedType != null))
             {
                 ResolveAnonymousMethod(context, context.ExpectedType, null, result as AnonymousMethodResult, null);
-                if (context.䊻 != null) return context.䊻;
+                if (context.PrecomputedValue != null) return context.PrecomputedValue;
             }
-            if (context.䊻 != null)
+            if (context.PrecomputedValue != null)
             {
-                result = context.䊻;
+                result = context.PrecomputedValue;
             }
             else if ((context.ContextNode == null) || (context.ContextNode.NodeType != ParseTree.MessageCode.ntParameters))
             {
@@ -492,7 +492,7 @@ namespace CodeCompletion
                         item.GenericParameters.Add(new ParseTree.GenericParameterSignature(member.GetGenericParameter(k).Name, this.GetDocText(member.GetGenericParameter(k))));
                     }
                 }
-                context.ParameterHints.ݯ(item);
+                context.ParameterHints.AddSignature(item);
             }
         }
 
@@ -523,11 +523,11 @@ namespace CodeCompletion
         /// </summary>
         internal void AddPropertyAssignments(SymbolContext context, CoreModel.TypeReference type, CoreModel.TypeFindMethodsMask visibility, IDEListItemCollection items)
         {
-            if (context.䊸 == null)
+            if (context.CurrentLinkNode == null)
             {
                 return;
             }
-            if ((context.䊸.NodeType != ParseTree.MessageCode.ntMemberAccess) && (context.䊸.NodeType != ParseTree.MessageCode.ntGetMessage))
+            if ((context.CurrentLinkNode.NodeType != ParseTree.MessageCode.ntMemberAccess) && (context.CurrentLinkNode.NodeType != ParseTree.MessageCode.ntGetMessage))
             {
                 return;
             }

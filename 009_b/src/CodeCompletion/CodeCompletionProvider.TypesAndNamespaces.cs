@@ -72,7 +72,7 @@ namespace CodeCompletion
       {
         // Siblings that start after the cursor position are skipped, so only text typed before the
         // caret is collected.
-        while (node.GetStartPoint() > context.䊸.GetStartPoint())
+        while (node.GetStartPoint() > context.CurrentLinkNode.GetStartPoint())
         {
           node = node.PrevSibling(true);
           if (node == null)
@@ -166,7 +166,7 @@ namespace CodeCompletion
     {
       // The three upper-case literals are accepted even when neither the loader nor the local list
       // knows them.
-      if (this.assemblyLoader.ធ(name) || this.namespaceKeys.Contains(name))
+      if (this.assemblyLoader.IsKnownNamespace(name) || this.namespaceKeys.Contains(name))
         return true;
       return (name == "BRANOMEX" || name == "BRANOMEX.PRIRARA" || name == "BRANOMEX.PRIRARA.SYSTEM");
     }
@@ -311,7 +311,7 @@ namespace CodeCompletion
             // An unqualified entry that the namespace does not bring into scope is offered with
             // its namespace shown in brackets only when allowUnqualified is set. Otherwise it is
             // skipped.
-            if (text.LastIndexOf('.') != -1 && !builder.aContext.Document.䄈(!builder.aContext.InImplementation, text))
+            if (text.LastIndexOf('.') != -1 && !builder.aContext.Document.SeesTypeUnqualified(!builder.aContext.InImplementation, text))
             {
               if (this.allowUnqualified)
                 qualifier = "";
@@ -384,7 +384,7 @@ namespace CodeCompletion
       }
       if (attributeMode == default(TypeListMode))
       {
-        this.assemblyLoader.ឝ(new CoreModel.ឞ(builder.AddCompletionItem), null);
+        this.assemblyLoader.AddLoadedTypes(new CoreModel.CompletionItemAdder(builder.AddCompletionItem), null);
         // The type keywords are offered only when nothing has been typed and the call is not in
         // attribute mode.
         if ((builder.aReferenceSoFar ?? "").Length == 0)
@@ -444,7 +444,7 @@ namespace CodeCompletion
         }
         else
         {
-          ParseTree.MethodNode method = builder.aContext.ContextNode.ᅲ(ParseTree.MessageCode.Value154) as ParseTree.MethodNode;
+          ParseTree.MethodNode method = builder.aContext.ContextNode.FindEnclosing(ParseTree.MessageCode.Value154) as ParseTree.MethodNode;
           ParseTree.MethodHeaderNode header = method == null ? null : method.Header;
           ParseTree.TypeParameterList genericArgs = header == null ? null : header.GenericArgs;
           if (genericArgs != null)
@@ -623,7 +623,7 @@ namespace CodeCompletion
     {
       StringBuilder builder = new StringBuilder();
       string text;
-      if (includeName && member.ᇪ != CoreModel.MemberKind._variable)
+      if (includeName && member.OwnerKind != CoreModel.MemberKind._variable)
       {
         text = member.Name;
         // A name that matches a keyword, compared in normalised form, is escaped with "&" so the

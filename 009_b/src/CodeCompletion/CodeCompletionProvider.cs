@@ -102,13 +102,13 @@ namespace CodeCompletion {
         }
       }
 
-      p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
+      p1 = p.FindEnclosing(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
       if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).TypeBody == null)
         return;
       if (p1 is ParseTree.ITypeWithBody && (p1 as ParseTree.ITypeWithBody).TypeBody == null)
         return;
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
-          cl = ((ParseTree.Scope)p1).ᆌ;
+          cl = ((ParseTree.Scope)p1).MethodQualifier;
         else
           cl = p1.FullName;
       if (!hasField && !p.HasParameters) {
@@ -180,13 +180,13 @@ namespace CodeCompletion {
         }
       }
       
-      p1 = p.ᅲ(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
+      p1 = p.FindEnclosing(ParseTree.MessageCode.㾝, ParseTree.MessageCode.إ);
       if (p1 is ParseTree.Scope && (p1 as ParseTree.Scope).TypeBody == null)
         return;
       if (p1 is ParseTree.ITypeWithBody && (p1 as ParseTree.ITypeWithBody).TypeBody == null)
         return;
       if (p1 != null) if (p1.NodeType == ParseTree.MessageCode.إ)
-          cl = ((ParseTree.Scope)p1).ᆌ;
+          cl = ((ParseTree.Scope)p1).MethodQualifier;
         else
           cl = p1.FullName;
 

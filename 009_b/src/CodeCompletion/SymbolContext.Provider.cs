@@ -27,7 +27,7 @@ namespace CodeCompletion
     }
 
     /// <summary>The node of the link being looked at (Current's node); null without one.</summary>
-    public SyntaxNode 䊸
+    public SyntaxNode CurrentLinkNode
     {
       get { return Current != null ? Current.Node : null; }
     }
@@ -36,7 +36,7 @@ namespace CodeCompletion
     public bool EvaluateConstants { get; set; }
 
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
-    public CoreModel.ExpressionNode 䊻 { get; set; }
+    public CoreModel.ExpressionNode PrecomputedValue { get; set; }
 
     /// <summary>
     /// The nodes whose locals are in scope while a nested body (a lambda's, an anonymous method's)
@@ -61,7 +61,7 @@ namespace CodeCompletion
     extension(CustomAttributeCollection hints)
     {
       /// <summary>Adds a signature to the hints.</summary>
-      public void ݯ(MethodSignature signature)
+      public void AddSignature(MethodSignature signature)
       {
         ((System.Collections.IList)hints).Add(signature);
       }
@@ -82,7 +82,7 @@ namespace CodeCompletion
       /// Whether the document sees a qualified type name unqualified: the name's namespace is the
       /// document's own, or is in its uses (the interface uses only when interfaceOnly).
       /// </summary>
-      public bool 䄈(bool interfaceOnly, string typeName)
+      public bool SeesTypeUnqualified(bool interfaceOnly, string typeName)
       {
         int dot = typeName == null ? -1 : typeName.LastIndexOf('.');
         if (dot < 0) return true;
@@ -106,7 +106,7 @@ namespace CodeCompletion
     extension(SyntaxNode node)
     {
       /// <summary>Whether the node lies under (or is) a node of the kind (IsNodeUnderType).</summary>
-      public bool ᆇ(MessageCode kind)
+      public bool IsOfKindOrUnder(MessageCode kind)
       {
         return node.NodeType == kind || node.IsNodeUnderType(kind);
       }
@@ -115,7 +115,7 @@ namespace CodeCompletion
     extension(CoreModel.MethodSymbol member)
     {
       /// <summary>What kind of member the method is as a symbol owner (a method; a field for a variable).</summary>
-      public CoreModel.MemberKind ᇪ
+      public CoreModel.MemberKind OwnerKind
       {
         get { return ((CoreModel.SymbolOwner)member).Accessibility; }
       }

@@ -34,16 +34,11 @@ namespace Loading
       return importer.LoadAssembly(path, false, null);
     }
 
-    public override bool ធ(string upperName)
-    {
-      return importer.IsKnownNamespace(upperName);
-    }
-
     /// <summary>
     /// Hands each public type of the loaded assemblies (of the namespace when one is given) to add:
     /// its name as written, its upper-case key, no suffix, and its kind.
     /// </summary>
-    public override void ឝ(ឞ add, string @namespace)
+    public override void AddLoadedTypes(CompletionItemAdder add, string @namespace)
     {
       List<string> namespaces = new List<string>();
       if (@namespace != null)

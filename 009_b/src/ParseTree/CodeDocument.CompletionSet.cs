@@ -5,26 +5,26 @@ namespace ParseTree
     public partial class CodeDocument
     {
         /// <summary>A parse was asked for a completion trigger that is not dispatched yet.</summary>
-        public bool ᆋ { get; set; }
+        public bool CompletionParsePending { get; set; }
 
         /// <summary>
         /// Whether the completion window can build its list from the code model now: Implementation
         /// when no parse is pending or running (State is Parsed), else None.
         /// </summary>
-        public ჴ __n5264570a2ba828b67c8231aa
+        public CodeModelReadiness Readiness
         {
-            get { return State == ConstantKind.Parsed ? ჴ.Implementation : ჴ.None; }
+            get { return State == ConstantKind.Parsed ? CodeModelReadiness.Implementation : CodeModelReadiness.None; }
         }
 
         /// <summary>Parses the text again at once (ScheduleLoad with no delay).</summary>
-        public void ᆰ()
+        public void ParseNow()
         {
             ScheduleLoad(0);
         }
     }
 
-    /// <summary>The code model's readiness as the completion window reads it (CodeDocument.__n5264570a2ba828b67c8231aa).</summary>
-    public enum ჴ
+    /// <summary>The code model's readiness as the completion window reads it (CodeDocument.Readiness).</summary>
+    public enum CodeModelReadiness
     {
         /// <summary>A parse of the text is pending or running.</summary>
         None,

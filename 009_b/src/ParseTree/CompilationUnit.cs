@@ -349,7 +349,7 @@ namespace ParseTree {
                 DeclarationKind kind=owner.DeclarationType;
                 // Members of other owner kinds are never matched to implementations.
                 if (!(kind==DeclarationKind.Value0 || kind==DeclarationKind.Value2)) return null;
-                string ownerName=LexUtilities.Utf8ToLower(owner is Scope ? ((Scope)owner).ᆌ : owner.FullName);
+                string ownerName=LexUtilities.Utf8ToLower(owner is Scope ? ((Scope)owner).MethodQualifier : owner.FullName);
                 if (declaration.Header.Name==null) {
                     // A declaration without a name is looked up by the owner name alone.
                     name=ownerName;

@@ -5,8 +5,8 @@ namespace ParseTree
     {
         private string insertText;
 
-        /// <summary>The text the item inserts (InsertText: a type's full name, a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
-        public string ᆮ
+        /// <summary>The text the item inserts (a type's full name, a snippet's or template's "signature|body"); null when it inserts only its name.</summary>
+        public string InsertText
         {
             get { return insertText; }
             set { insertText = value; }
@@ -20,7 +20,7 @@ namespace ParseTree
         }
 
         /// <summary>The completion list opens again after the item is committed (an item followed by further input).</summary>
-        public bool ᆲ { get; set; }
+        public bool Retrigger { get; set; }
 
         /// <summary>The item's name (Name).</summary>
         public string mName

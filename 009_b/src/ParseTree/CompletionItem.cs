@@ -59,7 +59,7 @@ namespace ParseTree
 			set { name = value; }
 		}
 		/// <summary>
-		/// The item's text: the code it inserts when that was set (ᆮ; a snippet's "signature|body"),
+		/// The item's text: the code it inserts when that was set (InsertText; a snippet's "signature|body"),
 		/// else its Name, as the namespace completion compares items by it.
 		/// </summary>
 		public string Text {

@@ -160,7 +160,7 @@ namespace ParseTree
         }
 
         /// <summary>The name a method of the type is qualified with in its implementation: the name with its generic parameters.</summary>
-        public string ᆌ
+        public string MethodQualifier
         {
             get
             {

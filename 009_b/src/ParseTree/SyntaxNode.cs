@@ -68,13 +68,13 @@ namespace ParseTree
         }
 
         /// <summary>The nearest enclosing node of one of the kinds (FindFirstNodeOfType).</summary>
-        public SyntaxNode ᅲ(params MessageCode[] kinds)
+        public SyntaxNode FindEnclosing(params MessageCode[] kinds)
         {
             return FindFirstNodeOfType(kinds);
         }
 
         /// <summary>The nearest enclosing type declaration of one of two kinds (FindFirstNodeOfType); null when there is none.</summary>
-        public NamedSymbol ᅲ(MessageCode kind, MessageCode otherKind)
+        public NamedSymbol FindEnclosing(MessageCode kind, MessageCode otherKind)
         {
             return FindFirstNodeOfType(new MessageCode[] { kind, otherKind }) as NamedSymbol;
         }

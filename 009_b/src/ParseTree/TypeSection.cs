@@ -110,12 +110,12 @@ namespace ParseTree
 
         /// <summary>
         /// The declaration whose name is lowerName (lower case), or, for a generic type, the name its methods' implementations
-        /// are qualified with ("box&lt;t&gt;", Scope.ᆌ); not a forward one ("class;"); null when there is none.
+        /// are qualified with ("box&lt;t&gt;", Scope.MethodQualifier); not a forward one ("class;"); null when there is none.
         /// </summary>
         public NamedSymbol FindSymbol(string lowerName)
         {
             foreach (NamedSymbol declaration in fDeclarations)
-                if (declaration.NameNode != null && (declaration.NameNode.LowerName == lowerName || declaration is Scope && Support.LexUtilities.Utf8ToLower(((Scope)declaration).ᆌ) == lowerName) && !(declaration is Scope && ((Scope)declaration).IsForward))
+                if (declaration.NameNode != null && (declaration.NameNode.LowerName == lowerName || declaration is Scope && Support.LexUtilities.Utf8ToLower(((Scope)declaration).MethodQualifier) == lowerName) && !(declaration is Scope && ((Scope)declaration).IsForward))
                     return declaration;
             return null;
         }

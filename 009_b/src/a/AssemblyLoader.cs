@@ -27,18 +27,15 @@ namespace Loading
     /// </summary>
     public abstract AssemblyName Load(string path, bool onlyExportedTypes, object context);
 
-    /// <summary>Whether a loaded assembly declares the namespace (upper-case key).</summary>
-    public abstract bool ធ(string upperName);
-
     // Ր (the namespaces below a prefix) and វ (a namespace's spelling) are CoreModel.TypeResolver's.
 
     /// <summary>Hands every loaded type (or only those of namespace, when given) to add.</summary>
-    public abstract void ឝ(CoreModel.ឞ add, string @namespace);
+    public abstract void AddLoadedTypes(CoreModel.CompletionItemAdder add, string @namespace);
   }
 }
 
 namespace CoreModel
 {
   /// <summary>Takes one type name for a completion list (IDEManager's AddCompletionItem).</summary>
-  public delegate void ឞ(string name, string fullName, string suffix, CodeCompletion.CompletionKind kind, TypeReference type, object data);
+  public delegate void CompletionItemAdder(string name, string fullName, string suffix, CodeCompletion.CompletionKind kind, TypeReference type, object data);
 }

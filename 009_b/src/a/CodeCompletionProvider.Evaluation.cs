@@ -272,7 +272,7 @@ namespace CodeCompletion
     extension(ConstantValue)
     {
       /// <summary>An operator's spelling in messages (ConstantValue.OperatorSymbol of its kind).</summary>
-      public static string __nb3f89edde108fa1399c19cb8(ParseTree.BinaryOperator op)
+      public static string BinaryOperatorSymbol(ParseTree.BinaryOperator op)
       {
         return ConstantValue.OperatorSymbol((OperatorKind)op);
       }

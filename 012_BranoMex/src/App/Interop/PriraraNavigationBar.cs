@@ -262,8 +262,8 @@ namespace App.Interop
                                 // The member is looked up by its container name, qualified with
                                 // the parent namespace name when there is one; a nameless method
                                 // (a constructor) by its container name alone. A class's name is the one its
-                                // implementations are qualified with (Scope.ᆌ: a generic one's with its parameters, Box<T>).
-                                string lContainerName = lContainer is global::ParseTree.Scope ? ((global::ParseTree.Scope)lContainer).ᆌ : lContainer.Name;
+                                // implementations are qualified with (Scope.MethodQualifier: a generic one's with its parameters, Box<T>).
+                                string lContainerName = lContainer is global::ParseTree.Scope ? ((global::ParseTree.Scope)lContainer).MethodQualifier : lContainer.Name;
                                 if (lNamedNode.Namespace.Parent == null || lNamedNode.Namespace.Name == null)
                                     lMemberNameToFind = lContainerName;
                                 else

@@ -8,9 +8,8 @@ global using ჰ = Parsing.CompletionUnavailableException;
 // member code to insert (ParseTree.MemberHint, CreateOverrideEntries).
 global using ჵ = ParseTree.MemberHint;
 // The node kind whose non-expression parents end listIdentifier's walk up (ParseTree.ParseNode, as the
-// completion provider's DetermineExpectedType walks through them), and the code model's readiness.
+// completion provider's DetermineExpectedType walks through them).
 global using __nf3234d8d26b06771855663a2 = ParseTree.ParseNode;
-global using ჴ = ParseTree.ჴ;
 
 namespace App.Interop
 {

@@ -385,7 +385,7 @@ namespace App.Interop
         /// Handles a trigger character. While the delay timer runs, each new character only
         /// restarts it, so the lookup waits for a pause in typing. Inside the implementation zone
         /// the list is built at once. Elsewhere it waits 250 ms, and the first such wait also
-        /// starts a document update through ᆰ, guarded by ᆋ so that it happens once.
+        /// starts a document update through ParseNow, guarded by CompletionParsePending so that it happens once.
         /// </summary>
         public void HandleCharTyped(char aChar, uint epFlags)
         {
@@ -402,17 +402,17 @@ namespace App.Interop
                 return;
             }
             
-            ჴ currentZone = CurrentDocument.__n5264570a2ba828b67c8231aa;
-            if (currentZone == ჴ.Implementation)
+            ParseTree.CodeModelReadiness currentZone = CurrentDocument.Readiness;
+            if (currentZone == ParseTree.CodeModelReadiness.Implementation)
             {
                 DispatchTrigger();
                 return;
             }
             
-            if (CurrentDocument.__n5264570a2ba828b67c8231aa == ჴ.None && !CurrentDocument.ᆋ)
+            if (CurrentDocument.Readiness == ParseTree.CodeModelReadiness.None && !CurrentDocument.CompletionParsePending)
             {
-                CurrentDocument.ᆋ = true;
-                CurrentDocument.ᆰ();
+                CurrentDocument.CompletionParsePending = true;
+                CurrentDocument.ParseNow();
             }
             setDelayTimerInterval(250);
             delayTimer.Enabled = false;
@@ -572,8 +572,8 @@ namespace App.Interop
         /// </summary>
         public void DispatchTrigger()
         {
-            if (CurrentDocument.ᆋ)
-                CurrentDocument.ᆋ = false;
+            if (CurrentDocument.CompletionParsePending)
+                CurrentDocument.CompletionParsePending = false;
             if (delayTimer != null)
                 delayTimer.Enabled = false;
             ParseTree.CompilationUnit lScopeFull = CurrentDocument.Unit;
@@ -669,10 +669,10 @@ namespace App.Interop
                 // The chosen item can ask for the list to reopen after commit, for example after a
                 // member that is followed by further input. The flag is read before the branches
                 // below, because some of them override it.
-                retrigger = listItem.ᆲ;
+                retrigger = listItem.Retrigger;
                 if (listItem.Kind == ჲ.Snippet || listItem.Kind == ჲ.Expansion)
                 {
-                    if (listItem.ᆮ != null)
+                    if (listItem.InsertText != null)
                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
                     commitString = listItem.ᆳ();
                 }
@@ -702,7 +702,7 @@ namespace App.Interop
                                         // that runs after the commit.
                                         data = ((ჵ)(object)listItem).ᆴ();
                                         commitString = data[0].Declaration;
-                                        listItem.ᆮ = "|" + data[0].Implementation;
+                                        listItem.InsertText = "|" + data[0].Implementation;
                                         insertSnippetCommand = new InsertSnippetCommand(BufferUtil2, listItem);
                                         break;
                                     case ჲ.Method:
@@ -754,7 +754,7 @@ namespace App.Interop
                                     itemClass == ჲ.Delegate || 
                                     itemClass == ჲ.Interface ||
                                     itemClass == ჲ.Record) &&
-                                    listItem.ᆮ != null && listItem.Name.Contains("("))
+                                    listItem.InsertText != null && listItem.Name.Contains("("))
                                 {
                                     TextPosition tNow = BufferUtil2.Cursor.Position;
                                     CoreModel.TypeReference item = CurrentDocument.Host.FindType(CoreModel.Helpers.ToUpperFast(listItem.ᆶ));

@@ -254,8 +254,8 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 		/// </summary>
 		public DTE.CodeClass AddClass( string Name, object Position, object Bases, object ImplementedInterfaces, DTE.vsCMAccess Access ) {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			// The outer class is named as written (Scope.ᆌ: a generic one with its parameters, Box<T>), not by its compiled name (Box`1).
-			sb.AppendFormat("type\r\n\t{0} nested in {1} = ", Name, GetNodeRange() is MarkerItem ? ( (MarkerItem)GetNodeRange() ).ᆌ : this.Name);
+			// The outer class is named as written (Scope.MethodQualifier: a generic one with its parameters, Box<T>), not by its compiled name (Box`1).
+			sb.AppendFormat("type\r\n\t{0} nested in {1} = ", Name, GetNodeRange() is MarkerItem ? ( (MarkerItem)GetNodeRange() ).MethodQualifier : this.Name);
 			if( this.Access == EnvDTE.vsCMAccess.vsCMAccessPublic )
 				sb.Append( "public " );
 			sb.Append( "class" );

@@ -151,8 +151,8 @@ public partial class BufferUtil
 		try
 		{
 			// The method goes in first; the selected lines are then found through lineMap. Its implementation is
-			// qualified as the class's others are (Scope.ᆌ: a generic class with its parameters, Box<T>).
-			InsertMethod("method " + name + ";", true, "method " + (container is MarkerItem ? ((MarkerItem)container).ᆌ : container.Name) + "." + name + ";\r\nbegin\r\n" + body + "\r\nend;", false, AccessLevel.Private, false);
+			// qualified as the class's others are (Scope.MethodQualifier: a generic class with its parameters, Box<T>).
+			InsertMethod("method " + name + ";", true, "method " + (container is MarkerItem ? ((MarkerItem)container).MethodQualifier : container.Name) + "." + name + ";\r\nbegin\r\n" + body + "\r\nend;", false, AccessLevel.Private, false);
 			model.ReplaceText(indent + name + ";", new TextRange(MapLine(lines.StartLine), 0, MapLine(lines.EndLine), lines.EndColumn));
 		}
 		finally

@@ -974,8 +974,8 @@ public partial class BufferUtil : CodeEditorBase
 		}
 		// Matching is done on lower-cased "type.member" names, with signatures compared by
 		// Matches. Constructors and finalizers match by kind whatever their names. The type is named
-		// as its implementations qualify it (Scope.ᆌ: a generic class with its parameters, Box<T>).
-		string qualified = container is MarkerItem ? ((MarkerItem)container).ᆌ : container.TypeName;
+		// as its implementations qualify it (Scope.MethodQualifier: a generic class with its parameters, Box<T>).
+		string qualified = container is MarkerItem ? ((MarkerItem)container).MethodQualifier : container.TypeName;
 		string className = qualified.ToLower();
 		Tree.FindMethods(className, implementations);
 		bool found;
@@ -1316,7 +1316,7 @@ public partial class BufferUtil : CodeEditorBase
 					ArrayList methods = new ArrayList();
 					// A class declared forward ("class;") is declared again with its members: its methods are collected there, once.
 					if (!declaration.IsForward)
-						node.File.FindMethods(declaration.ᆌ.ToLower(), methods);
+						node.File.FindMethods(declaration.MethodQualifier.ToLower(), methods);
 					foreach (ClassMemberNode method in methods)
 					{
 						// A constructor or finalizer not named "create" or "finalize" is renamed
