@@ -26,47 +26,17 @@ namespace CodeCompletion
       }
     }
 
-    /// <summary>The node the chain starts from (ContextNode): what the cursor is in.</summary>
-    public SyntaxNode 䊷
-    {
-      get { return ContextNode; }
-    }
-
     /// <summary>The node of the link being looked at (Current's node); null without one.</summary>
-    public SyntaxNode 䊸
+    public SyntaxNode CurrentLinkNode
     {
       get { return Current != null ? Current.Node : null; }
-    }
-
-    /// <summary>The link being looked at (Current).</summary>
-    public ChainLink ᅶ
-    {
-      get { return Current; }
     }
 
     /// <summary>Whether a named constant evaluates to its value (not only its type): a declaration's value is evaluated so (ResolveValue).</summary>
     public bool EvaluateConstants { get; set; }
 
     /// <summary>A value resolved ahead for the node being evaluated; it wins over what the node evaluates to.</summary>
-    public CoreModel.ExpressionNode 䊻 { get; set; }
-
-    /// <summary>The hints a parameter-hint request collects (ParameterHints).</summary>
-    public CustomAttributeCollection 䊿
-    {
-      get { return ParameterHints; }
-    }
-
-    /// <summary>How the request is made (Options).</summary>
-    public CompletionOptions Ԏ
-    {
-      get { return Options; }
-    }
-
-    /// <summary>Whether the implementation section's uses are searched too (InImplementation).</summary>
-    public bool 䁛
-    {
-      get { return InImplementation; }
-    }
+    public CoreModel.ExpressionNode PrecomputedValue { get; set; }
 
     /// <summary>
     /// The nodes whose locals are in scope while a nested body (a lambda's, an anonymous method's)
@@ -84,22 +54,14 @@ namespace CodeCompletion
 
   public partial class ChainLink
   {
-    /// <summary>The parent node's kind (ParentNodeType).</summary>
-    public MessageCode 䋜
-    {
-      get { return ParentNodeType; }
-    }
   }
 
   public static class SymbolContextProviderNames
   {
     extension(CustomAttributeCollection hints)
     {
-      /// <summary>Set when the hints are for a method implementation's header (IsLocked).</summary>
-      public bool ᇂ { get { return hints.IsLocked; } set { hints.IsLocked = value; } }
-
       /// <summary>Adds a signature to the hints.</summary>
-      public void ݯ(MethodSignature signature)
+      public void AddSignature(MethodSignature signature)
       {
         ((System.Collections.IList)hints).Add(signature);
       }
@@ -120,7 +82,7 @@ namespace CodeCompletion
       /// Whether the document sees a qualified type name unqualified: the name's namespace is the
       /// document's own, or is in its uses (the interface uses only when interfaceOnly).
       /// </summary>
-      public bool 䄈(bool interfaceOnly, string typeName)
+      public bool SeesTypeUnqualified(bool interfaceOnly, string typeName)
       {
         int dot = typeName == null ? -1 : typeName.LastIndexOf('.');
         if (dot < 0) return true;
@@ -144,7 +106,7 @@ namespace CodeCompletion
     extension(SyntaxNode node)
     {
       /// <summary>Whether the node lies under (or is) a node of the kind (IsNodeUnderType).</summary>
-      public bool ᆇ(MessageCode kind)
+      public bool IsOfKindOrUnder(MessageCode kind)
       {
         return node.NodeType == kind || node.IsNodeUnderType(kind);
       }
@@ -153,7 +115,7 @@ namespace CodeCompletion
     extension(CoreModel.MethodSymbol member)
     {
       /// <summary>What kind of member the method is as a symbol owner (a method; a field for a variable).</summary>
-      public CoreModel.MemberKind ᇪ
+      public CoreModel.MemberKind OwnerKind
       {
         get { return ((CoreModel.SymbolOwner)member).Accessibility; }
       }

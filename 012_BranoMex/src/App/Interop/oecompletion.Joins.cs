@@ -1,6 +1,5 @@
 // What the completion window (CompletionSet) reads on 009's code model beyond its members: an
-// item's committed text, and the code model's readiness.
-global using ჴ = ParseTree.ჴ;
+// item's committed text.
 
 namespace App.Interop
 {
