@@ -1096,9 +1096,8 @@ namespace Compress
                         compressedstream.Seek(Fhdr.CompressedSize, Elrevia.Vcl.TSeekOrigin.soCurrent);
                     else
                     {
-                        chkname = Filename;
-                        if (Elrevia.Delphi.Units.System.stringcompare(Elrevia.Delphi.Units.System._Copy(chkname, 1, 1), global::Compress.Units.Compress.Slash.ToString(), false) != 0)
-                            chkname = TargetPath + chkname;
+                        // The stored name stays inside TargetPath: its empty, "." and ".." parts (so a leading slash too) are dropped.
+                        chkname = TargetPath + string.Join(global::Compress.Units.Compress.Slash.ToString(), Array.FindAll(Filename.Split('\\', '/'), part => part != "" && part != "." && part != ".."));
                         if (FOnCheckFile != null)
                         {
                             FOnCheckFile(ref chkname, TCProcessMode.cmExpand);

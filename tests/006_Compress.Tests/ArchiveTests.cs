@@ -94,6 +94,27 @@ namespace Compress.Tests
         }
 
         [Fact]
+        public void Expanded_files_stay_in_the_target_folder()
+        {
+            // stored as "sub\d.txt", "..\up.txt" (a name under TargetPath) and "\...\far.txt" (a name outside it)
+            Directory.CreateDirectory(Path.Combine(src, "sub"));
+            File.WriteAllText(Path.Combine(src, "sub", "d.txt"), "d");
+            File.WriteAllText(Path.Combine(root, "up.txt"), "up");
+            File.WriteAllText(Path.Combine(root, "far.txt"), "far");
+            string far = root.Replace('/', '\\') + "\\far.txt";
+            new TCompress(null) { TargetPath = src + "\\" }.CompressFiles(arc, List(src + "\\sub\\d.txt", src + "\\..\\up.txt", far), TCompressionMethod.coLZH5);
+            File.Delete(Path.Combine(root, "up.txt"));
+            File.Delete(Path.Combine(root, "far.txt"));
+
+            new TCompress(null) { TargetPath = outDir + "\\", MakeDirectories = true }.ExpandFiles(arc, null);
+            Assert.Equal("d", File.ReadAllText(Path.Combine(outDir, "sub", "d.txt")));
+            Assert.Equal("up", File.ReadAllText(Path.Combine(outDir, "up.txt")));
+            Assert.Equal("far", File.ReadAllText(Path.Combine(outDir, root.Substring(Path.GetPathRoot(root).Length), "far.txt")));
+            Assert.False(File.Exists(Path.Combine(root, "up.txt")));
+            Assert.False(File.Exists(Path.Combine(root, "far.txt")));
+        }
+
+        [Fact]
         public void Locked_archive_needs_its_key()
         {
             Packer(key: 4711);
