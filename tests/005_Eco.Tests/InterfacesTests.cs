@@ -76,6 +76,8 @@ namespace Eco.Tests
             string text = CommaTextSupport.StringCollectionToCommaText(items);
             Assert.Equal(items, CommaTextSupport.CommaTextToStringCollection(text));
             Assert.Equal(new[] { "a", "", "b", "" }, CommaTextSupport.CommaTextToStringCollection("a,,b,"));
+            foreach (var list in new[] { new[] { "", "a" }, new[] { "" }, new[] { "a", "", "b c", "" } })
+                Assert.Equal(list, CommaTextSupport.CommaTextToStringCollection(CommaTextSupport.StringCollectionToCommaText(list)));
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Eco.Support {
 			bool first = true;
 			foreach (string s in strCollection) {
 				if (first) first = false; else result.Append(Delimiter);
-				if (s.IndexOfAny(CommaTextSupport.ForceQuoteChars) == -1)
+				if (s.Length > 0 && s.IndexOfAny(CommaTextSupport.ForceQuoteChars) == -1)
 					result.Append(s);
 				else {
 					result.Append(QuoteChar);
