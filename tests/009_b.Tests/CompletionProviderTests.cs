@@ -202,6 +202,10 @@ namespace Tests009
       // In the uses clause after "System.": System's namespaces.
       WithDocument(lProvider, StringSource.Replace("  System;", "  System.;"), lDocument =>
         Assert.Contains("Collections", Names(lProvider.GetCompletions(lDocument, new SourcePosition(5, 9)))));
+
+      // The methods of a type that fit a delegate: a type name that names no type has none.
+      Assert.NotNull(lProvider.FindType("SYSTEM.EVENTHANDLER"));
+      Assert.Empty(lProvider.GetCompatibleMethods("NoSuchType", "System", "EventHandler"));
     }
 
     /// <summary>A reference's XML documentation (loaded beside it) is read on the work queue, with no UI culture set, and its summaries are found by id.</summary>

@@ -905,7 +905,7 @@ namespace CodeCompletion
 		}
 		/// <summary>
 		/// Returns the names of methods on typeName whose signature key equals the delegate's
-		/// INVOKE key. An unknown delegate type gives an empty array.
+		/// INVOKE key. An unknown delegate type, or a typeName that names no type, gives an empty array.
 		/// </summary>
 		public string[] GetCompatibleMethods(string typeName, string delegateUnit, string delegateTypeName)
 		{
@@ -920,7 +920,7 @@ namespace CodeCompletion
 					CoreModel.TypeReference type = FindType(CoreModel.Helpers.ToUpperFast(typeName));
 					CoreModel.MethodList methods = new CoreModel.MethodList();
 					delegateType.GetMethods(CoreModel.TypeFindMethodsMask.None, "INVOKE", methods);
-					if (methods.Count > 0)
+					if (methods.Count > 0 && type != null)
 					{
 						string signature = BuildSignatureKey(methods.GetMember(0));
 						List<string> names = new List<string>();
