@@ -43,7 +43,7 @@ namespace CodeCompletion {
     /// <param name="pth">The pth.</param>
     private static string Fix(string pth) {
       if (pth == null) return null;
-      if (pth.IndexOf("..") == -1) return null;
+      if (pth.IndexOf("..") == -1) return pth;
       List<string> lst = new List<string>(pth.Split(Path.DirectorySeparatorChar));
       int i = 1;
       while (i < lst.Count) {
