@@ -299,6 +299,12 @@ namespace CodeModel.Tests
       provider.GetMembersOf(context, color, true, items, false);
       var names = items.Cast<ParseTree.CompletionItem>().Select(i => i.Name).ToList();
       Assert.True(names.Contains("Red") && names.Contains("Blue"), "values: " + string.Join(",", names));
+      // A value is a static constant of its enum, not an abstract member.
+      CoreModel.MemberEntry[] members = null;
+      color.GetMembers(ref members);
+      var red = (CodeCompletion.EnumValueMember)members.Single(m => m.Name == "Red").Target;
+      Assert.True(red.IsStatic);
+      Assert.False(red.IsAbstract);
     }
   }
 }

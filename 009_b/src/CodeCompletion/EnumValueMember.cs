@@ -81,11 +81,11 @@ namespace CodeCompletion {
     }
 
     /// <summary>
-    /// Enum values report both static and abstract as true, and are always hidden.
+    /// Enum values are static constants, never abstract, and are always hidden.
     /// </summary>
     public bool IsAbstract {
       get {
-        return true;
+        return false;
       }
     }
 
