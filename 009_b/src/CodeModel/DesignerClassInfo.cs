@@ -103,9 +103,9 @@ namespace CodeModel {
                         var parameters = header.GenericParams;
                         // A header matches only on the same name, the same parameter count and the
                         // same parameter names in order. Parameter types are not compared.
-                        if (parameters.GetCount() == codeMemberMethod.Parameters.Count) {
+                        if ((parameters != null ? parameters.GetCount() : 0) == codeMemberMethod.Parameters.Count) {
                             var matches = true;
-                            var num = parameters.GetCount() - 1;
+                            var num = codeMemberMethod.Parameters.Count - 1;
                             for (var i = 0; i <= num; i++) {
                                 var parameter = parameters.GetItem(i);
                                 // A header parameter entry that lists more than one name, as in
