@@ -249,6 +249,12 @@ namespace Eco.Tests
             Assert.Empty(subscriber.Events);
             acme.Name = "Acme";
             Assert.NotEmpty(subscriber.Events);
+            // A client bound through PropertyChanged alone hears of a member change.
+            Person cid = new Person(space);
+            string changed = null;
+            cid.PropertyChanged += (sender, e) => changed = e.PropertyName;
+            cid.Name = "Cid";
+            Assert.Equal("Name", changed);
 
             // A many-to-many link removed from a watched object is heard of.
             PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };

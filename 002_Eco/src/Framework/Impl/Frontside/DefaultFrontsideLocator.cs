@@ -76,8 +76,9 @@ namespace Eco.Framework.Impl.Frontside
     /// </summary>
     public void MemberChanged(IStructuralFeature feature)
     {
-      // With no publishers nothing is subscribed, so no event is built.
-      if (m_Publishers == null)
+      // With no publishers and no PropertyChanged handler nothing is subscribed, so no event is
+      // built.
+      if (m_Publishers == null && PropertyChanged == null)
         return;
 
       IProperty prop = Properties[feature];
