@@ -70,6 +70,15 @@ namespace Eco.Tests
             Assert.Equal("Attic", portoAgain.Depots.Single().Name);
             Assert.Equal(1, stockAgain.OclPs.Execute("Depot.allInstances->select(d | d.warehouses->notEmpty)").Count);
             Assert.Equal(1, stockAgain.OclPs.Execute("Item.allInstances->select(i | i.grade = #Fragile)").Count);
+            // An object put in place of another on a many-to-many end, read again after a discarded
+            // delete, replaces the stored one.
+            StockEcoSpace stockThird = new StockEcoSpace { PersistenceMapper = stockMapper, Active = true };
+            Warehouse portoThird = stockThird.Extents.AllInstances<Warehouse>().Single();
+            IEcoList<Depot> depots = portoThird.Depots;
+            portoThird.AsIObject().Delete();
+            stockThird.Persistence.DiscardChanges(stockThird.DirtyList.AllDirtyObjects());
+            depots[0] = new Depot(stockThird) { Name = "Study" };
+            Assert.Equal("Study", portoThird.Depots.Single().Name);
         }
 
         [Fact]

@@ -321,10 +321,10 @@ namespace Eco.Framework.Impl.Frontside
             MemberFrontsidePolicy oppositePolicy = GetOppositeEndPolicy();
             ClassFrontsidePolicy linkObjPolicy = GetAssociationClassPolicy();
 
+            EnsureContentsCurrent(locator);
+
             IList contents = (IList)cache.GetCurrentValue(locator, this.Feature);
             IList links = (IList)cache.GetCurrentValue(locator, this.EndPointingToAssociationClass);
-            // Both lists are read without EnsureContentsCurrent, so they reflect whatever the
-            // cache holds now.
             Locator oldOpposite = (Locator)contents[index];
             Locator oldlink = (Locator)links[index];
 
