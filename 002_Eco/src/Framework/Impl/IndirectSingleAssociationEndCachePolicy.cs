@@ -104,16 +104,16 @@ namespace Eco.Framework.Impl
             CacheLocator owningObject)
         {
             Debug.Assert(newLocator != null);
-            // The fetched state is updated before the linked check, so it is already changed if an
-            // exception is thrown.
-            if (GetHasOldValue(GetObjectContents(owningObject)))
-            {
-                LinkTo_fetched(newLocator, owningObject);
-            }
-
+            // The linked check comes before the fetched state is updated, so an exception leaves
+            // that state unchanged.
             if (GetLinkObjectLocator(owningObject) != null)
             {
                 throw new InvalidOperationException(HandlesStringRes.sCannotLinkAssignedSingleLink);
+            }
+
+            if (GetHasOldValue(GetObjectContents(owningObject)))
+            {
+                LinkTo_fetched(newLocator, owningObject);
             }
 
             m_LinkObjectEndPolicy.SetContents(owningObject, newLocator);
