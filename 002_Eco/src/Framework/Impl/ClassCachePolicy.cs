@@ -205,9 +205,8 @@ namespace Eco.Framework.Impl {
       if (VersionIndex != -1)
         result[VersionIndex] = BoxedMinusOne;
 
-      // For loaded objects, the public setters run after member initialisation. The persistence
-      // state was just set to Clean, so setting it to New counts as a change and goes through the
-      // normal path. The existence state is already Existing, so that call returns early.
+      // For loaded objects, the public setters run after member initialisation. The states were
+      // just set to Existing and Current, so both calls find no change and return early.
       if (!isNew) {
         SetExistenceState(result, locator, ExistenceState.Existing);
         SetPersistenceState(result, locator, PersistenceState.Current);
