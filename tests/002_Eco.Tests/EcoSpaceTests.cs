@@ -42,6 +42,12 @@ namespace Eco.Tests
             PersistenceTests.Item first = new PersistenceTests.Item(stock) { Store = porto }, second = new PersistenceTests.Item(stock);
             porto.Items.Insert(0, second);
             Assert.Equal(new[] { second, first }, porto.Items);
+            // A list of objects moves one to the place asked for.
+            IObjectList list = stock.VariableFactory.CreateTypedObjectList(typeof(PersistenceTests.Item), true);
+            list.Add(second.AsIObject());
+            list.Add(first.AsIObject());
+            list.Move(0, 1);
+            Assert.Equal(new object[] { first, second }, list.Cast<IObjectInstance>().Select(o => o.AsObject));
             PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
             porto.Depots.Add(attic);
             Assert.Same(porto, attic.Warehouses.Single());

@@ -240,9 +240,7 @@ namespace Eco.ObjectRepresentation.Impl {
     public void Move(int fromPos, int toPos) {
       T tmp = List[fromPos];
       List.RemoveAt(fromPos);
-      // Removing the element first shifts later indexes down by one, so the target is adjusted to
-      // match.
-      if (toPos > fromPos) toPos--;
+      // The element ends up at toPos.
       List.Insert(toPos, tmp);
     }
 
