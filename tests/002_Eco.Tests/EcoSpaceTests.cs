@@ -130,6 +130,13 @@ namespace Eco.Tests
             // A block is not merged back past a block that changed what it changed.
             space.Undo.StartUndoBlock("first"); ann.Name = "Cy"; space.Undo.StartUndoBlock("between"); ann.Age = 1; space.Undo.StartUndoBlock("last"); ann.Age = 2;
             Assert.Throws<InvalidOperationException>(() => space.Undo.UndoList.MergeBlocks("first", "last"));
+            // An undone creation leaves no unsaved object behind; a redo brings it back.
+            space.Undo.StartUndoBlock("make");
+            Person dan = new Person(space);
+            space.Undo.UndoBlock("make");
+            Assert.False(space.GetEcoService<IStateService>().IsDirty(dan.AsIObject()));
+            space.Undo.RedoBlock("make");
+            Assert.True(space.GetEcoService<IStateService>().IsDirty(dan.AsIObject()));
 
             // A removed many-to-many link comes back.
             PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };

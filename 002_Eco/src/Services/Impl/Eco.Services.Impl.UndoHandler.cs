@@ -349,10 +349,11 @@ namespace Eco.Services.Impl
                         (GetObjectAction(undoObjContent, locator) == ObjectAction.Delete))
                     {
                         m_Cache.SetExistenceState(locator, ExistenceState.Deleted);
-                        m_Cache.SetPersistenceState(locator, undoObjContent.PersistenceState);
-                        // New objects are only marked Deleted; other objects are also destroyed in
-                        // the cache.
-                        if (undoObjContent.PersistenceState != PersistenceState.Modified)
+                        // An object the block created was never saved: as a deleted new object, it
+                        // becomes Current and is destroyed in the cache. A saved object whose delete
+                        // is still to be saved stays Modified, and in the cache.
+                        m_Cache.SetPersistenceState(locator, undoObjContent.ExistenceState == ExistenceState.NotCreated ? PersistenceState.Current : undoObjContent.PersistenceState);
+                        if (m_Cache.GetPersistenceState(locator) != PersistenceState.Modified)
                             m_Cache.DestroyObject(locator);
                     }
             }
