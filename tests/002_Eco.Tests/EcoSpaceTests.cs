@@ -53,6 +53,10 @@ namespace Eco.Tests
             Assert.Same(porto, attic.Warehouses.Single());
             attic.AsIObject().Delete();
             Assert.Empty(porto.Depots);
+            // Deleting a whole deletes its parts.
+            PersistenceTests.Bay bay = new PersistenceTests.Bay(stock) { Hall = porto };
+            porto.AsIObject().Delete();
+            Assert.True(bay.AsIObject().Deleted);
         }
 
         [Fact]

@@ -269,6 +269,7 @@ namespace Eco.Tests
         [UmlMetaAttribute("ownedElement", typeof(Item))]
         [UmlMetaAttribute("ownedElement", typeof(Warehouse))]
         [UmlMetaAttribute("ownedElement", typeof(Depot))]
+        [UmlMetaAttribute("ownedElement", typeof(Bay))]
         public abstract class StockPackage
         {
             [UmlElement("Association")]
@@ -279,6 +280,9 @@ namespace Eco.Tests
 
             [UmlElement("Association")]
             public class Supplying { }
+
+            [UmlElement("Association")]
+            public class Housing { }
         }
 
         public enum Grade { Plain, Fragile }
@@ -361,6 +365,33 @@ namespace Eco.Tests
             public int Number
             {
                 get { return (int)eco_Content.get_MemberByIndex(3); }
+            }
+
+            /// <summary>The bays the warehouse is made of.</summary>
+            [UmlElement("AssociationEnd", Index = 4)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Housing))]
+            [UmlMetaAttribute("multiplicity", "0..*")]
+            [UmlMetaAttribute("aggregation", AggregationKind.Composite)]
+            public IEcoList<Bay> Bays
+            {
+                get { return (IEcoList<Bay>)eco_Content.get_MemberByIndex(4); }
+            }
+        }
+
+        /// <summary>A part of a warehouse.</summary>
+        [UmlElement]
+        public class Bay : SampleObject
+        {
+            public Bay(IEcoServiceProvider serviceProvider) : base(serviceProvider) { }
+            protected Bay(IContent content) : base(content) { }
+
+            [UmlElement("AssociationEnd", Index = 0)]
+            [UmlMetaAttribute("association", typeof(StockPackage.Housing))]
+            [UmlMetaAttribute("multiplicity", "0..1")]
+            public Warehouse Hall
+            {
+                get { return (Warehouse)eco_Content.get_MemberByIndex(0); }
+                set { eco_Content.set_MemberByIndex(0, value); }
             }
         }
 

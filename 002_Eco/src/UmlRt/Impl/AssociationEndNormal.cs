@@ -171,14 +171,15 @@ namespace Eco.UmlRt.Impl
     {
       base.Ecoify(IndexInAllStructuralFeatures);
 
-      // Default delete rule from aggregation: none gives SetDefault, aggregation gives Cascade,
-      // composite gives SetNull. A tag may replace it below.
+      // Default delete rule from aggregation: none gives Allow, aggregation and composition give
+      // Cascade (a delete follows the rule of composite ends, so deleting a whole deletes its
+      // parts). A tag may replace it below.
       if (Aggregation == AggregationKind.None)
         m_DeleteAction = DeleteAction.Allow;
       else if (Aggregation == AggregationKind.Aggregate)
         m_DeleteAction = DeleteAction.Cascade;
       else if (Aggregation == AggregationKind.Composite)
-        m_DeleteAction = DeleteAction.Allow;
+        m_DeleteAction = DeleteAction.Cascade;
       else
         m_DeleteAction = DeleteAction.Allow;
 
