@@ -42,11 +42,21 @@ namespace Eco.Tests
             PersistenceTests.Item first = new PersistenceTests.Item(stock) { Store = porto }, second = new PersistenceTests.Item(stock);
             porto.Items.Insert(0, second);
             Assert.Equal(new[] { second, first }, porto.Items);
+            // A list of objects moves one to the place asked for.
+            IObjectList list = stock.VariableFactory.CreateTypedObjectList(typeof(PersistenceTests.Item), true);
+            list.Add(second.AsIObject());
+            list.Add(first.AsIObject());
+            list.Move(0, 1);
+            Assert.Equal(new object[] { first, second }, list.Cast<IObjectInstance>().Select(o => o.AsObject));
             PersistenceTests.Depot attic = new PersistenceTests.Depot(stock);
             porto.Depots.Add(attic);
             Assert.Same(porto, attic.Warehouses.Single());
             attic.AsIObject().Delete();
             Assert.Empty(porto.Depots);
+            // Deleting a whole deletes its parts.
+            PersistenceTests.Bay bay = new PersistenceTests.Bay(stock) { Hall = porto };
+            porto.AsIObject().Delete();
+            Assert.True(bay.AsIObject().Deleted);
         }
 
         [Fact]
@@ -124,6 +134,13 @@ namespace Eco.Tests
             // A block is not merged back past a block that changed what it changed.
             space.Undo.StartUndoBlock("first"); ann.Name = "Cy"; space.Undo.StartUndoBlock("between"); ann.Age = 1; space.Undo.StartUndoBlock("last"); ann.Age = 2;
             Assert.Throws<InvalidOperationException>(() => space.Undo.UndoList.MergeBlocks("first", "last"));
+            // An undone creation leaves no unsaved object behind; a redo brings it back.
+            space.Undo.StartUndoBlock("make");
+            Person dan = new Person(space);
+            space.Undo.UndoBlock("make");
+            Assert.False(space.GetEcoService<IStateService>().IsDirty(dan.AsIObject()));
+            space.Undo.RedoBlock("make");
+            Assert.True(space.GetEcoService<IStateService>().IsDirty(dan.AsIObject()));
 
             // A removed many-to-many link comes back.
             PersistenceTests.StockEcoSpace stock = new PersistenceTests.StockEcoSpace { Active = true };
