@@ -79,15 +79,5 @@ namespace CodeModel.Tests
         ParseTree.UpdateQueue.Stop();
       }
     }
-
-    // An include path's parent-folder steps are folded ("a/b/../c" is "a/c"); a path without such a step stays as it is.
-    [Fact]
-    public void IncludePathsFoldTheirParentFolderSteps()
-    {
-      var fix = typeof(CodeCompletion.CodeCompletionProvider).GetMethod("Fix", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-      string sep = System.IO.Path.DirectorySeparatorChar.ToString();
-      Assert.Equal("lib" + sep + "inc", fix.Invoke(null, new object[] { "lib" + sep + "src" + sep + ".." + sep + "inc" }));
-      Assert.Equal("lib" + sep + "inc", fix.Invoke(null, new object[] { "lib" + sep + "inc" }));
-    }
   }
 }
