@@ -201,6 +201,28 @@ namespace CodeModel.Tests
       Assert.True(names.Contains("Area") && names.Contains("Draw"), "listed: " + string.Join(",", names));
     }
 
+    // A class block of the implementation section ("default class TFoo; ... default;"): read to its
+    // closing keyword, which stands once in the tree (after the opening one).
+    [Fact]
+    public void ClassBlockHoldsItsClosingKeywordOnce()
+    {
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = "namespace Demo;\ninterface\nimplementation\ndefault class TFoo;\ndefault;\nend.\n";
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      ParseTree.ClassBlockNode block = FindNodes<ParseTree.ClassBlockNode>(document.Unit).Single();
+      Assert.NotNull(block.ClosingKeyword);
+      Assert.Equal(2, Enumerable.Range(0, block.ChildCount).Count(i => block[i].GetString(false) == "default"));
+    }
+
+    private static System.Collections.Generic.IEnumerable<T> FindNodes<T>(ParseTree.SyntaxNode node) where T : ParseTree.SyntaxNode
+    {
+      if (node is T found) yield return found;
+      for (int i = 0; i < node.ChildCount; i++)
+        foreach (T inner in FindNodes<T>(node[i])) yield return inner;
+    }
+
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
     // expression), or broke it off (a generic type's arguments; the member after "inherited"),

@@ -37,7 +37,7 @@ namespace ParseTree {
       }
 
       NameNode = new QualifiedName(Parser, QualifiedNameMode.Value0);
-      if (Parser.NextToken() == TokenKind.LessThan) {
+      if (Parser.PeekKind() == TokenKind.LessThan) {
         GenericParameters = new ParameterList(Parser);
         Add(GenericParameters);
         // The simple name includes the generic parameter text, so differently parameterised types
@@ -103,10 +103,6 @@ namespace ParseTree {
             AttachTokens(tokens);
             closingKeyword = new TokenNode(Parser, Parser.LastToken);
             Add(closingKeyword);
-            Parser.SetCurrentNode(this);
-            // The closing token is added twice as two nodes, with the block registered as back
-            // node after each.
-            Add(new TokenNode(Parser, Parser.LastToken));
             Parser.SetCurrentNode(this);
             if (Parser.NextToken() == TokenKind.Semicolon)
               AddChild(new SeparatorNode(Parser, Parser.LastToken));
