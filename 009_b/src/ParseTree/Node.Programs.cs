@@ -126,14 +126,21 @@ namespace ParseTree
         Consume( new KeywordNode( Parser, Parser.Context ) );
         while( true )
         {
-          if( Parser.CurrentKind() == Tokens.TokenKind.End )
+          // A keyword that closes another block (until, except, finally, ...) ends the else part
+          // too: it is left for that block, and the "end" check below reports the missing "end".
+          if( IsAtSectionEnd() )
             break;
 
           if( Parser.CurrentKind() == Tokens.TokenKind.Var )
             Add( new LocalVarStatement( Parser ) );
           else
           {
+            int start = Parser.Position;
             Add( new Statement( Parser ) );
+            // A statement that starts with a token it does not know reads nothing; the token is
+            // passed over here, as in a begin block.
+            if( Parser.Position == start )
+              SkipToken( true );
             SkipSeparator();
           }
           // The else part has no end-of-file report of its own. It just stops at end of input, and
