@@ -251,14 +251,15 @@ namespace CodeModel.Tests
     }
 
     // A body cut off where the text ends, as an editor sees a file being typed (an argument, a
-    // "using" with nothing after it, a case's else part, one left open before "until"): the parse
-    // reads to the end without an internal error.
+    // "using" with nothing after it, a case's else part, one left open before "until", a
+    // repeat's body): the parse reads to the end without an internal error.
     [Theory]
     [InlineData("inherited constructor('ci")]
     [InlineData("using")]
     [InlineData("begin begin")]
     [InlineData("case a of 1: b; else")]
     [InlineData("repeat case a of 1: b; else b; until a > 0;")]
+    [InlineData("repeat a;")]
     public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
     {
       string source =

@@ -540,7 +540,12 @@ namespace ParseTree
             ReportExpected( Tokens.TokenKind.Until );
             return;
           default:
+            int start = Parser.Position;
             Add( new Statement( Parser ) );
+            // A statement that starts with a token it does not know (the end-of-file token among
+            // them) reads nothing; the token is passed over here, as in a begin block.
+            if( Parser.Position == start )
+              SkipToken( true );
             SkipSeparator();
             break;
         }
