@@ -252,7 +252,8 @@ namespace CodeModel.Tests
 
     // A body cut off where the text ends, as an editor sees a file being typed (an argument, a
     // "using" with nothing after it, a case's else part, one left open before "until", a
-    // repeat's body): the parse reads to the end without an internal error.
+    // repeat's body, a try whose second finally part took its "end"): the parse reads to the end
+    // without an internal error.
     [Theory]
     [InlineData("inherited constructor('ci")]
     [InlineData("using")]
@@ -260,6 +261,7 @@ namespace CodeModel.Tests
     [InlineData("case a of 1: b; else")]
     [InlineData("repeat case a of 1: b; else b; until a > 0;")]
     [InlineData("repeat a;")]
+    [InlineData("try a; finally b; except c; finally d; end;")]
     public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
     {
       string source =

@@ -146,18 +146,15 @@ public sealed class KeywordTry : SyntaxNode
             finallyContent.MatchingKeywords.Add(first);
             if (endContent != null) finallyContent.MatchingKeywords.Add(endContent);
             first.MatchingKeywords.Add(finallyContent);
-            // This assumes an end marker was found; a finally section without a closing 'end'
-            // leaves endContent null here.
-            endContent.MatchingKeywords.Add(finallyContent);
+            // A try without a closing 'end' (endContent null) links only its other markers.
+            if (endContent != null) endContent.MatchingKeywords.Add(finallyContent);
         }
         if (exceptContent != null)
         {
             exceptContent.MatchingKeywords.Add(first);
-            // A null endContent is added to the list here when the except section had no closing
-            // 'end'.
-            exceptContent.MatchingKeywords.Add(endContent);
+            if (endContent != null) exceptContent.MatchingKeywords.Add(endContent);
             first.MatchingKeywords.Add(exceptContent);
-            endContent.MatchingKeywords.Add(exceptContent);
+            if (endContent != null) endContent.MatchingKeywords.Add(exceptContent);
             if (finallyContent != null)
             {
                 finallyContent.MatchingKeywords.Add(exceptContent);
