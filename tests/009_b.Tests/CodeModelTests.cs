@@ -252,8 +252,8 @@ namespace CodeModel.Tests
 
     // A body cut off where the text ends, as an editor sees a file being typed (an argument, a
     // "using" with nothing after it, a case's else part, one left open before "until", a
-    // repeat's body, a try whose second finally part took its "end"): the parse reads to the end
-    // without an internal error.
+    // repeat's body, a try whose second finally part took its "end", a try's body or part, one
+    // left open before "until"): the parse reads to the end without an internal error.
     [Theory]
     [InlineData("inherited constructor('ci")]
     [InlineData("using")]
@@ -262,6 +262,10 @@ namespace CodeModel.Tests
     [InlineData("repeat case a of 1: b; else b; until a > 0;")]
     [InlineData("repeat a;")]
     [InlineData("try a; finally b; except c; finally d; end;")]
+    [InlineData("try a;")]
+    [InlineData("try a; finally b;")]
+    [InlineData("try a; except on E: Exception do b; c;")]
+    [InlineData("repeat try a; finally b; until a > 0;")]
     public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
     {
       string source =

@@ -105,11 +105,12 @@ public sealed class KeywordTry : SyntaxNode
                         Done = true;
                         break;
                     }
-                // Eof does not set Done, so the loop relies on EOFToken and the parser to leave
-                // the Eof token.
+                // The end of the text ends the try: its token is kept here and passed over.
                 case Tokens.TokenKind.EndOfFile:
                     {
                         Add(new TokenNode(Parser));
+                        Parser.Advance(this);
+                        Done = true;
                         break;
                     }
                 default:
@@ -196,7 +197,8 @@ public sealed class KeywordTry : SyntaxNode
 
 /// <summary>
 /// Parses the except section: either 'on' handler clauses or plain statements, not both; stops,
-/// without consuming it, at 'finally' or 'end'.
+/// without consuming it, at 'finally', 'end' or a token no statement reads, and at the end of the
+/// text.
 /// </summary>
 public sealed class KeywordTryExcept : SyntaxNode
 {
@@ -208,7 +210,9 @@ public sealed class KeywordTryExcept : SyntaxNode
 			bool seenOn = false;
 			bool seenStatement = false;
 
-			while (true)
+			// Skipping a misplaced clause can pass the end-of-file token, so the end of the text
+			// is checked here too.
+			while (!Parser.AtEnd)
 				switch (Parser.CurrentKind())
 				{
 					case Tokens.TokenKind.Finally:
@@ -217,9 +221,11 @@ public sealed class KeywordTryExcept : SyntaxNode
 					case Tokens.TokenKind.End:
                         return;
 
+					// The end of the text ends the section: its token is kept here and passed over.
 					case Tokens.TokenKind.EndOfFile:
 						Add(new TokenNode(Parser));
-						break;
+						Parser.Advance(this);
+						return;
 
 					default:
 						if (Parser.CurrentKind() == Tokens.TokenKind.On)
@@ -246,9 +252,15 @@ public sealed class KeywordTryExcept : SyntaxNode
 						}
 						else
 						{
+							int start = Parser.Position;
 							Add(new Statement(Parser));
 							SkipSeparator();
 							seenStatement = true;
+							// A statement that reads nothing (a token no statement starts with, or
+							// another block's closing keyword) ends the section; the token is left
+							// to the try.
+							if (Parser.Position == start)
+								return;
 						}
 						break;
 				}
@@ -285,8 +297,8 @@ public sealed class KeywordTryExcept : SyntaxNode
 }
 
 /// <summary>
-/// Parses the finally section as plain statements; stops, without consuming it, at 'except' or
-/// 'end'.
+/// Parses the finally section as plain statements; stops, without consuming it, at 'except',
+/// 'end' or a token no statement reads, and at the end of the text.
 /// </summary>
 public sealed class KeywordTryFinally : SyntaxNode
 {
@@ -304,15 +316,23 @@ public sealed class KeywordTryFinally : SyntaxNode
                 case Tokens.TokenKind.End:
                     return;
 
+                // The end of the text ends the section: its token is kept here and passed over.
                 case Tokens.TokenKind.EndOfFile:
                     {
                         Add(new TokenNode(Parser));
-                        break;
+                        Parser.Advance(this);
+                        return;
                     }
                 default:
                     {
+                        int start = Parser.Position;
                         Add(new Statement(Parser));
                         SkipSeparator();
+                        // A statement that reads nothing (a token no statement starts with, or
+                        // another block's closing keyword) ends the section; the token is left to
+                        // the try.
+                        if (Parser.Position == start)
+                            return;
                         break;
                     }
             }
