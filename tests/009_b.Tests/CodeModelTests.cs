@@ -225,8 +225,8 @@ namespace CodeModel.Tests
 
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
-    // expression), or broke it off (a generic type's arguments; the member after "inherited"),
-    // which left the unit unparsed.
+    // expression), or broke it off (a generic type's arguments; the member after "inherited"; a
+    // try's third statement), which left the unit unparsed.
     [Theory]
     [InlineData("result := a + b * 2;")]
     [InlineData("x := new TFoo;")]
@@ -236,6 +236,7 @@ namespace CodeModel.Tests
     [InlineData("while result > 100 do result := result - 1;")]
     [InlineData("var l: List<Integer> := new List<Integer>;")]
     [InlineData("inherited constructor('circle');")]
+    [InlineData("try a := 1; b := 2; result := a + b; finally a := 0; end;")]
     public void MethodBodyStatementParses(string statement)
     {
       string source =

@@ -115,12 +115,13 @@ public sealed class KeywordTry : SyntaxNode
                     }
                 default:
                     {
+                        int start = Parser.Position;
                         Add(new Statement(Parser));
                         SkipSeparator();
-                        // Children always holds the first marker here, so this stops after the
-                        // second plain statement if no except, finally or end has ended the loop
-                        // first.
-                        if (ChildCount > 0)
+                        // A statement that reads nothing (a token no statement starts with, or
+                        // another block's closing keyword) is tried once more, then ends the loop,
+                        // leaving the token to the enclosing block.
+                        if (Parser.Position == start)
                         {
                             if (skipped)
                             {
