@@ -99,6 +99,14 @@ namespace CodeModel.Tests
       Assert.NotNull(provider.FindType(null, null, document, "ORDER"));
       Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
 
+      // An attribute section whose last attribute is not named yet ([Obsolete, ]): a lookup by name passes over it.
+      document.Text = Source.Replace("  TFoo = public class", "  [Obsolete, ]\n  TFoo = public class");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      ParseTree.AttributeSectionCollection attributes = document.Unit.FindSymbol("tfoo").Attributes;
+      Assert.NotNull(attributes.FindAttribute("Obsolete"));
+      Assert.Null(attributes.FindAttribute("System.ComponentModel.EditorBrowsable"));
+      Assert.Null(attributes.FindAttributes("Conditional"));
+
       // A type section in the class body ends at the soft keyword after it (event, public): no error, the event is one,
       // and the members after "public" are public.
       document.Text = Source.Replace("    fCount: Integer;\n", "    fCount: Integer;\n    type Grain = Integer;\n    event Changed: EventHandler;\n    type Seed = Integer;\n");

@@ -502,11 +502,11 @@ namespace ParseTree
 					section = (AttributeSection)sections.Current;
 					if (section == null) continue;
 					// Sections also hold bracket and comma tokens, so only AttributeNode children
-					// are compared.
+					// are compared, and only those with a name (one still to be typed has none).
 					foreach (object child in section)
 					{
 						AttributeNode attribute = child as AttributeNode;
-						if (attribute == null) continue;
+						if (attribute == null || attribute.Name == null) continue;
 						result = attribute; attributeName = result.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName) return result;
 					}
@@ -558,7 +558,7 @@ namespace ParseTree
 					foreach (object child in section)
 					{
 						AttributeNode attribute = child as AttributeNode;
-						if (attribute == null) continue;
+						if (attribute == null || attribute.Name == null) continue;
 						attributeName = attribute.Name.LowerText;
 						if (attributeName == name || attributeName == alternateName)
 						{
