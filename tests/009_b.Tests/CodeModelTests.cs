@@ -99,6 +99,14 @@ namespace CodeModel.Tests
       Assert.NotNull(provider.FindType(null, null, document, "ORDER"));
       Assert.NotNull(provider.FindType(null, null, document, "TFOO"));
 
+      // An attribute section whose last attribute is not named yet ([Obsolete, ]): a lookup by name passes over it.
+      document.Text = Source.Replace("  TFoo = public class", "  [Obsolete, ]\n  TFoo = public class");
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      ParseTree.AttributeSectionCollection attributes = document.Unit.FindSymbol("tfoo").Attributes;
+      Assert.NotNull(attributes.FindAttribute("Obsolete"));
+      Assert.Null(attributes.FindAttribute("System.ComponentModel.EditorBrowsable"));
+      Assert.Null(attributes.FindAttributes("Conditional"));
+
       // A type section in the class body ends at the soft keyword after it (event, public): no error, the event is one,
       // and the members after "public" are public.
       document.Text = Source.Replace("    fCount: Integer;\n", "    fCount: Integer;\n    type Grain = Integer;\n    event Changed: EventHandler;\n    type Seed = Integer;\n");
@@ -201,10 +209,32 @@ namespace CodeModel.Tests
       Assert.True(names.Contains("Area") && names.Contains("Draw"), "listed: " + string.Join(",", names));
     }
 
+    // A class block of the implementation section ("default class TFoo; ... default;"): read to its
+    // closing keyword, which stands once in the tree (after the opening one).
+    [Fact]
+    public void ClassBlockHoldsItsClosingKeywordOnce()
+    {
+      var provider = new CodeCompletion.CodeCompletionProvider("Pascal", null);
+      ParseTree.CodeDocument document = provider.AddDocument("Demo.pas", false);
+      document.Text = "namespace Demo;\ninterface\nimplementation\ndefault class TFoo;\ndefault;\nend.\n";
+      Assert.True(System.Threading.Tasks.Task.Run(() => document.Update()).Wait(20000), "the parse did not end");
+      Assert.Empty(document.Unit.Messages);
+      ParseTree.ClassBlockNode block = FindNodes<ParseTree.ClassBlockNode>(document.Unit).Single();
+      Assert.NotNull(block.ClosingKeyword);
+      Assert.Equal(2, Enumerable.Range(0, block.ChildCount).Count(i => block[i].GetString(false) == "default"));
+    }
+
+    private static System.Collections.Generic.IEnumerable<T> FindNodes<T>(ParseTree.SyntaxNode node) where T : ParseTree.SyntaxNode
+    {
+      if (node is T found) yield return found;
+      for (int i = 0; i < node.ChildCount; i++)
+        foreach (T inner in FindNodes<T>(node[i])) yield return inner;
+    }
+
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
-    // expression), or broke it off (a generic type's arguments; the member after "inherited"),
-    // which left the unit unparsed.
+    // expression), or broke it off (a generic type's arguments; the member after "inherited"; a
+    // try's third statement), which left the unit unparsed.
     [Theory]
     [InlineData("result := a + b * 2;")]
     [InlineData("x := new TFoo;")]
@@ -214,6 +244,7 @@ namespace CodeModel.Tests
     [InlineData("while result > 100 do result := result - 1;")]
     [InlineData("var l: List<Integer> := new List<Integer>;")]
     [InlineData("inherited constructor('circle');")]
+    [InlineData("try a := 1; b := 2; result := a + b; finally a := 0; end;")]
     public void MethodBodyStatementParses(string statement)
     {
       string source =
@@ -229,11 +260,21 @@ namespace CodeModel.Tests
     }
 
     // A body cut off where the text ends, as an editor sees a file being typed (an argument, a
-    // "using" with nothing after it): the parse reads to the end without an internal error.
+    // "using" with nothing after it, a case's else part, one left open before "until", a
+    // repeat's body, a try whose second finally part took its "end", a try's body or part, one
+    // left open before "until"): the parse reads to the end without an internal error.
     [Theory]
     [InlineData("inherited constructor('ci")]
     [InlineData("using")]
     [InlineData("begin begin")]
+    [InlineData("case a of 1: b; else")]
+    [InlineData("repeat case a of 1: b; else b; until a > 0;")]
+    [InlineData("repeat a;")]
+    [InlineData("try a; finally b; except c; finally d; end;")]
+    [InlineData("try a;")]
+    [InlineData("try a; finally b;")]
+    [InlineData("try a; except on E: Exception do b; c;")]
+    [InlineData("repeat try a; finally b; until a > 0;")]
     public void MethodBodyCutOffAtTheEndOfTheTextParses(string statement)
     {
       string source =

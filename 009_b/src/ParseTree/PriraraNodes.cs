@@ -105,21 +105,23 @@ public sealed class KeywordTry : SyntaxNode
                         Done = true;
                         break;
                     }
-                // Eof does not set Done, so the loop relies on EOFToken and the parser to leave
-                // the Eof token.
+                // The end of the text ends the try: its token is kept here and passed over.
                 case Tokens.TokenKind.EndOfFile:
                     {
                         Add(new TokenNode(Parser));
+                        Parser.Advance(this);
+                        Done = true;
                         break;
                     }
                 default:
                     {
+                        int start = Parser.Position;
                         Add(new Statement(Parser));
                         SkipSeparator();
-                        // Children always holds the first marker here, so this stops after the
-                        // second plain statement if no except, finally or end has ended the loop
-                        // first.
-                        if (ChildCount > 0)
+                        // A statement that reads nothing (a token no statement starts with, or
+                        // another block's closing keyword) is tried once more, then ends the loop,
+                        // leaving the token to the enclosing block.
+                        if (Parser.Position == start)
                         {
                             if (skipped)
                             {
@@ -146,18 +148,15 @@ public sealed class KeywordTry : SyntaxNode
             finallyContent.MatchingKeywords.Add(first);
             if (endContent != null) finallyContent.MatchingKeywords.Add(endContent);
             first.MatchingKeywords.Add(finallyContent);
-            // This assumes an end marker was found; a finally section without a closing 'end'
-            // leaves endContent null here.
-            endContent.MatchingKeywords.Add(finallyContent);
+            // A try without a closing 'end' (endContent null) links only its other markers.
+            if (endContent != null) endContent.MatchingKeywords.Add(finallyContent);
         }
         if (exceptContent != null)
         {
             exceptContent.MatchingKeywords.Add(first);
-            // A null endContent is added to the list here when the except section had no closing
-            // 'end'.
-            exceptContent.MatchingKeywords.Add(endContent);
+            if (endContent != null) exceptContent.MatchingKeywords.Add(endContent);
             first.MatchingKeywords.Add(exceptContent);
-            endContent.MatchingKeywords.Add(exceptContent);
+            if (endContent != null) endContent.MatchingKeywords.Add(exceptContent);
             if (finallyContent != null)
             {
                 finallyContent.MatchingKeywords.Add(exceptContent);
@@ -199,7 +198,8 @@ public sealed class KeywordTry : SyntaxNode
 
 /// <summary>
 /// Parses the except section: either 'on' handler clauses or plain statements, not both; stops,
-/// without consuming it, at 'finally' or 'end'.
+/// without consuming it, at 'finally', 'end' or a token no statement reads, and at the end of the
+/// text.
 /// </summary>
 public sealed class KeywordTryExcept : SyntaxNode
 {
@@ -211,7 +211,9 @@ public sealed class KeywordTryExcept : SyntaxNode
 			bool seenOn = false;
 			bool seenStatement = false;
 
-			while (true)
+			// Skipping a misplaced clause can pass the end-of-file token, so the end of the text
+			// is checked here too.
+			while (!Parser.AtEnd)
 				switch (Parser.CurrentKind())
 				{
 					case Tokens.TokenKind.Finally:
@@ -220,9 +222,11 @@ public sealed class KeywordTryExcept : SyntaxNode
 					case Tokens.TokenKind.End:
                         return;
 
+					// The end of the text ends the section: its token is kept here and passed over.
 					case Tokens.TokenKind.EndOfFile:
 						Add(new TokenNode(Parser));
-						break;
+						Parser.Advance(this);
+						return;
 
 					default:
 						if (Parser.CurrentKind() == Tokens.TokenKind.On)
@@ -249,9 +253,15 @@ public sealed class KeywordTryExcept : SyntaxNode
 						}
 						else
 						{
+							int start = Parser.Position;
 							Add(new Statement(Parser));
 							SkipSeparator();
 							seenStatement = true;
+							// A statement that reads nothing (a token no statement starts with, or
+							// another block's closing keyword) ends the section; the token is left
+							// to the try.
+							if (Parser.Position == start)
+								return;
 						}
 						break;
 				}
@@ -288,8 +298,8 @@ public sealed class KeywordTryExcept : SyntaxNode
 }
 
 /// <summary>
-/// Parses the finally section as plain statements; stops, without consuming it, at 'except' or
-/// 'end'.
+/// Parses the finally section as plain statements; stops, without consuming it, at 'except',
+/// 'end' or a token no statement reads, and at the end of the text.
 /// </summary>
 public sealed class KeywordTryFinally : SyntaxNode
 {
@@ -307,15 +317,23 @@ public sealed class KeywordTryFinally : SyntaxNode
                 case Tokens.TokenKind.End:
                     return;
 
+                // The end of the text ends the section: its token is kept here and passed over.
                 case Tokens.TokenKind.EndOfFile:
                     {
                         Add(new TokenNode(Parser));
-                        break;
+                        Parser.Advance(this);
+                        return;
                     }
                 default:
                     {
+                        int start = Parser.Position;
                         Add(new Statement(Parser));
                         SkipSeparator();
+                        // A statement that reads nothing (a token no statement starts with, or
+                        // another block's closing keyword) ends the section; the token is left to
+                        // the try.
+                        if (Parser.Position == start)
+                            return;
                         break;
                     }
             }
