@@ -27,5 +27,7 @@ public class PrinterTests
 
         Assert.Equal("not ((LocalVar0 + 1) in [2, Param1])", Printer.Format(null, negation));
         Assert.Equal("self", Printer.Format(null, new Prirara.Compiler.NullExpression()));
+        // a range test prints each of its two operators: 0 <= local 0 < 100
+        Assert.Equal("(0 <= LocalVar0 < 100)", Printer.Format(null, new Prirara.Compiler.ConditionalExpression2(Int32Literal(0), new ConstantHandle { LocalIndex = 0 }, Int32Literal(100), OperatorKind.LessOrEqual, OperatorKind.Less)));
     }
 }

@@ -185,7 +185,7 @@ namespace Compiler.Printing {
     private static String FormatChainedComparison(ResolutionContext context, Prirara.Compiler.ConditionalExpression2 node) {
       return "(" + Format(context, node.Condition)
         + " " + ConstantValue.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenTrue)
-        + " " + ConstantValue.OperatorSymbol(node.TrueType) + " " + Format(context, node.WhenFalse) + ")";
+        + " " + ConstantValue.OperatorSymbol(node.FalseType) + " " + Format(context, node.WhenFalse) + ")";
     }
 
     /// <summary>
