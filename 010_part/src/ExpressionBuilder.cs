@@ -373,9 +373,8 @@ public abstract class ExpressionBuilder
   }
 
   /// <summary>
-  /// The target type is the delegate's result type but is left out of the key. Two conversions of
-  /// the same operand type to different targets then share a key, and GetOrAddSiteField sees a type
-  /// mismatch.
+  /// The target type is the delegate's result type and goes into the key, so two conversions of
+  /// the same operand type to different targets get a site field each.
   /// </summary>
   public ExpressionNode BuildConvertExpression(ScopeContext context, ExpressionNode operand, TypeReference targetType, bool isExplicit)
   {
@@ -414,6 +413,8 @@ public abstract class ExpressionBuilder
     key.Append(isExplicit);
     key.Append('|');
     key.Append(Helpers.GetDisplayTypeName(operandType));
+    key.Append('|');
+    key.Append(Helpers.GetDisplayTypeName(targetType));
     MessageContext container = GetSiteContainer(context);
     if(container == null)
     {

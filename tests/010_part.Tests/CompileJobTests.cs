@@ -127,6 +127,9 @@ public class CompileJobTests
         FrontEnd.CompilerProject label = CompileBehindChecks(head + "  case s of\n    'a': x := 1;\n    5: x := 2;\n  end;\nend;\nend.");
         Assert.Null(ModuleEmitterTests.Write(label, null, "CompileJobTests8", false));
         Assert.Contains("demo.pas(16) : msgStringError : (PE369) ecgTypeMismatchCalc System.String = System.Int32", Messages(label));
+        // A dynamic value converted to two types in one method: a call site each, so each conversion is reported as the binder's (not an internal error at the second).
+        Assert.DoesNotContain(Messages(CompileBehindChecks(new FrontEnd.CompilerProject { EnableDynamicTypes = true }, new[] { head + "  var d: dynamic := 5;\n  var l: Int64 := d;\n  x := d;\nend;\nend." },
+            typeof(System.Runtime.CompilerServices.CallSite).Assembly)), m => m.Contains("(PE344)"));
     }
 
     // 10. What an aspect reads of a compiled property and event through the host: the implicit
