@@ -351,8 +351,8 @@ public class DynamicExpressionBuilder
 		int expressionType;
 		OperatorKind kind;
 		kind = op;
-		// Unlike the binary case, these values are not shared with the standard ExpressionType
-		// numbering and stand for the binder's own unary kinds.
+		// As in the binary case, these are the numeric values of the ExpressionType enum; the unary
+		// binder takes Increment and Decrement, not their assigning forms.
 		switch (kind)
 		{
 			case OperatorKind.Minus:
@@ -362,12 +362,12 @@ public class DynamicExpressionBuilder
 				}
 			case OperatorKind.Decrement:
 				{
-					expressionType = 78;
+					expressionType = 49;
 					break;
 				}
 			case OperatorKind.Increment:
 				{
-					expressionType = 77;
+					expressionType = 54;
 					break;
 				}
 			case OperatorKind.Not:
