@@ -500,6 +500,15 @@ public abstract class ExpressionBuilder
     {
       key.Append(source.MemberName);
     }
+    // Explicit type arguments go to the binder, so calls that differ only in them need a site each.
+    if(source.Arguments.GenericArguments != null)
+    {
+      for(int i = 0; i < source.Arguments.GenericArguments.Count; i++)
+      {
+        key.Append('<');
+        key.Append(Helpers.GetDisplayTypeName(source.Arguments.GenericArguments[i]));
+      }
+    }
     key.Append('|');
     List<ArgumentSpec> argumentSpecs = new List<ArgumentSpec>();
     TypeReference valueType = null;
