@@ -176,6 +176,8 @@ public class StatementCompileTests
             "  System.Console.Write(l.ToString + ' ' + d.ToString + ' ' + (u * Int64(2)).ToString + ' ' + q.ToString);\nend;\nend."));
         // not on a Byte (a Word) is a Byte (a Word) when it is widened too: 250 (65534), not -6 (-2).
         Assert.Equal("250 65534 True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar b: Byte := 5;\n    w: Word := 1;\n    i, k: Int32;\nbegin\n  i := not b;\n  k := not w;\n  System.Console.Write(i.ToString + ' ' + k.ToString + ' ' + ((not b) = 250).ToString);\nend;\nend."));
+        // is not on a value (an Int32) boxes it before the type test, as is does.
+        Assert.Equal("True False", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n  System.Console.Write((i is not String).ToString + ' ' + (i is not Int32).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

@@ -444,6 +444,8 @@ namespace App.Codegen
                     }
                     self.AdjustStack(1);
                     self.AdjustStack(-1);
+                    if (lefttemp != null && lefttemp.IsValueType)
+                        self.Builder.EmitLoadType(self.Module.GetTypeRef(lefttemp));
                     self.Builder.EmitIsInstance(self.Module.GetTypeRef(((LocalVariableExpression)node.Right).ExpressionType));
                     self.Builder.Emit(StackOp.IsNull);
                     break;
