@@ -178,6 +178,8 @@ public class StatementCompileTests
         Assert.Equal("250 65534 True", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar b: Byte := 5;\n    w: Word := 1;\n    i, k: Int32;\nbegin\n  i := not b;\n  k := not w;\n  System.Console.Write(i.ToString + ' ' + k.ToString + ' ' + ((not b) = 250).ToString);\nend;\nend."));
         // is not on a value (an Int32) boxes it before the type test, as is does.
         Assert.Equal("True False", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n  System.Console.Write((i is not String).ToString + ' ' + (i is not Int32).ToString);\nend;\nend."));
+        // - over not is the complement negated (-(not 5) is 6), not the operand; - over - is the operand.
+        Assert.Equal("6 5", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n  System.Console.Write((-(not i)).ToString + ' ' + (-(-i)).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

@@ -36,12 +36,12 @@ namespace App.Codegen
             object exit = null;
             int resultSTO = -1;
 
-            // A Not or Negate over an inner Not with the same result type collapses to the inner
-            // operand, so only one operand is emitted and no operator.
+            // A Not over an inner Not, or a Negate over an inner Negate, with the same result type
+            // collapses to the inner operand, so only one operand is emitted and no operator.
             if (el.Operand != null && el.Operand.ValueKind == ValueKind.Unary && OverloadResolver.SameType(el.Type, ((UnaryNode)el.Operand).Type, false))
             {
                 UnaryNode inner = (UnaryNode)el.Operand;
-                if ((el.Operator == OperatorKind.Not && inner.Operator == OperatorKind.Not) || (el.Operator == OperatorKind.Negate && inner.Operator == OperatorKind.Not))
+                if ((el.Operator == OperatorKind.Not && inner.Operator == OperatorKind.Not) || (el.Operator == OperatorKind.Negate && inner.Operator == OperatorKind.Negate))
                     return EmitNode(ctx, inner.Operand, EmitMode.Value);
             }
 
