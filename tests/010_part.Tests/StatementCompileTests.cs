@@ -180,6 +180,10 @@ public class StatementCompileTests
         Assert.Equal("True False", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n  System.Console.Write((i is not String).ToString + ' ' + (i is not Int32).ToString);\nend;\nend."));
         // - over not is the complement negated (-(not 5) is 6), not the operand; - over - is the operand.
         Assert.Equal("6 5", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n  System.Console.Write((-(not i)).ToString + ' ' + (-(-i)).ToString);\nend;\nend."));
+        // A value-type receiver with no place of its own (a new record, a sum) keeps its temp until its call, which an argument's receiver
+        // of the same type does not take: 2000 plus 2010 years, 6 not equal to 7.
+        Assert.Equal("4010 False", ConstructorCallTests.Run(Head + "class method Program.Main;\nvar i: Int32 := 5;\nbegin\n" +
+            "  System.Console.Write(new System.DateTime(2000, 1, 1).AddYears(new System.DateTime(2010, 1, 1).Year).Year.ToString + ' ' + (i + 1).Equals((i + 2).GetHashCode).ToString);\nend;\nend."));
     }
 
     // A constant is evaluated when first named: a method's (ResolveField), a type's or the unit's (FindMemberInHierarchy).

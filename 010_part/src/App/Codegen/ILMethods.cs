@@ -146,7 +146,7 @@ namespace App.Codegen
                 }
             }
             TypeReference selfType = null;
-            int temp;
+            int temp = -1;
             if (call.Self != null && method.IsStatic && call.Kind != CallKind.Constructor)
             {
                 // A class method named through a value: the value is run, then dropped.
@@ -185,12 +185,13 @@ namespace App.Codegen
                     {
                         if (call.Method.DeclaringType.IsValueType)
                         {
-                            // A computed value-type receiver has no address, so it is stored to a
-                            // temp and the temp's address is used. A nullable receiver is
-                            // unwrapped to its underlying type first, unless the method is Nullable's own (get_Value). The temp is released right
-                            // after its address is loaded, so the temp slot may be reused by later
-                            // code.
-                            if (call.Self.ValueKind == ValueKind.Computed)
+                            // A computed value-type receiver (a call's result, or another value with
+                            // no place of its own) has no address, so it is stored to a temp and the
+                            // temp's address is used. A nullable receiver is
+                            // unwrapped to its underlying type first, unless the method is Nullable's own (get_Value). The temp is released only
+                            // after the call, so the arguments emitted in between cannot reuse its
+                            // slot.
+                            if (call.Self.ValueKind == ValueKind.Computed || !context.Resolver.IsAddressable(context.Scope, call.Self, false))
                             {
                                 if (selfType.IsNullable && call.Method.DeclaringType != context.Resolver.NullableTypeMarker)
                                 {
@@ -205,7 +206,6 @@ namespace App.Codegen
                                 context.AdjustStack(-1);
                                 context.Builder.EmitLdcI4(temp);
                                 context.Builder.EmitLoadLocal(temp, true);
-                                context.Scope.ReleaseTemp(temp);
                             }
                             else
                             {
@@ -530,6 +530,7 @@ namespace App.Codegen
                 }
                 break;
             }
+            context.Scope.ReleaseTemp(temp);
             // After the call, each by-reference temp created above is read back through a
             // dereference and assigned to its original Inner expression, and then the temp is
             // released.
