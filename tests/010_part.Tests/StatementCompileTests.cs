@@ -146,6 +146,8 @@ public class StatementCompileTests
             "class method Program.Main;\nvar s: System.String;\n    c: System.Char;\nbegin\n  s := 'ab';\n  c := s[1];\n  System.Console.Write(s + c);\nend;\nend."));
         // A run of quoted parts and character codes, one token as scanned, is one String: 'a'#65'b', #66#67, 'it''s'.
         Assert.Equal("aAb BC it's 3", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write('a'#65'b' + ' ' + #66#$43 + ' ' + 'it''s' + ' ' + length('x'#9'y').ToString);\nend;\nend."));
+        // Two string tokens in a row (written apart, as the scanner reads 'it''s' as one) are one String with a single quote between them.
+        Assert.Equal("it's", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write('it' 's');\nend;\nend."));
         // ord and chr make a conversion node (Convert), emitted as a cast.
         Assert.Equal("65B", ConstructorCallTests.Run(Head + "class method Program.Main;\nbegin\n  System.Console.Write(ord('A').ToString + chr(66));\nend;\nend."));
         // A cast to Char keeps the value unsigned (conv.u2): Char(40000) is 40000 and above 'a', not -25536.

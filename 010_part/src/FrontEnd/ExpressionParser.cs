@@ -892,6 +892,7 @@ namespace FrontEnd
       var text = "";
       var quoted = false;
       var lastWasString = false;
+      var joined = false;
       string part;
       while ((scope.Session.Tokenizer.Token == TokenKind.StringLiteral) || (scope.Session.Tokenizer.Token == TokenKind.CharLiteral))
       {
@@ -919,14 +920,16 @@ namespace FrontEnd
 
           text += part;
           scope.Session.Tokenizer.Next();
-          if (scope.Session.Tokenizer.Token == TokenKind.StringLiteral)
+          if (scope.Session.Tokenizer.Token == TokenKind.StringLiteral && !joined)
           {
             text += "'";
+            joined = true;
+            lastWasString = false;
           }
         }
         else
         {
-          lastWasString = false;
+          lastWasString = joined = false;
           part = CoreModel.Helpers.UnquoteRun(scope.Session.Tokenizer.KeyOrText);
           if (part == null)
           {
