@@ -950,7 +950,7 @@ namespace FrontEnd
         {
           if (methods.Get(index).ParameterCount != 0)
           {
-            methods.RemoveAt(0);
+            methods.RemoveAt(index);
           }
         }
         if (methods.Count == 0)
