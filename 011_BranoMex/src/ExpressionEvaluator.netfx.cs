@@ -604,8 +604,8 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
 
         // A receiver is created when slot 0 is still empty, or when a value-type owner calls a
         // virtual method, which needs a boxed copy.
-        if (!isStatic && aOwner!=null && callArgs[0]==null 
-          || aOwner.IsValueType && ((uint)aInfo.dwModifiers & ModVirtual)!=0) {
+        if (!isStatic && aOwner!=null && (callArgs[0]==null 
+          || aOwner.IsValueType && ((uint)aInfo.dwModifiers & ModVirtual)!=0)) {
           callArgs[0] = CreateArgumentObject(regExpr, aOwner, ((uint)aInfo.dwModifiers & ModVirtual)!=0);
           if(callArgs[0]==null)
             return null;
@@ -634,7 +634,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                 if ((iFldCount & KindValueType)!=0) {
                   valueType = false;
                 } else {
-                  fld = GetBaseClass(fld, aOwner.GetMyGenInfo());
+                  fld = GetBaseClass(fld, aOwner == null ? genericContext : aOwner.GetMyGenInfo());
                   if(fld!=null) {
                     BranoMex.Prirara.VisualStudio.ExpressionEvaluator.HACK_FIELD_INFO fInfo;
                     ((BranoMex.Prirara.VisualStudio.ExpressionEvaluator.IHACKDebugField)fld).GetInfo(Microsoft.VisualStudio.Debugger.Interop.enum_FIELD_INFO_FIELDS.FIF_NAME, out fInfo);
