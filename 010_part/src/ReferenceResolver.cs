@@ -523,6 +523,8 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         {
             this.scope.Host.AddDiagnostic(node.Condition, OpCode.GenTypeMismatchAssign, "Integer|" + this.scope.Host.GetExpressionTypeName(this.scope.Method, node.Right));
             this.scope.Host.HasFatalError = true;
+            this.scope = saved;
+            return node;
         }
         // Kind 203 is unwrapped to its SubType before the kind check.
         if (type.TypeCode == 203)
@@ -568,7 +570,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         var saved = this.scope;
         this.scope = this.scope.Derive();
         node.Right = this.VisitValue(node.Right!);
-        node.Guard = this.VisitValue(node.Alternative);
+        node.Guard = this.VisitValue(node.Guard);
         if (node.Body != null)
             saved.Children.Add(new NamedValue(node.Body.Name, node.Right));
         if (node.Tail != null)
@@ -579,6 +581,8 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         {
             this.scope.Host.AddDiagnostic(node.Guard, OpCode.GenTypeMismatch, "");
             this.scope.Host.HasFatalError = true;
+            this.scope = saved;
+            return node;
         }
         if (type.IsFuture)
         {
