@@ -84,7 +84,7 @@ internal class TypeSynthesizer
 			call.Method = candidates.GetMethod( 0 );
 			call.Self = new ParamRefNode( field, new NullExpression() );
 			call.ResultType = project.FInt32TypeDef;
-			call.Kind = CallKind.Resolved;
+			call.Kind = CallKind.Virtual;
 			assign = new AssignNode( method.Body );
 			assign.Value = new BinaryNode( new DefaultValueNode(), call, call.ResultType, BinaryOperator.Xor );
 			assign.Target = new DefaultValueNode();
@@ -202,22 +202,19 @@ internal class TypeSynthesizer
 		// below.
 		exitStatement = new ReferenceTemp( method.Body );
 		exitStatement.Result = new ValueLiteral( project.FBooleanTypeDef, false );
-		// A value type cannot be null, so the type test has to run before the cast, because a cast
-		// to the wrong type would fail at runtime.
-		if ( type.IsValueType )
-		{
-			check = new ExprNodeC( method.Body );
-			((BlockNode2)method.Body).Add( check );
-			check.Condition = new UnaryNode( new BinaryNode( new ArgumentLoad( 0 ), new LocalVariableExpression( type.Position, type.SelfType ), project.FBooleanTypeDef, BinaryOperator.Is ), project.FBooleanTypeDef, UnaryOperator.Not );
-			check.ThenStatement = exitStatement;
-		}
+		// The type test has to run before the cast, because a cast to the wrong type would fail at
+		// runtime (a reference type's cast too: it does not give null).
+		check = new ExprNodeC( method.Body );
+		((BlockNode2)method.Body).Add( check );
+		check.Condition = new UnaryNode( new BinaryNode( new ArgumentLoad( 0 ), new LocalVariableExpression( type.Position, type.SelfType ), project.FBooleanTypeDef, BinaryOperator.Is ), project.FBooleanTypeDef, UnaryOperator.Not );
+		check.ThenStatement = exitStatement;
 
 		assign = new AssignNode( method.Body );
 		((BlockNode2)method.Body).Add( assign );
 		assign.Target = new ConstantHandle( 0 );
 		assign.Value = new UnaryNode( new ArgumentLoad( 0 ), type.SelfType, UnaryOperator.Cast );
-		// For a reference type the cast result itself is checked for assignment, so a null or
-		// mismatched argument takes the false exit.
+		// For a reference type the cast result itself is checked for assignment, so a null
+		// argument takes the false exit.
 		if ( !type.IsValueType )
 		{
 			check = new ExprNodeC( method.Body );
@@ -244,7 +241,7 @@ internal class TypeSynthesizer
 			call.Self = new ParamRefNode( field, new NullExpression() );
 			call.Arguments.Add( new ParamRefNode( field, new ConstantHandle( 0 ) ), project.FObjectTypeDef, ParameterMode.Positional );
 			call.ResultType = project.FBooleanTypeDef;
-			call.Kind = CallKind.Resolved;
+			call.Kind = CallKind.Virtual;
 			check = new ExprNodeC( method.Body );
 			// For reference fields, two nulls count as equal and a single null counts as unequal.
 			// Equals is called only when this side is not null, so it never runs on a null
@@ -256,13 +253,9 @@ internal class TypeSynthesizer
 			else
 			{
 				check.Condition = new ConditionalExpression(
-					new ConditionalExpression(
-						new BinaryNode( new ParamRefNode( field, new NullExpression() ), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.Equal ),
-						new ValueLiteral( project.FBooleanTypeDef, false ),
-						new BinaryNode( new ParamRefNode( field, new ConstantHandle( 0 ) ), new LiteralNode(), project.FBooleanTypeDef, BinaryOperator.Equal ),
-						project.FBooleanTypeDef ),
+					new UnaryNode( new ParamRefNode( field, new NullExpression() ), project.FBooleanTypeDef, UnaryOperator.IsAssigned ),
+					new UnaryNode( new UnaryNode( new ParamRefNode( field, new ConstantHandle( 0 ) ), project.FBooleanTypeDef, UnaryOperator.IsAssigned ), project.FBooleanTypeDef, UnaryOperator.Not ),
 					call,
-					new ValueLiteral( project.FBooleanTypeDef, true ),
 					project.FBooleanTypeDef );
 			}
 			check.Condition = new UnaryNode( check.Condition, project.FBooleanTypeDef, UnaryOperator.Not );

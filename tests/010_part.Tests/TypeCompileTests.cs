@@ -154,6 +154,17 @@ public class TypeCompileTests
             "class method Program.Main;\nvar a: array of System.Int32;\nbegin\n  a := new System.Int32[3];\n  System.Console.Write(a.Length);\nend;\nend."));
     }
 
+    // An anonymous type's Equals and GetHashCode call its fields' own (virtually): two instances with equal fields are equal;
+    // a nil field equals only a nil one, on either side; an object of another type is not equal.
+    [Fact]
+    public void AnAnonymousTypesEqualsComparesItsFieldsValues()
+    {
+        Assert.Equal("True True False False True False False True", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar s: String;\n    t: String := 'x';\nbegin\n  var a := new class(Name := s, N := 1);\n  var b := new class(Name := 'xy', N := 1);\n  var c := new class(Name := t + 'y', N := 1);\n" +
+            "  var r := new record(N := 2);\n  var q := new record(N := 2);\n  System.Console.Write(b.Equals(c).ToString + ' ' + (b.GetHashCode = c.GetHashCode).ToString + ' ' + a.Equals(b).ToString + ' ' + b.Equals(a).ToString + ' ' +\n" +
+            "    a.Equals(a).ToString + ' ' + b.Equals('xy').ToString + ' ' + b.Equals(nil).ToString + ' ' + r.Equals(q).ToString);\nend;\nend."));
+    }
+
     // An interface's property accessor is called virtually (callvirt), as its methods are.
     [Fact]
     public void APropertyIsReadThroughAnInterface()
