@@ -119,6 +119,10 @@ public class GenericCompileTests
         // A collection of no type is reported at its line, and the body is left (it took the type's members on a null type).
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE352) ecgTypeMismatch  " }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar a: System.Action<Int32>;\n    k: Int32;\n    l: array of Int32 := [4, 5];\nbegin\n  a := x -> begin for each m: Int32 in nil do k := m; end;\n  a(3);\n  System.Console.Write(k.ToString + l[0].ToString);\nend;\nend.")));
+        // A comparison of a nullable Int32 with an Int64 in a tree converts the nullable side to a nullable Int64 (a nil compares unequal), on either side.
+        Assert.Equal("True False True False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "class method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<nullable Int32, Int64, Boolean>>;\n    f: System.Linq.Expressions.Expression<System.Func<Int64, nullable Int32, Boolean>>;\nbegin\n" +
+            "  e := (a, b) -> a = b;\n  f := (a, b) -> a < b;\n  System.Console.Write(e.Compile()(5, 5).ToString + ' ' + e.Compile()(nil, 5).ToString + ' ' + f.Compile()(4, 5).ToString + ' ' + f.Compile()(4, nil).ToString);\nend;\nend.", typeof(System.Linq.Expressions.Expression).Assembly));
         // The anonymous method stores into what it captured (tally := tally + 1, inc(tally), the parameter start): each store is into the closure's field, its receiver pushed first.
         Assert.Equal("9 12 8", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Counter(start: Integer): String;\n    class method Main;\n  end;\n" +

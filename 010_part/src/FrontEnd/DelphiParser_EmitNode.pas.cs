@@ -336,12 +336,12 @@ namespace FrontEnd {
                             TypeReference commonType = project.FindCommonSuperType(leftType.IsNullable ? leftType.GetGenInstParam(0) : leftType, rightType.IsNullable ? rightType.GetGenInstParam(0) : rightType);
                             if (commonType != null) {
                                 if (!OverloadResolver.AreSameType(commonType, leftType.IsNullable ? leftType.GetGenInstParam(0) : leftType, false)) {
-                                    binary.Left = new UnaryNode(binary.Left, commonType, OperatorKind.Convert);
                                     leftType = leftType.IsNullable ? new NullableType(project, project.NullableTypeMarker, commonType) : commonType;
+                                    binary.Left = new UnaryNode(binary.Left, leftType, OperatorKind.Convert);
                                 }
                                 if (!OverloadResolver.AreSameType(commonType, rightType.IsNullable ? rightType.GetGenInstParam(0) : rightType, false)) {
-                                    binary.Right = new UnaryNode(binary.Right, commonType, OperatorKind.Convert);
                                     rightType = rightType.IsNullable ? new NullableType(project, project.NullableTypeMarker, commonType) : commonType;
+                                    binary.Right = new UnaryNode(binary.Right, rightType, OperatorKind.Convert);
                                 }
                             }
                             // After widening, a mix of nullable and non-nullable is lifted. The
