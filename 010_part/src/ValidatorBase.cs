@@ -580,12 +580,13 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 		typeName = typeName.Trim();
 		string text = typeName;
 		int position;
-		// The suffix goes before the first comma or space, so it lands after the type name and
-		// ahead of any assembly part.
+		// The suffix goes before the first comma or space past any generic argument list ("[[...]]",
+		// whose arguments hold their own), so it lands after the type name and ahead of any
+		// assembly part.
 		char[] separators = new char[2];
 		separators[0] = ',';
 		separators[1] = ' ';
-		position = text.IndexOfAny(separators);
+		position = text.IndexOfAny(separators, text.LastIndexOf(']') + 1);
 		if (position == -1) {
 			return typeName + suffix;
 		}
