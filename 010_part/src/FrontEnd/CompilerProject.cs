@@ -607,6 +607,8 @@ namespace FrontEnd {
                     return null;
                 }
                 AsyncAdapter.SenarySlot = methods.GetItem(0);
+                AsyncAdapter.IsPrepared = false;
+                return AsyncAdapter;
             } else {
                 if (FutureBridgeBuilder.TryBuild(this, AsyncAdapter, session)) {
                     AsyncAdapter.IsPrepared = false;
