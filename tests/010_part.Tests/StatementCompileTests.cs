@@ -51,6 +51,9 @@ public class StatementCompileTests
             "method Res.Dispose;\nbegin\n  System.Console.Write('close;');\nend;\nclass method Program.Main;\nvar o: Object := new Object;\nbegin\n  using r := new Res do\n    System.Console.Write('a;');\n" +
             "  try\n    using new Res do begin\n      System.Console.Write('b;');\n      raise new System.Exception('x');\n    end;\n  except\n    System.Console.Write('caught;');\n  end;\n" +
             "  locking o do\n    System.Console.Write(System.Threading.Monitor.IsEntered(o));\n  System.Console.Write(' ' + System.Threading.Monitor.IsEntered(o).ToString);\nend;\nend."));
+        // disposeAndNil calls the item's Dispose through the interface (a virtual call), then sets it to nil.
+        Assert.Equal("close;False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Res = public class(IDisposable)\n  public\n    method Dispose;\n  end;\n" + Head.Substring(Head.IndexOf("  Program")) +
+            "method Res.Dispose;\nbegin\n  System.Console.Write('close;');\nend;\nclass method Program.Main;\nvar r: Res := new Res;\nbegin\n  disposeAndNil(r);\n  System.Console.Write(assigned(r));\nend;\nend."));
     }
 
     [Fact]

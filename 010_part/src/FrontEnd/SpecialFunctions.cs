@@ -837,7 +837,7 @@ namespace FrontEnd
       // The first DISPOSE instance method found is taken. Get(0) assumes at least one exists on
       // FIDisposableTypeDef.
       disposeCall.Method = methods.Get(0);
-      disposeCall.Kind = CoreModel.CallKind.Resolved;
+      disposeCall.Kind = CoreModel.CallKind.Virtual;
       disposeStatement.Value = disposeCall;
       global::AssignNode nilAssignment = new global::AssignNode((CodeModel.ElementBase2)block);
       nilAssignment.Value = new CoreModel.LiteralNode();
