@@ -203,7 +203,8 @@ internal class TypeSynthesizer
 		exitStatement = new ReferenceTemp( method.Body );
 		exitStatement.Result = new ValueLiteral( project.FBooleanTypeDef, false );
 		// The type test has to run before the cast, because a cast to the wrong type would fail at
-		// runtime (a reference type's cast too: it does not give null).
+		// runtime (a reference type's cast too: it does not give null). A nil argument fails the
+		// test as well, so it takes the false exit.
 		check = new ExprNodeC( method.Body );
 		((BlockNode2)method.Body).Add( check );
 		check.Condition = new UnaryNode( new BinaryNode( new ArgumentLoad( 0 ), new LocalVariableExpression( type.Position, type.SelfType ), project.FBooleanTypeDef, BinaryOperator.Is ), project.FBooleanTypeDef, UnaryOperator.Not );
@@ -213,15 +214,6 @@ internal class TypeSynthesizer
 		((BlockNode2)method.Body).Add( assign );
 		assign.Target = new ConstantHandle( 0 );
 		assign.Value = new UnaryNode( new ArgumentLoad( 0 ), type.SelfType, UnaryOperator.Cast );
-		// For a reference type the cast result itself is checked for assignment, so a null
-		// argument takes the false exit.
-		if ( !type.IsValueType )
-		{
-			check = new ExprNodeC( method.Body );
-			((BlockNode2)method.Body).Add( check );
-			check.Condition = new UnaryNode( new ConstantHandle( 0 ), project.FBooleanTypeDef, UnaryOperator.IsAssigned );
-			check.ElseStatement = exitStatement;
-		}
 
 		MethodList candidates = new MethodList();
 		project.FObjectTypeDef.GetMethods( LookupOptions.All, "EQUALS", candidates );
