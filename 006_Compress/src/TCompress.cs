@@ -590,7 +590,7 @@ namespace Compress
             else
                 try
                 {
-                    ProcessStreams(expandedStream, unexpandedStream, compressedsize, fullsize, compressionMethod, ref expchecksum, TCProcessMode.cmExpand, FLocked == 2);
+                    ProcessStreams(expandedStream, unexpandedStream, compressedsize, fullsize, compressionMethod, ref expchecksum, TCProcessMode.cmExpand, (FLocked & 0x7f) == 2);
                 }
                 catch (ELZHBadDecodeTable)
                 {

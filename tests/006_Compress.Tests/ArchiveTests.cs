@@ -130,6 +130,14 @@ namespace Compress.Tests
             right.ExpandFiles(arc, null);
             Assert.Equal(File.ReadAllBytes(Path.Combine(src, "b.txt")), File.ReadAllBytes(Path.Combine(outDir, "b.txt")));
 
+            // so is a file whose locked flags carry the size bit (0x80) of a file over 2 GB, with its high size words after them
+            byte[] bytes = File.ReadAllBytes(arc);
+            bytes[21 + 21] |= 0x80;
+            File.WriteAllBytes(arc, bytes.Take(21 + 25).Concat(new byte[8]).Concat(bytes.Skip(21 + 25)).ToArray());
+            File.Delete(Path.Combine(outDir, "a.txt"));
+            right.ExpandFiles(arc, List("a.txt"));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(src, "a.txt")), File.ReadAllBytes(Path.Combine(outDir, "a.txt")));
+
             // a negative key locks the archive as well, and opens it
             File.Delete(arc);
             Packer(key: -4711);
