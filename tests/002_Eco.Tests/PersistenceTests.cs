@@ -474,6 +474,13 @@ namespace Eco.Tests
                 Assert.Equal(version, other.Versioning.ElementVersion(old.Store.AsIObject()));
                 Assert.Same(current.Keeper, old.Keeper);
             }
+            // An old version is read-only, so it is not put in place of another object on a
+            // many-to-many end.
+            Depot shed = new Depot(other) { Name = "Shed" };
+            shed.Warehouses.Add(current.Store);
+            Warehouse oldStore = (Warehouse)((IObject)other.Versioning.GetVersion(1, current.Store.AsIObject())).AsObject;
+            Assert.Throws<InvalidOperationException>(() => shed.Warehouses[0] = oldStore);
+            Assert.Same(current.Store, shed.Warehouses.Single());
 
             // An item saved on three depots in turn, another left on the first: reading their old
             // versions, before or after the current links and in the space that saved them,

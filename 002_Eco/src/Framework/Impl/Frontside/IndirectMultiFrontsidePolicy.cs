@@ -305,8 +305,8 @@ namespace Eco.Framework.Impl.Frontside
         }
 
         /// <summary>
-        /// Replaces the object at index. Setting the same object does nothing, and unlike the other
-        /// edits there is no read-only check on either end.
+        /// Replaces the object at index. Setting the same object does nothing; otherwise this end
+        /// and the old and new objects' ends are checked for read-only, as in the other edits.
         /// </summary>
         public override void SetItem(Locator locator, int index, object value)
         {
@@ -330,14 +330,30 @@ namespace Eco.Framework.Impl.Frontside
 
             if (oppositeLocator != oldOpposite)
             {
+                if (GetIsReadOnly(locator))
+                {
+                    ThrowException("SetItem");
+                }
+
+                if (oppositePolicy.GetIsReadOnly(oldOpposite))
+                {
+                    ThrowException("SetItem");
+                }
+
                 if (oppositePolicy is SingleAssociationEndFrontsidePolicy)
                 {
                     oppositePolicy.ApplyMemberValue(oppositeLocator, null, false);
                 }
 
+                // As in Insert, the new object is checked only when it gets a new link object.
+                if (!contents.Contains(oppositeLocator) && oppositePolicy.GetIsReadOnly(oppositeLocator))
+                {
+                    ThrowException("SetItem");
+                }
+
                 DefaultFrontsideLocator linkObjFront = (DefaultFrontsideLocator)oldlink;
                 // The old link object is deleted before the new one is found or created, so the
-                // index computed at 305 comes from the list after that deletion.
+                // index computed below comes from the list after that deletion.
                 linkObjFront.Delete();
 
                 Locator linkObject;
