@@ -90,6 +90,9 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 				EnvDTE.CodeClass order = ((EnvDTE.CodeNamespace)model.CodeElements.Item(1)).Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeClass>().First(c => c.Name == "TOrder");
 				EnvDTE.CodeFunction add = order.Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE.CodeFunction>().First(f => f.Name == "Add");
 				Assert.Equal("amount", add.Parameters.Cast<EnvDTE.CodeElement>().Single().Name);
+				// An ordinary class is not shared (static); a method of the implementation section is named by its header, not by the file.
+				Assert.False(((EnvDTE80.CodeClass2)order).IsShared);
+				Assert.Equal("TOrder.Add", ((BranoMex.Prirara.VisualStudio.Language.FileCodeModel)model).ImplementationSection.Children.Item(1).Name);
 				// In a generic class (Box<T>) the nested class names it as written, not by its compiled name (Box`1); the buffer is then put back.
 				HostTextBuffer buffer = session.Editors[0].Buffer;
 				ParseTree.CodeDocument document = languageProject.Info.Project.Files[file];

@@ -67,8 +67,8 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 
 		void SetIsShared( bool value ) { external( "ClassElement.SetIsShared" ); }
 		bool GetIsShared() {
-			// A class counts as shared, meaning static, unless it is both abstract and sealed.
-			return !(Symbol.WAbstract && Symbol.IsSealed);
+			// A class counts as shared, meaning static, only when it is both abstract and sealed.
+			return Symbol.WAbstract && Symbol.IsSealed;
 		}
 
 
