@@ -143,20 +143,12 @@ namespace BranoMex.Prirara.VisualStudio.Language
         }
 
         /// <summary>
-        /// Returns the file name of the node's source location, or null when the location has no
-        /// file.
+        /// Returns the method's name as its header writes it ("TOrder.Add"), or its kind when the
+        /// header has no name (such as "constructor").
         /// </summary>
         protected override string GetName()
         {
-            string result;
-            SourceFile srcLoc = mCodeElement.Location.FileName;
-            if (srcLoc != null)
-                result = srcLoc.FileName;
-            else
-            {
-                result = null;
-            }
-            return result;
+            return mCodeElement.GetName();
         }
 
         protected override void SetName(string value)
