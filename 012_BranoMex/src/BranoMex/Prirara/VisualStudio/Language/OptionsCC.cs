@@ -129,6 +129,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
 
             cbAutoCC.Checked = SettingsStore.AutoCc;
             cbAutoSelectFull.Checked = SettingsStore.AutoCcFull;
+            cbPreSelect.Checked = !SettingsStore.DontPreSelect;
             cbShowAllTypes.Checked = SettingsStore.ShowAllTypes;
             rbAllTypesPrepend.Checked = SettingsStore.AllTypesPrepend;
             rbAllTypesIntfUses.Checked = SettingsStore.AllTypesIntfUses;
@@ -150,6 +151,7 @@ namespace BranoMex.Prirara.VisualStudio.Language
         {
             SettingsStore.AutoCc = cbAutoCC.Checked;
             SettingsStore.AutoCcFull = cbAutoSelectFull.Checked;
+            SettingsStore.DontPreSelect = !cbPreSelect.Checked;
             SettingsStore.ShowAllTypes = cbShowAllTypes.Checked;
             SettingsStore.AllTypesPrepend = rbAllTypesPrepend.Checked;
             SettingsStore.AllTypesIntfUses = rbAllTypesIntfUses.Checked;
