@@ -108,6 +108,10 @@ public class ProjectFileTests
         built.SetActiveConfiguration("Debug");
         Assert.False(new Build.ProjectCompiler().BuildProject(built, false));
         Assert.Equal("new", File.ReadAllText(Path.Combine(dir, "bin", "Debug", "readme.txt")));
+        // An output newer than its sources is up to date: the build (UseCache, its default) is skipped; without the cache it runs.
+        File.SetLastWriteTimeUtc(Write(Path.Combine(dir, "bin", "Debug"), "Hello.exe", ""), System.DateTime.UtcNow.AddHours(1));
+        Assert.True(new Build.ProjectCompiler().BuildProject(built, false));
+        Assert.False(new Build.ProjectCompiler { UseCache = false }.BuildProject(built, false));
     }
 
     [Fact]

@@ -1251,9 +1251,9 @@ namespace Build {
       fHaltOnCompileError = false;
       try
       {
-        // The up-to-date shortcut is only taken when UseCache is false. It then returns success
+        // The up-to-date shortcut is only taken when UseCache is true. It then returns success
         // without compiling.
-        if (!fUseCache && HasBeenBuilt(project))
+        if (fUseCache && HasBeenBuilt(project))
         {
           if (WithStatusDisplay)
             StatusView.Accept(CompilerStrings.StatusNoChanges);
