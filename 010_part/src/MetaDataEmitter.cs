@@ -42,13 +42,13 @@ internal class MetaDataEmitter : IMetaDataEmit, IMetaDataImport
             if (member == null)
                 throw new NotSupportedException();
         }
-        // For "Foo", s is "Foo\0" and nameLength is 4. With bufferLength 10, it drops to 4 and
-        // then 3, so three characters are copied.
+        // For "Foo", s is "Foo\0" and nameLength is 4. With bufferLength 10, it drops to 4, so the
+        // name and its terminator are copied; a buffer too short for them takes one character less.
         string s = GetFullName(member) + "\0";
         nameLength = (uint)s.Length;
-        if (nameLength < bufferLength)
+        if (nameLength <= bufferLength)
             bufferLength = nameLength;
-        if (bufferLength > 0)
+        else if (bufferLength > 0)
             bufferLength -= 1;
 
         if (bufferLength > 0)

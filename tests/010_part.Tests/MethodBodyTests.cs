@@ -40,6 +40,14 @@ public class MethodBodyTests
         Assert.Contains(written.Body.Instructions, i => i.OpCode.Code == Mono.Cecil.Cil.Code.Bge || i.OpCode.Code == Mono.Cecil.Cil.Code.Bge_S);
         Assert.DoesNotContain(written.Body.Instructions, i => i.OpCode.Code == Mono.Cecil.Cil.Code.Clt);
 
+        // A symbol writer asking the written type's name into a buffer with room to spare gets it with its terminator.
+        IntPtr name = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+        System.Runtime.InteropServices.Marshal.Copy(new string('x', 32).ToCharArray(), 0, name, 32);
+        uint length, flags = 0;
+        new MetaDataEmitter(file).GetTypeDefProps(type.GetToken(), name, 32, out length, ref flags);
+        Assert.Equal("Folding.Compare\0x", System.Runtime.InteropServices.Marshal.PtrToStringUni(name, 17));
+        System.Runtime.InteropServices.Marshal.FreeHGlobal(name);
+
         MethodInfo below = Assembly.Load(image.ToArray()).GetType("Folding.Compare").GetMethod("Below");
         Assert.Equal(true, below.Invoke(null, new object[] { 1, 2 }));
         Assert.Equal(false, below.Invoke(null, new object[] { 2, 2 }));
