@@ -74,6 +74,12 @@ public class TypeCompileTests
             "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n    Y: System.Int32;\n    method Sum: System.Int32;\n    method Grow;\n  end;\n" +
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Point.Sum: System.Int32;\nbegin\n  result := X + Y;\nend;\nmethod Point.Grow;\nbegin\n  X := X + 1;\nend;\n" +
             "class method Program.Main;\nvar p: Point;\nbegin\n  p.X := 3;\n  p.Y := 4;\n  p.Grow;\n  with p do Y := 5;\n  System.Console.Write(p.Sum);\nend;\nend."));
+        // A with over a record with no place of its own (a call's result) keeps its temp through the body: a field read of another
+        // call's result there takes a temp of its own.
+        Assert.Equal("2 1", ConstructorCallTests.Run(
+            "namespace Demo;\ninterface\ntype\n  Point = public record\n  public\n    X: System.Int32;\n  end;\n  Program = public class\n  public\n    class method Make(x: System.Int32): Point;\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Make(x: System.Int32): Point;\nbegin\n  result.X := x;\nend;\n" +
+            "class method Program.Main;\nbegin\n  with q := Make(1) do\n    System.Console.Write(Make(2).X.ToString + ' ' + q.X.ToString);\nend;\nend."));
         // A class operator declared as Add and Equal is implemented and used as + and =.
         Assert.Equal("5True", ConstructorCallTests.Run(
             "namespace Demo;\ninterface\ntype\n  Money = public record\n  public\n    Cents: Int32;\n    class operator Add(a, b: Money): Money;\n    class operator Equal(a, b: Money): Boolean;\n  end;\n" +

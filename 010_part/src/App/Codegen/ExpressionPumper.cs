@@ -49,10 +49,10 @@ namespace App.Codegen
                 // If the conversion fails, the temporary is not released on this path.
                 if (!EmitImplicitConversion(context, node, local))
                     return false;
-                // The temporary is released immediately after its address is loaded. The slot may
-                // therefore be reused by later code while that address is still on the stack.
+                // The temporary is not released after its address is loaded: the address may be held
+                // past this expression (a with's typed reference, a call's receiver while its
+                // arguments are emitted), so no later temporary may take its slot.
                 context.Builder.EmitLoadLocal(local.LocalIndex, true);
-                context.Scope.ReleaseTemp(local.LocalIndex);
                 // This one push accounts for the address loaded just above.
                 context.AdjustStack(1);
                 return true;
