@@ -234,7 +234,8 @@ namespace CodeModel.Tests
     // Statement and expression forms a method body is made of: each used to hang the parse
     // (a keyword the designator does not read, "result" on the left of ":=") or crash it (a binary
     // expression), or broke it off (a generic type's arguments; the member after "inherited"; a
-    // try's third statement), which left the unit unparsed.
+    // try's third statement), which left the unit unparsed; a using statement's variable left its
+    // name out of the tree.
     [Theory]
     [InlineData("result := a + b * 2;")]
     [InlineData("x := new TFoo;")]
@@ -245,6 +246,7 @@ namespace CodeModel.Tests
     [InlineData("var l: List<Integer> := new List<Integer>;")]
     [InlineData("inherited constructor('circle');")]
     [InlineData("try a := 1; b := 2; result := a + b; finally a := 0; end;")]
+    [InlineData("using l: TFoo := new TFoo do result := l.Sum(a, b);")]
     public void MethodBodyStatementParses(string statement)
     {
       string source =
@@ -257,6 +259,10 @@ namespace CodeModel.Tests
       Assert.True(parse.Wait(20000), "the parse did not end");
       Assert.Empty(document.Unit.Messages);
       Assert.Single(document.Items);
+      // A variable a statement declares (using l: T := e) has its name in the tree, under the statement.
+      foreach (ParseTree.Statement node in FindNodes<ParseTree.Statement>(document.Unit))
+        if (node.LoopVariables != null)
+          Assert.All(node.LoopVariables.Where(v => v.TypeRef != null), v => Assert.Same(node, v.TypeRef.Parent));
     }
 
     // A body cut off where the text ends, as an editor sees a file being typed (an argument, a

@@ -570,6 +570,7 @@ namespace ParseTree
 
         variables.Add( variable );
         variable.TypeRef = new QualifiedName( Parser, QualifiedNameMode.Default );
+        Add( variable.TypeRef );
         if( Parser.CurrentKind() == Tokens.TokenKind.Colon )
         {
           Consume( new ColonNode( Parser, Parser.Context ) );
