@@ -367,7 +367,7 @@ namespace Tests009
     // a namespace-qualified type (its static members) and a value of it; a namespace (its types and namespaces);
     // a for-each loop's variable (its declared type); an intrinsic's result (assigned: a Boolean); a value of an interface (its members are public);
     // a class's name (its class property); a class constant (its type's members), and a class's name (its constant);
-    // a cast written as a call (Shape(self): its instance members).
+    // a cast written as a call (Shape(self): its instance members); the resource of a using statement.
     [InlineData("Name.", "Substring")]
     [InlineData("fName.Substring(1).", "Substring")]
     [InlineData("Name.Length.", "CompareTo")]
@@ -390,6 +390,7 @@ namespace Tests009
     [InlineData("K.", "Substring")]
     [InlineData("Shape.", "K")]
     [InlineData("Shape(self).", "Name")]
+    [InlineData("using fName.", "Substring")]
     public void CompletionFollowsMemberChains(string aLine, string aExpected)
     {
       var lProvider = new CodeCompletion.CodeCompletionProvider("Prirara", null);

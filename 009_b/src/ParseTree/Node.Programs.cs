@@ -593,9 +593,10 @@ namespace ParseTree
           variables = new System.Collections.Generic.List<VariableDeclaration>();
 
         variables.Add( variable );
-        // In the expression form, the initializer is stored on the variable but is not added as a
-        // child node.
+        // In the expression form, the expression is the variable's initializer, a child node as in
+        // the declaration form.
         variable.Initializer = ParseNode.ParseExpression( Parser );
+        Add( variable.Initializer );
       }
       if( Parser.CurrentKind() == Tokens.TokenKind.Do )
         Consume( new KeywordNode( Parser, Parser.Context ) );
