@@ -77,8 +77,8 @@ namespace ParseTree {
                 fLastHiddenNode=fImplementationSection.Terminator;
                 return;
             }
-            // With no implementation section, parsing repeats looking for 'end' followed by '.'
-            // and stops at the first missing token.
+            // With no implementation section, parsing looks for 'end' followed by '.' and stops
+            // there, or at the first missing token.
             while(true) {
                 ParseUntil(TokenKind.End, false);
                 if (fParser.CurrentKind() == TokenKind.End) {
@@ -90,6 +90,7 @@ namespace ParseTree {
                 }
                 if (fParser.CurrentKind() == TokenKind.Dot) {
                     AddNode(new Symbol(fParser, fParser.Current));
+                    return;
                 }
                 else {
                     ReportExpected(TokenKind.Dot, MessageSeverity.Value1);
