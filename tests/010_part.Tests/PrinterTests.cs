@@ -29,5 +29,9 @@ public class PrinterTests
         Assert.Equal("self", Printer.Format(null, new Prirara.Compiler.NullExpression()));
         // a range test prints each of its two operators: 0 <= local 0 < 100
         Assert.Equal("(0 <= LocalVar0 < 100)", Printer.Format(null, new Prirara.Compiler.ConditionalExpression2(Int32Literal(0), new ConstantHandle { LocalIndex = 0 }, Int32Literal(100), OperatorKind.LessOrEqual, OperatorKind.Less)));
+        // a call with no target and no bound method prints by its name, after its owner type (none here)
+        CallNode unbound = new CallNode();
+        unbound.MethodName = "Foo";
+        Assert.Equal("<unknown type>.Foo", Printer.Format(null, unbound));
     }
 }

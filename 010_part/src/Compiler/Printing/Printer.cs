@@ -431,7 +431,7 @@ namespace Compiler.Printing {
             } else if (node.Self != null) {
               lResult = Format(context, node.Self);
             } else {
-              lResult = Helpers.GetDisplayTypeName(node.Method.DeclaringType);
+              lResult = Helpers.GetDisplayTypeName(node.Method != null ? node.Method.DeclaringType : node.InstanceType);
             }
 
             lResult += ".";
