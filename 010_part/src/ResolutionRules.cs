@@ -1076,7 +1076,7 @@ internal static class ResolutionRules {
         block.IsPublic = true;
         bool wasBuilt = scope.Session.isBuilt;
         // The body is parsed in built mode because the parameters have no types yet. The previous
-        // mode is restored once the body is parsed.
+        // mode is restored once the body is parsed, also when it fails to parse.
         scope.Session.isBuilt = true;
         scope.Session.Lexer.MarkStart(block.Position);
         for (int i = 0; i < PendingNames.Count; i += 2) {
@@ -1088,6 +1088,7 @@ internal static class ResolutionRules {
             inner.Kind = ContextKind.AnonymousMethod;
             block.Origin = InitializerBuilder.ParseBlock(null, inner);
             if (block.Origin == null) {
+                scope.Session.isBuilt = wasBuilt;
                 return ResolveResult.Failed;
             }
             scope.Session.Lexer.Next();
@@ -1099,6 +1100,7 @@ internal static class ResolutionRules {
             block.Origin.Position.Assign(body);
             block.Position.AssignEnd(body);
             if (body == null) {
+                scope.Session.isBuilt = wasBuilt;
                 return ResolveResult.Failed;
             }
         }

@@ -119,6 +119,9 @@ public class GenericCompileTests
         // A collection of no type is reported at its line, and the body is left (it took the type's members on a null type).
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE352) ecgTypeMismatch  " }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar a: System.Action<Int32>;\n    k: Int32;\n    l: array of Int32 := [4, 5];\nbegin\n  a := x -> begin for each m: Int32 in nil do k := m; end;\n  a(3);\n  System.Console.Write(k.ToString + l[0].ToString);\nend;\nend.")));
+        // A lambda whose body does not parse is reported, and the method after it is still resolved: its unknown name is reported too.
+        Assert.Equal(new[] { "demo.pas(13) : msgStringError : (PE16) ecSyntaxError", "demo.pas(17) : msgStringError : (PE339) ecUnknownIdentifier Unknown" }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n    class method Other;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar a: System.Func<Int32, Int32>;\nbegin\n  a := x -> x + ;\nend;\nclass method Program.Other;\nbegin\n  Unknown;\nend;\nend.")));
         // A comparison of a nullable Int32 with an Int64 in a tree converts the nullable side to a nullable Int64 (a nil compares unequal), on either side.
         Assert.Equal("True False True False", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
             "class method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<nullable Int32, Int64, Boolean>>;\n    f: System.Linq.Expressions.Expression<System.Func<Int64, nullable Int32, Boolean>>;\nbegin\n" +
