@@ -1001,7 +1001,7 @@ internal class MemberResolver3
 					}
 					if (lIsSystemNamespace) {
 						StringExpression lIntrinsic = (StringExpression)aNode;
-						if (!(lIntrinsic.Next is LambdaExpression)) {
+						if (!((lIntrinsic.Next is ArrayExpression2 ? ((ArrayExpression2)lIntrinsic.Next).Next : lIntrinsic.Next) is LambdaExpression)) {
 							aProject.ReportError(aNode, OpCode.ExpectedArguments, "");
 							return false;
 						}

@@ -66,6 +66,24 @@ public class NameChainTests
         Assert.Same(int32, bound.Method.GetParameter(0).Type);
         Assert.IsType<ArgumentLoad>(bound.Arguments[0].Value);
         Assert.False(project.HasErrors);
+
+        // BranoMex.Prirara.System.unquote<Int32>(n): the system namespace's intrinsic takes its type arguments before its arguments
+        project.RegisterNamespace("BRANOMEX.PRIRARA.SYSTEM");
+        Prirara.Compiler.StringExpression vendor = Name("BranoMex"), language = Name("Prirara"), runtime = Name("System"), unquote = Name("unquote");
+        Prirara.Compiler.ArrayExpression2 typeArguments = new Prirara.Compiler.ArrayExpression2();
+        typeArguments.Elements.Add(int32);
+        Prirara.Compiler.LambdaExpression quoted = new Prirara.Compiler.LambdaExpression();
+        quoted.Parameters = new ArgumentList();
+        quoted.Parameters.Add(Name("n"), null, ParameterMode.Positional);
+        vendor.Next = language;
+        language.Next = runtime;
+        runtime.Next = unquote;
+        unquote.Next = typeArguments;
+        typeArguments.Next = quoted;
+        ExpressionNode intrinsic = vendor;
+        Assert.True(FrontEnd.ValueResolver.ResolveValueRef(project, scope, ref intrinsic));
+        Assert.Same(int32, Assert.IsType<TypeOfExpression>(intrinsic).Type);
+        Assert.False(project.HasErrors);
     }
 
     // s.Length reads the property through its get accessor, FCount is the own class's field read
