@@ -480,7 +480,7 @@ namespace Compress
             if (hdr.Fullsize <= 2147483647L || hdr.ArchiveType == TCompressArchiveType.caMulti)
                 result = 21;
             else
-                result = 29;
+                result = 25;
             return result;
         }
 

@@ -109,6 +109,28 @@ namespace Compress.Tests
             Assert.Equal(data, unpacked.ToArray());
         }
 
+        private sealed class Headers : TCompress
+        {
+            public Headers() : base(null) { }
+            // bytes written for a single-stream header of that size, and the size the header is counted at
+            public long[] WrittenAndCounted(long size)
+            {
+                var hdr = default(TCompressHeader);
+                hdr.__Initialize__();
+                SetHeader(ref hdr, "LZH", TCompressArchiveType.caSingle, size);
+                var s = new TMemoryStream();
+                WriteHeader(s, ref hdr);
+                return new long[] { s.Size, SizeOfHeader(hdr) };
+            }
+        }
+
+        [Fact]
+        public void Header_of_a_stream_over_2_GB_is_counted_as_written()
+        {
+            long[] sizes = new Headers().WrittenAndCounted(3L << 30);
+            Assert.Equal(sizes[0], sizes[1]);
+        }
+
         [Theory]
         [InlineData(TCompressionMethod.coRLE)]
         [InlineData(TCompressionMethod.coLZH)]
