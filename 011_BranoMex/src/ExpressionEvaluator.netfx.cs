@@ -1932,11 +1932,12 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
     private PropertyBase ParseStringLiteral() {
         string text = "";
         bool afterString = false;
+        bool joined = false;
         while (tokenizer.Token == TokenKind.StringLiteral || tokenizer.Token == TokenKind.CharLiteral) {
             if (tokenizer.Token == TokenKind.StringLiteral) {
-                // Two string literals directly after each other arrive as separate tokens. A
-                // doubled quote splits them, so a quote is inserted between them: 'It''s' reads as
-                // It's.
+                // Two string literals written apart arrive as separate tokens (a doubled quote
+                // inside one, 'It''s', is one token), so a quote is inserted between them: 'It' 's'
+                // reads as It's. A third string literal in a row ends the text.
                 if (afterString)
                     break;
                 afterString = true;
@@ -1945,12 +1946,15 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     throw new EvaluatorException(BranoMex.Prirara.VisualStudio.ExpressionEvaluator.Properties.Resources.msgEESyntaxError);
                 text += part;
                 tokenizer.Next();
-                if (tokenizer.Token == TokenKind.StringLiteral)
+                if (tokenizer.Token == TokenKind.StringLiteral && !joined) {
                     text += "'";
+                    joined = true;
+                    afterString = false;
+                }
             } else {
                 // A character code between string parts also ends quote joining, so 'a'#13'b'
                 // yields a, CR, b with no quote inserted.
-                afterString = false;
+                afterString = joined = false;
                 try {
                     text = text + EvaluatorUtils.ParseCharCode(tokenizer.TokenValue);
                 } catch {

@@ -51,6 +51,7 @@ namespace BranoMex.Tests
             Assert.Equal("$fffffff9", program.ValueOf("-i", 16));
             Assert.Equal("5", program.ValueOf("%101"));
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
+            Assert.Equal("'It''s'", program.ValueOf("'It' 's'"));
             Assert.Equal("#39", program.ValueOf("''''"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
