@@ -2877,7 +2877,7 @@ internal class ParsedExpression : Microsoft.VisualStudio.Debugger.Interop.IDebug
                     Microsoft.VisualStudio.Debugger.Interop.IDebugObject stringObject;
                     // A nil source assigns a null reference.
                     if (raw == null)
-                        function.CreatePrimitiveObject(ObjectTypeClass, out stringObject);
+                        function.CreatePrimitiveObject(ObjectTypeNull, out stringObject);
                     else
                         function.CreateStringObject((string)raw, out stringObject);
                     return target.SetReferenceValue(stringObject);

@@ -43,7 +43,13 @@ namespace VsDebugger
         public int IsEqual(IDebugObject pObject, out int pfIsEqual) { pfIsEqual = ReferenceEquals(this, pObject) ? 1 : 0; return Field.S_OK; }
         public int IsReadOnly(out int pfIsReadOnly) { pfIsReadOnly = 0; return Field.S_OK; }
         public int IsProxy(out int pfIsProxy) { pfIsProxy = 0; return Field.S_OK; }
-        public int SetReferenceValue(IDebugObject pObject) { return Field.E_NOTIMPL; }
+        /// <summary>The reference now names pObject's value (its type, bytes, members, or null).</summary>
+        public int SetReferenceValue(IDebugObject pObject)
+        {
+            var value = (DebugValue)pObject;
+            RuntimeType = value.RuntimeType; Bytes = value.Bytes; IsNull = value.IsNull; Members = value.Members;
+            return Field.S_OK;
+        }
         public int GetMemoryContext(ref IDebugMemoryContext2 pContext) { return Field.E_NOTIMPL; }
         public int GetManagedDebugObject(out IDebugManagedObject ppObject) { ppObject = null; return Field.E_NOTIMPL; }
     }

@@ -81,6 +81,9 @@ namespace BranoMex.Tests
             Assert.Equal("8", program.ValueOf("p.Y"));
             Assert.Equal(0, program.Evaluate("line.Mark").SetValueAsString("'x'", 10, 1000));
             Assert.Equal("'x'", program.ValueOf("line.Mark"));
+            // A string given nil holds a null reference.
+            Assert.Equal(0, program.Evaluate("title").SetValueAsString("nil", 10, 1000));
+            Assert.Equal("true", program.ValueOf("title = nil"));
             // A real is read back in the language's notation on any system: 3.25 on a German one.
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
