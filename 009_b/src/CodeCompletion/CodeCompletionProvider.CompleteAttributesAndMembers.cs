@@ -384,20 +384,20 @@ namespace CodeCompletion
               property = null;
             }
 
-            // Only a member that starts a new group is stored as getter or setter, so a second
-            // member that matched an existing group is not recorded on it.
+            // A member that matches no group starts a new one; either way it is stored on its group
+            // as getter or setter.
             if (property == null)
             {
               property = new PropertyAccessors();
               properties.Add(property);
               property.Name = name;
-              // Any name not starting with "GET_" is taken as a setter, compared with
-              // InvariantCulture so that the result does not depend on the current culture.
-              if (((MethodMember)member).Name.StartsWith("GET_", StringComparison.InvariantCulture))
-                property.Getter = member;
-              else
-                property.Setter = member;
             }
+            // Any name not starting with "GET_" is taken as a setter, compared with
+            // InvariantCulture so that the result does not depend on the current culture.
+            if (((MethodMember)member).Name.StartsWith("GET_", StringComparison.InvariantCulture))
+              property.Getter = member;
+            else
+              property.Setter = member;
           }
 
           for (int i = 0; i < properties.Count; i++)
