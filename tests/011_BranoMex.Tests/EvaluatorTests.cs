@@ -51,6 +51,7 @@ namespace BranoMex.Tests
             Assert.Equal("$fffffff9", program.ValueOf("-i", 16));
             Assert.Equal("5", program.ValueOf("%101"));
             Assert.Equal("'It''s'", program.ValueOf("'It''s'"));
+            Assert.Equal("'It''s'", program.ValueOf("'It' 's'"));
             Assert.Equal("#39", program.ValueOf("''''"));
             Assert.Equal("'a'#13'b'", program.ValueOf("'a'#13'b'"));
             Assert.Equal("2.5", program.ValueOf("1.5 + 1"));
@@ -80,6 +81,9 @@ namespace BranoMex.Tests
             Assert.Equal("8", program.ValueOf("p.Y"));
             Assert.Equal(0, program.Evaluate("line.Mark").SetValueAsString("'x'", 10, 1000));
             Assert.Equal("'x'", program.ValueOf("line.Mark"));
+            // A string given nil holds a null reference.
+            Assert.Equal(0, program.Evaluate("title").SetValueAsString("nil", 10, 1000));
+            Assert.Equal("true", program.ValueOf("title = nil"));
             // A real is read back in the language's notation on any system: 3.25 on a German one.
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
