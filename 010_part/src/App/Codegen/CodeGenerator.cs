@@ -342,7 +342,7 @@ namespace App.Codegen
                         EmitNode(context, item, EmitMode.Normal);
                         // A single element takes the set's address plus one value, so the stack
                         // drops by two after SET.
-                        EmitTypeConversion(context, itemType, setValue.Type.SetType, true);
+                        EmitTypeConversion(context, itemType, setValue.Type.SetType, item.ValueKind == ValueKind.Constant);
                         setMethods.Clear();
                         setValue.Type.GetMethods(MemberFilter.Public, "SET", setMethods);
                         context.Builder.EmitMember(RefKind.Call, context.Module.ResolveMember(setMethods.GetItem(0)));
