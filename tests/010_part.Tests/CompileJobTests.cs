@@ -74,6 +74,9 @@ public class CompileJobTests
         Assert.Contains("demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.Double msgCOOrdinalType", Messages(CompileBehindChecks(head + "  var d: Double := 2.5;\n  s := (not d).ToString;\nend;\nend.")));
         // A Char constant and an Integer one have no common type, as a Char variable and an Integer have none.
         Assert.Contains("demo.pas(14) : msgStringError : (PE353) ecgTypeMismatchAssign System.Char +", Messages(CompileBehindChecks(head + "  s := ('x' + 1).ToString;\nend;\nend.")));
+        // A quotient of a UInt32 and an Integer has no type, as their comparison has none (not a signed one, a large UInt32 read as negative); nor has a remainder.
+        Assert.Equal(new[] { "demo.pas(15) : msgStringError : (PE353) ecgTypeMismatchAssign System.UInt32 /", "demo.pas(16) : msgStringError : (PE353) ecgTypeMismatchAssign System.UInt32 mod" },
+            Messages(CompileBehindChecks(head + "  var u: UInt32 := 4000000000;\n  s := (u div x).ToString;\n  s := (u mod x).ToString;\nend;\nend.")).FindAll(m => m.Contains("msgStringError")));
         // A const parameter is not assigned.
         Assert.Contains("demo.pas(11) : msgStringError : (PE20) ecVariableExpected", Messages(CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    method Take(const s: String);\n  end;\nimplementation\nmethod Box.Take(const s: String);\nbegin\n  s := 'x';\nend;\nend.")));
         // A type name not found: the unknown type's message with the name (not ecgUnknownError).

@@ -2007,9 +2007,12 @@ namespace FrontEnd {
                 case CoreModel.OperatorKind.Modulus:
                     if (leftType.IsUnmanagedPtr && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode) && (op == CoreModel.OperatorKind.Subtract))
                         result = leftType;
-                    else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
-                        result = GetCommonIntegerType(leftType, rightType);
-                    else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) {
+                    else if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode)) {
+                        // As for <, a quotient or remainder of operands of one size and different signs has no type.
+                        if ((op == CoreModel.OperatorKind.Multiply) || (CoreModel.Helpers.IsIntegerKindCode(leftType.TypeCode) == CoreModel.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (CoreModel.Helpers.GetSizeClass(leftType.TypeCode) != CoreModel.Helpers.GetSizeClass(rightType.TypeCode)))
+                            result = GetCommonIntegerType(leftType, rightType);
+                        else result = null;
+                    } else if (CoreModel.Helpers.IsNumericCode(leftType.TypeCode) && CoreModel.Helpers.IsNumericCode(rightType.TypeCode)) {
                         if (CoreModel.Helpers.IsFloatKind(leftType.TypeCode))
                             result = leftType;
                         else result = rightType;
@@ -2050,7 +2053,7 @@ namespace FrontEnd {
                     } else result = null;
                     break;
                 case CoreModel.OperatorKind.IntegerDivide:
-                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode))
+                    if (CoreModel.Helpers.IsIntegerKind(leftType.TypeCode) && CoreModel.Helpers.IsIntegerKind(rightType.TypeCode) && ((CoreModel.Helpers.IsIntegerKindCode(leftType.TypeCode) == CoreModel.Helpers.IsIntegerKindCode(rightType.TypeCode)) || (CoreModel.Helpers.GetSizeClass(leftType.TypeCode) != CoreModel.Helpers.GetSizeClass(rightType.TypeCode))))
                         result = GetCommonIntegerType(leftType, rightType);
                     else result = null;
                     break;
