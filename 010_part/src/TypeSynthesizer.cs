@@ -513,6 +513,7 @@ internal class TypeSynthesizer
 			delegateType.SetName( "<Projection>f__" + ownerType.AnonymousTypes.Count.ToString( "x" ), "<PROJECTION>F__" + ownerType.AnonymousTypes.Count.ToString( "x" ) );
 			delegateType.Visibility = Visibility.Assembly;
 			delegateType.DeclaringType = ownerType;
+			GenericBinder.CopyOuterGenericParameters( project, delegateType );
 			context.Host.AddCompilerGeneratedAttribute( delegateType );
 			delegateType.BaseType = context.Host.FMulticastDelegateTypeDef;
 			ownerType.NestedTypes.Add( delegateType );

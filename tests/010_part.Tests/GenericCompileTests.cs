@@ -172,5 +172,10 @@ public class GenericCompileTests
             "method IntBox.Sum: Integer;\nbegin\n  result := Get + fValue + Value;\nend;\nconstructor TwoBox(a, b: Integer);\nbegin\n  inherited constructor(a + b);\nend;\n" +
             "class method Program.Main;\nvar b: IntBox := new IntBox;\n    l: IntList := new IntList;\nbegin\n  b.fValue := 1;\n  b.Value := b.Value + 1;\n  l.Add(4);\n  l.Add(new TwoBox(2, 3).Get);\n" +
             "  System.Console.Write(b.Sum.ToString + ' ' + l.Count.ToString + ' ' + l[1].ToString);\nend;\nend."));
+        // Its method named where a System.Delegate is wanted gets a delegate type nested in it, generic over its T and instantiated with the instance's (Invoke takes Int32, not an unbound !0).
+        Assert.Equal("<5> System.Int32", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  public\n    method Show(x: T): String;\n    method Make: System.Delegate;\n  end;\n" +
+            "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Show(x: T): String;\nbegin\n  result := '<' + x.ToString + '>';\nend;\n" +
+            "method Box<T>.Make: System.Delegate;\nbegin\n  result := @Show;\nend;\nclass method Program.Main;\nvar d: System.Delegate := new Box<Int32>().Make;\nbegin\n" +
+            "  System.Console.Write(d.DynamicInvoke([5]).ToString + ' ' + d.GetType.GetMethod('Invoke').GetParameters()[0].ParameterType.ToString);\nend;\nend."));
     }
 }
