@@ -373,6 +373,7 @@ internal class TypeSynthesizer
 			ownerType.NestedTypes.Add( anonymousType );
 			anonymousType.IsHidden = true;
 			anonymousType.Position.Assign( position );
+			GenericBinder.CopyOuterGenericParameters( context.Host, anonymousType );
 			CompilerProject.CopyGenericParameters( context, anonymousType );
 			// The properties are added only after the type passes definition and hierarchy
 			// validation. Their types are offset past the owner's generic parameters.

@@ -177,5 +177,9 @@ public class GenericCompileTests
             "  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\nmethod Box<T>.Show(x: T): String;\nbegin\n  result := '<' + x.ToString + '>';\nend;\n" +
             "method Box<T>.Make: System.Delegate;\nbegin\n  result := @Show;\nend;\nclass method Program.Main;\nvar d: System.Delegate := new Box<Int32>().Make;\nbegin\n" +
             "  System.Console.Write(d.DynamicInvoke([5]).ToString + ' ' + d.GetType.GetMethod('Invoke').GetParameters()[0].ParameterType.ToString);\nend;\nend."));
+        // So does an anonymous type made in its method: its field of type T is the instance's Int32.
+        Assert.Equal("51", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Box<T> = public class\n  public\n    fValue: T;\n    method Pair: String;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\nimplementation\n" +
+            "method Box<T>.Pair: String;\nbegin\n  var a := new class(V := fValue, N := 1);\n  result := a.V.ToString + a.N.ToString;\nend;\n" +
+            "class method Program.Main;\nvar b: Box<Int32> := new Box<Int32>;\nbegin\n  b.fValue := 5;\n  System.Console.Write(b.Pair);\nend;\nend."));
     }
 }
