@@ -891,9 +891,13 @@ public abstract partial class ValidatorBase: OverloadResolver, IDisposable {
 			ArgumentList chainedArguments = new ArgumentList();
 			if (chainedCall.Arguments.Count == 1 && chainedCall.Arguments[0].Value.ValueKind == ValueKind.Array) {
 				ArrayExpression existingArray = (ArrayExpression)chainedCall.Arguments[0].Value;
-				existingArray.Add(right);
-				chainedArguments.Add().Value = existingArray;
-				existingArray.Type = null;
+				ArrayExpression extendedArray = new ArrayExpression();
+				extendedArray.Position.Assign(existingArray.Position);
+				for (int i = 0; i < existingArray.Count; i++) {
+					extendedArray.Add(existingArray[i]);
+				}
+				extendedArray.Add(right);
+				chainedArguments.Add().Value = extendedArray;
 			} else if (chainedCall.Arguments.Count < 4) {
 				for (int i = 0; i < chainedCall.Arguments.Count; i++) {
 					chainedArguments.Add().Value = chainedCall.Arguments[i].Value;
