@@ -373,6 +373,7 @@ internal class TypeSynthesizer
 			ownerType.NestedTypes.Add( anonymousType );
 			anonymousType.IsHidden = true;
 			anonymousType.Position.Assign( position );
+			GenericBinder.CopyOuterGenericParameters( context.Host, anonymousType );
 			CompilerProject.CopyGenericParameters( context, anonymousType );
 			// The properties are added only after the type passes definition and hierarchy
 			// validation. Their types are offset past the owner's generic parameters.
@@ -513,6 +514,7 @@ internal class TypeSynthesizer
 			delegateType.SetName( "<Projection>f__" + ownerType.AnonymousTypes.Count.ToString( "x" ), "<PROJECTION>F__" + ownerType.AnonymousTypes.Count.ToString( "x" ) );
 			delegateType.Visibility = Visibility.Assembly;
 			delegateType.DeclaringType = ownerType;
+			GenericBinder.CopyOuterGenericParameters( project, delegateType );
 			context.Host.AddCompilerGeneratedAttribute( delegateType );
 			delegateType.BaseType = context.Host.FMulticastDelegateTypeDef;
 			ownerType.NestedTypes.Add( delegateType );
