@@ -106,6 +106,19 @@ namespace BranoMex.Prirara.VisualStudio.Tests
 				buffer.Replace(0, 0, buffer.Lines.Count - 1, buffer.Lines[buffer.Lines.Count - 1].Length, text);
 				document.Text = text;
 				_ = document.ParsedUnit;
+				// A class's attributes start at its first attribute; making a class partial twice writes one keyword.
+				buffer.Replace(5, 0, 5, 0, "  [Serializable]\n  [Obsolete]\n  TNote = public class\n  end;\n");
+				document.Text = buffer.Text;
+				_ = document.ParsedUnit;
+				model = languageProject.Files[file].GetFileCodeModel(languageProject.Automation.Items.Items.First(i => i.Path == file).Proxy);
+				EnvDTE80.CodeClass2 note = ((EnvDTE.CodeNamespace)model.CodeElements.Item(1)).Members.Cast<EnvDTE.CodeElement>().OfType<EnvDTE80.CodeClass2>().First(c => c.Name == "TNote");
+				Assert.Equal(6, note.GetStartPoint(EnvDTE.vsCMPart.vsCMPartAttributes).Line);
+				note.ClassKind = EnvDTE80.vsCMClassKind.vsCMClassKindPartialClass;
+				note.DataTypeKind = EnvDTE80.vsCMDataTypeKind.vsCMDataTypeKindPartial;
+				Assert.Equal("TNote = public partial class", buffer.Lines[7].Trim());
+				buffer.Replace(0, 0, buffer.Lines.Count - 1, buffer.Lines[buffer.Lines.Count - 1].Length, text);
+				document.Text = text;
+				_ = document.ParsedUnit;
 			});
 		}
 

@@ -30,7 +30,8 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 
 		/// <summary>
 		/// Inserts Text at the class's marker entity, such as a modifier in front of the class
-		/// keyword. BeginEdit and EndEdit are paired in finally so the buffer is always released.
+		/// keyword. BeginEdit and EndEdit are paired in finally so the buffer is always released;
+		/// the edited text is then handed to the document, so that its next parse reads it.
 		/// </summary>
 		void InsertText( string Text ) { 
 			var n = GetNodeRange() as MarkerItem; 
@@ -41,6 +42,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 			} finally {
 				aBuffer.EndEdit( false );
 			}
+			( (DocumentCodeModel)Model ).DocData.Text = aBuffer.Host.GetName();
 		}
 		void RemoveKeyword( TokenKind kind ) { 
 			var n = GetNodeRange() as MarkerItem; 
@@ -108,6 +110,9 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 					RemoveKeyword( TokenKind.Partial );
 					break;
 				case DTE80.vsCMDataTypeKind.vsCMDataTypeKindPartial:
+					// A declaration already marked partial (one part) keeps its one keyword.
+					if( ( GetNodeRange() as MarkerItem ).PrecedingToken( TokenKind.Partial ) != null )
+						break;
 					// The name is captured before the edit, because Symbol is stale once the text
 					// changes.
 					string fullName = TypeUtil.GetNameText( Symbol.FullName );
@@ -145,6 +150,8 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 						RemoveKeyword( TokenKind.Partial );
 						break;
 					case DTE80.vsCMClassKind.vsCMClassKindPartialClass:
+						if( ( GetNodeRange() as MarkerItem ).PrecedingToken( TokenKind.Partial ) != null )
+							break;
 						// Same reparse and relocate sequence as SetDataTypeKind.
 						string fullName = TypeUtil.GetNameText( Symbol.FullName );
 						InsertText( "partial " );
@@ -218,7 +225,7 @@ namespace BranoMex.Prirara.VisualStudio.CodeModel {
 				case EnvDTE.vsCMPart.vsCMPartAttributes:
 				case EnvDTE.vsCMPart.vsCMPartAttributesWithDelimiter:
 					if( nodes.AttributeNodes.Count > 0 )
-						resultPoint = ToTextPoint( ( (SyntaxNode)nodes.AttributeNodes[ nodes.AttributeNodes.Count - 1 ] ).GetStartPoint() );
+						resultPoint = ToTextPoint( ( (SyntaxNode)nodes.AttributeNodes[ 0 ] ).GetStartPoint() );
 					else
 						resultPoint = GetStartPoint();
 					break;
