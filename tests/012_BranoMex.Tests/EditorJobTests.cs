@@ -385,6 +385,21 @@ namespace BranoMex.Prirara.VisualStudio.Tests
             Assert.Equal("public|method Water;|property Height: System.Int32 read fHeight;|protected|fHeight: System.Int32;|end;",
                 string.Join("|", editor.Buffer.Lines.Skip(plant + 1).Take(6).Select(l => l.Trim())));
             Assert.Contains("method TPlant.Water;", editor.Buffer.Lines);
+
+            // A field the interface lists (as typed: an interface holds none) that the class has is passed over, and the rest is written.
+            unit = Path.Combine(Path.GetDirectoryName(unit), "Tree.pas");
+            File.WriteAllText(unit, "namespace Garden;\n\ninterface\n\ntype\n  ITree = public interface\n    method Grow;\n    Age: Integer;\n  end;\n\n" +
+                "  TTree = public class(ITree)\n    Age: Integer;\n  end;\n\nimplementation\n\nend.\n");
+            EditorSupport.TextMarkerClient.InstanceCreated += created;
+            editor = host.Session.Open(unit);
+            EditorSupport.TextMarkerClient.InstanceCreated -= created;
+            host.Session.Wait(editor);
+            editor.Document.CollectTypes(editor.Document.Unit, editor.Document.Items.GetRange(0, 0));
+            editor.Document.Host.ResolvePendingTypes();
+            client.RefreshMarkers(null);
+            client.Markers.Single().Exec(ref group, 0x3000, 0, IntPtr.Zero, IntPtr.Zero);
+            host.Session.Editors.Remove(editor);
+            Assert.Contains("method TTree.Grow;", editor.Buffer.Lines);
         }
 
         [Fact]

@@ -861,7 +861,7 @@ public partial class BufferUtil : CodeEditorBase
 						continue;
 					break;
 				case 4:
-					if (type.HasVar(VarFlags.All, ((MetaMember)((object)item as MetaField)).Name))
+					if (type.HasVar(VarFlags.All, CoreModel.Helpers.ToUpperFast(item.Name)))
 						continue;
 					break;
 				case 1:
