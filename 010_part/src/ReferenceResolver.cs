@@ -511,10 +511,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         node.Right = this.VisitValue(node.Right!);
         node.Condition = this.VisitValue(node.Condition!);
         node.Left = this.VisitValue(node.Left!);
-        // The loop variable is added to the enclosing scope, not the derived one, so it is still
-        // visible after the loop.
+        // The loop variable is added to the derived scope only, so it is not seen after the loop.
         if (node.Body != null)
-            saved.Children.Add(new NamedValue(node.Body.Name, node.Right));
+            this.scope.Children.Add(new NamedValue(node.Body.DisplayName, node.Right));
         if (node.Body != null && this.scope.Host.GetArgumentType(this.scope.Method, node.Right) == null)
             node.Body.Type = this.scope.Host.GetArgumentType(this.scope.Method, node.Condition);
 
@@ -572,9 +571,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         node.Right = this.VisitValue(node.Right!);
         node.Guard = this.VisitValue(node.Guard);
         if (node.Body != null)
-            saved.Children.Add(new NamedValue(node.Body.Name, node.Right));
+            this.scope.Children.Add(new NamedValue(node.Body.DisplayName, node.Right));
         if (node.Tail != null)
-            saved.Children.Add(new NamedValue(node.Tail.Name, node.Alternative));
+            this.scope.Children.Add(new NamedValue(node.Tail.DisplayName, node.Alternative));
 
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Guard);
         if (type == null)
