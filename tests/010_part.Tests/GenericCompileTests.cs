@@ -113,9 +113,9 @@ public class GenericCompileTests
             "namespace Demo;\ninterface\ntype\n  Box = public class\n  public\n    fValue: System.Int32;\n  end;\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar e: System.Linq.Expressions.Expression<System.Func<Box, System.Int32>>;\n    b: Box;\nbegin\n  b := new Box;\n  b.fValue := 4;\n" +
             "  e := x -> x.fValue + new System.Exception(x.ToString).Message.Length;\n  System.Console.Write(e.Compile()(b));\nend;\nend.", typeof(System.Linq.Expressions.Expression).Assembly));
-        // x -> begin ... end has its body's types inferred once x has its type: a for each there runs over its own collection, into its own variable (not the closure's).
-        Assert.Equal("54", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
-            "implementation\nclass method Program.Main;\nvar a: System.Action<Int32>;\n    k: Int32;\n    l: array of Int32 := [4, 5];\nbegin\n  a := x -> begin for each m in l do k := m; end;\n  a(3);\n  System.Console.Write(k.ToString + l[0].ToString);\nend;\nend."));
+        // x -> begin ... end has its body's types inferred once x has its type: a for each there runs over its own collection, into its own variable (not the closure's); a call is a statement.
+        Assert.Equal("354", ConstructorCallTests.Run("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
+            "implementation\nclass method Program.Main;\nvar a: System.Action<Int32>;\n    k: Int32;\n    l: array of Int32 := [4, 5];\nbegin\n  a := x -> begin for each m in l do k := m; System.Console.Write(x); end;\n  a(3);\n  System.Console.Write(k.ToString + l[0].ToString);\nend;\nend."));
         // A collection of no type is reported at its line, and the body is left (it took the type's members on a null type).
         Assert.Equal(new[] { "demo.pas(14) : msgStringError : (PE352) ecgTypeMismatch  " }, CompileJobTests.Messages(CompileJobTests.CompileBehindChecks("namespace Demo;\ninterface\ntype\n  Program = public class\n  public\n    class method Main;\n  end;\n" +
             "implementation\nclass method Program.Main;\nvar a: System.Action<Int32>;\n    k: Int32;\n    l: array of Int32 := [4, 5];\nbegin\n  a := x -> begin for each m: Int32 in nil do k := m; end;\n  a(3);\n  System.Console.Write(k.ToString + l[0].ToString);\nend;\nend.")));

@@ -287,7 +287,9 @@ namespace FrontEnd
                 }
                 else
                 {
-                    if (CompilerProject.IsPureValue(context, expression))
+                    // In deferred mode (a lambda's body) a name chain is bound later, by the lambda's
+                    // type inference: a call there is kept as the statement's value.
+                    if (CompilerProject.IsPureValue(context, expression) || context.Source.DeferResolve && expression.ValueKind == ValueKind.Identifier)
                     {
                         if (expression.ValueKind == ValueKind.Call)
                         {
