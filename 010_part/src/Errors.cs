@@ -512,7 +512,9 @@ public class Session : SourceLocation, IBuildInfo
     // cleared by ValidateProject before the types resolve: while it is set, type names stay forward
     // references (TypeResolver, ParserType) and public types are allowed.
     public bool IsInterfaceSection { get { return isBuilt; } set { isBuilt = value; } }
-    public bool SuppressErrors { get; set; }
+    // The statement parsers' name for it: in a lambda's body their type checks are left to the
+    // lambda's type inference.
+    public bool SuppressErrors { get { return isBuilt; } set { isBuilt = value; } }
     public bool AllowImplicitTypes { get; set; }
     public bool IsOutlineParse { get; set; }
 

@@ -496,7 +496,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
                 }
                 // Every declaration is added to the derived scope, typed or not, before the
                 // statements are visited, so they can see it.
-                this.scope.Children.Add(new NamedValue(node.Declarations[i].Name, node.Declarations[i].Reference));
+                this.scope.Children.Add(new NamedValue(node.Declarations[i].Reference.Value.UpperName, node.Declarations[i].Reference));
             }
         }
         node = (BlockNode2)base.VisitBegin(node);
@@ -516,6 +516,9 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             this.scope.Children.Add(new NamedValue(node.Body.DisplayName, node.Right));
         if (node.Body != null && this.scope.Host.GetArgumentType(this.scope.Method, node.Right) == null)
             node.Body.Type = this.scope.Host.GetArgumentType(this.scope.Method, node.Condition);
+        // A declared type was named in deferred mode, as a forward name: it is bound here.
+        if (node.Body != null && node.Body.Type is BranoMex.Prirara.Compiler.ForwardTypeSymbol)
+            node.Body.Type = this.scope.Host.ResolveTypeReference(this.scope, (BranoMex.Prirara.Compiler.ForwardTypeSymbol)node.Body.Type);
 
         var type = this.scope.Host.GetArgumentType(this.scope.Method, node.Right);
         if (type == null)
@@ -628,7 +631,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
             node[i].Value = this.VisitValue(node[i].Value!);
             // Each with-item is wrapped so that names in the body resolve to the item, within this
             // derived scope only.
-            this.scope.Children.Add(new NamedValue(node[i].Name, new ExpressionWrapper(node[i])));
+            this.scope.Children.Add(new NamedValue(node[i].DisplayName, new ExpressionWrapper(node[i])));
         }
         node.Statement = this.Visit(node.Statement);
         this.scope = saved;
@@ -641,7 +644,7 @@ internal class TypeInferenceVisitor : ExpressionRewriter
         this.scope = this.scope.Derive();
         // The exception variable is visible only within the handler's derived scope.
         if (node.ExceptionVariable != null)
-            this.scope.Children.Add(new NamedValue(node.ExceptionVariable.Value.Name, node.ExceptionVariable));
+            this.scope.Children.Add(new NamedValue(node.ExceptionVariable.Value.DisplayName, node.ExceptionVariable));
         node.Value = this.VisitValue(node.Value!);
         node.Statement = this.Visit(node.Statement);
         this.scope = saved;

@@ -1086,6 +1086,9 @@ internal static class ResolutionRules {
         if (scope.Session.Lexer.Token == TokenKind.Begin) {
             ScopeContext inner = scope.Derive();
             inner.Kind = ContextKind.AnonymousMethod;
+            // Its RuleSet is this block, as an anonymous method's is: its parameters and result
+            // are the block's own.
+            inner.RuleSet = block;
             block.Origin = InitializerBuilder.ParseBlock(null, inner);
             if (block.Origin == null) {
                 scope.Session.isBuilt = wasBuilt;

@@ -272,8 +272,9 @@ namespace FrontEnd
                     context.Source.Tokenizer.Next();
                     ExpressionNode value = ExpressionParser.ParseFullExpression(context);
                     // The right side is coerced to the target. CoerceExpression may replace value,
-                    // so it is passed by ref.
-                    if (!CompilerProject.CoerceExpression(context, expression, ref value))
+                    // so it is passed by ref. In deferred mode (a lambda's body) its names are not
+                    // bound yet: the lambda's type inference coerces it.
+                    if (context.Source.DeferResolve ? value == null : !CompilerProject.CoerceExpression(context, expression, ref value))
                     {
                         return null;
                     }
